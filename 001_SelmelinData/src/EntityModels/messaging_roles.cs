@@ -1,0 +1,24 @@
+using System;
+
+namespace SELMELIN.Data.EntityModels
+{
+    /// <summary>
+    /// Messaging role defined per company.
+    /// </summary>
+    public class messaging_roles
+    {
+        public int role_id { get; set; }
+        public int company_id { get; set; }
+        public string code { get; set; }
+        public string description { get; set; }
+        public bool active { get; set; }
+        public string comments { get; set; }
+        public int create_user { get; set; }
+        public DateTime create_date { get; set; }
+        public TimeSpan create_time { get; set; }
+        public int last_user { get; set; }
+        public DateTime last_update { get; set; }
+        public TimeSpan last_time { get; set; }
+        public bool can_delete { get; set; }
+    }
+}

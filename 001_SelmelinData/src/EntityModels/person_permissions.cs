@@ -1,0 +1,25 @@
+using System;
+
+namespace SELMELIN.Data.EntityModels
+{
+    /// <summary>
+    /// Exposes  database values into entity framework LINQ queries.
+    /// 
+    /// This class is automatically generated
+    /// 
+    /// Do not edit unless your edits will be preserved 
+    /// during the next generation run.
+    /// </summary>
+    public class person_permissions
+    {
+        public int person_id { get; set; }
+        public int company_id { get; set; }
+        public int user_type { get; set; }
+        public int license_type { get; set; }
+        public bool active { get; set; }
+        public int company_subscription_id { get; set; }
+        public System.DateTime last_update { get; set; }
+        public int last_user { get; set; }
+        public int permission_id { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+namespace SELMELIN.Data.EntityModels
+{
+    /// <summary>
+    /// Exposes  database values into entity framework LINQ queries.
+    /// 
+    /// This class is automatically generated
+    /// 
+    /// Do not edit unless your edits will be preserved 
+    /// during the next generation run.
+    /// </summary>
+    public class sys_city_translation
+    {
+        public int city_id { get; set; }
+        public string language { get; set; }
+        public string city_name { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace SELMELIN.Data.EntityModels
+{
+    /// <summary>
+    /// Lookup row for a company type; active is a bool here.
+    /// </summary>
+    public class sys_company_type
+    {
+        public int type_id { get; set; }
+        public string code { get; set; }
+        public string description { get; set; }
+        public string comments { get; set; }
+        public bool active { get; set; }
+    }
+}

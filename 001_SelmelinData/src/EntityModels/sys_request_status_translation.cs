@@ -1,0 +1,12 @@
+namespace SELMELIN.Data.EntityModels
+{
+    /// <summary>
+    /// Per-language request status name, keyed by status_id.
+    /// </summary>
+    public class sys_request_status_translation
+    {
+        public int status_id { get; set; }
+        public string language { get; set; }
+        public string status_name { get; set; }
+    }
+}

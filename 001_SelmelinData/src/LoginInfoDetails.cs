@@ -1,0 +1,16 @@
+using BTInfra.Data;
+using SELMELIN.POCOs;
+
+namespace SELMELIN.Data
+{
+    /// <summary>
+    /// No members are declared.
+    /// </summary>
+    public class LoginInfoDetails
+    {
+        public LoginInfoDetails()
+        {
+                
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SELMELIN.Data.Management
+{
+    public class ShiftManager
+    {
+        public ShiftManager() { }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SELMELIN.Data
+{
+    public partial class RalreTroManager
+    {
+    }
+}

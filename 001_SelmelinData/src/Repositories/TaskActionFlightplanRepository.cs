@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BTInfra.Data;
+using Npgsql;
+using BTInfra.Data.Dapper;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.DataContracts;
+using log4net;
+using log4net.Config;
+using System.Dynamic;
+
+namespace SELMELIN.Data.Repositories
+{
+    public class TaskActionFlightplanRepository : DapperRepository<FlightPlanViewModel>
+    {
+        #region Constructors
+        /// <summary>
+        /// Constructor of TaskActionFlightplanRepository.
+        /// </summary>
+        /// <param name="connstr"></param>
+        /// <param name="providerName"></param>
+        /// <param name="keyColumn"></param>
+        public TaskActionFlightplanRepository(string connstr, string providerName, string keyColumn)
+            : base(connstr, providerName, keyColumn)
+        { }
+
+        /// <summary>
+        /// Constructor of TaskActionFlightplanRepository.
+        /// </summary>
+        /// <param name="ctx"></param>
+        /// <param name="keyColumn"></param>
+        public TaskActionFlightplanRepository(DapperContext ctx, string keyColumn)
+            : base(ctx, keyColumn)
+        { }
+        #endregion
+
+        #region Queries
+        /// <summary>
+        /// Select sql query.
+        /// </summary>
+        public override string selectSql
+        {
+            get
+            {
+                return @" SELECT task_action_id,action_code,status,description,action_title,start_date,due_date,department_id, 
+                        department_description,category_id,category_description,store_id,store_description,task_id,task_action_description,
+                        task_action_department,parent_task_id,task_code,area_id,area_id,group_id,show_in_flight_plan,base_schedule_action_id,iteration_number,
+                        total_store_tasks,completed_store_tasks,overdue_store_tasks
+                        FROM store_flightplan_view {where}";
+            }
+        }
+
+        /// <summary>
+        /// Count sql query.
+        /// </summary>
+        public override string countSql
+        {
+            get
+            {
+                return @"SELECT count (task_action_id) FROM store_flightplan_view {where}";
+            }
+        }
+
+        public override string insertSql
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+        public override string updateSql
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+        }
+        public override string deleteSql
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+        /// <summary>
+        /// Gets Store Task Action Based on Filters (Parameters as where clause)
+        /// </summary>
+        /// <param name="whereClause"></param>
+        public List<FlightPlanViewModel> GetActionsByFilters(string whereClause)
+      {
+            string strSQL = string.Format(@"
+                        SELECT task_action_id,action_code,action_title,status,start_date, due_date, description, department_description, store_id, area_id, group_id, 
+	                    category_description,store_id, show_in_flight_plan, base_schedule_action_id, iteration_number, total_store_tasks, completed_store_tasks, overdue_store_tasks
+                        FROM store_flightplan_view WHERE {0}", whereClause);
+
+            return QueryContext<FlightPlanViewModel>(strSQL).ToList();
+      }
+
+    /// <summary>
+    /// Gets the action with the latest start date by store and company.
+    /// </summary>
+    /// <param name="store_id"></param>
+    /// <param name="company_id"></param>
+	public FlightPlanViewModel EarliestStartDateOfActionByStore(int store_id, int company_id)
+    {
+            string strSQL = string.Format(@"SELECT DISTINCT
+	                                        ON (task_action_id, start_date) task_action_id,
+	                                        action_code,
+	                                        action_title,
+	                                        status,
+	                                        start_date,
+	                                        due_date
+                                        FROM
+	                                        store_flightplan_view
+                                        WHERE
+	                                        store_id = {0}
+                                        AND company_id = {1}
+                                        ORDER BY 
+	                                        start_date DESC 
+                                        LIMIT 1;", store_id, company_id);
+
+            return QueryContext<FlightPlanViewModel>(strSQL).First();
+    }
+        #endregion
+
+    public List<FlightPlanPerMonthExportV1DbRecord> GetPerMonthReportFlightPlanV1Records(string WhereClause)
+    {
+            string strSQL = string.Format(@"SELECT DISTINCT header.* FROM task_action_store_data_view header
+                                                {0}
+                                                ORDER BY
+	                                                header.category_action ASC,header.task_action_id ASC,header.start_date;", WhereClause);
+
+            return QueryContext<FlightPlanPerMonthExportV1DbRecord>(strSQL).ToList();
+    }
+    
+    public List<FlightPlanPerMonthExportV1DbRecord> GetActions(int company_id)
+    {
+            string strSQL = string.Format(@"SELECT *
+                                              FROM flightplan_per_month_export_v1_view where company_id = {0} ORDER BY start_date ASC;", company_id);
+
+            return QueryContext<FlightPlanPerMonthExportV1DbRecord>(strSQL).ToList();
+    }
+  }
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using System.Threading.Tasks;
+
+using Binarytree.Data.Extenders;
+using Binarytree.Data;
+using SELMELIN.POCOs;
+using System.Dynamic;
+using Binarytree.Data.Enums;
+using SELMELIN.POCOs.Company;
+using SELMELIN.POCOs.Pagination;
+using SELMELIN.POCOs.Enum;
+using SELMELIN.POCOs.FileManager;
+using SELMELIN.POCOs.PayBatch.PayBatchTables;
+using SELMELIN.POCOs.PayBatch.PayBatchParameter;
+using SELMELIN.POCOs.Voucher;
+using SELMELIN.POCOs.Prize;
+using SELMELIN.POCOs.Report;
+using SELMELIN.POCOs.Kpi;
+using SELMELIN.POCOs.sAMLife;
+using SELMELIN.POCOs.System;
+using SELMELIN.Utilities;
+using SELMELIN.POCOs.CheckIn;
+using SELMELIN.POCOs.Invite;
+using Newtonsoft.Json;
+using Task = System.Threading.Tasks.Task;
+using SELMELIN.POCOs.Timesheet;
+using SELMELIN.POCOs.Timesheet.AttendanceTable;
+using SELMELIN.POCOs.StaffBulk;
+using SELMELIN.POCOs.PayBatch.Enum;
+using SELMELIN.POCOs.RankLeader;
+using SELMELIN.POCOs.SalesData;
+using SELMELIN.POCOs.SalesData.Enum;
+using SELMELIN.POCOs.SalesData.SalesDataParameter;
+using SELMELIN.POCOs.SalesData.SalesDataVM;
+using SELMELIN.POCOs.SalesData.SalesDataTable;
+using Dapper;
+using SELMELIN.POCOs.SalesData.SalesDataImportMapping;
+using SELMELIN.POCOs.ManualPayment;
+using SELMELIN.POCOs.Integration;
+using SELMELIN.POCOs.ControlCenter;
+using SELMELIN.Data.Data_Helpers;
+using SELMELIN.POCOs.Cache;
+using SELMELIN.POCOs.Enums;
+using SELMELIN.POCOs.Eligibility;
+using SELMELIN.POCOs.NotificationCenter;
+using SELMELIN.POCOs.Spif;
+
+namespace SELMELIN.Data
+{
+    public partial class SPIFundsManager
+    {
+        #region SPIFApproval
+        /// <summary>
+        /// Handles the progress of a SPIF across approval stages. Collects the pending approvals of every node of the SPIF's organisation and sends out emails to the relevant persons.
+        /// Approvals whose emails were sent are marked as sent.
+        /// </summary>
+        /// <param name="spif">Given SPIF</param>
+        /// <param name="company_id">Company</param>
+        /// <param name="defaultChartID">Default Chart</param>
+        public void HandleSPIFApprovalStage(SPIFHeader spif, int company_id, int defaultChartID)
+        {
+            // Read once, outside the try, so a failure here is not logged by this method and
+            // propagates to the caller.
+            var mailSetts = SELMELIN.POCOs.Global_POCOs.Base_Objects.Managers.SettingsManager.GetEmailSettings(company_id);
+            try
+            {
+                List<SPIFPersonApproval> relativeApprovals = null;
+                List<Tuple<int, string>> targetPersonsWithGuid = null;
+
+                var org = GetOrgBySPIF(spif);
+
+                // Nodes are handled one after another. An exception in any node also skips the
+                // remaining nodes, because the single catch below ends the whole loop.
+                org.ForEach(x =>
+                {
+                    // Both lists are shared across nodes and emptied at the start of each
+                    // iteration, so they only hold the current node's data.
+                    if (relativeApprovals == null) relativeApprovals = new List<SPIFPersonApproval>();
+                    if (relativeApprovals.Count > 0) relativeApprovals.Clear();
+
+                    if (targetPersonsWithGuid == null) targetPersonsWithGuid = new List<Tuple<int, string>>();
+                    if (targetPersonsWithGuid.Count > 0) targetPersonsWithGuid.Clear();
+
+                    relativeApprovals.AddRange(GetSPIFPersonApprovalByNode(x.node_id, spif.spif_id, defaultChartID));
+
+                    // Only approvals with status 0 get a mail, and each person is paired with the
+                    // guid of their own approval.
+                    targetPersonsWithGuid.AddRange(
+                        relativeApprovals.FindAll(a => a.status == 0)    
+                        .Select(a =>
+                        new Tuple<int, string>(a.person_id, a.approval_guid))
+                        .ToList());
+
+                    // A node with no status-0 approvals sends nothing and logs nothing.
+                    if (targetPersonsWithGuid.Count > 0)
+                    {
+                        // One mail call per node. When it returns false, no approval of the node
+                        // is changed, so they keep status 0.
+                        if (Messaging.OldMessenger.SendSPIFApprovalMails(targetPersonsWithGuid, spif.spif_id, spif.company_id, mailSetts, this))
+                        {
+                            // Each approval is saved separately, so a save that throws leaves the
+                            // rest of this node and all later nodes unchanged.
+                            relativeApprovals.ForEach(a =>
+                            {
+                                a.status = 1;
+                                SaveSPIFPersonApproval(a, spif.company_id);
+                            });
+                        }
+                        else
+                        {
+                            ErrorHandler.ErrorLog("SendSPIFApprovalMails encountered an Exception.", "Data:SPIFundsManager:HandleSPIFApprovalStage",
+                                "SpifID: " + spif.spif_id +" |ChartID: "+ defaultChartID
+                                );
+                        }
+                    }
+                });
+
+            }
+            catch (Exception e)
+            {
+                ErrorHandler.ErrorLog(e.Message, "Data:SPIFundsManager:HandleSPIFApprovalStage", spif.ToString());
+            }
+        }
+        #endregion
+    }
+}

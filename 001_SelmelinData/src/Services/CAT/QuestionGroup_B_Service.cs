@@ -1,0 +1,120 @@
+using BTInfra.Data;
+using BTInfra.Data.Helpers;
+using SELMELIN.Data.Repositories.Classes;
+using SELMELIN.Data.Repositories.Classes.CAT;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.CAT;
+using SELMELIN.Utilities;
+using SelmeLin.Utilities.Services;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Web;
+
+namespace SELMELIN.Data.Services.CAT
+{
+    public class QuestionGroup_B_Service
+    {
+
+        private string dbconnstr { get; set; }
+        private string dbprovider { get; set; }
+        private NotificationService notificationsSrv { get; set; }
+
+        private QuestionGroup_B_Repository questionGroupBRepo { get; set; }
+
+        public QuestionGroup_B_Service(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
+        {
+            dbconnstr = dbConnString;
+            dbprovider = DbProvider;
+            questionGroupBRepo = new QuestionGroup_B_Repository(dbconnstr, dbprovider, "id");
+            notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
+        }
+
+        public QuestionGroup_B_Service(string dbConnString, string dbProvider)
+        {
+            dbconnstr = dbConnString;
+            dbprovider = dbProvider;
+            questionGroupBRepo = new QuestionGroup_B_Repository(dbconnstr, dbprovider, "id");
+        }
+        public QuestionGroup_B_Service(QuestionGroup_B_Repository questionGroupBRepo)
+        {
+            this.questionGroupBRepo = questionGroupBRepo;
+        }
+
+        public CATQuestionGroup_BDetail UpsertquestionGroup(CATQuestionGroup_BDetail data, int personID,int companyID)
+        {
+            try
+            {
+                return questionGroupBRepo.UpsertquestionGroup(data, personID,companyID);
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:questionGroupService:UpsertquestionGroup", "Company ID |" + companyID);
+                return null;
+            }
+        }
+        public int DeletequestionGroup(int questionGroupId)
+        {
+            try
+            {
+                return questionGroupBRepo.DeletequestionGroup(questionGroupId);
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:questionGroupService:DeletequestionGroup", "question Group ID : " + questionGroupId);
+                return 0;
+            }
+        }
+        public List<Generic_DropdownList> GetquestionGroupList(int company_id)
+        {
+            try
+            {
+                return questionGroupBRepo.GetquestionGroupList(company_id);
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:questionGroupService:GetquestionGroupList", "Company ID : " + company_id);
+                return null;
+            }
+        }
+
+        public List<QuestionGroup_B> IsExist_List(string title)
+        {
+            try
+            {
+                return questionGroupBRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:GoogleReviewsService:GetReviewData", "");
+                return null;
+            }
+        }
+        public dynamic SearchquestionGroup(PagingQuery Paging, int companyID)
+        {
+            string Filters = string.Empty;
+            dynamic Results = 0;
+            dynamic whereParams = new System.Dynamic.ExpandoObject();
+            int ResultsCount = 0;
+            Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
+            Paging.filter.Add(new FilterNode("false", "is_deleted", "equals", ""));
+            PagingParams<string> pagingParams = new PagingParams<string> { pageIndex = int.Parse(Paging.pageIndex), pageSize = int.Parse(Paging.pageSize), orderByColumns = new List<string> { (string.IsNullOrEmpty(Paging.sortField) ? "id" : Paging.sortField) }, orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder == "DESC" ? 1 : 0)) == 1 ? true : false };
+                if (Paging.filter.Count > 0)
+                {
+                    CATFilterAndWhere.FiltersAndWhere(ref whereParams, ref Filters, Paging);
+                    Results = questionGroupBRepo.GetData(whereParams, Filters, pagingParams: pagingParams);
+                    ResultsCount = questionGroupBRepo.GetTotalCount(whereParams, Filters, pagingParams: pagingParams);
+                }
+                else
+                {
+                    ResultsCount = questionGroupBRepo.GetTotalCount(null, pagingParams);
+                    Results = questionGroupBRepo.GetData(null, pagingParams).ToList();
+                }
+
+            k<int, int, dynamic> kResults = new k<int, int, dynamic>((ResultsCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize), ResultsCount, Results);
+            return kResults;
+        }
+
+    }
+}

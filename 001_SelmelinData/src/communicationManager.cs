@@ -1,0 +1,9 @@
+namespace SELMELIN.Data
+{
+    public class communicationManager
+    {
+        public communicationManager()
+        {
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using SELMELIN.POCOs.Helpers;
+using SELMELIN.POCOs.Knockout;
+using Binarytree.Data.Fluent;
+using Binarytree.Data.Mapping;
+
+namespace SELMELIN.POCOs
+{
+    /// <summary>
+    /// Preview variant of the group score; the separate type lets it bind to the group preview
+    /// view.
+    /// </summary>
+    public class GroupScorePreview : Score
+    {
+        public GroupScorePreview() : base() { }
+    }
+
+    //View: score_scorecards_group_preview_view
+    public class GroupScorePreviewMap : EntityMap<GroupScorePreview>
+    {
+        /// <summary>
+        /// Same columns as the other score maps; only the view name changes, so edits to Score must
+        /// be applied to each map.
+        /// </summary>
+        public GroupScorePreviewMap()
+        {
+            this.EntityName = "score_scorecards_group_preview_view";
+            this.Map(f => f.title).Column("title");
+            this.Map(f => f.scorecard_id).Column("scorecard_id");
+            this.Map(f => f.category_id).Column("category_id");
+            this.Map(f => f.kpi_id).Column("kpi_id");
+            this.Map(f => f.categorytitle).Column("categorytitle");
+            this.Map(f => f.kpititle).Column("kpititle");
+            this.Map(f => f.table_id).Column("table_id");
+            this.Map(f => f.table_code).Column("table_code");
+            this.Map(f => f.table_description).Column("table_description");
+            this.Map(f => f.value).Column("value");
+            this.Map(f => f.value_id).Column("value_id");
+            this.Map(f => f.target).Column("target");
+            this.Map(f => f.percentage).Column("percentage");
+            this.Map(f => f.points).Column("points");
+            this.Map(f => f.targetpoints).Column("targetpoints");
+            this.Map(f => f.valuetype).Column("valuetype");
+            this.Map(f => f.kpi_code).Column("kpi_code");
+            this.Map(f => f.valuetypedescr).Column("valuetypedescr");
+            this.Map(f => f.company_id).Column("company_id");
+            this.Map(f => f.last_update).Column("last_update");
+            this.Map(f => f.period_code).Column("period_code");
+            this.Map(f => f.period_id).Column("period_id");
+            // These members have no column in the preview view and are set elsewhere; without
+            // Ignore the query would reference columns the view lacks.
+            this.Map(f => f.month).Ignore();
+            this.Map(f => f.year).Ignore();
+            this.Map(f => f.color).Ignore();
+            this.Map(f => f.has_whatif_changes).Ignore(); 
+            // Registered last so the explicit column and Ignore rules above stay in force.
+            this.AutoMap();
+        }
+    }
+
+        
+}

@@ -1,0 +1,7 @@
+namespace SELMELIN.POCOs.Loyalty
+{
+    public class LoyaltyManageAccountDTO
+    {
+        public LoyaltyUserProfile UserProfile { get; set; }
+    }
+}

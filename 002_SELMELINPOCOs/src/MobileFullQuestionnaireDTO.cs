@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using SELMELIN.Infra.Base;
+using SELMELIN.Utilities;
+using BTInfra.Data;
+using System.Web.Helpers;
+
+namespace SELMELIN.POCOs
+{
+    /// <summary>
+    /// Reduced questionnaire sent to mobile clients.
+    /// </summary>
+    public class MobileFullQuestionnaireDTO
+    {
+        public MobileQuestionnaireDTO Header { get; set; }
+        public List<MobileQuestionnaireSectionDTO> Sections { get; set; }
+        public List<MobileQuestionnaireQuestionDTO> Questions { get; set; }
+    }
+}

@@ -1,0 +1,55 @@
+using BTInfra.Data;
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace SELMELIN.POCOs.MyWallet.Product
+{
+    /// <summary>
+    /// Price of one product in one reward type.
+    /// </summary>
+    public class MyWalletProductRedemptionPricing : IObjectWithState
+    {
+        [Key]
+        public int id { get; set; }
+        public int product_id { get; set; }
+        public int rewardtype_id { get; set; }
+        public int value { get; set; }
+        public string rewardtype_name { get; set; }
+        /// <summary>
+        /// is_applicable records whether this reward type can be used for the product.
+        /// </summary>
+        public bool is_applicable { get; set; }
+        public DateTime create_date { get; set; }
+        public int create_user { get; set; }
+        public DateTime last_update { get; set; }
+        public int last_user { get; set; }
+        public int company_id { get; set; }
+        public bool is_deleted { get; set; }
+        /// <summary>
+        /// State is tracking data and is excluded from AutoMapper mappings.
+        /// </summary>
+        [AutoMapper.IgnoreMap]
+        public State State { get; set; }
+
+        public MyWalletProductRedemptionPricing() { }
+
+        /// <summary>
+        /// Copies every field except State, which stays at its default.
+        /// </summary>
+        public MyWalletProductRedemptionPricing(MyWalletProductRedemptionPricingDetail data)
+        {
+            id = data.id;
+            product_id = data.product_id;
+            rewardtype_id = data.rewardtype_id;
+            value   = data.value;
+            rewardtype_name = data.rewardtype_name;
+            create_date = data.create_date;
+            create_user = data.create_user;
+            last_update = data.last_update;
+            last_user = data.last_user;
+            company_id = data.company_id;
+            is_deleted = data.is_deleted;
+            is_applicable = data.is_applicable;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
+{
+    /// <summary>
+    /// A label and value pair of strings for one parameter entry.
+    /// </summary>
+    public class MyWalletProductParamDTO
+    {
+        public string label {
+			get;set;
+        }
+        public string value {
+			get;set;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.Linq;
+using SELMELIN.POCOs.Knockout;
+using SELMELIN.POCOs.Attributes;
+
+namespace SELMELIN.POCOs
+{
+    /* KO objects are used for rendering purposes by KnockOut Engine.
+     * Two decorations per object are used for rendering purposes:
+     * function type AND function name.
+     * 
+     * Types include:
+     * - read only
+     * - textbox
+     * - dropdown
+     * - checkbox
+     * - datetimepicker
+     * 
+     * Autocompletion of attributes can be done by using auto-complete SPs
+     * Optional attributes are:
+     * - translate
+     * - tooltip
+     * - action
+     * - autocompletestaticsp
+     * - 
+     * 
+     * this.your_field.visible()==false means hidden completely on the page (e.g. user-specific rendering)
+     * this.your_field.editable == false means read only (e.g. when populated from an auto complete, or in editmode)
+     * 
+     * 
+     * */
+
+    public class OilerKO : KoObject<Oiler>
+    {
+        /// <summary>
+        /// Rendering wrapper for Oiler. AutoMap exposes every Oiler property, including the
+        /// inherited audit fields.
+        /// </summary>
+        public OilerKO()
+        {
+            // "Oiler" is the object name the page uses for binding. Changing it requires the
+            // matching page change.
+            ObjectName = "Oiler";
+            AutoMap();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Binarytree.Data.Extenders;
+using Binarytree.Data.Mapping;
+using SELMELIN.POCOs.Helpers;
+using SELMELIN.POCOs.Knockout;
+
+using Binarytree.Data;
+using System.ComponentModel.DataAnnotations;
+using SELMELIN.POCOs.Translation;
+using SELMELIN.Utilities.Reporting;
+using Binarytree.Data.Enums;
+using SELMELIN.Utilities.Extensions;
+using SELMELIN.POCOs.Authorization;
+using AutoMapper;
+using SELMELIN.Utilities.Email.Helpers;
+
+namespace SELMELIN.POCOs
+{ 
+	/// <summary>
+	/// Empty data transfer type with no members.
+	/// </summary>
+	public class QuestionnaireDTO
+	{
+  	
+    
+    }
+}

@@ -1,0 +1,178 @@
+using System;
+
+using Binarytree.Data.Extenders;
+using Binarytree.Data.Mapping;
+using SELMELIN.POCOs.Helpers;
+using SELMELIN.POCOs.Knockout;
+
+using Binarytree.Data;
+using System.ComponentModel.DataAnnotations;
+using SELMELIN.POCOs.Translation;
+using SELMELIN.Utilities.Reporting;
+using Binarytree.Data.Enums;
+using SELMELIN.Utilities.Extensions;
+using SELMELIN.POCOs.Authorization;
+using AutoMapper;
+using SELMELIN.Utilities.Email.Helpers;
+
+namespace SELMELIN.POCOs
+{ 
+	/// <summary>
+	/// One stored answer value. A question answer can have several of these, for example one for
+	/// each selected choice.
+	/// </summary>
+	public class QuestionnaireQuestionAnswerValue
+	{
+        [PrimaryKey]
+        public int answer_detail_id { get; set; }
+        public int questionnaire_question_answer_id { get; set; }
+        public string answer_text { get; set; }
+        public int? answer_integer { get; set; }
+        public decimal? answer_decimal { get; set; }
+        public bool? answer_boolean { get; set; }
+        public bool answer_selected { get; set; }
+        public bool is_disabled { get; set; }
+        public Nullable<DateTime> answer_date { get; set; }
+        public int? answer_order { get; set; }
+        /// <summary>
+        /// Declared as int and not nullable, so 0 stands for "no attachment".
+        /// </summary>
+        public int answer_attachment_id { get; set; }
+        /// <summary>
+        /// this attribute allows to identify what question is answered, so if the user has to answer the question "how many fridges are out of order", it is equivalent to the question "total number of fridges", so
+        /// when he chooses to answer yes to "is there a fridge out of order",  his answer should be added to the "total number of fridges question", although it was not preenxisting so we will add the answers on the fly, 
+        /// so all the questions with the same weight(number), will count as the same question even if the have different question ids and text. we will only show the question we defined in the questionnaire template
+        /// </summary>
+        public int value_type { get; set; }
+        /// <summary>
+        /// this attribute represents what questionnaire choice item is this answer for, so if the question is multiple choice and has 5 possible answers, and the user selects answer n3, then base_value_id will be n3
+        /// </summary>
+        public int base_value_id { get; set; }
+        /// <summary>
+        /// to no confuse, so if the user hast to answer the question "total fridges", but chooses to answer also the followup questions for fridge "a", and the a has answered "has the a Friday out of order" with yes, in this attribute we will have the sub_value_id = the dynamic question id of fridge "a", but on the other attribute called value_type, we will have the sub type equivalent to "total fridges"
+        /// </summary>
+        public int sub_value_id { get; set; }
+
+		//provided by Row Add default
+		public int create_user {get;set;}		
+		public DateTime create_date {get;set;}
+		public int last_user {get;set;}
+		public DateTime last_update {get;set;}	
+		public int company_id {get;set;}
+
+        public string free_text_answer { get; set; }                
+
+        /// <summary>
+        /// Parameterless constructor used by the data mapper and by deserialization.
+        /// </summary>
+        public QuestionnaireQuestionAnswerValue()
+        {
+            
+        }
+
+        /// <summary>
+        /// Builds a value row for one question answer. Ids that are 0 or negative are not assigned,
+        /// so the field keeps its default of 0.
+        /// </summary>
+        public QuestionnaireQuestionAnswerValue(int questQuestionAnswID
+            , int baseValID = 0
+            , int valueType = 0
+            , int subQuestID = 0
+            , bool is_disabled = false)
+        {
+            // A question answer id of 0 or less is ignored, so the row is not tied to any answer
+            // until it is set.
+            if (questQuestionAnswID > 0)
+            {
+                this.questionnaire_question_answer_id = questQuestionAnswID;
+            }
+
+            if (baseValID > 0)
+            {
+                this.base_value_id = baseValID;
+            }
+
+            if (valueType > 0)
+            {
+                this.value_type = valueType;
+            }
+
+            if (subQuestID > 0)
+            {
+                this.sub_value_id = subQuestID;
+            }
+
+            // Unlike the ids, is_disabled is always assigned, including when it is false.
+            this.is_disabled = is_disabled;
+        }
+    }
+    
+	/// <summary>
+	/// Maps answer values to the questionnaire_question_answer_value table.
+	/// </summary>
+	public class QuestionnaireQuestionAnswerDetailMap : EntityMap<QuestionnaireQuestionAnswerValue>
+    {
+        public QuestionnaireQuestionAnswerDetailMap() : base()
+        {
+		
+			this.EntityName = "questionnaire_question_answer_value";
+			
+ 			// The key is generated by the database and is never written.
+ 			this.Map(f => f.answer_detail_id).Column("answer_detail_id").Key().ReadOnly();
+			
+			this.Map(f => f.questionnaire_question_answer_id).Column("questionnaire_question_answer_id");
+			
+			this.Map(f => f.answer_text).Column("answer_text");
+			
+			this.Map(f => f.answer_integer).Column("answer_integer");
+			
+			this.Map(f => f.answer_decimal).Column("answer_decimal");
+			
+			this.Map(f => f.answer_boolean).Column("answer_boolean");
+			
+			this.Map(f => f.answer_selected).Column("answer_selected");
+            this.Map(f => f.is_disabled).Column("is_disabled");
+			
+			this.Map(f => f.answer_date).Column("answer_date");
+
+            this.Map(f => f.answer_order).Column("answer_order");
+			
+			this.Map(f => f.answer_attachment_id).Column("answer_attachment_id");
+
+            this.Map(f => f.value_type).Column("value_type");
+
+            this.Map(f => f.base_value_id).Column("base_value_id");
+
+            this.Map(f => f.sub_value_id).Column("sub_value_id");            
+			
+			this.Map(f => f.create_user).Column("create_user");
+			
+			this.Map(f => f.create_date).Column("create_date");
+			
+			this.Map(f => f.last_user).Column("last_user");
+			
+			this.Map(f => f.last_update).Column("last_update");
+			
+			this.Map(f => f.company_id).Column("company_id");
+
+            this.Map(f => f.free_text_answer).Column("free_text_answer");
+			
+			this.AutoMap();
+	    }
+    }
+
+	/// <summary>
+	/// Knockout view model for an answer value. Its object name differs from the class name, so
+	/// browser code must use QuestionnaireQuestionAnswer.
+	/// </summary>
+	public class QuestionnaireQuestionAnswerDetailKo : KoObject<QuestionnaireQuestionAnswerValue>
+    {
+        public QuestionnaireQuestionAnswerDetailKo() : base()
+        {
+            this.ObjectName = "QuestionnaireQuestionAnswer";
+
+            this.AutoMap();
+        }
+    }  
+   
+}

@@ -1,0 +1,13 @@
+namespace SELMELIN.POCOs
+{
+    /// <summary>
+    /// Method type used to calculate questionnaire answer points.
+    /// </summary>
+    public enum PointsCalculationMethod
+    {
+        /// <summary>
+        /// Basic method.
+        /// </summary>
+        Basic = 1
+    }
+}

@@ -1,0 +1,18 @@
+using SELMELIN.POCOs.Knockout;
+using SELMELIN.POCOs.Attributes;
+
+namespace SELMELIN.POCOs
+{
+    /// <summary>
+    /// Rendering wrapper for RalreTroParam.
+    /// </summary>
+    public class RalreTroParamKO : KoObject<RalreTroParam>
+    {
+        public RalreTroParamKO()
+        {
+            // The name uses the casing "RalreTroParam", and the page must use the same casing.
+            ObjectName = "RalreTroParam";
+            AutoMap();
+        }
+    }
+}

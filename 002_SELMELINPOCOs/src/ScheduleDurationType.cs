@@ -1,0 +1,33 @@
+namespace SELMELIN.POCOs
+{
+    /// <summary>
+    /// Schedule duration type
+    /// </summary>
+    public enum ScheduleDurationType
+    {
+        /// <summary>
+        /// Seconds
+        /// </summary>
+        Seconds = 1000,
+
+        /// <summary>
+        /// Minutes
+        /// </summary>
+        Minutes = 2000,
+
+        /// <summary>
+        /// Hours
+        /// </summary>
+        Hours = 3000,
+
+        /// <summary>
+        /// Days
+        /// </summary>
+        Days = 4000,
+
+        /// <summary>
+        /// Indefinitely
+        /// </summary>
+        Indefinitely = 5000
+    }
+}

@@ -1,0 +1,23 @@
+namespace SELMELIN.POCOs
+{
+    /// <summary>
+    /// Schedule repeat duration type
+    /// </summary>
+    public enum ScheduleStopType
+    {
+        /// <summary>
+        /// Minutes
+        /// </summary>
+        Minutes = 2000,
+
+        /// <summary>
+        /// Hours
+        /// </summary>
+        Hours = 3000,
+
+        /// <summary>
+        /// Days
+        /// </summary>
+        Days = 4000
+    }
+}

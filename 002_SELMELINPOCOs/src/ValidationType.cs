@@ -1,0 +1,28 @@
+namespace SELMELIN.POCOs
+{
+    /// <summary>
+    /// The different types of the QuestionnaireTemplateValidation entity
+    /// <para>
+    /// - Always = Every time the user changes the answer and the question has a pool of validations. 
+    /// <br>
+    /// - Save = When clicking the save button.
+    /// <br>
+    /// - Publish = When clicking the publish button. (This one is used in the editing of a questionnaire)
+    /// </summary>
+    public enum ValidationType
+    {
+        /// <summary>
+        /// Every time the user changes the answer
+        /// </summary>
+        Always = 100,
+        /// <summary>
+        /// When saving a questionnaire 
+        /// </summary>
+        Save = 200,
+
+        /// <summary>
+        /// When publishing a questionnaire
+        /// <para>This is used in edit</para>
+        Publish = 300
+    }
+}
