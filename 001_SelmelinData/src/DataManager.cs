@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {
@@ -467,7 +468,7 @@ namespace SELMELIN.Data
                 {
                     foreach (var item in Query.Sort)
                     {
-                        Orders = Orders + (Orders.Length > 0 ? ", " : "") + item.Name + " " + item.OrderBy;
+                        Orders = Orders + (Orders.Length > 0 ? ", " : "") + item.key + " " + (item.order == Binarytree.Data.Enums.dbSortDirection.Descending ? "Desc" : "Asc");
                     }
 
                 }

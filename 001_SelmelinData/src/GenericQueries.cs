@@ -7,6 +7,7 @@ using System.Data.Entity.Core.Objects;
 using SELMELIN.Data.EntityModels;
 using System.Data.Entity;
 using SELMELIN.Utilities.Configuration;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {
@@ -121,54 +122,6 @@ namespace SELMELIN.Data
     }
     /// <summary>
     /// Used in combination with the SelectQuery modal in order to query
-    /// the database with dynamic filters and orders
-    /// </summary>
-    public class FilterNode
-    {
-        private string _value;
-        private string _key;
-        private string _mark;
-        private string _type;
-        public FilterNode()
-        {
-        }
-        public string value
-        {
-            get { return _value; }
-            set { _value = value; }
-        }
-        public string key
-        {
-            get { return _key; }
-            set { _key = value; }
-        }
-        public string mark
-        {
-            get { return _mark; }
-            set { _mark = value; }
-        }
-        public string type
-        {
-            get { return _type; }
-            set { _type = value; }
-        }
-        /// <summary>
-        /// Every argument is optional, so new FilterNode() with no arguments is ambiguous between
-        /// this and the parameterless constructor and fails to compile; callers must pass at least
-        /// one argument.
-        /// </summary>
-        public FilterNode(string Value = "", string Key = "", string Mark = "", string Type = "")
-        {
-            value = Value;
-            // Each value is assigned through its property; the order of the assignments has no
-            // effect.
-            mark = Mark;
-            key = Key;
-            type = Type;
-        }
-    }
-    /// <summary>
-    /// Used in combination with the SelectQuery modal in order to query
     /// the database with dynamic filters and orders.
     /// A SelectNode actually describes the columns that will be fetched 
     /// from the database's result.
@@ -196,34 +149,6 @@ namespace SELMELIN.Data
             // Null arguments are stored as they are; only omitted arguments become empty strings.
             _name = Name;
             _alias = Alias;
-        }
-    }
-    /// <summary>
-    /// Used in combination with the SelectQuery modal in order to query
-    /// the database with dynamic filters and orders
-    /// </summary>
-    public class SortNode
-    {
-        private string _name;
-        private string _orderby;
-        public string Name
-        {
-            get { return _name; }
-            set { _name = value; }
-        }
-        public string OrderBy
-        {
-            get { return _orderby; }
-            set { _orderby = value; }
-        }
-        /// <summary>
-        /// Used in combination with the SelectQuery modal in order to query
-        /// the database with dynamic filters and orders
-        /// </summary>
-        public SortNode(string Name = "", string OrderBy = "Desc")
-        {
-            _name = Name;
-            _orderby = OrderBy;
         }
     }
 }

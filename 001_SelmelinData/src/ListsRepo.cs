@@ -1,4 +1,5 @@
 using SELMELIN.POCOs;
+using Binarytree.Data.Extenders;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace SELMELIN.Data
                     },
                       Sort =
                     {
-                        new SortNode("orderby","Desc")
+                        new SortNode("orderby", Binarytree.Data.Enums.dbSortDirection.Descending)
                     }
                   });
                 return list.Select((x) => new Generic_ListItem() { id = x.id, code = x.code, description = x.description }

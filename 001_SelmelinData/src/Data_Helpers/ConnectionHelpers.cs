@@ -40,6 +40,30 @@ namespace SELMELIN.Data.Data_Helpers
         }
 
         /// <summary>
+        /// Same settings as GetConnectionInfo, but read from the "MobileDb" connection string (the
+        /// mobile devices database).
+        /// </summary>
+        public static ConnectionInfo GetMobileDBConnectionInfo()
+        {
+            ConnectionInfo connectioninfo = new ConnectionInfo(null, null, dbType.SQLServer, 3600, false);
+            connectioninfo.ConnectionString = ConfigurationManager.ConnectionStrings["MobileDb"].ToString();
+            connectioninfo.Connection = new NpgsqlConnection(connectioninfo.ConnectionString);
+            connectioninfo.DatabaseType = dbType.PGSQL;
+            connectioninfo.QueryCaching = false;
+            connectioninfo.TimeOut = 3600;
+
+            return connectioninfo;
+        }
+
+        /// <summary>
+        /// An open-on-use connection to the mobile devices database, for Dapper calls.
+        /// </summary>
+        public static NpgsqlConnection GetMobileDBConnection()
+        {
+            return new NpgsqlConnection(ConfigurationManager.ConnectionStrings["MobileDb"].ToString());
+        }
+
+        /// <summary>
         /// Builds settings for the SQL Server database. The connection string is read twice and
         /// must stay the same for both Connection and ConnectionString.
         /// </summary>

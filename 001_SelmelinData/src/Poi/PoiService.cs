@@ -11,6 +11,8 @@ using System.Web;
 
 namespace SELMELIN.Data.Poi
 {
+    using Poi = SELMELIN.POCOs.Poi;
+
     public class PoiService
     {
         private string dbconnstr { get; set; }
