@@ -1,0 +1,37 @@
+namespace Binarytree.Data.Enums
+{
+    /// <summary>
+    /// The database engine a connection talks to; it picks the SQL dialect.
+    /// </summary>
+    public enum dbType
+    {
+        PostgreSQL,
+        PGSQL = PostgreSQL,
+        SQLServer
+    }
+
+    public enum dbSortDirection
+    {
+        Ascending,
+        Descending,
+        ASC = Ascending,
+        DESC = Descending
+    }
+
+    /// <summary>
+    /// The write commands a read-only column is left out of.
+    /// </summary>
+    [System.Flags]
+    public enum dbCommandType
+    {
+        None = 0,
+        Insert = 1,
+        Update = 2,
+        Both = Insert | Update,
+        All = Both,
+        Select = Both,
+        SelectOnly = Both,
+        SpInsert = Insert,
+        Batch = Insert
+    }
+}
