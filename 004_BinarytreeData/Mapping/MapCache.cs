@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+
+namespace Binarytree.Data.Mapping
+{
+    /// <summary>
+    /// Finds the EntityMap of an object type among the loaded assemblies (the type's own first);
+    /// a type without one gets an AutoMap onto the table named as the type.
+    /// </summary>
+    internal static class MapCache
+    {
+        private static readonly ConcurrentDictionary<Type, IEntityMap> maps = new ConcurrentDictionary<Type, IEntityMap>();
+
+        public static IEntityMap Get(Type type)
+        {
+            return maps.GetOrAdd(type, t =>
+            {
+                Type mapBase = typeof(EntityMap<>).MakeGenericType(t);
+                foreach (Assembly assembly in new[] { t.Assembly }.Concat(AppDomain.CurrentDomain.GetAssemblies().Where(a => a != t.Assembly && !a.IsDynamic)))
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException ex)
+                    {
+                        types = ex.Types.Where(x => x != null).ToArray();
+                    }
+                    Type found = types.FirstOrDefault(x => !x.IsAbstract && !x.ContainsGenericParameters && mapBase.IsAssignableFrom(x) && x.GetConstructor(Type.EmptyTypes) != null);
+                    if (found != null)
+                        return (IEntityMap)Activator.CreateInstance(found);
+                }
+                IEntityMap map = (IEntityMap)Activator.CreateInstance(mapBase);
+                mapBase.GetProperty("EntityName").SetValue(map, t.Name);
+                mapBase.GetMethod("AutoMap").Invoke(map, null);
+                return map;
+            });
+        }
+    }
+
+    /// <summary>
+    /// Turns database and request values into property values.
+    /// </summary>
+    internal static class Values
+    {
+        public static object ToType(object value, Type type)
+        {
+            if (value == null || value is DBNull)
+                return null;
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (target.IsInstanceOfType(value))
+                return value;
+            if (target.IsEnum)
+                return value is string name ? Enum.Parse(target, name, true) : Enum.ToObject(target, System.Convert.ChangeType(value, Enum.GetUnderlyingType(target)));
+            if (target == typeof(string))
+                return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+            if (target == typeof(bool) && value is string flag)
+                return flag == "1" || flag.Equals("true", StringComparison.OrdinalIgnoreCase);
+            if (target == typeof(Guid))
+                return Guid.Parse(value.ToString());
+            if (target == typeof(TimeSpan))
+                return value is DateTime time ? time.TimeOfDay : TimeSpan.Parse(value.ToString(), CultureInfo.InvariantCulture);
+            if (target == typeof(DateTimeOffset))
+                return value is DateTime date ? new DateTimeOffset(date) : DateTimeOffset.Parse(value.ToString(), CultureInfo.InvariantCulture);
+            if (value is string text && (target == typeof(DateTime)))
+                return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            return System.Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+        }
+
+        public static bool IsDefault(object value)
+        {
+            if (value == null)
+                return true;
+            if (value is string text)
+                return text.Length == 0;
+            return value.GetType().IsValueType && value.Equals(Activator.CreateInstance(value.GetType()));
+        }
+    }
+}
