@@ -2,7 +2,6 @@ using Binarytree.Data.Mapping;
 using BTInfra.Data;
 using SELMELIN.POCOs.Helpers;
 using System;
-using DataAnnotationsExtensions.ClientAnnotations;
 using System.ComponentModel.DataAnnotations;
 using AutoMapper;
 
