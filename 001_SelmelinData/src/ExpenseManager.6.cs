@@ -12,8 +12,6 @@ using System.Net.Mail;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel.Web;
 using System.ServiceModel.Dispatcher;
-using System.Web.Helpers;
-using ClosedXML.Excel;
 using System.Web.UI.WebControls;
 using System.Data;
 using SELMELIN.Utilities;
