@@ -62,6 +62,7 @@ namespace SELMELIN.Data.Tests
         [Fact]
         public void QueriesAndSavesThroughNpgsql()
         {
+            efp_customer ann;
             using (var db = new EfpContext())
             {
                 db.Database.Log = s => Console.Write(s);
@@ -69,7 +70,7 @@ namespace SELMELIN.Data.Tests
                 db.Database.ExecuteSqlCommand("CREATE TABLE efp_order" + Suffix + " (order_id serial PRIMARY KEY, customer_id int NOT NULL, amount int NOT NULL, note text)");
                 try
                 {
-                    var ann = new efp_customer { name = " Ann ", created = new DateTime(2020, 5, 1), balance = 10.5m, active = true, call_time = new TimeSpan(9, 30, 0) };
+                    ann = new efp_customer { name = " Ann ", created = new DateTime(2020, 5, 1), balance = 10.5m, active = true, call_time = new TimeSpan(9, 30, 0) };
                     var bob = new efp_customer { name = "Bob", created = new DateTime(2021, 6, 2), balance = 3m, active = false };
                     var cy = new efp_customer { name = "Cy_", created = new DateTime(2021, 7, 3), balance = 0m, active = true };
                     db.customers.AddRange(new[] { ann, bob, cy });
@@ -110,6 +111,21 @@ namespace SELMELIN.Data.Tests
                     var cyName = "Cy_";
                     var cy = db.customers.Single(c => c.name == cyName);
                     Assert.Equal(ids.Count(i => i > 0), db.customers.Count(c => ids.Contains(c.customer_id) || c.customer_id > 0));
+                    var trans = (from c in db.customers
+                                 join o in db.orders on c.customer_id equals o.customer_id into g
+                                 where g.Select(t => t.note.ToLower()).Contains("a") || g.Select(t => t.note.ToLower()).Contains("en")
+                                 select new { c.name, trans = g }).ToList();
+                    Assert.Equal(2, trans.Single().trans.Count());
+                    var now = DateTime.Now;
+                    var extra = db.customers.Where(c => c.created < now && DbFunctions.AddDays(c.created, 1) > c.created && c.name.EndsWith("b") && c.name.Substring(0, 1) == "B" && c.name.IndexOf("o") == 1)
+                        .Select(c => new { c.name, id = c.customer_id.ToString() + "-" + c.name, last = c.orders.OrderByDescending(o => o.amount).FirstOrDefault(), all = c.orders.All(o => o.amount > 0) }).Distinct().ToList();
+                    Assert.Equal("Bob", extra.Single().name);
+                    Assert.Equal(1, extra.Single().last.amount);
+                    Assert.Equal(new[] { 0m, 3m, 10.5m }, db.customers.Select(c => c.balance).Union(db.customers.Select(c => c.balance)).OrderBy(b => b).ToList());
+                    Assert.Equal(14, db.orders.Sum(o => (int?)o.amount) + db.orders.Min(o => o.amount));
+                    Assert.Equal(13m / 3, db.orders.Average(o => (decimal)o.amount), 5);
+                    Assert.Null(db.orders.Where(o => o.amount > 100).Max(o => (int?)o.amount));
+                    Assert.Equal(7, db.customers.Find(ann.customer_id).name.Length + db.customers.Where(c => c.name.Length == 3).Count());
                     cy.balance = 99.25m;
                     db.SaveChanges();
                     db.orders.Remove(db.orders.First(o => o.amount == 1));
