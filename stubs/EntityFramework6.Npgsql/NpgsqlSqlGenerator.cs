@@ -767,6 +767,10 @@ namespace Npgsql
                 case "Round": return args.Count == 1 ? "round(" + args[0] + ")" : "round(CAST(" + args[0] + " AS numeric), " + args[1] + ")";
                 case "Truncate": return args.Count == 1 ? "trunc(" + args[0] + ")" : "trunc(CAST(" + args[0] + " AS numeric), " + args[1] + ")";
                 case "Power": return "power(" + args[0] + ", " + args[1] + ")";
+                case "BitwiseAnd": return "(" + args[0] + " & " + args[1] + ")";
+                case "BitwiseOr": return "(" + args[0] + " | " + args[1] + ")";
+                case "BitwiseXor": return "(" + args[0] + " # " + args[1] + ")";
+                case "BitwiseNot": return "(~" + args[0] + ")";
                 case "NewGuid": return "gen_random_uuid()";
                 default:
                     throw new NotSupportedException("The Npgsql provider does not translate the function Edm." + expression.Function.Name + ".");
