@@ -1,0 +1,2234 @@
+-- PostgreSQL 15 schema, derived from the tables, columns and keys the code names.
+-- Views the code reads. Where the code does not show how a view is built, it selects the
+-- columns that its base table has and gives the others as typed nulls.
+
+-- map:002_SELMELINPOCOs/src/CompanyLoginsViewMap.cs
+create view activity_log_logins_view as
+select b.last_name,
+       b.first_name,
+       b.employee_code,
+       null::text as store_code,
+       null::text as description,
+       null::integer as log_id,
+       b.username,
+       b.person_id,
+       null::timestamp as in_date,
+       null::time as in_time,
+       null::integer as company_id
+from person b;
+
+-- map:002_SELMELINPOCOs/src/TargetSubmitAdminViewMap.cs
+create view activity_log_target_submits_view as
+select b.last_name,
+       b.first_name,
+       b.employee_code,
+       b.store_code,
+       null::timestamp as submit_time
+from tempuptable b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/LoginLogRepository.cs
+create view app_login_log_view as
+select b.id,
+       b.ms_response,
+       null::text as email,
+       null::text as first_name,
+       null::text as last_name,
+       null::text as username,
+       b.project_name,
+       b.person_id,
+       b.login_time,
+       b.company_id,
+       null::boolean as isms_login
+from app_login_log b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Assign_CAT_To_Entities_Repository.cs
+create view assign_cat_to_entities_view as
+select b.id,
+       null::text as assignment_title,
+       null::integer as cat_to_assign,
+       null::text as teams_target,
+       null::text as notified_user,
+       null::text as users_target,
+       b.valid_from,
+       b.valid_to,
+       b.title,
+       b.code,
+       b.reference_code,
+       b.description,
+       b.cat_group_a,
+       b.cat_group_b,
+       b.cat_group_c,
+       b.difficulty_level,
+       b.groupname_a,
+       b.groupname_b,
+       b.groupname_c,
+       b.difficultylevel_name,
+       null::integer as answered,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted
+from cat_setting b;
+
+-- map:002_SELMELINPOCOs/src/Campaign/CampaignTaskViewMap.cs
+create view campaign_person_view as
+select b.task_id,
+       b.company_id,
+       b.assignment_id,
+       b.campaign_id,
+       b.person_id,
+       b.total_load,
+       b.shift_id,
+       b.start_date,
+       b.end_date,
+       b.questionnaire_id,
+       b.create_user,
+       b.create_date,
+       b.last_user,
+       b.last_update,
+       b.reminder_days,
+       b.is_deleted,
+       null::text as image,
+       null::text as full_name
+from campaign_task b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswerDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
+create view cat_answer_details_view as
+select b.id,
+       null::integer as answer,
+       null::integer as person_id,
+       null::timestamp as start_datetime,
+       null::timestamp as end_datetime,
+       b.score,
+       null::integer as total_score_virtual,
+       null::text as person_name,
+       null::timestamp as answered_date,
+       null::text as answerd_duration,
+       null::integer as cat_setting_id,
+       b.company_id,
+       b.is_deleted,
+       null::integer as total_score,
+       null::text as username,
+       null::text as person_fullname,
+       null::text as employee_code,
+       null::text as duration,
+       null::text as completion_status
+from cat_answer_details b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
+create view cat_answer_view as
+select b.id,
+       null::integer as cat_id,
+       null::integer as cat_title,
+       null::timestamp as start_date,
+       null::timestamp as end_date,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       null::text as title,
+       null::text as code,
+       null::text as reference_code,
+       null::text as description,
+       null::integer as cat_group_a,
+       null::integer as cat_group_b,
+       null::integer as cat_group_c,
+       null::text as groupname_a,
+       null::text as groupname_b,
+       null::text as groupname_c,
+       b.total_question_answered,
+       null::text as que_description,
+       null::text as choice_description,
+       null::boolean as is_ticked
+from cat_answer b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/QuestionLibraryRepository.cs
+create view cat_question_library_view as
+select b.id,
+       b.title,
+       b.description,
+       b.library_group,
+       b.library_group_b,
+       b.library_group_c,
+       b.difficulty_level,
+       b.code,
+       b.reference_code,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.is_active_record,
+       b.groupname,
+       b.groupname_b,
+       b.groupname_c,
+       b.difficultylevel,
+       b.question_library_code_prefix,
+       b.question_library_last_seq_no,
+       b.last_seq,
+       b.auto_generate_code,
+       b.library_count
+from cat_question_library b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATQuestionRepository.cs
+create view cat_question_view as
+select b.id,
+       b.que_description,
+       b.code,
+       b.reference_code,
+       b.que_hint_text,
+       b.que_comment,
+       b.que_type,
+       b.que_group_a,
+       b.que_group_b,
+       b.que_group_c,
+       b.difficulty_level,
+       b.library_id,
+       b.library,
+       b.is_active,
+       b.is_randomize,
+       b.combination_score,
+       b.groupname_a,
+       b.groupname_b,
+       b.groupname_c,
+       b.difficultylevel_name,
+       b.question_code_prefix,
+       b.question_last_seq_no,
+       b.last_seq,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.description,
+       b.comment,
+       b.default_point,
+       b.correct_flag,
+       b.question_id,
+       b.choice_id,
+       b.auto_generate_code,
+       b.choices_flag,
+       b.store_item
+from cat_question b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATSettingRepository.cs
+create view cat_setting_view as
+select b.id,
+       b.title,
+       b.code,
+       b.reference_code,
+       b.description,
+       b.cat_group_a,
+       b.cat_group_b,
+       b.cat_group_c,
+       b.difficulty_level,
+       b.is_active,
+       b.valid_from,
+       b.valid_to,
+       b.groupname_a,
+       b.groupname_b,
+       b.groupname_c,
+       b.difficultylevel_name,
+       b.cat_code_prefix,
+       b.cat_last_seq_no,
+       b.last_seq,
+       b.auto_generate_code,
+       b.re_answer,
+       b.re_answer_allowence_type,
+       b.re_answer_allowence_limit,
+       b.no_of_questions,
+       b.time_allowed,
+       b.starting_action,
+       b.starting_level,
+       b.scoring_methods,
+       b.min_threshold,
+       b.min_value,
+       b.max_threshold,
+       b.max_value,
+       b.reference_max_points,
+       b.is_reference_max_points,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted
+from cat_setting b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Temp_CATQuestionRepository.cs
+create view cat_temp_question_view as
+select b.id,
+       b.que_description,
+       b.code,
+       b.reference_code,
+       b.que_hint_text,
+       b.que_type,
+       b.que_group_a,
+       b.que_group_b,
+       b.que_group_c,
+       b.difficulty_level,
+       null::integer as library_id,
+       b.library,
+       b.is_active,
+       b.is_randomize,
+       null::text as groupname_a,
+       null::text as groupname_b,
+       null::text as groupname_c,
+       null::text as difficultylevel_name,
+       null::text as question_code_prefix,
+       null::text as question_last_seq_no,
+       null::text as last_seq,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.description,
+       b.comment,
+       b.default_point,
+       b.correct_flag,
+       b.question_id,
+       b.choice_id,
+       null::text as auto_generate_code,
+       b.choices_flag
+from cat_temp_question b;
+
+-- map:002_SELMELINPOCOs/src/Company/CompanyNoWorkDays.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
+create view company_noworkdays_view as
+select b.date,
+       null::text as date_string,
+       b.description,
+       b.company_id
+from company_noworkdays b;
+
+-- map:002_SELMELINPOCOs/src/RalreTroParamViewMap.cs
+create view company_oil_params_view as
+select b.param_id,
+       null::text as port_description,
+       null::text as oiler_description,
+       null::text as fuel_description,
+       b.param_value,
+       b.param_code,
+       b.company_id,
+       b.rule_period_id,
+       b.enabled
+from company_oil_param b;
+
+-- map:002_SELMELINPOCOs/src/CompanyPoiAnswerHeader.cs
+create view company_poi_answer_header_view as
+select b.questionnaire_id,
+       null::text as title,
+       null::integer as answer_id,
+       null::text as person_answered,
+       b.create_date,
+       b.date_finished,
+       b.finished,
+       b.poi_id,
+       b.is_deleted
+from questionnaire_answer b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CompanyPoiRepository.cs, map:002_SELMELINPOCOs/src/PoiDetail.cs
+create view company_poi_detail_view as
+select b.id,
+       b.company_id,
+       b.latitude,
+       b.longitude,
+       b.type,
+       b.deleted,
+       b.address,
+       b.description,
+       b.name,
+       b.phone,
+       b.afm,
+       b.doy,
+       b.type_name,
+       b.last_date,
+       b.last_user,
+       b.create_date,
+       b.create_user,
+       b.parametre_1,
+       b.parametre_2,
+       b.parametre_3,
+       b.parametre_4,
+       b.parametre_5,
+       b.parametre_6,
+       b.parametre_7,
+       b.parametre_8,
+       b.parametre_9,
+       b.parametre_10,
+       b.parametre_11,
+       b.parametre_12,
+       b.parametre_13,
+       b.parametre_14,
+       b.parametre_15,
+       b.parametre_16,
+       b.parametre_17,
+       b.parametre_18,
+       b.parametre_19,
+       b.parametre_20,
+       b.mobile_id,
+       b.code,
+       b.comments,
+       b.municipality,
+       b.area,
+       b.district,
+       null::text as create_user_name,
+       null::text as last_update_user_name,
+       b.brand,
+       b.aware,
+       b.postal_code
+from company_poi b;
+
+-- map:002_SELMELINPOCOs/src/RalreTroArchiveViewPOCO.cs, map:002_SELMELINPOCOs/src/RalreTroFuelPriceMap.cs
+create view company_ralretro_archive_view as
+select b.reference_date,
+       b.rule_code,
+       null::text as port_description,
+       null::text as oiler_description,
+       null::text as fuel_description,
+       b.fixing_price,
+       b.gas_oil_price,
+       b.fuel_hs_price,
+       b.fuel_ls_price,
+       b.rule_result_dollar,
+       b.rule_result_euro,
+       b.company_id,
+       b.ifo_180_ls_price,
+       b.mgo_01_ld_price
+from company_ralretro_archive b;
+
+-- map:002_SELMELINPOCOs/src/Company/CompanyStoreAreaStoresWithCompany.cs
+create view company_store_area_store_view as
+select b.store_area_id,
+       b.store_id,
+       b.create_user,
+       b.create_datetime,
+       b.last_user,
+       b.last_updatetime,
+       null::integer as company_id
+from company_store_area_stores b;
+
+-- map:002_SELMELINPOCOs/src/Company/StoreArea.cs
+create view company_store_area_view as
+select b.store_area_id,
+       b.company_id,
+       b.area_code,
+       b.description,
+       b.create_user,
+       b.create_datetime,
+       b.last_user,
+       b.last_updatetime,
+       b.comment,
+       null::text as teams_code,
+       null::text as teams_descriptions
+from company_store_area b;
+
+-- map:002_SELMELINPOCOs/src/Company/CompanyStoreGroup.cs
+create view company_store_group_view as
+select b.store_group_id,
+       b.company_id,
+       b.group_code,
+       b.description,
+       b.create_user,
+       b.create_datetime,
+       b.last_user,
+       b.last_updatetime,
+       b.comment,
+       null::text as teams_code,
+       null::text as teams_descriptions
+from company_store_group b;
+
+-- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHours.cs
+create view company_store_operating_hours_area_view as
+select b.table_id,
+       null::integer as store_area_id,
+       b.company_id,
+       b.store_id,
+       b.operating_date,
+       b.interval_start_hour,
+       b.interval_start_minute,
+       b.interval_end_hour,
+       b.interval_end_minute,
+       b.create_user,
+       b.last_user,
+       b.create_date,
+       b.last_update,
+       null::text as nameday
+from company_store_operating_hours b;
+
+-- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
+create view company_store_operating_hours_view as
+select null::text as store_code,
+       null::text as operating_date_string,
+       null::text as operating_hours,
+       b.operating_date,
+       null::integer as area_id,
+       null::text as nameday,
+       b.store_id,
+       b.company_id
+from company_store_operating_hours b;
+
+-- map:002_SELMELINPOCOs/src/CompanyPOCOs.cs
+create view company_store_view as
+select b.store_id,
+       b.company_id,
+       b.store_code,
+       b.description,
+       b.create_user,
+       b.create_date,
+       b.create_time,
+       b.last_user,
+       b.last_update,
+       b.last_time,
+       b.location_id,
+       b.location_descr,
+       null::integer as store_group_id,
+       b.active
+from company_stores b;
+
+-- dapper:001_SelmelinData/src/TeamWallPostCommentViewRepo.cs
+create view company_store_wall_post_comment_view as
+select b.comment_id,
+       b.comment,
+       b.wall_post_id,
+       b.create_user,
+       null::text as create_user_description,
+       b.create_date,
+       b.last_user,
+       null::text as last_user_description,
+       b.last_update,
+       b.company_id,
+       b.is_deleted
+from company_store_wall_post_comment b;
+
+-- dapper:001_SelmelinData/src/TeamWallPostViewRepo.cs
+create view company_store_wall_post_view as
+select b.post_id,
+       b.team_id,
+       b.post_header,
+       b.post_body,
+       b.post_source_media,
+       b.media_post_url,
+       b.media_post_id,
+       b.media_post_date,
+       b.post_rating,
+       b.create_user,
+       null::text as create_user_description,
+       b.create_date,
+       b.last_user,
+       null::text as last_user_description,
+       b.last_update,
+       b.company_id,
+       b.is_deleted
+from company_store_wall_post b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+create view company_task_action_store_data_view as
+select null::text as "TaskCode",
+       null::text as "TaskTitle",
+       null::integer as "Status",
+       null::text as "AssignmentType",
+       null::integer as "Priority",
+       null::text as "Department",
+       null::timestamp as "StartDate",
+       null::timestamp as "DueDate",
+       null::integer as company_id,
+       null::integer as task_action_header_id,
+       null::text as "ParentTaskCode",
+       null::integer as parent_task_id,
+       null::text as "Assignee",
+       null::integer as "CompletionNumber",
+       null::text as "EstimatedTime",
+       null::text as "CompletionType",
+       null::timestamp as "VisibleFromDate",
+       null::text as "RequiredFileTypes",
+       null::timestamp as calculated_actual_time,
+       null::text as "ActualTime",
+       null::text as "Action",
+       null::text as "Store",
+       null::integer as store_id,
+       null::text as quick_response,
+       null::text as marked_cannot_be_done_once
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs
+create view company_task_view as
+select b.task_action_header_id,
+       b.task_id,
+       b.visible_from,
+       b.company_id,
+       b.parent_task_id,
+       b.is_personal_task,
+       b.file_uploaded,
+       b.questionnaire_id,
+       b.is_new,
+       b.required_file_type,
+       b.completion_type,
+       b.allow_subtask_creation,
+       b.allow_main_reassignment,
+       b.completion_number,
+       b.title,
+       b.description,
+       b.limitations,
+       b.status,
+       b.assignment_type,
+       b.priority,
+       b.tags,
+       b.start_date,
+       b.deadline,
+       b.release_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.store_id,
+       b.estimated_time,
+       b.task_template_id,
+       b.requires_review,
+       b.user_actual_time,
+       b.is_sent_to_gatekeeper,
+       b.dropbox_taken,
+       b.task_type,
+       b.store_description,
+       b.created_by_answer_id,
+       b.base_task_template_id,
+       b.is_pinned,
+       b.allow_completion_steping
+from company_task b;
+
+-- sql:001_SelmelinData/src/CompanyManager.17.cs
+create view company_team_wall_profile_view as
+select null::text as store_code,
+       null::text as store_description,
+       null::text as total_posts,
+       null::text as quarter_posts,
+       null::text as average_total_rating,
+       null::text as average_quarter_rating,
+       null::integer as company_id
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/TicketAssigneeRepository.cs
+create view company_ticket_assignee_view as
+select b.ticket_id,
+       b.company_id,
+       b.record_id,
+       b.person_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       null::bytea as image_thumbnail,
+       null::text as employee_code,
+       null::text as full_name
+from company_ticket_assignee b;
+
+-- dapper:001_SelmelinData/src/Repositories/TicketConversationRepository.cs
+create view company_ticket_conversation_view as
+select b.is_deleted,
+       b.ticket_id,
+       b.is_private,
+       b.company_id,
+       b.record_id,
+       b.person_id,
+       b.message,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       null::bytea as image_thumbnail,
+       null::text as employee_code,
+       null::text as full_name
+from company_ticket_conversation b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/TicketRepository.cs
+create view company_ticket_detail_view as
+select null::integer as ticket_id,
+       null::integer as company_id,
+       null::boolean as is_deleted,
+       null::text as subject,
+       null::text as description,
+       null::integer as category,
+       null::integer as status,
+       null::integer as priority,
+       null::timestamp as create_date,
+       null::integer as create_user,
+       null::timestamp as last_update,
+       null::integer as last_user,
+       null::integer as cancelled_by,
+       null::text as cancelled_by_full_name,
+       null::text as custom_status_code,
+       null::text as custom_status_description,
+       null::integer as sys_ticket_status_id,
+       null::integer as store_id,
+       null::timestamp as start_date,
+       null::timestamp as due_date,
+       null::integer as estimated_time,
+       null::text as store_description,
+       null::text as category_description,
+       null::text as create_user_full_name,
+       null::text as create_user_code,
+       null::bytea as create_user_image_thumbnail,
+       null::integer as assignee_person_id,
+       null::text as assignee_full_name,
+       null::text as assignee_employee_code
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs, dapper:001_SelmelinData/src/TicketParamsRepository.cs
+create view company_ticket_params_view as
+select null::text as master_list_title_1,
+       null::text as master_list_title_2,
+       null::text as master_list_title_3,
+       null::text as master_list_title_4,
+       null::text as master_list_title_5,
+       null::text as master_list_title_6,
+       null::text as master_list_title_7,
+       null::text as master_list_title_8,
+       null::text as master_list_title_9,
+       null::text as master_list_title_10,
+       b.ticket_id,
+       b.company_id,
+       b.text_parametre_1,
+       b.text_parametre_2,
+       b.text_parametre_3,
+       b.text_parametre_4,
+       b.text_parametre_5,
+       b.text_parametre_6,
+       b.text_parametre_7,
+       b.text_parametre_8,
+       b.text_parametre_9,
+       b.text_parametre_10,
+       b.decimal_parametre_1,
+       b.decimal_parametre_2,
+       b.decimal_parametre_3,
+       b.decimal_parametre_4,
+       b.decimal_parametre_5,
+       b.decimal_parametre_6,
+       b.decimal_parametre_7,
+       b.decimal_parametre_8,
+       b.decimal_parametre_9,
+       b.decimal_parametre_10,
+       b.int_parametre_1,
+       b.int_parametre_2,
+       b.int_parametre_3,
+       b.int_parametre_4,
+       b.int_parametre_5,
+       b.int_parametre_6,
+       b.int_parametre_7,
+       b.int_parametre_8,
+       b.int_parametre_9,
+       b.int_parametre_10,
+       b.master_list_parametre_1,
+       b.master_list_parametre_2,
+       b.master_list_parametre_3,
+       b.master_list_parametre_4,
+       b.master_list_parametre_5,
+       b.master_list_parametre_6,
+       b.master_list_parametre_7,
+       b.master_list_parametre_8,
+       b.master_list_parametre_9,
+       b.master_list_parametre_10,
+       b.datetime_parametre_1,
+       b.datetime_parametre_2,
+       b.datetime_parametre_3,
+       b.datetime_parametre_4,
+       b.datetime_parametre_5,
+       b.datetime_parametre_6,
+       b.datetime_parametre_7,
+       b.datetime_parametre_8,
+       b.datetime_parametre_9,
+       b.datetime_parametre_10,
+       b.create_date,
+       b.last_update,
+       b.create_user,
+       b.last_user
+from company_ticket_params b;
+
+-- dapper:001_SelmelinData/src/EreceiptsRepo.cs
+create view ereceipt_view as
+select null::integer as e_receipt_id,
+       null::text as doc_number,
+       null::text as target_email,
+       null::text as source_file_name,
+       null::integer as status,
+       null::text as status_description,
+       null::text as customer_code,
+       null::timestamp as actual_send_date,
+       null::text as status_reason,
+       null::timestamp as requested_sent_date
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
+create view flightplan_per_month_export_v1_view as
+select b.company_id,
+       b.start_date,
+       b.task_action_id,
+       b.recurrence_schedule,
+       null::text as "Store",
+       null::text as "Category",
+       b.title,
+       null::integer as "StoreID",
+       b.base_schedule_action_id,
+       b.due_date,
+       b.last_recurrence_date,
+       b.date_iteration_type,
+       null::text as cron_trigger,
+       null::integer as yearly_count
+from task_action_header b;
+
+-- map:002_SELMELINPOCOs/src/Tasks/TaskActionOverviewViews.cs
+create view gk_approvals_view as
+select null::integer as task_action_id,
+       null::integer as company_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/GoogleReviewsMap.cs
+create view google_place_reviews_view as
+select b.image,
+       b.name,
+       b.review,
+       b.url,
+       b.language,
+       b.rating,
+       b.time_description,
+       b.placeid
+from google_reviews b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyRewardItemRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyRewardItemViewRepository.cs, sql:001_SelmelinData/src/Services/LoyaltyService.cs
+create view loyalty_reward_item_view as
+select b.reward_item_id,
+       b.code,
+       b.title,
+       b.description,
+       b.points_cost,
+       b.stock_ammount,
+       b.create_user,
+       b.create_date,
+       b.last_user,
+       b.last_update,
+       b.company_id,
+       b.is_deleted,
+       null::integer as allowed_quantity,
+       null::numeric as points_needed,
+       null::text as create_user_description,
+       null::text as last_user_description
+from loyalty_reward_item b;
+
+-- dapper:001_SelmelinData/src/LoyaltyRewardRequestViewRepository.cs
+create view loyalty_reward_request_view as
+select b.reward_request_id,
+       b.loyalty_id,
+       b.person_id,
+       null::text as username,
+       null::text as first_name,
+       null::text as last_name,
+       null::text as tin,
+       null::text as company_title,
+       null::text as contact_manager,
+       null::text as contact_number,
+       null::text as contact_email,
+       b.reward_item_id,
+       null::text as description,
+       null::numeric as points_cost,
+       null::numeric as balance,
+       b.quantity,
+       b.resolved,
+       b.resolution_status,
+       b.create_date,
+       b.last_update,
+       b.company_id
+from loyalty_reward_request b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyTransactionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
+create view loyalty_transaction_view as
+select b.person_id,
+       b.company_id,
+       b.issued_on,
+       b.transaction_id,
+       b.loyalty_id,
+       b.amount,
+       b.issued_by,
+       null::text as issued_by_description,
+       b.authorized_by,
+       b.authorized_on,
+       b.point_attribution_batch_id,
+       b.transaction_type
+from loyalty_transaction b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleCommentRepository.cs
+create view mag_article_comments_view as
+select null::integer as company_id,
+       null::boolean as is_deleted,
+       null::integer as create_user
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleRepository.cs
+create view mag_article_view as
+select b.id,
+       b.title,
+       b.category_id,
+       null::text as category_description,
+       b.reward_title,
+       b.description,
+       b.status,
+       b.published_date,
+       b.retracted_date,
+       b.active,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.min_heart,
+       b.min_view,
+       b.article_full_name,
+       b.embed_url,
+       b."Reward_type_id",
+       b.reward_for_shearing
+from mag_article b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/Magazine/SearchCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs
+create view mag_category_view as
+select b.id,
+       b.parent_id,
+       b.code,
+       b.description,
+       b.comment,
+       b."order",
+       b.active,
+       b.company_id,
+       null::text as image,
+       b.is_deleted,
+       b.status,
+       null::text as status_label,
+       null::integer as category_count,
+       null::integer as article_count,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id,
+       b.category_color,
+       b.title_alignment,
+       b.no_columns,
+       b.no_rows,
+       b.image_height,
+       b.image_width,
+       b.render_inline,
+       b.show_article_title_mobile,
+       b.show_article_statistic,
+       b.category_description,
+       b.widget_id
+from mag_article_category b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/EventCategoryRepository.cs
+create view mag_event_category_view as
+select b.id,
+       b.parent_id,
+       b.description,
+       b."order",
+       b.active,
+       b.company_id,
+       null::text as image,
+       b.is_deleted,
+       b.status,
+       null::text as status_label,
+       null::integer as category_count,
+       null::integer as event_count,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id
+from mag_event_category b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventRequestRepository.cs
+create view mag_event_request_view as
+select b.id,
+       b.title,
+       b.description,
+       b.approval,
+       b.uname,
+       b.status,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.mag_event_id,
+       b.duration,
+       b.place,
+       b.event_date_time,
+       b.event_time,
+       null::integer as hours,
+       null::integer as minute
+from mag_event_request b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/MagEventRepository.cs
+create view mag_event_view as
+select b.id,
+       b.event_category_id,
+       b.date_time,
+       b.duration,
+       b.place,
+       b.latitude,
+       b.longitude,
+       b.price,
+       b.max_registrations,
+       b.description,
+       b.status,
+       b.active,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id,
+       b.title,
+       b.role_id,
+       null::integer as attachmentid,
+       b.category_description,
+       b.event_date_from,
+       b.event_date_to,
+       b.event_req_id,
+       null::text as "statusDesc",
+       null::text as "activeDesc"
+from mag_event b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleRepository.cs
+create view mag_favorite_article_view as
+select null::integer as person_id,
+       b.company_id,
+       b.is_deleted,
+       b.id,
+       b.title,
+       b.article_full_name,
+       b.embed_url,
+       b.category_id,
+       b."Reward_type_id",
+       b.reward_for_shearing,
+       b.reward_title,
+       b.category_description,
+       b.image,
+       b.description,
+       b.status,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id,
+       b.rendering_layout_description,
+       b.published_date,
+       b.retracted_date,
+       b.active,
+       b.min_heart,
+       b.min_view,
+       b.total_favorites,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b."attachmentId",
+       b."attachmentId2",
+       b.is_favorite,
+       b."Count",
+       b."Avrage_Count"
+from mag_search_keyword b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/ItemCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketplaceCategoryRepository.cs
+create view mag_item_category_view as
+select b.id,
+       b.parent_id,
+       b.description,
+       b."order",
+       b.active,
+       b.company_id,
+       b.image,
+       b.is_deleted,
+       b.status,
+       b.status_label,
+       null::integer as category_count,
+       null::integer as product_count,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id
+from mag_search_category b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MemberGroupRepository.cs
+create view mag_member_group_view as
+select b.id,
+       b.title,
+       null::text as members,
+       b.active,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted
+from mag_member_group b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MemberRepository.cs
+create view mag_member_view as
+select b.person_id,
+       b.username,
+       b.first_name,
+       b.last_name,
+       null::timestamp as registered_date,
+       null::text as segment,
+       null::text as reviews,
+       b.comments,
+       b.company_id
+from companyusersmobiledevicessearch b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MyProductMemberSegmentRepository.cs
+create view mag_my_product_member_segment_member_view as
+select b.member_id,
+       b.company_id,
+       null::timestamp as registered_date,
+       null::timestamp as last_comment,
+       null::timestamp as last_login,
+       null::timestamp as last_visit,
+       null::integer as article_total_comment,
+       null::integer as user_age,
+       null::integer as user_country,
+       null::integer as user_status
+from mag_my_product_member_segment_member b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationBatchRepository.cs
+create view mag_notification_batch_view as
+select b.id,
+       b.title,
+       b.notification_category_id,
+       b.content,
+       b.start_on,
+       b.end_on,
+       b.sending_time,
+       b.status,
+       b.next_push_date,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.total_count,
+       b.entity_type,
+       b.entity_category_id,
+       b.timezone_id,
+       b.entity_id,
+       b.category_name,
+       null::text as timezone_name
+from mag_notification_batch b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationTargetAudienceRepository.cs
+create view mag_notification_target_audience_view as
+select b.company_id,
+       b.notification_id,
+       b.is_deleted,
+       b.id,
+       b.audience_type,
+       b.item_id,
+       b.label,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user
+from mag_notification_target_audience b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Products/ProductCategoryRepository.cs
+create view mag_product_category_view as
+select b.id,
+       b.parent_id,
+       b.description,
+       b."order",
+       b.active,
+       b.company_id,
+       null::text as image,
+       b.is_deleted,
+       b.status,
+       null::text as status_label,
+       null::integer as category_count,
+       null::integer as product_count,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id,
+       b.widget_id
+from mag_product_category b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/SearchCategoryRepository.cs
+create view mag_search_category_view as
+select b.id,
+       b.parent_id,
+       b.code,
+       b.description,
+       b.comment,
+       b.active,
+       b.company_id,
+       b.image,
+       b.is_deleted,
+       b."order",
+       b.status,
+       b.status_label,
+       null::integer as category_count,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id
+from mag_search_category b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/SearchItemRepository.cs
+create view mag_search_item_view as
+select b.id,
+       b.search_category_id,
+       b.entity_type_id,
+       b.entity_category_id,
+       b.entity_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.entity_category_name,
+       b.entity_name
+from mag_search_item b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/MarketplaceOrderRepository.cs
+create view market_place_order_view as
+select b.id,
+       b.order_code,
+       b.subtotal,
+       b.discount_price,
+       b.shipping_price,
+       b.sales_tax,
+       b.final_price,
+       b.promo_code,
+       b.poi_id,
+       b.person_name,
+       b.poi_name,
+       b.redeem_reward_id,
+       b.redeem_reward_point,
+       b.person_id,
+       b.order_status,
+       b.order_delivery_date,
+       b.deliver_option_id,
+       b.billing_address,
+       b.deliver_address,
+       b.order_queue,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.delay_time,
+       b.payment_status,
+       b.barcode_content,
+       b.total_reward_point,
+       b.barcode_image,
+       b.reward_title,
+       b.order_status_label,
+       b.delivery_option_label,
+       b.payment_status_label,
+       b.barcode_image_view,
+       b.item_id
+from market_place_order b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
+create view marketplace_gift_view as
+select null::integer as id,
+       null::text as name,
+       null::integer as points,
+       null::integer as reward_type_id,
+       null::timestamp as create_date,
+       null::integer as create_user,
+       null::timestamp as last_update,
+       null::integer as last_user,
+       null::integer as company_id,
+       null::boolean as is_deleted,
+       null::boolean as isactive,
+       null::bytea as icon,
+       null::text as image,
+       null::integer as attachment_id,
+       null::text as rewardtypename,
+       null::bytea as file_data,
+       null::integer as count
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketPlaceSubFamilyRepository.cs
+create view marketplace_item_subfamily_view as
+select b.id,
+       b.title,
+       b.description,
+       b.active,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.marketplace_item_family_id,
+       null::text as familyname,
+       null::integer as value
+from marketplace_item_subfamily b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
+create view marketplace_item_view as
+select b.id,
+       b.title,
+       b.barcode,
+       b.item_full_title,
+       b.description,
+       b.item_group_id,
+       b.item_family_id,
+       b.item_subfamily_id,
+       b.item_category_id,
+       b.item_manufacturer,
+       b.active,
+       b.market_place_item,
+       b.store_item,
+       b.mobile_item,
+       b.comment1,
+       b.comment2,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.attachment_marketplace_id1,
+       b.attachment_marketplace_id2,
+       b.attachment_mobile_id1,
+       b.attachment_mobile_id2,
+       b.attachment_store_id1,
+       b.attachment_store_id2,
+       b.item_group_name,
+       b.item_category_name,
+       b.item_family_name,
+       b.item_subfamily_name,
+       b.vat_name,
+       b.marketplace_price_value,
+       b.store_price_value,
+       b.item_code,
+       b.alt_item_code,
+       b.salaable,
+       b.tab_1_name,
+       b.tab_2_name,
+       b.tab_1_details,
+       b.tab_2_details,
+       b.relateditems,
+       b.minimum_stock,
+       b.vat_code,
+       b.out_of_stock,
+       b.visible,
+       b.file_data,
+       b.image,
+       b.category_name,
+       b.initial_price,
+       b.reward_value,
+       b.price_list_value,
+       b.serialno,
+       b.count,
+       b.item_id,
+       b.quantity
+from marketplace_item_master b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
+create view marketplace_new_item_view as
+select b.id,
+       b.company_id,
+       b.title,
+       b.barcode,
+       b.item_full_title,
+       b.description,
+       b.item_group_id,
+       b.item_family_id,
+       b.item_subfamily_id,
+       b.item_category_id,
+       b.item_manufacturer,
+       b.active,
+       b.market_place_item,
+       b.store_item,
+       b.mobile_item,
+       b.comment1,
+       b.comment2,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.is_deleted,
+       b.attachment_marketplace_id1,
+       b.attachment_marketplace_id2,
+       b.attachment_mobile_id1,
+       b.attachment_mobile_id2,
+       b.attachment_store_id1,
+       b.attachment_store_id2,
+       b.item_group_name,
+       b.item_category_name,
+       b.item_family_name,
+       b.item_subfamily_name,
+       b.vat_name,
+       b.marketplace_price_value,
+       b.store_price_value,
+       b.item_code,
+       b.alt_item_code,
+       b."Salaable",
+       b.tab_1_name,
+       b.tab_2_name,
+       b.tab_1_details,
+       b.tab_2_details,
+       b.relateditems,
+       b.minimum_stock,
+       b.vat_code,
+       b.out_of_stock,
+       b.visible,
+       b.file_data,
+       b.image,
+       b.category_name,
+       b.initial_price,
+       b.reward_value,
+       b.serialno,
+       b.count,
+       b.item_id,
+       b.quantity,
+       b.price_list_value
+from marketplace_item_master b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
+create view mobile_app_home_page_view as
+select null::boolean as is_deleted,
+       null::integer as company_id
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/BackgroundNotificationTargetAudienceRepository.cs
+create view mobileapp_background_notification_target_audience_view as
+select b.company_id,
+       b.background_notification_id,
+       b.is_deleted,
+       b.id,
+       b.audience_type,
+       b.item_id,
+       b.label,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user
+from mobileapp_background_notification_target_audience b;
+
+-- dapper:001_SelmelinData/src/Repositories/CompanyReminderRepository.cs
+create view mytasks_reminders_view as
+select b.company_id,
+       b.is_deleted,
+       b.reminder_id,
+       b.code,
+       b.title,
+       b.days,
+       b.hours,
+       b.create_date,
+       b.last_date,
+       b.create_user,
+       b.last_user,
+       b.module,
+       b.entity,
+       b.reminder_event,
+       b.type
+from company_reminder b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs
+create view mywallet_account_view as
+select b.id,
+       b.user_id,
+       b.reward_type,
+       b.mywallet_entries_id,
+       b.total_reward_balance,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.title,
+       b.username
+from mywallet_account b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceCurrentRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceRepo
+create view mywallet_balance_view as
+select b.balance_value,
+       b.id,
+       b.rewardtypename,
+       b.poi_id,
+       b.wallet_id,
+       b.company_id,
+       b.mywallet_reward_trans_detail_id,
+       b.mywallet_balance_current_id,
+       b.entity_id,
+       b.reward_type_id,
+       b.gained_value,
+       b.redeemed_value,
+       b.balance_pending_value,
+       b.gained_pending_value,
+       b.redeemed_peding_value,
+       b.create_user,
+       b.create_date,
+       b.last_user,
+       b.last_update,
+       b.is_deleted,
+       b.mywallet_reward_trans_header_id,
+       b.year,
+       b.month,
+       b.username,
+       b.poi_name
+from mywallet_balance b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/MyWalletEntriesRepository.cs
+create view mywallet_entries_view as
+select b.id,
+       null::integer as action_id_id,
+       b.rewardtype_group_id,
+       b.rewardtype_id,
+       b.amount,
+       b.reward_valid_from,
+       b.reward_valid_to,
+       b.status_id,
+       b.source_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       null::text as rewardtype_name,
+       null::text as target_name,
+       null::integer as type,
+       null::integer as mywallet_entries_targets_id,
+       null::integer as order_no,
+       null::integer as count
+from mywallet_entries b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/PriceList/PriceListHeaderRepository.cs
+create view mywallet_pricelists_header_view as
+select b.id,
+       b.pricelist_description,
+       null::text as itemname,
+       b.title,
+       b.comment,
+       b.marketplace,
+       b.store,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       null::boolean as isactive,
+       null::integer as item_id,
+       b.default_price
+from mywallet_pricelists_header b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MyWalletProductCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/ProductVersion/MyWalletProductCategoryRepository.cs
+create view mywallet_product_category_view as
+select b.id,
+       b.parent_id,
+       b.description,
+       b."order",
+       b.active,
+       b.company_id,
+       b.image,
+       b.is_deleted,
+       b.status,
+       b.status_label,
+       null::integer as category_count,
+       null::integer as product_count,
+       b.is_auto_publish,
+       b.auto_publish_date,
+       b.is_auto_archive,
+       b.auto_archive_date,
+       b.rendering_layout_template_id,
+       b.widget_id
+from mywallet_product_category b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/RewardTransactionHeaderRepository.cs
+create view mywallet_reward_transaction_view as
+select b.id,
+       b.poi_id,
+       b.title,
+       b.comment,
+       b.module_id,
+       b.transaction_date,
+       b.transaction_type,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.transaction_name,
+       b.poi_name
+from mywallet_reward_trans_header b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTypeRepository.cs
+create view mywallet_reward_type_view as
+select b.id,
+       b.title,
+       b.description,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.reward_type_group_id,
+       null::text as rewardgroupname,
+       null::integer as value,
+       null::text as redumion_price,
+       b.comment,
+       b.from_date,
+       b.to_date,
+       null::boolean as visible_in_rules,
+       null::numeric as weight_vs_money,
+       null::boolean as mandatory_equiv,
+       null::integer as attachmentid,
+       null::integer as detail_id,
+       null::bytea as icon,
+       null::text as image
+from mywallet_reward_type b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/SmartControlruleViewRepository.cs
+create view mywallet_smart_control_rule_view as
+select b.id,
+       b.title,
+       b.description,
+       b.is_active,
+       b.order_no,
+       b.event_trigger_id,
+       b.rule_valid_from,
+       b.rule_valid_to,
+       b.action,
+       b.rewardtype_group_id,
+       b.rewardtype_id,
+       b.amount,
+       b.reward_valid_from,
+       b.reward_valid_to,
+       b.target,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       null::integer as starting_action,
+       b.is_deleted,
+       null::text as event_title,
+       b.module
+from mywallet_smart_control_rule b;
+
+-- map:002_SELMELINPOCOs/src/Profile/PersonBridgeExclusion.cs
+create view person_bridge_exclusion_view as
+select b.person_bridge_exclusion_id,
+       b.object_id,
+       null::text as role_code,
+       null::text as username,
+       null::text as name,
+       b.company_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.exclucion_type,
+       b.employee_code
+from person_bridge_exclusion b;
+
+-- map:002_SELMELINPOCOs/src/Shift/PersonShiftView.cs
+create view person_shift_view as
+select b.shift_person_id,
+       b.person_id,
+       b.shift_id,
+       null::text as username,
+       null::text as first_name,
+       null::text as last_name,
+       null::text as email,
+       null::text as phone,
+       b.company_id,
+       b.is_deleted
+from person_shift b;
+
+-- map:002_SELMELINPOCOs/src/PoiGroupPoiViewMap.cs
+create view poi_group_poi_view as
+select b.company_group_poi_detail_id,
+       b.poi_id,
+       b.company_group_poi_id,
+       null::text as address,
+       null::text as description,
+       null::text as phone,
+       b.company_id,
+       b.is_deleted
+from company_group_poi_detail b;
+
+-- map:002_SELMELINPOCOs/src/PoiGroupUserViewMap.cs
+create view poi_group_user_view as
+select null::integer as company_group_poi_user,
+       null::integer as user_id,
+       null::integer as company_group_poi,
+       b.username,
+       b.first_name,
+       b.last_name,
+       b.email,
+       b.phone,
+       null::integer as company_id,
+       null::boolean as is_deleted
+from person b;
+
+-- sql:001_SelmelinData/src/QuestionnaireManager.17.cs
+create view questionnaire_pool_view as
+select b.questionnaire_pool_id,
+       b.title,
+       b.description,
+       b.comments,
+       null::integer as total_questions,
+       b.points,
+       b.create_user,
+       b.create_date,
+       b.last_user,
+       b.last_update,
+       b.company_id,
+       null::boolean as "IsValid"
+from questionnaire_pool b;
+
+-- map:002_SELMELINPOCOs/src/QuestionnaireSectionDTO.cs
+create view questionnaire_section_view as
+select b.create_user,
+       b.create_date,
+       b.create_time,
+       b.last_user,
+       b.last_update,
+       b.last_time,
+       b.company_id,
+       b.questionnaire_section_id,
+       b.questionnaire_id,
+       b.title,
+       b.description,
+       b.comments,
+       b.order_no,
+       b.number_of_questions,
+       b.colour,
+       b.parent_section_id,
+       b.depth,
+       b.linear_render_order_no,
+       b.random_questions_pool_id,
+       b.fixed_questions,
+       null::integer as pool_total_questions,
+       b.points,
+       b.render_type
+from questionnaire_section b;
+
+-- dapper:001_SelmelinData/src/Repositories/ScorecardManagementRepository.cs
+create view scnf_scorecard_kpi_scale_item_view as
+select b.company_id,
+       b.scorecard_kpi_id,
+       b.is_deleted,
+       b.from_value,
+       b.id,
+       b.title,
+       b.description,
+       b.points,
+       b.to_value,
+       b.scale_type_id,
+       b.point_incremental_ratio,
+       b.upper_point_limit,
+       b.color,
+       b.comment,
+       b.create_user,
+       b.last_user,
+       b.create_date,
+       b.last_update
+from scn_kpi_scale_item b;
+
+-- map:002_SELMELINPOCOs/src/KpiConstraint.cs
+create view score_scale_constraints_view as
+select b.maxpoints,
+       b.minpoints,
+       null::text as line_description,
+       null::numeric as achievement_pct,
+       b.kpi_id,
+       null::integer as line_id,
+       b.scorecard_id,
+       b.category_id,
+       b.company_id
+from score_scorecard_kpi_constraint b;
+
+-- map:002_SELMELINPOCOs/src/GroupScore_Preview.cs
+create view score_scorecards_group_preview_view as
+select null::text as title,
+       null::integer as scorecard_id,
+       null::integer as category_id,
+       null::integer as kpi_id,
+       null::text as categorytitle,
+       null::text as kpititle,
+       null::integer as table_id,
+       null::text as table_code,
+       null::text as table_description,
+       null::numeric as value,
+       null::integer as value_id,
+       null::numeric as target,
+       null::numeric as percentage,
+       null::integer as points,
+       null::integer as targetpoints,
+       null::integer as valuetype,
+       null::text as kpi_code,
+       null::text as valuetypedescr,
+       null::integer as company_id,
+       null::timestamp as last_update,
+       null::text as period_code,
+       null::integer as period_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/GroupScore.cs
+create view score_scorecards_group_view as
+select null::text as title,
+       null::integer as scorecard_id,
+       null::integer as category_id,
+       null::integer as kpi_id,
+       null::text as categorytitle,
+       null::text as kpititle,
+       null::integer as table_id,
+       null::text as table_code,
+       null::text as table_description,
+       null::numeric as value,
+       null::integer as value_id,
+       null::numeric as target,
+       null::numeric as percentage,
+       null::integer as points,
+       null::integer as targetpoints,
+       null::integer as valuetype,
+       null::text as kpi_code,
+       null::text as valuetypedescr,
+       null::integer as company_id,
+       null::timestamp as last_update,
+       null::text as period_code,
+       null::integer as period_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/PersonScore_Preview.cs
+create view score_scorecards_person_preview_view as
+select null::text as title,
+       null::integer as scorecard_id,
+       null::integer as category_id,
+       null::integer as kpi_id,
+       null::text as categorytitle,
+       null::text as kpititle,
+       null::integer as table_id,
+       null::text as table_code,
+       null::text as table_description,
+       null::numeric as value,
+       null::integer as value_id,
+       null::numeric as target,
+       null::numeric as percentage,
+       null::integer as points,
+       null::integer as targetpoints,
+       null::integer as valuetype,
+       null::text as kpi_code,
+       null::text as valuetypedescr,
+       null::integer as company_id,
+       null::timestamp as last_update,
+       null::text as period_code,
+       null::integer as period_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/PersonScore.2.cs
+create view score_scorecards_person_view as
+select null::text as title,
+       null::integer as scorecard_id,
+       null::integer as category_id,
+       null::integer as kpi_id,
+       null::text as categorytitle,
+       null::text as kpititle,
+       null::integer as table_id,
+       null::text as table_code,
+       null::text as table_description,
+       null::numeric as value,
+       null::integer as value_id,
+       null::numeric as target,
+       null::numeric as percentage,
+       null::integer as points,
+       null::integer as targetpoints,
+       null::integer as valuetype,
+       null::text as kpi_code,
+       null::text as valuetypedescr,
+       null::integer as company_id,
+       null::timestamp as last_update,
+       null::text as period_code,
+       null::integer as period_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/StoreScore_Preview.cs
+create view score_scorecards_store_preview_view as
+select null::text as title,
+       null::integer as scorecard_id,
+       null::integer as category_id,
+       null::integer as kpi_id,
+       null::text as categorytitle,
+       null::text as kpititle,
+       null::integer as table_id,
+       null::text as table_code,
+       null::text as table_description,
+       null::numeric as value,
+       null::integer as value_id,
+       null::numeric as target,
+       null::numeric as percentage,
+       null::integer as points,
+       null::integer as targetpoints,
+       null::integer as valuetype,
+       null::text as kpi_code,
+       null::text as valuetypedescr,
+       null::integer as company_id,
+       null::timestamp as last_update,
+       null::text as period_code,
+       null::integer as period_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/StoreScore.cs
+create view score_scorecards_store_view as
+select null::text as title,
+       null::integer as scorecard_id,
+       null::integer as category_id,
+       null::integer as kpi_id,
+       null::text as categorytitle,
+       null::text as kpititle,
+       null::integer as table_id,
+       null::text as table_code,
+       null::text as table_description,
+       null::numeric as value,
+       null::integer as value_id,
+       null::numeric as target,
+       null::numeric as percentage,
+       null::integer as points,
+       null::integer as targetpoints,
+       null::integer as valuetype,
+       null::text as kpi_code,
+       null::text as valuetypedescr,
+       null::integer as company_id,
+       null::timestamp as last_update,
+       null::text as period_code,
+       null::integer as period_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/ScorecardFiscalPeriod.cs
+create view score_timedata_view as
+select null::integer as is_default,
+       null::text as my_fiscal_period_name
+where false;
+
+-- map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVExclusion.cs, map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVLocks.cs
+create view scorecards_locks_be_view as
+select null::text as "Scorecard",
+       null::integer as "ScoreCard_ID",
+       null::text as "EmployeeCode",
+       null::text as "Fiscal_Period",
+       null::text as "StoreCode",
+       null::integer as "EmployeeStoreRanking",
+       null::integer as "TotalRanking",
+       null::numeric as "EmployeeHours",
+       null::boolean as "IsDisabled",
+       null::integer as "TotalPoints",
+       null::boolean as "IsNotHere",
+       null::smallint as "LockedPeriod",
+       null::timestamp as lock_date
+where false;
+
+-- sql:001_SelmelinData/src/Services/SPIFService.cs
+create view spf_spif_rewards_view as
+select b.company_id,
+       null::integer as entity_id,
+       b.spif_id,
+       b.title,
+       b.description,
+       b.code,
+       b.status,
+       b.start_date,
+       b.end_date,
+       b.finalize_date,
+       null::timestamp as frontend_visible_end_date,
+       null::numeric as value,
+       null::integer as reward_type_id
+from spif_header b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
+create view store_flightplan_view as
+select null::integer as task_action_id,
+       null::text as action_code,
+       null::integer as status,
+       null::text as description,
+       null::text as action_title,
+       null::timestamp as start_date,
+       null::timestamp as due_date,
+       null::integer as department_id,
+       null::text as department_description,
+       null::integer as category_id,
+       null::text as category_description,
+       null::integer as store_id,
+       null::text as store_description,
+       null::integer as task_id,
+       null::text as task_action_description,
+       null::text as task_action_department,
+       null::integer as parent_task_id,
+       null::text as task_code,
+       null::integer as area_id,
+       null::integer as group_id,
+       null::boolean as show_in_flight_plan,
+       null::integer as base_schedule_action_id,
+       null::integer as iteration_number,
+       null::integer as total_store_tasks,
+       null::integer as completed_store_tasks,
+       null::integer as overdue_store_tasks,
+       null::integer as company_id
+where false;
+
+-- map:002_SELMELINPOCOs/src/QuickResponseCodeMap.cs
+create view sys_store_info_view as
+select b.store_info_id,
+       b.unique_id,
+       b.company_id,
+       null::text as store_code,
+       b.create_date,
+       null::text as create_person_username,
+       b.expire_date,
+       b.expire_usage_date,
+       b.used_date,
+       null::text as used_person_username
+from sys_store_info b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionReAssignerRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+create view task_action_re_assigner_view as
+select b.record_id,
+       b.task_action_id,
+       b.role_id,
+       null::text as description,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.category_id,
+       null::text as category_description,
+       null::text as role_code
+from task_action_re_assigner b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionReviewerRepository.cs
+create view task_action_reviewer_view as
+select b.role_id,
+       null::text as description,
+       b.task_action_id,
+       b.record_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id
+from task_action_reviewer b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+create view task_action_store_data_view as
+select null::text as category_action,
+       null::integer as task_action_id,
+       null::timestamp as start_date,
+       null::text as code,
+       null::text as title,
+       null::text as description,
+       null::text as department_action,
+       null::timestamp as due_date,
+       null::integer as status,
+       null::integer as priority,
+       null::boolean as show_in_flight_plan,
+       null::integer as base_schedule_action_id,
+       null::text as recurrence_schedule,
+       null::timestamp as last_recurrence_date,
+       null::text as date_iteration_type,
+       null::text as cron_trigger,
+       null::integer as yearly_count,
+       null::text as "Department",
+       null::text as "Category",
+       null::integer as "StoreID",
+       null::integer as company_id,
+       null::text as "Store",
+       null::text as "StoreStatisticsTotalTasks",
+       null::numeric as "StoreStatisticsEstimatedWorkhoursTotal",
+       null::text as "StoreStatisticsCompletedTasks",
+       null::text as "StoreStatisticsNotDoableTasks",
+       null::text as "StoreStatisticsLateTasks",
+       null::text as "StoreStatisticsPctCompleted",
+       null::timestamp as store_last_update,
+       null::timestamp as store_start_date
+where false;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, dapper:001_SelmelinData/src/Repos
+create view task_action_support_material_view as
+select b.record_id,
+       b.file_name,
+       b.file_extension,
+       b.is_deleted,
+       b.smart_attach_info,
+       b.task_action_header_id,
+       null::text as smart_attach_materials,
+       null::integer as "task_Action_header_id"
+from task_action_support_material b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+create view task_action_target_view as
+select b.target_type_id,
+       b.target_id,
+       null::numeric as target,
+       b.task_action_id
+from task_action_target b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionTaskReminderRepository.cs
+create view task_action_task_reminder_view as
+select b.record_id,
+       b.reminder_id,
+       b.task_action_task_id,
+       b.task_action_id,
+       null::boolean as is_selected,
+       b.reminder_date,
+       null::integer as hours,
+       null::integer as days,
+       null::integer as reminder_type,
+       null::text as title,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id
+from task_action_task_reminder b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionWatcherRepository.cs
+create view task_action_watcher_view as
+select b.record_id,
+       b.task_action_id,
+       b.person_id,
+       null::text as description,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.email_action_live,
+       b.email_action_midlife
+from task_action_watcher b;
+
+-- map:002_SELMELINPOCOs/src/TaskActionHeaderApprovalView.cs
+create view task_approvals_view as
+select b.task_action_id,
+       b.title,
+       b.priority,
+       b.status,
+       b.department,
+       b.category,
+       b.start_date,
+       b.due_date,
+       null::text as requestor,
+       b.company_id,
+       b.description
+from task_action_header b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/TasklistTemplateRepository.cs
+create view task_template_view as
+select b.id,
+       b.title,
+       b.library_name,
+       b.description,
+       b.assignment_type,
+       b.estimated_time,
+       b.priority,
+       b.parent_task_id,
+       b.lib_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.is_active,
+       b.is_quality,
+       b.is_time,
+       b.is_status,
+       b.is_date,
+       b.comments,
+       b.is_comments,
+       b.true_false,
+       null::integer as task_id,
+       null::integer as status,
+       null::timestamp as start_date,
+       null::timestamp as deadline
+from task_template b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/TasklistLibraryRepository.cs
+create view tasklist_library_view as
+select b.id,
+       b.title,
+       b.description,
+       b.library_group,
+       b.library_group_b,
+       b.library_group_c,
+       b.difficulty_level,
+       b.code,
+       b.reference_code,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.is_active_record,
+       null::text as groupname,
+       null::text as groupname_b,
+       null::text as groupname_c,
+       null::text as difficultylevel,
+       null::text as question_library_code_prefix,
+       null::text as question_library_last_seq_no,
+       null::text as last_seq,
+       null::text as auto_generate_code,
+       null::text as comments,
+       null::boolean as true_false,
+       null::integer as library_count,
+       null::text as label,
+       null::integer as library_id
+from tasklist_library b;
+
+-- map:002_SELMELINPOCOs/src/CompanyUserLogViewMap.cs
+create view view_scn_scorecard_imported_values_preimport_stage as
+select b.create_date,
+       null::text as batch_ids,
+       null::integer as total_records,
+       null::integer as succeeded_record,
+       null::integer as failed_record
+from scn_scorecard_imported_values_preimport_stage b;
+
+-- map:002_SELMELINPOCOs/src/CompanyUserLogDetailViewMap.cs
+create view view_scn_scorecard_imported_values_preimport_stage_detail as
+select b.batch_id,
+       b.create_date,
+       b.scorecard_code,
+       b.scorecard_id,
+       b.kpi_code,
+       b.kpi_id,
+       b.period_code,
+       b.period_id,
+       b.entity_code,
+       b.entity_id,
+       null::text as error_description
+from scn_scorecard_imported_values_preimport_stage b;
+
