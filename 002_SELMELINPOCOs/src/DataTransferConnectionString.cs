@@ -1,6 +1,5 @@
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Knockout;
-using SELMELIN.POCOs.Triggers.EntityEvents;
 using SELMELIN.Utilities;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

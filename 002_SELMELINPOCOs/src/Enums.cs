@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
-using SELMELIN.POCOs.Json.Request.CAT;
 
 namespace SELMELIN.POCOs
 {

@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using BTInfra.Data;
 using Binarytree.Data.Enums;
 using SELMELIN.Utilities;
-using System.Web.Helpers;
 
 namespace SELMELIN.POCOs
 {

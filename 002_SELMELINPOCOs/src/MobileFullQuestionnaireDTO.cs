@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SELMELIN.Infra.Base;
 using SELMELIN.Utilities;
 using BTInfra.Data;
-using System.Web.Helpers;
 
 namespace SELMELIN.POCOs
 {

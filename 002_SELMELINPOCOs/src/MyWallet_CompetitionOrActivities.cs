@@ -4,7 +4,6 @@ using Binarytree.Data.Mapping;
 using Binarytree.Data;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Query;
-using SELMELIN.POCOs.Collections;
 using System.ComponentModel.DataAnnotations;
 using SELMELIN.POCOs.Knockout;
 

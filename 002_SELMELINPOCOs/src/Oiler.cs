@@ -1,4 +1,3 @@
-using SELMELIN.POCOs.Collections;
 using BTInfra.Data;
 using System.ComponentModel.DataAnnotations;
 using SELMELIN.POCOs.Helpers;

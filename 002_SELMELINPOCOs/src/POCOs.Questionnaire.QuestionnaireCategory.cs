@@ -7,12 +7,10 @@ using SELMELIN.POCOs.Knockout;
 
 using Binarytree.Data;
 using System.ComponentModel.DataAnnotations;
-using SELMELIN.POCOs.Translation;
 using SELMELIN.Utilities.Reporting;
 using System.Data;
 using Binarytree.Data.Enums;
 using SELMELIN.Utilities.Extensions;
-using SELMELIN.POCOs.Authorization;
 using AutoMapper;
 using SELMELIN.Utilities.Email.Helpers;
 

@@ -5,11 +5,9 @@ using SELMELIN.POCOs.Knockout;
 
 using Binarytree.Data;
 using System.ComponentModel.DataAnnotations;
-using SELMELIN.POCOs.Translation;
 using SELMELIN.Utilities.Reporting;
 using Binarytree.Data.Enums;
 using SELMELIN.Utilities.Extensions;
-using SELMELIN.POCOs.Authorization;
 using AutoMapper;
 using SELMELIN.Utilities.Email.Helpers;
 

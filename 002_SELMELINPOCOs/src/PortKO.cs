@@ -1,6 +1,5 @@
 using System.Linq;
 using SELMELIN.POCOs.Knockout;
-using SELMELIN.POCOs.Attributes;
 
 namespace SELMELIN.POCOs
 {

@@ -1,7 +1,6 @@
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Mapping;
 using Newtonsoft.Json;
-using SELMELIN.POCOs.Extenders;
 using System;
 using Binarytree.Data.Enums;
 using Binarytree.Data;

@@ -1,6 +1,5 @@
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Mapping;
-using SELMELIN.POCOs.Extenders;
 using System;
 using Binarytree.Data.Enums;
 using Binarytree.Data;

@@ -7,8 +7,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using SELMELIN.POCOs.Extenders;
-using SELMELIN.POCOs.Responses;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Knockout;
 

@@ -1,5 +1,4 @@
 using SELMELIN.POCOs.Knockout;
-using SELMELIN.POCOs.Attributes;
 
 namespace SELMELIN.POCOs
 {

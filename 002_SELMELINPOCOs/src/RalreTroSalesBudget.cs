@@ -6,7 +6,6 @@
 
 using System;
 using System.Linq;
-using SELMELIN.POCOs.Collections;
 using SELMELIN.Utilities.Reporting;
 using System.ComponentModel.DataAnnotations;
 using BTInfra.Data;

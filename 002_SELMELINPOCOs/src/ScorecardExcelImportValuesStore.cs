@@ -1,7 +1,5 @@
 using System;
-using SELMELIN.POCOs.Extenders;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.POCOs.Interfaces;
 
 namespace SELMELIN.POCOs
 {

@@ -5,7 +5,6 @@ using Binarytree.Data.Mapping.Configuration;
 using Binarytree.Data.Enums;
 using System.Web.UI;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.POCOs.Extenders;
 using SELMELIN.POCOs.Knockout;
 namespace SELMELIN.POCOs
 {

@@ -1,6 +1,4 @@
-using SELMELIN.POCOs.Extenders;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.POCOs.Interfaces;
 
 namespace SELMELIN.POCOs
 {

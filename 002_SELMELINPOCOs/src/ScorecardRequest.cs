@@ -3,7 +3,6 @@ using System.Web;
 
 
 using SELMELIN.POCOs.Knockout;
-using SELMELIN.POCOs.Knockout.Validation;
 
 using Binarytree.Data.Mapping;
 

@@ -1,4 +1,3 @@
-using SELMELIN.POCOs.Collections;
 using SELMELIN.Utilities.Reporting;
 using BTInfra.Data;
 using System.ComponentModel.DataAnnotations;

@@ -12,4 +12,11 @@ namespace SELMELIN.POCOs.Knockout
         IList<IKoPropertyMap> Properties { get; }
 
     }
+
+    /// <summary>
+    /// A KoMAP bound to the model type T; KoDataBuilder finds a type's handwritten mapper by it.
+    /// </summary>
+    public interface KoMAP<T> : KoMAP where T : class
+    {
+    }
 }

@@ -1,7 +1,5 @@
 using AutoMapper;
 using BTInfra.Data;
-using SELMELIN.POCOs.Attachment;
-using SELMELIN.POCOs.AttachmentType;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -1,7 +1,6 @@
 using AutoMapper;
 using BTInfra.Data;
 using SELMELIN.POCOs.MarketPlaceItem;
-using SELMELIN.POCOs.Vat;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

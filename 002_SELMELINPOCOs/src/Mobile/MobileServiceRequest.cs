@@ -2,7 +2,6 @@ using Binarytree.Data.Extenders;
 using Binarytree.Data.Mapping;
 using SELMELIN.POCOs.Helpers;
 using Binarytree.Data.Enums;
-using SELMELIN.POCOs.Authorization;
 
 namespace SELMELIN.POCOs.Mobile 
 {

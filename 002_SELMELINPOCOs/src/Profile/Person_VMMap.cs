@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Linq.Expressions;
 using Binarytree.Data.Mapping;
-using SELMELIN.POCOs.DataContracts;
 
 namespace SELMELIN.POCOs.Profile
 {

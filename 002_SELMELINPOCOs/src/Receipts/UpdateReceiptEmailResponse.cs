@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SELMELIN.POCOs.File;
 
 namespace SELMELIN.POCOs.Receipts
 {

@@ -1,4 +1,3 @@
-using SELMELIN.POCOs.Widgets;
 using System.Collections.Generic;
 
 namespace SELMELIN.POCOs.Magazine.Events

@@ -1,10 +1,8 @@
-using SELMELIN.POCOs.Common;
 using SELMELIN.POCOs.Magazine.Products;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using BTInfra.Data;
-using SELMELIN.POCOs.Magazine.EventStates;
 
 namespace SELMELIN.POCOs.Magazine.Events
 {

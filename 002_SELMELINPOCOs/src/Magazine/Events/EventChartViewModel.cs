@@ -1,6 +1,5 @@
 using System;
 using BTInfra.Data;
-using SELMELIN.POCOs.Common;
 
 namespace SELMELIN.POCOs.Magazine.Events
 {

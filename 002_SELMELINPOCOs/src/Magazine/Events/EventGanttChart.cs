@@ -1,5 +1,3 @@
-using SELMELIN.POCOs.Common;
-using SELMELIN.POCOs.Magazine.EventStates;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -1,6 +1,5 @@
 using AutoMapper;
 using BTInfra.Data;
-using SELMELIN.POCOs.Common;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -150,13 +149,13 @@ namespace SELMELIN.POCOs.Magazine.Events
         /// The visibility lists are split by participation state: all users, participants, non
         /// participants, pending and maybe. Every list is null until it is assigned.
         /// </summary>
-        public List<Visibility.MagEventVisibleToUser> MagEventVisibleToUser { get; set; }
-        public List<Visibility.MagEventVisibleToUser> MagEventVisibleToParticipentUser { get; set; }
-        public List<Visibility.MagEventVisibleToUser> MagEventVisibleToNonParticipentUser { get; set; }
-        public List<Visibility.MagEventVisibleToUser> MagEventVisibleToPendingUser { get; set; }
-        public List<Visibility.MagEventVisibleToUser> MagEventVisibleToMaybeUser { get; set; }
-        public List<Visibility.MagEventSuggested> MagEventSuggested { get; set; }
-        public List<POCOs.Magazine.Tags.MagEventTagDetail> Tags { get; set; }
+        public List<MagEventVisibleToUser> MagEventVisibleToUser { get; set; }
+        public List<MagEventVisibleToUser> MagEventVisibleToParticipentUser { get; set; }
+        public List<MagEventVisibleToUser> MagEventVisibleToNonParticipentUser { get; set; }
+        public List<MagEventVisibleToUser> MagEventVisibleToPendingUser { get; set; }
+        public List<MagEventVisibleToUser> MagEventVisibleToMaybeUser { get; set; }
+        public List<MagEventSuggested> MagEventSuggested { get; set; }
+        public List<POCOs.Magazine.MagEventTagDetail> Tags { get; set; }
         public string event_location { get; set; }
         public string event_date { get; set; }
         public int role_id { get; set; }

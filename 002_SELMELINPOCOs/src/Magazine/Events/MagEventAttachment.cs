@@ -1,6 +1,5 @@
 using AutoMapper;
 using BTInfra.Data;
-using SELMELIN.POCOs.Common;
 using System;
 using System.IO;
 using System.ComponentModel.DataAnnotations;

@@ -1,6 +1,5 @@
 using System;
 using AutoMapper;
-using SELMELIN.POCOs.Info.Validation;
 using System.ComponentModel.DataAnnotations;
 using BTInfra.Data;
 

@@ -1,6 +1,5 @@
 using AutoMapper;
 using BTInfra.Data;
-using SELMELIN.POCOs.Common;
 using SELMELIN.Utilities.Reporting;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using BTInfra.Data;
-using SELMELIN.POCOs.Common;
-using SELMELIN.POCOs.Magazine.Stores;
 using System;
 using System.ComponentModel.DataAnnotations;
 

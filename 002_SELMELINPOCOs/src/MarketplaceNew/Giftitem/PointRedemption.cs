@@ -69,32 +69,4 @@ namespace SELMELIN.POCOs.MarketplaceNew.Giftitem
             this.is_deleted = data.is_deleted ;
         }  
     }
-
-    //Detail
-    public class PointRedemptionDetail
-    {
-        public int id { get; set; }          
-        public string address { get; set; }      
-        public string name { get; set; }      
-        public string post_code { get; set; }      
-        public string mobile { get; set; }      
-        public string surname { get; set; }      
-        public int points { get; set; }       
-        public int reward_type_id { get; set; }       
-        public int gift_id { get; set; }       
-        public int address_id { get; set; }       
-        public int delivery_type_id { get; set; }       
-        public int default_pharmacy_id { get; set; }       
-        public int balance_points { get; set; }       
-        public int person_id { get; set; }                  
-        public DateTime create_date { get; set; }           
-        public int create_user { get; set; }                  
-        public DateTime last_update { get; set; }             
-        public int last_user { get; set; }                    
-        public int company_id { get; set; }                            
-        public bool is_deleted { get; set; }    
-        public bool isactive { get; set; }  
-
-       
-    }
 }

@@ -1,4 +1,4 @@
-using SELMELIN.POCOs.Mobile.Enums;
+using static SELMELIN.POCOs.Enums;
 using System;
 using System.Web;
 
