@@ -9,7 +9,7 @@ using SELMELIN.Data.DataImport;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;

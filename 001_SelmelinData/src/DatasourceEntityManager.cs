@@ -4,7 +4,6 @@ using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Configuration;
 using BTInfra.Data;
-using SELMELIN.Data.Configuration;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.Utilities;

@@ -6,7 +6,6 @@ using System.Linq.Dynamic;
 using System.Data.Entity.Core.Objects;
 using SELMELIN.Data.EntityModels;
 using System.Data.Entity;
-using SELMELIN.Utilities.Configuration;
 using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data

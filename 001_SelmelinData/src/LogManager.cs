@@ -2,10 +2,8 @@ using System;
 
 using Dapper;
 
-using SELMELIN.POCOs.Specific.LogStu;
 
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Data.Util;
 
 using Binarytree.Data.Extenders;
 

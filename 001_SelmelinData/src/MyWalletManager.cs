@@ -9,11 +9,9 @@ using Binarytree.Data.Enums;
 using SELMELIN.POCOs;
 using SELMELIN.Data;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.AuxMethodsSystem;
 using SELMELIN.Data.Data_Helpers;
 using Binarytree.Data.SystemManagement;
 using log4net;
-using SELMELIN.POCOs.Enums;
 using Dapper;
 
 namespace SELMELIN.Data

@@ -7,7 +7,6 @@ using Binarytree.Data.Extenders;
 
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Specific.LogStu;
 using SELMELIN.POCOs;
 
 using Dapper;
@@ -17,7 +16,6 @@ using System.Web;
 using Binarytree.Data.Enums;
 using System.Security.Cryptography;
 using Binarytree.Data;
-using SELMELIN.Utilities.ExtendedMethods;
 
 namespace SELMELIN.Data
 {

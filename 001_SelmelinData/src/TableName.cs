@@ -1,5 +1,4 @@
 using System;
-using SELMELIN.Data.Extenders;
 using System.Linq.Expressions;
 
 public class TableName : Attribute

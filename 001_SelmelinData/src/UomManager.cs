@@ -6,16 +6,12 @@ using SELMELIN.Data.Entity;
 using Dapper;
 using BTInfra.Data;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Item;
-using SELMELIN.Data.Entity.Enums;
-using SELMELIN.POCOs.StockAssembly;
 using SELMELIN.POCOs.Company;
 using Newtonsoft.Json.Linq;
 using SELMELIN.Utilities;
 using Newtonsoft.Json;
 using System.Dynamic;
 using System.Data.Entity;
-using SELMELIN.POCOs.Subscription;
 
 namespace SELMELIN.Data
 {

@@ -1,8 +1,6 @@
 using Binarytree.Data;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Magazine.Interface;
-using SELMELIN.Utilities.Classes.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;

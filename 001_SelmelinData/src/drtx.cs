@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using C1.C1Excel;
 using BTInfra.Data;
 using SELMELIN.Data.EntityModels;
-using SELMELIN.Data.EntityContexts;
 
 
 namespace SELMELIN.Data

@@ -1,5 +1,4 @@
 using BTInfra.Data;
-using SELMELIN.Data.Constant;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.POCOs;
 using SELMELIN.Utilities;
@@ -10,8 +9,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
 using SELMELIN.Data.Entity;
-using SELMELIN.POCOs.CustomObject;
-using SELMELIN.Data.Helpers;
 using SELMELIN.Data.Mobile.Objects;
 using Dapper;
 

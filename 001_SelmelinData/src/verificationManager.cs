@@ -5,10 +5,7 @@ using Dapper;
 using BTInfra.Data;
 using System.Data.SqlClient;
 using SELMELIN.POCOs;
-using KS.Data.POCO;
 using SELMELIN.Data.Repositories.Classes.Magazine;
-using SELMELIN.POCOs.CommonEntities;
-using SELMELIN.Data.Entity.Enums;
 
 namespace SELMELIN.Data
 {

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Spif;
 
 namespace SELMELIN.Data.Data_POCOS

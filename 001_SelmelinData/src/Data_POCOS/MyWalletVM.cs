@@ -1,13 +1,10 @@
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Interfaces;
-using SELMELIN.POCOs.Roll;
 using SELMELIN.POCOs.Spif;
 using SELMELIN.Utilities;
 using Selmelin.Data.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.POCOs.Enums;
 using Enum = SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data.Data_POCOS

@@ -1,6 +1,5 @@
 using Microsoft.AspNet.Identity.EntityFramework;
 using SELMELIN.Data.EntityModels;
-using SELMELIN.Data.Entity.Config;
 using SELMELIN.POCOs.ShopifyApp;
 using SELMELIN.POCOs.Profile;
 using SELMELIN.POCOs.MarketplaceNew;

@@ -1,5 +1,4 @@
 using Microsoft.AspNet.Identity.EntityFramework;
-using SELMELIN.Data.Infrastructure;
 using System.Data.Entity;
 
 namespace SELMELIN.Data.Entity

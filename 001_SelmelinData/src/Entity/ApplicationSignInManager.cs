@@ -1,14 +1,18 @@
-using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin.Security;
 
 namespace SELMELIN.Data.Entity
 {
-    // Signs in the application's users through ApplicationUserManager.
-    public class ApplicationSignInManager : SignInManager<ApplicationUser, string>
+    // Signs in the application's users: the user manager that checks them and the OWIN
+    // authentication manager that issues their cookie.
+    public class ApplicationSignInManager
     {
+        public ApplicationUserManager UserManager { get; private set; }
+        public IAuthenticationManager AuthenticationManager { get; private set; }
+
         public ApplicationSignInManager(ApplicationUserManager userManager, IAuthenticationManager authenticationManager)
-            : base(userManager, authenticationManager)
         {
+            UserManager = userManager;
+            AuthenticationManager = authenticationManager;
         }
     }
 }

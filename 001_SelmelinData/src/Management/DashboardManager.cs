@@ -1,6 +1,5 @@
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
-using Dashboards;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using System;

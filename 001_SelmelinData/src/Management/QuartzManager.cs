@@ -6,7 +6,7 @@ using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Helpers;
 using System;
 using System.Collections.Generic;

@@ -4,8 +4,6 @@ using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Support;
-using SELMELIN.Utilities.Enum_Codes;
-using SELMELIN.Utilities.Utilities_Helpers;
 using System;
 using SELMELIN.Data.Data_Helpers;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.Menu;
-using SELMELIN.POCOs.OnlineOrders;
 
 namespace SELMELIN.Data.Repositories
 {

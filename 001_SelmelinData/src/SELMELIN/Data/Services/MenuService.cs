@@ -1,14 +1,8 @@
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Currency;
-using SELMELIN.POCOs.Inventory;
-using SELMELIN.POCOs.Master;
 using SELMELIN.POCOs.Menu;
-using SELMELIN.POCOs.SPIF;
-using SELMELIN.POCOs.Tax;
 using System.Linq;
 using Binarytree.Data;
-using web_spif.Data.Repositories;
 using Binarytree.Data.Repositories;
 using System;
 using BTInfra.Data.Dapper;

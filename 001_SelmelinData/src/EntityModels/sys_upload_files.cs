@@ -1,0 +1,7 @@
+namespace SELMELIN.Data.EntityModels
+{
+    public class sys_upload_files
+    {
+        public int file_id { get; set; }
+    }
+}
