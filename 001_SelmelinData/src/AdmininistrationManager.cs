@@ -9,7 +9,6 @@ using System.Linq.Dynamic;
 using SELMELIN.POCOs.Profile;
 using SELMELIN.Data.Data_Helpers;
 using System.Data.SqlClient;
-using DST = SELMELIN.Data.Documents.DocumentsSettingsTable;
 using Binarytree.Data.Extenders;
 using SELMELIN.POCOs.Company;
 using Dapper;

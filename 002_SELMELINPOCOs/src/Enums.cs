@@ -1952,7 +1952,9 @@ namespace SELMELIN.POCOs
             Warning = 200,
             Fail = 300,
             Error = 400,
-            Exception = 500
+            Exception = 500,
+            INFO = Info,
+            ERROR = Error
         }
 
         public enum LogModule
@@ -1965,7 +1967,10 @@ namespace SELMELIN.POCOs
             Quartz = 600,
             SPIFunds = 700,
             MyTasks = 800,
-            Loyalty = 900
+            Loyalty = 900,
+            DATA = 1000,
+            ENGINE = 1100,
+            FIXING = 1200
         }
         #endregion
         #region MyWallet
