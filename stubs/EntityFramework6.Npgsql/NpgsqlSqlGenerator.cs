@@ -278,10 +278,12 @@ namespace Npgsql
             return columns.Count == 0 ? "1" : string.Join(", ", columns.Select(c => c.Item2 + " AS " + Quote(c.Item1)));
         }
 
-        // The explicit column list of a relational expression bound to an alias, in member order.
-        private static string ColumnList(TypeUsage collection, string alias)
+        // The columns of a relational expression bound to an alias, in member order, named as the members of
+        // another collection type of the same shape (the two sides of a UNION ALL match by position).
+        private static string ColumnList(TypeUsage collection, string alias, TypeUsage result)
         {
-            return string.Join(", ", Flatten(ElementType(collection)).Select(c => Quote(alias) + "." + Quote(ColumnName(c.Item1))));
+            var names = Flatten(ElementType(result));
+            return string.Join(", ", Flatten(ElementType(collection)).Select((c, i) => Quote(alias) + "." + Quote(ColumnName(c.Item1)) + " AS " + Quote(ColumnName(names[i].Item1))));
         }
 
         #endregion
@@ -461,8 +463,8 @@ namespace Npgsql
 
         private string SetOperation(DbBinaryExpression expression, string operation)
         {
-            return "SELECT " + ColumnList(expression.ResultType, "left") + " FROM (" + expression.Left.Accept(this) + ") AS \"left\" " + operation
-                + " SELECT " + ColumnList(expression.ResultType, "right") + " FROM (" + expression.Right.Accept(this) + ") AS \"right\"";
+            return "SELECT " + ColumnList(expression.Left.ResultType, "left", expression.ResultType) + " FROM (" + expression.Left.Accept(this) + ") AS \"left\" " + operation
+                + " SELECT " + ColumnList(expression.Right.ResultType, "right", expression.ResultType) + " FROM (" + expression.Right.Accept(this) + ") AS \"right\"";
         }
 
         public override string Visit(DbUnionAllExpression expression)

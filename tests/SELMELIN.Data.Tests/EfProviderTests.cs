@@ -131,6 +131,7 @@ namespace SELMELIN.Data.Tests
                     db.orders.Remove(db.orders.First(o => o.amount == 1));
                     db.SaveChanges();
                     Assert.Equal(99.25m, db.Database.SqlQuery<decimal>("SELECT balance FROM efp_customer" + Suffix + " WHERE name = @p0", "Cy_").Single());
+                    Assert.Equal(5, db.customers.Select(c => new { t = "A", c.name, n = 0, c.call_time }).Union(db.orders.Select(o => new { t = "B", name = o.note, n = o.amount, call_time = (TimeSpan?)null })).Count());
                     Assert.Equal(2, db.Database.SqlQuery<int>("SELECT count(*) FROM efp_order" + Suffix).Single());
                     Assert.Equal(1, db.customers.Count(c => c.name.Contains(cyName.Substring(1)) && c.name.StartsWith(cyName)));
                 }
