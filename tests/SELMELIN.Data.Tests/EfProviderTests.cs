@@ -62,15 +62,16 @@ namespace SELMELIN.Data.Tests
         [Fact]
         public void QueriesAndSavesThroughNpgsql()
         {
-            efp_customer ann;
             using (var db = new EfpContext())
             {
-                db.Database.Log = s => Console.Write(s);
                 db.Database.ExecuteSqlCommand("CREATE TABLE efp_customer" + Suffix + " (customer_id serial PRIMARY KEY, name varchar(50), created timestamp NOT NULL, balance numeric(12,2) NOT NULL, active bool NOT NULL, call_time time)");
                 db.Database.ExecuteSqlCommand("CREATE TABLE efp_order" + Suffix + " (order_id serial PRIMARY KEY, customer_id int NOT NULL, amount int NOT NULL, note text)");
-                try
+            }
+            try
+            {
+                var ann = new efp_customer { name = " Ann ", created = new DateTime(2020, 5, 1), balance = 10.5m, active = true, call_time = new TimeSpan(9, 30, 0) };
+                using (var db = new EfpContext())
                 {
-                    ann = new efp_customer { name = " Ann ", created = new DateTime(2020, 5, 1), balance = 10.5m, active = true, call_time = new TimeSpan(9, 30, 0) };
                     var bob = new efp_customer { name = "Bob", created = new DateTime(2021, 6, 2), balance = 3m, active = false };
                     var cy = new efp_customer { name = "Cy_", created = new DateTime(2021, 7, 3), balance = 0m, active = true };
                     db.customers.AddRange(new[] { ann, bob, cy });
@@ -81,15 +82,8 @@ namespace SELMELIN.Data.Tests
                     db.orders.Add(new efp_order { customer_id = bob.customer_id, amount = 1, note = "b" });
                     db.SaveChanges();
                 }
-                finally
+                using (var db = new EfpContext())
                 {
-                }
-            }
-            using (var db = new EfpContext())
-            {
-                try
-                {
-                    db.Database.Log = s => Console.Write(s);
                     var names = db.customers.Where(c => c.balance >= 0m).OrderBy(c => c.name).Skip(1).Take(2).Select(c => c.name.Trim().ToLower()).ToList();
                     Assert.Equal(new[] { "bob", "cy_" }, names);
                     var ids = new List<int> { 1, 2, 3 };
@@ -135,7 +129,10 @@ namespace SELMELIN.Data.Tests
                     Assert.Equal(2, db.Database.SqlQuery<int>("SELECT count(*) FROM efp_order" + Suffix).Single());
                     Assert.Equal(1, db.customers.Count(c => c.name.Contains(cyName.Substring(1)) && c.name.StartsWith(cyName)));
                 }
-                finally
+            }
+            finally
+            {
+                using (var db = new EfpContext())
                 {
                     db.Database.ExecuteSqlCommand("DROP TABLE IF EXISTS efp_order" + Suffix + ", efp_customer" + Suffix);
                 }
