@@ -14,8 +14,8 @@ namespace SELMELIN.Utilities.Translation
         string Translate(string key, string defaultValue);
 
         /// <summary>
-        /// Every key of the page with the word of baseLanguage beside the word of the
-        /// translator's language and the company's own word, if it has one.
+        /// Every key of the page with its word in the translator's language (the word of
+        /// baseLanguage where there is none) and the company's own word, if it has one.
         /// </summary>
         List<WordTranslation> getTranslations(string baseLanguage);
 
