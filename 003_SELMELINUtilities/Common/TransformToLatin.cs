@@ -5,7 +5,7 @@ using System.Text;
 namespace SELMELIN.Utilities
 {
     /// <summary>
-    /// Writes a word in plain Latin letters: Greek letters are transliterated and accents are
+    /// Writes a word in plain Latin letters: Greek letters are transliterated ("ου" as "ou") and accents are
     /// dropped, so names can be used in user names and codes.
     /// </summary>
     public static class TransformToLatin
@@ -27,14 +27,21 @@ namespace SELMELIN.Utilities
             }
             string decomposed = word.Normalize(NormalizationForm.FormD);
             StringBuilder result = new StringBuilder();
-            foreach (char c in decomposed)
+            for (int i = 0; i < decomposed.Length; i++)
             {
+                char c = decomposed[i];
                 if (CharUnicodeInfo.GetUnicodeCategory(c) == UnicodeCategory.NonSpacingMark)
                 {
                     continue;
                 }
                 char lower = char.ToLowerInvariant(c);
                 string latin;
+                if (lower == 'ο' && NextLetter(decomposed, i) == 'υ')
+                {
+                    result.Append(char.IsUpper(c) ? "Ou" : "ou");
+                    i = NextLetterIndex(decomposed, i);
+                    continue;
+                }
                 if (greek.TryGetValue(lower, out latin))
                 {
                     result.Append(char.IsUpper(c) ? char.ToUpperInvariant(latin[0]) + latin.Substring(1) : latin);
@@ -45,6 +52,22 @@ namespace SELMELIN.Utilities
                 }
             }
             return result.ToString().Normalize(NormalizationForm.FormC);
+        }
+
+        private static int NextLetterIndex(string text, int index)
+        {
+            int next = index + 1;
+            while (next < text.Length && CharUnicodeInfo.GetUnicodeCategory(text[next]) == UnicodeCategory.NonSpacingMark)
+            {
+                next++;
+            }
+            return next;
+        }
+
+        private static char NextLetter(string text, int index)
+        {
+            int next = NextLetterIndex(text, index);
+            return next < text.Length ? char.ToLowerInvariant(text[next]) : '\0';
         }
     }
 }
