@@ -20,7 +20,7 @@ namespace SELMELIN.Utilities.Reporting
     /// instead of a new one: its first sheet gets the data from the given row on, under the
     /// template's own header rows. Rows and columns given to the members count from 0.
     /// </summary>
-    public class ExcelReport<T>
+    public partial class ExcelReport<T>
     {
         private readonly List<Tuple<object, int, int>> specificCells = new List<Tuple<object, int, int>>();
         private ExcelPackage template;
