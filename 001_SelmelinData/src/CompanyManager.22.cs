@@ -7,7 +7,6 @@ using Binarytree.Data.Configuration;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
 using Dapper;
-using ExcelFormatType = C1.C1Excel.FormatType;
 using System;
 using System.IO.Compression;
 using System.Web;
