@@ -1,11 +1,12 @@
 // Stand-in for ComponentOne Excel (C1.C1Excel, not served): a workbook, kept in and written by EPPlus 4.5.3.3, so that
-// what is saved is a real .xlsx workbook.
+// what is saved is a real .xlsx workbook; Excel 97-2003 (.xls) files are read through ExcelDataReader 3.6.0.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using ExcelDataReader;
 using OfficeOpenXml;
 
 namespace C1.C1Excel
@@ -68,25 +69,59 @@ namespace C1.C1Excel
         }
 
         /// <summary>
-        /// Reads a workbook from the stream; only Open XML (.xlsx) workbooks can be read.
+        /// Reads a workbook from the stream.
         /// </summary>
         public void Load(Stream stream)
         {
             Load(stream, FileFormat.OpenXml);
         }
 
+        /// <summary>
+        /// Reads a workbook, an .xlsx one or an Excel 97-2003 (.xls) one (its values only); which of the two it
+        /// is, is read from the file's first bytes.
+        /// </summary>
         public void Load(Stream stream, FileFormat format)
         {
             var copy = new MemoryStream();
             stream.CopyTo(copy);
             byte[] bytes = copy.ToArray();
-            if (bytes.Length < 2 || bytes[0] != (byte)'P' || bytes[1] != (byte)'K')
-            {
-                throw new NotSupportedException("The file is not an Open XML (.xlsx) workbook.");
-            }
             copy.Position = 0;
-            package = new ExcelPackage(copy);
+            if (bytes.Length >= 4 && bytes[0] == 0xD0 && bytes[1] == 0xCF && bytes[2] == 0x11 && bytes[3] == 0xE0)
+            {
+                package = ReadBiff(copy);
+            }
+            else if (bytes.Length >= 2 && bytes[0] == (byte)'P' && bytes[1] == (byte)'K')
+            {
+                package = new ExcelPackage(copy);
+            }
+            else
+            {
+                throw new NotSupportedException("The file is not an Excel workbook.");
+            }
             Sheets = new XLSheetCollection(this);
+        }
+
+        private static ExcelPackage ReadBiff(Stream stream)
+        {
+            var result = new ExcelPackage();
+            using (IExcelDataReader reader = ExcelReaderFactory.CreateBinaryReader(stream))
+            {
+                do
+                {
+                    ExcelWorksheet worksheet = result.Workbook.Worksheets.Add(reader.Name);
+                    int row = 1;
+                    while (reader.Read())
+                    {
+                        for (int col = 0; col < reader.FieldCount; col++)
+                        {
+                            worksheet.Cells[row, col + 1].Value = reader.GetValue(col);
+                        }
+                        row++;
+                    }
+                }
+                while (reader.NextResult());
+            }
+            return result;
         }
 
         public void Save(string fileName)
