@@ -139,7 +139,7 @@ namespace Binarytree.Data
             return entity;
         }
 
-        public List<T> Insert<T>(IEnumerable<T> entities)
+        public List<T> Insert<T>(List<T> entities)
         {
             return entities.Select(e => Insert(e)).ToList();
         }
@@ -180,7 +180,7 @@ namespace Binarytree.Data
             return exists ? Update(entity) : Insert(entity);
         }
 
-        public List<T> UpSert<T>(IEnumerable<T> entities, QueryExtender queryExtender = null)
+        public List<T> UpSert<T>(List<T> entities, QueryExtender queryExtender = null)
         {
             return entities.Select(e => UpSert(e, queryExtender)).ToList();
         }
