@@ -11,7 +11,8 @@ using Binarytree.Data.Mapping;
 namespace Binarytree.Data
 {
     /// <summary>
-    /// Runs selects, inserts, updates and deletes through the objects' table maps, and raw SQL,
+    /// Runs selects, inserts, updates and deletes through the objects' table maps, and raw SQL
+    /// (Query&lt;object&gt; and Query&lt;dynamic&gt; give one ExpandoObject per row),
     /// on the connection of an IConnectionInfo. The connection is opened here if it is closed,
     /// and closed again on Dispose.
     /// </summary>
@@ -241,7 +242,18 @@ namespace Binarytree.Data
             using (IDbCommand command = Command(sql, parameters))
             using (IDataReader reader = command.ExecuteReader())
             {
-                if (PropertyMap.IsColumnType(typeof(T)) || typeof(T).IsEnum || typeof(T) == typeof(object))
+                if (typeof(T) == typeof(object))
+                {
+                    while (reader.Read())
+                    {
+                        IDictionary<string, object> row = new System.Dynamic.ExpandoObject();
+                        for (int i = 0; i < reader.FieldCount; i++)
+                            row[reader.GetName(i)] = reader.IsDBNull(i) ? null : reader.GetValue(i);
+                        rows.Add((T)row);
+                    }
+                    return rows;
+                }
+                if (PropertyMap.IsColumnType(typeof(T)) || typeof(T).IsEnum)
                 {
                     while (reader.Read())
                         rows.Add((T)Values.ToType(reader.GetValue(0), typeof(T)));

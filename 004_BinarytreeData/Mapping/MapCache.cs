@@ -66,8 +66,8 @@ namespace Binarytree.Data.Mapping
                 return value is DateTime time ? time.TimeOfDay : TimeSpan.Parse(value.ToString(), CultureInfo.InvariantCulture);
             if (target == typeof(DateTimeOffset))
                 return value is DateTime date ? new DateTimeOffset(date) : DateTimeOffset.Parse(value.ToString(), CultureInfo.InvariantCulture);
-            if (value is string text && (target == typeof(DateTime)))
-                return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            if (value is string text && target == typeof(DateTime))
+                return DateTime.Parse(text, CultureInfo.CurrentCulture);
             return System.Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
         }
 
