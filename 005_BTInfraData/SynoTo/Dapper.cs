@@ -1,7 +1,6 @@
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using BTInfra.Data;
 
 namespace SynoTo.Data.Dapper
 {
@@ -54,12 +53,12 @@ namespace SynoTo.Data.Dapper
         {
         }
 
-        public new IQueryable<T> GetData(object filters, string where, PagingParams<string> pagingParams = null)
+        public new IQueryable<T> GetData(object filters, string where, BTInfra.Data.PagingParams<string> pagingParams = null)
         {
             return base.GetData(filters, where, pagingParams);
         }
 
-        public new int GetTotalCount(object filters, string where, PagingParams<string> pagingParams = null)
+        public new int GetTotalCount(object filters, string where, BTInfra.Data.PagingParams<string> pagingParams = null)
         {
             return base.GetTotalCount(filters, where, pagingParams);
         }

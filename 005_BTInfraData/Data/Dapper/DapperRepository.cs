@@ -135,9 +135,9 @@ namespace BTInfra.Data.Dapper
             return GetData(where, null);
         }
 
-        public IQueryable<T> GetData(string whereString, PagingParams pagingParams)
+        public IQueryable<T> GetData(string where, PagingParams pagingParams)
         {
-            return context.conn.Query<T>(FillSql(selectSql, whereString, pagingParams)).AsQueryable();
+            return context.conn.Query<T>(FillSql(selectSql, where, pagingParams)).AsQueryable();
         }
 
         /// <summary>
@@ -173,9 +173,9 @@ namespace BTInfra.Data.Dapper
         /// <summary>
         /// Rows counted by countSql; the paging is not applied to the count.
         /// </summary>
-        public int GetTotalCount(string whereString, PagingParams pagingParams)
+        public int GetTotalCount(string where, PagingParams pagingParams)
         {
-            return context.conn.ExecuteScalar<int>(FillSql(countSql, whereString, null));
+            return context.conn.ExecuteScalar<int>(FillSql(countSql, where, null));
         }
 
         public int GetTotalCount(object filterParams, string where, PagingParams<string> pagingParams = null)
