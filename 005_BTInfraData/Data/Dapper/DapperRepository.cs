@@ -158,8 +158,8 @@ namespace BTInfra.Data.Dapper
             if (wherePredicate == null)
                 return GetData((string)null, pagingParams);
 
-            var rows = context.conn.Query<T>(FillSql(selectSql, null, new PagingParams<string> { orderByColumns = pagingParams?.orderByColumns, orderByDesc = pagingParams?.orderByDesc ?? false, orderByClause = pagingParams?.orderByClause }))
-                .AsQueryable().Where(wherePredicate);
+            var order = pagingParams == null ? null : new PagingParams<string> { orderByColumns = pagingParams.orderByColumns, orderByDesc = pagingParams.orderByDesc, orderByClause = pagingParams.orderByClause };
+            var rows = context.conn.Query<T>(FillSql(selectSql, null, order)).AsQueryable().Where(wherePredicate);
             if (pagingParams != null && pagingParams.pageSize > 0)
                 rows = rows.Skip((pagingParams.pageIndex - 1) * pagingParams.pageSize).Take(pagingParams.pageSize);
             return rows;
