@@ -216,11 +216,12 @@ namespace BTInfra.Data.Dapper
 
         /// <summary>
         /// Runs insertSql with the object's values. Returns the row that its RETURNING clause gives
-        /// back (null without one), and copies the new key onto the object passed in.
+        /// back (null when that is empty) and copies the new key onto the object passed in; an
+        /// insertSql without RETURNING returns the object itself.
         /// </summary>
         public T Insert(T entity)
         {
-            T stored = context.conn.Query<T>(insertSql, entity).FirstOrDefault();
+            T stored = Write(insertSql, entity);
             PropertyInfo key = typeof(T).GetProperty(keyColumn, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             if (stored != null && key != null && key.CanWrite)
                 key.SetValue(entity, key.GetValue(stored));
@@ -228,12 +229,20 @@ namespace BTInfra.Data.Dapper
         }
 
         /// <summary>
-        /// Runs updateSql with the object's values; returns the row its RETURNING clause gives back,
-        /// or null when no row matched.
+        /// Runs updateSql with the object's values. Returns the row its RETURNING clause gives back,
+        /// or null when no row matched; an updateSql without RETURNING returns the object itself.
         /// </summary>
         public T Update(T entity)
         {
-            return context.conn.Query<T>(updateSql, entity).FirstOrDefault();
+            return Write(updateSql, entity);
+        }
+
+        private T Write(string sql, T entity)
+        {
+            using (IDataReader reader = context.conn.ExecuteReader(sql, entity))
+            {
+                return reader.FieldCount == 0 ? entity : reader.Parse<T>().FirstOrDefault();
+            }
         }
 
         /// <summary>
