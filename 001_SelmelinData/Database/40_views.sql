@@ -38,7 +38,7 @@ select b.id,
        b.person_id,
        b.login_time,
        b.company_id,
-       null::boolean as isms_login
+       b.isms_login
 from app_login_log b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Assign_CAT_To_Entities_Repository.cs
@@ -533,17 +533,17 @@ from company_store_wall_post b;
 create view company_task_action_store_data_view as
 select null::text as "TaskCode",
        null::text as "TaskTitle",
-       null::integer as "Status",
+       null::integer as status,
        null::text as "AssignmentType",
-       null::integer as "Priority",
-       null::text as "Department",
+       null::integer as priority,
+       null::text as department,
        null::timestamp as "StartDate",
        null::timestamp as "DueDate",
        null::integer as company_id,
        null::integer as task_action_header_id,
        null::text as "ParentTaskCode",
        null::integer as parent_task_id,
-       null::text as "Assignee",
+       null::text as assignee,
        null::integer as "CompletionNumber",
        null::text as "EstimatedTime",
        null::text as "CompletionType",
@@ -551,14 +551,14 @@ select null::text as "TaskCode",
        null::text as "RequiredFileTypes",
        null::timestamp as calculated_actual_time,
        null::text as "ActualTime",
-       null::text as "Action",
-       null::text as "Store",
+       null::text as action,
+       null::text as store,
        null::integer as store_id,
        null::text as quick_response,
        null::text as marked_cannot_be_done_once
 where false;
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs, validate
 create view company_task_view as
 select b.task_action_header_id,
        b.task_id,
@@ -599,7 +599,8 @@ select b.task_action_header_id,
        b.created_by_answer_id,
        b.base_task_template_id,
        b.is_pinned,
-       b.allow_completion_steping
+       b.allow_completion_steping,
+       null::timestamp as calculated_actual_time
 from company_task b;
 
 -- sql:001_SelmelinData/src/CompanyManager.17.cs
@@ -769,8 +770,8 @@ select b.company_id,
        b.start_date,
        b.task_action_id,
        b.recurrence_schedule,
-       null::text as "Store",
-       null::text as "Category",
+       null::text as store,
+       b.category,
        b.title,
        null::integer as "StoreID",
        b.base_schedule_action_id,
@@ -889,7 +890,7 @@ select b.id,
        b.min_view,
        b.article_full_name,
        b.embed_url,
-       b."Reward_type_id",
+       b.reward_type_id,
        b.reward_for_shearing
 from mag_article b;
 
@@ -967,8 +968,8 @@ select b.id,
        b.place,
        b.event_date_time,
        b.event_time,
-       null::integer as hours,
-       null::integer as minute
+       b.hours,
+       b.minute
 from mag_event_request b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/MagEventRepository.cs
@@ -998,13 +999,13 @@ select b.id,
        b.rendering_layout_template_id,
        b.title,
        b.role_id,
-       null::integer as attachmentid,
+       b.attachmentid,
        b.category_description,
        b.event_date_from,
        b.event_date_to,
        b.event_req_id,
-       null::text as "statusDesc",
-       null::text as "activeDesc"
+       null::text as statusdesc,
+       null::text as activedesc
 from mag_event b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleRepository.cs
@@ -1017,7 +1018,7 @@ select null::integer as person_id,
        b.article_full_name,
        b.embed_url,
        b.category_id,
-       b."Reward_type_id",
+       b.reward_type_id,
        b.reward_for_shearing,
        b.reward_title,
        b.category_description,
@@ -1040,11 +1041,11 @@ select null::integer as person_id,
        b.create_user,
        b.last_update,
        b.last_user,
-       b."attachmentId",
-       b."attachmentId2",
+       b.attachmentid,
+       b.attachmentid2,
        b.is_favorite,
-       b."Count",
-       b."Avrage_Count"
+       b.count,
+       b.avrage_count
 from mag_search_keyword b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/ItemCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketplaceCategoryRepository.cs
@@ -1390,7 +1391,7 @@ select b.id,
        b.store_price_value,
        b.item_code,
        b.alt_item_code,
-       b."Salaable",
+       b.salaable,
        b.tab_1_name,
        b.tab_2_name,
        b.tab_1_details,
@@ -1536,8 +1537,8 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       null::boolean as isactive,
-       null::integer as item_id,
+       b.isactive,
+       b.item_id,
        b.default_price
 from mywallet_pricelists_header b;
 
@@ -1706,7 +1707,7 @@ select b.questionnaire_pool_id,
        b.last_user,
        b.last_update,
        b.company_id,
-       null::boolean as "IsValid"
+       null::boolean as isvalid
 from questionnaire_pool b;
 
 -- map:002_SELMELINPOCOs/src/QuestionnaireSectionDTO.cs
@@ -1935,18 +1936,18 @@ where false;
 
 -- map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVExclusion.cs, map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVLocks.cs
 create view scorecards_locks_be_view as
-select null::text as "Scorecard",
-       null::integer as "ScoreCard_ID",
-       null::text as "EmployeeCode",
-       null::text as "Fiscal_Period",
-       null::text as "StoreCode",
-       null::integer as "EmployeeStoreRanking",
-       null::integer as "TotalRanking",
-       null::numeric as "EmployeeHours",
-       null::boolean as "IsDisabled",
-       null::integer as "TotalPoints",
-       null::boolean as "IsNotHere",
-       null::smallint as "LockedPeriod",
+select null::text as scorecard,
+       null::integer as scorecard_id,
+       null::text as employeecode,
+       null::text as fiscal_period,
+       null::text as storecode,
+       null::integer as employeestoreranking,
+       null::integer as totalranking,
+       null::numeric as employeehours,
+       null::boolean as isdisabled,
+       null::integer as totalpoints,
+       null::boolean as isnothere,
+       null::smallint as lockedperiod,
        null::timestamp as lock_date
 where false;
 
@@ -2060,11 +2061,11 @@ select null::text as category_action,
        null::text as date_iteration_type,
        null::text as cron_trigger,
        null::integer as yearly_count,
-       null::text as "Department",
-       null::text as "Category",
+       null::text as department,
+       null::text as category,
        null::integer as "StoreID",
        null::integer as company_id,
-       null::text as "Store",
+       null::text as store,
        null::text as "StoreStatisticsTotalTasks",
        null::numeric as "StoreStatisticsEstimatedWorkhoursTotal",
        null::text as "StoreStatisticsCompletedTasks",
@@ -2083,8 +2084,7 @@ select b.record_id,
        b.is_deleted,
        b.smart_attach_info,
        b.task_action_header_id,
-       null::text as smart_attach_materials,
-       null::integer as "task_Action_header_id"
+       null::text as smart_attach_materials
 from task_action_support_material b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
