@@ -1171,7 +1171,7 @@ create table company_store_operating_hours
     last_user integer
 );
 
--- map:002_SELMELINPOCOs/src/Company/CompanyStoreProfile.cs, sql:001_SelmelinData/src/CompanyManager.16.cs, sql:001_SelmelinData/src/CompanyManager.19.cs, sql:001_SelmelinData/src/CompanyManager.8.cs, sql:001_SelmelinData/src/PersonManager.4.cs, sql:001_SelmelinData/src/PersonManager.5.cs, sql:001_Selm
+-- map:002_SELMELINPOCOs/src/Company/CompanyStoreProfile.cs, sql:001_SelmelinData/src/CompanyManager.16.cs, sql:001_SelmelinData/src/CompanyManager.19.cs, sql:001_SelmelinData/src/CompanyManager.22.cs, sql:001_SelmelinData/src/CompanyManager.8.cs, sql:001_SelmelinData/src/PersonManager.4.cs, sql:001_Se
 create table company_store_profile
 (
     store_id integer primary key,
@@ -1185,6 +1185,13 @@ create table company_store_profile
     opening_day timestamp,
     image_background text,
     company_id integer,
+    person_company_attribute_id integer,
+    person_id integer,
+    attribute_id integer,
+    create_date timestamp,
+    create_user integer,
+    last_update timestamp,
+    last_user integer,
     image_thumbnail_background text
 );
 

@@ -173,7 +173,8 @@ create table company_task
     created_by_answer_id integer,
     base_task_template_id integer,
     quick_response text,
-    platformname text
+    platformname text,
+    calculated_actual_time integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/TicketAttachmentRepository.cs, sql:001_SelmelinData/src/Repositories/TicketAttachmentMinRepository.cs
@@ -470,13 +471,19 @@ create table mywallet_balance
 -- sql:001_SelmelinData/src/QuestionnaireManager.33.cs
 create table offline_answer_groups_score
 (
-    answer_id integer
+    answer_id integer,
+    group_id integer,
+    points integer,
+    applied_rule_modifiers integer
 );
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.33.cs
 create table offline_answer_questions_rules_applied
 (
-    answer_id integer
+    answer_id integer,
+    rule_id integer,
+    applied boolean,
+    applied_modifier integer
 );
 
 -- sql:001_SelmelinData/src/PersonManager.11.cs
@@ -504,6 +511,49 @@ create table person_company_attribute
 (
     attribute_id text,
     person_id integer
+);
+
+-- sql:001_SelmelinData/src/CompanyManager.22.cs
+create table person_company_attribute_records
+(
+    person_id integer,
+    company_id integer,
+    person_company_attribute_id integer,
+    attribute_id integer,
+    create_date timestamp,
+    create_user integer,
+    last_update timestamp,
+    last_user integer
+);
+
+-- sql:001_SelmelinData/src/CompanyManager.22.cs
+create table person_company_store_attribute
+(
+    company_id integer,
+    person_company_attribute_id integer,
+    person_id integer,
+    attribute_id integer,
+    create_date timestamp,
+    create_user integer,
+    last_update timestamp,
+    last_user integer,
+    store_id integer
+);
+
+-- sql:001_SelmelinData/src/CompanyManager.22.cs
+create table person_company_store_attribute_records
+(
+    company_id integer,
+    store_id integer,
+    description text,
+    store_code text,
+    address text,
+    image bytea,
+    latitude real,
+    longitude real,
+    image_thumbnail bytea,
+    email text,
+    opening_day timestamp
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchQuestionnaireAnswerRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionTaskRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, sql:001_Selme

@@ -600,7 +600,7 @@ select b.task_action_header_id,
        b.base_task_template_id,
        b.is_pinned,
        b.allow_completion_steping,
-       null::timestamp as calculated_actual_time
+       b.calculated_actual_time
 from company_task b;
 
 -- sql:001_SelmelinData/src/CompanyManager.17.cs
