@@ -87,5 +87,18 @@ namespace SELMELIN.POCOs
         public List<QuestionnaireQuestion> Questions { get; set; }
         [Ignore]
         public List<QuestionnaireQuestionGroup> QuestionsGroups { get; set; }
+
+        /// <summary>
+        /// Question types whose settings are checked before publishing: the choice types (30, 40,
+        /// 100) need choices, the range types (70, 90) a range.
+        /// </summary>
+        public enum Type
+        {
+            CheckBox = 30,
+            Dropdown = 40,
+            RangeEmoji = 70,
+            Range = 90,
+            Radio = 100
+        }
     }
 }

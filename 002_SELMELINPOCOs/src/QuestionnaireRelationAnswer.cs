@@ -1,5 +1,6 @@
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Mapping;
+using SELMELIN.POCOs.Extenders;
 using System;
 using System.Linq;
 using Binarytree.Data.Enums;

@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
+using SELMELIN.POCOs.Extenders;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Knockout;
 

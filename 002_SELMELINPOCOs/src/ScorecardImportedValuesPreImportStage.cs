@@ -2,7 +2,6 @@ using Binarytree.Data.Mapping;
 using BTInfra.Data;
 using SELMELIN.POCOs.Helpers;
 using System;
-using DataAnnotationsExtensions.ClientAnnotations;
 using System.ComponentModel.DataAnnotations;
 using AutoMapper;
 
@@ -73,7 +72,7 @@ namespace SELMELIN.POCOs
         /// Kept out of both the data mapping and AutoMapper, so State never reaches a column or a
         /// mapped copy.
         /// </summary>
-        [Mapping.IgnoreAttribute]
+        [IgnoreAttribute]
         [IgnoreMapAttribute]
         public BTInfra.Data.State State { get; set; }
         #endregion Complex Members
@@ -134,7 +133,7 @@ namespace SELMELIN.POCOs
         /// Not mapped to any column; only set in memory, for example to tell an insert from an
         /// update.
         /// </summary>
-        [Mapping.IgnoreAttribute]
+        [IgnoreAttribute]
         public bool isNew { get; set; }
         #endregion Complex Members
     }

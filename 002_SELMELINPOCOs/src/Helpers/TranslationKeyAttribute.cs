@@ -16,10 +16,10 @@ namespace SELMELIN.POCOs.Helpers
             this.DescriptionValue = description;
             this.Fallback = string.Empty;
         }
-        public TranslationKeyAttribute(string description, string fallback)
+        public TranslationKeyAttribute(string translationKey, string defaultKeyValue)
         {
-            this.DescriptionValue = description;
-            this.Fallback = fallback;
+            this.DescriptionValue = translationKey;
+            this.Fallback = defaultKeyValue;
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using SELMELIN.POCOs.Company.TTCustoms;
 using SELMELIN.POCOs.Tickets;
 
 namespace SELMELIN.POCOs.Mobile.Tickets
