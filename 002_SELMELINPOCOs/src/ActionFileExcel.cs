@@ -46,21 +46,21 @@ namespace SELMELIN.POCOs
             {
                 switch (status)
                 {
-                    case ((int)Enums.ActionStatus.DRAFT):
+                    case ((int)Enums.TaskActionStatus.Draft):
                         return "DRAFT";
-                    case ((int)Enums.ActionStatus.PENDING_APPROVAL):
+                    case ((int)Enums.TaskActionStatus.PendingApproval):
                         return "PENDING APPROVAL";
-                    case ((int)Enums.ActionStatus.PUBLISHED):
+                    case ((int)Enums.TaskActionStatus.Published):
                         return "PUBLISHED";
-                    case ((int)Enums.ActionStatus.CANCELLED):
+                    case ((int)Enums.TaskActionStatus.Cancelled):
                         return "CANCELLED";
-                    case ((int)Enums.ActionStatus.REJECTED):
+                    case ((int)Enums.TaskActionStatus.Rejected):
                         return "REJECTED";
-                    case ((int)Enums.ActionStatus.COMPLETED):
+                    case ((int)Enums.TaskActionStatus.Completed):
                         return "COMPLETED";
-                    case ((int)Enums.ActionStatus.QUEUED):
+                    case ((int)Enums.TaskActionStatus.Queued):
                         return "QUEUED";
-                    case ((int)Enums.ActionStatus.OVERDUE):
+                    case ((int)Enums.TaskActionStatus.Overdue):
                         return "OVERDUE";
                     default:
                         return "NO STATUS";
@@ -79,15 +79,13 @@ namespace SELMELIN.POCOs
             {
                 switch (priority)
                 {
-                    case ((int)Enums.ActionPriority.NORMAL):
+                    case ((int)Enums.TaskPriority.Normal):
                         return "NORMAL";
-                    case ((int)Enums.ActionPriority.HIGH):
+                    case ((int)Enums.TaskPriority.High):
                         return "HIGH";
-                    case ((int)Enums.ActionPriority.CRITICAL):
+                    case ((int)Enums.TaskPriority.Critical):
                         return "CRITICAL";
-                    case ((int)Enums.ActionPriority.SHOW_STOPER):
-                        // The enum member is spelled SHOW_STOPER, but the report text is spelled
-                        // out in full.
+                    case ((int)Enums.TaskPriority.ShowStopper):
                         return "SHOW STOPPER";
                     default:
                         return "NO PRIORITY";

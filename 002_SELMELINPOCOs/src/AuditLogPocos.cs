@@ -3,7 +3,6 @@ using SELMELIN.POCOs.Knockout;
 using System.Linq.Expressions;
 using Binarytree.Data.Enums;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.Utilities.Helpers.ActionResultHelpers;
 
 namespace SELMELIN.POCOs
 {

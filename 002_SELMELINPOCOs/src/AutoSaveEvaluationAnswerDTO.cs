@@ -1,4 +1,3 @@
-using SELMELIN.Infra.Base;
 using SELMELIN.Utilities;
 using BTInfra.Data;
 

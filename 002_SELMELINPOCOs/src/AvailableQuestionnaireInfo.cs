@@ -1,5 +1,4 @@
 using System;
-using SELMELIN.Infra.Base;
 using SELMELIN.Utilities;
 using BTInfra.Data;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Binarytree.Data.Mapping;
 using Binarytree.Data.Enums;
 using Binarytree.Data;
-using Binarytree.Data.Extensions;
 using Binarytree.Data.Extenders;
 using System.ComponentModel.DataAnnotations;
 

@@ -1666,6 +1666,7 @@ namespace SELMELIN.POCOs
             MyTasks_UserChangeDueDate = 270,
             MyTasks_UserAddedMaterial = 280,
             MyTasks_NewTeamTask = 290,
+            MyTasks_ClientMadeComment = 300,
             MyTasks_EmailDailyPlannerActions = 400,
         }
         #endregion

@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Knockout;
-using Binarytree.Data.Fluent;
 using Binarytree.Data.Mapping;
 
 namespace SELMELIN.POCOs

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SELMELIN.Infra.Base;
 using SELMELIN.Utilities;
 using BTInfra.Data;
 

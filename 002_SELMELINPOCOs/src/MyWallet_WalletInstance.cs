@@ -2,7 +2,6 @@ using BTInfra.Data;
 using Binarytree.Data.Mapping;
 using Binarytree.Data;
 using Binarytree.Data.Enums;
-using Binarytree.Data.Query;
 using System.ComponentModel.DataAnnotations;
 using SELMELIN.POCOs.Knockout;
 

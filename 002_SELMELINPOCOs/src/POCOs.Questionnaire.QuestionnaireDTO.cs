@@ -7,9 +7,7 @@ using Binarytree.Data;
 using System.ComponentModel.DataAnnotations;
 using SELMELIN.Utilities.Reporting;
 using Binarytree.Data.Enums;
-using SELMELIN.Utilities.Extensions;
 using AutoMapper;
-using SELMELIN.Utilities.Email.Helpers;
 
 namespace SELMELIN.POCOs
 { 

@@ -12,9 +12,7 @@ using System.ComponentModel.DataAnnotations;
 using SELMELIN.Utilities.Reporting;
 using System.Data;
 using Binarytree.Data.Enums;
-using SELMELIN.Utilities.Extensions;
 using AutoMapper;
-using SELMELIN.Utilities.Email.Helpers;
 
 namespace SELMELIN.POCOs
 { 

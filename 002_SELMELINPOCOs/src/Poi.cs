@@ -1,5 +1,4 @@
 using Binarytree.Data.Mapping;
-using Extensions;
 using BTInfra.Data;
 using System;
 using SELMELIN.POCOs.Helpers;

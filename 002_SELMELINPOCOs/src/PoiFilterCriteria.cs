@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SELMELIN.Infra.Base;
 using SELMELIN.Utilities;
 using BTInfra.Data;
 

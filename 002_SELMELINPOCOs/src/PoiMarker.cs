@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using SELMELIN.Infra.Base;
 using SELMELIN.Utilities;
 using BTInfra.Data;
 

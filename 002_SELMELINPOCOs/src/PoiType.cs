@@ -1,4 +1,3 @@
-using Binarytree.Data.DataAccess;
 using Binarytree.Data.Mapping;
 using Newtonsoft.Json;
 using SELMELIN.POCOs.Helpers;

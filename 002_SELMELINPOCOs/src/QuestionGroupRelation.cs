@@ -2,11 +2,9 @@ using Binarytree.Data.Mapping;
 using System.Linq.Expressions;
 using Binarytree.Data.Enums;
 using SELMELIN.POCOs.Helpers;
-using Binarytree.Extenders.KnockoutExtender;
 using SELMELIN.POCOs.Knockout;
 using Binarytree.Data.Extenders;
 
-using extendedController = SELMELIN.Utilities.Helpers.ActionResultHelpers.extendedController;
 
 namespace SELMELIN.POCOs
 {

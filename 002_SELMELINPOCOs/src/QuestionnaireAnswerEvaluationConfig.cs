@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.Infra.Base;
 using SELMELIN.Utilities;
 using BTInfra.Data;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using extendedController = SELMELIN.Utilities.Helpers.ActionResultHelpers.extendedController;
 using Binarytree.Data.Extenders;
 using System.Globalization;
 

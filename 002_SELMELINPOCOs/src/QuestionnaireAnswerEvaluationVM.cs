@@ -1,6 +1,5 @@
 using Binarytree.Data.Enums;
 using SELMELIN.POCOs.Helpers;
-using extendedController = SELMELIN.Utilities.Helpers.ActionResultHelpers.extendedController;
 using SELMELIN.POCOs.Knockout;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Mapping;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using extendedController = SELMELIN.Utilities.Helpers.ActionResultHelpers.extendedController;
 using Binarytree.Data.Extenders;
 
 namespace SELMELIN.POCOs

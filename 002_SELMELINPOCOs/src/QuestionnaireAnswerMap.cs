@@ -1,5 +1,4 @@
 using Binarytree.Data;
-using Binarytree.Data.Attributes;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Mapping;
 using SELMELIN.POCOs.Helpers;

@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.Utilities.Helpers.ActionResultHelpers;
 
 namespace SELMELIN.POCOs
 {

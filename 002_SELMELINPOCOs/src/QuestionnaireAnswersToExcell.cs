@@ -1,4 +1,3 @@
-using SELMELIN.Utilities.Miscellaneous;
 using SELMELIN.Utilities.Reporting;
 using Binarytree.Data.Mapping;
 using System;

@@ -1,10 +1,8 @@
 namespace SELMELIN.POCOs
 {
     using System; 
-    using Binarytree.Data.Commands;
     using Binarytree.Data.Enums;
     using Binarytree.Data.Mapping;
-    using SELMELIN.IDAL;
     using SELMELIN.POCOs.Helpers;
     using SELMELIN.POCOs.Knockout;
     using SELMELIN.Utilities;

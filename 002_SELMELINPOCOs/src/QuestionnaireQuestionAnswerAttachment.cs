@@ -4,11 +4,9 @@ using System.Web;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Binarytree.Data.Mapping;
-using BT;
 using System.Data;
 using SELMELIN.POCOs.Knockout;
 using System.Web.Configuration;
-using SELMELIN.Utilities.Globalization;
 
 namespace SELMELIN.POCOs
 {

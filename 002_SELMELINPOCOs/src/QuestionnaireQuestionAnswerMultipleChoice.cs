@@ -1,6 +1,5 @@
 using System.Linq;
 using Binarytree.Data.Mapping;
-using BT;
 using System.Data;
 using SELMELIN.POCOs.Knockout;
 using System.ComponentModel.DataAnnotations;

@@ -3,7 +3,6 @@ using Binarytree.Data.Mapping;
 using System;
 using System.Collections.Generic;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.Utilities.Helpers.ActionResultHelpers;
 
 namespace SELMELIN.POCOs
 {

@@ -1,5 +1,4 @@
 using SELMELIN.Utilities.Reporting;
-using SELMELIN.Utilities.Reporting.Excel;
 using System;
 
 namespace SELMELIN.POCOs

@@ -1,7 +1,6 @@
 using Binarytree.Data.Mapping;
 using Binarytree.Data;
 using Binarytree.Data.Enums;
-using Binarytree.Data.Query;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Knockout;
 

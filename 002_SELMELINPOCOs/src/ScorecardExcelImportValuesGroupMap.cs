@@ -1,7 +1,5 @@
 using Binarytree.Data.Mapping;
-using Binarytree.Data.Helpers;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Mapping.Configuration;
 using Binarytree.Data.Enums;
 using System.Web.UI;
 using SELMELIN.POCOs.Helpers;

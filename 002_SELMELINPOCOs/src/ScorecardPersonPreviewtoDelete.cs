@@ -1,6 +1,4 @@
-using Binarytree.Data.BusinessRules;
 using Binarytree.Data.Mapping;
-using Binarytree.Data.Rules;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Knockout;
 using System;

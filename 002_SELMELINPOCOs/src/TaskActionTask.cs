@@ -140,15 +140,15 @@ namespace SELMELIN.POCOs
                 {
                     switch (feedbacks[file].file_type)
                     {
-                        case (int)Enums.FileType.PHOTO:
+                        case (int)Enums.FileType.PNG:
                             fileExtensions += "png";
                             break;
 
-                        case (int)Enums.FileType.PHOTO2:                            
+                        case (int)Enums.FileType.JPEG:                            
                             fileExtensions += "jpeg|jpg";
                             break;
 
-                        case (int)Enums.FileType.EXCEL:
+                        case (int)Enums.FileType.XLSX:
                             fileExtensions += "xlsx|xls";
                             break;
 
@@ -156,11 +156,11 @@ namespace SELMELIN.POCOs
                             fileExtensions += "pdf";
                             break;
 
-                        case (int)Enums.FileType.WORD:
+                        case (int)Enums.FileType.DOCX:
                             fileExtensions += "doc|docx";
                             break;
 
-                        case (int)Enums.FileType.PPT:
+                        case (int)Enums.FileType.PPTX:
                             fileExtensions += "ppt|pptx";
                             break;
 
@@ -315,12 +315,12 @@ namespace SELMELIN.POCOs
                 }
                 // When ALL is selected, every concrete file type except ALL itself is expanded
                 // into its own required-feedback row. allowed_file_types must not be null here.
-                bool isAll = allowed_file_types.Select(x => x.file_type_id).ToList().Contains((int)Enums.FileType.ALL);
+                bool isAll = allowed_file_types.Select(x => x.file_type_id).ToList().Contains((int)Enums.FileType.ALL_TYPES);
                 if (isAll)
                 {
                     foreach (var allowedFileType in Enum.GetValues(typeof(Enums.FileType)))
                     {
-                        if((int)allowedFileType != (int)Enums.FileType.ALL)
+                        if((int)allowedFileType != (int)Enums.FileType.ALL_TYPES)
                         {
                             feedBackRequired.Add(new TaskRequiredFeedback()
                             {
@@ -349,7 +349,7 @@ namespace SELMELIN.POCOs
                 retTsk =  new POCOs.Tasks.Task()
                 {
                     task_id = uniqueTaskID--,
-                    status = (int)Enums.TaskStatus.NOT_READ,
+                    status = (int)Enums.TaskStatus.Assigned,
                     priority = this.priority,
                     release_date = DateTime.Now,
                     task_action_header_id = taskAction.task_action_id,
@@ -369,7 +369,7 @@ namespace SELMELIN.POCOs
                     parent_task_id = 0,
                     estimated_time = estTime,
                     completion_type = this.completion_type,
-                    questionnaire_id = (this.completion_type == (int)Enums.TaskCompletionType.FILE || this.completion_type == (int)Enums.TaskCompletionType.FILE_UPDATE) ? this.completion_object_id : 0,
+                    questionnaire_id = (this.completion_type == (int)Enums.CompletionType.FileUpload) ? this.completion_object_id : 0,
                     allow_main_reassignment = this.allow_reassignment,
                     allow_subtask_creation = this.allow_subtask_creation,
                     allow_completion_steping = this.allow_completion_steping,
@@ -400,12 +400,12 @@ namespace SELMELIN.POCOs
                 // lists.
                 List<TaskRequiredFeedback> SbfeedBackRequired = new List<TaskRequiredFeedback>();
 
-                bool isAll = subtask.allowed_file_types.Select(x => x.file_type_id).ToList().Contains((int)Enums.FileType.ALL);
+                bool isAll = subtask.allowed_file_types.Select(x => x.file_type_id).ToList().Contains((int)Enums.FileType.ALL_TYPES);
                 if (isAll)
                 {
                     foreach (var allowedFileType in Enum.GetValues(typeof(Enums.FileType)))
                     {
-                        if ((int)allowedFileType != (int)Enums.FileType.ALL)
+                        if ((int)allowedFileType != (int)Enums.FileType.ALL_TYPES)
                         {
                             SbfeedBackRequired.Add(new TaskRequiredFeedback()
                             {
@@ -432,7 +432,7 @@ namespace SELMELIN.POCOs
                 retTsk = new POCOs.Tasks.Task()
                 {
                     task_id = uniqueTaskID--,
-                    status = (int)Enums.TaskStatus.NOT_READ,
+                    status = (int)Enums.TaskStatus.Assigned,
                     priority = subtask.priority,
                     is_new = true,
                     release_date = DateTime.Now,

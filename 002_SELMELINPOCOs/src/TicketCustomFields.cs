@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using BTInfra.Data;
 using SELMELIN.POCOs.Helpers;
 using Binarytree.Data;
-using Binarytree.Data.Helpers;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Mapping;
 using SELMELIN.Utilities.Reporting;

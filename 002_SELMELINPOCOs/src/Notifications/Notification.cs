@@ -114,7 +114,7 @@ namespace SELMELIN.POCOs.Notifications
                         this.title = "[Time] Left for Task [TaskCode].";
                         break;
                     case Enums.NotificationType.MyTasks_TaskActionRePublished:
-                        // MyTasks_ClientMadeComment and MyTasks_Task_Duedate_Change have no
+                        // MyTasks_ClientMadeComment and MyTasks_UserChangeDueDate have no
                         // default here, so their title stays null unless passed in.
                         this.title = "Action [ActionCode] was Re-published according to its scheduler.";
                         break;
@@ -249,7 +249,7 @@ namespace SELMELIN.POCOs.Notifications
                     return "Get on with Task: " + content;
                 case (int)Enums.NotificationType.MyTasks_Reassign_Task:
                     return "Task: " + content;
-                case (int)Enums.NotificationType.MyTasks_Task_Duedate_Change:
+                case (int)Enums.NotificationType.MyTasks_UserChangeDueDate:
                     return "Task: " + content;
                 default:
                     return string.Empty;

@@ -1,7 +1,5 @@
 namespace SELMELIN.POCOs.Profile
 {
-    using Utilities.Extensions;
-    using Data_Contracts.Sql;
     using Binarytree.Data.Mapping;
 
     /// <summary>

@@ -2,8 +2,6 @@ namespace SELMELIN.POCOs.Profile
 {
     using System;
     using System.Linq;
-    using Utilities.Extensions;
-    using Data_Contracts.Sql;
     using Binarytree.Data.Mapping;
 
     /// <summary>

@@ -3,8 +3,6 @@ namespace SELMELIN.POCOs.Profile
     using System;
     using System.Linq;
     using Binarytree.Data.Mapping;
-    using Utilities.Extensions;
-    using Data_Contracts.Sql;
     
     /// <summary>
     /// One password-change record per person, stored with its date and time of creation.

@@ -1,8 +1,6 @@
 namespace SELMELIN.POCOs.Profile
 {
     using System;
-    using Utilities.Extensions;
-    using Data_Contracts.Sql;
     using Binarytree.Data.Mapping;
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using Binarytree.Data.Mapping;
 using Binarytree.Data.Enums;
-using Utilities.Extensions;
 
 namespace SELMELIN.POCOs.Profile
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using SELMELIN.Utilities.Helpers;
 using BTInfra.Data;
 using AutoMapper;
 

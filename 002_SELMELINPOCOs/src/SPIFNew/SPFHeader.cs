@@ -6,7 +6,6 @@ using System.Web;
 using AutoMapper;
 using Binarytree.Data.Mapping;
 using BTInfra.Data;
-using BTInfra.Data.EntityFramework;
 using SELMELIN.POCOs.Helpers;
 
 namespace SELMELIN.POCOs.SpifNew

@@ -1,6 +1,5 @@
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Mapping;
-using BTInfra.Data.EntityFramework;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Binarytree.Data.Mapping;
 using BTInfra.Data;
-using BTInfra.Data.EntityFramework;
 using SELMELIN.POCOs.Helpers;
 using System;
 using System.ComponentModel.DataAnnotations;

@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using AutoMapper;
 using Binarytree.Data.Mapping;
 using BTInfra.Data;
-using BTInfra.Data.EntityFramework;
 using SELMELIN.POCOs.Helpers;
 
 namespace SELMELIN.POCOs.SpifNew

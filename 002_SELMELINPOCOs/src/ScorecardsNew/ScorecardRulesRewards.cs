@@ -4,7 +4,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 
 using System.ComponentModel.DataAnnotations.Schema;
-using BTInfra.Data.EntityFramework;
 using AutoMapper;
 using Binarytree.Data.Mapping;
 

@@ -3,7 +3,6 @@ using SELMELIN.POCOs.Helpers;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using BTInfra.Data.EntityFramework;
 using AutoMapper;
 using Binarytree.Data.Mapping;
 

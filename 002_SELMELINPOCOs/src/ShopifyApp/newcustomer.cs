@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 
 using SELMELIN.POCOs.Helpers;
 using System.ComponentModel.DataAnnotations.Schema;
-using BTInfra.Data.EntityFramework;
 using BTInfra.Data;
 using Binarytree.Data.Mapping;
 using Binarytree.Data.Enums;

@@ -1,7 +1,5 @@
 #region Imports
 using System.Data.SqlClient;
-using Binarytree.Data.Query;
-using SELMELIN.Utilities.Parsers;
 #endregion
 
 namespace SELMELIN.POCOs.Targets

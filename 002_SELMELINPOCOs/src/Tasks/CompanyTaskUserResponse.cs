@@ -1,6 +1,4 @@
-using Binarytree.Data.Constants;
 using Binarytree.Data.Mapping;
-using Binarytree.Data.Utilities;
 using System.Linq.Expressions;
 
 namespace SELMELIN.POCOs.Tasks

@@ -1,7 +1,5 @@
-using Binarytree.Data.Constants;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Mapping;
-using Binarytree.Data.Utilities;
 using BTInfra.Data;
 using System;
 using System.Linq.Expressions;

@@ -1,4 +1,3 @@
-using Binarytree.Data.Context;
 using Binarytree.Data.Mapping;
 
 namespace SELMELIN.POCOs.Warehouse
