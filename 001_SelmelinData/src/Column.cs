@@ -1,5 +1,4 @@
 using System;
-using Binarytree.Data.Utilities;
 using System.ComponentModel.DataAnnotations;
 
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Property)]

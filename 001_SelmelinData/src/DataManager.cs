@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using Binarytree.Data.Extenders;
+using SelmeLin.Utilities.Services;
 
 namespace SELMELIN.Data
 {
@@ -867,6 +868,45 @@ namespace SELMELIN.Data
             }
             catch (Exception ex) { ErrorLogger.ErrorLog(ex); }
             return 0;
+        }
+        /// <summary>
+        /// The plain SQL calls of this layer, each on its own connection to the PgSqlServices
+        /// database; rows map to T by column name.
+        /// </summary>
+        internal static class SQLExecute
+        {
+            private static IDbConnection Connection()
+            {
+                return Data_Helpers.ConnectionHelpers.GetConnectionInfo().Connection;
+            }
+            public static List<T> QueryList<T>(string sql)
+            {
+                using (IDbConnection conn = Connection())
+                {
+                    return Dapper.SqlMapper.Query<T>(conn, sql).ToList();
+                }
+            }
+            public static List<dynamic> QueryList(string sql)
+            {
+                using (IDbConnection conn = Connection())
+                {
+                    return Dapper.SqlMapper.Query(conn, sql).ToList();
+                }
+            }
+            public static int QueryInt(string sql)
+            {
+                using (IDbConnection conn = Connection())
+                {
+                    return Convert.ToInt32(Dapper.SqlMapper.ExecuteScalar(conn, sql));
+                }
+            }
+            public static int NonQuery(string sql)
+            {
+                using (IDbConnection conn = Connection())
+                {
+                    return Dapper.SqlMapper.Execute(conn, sql);
+                }
+            }
         }
     }
 }

@@ -84,7 +84,7 @@ namespace SELMELIN.Data
             {
                 PersonID = SessionInfo.person_id;
             }
-            if (SQLExecute.QueryInt("select count(*) from person_change_password where person_id=" + PersonID + " and changed = false") > 0)
+            if (DataManager.SQLExecute.QueryInt("select count(*) from person_change_password where person_id=" + PersonID + " and changed = false") > 0)
             {
                 return true;
             }
