@@ -34,5 +34,13 @@ public class EmailSettings
 
     public string AttachmentType { get; set; }
 
+    //Templated mail service: sender, service token and address, template and the approval page
+    public string senderEmail { get; set; }
+    public string senderDisplayName { get; set; }
+    public string serviceToken { get; set; }
+    public string baseUrl { get; set; }
+    public string templateAlias { get; set; }
+    public string approvalUrl { get; set; }
+
 
 }

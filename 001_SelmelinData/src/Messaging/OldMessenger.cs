@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net.Mail;
 using System.Web;
 using Microsoft.AspNet.Identity;
+using SELMELIN.Data.Data_POCOS.MyTasks;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.POCOs.Profile;
