@@ -33,12 +33,9 @@ namespace C1.C1Excel
         /// </summary>
         public XLStyle(C1XLBook book)
         {
-            Book = book;
             Font = book.DefaultFont;
             Format = "";
         }
-
-        public C1XLBook Book { get; private set; }
 
         public Font Font { get; set; }
 
