@@ -97,7 +97,7 @@ namespace Binarytree.Data
         public T ExecuteScalar<T>(string sql)
         {
             using (IDbCommand command = Command(sql, null))
-                return (T)Values.ToType(command.ExecuteScalar(), typeof(T));
+                return (T)(Values.ToType(command.ExecuteScalar(), typeof(T)) ?? default(T));
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Binarytree.Data
                 if (PropertyMap.IsColumnType(typeof(T)) || typeof(T).IsEnum)
                 {
                     while (reader.Read())
-                        rows.Add((T)Values.ToType(reader.GetValue(0), typeof(T)));
+                        rows.Add((T)(Values.ToType(reader.GetValue(0), typeof(T)) ?? default(T)));
                     return rows;
                 }
                 IEntityMap map = MapCache.Get(typeof(T));

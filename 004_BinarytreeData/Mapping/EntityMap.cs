@@ -166,4 +166,15 @@ namespace Binarytree.Data.Mapping
     public class IgnoreAttribute : Attribute
     {
     }
+
+    /// <summary>
+    /// Names the table of an object type; a map that sets no EntityName, or a type without a
+    /// map, uses it.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TableAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public string Schema { get; set; }
+    }
 }

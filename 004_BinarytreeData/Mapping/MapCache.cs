@@ -8,7 +8,8 @@ namespace Binarytree.Data.Mapping
 {
     /// <summary>
     /// Finds the EntityMap of an object type among the loaded assemblies (the type's own first);
-    /// a type without one gets an AutoMap onto the table named as the type.
+    /// a type without one gets an AutoMap. A map without EntityName takes the table from
+    /// [Table], else from the type's name.
     /// </summary>
     internal static class MapCache
     {
@@ -32,13 +33,23 @@ namespace Binarytree.Data.Mapping
                     }
                     Type found = types.FirstOrDefault(x => !x.IsAbstract && !x.ContainsGenericParameters && mapBase.IsAssignableFrom(x) && x.GetConstructor(Type.EmptyTypes) != null);
                     if (found != null)
-                        return (IEntityMap)Activator.CreateInstance(found);
+                        return Named((IEntityMap)Activator.CreateInstance(found), t);
                 }
                 IEntityMap map = (IEntityMap)Activator.CreateInstance(mapBase);
-                mapBase.GetProperty("EntityName").SetValue(map, t.Name);
                 mapBase.GetMethod("AutoMap").Invoke(map, null);
-                return map;
+                return Named(map, t);
             });
+        }
+
+        private static IEntityMap Named(IEntityMap map, Type type)
+        {
+            if (string.IsNullOrEmpty(map.EntityName))
+            {
+                var table = (TableAttribute)Attribute.GetCustomAttribute(type, typeof(TableAttribute));
+                string name = table == null ? type.Name : (string.IsNullOrEmpty(table.Schema) ? "" : table.Schema + ".") + table.Name;
+                map.GetType().GetProperty("EntityName").SetValue(map, name);
+            }
+            return map;
         }
     }
 
