@@ -215,7 +215,7 @@ begin
     return query execute
        'select * from (select o.offer_id as id, o.quote_id, o.offer_id, q.quote_descr, c.name as requestor_company_name,
                q.company_id as requestor_company_id, (o.price * o.qty)::numeric as offer_accepted_amount,
-               f.percentage::numeric as fee_percentage, round(o.price * o.qty * f.percentage / 100, 2)::numeric as charge_amount,
+               f.percentage::numeric as fee_percentage, round((o.price * o.qty * f.percentage / 100)::numeric, 2) as charge_amount,
                o.last_date as resp_date, 1 as folder
           from quote_offer o join quote_request q on q.quote_id = o.quote_id
           left join company c on c.company_id = q.company_id
@@ -695,4 +695,520 @@ select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.tot
 from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
 where q.cat_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}'))
 order by q.display_order nulls last, q.cat_question_id limit 1
+$$;
+
+-- ------------------------------------------------------------------ magazine members, segments, products
+create function mag_search_member(p_company_id integer, p_filter text, p_having_order text, p_limit text)
+returns table(id integer, person_id integer, username text, first_name text, last_name text, email text, mobile text,
+              create_date timestamp, activated integer, default_pharmacy_id integer, comments_count integer)
+language plpgsql stable as
+$$
+begin
+    return query execute
+       'select p.person_id as id, p.person_id, p.username, p.first_name, p.last_name, p.email, p.mobile, p.create_date,
+               p.activated, p.default_pharmacy_id, count(distinct ac.id)::integer as comments_count
+          from person p
+          join company_people cp on cp.person_id = p.person_id and cp.company_id = $1
+          left join mag_member_custom_field mcf on mcf.person_id = p.person_id and coalesce(mcf.is_deleted, false) = false
+          left join mag_member_group_member mgm on mgm.person_id = p.person_id and coalesce(mgm.is_deleted, false) = false
+          left join mag_my_product_member_segment_member mpms on mpms.member_id = p.person_id
+          left join mag_article_comment ac on ac.create_user = p.person_id and coalesce(ac.is_deleted, false) = false
+         where true ' || coalesce(p_filter, '') ||
+       ' group by p.person_id ' || coalesce(p_having_order, '') || ' ' || coalesce(p_limit, '')
+    using p_company_id;
+end
+$$;
+
+create function mag_search_member_group(p_company_id integer, p_filter_order text, p_limit text)
+returns table(id integer, title text, members integer, active boolean, create_date timestamp, create_user integer,
+              last_update timestamp, last_user integer, company_id integer)
+language plpgsql stable as
+$$
+begin
+    return query execute
+       'select distinct mg.id, mg.title, mg.members, mg.active, mg.create_date, mg.create_user, mg.last_update, mg.last_user, mg.company_id
+          from (select g.*, (select count(*) from mag_member_group_member m
+                              where m.member_group_id = g.id and coalesce(m.is_deleted, false) = false)::integer as members
+                  from mag_member_group g where g.company_id = $1 and coalesce(g.is_deleted, false) = false) mg
+          left join mag_member_group_member mgm on mgm.member_group_id = mg.id and coalesce(mgm.is_deleted, false) = false
+         where true ' || coalesce(p_filter_order, '') || ' ' || coalesce(p_limit, '')
+    using p_company_id;
+end
+$$;
+
+create function mag_search_member_segment(p_company_id integer, p_filter_order text, p_limit text)
+returns table(id integer, title text, member_count integer, create_date timestamp, start_run_date timestamp,
+              end_run_date timestamp, status integer)
+language plpgsql stable as
+$$
+begin
+    return query execute
+       'select ms.id, ms.title, ms.member_count, ms.create_date, ms.auto_active_date, ms.auto_archive_date, ms.status
+          from (select s.*, s.name as title,
+                       (select count(*) from mag_my_product_member_segment_member m where m.member_segment_id = s.id)::integer as member_count
+                  from mag_my_product_member_segment s where s.company_id = $1 and coalesce(s.is_deleted, false) = false) ms
+         where true ' || coalesce(p_filter_order, '') || ' ' || coalesce(p_limit, '')
+    using p_company_id;
+end
+$$;
+
+create function mag_search_product_favorite(p_company_id integer, p_filter text, p_limit text)
+returns setof mag_product language plpgsql stable as
+$$
+begin
+    return query execute
+       'select p.* from mag_product p
+          join mag_product_person_favorite mpfp on mpfp.mag_product_id = p.id and coalesce(mpfp.is_deleted, false) = false
+         where p.company_id = $1 and coalesce(p.is_deleted, false) = false ' || coalesce(p_filter, '') || ' order by p.id ' || coalesce(p_limit, '')
+    using p_company_id;
+end
+$$;
+
+create function mywallet_search_product(p_company_id integer, p_filter_order text, p_limit text)
+returns setof mywallet_product language plpgsql stable as
+$$
+begin
+    return query execute
+       'select * from (select distinct p.* from mywallet_product p
+          left join mywallet_product_multiple_category mpc on mpc.product_id = p.id and coalesce(mpc.is_deleted, false) = false
+         where p.company_id = $1 and coalesce(p.is_deleted, false) = false ' ||
+       coalesce(substring(p_filter_order from '^(.*?)\s*order\s+by'), p_filter_order, '') || ') p ' ||
+       coalesce(substring(p_filter_order from '(?i)(order\s+by.*)$'), '') || ' ' || coalesce(p_limit, '')
+    using p_company_id;
+end
+$$;
+
+-- ------------------------------------------------------------------ scorecards (scn_ model)
+-- Targets of the scorecards that a person follows, with the name of each target entity.
+create function scn_scorecard_list(p_company_id integer, p_watcher_type integer, p_entity_type text, p_entity_ids integer[],
+                                   p_target_type integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as
+$$
+select distinct tg.entity_type || '_' || tg.entity_id,
+       case tg.entity_type
+            when 'u' then (select trim(coalesce(p.employee_code || ' - ', '') || coalesce(p.last_name, '') || ' ' || coalesce(p.first_name, '')) from person p where p.person_id = tg.entity_id)
+            when 's' then (select st.description from company_stores st where st.store_id = tg.entity_id)
+            when 'a' then (select a.description from company_store_area a where a.store_area_id = tg.entity_id)
+            when 'r' then (select r.description from company_role r where r.role_id = tg.entity_id)
+            else null end,
+       s.id, s.title, s.target_type_id, tg.target_watcher_type, s.scorecard_template_id
+from scn_scorecard_targets w
+join scn_scorecard s on s.id = w.scorecard_id and coalesce(s.is_deleted, false) = false
+join scn_scorecard_targets tg on tg.scorecard_id = s.id and tg.target_watcher_type = 0 and coalesce(tg.is_deleted, false) = false
+where w.company_id = p_company_id and coalesce(w.is_deleted, false) = false
+  and w.target_watcher_type = p_watcher_type and w.entity_type = p_entity_type and w.entity_id = any (p_entity_ids)
+  and (p_target_type is null or s.target_type_id = p_target_type)
+$$;
+
+create function person_store_ids(p_company_id integer, p_person_id integer) returns integer[] language sql stable as
+$$ select coalesce(array_agg(distinct u.store_id), '{}') from company_store_users u where u.user_id = p_person_id and u.company_id = p_company_id $$;
+
+create function person_role_ids(p_company_id integer, p_person_id integer) returns integer[] language sql stable as
+$$ select coalesce(array_agg(distinct r.role_id), '{}') from person_company_role r where r.person_id = p_person_id and r.company_id = p_company_id $$;
+
+create function person_area_ids(p_company_id integer, p_person_id integer) returns integer[] language sql stable as
+$$ select coalesce(array_agg(distinct a.store_area_id), '{}') from company_store_area_stores a where a.store_id = any (person_store_ids(p_company_id, p_person_id)) $$;
+
+create function scn_scorecard_list_for_personal_watchers(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as $$ select * from scn_scorecard_list(p_company_id, 1, 'u', array[p_person_id], null) $$;
+
+create function scn_scorecard_list_for_store_watchers(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as $$ select * from scn_scorecard_list(p_company_id, 1, 's', person_store_ids(p_company_id, p_person_id), null) $$;
+
+create function scn_scorecard_list_for_area_watchers(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as $$ select * from scn_scorecard_list(p_company_id, 1, 'a', person_area_ids(p_company_id, p_person_id), null) $$;
+
+create function scn_scorecard_list_for_role_roles(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as $$ select * from scn_scorecard_list(p_company_id, 1, 'r', person_role_ids(p_company_id, p_person_id), 0) $$;
+
+create function scn_scorecard_list_for_store_roles(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as $$ select * from scn_scorecard_list(p_company_id, 1, 'r', person_role_ids(p_company_id, p_person_id), 1) $$;
+
+create function scn_scorecard_list_for_area_roles(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as $$ select * from scn_scorecard_list(p_company_id, 1, 'r', person_role_ids(p_company_id, p_person_id), 2) $$;
+
+create function scn_scorecard_list_for_departments(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as
+$$ select * from scn_scorecard_list(p_company_id, 1, 'd',
+       (select coalesce(array_agg(g.group_id), '{}') from company_groups_people g where g.person_id = p_person_id and g.company = p_company_id), null) $$;
+
+-- Scorecards of the people who work in the stores of the person (their manager).
+create function scn_scorecard_list_for_managers(p_company_id integer, p_person_id integer)
+returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
+              target_watcher_type integer, scorecard_template_id integer)
+language sql stable as
+$$
+select l.* from scn_scorecard_targets t
+cross join lateral scn_scorecard_list(p_company_id, 0, 'u', array[t.entity_id], 0) l
+where t.company_id = p_company_id and t.entity_type = 'u' and t.target_watcher_type = 0 and coalesce(t.is_deleted, false) = false
+  and t.entity_id <> p_person_id
+  and t.entity_id in (select u.user_id from company_store_users u where u.store_id = any (person_store_ids(p_company_id, p_person_id)))
+  and l.entity_id = 'u_' || t.entity_id
+$$;
+
+create function scn_set_scorecard_staging_status(p_scorecard_id integer) returns integer language sql as
+$$ update scn_scorecard set status = 100, is_stage = true, last_update = utcnow() where id = p_scorecard_id returning id $$;
+
+create function scn_set_scorecard_draft_status(p_scorecard_id integer) returns integer language sql as
+$$ update scn_scorecard set status = 0, is_stage = false, last_update = utcnow() where id = p_scorecard_id returning id $$;
+
+-- Points of one KPI of a scorecard for a period: value against target, through the KPI's scale items.
+create function scn_scorecard_calculate_data(p_scorecard_id integer, p_period_id integer, p_kpi_id integer, p_company_id integer,
+                                             p_person_id integer) returns boolean language plpgsql as
+$$
+begin
+    update scn_scorecard_data d
+       set coverage = case when coalesce(d.target, k.target, 0) = 0 then null else round(100 * d.value / coalesce(d.target, k.target), 2) end,
+           points = coalesce((select si.points from scn_scorecard_kpi_scale_item si
+                               where si.scorecard_kpi_id = k.id and coalesce(si.is_deleted, false) = false
+                                 and case when coalesce(d.target, k.target, 0) = 0 then d.value else 100 * d.value / coalesce(d.target, k.target) end
+                                     between si.from_value and si.to_value
+                               order by si.from_value desc limit 1), 0),
+           last_update = utcnow(), last_user = p_person_id
+      from scn_scorecard_kpi k
+     where k.id = d.kpi_id and d.scorecard_id = p_scorecard_id and d.period_id = p_period_id
+       and (coalesce(p_kpi_id, 0) = 0 or d.kpi_id = p_kpi_id) and d.company_id = p_company_id and coalesce(d.is_deleted, false) = false;
+    return true;
+end
+$$;
+
+create function scn_scorecard_calculate_total_points(p_scorecard_id integer, p_period_id integer, p_company_id integer,
+                                                     p_person_id integer) returns boolean language plpgsql as
+$$
+begin
+    delete from scn_scorecard_total_points where scorecard_id = p_scorecard_id and period_id = p_period_id and company_id = p_company_id;
+    insert into scn_scorecard_total_points(scorecard_id, period_id, entity_id, total_points, incremental_factor_value,
+                                           total_points_with_incremental_factor, incremental_factor_enabled, create_user,
+                                           last_user, create_date, last_update, company_id, is_deleted)
+    select d.scorecard_id, d.period_id, d.entity_id, sum(d.points), s.incremental_factor_value,
+           sum(d.points) * coalesce(nullif(s.incremental_factor_value, 0), 1), coalesce(s.incremental_factor_value, 0) <> 0,
+           p_person_id, p_person_id, utcnow(), utcnow(), p_company_id, false
+      from scn_scorecard_data d join scn_scorecard s on s.id = d.scorecard_id
+     where d.scorecard_id = p_scorecard_id and d.period_id = p_period_id and d.company_id = p_company_id and coalesce(d.is_deleted, false) = false
+     group by d.scorecard_id, d.period_id, d.entity_id, s.incremental_factor_value;
+    return true;
+end
+$$;
+
+create function scn_scorecard_calculate_ranking(p_scorecard_id integer, p_period_id integer, p_company_id integer,
+                                                p_person_id integer) returns boolean language plpgsql as
+$$
+begin
+    delete from scn_scorecard_data_ranking where scorecard_id = p_scorecard_id and period_id = p_period_id and company_id = p_company_id;
+    insert into scn_scorecard_data_ranking(scorecard_id, period_id, entity_id, ranking_value, ranking_parameter_id, total_ranking_no,
+                                           create_user, last_user, create_date, last_update, company_id, is_deleted)
+    select scorecard_id, period_id, entity_id, total_points_with_incremental_factor, 0,
+           (rank() over (order by total_points_with_incremental_factor desc nulls last))::integer,
+           p_person_id, p_person_id, utcnow(), utcnow(), p_company_id, false
+      from scn_scorecard_total_points
+     where scorecard_id = p_scorecard_id and period_id = p_period_id and company_id = p_company_id and coalesce(is_deleted, false) = false;
+    return true;
+end
+$$;
+
+-- Imported values of a batch become scorecard data (one row per scorecard, KPI, period and entity).
+create function scn_set_imported_records_for_calculation(p_batch_id text) returns integer language plpgsql as
+$$
+declare n integer;
+begin
+    update scn_scorecard_data d set value = iv.entity_value, last_update = utcnow()
+      from scn_scorecard_imported_values iv
+     where iv.batch_id = p_batch_id::uuid and d.scorecard_id = iv.scorecard_id and d.kpi_id = iv.kpi_id
+       and d.period_id = iv.period_id and d.entity_id = iv.entity_id and coalesce(d.is_deleted, false) = false;
+    insert into scn_scorecard_data(scorecard_id, kpi_id, period_id, entity_id, value, create_user, last_user, create_date,
+                                   last_update, company_id, is_deleted)
+    select iv.scorecard_id, iv.kpi_id, iv.period_id, iv.entity_id, iv.entity_value, iv.create_user, iv.create_user, utcnow(), utcnow(),
+           iv.company_id, false
+      from scn_scorecard_imported_values iv
+     where iv.batch_id = p_batch_id::uuid and coalesce(iv.is_deleted, false) = false
+       and not exists (select 1 from scn_scorecard_data d where d.scorecard_id = iv.scorecard_id and d.kpi_id = iv.kpi_id
+                          and d.period_id = iv.period_id and d.entity_id = iv.entity_id and coalesce(d.is_deleted, false) = false);
+    get diagnostics n = row_count;
+    return n;
+end
+$$;
+
+create function scn_calculate_batch(p_batch_id text, p_company_id integer, p_person_id integer) returns boolean language plpgsql as
+$$
+declare r record;
+begin
+    update scn_scorecard_imported_values_batch_info_log set calculation_start_datetime = utcnow() where batch_id = p_batch_id::uuid;
+    perform scn_set_imported_records_for_calculation(p_batch_id);
+    for r in select distinct scorecard_id, period_id from scn_scorecard_imported_values where batch_id = p_batch_id::uuid loop
+        perform scn_scorecard_calculate_data(r.scorecard_id, r.period_id, 0, p_company_id, p_person_id);
+        perform scn_scorecard_calculate_total_points(r.scorecard_id, r.period_id, p_company_id, p_person_id);
+        perform scn_scorecard_calculate_ranking(r.scorecard_id, r.period_id, p_company_id, p_person_id);
+    end loop;
+    update scn_scorecard_imported_values_batch_info_log set calculation_end_datetime = utcnow() where batch_id = p_batch_id::uuid;
+    return true;
+end
+$$;
+
+-- Checks the staged rows of a batch against scorecards, KPIs, periods and entities, moves the valid ones into
+-- scn_scorecard_imported_values and records the outcome in the batch log.
+create function scnf_import_data_process_handler(p_batch_id text, p_data_type integer) returns integer language plpgsql as
+$$
+declare v_total integer; v_invalid integer;
+begin
+    update scn_scorecard_imported_values_preimport_stage st
+       set scorecard_id = coalesce(st.scorecard_id, (select s.id from scn_scorecard s where s.code = st.scorecard_code and s.company_id = st.company_id and coalesce(s.is_deleted, false) = false limit 1)),
+           kpi_id = coalesce(st.kpi_id, (select k.id from scn_scorecard_kpi k where k.code = st.kpi_code and k.company_id = st.company_id and coalesce(k.is_deleted, false) = false limit 1)),
+           period_id = coalesce(st.period_id, (select p.id from scn_scorecard_period_item p where p.code = st.period_code and p.company_id = st.company_id and coalesce(p.is_deleted, false) = false limit 1)),
+           entity_id = coalesce(st.entity_id, case st.entity_type
+                when 1 then (select s.store_id from company_stores s where s.store_code = st.entity_code and s.company_id = st.company_id limit 1)
+                when 2 then (select a.store_area_id from company_store_area a where a.area_code = st.entity_code and a.company_id = st.company_id limit 1)
+                else (select p.person_id from person p join company_people cp on cp.person_id = p.person_id
+                       where p.employee_code = st.entity_code and cp.company_id = st.company_id limit 1) end)
+     where st.batch_id = p_batch_id::uuid;
+    update scn_scorecard_imported_values_preimport_stage
+       set has_error = (scorecard_id is null or kpi_id is null or period_id is null or entity_id is null),
+           validation_outcome = concat_ws(', ', case when scorecard_id is null then 'unknown scorecard' end,
+                                                case when kpi_id is null then 'unknown kpi' end,
+                                                case when period_id is null then 'unknown period' end,
+                                                case when entity_id is null then 'unknown entity' end)
+     where batch_id = p_batch_id::uuid;
+    insert into scn_scorecard_imported_values(scorecard_id, kpi_id, period_id, entity_id, entity_code, batch_id, entity_value, entity_type,
+                                              data_type_id, mapping_name, origin, create_user, last_user, create_date, last_update, company_id, is_deleted)
+    select scorecard_id, kpi_id, period_id, entity_id, entity_code, batch_id, entity_value, entity_type,
+           case when p_data_type >= 0 then p_data_type else data_type_id end, mapping_name, origin, create_user, create_user,
+           utcnow(), utcnow(), company_id, false
+      from scn_scorecard_imported_values_preimport_stage
+     where batch_id = p_batch_id::uuid and not has_error and coalesce(is_imported, false) = false;
+    update scn_scorecard_imported_values_preimport_stage set is_imported = not has_error, success = not has_error where batch_id = p_batch_id::uuid;
+    select count(*), count(*) filter (where has_error) into v_total, v_invalid
+      from scn_scorecard_imported_values_preimport_stage where batch_id = p_batch_id::uuid;
+    update scn_scorecard_imported_values_batch_info_log
+       set total_row_count = v_total, invalid_row_count = v_invalid, import_end_datetime = utcnow(),
+           status = case when v_invalid = 0 then 1 else 2 end, execution_status = case when v_invalid = 0 then 1 else 2 end,
+           response_msg = case when v_invalid = 0 then 'OK' else v_invalid || ' invalid rows' end
+     where batch_id = p_batch_id::uuid;
+    return v_total - v_invalid;
+end
+$$;
+
+-- ------------------------------------------------------------------ scorecards (legacy score_ model)
+-- The scorecard type (Person, Store, Group) under which an employee has values in a period.
+create function score_scorecard_type_for(p_employee_code text, p_period_code text, p_fiscal_period integer) returns text
+language sql stable as
+$$
+select case
+         when exists (select 1 from score_scorecard_values_person v join person p on p.person_id = v.person_id
+                        join score_scorecard_period sp on sp.period_id = v.period_id
+                       where p.employee_code = p_employee_code and sp.code = p_period_code) then 'Person'
+         when exists (select 1 from score_scorecard_values_store v join company_store_users u on u.store_id = v.store_id
+                        join person p on p.person_id = u.user_id join score_scorecard_period sp on sp.period_id = v.period_id
+                       where p.employee_code = p_employee_code and sp.code = p_period_code) then 'Store'
+         when exists (select 1 from score_scorecard_values_group v join company_groups_people g on g.group_id = v.group_id
+                        join person p on p.person_id = g.person_id join score_scorecard_period sp on sp.period_id = v.period_id
+                       where p.employee_code = p_employee_code and sp.code = p_period_code) then 'Group'
+       end
+$$;
+
+-- Rows of an import batch whose scorecard, period, KPI or entity code is unknown, one row per fault.
+create function score_validate_import_rows(p_kind text, p_batch text)
+returns table(item_code text, period_code text, kpi_code text, target numeric, description text)
+language plpgsql stable as
+$$
+begin
+    return query execute format(
+       'select i.%1$s, i.period_code, i.kpi_code, i.target, f.description
+          from (select %1$s, period_code, kpi_code, null::numeric as target, scorecard_id, company_id from score_scorecard_values_%2$s_import_value where batch_code = $1::uuid
+                union all
+                select %1$s, period_code, kpi_code, target, scorecard_id, company_id from score_scorecard_values_%2$s_import_target where batch_code = $1::uuid) i
+          cross join lateral (values
+              (case when not exists (select 1 from score_scorecard_period p where p.scorecard_id = i.scorecard_id and p.code = i.period_code) then ''unknown period'' end),
+              (case when not exists (select 1 from score_scorecard_kpi k where k.scorecard_id = i.scorecard_id and k.code = i.kpi_code) then ''unknown kpi'' end),
+              (case when not exists (%3$s) then ''unknown %2$s'' end)) f(description)
+         where f.description is not null',
+       case p_kind when 'store' then 'store_code' when 'person' then 'employee_code' else 'group_code' end, p_kind,
+       case p_kind when 'store' then 'select 1 from company_stores s where s.store_code = i.store_code and s.company_id = i.company_id'
+                   when 'person' then 'select 1 from person p where p.employee_code = i.employee_code'
+                   else 'select 1 from company_groups g where g.code = i.group_code and g.company_id = i.company_id' end)
+    using p_batch;
+end
+$$;
+
+create function score_validate_import_store(p_batch text)
+returns table(item_code text, period_code text, kpi_code text, target numeric, description text)
+language sql stable as $$ select * from score_validate_import_rows('store', p_batch) $$;
+
+create function score_validate_import_person(p_batch text)
+returns table(item_code text, period_code text, kpi_code text, target numeric, description text)
+language sql stable as $$ select * from score_validate_import_rows('person', p_batch) $$;
+
+create function score_validate_import_group(p_batch text)
+returns table(item_code text, period_code text, kpi_code text, target numeric, description text)
+language sql stable as $$ select * from score_validate_import_rows('group', p_batch) $$;
+
+-- Achievement percentage (value against target) of the value rows marked for recalculation.
+create function score_calculate_percentage_in(p_table text) returns boolean language plpgsql as
+$$
+begin
+    execute format('update %I set percentage = case when coalesce(target, 0) = 0 then null else round(100 * value / target, 2) end,
+                           recalculate_percentage = false, recalculate_points = true, last_update = now()
+                     where coalesce(recalculate_percentage, true)', p_table);
+    return true;
+end
+$$;
+
+-- Points of the value rows: the scale line of the KPI that the percentage falls in, applied to the KPI's maximum points.
+create function score_calculate_points_in(p_table text) returns boolean language plpgsql as
+$$
+begin
+    execute format('update %I v set points = coalesce((select round(sc.achievement_pct * coalesce(c.maxpoints, 100) / 100)::integer
+                                                          from score_scorecard_kpi_scales sc
+                                                          left join score_scorecard_kpi_constraint c on c.kpi_id = sc.kpi_id and c.scorecard_id = v.scorecard_id
+                                                         where sc.kpi_id = v.kpi_id and v.percentage >= sc.limitfrom and v.percentage < sc.limitto
+                                                         order by sc.order_number limit 1), 0),
+                           recalculate_points = false, last_update = now()
+                     where coalesce(recalculate_points, true)', p_table);
+    return true;
+end
+$$;
+
+create function score_values_table(p_type integer, p_preview boolean) returns text language sql immutable as
+$$ select 'score_scorecard_values_' || case p_type when 1 then 'person' when 2 then 'store' else 'group' end || case when p_preview then '_preview' else '' end $$;
+
+create function score_calculate_percentage(p_mode integer, p_type integer, p_batch text) returns boolean language sql as
+$$ select score_calculate_percentage_in(score_values_table(p_type, false)) $$;
+
+create function score_calculate_points(p_mode integer, p_type integer, p_batch text) returns boolean language sql as
+$$ select score_calculate_points_in(score_values_table(p_type, false)) $$;
+
+create function score_calculate_percentage_preview(p_mode integer, p_type integer, p_batch text default null) returns boolean language sql as
+$$ select score_calculate_percentage_in(score_values_table(p_type, true)) $$;
+
+create function score_calculate_points_preview(p_mode integer, p_type integer, p_batch text default null) returns boolean language sql as
+$$ select score_calculate_points_in(score_values_table(p_type, true)) $$;
+
+-- Copies the values of a scorecard into the preview table of the given type, ready for a preview calculation.
+create function score_copy_import_group_to_preview(p_scorecard_id integer, p_type integer) returns text language plpgsql as
+$$
+declare ent text := case p_type when 1 then 'person_id' when 2 then 'store_id' else 'group_id' end;
+begin
+    execute format('delete from %I where scorecard_id = $1', score_values_table(p_type, true)) using p_scorecard_id;
+    execute format('insert into %I(value_id, scorecard_id, kpi_id, %s, period_id, value, target, recalculate_percentage, recalculate_points,
+                                    create_user, create_date, last_user, last_update)
+                    select value_id, scorecard_id, kpi_id, %s, period_id, value, target, true, true, create_user, now(), last_user, now()
+                      from %I where scorecard_id = $1', score_values_table(p_type, true), ent, ent, score_values_table(p_type, false))
+    using p_scorecard_id;
+    return 'True';
+end
+$$;
+
+-- ------------------------------------------------------------------ SPIF incentives
+create function spifs_active_spifs_itemcodes_lookup()
+returns table(condition_id integer, is_included boolean, count integer) language sql stable as
+$$
+select i.spif_condition_id, coalesce(i.is_excluded, 0) = 0, count(*)::integer
+from spif_condition_item i join spif_header h on h.spif_id = i.spif_id
+where coalesce(h.is_deleted, false) = false and h.status = 2 and now() between coalesce(h.start_date, now()) and coalesce(h.end_date, now())
+group by i.spif_condition_id, coalesce(i.is_excluded, 0) = 0
+$$;
+
+-- Replaces the included and excluded item codes of one item type of a basic-sales condition.
+create function spif_update_basicsales_selections(p_spif_id integer, p_condition_id integer, p_item_type integer,
+                                                  p_included varchar, p_excluded varchar, p_person_id integer) returns integer
+language plpgsql as
+$$
+declare n integer;
+begin
+    delete from spif_condition_item where spif_condition_id = p_condition_id and item_type = p_item_type;
+    insert into spif_condition_item(spif_id, spif_condition_id, item_type, item_code, is_excluded, create_date, create_user, last_update, last_user)
+    select p_spif_id, p_condition_id, p_item_type, trim(c), 0, now(), p_person_id, now(), p_person_id
+      from unnest(string_to_array(nullif(p_included, ''), ',')) c
+    union all
+    select p_spif_id, p_condition_id, p_item_type, trim(c), 1, now(), p_person_id, now(), p_person_id
+      from unnest(string_to_array(nullif(p_excluded, ''), ',')) c;
+    get diagnostics n = row_count;
+    return n;
+end
+$$;
+
+-- A new draft SPIF with the header, conditions, condition items and rewards of an existing one; returns its id.
+create function spif_create_draft_from_existing(p_spif_id integer, p_person_id integer) returns integer language plpgsql as
+$$
+declare new_id integer; c record; new_cond integer;
+begin
+    insert into spif_header(title, description, scope, spif_type, transaction_type, start_date, end_date, user_targets, store_targets,
+                            status, approval_phase, is_funded, funded_by_vendor, create_date, create_user, last_update, last_user,
+                            company_id, is_approved, recalculate, is_deleted, country)
+    select title, description, scope, spif_type, transaction_type, start_date, end_date, user_targets, store_targets,
+           0, 0, is_funded, funded_by_vendor, now(), p_person_id, now(), p_person_id, company_id, false, false, false, country
+      from spif_header where spif_id = p_spif_id
+    returning spif_id into new_id;
+    for c in select * from spif_condition where spif_id = p_spif_id loop
+        insert into spif_condition(spif_id, title, scope, criteria_type, condition_type, create_user, create_date, last_user, last_update,
+                                   company_id, condition_validation_type, quantity_limit_from, quantity_limit_to, unit_type, exclusion_type, bundling_type)
+        values (new_id, c.title, c.scope, c.criteria_type, c.condition_type, p_person_id, now(), p_person_id, now(), c.company_id,
+                c.condition_validation_type, c.quantity_limit_from, c.quantity_limit_to, c.unit_type, c.exclusion_type, c.bundling_type)
+        returning spif_condition_id into new_cond;
+        insert into spif_condition_item(spif_id, spif_condition_id, item_id, item_code, is_excluded, item_type, create_date, create_user, last_update, last_user)
+        select new_id, new_cond, item_id, item_code, is_excluded, item_type, now(), p_person_id, now(), p_person_id
+          from spif_condition_item where spif_condition_id = c.spif_condition_id;
+    end loop;
+    insert into spif_reward(spif_id, reward_type, reward_quantity, calculation_method, calculation_quantity, create_user, create_date,
+                            last_user, last_update, company_id)
+    select new_id, reward_type, reward_quantity, calculation_method, calculation_quantity, p_person_id, now(), p_person_id, now(), company_id
+      from spif_reward where spif_id = p_spif_id;
+    return new_id;
+end
+$$;
+
+-- Approved SPIFs whose release date has come are published; published ones past their end date are finished.
+create function spif_publish_spifs() returns integer language plpgsql as
+$$
+declare n integer; k integer;
+begin
+    update spif_header set status = 2, last_update = now()
+     where status = 1 and coalesce(is_approved, false) and coalesce(release_date, start_date) <= now() and coalesce(is_deleted, false) = false;
+    get diagnostics n = row_count;
+    update spif_header set status = 3, finalize_date = now(), last_update = now()
+     where status = 2 and end_date < now() and coalesce(is_deleted, false) = false;
+    get diagnostics k = row_count;
+    return n + k;
+end
+$$;
+
+-- Resolves the SPIF and person of each staged row of a batch, marks the faulty rows and books the rewards that the
+-- SPIF's reward scales give for each value.
+create function spf_calculate_api_imported_batch(p_batch_id text) returns integer language plpgsql as
+$$
+declare n integer;
+begin
+    update spf_spif_import_stage st
+       set spif_id = coalesce(st.spif_id, (select h.id from spf_spif_header h where h.code = st.spif_code and h.company_id = st.company_id and coalesce(h.is_deleted, false) = false limit 1)),
+           entity_id = coalesce(st.entity_id, (select p.person_id from person p join company_people cp on cp.person_id = p.person_id
+                                                 where p.employee_code = st.entity_code and cp.company_id = st.company_id limit 1))
+     where st.batch_id = p_batch_id::uuid;
+    update spf_spif_import_stage
+       set has_error = (spif_id is null or entity_id is null),
+           error_description = concat_ws(', ', case when spif_id is null then 'unknown spif' end, case when entity_id is null then 'unknown person' end)
+     where batch_id = p_batch_id::uuid;
+    insert into spif_salesman_details(spif_header_id, person_id, reward_type, reward_value, spif_is_locked)
+    select st.spif_id, st.entity_id, sc.reward_type_id, sc.amount, 'false'
+      from spf_spif_import_stage st
+      join spf_spif_reward_system_scales sc on sc.company_id = st.company_id and coalesce(sc.is_deleted, false) = false
+                                            and st.spif_value >= sc.min_value and st.spif_value < sc.max_value
+     where st.batch_id = p_batch_id::uuid and not st.has_error and coalesce(st.is_imported, false) = false;
+    update spf_spif_import_stage set is_imported = not has_error, success = not has_error where batch_id = p_batch_id::uuid;
+    select count(*) into n from spf_spif_import_stage where batch_id = p_batch_id::uuid and success;
+    return n;
+end
 $$;
