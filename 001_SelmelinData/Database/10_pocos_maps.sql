@@ -225,7 +225,6 @@ create table cat_question
     type integer,
     image_data text,
     is_used_question boolean,
-    display_order integer,
     cat_question_add_library_id integer,
     order_by text,
     order_dir text,
@@ -1248,7 +1247,8 @@ create table company_store_salesman_target
     actual_value numeric,
     actual_margin numeric,
     original_margin_pct numeric,
-    original_budget_margin_wif text
+    original_budget_margin_wif numeric,
+    original_budget_value_wif numeric
 );
 
 -- map:002_SELMELINPOCOs/src/DbSalesmanShift.cs, sql:001_SelmelinData/src/PersonManager.2.cs, sql:001_SelmelinData/src/SearchEngine.24.cs, sql:001_SelmelinData/src/listManager.12.cs, sql:001_SelmelinData/src/listManager.13.cs
@@ -1947,7 +1947,6 @@ create table person
     timezone_id integer,
     default_pharmacy_id integer,
     default_mobile_language_id integer,
-    role_id integer,
     receive_password_sms boolean,
     receive_password_email boolean,
     min_favorite_pharmacy integer,
@@ -3136,7 +3135,7 @@ create table scn_scorecard_data
     company_id integer,
     is_deleted boolean,
     target numeric,
-    points_with_ha text
+    points_with_ha numeric
 );
 
 -- dapper:001_SelmelinData/src/Repositories/ScorecardDataExclusionRepository.cs, dapper:001_SelmelinData/src/Repositories/ScorecardManagementRepository.cs, map:002_SELMELINPOCOs/src/ScorecardsNew/ScorecardDataExclusionMap.cs

@@ -300,7 +300,7 @@ create table cat_assign_entities_users_target
 (
     assign_cat_to_entities_id integer,
     users_target_id integer,
-    users_target_type text,
+    users_target_type integer,
     create_date timestamp,
     create_user integer,
     last_update timestamp,
@@ -361,7 +361,6 @@ create table cat_flow_rule
     last_user integer,
     company_id integer,
     is_deleted boolean,
-    cat_rule_id integer,
     is_selected boolean,
     "ID" integer
 );
@@ -1102,7 +1101,7 @@ create table company_task_history
     task_id integer,
     person_id integer,
     action_date timestamp,
-    action_type text,
+    action_type integer,
     extras text,
     company_id integer
 );
@@ -1346,7 +1345,7 @@ create table company_ticket_history
     person_id integer,
     ticket_id integer,
     action_date timestamp,
-    action_type text,
+    action_type integer,
     is_private boolean,
     extras text,
     company_id integer,
@@ -2517,8 +2516,8 @@ create table mag_product
     company_id integer,
     is_deleted boolean,
     active boolean,
-    min_favorite text,
-    total_favorites text
+    min_favorite integer,
+    total_favorites integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Products/ProductAttachmentRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Products/ProductRepository.cs
@@ -3106,7 +3105,6 @@ create table marketplace_item_master
     initial_price numeric,
     reward_value numeric,
     count integer,
-    item_id integer,
     quantity integer,
     price_list_value numeric,
     reward_title text,
@@ -3250,7 +3248,7 @@ create table mobile_app_language_key_value
 (
     mobile_app_language_static_text_id integer,
     language_id integer,
-    value numeric,
+    value text,
     is_used boolean,
     create_date timestamp,
     create_user integer,
@@ -3661,8 +3659,7 @@ create table mywallet_product_category
     rendering_layout_template_id integer,
     image text,
     status_label text,
-    attachmentid integer,
-    file_data bytea
+    attachmentid integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MyWalletProductCategoryAttachmentRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MyWalletProductCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/ProductVersion/M
@@ -4909,7 +4906,7 @@ create table task_template_add_library
 create table tasklist_generation_setting
 (
     question_library_code_prefix text,
-    question_library_last_seq_no text
+    question_library_last_seq_no integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/LibraryGroup_A_Repository.cs

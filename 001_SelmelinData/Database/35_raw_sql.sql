@@ -509,7 +509,7 @@ create table person_azure_basic_profile
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATSettingRepository.cs, sql:001_SelmelinData/src/CompanyManager.8.cs, sql:001_SelmelinData/src/PersonManager.2.cs, sql:001_SelmelinData/src/PersonManager.8.cs, sql:001_SelmelinData/src/QuestionnaireManager.5.cs, sql:001_SelmelinData/src/listManag
 create table person_company_attribute
 (
-    attribute_id text,
+    attribute_id integer,
     person_id integer
 );
 
@@ -1078,7 +1078,7 @@ create table sys_ticket_status
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationBatchRepository.cs, sql:001_SelmelinData/src/PersonManager.11.cs, sql:001_SelmelinData/src/listManager.34.cs
 create table sys_timezones
 (
-    timediff text,
+    timediff integer,
     code text,
     description text,
     timezone_id integer

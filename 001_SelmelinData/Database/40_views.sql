@@ -1348,7 +1348,7 @@ select b.id,
        b.price_list_value,
        b.serialno,
        b.count,
-       b.item_id,
+       null::integer as item_id,
        b.quantity
 from marketplace_item_master b;
 
@@ -1408,7 +1408,7 @@ select b.id,
        b.reward_value,
        b.serialno,
        b.count,
-       b.item_id,
+       null::integer as item_id,
        b.quantity,
        b.price_list_value
 from marketplace_item_master b;
@@ -2084,7 +2084,7 @@ select b.record_id,
        b.is_deleted,
        b.smart_attach_info,
        b.task_action_header_id,
-       null::text as smart_attach_materials
+       null::boolean as smart_attach_materials
 from task_action_support_material b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs

@@ -350,13 +350,24 @@ begin
 end
 $$;
 
+-- The application notifications with the company's own settings for them, if any.
 create function search_company_notification(p_company_id integer)
-returns setof company_notification language sql stable as
-$$ select * from company_notification where company_id = p_company_id $$;
+returns table(id integer, app_code text, app_notification_title text, title text, description text, active boolean,
+              app_notification_type integer, company_id integer, create_date timestamp, last_update timestamp,
+              create_user integer, last_user integer, company_notification_id integer, notif_send_type text)
+language sql stable as
+$$
+select an.id, an.id::text, an.title, coalesce(cn.title, an.title), cn.description, coalesce(cn.active, false), an.id, p_company_id,
+       cn.create_date, cn.last_update, cn.create_user, cn.last_user, cn.id,
+       (select string_agg(st.notif_send_type::text, ',' order by st.notif_send_type) from company_notification_send_type st
+         where st.notif_id = cn.id and st.company_id = p_company_id)
+from app_notification an
+left join company_notification cn on cn.notification_type = an.id and cn.company_id = p_company_id
+$$;
 
 -- ------------------------------------------------------------------ tasks
 create function tasks_comp_task_hist_max_start(p_task_id integer) returns integer language sql stable as
-$$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type in ('1', 'start', 'Start') $$;
+$$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type = 1 $$;
 
 -- Comments of the task comments that the person has read, for the given tasks.
 create function task_comment_user_read_result(p_person_id integer, p_task_ids text) returns setof record language sql stable as
@@ -482,12 +493,12 @@ language sql stable as
 $$
 select (row_number() over (order by h.action_date))::integer, h.ticket_id, lpad(h.ticket_id::text, 8, '0'), h.person_id,
        p.employee_code, trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), h.action_date,
-       case when h.action_type ~ '^\d+$' then h.action_type::integer end, coalesce(h.is_private, false),
+       h.action_type, coalesce(h.is_private, false),
        coalesce(tr.type_description, ht.type_description), h.extras, h.company_id, h.target_id, null::text, null::text, null::text, false, false
 from company_ticket_history h
 left join person p on p.person_id = h.person_id
-left join company_ticket_history_types ht on ht.type_id::text = h.action_type
-left join company_ticket_history_type_translation tr on tr.type_id::text = h.action_type and tr.language = lower(p_language)
+left join company_ticket_history_types ht on ht.type_id = h.action_type
+left join company_ticket_history_type_translation tr on tr.type_id = h.action_type and tr.language = lower(p_language)
 $$;
 
 create function ticket_history_record_detail(p_ticket_id integer, p_target_id integer, p_action_type integer, p_company_id integer)
