@@ -1484,6 +1484,7 @@ create table company_users_batch_import
     password text,
     phone text,
     company_id integer,
+    "Email" text,
     keyid integer
 );
 
