@@ -135,9 +135,9 @@ namespace BTInfra.Data.Dapper
             return GetData(where, null);
         }
 
-        public IQueryable<T> GetData(string whereString, PagingParams pagingParams)
+        public IQueryable<T> GetData(string where, PagingParams pagingParams)
         {
-            return context.conn.Query<T>(FillSql(selectSql, whereString, pagingParams)).AsQueryable();
+            return context.conn.Query<T>(FillSql(selectSql, where, pagingParams)).AsQueryable();
         }
 
         /// <summary>
@@ -158,8 +158,8 @@ namespace BTInfra.Data.Dapper
             if (wherePredicate == null)
                 return GetData((string)null, pagingParams);
 
-            var rows = context.conn.Query<T>(FillSql(selectSql, null, new PagingParams<string> { orderByColumns = pagingParams?.orderByColumns, orderByDesc = pagingParams?.orderByDesc ?? false, orderByClause = pagingParams?.orderByClause }))
-                .AsQueryable().Where(wherePredicate);
+            var order = pagingParams == null ? null : new PagingParams<string> { orderByColumns = pagingParams.orderByColumns, orderByDesc = pagingParams.orderByDesc, orderByClause = pagingParams.orderByClause };
+            var rows = context.conn.Query<T>(FillSql(selectSql, null, order)).AsQueryable().Where(wherePredicate);
             if (pagingParams != null && pagingParams.pageSize > 0)
                 rows = rows.Skip((pagingParams.pageIndex - 1) * pagingParams.pageSize).Take(pagingParams.pageSize);
             return rows;
@@ -173,9 +173,9 @@ namespace BTInfra.Data.Dapper
         /// <summary>
         /// Rows counted by countSql; the paging is not applied to the count.
         /// </summary>
-        public int GetTotalCount(string whereString, PagingParams pagingParams)
+        public int GetTotalCount(string where, PagingParams pagingParams)
         {
-            return context.conn.ExecuteScalar<int>(FillSql(countSql, whereString, null));
+            return context.conn.ExecuteScalar<int>(FillSql(countSql, where, null));
         }
 
         public int GetTotalCount(object filterParams, string where, PagingParams<string> pagingParams = null)
@@ -216,11 +216,12 @@ namespace BTInfra.Data.Dapper
 
         /// <summary>
         /// Runs insertSql with the object's values. Returns the row that its RETURNING clause gives
-        /// back (null without one), and copies the new key onto the object passed in.
+        /// back (null when that is empty) and copies the new key onto the object passed in; an
+        /// insertSql without RETURNING returns the object itself.
         /// </summary>
         public T Insert(T entity)
         {
-            T stored = context.conn.Query<T>(insertSql, entity).FirstOrDefault();
+            T stored = Write(insertSql, entity);
             PropertyInfo key = typeof(T).GetProperty(keyColumn, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             if (stored != null && key != null && key.CanWrite)
                 key.SetValue(entity, key.GetValue(stored));
@@ -228,12 +229,20 @@ namespace BTInfra.Data.Dapper
         }
 
         /// <summary>
-        /// Runs updateSql with the object's values; returns the row its RETURNING clause gives back,
-        /// or null when no row matched.
+        /// Runs updateSql with the object's values. Returns the row its RETURNING clause gives back,
+        /// or null when no row matched; an updateSql without RETURNING returns the object itself.
         /// </summary>
         public T Update(T entity)
         {
-            return context.conn.Query<T>(updateSql, entity).FirstOrDefault();
+            return Write(updateSql, entity);
+        }
+
+        private T Write(string sql, T entity)
+        {
+            using (IDataReader reader = context.conn.ExecuteReader(sql, entity))
+            {
+                return reader.FieldCount == 0 ? entity : reader.Parse<T>().FirstOrDefault();
+            }
         }
 
         /// <summary>
