@@ -11,7 +11,6 @@ using System.Data.SqlClient;
 using System.Net;
 using System.Linq.Dynamic;
 using Newtonsoft.Json;
-using static Binarytree.Data.Textdata;
 using System.Linq;
 using Microsoft.AspNet.Identity;
 using System.Collections.Generic;

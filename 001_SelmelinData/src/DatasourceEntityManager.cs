@@ -1,5 +1,4 @@
 using Binarytree.Data;
-using Binarytree.Data.Dapper;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Configuration;

@@ -1,5 +1,4 @@
 using BTInfra.Data.Dapper;
-using BTInfra.Data.Dapper.Extenders;
 using Npgsql;
 using SELMELIN.POCOs;
 using System;

@@ -1,5 +1,4 @@
 using System;
-using BTInfra.Data.Attributes;
 namespace SELMELIN.Data
 {
     /// <summary>

@@ -10,7 +10,6 @@ using SELMELIN.POCOs;
 using SELMELIN.Data;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Data_Helpers;
-using Binarytree.Data.SystemManagement;
 using log4net;
 using Dapper;
 

@@ -1,4 +1,3 @@
-using BTInfra.Data.Attributes;
 using System;
 
 namespace SELMELIN.Data

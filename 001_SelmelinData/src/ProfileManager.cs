@@ -11,7 +11,6 @@ using SELMELIN.POCOs;
 
 using Dapper;
 
-using Binarytree.Data.Abstractions;
 using System.Web;
 using Binarytree.Data.Enums;
 using System.Security.Cryptography;

@@ -1,4 +1,3 @@
-using BTInfra.Data.Attributes;
 
 namespace SELMELIN.Data
 {

@@ -14,13 +14,10 @@ using System.Reflection;
 using System.Linq.Expressions;
 using System.Data.Entity.Validation;
 using System.Dynamic;
-using Binarytree.Data.Extenders.Query;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using SELMELIN.Data.Data_Helpers;
 using Binarytree.Data;
-using SELMELIN.Data.POCO_Transformers;
-using SELMELIN.Data.POCO_Transformers.Warehouse;
 using SELMELIN.POCOs.Warehouse;
 using SELMELIN.Utilities;
 

@@ -3,10 +3,8 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.Menu;
 using System.Linq;
 using Binarytree.Data;
-using Binarytree.Data.Repositories;
 using System;
 using BTInfra.Data.Dapper;
-using Binarytree.Data.Procedures;
 using System.Collections.Generic;
 using SELMELIN.Data.Data_Helpers;
 
