@@ -12,6 +12,10 @@ namespace SELMELIN.POCOs
     public enum ValidationType
     {
         /// <summary>
+        /// Not set: a rule with None applies whatever type of validation is asked for
+        /// </summary>
+        None = 0,
+        /// <summary>
         /// Every time the user changes the answer
         /// </summary>
         Always = 100,

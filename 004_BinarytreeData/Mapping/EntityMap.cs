@@ -177,4 +177,23 @@ namespace Binarytree.Data.Mapping
         public string Name { get; set; }
         public string Schema { get; set; }
     }
+
+    /// <summary>
+    /// How a property takes part when two rows are compared; None leaves it out.
+    /// </summary>
+    public enum CompareType
+    {
+        None
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public class CompareColumnAttribute : Attribute
+    {
+        public CompareColumnAttribute(CompareType type)
+        {
+            Type = type;
+        }
+
+        public CompareType Type { get; private set; }
+    }
 }
