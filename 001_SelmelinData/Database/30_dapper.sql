@@ -2280,7 +2280,8 @@ create table mag_event_tag
     last_update timestamp,
     last_user integer,
     company_id integer,
-    is_deleted boolean
+    is_deleted boolean,
+    event_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATQuestionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/Temp_CATQuestionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/MagEventRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/M
@@ -2414,7 +2415,10 @@ create table mag_my_product_member_segment_custom_attribute
 (
     member_segment_id integer,
     custom_field_setting_id integer,
-    attribute_id integer
+    attribute_id integer,
+    id integer,
+    master_list_id integer,
+    is_deleted boolean
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/MagEventRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MyProductMemberSegmentRepository.cs, sql:001_SelmelinData/src/SearchEngine.32.cs
@@ -2663,7 +2667,8 @@ create table mag_product_suggested
     create_user integer,
     last_update timestamp,
     last_user integer,
-    is_deleted boolean
+    is_deleted boolean,
+    product_category_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/SearchCategoryRepository.cs
@@ -3782,7 +3787,8 @@ create table mywallet_product_suggested
     last_update timestamp,
     last_user integer,
     company_id integer,
-    is_deleted boolean
+    is_deleted boolean,
+    product_category_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Redemption/RedemptionDetailRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Redemption/RedemptionHeaderRepository.cs
@@ -4236,7 +4242,8 @@ create table mywallet_version_history_product_suggested
     last_update timestamp,
     last_user integer,
     company_id integer,
-    is_deleted boolean
+    is_deleted boolean,
+    product_category_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/NotificationPreferencesRepository.cs

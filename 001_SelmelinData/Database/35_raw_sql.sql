@@ -121,7 +121,8 @@ create table company_tag
     tag_id integer,
     title text,
     description text,
-    code text
+    code text,
+    company_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/QuestionnaireAnswerRepo.cs, dapper:001_SelmelinData/src/Repositories/SearchCompanyTaskRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, dapper:001_
@@ -435,7 +436,8 @@ create table mobile_devices
 -- sql:001_SelmelinData/src/QuestionnaireManager.32.cs
 create table mobile_user_targeted_questionnaires
 (
-
+    person_id integer,
+    questionnaire_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/PointRedemptionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/RewardTransactionDetailRepos
@@ -666,7 +668,7 @@ create table questionnaire_answer_report_custom_sent_log
 -- sql:001_SelmelinData/src/QuestionnaireManager.27.cs
 create table questionnaire_answer_report_generated_tasks
 (
-
+    questionnaire_question_answer_id integer
 );
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.30.cs, sql:001_SelmelinData/src/QuestionnaireManager.31.cs
@@ -744,7 +746,8 @@ create table questionnaire_question_group
     last_update timestamp,
     last_user integer,
     question_group_id integer,
-    title text
+    title text,
+    questionnaire_id integer
 );
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.2.cs, sql:001_SelmelinData/src/QuestionnaireManager.30.cs, sql:001_SelmelinData/src/QuestionnaireManager.6.cs
@@ -918,7 +921,8 @@ create table sys_questionnaire_question_type
     type_code text,
     description text,
     allow_for_relationships boolean,
-    "order" integer
+    "order" integer,
+    allow_for_questions boolean
 );
 
 -- sql:001_SelmelinData/src/SearchEngine.11.cs, sql:001_SelmelinData/src/listManager.18.cs, sql:001_SelmelinData/src/listManager.19.cs

@@ -946,7 +946,8 @@ select b.id,
        b.auto_publish_date,
        b.is_auto_archive,
        b.auto_archive_date,
-       b.rendering_layout_template_id
+       b.rendering_layout_template_id,
+       null::integer as widget_id
 from mag_event_category b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventRequestRepository.cs
