@@ -558,6 +558,93 @@ select null::text as "TaskCode",
        null::text as marked_cannot_be_done_once
 where false;
 
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_assignee_full as
+select b.task_id,
+       b.record_id,
+       b.person_id,
+       null::integer as store_id,
+       null::text as first_name,
+       null::text as last_name,
+       null::text as employee_code,
+       null::bytea as image_thumbnail,
+       b.create_date,
+       b.last_update,
+       b.create_user,
+       b.last_user,
+       b.company_id,
+       null::integer as position_id,
+       null::text as code,
+       null::text as description,
+       null::integer as related_task_id,
+       null::text as title,
+       null::integer as assignee_id,
+       null::boolean as is_parent,
+       null::boolean as is_subtask
+from company_task_assignee b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_comment_full as
+select b.task_id,
+       b.record_id,
+       b.is_deleted
+from company_task_comment b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_eligible_assignee_full as
+select b.task_id,
+       b.person_id,
+       b.company_id
+from company_task_eligible_assignee b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
+create view company_task_history_full as
+select b.task_id,
+       b.action_date,
+       null::text as title,
+       null::text as description,
+       null::text as limitations,
+       null::integer as status,
+       null::integer as assignment_type,
+       null::integer as priority,
+       null::text as tags,
+       null::timestamp as start_date,
+       null::timestamp as deadline,
+       null::timestamp as release_date,
+       null::timestamp as create_date,
+       null::integer as create_user,
+       null::timestamp as last_update,
+       null::integer as last_user,
+       b.company_id,
+       null::integer as task_action_header_id,
+       null::integer as parent_task_id,
+       null::integer as completion_number,
+       null::integer as department,
+       null::integer as completion_type,
+       null::timestamp as visible_from,
+       null::text as required_file_type,
+       null::integer as store_id,
+       null::text as store_description,
+       null::integer as questionnaire_id,
+       null::boolean as allow_main_reassignment,
+       null::boolean as allow_subtask_creation,
+       null::boolean as allow_completion_steping,
+       null::boolean as dropbox_taken,
+       null::boolean as file_uploaded,
+       null::boolean as is_personal_task,
+       null::boolean as is_new,
+       null::boolean as is_pinned,
+       null::integer as estimated_time,
+       null::integer as user_actual_time,
+       null::integer as task_template_id,
+       null::boolean as requires_review,
+       null::boolean as has_different_assignee,
+       null::integer as task_type,
+       null::integer as created_by_answer_id,
+       null::integer as base_task_template_id,
+       null::text as quick_response
+from company_task_history b;
+
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs, validate
 create view company_task_view as
 select b.task_action_header_id,
@@ -1795,6 +1882,24 @@ select null::text as scorecard,
        null::smallint as lockedperiod,
        null::timestamp as lock_date
 where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs
+create view search_company_ticket as
+select null::text as code,
+       b.description,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.store_id,
+       b.category
+from company_ticket b;
+
+-- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
+create view search_task_action_header as
+select b.task_action_id
+from task_action_header b;
 
 -- sql:001_SelmelinData/src/Services/SPIFService.cs
 create view spf_spif_rewards_view as
