@@ -15,7 +15,16 @@ namespace Binarytree.Data.Enums
         Ascending,
         Descending,
         ASC = Ascending,
-        DESC = Descending
+        DESC = Descending,
+        Asc = Ascending,
+        Desc = Descending,
+        asc = Ascending,
+        desc = Descending,
+        ASCENDING = Ascending,
+        DESCENDING = Descending,
+        sdAscending = Ascending,
+        sdDescending = Descending,
+        dbDescending = Descending
     }
 
     /// <summary>
