@@ -893,6 +893,13 @@ namespace SELMELIN.Data
                     return Dapper.SqlMapper.Query(conn, sql).ToList();
                 }
             }
+            public static T QuerySingle<T>(string sql)
+            {
+                using (IDbConnection conn = Connection())
+                {
+                    return Dapper.SqlMapper.QueryFirstOrDefault<T>(conn, sql);
+                }
+            }
             public static int QueryInt(string sql)
             {
                 using (IDbConnection conn = Connection())

@@ -1,4 +1,5 @@
 using SELMELIN.POCOs;
+using SELMELIN.POCOs.Profile;
 using System;
 using System.Linq;
 

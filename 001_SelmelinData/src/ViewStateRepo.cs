@@ -12,7 +12,7 @@ namespace SELMELIN.Data
             {
                 sql = @" select groupcode,attr_code,attr_value from person_last_viewstate where person_id = "
                     + SessionInfo.person_id + " and groupcode = " + TextLiteral(groupcode) + " ";
-                return SQLExecute.QueryList<ViewState>(sql).ToList();
+                return DataManager.SQLExecute.QueryList<ViewState>(sql).ToList();
             }
             catch (Exception ex)
             {
@@ -24,7 +24,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                ViewState st = SQLExecute.QuerySingle<ViewState>(@" select groupcode,attr_code,attr_value from person_last_viewstate where person_id = "
+                ViewState st = DataManager.SQLExecute.QuerySingle<ViewState>(@" select groupcode,attr_code,attr_value from person_last_viewstate where person_id = "
                     + SessionInfo.person_id + " and attr_code = " + TextLiteral(key) + "  and groupcode = " + TextLiteral(groupcode) + " ");
                 string ret = "";
                 if (st != null)
@@ -43,7 +43,7 @@ namespace SELMELIN.Data
         {
             return "E'" + value.Replace("'", "").Replace("\\", "\\\\") + "'";
         }
-        public static bool setAttr(PersonViewState PersonState)
+        public static bool setAttr(SELMELIN.POCOs.PersonLastViewstate PersonState)
         {
             try
             {
