@@ -45,7 +45,7 @@ namespace SELMELIN.Data
             }
         }
 
-        public static void ErrorLog(string ErrorText, string ErrorProvider, string ErrorExtras)
+        public static void ErrorLog(string ErrorText, string ErrorProvider, string ErrorExtras = "")
         {
 
             try

@@ -65,7 +65,7 @@ namespace SELMELIN.Data
                     p.active = false;
                     p.license_type = 0;
                     p.user_type = 0;
-                    p.subscription_id = 0;
+                    p.company_subscription_id = 0;
                     DataManager.Insert<PersonPermissions>(p);
                     return p;
                 }

@@ -7,7 +7,15 @@ namespace Binarytree.Data.Enums
     {
         PostgreSQL,
         PGSQL = PostgreSQL,
-        SQLServer
+        SQLServer,
+        Postgre = PostgreSQL,
+        Postgres = PostgreSQL,
+        postgreSQL = PostgreSQL,
+        POSTGRESQL = PostgreSQL,
+        NPGSQL = PostgreSQL,
+        Standard,
+        generic = Standard,
+        MySQL
     }
 
     public enum dbSortDirection

@@ -1,4 +1,5 @@
 using SELMELIN.POCOs;
+using Helpers = SELMELIN.POCOs.Helpers;
 using SELMELIN.Utilities;
 using SELMELIN.Utilities.Translation;
 using Selmelin.Data.Services;
@@ -346,10 +347,10 @@ namespace SELMELIN.Data.Data_Helpers
                                     case ValidationCompareOperator.GreaterThanOrEqual:
                                         comparisonEnumTranslation = translator.Translate("MustBeGreaterThanOrEqualTo", "Must be greater than or equal to");
                                         break;
-                                    case ValidationCompareOperator.LessThan:
+                                    case ValidationCompareOperator.LowerThan:
                                         comparisonEnumTranslation = translator.Translate("MustBeLessThan", "Must be less than");
                                         break;
-                                    case ValidationCompareOperator.LessThanOrEqual:
+                                    case ValidationCompareOperator.LowerThanOrEqual:
                                         comparisonEnumTranslation = translator.Translate("MustBeLessThanOrEqualTo", "Must be less than or equal to");
                                         break;
                                     // An operator not listed here leaves the phrase empty, so the
@@ -409,10 +410,10 @@ namespace SELMELIN.Data.Data_Helpers
                                     case ValidationCompareOperator.GreaterThanOrEqual:
                                         comparisonEnumTranslation = translator.Translate("MustBeGreaterThanOrEqualTo", "Must be greater than or equal to");
                                         break;
-                                    case ValidationCompareOperator.LessThan:
+                                    case ValidationCompareOperator.LowerThan:
                                         comparisonEnumTranslation = translator.Translate("MustBeLessThan", "Must be less than");
                                         break;
-                                    case ValidationCompareOperator.LessThanOrEqual:
+                                    case ValidationCompareOperator.LowerThanOrEqual:
                                         comparisonEnumTranslation = translator.Translate("MustBeLessThanOrEqualTo", "Must be less than or equal to");
                                         break;
                                     default:
