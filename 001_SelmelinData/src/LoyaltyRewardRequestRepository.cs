@@ -74,7 +74,7 @@ namespace SELMELIN.Data
         {
             var cmdText = string.Format(@"UPDATE loyalty_reward_request
 											SET resolved=true,resolution_status={1},last_update=now(),resolved_by={2}
-											WHERE reward_request_id={0} AND company_id={3};", rewardRequestID, (int)POCOs.Enums.LOYALTY_REWARD_REQUEST_STATUS.REJECTED, personID, companyID);
+											WHERE reward_request_id={0} AND company_id={3};", rewardRequestID, (int)POCOs.Enums.LoyaltyRewardRequestResolutionType.Rejected, personID, companyID);
             return ExecuteQuery(cmdText) > 0;
         }
         /// <summary>
@@ -85,7 +85,7 @@ namespace SELMELIN.Data
         {
             var cmdText = string.Format(@"UPDATE loyalty_reward_request
 											SET resolved=true,resolution_status={1},last_update=now(),resolved_by={2}
-											WHERE reward_request_id={0} AND company_id={3};", rewardRequestID, (int)POCOs.Enums.LOYALTY_REWARD_REQUEST_STATUS.APPROVED, personID, companyID);
+											WHERE reward_request_id={0} AND company_id={3};", rewardRequestID, (int)POCOs.Enums.LoyaltyRewardRequestResolutionType.Approved, personID, companyID);
             return ExecuteQuery(cmdText) > 0;
         }
     }

@@ -248,7 +248,7 @@ namespace SELMELIN.Data
         public RequestStatusChangeResult RequestApproval(int headerID, int personID, int companyID)
         {
             RequestStatusChangeResult requestStatus = null;
-            requestStatus = ChangeTaskBuildStatus(headerID, companyID, TaskActionStatus.Awaiting_Approval, personID);
+            requestStatus = ChangeTaskBuildStatus(headerID, companyID, TaskActionStatus.PendingApproval, personID);
             return requestStatus;
         }
 
@@ -274,7 +274,7 @@ namespace SELMELIN.Data
             // would throw here instead.
             if (approvalEntry.record_id > 0)
             {
-                RequestStatusChangeResult requestStatus = ChangeTaskBuildStatus(taskActionID, companyID, TaskActionStatus.Approved, personID);
+                RequestStatusChangeResult requestStatus = ChangeTaskBuildStatus(taskActionID, companyID, TaskActionStatus.Published, personID);
                 // requestStatus is null when ChangeTaskBuildStatus failed, so this access throws
                 // in that case.
                 if (requestStatus.requestSuccess)

@@ -1,4 +1,5 @@
 using BTInfra.Data;
+using Binarytree.Data;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
 using SELMELIN.Data.Data_Helpers;

@@ -346,7 +346,7 @@ namespace SELMELIN.Data.DataImport
                                     response.messages.Add($"Updating import header information...");
                                     // The whole message log so far is stored with the header as a
                                     // text file.
-                                    if (UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.Success))
+                                    if (UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.ImportSucceded))
                                     {
                                         response.messages.Add($"Import header information updated successfully!");
                                     }
@@ -357,7 +357,7 @@ namespace SELMELIN.Data.DataImport
                                 }
                                 else {
                                     response.messages.Add($"Updating import header information...");
-                                    if (UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.Failed))
+                                    if (UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.ImportFailed))
                                     {
                                         response.messages.Add($"Import header information updated successfully!");
                                     }
@@ -371,22 +371,22 @@ namespace SELMELIN.Data.DataImport
                             }
                             response.messages.Add($"Failed to insert intermediate data.");
                             response.messages.Add($"Import cancelled.Please review the import log!");
-                            UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.Failed);
+                            UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.ImportFailed);
                             return response;
                         }
                         response.messages.Add($"Failed to log import information.");
                         response.messages.Add($"Import cancelled.Please review the import log!");
-                        UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.Failed);
+                        UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.ImportFailed);
                         return response;
                     }
                     response.failReason = "Failed to create a Data Import Header.";
                     response.messages.Add($"Import cancelled.Please review the import log!");
-                    UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.Failed);
+                    UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.ImportFailed);
                     return response;
                 }
                 response.failReason = "Failed to create a backup file.";
                 response.messages.Add($"Import cancelled.Please review the import log!");
-                UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.Failed);
+                UpdateImportHeaderStatus(response.messages, POCOs.Enums.DataImportStatusResult.ImportFailed);
                 return response;
             }
             // No header exists yet when validation fails, so no status update is attempted.

@@ -4,6 +4,7 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.Campaign;
 using SELMELIN.POCOs.Profile;
 using SELMELIN.POCOs.Shift;
+using static SELMELIN.POCOs.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,8 @@ using Binarytree.Data.Enums;
 
 namespace SELMELIN.Data.Management
 {
+    using Shift = SELMELIN.POCOs.Shift.Shift;
+
     public class CampaignManager
     {
         private ApplicationDbContext db { get; set; }
@@ -908,7 +911,7 @@ namespace SELMELIN.Data.Management
                 // The task's questionnaire is marked as used by its campaign before any load is
                 // recalculated.
                 dbSql.NonQuery("update questionnaire set available_on_demand = true, campaign_id = " + task.campaign_id + ",has_used_in_campaign=true where questionnaire_id = " + task.questionnaire_id);
-                var campaign_task_pois = dbSql.Select<CampaignTaskPoi>(new QueryExtender
+                List<CampaignTaskPoi> campaign_task_pois = dbSql.Select<CampaignTaskPoi>(new QueryExtender
                 {
                     Where = " task_id = " + task.task_id
                 },false);

@@ -63,7 +63,7 @@ namespace SELMELIN.Data.Management
                             {
                                 // Only questionnaire schedule jobs touch a questionnaire; any
                                 // other job_type skips the switch and the method returns true.
-                                case (int)SELMELIN.POCOs.Enums.JobType.QUESTIONNAIRE_SCHEDULE:
+                                case (int)SELMELIN.POCOs.Enums.QuartzJobTypes.QuestionnaireRecurrence:
                                     QuestionnaireManager qMan = new QuestionnaireManager(new ApplicationDbContext());
                                     // The header is read with the "en" language code, then saved
                                     // back through the same SQLExecute connection used for the
@@ -130,7 +130,7 @@ namespace SELMELIN.Data.Management
                         {
                             switch (dbInfo.job_type)
                             {
-                                case (int)SELMELIN.POCOs.Enums.JobType.QUESTIONNAIRE_SCHEDULE:
+                                case (int)SELMELIN.POCOs.Enums.QuartzJobTypes.QuestionnaireRecurrence:
                                     QuestionnaireManager qMan = new QuestionnaireManager(new ApplicationDbContext());
                                     Questionnaire quest = qMan.GetQuestionnaireHeader(dbInfo.target_id, "en");
                                     quest.scheduled_republish = false;
@@ -226,7 +226,7 @@ namespace SELMELIN.Data.Management
                         {
                             key = "job_type",
                             mark = "equals",
-                            value = ((int)SELMELIN.POCOs.Enums.JobType.QUESTIONNAIRE_SCHEDULE).ToString()
+                            value = ((int)SELMELIN.POCOs.Enums.QuartzJobTypes.QuestionnaireRecurrence).ToString()
                         }
                     },
                     sort = new List<SortNode>(),
