@@ -129,7 +129,7 @@ namespace Binarytree.Data
             List<string> names = columns.Select(p => Parameter(p, entity, parameters)).ToList();
             bool sqlServer = info.DatabaseType == dbType.SQLServer;
             string sql = "INSERT INTO " + map.EntityName + (columns.Count == 0 ? (sqlServer ? " OUTPUT INSERTED.* DEFAULT VALUES" : " DEFAULT VALUES")
-                : " (" + string.Join(", ", columns.Select(p => p.ColumnName)) + ")" + (sqlServer ? " OUTPUT INSERTED.*" : "") + " VALUES (" + string.Join(", ", names) + ")")
+                : " (" + string.Join(", ", columns.Select(p => PropertyMap.Quote(p.ColumnName, info.DatabaseType))) + ")" + (sqlServer ? " OUTPUT INSERTED.*" : "") + " VALUES (" + string.Join(", ", names) + ")")
                 + (sqlServer ? "" : " RETURNING *");
             using (IDbCommand command = Command(sql, parameters))
             using (IDataReader reader = command.ExecuteReader())
@@ -152,8 +152,8 @@ namespace Binarytree.Data
         {
             IEntityMap map = MapCache.Get(typeof(T));
             var parameters = new Dictionary<string, object>();
-            string set = string.Join(", ", map.Properties.Where(p => !p.IsKey && p.Writes(dbCommandType.Update)).Select(p => p.ColumnName + " = " + Parameter(p, entity, parameters)));
-            using (IDbCommand command = Command("UPDATE " + map.EntityName + " SET " + set + " WHERE " + KeyCondition(map, entity, parameters), parameters))
+            string set = string.Join(", ", map.Properties.Where(p => !p.IsKey && p.Writes(dbCommandType.Update)).Select(p => PropertyMap.Quote(p.ColumnName, info.DatabaseType) + " = " + Parameter(p, entity, parameters)));
+            using (IDbCommand command = Command("UPDATE " + map.EntityName + " SET " + set + " WHERE " + KeyCondition(map, entity, parameters, info.DatabaseType), parameters))
                 command.ExecuteNonQuery();
             return entity;
         }
@@ -165,7 +165,7 @@ namespace Binarytree.Data
         {
             IEntityMap map = MapCache.Get(typeof(T));
             var parameters = new Dictionary<string, object>();
-            using (IDbCommand command = Command("DELETE FROM " + map.EntityName + " WHERE " + KeyCondition(map, entity, parameters), parameters))
+            using (IDbCommand command = Command("DELETE FROM " + map.EntityName + " WHERE " + KeyCondition(map, entity, parameters, info.DatabaseType), parameters))
                 return command.ExecuteNonQuery() > 0;
         }
 
@@ -320,12 +320,12 @@ namespace Binarytree.Data
             return name;
         }
 
-        private static string KeyCondition(IEntityMap map, object entity, Dictionary<string, object> parameters)
+        private static string KeyCondition(IEntityMap map, object entity, Dictionary<string, object> parameters, dbType type)
         {
             List<PropertyMap> keys = map.Properties.Where(p => p.IsKey).ToList();
             if (keys.Count == 0)
                 throw new InvalidOperationException(map.EntityName + " has no key in its map.");
-            return string.Join(" AND ", keys.Select(k => k.ColumnName + " = " + Parameter(k, entity, parameters)));
+            return string.Join(" AND ", keys.Select(k => PropertyMap.Quote(k.ColumnName, type) + " = " + Parameter(k, entity, parameters)));
         }
     }
 }

@@ -89,10 +89,10 @@ namespace Binarytree.Data.Extenders
             result.Where = string.Join(" AND ", conditions);
 
             List<string> orders = (sort ?? new List<SortNode>()).Where(s => !string.IsNullOrEmpty(s.key))
-                .Select(s => Column(s.key) + (s.order == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
+                .Select(s => Column(s.key, type) + (s.order == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
             if (orders.Count == 0)
                 orders = map.Properties.Where(p => p.SortDirection.HasValue).OrderBy(p => p.SortPosition)
-                    .Select(p => p.ColumnName + (p.SortDirection == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
+                    .Select(p => PropertyMap.Quote(p.ColumnName, type) + (p.SortDirection == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
             result.OrderBy = string.Join(", ", orders);
             if (pageIndex > 0 && pageSize > 0)
             {
@@ -102,16 +102,16 @@ namespace Binarytree.Data.Extenders
             return result;
         }
 
-        private static string Column(string key)
+        private static string Column(string key, dbType type)
         {
             if (!Regex.IsMatch(key, @"^[A-Za-z_][A-Za-z0-9_.]*$"))
                 throw new ArgumentException("Not a column name: " + key);
-            return key;
+            return PropertyMap.Quote(key, type);
         }
 
         private static string Condition(FilterNode node, IEntityMap map, dbType type, Dictionary<string, object> parameters)
         {
-            string column = Column(node.key);
+            string column = Column(node.key, type);
             PropertyMap property = map.Properties.FirstOrDefault(p => string.Equals(p.ColumnName, node.key, StringComparison.OrdinalIgnoreCase));
             Type valueType = property == null ? typeof(string) : property.Property.PropertyType;
             string text = type == dbType.SQLServer ? "CAST(" + column + " AS nvarchar(max))" : "CAST(" + column + " AS text)";

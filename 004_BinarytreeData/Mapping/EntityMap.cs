@@ -43,7 +43,7 @@ namespace Binarytree.Data.Mapping
 
         /// <summary>
         /// Adds every remaining readable and writable property of a column type that carries no
-        /// [Ignore]; its column is the property name in snake_case.
+        /// [Ignore]; its column is named as the property.
         /// </summary>
         public void AutoMap()
         {
@@ -64,7 +64,7 @@ namespace Binarytree.Data.Mapping
         public PropertyMap(PropertyInfo property)
         {
             Property = property;
-            ColumnName = ToSnakeCase(property.Name);
+            ColumnName = property.Name;
         }
 
         public PropertyInfo Property { get; private set; }
@@ -139,23 +139,20 @@ namespace Binarytree.Data.Mapping
             return !IsIgnored && (ReadOnlyFor & command) == 0;
         }
 
+        /// <summary>
+        /// A column name (parts split at dots) quoted for the dialect, so that names keep their case
+        /// and reserved words can be columns.
+        /// </summary>
+        public static string Quote(string name, dbType type)
+        {
+            return string.Join(".", name.Split('.').Select(part => type == dbType.SQLServer ? "[" + part + "]" : "\"" + part + "\""));
+        }
+
         public static bool IsColumnType(Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
             return (type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(DateTimeOffset)
                 || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(byte[])) && !type.IsEnum;
-        }
-
-        public static string ToSnakeCase(string name)
-        {
-            var text = new System.Text.StringBuilder();
-            for (int i = 0; i < name.Length; i++)
-            {
-                if (char.IsUpper(name[i]) && i > 0 && (char.IsLower(name[i - 1]) || char.IsDigit(name[i - 1])))
-                    text.Append('_');
-                text.Append(char.ToLowerInvariant(name[i]));
-            }
-            return text.ToString();
         }
     }
 
