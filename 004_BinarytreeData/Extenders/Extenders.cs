@@ -28,8 +28,10 @@ namespace Binarytree.Data.Extenders
     }
 
     /// <summary>
-    /// A condition on one column: mark is the comparison (equals, like, in, greater ...), value
-    /// the text of the value.
+    /// A condition on one column: mark is the comparison, value the text of the value. "like"
+    /// matches the start of the text ("*" first: anywhere), "likeAny" anywhere, both without
+    /// regard to case; "in" takes a comma list; then equals, greater, smallerequal ... or the
+    /// operators themselves.
     /// </summary>
     public class FilterNode
     {
@@ -122,36 +124,32 @@ namespace Binarytree.Data.Extenders
                 return name;
             };
             string target = property == null ? text : column;
-            string mark = (node.mark ?? "equals").Trim().ToLowerInvariant();
-            switch (mark)
+            string like = type == dbType.SQLServer ? " LIKE " : " ILIKE ";
+            switch ((node.mark ?? "equals").Trim().ToLowerInvariant())
             {
-                case "like":
-                    return (type == dbType.SQLServer ? text + " LIKE " : text + " ILIKE ") + add("%" + node.value + "%");
+                case "like": case "~":
+                    string value = node.value ?? "";
+                    return text + like + add((value.StartsWith("*") ? "%" + value.Substring(1) : value) + "%");
                 case "likeany":
-                    return "(" + string.Join(" OR ", Split(node.value).Select(v => text + (type == dbType.SQLServer ? " LIKE " : " ILIKE ") + add("%" + v + "%"))) + ")";
-                case "in":
-                    List<string> values = Split(node.value);
+                    return text + like + add("%" + node.value + "%");
+                case "in": case "valinarray":
+                    List<string> values = (node.value ?? "").Split(',').Select(v => v.Trim().Trim('\'')).Where(v => v.Length > 0).ToList();
                     return values.Count == 0 ? "1 = 0" : target + " IN (" + string.Join(", ", values.Select(v => add(Values.ToType(v, valueType)))) + ")";
+                case "equals": case "equal": case "=":
+                    return node.value == null ? column + " IS NULL" : target + " = " + add(Values.ToType(node.value, valueType));
+                case "<>": case "!=":
+                    return node.value == null ? column + " IS NOT NULL" : target + " <> " + add(Values.ToType(node.value, valueType));
+                case "greater": case ">":
+                    return target + " > " + add(Values.ToType(node.value, valueType));
+                case "greaterequal": case "greaterorequal": case "equal/greater": case ">=":
+                    return target + " >= " + add(Values.ToType(node.value, valueType));
+                case "smaller": case "<":
+                    return target + " < " + add(Values.ToType(node.value, valueType));
+                case "smallerequal": case "smallerorequal": case "equal/smaller": case "<=": case "=<":
+                    return target + " <= " + add(Values.ToType(node.value, valueType));
+                default:
+                    throw new ArgumentException("Unknown filter mark: " + node.mark);
             }
-            string op;
-            switch (mark)
-            {
-                case "equals": case "equal": case "=": op = " = "; break;
-                case "notequals": case "notequal": case "!=": case "<>": op = " <> "; break;
-                case "greater": case ">": op = " > "; break;
-                case "greaterequal": case "greaterorequal": case ">=": op = " >= "; break;
-                case "smaller": case "<": op = " < "; break;
-                case "smallerequal": case "smallerorequal": case "<=": op = " <= "; break;
-                default: throw new ArgumentException("Unknown filter mark: " + node.mark);
-            }
-            if (node.value == null)
-                return column + (op == " = " ? " IS NULL" : " IS NOT NULL");
-            return target + op + add(Values.ToType(node.value, valueType));
-        }
-
-        private static List<string> Split(string value)
-        {
-            return (value ?? "").Split(',').Select(v => v.Trim().Trim('\'')).Where(v => v.Length > 0).ToList();
         }
     }
 }
