@@ -309,10 +309,6 @@ namespace Binarytree.Data
         private static string Parameter(PropertyMap property, object entity, Dictionary<string, object> parameters)
         {
             object value = property.Property.GetValue(entity);
-            if (property.IsRequired && Values.IsDefault(value) && !property.Property.PropertyType.IsValueType)
-                throw new ArgumentException(property.Property.Name + " is required.");
-            if (property.IsNotZeroReference && value != null && value.Equals(Activator.CreateInstance(value.GetType())))
-                value = null;
             if (value != null && value.GetType().IsEnum)
                 value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
             string name = "@p" + parameters.Count;

@@ -71,8 +71,6 @@ namespace Binarytree.Data.Mapping
         public string ColumnName { get; private set; }
         public bool IsKey { get; private set; }
         public bool IsIgnored { get; private set; }
-        public bool IsRequired { get; private set; }
-        public bool IsNotZeroReference { get; private set; }
         public dbCommandType ReadOnlyFor { get; private set; }
         public Func<object, object> ReturnedValue { get; private set; }
         public dbSortDirection? SortDirection { get; private set; }
@@ -116,21 +114,6 @@ namespace Binarytree.Data.Mapping
         public PropertyMap Ignore()
         {
             IsIgnored = true;
-            return this;
-        }
-
-        public PropertyMap Required()
-        {
-            IsRequired = true;
-            return this;
-        }
-
-        /// <summary>
-        /// A reference id where 0 means none: 0 is written as NULL.
-        /// </summary>
-        public PropertyMap IsNotZeroReferenceID()
-        {
-            IsNotZeroReference = true;
             return this;
         }
 
