@@ -94,7 +94,7 @@ namespace Binarytree.Data
                 return command.ExecuteNonQuery();
         }
 
-        public T ExecuteScalar<T>(string sql)
+        private T ExecuteScalar<T>(string sql)
         {
             using (IDbCommand command = Command(sql, null))
                 return (T)(Values.ToType(command.ExecuteScalar(), typeof(T)) ?? default(T));
