@@ -175,10 +175,15 @@ namespace Binarytree.Data
         /// </summary>
         public T UpSert<T>(T entity, QueryExtender queryExtender = null)
         {
-            IEntityMap map = MapCache.Get(typeof(T));
-            bool exists = queryExtender != null ? (object)Select<T>(queryExtender, true) != null
-                : map.Properties.Any(p => p.IsKey) && map.Properties.Where(p => p.IsKey).All(p => !Values.IsDefault(p.Property.GetValue(entity)));
-            return exists ? Update(entity) : Insert(entity);
+            return Exists(entity, queryExtender) ? Update(entity) : Insert(entity);
+        }
+
+        private bool Exists<T>(T entity, QueryExtender queryExtender)
+        {
+            if (queryExtender != null)
+                return (object)Select<T>(queryExtender, true) != null;
+            List<PropertyMap> keys = MapCache.Get(typeof(T)).Properties.Where(p => p.IsKey).ToList();
+            return keys.Count > 0 && keys.All(p => !Values.IsDefault(p.Property.GetValue(entity)));
         }
 
         public List<T> UpSert<T>(List<T> entities, QueryExtender queryExtender = null)
@@ -192,11 +197,10 @@ namespace Binarytree.Data
         /// </summary>
         public T UpSert<T>(int person_id, int company_id, T entity, QueryExtender queryExtender = null)
         {
-            IEntityMap map = MapCache.Get(typeof(T));
+            bool exists = Exists(entity, queryExtender);
             DateTime now = DateTime.Now;
-            bool isNew = map.Properties.Where(p => p.IsKey).Any(p => Values.IsDefault(p.Property.GetValue(entity)));
             var stamps = new Dictionary<string, object> { { "last_user", person_id }, { "last_update", now }, { "last_time", now.TimeOfDay } };
-            if (isNew)
+            if (!exists)
             {
                 stamps.Add("create_user", person_id);
                 stamps.Add("create_date", now);
@@ -209,7 +213,7 @@ namespace Binarytree.Data
                 if (property != null)
                     property.SetValue(entity, Values.ToType(stamp.Value, property.PropertyType));
             }
-            return UpSert(entity, queryExtender);
+            return exists ? Update(entity) : Insert(entity);
         }
 
         public virtual void Dispose()
