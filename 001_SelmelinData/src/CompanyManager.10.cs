@@ -7,15 +7,11 @@ using Binarytree.Data;
 using Dapper;
 using System.Data;
 using Binarytree.Data.Enums;
-using Binarytree.Data.SQLFactory;
-using Binarytree.Data.ConnectionManager;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Utilities.Helpers;
 using SELMELIN.POCOs.Profile;
 using Binarytree.Data.Extenders;
 using SELMELIN.POCOs.Company;
-using SELMELIN.Data.Data_Helpers.Json;
 using Newtonsoft.Json;
 
 namespace SELMELIN.Data

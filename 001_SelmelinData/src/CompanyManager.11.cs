@@ -5,7 +5,7 @@ using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Dashboard.Employee;
+using SELMELIN.POCOs.Profile;
 using System;
 using System.Collections.Generic;
 using System.Linq;

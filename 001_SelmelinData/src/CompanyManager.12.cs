@@ -20,7 +20,6 @@ namespace SELMELIN.Data
 
     using System.Linq.Dynamic;
     using System.Web;
-    using objects.Mass_Update;
 
 
     public partial class CompanyManager

@@ -6,13 +6,8 @@ using System.Web;
 using Binarytree.Data;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Extenders.InsertUpdateOptions;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Audit;
-using SELMELIN.POCOs.Setting;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.FileTransfer;
-using SELMELIN.POCOs.Booking;
 
 namespace SELMELIN.Data
 {

@@ -4,7 +4,6 @@ using SELMELIN.POCOs.Company;
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
 using System.Data;
-using Utilities.Data;
 using SELMELIN.Data;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Utilities;
@@ -16,7 +15,7 @@ using System.Linq;
 
 namespace SELMELIN.Data
 {
-    public class CompanyManager
+    public partial class CompanyManager
     {
 
 

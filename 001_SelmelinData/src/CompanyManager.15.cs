@@ -13,7 +13,6 @@ using SELMELIN.POCOs.Company;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.DTO;
 
 namespace SELMELIN.Data
 {

@@ -9,7 +9,6 @@ using Binarytree.Data;
 using Binarytree.Data.Configuration;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
-using Binarytree.Data.Util;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.PersonCompanyRole;

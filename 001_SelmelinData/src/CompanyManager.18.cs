@@ -16,7 +16,6 @@ using Binarytree.Data.Configuration;
 using Binarytree.Data.Enums;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.User;
 using SELMELIN.POCOs.PersonCompanyRole;
 using PagingExtender = Binarytree.Data.Extenders.PagingExtender;
 using FilterNode = Binarytree.Data.Extenders.FilterNode;

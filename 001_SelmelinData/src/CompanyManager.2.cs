@@ -8,7 +8,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Linq.Dynamic;
 using System.Transactions;
 using SELMELIN.Utilities;
-using SELMELIN.Data.Database;
 using System.Net.Mail;
 using System.Web;
 using BarcodeLib;

@@ -1,7 +1,6 @@
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
 using SELMELIN.Utilities;

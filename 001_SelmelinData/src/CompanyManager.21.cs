@@ -1,5 +1,4 @@
 using Binarytree.Data;
-using Binarytree.Data.Helper;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Utilities;
 using SELMELIN.Data.EntityModels;

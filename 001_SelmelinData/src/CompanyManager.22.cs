@@ -14,12 +14,7 @@ using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Mobile;
-using SELMELIN.POCOs.Payroll;
-using SELMELIN.POCOs.Payroll.ESS.POST_MVP;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Users;
-using SELMELIN.POCOs.Users.Notification;
-using static SELMELIN.POCOs.DBEnums;
 
 namespace SELMELIN.Data
 {

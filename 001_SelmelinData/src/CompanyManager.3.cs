@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Linq.Dynamic;
 using System.Web;
-using SELMELIN.Data.POCOs;
 using SELMELIN.Data.EntityModels;
 using Newtonsoft.Json;
 using BTInfra.Data;

@@ -21,7 +21,7 @@ namespace SELMELIN.Data
     {
         #region MyCompanyCertificationFile
 
-        public company_certification_file updateCertificationFile(MemoryStream memstr, string filename, int prevfileID, string prevUrlCode, SELMELIN.POCOs.LoginInfo loginUser)
+        public company_certification_file updateCertificationFile(MemoryStream memstr, string filename, int prevfileID, string prevUrlCode, LoginInfo loginUser)
         {
             // Both the id and the current urlcode must match, so a caller holding an outdated
             // urlcode gets no row; prev_file is then null and the next line throws a
@@ -74,7 +74,7 @@ namespace SELMELIN.Data
         /// Creates version 1 of a certification file; the same extension rule applies, so a
         /// filename without an extension throws.
         /// </summary>
-        public company_certification_file addCertificationFile(MemoryStream memstr, string filename, SELMELIN.POCOs.LoginInfo loginUser)
+        public company_certification_file addCertificationFile(MemoryStream memstr, string filename, LoginInfo loginUser)
         {
             var theFile = new company_certification_file();
             theFile.active = true;
@@ -104,7 +104,7 @@ namespace SELMELIN.Data
             return db.company_certification_file.Where(f => f.file_id == file_id & f.urlcode == urlcode).FirstOrDefault();
         }
 
-        public company_custom_certification_attachment addCustomCertificationAttachment(int certificationID, company_custom_certification_file upFile, POCOs.LoginInfo loginUser)
+        public company_custom_certification_attachment addCustomCertificationAttachment(int certificationID, company_custom_certification_file upFile, LoginInfo loginUser)
         {
             try
             {
@@ -139,7 +139,7 @@ namespace SELMELIN.Data
                 return null;
             }
         }
-        public company_custom_certification_attachment updateCustomCertificationAttachment(int certificationID, company_custom_certification_file upFile, string urlcode, POCOs.LoginInfo loginUser)
+        public company_custom_certification_attachment updateCustomCertificationAttachment(int certificationID, company_custom_certification_file upFile, string urlcode, LoginInfo loginUser)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace SELMELIN.Data
         /// Returns only the login user's company attachments; null means the query failed, while an
         /// empty list means none exist.
         /// </summary>
-        public List<company_custom_certification_attachment> getMyCompanyCustomCertificationAttachments(POCOs.LoginInfo loginUser)
+        public List<company_custom_certification_attachment> getMyCompanyCustomCertificationAttachments(LoginInfo loginUser)
         {
             try
             {
@@ -212,7 +212,7 @@ namespace SELMELIN.Data
 
         }
 
-        public company_custom_certification_attachment getCustomCertificationAttachment(int certification_id, string urlcode, POCOs.LoginInfo loginUser)
+        public company_custom_certification_attachment getCustomCertificationAttachment(int certification_id, string urlcode, LoginInfo loginUser)
         {
             try
             {
@@ -231,7 +231,7 @@ namespace SELMELIN.Data
         /// Deletes the row outright rather than clearing active. If no active row matches,
         /// Remove(null) throws and the method returns false, the same as for a database failure.
         /// </summary>
-        public bool deleteCustomCertificationAttachment(int certification_id, string urlcode, POCOs.LoginInfo loginUser)
+        public bool deleteCustomCertificationAttachment(int certification_id, string urlcode, LoginInfo loginUser)
         {
             try
             {
@@ -257,7 +257,7 @@ namespace SELMELIN.Data
         /// Same versioning steps as updateCertificationFile, applied to the custom certification
         /// file and its history table.
         /// </summary>
-        public company_custom_certification_file updateCustomCertificationFile(MemoryStream memstr, string filename, int prevfileID, string prevUrlCode, SELMELIN.POCOs.LoginInfo loginUser)
+        public company_custom_certification_file updateCustomCertificationFile(MemoryStream memstr, string filename, int prevfileID, string prevUrlCode, LoginInfo loginUser)
         {
             // A mismatched id and urlcode pair leaves prev_file null and throws on the next line.
             var prev_file = db.company_custom_certification_file.Where(f => f.file_id == prevfileID && f.urlcode == prevUrlCode).FirstOrDefault();
@@ -293,7 +293,7 @@ namespace SELMELIN.Data
             return prev_file;
         }
 
-        public company_custom_certification_file addCustomCertificationFile(MemoryStream memstr, string filename, SELMELIN.POCOs.LoginInfo loginUser)
+        public company_custom_certification_file addCustomCertificationFile(MemoryStream memstr, string filename, LoginInfo loginUser)
         {
             var theFile = new company_custom_certification_file();
             theFile.active = true;
@@ -333,7 +333,7 @@ namespace SELMELIN.Data
 
         #region CompanyRoles
         // GetCompanyRoles
-        public List<SELMELIN.POCOs.Company.CompanyRole> GetCompanyRoles(POCOs.LoginInfo loginUser)
+        public List<SELMELIN.POCOs.Company.CompanyRole> GetCompanyRoles(LoginInfo loginUser)
         {
             try
             {
@@ -539,7 +539,7 @@ namespace SELMELIN.Data
 
         }
         // GetRoles
-        public List<SELMELIN.POCOs.Generic_DropdownList> GetRoles(POCOs.LoginInfo loginUser)
+        public List<SELMELIN.POCOs.Generic_DropdownList> GetRoles(LoginInfo loginUser)
         {
             try
             {
@@ -655,7 +655,7 @@ namespace SELMELIN.Data
 
         }
 
-        public SELMELIN.Data.EntityModels.company_tax_category AddUpdateTaxCategory(SELMELIN.Data.EntityModels.company_tax_category taxCategory, POCOs.LoginInfo LoginUser)
+        public SELMELIN.Data.EntityModels.company_tax_category AddUpdateTaxCategory(SELMELIN.Data.EntityModels.company_tax_category taxCategory, LoginInfo LoginUser)
         {
             try
             {

@@ -1,13 +1,11 @@
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
-using SELMELIN.POCOs.Company_Models;
 using SELMELIN.Utilities;
 using System;
 using System.Linq;
 using System.Collections.Generic;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.Data.Interfaces;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 

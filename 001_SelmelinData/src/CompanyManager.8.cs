@@ -9,12 +9,10 @@ using Binarytree.Data;
 using Binarytree.Data.Configuration;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Helpers;
 using Npgsql;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.HumanResource;
 using SELMELIN.POCOs.Profile;
 
 namespace SELMELIN.Data {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using SELMELIN.Data.EntityModels;
-using SELMELIN.Data.CommonModels;
 using System.Security;
 using SELMELIN.Data.Entity;
 

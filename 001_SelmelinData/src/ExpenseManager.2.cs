@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using Npgsql;
-using SELMELIN.Data.Enums;
 
 namespace SELMELIN.Data
 {

@@ -10,17 +10,12 @@ using Npgsql;
 using System.Data.SqlClient;
 using System.Net.Mail;
 using System.Runtime.Serialization.Json;
-using System.ServiceModel.Web;
-using System.ServiceModel.Dispatcher;
 using System.Web.UI.WebControls;
 using System.Data;
 using SELMELIN.Utilities;
-using REMAP.Utilities;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
-using BinaryTree.Utility;
-using System.EnterpriseServices;
 
 namespace SELMELIN.Data
 {

@@ -10,12 +10,7 @@ using SELMELIN.Utilities;
 using SELMELIN.Utilities.Translation;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using SELMELIN.Reporting;
-using SELMELIN.Reporting.DevExpress;
-using SELMELIN.Cloud.ElasticSearch.Service;
-using SELMELIN.Cloud.ElasticSearch.Service.Models;
 using Npgsql;
-using SELMELIN.Data.DTO;
 
 
 

@@ -4,7 +4,6 @@ using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Expenses;
 using SELMELIN.POCOs.Profile;
 using System;
 using System.Collections.Generic;
@@ -12,9 +11,8 @@ using System.Linq;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {
-        private ApplicationDbContext db { get; set; }
 
 
         /// <summary>

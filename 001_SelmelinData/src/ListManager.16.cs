@@ -11,8 +11,6 @@ using System.Linq.Expressions;
 using log4net;
 
 using SELMELIN.Data.Data_Helpers;
-using Binarytree.ERP.POCOs.Authentication.JWT;
-using SELMELIN.POCOs.ViewModel;
 
 using System.Data;
 using Npgsql;
@@ -20,7 +18,7 @@ using System.Web;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {
            public List<Generic_ListItem> QuestionnaireStatuses(string language)
         {

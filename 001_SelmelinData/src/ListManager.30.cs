@@ -5,7 +5,6 @@ using Dapper;
 using BarcodeLib;
 using SELMELIN.POCOs;
 using Binarytree.Data;
-using Binarytree.Data.Runtime;
 using Binarytree.Data.Configuration;
 
 

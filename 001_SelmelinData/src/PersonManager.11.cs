@@ -407,7 +407,7 @@ namespace SELMELIN.Data
 			}
 		}
 
-		public POICompanyUser AddPOIPerson(POCOs.POICompanyUser Profile, bool SkipMailActivation, string password, string language, int companyID = 0)
+		public POICompanyUser AddPOIPerson(POICompanyUser Profile, bool SkipMailActivation, string password, string language, int companyID = 0)
 		{
 			try
 			{

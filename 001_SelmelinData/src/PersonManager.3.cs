@@ -8,12 +8,10 @@ using Microsoft.AspNet.Identity;
 using System.DirectoryServices.AccountManagement;
 using System.Configuration;
 using SELMELIN.Data.EntityModels;
-using SELMELIN.POCOs.Person;
 using SELMELIN.Data.Messaging;
 using SELMELIN.POCOs.PersonCompanyRole;
 using Binarytree.Data;
 using SELMELIN.Data.Data_Helpers;
-using Binarytree.Data.Extensions;
 
 namespace SELMELIN.Data
 {

@@ -5,9 +5,6 @@ using System.Web;
 using System.IO;
 using System.Drawing;
 using SELMELIN.Utilities;
-using SELMELIN.Data.Constants;
-using SELMELIN.Data.Service;
-using SELMELIN.Data.SubScription_Helpers;
 using SELMELIN.Data.Data_Helpers;
 
 namespace SELMELIN.Data

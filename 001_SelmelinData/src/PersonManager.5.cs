@@ -1,16 +1,10 @@
 using Binarytree.Data;
-using SynoTo.Data.DbInfrastructure.Contracts;
 using C1.C1Excel;
 using Dapper;
 using Newtonsoft.Json.Linq;
-using SELMELIN.Data.Constants;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Data.ResponseModels;
-using SELMELIN.Data.Spcast_Deal_ResponseModel;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.SupportingPOCOs;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.UtilityHelpers;
 using RestSharp;
 using System;
 using System.Dynamic;

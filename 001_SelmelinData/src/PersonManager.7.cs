@@ -6,8 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using SELMELIN.POCOs.Inventory;
-using SELMELIN.POCOs.Finance;
 using SELMELIN.POCOs.Profile;
 using NpgsqlTypes;
 using System.Data.Entity.Core.Objects;

@@ -9,17 +9,14 @@ using Binarytree.Data.Configuration;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using System.Linq;
-using SELMELIN.Data.Constants;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs.Profile;
 using System.ComponentModel.DataAnnotations;
-using SELMELIN.Utilities.Helpers;
 using System.Web;
 using System.Drawing.Imaging;
 using System.Text.RegularExpressions;
 using SELMELIN.POCOs;
-using SELMELIN.Utilities.Database;
 using SELMELIN.Data.EntityModels;
 
 namespace SELMELIN.Data

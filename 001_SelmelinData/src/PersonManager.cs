@@ -7,7 +7,6 @@ using SELMELIN.POCOs.Profile;
 using SELMELIN.POCOs.Tasks;
 using Binarytree.Data;
 using Binarytree.Data.Configuration;
-using Binarytree.Data.Constants;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -22,17 +21,12 @@ using System.Web.Security;
 using System.Web;
 using SELMELIN.POCOs.PersonCompanyRole;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.ErrorHandler;
-using SELMELIN.POCOs.Permissions;
 using System.Security.Claims;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using Dapper;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.POCOs.RequestForAssistant;
-using SELMELIN.Data.IdentityManagement;
 using log4net;
-using SELMELIN.Data.Managers;
 
 namespace SELMELIN.Data
 {

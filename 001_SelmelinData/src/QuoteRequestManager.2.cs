@@ -2,7 +2,6 @@ using C1.C1Excel;
 using SELMELIN.Data;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.Utilities;
-using SELMELIN.POCOS;
 using SELMELIN.Data.Messaging;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using SELMELIN.Data.DataAccess;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using System;

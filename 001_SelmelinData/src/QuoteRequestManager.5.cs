@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using CSUtilities;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.Data.Messaging;

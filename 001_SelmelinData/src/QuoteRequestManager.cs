@@ -10,8 +10,6 @@ using Dapper;
 using System.Data;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Entity;
-using SELMELIN.Utilities.Inventory;
-using SELMELIN.POCOs.Responses;
 
 namespace SELMELIN.Data
 {

@@ -10,7 +10,6 @@ using SELMELIN.POCOs.Profile;
 using SELMELIN.POCOs.Shift;
 
 using Binarytree.Data;
-using Binarytree.Data.Templates;
 using System.Data.SqlClient;
 using System.Data.Entity.Validation;
 using SELMELIN.Data.Data_Helpers;

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {
         public List<Generic_ListItem> QuestionnaireRenderTypes(string language)
         {

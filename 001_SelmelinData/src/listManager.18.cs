@@ -1,8 +1,5 @@
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Data.QuestionnaireSchema_ver2;
-using SELMELIN.Data.Users;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Dapper;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Binarytree.Data;
-using Binarytree.Data.Connections;
-using SELMELIN.Utils;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs;
 using System.Net.Mail;
-using SELMELIN.Data.Managers;
-using Binarytree.Services;
-using SELMELIN.Services.Model;
 using BTInfra.Data;
 using Npgsql;
 using SELMELIN.Data.Data_Helpers;
@@ -21,7 +16,7 @@ namespace SELMELIN.Data
     /// Builds pick-lists for the questionnaire screens, each call opening and disposing its own
     /// database connection.
     /// </summary>
-    public class listManager
+    public partial class listManager
     {     
         /// <summary>
         /// Returns only question types flagged as allowed for relationships, labelled with their

@@ -1,12 +1,9 @@
 using Binarytree.Data;
-using Binarytree.Data.Queries;
-using Binarytree.Data.Queries.Query;
 using System.Data;
 using System.Data.SqlClient;
 using System;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Structures;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -14,7 +11,7 @@ using System.Linq;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {
 
         public List<Generic_ListItem> ScorecardFolders(string language)

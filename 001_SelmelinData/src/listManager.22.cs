@@ -15,7 +15,7 @@ namespace SELMELIN.Data
     /// null rather than an empty list, so callers must check for null as well as for an empty
     /// result.
     /// </summary>
-    public class listManager
+    public partial class listManager
     {
         public List<Generic_ListItem> ScorecardStatuses( string language )
         {

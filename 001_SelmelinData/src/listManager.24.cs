@@ -1,6 +1,5 @@
 using Binarytree.Data;
 using Binarytree.Data.Configuration;
-using Binarytree.Data.PostgreSQL;
 using Dapper;
 using SELMELIN.POCOs;
 using SELMELIN.Utilities;
@@ -8,11 +7,10 @@ using SELMELIN.Data.Data_Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.Data.Data_Helpers.GenericTemplate;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {
         #region Schedules
         public List<Generic_ListItem> Schedules(int company_id)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Binarytree.Data.Configuration;
-using SELMELIN.POCOs.Data_POCOs;
 using System.Security.Cryptography;
 using Binarytree.Data;
 using SELMELIN.Data.Data_Helpers;

@@ -14,7 +14,6 @@ using System.Data.Entity;
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
-using SELMELIN.POCOs.GL;
 
 namespace SELMELIN.Data
 {

@@ -7,11 +7,11 @@ using System.Linq;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.Data;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {    
         public List<Generic_DropdownList> GetPeriodsQuartalsByType(string table_name, string column_id, string column_descr, int type)
         {

@@ -1,6 +1,5 @@
 using Binarytree.Data;
 using BTInfra.Data;
-using SELMELIN.Data.Data_Helpers.MemberSegmentFilter;
 using SELMELIN.Data.Services.Magazine;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;

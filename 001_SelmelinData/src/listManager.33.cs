@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.Data.Services.Admin;
 using SELMELIN.POCOs;
 using Binarytree.Data;
 using Binarytree.Data.Configuration;
-using Binarytree.Data.Data;
 using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.CAT;
 using System.Configuration;

@@ -4,7 +4,6 @@ using SELMELIN.Data.Services.MyWallet;
 using SELMELIN.Data.Services.MyWallet.MyWalletEnteries;
 using SELMELIN.Data.Services.MyWallet.Product;
 using SELMELIN.Data.Services.MyWallet.Product.ProductVersion;
-using SELMELIN.Utilities.Utils;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Profile;
 using System;

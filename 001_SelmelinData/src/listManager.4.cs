@@ -9,7 +9,6 @@ using Binarytree.Data.Extenders;
 using Binarytree.Data;
 using Binarytree.Data.Configuration;
 using Binarytree.Data.Enums;
-using SELMELIN.POCOs.General;
 using SELMELIN.POCOs.Company;
 using SELMELIN.Data.EntityModels;
 using Dapper;

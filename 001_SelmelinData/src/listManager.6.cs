@@ -6,9 +6,8 @@ using System.Linq;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {
-        private ApplicationDbContext db { get; set; }
 
         public List<Generic_ListItem> UserTypes(string language)
         {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Data.Entity;
-using SELMELIN.POCOs.ViewModels;
 using Newtonsoft.Json.Linq;
 
 namespace SELMELIN.Data

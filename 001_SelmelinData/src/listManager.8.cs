@@ -1,7 +1,6 @@
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using BTInfra.Data;
-using RESTtimeProject.Models;
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -9,7 +8,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Data.SqlClient;
 using System.Data;
-using RESTtimeProject.Apis.POCOs;
 using SELMELIN.Data.EntityModels;
 using System.Data.Objects.SqlClient;
 using System.Data.Entity;
@@ -18,9 +16,7 @@ using System.Drawing.Imaging;
 using System.Net.Mail;
 using System.Data.Entity.SqlServer;
 
-using RESTtimeProject.Data;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.SC;
 
 namespace SELMELIN.Data
 {
@@ -28,9 +24,8 @@ namespace SELMELIN.Data
     /// Builds the pick-lists for expense entry; every method logs and returns null on error instead
     /// of throwing.
     /// </summary>
-    public class listManager
+    public partial class listManager
     {
-        ApplicationDbContext db { get; set; }
 
         #region Expenses
 

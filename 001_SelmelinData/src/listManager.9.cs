@@ -140,7 +140,7 @@ namespace SELMELIN.Data
         /// List of expense voucher types
         /// </summary>
         /// <returns></returns>
-        public List<Generic_ListItem> ExpenseVoucherTypes(LoginInfo loginUser, Translator translator)
+        public List<Generic_ListItem> ExpenseVoucherTypes(LoginInfo loginUser, SELMELIN.Utilities.Translation.ITranslator translator)
         {
             try
             {

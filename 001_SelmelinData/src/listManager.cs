@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace SELMELIN.Data
 {
-    public class listManager
+    public partial class listManager
     {
         /// <summary>
         /// The context is supplied by the caller and used only by ExpenseFolders; this class does

@@ -15,7 +15,9 @@ namespace Binarytree.Data.Enums
         Ascending,
         Descending,
         ASC = Ascending,
-        DESC = Descending
+        DESC = Descending,
+        Desc = Descending,
+        dbDescending = Descending
     }
 
     /// <summary>
