@@ -112,7 +112,7 @@ namespace SELMELIN.Data
                 {
                     // The three filter nodes are joined into the WHERE clause for the
                     // company_store_users mapping; all three must match.
-                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreUsers>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreUsers>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.Company.CompanyStoreUsers>(extender, false);
                 }
                 // A user listed twice for the same store and role yields the same id twice, as no
@@ -190,7 +190,7 @@ namespace SELMELIN.Data
                 dynamic res = new ExpandoObject();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreUsers>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreUsers>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.Company.CompanyStoreUsers>(extender, false);
                 }
                 return (res as List<POCOs.Company.CompanyStoreUsers>).Select(r => r.user_id).ToList();
@@ -234,7 +234,7 @@ namespace SELMELIN.Data
                 dynamic res = new ExpandoObject();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreUsers>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreUsers>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.Company.CompanyStoreUsers>(extender, false);
                 }
                 return (res as List<POCOs.Company.CompanyStoreUsers>).Select(r => r.user_id).ToList();
@@ -301,7 +301,7 @@ namespace SELMELIN.Data
                 dynamic res = new ExpandoObject();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    QueryExtender extender = f.GetExtender<POCOs.CompanyStoreVM>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.CompanyStoreVM>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.CompanyStoreVM>(extender, false);
                 }
                 return (res as List<POCOs.CompanyStoreVM>).Select(r => r.store_id).ToList();
@@ -343,7 +343,7 @@ namespace SELMELIN.Data
                 List<CompanyStoreAreaStoresWithCompany> res = new List<CompanyStoreAreaStoresWithCompany>();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreAreaStoresWithCompany>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStoreAreaStoresWithCompany>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.Company.CompanyStoreAreaStoresWithCompany>(extender, false);
                 }
                 return res.Select(r => r.store_id).ToList();
@@ -372,7 +372,7 @@ namespace SELMELIN.Data
                 List<DbStoreOperatingHours> res = new List<DbStoreOperatingHours>();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    QueryExtender extender = f.GetExtender<POCOs.DbStoreOperatingHours>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.DbStoreOperatingHours>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.DbStoreOperatingHours>(extender, false);
                 }
                 return res.ToList();
@@ -428,7 +428,7 @@ namespace SELMELIN.Data
                 dynamic res = new ExpandoObject();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStore>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.Company.CompanyStore>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.Company.CompanyStore>(extender, false);
                 }
 
@@ -467,7 +467,7 @@ namespace SELMELIN.Data
                 dynamic res = new ExpandoObject();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    QueryExtender extender = f.GetExtender<POCOs.CompanyStoreVM>(Enums.dbType.PGSQL);
+                    QueryExtender extender = f.GetExtender<POCOs.CompanyStoreVM>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.CompanyStoreVM>(extender, false);
                 }
                 return (res as List<POCOs.CompanyStoreVM>).Select(r => r.store_id).ToList();

@@ -11,6 +11,7 @@ using SELMELIN.Utilities.Translation;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Npgsql;
+using SELMELIN.Data.DTO;
 
 
 

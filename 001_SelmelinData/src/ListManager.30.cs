@@ -53,7 +53,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketFolders", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketFolders", "");
                     return null;
                 }
             }
@@ -70,7 +70,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketStatuses", "companyID |" + companyID.ToString());
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketStatuses", "companyID |" + companyID.ToString());
                     return null;
                 }
             }
@@ -88,7 +88,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetSendTypes", "Error");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetSendTypes", "Error");
                     return null;
                 }
             }
@@ -106,7 +106,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetNotificationTypes", "error");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetNotificationTypes", "error");
                     return null;
                 }
             }
@@ -142,7 +142,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:AvailableTicketAssignees", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:AvailableTicketAssignees", "");
                     return null;
                 }
             }
@@ -162,7 +162,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketCategories", "Company ID: " + company_id);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketCategories", "Company ID: " + company_id);
                     return null;
                 }
             }
@@ -186,7 +186,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketMasterListItems", "Company ID |" + company_id);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketMasterListItems", "Company ID |" + company_id);
                     return null;
                 }
             }
@@ -220,7 +220,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
                     return null;
                 }
             }
@@ -256,7 +256,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetOnlyNewTicketStatusesByRoleVisible", "Company ID: " + companyID);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetOnlyNewTicketStatusesByRoleVisible", "Company ID: " + companyID);
                     return null;
                 }
             }
@@ -279,7 +279,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
                     return null;
                 }
             }
@@ -297,7 +297,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetReminderModuleInfos", "Table Name: " + table_name);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetReminderModuleInfos", "Table Name: " + table_name);
                     return null;
                 }
             }

@@ -234,10 +234,15 @@ namespace SELMELIN.Data
 
         public QuoteRequest GetRequestHeader(int Quote_id)
         {
+            return getRequest(Quote_id, CurrentProfile.LoginUser);
+        }
+
+        public QuoteRequest getRequest(int Quote_id, LoginInfo LoginUser)
+        {
             try
             {
-                var CompanyID = CurrentProfile.LoginUser.company;
-                var PersonID = CurrentProfile.LoginUser.person_id;
+                var CompanyID = LoginUser.company;
+                var PersonID = LoginUser.person_id;
                 var dateFormat = "dd/MM/yyyy".convertDateFormat_ClnToSrv();
                 var time = "1430";
                 
@@ -339,11 +344,16 @@ namespace SELMELIN.Data
  
         public List<QuoteRequestItem> GetRequestDetails(int Quote_id)
         {
+            return getRequestItems(Quote_id, CurrentProfile.LoginUser);
+        }
+
+        public List<QuoteRequestItem> getRequestItems(int Quote_id, LoginInfo LoginUser)
+        {
             try
             {
               
-                var CompanyID = CurrentProfile.LoginUser.company;
-                var PersonID = CurrentProfile.LoginUser.person_id;
+                var CompanyID = LoginUser.company;
+                var PersonID = LoginUser.person_id;
                 var dateFormat = "dd/MM/yyyy".convertDateFormat_ClnToSrv();
                 var decMark = ".";
 

@@ -7,7 +7,19 @@ namespace Binarytree.Data.Enums
     {
         PostgreSQL,
         PGSQL = PostgreSQL,
-        SQLServer
+        PGSql = PostgreSQL,
+        POSTGRE = PostgreSQL,
+        POSTGRESQL = PostgreSQL,
+        POSTGRESQL_DB = PostgreSQL,
+        PostGreSQL = PostgreSQL,
+        Postgres = PostgreSQL,
+        postgres = PostgreSQL,
+        // The main database's own dialect, for queries that name no engine.
+        Normal = PostgreSQL,
+        // Analytics tables live in the main PostgreSQL database.
+        ANALYTICS = PostgreSQL,
+        SQLServer,
+        MSSQL = SQLServer
     }
 
     public enum dbSortDirection
