@@ -1,6 +1,5 @@
 using Npgsql;
 using SELMELIN.Data.Repositories.Classes;
-using SELMELIN.Data.Utils;
 
 namespace SELMELIN.Data.Services
 {

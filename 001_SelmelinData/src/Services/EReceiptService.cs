@@ -1,5 +1,4 @@
 using BTInfra.Data;
-using SELMELIN.Data.DataAccess.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Receipts;
 using SELMELIN.Utilities.Reporting;

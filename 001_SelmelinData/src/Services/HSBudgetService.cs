@@ -1,13 +1,10 @@
 using BTInfra.Data;
 using Newtonsoft.Json;
-using SELMELIN.Data.DataAccess.Repositories;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.RalreTroManagement;
 using SELMELIN.POCOs.RalreTroManagement.DapperRepoModels;
-using SELMELIN.POCOs.RalreTroManagement.Services;
 using SELMELIN.Utilities.Reporting;
-using SELMELIN.Utilities.TimeManagement;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
-using BTInfra.Utils.CollectionExtensions;
-using SELMELIN.POCOs.Enums;
-using SELMELIN.Data.Utils;
-using SELMELIN.Data.Business_Objects.AspPocos;
+using static SELMELIN.POCOs.Enums;
 using Npgsql;
-using SELMELIN.Data.Business_Objects.POCOs;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.ScorecardsNew;
-using SELMELIN.Data.Business_Objects.PagingPocos;
 
 namespace SELMELIN.Data.Services
 {

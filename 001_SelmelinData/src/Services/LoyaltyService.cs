@@ -14,7 +14,7 @@ using System.Linq.Dynamic;
 using Binarytree.Data.Extenders;
 using SELMELIN.Utilities.Reporting;
 using BTInfra.Data;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data.Services
 {

@@ -1,26 +1,7 @@
-using Binarytree.Data.Entity;
 using SELMELIN.Data.Entity;
-using BT.Infrastructure.Data.Storage.DataServices.Interfaces;
-using BT.Infrastructure.Data.Storage.Entity.Products;
-using BT.Infrastructure.Data.Storage.Entity.Tasks;
-using BTInfra.Data.Entity.Config;
-using BTInfra.Data.Services;
-using SELMELIN.Data.Entity.Enums;
-using SELMELIN.Data.Entity.Items;
-using SELMELIN.Data.Entity.Items.Batches;
-using SELMELIN.Data.Entity.Products;
-using SELMELIN.Data.Entity.TaskFlightPlan;
-using SELMELIN.Data.Entity.Tasks;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Exports;
-using SELMELIN.POCOs.Organizations;
-using SELMELIN.POCOs.Organizations.Stores;
-using SELMELIN.POCOs.Products;
-using SELMELIN.POCOs.Reports;
 using SELMELIN.POCOs.Tasks;
-using SELMELIN.POCOs.Tasks.Columns;
-using SELMELIN.POCOs.Users;
 using Dapper;
 using DataAnnotationsExtensions;
 using System;
@@ -30,19 +11,14 @@ using System.Data.Entity.Core.Objects;
 using System.Linq;
 using System.Transactions;
 using BarcodeLib;
-using SELMELIN.POCOs.Accounting;
-using SELMELIN.POCOs.ListItems;
-using SELMELIN.POCOs.Planning;
 using SELMELIN.Utilities;
 using System.Data.SqlClient;
 using System.Dynamic;
 using enumOptionCategory = SELMELIN.Data.Entity.TaskFlightPlan.enumOptionCategory;
 using System.Threading.Tasks;
 using C1.C1Excel;
-using SELMELIN.POCOs.Tasks.TaskDetailStoreSummary;
 using System.Data;
 using System.Data.Common;
-using SELMELIN.POCOs.Tasks.TaskCount;
 
 namespace SELMELIN.Data.Services
 {

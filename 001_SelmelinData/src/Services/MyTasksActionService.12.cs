@@ -4,24 +4,15 @@ using System.Linq;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Order;
 using SELMELIN.POCOs.Tasks;
 using SELMELIN.Utilities.Reporting;
 using SELMELIN.Utilities;
-using BT3.Restful.Services.POCO.Others;
-using BT3.Restful.Services.POCO.PageSort;
-using BT3.Restful.Services.DataAccess.OrderTasks;
 using System.Dynamic;
-using BT3.Restful.Services.POCO.Orders;
-using SELMELIN.Data.Services.Integrations;
 using SELMELIN.POCOs.Company;
 using System.Data.SqlClient;
-using SELMELIN.POCOs.Notification;
-using BT3.Restful.Services.POCO.Report;
 using Dapper;
 using Npgsql;
 using Newtonsoft.Json;
-using SELMELIN.POCOs.StoreCycleCount;
 
 
 namespace SELMELIN.Data.Services

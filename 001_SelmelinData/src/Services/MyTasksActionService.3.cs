@@ -1,7 +1,6 @@
 using Binarytree.Data.Enums;
 using SELMELIN.Data.Repositories;
 using SELMELIN.Data.Repositories.Classes;
-using SELMELIN.Data.Utilities;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Tasks;

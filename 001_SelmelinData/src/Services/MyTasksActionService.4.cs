@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SELMELIN.Data.Repositories;
-using SELMELIN.POCOs.ViewModels;
 using SELMELIN.Utilities;
 using SELMELIN.Utilities.Reporting;
-using SELMELIN.Infrastructure.Validators;
-using SELMELIN.Data.Services.Reports;
 using SELMELIN.POCOs;
-using SELMELIN.Data.Services.Store;
 
 namespace SELMELIN.Data.Services
 {

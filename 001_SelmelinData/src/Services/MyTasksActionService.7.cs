@@ -2,15 +2,12 @@ using SynoTo.Data.Repositories;
 using SELMELIN.Data.Data_POCOS.MyTasks;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Messaging;
-using SELMELIN.Data.Persistence;
-using SELMELIN.Data.Queries;
 using SELMELIN.Data.Repositories;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Tasks;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Storage;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,8 +17,7 @@ using System.Web;
 using C1.C1Excel;
 using SynoTo.Data;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.Replies;
+using static SELMELIN.POCOs.Enums;
 
 
 namespace SELMELIN.Data.Services

@@ -1,7 +1,6 @@
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
 using BTInfra.Data;
-using BTInfra.Data.Enums;
 using Npgsql;
 using System;
 using System.Collections.Generic;
@@ -12,11 +11,9 @@ using SELMELIN.Data.Repositories;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Session;
 using SELMELIN.POCOs.Tasks;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.Repositories.FileUploader;
 using SELMELIN.Data.Repositories.Classes;
 
 namespace SELMELIN.Data.Services

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Web;
 using SELMELIN.POCOs.Notifications;
 using SELMELIN.Data.Repositories.Classes;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Utilities;
 using BTInfra.Data;
 using SELMELIN.Data.Messaging;

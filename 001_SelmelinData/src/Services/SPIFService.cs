@@ -2,9 +2,7 @@
 
 using Newtonsoft.Json;
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.Helpers;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.POCOs.Common;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Profile;
 using SELMELIN.POCOs.SpifNew;

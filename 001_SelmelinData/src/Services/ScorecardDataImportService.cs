@@ -10,7 +10,7 @@ using Microsoft.AspNet.Identity;
 using C1.C1Excel;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs.ScorecardsNew;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data.Services
 {

@@ -1,16 +1,9 @@
 using BTInfra.Data;
 using C1.C1Excel;
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.Helper;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Helper;
-using SELMELIN.POCOs.Kpis;
-using SELMELIN.POCOs.Kpis2;
-using SELMELIN.POCOs.Rankings;
 using SELMELIN.POCOs.ScorecardsNew;
-using SELMELIN.POCOs.Stores;
-using SELMELIN.Utilities.GlobalStrings;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,10 +1,8 @@
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Services.Lookup;
 using SELMELIN.POCOs.AppConfiguration;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.POCOs.Lookup;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

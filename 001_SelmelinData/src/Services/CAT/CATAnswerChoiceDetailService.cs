@@ -4,12 +4,8 @@ namespace SELMELIN.Data.Services.CAT
 
     using SELMELIN.POCOs;
     using SELMELIN.POCOs.CAT;
-    using SELMELIN.Service.Implementations.Common;
     using System.Net.Mail;
-    using SELMELIN.Service.Types.EmailDistribution;
-    using SELMELIN.POCOs.Common;
     using SELMELIN.Data.Repositories.Classes.CAT;
-    using SELMELIN.Data.Repositories.Classes.Local;
     using System;
 
     #endregion using

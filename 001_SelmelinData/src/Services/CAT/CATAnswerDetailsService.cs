@@ -4,16 +4,10 @@ namespace SELMELIN.Data.Services.CAT
 
     using SELMELIN.POCOs;
     using SELMELIN.POCOs.CAT;
-    using SELMELIN.Service.Implementations.Common;
     using System.Net.Mail;
-    using SELMELIN.Service.Types.EmailDistribution;
-    using SELMELIN.POCOs.Common;
     using SELMELIN.Data;
     using SELMELIN.Data.Repositories.Classes.CAT;
-    using SELMELIN.Data.Repositories.Classes.Dashboard;
     using System.Linq;
-    using SELMELIN.Data.Repositories.Classes.Responses;
-    using SELMELIN.Data.Repositories.Classes.Local;
     using System;
     using System.Collections.Generic;
     using System.Dynamic;

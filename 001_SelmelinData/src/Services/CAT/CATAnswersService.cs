@@ -1,7 +1,6 @@
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.Utilities.Emails;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -1,9 +1,7 @@
 using BTInfra.Data;
 using Npgsql;
 using SELMELIN.Data.Repositories.Classes.CAT;
-using SELMELIN.Data.Repositories.Queries;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.Utilities.Messages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

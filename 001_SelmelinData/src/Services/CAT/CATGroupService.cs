@@ -2,7 +2,6 @@ using BTInfra.Data;
 using Npgsql;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.Utilities.Messages;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using SELMELIN.POCOs.Common;
 namespace SELMELIN.Data.Services.CAT
 {
     /// <summary>

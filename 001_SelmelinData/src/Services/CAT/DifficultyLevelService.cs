@@ -1,5 +1,4 @@
 using BTInfra.Data;
-using SELMELIN.Contracts;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Interfaces;
@@ -9,12 +8,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using System.Web.Services;
 using C1.C1Excel;
 using Newtonsoft.Json;
 using System.Data;
-using BTInfra.Contracts;
-using MessageLogic;
 using SELMELIN.Utilities;
 using Object = System.Object;
 using System.Dynamic;

@@ -1,5 +1,4 @@
 using BTInfra.Data;
-using BTInfra.Data.Helpers;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs;

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using BTInfra.Data;
 using SELMELIN.Data.Repositories;
 using SELMELIN.Data.Repositories.Classes;
-using SELMELIN.Data.Interfaces;
 using Dapper;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;

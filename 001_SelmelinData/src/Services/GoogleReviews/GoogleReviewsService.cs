@@ -10,20 +10,13 @@ namespace SELMELIN.Data.Services.GoogleReviews
     using System.Linq;
     using Repositories.Classes.GoogleReview;
     using SELMELIN.POCOs.GoogleReviews;
-    using SELMELIN.Service.Implementations.Common;
     using Npgsql;
     using SELMELIN.Data.Data_Helpers;
-    using SELMELIN.Data.Repositories.Classes.Common;
-    using SELMELIN.Service.Types;
     using System.Dynamic;
     using System.Net.Mail;
     using System.Web;
     using System.Web.Security;
-    using EFContext;
     using Microsoft.AspNet.Identity.EntityFramework;
-    using Repositories.Classes.Assignments;
-    using Repositories.Classes.Audiences;
-    using Repositories.Classes.Authentication;
 
     #endregion using
 

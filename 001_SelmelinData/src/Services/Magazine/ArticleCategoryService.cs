@@ -1,25 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BTInfra.Data.Factory;
 using SELMELIN.Data.Repositories.Classes.Magazine;
-using SELMELIN.Data.Repositories.Classes.Personnel;
-using SELMELIN.Data.Repositories.Classes.Department;
-using SELMELIN.Data.Repositories.Classes.Helper;
 using SELMELIN.Data.Messaging;
 using SELMELIN.Data.Repositories.Classes.MarketPlaceItem;
 using SELMELIN.Data;
-using SELMELIN.Data.Services.Personnel;
-using SELMELIN.Data.Services.Department;
 using BTInfra.Data;
 using SELMELIN.POCOs.Magazine;
-using SELMELIN.Data.Resources;
 using Npgsql;
 using System.IO;
-using SELMELIN.Data.Repositories.Classes.Company;
 using Microsoft.AspNet.Identity.EntityFramework;
-using SELMELIN.Data.Services.MarketPlace;
-using SELMELIN.Data.Repositories.Interfaces.MarketPlaceItem;
 using SELMELIN.POCOs;
 
 namespace SELMELIN.Data.Services.Magazine

@@ -2,7 +2,6 @@ using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

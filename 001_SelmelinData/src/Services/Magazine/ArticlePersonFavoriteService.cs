@@ -1,5 +1,4 @@
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Enums;
 using System;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.Data.Repositories.Classes.Magazine;

@@ -1,9 +1,7 @@
 using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Courses;
-using SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.Exceptions;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.POCOs.Profile;

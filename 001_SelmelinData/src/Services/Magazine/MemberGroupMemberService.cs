@@ -5,8 +5,6 @@ using System.Net.Http;
 using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.Utilities;
-using SynoTo.Dapper.Extensions;
-using MailSender;
 using RestSharp;
 using Newtonsoft.Json;
 using System.Security.Cryptography.X509Certificates;

@@ -4,7 +4,6 @@ using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;
-using SELMELIN.POCOs.Security;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -13,7 +12,6 @@ using RestSharp.Authenticators;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Web;
-using SELMELIN.POCOs.BI;
 
 namespace SELMELIN.Data.Services.Magazine
 {

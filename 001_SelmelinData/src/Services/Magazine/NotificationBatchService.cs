@@ -2,8 +2,6 @@ using BTInfra.Data;
 using log4net.Core;
 using Newtonsoft.Json;
 using SELMELIN.Data.Repositories.Classes.Magazine;
-using SELMELIN.Data.Repositories.Classes.PushNotification;
-using SELMELIN.Data.Repositories.Classes.Solr;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.POCOs.PushNotification;

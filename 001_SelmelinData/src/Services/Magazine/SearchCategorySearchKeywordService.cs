@@ -1,4 +1,3 @@
-using SELMELIN.Data.Repositories.Interfaces.Magazine;
 using SELMELIN.Data.Repositories.Classes.Magazine;
 using System;
 using System.Linq;

@@ -6,7 +6,7 @@ using BTInfra.Data;
 using Binarytree.Data;
 using Binarytree.Data.Configuration;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using BarcodeLib;
 using System.IO;
 using Newtonsoft.Json;

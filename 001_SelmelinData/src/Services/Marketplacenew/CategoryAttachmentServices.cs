@@ -1,6 +1,5 @@
 using SELMELIN.POCOs.MarketplaceNew;
 using BTInfra.Data;
-using SELMELIN.Data.Repositories.Interface;
 using System;
 using System.IO;
 using System.Linq;

@@ -10,22 +10,12 @@ using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using SELMELIN.Data.Repositories.Classes.MarketPlaceItem;
 using SELMELIN.Data.Repositories.Classes.MyWallet;
 using SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction;
-using SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.Marketplace;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MarketplaceNew;
-using SELMELIN.POCOs.MarketPlaceLike;
-using SELMELIN.POCOs.MarketplaceSearch;
-using SELMELIN.POCOs.ModuleSetting;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
-using SELMELIN.POCOs.POCO;
-using SELMELIN.POCOs.ResponseCode;
 using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.POCOs.T360_Approvals;
-using SELMELIN.POCOs.POCO.T360_Approvals;
-using SELMELIN.Data.Services.T360_Approvals;
-using SELMELIN.POCOs.Shared;
 
 namespace SELMELIN.Data.Services.Marketplacenew
 {

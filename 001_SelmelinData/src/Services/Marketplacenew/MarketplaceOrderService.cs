@@ -1,10 +1,8 @@
 using BTInfra.Data;
-using SELMELIN.POCOs.Common;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Repositories.Classes.MarketPlaceItem;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.POCOs.Marketplace;
 using SELMELIN.POCOs.MarketplaceNew;
 using SELMELIN.POCOs.MarketplaceNew.Giftitem;
 using SELMELIN.POCOs.MarketPlaceItem;

@@ -2,20 +2,16 @@ using BTInfra.Data;
 using Dapper;
 using Newtonsoft.Json;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Services.PO;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.MarketplaceNew;
-using SELMELIN.POCOs.PO;
 using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using SELMELIN.Data.Repositories.Classes.Asset;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew;
-using static SELMELIN.Data.Repositories.Classes.PO.EmailRepo;
 
 namespace SELMELIN.Data.Services.Marketplacenew
 {

@@ -6,10 +6,9 @@ namespace SELMELIN.Data.Services.MobileApp {
     using SELMELIN.POCOs;
     using SELMELIN.Data.Repositories;
     using SynoTo.Data;
-    using SELMELIN.POCOs.Extensions;
     using SELMELIN.POCOs.Helpers;
     using System.Web;
-    using SELMELIN.POCOs.Enums;
+    using static SELMELIN.POCOs.Enums;
     using SELMELIN.Data.Repositories.Classes.MobileApp;
 
     #endregion using

@@ -1,17 +1,11 @@
 using BTInfra.Data;
 using RestSharp;
-using SELMELIN.Data.Repositories.Classes.Auth;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Classes.MobileApp;
-using SELMELIN.Data.Repositories.Classes.SNM;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Services.SNM;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Auth;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.POCOs.CAT.CustomFields;
 using SELMELIN.POCOs.MobileApp;
-using SELMELIN.POCOs.SNM;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,12 +1,8 @@
 using BTInfra.Data;
 using RestSharp;
-using SELMELIN.Data.Repositories.Classes.Auth;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Classes.MobileApp;
-using SELMELIN.Data.Repositories.Classes.SNM;
-using SELMELIN.Data.Services.SNM;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Auth;
 using SELMELIN.POCOs.MobileApp;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyTaskList;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.POCOs.Dto;
 
 namespace SELMELIN.Data.Services.MyTaskList
 {

@@ -3,12 +3,10 @@ using SELMELIN.POCOs;
 using SELMELIN.Data.Services.CAT;
 
 using SELMELIN.POCOs.MyWallet;
-using SELMELIN.POCOs.ViewModels.CAT.Reporting;
 
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.POCOs.ViewModels.Pages;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

@@ -1,6 +1,5 @@
 using BTInfra.Data;
 using Newtonsoft.Json;
-using SELMELIN.Data.Repositories.Classes.COS;
 using SELMELIN.Data.Repositories.Classes.MyWallet;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.POCOs;

@@ -7,8 +7,6 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Repositories.Classes.Preventive;
-using SELMELIN.Data.Repositories.Classes.Preventive.ASM;
 using System.Linq.Dynamic;
 using SELMELIN.Data.Repositories.Classes;
 using BTInfra.Data;

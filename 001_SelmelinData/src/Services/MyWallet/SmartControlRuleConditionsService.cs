@@ -1,6 +1,4 @@
-using SELMELIN.Data.Interfaces.CAT;
 using SELMELIN.Data.Repositories.Classes.CAT;
-using SELMELIN.Data.Repositories.Interfaces.CAT;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.POCOs.CAT;
 using BTInfra.Data;

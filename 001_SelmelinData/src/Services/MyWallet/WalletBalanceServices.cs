@@ -3,7 +3,7 @@ using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using SELMELIN.Data.Repositories.Classes.MyWallet;
 using SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MarketplaceNew;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;

@@ -1,10 +1,7 @@
 using SynoTo.Data;
-using SELMELIN.Data.Adapters.Implementations.PoiMembers;
 using SELMELIN.Data.Repositories.Classes.PoiMember;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Services.Reward;
 using SELMELIN.POCOs.PoiMember;
-using SELMELIN.UI.Adapters.POCOs.TransactionMgmt;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;

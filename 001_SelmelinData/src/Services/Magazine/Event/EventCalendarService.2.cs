@@ -1,17 +1,13 @@
 using System.Collections.Generic;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Common;
-using SELMELIN.POCOs.ClientPOCOs;
 using Dapper;
 using System;
-using SELMELIN.POCOs.Identity;
 using System.Linq;
 using Microsoft.AspNet.Identity;
 using SELMELIN.Data.Repositories;
 using System.Collections;
 using SELMELIN.Utilities.Reporting;
-using SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.WrapperObjects;
+using static SELMELIN.POCOs.Enums;
 using log4net;
 using Newtonsoft.Json;
 using System.Security.Claims;
@@ -20,7 +16,6 @@ using RestSharp;
 using Newtonsoft.Json.Linq;
 using System.IO.Compression;
 using System.Dynamic;
-using SELMELIN.POCOs.Response;
 using System.Globalization;
 
 namespace SELMELIN.Data.Services.Magazine.Event

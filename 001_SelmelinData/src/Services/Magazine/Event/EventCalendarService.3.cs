@@ -4,7 +4,7 @@ using SELMELIN.Data.Entity;
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -7,26 +7,19 @@ using SELMELIN.POCOs;
 using SELMELIN.Utilities;
 
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.Services.Navigation;
 
-using SELMELIN.Data.Services.CompanyMG;
 
 using ANALYTICS = SELMELIN.Data.Services.Analytics;
 
 
 using SELMELIN.POCOs.Tasks;
 
-using SELMELIN.POCOs.Util;
 
 using COMPANY = SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.FlightPlan;
 
-using SELMELIN.POCOs.Util.Notification;
-using SELMELIN.POCOs.Lookups.TaskAction;
 
 using CORP = SELMELIN.Data.Entity;
 
-using SELMELIN.POCOs.TaskPort;
 
 namespace SELMELIN.Data.Services.Magazine.Event
 {

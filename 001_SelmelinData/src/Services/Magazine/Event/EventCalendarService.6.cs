@@ -1,52 +1,9 @@
-using Binarytree.Data.Model;
-using BTInfra.Core.Data;
 using EC = SELMELIN.POCOs.EventCalendar;
-using SELMELIN.POCOs.Outbound;
-using SELMELIN.POCOs.Supply_Chain.Delivery_Management;
-using SELMELIN.POCOs.Supply_Chain.Delivery_Plans;
-using SELMELIN.POCOs.Supply_Chain.Purchase_Orders;
-using SELMELIN.POCOs.Supply_Chain.Rule_Sets;
-using SELMELIN.POCOs.Supply_Chain.Stage_Codes;
-using SELMELIN.POCOs.Supply_Chain.Store_Deliveries;
-using SELMELIN.POCOs.Supply_Chain.Supply_Plans;
-using SELMELIN.POCOs.Supply_Chain.Vendor_Management;
-using SELMELIN.POCOs.Supply_Chain.Vendor_Management.AnyVision;
-using SELMELIN.POCOs.CustomerSetup;
-using SELMELIN.POCOs.Customers;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.POCOs.Inbound.Pallets;
-using SELMELIN.Utilities.Lookups;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Company.NonMerchandisePoints;
-using SELMELIN.POCOs.Company.OperationsCenter;
-using SELMELIN.POCOs.Company.RegionalOperationsCenter;
-using SELMELIN.POCOs.Company.Skeletons;
-using SELMELIN.POCOs.Constants;
-using SELMELIN.POCOs.DTO.Ecommerce;
-using SELMELIN.Repository.Company;
-using SELMELIN.Repository.LoadsChecker;
-using SELMELIN.POCOs.DTO.SKUJedi;
-using SELMELIN.POCOs.FoodProgram;
-using SELMELIN.POCOs.Inbound.InboundDocuments;
-using SELMELIN.POCOs.Inbound.ReceivingDocuments;
-using SELMELIN.POCOs.Inbound.ReceivingHistories;
-using SELMELIN.POCOs.POD;
-using SELMELIN.POCOs.Person;
-using SELMELIN.POCOs.Person.LMS;
-using SELMELIN.POCOs.RetekReportAPI;
-using SELMELIN.POCOs.ShakerAI;
-using SELMELIN.POCOs.SimpleView;
 using SELMELIN.POCOs.Tasks;
-using SELMELIN.POCOs.V2;
-using SELMELIN.POCOs.ValidatorTableSetup;
-using SELMELIN.POCOs.ViewModel;
-using SELMELIN.Repository.Helpers;
-using SELMELIN.Repository.PDFGenerator;
-using SELMELIN.Repository.PDFGenerator.AMZPOGPDF;
-using SELMELIN.Utilities.Constants;
-using SELMELIN.Utilities.Shared.Version;
 using Dapper;
 using Microsoft.AspNet.Identity.EntityFramework;
 using Newtonsoft.Json;
@@ -60,9 +17,8 @@ using System.Linq;
 
 namespace SELMELIN.Data.Services.Magazine.Event
 {
-    public class EventCalendarService
+    public partial class EventCalendarService
     {
-        private ApplicationDbContext db { get; set; }
         /// <summary>
         /// Builds one chart row per department name for the given flight-plan rows. Each row holds
         /// one bar per action, and iterations of a recurring action are nested under their base

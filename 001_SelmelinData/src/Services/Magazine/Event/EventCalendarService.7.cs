@@ -6,17 +6,10 @@ using System.Threading.Tasks;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Event;
-using SELMELIN.POCOs.Savings;
-using SELMELIN.POCOs.EventTasks;
 using SELMELIN.POCOs.Tasks;
-using SELMELIN.Utilities.ComponentMessages;
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.Repositories.FlightPlanner;
 using SynoTo.Data;
 using SELMELIN.Utilities.Reporting;
-using SELMELIN.Data.Repositories.Magazines;
-using SELMELIN.POCOs.Dto;
 using SELMELIN.Utilities;
 
 namespace SELMELIN.Data.Services.Magazine.Event

@@ -4,13 +4,9 @@ using System.Linq;
 using SynoTo.Data;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs;
-using SELMELIN.Utilities.Filters;
 using SELMELIN.Data.Repositories;
 using System.Dynamic;
-using SELMELIN.Utilities.Search;
-using SELMELIN.Utilities.Extensions;
 using SELMELIN.Utilities.Reporting;
-using SELMELIN.Data.Repo.ProceduresRepository;
 using System.Globalization;
 
 namespace SELMELIN.Data.Services.Magazine.Event

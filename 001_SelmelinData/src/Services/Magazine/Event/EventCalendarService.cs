@@ -3,13 +3,11 @@ using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Mail;
 using System.CodeDom.Compiler;
 using System.DirectoryServices.AccountManagement;
 using System.Linq.Dynamic;
 using System.Security.AccessControl;
 using System.Transactions;
-using SELMELIN.Data.Infrastructure;
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
 
 namespace SELMELIN.Data.Services.Magazine.Event

@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using SELMELIN.Data.Repositories;
-using SELMELIN.Data.Repositories.Classes.Administration;
-using SELMELIN.Data.Repositories.Classes.AuditLogs;
-using SELMELIN.Data.Interfaces;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.AspNet.Identity.EntityFramework;
@@ -14,16 +11,12 @@ using Newtonsoft.Json.Serialization;
 using POCOS = SELMELIN.POCOs;
 
 using System.Transactions;
-using SELMELIN.CustomExceptions;
 using System.Security;
 using System.Data.SqlClient;
 using System.Dynamic;
-using SELMELIN.Data.Repositories.Classes.HealthAndSafety;
 
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
 using SynoTo.Data;
-using SynoTo.Data.BaseEntities;
-using SELMELIN.Data.Repositories.Classes.Magazine.Main;
 
 namespace SELMELIN.Data.Services.Magazine.Event
 {

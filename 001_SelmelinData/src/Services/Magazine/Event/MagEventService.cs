@@ -8,11 +8,8 @@ using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.Generic;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.POCOs.Magazine.NewsletterModule.Sendinblue_APIReturn_POCO;
-using SELMELIN.POCOs.Services;
 using SELMELIN.Utilities.Reporting;
 namespace SELMELIN.Data.Services.Magazine.Event
 {

@@ -1,10 +1,8 @@
 using Newtonsoft.Json.Linq;
-using SELMELIN.Data.Entities.Magazine.Event;
 using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.POCOs.Magazine.Events;
-using SELMELIN.POCOs.Magazine.Notifications;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;

@@ -2,18 +2,12 @@ namespace SELMELIN.Data.Services.Magazine.Event
 {
     #region using
     using System.Collections.Generic;
-    using SELMELIN.Service.Types;
     using SELMELIN.POCOs;
-    using SELMELIN.Service.Implementations.Common;
     using System.Net.Mail;
-    using SELMELIN.Service.Types.EmailDistribution;
-    using SELMELIN.POCOs.Common;
     using System.Linq;
     using System;
     using System.Dynamic;
     using SELMELIN.Data.Repositories.Classes.Magazine;
-    using SELMELIN.POCOs.Magazine.SendInvitation;
-    using SELMELIN.Service.Implementations.Curriculum;
     using SELMELIN.POCOs.CAT;
     using Binarytree.Data;
     using SELMELIN.Data.Services.CAT;

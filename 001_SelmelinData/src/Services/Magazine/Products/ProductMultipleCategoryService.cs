@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.Data.Repositories.Classes.Magazine.Products;
 using SELMELIN.POCOs.Magazine.Products;
-using SELMELIN.Data.Repositories.Interfaces.Magazine.Products;
 
 namespace SELMELIN.Data.Services.Magazine.Products
 {

@@ -4,9 +4,6 @@ namespace SELMELIN.Data.Services.Magazine.Products
     using System.Collections.Generic;    
     using BTInfra.Data;
     using System.Linq;
-    using SELMELIN.Data.Repositories.Helpers.Location;
-    using SELMELIN.POCOs.Helpers.Location;
-    using SELMELIN.Data.Roles;
     using System.IO;
     using SELMELIN.Utilities;
     using SELMELIN.Data.Messaging;

@@ -1,6 +1,4 @@
 using BTInfra.Data;
-using GiftzVoucher.Repositories.Classes;
-using GiftzVoucher.Repositories.Classes.Marketplace;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,5 +1,4 @@
 using BTInfra.Data;
-using SELMELIN.Data.Repositories.Interface;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -8,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Web;
 using SELMELIN.Data.Services;
-using SELMELIN.POCOs.MobileApp.HomePage;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Repositories.Classes.MobileApp.HomePage;
 

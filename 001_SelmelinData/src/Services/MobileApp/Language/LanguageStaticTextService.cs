@@ -1,9 +1,6 @@
 using BTInfra.Data;
-using SELMELIN.Data.POCOs.STFiles;
-using SELMELIN.Data.POCOs.STInfraSetup.DM;
 using SELMELIN.Data.Repositories.Classes.MobileApp.Language;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.POCOs.MobileApp.Language;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -1,8 +1,5 @@
 using BTInfra.Data;
-using SELMELIN.Data.POCOs.STFiles;
-using SELMELIN.Data.POCOs.STInfraSetup.DM;
 using SELMELIN.Data.Repositories.Classes.MobileApp.Language;
-using SELMELIN.POCOs.MobileApp.Language;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -1,7 +1,6 @@
 using Microsoft.CSharp.RuntimeBinder;
 using SELMELIN.Data.Repositories.Classes.MyWallet.PriceList;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Generic;
 using SELMELIN.POCOs.MyWallet.PriceList;
 using SELMELIN.POCOs.MyWallet;
 using System;
@@ -9,13 +8,10 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using SELMELIN.Utilities;
-using SELMELIN.Repositories.Classes;
 using System.IO;
 using System.Web;
 using System.Data;
 using System.Data.SqlClient;
-using SELMELIN.POCOs.View;
-using SELMELIN.POCOs.enums;
 using System.Data.Entity;
 
 namespace SELMELIN.Data.Services.MyWallet.PriceList

@@ -1,4 +1,3 @@
-using SELMELIN.Data.Repositories.Classes.MyWallet.Payroll.Upload;
 using SELMELIN.Data.Repositories.Classes.MyWallet.PriceList;
 using SELMELIN.POCOs.MyWallet.PriceList;
 using System;

@@ -9,7 +9,6 @@ using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs;
 using log4net;
-using MyLog;
 
 namespace SELMELIN.Data.Services.MyWallet.Product
 {

@@ -1,8 +1,6 @@
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product;
 using SELMELIN.POCOs.MyWallet.Product;
-using SELMELIN.Utilities.Constants;
-using SELMELIN.Utilities.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,10 +1,8 @@
-using BTUtilities.Message;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product;
 using SELMELIN.POCOs.MyWallet.Product;
 using SELMELIN.POCOs.Notifications;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Common;
 using System;
 using System.Data.Common;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.Utilities.Exceptions;
 using SELMELIN.POCOs.MyWallet.Product;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product;
 

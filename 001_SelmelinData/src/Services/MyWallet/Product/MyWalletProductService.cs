@@ -1,19 +1,13 @@
-using BTInfra.Common;
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product;
-using SELMELIN.Data.Repositories.Classes.Setting;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Entp;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.MyWallet.Product;
-using SELMELIN.POCOs.PointValue;
-using SELMELIN.POCOs.Ticket;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static SELMELIN.POCOs.Enums;
-using static SELMELIN.POCOs.Reference;
 using GoogleReviews = SELMELIN.POCOs.GoogleReviews;
 
 namespace SELMELIN.Data.Services.MyWallet.Product

@@ -3,7 +3,7 @@ using C1.C1Excel;
 using SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using SELMELIN.Utilities;
 using System;

@@ -2,10 +2,6 @@ using System;
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion;
-using SELMELIN.Data.Repositories.Classes.Notifications;
-using SELMELIN.POCOs.Classes;
-using SELMELIN.POCOs.Classes.InfraDB;
-using SELMELIN.POCOs.Classes.Notifications;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
 using SELMELIN.Utilities;
 

@@ -1,9 +1,7 @@
-using BT.Utilies;
 using BTInfra.Data;
-using SELMELIN.Data.Repositories.Classes.Generic;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
 using SELMELIN.Utilities;
 using System;

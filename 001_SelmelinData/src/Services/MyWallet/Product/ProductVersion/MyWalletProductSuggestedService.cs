@@ -2,7 +2,6 @@ using Npgsql;
 using NpgsqlTypes;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
-using SELMELIN.Repositories.Classes;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;
