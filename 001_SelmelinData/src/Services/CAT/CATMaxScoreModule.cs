@@ -32,12 +32,12 @@ namespace SELMELIN.Data.Services.CAT
             this.dbconnstr = dbConnString;
             this.dbprovider = DbProvider;
 
-            catSettingRepo = new CATSettingRepository(this.dbconnstr, this.dbprovider);
-            catLevelQuestionRepo = new CATLevelQuestionRepository(this.dbconnstr, this.dbprovider);
-            catFlowRuleRepo = new CATFlowRuleRepository(this.dbconnstr, this.dbprovider);
-            catFlowRuleConditionRepo = new CATFlowRuleConditionRepository(dbconnstr, dbprovider);
-            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider);
-            catQuestionLibraryVisibleToRepository = new CATQuestionLibraryVisibleToRepository(this.dbconnstr, this.dbprovider);
+            catSettingRepo = new CATSettingRepository(this.dbconnstr, this.dbprovider, "id");
+            catLevelQuestionRepo = new CATLevelQuestionRepository(this.dbconnstr, this.dbprovider, "id");
+            catFlowRuleRepo = new CATFlowRuleRepository(this.dbconnstr, this.dbprovider, "id");
+            catFlowRuleConditionRepo = new CATFlowRuleConditionRepository(dbconnstr, dbprovider, "id");
+            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider, "id");
+            catQuestionLibraryVisibleToRepository = new CATQuestionLibraryVisibleToRepository(this.dbconnstr, this.dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         /// <summary>
@@ -49,12 +49,12 @@ namespace SELMELIN.Data.Services.CAT
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
 
-            catSettingRepo = new CATSettingRepository(this.dbconnstr, this.dbprovider);
-            catLevelQuestionRepo = new CATLevelQuestionRepository(this.dbconnstr, this.dbprovider);
-            catFlowRuleRepo = new CATFlowRuleRepository(this.dbconnstr, this.dbprovider);
-            catFlowRuleConditionRepo = new CATFlowRuleConditionRepository(dbconnstr, dbprovider);
-            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider);
-            catQuestionLibraryVisibleToRepository = new CATQuestionLibraryVisibleToRepository(this.dbconnstr, this.dbprovider);           
+            catSettingRepo = new CATSettingRepository(this.dbconnstr, this.dbprovider, "id");
+            catLevelQuestionRepo = new CATLevelQuestionRepository(this.dbconnstr, this.dbprovider, "id");
+            catFlowRuleRepo = new CATFlowRuleRepository(this.dbconnstr, this.dbprovider, "id");
+            catFlowRuleConditionRepo = new CATFlowRuleConditionRepository(dbconnstr, dbprovider, "id");
+            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider, "id");
+            catQuestionLibraryVisibleToRepository = new CATQuestionLibraryVisibleToRepository(this.dbconnstr, this.dbprovider, "id");           
         }
         /// <summary>
         /// Takes ready-made repositories, so dbconnstr, dbprovider and notificationsSrv stay null.

@@ -16,14 +16,14 @@ namespace SELMELIN.Data.Services.CAT
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider);
+            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public CATSettingLevelService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider);
+            catSettingLevelRepo = new CATSettingLevelRepository(dbconnstr, dbprovider, "id");
         }
         public CATSettingLevelService(CATSettingLevelRepository catSettingLevelRepo)
         {

@@ -19,18 +19,18 @@ namespace SELMELIN.Data.Services.CAT
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            catSettingRepo = new CATSettingRepository(dbconnstr, dbprovider);
-            catAnswerRepo = new CATAnswerRepository(dbconnstr, dbprovider);
-            catAnswerDetailsTableRepo = new CATAnswerDetailsTableRepository(dbconnstr, dbprovider);
+            catSettingRepo = new CATSettingRepository(dbconnstr, dbprovider, "id");
+            catAnswerRepo = new CATAnswerRepository(dbconnstr, dbprovider, "id");
+            catAnswerDetailsTableRepo = new CATAnswerDetailsTableRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public CATSmartScoreService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            catSettingRepo = new CATSettingRepository(dbconnstr, dbprovider);
-            catAnswerRepo = new CATAnswerRepository(dbconnstr, dbprovider);
-            catAnswerDetailsTableRepo = new CATAnswerDetailsTableRepository(dbconnstr, dbprovider);
+            catSettingRepo = new CATSettingRepository(dbconnstr, dbprovider, "id");
+            catAnswerRepo = new CATAnswerRepository(dbconnstr, dbprovider, "id");
+            catAnswerDetailsTableRepo = new CATAnswerDetailsTableRepository(dbconnstr, dbprovider, "id");
         }
         /// <summary>
         /// Builds the service with no connection strings or notification service; only the three

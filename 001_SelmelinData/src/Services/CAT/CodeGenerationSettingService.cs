@@ -16,14 +16,14 @@ namespace SELMELIN.Data.Services.CAT
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider);
+            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public CodeGenerationSettingService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider);
+            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider, "id");
         }
         public CodeGenerationSettingService(CodeGenerationSettingRepository questionGroupRepo)
         {

@@ -425,7 +425,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return questionRepo.Get_QuestionList(company_id);
+                return questionRepo.GetQuestionList(company_id);
             }
             catch (Exception ex)
             {

@@ -41,31 +41,31 @@ namespace SELMELIN.Data.Services.MyWallet
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            rewardtypeRepo = new RewardTypeRepository(dbconnstr, dbprovider);
-            rewardTypeHeaderRepo = new RewardTypeHeaderRepository(dbconnstr, dbprovider);
-            rewardTypeDetailRepo = new RewardTypeDetailRepository(dbconnstr, dbprovider);
-            attachmentRepo = new RewardTypeAttachmentRepository(dbconnstr, dbprovider);
+            rewardtypeRepo = new RewardTypeRepository(dbconnstr, dbprovider, "id");
+            rewardTypeHeaderRepo = new RewardTypeHeaderRepository(dbconnstr, dbprovider, "id");
+            rewardTypeDetailRepo = new RewardTypeDetailRepository(dbconnstr, dbprovider, "id");
+            attachmentRepo = new RewardTypeAttachmentRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
-            articleRepo = new ArticleRepository(dbconnstr, dbprovider);
-            transactionTypeRepo = new TransactionTypeRepository(dbconnstr, dbprovider);
-            walletBalanceRepo = new WalletBalanceRepository(dbconnstr, dbprovider);
-            rewardTransactionDetailRepo = new RewardTransactionDetailRepository(dbconnstr, dbprovider);
-            marketplaceOrderRepo = new MarketplaceOrderRepository(dbconnstr, dbprovider);
+            articleRepo = new ArticleRepository(dbconnstr, dbprovider, "id");
+            transactionTypeRepo = new TransactionTypeRepository(dbconnstr, dbprovider, "id");
+            walletBalanceRepo = new WalletBalanceRepository(dbconnstr, dbprovider, "id");
+            rewardTransactionDetailRepo = new RewardTransactionDetailRepository(dbconnstr, dbprovider, "id");
+            marketplaceOrderRepo = new MarketplaceOrderRepository(dbconnstr, dbprovider, "id");
         }
 
         public RewardTypeService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            rewardtypeRepo = new RewardTypeRepository(dbconnstr, dbprovider);
-            rewardTypeHeaderRepo = new RewardTypeHeaderRepository(dbconnstr, dbprovider);
-            rewardTypeDetailRepo = new RewardTypeDetailRepository(dbconnstr, dbprovider);
-            attachmentRepo = new RewardTypeAttachmentRepository(dbconnstr, dbprovider);
-            articleRepo = new ArticleRepository(dbconnstr, dbprovider);
-            transactionTypeRepo = new TransactionTypeRepository(dbconnstr, dbprovider);
-            walletBalanceRepo = new WalletBalanceRepository(dbconnstr, dbprovider);
-            rewardTransactionDetailRepo = new RewardTransactionDetailRepository(dbconnstr, dbprovider);
-            marketplaceOrderRepo = new MarketplaceOrderRepository(dbconnstr, dbprovider);
+            rewardtypeRepo = new RewardTypeRepository(dbconnstr, dbprovider, "id");
+            rewardTypeHeaderRepo = new RewardTypeHeaderRepository(dbconnstr, dbprovider, "id");
+            rewardTypeDetailRepo = new RewardTypeDetailRepository(dbconnstr, dbprovider, "id");
+            attachmentRepo = new RewardTypeAttachmentRepository(dbconnstr, dbprovider, "id");
+            articleRepo = new ArticleRepository(dbconnstr, dbprovider, "id");
+            transactionTypeRepo = new TransactionTypeRepository(dbconnstr, dbprovider, "id");
+            walletBalanceRepo = new WalletBalanceRepository(dbconnstr, dbprovider, "id");
+            rewardTransactionDetailRepo = new RewardTransactionDetailRepository(dbconnstr, dbprovider, "id");
+            marketplaceOrderRepo = new MarketplaceOrderRepository(dbconnstr, dbprovider, "id");
         }
 
         /// <summary>

@@ -232,8 +232,8 @@ namespace SELMELIN.Data.Services.MobileApp.HomePage
             }
             else
             {
-                totalCount = homepageRepo.GetTotalCount(whereString: null, pagingParams: pagingParams);
-                data = homepageRepo.GetData(whereString: null, pagingParams: pagingParams).ToList();
+                totalCount = homepageRepo.GetTotalCount(where: null, pagingParams: pagingParams);
+                data = homepageRepo.GetData(where: null, pagingParams: pagingParams).ToList();
             }
             // Rounds up to whole pages. For example, 21 items with a page size of 10 gives (21 +
             // 9) / 10 = 3 pages. A page size of 0 throws.

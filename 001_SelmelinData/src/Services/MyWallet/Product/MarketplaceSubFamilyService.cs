@@ -141,8 +141,8 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             else
             {
-                Totalcount = marketplaceSubFamilyRepo.GetTotalCount(cmdWhere: null, pagingParams: pagingParams);
-                resultcollection = marketplaceSubFamilyRepo.GetData(cmdWhere: null, pagingParams: pagingParams).ToList();
+                Totalcount = marketplaceSubFamilyRepo.GetTotalCount(where: null, pagingParams: pagingParams);
+                resultcollection = marketplaceSubFamilyRepo.GetData(where: null, pagingParams: pagingParams).ToList();
             }
 
             // Ceiling division, e.g. 21 rows at pageSize 10 gives (21 + 9) / 10 = 3 pages; a

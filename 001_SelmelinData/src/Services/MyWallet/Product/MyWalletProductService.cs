@@ -39,14 +39,14 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = DbProvider;
-            productRepo = new MyWalletProductRepository(dbconnstr, dbprovider);
-            productAttachmentRepo = new MyWalletProductAttachmentRepository(dbconnstr, dbprovider);
-            productCategoryRepo = new MyWalletProductCategoryRepository(dbconnstr, dbprovider);
-            productSuggestedRepo = new MyWalletProductSuggestedRepository(dbconnstr, dbprovider);
-            productMultipleCategoryRepo = new MyWalletProductMultipleCategoryRepository(dbconnstr, dbprovider);
+            productRepo = new MyWalletProductRepository(dbconnstr, dbprovider, "id");
+            productAttachmentRepo = new MyWalletProductAttachmentRepository(dbconnstr, dbprovider, "id");
+            productCategoryRepo = new MyWalletProductCategoryRepository(dbconnstr, dbprovider, "id");
+            productSuggestedRepo = new MyWalletProductSuggestedRepository(dbconnstr, dbprovider, "id");
+            productMultipleCategoryRepo = new MyWalletProductMultipleCategoryRepository(dbconnstr, dbprovider, "id");
             productParamsRepo = new MyWalletProductParamsRepository(dbconnstr, dbprovider, "product_id");
-            productCustomFieldSettingRepo = new MyWalletProductCustomFieldSettingRepository(dbconnstr, dbprovider);
-            priceRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider);
+            productCustomFieldSettingRepo = new MyWalletProductCustomFieldSettingRepository(dbconnstr, dbprovider, "id");
+            priceRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -58,14 +58,14 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
-            productRepo = new MyWalletProductRepository(dbconnstr, dbprovider);
-            productAttachmentRepo = new MyWalletProductAttachmentRepository(dbconnstr, dbprovider);
-            productCategoryRepo = new MyWalletProductCategoryRepository(dbconnstr, dbprovider);
-            productSuggestedRepo = new MyWalletProductSuggestedRepository(dbconnstr, dbprovider);
-            productMultipleCategoryRepo = new MyWalletProductMultipleCategoryRepository(dbconnstr, dbprovider);
+            productRepo = new MyWalletProductRepository(dbconnstr, dbprovider, "id");
+            productAttachmentRepo = new MyWalletProductAttachmentRepository(dbconnstr, dbprovider, "id");
+            productCategoryRepo = new MyWalletProductCategoryRepository(dbconnstr, dbprovider, "id");
+            productSuggestedRepo = new MyWalletProductSuggestedRepository(dbconnstr, dbprovider, "id");
+            productMultipleCategoryRepo = new MyWalletProductMultipleCategoryRepository(dbconnstr, dbprovider, "id");
             productParamsRepo = new MyWalletProductParamsRepository(dbconnstr, dbprovider, "product_id");
-            priceRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider);
-            productCustomFieldSettingRepo = new MyWalletProductCustomFieldSettingRepository(dbconnstr, dbprovider);
+            priceRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider, "id");
+            productCustomFieldSettingRepo = new MyWalletProductCustomFieldSettingRepository(dbconnstr, dbprovider, "id");
         }
 
         /// <summary>
