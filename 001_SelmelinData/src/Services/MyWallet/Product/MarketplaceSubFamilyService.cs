@@ -9,7 +9,6 @@ using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs;
 using log4net;
-using MyLog;
 
 namespace SELMELIN.Data.Services.MyWallet.Product
 {
@@ -142,8 +141,8 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             else
             {
-                Totalcount = marketplaceSubFamilyRepo.GetTotalCount(cmdWhere: null, pagingParams: pagingParams);
-                resultcollection = marketplaceSubFamilyRepo.GetData(cmdWhere: null, pagingParams: pagingParams).ToList();
+                Totalcount = marketplaceSubFamilyRepo.GetTotalCount(where: null, pagingParams: pagingParams);
+                resultcollection = marketplaceSubFamilyRepo.GetData(where: null, pagingParams: pagingParams).ToList();
             }
 
             // Ceiling division, e.g. 21 rows at pageSize 10 gives (21 + 9) / 10 = 3 pages; a
