@@ -1,8 +1,6 @@
 using SELMELIN.POCOs;
 using BTInfra.Data.Dapper;
-using SELMELIN.POCOs.Host.User;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Requests.Group;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs.Tasks;
 

@@ -2,7 +2,6 @@ using BTInfra.Data.Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs.Loyalty;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Requests;
 using System;
 using System.Collections.Generic;
 using System.Linq;

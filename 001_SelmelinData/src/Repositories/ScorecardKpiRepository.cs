@@ -8,7 +8,7 @@ using System.Linq;
 using Dapper;
 using System.Collections.Generic;
 using SELMELIN.Data.Repositories.Interfaces;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data.Repositories
 { 

@@ -7,7 +7,7 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
 using System.Text.RegularExpressions;
 using System.Linq.Dynamic;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using System.Data;
 using Dapper;
 using BTInfra.Data.Dapper;

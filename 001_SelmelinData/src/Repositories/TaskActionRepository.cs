@@ -11,7 +11,7 @@ using Dapper;
 using System.Text.RegularExpressions;
 using System.Text;
 using System.Globalization;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using C1.C1Excel;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Entity;

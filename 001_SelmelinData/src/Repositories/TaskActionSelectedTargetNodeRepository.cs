@@ -1,6 +1,4 @@
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.DataContracts;
-using SELMELIN.POCOs.UI;
 using BTInfra.Data;
 using BTInfra.Data.Dapper;
 using Npgsql;

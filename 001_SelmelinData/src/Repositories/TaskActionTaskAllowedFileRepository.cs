@@ -2,12 +2,6 @@ using BTInfra.Data;
 using Npgsql;
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.DataContracts;
-using SELMELIN.POCOs.Calendar;
-using SELMELIN.POCOs.Calendar.Response;
-using SELMELIN.POCOs.Calendar.Request;
-using SELMELIN.POCOs.Forms.Request;
-using SELMELIN.POCOs.Vendors;
 using log4net;
 using log4net.Config;
 

@@ -4,7 +4,6 @@ using BTInfra.Data;
 using Npgsql;
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.DataContracts;
 using log4net;
 using log4net.Config;
 

@@ -1,7 +1,6 @@
 using BTInfra.Data;
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.DataContracts;
 
 namespace SELMELIN.Data.Repositories
 {

@@ -1,7 +1,7 @@
 using System;
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.Tasks;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using System.Linq;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs.Labels;
 using SELMELIN.Data.Repositories.Classes;

@@ -4,8 +4,6 @@ using System.Text.RegularExpressions;
 using SynoTo.Data.Dapper;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Repositories.Interfaces;
-using SELMELIN.Enums;
-using SELMELIN.Infrastructure.Configuration;
 using SELMELIN.POCOs.Tasks;
 using Task = SELMELIN.POCOs.Tasks.Task;
 using Dapper;
@@ -13,9 +11,8 @@ using System;
 
 namespace SELMELIN.Data.Repositories
 {
-    public class TaskRepository : DapperRepository<Task>, ITaskRepository
+    public partial class TaskRepository : BTInfra.Data.Dapper.DapperRepository<Task>, ITaskRepository
     {
-        private ApplicationDbContext db { get; set; }
 
         public List<TeamTaskGroupedDTO> GroupTeamTasksBasedOnAssigneeRoles(List<TeamTaskGroupedDTO> teamTasks,
             List<int> statuses, List<Tuple<int, int>> taskActionIDs)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Binarytree.Data.Repositories.Interfaces;
 using Dapper;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.DTOs;
@@ -12,23 +11,15 @@ using SynoTo.Data.Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
 using Npgsql;
 using SELMELIN.POCOs.Maintenance;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Services.Email;
-using SELMELIN.Utilities.Services.Email.Models;
-using SELMELIN.Utilities.XmlObjects;
-using SELMELIN.Utilities.Services.Email.Interfaces;
 using System.Web;
 using SynoTo.Data;
-using eFormBuilder_code;
 using Newtonsoft.Json;
-using SELMELIN.Utilities.Services.TaskMgt;
-using SELMELIN.Utilities.Includes;
-using SELMELIN.Utilities.Services.TaskMgt.Transporter;
 
 namespace SELMELIN.Data.Repositories
 {
-    public partial class TaskRepository : DapperRepository<SELMELIN.POCOs.Tasks.Task>, SELMELIN.Data.Repositories.Interfaces.ITaskRepository
+    public partial class TaskRepository : BTInfra.Data.Dapper.DapperRepository<SELMELIN.POCOs.Tasks.Task>, SELMELIN.Data.Repositories.Interfaces.ITaskRepository
     {
         public List<SELMELIN.POCOs.Tasks.Task> GetAllTeamTasksCalendarByStatus(int person_id, int company_id, int status, int statusSecond, int currentFolder, string orderBy, string direction, List<int> storeIDs, string personsWhereStatement = "", int statusThird = 0, string where = "", int limit = 0, int offset = 0, bool AssignedByMe = false)
         {

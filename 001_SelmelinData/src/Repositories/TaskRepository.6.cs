@@ -12,7 +12,7 @@ using System.Linq;
 namespace SELMELIN.Data.Repositories
 {
 
-    public partial class TaskRepository : SynoTo.Data.Dapper.DapperRepository<POCOs.Tasks.Task>, ITaskRepository
+    public partial class TaskRepository : BTInfra.Data.Dapper.DapperRepository<POCOs.Tasks.Task>, ITaskRepository
     {
         /// <summary>
         /// Get All the data for a Specific Task using it's id (Eager Loading from other Tables)

@@ -2,7 +2,6 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.Tasks;
 using BTInfra.Data;
 using BTInfra.Data.Dapper;
-using BTInfra.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -12,17 +12,12 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.DTOs;
 using System.Dynamic;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Utilities;
-using SELMELIN.Utilities.DTOs;
-using SELMELIN.Utilities.Validators;
 using System.Data.Entity;
 using SELMELIN.Data.Entity;
-using SELMELIN.Utilities.Constants;
-using BTInfra.BCL;
 using static SELMELIN.Utilities.Constants.StoredProcedure;
 using SELMELIN.POCOs.DTOs.ApiPOCOs;
 using SELMELIN.POCOs.DTOs.Tasks;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Tasks;
 

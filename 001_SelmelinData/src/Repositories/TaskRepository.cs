@@ -16,7 +16,7 @@ using SELMELIN.Data.Entity;
 
 namespace SELMELIN.Data.Repositories
 {
-    public class TaskRepository : DapperRepository<SELMELIN.POCOs.Tasks.Task>, ITaskRepository
+    public partial class TaskRepository : DapperRepository<SELMELIN.POCOs.Tasks.Task>, ITaskRepository
     {
         public TaskManagerAssigneeRepository managerAssignees;
         public TaskAssigneeRepository assignees;

@@ -2,7 +2,6 @@ using BTInfra.Data;
 using BTInfra.Data.Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Requests;
 
 namespace SELMELIN.Data.Repositories
 {

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Requests;
 using BTInfra.Data.Dapper;
-using SELMELIN.POCOs.Host.User;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Requests.Group;
 using SELMELIN.Data.Repositories.Interfaces;
 using System;
 using SELMELIN.POCOs.Tickets;

@@ -1,7 +1,6 @@
 using BTInfra.Data.Dapper;
 using Dapper;
 using SELMELIN.POCOs.Infrastructure;
-using SELMELIN.Utilities.CONNECTION;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -2,7 +2,6 @@ using SELMELIN.POCOs.RalreTroManagement.DapperRepoModels;
 namespace SELMELIN.Data.Repositories.Classes
 {
     using BTInfra.Data.Dapper;
-    using ErrorsHandlers;
     using System;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using SELMELIN.POCOs;
 using SynoTo.Data.Dapper;
-using SELMELIN.POCOs.Inventory;
 using SELMELIN.POCOs.Loyalty;
 
 namespace SELMELIN.Data.Repositories.Classes

@@ -1,7 +1,6 @@
 namespace SELMELIN.Data.Repositories.Classes
 {
     using BTInfra.Data.Dapper;
-    using ErrorsHandlers;
     using POCOs;
     using POCOs.Loyalty;
     using System;

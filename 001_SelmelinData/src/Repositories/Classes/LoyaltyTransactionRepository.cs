@@ -5,7 +5,7 @@ using SELMELIN.POCOs.Loyalty;
 using BTInfra.Data.Dapper;
 using System.Data;
 using System.Globalization;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data.Repositories.Classes
 {

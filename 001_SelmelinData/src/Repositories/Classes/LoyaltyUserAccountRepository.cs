@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs;
 using SynoTo.Data.Dapper;
-using SELMELIN.POCOs.Inventory;
 using SELMELIN.POCOs.Loyalty;
 using SELMELIN.Utilities;
 using Dapper;

@@ -1,7 +1,6 @@
 namespace SELMELIN.Data.Repositories.Classes
 {
     using Dapper;
-    using ErrorsHandlers;
     using POCOs;
     using BTInfra.Data.Dapper;
     using System.Collections.Generic;

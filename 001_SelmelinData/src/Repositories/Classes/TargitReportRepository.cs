@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using BTInfra.Data.Dapper;
-using ErrorsHandlers;
 
 namespace SELMELIN.Data.Repositories.Classes
 {

@@ -4,7 +4,6 @@ using System.Linq;
 
 using SynoTo.Data.Dapper;
 
-using SynoTo.Data.Services;
 
 using SELMELIN.POCOs.ProjectConfiguration;
 using System.Data.SqlClient;

@@ -1,4 +1,3 @@
-using BTInfra.Data.Repositories.Interfaces;
 using SELMELIN.POCOs.SpifNew;
 
 

@@ -12,8 +12,6 @@ using SELMELIN.Data.Entity;
 using Npgsql;
 using NpgsqlTypes;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Constants;
-using SELMELIN.Utilities.Utilities;
 using SELMELIN.POCOs.DTOs.SPIFNew;
 using SELMELIN.POCOs.ScorecardsNew;
 using SELMELIN.POCOs.SPIFNew;

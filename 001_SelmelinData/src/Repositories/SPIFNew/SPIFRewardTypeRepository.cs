@@ -8,8 +8,6 @@ using SELMELIN.Data.Entity;
 using Npgsql;
 using NpgsqlTypes;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Constants;
-using SELMELIN.Utilities.Utilities;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.DTOs.Company;
 using SELMELIN.POCOs.DTOs.Tasks;

@@ -7,7 +7,7 @@ using SynoTo.Data.Dapper;
 using SELMELIN.Data.Repositories.Interfaces.CAT;
 using SELMELIN.POCOs.CAT;
 using SELMELIN.POCOs.PaginggedListRepository;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs;
 using SELMELIN.Utilities;
 #endregion

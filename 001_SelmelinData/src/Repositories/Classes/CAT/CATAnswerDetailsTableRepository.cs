@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using BTInfra.Data.Entity.Generic;
 using Dapper;
-using BTInfra.Util;
-using SELMELIN.Data.Repositories.Interfaces.CAT;
 using SELMELIN.POCOs.CAT;
 using BTInfra.Data.Dapper;
 

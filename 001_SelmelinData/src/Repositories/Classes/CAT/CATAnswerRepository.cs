@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BTInfra.Data.Entity.Generic;
 using Dapper;
-using BTInfra.Util;
 using SELMELIN.POCOs.CAT;
 using SELMELIN.Utilities;
 using BTInfra.Data.Dapper;
-using SELMELIN.Data.POSTgresHelpers;
 
 namespace SELMELIN.Data.Repositories.Classes.CAT
 {

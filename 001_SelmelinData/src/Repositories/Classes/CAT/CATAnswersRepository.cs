@@ -1,7 +1,6 @@
 using BTInfra.Data.Dapper;
 using RestSharp.Extensions;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.POCOs.ESurveyForm;
 using System;
 using System.Collections.Generic;
 using System.Linq;

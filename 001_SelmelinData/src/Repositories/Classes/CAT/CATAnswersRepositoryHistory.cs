@@ -6,8 +6,6 @@ using SELMELIN.POCOs;
 using SELMELIN.Data.Repositories.Interfaces;
 using Dapper;
 using SynoTo.Data;
-using SELMELIN.Utilities.Resources;
-using SynoTo.Data.Extensions;
 using SynoTo.Data.Dapper;
 using SELMELIN.POCOs.CAT;
 

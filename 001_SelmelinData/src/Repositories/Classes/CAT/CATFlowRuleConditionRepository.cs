@@ -1,10 +1,8 @@
 using SynoTo.Data;
 using SynoTo.Data.Dapper;
-using SynoTo.Data.Extensions;
 using Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;
-using SELMELIN.Utilities.Resources;
 using System;
 using System.Linq;
 using SELMELIN.POCOs.CAT;

@@ -1,7 +1,6 @@
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.Utilities.HelperClasses;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using SynoTo.Data.Dapper;
-using SELMELIN.Data.Repositories.Interfaces.CAT;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.DTOs;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.POCOs.DTOs.CAT;
-using SELMELIN.POCOs.DTOs.Assessment;
 
 namespace SELMELIN.Data.Repositories.Classes.CAT
 {

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using SELMELIN.POCOs.MyWallet;
 using BTInfra.Data.Dapper;
-using BTInfra.Data.Integration;
-using BTInfra.Data.Dapper.ExecutionProfiler;
 using SELMELIN.POCOs;
 using CurrentProfile = SELMELIN.Utilities.CurrentProfile;
 using ErrorHandler = Binarytree.Utilities.ErrorHandler;

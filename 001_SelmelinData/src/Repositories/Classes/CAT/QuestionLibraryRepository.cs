@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs.CAT;
 using BTInfra.Data.Dapper;
-using BTInfra.Data.Integration;
-using BTInfra.Data.Dapper.ExecutionProfiler;
 
 
 namespace SELMELIN.Data.Repositories.Classes.CAT

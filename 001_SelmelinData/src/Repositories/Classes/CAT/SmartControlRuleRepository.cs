@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data.Repositories.Classes.CAT
 {

@@ -8,7 +8,7 @@ using Dapper;
 
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.Audit;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;

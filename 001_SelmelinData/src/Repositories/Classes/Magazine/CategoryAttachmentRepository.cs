@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using BTInfra.Data.Dapper;
 using BTInfra.Data;
-using BTInfra.Data.Constructs;
 using SELMELIN.POCOs.Magazine;
 
 namespace SELMELIN.Data.Repositories.Classes.Magazine

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BTInfra.Data.Dapper;
 using BTInfra.Data;
-using BTInfra.Data.Constructs;
 using SELMELIN.POCOs.Magazine;
 
 namespace SELMELIN.Data.Repositories.Classes.Magazine

@@ -1,7 +1,7 @@
 using SynoTo.Data.Dapper;
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.POCOs.Magazine.Events;
 using SELMELIN.POCOs.Helpers;

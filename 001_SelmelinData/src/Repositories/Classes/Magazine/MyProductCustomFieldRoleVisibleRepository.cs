@@ -1,6 +1,5 @@
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Generic;
 using SELMELIN.POCOs.Magazine;
 using System;
 using System.Collections.Generic;

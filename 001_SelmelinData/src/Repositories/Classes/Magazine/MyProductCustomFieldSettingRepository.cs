@@ -2,9 +2,6 @@ using SynoTo.Data.Dapper;
 using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs.Magazine;
-using SynoTo.DTO;
-using SELMELIN.Utilities.Extensions;
-using SELMELIN.POCOs.Work;
 
 namespace SELMELIN.Data.Repositories.Classes.Magazine
 {

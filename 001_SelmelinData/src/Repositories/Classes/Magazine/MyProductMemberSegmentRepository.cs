@@ -8,7 +8,6 @@ using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Magazine;
-using BTInfra.Utilities;
 
 namespace SELMELIN.Data.Repositories.Classes.Magazine
 {

@@ -1,16 +1,13 @@
 using Npgsql;
 using SELMELIN.POCOs.Magazine;
-using SELMELIN.POCOs.Paginations.Magazine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 
 using BTInfra.Data.Dapper;
-using BTInfra.Utilities;
 using SELMELIN.POCOs.Helpers;
 using Dapper;
-using SELMELIN.POCOs.Constants;
 using System.Linq.Dynamic;
 
 namespace SELMELIN.Data.Repositories.Classes.Magazine

@@ -1,6 +1,5 @@
 using Npgsql;
 using SELMELIN.POCOs.Magazine;
-using SELMELIN.POCOs.Paginations.Magazine;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using SynoTo.Data.Dapper;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Helpers;
 using log4net;
 
 namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem

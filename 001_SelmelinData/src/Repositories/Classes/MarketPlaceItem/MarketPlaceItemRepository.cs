@@ -5,7 +5,6 @@ using System.Data.Common;
 using BTInfra.Data.Dapper;
 using System.Security.Cryptography;
 using System.Drawing.Imaging;
-using Binarytree.NetFramework;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Document;
 using SELMELIN.POCOs.Generic;
@@ -13,7 +12,7 @@ using SELMELIN.POCOs.Inventory;
 using SELMELIN.POCOs.Json;
 using SELMELIN.POCOs.MarketPlaceItem;
 using Newtonsoft.Json;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
 {

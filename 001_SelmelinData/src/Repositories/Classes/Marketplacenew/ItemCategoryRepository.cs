@@ -5,7 +5,7 @@ using System.Linq;
 using Dapper;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs.MarketplaceNew;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using BTInfra.Data.Dapper;
 
 namespace SELMELIN.Data.Repositories.Classes.Marketplacenew

@@ -1,7 +1,5 @@
 using SynoTo.Data.Dapper;
-using SynoTo.Data.Dapper.Dialect;
 using SELMELIN.POCOs.MarketplaceNew;
-using SELMELIN.Utilities.ExceptionHandling;
 using System;
 using System.Collections.Generic;
 using System.Data;

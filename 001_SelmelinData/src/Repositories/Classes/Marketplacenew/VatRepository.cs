@@ -1,5 +1,4 @@
 using BTInfra.Data.Dapper;
-using BTInfra.Data.Interfaces;
 using Dapper;
 using SELMELIN.POCOs.MarketplaceNew;
 using System;

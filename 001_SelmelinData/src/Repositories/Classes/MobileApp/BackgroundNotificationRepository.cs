@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.DTOs;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Helpers;
 using Dapper;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Store;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using BTInfra.Data.Dapper;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MobileApp.HomePage;
 using System;
 using System.Collections.Generic;

@@ -5,13 +5,10 @@ using SynoTo.Data.Dapper;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyWallet.Product;
 using System.Data;
-using SynoTo.Exceptions;
 using SynoTo;
 using Dapper;
 using log4net;
 using System.Transactions;
-using Binarytree.Data.Repositories.DataFilter;
-using Binarytree.Excel.POCOs;
 using SynoTo.Data;
 
 namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product {

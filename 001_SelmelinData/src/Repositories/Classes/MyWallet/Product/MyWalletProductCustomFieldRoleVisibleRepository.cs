@@ -1,5 +1,4 @@
 using BTInfra.Data.Dapper;
-using BTInfra.Data.Settings;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.MyWallet.Product;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using BTInfra.Data.Dapper;
-using BTInfra.Data.Settings;
 using SELMELIN.POCOs.MyWallet.Product;
 using System;
 using System.Collections.Generic;

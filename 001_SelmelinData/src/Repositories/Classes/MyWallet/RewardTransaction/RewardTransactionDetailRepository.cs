@@ -1,15 +1,12 @@
 using BTInfra.Data.Dapper;
-using Binarytree.Data.Storage;
-using Binarytree.POCO.Core.Utilities;
 using log4net;
 using Npgsql;
 using SELMELIN.Data.Repositories.Interfaces.MyWallet.RewardTransaction;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
-using SELMELIN.Utilities.Security;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Data.Storage;
 
 namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction

@@ -2,7 +2,6 @@ using SynoTo.Data.Dapper;
 using Dapper;
 using Npgsql;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using SELMELIN.Utilities;
 using System;

@@ -1,5 +1,5 @@
 using SynoTo.Data.Dapper;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
 using Npgsql;
 using System.Data;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.MyWallet;
 
 namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion

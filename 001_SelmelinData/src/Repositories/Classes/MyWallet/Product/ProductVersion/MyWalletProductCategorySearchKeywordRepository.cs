@@ -3,7 +3,6 @@ using System.Linq;
 using SynoTo.Data.Dapper;
 using Dapper;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
-using SELMELIN.POCOs.MyWallet.ProductCategory;
 
 namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 {
