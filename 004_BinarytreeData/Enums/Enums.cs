@@ -15,7 +15,9 @@ namespace Binarytree.Data.Enums
         Ascending,
         Descending,
         ASC = Ascending,
-        DESC = Descending
+        DESC = Descending,
+        Asc = Ascending, asc = Ascending, ASCENDING = Ascending, sdAscending = Ascending,
+        Desc = Descending, desc = Descending, DESCENDING = Descending, sdDescending = Descending, dbDescending = Descending
     }
 
     /// <summary>

@@ -165,7 +165,7 @@ namespace SELMELIN.Data.Repositories
 							VALUES ( {0}, {1}, '{2}', {3}, '{4}', {5}, '{6}')
                             RETURNING relationship_id,role_id,company_id,related_role_code,create_user,create_date,last_user,last_update;",
 			relatedRole.role_id, relatedRole.company_id, EscapeSqlLiteral(relatedRole.related_role_code), relatedRole.create_user, relatedRole.create_date.ToString("o"), relatedRole.last_user, relatedRole.last_update.ToString("o"));
-			return QueryContext(Query).FirstOrDefault();
+			return QueryContext<CompanyRoleRelatedRole>(Query).FirstOrDefault();
 
 		}
 
