@@ -533,17 +533,17 @@ from company_store_wall_post b;
 create view company_task_action_store_data_view as
 select null::text as "TaskCode",
        null::text as "TaskTitle",
-       null::integer as status,
+       null::integer as "Status",
        null::text as "AssignmentType",
-       null::integer as priority,
-       null::text as department,
+       null::integer as "Priority",
+       null::text as "Department",
        null::timestamp as "StartDate",
        null::timestamp as "DueDate",
        null::integer as company_id,
        null::integer as task_action_header_id,
        null::text as "ParentTaskCode",
        null::integer as parent_task_id,
-       null::text as assignee,
+       null::text as "Assignee",
        null::integer as "CompletionNumber",
        null::text as "EstimatedTime",
        null::text as "CompletionType",
@@ -551,12 +551,99 @@ select null::text as "TaskCode",
        null::text as "RequiredFileTypes",
        null::timestamp as calculated_actual_time,
        null::text as "ActualTime",
-       null::text as action,
-       null::text as store,
+       null::text as "Action",
+       null::text as "Store",
        null::integer as store_id,
        null::text as quick_response,
        null::text as marked_cannot_be_done_once
 where false;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_assignee_full as
+select b.task_id,
+       b.record_id,
+       b.person_id,
+       null::integer as store_id,
+       null::text as first_name,
+       null::text as last_name,
+       null::text as employee_code,
+       null::bytea as image_thumbnail,
+       b.create_date,
+       b.last_update,
+       b.create_user,
+       b.last_user,
+       b.company_id,
+       null::integer as position_id,
+       null::text as code,
+       null::text as description,
+       null::integer as related_task_id,
+       null::text as title,
+       null::integer as assignee_id,
+       null::boolean as is_parent,
+       null::boolean as is_subtask
+from company_task_assignee b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_comment_full as
+select b.task_id,
+       b.record_id,
+       b.is_deleted
+from company_task_comment b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_eligible_assignee_full as
+select b.task_id,
+       b.person_id,
+       b.company_id
+from company_task_eligible_assignee b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
+create view company_task_history_full as
+select b.task_id,
+       b.action_date,
+       null::text as title,
+       null::text as description,
+       null::text as limitations,
+       null::integer as status,
+       null::integer as assignment_type,
+       null::integer as priority,
+       null::text as tags,
+       null::timestamp as start_date,
+       null::timestamp as deadline,
+       null::timestamp as release_date,
+       null::timestamp as create_date,
+       null::integer as create_user,
+       null::timestamp as last_update,
+       null::integer as last_user,
+       b.company_id,
+       null::integer as task_action_header_id,
+       null::integer as parent_task_id,
+       null::integer as completion_number,
+       null::integer as department,
+       null::integer as completion_type,
+       null::timestamp as visible_from,
+       null::text as required_file_type,
+       null::integer as store_id,
+       null::text as store_description,
+       null::integer as questionnaire_id,
+       null::boolean as allow_main_reassignment,
+       null::boolean as allow_subtask_creation,
+       null::boolean as allow_completion_steping,
+       null::boolean as dropbox_taken,
+       null::boolean as file_uploaded,
+       null::boolean as is_personal_task,
+       null::boolean as is_new,
+       null::boolean as is_pinned,
+       null::integer as estimated_time,
+       null::integer as user_actual_time,
+       null::integer as task_template_id,
+       null::boolean as requires_review,
+       null::boolean as has_different_assignee,
+       null::integer as task_type,
+       null::integer as created_by_answer_id,
+       null::integer as base_task_template_id,
+       null::text as quick_response
+from company_task_history b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs, validate
 create view company_task_view as
@@ -770,8 +857,8 @@ select b.company_id,
        b.start_date,
        b.task_action_id,
        b.recurrence_schedule,
-       null::text as store,
-       b.category,
+       null::text as "Store",
+       null::text as "Category",
        b.title,
        null::integer as "StoreID",
        b.base_schedule_action_id,
@@ -946,7 +1033,8 @@ select b.id,
        b.auto_publish_date,
        b.is_auto_archive,
        b.auto_archive_date,
-       b.rendering_layout_template_id
+       b.rendering_layout_template_id,
+       null::integer as widget_id
 from mag_event_category b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventRequestRepository.cs
@@ -1348,7 +1436,7 @@ select b.id,
        b.price_list_value,
        b.serialno,
        b.count,
-       b.item_id,
+       null::integer as item_id,
        b.quantity
 from marketplace_item_master b;
 
@@ -1408,7 +1496,7 @@ select b.id,
        b.reward_value,
        b.serialno,
        b.count,
-       b.item_id,
+       null::integer as item_id,
        b.quantity,
        b.price_list_value
 from marketplace_item_master b;
@@ -1772,162 +1860,6 @@ select b.maxpoints,
        b.company_id
 from score_scorecard_kpi_constraint b;
 
--- map:002_SELMELINPOCOs/src/GroupScore_Preview.cs
-create view score_scorecards_group_preview_view as
-select null::text as title,
-       null::integer as scorecard_id,
-       null::integer as category_id,
-       null::integer as kpi_id,
-       null::text as categorytitle,
-       null::text as kpititle,
-       null::integer as table_id,
-       null::text as table_code,
-       null::text as table_description,
-       null::numeric as value,
-       null::integer as value_id,
-       null::numeric as target,
-       null::numeric as percentage,
-       null::integer as points,
-       null::integer as targetpoints,
-       null::integer as valuetype,
-       null::text as kpi_code,
-       null::text as valuetypedescr,
-       null::integer as company_id,
-       null::timestamp as last_update,
-       null::text as period_code,
-       null::integer as period_id
-where false;
-
--- map:002_SELMELINPOCOs/src/GroupScore.cs
-create view score_scorecards_group_view as
-select null::text as title,
-       null::integer as scorecard_id,
-       null::integer as category_id,
-       null::integer as kpi_id,
-       null::text as categorytitle,
-       null::text as kpititle,
-       null::integer as table_id,
-       null::text as table_code,
-       null::text as table_description,
-       null::numeric as value,
-       null::integer as value_id,
-       null::numeric as target,
-       null::numeric as percentage,
-       null::integer as points,
-       null::integer as targetpoints,
-       null::integer as valuetype,
-       null::text as kpi_code,
-       null::text as valuetypedescr,
-       null::integer as company_id,
-       null::timestamp as last_update,
-       null::text as period_code,
-       null::integer as period_id
-where false;
-
--- map:002_SELMELINPOCOs/src/PersonScore_Preview.cs
-create view score_scorecards_person_preview_view as
-select null::text as title,
-       null::integer as scorecard_id,
-       null::integer as category_id,
-       null::integer as kpi_id,
-       null::text as categorytitle,
-       null::text as kpititle,
-       null::integer as table_id,
-       null::text as table_code,
-       null::text as table_description,
-       null::numeric as value,
-       null::integer as value_id,
-       null::numeric as target,
-       null::numeric as percentage,
-       null::integer as points,
-       null::integer as targetpoints,
-       null::integer as valuetype,
-       null::text as kpi_code,
-       null::text as valuetypedescr,
-       null::integer as company_id,
-       null::timestamp as last_update,
-       null::text as period_code,
-       null::integer as period_id
-where false;
-
--- map:002_SELMELINPOCOs/src/PersonScore.2.cs
-create view score_scorecards_person_view as
-select null::text as title,
-       null::integer as scorecard_id,
-       null::integer as category_id,
-       null::integer as kpi_id,
-       null::text as categorytitle,
-       null::text as kpititle,
-       null::integer as table_id,
-       null::text as table_code,
-       null::text as table_description,
-       null::numeric as value,
-       null::integer as value_id,
-       null::numeric as target,
-       null::numeric as percentage,
-       null::integer as points,
-       null::integer as targetpoints,
-       null::integer as valuetype,
-       null::text as kpi_code,
-       null::text as valuetypedescr,
-       null::integer as company_id,
-       null::timestamp as last_update,
-       null::text as period_code,
-       null::integer as period_id
-where false;
-
--- map:002_SELMELINPOCOs/src/StoreScore_Preview.cs
-create view score_scorecards_store_preview_view as
-select null::text as title,
-       null::integer as scorecard_id,
-       null::integer as category_id,
-       null::integer as kpi_id,
-       null::text as categorytitle,
-       null::text as kpititle,
-       null::integer as table_id,
-       null::text as table_code,
-       null::text as table_description,
-       null::numeric as value,
-       null::integer as value_id,
-       null::numeric as target,
-       null::numeric as percentage,
-       null::integer as points,
-       null::integer as targetpoints,
-       null::integer as valuetype,
-       null::text as kpi_code,
-       null::text as valuetypedescr,
-       null::integer as company_id,
-       null::timestamp as last_update,
-       null::text as period_code,
-       null::integer as period_id
-where false;
-
--- map:002_SELMELINPOCOs/src/StoreScore.cs
-create view score_scorecards_store_view as
-select null::text as title,
-       null::integer as scorecard_id,
-       null::integer as category_id,
-       null::integer as kpi_id,
-       null::text as categorytitle,
-       null::text as kpititle,
-       null::integer as table_id,
-       null::text as table_code,
-       null::text as table_description,
-       null::numeric as value,
-       null::integer as value_id,
-       null::numeric as target,
-       null::numeric as percentage,
-       null::integer as points,
-       null::integer as targetpoints,
-       null::integer as valuetype,
-       null::text as kpi_code,
-       null::text as valuetypedescr,
-       null::integer as company_id,
-       null::timestamp as last_update,
-       null::text as period_code,
-       null::integer as period_id
-where false;
-
 -- map:002_SELMELINPOCOs/src/ScorecardFiscalPeriod.cs
 create view score_timedata_view as
 select null::integer as is_default,
@@ -1950,6 +1882,24 @@ select null::text as scorecard,
        null::smallint as lockedperiod,
        null::timestamp as lock_date
 where false;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs
+create view search_company_ticket as
+select null::text as code,
+       b.description,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.store_id,
+       b.category
+from company_ticket b;
+
+-- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
+create view search_task_action_header as
+select b.task_action_id
+from task_action_header b;
 
 -- sql:001_SelmelinData/src/Services/SPIFService.cs
 create view spf_spif_rewards_view as
@@ -2061,11 +2011,11 @@ select null::text as category_action,
        null::text as date_iteration_type,
        null::text as cron_trigger,
        null::integer as yearly_count,
-       null::text as department,
-       null::text as category,
+       null::text as "Department",
+       null::text as "Category",
        null::integer as "StoreID",
        null::integer as company_id,
-       null::text as store,
+       null::text as "Store",
        null::text as "StoreStatisticsTotalTasks",
        null::numeric as "StoreStatisticsEstimatedWorkhoursTotal",
        null::text as "StoreStatisticsCompletedTasks",
@@ -2084,7 +2034,7 @@ select b.record_id,
        b.is_deleted,
        b.smart_attach_info,
        b.task_action_header_id,
-       null::text as smart_attach_materials
+       null::boolean as smart_attach_materials
 from task_action_support_material b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
