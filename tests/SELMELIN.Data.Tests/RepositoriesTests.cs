@@ -1,0 +1,81 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using SELMELIN.Data.Repositories;
+using SELMELIN.Data.Repositories.Classes;
+using SELMELIN.Data.Services;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.Tasks;
+using SELMELIN.POCOs.Tickets;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// Jobs whose entry classes are the repositories of part E, run as their services build them.
+    /// </summary>
+    public class RepositoriesTests
+    {
+        private static readonly Random rnd = new Random();
+        // Read once, before the code under test runs: under Mono a later read here found only the machine-level strings.
+        private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+        private static readonly string FilesDb = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
+        private static int NewCompany() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+
+        // J40: an image stored in the files database is read back byte for byte by FilesService.
+        [Fact]
+        public void J40_ImageStoredInFilesDbIsReadBackByFilesService()
+        {
+            int company = NewCompany();
+            var repo = new ImagesRepository(FilesDb, "Npgsql", "id");
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+            int id = repo.Insert(new Images { image = bytes, file_name = "wall.png", file_extension = "png", company_id = company, create_user = 7, last_user = 7 }).id;
+
+            Stream stream = new FilesService(FilesDb, "Npgsql").GetImage(id);
+
+            Assert.True(id > 0);
+            Assert.Equal(bytes, new BinaryReader(stream).ReadBytes(100));
+        }
+
+        // J26: a ticket is written, its history entry added, and both come back as detail and timeline.
+        [Fact]
+        public void J26_TicketDetailAndHistoryTimelineComeBack()
+        {
+            int company = NewCompany();
+            var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
+            string subject = "printer " + Guid.NewGuid();
+            Ticket ticket = repo.Insert(new Ticket { subject = subject, description = "jams", category = 1, status = 1, priority = 2, create_user = 5, last_user = 5, company_id = company, store_id = 3 });
+            repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 1, is_private = true, company_id = company, target_id = ticket.ticket_id });
+
+            TicketDetail detail = repo.GetTicketDetail(ticket.ticket_id, company);
+            var privateTimeline = repo.GetHistoryTimeline(ticket.ticket_id, company, "en", true);
+            var publicTimeline = repo.GetHistoryTimeline(ticket.ticket_id, company, "en", false);
+
+            Assert.Equal(subject, detail.subject);
+            Assert.Single(privateTimeline);
+            Assert.Equal(1, privateTimeline[0].action_type);
+            Assert.Empty(publicTimeline);
+        }
+
+        // J17: the comparison reads the selected values of the store's previous finished answer.
+        [Fact]
+        public void J17_AnswerValuesComparedWithTheStoresPreviousAnswer()
+        {
+            int company = NewCompany();
+            int questionnaire = NewCompany();
+            var answers = new QuestionnaireAnswerRepo(Db, "Npgsql", "questionnaire_answer_id");
+            var questionAnswers = new QuestionnaireQuestionAnswerRepo(Db, "Npgsql", "questionnaire_question_answer_id");
+            var values = new QuestionnaireQuestionAnswerValueRepo(Db, "Npgsql", "answer_detail_id");
+
+            var earlier = answers.Insert(new ROQuestionnaireAnswer { questionnaire_id = questionnaire, store_id = 4, person_id = 5, start_date = DateTime.Now, end_date = DateTime.Now, date_finished = DateTime.Now.AddDays(-2), company_id = company, mobile_id = Guid.NewGuid() });
+            var later = answers.Insert(new ROQuestionnaireAnswer { questionnaire_id = questionnaire, store_id = 4, person_id = 5, start_date = DateTime.Now, end_date = DateTime.Now, date_finished = DateTime.Now, company_id = company, mobile_id = Guid.NewGuid() });
+            var qa = questionAnswers.Insert(new ROQuestionnaireQuestionAnswer { questionnaire_answer_id = earlier.questionnaire_answer_id, questionnaire_question_id = 1, questionnaire_id = questionnaire, store_id = 4, person_id = 5, company_id = company });
+            values.Insert(new ROQuestionnaireQuestionAnswerValue { questionnaire_question_answer_id = qa.questionnaire_question_answer_id, answer_selected = true, base_value_id = 31, company_id = company });
+            values.Insert(new ROQuestionnaireQuestionAnswerValue { questionnaire_question_answer_id = qa.questionnaire_question_answer_id, answer_selected = false, base_value_id = 32, company_id = company });
+
+            Assert.Equal(new[] { 31 }, answers.GetAnswerValuesForComparison(later.questionnaire_answer_id));
+            Assert.Empty(answers.GetAnswerValuesForComparison(earlier.questionnaire_answer_id));
+        }
+    }
+}
