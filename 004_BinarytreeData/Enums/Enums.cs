@@ -7,19 +7,7 @@ namespace Binarytree.Data.Enums
     {
         PostgreSQL,
         PGSQL = PostgreSQL,
-        PGSql = PostgreSQL,
-        POSTGRE = PostgreSQL,
-        POSTGRESQL = PostgreSQL,
-        POSTGRESQL_DB = PostgreSQL,
-        PostGreSQL = PostgreSQL,
-        Postgres = PostgreSQL,
-        postgres = PostgreSQL,
-        // The main database's own dialect, for queries that name no engine.
-        Normal = PostgreSQL,
-        // Analytics tables live in the main PostgreSQL database.
-        ANALYTICS = PostgreSQL,
-        SQLServer,
-        MSSQL = SQLServer
+        SQLServer
     }
 
     public enum dbSortDirection
@@ -28,8 +16,8 @@ namespace Binarytree.Data.Enums
         Descending,
         ASC = Ascending,
         DESC = Descending,
-        Desc = Descending,
-        dbDescending = Descending
+        Asc = Ascending, asc = Ascending, ASCENDING = Ascending, sdAscending = Ascending,
+        Desc = Descending, desc = Descending, DESCENDING = Descending, sdDescending = Descending, dbDescending = Descending
     }
 
     /// <summary>
