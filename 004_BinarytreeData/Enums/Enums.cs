@@ -7,7 +7,13 @@ namespace Binarytree.Data.Enums
     {
         PostgreSQL,
         PGSQL = PostgreSQL,
-        SQLServer
+        SQLServer,
+        // the spellings the callers use
+        Postgre = PostgreSQL, POSTGRE = PostgreSQL, Postgres = PostgreSQL, postgres = PostgreSQL, POSTGRES = PostgreSQL,
+        POSTGRESQL = PostgreSQL, postgreSQL = PostgreSQL, PostGresSQL = PostgreSQL, PostGreSQL = PostgreSQL,
+        POSTGRESQL_DB = PostgreSQL, POSTSQL = PostgreSQL, NPGSQL = PostgreSQL, psql = PostgreSQL, pgsql = PostgreSQL,
+        PgSql = PostgreSQL, PGSql = PostgreSQL, PgSQL = PostgreSQL,
+        SqlServer = SQLServer, sqlserver = SQLServer, SqlSERVER = SQLServer, MSSQL = SQLServer, MSSQLServer = SQLServer
     }
 
     public enum dbSortDirection
