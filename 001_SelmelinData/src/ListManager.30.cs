@@ -133,7 +133,7 @@ namespace SELMELIN.Data
                                                                    )
                                                 AND rmp.pcode = {3}
                                                 AND rmp.permission_value_pcode = {1}
-                                                AND pp.company_id= {2};", (int)MenuPermissions.tickets, (int)Value_Permissions.Yes, companyID, (int)ModulePermissions_ForTicketing.CanBeAssignee);
+                                                AND pp.company_id= {2};", (int)ModulePermission.SelmelinStore_Tickets, (int)PermissionType.Enabled, companyID, (int)ModulePermission.SelmelinStore_TicketsAvailableForAssign);
                     using (SQLExecute execute1 = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         list = execute1.Query<Generic_DropdownList>(sqlQuery);
@@ -212,7 +212,7 @@ namespace SELMELIN.Data
                                                                    )
                                                 AND rmp.pcode = {2}
                                                 AND rmp.permission_value_pcode = {1}
-                                                AND s.company_id = {3};", (int)MenuPermissions.tickets, (int)Value_Permissions.Yes, (int)ModulePermissions_ForTicketing.CanBeAssignee, companyID);
+                                                AND s.company_id = {3};", (int)ModulePermission.SelmelinStore_Tickets, (int)PermissionType.Enabled, (int)ModulePermission.SelmelinStore_TicketsAvailableForAssign, companyID);
                     using (SQLExecute execute1 = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         return execute1.Query<Generic_DropdownList>(sqlQuery);
@@ -246,7 +246,7 @@ namespace SELMELIN.Data
         	                                            LEFT JOIN company_ticket_status_role_visible ctsrv ON ctsrv.custom_status_id = cts.custom_status_id
                                                        WHERE
         	                                            cts.sys_ticket_status_id = {3}
-                                                        AND cts.company_id = {0} AND ctsrv.role_id = {1} {2} ORDER BY cts.status_order ASC;", companyID, roleID, allow_select, (int)Ticket_Status.New);
+                                                        AND cts.company_id = {0} AND ctsrv.role_id = {1} {2} ORDER BY cts.status_order ASC;", companyID, roleID, allow_select, (int)Enums.TicketStatus.New);
                     using (SQLExecute execute1 = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         statuses = execute1.Query<Generic_DropdownList>(query);

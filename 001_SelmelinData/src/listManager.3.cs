@@ -140,7 +140,7 @@ namespace SELMELIN.Data
             // int; the quoted ORDER BY and LIMIT strings are passed as text arguments to
             // company_users, so their inner quoting must stay intact.
             string sqlUsers = String.Format("select person_id as value, name||' '||surname as text from company_users({0},' ORDER BY name, surname ',' LIMIT ALL OFFSET 0','EN')", company_ID);
-            var ilekusers = db.Database.SqlQuery<Generic_DropdownList>(sqlUsers);
+            IEnumerable<Generic_DropdownList> ilekusers = db.Database.SqlQuery<Generic_DropdownList>(sqlUsers);
 
             string sqlRoles = "select role_id as value, description as text from company_role order by description";
             var roles = db.Database.SqlQuery<Generic_DropdownList>(sqlRoles);
@@ -157,7 +157,7 @@ namespace SELMELIN.Data
             // The custom_int_id column is always 0 and code is cast to character varying so the
             // columns line up with the Generic_ListItem properties that SqlQuery maps by name.
             string sqlUsers = String.Format("select person_id as id, name||' '||surname as description, 'user'::character varying as code, 'u_'||person_id as customid, 0 as custom_int_id from company_users({0},' ORDER BY name, surname ',' LIMIT ALL OFFSET 0','EN')", company_ID);
-            var ilekusers = db.Database.SqlQuery<Generic_ListItem>(sqlUsers);
+            IEnumerable<Generic_ListItem> ilekusers = db.Database.SqlQuery<Generic_ListItem>(sqlUsers);
 
             // Unlike the user query, roles here are not filtered by company, so every role row is
             // returned regardless of company_ID; the r_ and u_ customid prefixes keep user and
