@@ -1,0 +1,67 @@
+using System;
+using System.Linq;
+using SELMELIN.Data.Entity;
+using SELMELIN.Data.EntityModels;
+using SELMELIN.POCOs.Company;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    // Jobs of part B (company, lists), through the managers as the web site builds them.
+    public class ManagersBTests
+    {
+        static int NewCompanyID()
+        {
+            return 900000000 + new Random(Guid.NewGuid().GetHashCode()).Next(1, 99999999);
+        }
+
+        static LoginInfo Login(int companyID)
+        {
+            return new LoginInfo { company = companyID, person_id = companyID % 100000 + 1, username = "partb" + companyID, language = "en" };
+        }
+
+        // J04: a store area is added, renamed, and read back for its company.
+        [Fact]
+        public void CompanyManager_AddsUpdatesAndReadsStoreArea()
+        {
+            int companyID = NewCompanyID();
+            var manager = new CompanyManager(new ApplicationDbContext());
+
+            var added = manager.AddUpdateCompanyStoreArea(new CompanyStoreArea { area_code = "N" + companyID, description = "North", comment = "first" }, Login(companyID));
+            Assert.NotNull(added);
+            Assert.True(added.store_area_id > 0);
+
+            added.description = "North and East";
+            Assert.NotNull(manager.AddUpdateCompanyStoreArea(added, Login(companyID)));
+
+            var areas = manager.getCompanyStoreAreaByCompanyID(companyID);
+            var area = Assert.Single(areas);
+            Assert.Equal(added.store_area_id, area.store_area_id);
+            Assert.Equal("North and East", area.description);
+            Assert.Equal("N" + companyID, area.area_code);
+            Assert.Equal(companyID, area.company_id);
+        }
+
+        // J09: the expense category pick-list shows the company's active categories only.
+        [Fact]
+        public void ListManager_ExpenseCategoriesOfTheCompanyActiveOnly()
+        {
+            int companyID = NewCompanyID();
+            using (var db = new ApplicationDbContext())
+            {
+                var now = DateTime.Now;
+                db.expense_category.Add(new expense_category { company_id = companyID, code = "TRV", description = "Travel", active = true, create_date = now, last_update = now });
+                db.expense_category.Add(new expense_category { company_id = companyID, code = "OLD", description = "Old", active = false, create_date = now, last_update = now });
+                db.expense_category.Add(new expense_category { company_id = companyID + 1, code = "OTH", description = "Other company", active = true, create_date = now, last_update = now });
+                db.SaveChanges();
+            }
+
+            var list = new listManager(new ApplicationDbContext()).ExpenseCategories(Login(companyID));
+
+            var item = Assert.Single(list);
+            Assert.Equal("TRV", item.code);
+            Assert.Equal("Travel", item.description);
+            Assert.True(item.id > 0);
+        }
+    }
+}
