@@ -1,5 +1,4 @@
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Utilities.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -15,8 +14,6 @@ using System.Linq.Dynamic;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Web.Script.Serialization;
-using SELMELIN.POCOs.Common;
-using SELMELIN.Utilities.Logging;
 
 namespace SELMELIN.Data
 {

@@ -7,13 +7,9 @@ using SELMELIN.Data.Data_Helpers;
 using System.Data.SqlClient;
 using RestSharp;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.POCOs;
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
-using SELMELIN.POCOs.POCOs.BusinessLogicObjects;
-using SELMELIN.POCOs.POCOs.BusinessLogicObjects.BQuestionnaire;
 using SELMELIN.Utilities;
-using SELMELIN.POCOs.POCOsAPI;
 using Npgsql;
 using System.Data.Common;
 
@@ -529,7 +525,7 @@ namespace SELMELIN.Data
         dynamic result = new System.Dynamic.ExpandoObject();
         using (var db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
         {
-            result = db.Select<QuestionnaireAnswer>(paging.GetExtender<QuestionnaireAnswer>(Binarytree.Data.Enums.dbType.ByFields));
+            result = db.Select<QuestionnaireAnswer>(paging.GetExtender<QuestionnaireAnswer>(Binarytree.Data.Enums.dbType.PostgreSQL));
         }
 
           // The list is sorted again in memory, so callers always get the highest id first

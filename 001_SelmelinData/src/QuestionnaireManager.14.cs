@@ -10,7 +10,6 @@ using RestSharp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Binarytree.Data;
-using SELMELIN.POCOs.DataTransfer;
 using Dapper;
 using SELMELIN.POCOs.Company;
 using SELMELIN.Data.Data_Helpers;

@@ -7,7 +7,6 @@ using Binarytree.Data.Configuration;
 using System.Data;
 using System.Web;
 using System.Web.Script.Serialization;
-using SynoTo.Data.Data_Helpers;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.Utilities;

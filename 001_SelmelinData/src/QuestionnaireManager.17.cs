@@ -4,7 +4,6 @@ using System.Dynamic;
 using System.Linq;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using SELMELIN.Core;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.Utilities;

@@ -7,16 +7,9 @@ using SELMELIN.Utilities;
 
 using Binarytree.Data;
 using SynoTo.Data;
-using SynoTo.API.Helpers;
 
 using SELMELIN.POCOs;
 
-using NetSuitePOCO = SynoTo.Data.POCOs.NetSuitePOCOs;
-using static SynoTo.Data.SelmelinMTBridge;
-using static SynoTo.Data.QuestionnaireManagerHelper;
-using static SynoTo.Data.QuestSectionConstraintBridge;
-using static SynoTo.Data.NetSuitePersonBridge;
-using static SELMELIN.Utilities.SelmelinUtilities;
 using SynoTo;
 
 namespace SELMELIN.Data

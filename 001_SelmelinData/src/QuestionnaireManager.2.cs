@@ -5,8 +5,8 @@ using System.Linq.Expressions;
 using Binarytree.Data;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Enums;
 using SELMELIN.Utilities;
+using static SELMELIN.POCOs.Enums;
  
 
 namespace SELMELIN.Data

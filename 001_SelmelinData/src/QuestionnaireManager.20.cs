@@ -12,10 +12,6 @@ using Npgsql;
 
 namespace SELMELIN.Data {
     public partial class QuestionnaireManager {
-        /// <summary>
-        /// This context is handed to the helper managers that this class creates.
-        /// </summary>
-        private Entity.ApplicationDbContext db { get; set; }
 
         public MasterList CreateIntroductoryMasterList(int companyID, int createUser)
         {

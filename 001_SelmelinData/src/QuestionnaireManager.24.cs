@@ -8,18 +8,13 @@ using System.Linq;
 using SELMELIN.Utilities.Reporting;
 using Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.Data.POCOs.Helpers;
 
 using Npgsql;
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Serializers;
-using Binarytree.Data.Helpers;
 using Binarytree.Data.Enums;
-using Binarytree.Infrastructure.Services.Serializer;
 
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.POCOs.List;
 using SELMELIN.Data.Data_Helpers;
 using System.Drawing;
 using C1.C1Excel;

@@ -4,7 +4,6 @@ using log4net;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Management;
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.Helpers;
 using System;
 using System.Data.SqlClient;
 using System.ComponentModel.DataAnnotations;
@@ -14,7 +13,6 @@ using System.Linq;
 using Binarytree.Data;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Tools.DateTools;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.QuartzJobDetails.System;
@@ -90,7 +88,7 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute dc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    SELMELIN.POCOs.Company.CompanyCronJob cronInfo = dc.Select<SELMELIN.POCOs.Company.CompanyCronJob>(pageExt.GetExtender<SELMELIN.POCOs.Company.CompanyCronJob>(dbType.Query), true);
+                    SELMELIN.POCOs.Company.CompanyCronJob cronInfo = dc.Select<SELMELIN.POCOs.Company.CompanyCronJob>(pageExt.GetExtender<SELMELIN.POCOs.Company.CompanyCronJob>(dbType.PostgreSQL), true);
 
                     if (cronInfo != null)
                     {
@@ -110,7 +108,7 @@ namespace SELMELIN.Data
                         });
                         // A recovery record means the job is already scheduled, so it must be
                         // deleted and created again. Without one, a single createJob is enough.
-                        if (dc.Select<SELMELIN.POCOs.Helpers.QuartzRecoveryRecord>(pageExt.GetExtender<SELMELIN.POCOs.Helpers.QuartzRecoveryRecord>(dbType.Query), true) == null)
+                        if (dc.Select<SELMELIN.POCOs.Helpers.QuartzRecoveryRecord>(pageExt.GetExtender<SELMELIN.POCOs.Helpers.QuartzRecoveryRecord>(dbType.PostgreSQL), true) == null)
                         {
                             SELMELIN.POCOs.Helpers.QuartzTaskOperation quartzOp = new SELMELIN.POCOs.Helpers.QuartzTaskOperation(
                                 "createJob", cronInfo.job_id, scheduleID,
@@ -178,7 +176,7 @@ namespace SELMELIN.Data
                         using (SQLExecute dc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                         {
                             dc.Insert(quartzOp);
-                            SELMELIN.POCOs.Helpers.QuartzJobDetail detupd = CreateOrUpdateJobDetailsRecurJob(cronInfo.job_id, questionnaireID, lastRecurrenceAt);
+                            SELMELIN.POCOs.QuartzJobDetail detupd = CreateOrUpdateJobDetailsRecurJob(cronInfo.job_id, questionnaireID, lastRecurrenceAt);
                             // The new schedule is only queued when the job details were written.
                             // If they were not, the old task has already been deleted, no new one
                             // is queued, and the method still returns true.
@@ -272,7 +270,7 @@ namespace SELMELIN.Data
             }
         }
         //Create company cron detail job for recurrence
-        public SELMELIN.POCOs.Helpers.QuartzJobDetail CreateOrUpdateJobDetailsRecurJob(int jobID, int questionnaireID, DateTime? lastRecurrenceAt)
+        public SELMELIN.POCOs.QuartzJobDetail CreateOrUpdateJobDetailsRecurJob(int jobID, int questionnaireID, DateTime? lastRecurrenceAt)
         {
             string query = string.Empty;
             try
@@ -291,10 +289,10 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>()
                 };
 
-                SELMELIN.POCOs.Helpers.QuartzJobDetail oldQuartzDetail = null;
+                SELMELIN.POCOs.QuartzJobDetail oldQuartzDetail = null;
                 using (SQLExecute dc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    oldQuartzDetail = dc.Select<SELMELIN.POCOs.Helpers.QuartzJobDetail>(pageExt.GetExtender<SELMELIN.POCOs.Helpers.QuartzJobDetail>(dbType.Query), true);
+                    oldQuartzDetail = dc.Select<SELMELIN.POCOs.QuartzJobDetail>(pageExt.GetExtender<SELMELIN.POCOs.QuartzJobDetail>(dbType.PostgreSQL), true);
                 }
 
                 // One detail row is kept per job. It is inserted the first time and updated on
@@ -309,7 +307,7 @@ namespace SELMELIN.Data
                 }
 
                 // job_type is always 0 here, and the UPDATE matches on it as well as on job_id.
-                SELMELIN.POCOs.Helpers.QuartzJobDetail quartzDetail = new SELMELIN.POCOs.Helpers.QuartzJobDetail()
+                SELMELIN.POCOs.QuartzJobDetail quartzDetail = new SELMELIN.POCOs.QuartzJobDetail()
                 {
                     job_id = jobID,
                     job_type = 0

@@ -1,15 +1,9 @@
 using Binarytree.Data;
 using Binarytree.Data.Configuration;
-using BTInfra.Utilities;
-using SELMELIN.Data.Accounting;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
-using SELMELIN.Emails;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Common;
-using SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.Inventory;
-using SELMELIN.POCOs.Jobs;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Utilities;
 using Newtonsoft.Json;
 using System;

@@ -7,19 +7,12 @@ using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Answers;
-using SELMELIN.POCOs.system;
 using SELMELIN.POCOs.Company;
 
 using SELMELIN.Utilities;
-using SELMELIN.Utilities.validation;
-using SELMELIN.Utilities.Enums;
-using SELMELIN.Utilities.Helpers;
-using SELMELIN.Utilities.Helpers.Enums;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Language;
 
 
 namespace SELMELIN.Data

@@ -9,7 +9,6 @@ namespace SELMELIN.Data {
     using SELMELIN.Utilities;
 
     public partial class QuestionnaireManager {
-        public QuestionnairesService questSrv { get; set; }
 
         /// <summary>
         /// Builds the report for one finished answer from six separate reads on one connection. The

@@ -4,18 +4,14 @@ using System.Web;
 using System.Web.Security;
 using Binarytree.Data;
 using BTInfra.Data;
-using SELMELIN.Interfaces;
 using SELMELIN.POCOs;
 using SELMELIN.Utilities;
 using Excel = C1.C1Excel;
 
 using Npgsql;
-using BinaryTree.Log.Logger;
-using SELMELIN.POCOs.WorkGroups;
 using Newtonsoft.Json;
 using System.Data.Common;
 using SELMELIN.POCOs.Campaign;
-using SELMELIN.Utilities.Parsing;
 
 namespace SELMELIN.Data
 {

@@ -8,19 +8,18 @@ using System.Runtime.Serialization.Formatters.Binary;
 using Binarytree.Data;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Operators;
 using Dapper;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.QuestionnaireOverviews;
 using SELMELIN.Utilities;
-using SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Company;
 using Npgsql;
 using System.Configuration;
 using System.Runtime.ExceptionServices;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.QuartzJobDetails.System;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data
 {

@@ -4,7 +4,6 @@ using System.Dynamic;
 using System.Linq;
 using System.Web;
 using Binarytree.Data;
-using Binarytree.Data.Global;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.QuestionnaireOverviews;

@@ -1,13 +1,9 @@
-using Binarytree.Data.Common;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
 using Dapper;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.PersonEvents;
-using SELMELIN.POCOs.PersonWorkSchedules;
-using SELMELIN.POCOs.PersonWorkShifts;
-using SELMELIN.POCOs.QuestionnaireSubquestions;
 using SELMELIN.Utilities;
 using Binarytree.Data;
 using System;
@@ -18,7 +14,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Script.Serialization;
 using Npgsql;
-using SELMELIN.POCOs.QuestionnaireQuestionChoices;
 using SELMELIN.POCOs.CompanyStoreEventsUsers;
 
 namespace SELMELIN.Data

@@ -198,7 +198,7 @@ namespace SELMELIN.Data
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
 
-                    list = sqlExecute.Select<QuestionnaireRelation>(extension.GetExtender<QuestionnaireRelation>(dbType.SqlSERVER), false);
+                    list = sqlExecute.Select<QuestionnaireRelation>(extension.GetExtender<QuestionnaireRelation>(dbType.PostgreSQL), false);
                 }
 
                 // get options for those types that contains choices;
@@ -578,7 +578,7 @@ namespace SELMELIN.Data
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
 
-                    result = sqlExecute.Select<QuestionnaireQuestionChoice>(extension.GetExtender<QuestionnaireQuestionChoice>(dbType.SqlSERVER), false);
+                    result = sqlExecute.Select<QuestionnaireQuestionChoice>(extension.GetExtender<QuestionnaireQuestionChoice>(dbType.PostgreSQL), false);
                 }
 
 
@@ -624,7 +624,7 @@ namespace SELMELIN.Data
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
 
-                    result = sqlExecute.Select<QuestionnaireRelationChoice>(extension.GetExtender<QuestionnaireRelationChoice>(dbType.SqlSERVER), false);
+                    result = sqlExecute.Select<QuestionnaireRelationChoice>(extension.GetExtender<QuestionnaireRelationChoice>(dbType.PostgreSQL), false);
                 }
 
 
@@ -696,7 +696,7 @@ namespace SELMELIN.Data
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
 
-                    result = sqlExecute.Select<QuestionnaireSection>(extension.GetExtender<QuestionnaireSection>(dbType.SqlSERVER), false);
+                    result = sqlExecute.Select<QuestionnaireSection>(extension.GetExtender<QuestionnaireSection>(dbType.PostgreSQL), false);
                 }
 
 

@@ -10,15 +10,11 @@ using System.Data;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using Binarytree.Data;
-using SELMELIN.POCOs.POCO;
 using Newtonsoft.Json;
-using static SELMELIN.POCOs.POCO.TaskActionModel;
 using static System.Configuration.ConfigurationSettings;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Company;
-using static SELMELIN.POCOs.POCO.FormsModel;
 
-using static SELMELIN.POCOs.POCO.QuestionnaireModel;
 using SELMELIN.POCOs;
 using System.Linq.Dynamic;
 using SELMELIN.Data.Management;

@@ -132,7 +132,7 @@ namespace SELMELIN.Data
                 {
                     using(SQLExecute exec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
-                        result = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.sqlserver), true);
+                        result = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.PostgreSQL), true);
                     }
                 }
                 else
@@ -268,8 +268,8 @@ namespace SELMELIN.Data
                     // If the quotation is missing, the cast result is null and the
                     // NullReferenceException is caught, giving null and leaving filesPlattDate
                     // unchanged.
-                    filesPlattDate = ((RalreTroDailyPlatts)exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.sqlserver), true)).platt_date;
-                    return exec.Select<RalreTroPlattsFile>(pe.GetExtender<RalreTroPlattsFile>(dbType.sqlserver), true);
+                    filesPlattDate = ((RalreTroDailyPlatts)exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.PostgreSQL), true)).platt_date;
+                    return exec.Select<RalreTroPlattsFile>(pe.GetExtender<RalreTroPlattsFile>(dbType.PostgreSQL), true);
                 }
             }
             catch (Exception ex)
@@ -296,7 +296,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute exec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    RalreTroPlattsFile attachedFile = exec.Select<RalreTroPlattsFile>(pe.GetExtender<RalreTroPlattsFile>(dbType.sqlserver), true);
+                    RalreTroPlattsFile attachedFile = exec.Select<RalreTroPlattsFile>(pe.GetExtender<RalreTroPlattsFile>(dbType.PostgreSQL), true);
                     if (attachedFile == null)
                         return false;
                     else
@@ -332,7 +332,7 @@ namespace SELMELIN.Data
                 RalreTroDailyPlatts lastPlatt;
                 using (SQLExecute exec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.sqlserver), true);
+                    lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.PostgreSQL), true);
                     // Walks back one day at a time from two days before the reference date, with
                     // at most 258 more lookups. A run of 259 or more days with no quotation before
                     // the reference date therefore ends with null, so the search never reaches
@@ -342,7 +342,7 @@ namespace SELMELIN.Data
                         // Only the date filter is replaced; the company filter at index 1 stays in
                         // place, so the search never leaves the current company.
                         pe.filter[0].value = referenceDate.AddDays(-i).ToString("d");
-                        lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.sqlserver), true);
+                        lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.PostgreSQL), true);
                     }
                 }
 
@@ -379,7 +379,7 @@ namespace SELMELIN.Data
                 Int32 cont = 1;
                 using (SQLExecute exec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    RalreTroDailyPlatts lastValue = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.sqlserver), true);
+                    RalreTroDailyPlatts lastValue = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.PostgreSQL), true);
                     // When yesterday has no quotation, lastPlatt stays null and the return line
                     // throws. The catch then turns that into false.
                     if (lastValue != null)
@@ -395,7 +395,7 @@ namespace SELMELIN.Data
                             quickFilter = new List<FilterNode>()
                         };
 
-                        lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.sqlserver), true);
+                        lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.PostgreSQL), true);
                         // Looks back at most 29 days before yesterday's date. If nothing is found,
                         // lastPlatt is null and the method returns false through the catch.
                         while (( lastPlatt == null) && cont < 30)
@@ -407,7 +407,7 @@ namespace SELMELIN.Data
                                 new FilterNode { key = "company_id", mark = "equals", value = CurrentProfile.LoginUser.company.ToString() }
                             };
 
-                            lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.sqlserver), true);
+                            lastPlatt = exec.Select<RalreTroDailyPlatts>(pe.GetExtender<RalreTroDailyPlatts>(dbType.PostgreSQL), true);
                         }
                     }
                 }
@@ -459,7 +459,7 @@ namespace SELMELIN.Data
 
                             // A day without a fixing rate is stored with a fixing price of 0
                             // rather than being skipped.
-                            FixingRate rateRes = exec.Select<FixingRate>(pe.GetExtender<FixingRate>(dbType.sqlserver), true);
+                            FixingRate rateRes = exec.Select<FixingRate>(pe.GetExtender<FixingRate>(dbType.PostgreSQL), true);
 
                             // Each inserted day copies the last known prices. recalculate is set
                             // to 1 so these rows are marked as needing recalculation. Each insert

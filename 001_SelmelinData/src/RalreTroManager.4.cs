@@ -45,7 +45,7 @@ namespace SELMELIN.Data
                     // The lookup uses the company id passed in, but a missing row is created for
                     // the logged-in user's company. Those match only when the caller passes the
                     // current company.
-                    RalreTroSettings settings = sqlEx.Select<RalreTroSettings>(pagingExtender.GetExtender<RalreTroSettings>(Binarytree.Data.Enums.dbType.Table), true);
+                    RalreTroSettings settings = sqlEx.Select<RalreTroSettings>(pagingExtender.GetExtender<RalreTroSettings>(Binarytree.Data.Enums.dbType.PostgreSQL), true);
                     if (settings == null)
                     {
                         RalreTroSettings newSettings = new RalreTroSettings();
@@ -197,7 +197,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute sqlEx = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    result = sqlEx.Select<SELMELIN.POCOs.Company.CompanyEmployeeWorkingHours>(pagingExtender.GetExtender<SELMELIN.POCOs.Company.CompanyEmployeeWorkingHours>(Binarytree.Data.Enums.dbType.Table));
+                    result = sqlEx.Select<SELMELIN.POCOs.Company.CompanyEmployeeWorkingHours>(pagingExtender.GetExtender<SELMELIN.POCOs.Company.CompanyEmployeeWorkingHours>(Binarytree.Data.Enums.dbType.PostgreSQL));
 
                 }
 
@@ -288,7 +288,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute sqlEx = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    return sqlEx.Select<RalreTroRulePeriod>(paging.GetExtender<RalreTroRulePeriod>(Binarytree.Data.Enums.dbType.Table), true);
+                    return sqlEx.Select<RalreTroRulePeriod>(paging.GetExtender<RalreTroRulePeriod>(Binarytree.Data.Enums.dbType.PostgreSQL), true);
                 }
             }
             catch (Exception e)
@@ -319,7 +319,7 @@ namespace SELMELIN.Data
                 {                   
                     // Only parameters of the source period that belong to the logged-in user's
                     // company are copied.
-                    List<RalreTroParam> result = sqlEx.Select<RalreTroParam>(paging.GetExtender<RalreTroParam>(Binarytree.Data.Enums.dbType.Table));
+                    List<RalreTroParam> result = sqlEx.Select<RalreTroParam>(paging.GetExtender<RalreTroParam>(Binarytree.Data.Enums.dbType.PostgreSQL));
                     foreach (var item in result)
                     {
                         // The copy keeps the keys and the enabled flag but resets the value to
@@ -378,7 +378,7 @@ namespace SELMELIN.Data
                 using (SQLExecute sqlEx = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // The result is typed as dynamic and converted to the return type at run time.
-                    dynamic result = sqlEx.Select<RalreTroRulePeriod>(paging.GetExtender<RalreTroRulePeriod>(Binarytree.Data.Enums.dbType.Table));
+                    dynamic result = sqlEx.Select<RalreTroRulePeriod>(paging.GetExtender<RalreTroRulePeriod>(Binarytree.Data.Enums.dbType.PostgreSQL));
                     
                     return result;
                 }
@@ -404,7 +404,7 @@ namespace SELMELIN.Data
                 
                 using (SQLExecute sqlEx = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    RalreTroRulePeriod existingRulePeriod = sqlEx.Select<RalreTroRulePeriod>(paging.GetExtender<RalreTroRulePeriod>(Binarytree.Data.Enums.dbType.Table), true);
+                    RalreTroRulePeriod existingRulePeriod = sqlEx.Select<RalreTroRulePeriod>(paging.GetExtender<RalreTroRulePeriod>(Binarytree.Data.Enums.dbType.PostgreSQL), true);
 
                     // Every parameter row is loaded and searched in memory, with no company
                     // filter. A period that still has any parameter pointing at it is kept and

@@ -7,7 +7,6 @@ using Binarytree.Data.Extenders;
 using System.Globalization;
 using System.Configuration;
 using BTInfra.Data.Dapper;
-using SELMELIN.Utilities.Misc;
 using SELMELIN.POCOs;
 using SELMELIN.Data;
 using SELMELIN.Data.Entity;
@@ -20,13 +19,12 @@ using System.Data.SqlClient;
 using SELMELIN.POCOs.RalreTroManagement.DapperRepoModels;
 using C1.C1Excel;
 using log4net;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data
 {
     public partial class RalreTroManager
     {
-        ApplicationDbContext db { get; set; }
         /// <summary>
         /// Exports every fuel price row to Excel. Errors are logged and return null.
         /// </summary>
@@ -436,7 +434,7 @@ namespace SELMELIN.Data
                         // At most one archive row is looked up per rule and reference date, using
                         // the two equality filters above. When there is none, a new row is
                         // inserted; otherwise the existing row is updated in place.
-                        arc = db.Select<RalreTroRuleArchive>(px.GetExtender<RalreTroRuleArchive>(dbType.MSSQLServer), true);
+                        arc = db.Select<RalreTroRuleArchive>(px.GetExtender<RalreTroRuleArchive>(dbType.PostgreSQL), true);
                         if (arc == null)
                         {
                             arc = new RalreTroRuleArchive()

@@ -15,7 +15,6 @@ using Microsoft.SqlServer.Server;
 using System.Collections;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Utilities.Utilities;
 using Dapper;
 using Npgsql;
 

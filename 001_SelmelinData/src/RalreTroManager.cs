@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Binarytree.Data.Enums;
-using BTInfra.Data.Utilities;
 
 namespace SELMELIN.Data
 {
@@ -14,7 +13,7 @@ namespace SELMELIN.Data
     /// All methods catch their own exceptions and log them with a
     /// "Data:RalreTroManager:&lt;method&gt;" tag. Callers see null or false, never an exception.
     /// </summary>
-    public class RalreTroManager
+    public partial class RalreTroManager
     {
         ApplicationDbContext db { get; set; }
         public RalreTroManager(ApplicationDbContext dbCtx)

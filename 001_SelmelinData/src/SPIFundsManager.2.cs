@@ -1,12 +1,8 @@
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Extenders.rnd_Extenders;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.Enums;
-using SELMELIN.Globals;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Spif;
-using SELMELIN.POCOs.SPIF;
 using SELMELIN.POCOs.Support;
 using System;
 using System.Collections.Generic;
@@ -14,7 +10,6 @@ using System.Linq;
 using System.Net.Mail;
 using System.Web;
 using System.Web.Security;
-using SELMELIN.POCOs.HelperClasses;
 
 namespace SELMELIN.Data
 {

@@ -1,10 +1,8 @@
 using Binarytree.Data;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Logging;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

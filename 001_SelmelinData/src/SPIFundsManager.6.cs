@@ -1,7 +1,6 @@
 using Binarytree.Data;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using PF.POCOS.Enums;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.Data.Repositories;

@@ -2,16 +2,12 @@ using Binarytree.Data;
 using Binarytree.Data.Configuration;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Helpers;
-using BTInfra.Data.Managers;
 
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Admin;
 using SELMELIN.POCOs.Company;
 using SELMELIN.POCOs.Spif;
-using SELMELIN.Utilities.Encryption;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SynoTo.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using System.Data;
 using SELMELIN.Utilities.Reporting;
 using SELMELIN.POCOs.Spif;
 using SELMELIN.Data.Data_Helpers;
+using Binarytree.Data.Extenders;
 using System.Data.SqlClient;
 
 namespace SELMELIN.Data

@@ -6,7 +6,6 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.Spif;
 using Binarytree.Data;
 using System.Drawing.Printing;
-using SELMELIN.IApplication.Expire;
 using System.Globalization;
 using SELMELIN.Data.Entity;
 

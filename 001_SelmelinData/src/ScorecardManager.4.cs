@@ -5,12 +5,8 @@ namespace SELMELIN.Data
     using System.Dynamic;
     using Binarytree.Data;
     using Binarytree.Data.Extenders;
-    using Binarytree.Json.Extenders;
-    using Binarytree.Json.Resolution;
-    using Classes;
     using Data_Helpers;
     using POCOs;
-    using POCOs.ViewModels;
     using C1.C1Excel; 
 
     public partial class ScorecardManager

@@ -7,7 +7,6 @@ using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.CSV;
 using SELMELIN.POCOs.Profile;
 using SELMELIN.Utilities;
 using System;

@@ -18,7 +18,6 @@ namespace SELMELIN.Data
     using Binarytree.Data;
     using Binarytree.Data.Configuration;
     using Binarytree.Data.Extenders;
-    using Binarytree.Data.Function;
 
     using SELMELIN.POCOs;
     using SELMELIN.Data.Data_Helpers;

@@ -359,12 +359,7 @@ namespace SELMELIN.Data
             }
         }
 
-        private static string EscapeFilterValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''''");
-        }
-
-        public object SearchMessages(POCOs.LoginInfo LoginUser, POCOs.PagingQuery Paging)
+        public object SearchMessages(LoginInfo LoginUser, PagingQuery Paging)
         {
             try
             {
@@ -383,14 +378,14 @@ namespace SELMELIN.Data
                             break;
                         case "sendername":
                             var sname = @"(select sender.first_name || (SELECT CAST('' '' AS VARCHAR) AS EmptyStringColumn FROM company LIMIT 1) || sender.last_name)::character varying";
-                            sfilter += " and LOWER(" + sname + ") like ''%" + EscapeFilterValue(filter.value) + "%'' ";
+                            sfilter += " and LOWER(" + sname + ") like ''%" + EscapeSqlValue(filter.value) + "%'' ";
                             break;
                         case "allrecipientsname":
                             var rname = @"(select recp.first_name || (SELECT CAST('' '' AS VARCHAR) AS EmptyStringColumn FROM company LIMIT 1) || recp.last_name from person as recp where recp.person_id::character varying in (messaging_message.recipients))::character varying";
-                            sfilter += " and LOWER(" + rname + ") like ''%" + EscapeFilterValue(filter.value) + "%'' ";
+                            sfilter += " and LOWER(" + rname + ") like ''%" + EscapeSqlValue(filter.value) + "%'' ";
                             break;
                         case "subject":
-                            sfilter += " and LOWER(messaging_message.subject) like ''%" + EscapeFilterValue(filter.value) + "%'' ";
+                            sfilter += " and LOWER(messaging_message.subject) like ''%" + EscapeSqlValue(filter.value) + "%'' ";
                             break;
                         case "messagedate":
 						   if (filter.mark == "equal/greater")
@@ -451,7 +446,7 @@ namespace SELMELIN.Data
             }
         }
 
-        public object MessagesRoles(POCOs.LoginInfo LoginUser, POCOs.PagingQuery Paging, string searchterm)
+        public object MessagesRoles(LoginInfo LoginUser, PagingQuery Paging, string searchterm)
         {
             try
             {
@@ -477,7 +472,7 @@ namespace SELMELIN.Data
                 return null;
             }
         }
-	   public object MessagesRolesPeople(POCOs.LoginInfo LoginUser, POCOs.PagingQuery Paging, string query)
+	   public object MessagesRolesPeople(LoginInfo LoginUser, PagingQuery Paging, string query)
         {
             try
             {
@@ -493,7 +488,7 @@ namespace SELMELIN.Data
             }
         }
 
-		public object search_conversations(POCOs.PagingQuery Paging, int person_id)
+		public object search_conversations(PagingQuery Paging, int person_id)
         {
             try
             {

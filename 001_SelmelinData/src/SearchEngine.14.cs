@@ -6,9 +6,6 @@ using Binarytree.Data;
 using Binarytree.Data.Extenders;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Master;
-using SELMELIN.Data.Setup;
-using Binarytree.Data.Models;
 using Binarytree.Data.Enums;
 using System.Data.SqlClient;
 using System.Data;
@@ -18,7 +15,6 @@ using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.Scorecards;
 using System.Dynamic;
 using SELMELIN.Data;
-using SELMELIN.Data.Scorecards;
 
 
 

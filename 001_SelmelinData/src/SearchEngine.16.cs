@@ -7,8 +7,6 @@ using Binarytree.Data.Extenders;
 using Binarytree.Data.Enums;
 using SELMELIN.Data.Data_Helpers;
 
-using SELMELIN.Common;
-using SELMELIN.Data.Configuration;
 using System.Web.Script.Serialization;
 using Npgsql;
 

@@ -1,21 +1,8 @@
 using Binarytree.Data.Enums;
 using BTInfra.Data;
 using BTInfra.Data.Dapper;
-using BTInfra.IntelliBinding;
-using BTInfra.IntelliBinding.Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Payout.Commission;
-using SELMELIN.POCOs.Payout.CommissionStructure;
 using SELMELIN.POCOs.Profile;
-using SELMELIN.POCOs.Payout.PromotionTemplate;
-using SELMELIN.POCOs.Report;
-using SELMELIN.POCOs.Request;
-using SELMELIN.POCOs.Security;
-using SELMELIN.POCOs.TableBuilder;
-using SELMELIN.POCOs.TargetBonus;
-using SELMELIN.POCOs.TargetBonus.AdminView;
-using SELMELIN.POCOs.Users;
-using SELMELIN.POCOs.Workflow;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -23,14 +10,7 @@ using System.Dynamic;
 using System.Linq;
 using System.Web;
 
-using IDapper = BTInfra.Data.Dapper.IDapperRepository;
-using SELMELIN.POCOs.Responses;
-using SELMELIN.Data.Models;
 using SELMELIN.Data.Data_Helpers;
-using SELMELIN.POCOs.Scorecard;
-using SELMELIN.POCOs.Outlet;
-using SELMELIN.POCOs.MonthPlanPreparation;
-using SELMELIN.POCOs.RalreTro;
 using SELMELIN.POCOs.RalreTroManagement.DapperRepoModels;
 
 #pragma warning disable 1574,1591

@@ -1,4 +1,3 @@
-using SELMELIN.Message.Compose;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,9 +8,6 @@ using System.Dynamic;
 using System.Configuration;
 using System.Data;
 using Dapper;
-using BTInfra.Data.Enums;
-using BTInfra.Data.Extenders;
-using Uom = SELMELIN.POCOs.Uom;
 using Binarytree.Data.Extenders;
 using Binarytree.Data;
 using SELMELIN.Data.Data_Helpers;

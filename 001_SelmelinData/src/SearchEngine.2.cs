@@ -1,7 +1,6 @@
 using Binarytree.Data.Configuration;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
-using Binarytree.Data.Helpers;
 using Microsoft.Owin.Security;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -24,7 +23,6 @@ namespace SELMELIN.Data
 {
     public partial class SearchEngine
     {
-        private SELMELIN.Data.Entity.ApplicationDbContext db { get; set; }
 
         #region "Supplier Group"
         public object SupplierGroups(LoginInfo LoginUser, PagingQuery Paging)

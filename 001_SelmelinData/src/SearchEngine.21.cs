@@ -13,7 +13,7 @@ using SELMELIN.POCOs.Campaign;
 
 namespace SELMELIN.Data
 {
-    public class SearchEngine
+    public partial class SearchEngine
     {
         public object SearchMasterLists(LoginInfo loginInfo, PagingQuery Paging, string query)
         {

@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
  
-using Binarytree.App_Code;
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
-using SELMELIN.POCOs.Admin.Company;
-using SELMELIN.POCOs.Portal.CampaignDoc;
  
 using System.Data;
-using SELMELIN.POCOs.Admin.System;
 
 using Binarytree.Data.Configuration;
-using Binarytree.Data.Utilities;
 using SELMELIN.POCOs.Campaign;
 
 namespace SELMELIN.Data

@@ -3,12 +3,10 @@ using Binarytree.Data.Configuration;
 using Binarytree.Data.Enums;
 using Binarytree.Data.Extenders;
 using BTInfra.Data;
-using SELMELIN.Data.Commands;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Tasks;
 using SELMELIN.Utilities;
 using System;
@@ -17,6 +15,7 @@ using System.Configuration;
 using System.Data;
 using System.Dynamic;
 using System.Linq;
+using static SELMELIN.POCOs.Enums;
 
 namespace SELMELIN.Data
 {

@@ -9,14 +9,11 @@ using System.Globalization;
 using BTInfra.Data;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs.Helpers;
-using SELMELIN.Utilities.Enums;
-using SELMELIN.Utilities.Interfaces;
 using System.Dynamic;
 using SELMELIN.POCOs.Magazine;
 using System.Data.Entity.Core.EntityClient;
 using Newtonsoft.Json.Linq;
 using SELMELIN.Data.Repositories.Classes.Magazine;
-using SELMELIN.Data.Repositories.Interfaces.Magazine;
 
 namespace SELMELIN.Data
 {

@@ -16,7 +16,6 @@ using System.Configuration;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin.Security;
-using SELMELIN.POCOs.APIs;
 using RestSharp;
 using Microsoft.Win32.TaskScheduler;
 using System.Text.RegularExpressions;

@@ -6,7 +6,6 @@ using System.Configuration;
 using SynoTo.Data;
 using SELMELIN.Data;
 using SELMELIN.Data.Repositories.Classes.Magazine;
-using SELMELIN.POCOs.AppSPUsersProc;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.Utilities;

@@ -1,4 +1,3 @@
-using BTInfra.Data.Extenders;
 using Dapper;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Repositories.Classes.MobileApp;
@@ -255,7 +254,7 @@ namespace SELMELIN.Data
 
                 using (var sql = new Binarytree.Data.SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    items = sql.Select<SELMELIN.POCOs.PYABatchImport>(paging.GetExtender<POCOs.PYABatchImport>(Binarytree.Data.Enums.dbType.MSSQL), false);
+                    items = sql.Select<SELMELIN.POCOs.PYABatchImport>(paging.GetExtender<POCOs.PYABatchImport>(Binarytree.Data.Enums.dbType.PostgreSQL), false);
                 }
                 return items;
             }

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using RestSharp;
 using System.Linq;
 using SELMELIN.Data.Entity;
-using SELMELIN.Data.Services.Email;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.POCOs;
-using SELMELIN.Data.Common.Utilities;
 using System.Configuration;
 using System.Data;
 using System.Data.Entity;
@@ -234,14 +232,6 @@ namespace SELMELIN.Data
             // digits, underscores and dots, such as "reward.title". Anything else falls back to
             // "id" before it is concatenated into SQL.
             return Regex.IsMatch(column, "^[A-Za-z_][A-Za-z0-9_.]*$") ? column : "id";
-        }
-
-        private static string SafeSortOrder(string order)
-        {
-            // The match ignores case, so "desc" and "Desc" both become "DESC".
-            if (string.Equals(order, "DESC", StringComparison.OrdinalIgnoreCase)) return "DESC";
-            if (string.Equals(order, "ASC", StringComparison.OrdinalIgnoreCase)) return "ASC";
-            return "";
         }
 
     }

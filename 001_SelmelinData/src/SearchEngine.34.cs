@@ -6,10 +6,7 @@ using System.Text.RegularExpressions;
 using SELMELIN.Data.Entity;
 using System.Data.SqlClient;
 using Npgsql;
-using SELMELIN.POCOs.MarketPlace;
-using SELMELIN.POCOs.Marketplace;
 using SELMELIN.POCOs.MarketplaceNew.Giftitem;
-using SELMELIN.POCOs.MobileApp.HomePage;
 
 namespace SELMELIN.Data
 {

@@ -5,19 +5,11 @@ using SELMELIN.POCOs;
 using SELMELIN.Data.Entity;
 using Binarytree.Data.Extenders;
 using SELMELIN.POCOs.Tasks;
-using SELMELIN.POCOs.SkownIndicatorsDescription;
-using SELMELIN.POCOs.BaseTables;
-using SELMELIN.POCOs.Risks;
 using SELMELIN.POCOs.MarketPlaceItem;
 using SELMELIN.Data.EntityModels;
 using System.Data.Entity;
 using Npgsql;
-using SELMELIN.POCOs.TaskBuilder;
-using SELMELIN.POCOs.SkownCompany;
-using SELMELIN.POCOs.ScorecardAttachments;
-using SELMELIN.POCOs.CandidatePipeline;
 using System.Text.RegularExpressions;
-using SELMELIN.POCOs.Calendar;
 using SELMELIN.POCOs.ScorecardsNew;
 
 namespace SELMELIN.Data

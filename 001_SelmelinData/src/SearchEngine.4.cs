@@ -6,11 +6,9 @@ using Binarytree.Data.Extenders;
 using SELMELIN.Data.EntityModels;
 using Binarytree.Data.Enums;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Payroll;
 using SELMELIN.POCOs.Company;
 using System.Dynamic;
 using SELMELIN.Data.Entity;
-using SELMELIN.POCOs.SystemAdmin.Authentication;
 
 namespace SELMELIN.Data
 {

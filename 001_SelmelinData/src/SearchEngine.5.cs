@@ -18,9 +18,8 @@ using SELMELIN.Data.Entity;
 
 namespace SELMELIN.Data
 {
-    public class SearchEngine
+    public partial class SearchEngine
     {
-        private ApplicationDbContext db { get; set; }
 
         // Values end up inside a quoted argument of a database function, so quotes are doubled twice.
         private static string EscapeSqlValue(string value)
@@ -28,17 +27,6 @@ namespace SELMELIN.Data
             if (value == null)
                 return null;
             return value.Replace("'", "''''");
-        }
-
-        private static bool IsSafeSortField(string sortField)
-        {
-            return Regex.IsMatch(sortField, "^[A-Za-z0-9_.]+$");
-        }
-
-        private static string SafeSortOrder(string sortOrder)
-        {
-            string order = (sortOrder ?? "").Trim().ToUpper();
-            return (order == "ASC" || order == "DESC") ? order : "";
         }
 
         public object Users(LoginInfo LoginUser, PagingQuery Paging)

@@ -1,4 +1,3 @@
-using BinaryTree.Data.Engine;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.Utilities;
@@ -11,9 +10,8 @@ using System.Linq.Dynamic;
 
 namespace SELMELIN.Data
 {
-    public class SearchEngine
+    public partial class SearchEngine
     {
-        private ApplicationDbContext db { get; set; }
         /// <summary>
         /// Builds one page of active system certifications with localized text, returning the page
         /// count, the total after filtering, and the items.

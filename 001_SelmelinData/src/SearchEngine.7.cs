@@ -1,13 +1,11 @@
 using BarcodeLib;
 using log4net;
 using Npgsql;
-using SELMELIN.Data.Engine;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.POCOs;
 using RestSharp;
 using RestSharp.Authenticators;
-using SynoTo.Data.Service.Service;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -16,18 +14,15 @@ using System.Linq.Dynamic;
 using System.Linq.Expressions;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
-using SELMELIN.Data.Migrations;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
 using DataAnnotationsExtensions;
 
-using SELMELIN.Data.Service.Service;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using SELMELIN.Utilities;
 
 using System.Data;
-using static SELMELIN.Data.Enums;
 using Binarytree.Data;
 
 namespace SELMELIN.Data

@@ -53,7 +53,7 @@ namespace SELMELIN.Data
 							// single quotes as a function argument. A leading "*" has already
 							// become "%", so "*abc" matches anywhere in the text and "abc" matches
 							// only at the start.
-							if (fn.mark == "like") { strFilter += " and LOWER(quote_request.quote_descr) like ''" + EscapeFilterValue(fn.value.ToLower()) + "%''"; }
+							if (fn.mark == "like") { strFilter += " and LOWER(quote_request.quote_descr) like ''" + EscapeSqlValue(fn.value.ToLower()) + "%''"; }
 							break;
 						case "quote_id":
 							// The parsed number is not used, but the conversion throws on
@@ -117,8 +117,8 @@ namespace SELMELIN.Data
 							break;
 						case "product":
 
-							if (fn.mark == "equals") { strFilter += " and " + @" (select  COUNT(quote_request_item.product_descr) from quote_request_item where quote_request_item.quote_id = quote_request.quote_id and LOWER(quote_request_item.product_descr) = LOWER(''" + EscapeFilterValue(fn.value) + @"'') ) > 0 "; }
-							if (fn.mark == "like") { strFilter += " and " + @" (select  COUNT(quote_request_item.product_descr) from quote_request_item where quote_request_item.quote_id = quote_request.quote_id and LOWER(quote_request_item.product_descr) LIKE LOWER(''" + EscapeFilterValue(fn.value) + @"%'') ) > 0 "; }
+							if (fn.mark == "equals") { strFilter += " and " + @" (select  COUNT(quote_request_item.product_descr) from quote_request_item where quote_request_item.quote_id = quote_request.quote_id and LOWER(quote_request_item.product_descr) = LOWER(''" + EscapeSqlValue(fn.value) + @"'') ) > 0 "; }
+							if (fn.mark == "like") { strFilter += " and " + @" (select  COUNT(quote_request_item.product_descr) from quote_request_item where quote_request_item.quote_id = quote_request.quote_id and LOWER(quote_request_item.product_descr) LIKE LOWER(''" + EscapeSqlValue(fn.value) + @"%'') ) > 0 "; }
 							break;
 						case "quantity":
 
@@ -342,16 +342,6 @@ namespace SELMELIN.Data
 				ErrorHandler.ErrorLog(x.Message, "Data:SearchEngine:ExpenseItemTypes", "Filters" + Paging.filter);
 				return null;
 			}
-		}
-
-		// Values end up inside a quoted literal nested in another quoted literal.
-		private static string EscapeFilterValue(string value)
-		{
-			// Each single quote becomes four because the value sits in a literal inside the filter
-			// string, and that filter string is itself passed as a quoted argument to
-			// running_requests. Each level of quoting halves the count, so one quote reaches the
-			// inner SQL intact.
-			return value.Replace("'", "''''");
 		}
 
 		private static bool IsSafeSortClause(string sortField, string sortOrder)

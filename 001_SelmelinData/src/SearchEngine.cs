@@ -19,17 +19,14 @@ using Binarytree.Data.Enums;
 using C1.C1Excel;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
-using SELMELIN.Data.ViewModels;
-using SELMELIN.Data.Md5Js;
 using SELMELIN.Data.Data_Helpers;
 using Binarytree.Data.Extenders;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Custom;
 using SELMELIN.POCOs.Warehouse;
 
 namespace SELMELIN.Data
 {
-    public class SearchEngine
+    public partial class SearchEngine
     {
         private ApplicationDbContext db { get; set; }
         private AuthorizationManager authManager { get; set; }
