@@ -28,6 +28,7 @@ using BarcodeLib;
 using TYPE = BarcodeLib.TYPE;
 using Microsoft.Win32;
 using Selmelin.Data.Services;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

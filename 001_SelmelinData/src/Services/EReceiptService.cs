@@ -5,6 +5,7 @@ using SELMELIN.Utilities.Reporting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Linq.Dynamic;
 using System.ComponentModel.DataAnnotations;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

@@ -10,6 +10,7 @@ using SELMELIN.Utilities;
 using BTInfra.Data;
 using SELMELIN.Data.Messaging;
 using SELMELIN.POCOs.Profile;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

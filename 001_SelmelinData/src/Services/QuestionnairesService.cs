@@ -8,6 +8,7 @@ using SELMELIN.Data.Repositories.Classes;
 using System.Dynamic;
 using Dapper;
 using BTInfra.Data;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

@@ -6,6 +6,7 @@ using SELMELIN.POCOs;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs.ScorecardsNew;
+using Binarytree.Data.Extenders;
 
 
 namespace SELMELIN.Data.Services

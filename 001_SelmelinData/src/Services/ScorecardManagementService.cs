@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.AppConfiguration
 {

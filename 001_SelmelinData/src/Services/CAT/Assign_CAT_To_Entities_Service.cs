@@ -9,6 +9,7 @@ using System.Dynamic;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Repositories.Classes.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

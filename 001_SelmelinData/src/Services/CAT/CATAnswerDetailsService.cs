@@ -21,6 +21,7 @@ namespace SELMELIN.Data.Services.CAT
     using System.DirectoryServices.AccountManagement;
     using Newtonsoft.Json;
     using SELMELIN.Utilities.Reporting;
+    using Binarytree.Data.Extenders;
 
 
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Dynamic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

@@ -6,6 +6,7 @@ using SELMELIN.Data.Services;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.CAT;
 using System.Dynamic;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

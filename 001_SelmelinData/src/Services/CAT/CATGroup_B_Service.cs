@@ -9,6 +9,7 @@ using System.Linq.Expressions;
 using System.Dynamic;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Repositories.Classes.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

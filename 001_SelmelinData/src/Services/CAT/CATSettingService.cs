@@ -7,6 +7,7 @@ using System.Linq;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

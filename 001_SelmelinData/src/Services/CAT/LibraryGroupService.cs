@@ -15,6 +15,7 @@ using SELMELIN.Utilities;
 using Object = System.Object;
 using System.Dynamic;
 using System.Text.RegularExpressions;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

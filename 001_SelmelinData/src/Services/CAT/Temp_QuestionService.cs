@@ -12,6 +12,7 @@ using C1.C1Excel;
 using System.Text;
 using Newtonsoft.Json;
 using SELMELIN.POCOs;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using SELMELIN.POCOs;
 using SynoTo.Data;
 using SELMELIN.POCOs.MarketplaceNew;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Marketplacenew
 {

@@ -16,6 +16,7 @@ using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Marketplacenew
 {

@@ -14,6 +14,7 @@ using System.Drawing;
 using System.IO;
 using System.Drawing.Imaging;
 using BarcodeLib;
+using Binarytree.Data.Extenders;
 using GiftOrderDto = SELMELIN.POCOs.MarketplaceNew.Giftitem.GiftordersDetail.GiftOrderDto;
 
 namespace SELMELIN.Data.Services.Marketplacenew

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Marketplacenew
 {

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MobileApp
 {

@@ -7,6 +7,7 @@ using System.Linq;
 using POCO = SELMELIN.POCOs;
 using SELMELIN.Data.Services;
 using System;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyTaskList
 {

@@ -7,6 +7,7 @@ using SELMELIN.Data.Repositories.Classes.MyTaskList;
 using System.Dynamic;
 using POCO = SELMELIN.POCOs.MyTaskList;
 using SELMELIN.Data.Services;
+using Binarytree.Data.Extenders;
 
 
 namespace SELMELIN.Data.Services.MyTaskList

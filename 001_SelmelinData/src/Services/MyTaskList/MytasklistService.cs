@@ -9,6 +9,7 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyTaskList;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Services.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyTaskList
 {

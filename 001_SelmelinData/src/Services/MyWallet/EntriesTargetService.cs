@@ -7,6 +7,7 @@ using SELMELIN.POCOs.MyWallet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

@@ -10,6 +10,7 @@ using System.Data.SqlClient;
 using System.Dynamic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

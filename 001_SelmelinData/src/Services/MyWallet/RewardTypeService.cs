@@ -15,6 +15,7 @@ using SELMELIN.Data.Repositories.Classes.MyWallet;
 using System.Linq;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

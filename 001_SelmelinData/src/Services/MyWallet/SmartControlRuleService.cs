@@ -8,6 +8,7 @@ using System.Dynamic;
 using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
 using SELMELIN.POCOs.MyWallet;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Binarytree.Data.Extenders;
 
 
 namespace SELMELIN.Data.Services.MyWallet

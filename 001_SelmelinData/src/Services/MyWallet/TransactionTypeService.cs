@@ -7,6 +7,7 @@ using SELMELIN.POCOs;
 using System.Linq;
 using System.Dynamic;
 using System.Text.RegularExpressions;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

@@ -6,6 +6,7 @@ using SELMELIN.POCOs.PoiMember;
 using SELMELIN.Data.Repositories.Classes.PoiMember;
 using BTInfra.Data;
 using SELMELIN.Data.Services.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.PoiMembers
 {

@@ -7,6 +7,7 @@ using BTInfra.Data;
 using SELMELIN.Data.Services.CAT;
 using System.Dynamic;
 using System.Web;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.PoiMembers
 {

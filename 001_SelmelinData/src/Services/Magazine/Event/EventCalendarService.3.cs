@@ -11,6 +11,7 @@ using System.Dynamic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Magazine.Event
 {

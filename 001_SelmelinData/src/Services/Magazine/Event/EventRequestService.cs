@@ -9,6 +9,7 @@ using System.Dynamic;
 using System.Linq;
 using SynoTo.Data;
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Magazine.Event
 {

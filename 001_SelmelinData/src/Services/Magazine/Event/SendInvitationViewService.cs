@@ -11,6 +11,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
     using SELMELIN.POCOs.CAT;
     using Binarytree.Data;
     using SELMELIN.Data.Services.CAT;
+    using Binarytree.Data.Extenders;
 
     #endregion using
 

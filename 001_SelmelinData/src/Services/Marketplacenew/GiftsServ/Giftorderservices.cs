@@ -14,6 +14,7 @@ using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using SELMELIN.POCOs.MarketplaceNew.Giftitem;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew.Giftrepo;
+using Binarytree.Data.Extenders;
 namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
 {
     public class Giftorderservices

@@ -4,6 +4,7 @@ using SELMELIN.POCOs.MarketplaceNew.Giftitem;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 // Marketplacenew
 namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
     {

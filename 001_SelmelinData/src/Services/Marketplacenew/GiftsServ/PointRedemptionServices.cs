@@ -9,6 +9,7 @@ using System.Linq;
 
 using SELMELIN.POCOs.MarketplaceNew.Giftitem;
 using SELMELIN.Data.Services.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
 {

@@ -13,6 +13,7 @@ using System.Web;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.Entity;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.PriceList
 {

@@ -3,6 +3,7 @@ using SELMELIN.POCOs.MyWallet.PriceList;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.PriceList
 {

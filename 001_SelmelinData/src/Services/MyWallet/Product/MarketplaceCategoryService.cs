@@ -9,6 +9,7 @@ using Microsoft.AspNet.Identity.EntityFramework;
 using Microsoft.AspNet.Identity;
 using System.Linq;
 using log4net;
+using Binarytree.Data.Extenders;
 using static SELMELIN.Data.Services.CAT.CATFilterAndWhere;
 
 namespace SELMELIN.Data.Services.MyWallet.Product

@@ -11,6 +11,7 @@ using System.Linq;
 using log4net;
 using System.Web;
 using SELMELIN.POCOs;
+using Binarytree.Data.Extenders;
 using static SELMELIN.Data.Services.CAT.CATFilterAndWhere;
 
 namespace SELMELIN.Data.Services.MyWallet.Product

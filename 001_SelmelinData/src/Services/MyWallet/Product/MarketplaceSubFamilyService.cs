@@ -9,6 +9,7 @@ using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs;
 using log4net;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.Product
 {

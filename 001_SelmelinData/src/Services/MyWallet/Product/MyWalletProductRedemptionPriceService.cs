@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs.MyWallet.Product;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.Product
 {

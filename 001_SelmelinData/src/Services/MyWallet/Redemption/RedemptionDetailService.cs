@@ -6,6 +6,7 @@ using SELMELIN.Data.Services;
 using SELMELIN.POCOs.MyWallet.Redemption;
 using System.Dynamic;
 using BTInfra.Data;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.Redemption
 {

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Linq.Dynamic;
 using System.Text;
 using System.Web;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
 {

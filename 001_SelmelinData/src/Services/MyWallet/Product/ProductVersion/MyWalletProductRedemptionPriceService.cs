@@ -7,6 +7,7 @@ using SELMELIN.Data.Services.CAT;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
 {
