@@ -5,7 +5,6 @@ using Dapper;
 using BarcodeLib;
 using SELMELIN.POCOs;
 using Binarytree.Data;
-using Binarytree.Data.Runtime;
 using Binarytree.Data.Configuration;
 
 
@@ -54,7 +53,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketFolders", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketFolders", "");
                     return null;
                 }
             }
@@ -71,7 +70,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketStatuses", "companyID |" + companyID.ToString());
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketStatuses", "companyID |" + companyID.ToString());
                     return null;
                 }
             }
@@ -89,7 +88,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetSendTypes", "Error");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetSendTypes", "Error");
                     return null;
                 }
             }
@@ -107,7 +106,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetNotificationTypes", "error");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetNotificationTypes", "error");
                     return null;
                 }
             }
@@ -143,7 +142,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:AvailableTicketAssignees", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:AvailableTicketAssignees", "");
                     return null;
                 }
             }
@@ -163,7 +162,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketCategories", "Company ID: " + company_id);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketCategories", "Company ID: " + company_id);
                     return null;
                 }
             }
@@ -187,7 +186,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketMasterListItems", "Company ID |" + company_id);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketMasterListItems", "Company ID |" + company_id);
                     return null;
                 }
             }
@@ -221,7 +220,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
                     return null;
                 }
             }
@@ -257,7 +256,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetOnlyNewTicketStatusesByRoleVisible", "Company ID: " + companyID);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetOnlyNewTicketStatusesByRoleVisible", "Company ID: " + companyID);
                     return null;
                 }
             }
@@ -280,7 +279,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
                     return null;
                 }
             }
@@ -298,7 +297,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetReminderModuleInfos", "Table Name: " + table_name);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetReminderModuleInfos", "Table Name: " + table_name);
                     return null;
                 }
             }

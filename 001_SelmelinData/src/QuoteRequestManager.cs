@@ -10,8 +10,6 @@ using Dapper;
 using System.Data;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Entity;
-using SELMELIN.Utilities.Inventory;
-using SELMELIN.POCOs.Responses;
 
 namespace SELMELIN.Data
 {
@@ -236,10 +234,15 @@ namespace SELMELIN.Data
 
         public QuoteRequest GetRequestHeader(int Quote_id)
         {
+            return getRequest(Quote_id, CurrentProfile.LoginUser);
+        }
+
+        public QuoteRequest getRequest(int Quote_id, LoginInfo LoginUser)
+        {
             try
             {
-                var CompanyID = CurrentProfile.LoginUser.company;
-                var PersonID = CurrentProfile.LoginUser.person_id;
+                var CompanyID = LoginUser.company;
+                var PersonID = LoginUser.person_id;
                 var dateFormat = "dd/MM/yyyy".convertDateFormat_ClnToSrv();
                 var time = "1430";
                 
@@ -341,11 +344,16 @@ namespace SELMELIN.Data
  
         public List<QuoteRequestItem> GetRequestDetails(int Quote_id)
         {
+            return getRequestItems(Quote_id, CurrentProfile.LoginUser);
+        }
+
+        public List<QuoteRequestItem> getRequestItems(int Quote_id, LoginInfo LoginUser)
+        {
             try
             {
               
-                var CompanyID = CurrentProfile.LoginUser.company;
-                var PersonID = CurrentProfile.LoginUser.person_id;
+                var CompanyID = LoginUser.company;
+                var PersonID = LoginUser.person_id;
                 var dateFormat = "dd/MM/yyyy".convertDateFormat_ClnToSrv();
                 var decMark = ".";
 
