@@ -51,3 +51,6 @@ left join company_ticket_category c on c.category_id = t.category
 left join company_ticket_status cs on cs.custom_status_id = t.status
 left join lateral (select x.person_id from company_ticket_assignee x where x.ticket_id = t.ticket_id order by x.record_id limit 1) a on true
 left join person pa on pa.person_id = a.person_id;
+
+-- CopmanyTasklistRepository inserts without is_deleted and lists rows where is_deleted = false.
+alter table company_tasklists alter column is_deleted set default false;

@@ -4,8 +4,10 @@ using System.IO;
 using System.Linq;
 using SELMELIN.Data.Repositories;
 using SELMELIN.Data.Repositories.Classes;
+using SELMELIN.Data.Repositories.Classes.MyTaskList;
 using SELMELIN.Data.Services;
 using SELMELIN.POCOs;
+using SELMELIN.POCOs.MyTaskList;
 using SELMELIN.POCOs.Tasks;
 using SELMELIN.POCOs.Tickets;
 using Xunit;
@@ -76,6 +78,44 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(new[] { 31 }, answers.GetAnswerValuesForComparison(later.questionnaire_answer_id));
             Assert.Empty(answers.GetAnswerValuesForComparison(earlier.questionnaire_answer_id));
+        }
+        // J41: a post is put on a team's wall, listed newest first, and left out once deleted.
+        [Fact]
+        public void J41_TeamWallPostListedUntilDeleted()
+        {
+            int company = NewCompany();
+            int team = NewCompany();
+            var posts = new TeamWallPostRepo(Db, "Npgsql", "post_id");
+            var postsView = new TeamWallPostViewRepo(Db, "Npgsql", "post_id");
+            var first = posts.Insert(new TeamWallPost { team_id = team, post_header = "first", post_body = "a", create_user = 5, last_user = 5, company_id = company });
+            var second = posts.Insert(new TeamWallPost { team_id = team, post_header = "second", post_body = "b", create_user = 5, last_user = 5, company_id = company });
+
+            var listed = postsView.GetTeamWallPosts(team);
+            posts.DeleteTeamWallPost(second.post_id, 6);
+
+            Assert.Equal(new[] { second.post_id, first.post_id }, listed.Select(p => p.post_id).ToArray());
+            Assert.Equal(new[] { first.post_id }, postsView.GetTeamWallPosts(team).Select(p => p.post_id).ToArray());
+            Assert.Equal(2, postsView.GetTeamWallPosts(team, includeDeleted: true).Count);
+        }
+
+        // J25: a company task list is inserted, renamed through the same upsert, then soft deleted.
+        [Fact]
+        public void J25_CompanyTaskListUpsertedListedAndDeleted()
+        {
+            int company = NewCompany();
+            var repo = new CopmanyTasklistRepository(Db, "Npgsql", "id");
+            var now = DateTime.Now;
+            var saved = repo.Upsertcompanytask(new CompanyTsklistsDetail { title = "open store", description = "d", priority = 1, status = 1, start_date = now, release_date = now, deadline = now, start_time = now, end_time = now }, 5, company);
+            saved.title = "close store";
+            var renamed = repo.Upsertcompanytask(saved, 6, company);
+
+            var listed = repo.GetDifficultyLevelList(company);
+            repo.DeleteLibrary(saved.id);
+
+            Assert.True(saved.id > 0);
+            Assert.Equal(saved.id, renamed.id);
+            Assert.Equal("close store", listed.Single().text);
+            Assert.Empty(repo.GetDifficultyLevelList(company));
         }
     }
 }
