@@ -35,5 +35,6 @@ namespace SELMELIN.POCOs.Magazine.Products
         public float price_net { get; set; }
         public float price_final { get; set; }
         public int total_favorites { get; set; }
+        public int min_favorite { get; set; }
     }
 }
