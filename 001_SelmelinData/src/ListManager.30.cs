@@ -5,7 +5,6 @@ using Dapper;
 using BarcodeLib;
 using SELMELIN.POCOs;
 using Binarytree.Data;
-using Binarytree.Data.Runtime;
 using Binarytree.Data.Configuration;
 
 
@@ -54,7 +53,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketFolders", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketFolders", "");
                     return null;
                 }
             }
@@ -71,7 +70,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketStatuses", "companyID |" + companyID.ToString());
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetTicketStatuses", "companyID |" + companyID.ToString());
                     return null;
                 }
             }
@@ -89,7 +88,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetSendTypes", "Error");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetSendTypes", "Error");
                     return null;
                 }
             }
@@ -107,7 +106,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetNotificationTypes", "error");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetNotificationTypes", "error");
                     return null;
                 }
             }
@@ -134,7 +133,7 @@ namespace SELMELIN.Data
                                                                    )
                                                 AND rmp.pcode = {3}
                                                 AND rmp.permission_value_pcode = {1}
-                                                AND pp.company_id= {2};", (int)MenuPermissions.tickets, (int)Value_Permissions.Yes, companyID, (int)ModulePermissions_ForTicketing.CanBeAssignee);
+                                                AND pp.company_id= {2};", (int)ModulePermission.SelmelinStore_Tickets, (int)PermissionType.Enabled, companyID, (int)ModulePermission.SelmelinStore_TicketsAvailableForAssign);
                     using (SQLExecute execute1 = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         list = execute1.Query<Generic_DropdownList>(sqlQuery);
@@ -143,7 +142,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:AvailableTicketAssignees", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:AvailableTicketAssignees", "");
                     return null;
                 }
             }
@@ -163,7 +162,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketCategories", "Company ID: " + company_id);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketCategories", "Company ID: " + company_id);
                     return null;
                 }
             }
@@ -187,7 +186,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketMasterListItems", "Company ID |" + company_id);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:SearchTicketMasterListItems", "Company ID |" + company_id);
                     return null;
                 }
             }
@@ -213,7 +212,7 @@ namespace SELMELIN.Data
                                                                    )
                                                 AND rmp.pcode = {2}
                                                 AND rmp.permission_value_pcode = {1}
-                                                AND s.company_id = {3};", (int)MenuPermissions.tickets, (int)Value_Permissions.Yes, (int)ModulePermissions_ForTicketing.CanBeAssignee, companyID);
+                                                AND s.company_id = {3};", (int)ModulePermission.SelmelinStore_Tickets, (int)PermissionType.Enabled, (int)ModulePermission.SelmelinStore_TicketsAvailableForAssign, companyID);
                     using (SQLExecute execute1 = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         return execute1.Query<Generic_DropdownList>(sqlQuery);
@@ -221,7 +220,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
                     return null;
                 }
             }
@@ -247,7 +246,7 @@ namespace SELMELIN.Data
         	                                            LEFT JOIN company_ticket_status_role_visible ctsrv ON ctsrv.custom_status_id = cts.custom_status_id
                                                        WHERE
         	                                            cts.sys_ticket_status_id = {3}
-                                                        AND cts.company_id = {0} AND ctsrv.role_id = {1} {2} ORDER BY cts.status_order ASC;", companyID, roleID, allow_select, (int)Ticket_Status.New);
+                                                        AND cts.company_id = {0} AND ctsrv.role_id = {1} {2} ORDER BY cts.status_order ASC;", companyID, roleID, allow_select, (int)Enums.TicketStatus.New);
                     using (SQLExecute execute1 = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         statuses = execute1.Query<Generic_DropdownList>(query);
@@ -257,7 +256,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetOnlyNewTicketStatusesByRoleVisible", "Company ID: " + companyID);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetOnlyNewTicketStatusesByRoleVisible", "Company ID: " + companyID);
                     return null;
                 }
             }
@@ -280,7 +279,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
+                    ErrorHandler.ErrorLog(ex.Message, "Data:SearchEngine:GetHistoryTypes", "");
                     return null;
                 }
             }
@@ -298,7 +297,7 @@ namespace SELMELIN.Data
                 }
                 catch (Exception ex)
                 {
-                    Binarytree.Data.ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetReminderModuleInfos", "Table Name: " + table_name);
+                    ErrorHandler.ErrorLog(ex.Message, "Data:listManager:GetReminderModuleInfos", "Table Name: " + table_name);
                     return null;
                 }
             }

@@ -8,14 +8,13 @@ namespace Binarytree.Data.Enums
         PostgreSQL,
         PGSQL = PostgreSQL,
         SQLServer,
-        Postgre = PostgreSQL,
-        Postgres = PostgreSQL,
-        postgreSQL = PostgreSQL,
-        POSTGRESQL = PostgreSQL,
-        NPGSQL = PostgreSQL,
-        Standard,
-        generic = Standard,
-        MySQL
+        // the spellings the callers use
+        Postgre = PostgreSQL, POSTGRE = PostgreSQL, Postgres = PostgreSQL, postgres = PostgreSQL, POSTGRES = PostgreSQL,
+        POSTGRESQL = PostgreSQL, postgreSQL = PostgreSQL, PostGresSQL = PostgreSQL, PostGreSQL = PostgreSQL,
+        POSTGRESQL_DB = PostgreSQL, POSTSQL = PostgreSQL, NPGSQL = PostgreSQL, psql = PostgreSQL, pgsql = PostgreSQL,
+        PgSql = PostgreSQL, PGSql = PostgreSQL, PgSQL = PostgreSQL,
+        SqlServer = SQLServer, sqlserver = SQLServer, SqlSERVER = SQLServer, MSSQL = SQLServer, MSSQLServer = SQLServer,
+        Standard = PostgreSQL, generic = PostgreSQL, MySQL = PostgreSQL
     }
 
     public enum dbSortDirection
@@ -24,15 +23,8 @@ namespace Binarytree.Data.Enums
         Descending,
         ASC = Ascending,
         DESC = Descending,
-        Asc = Ascending,
-        Desc = Descending,
-        asc = Ascending,
-        desc = Descending,
-        ASCENDING = Ascending,
-        DESCENDING = Descending,
-        sdAscending = Ascending,
-        sdDescending = Descending,
-        dbDescending = Descending
+        Asc = Ascending, asc = Ascending, ASCENDING = Ascending, sdAscending = Ascending,
+        Desc = Descending, desc = Descending, DESCENDING = Descending, sdDescending = Descending, dbDescending = Descending
     }
 
     /// <summary>

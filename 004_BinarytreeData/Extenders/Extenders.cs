@@ -28,8 +28,10 @@ namespace Binarytree.Data.Extenders
     }
 
     /// <summary>
-    /// A condition on one column: mark is the comparison (equals, like, in, greater ...), value
-    /// the text of the value.
+    /// A condition on one column: mark is the comparison, value the text of the value. "like"
+    /// matches the start of the text ("*" first: anywhere), "likeAny" anywhere, both without
+    /// regard to case; "in" takes a comma list; then equals, greater, smallerequal ... or the
+    /// operators themselves.
     /// </summary>
     public class FilterNode
     {
@@ -89,10 +91,10 @@ namespace Binarytree.Data.Extenders
             result.Where = string.Join(" AND ", conditions);
 
             List<string> orders = (sort ?? new List<SortNode>()).Where(s => !string.IsNullOrEmpty(s.key))
-                .Select(s => Column(s.key) + (s.order == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
+                .Select(s => Column(s.key, type) + (s.order == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
             if (orders.Count == 0)
                 orders = map.Properties.Where(p => p.SortDirection.HasValue).OrderBy(p => p.SortPosition)
-                    .Select(p => p.ColumnName + (p.SortDirection == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
+                    .Select(p => PropertyMap.Quote(p.ColumnName, type) + (p.SortDirection == dbSortDirection.Descending ? " DESC" : " ASC")).ToList();
             result.OrderBy = string.Join(", ", orders);
             if (pageIndex > 0 && pageSize > 0)
             {
@@ -102,16 +104,16 @@ namespace Binarytree.Data.Extenders
             return result;
         }
 
-        private static string Column(string key)
+        private static string Column(string key, dbType type)
         {
             if (!Regex.IsMatch(key, @"^[A-Za-z_][A-Za-z0-9_.]*$"))
                 throw new ArgumentException("Not a column name: " + key);
-            return key;
+            return PropertyMap.Quote(key, type);
         }
 
         private static string Condition(FilterNode node, IEntityMap map, dbType type, Dictionary<string, object> parameters)
         {
-            string column = Column(node.key);
+            string column = Column(node.key, type);
             PropertyMap property = map.Properties.FirstOrDefault(p => string.Equals(p.ColumnName, node.key, StringComparison.OrdinalIgnoreCase));
             Type valueType = property == null ? typeof(string) : property.Property.PropertyType;
             string text = type == dbType.SQLServer ? "CAST(" + column + " AS nvarchar(max))" : "CAST(" + column + " AS text)";
@@ -122,36 +124,32 @@ namespace Binarytree.Data.Extenders
                 return name;
             };
             string target = property == null ? text : column;
-            string mark = (node.mark ?? "equals").Trim().ToLowerInvariant();
-            switch (mark)
+            string like = type == dbType.SQLServer ? " LIKE " : " ILIKE ";
+            switch ((node.mark ?? "equals").Trim().ToLowerInvariant())
             {
-                case "like":
-                    return (type == dbType.SQLServer ? text + " LIKE " : text + " ILIKE ") + add("%" + node.value + "%");
+                case "like": case "~":
+                    string value = node.value ?? "";
+                    return text + like + add((value.StartsWith("*") ? "%" + value.Substring(1) : value) + "%");
                 case "likeany":
-                    return "(" + string.Join(" OR ", Split(node.value).Select(v => text + (type == dbType.SQLServer ? " LIKE " : " ILIKE ") + add("%" + v + "%"))) + ")";
-                case "in":
-                    List<string> values = Split(node.value);
+                    return text + like + add("%" + node.value + "%");
+                case "in": case "valinarray":
+                    List<string> values = (node.value ?? "").Split(',').Select(v => v.Trim().Trim('\'')).Where(v => v.Length > 0).ToList();
                     return values.Count == 0 ? "1 = 0" : target + " IN (" + string.Join(", ", values.Select(v => add(Values.ToType(v, valueType)))) + ")";
+                case "equals": case "equal": case "=":
+                    return node.value == null ? column + " IS NULL" : target + " = " + add(Values.ToType(node.value, valueType));
+                case "<>": case "!=":
+                    return node.value == null ? column + " IS NOT NULL" : target + " <> " + add(Values.ToType(node.value, valueType));
+                case "greater": case ">":
+                    return target + " > " + add(Values.ToType(node.value, valueType));
+                case "greaterequal": case "greaterorequal": case "equal/greater": case ">=":
+                    return target + " >= " + add(Values.ToType(node.value, valueType));
+                case "smaller": case "<":
+                    return target + " < " + add(Values.ToType(node.value, valueType));
+                case "smallerequal": case "smallerorequal": case "equal/smaller": case "<=": case "=<":
+                    return target + " <= " + add(Values.ToType(node.value, valueType));
+                default:
+                    throw new ArgumentException("Unknown filter mark: " + node.mark);
             }
-            string op;
-            switch (mark)
-            {
-                case "equals": case "equal": case "=": op = " = "; break;
-                case "notequals": case "notequal": case "!=": case "<>": op = " <> "; break;
-                case "greater": case ">": op = " > "; break;
-                case "greaterequal": case "greaterorequal": case ">=": op = " >= "; break;
-                case "smaller": case "<": op = " < "; break;
-                case "smallerequal": case "smallerorequal": case "<=": op = " <= "; break;
-                default: throw new ArgumentException("Unknown filter mark: " + node.mark);
-            }
-            if (node.value == null)
-                return column + (op == " = " ? " IS NULL" : " IS NOT NULL");
-            return target + op + add(Values.ToType(node.value, valueType));
-        }
-
-        private static List<string> Split(string value)
-        {
-            return (value ?? "").Split(',').Select(v => v.Trim().Trim('\'')).Where(v => v.Length > 0).ToList();
         }
     }
 }

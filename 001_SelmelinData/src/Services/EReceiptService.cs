@@ -1,11 +1,11 @@
 using BTInfra.Data;
-using SELMELIN.Data.DataAccess.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Receipts;
 using SELMELIN.Utilities.Reporting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

@@ -2,19 +2,18 @@ using BTInfra.Data;
 using Dapper;
 using log4net;
 using Npgsql;
-using SELMELIN.Data.Base;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Repositories;
-using SELMELIN.Data.Validation;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Dynamic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

@@ -1,15 +1,14 @@
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Services.Lookup;
 using SELMELIN.POCOs.AppConfiguration;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.POCOs.Lookup;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.AppConfiguration
 {

@@ -1,6 +1,4 @@
-using SELMELIN.Data.Interfaces.CAT;
 using SELMELIN.Data.Repositories.Classes.CAT;
-using SELMELIN.Data.Repositories.Interfaces.CAT;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.POCOs.CAT;
 using BTInfra.Data;
@@ -10,6 +8,7 @@ using System.Dynamic;
 using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
 using SELMELIN.POCOs.MyWallet;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

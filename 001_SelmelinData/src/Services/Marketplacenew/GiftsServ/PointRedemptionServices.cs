@@ -1,6 +1,4 @@
 using BTInfra.Data;
-using GiftzVoucher.Repositories.Classes;
-using GiftzVoucher.Repositories.Classes.Marketplace;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -11,6 +9,7 @@ using System.Linq;
 
 using SELMELIN.POCOs.MarketplaceNew.Giftitem;
 using SELMELIN.Data.Services.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
 {

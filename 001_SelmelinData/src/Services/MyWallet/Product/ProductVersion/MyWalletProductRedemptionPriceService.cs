@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes;
-using SELMELIN.Data.Repositories.Classes.Notifications;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.POCOs.Classes;
-using SELMELIN.POCOs.Classes.InfraDB;
-using SELMELIN.POCOs.Classes.Notifications;
 using SELMELIN.Utilities;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
 {
