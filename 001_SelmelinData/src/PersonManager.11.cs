@@ -547,7 +547,7 @@ namespace SELMELIN.Data
 				int magazineRoleID = CompanyManager.GetDefaultMagazineMemberRole(companyID);
 				CompanyManager.SaveMagazineUserCompanyRole(magazineRoleID.ToString(), PersonProfile.person_id, companyID, PersonProfile.person_id);
 
-				ActivateUser(PersonProfile.activation_code, password, language);
+				MagAddUserToMembership(PersonProfile.activation_code, password, language);
 
 				Profile.person_id = PersonProfile.person_id;
 

@@ -438,7 +438,7 @@ namespace SELMELIN.Data
                 // password.
                 if (!string.IsNullOrEmpty(pin))
                 {
-                    this.ActivateUser(pin, "", language);
+                    this.MagAddUserToMembership(pin, "", language);
                 }
 
                 return Profile;
@@ -781,7 +781,7 @@ namespace SELMELIN.Data
 
                 // Activates with the generated activation code and the supplied password after all
                 // rows are committed.
-                this.ActivateUser(Person.activation_code, password, language);
+                this.MagAddUserToMembership(Person.activation_code, password, language);
 
                 Profile.person_id = Person.person_id;
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SELMELIN.POCOs.Profile;
+using Binarytree.Data.Extenders;
 using NpgsqlTypes;
 using System.Data.Entity.Core.Objects;
 

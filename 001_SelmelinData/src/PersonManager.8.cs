@@ -122,7 +122,7 @@ namespace SELMELIN.Data
                 dynamic data = new ExpandoObject();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    data = sql.Select<Person>(paging.GetExtender<Person>(DATABASE.NPG), false);
+                    data = sql.Select<Person>(paging.GetExtender<Person>(dbType.PostgreSQL), false);
                 }
                 // FirstOrDefault gives null when no person matches.
                 return (data as List<Person>).FirstOrDefault();
@@ -509,7 +509,7 @@ namespace SELMELIN.Data
 												WHERE LOWER(username) = LOWER('{0}') ", username?.Replace("'", "''"));
                 // When no row matches, FirstOrDefault gives null and reading company_id throws.
                 // There is no catch here, so the exception reaches the caller.
-                companyId = sql.Query<Company>(q).FirstOrDefault().company_id;
+                companyId = sql.Query<company>(q).FirstOrDefault().company_id;
             }
 
             return companyId;
@@ -587,7 +587,7 @@ namespace SELMELIN.Data
                 dynamic data = new ExpandoObject();
                 using (SQLExecute sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    data = sql.Select<Person>(paging.GetExtender<Person>(DATABASE.NPG), false);
+                    data = sql.Select<Person>(paging.GetExtender<Person>(dbType.PostgreSQL), false);
                 }
                 return (data as List<Person>).FirstOrDefault();
             }

@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using System.DirectoryServices.AccountManagement;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
+using Microsoft.AspNet.Identity.Owin;
 using System.Data.Entity;
 using System.Web.Security;
 using System.Web;
@@ -32,7 +33,7 @@ namespace SELMELIN.Data
 {
     public partial class PersonManager
     {
-        public ILog loggerUtil = LogManager.GetLogger(typeof(PersonManager));
+        public ILog loggerUtil = log4net.LogManager.GetLogger(typeof(PersonManager));
         CompanyManager cmpManager { get; set; }
         SearchEngine search { get; set; }
         AdministrationService adminService { get; set; }
