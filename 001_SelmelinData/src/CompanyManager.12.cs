@@ -335,7 +335,7 @@ namespace SELMELIN.Data
                     // Only rows whose company_id matches the caller's company are kept. An ID from
                     // another company therefore yields an empty list, even if a row with that ID
                     // exists.
-                    List<CompanyStoreGroup> company_store_group = xSQL.Select<CompanyStoreGroup>(paging.GetExtender<CompanyStoreGroup>(dbType.POSTGRESQL), false)
+                    List<CompanyStoreGroup> company_store_group = ((List<CompanyStoreGroup>)xSQL.Select<CompanyStoreGroup>(paging.GetExtender<CompanyStoreGroup>(dbType.POSTGRESQL), false))
                         .Where(g => g.company_id == LoginUser.company).ToList();
                     // Takes the first match without checking the count. If the list is empty, the
                     // indexer throws. The catch below turns that into a null result, so callers

@@ -39,7 +39,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute pgExec = new SQLExecute(connectionInfo: ConnectionHelpers.GetConnectionInfo()))
                 {
-                    List<CompanyDepartments> cd = pgExec.Select<CompanyDepartments>(queryExtender: pagingExtender.GetExtender<CompanyDepartments>(type: Binarytree.Data.Enums.dbType.PostgreSQL), datatable: false);
+                    List<CompanyDepartments> cd = pgExec.Select<CompanyDepartments>(queryExtender: pagingExtender.GetExtender<CompanyDepartments>(type: Binarytree.Data.Enums.dbType.PostgreSQL), false);
                     if (cd.Count == 0 || (cd.Count == 1 && cdep.id == cd[0].id))
                     {
                         cdep.last_update = System.DateTime.Now;
@@ -141,7 +141,7 @@ namespace SELMELIN.Data
                                                                 , quickFilter = new List<FilterNode>() };
             using (SQLExecute pgExec = new SQLExecute(connectionInfo: ConnectionHelpers.GetConnectionInfo()))
             {
-                pyaBI = pgExec.Select<PYABatchImport>(queryExtender: pagingExtender.GetExtender<PYABatchImport>(type: Binarytree.Data.Enums.dbType.PostgreSQL), datatable: true);
+                pyaBI = pgExec.Select<PYABatchImport>(queryExtender: pagingExtender.GetExtender<PYABatchImport>(type: Binarytree.Data.Enums.dbType.PostgreSQL), true);
             }
             return pyaBI;
 
@@ -175,7 +175,7 @@ namespace SELMELIN.Data
                     }
                     else
                     {
-                        PYABatchImport pyaBI = pgExec.Select<PYABatchImport>(queryExtender: pagingExtender.GetExtender<PYABatchImport>(type: Binarytree.Data.Enums.dbType.PostgreSQL), datatable: true);
+                        PYABatchImport pyaBI = pgExec.Select<PYABatchImport>(queryExtender: pagingExtender.GetExtender<PYABatchImport>(type: Binarytree.Data.Enums.dbType.PostgreSQL), true);
                         if (pyaBI == null)
                         {
                             return null;

@@ -357,10 +357,10 @@ namespace SELMELIN.Data
                 // and a sign.
                 string statement = String.Format(@"select role_id as id, description from company_role where company_id = {0} ", companyID);
 
-                List<SELMELIN.POCOs.Generic_ListItemCustom> sloaList = null;
+                List<Generic_ListItemCustom> sloaList = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
                 {
-                    sloaList = db.Query<SELMELIN.POCOs.Generic_ListItemCustom>(statement);
+                    sloaList = db.Query<Generic_ListItemCustom>(statement);
                 }
 
                 // If Query throws, the catch returns null; callers must treat null as failure and
@@ -390,10 +390,10 @@ namespace SELMELIN.Data
                 List<SELMELIN.POCOs.Generic_DropdownList> theList = new List<SELMELIN.POCOs.Generic_DropdownList>();
                 string statement = String.Format(@"select store_group_id as id, description from company_store_group where company_id = {0} ", companyID);
 
-                List<SELMELIN.POCOs.Generic_ListItemCustom> sloaList = null;
+                List<Generic_ListItemCustom> sloaList = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
                 {
-                    sloaList = db.Query<SELMELIN.POCOs.Generic_ListItemCustom>(statement);
+                    sloaList = db.Query<Generic_ListItemCustom>(statement);
                 }
 
                 foreach (var l in sloaList)
@@ -421,10 +421,10 @@ namespace SELMELIN.Data
                 List<SELMELIN.POCOs.Generic_DropdownList> theList = new List<SELMELIN.POCOs.Generic_DropdownList>();
                 string statement = String.Format(@"select store_id as id, description from company_stores where company_id = {0} ", companyID);
 
-                List<SELMELIN.POCOs.Generic_ListItemCustom> sloaList = null;
+                List<Generic_ListItemCustom> sloaList = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
                 {
-                    sloaList = db.Query<SELMELIN.POCOs.Generic_ListItemCustom>(statement);
+                    sloaList = db.Query<Generic_ListItemCustom>(statement);
                 }
 
                 foreach (var l in sloaList)
