@@ -94,7 +94,7 @@ namespace Binarytree.Data
                 return command.ExecuteNonQuery();
         }
 
-        public T ExecuteScalar<T>(string sql)
+        private T ExecuteScalar<T>(string sql)
         {
             using (IDbCommand command = Command(sql, null))
                 return (T)(Values.ToType(command.ExecuteScalar(), typeof(T)) ?? default(T));
@@ -129,7 +129,7 @@ namespace Binarytree.Data
             List<string> names = columns.Select(p => Parameter(p, entity, parameters)).ToList();
             bool sqlServer = info.DatabaseType == dbType.SQLServer;
             string sql = "INSERT INTO " + map.EntityName + (columns.Count == 0 ? (sqlServer ? " OUTPUT INSERTED.* DEFAULT VALUES" : " DEFAULT VALUES")
-                : " (" + string.Join(", ", columns.Select(p => p.ColumnName)) + ")" + (sqlServer ? " OUTPUT INSERTED.*" : "") + " VALUES (" + string.Join(", ", names) + ")")
+                : " (" + string.Join(", ", columns.Select(p => PropertyMap.Quote(p.ColumnName, info.DatabaseType))) + ")" + (sqlServer ? " OUTPUT INSERTED.*" : "") + " VALUES (" + string.Join(", ", names) + ")")
                 + (sqlServer ? "" : " RETURNING *");
             using (IDbCommand command = Command(sql, parameters))
             using (IDataReader reader = command.ExecuteReader())
@@ -152,8 +152,8 @@ namespace Binarytree.Data
         {
             IEntityMap map = MapCache.Get(typeof(T));
             var parameters = new Dictionary<string, object>();
-            string set = string.Join(", ", map.Properties.Where(p => !p.IsKey && p.Writes(dbCommandType.Update)).Select(p => p.ColumnName + " = " + Parameter(p, entity, parameters)));
-            using (IDbCommand command = Command("UPDATE " + map.EntityName + " SET " + set + " WHERE " + KeyCondition(map, entity, parameters), parameters))
+            string set = string.Join(", ", map.Properties.Where(p => !p.IsKey && p.Writes(dbCommandType.Update)).Select(p => PropertyMap.Quote(p.ColumnName, info.DatabaseType) + " = " + Parameter(p, entity, parameters)));
+            using (IDbCommand command = Command("UPDATE " + map.EntityName + " SET " + set + " WHERE " + KeyCondition(map, entity, parameters, info.DatabaseType), parameters))
                 command.ExecuteNonQuery();
             return entity;
         }
@@ -165,7 +165,7 @@ namespace Binarytree.Data
         {
             IEntityMap map = MapCache.Get(typeof(T));
             var parameters = new Dictionary<string, object>();
-            using (IDbCommand command = Command("DELETE FROM " + map.EntityName + " WHERE " + KeyCondition(map, entity, parameters), parameters))
+            using (IDbCommand command = Command("DELETE FROM " + map.EntityName + " WHERE " + KeyCondition(map, entity, parameters, info.DatabaseType), parameters))
                 return command.ExecuteNonQuery() > 0;
         }
 
@@ -175,10 +175,15 @@ namespace Binarytree.Data
         /// </summary>
         public T UpSert<T>(T entity, QueryExtender queryExtender = null)
         {
-            IEntityMap map = MapCache.Get(typeof(T));
-            bool exists = queryExtender != null ? (object)Select<T>(queryExtender, true) != null
-                : map.Properties.Any(p => p.IsKey) && map.Properties.Where(p => p.IsKey).All(p => !Values.IsDefault(p.Property.GetValue(entity)));
-            return exists ? Update(entity) : Insert(entity);
+            return Exists(entity, queryExtender) ? Update(entity) : Insert(entity);
+        }
+
+        private bool Exists<T>(T entity, QueryExtender queryExtender)
+        {
+            if (queryExtender != null)
+                return (object)Select<T>(queryExtender, true) != null;
+            List<PropertyMap> keys = MapCache.Get(typeof(T)).Properties.Where(p => p.IsKey).ToList();
+            return keys.Count > 0 && keys.All(p => !Values.IsDefault(p.Property.GetValue(entity)));
         }
 
         public List<T> UpSert<T>(List<T> entities, QueryExtender queryExtender = null)
@@ -192,11 +197,10 @@ namespace Binarytree.Data
         /// </summary>
         public T UpSert<T>(int person_id, int company_id, T entity, QueryExtender queryExtender = null)
         {
-            IEntityMap map = MapCache.Get(typeof(T));
+            bool exists = Exists(entity, queryExtender);
             DateTime now = DateTime.Now;
-            bool isNew = map.Properties.Where(p => p.IsKey).Any(p => Values.IsDefault(p.Property.GetValue(entity)));
             var stamps = new Dictionary<string, object> { { "last_user", person_id }, { "last_update", now }, { "last_time", now.TimeOfDay } };
-            if (isNew)
+            if (!exists)
             {
                 stamps.Add("create_user", person_id);
                 stamps.Add("create_date", now);
@@ -209,7 +213,7 @@ namespace Binarytree.Data
                 if (property != null)
                     property.SetValue(entity, Values.ToType(stamp.Value, property.PropertyType));
             }
-            return UpSert(entity, queryExtender);
+            return exists ? Update(entity) : Insert(entity);
         }
 
         public virtual void Dispose()
@@ -309,10 +313,6 @@ namespace Binarytree.Data
         private static string Parameter(PropertyMap property, object entity, Dictionary<string, object> parameters)
         {
             object value = property.Property.GetValue(entity);
-            if (property.IsRequired && Values.IsDefault(value) && !property.Property.PropertyType.IsValueType)
-                throw new ArgumentException(property.Property.Name + " is required.");
-            if (property.IsNotZeroReference && value != null && value.Equals(Activator.CreateInstance(value.GetType())))
-                value = null;
             if (value != null && value.GetType().IsEnum)
                 value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
             string name = "@p" + parameters.Count;
@@ -320,12 +320,12 @@ namespace Binarytree.Data
             return name;
         }
 
-        private static string KeyCondition(IEntityMap map, object entity, Dictionary<string, object> parameters)
+        private static string KeyCondition(IEntityMap map, object entity, Dictionary<string, object> parameters, dbType type)
         {
             List<PropertyMap> keys = map.Properties.Where(p => p.IsKey).ToList();
             if (keys.Count == 0)
                 throw new InvalidOperationException(map.EntityName + " has no key in its map.");
-            return string.Join(" AND ", keys.Select(k => k.ColumnName + " = " + Parameter(k, entity, parameters)));
+            return string.Join(" AND ", keys.Select(k => PropertyMap.Quote(k.ColumnName, type) + " = " + Parameter(k, entity, parameters)));
         }
     }
 }

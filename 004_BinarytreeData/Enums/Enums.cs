@@ -7,19 +7,14 @@ namespace Binarytree.Data.Enums
     {
         PostgreSQL,
         PGSQL = PostgreSQL,
-        PGSql = PostgreSQL,
-        POSTGRE = PostgreSQL,
-        POSTGRESQL = PostgreSQL,
-        POSTGRESQL_DB = PostgreSQL,
-        PostGreSQL = PostgreSQL,
-        Postgres = PostgreSQL,
-        postgres = PostgreSQL,
-        // The main database's own dialect, for queries that name no engine.
-        Normal = PostgreSQL,
-        // Analytics tables live in the main PostgreSQL database.
-        ANALYTICS = PostgreSQL,
         SQLServer,
-        MSSQL = SQLServer
+        // the spellings the callers use
+        Postgre = PostgreSQL, POSTGRE = PostgreSQL, Postgres = PostgreSQL, postgres = PostgreSQL, POSTGRES = PostgreSQL,
+        POSTGRESQL = PostgreSQL, postgreSQL = PostgreSQL, PostGresSQL = PostgreSQL, PostGreSQL = PostgreSQL,
+        POSTGRESQL_DB = PostgreSQL, POSTSQL = PostgreSQL, NPGSQL = PostgreSQL, psql = PostgreSQL, pgsql = PostgreSQL,
+        PgSql = PostgreSQL, PGSql = PostgreSQL, PgSQL = PostgreSQL,
+        SqlServer = SQLServer, sqlserver = SQLServer, SqlSERVER = SQLServer, MSSQL = SQLServer, MSSQLServer = SQLServer,
+        Standard = PostgreSQL, generic = PostgreSQL, MySQL = PostgreSQL
     }
 
     public enum dbSortDirection
@@ -28,8 +23,8 @@ namespace Binarytree.Data.Enums
         Descending,
         ASC = Ascending,
         DESC = Descending,
-        Desc = Descending,
-        dbDescending = Descending
+        Asc = Ascending, asc = Ascending, ASCENDING = Ascending, sdAscending = Ascending,
+        Desc = Descending, desc = Descending, DESCENDING = Descending, sdDescending = Descending, dbDescending = Descending
     }
 
     /// <summary>

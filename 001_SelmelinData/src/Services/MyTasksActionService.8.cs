@@ -5,21 +5,18 @@ using SELMELIN.Data.Entity;
 using SELMELIN.Data.Repositories;
 using System.Linq;
 using BTInfra.Data;
-using SELMELIN.POCOs.Appsul;
 using SELMELIN.POCOs.Tasks;
 using Binarytree.Data;
-using SELMELIN.POCOs.NotificationModels;
 using System.Threading;
-using SELMELIN.POCOs.TaskNotifications;
 using System.Web;
 using System.Security.Principal;
 using SELMELIN.Data.Services;
 using System.Data;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using SELMELIN.POCOs.Master;
 using System.Linq.Dynamic;
 using System.ComponentModel.DataAnnotations;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {

@@ -1,12 +1,12 @@
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.Utilities.Emails;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

@@ -2,12 +2,12 @@ using BTInfra.Data;
 using Npgsql;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.Utilities.Messages;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Dynamic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {
@@ -16,14 +17,14 @@ namespace SELMELIN.Data.Services.CAT
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider);
+            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public CodeGenerationSettingService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider);
+            catcodeGenerationSettingRepo = new CodeGenerationSettingRepository(dbconnstr, dbprovider, "id");
         }
         public CodeGenerationSettingService(CodeGenerationSettingRepository questionGroupRepo)
         {

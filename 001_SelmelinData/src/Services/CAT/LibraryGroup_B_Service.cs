@@ -1,5 +1,4 @@
 using BTInfra.Data;
-using BTInfra.Data.Helpers;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs;
@@ -11,6 +10,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

@@ -5,11 +5,11 @@ using System.Text.RegularExpressions;
 using BTInfra.Data;
 using SELMELIN.Data.Repositories;
 using SELMELIN.Data.Repositories.Classes;
-using SELMELIN.Data.Interfaces;
 using Dapper;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
 using SELMELIN.POCOs;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {

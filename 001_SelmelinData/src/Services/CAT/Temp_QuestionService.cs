@@ -4,16 +4,15 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Web;
-using SynoTo.Common.Implementation.Logger;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SynoTo.Data;
 using Newtonsoft.Json.Linq;
-using SELMELIN.Data.Implementation;
 using SELMELIN.POCOs.CAT;
 using C1.C1Excel;
 using System.Text;
 using Newtonsoft.Json;
 using SELMELIN.POCOs;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.CAT
 {
@@ -427,7 +426,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return questionRepo.Get_QuestionList(company_id);
+                return questionRepo.GetQuestionList(company_id);
             }
             catch (Exception ex)
             {

@@ -3,12 +3,11 @@ using SELMELIN.POCOs;
 using SELMELIN.Data.Services.CAT;
 
 using SELMELIN.POCOs.MyWallet;
-using SELMELIN.POCOs.ViewModels.CAT.Reporting;
 
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.POCOs.ViewModels.Pages;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

@@ -1,6 +1,5 @@
 using BTInfra.Data;
 using Newtonsoft.Json;
-using SELMELIN.Data.Repositories.Classes.COS;
 using SELMELIN.Data.Repositories.Classes.MyWallet;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.POCOs;
@@ -11,6 +10,7 @@ using System.Data.SqlClient;
 using System.Dynamic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

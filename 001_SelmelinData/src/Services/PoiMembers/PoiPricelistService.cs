@@ -1,11 +1,7 @@
 using SynoTo.Data;
-using SELMELIN.Data.Adapters.Implementations.PoiMembers;
 using SELMELIN.Data.Repositories.Classes.PoiMember;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Services.Reward;
-using SELMELIN.POCOs.Member;
 using SELMELIN.POCOs.PoiMember;
-using SELMELIN.UI.Adapters.POCOs.TransactionMgmt;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;
@@ -13,6 +9,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Web;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.PoiMembers
 {

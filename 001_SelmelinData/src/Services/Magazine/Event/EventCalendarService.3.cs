@@ -4,13 +4,14 @@ using SELMELIN.Data.Entity;
 using SELMELIN.Data.Repositories.Classes.Magazine.Event;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.Enums;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.Magazine.Event
 {

@@ -1,5 +1,4 @@
 using BTInfra.Data;
-using SELMELIN.Data.Repositories.Interface;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -8,9 +7,9 @@ using System.Linq;
 using System.Reflection;
 using System.Web;
 using SELMELIN.Data.Services;
-using SELMELIN.POCOs.MobileApp.HomePage;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Repositories.Classes.MobileApp.HomePage;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MobileApp.HomePage
 {
@@ -234,8 +233,8 @@ namespace SELMELIN.Data.Services.MobileApp.HomePage
             }
             else
             {
-                totalCount = homepageRepo.GetTotalCount(whereString: null, pagingParams: pagingParams);
-                data = homepageRepo.GetData(whereString: null, pagingParams: pagingParams).ToList();
+                totalCount = homepageRepo.GetTotalCount(where: null, pagingParams: pagingParams);
+                data = homepageRepo.GetData(where: null, pagingParams: pagingParams).ToList();
             }
             // Rounds up to whole pages. For example, 21 items with a page size of 10 gives (21 +
             // 9) / 10 = 3 pages. A page size of 0 throws.

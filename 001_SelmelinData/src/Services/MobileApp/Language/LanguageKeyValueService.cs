@@ -1,23 +1,17 @@
 using BTInfra.Data;
 using Microsoft.Win32.TaskScheduler;
 using RestSharp;
-using SELMELIN.Data.Repositories.Classes.Auth;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Classes.MobileApp.Language;
-using SELMELIN.Data.Repositories.Classes.SNM;
 using SELMELIN.Data.Services.CAT;
-using SELMELIN.Data.Services.SNM;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Auth;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.POCOs.CAT.CustomFields;
-using SELMELIN.POCOs.MobileApp.Language;
-using SELMELIN.POCOs.SNM;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Dynamic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MobileApp.Language
 {

@@ -1,9 +1,9 @@
-using SELMELIN.Data.Repositories.Classes.MyWallet.Payroll.Upload;
 using SELMELIN.Data.Repositories.Classes.MyWallet.PriceList;
 using SELMELIN.POCOs.MyWallet.PriceList;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.PriceList
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELMELIN.Utilities.Exceptions;
 using SELMELIN.POCOs.MyWallet.Product;
 using SELMELIN.Data.Repositories.Classes.MyWallet.Product;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MyWallet.Product
 {
