@@ -3,6 +3,7 @@ using System.Data;
 using Binarytree.Data;
 using Binarytree.Data.Configuration;
 using Binarytree.Data.Extenders;
+using Extenders = Binarytree.Data.Extenders;
 using Npgsql;
 using System.Collections.Generic;
 using NpgsqlTypes;

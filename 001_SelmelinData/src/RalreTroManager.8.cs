@@ -17,6 +17,7 @@ using SELMELIN.POCOs;
 using SELMELIN.Data.Data_Helpers;
 using Dapper;
 using Npgsql;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

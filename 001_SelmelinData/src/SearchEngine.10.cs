@@ -14,6 +14,7 @@ using System.Data;
 using DataAnnotationsExtensions;
 using SELMELIN.Utilities;
 using Npgsql;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

@@ -5,6 +5,7 @@ using SELMELIN.POCOs.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

@@ -12,6 +12,7 @@ using System.Web;
 
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs.RalreTroManagement.DapperRepoModels;
+using Binarytree.Data.Extenders;
 
 #pragma warning disable 1574,1591
 

@@ -31,7 +31,7 @@ namespace SELMELIN.Data
             {
 
 
-                SELMELIN.Data.EntityModels.FilterNode filterNode1 = new SELMELIN.Data.EntityModels.FilterNode();
+                Binarytree.Data.Extenders.FilterNode filterNode1 = new Binarytree.Data.Extenders.FilterNode();
                 filterNode1.value = LoginUser.company.ToString();
                 filterNode1.mark = "equals";
                 filterNode1.key = "company_id";
@@ -77,7 +77,7 @@ namespace SELMELIN.Data
             {
 
 
-                SELMELIN.Data.EntityModels.FilterNode filterNode1 = new SELMELIN.Data.EntityModels.FilterNode();
+                Binarytree.Data.Extenders.FilterNode filterNode1 = new Binarytree.Data.Extenders.FilterNode();
                 filterNode1.value = LoginUser.company.ToString();
                 filterNode1.mark = "equals";
                 filterNode1.key = "company_id";
@@ -146,7 +146,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                SELMELIN.Data.EntityModels.FilterNode filterNode2 = new SELMELIN.Data.EntityModels.FilterNode();
+                Binarytree.Data.Extenders.FilterNode filterNode2 = new Binarytree.Data.Extenders.FilterNode();
                 filterNode2.value = LoginUser.company.ToString();
                 filterNode2.mark = "equals";
                 filterNode2.key = "company_id";
@@ -191,7 +191,7 @@ namespace SELMELIN.Data
                 searchterm = Paging.filter.Where(o => o.key == "titleorcode").Select(o => o.value).FirstOrDefault();
                 Paging.filter.Remove(Paging.filter.Where(o => o.key == "titleorcode").FirstOrDefault());
 
-                SELMELIN.Data.EntityModels.FilterNode filterNode2 = new SELMELIN.Data.EntityModels.FilterNode();
+                Binarytree.Data.Extenders.FilterNode filterNode2 = new Binarytree.Data.Extenders.FilterNode();
                 filterNode2.value = LoginUser.company.ToString();
                 filterNode2.mark = "equals";
                 filterNode2.key = "company_id";

@@ -14,6 +14,7 @@ using SELMELIN.POCOs.Magazine;
 using System.Data.Entity.Core.EntityClient;
 using Newtonsoft.Json.Linq;
 using SELMELIN.Data.Repositories.Classes.Magazine;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

@@ -20,6 +20,7 @@ using RestSharp;
 using Microsoft.Win32.TaskScheduler;
 using System.Text.RegularExpressions;
 using log4net;
+using Binarytree.Data.Extenders;
 namespace SELMELIN.Data
 {
     public partial class SearchEngine

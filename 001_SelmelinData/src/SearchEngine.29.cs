@@ -20,6 +20,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Web.Configuration;
 using static Dapper.SqlMapper;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

@@ -9,6 +9,7 @@ using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.Utilities;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

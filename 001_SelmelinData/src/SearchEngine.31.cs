@@ -22,6 +22,7 @@ using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.POCOs.CAT;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using Npgsql;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

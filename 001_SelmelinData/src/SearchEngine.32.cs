@@ -9,6 +9,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Web.Script.Serialization;
 using System.Web.Security;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

@@ -23,6 +23,7 @@ using SELMELIN.Data.Repositories.Classes.Magazine;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.POCOs.MarketPlaceItem;
 using SELMELIN.Data.Repositories.Classes.MarketPlaceItem;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

@@ -15,6 +15,7 @@ using System.Globalization;
 using SELMELIN.Utilities;
 using System.Web.Script.Serialization;
 using SELMELIN.Data.Entity;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

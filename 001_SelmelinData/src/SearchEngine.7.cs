@@ -24,6 +24,7 @@ using SELMELIN.Utilities;
 
 using System.Data;
 using Binarytree.Data;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

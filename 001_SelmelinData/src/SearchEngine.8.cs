@@ -15,6 +15,7 @@ using SELMELIN.Data.Entity;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs;
 using System.ComponentModel.DataAnnotations;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {

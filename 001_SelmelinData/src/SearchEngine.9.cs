@@ -5,6 +5,7 @@ using System.Data.Entity;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using System.Linq.Expressions;
+using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data
 {
