@@ -91,7 +91,7 @@ namespace SELMELIN.Data
                 object op = new ExpandoObject();
                 using (var execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    op = execute.Select<Scorecard>(paging.GetExtender<Scorecard>(dbType.POSTGRES), type: false);
+                    op = execute.Select<Scorecard>(paging.GetExtender<Scorecard>(dbType.POSTGRES), single: false);
                 }
                 Scorecard list = ((List<Scorecard>)op).FirstOrDefault();
                 return list;
@@ -123,9 +123,7 @@ namespace SELMELIN.Data
                     {
                         int category_id = category.category_id;
                         execute.Delete<ScorecardKPICategory>(category);
-                        // This looks up scales by the category id and deletes them as category
-                        // messages.
-                        List<ScorecardKPIScale> scalePatList = GetScorecardKPIScales(category_id);
+                        List<ScorecardKPICategoryMessage> scalePatList = GetScorecardKPICategoryMessages(category_id);
                         if (scalePatList!=null)
                         {
                             foreach (var msg in scalePatList)
@@ -166,7 +164,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                var validate = ValidationHelpers.Validate(scorecardInfo, language, company_id, ValidationType.SAVE_DB_VALIDATION);
+                var validate = ValidationHelpers.Validate(scorecardInfo, language, company_id, ValidationType.Save);
                 if (!validate)
                 {
                     return scorecardInfo;
@@ -436,7 +434,7 @@ namespace SELMELIN.Data
             {
                 // Submit runs the submit-level validation first, and SaveScorecard then runs the
                 // save-level validation as well.
-                var validate = ValidationHelpers.Validate(scorecardInfo, language, company_id, ValidationType.SUBMIT_DB_VALIDATION);
+                var validate = ValidationHelpers.Validate(scorecardInfo, language, company_id, ValidationType.Publish);
                 if (!validate)
                 {
                     return scorecardInfo;
@@ -528,7 +526,7 @@ namespace SELMELIN.Data
                 object op = new ExpandoObject();
                 using (var execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    op = execute.Select<ScorecardKPI>(paging.GetExtender<ScorecardKPI>(dbType.POSTGRES), type: false);
+                    op = execute.Select<ScorecardKPI>(paging.GetExtender<ScorecardKPI>(dbType.POSTGRES), single: false);
                 }
                 var list = ((List<ScorecardKPI>)op).FirstOrDefault();
                 // If no row is found, FirstOrDefault gives null and the next line throws. The
@@ -570,7 +568,7 @@ namespace SELMELIN.Data
                 object op = new ExpandoObject();
                 using (var execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    op = execute.Select<ScorecardKPI>(paging.GetExtender<ScorecardKPI>(dbType.POSTGRES), type: false);
+                    op = execute.Select<ScorecardKPI>(paging.GetExtender<ScorecardKPI>(dbType.POSTGRES), single: false);
                 }
                 // Each KPI is loaded with its constraint and scales, which means two more lookups
                 // per KPI. A missing constraint or missing scales are replaced with empty objects,

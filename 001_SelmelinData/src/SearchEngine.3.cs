@@ -39,7 +39,7 @@ namespace SELMELIN.Data
                 dynamic Collection = new ExpandoObject();
                 using (var db = new SQLExecute(Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    Collection = db.Select<PeriodTemplatePeriods>(Paging_extender.GetExtender<PeriodTemplatePeriods>(dbType.PostgreSQL), eager: false);
+                    Collection = db.Select<PeriodTemplatePeriods>(Paging_extender.GetExtender<PeriodTemplatePeriods>(dbType.PostgreSQL), single: false);
                 }
                 return Collection;
             }
@@ -76,7 +76,7 @@ namespace SELMELIN.Data
                 dynamic Collection = new ExpandoObject();
                 using (var db = new SQLExecute(Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    Collection = db.Select<CompanyTag>(Paging_extender.GetExtender<CompanyTag>(dbType.PostgreSQL), eager: false);
+                    Collection = db.Select<CompanyTag>(Paging_extender.GetExtender<CompanyTag>(dbType.PostgreSQL), single: false);
                 }
                 return Collection;
             }
@@ -113,7 +113,7 @@ namespace SELMELIN.Data
                 dynamic Collection = new ExpandoObject();
                 using (var db = new SQLExecute(Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    Collection = db.Select<SearchCompanyStore>(Paging_extender.GetExtender<SearchCompanyStore>(dbType.PostgreSQL), eager: false);
+                    Collection = db.Select<SearchCompanyStore>(Paging_extender.GetExtender<SearchCompanyStore>(dbType.PostgreSQL), single: false);
                 }
                 return Collection;
             }
@@ -151,7 +151,7 @@ namespace SELMELIN.Data
                 dynamic Collection = new ExpandoObject();
                 using (var db = new SQLExecute(Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    Collection = db.Select<CompanyStoreProfile>(Paging_extender.GetExtender<CompanyStoreProfile>(dbType.PostgreSQL), eager: false);
+                    Collection = db.Select<CompanyStoreProfile>(Paging_extender.GetExtender<CompanyStoreProfile>(dbType.PostgreSQL), single: false);
                 }
                 return Collection;
             }
@@ -304,7 +304,7 @@ namespace SELMELIN.Data
                 dynamic Collection = new ExpandoObject();
                 using (var db = new SQLExecute(Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    Collection = db.Select<CompanyStore>(Paging_extender.GetExtender<CompanyStore>(dbType.PostgreSQL), eager: false);
+                    Collection = db.Select<CompanyStore>(Paging_extender.GetExtender<CompanyStore>(dbType.PostgreSQL), single: false);
                 }
                 return Collection;
             }

@@ -14,7 +14,7 @@ namespace SELMELIN.Utilities
             ObjectCreationHandling = ObjectCreationHandling.Replace
         };
 
-        public static T Clone<T>(T source)
+        public static T Clone<T>(this T source)
         {
             if (source == null)
             {
