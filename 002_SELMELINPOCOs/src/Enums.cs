@@ -1616,7 +1616,9 @@ namespace SELMELIN.POCOs
         {
             User = 1,
             Role = 2,
-            Team = 3
+            Team = 3,
+            Person = User,
+            Store = Team
         }
 
         /// <summary>

@@ -15,6 +15,7 @@ using Binarytree.Data.Extenders;
 using SELMELIN.Utilities.Reporting;
 using BTInfra.Data;
 using static SELMELIN.POCOs.Enums;
+using LoyaltyPersonRegistrationStatus = SELMELIN.POCOs.Loyalty.LoyaltyPersonRegistrationStatus;
 
 namespace SELMELIN.Data.Services
 {

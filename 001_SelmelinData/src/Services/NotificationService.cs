@@ -14,6 +14,7 @@ using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services
 {
+    using Notification = SELMELIN.POCOs.Notifications.Notification;
     /// <summary>
     /// Data service for user notifications, scheduled notifications and company notification
     /// settings. Which repositories exist depends on the constructor used, so each instance serves

@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Services.CAT
             List<SimulatedScore> myAbilityScenarios = new List<SimulatedScore>();
             // Seeds a simulated state that assumes a correct answer, with the starting level as
             // default_level and every counter at zero.
-            CATSmartFlowCurrentCondition currentCondition = new CATSmartFlowCurrentCondition() { cat_answer_id = 0, cat_setting_id = catSettingDetails.id, current_level = 0, default_level = startingLevel, current_answer_status = CATAnswerStatus.CORRECT.ToString(), current_answer_points = 0, current_answer_score = 0, number_of_correct_answers = 0, number_of_wrong_answers = 0, number_of_questions_answered = 0, time_elapsed = 0, total_questions = 0, is_entire_library= false, cat_question_add_library_id = 0 };
+            CATSmartFlowCurrentCondition currentCondition = new CATSmartFlowCurrentCondition() { cat_answer_id = 0, cat_setting_id = catSettingDetails.id, current_level = 0, default_level = startingLevel, current_answer_status = POCOs.Enums.CATRuleConditionValue.CORRECT.ToString(), current_answer_points = 0, current_answer_score = 0, number_of_correct_answers = 0, number_of_wrong_answers = 0, number_of_questions_answered = 0, time_elapsed = 0, total_questions = 0, is_entire_library= false, cat_question_add_library_id = 0 };
 
             List<CATQuestionPointDTO> questions = new List<CATQuestionPointDTO>();
             CATQuestionPointDTO nextAction = new CATQuestionPointDTO();
@@ -97,15 +97,15 @@ namespace SELMELIN.Data.Services.CAT
                 switch (catSettingDetails.starting_action)
                 {
                     //RANDOM
-                    case (int)POCOs.Enums.CATSettingStartingAction.RANDOM:
+                    case (int)POCOs.Enums.CAT_Setting_Starting_Action.RANDOM:
                         nextAction = select_first_question(startingLevel, levelDetail.is_entire_library, levelDetail.library_id);
                         break;
                     //FIRST
-                    case (int)POCOs.Enums.CATSettingStartingAction.FIRST:
+                    case (int)POCOs.Enums.CAT_Setting_Starting_Action.FIRSTQUESTION:
                         nextAction = select_first_question_first_of_level(startingLevel, levelDetail.is_entire_library, levelDetail.library_id);
                         break;
                     //NEXT
-                    case (int)POCOs.Enums.CATSettingStartingAction.NEXT:
+                    case (int)POCOs.Enums.CAT_Setting_Starting_Action.NEXTQUESTION:
                         nextAction = select_first_question_next_of_level(startingLevel, levelDetail.is_entire_library, levelDetail.library_id);
                         break;
                 }
@@ -162,7 +162,7 @@ namespace SELMELIN.Data.Services.CAT
                             switch (flowruleCondition.parameter_id)
                             {
                                 //CURRENT LEVEL
-                                case (int)POCOs.Enums.CATRuleConditionParameters.CURRENT_LEVEL:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.CURRENT_LEVEL:
                                     try
                                     {
                                         // A value that does not parse as an int throws. The
@@ -179,7 +179,7 @@ namespace SELMELIN.Data.Services.CAT
                                     }
                                     break;
                                 //CURRENT STATUS
-                                case (int)POCOs.Enums.CATRuleConditionParameters.CURRENT_STATUS:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.CURRENT_ANSWER_STATUS:
                                     try
                                     {
                                         // An exact, case-sensitive string match. The stored value
@@ -196,13 +196,13 @@ namespace SELMELIN.Data.Services.CAT
                                     }
                                     break;
                                 //CURRENT POINTS
-                                case (int)POCOs.Enums.CATRuleConditionParameters.CURRENT_POINTS:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.CURRENT_ANSWER_POINTS:
                                     try
                                     {
                                         // operator_value is matched against the operator enum's
                                         // description text, not its name. An operator string that
                                         // matches no description leaves the condition uncounted.
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL).ToString())
                                         {
                                             // Points are compared as decimals. A value that fails
                                             // decimal.Parse counts as not met.
@@ -211,28 +211,28 @@ namespace SELMELIN.Data.Services.CAT
                                                 countConditions++;
                                             }
                                         }
-                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN).ToString())
+                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHAN).ToString())
                                         {
                                             if (currentCondition.current_answer_points > decimal.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN_EQUAL_TO).ToString())
+                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHANEQUAL).ToString())
                                         {
                                             if (currentCondition.current_answer_points >= decimal.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THEN).ToString())
+                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHEN).ToString())
                                         {
                                             if (currentCondition.current_answer_points < decimal.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THAN_EQUAL_TO).ToString())
+                                        else if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHENEQUAL).ToString())
                                         {
                                             if (currentCondition.current_answer_points <= decimal.Parse(flowruleCondition.value))
                                             {
@@ -246,41 +246,41 @@ namespace SELMELIN.Data.Services.CAT
                                     }
                                     break;
                                 //SCORE
-                                case (int)POCOs.Enums.CATRuleConditionParameters.SCORE:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.CURRENT_ANSWER_SCORE:
                                     try
                                     {
                                         // Each operator is tested with its own if, not else if.
                                         // Since operator_value can equal only one description, at
                                         // most one increment happens per condition.
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL).ToString())
                                         {
                                             if (decimal.Parse(flowruleCondition.value) == currentCondition.current_answer_score)
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHAN).ToString())
                                         {
                                             if (currentCondition.current_answer_score > decimal.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHANEQUAL).ToString())
                                         {
                                             if (currentCondition.current_answer_score >= decimal.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THEN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHEN).ToString())
                                         {
                                             if (currentCondition.current_answer_score < decimal.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHENEQUAL).ToString())
                                         {
                                             if (currentCondition.current_answer_score <= decimal.Parse(flowruleCondition.value))
                                             {
@@ -294,10 +294,10 @@ namespace SELMELIN.Data.Services.CAT
                                     }
                                     break;
                                 //CORRECT ANSWERS
-                                case (int)POCOs.Enums.CATRuleConditionParameters.CORRECT_ANSWERS:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.NUMBER_OF_CORRECT_ANSWERS:
                                     try
                                     {
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL).ToString())
                                         {
                                             // Counts are whole numbers, so a value such as "2.5"
                                             // fails int.Parse and the condition is not met.
@@ -306,28 +306,28 @@ namespace SELMELIN.Data.Services.CAT
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHAN).ToString())
                                         {
                                             if (currentCondition.number_of_correct_answers > int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHANEQUAL).ToString())
                                         {
                                             if (currentCondition.number_of_correct_answers >= int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THEN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHEN).ToString())
                                         {
                                             if (currentCondition.number_of_correct_answers < int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHENEQUAL).ToString())
                                         {
                                             if (currentCondition.number_of_correct_answers <= int.Parse(flowruleCondition.value))
                                             {
@@ -341,38 +341,38 @@ namespace SELMELIN.Data.Services.CAT
                                     }
                                     break;
                                 //WRONG ANSWERS
-                                case (int)POCOs.Enums.CATRuleConditionParameters.WRONG_ANSWERS:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.NUMBER_OF_WRONG_ANSWERS:
                                     try
                                     {
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL).ToString())
                                         {
                                             if (int.Parse(flowruleCondition.value) == currentCondition.number_of_wrong_answers)
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHAN).ToString())
                                         {
                                             if (currentCondition.number_of_wrong_answers > int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHANEQUAL).ToString())
                                         {
                                             if (currentCondition.number_of_wrong_answers >= int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THEN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHEN).ToString())
                                         {
                                             if (currentCondition.number_of_wrong_answers < int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHENEQUAL).ToString())
                                         {
                                             if (currentCondition.number_of_wrong_answers <= int.Parse(flowruleCondition.value))
                                             {
@@ -386,38 +386,38 @@ namespace SELMELIN.Data.Services.CAT
                                     }
                                     break;
                                 //QUESTIONS ANSWERED
-                                case (int)POCOs.Enums.CATRuleConditionParameters.QUESTIONS_ANSWERED:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.NUMBER_OF_QUESTIONS_ANSWERED:
                                     try
                                     {
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL).ToString())
                                         {
                                             if (int.Parse(flowruleCondition.value) == currentCondition.number_of_questions_answered)
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHAN).ToString())
                                         {
                                             if (currentCondition.number_of_questions_answered > int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHANEQUAL).ToString())
                                         {
                                             if (currentCondition.number_of_questions_answered >= int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THEN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHEN).ToString())
                                         {
                                             if (currentCondition.number_of_questions_answered < int.Parse(flowruleCondition.value))
                                             {
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHENEQUAL).ToString())
                                         {
                                             if (currentCondition.number_of_questions_answered <= int.Parse(flowruleCondition.value))
                                             {
@@ -431,10 +431,10 @@ namespace SELMELIN.Data.Services.CAT
                                     }
                                     break;
                                 //TIME ELAPSED
-                                case (int)POCOs.Enums.CATRuleConditionParameters.TIME_ELAPSED:
+                                case (int)POCOs.Enums.CATRuleConditionParameter.TIME_ELAPSED:
                                     try
                                     {
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.EQUAL).ToString())
                                         {
                                             // time_elapsed is compared as an int against the
                                             // stored value.
@@ -448,7 +448,7 @@ namespace SELMELIN.Data.Services.CAT
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHAN).ToString())
                                         {
                                             if (currentCondition.time_elapsed > int.Parse(flowruleCondition.value))
                                             {
@@ -456,7 +456,7 @@ namespace SELMELIN.Data.Services.CAT
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATER_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.GREATERTHANEQUAL).ToString())
                                         {
                                             if (currentCondition.time_elapsed >= int.Parse(flowruleCondition.value))
                                             {
@@ -464,7 +464,7 @@ namespace SELMELIN.Data.Services.CAT
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THEN).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHEN).ToString())
                                         {
                                             if (currentCondition.time_elapsed < int.Parse(flowruleCondition.value))
                                             {
@@ -472,7 +472,7 @@ namespace SELMELIN.Data.Services.CAT
                                                 countConditions++;
                                             }
                                         }
-                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESS_THAN_EQUAL_TO).ToString())
+                                        if (flowruleCondition.operator_value == POCOs.Enums.GetEnumDescription(POCOs.Enums.CATRuleConditionOperator.LESSTHENEQUAL).ToString())
                                         {
                                             if (currentCondition.time_elapsed <= int.Parse(flowruleCondition.value))
                                             {
@@ -502,7 +502,7 @@ namespace SELMELIN.Data.Services.CAT
                             switch (data.action)
                             {
                                 //PICK A RANDOM QUESTION FROM A LEVEL
-                                case (int)POCOs.Enums.CATRuleConditionActions.PICK_A_RANDOM_QUESTION_FROM_A_LEVEEL:
+                                case (int)POCOs.Enums.CATRuleActions.Pick_a_RANDOM_Question:
                                     // Only previously picked questions from the same pool kind
                                     // (whole library or not) as the target level are passed on as
                                     // already used.
@@ -510,7 +510,7 @@ namespace SELMELIN.Data.Services.CAT
                                     nextAction = Pick_a_RANDOM_Question_from_a_level(data.level, levelDetail.is_entire_library, levelDetail.library_id, cat_anwer_ids);
                                     break;
                                 //PICK A RANDOM QUESTION FROM ALL LEVELS
-                                case (int)POCOs.Enums.CATRuleConditionActions.PICK_A_RANDOM_QUESTION_FROM_ALL_LEVEL:
+                                case (int)POCOs.Enums.CATRuleActions.Pick_a_RANDOM_Question_from_all_Level:
                                     cat_anwer_ids = allQuestions.Where(x => x.is_entire_library == levelDetail.is_entire_library).Select(x => x.cat_level_question_id).ToList();
                                     // The level is ignored here. The question can come from any
                                     // level of the setting, with the same pool-filtered
@@ -518,13 +518,13 @@ namespace SELMELIN.Data.Services.CAT
                                     nextAction = Pick_a_RANDOM_Question_from_all_Level(currentCondition.cat_setting_id, cat_anwer_ids);
                                     break;
                                 //PICK FIRST QUESTION BASED ON QUESTION ORDER IN LEVEL
-                                case (int)POCOs.Enums.CATRuleConditionActions.PICK_A_FIRST_QUESTION_BASED_ON_QUESTION_ORDER_IN_LEVEEL:
+                                case (int)POCOs.Enums.CATRuleActions.Pick_FIRST_Question_based_on_Question_Ordering_Level_Question:
                                     // No exclusion list is passed, so repeated firing of this rule
                                     // asks for the same first question of the level.
                                     nextAction = Pick_FIRST_Question_based_on_Question_Ordering_Level_Question(data.level, levelDetail.is_entire_library, levelDetail.library_id);
                                     break;
                                 //PICK THE NEXT QUESTION BASED ON QUESTION ORDER IN LEVEL
-                                case (int)POCOs.Enums.CATRuleConditionActions.PICK_A_NEXT_QUESTION_BASED_ON_QUESTION_ORDER_IN_LEVEL:
+                                case (int)POCOs.Enums.CATRuleActions.Pick_NEXT_Question_based_on_Question_Ordering_Level_Question:
                                     cat_anwer_ids = allQuestions.Where(x => x.is_entire_library == levelDetail.is_entire_library).Select(x => x.cat_level_question_id).ToList();
                                     // The already-used ids let the repository step past questions
                                     // already given in this level's order.
@@ -562,15 +562,15 @@ namespace SELMELIN.Data.Services.CAT
                 // start is returned.
                 switch (catSetting.starting_action)
                 {
-                    case (int)POCOs.Enums.CATSettingStartingAction.RANDOM:
+                    case (int)POCOs.Enums.CAT_Setting_Starting_Action.RANDOM:
                         nextAction = Pick_a_RANDOM_Question_from_a_level(currentCondition.default_level, levelDetail.is_entire_library, levelDetail.library_id, cat_anwer_ids);
                         break;
-                    case (int)POCOs.Enums.CATSettingStartingAction.FIRST:
+                    case (int)POCOs.Enums.CAT_Setting_Starting_Action.FIRSTQUESTION:
                         // No exclusions are passed, so this path asks for the same first question
                         // each time it is taken.
                         nextAction = Pick_FIRST_Question_based_on_Question_Ordering_Level_Question(currentCondition.default_level, levelDetail.is_entire_library, levelDetail.library_id);
                         break;
-                    case (int)POCOs.Enums.CATSettingStartingAction.NEXT:
+                    case (int)POCOs.Enums.CAT_Setting_Starting_Action.NEXTQUESTION:
                         nextAction = Pick_NEXT_Question_based_on_Question_Ordering_Level_Question(currentCondition.default_level, levelDetail.is_entire_library, levelDetail.library_id, cat_anwer_ids);
                         break;
                 }

@@ -118,7 +118,7 @@ namespace SELMELIN.Data.Services.CAT
                         foreach (var conditionItem in catFlowRuleConditions)
                         {
                             //current_level
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.CURRENT_LEVEL)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.CURRENT_LEVEL)
                             {
                                 try
                                 {
@@ -134,7 +134,7 @@ namespace SELMELIN.Data.Services.CAT
                             }
 
                             //current_answer_status
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.CURRENT_ANSWER_STATUS)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.CURRENT_ANSWER_STATUS)
                             {
                                 try
                                 {
@@ -150,14 +150,14 @@ namespace SELMELIN.Data.Services.CAT
                             }
 
                             //current_answer_points 
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.CURRENT_ANSWER_POINTS)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.CURRENT_ANSWER_POINTS)
                             {
                                 try
                                 {
                                     // The operator is matched as text against the enum's
                                     // description string. A stored operator in any other spelling
                                     // or case matches no branch, and the condition does not count.
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQ).ToString())
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQUAL).ToString())
                                     {
                                         // decimal.Parse uses the current thread culture. A value
                                         // such as "1.5" can therefore parse differently, or throw,
@@ -167,28 +167,28 @@ namespace SELMELIN.Data.Services.CAT
                                             counter++;
                                         }
                                     }
-                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GT).ToString())
+                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHAN).ToString())
                                     {
                                         if (currentCondition.current_answer_points > decimal.Parse(conditionItem.value))
                                         {
                                             counter++;
                                         }
                                     }
-                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GTE).ToString())
+                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHANEQUAL).ToString())
                                     {
                                         if (currentCondition.current_answer_points >= decimal.Parse(conditionItem.value))
                                         {
                                             counter++;
                                         }
                                     }
-                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LT).ToString())
+                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHEN).ToString())
                                     {
                                         if (currentCondition.current_answer_points < decimal.Parse(conditionItem.value))
                                         {
                                             counter++;
                                         }
                                     }
-                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LTE).ToString())
+                                    else if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHENEQUAL).ToString())
                                     {
                                         if (currentCondition.current_answer_points <= decimal.Parse(conditionItem.value))
                                         {
@@ -200,7 +200,7 @@ namespace SELMELIN.Data.Services.CAT
                             }
 
                             //current_answer_score
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.CURRENT_QUESTION_SCORE)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.CURRENT_ANSWER_SCORE)
                             {
                                 try
                                 {
@@ -208,23 +208,23 @@ namespace SELMELIN.Data.Services.CAT
                                     // operator_value equals at most one operator description, only
                                     // one branch can still add to the counter for a given
                                     // condition.
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQ).ToString() && decimal.Parse(conditionItem.value) == currentCondition.current_answer_score)
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQUAL).ToString() && decimal.Parse(conditionItem.value) == currentCondition.current_answer_score)
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GT).ToString() && currentCondition.current_answer_score > decimal.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHAN).ToString() && currentCondition.current_answer_score > decimal.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GTE).ToString() && currentCondition.current_answer_score >= decimal.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHANEQUAL).ToString() && currentCondition.current_answer_score >= decimal.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LT).ToString() && currentCondition.current_answer_score < decimal.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHEN).ToString() && currentCondition.current_answer_score < decimal.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LTE).ToString() && currentCondition.current_answer_score <= decimal.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHENEQUAL).ToString() && currentCondition.current_answer_score <= decimal.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
@@ -233,27 +233,27 @@ namespace SELMELIN.Data.Services.CAT
                             }
 
                             //number_of_correct_answers
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.NUMBER_OF_CORRECT_ANSWERS)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.NUMBER_OF_CORRECT_ANSWERS)
                             {
                                 try
                                 {
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQ).ToString() && int.Parse(conditionItem.value) == currentCondition.number_of_correct_answers)
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQUAL).ToString() && int.Parse(conditionItem.value) == currentCondition.number_of_correct_answers)
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GT).ToString() && currentCondition.number_of_correct_answers > int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHAN).ToString() && currentCondition.number_of_correct_answers > int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GTE).ToString() && currentCondition.number_of_correct_answers >= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHANEQUAL).ToString() && currentCondition.number_of_correct_answers >= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LT).ToString() && currentCondition.number_of_correct_answers < int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHEN).ToString() && currentCondition.number_of_correct_answers < int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LTE).ToString() && currentCondition.number_of_correct_answers <= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHENEQUAL).ToString() && currentCondition.number_of_correct_answers <= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
@@ -262,27 +262,27 @@ namespace SELMELIN.Data.Services.CAT
                             }
 
                             //number_of_wrong_answers
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.NUMBER_OF_WRONG_ANSWERS)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.NUMBER_OF_WRONG_ANSWERS)
                             {
                                 try
                                 {
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQ).ToString() && int.Parse(conditionItem.value) == currentCondition.number_of_wrong_answers)
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQUAL).ToString() && int.Parse(conditionItem.value) == currentCondition.number_of_wrong_answers)
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GT).ToString() && currentCondition.number_of_wrong_answers > int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHAN).ToString() && currentCondition.number_of_wrong_answers > int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GTE).ToString() && currentCondition.number_of_wrong_answers >= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHANEQUAL).ToString() && currentCondition.number_of_wrong_answers >= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LT).ToString() && currentCondition.number_of_wrong_answers < int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHEN).ToString() && currentCondition.number_of_wrong_answers < int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LTE).ToString() && currentCondition.number_of_wrong_answers <= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHENEQUAL).ToString() && currentCondition.number_of_wrong_answers <= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
@@ -291,27 +291,27 @@ namespace SELMELIN.Data.Services.CAT
                             }
 
                             //number_of_questions_answered
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.NUMBER_OF_QUESTIONS_ANSWERED)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.NUMBER_OF_QUESTIONS_ANSWERED)
                             {
                                 try
                                 {
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQ).ToString() && int.Parse(conditionItem.value) == currentCondition.number_of_questions_answered)
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQUAL).ToString() && int.Parse(conditionItem.value) == currentCondition.number_of_questions_answered)
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GT).ToString() && currentCondition.number_of_questions_answered > int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHAN).ToString() && currentCondition.number_of_questions_answered > int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GTE).ToString() && currentCondition.number_of_questions_answered >= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHANEQUAL).ToString() && currentCondition.number_of_questions_answered >= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LT).ToString() && currentCondition.number_of_questions_answered < int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHEN).ToString() && currentCondition.number_of_questions_answered < int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LTE).ToString() && currentCondition.number_of_questions_answered <= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHENEQUAL).ToString() && currentCondition.number_of_questions_answered <= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
@@ -320,29 +320,29 @@ namespace SELMELIN.Data.Services.CAT
                             }
 
                             //time_elapsed
-                            if (conditionItem.parameter_id == (int)CATFlowRuleParameterType.TIME_ELAPSED)
+                            if (conditionItem.parameter_id == (int)CATRuleConditionParameter.TIME_ELAPSED)
                             {
                                 try
                                 {
                                     // time_elapsed is compared as a whole integer in the same unit
                                     // the caller supplies. The stored value must use that unit.
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQ).ToString() && int.Parse(conditionItem.value) == currentCondition.time_elapsed)
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.EQUAL).ToString() && int.Parse(conditionItem.value) == currentCondition.time_elapsed)
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GT).ToString() && currentCondition.time_elapsed > int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHAN).ToString() && currentCondition.time_elapsed > int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GTE).ToString() && currentCondition.time_elapsed >= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.GREATERTHANEQUAL).ToString() && currentCondition.time_elapsed >= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LT).ToString() && currentCondition.time_elapsed < int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHEN).ToString() && currentCondition.time_elapsed < int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
-                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LTE).ToString() && currentCondition.time_elapsed <= int.Parse(conditionItem.value))
+                                    if (conditionItem.operator_value == GetEnumDescription(CATRuleConditionOperator.LESSTHENEQUAL).ToString() && currentCondition.time_elapsed <= int.Parse(conditionItem.value))
                                     {
                                         counter++;
                                     }
@@ -363,27 +363,27 @@ namespace SELMELIN.Data.Services.CAT
                             // The level is looked up by the rule's level id. Its is_entire_library
                             // and library_id decide which repository the pick below reads from.
                             var catSettingLevel = catSettingLevelRepo.GetData("id = " + item.level,null).FirstOrDefault();
-                            if (item.action == (int)CATFlowRuleActionType.PICK_RANDOM_QUESTION_FROM_LEVEL)
+                            if (item.action == (int)CATRuleActions.Pick_a_RANDOM_Question)
                             {
                                 // Pick a Random Question from a Level (Checkbox Button)
                                 currentCATQuestion = Pick_a_RANDOM_Question_from_a_level(item.level, currentCondition.cat_answer_id, catSettingLevel.is_entire_library, catSettingLevel.library_id);
                             }
-                            else if (item.action == (int)CATFlowRuleActionType.PICK_RANDOM_QUESTION_FROM_ALL_LEVEL)
+                            else if (item.action == (int)CATRuleActions.Pick_a_RANDOM_Question_from_all_Level)
                             {
                                 //Pick a Random Question from all Level (Checkbox Button)
                                 currentCATQuestion = Pick_a_RANDOM_Question_from_all_Level(currentCondition.cat_setting_id, currentCondition.cat_answer_id);
                             }
-                            else if (item.action == (int)CATFlowRuleActionType.PICK_FIRST_QUESTION_BASED_ON_QUESTION_ORDERING_LEVEL_QUESTION)
+                            else if (item.action == (int)CATRuleActions.Pick_FIRST_Question_based_on_Question_Ordering_Level_Question)
                             {
                                 //Pick First Question based on Question Ordering Level Question (Checkbox Button)
                                 currentCATQuestion = Pick_FIRST_Question_based_on_Question_Ordering_Level_Question(item.level, catSettingLevel.is_entire_library, catSettingLevel.library_id);
                             }
-                            else if (item.action == (int)CATFlowRuleActionType.PICK_NEXT_QUESTION_BASED_ON_QUESTION_ORDERING_LEVEL_QUESTION)
+                            else if (item.action == (int)CATRuleActions.Pick_NEXT_Question_based_on_Question_Ordering_Level_Question)
                             {
                                 // Pick Next Question based on Question Ordering Level Question (Checkbox Button)
                                 currentCATQuestion = Pick_NEXT_Question_based_on_Question_Ordering_Level_Question(item.level, currentCondition.cat_answer_id, catSettingLevel.is_entire_library, catSettingLevel.library_id);
                             }
-                            else if (item.action == (int)CATFlowRuleActionType.COMPLETE_ASSESSMENT)
+                            else if (item.action == (int)CATRuleActions.Complete_CAT)
                             {
                                 // COMPLETE_ASSESSMENT picks no question. currentCATQuestion
                                 // remains the empty DTO created above, and the return path marks
@@ -651,10 +651,10 @@ namespace SELMELIN.Data.Services.CAT
                             catAnswerDetailTableDetail.point = 0;
                             catAnswerDetailTableDetail.max_point = totalScore;
                             catAnswerDetailTableDetail.weight = questionDetail.weight;
-                            // Under POINTS_HAVE_NO_WEIGHT the score is the raw totalPoints.
+                            // Under Simple_Score the score is the raw totalPoints.
                             // Otherwise it is weight times totalPoints, so weight 2 with 3 points
                             // gives 6.
-                            catAnswerDetailTableDetail.score = (catSetting.scoring_methods == (int)CAT_Scoring_Methods.POINTS_HAVE_NO_WEIGHT) ? totalPoints : questionDetail.weight * totalPoints;
+                            catAnswerDetailTableDetail.score = (catSetting.scoring_methods == (int)CAT_Scoring_Methods.Simple_Score) ? totalPoints : questionDetail.weight * totalPoints;
                             catAnswerDetailTableDetail.cat_level_question_id = questionDetail.cat_level_question_id;
                             catAnswerDetailTableDetail.cat_answer_id = catAnswerDetail.id;
                             // The returned record is kept because its id is the parent key for the

@@ -65,14 +65,14 @@ namespace SELMELIN.Data.Services.CAT
                 {
                     switch (catSetting.scoring_methods)
                     {
-                        case (int)CatScoringMethods.Simple:
+                        case (int)POCOs.Enums.CAT_Scoring_Methods.Simple_Score:
                             finalscore = CalculateSimpleScore(cat_answer_id);
                             break;
                        
-                        case (int)CatScoringMethods.Weighted:
+                        case (int)POCOs.Enums.CAT_Scoring_Methods.Weighted_Score:
                             finalscore = CalculateWeightedScore(cat_answer_id);
                             break;
-                        case (int)CatScoringMethods.Custom:
+                        case (int)POCOs.Enums.CAT_Scoring_Methods.Custom_Score:
                             finalscore = CalculateCustomScore(catSetting, cat_answer_id, catAnswer.max_score, flag, totalnoofquestion);
                             break;
                         default:

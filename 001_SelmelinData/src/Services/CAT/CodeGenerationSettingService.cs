@@ -4,6 +4,7 @@ using System.Linq;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.POCOs.CAT;
 using Binarytree.Data.Extenders;
+using SelmeLin.Utilities.Services;
 
 namespace SELMELIN.Data.Services.CAT
 {

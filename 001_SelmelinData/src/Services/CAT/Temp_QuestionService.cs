@@ -442,7 +442,7 @@ namespace SELMELIN.Data.Services.CAT
            
                 foreach (var id in deleted_ids)
                 {
-                    var response = questionRepo.DeleteAssignedLibraryToQuestion(id);
+                    questionRepo.DeleteAssignedLibraryToQuestion(id);
                 }
         }
         public List<CATQuestionLibraryVisibleTo> AddAssignedLibraryToQuestion(List<CATQuestionLibraryVisibleTo> users, int libraryID, int companyID, int personID)
@@ -705,12 +705,12 @@ namespace SELMELIN.Data.Services.CAT
                             {
                                 if (sheet[i, 3].Text == "Single Choice")
                                 {
-                                    tempCatQuestionGroup.que_type = Convert.ToInt32(POCOs.Enums.CAT_Question_Type.SingleChoice);
+                                    tempCatQuestionGroup.que_type = Convert.ToInt32(POCOs.Enums.CAT_Question_Type.A);
 
                                 }
                                 else if (sheet[i, 3].Text == "Multiple Choice")
                                 {
-                                    tempCatQuestionGroup.que_type = Convert.ToInt32(POCOs.Enums.CAT_Question_Type.MultipleChoice);
+                                    tempCatQuestionGroup.que_type = Convert.ToInt32(POCOs.Enums.CAT_Question_Type.B);
 
                                 }
                             }

@@ -160,7 +160,7 @@ namespace SELMELIN.Data.Services.Magazine
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "Data:MyProductCustomFieldSettingService:GetParamByRoleVisibility", "companyID |" + companyID);
+                ErrorHandler.ErrorLog(ex.Message, "Data:MyProductCustomFieldSettingService:GetParamByRoleVisibility", "companyID |" + companyID);
                 return null;
             }
 

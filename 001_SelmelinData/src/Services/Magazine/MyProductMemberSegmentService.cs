@@ -189,7 +189,7 @@ namespace SELMELIN.Data.Services.Magazine
                     }
                     catch (Exception ex)
                     {
-                        SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "Data:MyProductMemberSegmentService:Update_Scheduled_Member_Segment_Status_To_Published", "My Product Member Segment Id : " + myProductMemberSegment.id);
+                        ErrorHandler.ErrorLog(ex.Message, "Data:MyProductMemberSegmentService:Update_Scheduled_Member_Segment_Status_To_Published", "My Product Member Segment Id : " + myProductMemberSegment.id);
                     }
                 }
             }
@@ -219,7 +219,7 @@ namespace SELMELIN.Data.Services.Magazine
                     }
                     catch (Exception ex)
                     {
-                        SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "Data:MyProductMemberSegmentService:Update_Scheduled_Member_Segment_Status_To_Archived", "My Product Member Segment Id : " + myProductMemberSegment.id);
+                        ErrorHandler.ErrorLog(ex.Message, "Data:MyProductMemberSegmentService:Update_Scheduled_Member_Segment_Status_To_Archived", "My Product Member Segment Id : " + myProductMemberSegment.id);
                     }
                 }
             }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Binarytree.Data.Extenders;
+using OrderDir = Binarytree.Data.Enums.dbSortDirection;
 
 namespace SELMELIN.Data.Services.MyWallet.PriceList
 {

@@ -51,7 +51,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceCategoryService:UpsertCategory", "Company ID |" + companyID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceCategoryService:UpsertCategory", "Company ID |" + companyID);
                 return null;
             }
         }
@@ -64,7 +64,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceCategoryService:DeleteCategory", "ID : " + id);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceCategoryService:DeleteCategory", "ID : " + id);
                 return 0;
             }
         }

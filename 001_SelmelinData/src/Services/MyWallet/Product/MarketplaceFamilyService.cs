@@ -53,7 +53,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceFamilyService:UpsertFamily", "Company ID |" + companyID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceFamilyService:UpsertFamily", "Company ID |" + companyID);
                 return null;
             }
         }
@@ -66,7 +66,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceFamilyService:DeleteMarketplaceFamily", "ID : " + id);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceFamilyService:DeleteMarketplaceFamily", "ID : " + id);
                 return 0;
             }
         }
@@ -111,7 +111,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceFamilyService:GetMarketplaceFamilyList", "Company ID : " + company_id);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceFamilyService:GetMarketplaceFamilyList", "Company ID : " + company_id);
                 return null;
             }
         }
@@ -124,7 +124,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:RewardTypeGroupService:IsExist_List", "");
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:RewardTypeGroupService:IsExist_List", "");
                 return null;
             }
         }

@@ -53,7 +53,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceGroupService:UpsertGroup", "Company ID |" + companyID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceGroupService:UpsertGroup", "Company ID |" + companyID);
                 return null;
             }
         }
@@ -66,7 +66,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             }
             catch (Exception ex)
             {
-                SELMELIN.Data.Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceGroupService:DeleteGroup", "ID : " + id);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MarketplaceGroupService:DeleteGroup", "ID : " + id);
                 return 0;
             }
         }
