@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Dynamic;
+using Binarytree.Data.Extenders;
 using System.Configuration;
 using System.Linq;
 using SELMELIN.Data.Repositories.Classes.CAT;
@@ -54,6 +57,37 @@ namespace SELMELIN.Data.Tests
             var item = Assert.Single(list);
             Assert.Equal(kept.id, item.value);
             Assert.Equal("Safety", item.text);
+        }
+    
+        // J50: the search filters of a paging request become a parameterised where clause that
+        // finds the company's matching rows; a filter whose key is not a plain column name is
+        // dropped rather than written into the SQL.
+        [Fact]
+        public void J50_PagingFiltersBecomeAWhereClauseThatFindsTheMatchingRows()
+        {
+            int company = NewCompany();
+            var libraries = new QuestionLibraryRepository(Db, "Npgsql", "id");
+            QuestionLibrary wanted = libraries.Insert(new QuestionLibrary { title = "Fire Safety basics", code = "F1", company_id = company, is_active_record = true, create_user = 3, last_user = 3 });
+            libraries.Insert(new QuestionLibrary { title = "Hygiene", code = "H1", company_id = company, is_active_record = true, create_user = 3, last_user = 3 });
+            libraries.Insert(new QuestionLibrary { title = "Fire Safety basics", code = "F2", company_id = company + 1, is_active_record = true, create_user = 3, last_user = 3 });
+            var paging = new PagingQuery
+            {
+                filter = new List<FilterNode>
+                {
+                    new FilterNode(company.ToString(), "company_id", "equals", ""),
+                    new FilterNode("SAFETY", "title", "like", ""),
+                    new FilterNode("1", "company_id) or (1=1", "equals", "")
+                }
+            };
+            dynamic filters = new ExpandoObject();
+            string where = string.Empty;
+
+            CATFilterAndWhere.FiltersAndWhere(ref filters, ref where, paging);
+            var rows = libraries.GetData((object)filters, where).ToList();
+
+            var row = Assert.Single(rows);
+            Assert.Equal(wanted.id, row.id);
+            Assert.DoesNotContain("1=1", where);
         }
     }
 }
