@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using Binarytree.Data.Extenders;
+using Npgsql;
+using SELMELIN.Data.Services;
 using System.Configuration;
 using System.Linq;
 using SELMELIN.Data.Repositories.Classes.CAT;
@@ -88,6 +90,49 @@ namespace SELMELIN.Data.Tests
             var row = Assert.Single(rows);
             Assert.Equal(wanted.id, row.id);
             Assert.DoesNotContain("1=1", where);
+        }
+    
+        // J47: the nightly sync publishes a product whose publish date has passed, archives one
+        // whose archive date has passed, and leaves a product scheduled for later as a draft.
+        [Fact]
+        public void J47_DatabaseSyncPublishesAndArchivesScheduledProducts()
+        {
+            int company = NewCompany();
+            int due, expired, later;
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                Func<bool, DateTime?, bool, DateTime?, int, int> product = (publish, publishOn, archive, archiveOn, status) =>
+                {
+                    var cmd = new NpgsqlCommand("insert into mag_product(company_id, status, is_auto_publish, auto_publish_date, is_auto_archive, auto_archive_date) values (@c, @s, @p, @pd, @a, @ad) returning id", cnn);
+                    cmd.Parameters.AddWithValue("c", company);
+                    cmd.Parameters.AddWithValue("s", status);
+                    cmd.Parameters.AddWithValue("p", publish);
+                    cmd.Parameters.AddWithValue("pd", (object)publishOn ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("a", archive);
+                    cmd.Parameters.AddWithValue("ad", (object)archiveOn ?? DBNull.Value);
+                    return (int)cmd.ExecuteScalar();
+                };
+                due = product(true, DateTime.UtcNow.AddDays(-1), false, null, 10);
+                expired = product(false, null, true, DateTime.UtcNow.AddDays(-1), 20);
+                later = product(true, DateTime.UtcNow.AddDays(5), false, null, 10);
+            }
+
+            new DatabaseMaintanceService(Db, "Npgsql").Execute_database_sync_actions();
+
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                Func<int, int> status = id =>
+                {
+                    var cmd = new NpgsqlCommand("select status from mag_product where id = @id", cnn);
+                    cmd.Parameters.AddWithValue("id", id);
+                    return (int)cmd.ExecuteScalar();
+                };
+                Assert.Equal(20, status(due));
+                Assert.Equal(30, status(expired));
+                Assert.Equal(10, status(later));
+            }
         }
     }
 }
