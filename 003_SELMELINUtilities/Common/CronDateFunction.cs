@@ -8,7 +8,8 @@ namespace SELMELIN.Utilities
     /// <summary>
     /// Dates of the iterations of a recurring action. The cron expression (five fields, or six with
     /// seconds first) gives the moments at which an iteration is published; every occurrence after
-    /// startDate up to endDate (inclusive) is one iteration, numbered from 1 in date order.
+    /// startDate up to endDate (inclusive) whose iteration starts after startDate is one
+    /// iteration, numbered from 1 in date order.
     /// The iteration type codes are passed in by the caller (absolute and relative): an absolute
     /// iteration starts at the occurrence itself, a relative one on the occurrence's day at the
     /// time of day of startDate. Either way the iteration lasts as long as the base action
@@ -32,6 +33,11 @@ namespace SELMELIN.Utilities
             {
                 DateTime publish = DateTime.SpecifyKind(occurrence, startDate.Kind);
                 DateTime start = dateIterationType == relativeIterationType ? publish.Date.Add(startDate.TimeOfDay) : publish;
+                if (start <= startDate)
+                {
+                    // the base action itself already covers this date
+                    continue;
+                }
                 result.Add(iteration++, Tuple.Create(start, start.Add(duration), publish));
             }
             return result;
