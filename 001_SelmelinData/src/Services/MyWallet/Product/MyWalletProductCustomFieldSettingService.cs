@@ -86,7 +86,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                     // text_parametre_1 to text_parametre_10.
                     for (var i = 1; i < 11; i++)
                     {
-                        data.Add(new MyWalletProductCustomFieldSetting("Text " + i, "text_parametre_" + i, MyWalletProductCustomFieldType.Text));
+                        data.Add(new MyWalletProductCustomFieldSetting("Text " + i, "text_parametre_" + i, (int)POCOs.Enums.MarketPlaceProductCustomFieldType.Text));
                         // counter follows the index of the item just added, since the list started
                         // empty; it reaches 10, 20 and 36 after each loop.
                         param = this.UpsertMyProductCustomFieldSettings(data[counter], personID, companyID);
@@ -97,7 +97,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                     }
                     for (var j = 1; j < 11; j++)
                     {
-                        data.Add(new MyWalletProductCustomFieldSetting("Integer " + j, "int_parametre_" + j, MyWalletProductCustomFieldType.Integer));
+                        data.Add(new MyWalletProductCustomFieldSetting("Integer " + j, "int_parametre_" + j, (int)POCOs.Enums.MarketPlaceProductCustomFieldType.Integer));
                         param = this.UpsertMyProductCustomFieldSettings(data[counter], personID, companyID);
                         this.ProductCustomFieldRoleVisibleRepo.InsertAllParamRoles(param.id, personID, companyID);
                         counter++;
@@ -105,7 +105,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                     // Runs k = 1 to 16, so this group has 16 entries, not 10.
                     for (var k = 1; k < 17; k++)
                     {
-                        data.Add(new MyWalletProductCustomFieldSetting("List " + k, "master_list_parametre_" + k, MyWalletProductCustomFieldType.MasterList));
+                        data.Add(new MyWalletProductCustomFieldSetting("List " + k, "master_list_parametre_" + k, (int)POCOs.Enums.MarketPlaceProductCustomFieldType.MasterList));
                         param = this.UpsertMyProductCustomFieldSettings(data[counter], personID, companyID);
                         this.ProductCustomFieldRoleVisibleRepo.InsertAllParamRoles(param.id, personID, companyID);
                         counter++;
