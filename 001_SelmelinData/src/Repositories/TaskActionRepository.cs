@@ -3,7 +3,6 @@ using BTInfra.Data.Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;
 using System.Linq;
-using SELMELIN.POCOs.POCOs.Reports;
 using BTInfra.Data;
 using System.Data;
 using System;

@@ -2,7 +2,6 @@ using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
 using static SELMELIN.POCOs.Enums;
 using SELMELIN.Data.Entity;
-using SELMELIN.POCOs.Labels;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Interfaces;
 using System;

@@ -2,8 +2,6 @@ using SynoTo.Data;
 using Dapper;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Interfaces;
-using SELMELIN.POCOs.Base;
-using SELMELIN.POCOs.Classes;
 using SELMELIN.POCOs.Tasks;
 using System;
 using System.Collections.Generic;

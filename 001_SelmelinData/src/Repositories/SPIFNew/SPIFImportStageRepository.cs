@@ -7,12 +7,10 @@ using BTInfra.Data.Dapper;
 using Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.DTOs;
 using SELMELIN.Data.Entity;
 using Npgsql;
 using NpgsqlTypes;
 using SELMELIN.Utilities;
-using SELMELIN.POCOs.DTOs.SPIFNew;
 using SELMELIN.POCOs.ScorecardsNew;
 using SELMELIN.POCOs.SPIFNew;
 

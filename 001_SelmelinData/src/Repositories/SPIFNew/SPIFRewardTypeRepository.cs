@@ -3,14 +3,11 @@ using BTInfra.Data;
 using BTInfra.Data.Dapper;
 using Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
-using SELMELIN.POCOs.DTOs;
 using SELMELIN.Data.Entity;
 using Npgsql;
 using NpgsqlTypes;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs.Company;
-using SELMELIN.POCOs.DTOs.Company;
-using SELMELIN.POCOs.DTOs.Tasks;
 using SELMELIN.POCOs.SpifNew;
 
 namespace SELMELIN.Data.Repositories.SPIFNew

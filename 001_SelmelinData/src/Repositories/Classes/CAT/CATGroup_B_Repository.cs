@@ -3,9 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SynoTo.Data.Dapper;
-using SELMELIN.Data.Repositories.Interfaces.CAT;
 using SELMELIN.POCOs.CAT;
-using SELMELIN.POCOs.PaginggedListRepository;
+using SELMELIN.POCOs;
 
 #endregion
 namespace SELMELIN.Data.Repositories.Classes.CAT

@@ -1,7 +1,6 @@
 using BTInfra.Data;
 using BTInfra.Data.Dapper;
 using SELMELIN.Data.Repositories.Interfaces;
-using SELMELIN.Data.Repositories.Interfaces.Person;
 using SELMELIN.POCOs.Magazine;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using BTInfra.Data;
 using BTInfra.Data.Dapper;
 using Dapper;
 using SELMELIN.Data.POCOsWithAdapter.Magazine;
-using SELMELIN.Data.Repositories.Interfaces.Person;
 using SELMELIN.POCOs.Magazine;
 using System;
 using System.Collections.Generic;

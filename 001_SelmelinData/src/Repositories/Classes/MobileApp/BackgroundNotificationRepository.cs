@@ -1,11 +1,8 @@
 using System;
 using BTInfra.Data.Dapper;
-using SELMELIN.POCOs.Entities;
-using SELMELIN.POCOs.MessageCenter;
 using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.DTOs;
 using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Helpers;
 using Dapper;

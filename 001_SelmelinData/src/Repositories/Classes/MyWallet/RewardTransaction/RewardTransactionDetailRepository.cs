@@ -1,13 +1,11 @@
 using BTInfra.Data.Dapper;
 using log4net;
 using Npgsql;
-using SELMELIN.Data.Repositories.Interfaces.MyWallet.RewardTransaction;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using System;
 using System.Linq;
 using System.Collections.Generic;
 using static SELMELIN.POCOs.Enums;
-using SELMELIN.Data.Storage;
 
 namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
 {
