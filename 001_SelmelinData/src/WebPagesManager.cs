@@ -26,7 +26,7 @@ namespace SELMELIN.Data
                     // The language filter sits in the join condition, and with an inner join, keys
                     // without a translation in that language are left out. Only active pages
                     // (active = 1) match.
-                    string webPagetranslationQuery = string.Format(@"select translation_key.id as key_id, translation_page.text, translation_page.tooltip from web_page as page
+                    string webPagetranslationQuery = string.Format(@"select translation_key.key, translation_page.text, translation_page.tooltip from web_page as page
                                                    inner join web_page_translation_key as translation_key
                                                    on page.page_id = translation_key.page_id
                                                    inner join web_page_translation as translation_page

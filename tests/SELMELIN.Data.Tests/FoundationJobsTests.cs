@@ -124,12 +124,63 @@ namespace SELMELIN.Data.Tests
             var manager = new WebPagesManager();
             List<WebPageTranslation> english = manager.GetWebPageTranslations("EN", code.ToUpper());
 
+            Assert.Equal("title", english.Single().key);
             Assert.Equal("Orders", english.Single().Text);
             Assert.Equal("All orders", english.Single().Tooltip);
             Assert.Equal(2, manager.GetWebPageTranslationKeysCount(code));
             Assert.Equal(1, manager.GetWebPageTranslationCount("el", code));
             Assert.Empty(manager.GetWebPageTranslations("en", inactiveCode));
             Assert.Equal(0, manager.GetWebPageTranslationKeysCount(inactiveCode));
+        }
+
+        // J39: the active menu headers, sub-menus and a menu's tabs come back in menu order.
+        [Fact]
+        public void J39_MenuHeadersSubMenusAndTabsInOrder()
+        {
+            string code = NewName("menu'");
+            int header = Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code, tabs) values (0, true, 1, @p0, @p1, true) returning id", "Orders", code);
+            Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code) values (0, false, 2, 'hidden', @p0) returning id", code);
+            Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code) values (@p0, true, 1, 'Open orders', @p1) returning id", header, code);
+            int tab = Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name, internal_link) values (0, @p0, true, 1, 'Lists', '/orders') returning id", code);
+            Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (@p0, @p1, true, 2, 'Late') returning id", tab, code);
+            Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (@p0, @p1, true, 1, 'Early') returning id", tab, code);
+
+            var menus = new SELMELIN.Data.Services.MenuService(Db, "Npgsql");
+
+            Assert.Equal(new[] { "Orders" }, menus.getHeaders().Where(m => m.submenu_code == code).Select(m => m.name).ToArray());
+            Assert.True(menus.getHeaders().Single(m => m.id == header).tabs);
+            Assert.Equal(header, menus.getSubMenus().Single(m => m.submenu_code == code).parent_id);
+            Assert.Equal("/orders", menus.getTabHeaders(code).Single().internal_link);
+            Assert.Equal(new[] { "Early", "Late" }, menus.getTabSubMenus(code).Select(m => m.name).ToArray());
+        }
+
+        // J13: the search box offers the company's earlier requested products first, else its catalogue.
+        [Fact]
+        public void J13_AutocompleteFromRequestHistoryElseCatalogue()
+        {
+            int company = NewId();
+            using (var db = new ApplicationDbContext())
+            {
+                db.company_product.Add(new company_product { company_id = company, name = "Widget blue", code = "W1" });
+                db.company_product.Add(new company_product { company_id = company, name = "widget red", code = "W2" });
+                db.company_product.Add(new company_product { company_id = company, name = "Gadget", code = "G1" });
+                db.company_product.Add(new company_product { company_id = company + 1, name = "Widget other", code = "W3" });
+                db.company_product_category.Add(new company_product_category { company_id = company, category_id = 1, description = "Tools", active = true });
+                var quote = db.quote_request.Add(new quote_request { company_id = company, quote_descr = "q" });
+                db.SaveChanges();
+                db.quote_request_item.Add(new quote_request_item { quote_id = quote.quote_id, product_id = 77, product_descr = "Gadget XL" });
+                db.SaveChanges();
+            }
+            var user = new LoginInfo { company = company };
+
+            var auto = new Autocomplete(new ApplicationDbContext());
+            List<object> catalogue = auto.ProductHistory("WID", user).ToList();
+            List<object> history = auto.ProductHistory("gad", user).ToList();
+            List<object> categories = auto.ProductCategories("to", user).ToList();
+
+            Assert.Equal(new[] { "Widget blue", "widget red" }, catalogue.Select(o => (string)o.GetType().GetProperty("label").GetValue(o)).ToArray());
+            Assert.Equal(77, (int)history.Single().GetType().GetProperty("id").GetValue(history.Single()));
+            Assert.Equal("Tools", (string)categories.Single().GetType().GetProperty("label").GetValue(categories.Single()));
         }
 
         // J41: a comment on a wall post is listed under the post, then left out once marked deleted.
@@ -164,16 +215,17 @@ namespace SELMELIN.Data.Tests
             int receipt = Scalar<int>("insert into e_receipt (e_receipt_doc_num, e_receipt_email, e_receipt_pdf_location, e_receipt_status, e_receipt_customer_code) values (@p0, 'a@example.com', 'r.pdf', '1', 'C1') returning e_receipt_id", NewId());
             var repo = new EreceiptsRepo(Db, "Npgsql", "e_receipt_id");
 
-            ReceiptDTO readdressed = repo.UpdateReceiptTargetEmail(new ReceiptDTO { e_receipt_id = receipt, target_email = "o'neil@example.com" });
+            string email = "o'neil" + NewId() + "@example.com";
+            ReceiptDTO readdressed = repo.UpdateReceiptTargetEmail(new ReceiptDTO { e_receipt_id = receipt, target_email = email });
             bool queued = repo.sendReceipt(readdressed, 5, company);
-            long pending = Scalar<long>("select count(*) from e_receipt r join e_receipt_sent s on s.e_receipt_id = r.e_receipt_id where r.e_receipt_customer_code = 'C1' and r.e_receipt_email = @p0 and r.e_receipt_status = '0'", "o'neil@example.com");
+            long pending = Scalar<long>("select count(*) from e_receipt r join e_receipt_sent s on s.e_receipt_id = r.e_receipt_id where r.e_receipt_customer_code = 'C1' and r.e_receipt_email = @p0 and r.e_receipt_status = '0'", email);
             ReceiptEmail template = repo.AddUpdateReceiptEmail(new ReceiptEmail { type_id = 1, type_code = "INV", description = "invoice", subject = "Invoice [DOCNUM]", content = "Dear customer", placeholder_subject_docnum = true, create_user = 5, last_user = 5, company_id = company });
             template.content = "Store's receipt [STORE]";
             template.last_user = 6;
             repo.AddUpdateReceiptEmail(template);
             ReceiptEmail read = repo.GetReceiptEmailTemplateByID(template.template_id, company);
 
-            Assert.Equal("o'neil@example.com", readdressed.target_email);
+            Assert.Equal(email, readdressed.target_email);
             Assert.Equal("r.pdf", readdressed.source_file_name);
             Assert.True(queued);
             Assert.Equal(1, pending);
