@@ -10,9 +10,11 @@ using Npgsql;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
+using SELMELIN.Data.Management;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Log;
+using SELMELIN.POCOs.Support;
 using Xunit;
 
 namespace SELMELIN.Data.Tests
@@ -278,6 +280,98 @@ namespace SELMELIN.Data.Tests
             Assert.True(transfer.log_id > 0);
             Assert.True(request.Id > 0);
             Assert.Equal(text, requests.GetData("Id = " + request.Id).Single().Title);
+        }
+
+        // J22: a company schedule is saved, listed for its company only, changed and deleted.
+        [Fact]
+        public void J22_CompanyScheduleSavedListedChangedAndDeleted()
+        {
+            int company = NewId();
+            var manager = new CompanyScheduleManager();
+            CompanySchedule saved = manager.SaveCompanySchedule(new CompanySchedule { name = "nightly", schedule_code = "N1", typeEnum = ScheduleType.Recurring, enabled = true, freqRecursWeeklyEveryMonday = true, durationStartDate = DateTime.Today }, company, 5);
+            manager.SaveCompanySchedule(new CompanySchedule { name = "other company", schedule_code = "N2" }, company + 1, 5);
+
+            List<CompanySchedule> listed = manager.GetCompanySchedules(company);
+            saved.name = "weekly";
+            manager.SaveCompanySchedule(saved, company, 6);
+            CompanySchedule changed = manager.GetCompanySchedule(saved.schedule_id);
+            int deleted = manager.DeleteCompanySchedule(changed);
+
+            Assert.True(saved.schedule_id > 0);
+            Assert.Equal(new[] { saved.schedule_id }, listed.Select(c => c.schedule_id).ToArray());
+            Assert.True(listed[0].freqRecursWeeklyEveryMonday);
+            Assert.Equal(ScheduleType.Recurring, listed[0].typeEnum);
+            Assert.Equal("weekly", changed.name);
+            Assert.Equal(1, deleted);
+            Assert.Null(manager.GetCompanySchedule(saved.schedule_id));
+        }
+
+        // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
+        [Fact]
+        public void J38_DatasourceEntitiesAddedRenamedAndDeleted()
+        {
+            var user = new LoginInfo { company = NewId() };
+            var manager = new DatasourceEntityManager();
+            List<DatasourceEntity> added = manager.AddUpdateSaveDatasourceEntity(new List<DatasourceEntity> { new DatasourceEntity { title = "sales", comments = "c1" }, new DatasourceEntity { title = "stock" } }, user);
+            added[0].title = "sales 2024";
+            List<DatasourceEntity> renamed = manager.AddUpdateSaveDatasourceEntity(new List<DatasourceEntity> { added[0] }, user);
+
+            DatasourceEntity read = manager.GetDatasourceEntity(added[0].entity_id, user);
+            int deleted = manager.DeleteDatasourceEntity(added[1]);
+
+            Assert.True(added[0].entity_id > 0 && added[1].entity_id > added[0].entity_id);
+            Assert.Equal(added[0].entity_id, renamed.Single().entity_id);
+            Assert.Equal("sales 2024", read.title);
+            Assert.Equal("c1", read.comments);
+            Assert.Equal(user.company, read.company_id);
+            Assert.Equal(1, deleted);
+            Assert.Null(manager.GetDatasourceEntity(added[1].entity_id, user));
+        }
+
+        // J47: the SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
+        // a store QR code is deleted, and an unknown one reports false.
+        [Fact]
+        public void J47_SmtpTestAndQrCodeDeletion()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), NewName("pickup"));
+            Directory.CreateDirectory(folder);
+            var support = new SupportManager();
+            object sent = support.testSMTP(new SmtpTestingPoco("localhost", "25", "u", "p", null, null, "Pickup", null, false, false, "ops@example.com", "site@example.com", "SMTP test", "hello", 0, folder));
+            object bad = support.testSMTP(new SmtpTestingPoco("localhost", "25", "u", "p", null, null, "Pickup", null, false, false, "not an address", "site@example.com", "SMTP test", "hello", 0, folder));
+            int store = Scalar<int>("insert into sys_store_info (unique_id, company_id, store_id, create_date, expire_date, expire_usage_date, used_date) values (@p0, @p1, 3, now(), now(), now(), now()) returning store_info_id", Guid.NewGuid().ToString(), NewId());
+
+            bool deleted = support.DeleteQRCode(new QuickResponseCode { store_info_id = store }, new LoginInfo());
+            bool unknown = support.DeleteQRCode(new QuickResponseCode { store_info_id = store }, new LoginInfo());
+
+            Assert.Equal(true, sent);
+            Assert.Contains("hello", File.ReadAllText(Directory.GetFiles(folder).Single()));
+            Assert.IsType<string>(bad);
+            Assert.True(deleted);
+            Assert.False(unknown);
+            Assert.Equal(0L, Scalar<long>("select count(*) from sys_store_info where store_info_id = @p0", store));
+        }
+
+        // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
+        // the end date is checked on every change.
+        [Fact]
+        public void J65_EntityValidatedByTheRulesOfTheValidationType()
+        {
+            var rule = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today.AddDays(-1) };
+
+            bool onSave = rule.Validate("en", NewId(), ValidationType.Save);
+            List<CustomValidationResult> saveResults = rule.ValidationResults;
+            bool onChange = rule.Validate("en", NewId(), ValidationType.Always);
+            List<CustomValidationResult> changeResults = rule.ValidationResults;
+            var good = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today, hint = "call first" };
+
+            Assert.False(onSave);
+            Assert.Equal("Field Hint is required.", saveResults.Single().ErrorMessage);
+            Assert.Equal("hint", saveResults.Single().Field);
+            Assert.False(onChange);
+            Assert.Equal("date_to", changeResults.Single().Field);
+            Assert.Equal("Field End date Must be greater than or equal to Start date.", changeResults.Single().ErrorMessage);
+            Assert.True(good.Validate("en", NewId(), ValidationType.Save) && good.Validate("en", NewId(), ValidationType.Always));
+            Assert.True(good.IsValid);
         }
     }
 }

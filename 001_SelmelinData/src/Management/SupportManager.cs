@@ -40,7 +40,7 @@ namespace SELMELIN.Data.Management
             {
                 qrcodes = NC.Select<POCOs.QuickResponseCode>(pagingExt.GetExtender<POCOs.QuickResponseCode>(dbType.NPGSQL), false);
 
-                if (qrcodes != null)
+                if (qrcodes != null && qrcodes.Count > 0)
                 {
                     SystemStoreInfo systemStoreInfo = new SystemStoreInfo();
                     systemStoreInfo.store_info_id = qrcodes[0].store_info_id;
