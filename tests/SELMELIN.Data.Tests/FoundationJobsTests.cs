@@ -101,6 +101,37 @@ namespace SELMELIN.Data.Tests
             Assert.False(PasswordHelpers.PasswordIsValid(null));
         }
 
+        // J01: an invitation is posted to the mail service's messages endpoint, to every recipient.
+        [Fact]
+        public void J01_InvitationPostedToEveryRecipient()
+        {
+            string posted = null, path = null, auth = null;
+            using (var listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add(ConfigurationManager.AppSettings["Url"]);
+                listener.Start();
+                var served = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var ctx = listener.GetContext();
+                    path = ctx.Request.Url.AbsolutePath;
+                    auth = ctx.Request.Headers["Authorization"];
+                    posted = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd().Replace('+', ' '));
+                    ctx.Response.StatusCode = 200;
+                    ctx.Response.Close();
+                });
+
+                var response = SELMELIN.Data.EmailServices.SendEmailService.SendInvitationMessage("Join us", "<b>welcome</b>", new List<string> { "ann@example.com", "bob@example.com" }, new List<string>());
+                served.Wait(5000);
+
+                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+            }
+            Assert.Equal("/v3/mailer.example/messages", path);
+            Assert.StartsWith("Basic ", auth);
+            Assert.Contains("to=ann@example.com,bob@example.com", posted);
+            Assert.Contains("subject=Join us", posted);
+            Assert.Contains("html=<b>welcome</b>", posted);
+        }
+
         // J39: translations entered for a page come back for its code and language, whatever their case; an
         // inactive page gives none.
         [Fact]

@@ -52,12 +52,11 @@ namespace SELMELIN.Data.EmailServices
 
             try
             {
-                // Each pass overwrites receivers, so only the last address is used; an empty list
-                // leaves the empty string.
+                // The addresses go comma-separated in one to; an empty list leaves the empty string.
                 string receivers = "";
                 foreach (var receive in receipients)
                 {
-                    receivers = receive;
+                    receivers = receivers == "" ? receive : receivers + "," + receive;
                 }
                 // path is built but never used, yet a missing imagePath setting still throws here.
                 string path = ConfigurationManager.AppSettings["imagePath"].ToString() + "selmelin.png";
