@@ -1,0 +1,74 @@
+using AutoMapper;
+using BTInfra.Data;
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace SELMELIN.POCOs.Magazine
+{
+    /// <summary>
+    /// A person's favourite article.
+    /// </summary>
+    public class ArticlePersonFavorite : IObjectWithState
+    {
+        [Key]
+        public int id { get; set; }
+        public int person_id { get; set; }
+        public int article_id { get; set; }
+        public DateTime create_date { get; set; }
+        public int create_user { get; set; }
+        public DateTime last_update { get; set; }
+        public int last_user { get; set; }
+        public int company_id { get; set; }
+        public bool is_deleted { get; set; }
+        public bool active { get; set; }
+
+        [IgnoreMap]
+        public State State { get; set; }
+
+        public ArticlePersonFavorite() { }
+
+        public ArticlePersonFavorite(ArticlePersonFavoriteDetail data)
+        {
+            this.id = data.id;
+            this.person_id = data.person_id;
+            this.article_id = data.article_id;
+            this.create_date = data.create_date;
+            this.create_user = data.create_user;
+            this.last_update = data.last_update;
+            this.last_user = data.last_user;
+            this.company_id = data.company_id;
+            this.is_deleted = data.is_deleted;
+            this.active = data.active;
+        }
+    }
+
+    public class ArticlePersonFavoriteDetail
+    {
+        public int id { get; set; }
+        public int person_id { get; set; }
+        public int article_id { get; set; }
+        public DateTime create_date { get; set; }
+        public int create_user { get; set; }
+        public DateTime last_update { get; set; }
+        public int last_user { get; set; }
+        public int company_id { get; set; }
+        public bool is_deleted { get; set; }
+        public bool active { get; set; }
+
+        public ArticlePersonFavoriteDetail() { }
+
+        public ArticlePersonFavoriteDetail(ArticlePersonFavorite data)
+        {
+            this.id = data.id;
+            this.person_id = data.person_id;
+            this.article_id = data.article_id;
+            this.create_date = data.create_date;
+            this.create_user = data.create_user;
+            this.last_update = data.last_update;
+            this.last_user = data.last_user;
+            this.company_id = data.company_id;
+            this.is_deleted = data.is_deleted;
+            this.active = data.active;
+        }
+    }
+}
