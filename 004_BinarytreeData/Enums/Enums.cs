@@ -13,7 +13,8 @@ namespace Binarytree.Data.Enums
         POSTGRESQL = PostgreSQL, postgreSQL = PostgreSQL, PostGresSQL = PostgreSQL, PostGreSQL = PostgreSQL,
         POSTGRESQL_DB = PostgreSQL, POSTSQL = PostgreSQL, NPGSQL = PostgreSQL, psql = PostgreSQL, pgsql = PostgreSQL,
         PgSql = PostgreSQL, PGSql = PostgreSQL, PgSQL = PostgreSQL,
-        SqlServer = SQLServer, sqlserver = SQLServer, SqlSERVER = SQLServer, MSSQL = SQLServer, MSSQLServer = SQLServer
+        SqlServer = SQLServer, sqlserver = SQLServer, SqlSERVER = SQLServer, MSSQL = SQLServer, MSSQLServer = SQLServer,
+        Standard = PostgreSQL, generic = PostgreSQL, MySQL = PostgreSQL
     }
 
     public enum dbSortDirection
