@@ -2,6 +2,7 @@ using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.RalreTroManagement.DapperRepoModels;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SELMELIN.Data
 {
@@ -100,7 +101,7 @@ namespace SELMELIN.Data
             // sign.
             string sql = "SELECT DISTINCT batch_id FROM [dbo].[company_competition] where company_id = " + company_id + ";";
 
-            List<dynamic> batchIDs = base.QueryContext(sql);
+            List<dynamic> batchIDs = base.QueryContext<dynamic>(sql).ToList();
             // A null result leaves the list empty, so callers always get a list back.
             if (batchIDs != null)
                 batchIDs.ForEach(x => { availableBatchIDs.Add(x.batch_id.ToString()); });

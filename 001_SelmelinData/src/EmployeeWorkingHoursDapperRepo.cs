@@ -2,6 +2,7 @@ using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.RalreTroManagement.DapperRepoModels;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SELMELIN.Data
 {
@@ -84,7 +85,7 @@ namespace SELMELIN.Data
         {
             var availableBatchIDs = new List<string>();
             string cmdText = "SELECT DISTINCT batch_id FROM [dbo].[company_employee_working_hours] where company_id = " + company_id + ";";
-            List<dynamic> qd = QueryContext(cmdText);
+            List<dynamic> qd = QueryContext<dynamic>(cmdText).ToList();
             // A null result leaves the list empty instead of throwing.
             if (qd != null)
             {

@@ -14,6 +14,7 @@ namespace SELMELIN.POCOs
 	/// </summary>
 	public class DatasourceFieldType
 	{
+		public const int Integer = 1, Numeric = 2, Varchar = 3, Blob = 4, Boolean = 5, Date = 6;
 		public int fieldtype_id { get; set; }
 		public string fieldtype { get; set; }
 		public int create_user { get; set; }

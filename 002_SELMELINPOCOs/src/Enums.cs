@@ -1781,6 +1781,7 @@ namespace SELMELIN.POCOs
         {
             Draft = 10,
             Published = 20,
+            Open = 20,
             Closed = 30
         }
         #endregion

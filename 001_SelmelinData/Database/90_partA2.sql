@@ -1,0 +1,4 @@
+-- Field types DatasourceManager switches on (DatasourceFieldType constants).
+insert into datasource_fieldtype (fieldtype_id, fieldtype)
+select v.id, v.name from (values (1, 'Integer'), (2, 'Numeric'), (3, 'Varchar'), (4, 'Blob'), (5, 'Boolean'), (6, 'Date')) v(id, name)
+where not exists (select 1 from datasource_fieldtype f where f.fieldtype_id = v.id);
