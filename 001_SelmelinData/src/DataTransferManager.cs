@@ -18,6 +18,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;
+using DatabaseTypeCode = SELMELIN.POCOs.DatabaseTypeCode;
 
 namespace SELMELIN.Data
 {
@@ -1048,9 +1049,9 @@ namespace SELMELIN.Data
 
             return returnValue;
         }
-        public ExcelImportTemplate GetExcelDataImportTemplateByTypeID(int entityType)
+        public DataImport.ExcelImportTemplate GetExcelDataImportTemplateByTypeID(int entityType)
         {
-            ExcelImportTemplate returnTemplate = null;
+            DataImport.ExcelImportTemplate returnTemplate = null;
 
             switch ((SysEntityType)entityType)
             {
@@ -1061,7 +1062,7 @@ namespace SELMELIN.Data
                     mlImportMapping.Add(2, new Tuple<string, DbType>("description", DbType.String));
                     mlImportMapping.Add(3, new Tuple<string, DbType>("comments", DbType.String));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_master_list", "import_master_list_items", "import_master_list_items_function", mlImportMapping, ValidateMasterListExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_master_list", "import_master_list_items", "import_master_list_items_function", mlImportMapping, ValidateMasterListExcel);
                     break;
                 case SysEntityType.SPIFConditionItemIncluded:
                 case SysEntityType.SPIFConditionItemExcluded:
@@ -1073,27 +1074,27 @@ namespace SELMELIN.Data
                     conditionItemImportMapping.Add(0, new Tuple<string, DbType>("item_code", DbType.String));
                     if (entityType == (int)SysEntityType.SPIFConditionItemIncluded)
                     {
-                        returnTemplate = new ExcelImportTemplate("import_header_spif_condition_item_include", "import_spif_condition_item_include", "import_spif_condition_items_inc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
+                        returnTemplate = new DataImport.ExcelImportTemplate("import_header_spif_condition_item_include", "import_spif_condition_item_include", "import_spif_condition_items_inc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
                     }
                     else if (entityType == (int)SysEntityType.SPIFConditionItemExcluded)
                     {
-                        returnTemplate = new ExcelImportTemplate("import_header_spif_condition_item_exclude", "import_spif_condition_item_exclude", "import_spif_condition_items_exc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
+                        returnTemplate = new DataImport.ExcelImportTemplate("import_header_spif_condition_item_exclude", "import_spif_condition_item_exclude", "import_spif_condition_items_exc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
                     }
                     else if (entityType == (int)SysEntityType.SPIFConditionItemBundleIncluded)
                     {
-                        returnTemplate = new ExcelImportTemplate("import_header_spif_condition_item_bundle_include", "import_spif_condition_item_bundle_include", "import_spif_condition_items_bundInc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
+                        returnTemplate = new DataImport.ExcelImportTemplate("import_header_spif_condition_item_bundle_include", "import_spif_condition_item_bundle_include", "import_spif_condition_items_bundInc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
                     }
                     else if (entityType == (int)SysEntityType.SPIFConditionItemBundleExcluded)
                     {
-                        returnTemplate = new ExcelImportTemplate("import_header_spif_condition_item_bundle_exclude", "import_spif_condition_item_bundle_exclude", "import_spif_condition_items_bundExc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
+                        returnTemplate = new DataImport.ExcelImportTemplate("import_header_spif_condition_item_bundle_exclude", "import_spif_condition_item_bundle_exclude", "import_spif_condition_items_bundExc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
                     }
                     else if (entityType == (int)SysEntityType.SPIFConditionItemExceedingSalesIncluded)
                     {
-                        returnTemplate = new ExcelImportTemplate("import_header_spif_condition_item_excludesales_include", "import_spif_condition_item_excludesales_include", "import_spif_condition_items_ExcllSalesInc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
+                        returnTemplate = new DataImport.ExcelImportTemplate("import_header_spif_condition_item_excludesales_include", "import_spif_condition_item_excludesales_include", "import_spif_condition_items_ExcllSalesInc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
                     }
                     else if (entityType == (int)SysEntityType.SPIFConditionItemExceedingSalesExcluded)
                     {
-                        returnTemplate = new ExcelImportTemplate("import_header_spif_condition_item_excludesales_exclude", "import_spif_condition_item_excludesales_exclude", "import_spif_condition_items_ExclSalesExc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
+                        returnTemplate = new DataImport.ExcelImportTemplate("import_header_spif_condition_item_excludesales_exclude", "import_spif_condition_item_excludesales_exclude", "import_spif_condition_items_ExclSalesExc_procedure", conditionItemImportMapping,ValidateSPIFConditionItemExcel);
                     }
                     break;
 
@@ -1106,7 +1107,7 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyEmployeeWorkingHour.Add(4, new Tuple<string, DbType>("has_record", DbType.String));
                     mlImportMappingcompanyEmployeeWorkingHour.Add(5, new Tuple<string, DbType>("comments", DbType.String));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_company_employee_working_hours", "import_company_employee_working_hours", "import_company_employee_working_hours_function", mlImportMappingcompanyEmployeeWorkingHour, ValidateEmployeeWorklogExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_employee_working_hours", "import_company_employee_working_hours", "import_company_employee_working_hours_function", mlImportMappingcompanyEmployeeWorkingHour, ValidateEmployeeWorklogExcel);
                     break;
                 case SysEntityType.CompanyCompetition:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingcompanyCompetition = new Dictionary<int, Tuple<string, DbType>>();
@@ -1129,7 +1130,7 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyCompetition.Add(16, new Tuple<string, DbType>("real_depart_time", DbType.Time));
                     mlImportMappingcompanyCompetition.Add(17, new Tuple<string, DbType>("real_arrive_time", DbType.Time));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_company_competition", "import_company_competition", "import_company_competition_function", mlImportMappingcompanyCompetition, ValidateCompamyCompetitionExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_competition", "import_company_competition", "import_company_competition_function", mlImportMappingcompanyCompetition, ValidateCompamyCompetitionExcel);
                     break;
                 case SysEntityType.Poi:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingPois = new Dictionary<int, Tuple<string, DbType>>();
@@ -1151,7 +1152,7 @@ namespace SELMELIN.Data
                     mlImportMappingPois.Add(19, new Tuple<string, DbType>("municipality", DbType.String));
                     mlImportMappingPois.Add(20, new Tuple<string, DbType>("area", DbType.String));
                     mlImportMappingPois.Add(21, new Tuple<string, DbType>("district", DbType.String));
-                    returnTemplate = new ExcelImportTemplate("import_pois", "import_poi_items", "import_poi_items_function", mlImportMappingPois, ValidatePoisExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_pois", "import_poi_items", "import_poi_items_function", mlImportMappingPois, ValidatePoisExcel);
                     break;
                 case SysEntityType.GrpMonthlyTargetBudget:
                     Dictionary<int, Tuple<string, DbType>> monthlyBudgetMapping = new Dictionary<int, Tuple<string, DbType>>();
@@ -1171,7 +1172,7 @@ namespace SELMELIN.Data
                     monthlyBudgetMapping.Add(14, new Tuple<string, DbType>("december", DbType.Decimal));
                     monthlyBudgetMapping.Add(15, new Tuple<string, DbType>("total_pnl", DbType.Decimal));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_group_monthly_budget", "import_group_monthly_budget", "import_group_monthly_budget_procedure", monthlyBudgetMapping, ValidateMonthlyBudgetExcel, ParseMonthlyBudgetData);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_group_monthly_budget", "import_group_monthly_budget", "import_group_monthly_budget_procedure", monthlyBudgetMapping, ValidateMonthlyBudgetExcel, ParseMonthlyBudgetData);
                     break;
                 case SysEntityType.CompanyTeamsAdmin:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingcompanyStore = new Dictionary<int, Tuple<string, DbType>>();
@@ -1180,7 +1181,7 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyStore.Add(2, new Tuple<string, DbType>("active", DbType.Boolean));
                     mlImportMappingcompanyStore.Add(3, new Tuple<string, DbType>("erp_store_code", DbType.Boolean));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_company_store", "import_company_store", "import_company_store_function", mlImportMappingcompanyStore, ValidateTeamsExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_store", "import_company_store", "import_company_store_function", mlImportMappingcompanyStore, ValidateTeamsExcel);
                     break;
                 case SysEntityType.CompanyStoreAreas:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingcompanyTeamArea = new Dictionary<int, Tuple<string, DbType>>();
@@ -1189,7 +1190,7 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyTeamArea.Add(2, new Tuple<string, DbType>("comment", DbType.String));
                     mlImportMappingcompanyTeamArea.Add(3, new Tuple<string, DbType>("stores", DbType.String));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_company_team_area", "import_company_team_area", "import_company_team_area_function", mlImportMappingcompanyTeamArea, ValidateTeamAreasExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_team_area", "import_company_team_area", "import_company_team_area_function", mlImportMappingcompanyTeamArea, ValidateTeamAreasExcel);
                     break;
                 case SysEntityType.CompanyStoreGroups:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingcompanyTeamGroup = new Dictionary<int, Tuple<string, DbType>>();
@@ -1198,7 +1199,7 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyTeamGroup.Add(2, new Tuple<string, DbType>("comment", DbType.String));
                     mlImportMappingcompanyTeamGroup.Add(3, new Tuple<string, DbType>("stores", DbType.String));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_company_team_group", "import_company_team_group", "import_company_team_group_function", mlImportMappingcompanyTeamGroup, ValidateTeamGroupsExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_team_group", "import_company_team_group", "import_company_team_group_function", mlImportMappingcompanyTeamGroup, ValidateTeamGroupsExcel);
                     break;
                 case SysEntityType.CompanyStoreOperatingHour:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingcompanyOperatingHours = new Dictionary<int, Tuple<string, DbType>>();
@@ -1209,14 +1210,14 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyOperatingHours.Add(4, new Tuple<string, DbType>("interval_end_hour", DbType.Int32));
                     mlImportMappingcompanyOperatingHours.Add(5, new Tuple<string, DbType>("interval_end_minute", DbType.Int32));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_company_operatinghours", "import_company_operatinghours", "import_company_operatinghours_function", mlImportMappingcompanyOperatingHours, ValidateOperatingHoursExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_operatinghours", "import_company_operatinghours", "import_company_operatinghours_function", mlImportMappingcompanyOperatingHours, ValidateOperatingHoursExcel);
                     break;
                 case SysEntityType.CompanyNoWorkingDays:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingcompanyNoWorkingDays = new Dictionary<int, Tuple<string, DbType>>();
                     mlImportMappingcompanyNoWorkingDays.Add(0, new Tuple<string, DbType>("date", DbType.Date));
                     mlImportMappingcompanyNoWorkingDays.Add(1, new Tuple<string, DbType>("description", DbType.String));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_company_noworkdays", "import_company_noworkdays", "import_company_noworkdays_function", mlImportMappingcompanyNoWorkingDays, ValidateCompanyNoWorkDaysExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_noworkdays", "import_company_noworkdays", "import_company_noworkdays_function", mlImportMappingcompanyNoWorkingDays, ValidateCompanyNoWorkDaysExcel);
                     break;
                 case SysEntityType.TeamWallPosts:
                     Dictionary<int, Tuple<string, DbType>> mlImportMappingcompanyTeamWallPost = new Dictionary<int, Tuple<string, DbType>>();
@@ -1228,7 +1229,7 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyTeamWallPost.Add(5, new Tuple<string, DbType>("original_post_date", DbType.DateTimeOffset));
                     mlImportMappingcompanyTeamWallPost.Add(6, new Tuple<string, DbType>("original_post_url", DbType.String));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_team_wall_post", "import_team_wall_post", "import_team_wall_post_function", mlImportMappingcompanyTeamWallPost, ValidateTeamWallPostsExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_team_wall_post", "import_team_wall_post", "import_team_wall_post_function", mlImportMappingcompanyTeamWallPost, ValidateTeamWallPostsExcel);
                     break;
                 case SysEntityType.QuestionnairePool:
                     Dictionary<int, Tuple<string, DbType>> qnImportMapping = new Dictionary<int, Tuple<string, DbType>>();
@@ -1276,7 +1277,7 @@ namespace SELMELIN.Data
                     qnImportMapping.Add(41, new Tuple<string, DbType>("choice_5_exclude_question_from_points", DbType.Boolean));
                     qnImportMapping.Add(42, new Tuple<string, DbType>("choice_5_require_comment_on_selection", DbType.Boolean));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_questionnaire_pool", "import_questionnaire_pool", "import_questionnaire_pool_question_function", qnImportMapping, ValidateQuestionnairePoolExcel);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_questionnaire_pool", "import_questionnaire_pool", "import_questionnaire_pool_question_function", qnImportMapping, ValidateQuestionnairePoolExcel);
                     break;
                 case SysEntityType.UserBatchImport:
                     Dictionary<int, Tuple<string, DbType>> userImportMapping = new Dictionary<int, Tuple<string, DbType>>();
@@ -1289,7 +1290,7 @@ namespace SELMELIN.Data
                     userImportMapping.Add(6, new Tuple<string, DbType>("role", DbType.String));
                     userImportMapping.Add(7, new Tuple<string, DbType>("password", DbType.String));
                     userImportMapping.Add(8, new Tuple<string, DbType>("phone", DbType.String));
-                    returnTemplate = new ExcelImportTemplate("import_header_batchuserimport", "import_batch_user", "import_batch_users_function", userImportMapping, null);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_batchuserimport", "import_batch_user", "import_batch_users_function", userImportMapping, null);
                     break;
                 case SysEntityType.CompanyProduct:
                     Dictionary<int, Tuple<string, DbType>> productsMapping = new Dictionary<int, Tuple<string, DbType>>();
@@ -1303,7 +1304,7 @@ namespace SELMELIN.Data
                     productsMapping.Add(7, new Tuple<string, DbType>("uom", DbType.String));
                     productsMapping.Add(8, new Tuple<string, DbType>("group_description", DbType.String));
 
-                    returnTemplate = new ExcelImportTemplate("import_header_product", "import_product", "import_company_product_function", productsMapping, null);
+                    returnTemplate = new DataImport.ExcelImportTemplate("import_header_product", "import_product", "import_company_product_function", productsMapping, null);
                     break;
             }
             return returnTemplate;

@@ -26,6 +26,7 @@ namespace SELMELIN.POCOs
         /// MySQL.
         /// </summary>
         [Description("My SQL")]
-        MySQL = 4000
+        MySQL = 4000,
+        MsSqlServer = 1000, PostgreSql = 2000, MySql = 4000
     }
 }

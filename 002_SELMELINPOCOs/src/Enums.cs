@@ -1306,7 +1306,9 @@ namespace SELMELIN.POCOs
             CompanyOperatingHours = 19,
             QuestionnairePools = 20,
             UserBatchImport = 21,
-            Products = 22
+            Products = 22,
+            SPIFConditionItemExceedingSalesIncluded = 5, SPIFConditionItemExceedingSalesExcluded = 6, MasterListItem = 7, CompanyEmployeeWorkingHour = 10, Poi = 12, GrpMonthlyTargetBudget = 13, CompanyTeamsAdmin = 14,
+            CompanyStoreAreas = 15, CompanyStoreGroups = 16, TeamWallPosts = 17, CompanyNoWorkingDays = 18, CompanyStoreOperatingHour = 19, QuestionnairePool = 20, CompanyProduct = 22
         }
 
         public enum SysExclutionType

@@ -27,6 +27,7 @@ namespace SELMELIN.POCOs
         /// <summary>
         /// When publishing a questionnaire
         /// <para>This is used in edit</para>
-        Publish = 300
+        Publish = 300,
+        UI_Validation = 400, Hint_Rule_ValidationType = 500
     }
 }
