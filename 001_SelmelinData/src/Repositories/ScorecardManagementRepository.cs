@@ -5,6 +5,7 @@ using SELMELIN.POCOs.ScorecardsNew;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
+using SELMELIN.POCOs.Profile;
 using System.Text.RegularExpressions;
 using System.Linq.Dynamic;
 using static SELMELIN.POCOs.Enums;

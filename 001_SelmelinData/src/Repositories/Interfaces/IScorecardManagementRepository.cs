@@ -1,5 +1,6 @@
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
+using SELMELIN.POCOs.Profile;
 using SELMELIN.POCOs.ScorecardsNew;
 using System.Collections.Generic;
 

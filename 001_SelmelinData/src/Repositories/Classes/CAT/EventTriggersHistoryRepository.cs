@@ -3,8 +3,6 @@ using System.Linq;
 using SELMELIN.POCOs.MyWallet;
 using BTInfra.Data.Dapper;
 using SELMELIN.POCOs;
-using CurrentProfile = SELMELIN.Utilities.CurrentProfile;
-using ErrorHandler = Binarytree.Utilities.ErrorHandler;
 
 namespace SELMELIN.Data.Repositories.Classes.CAT
 {
