@@ -10,9 +10,11 @@ using Npgsql;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
+using SELMELIN.Data.Management;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Log;
+using SELMELIN.POCOs.Support;
 using Xunit;
 
 namespace SELMELIN.Data.Tests
@@ -99,6 +101,37 @@ namespace SELMELIN.Data.Tests
             Assert.False(PasswordHelpers.PasswordIsValid(null));
         }
 
+        // J01: an invitation is posted to the mail service's messages endpoint, to every recipient.
+        [Fact]
+        public void J01_InvitationPostedToEveryRecipient()
+        {
+            string posted = null, path = null, auth = null;
+            using (var listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add(ConfigurationManager.AppSettings["Url"]);
+                listener.Start();
+                var served = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var ctx = listener.GetContext();
+                    path = ctx.Request.Url.AbsolutePath;
+                    auth = ctx.Request.Headers["Authorization"];
+                    posted = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd().Replace('+', ' '));
+                    ctx.Response.StatusCode = 200;
+                    ctx.Response.Close();
+                });
+
+                var response = SELMELIN.Data.EmailServices.SendEmailService.SendInvitationMessage("Join us", "<b>welcome</b>", new List<string> { "ann@example.com", "bob@example.com" }, new List<string>());
+                served.Wait(5000);
+
+                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+            }
+            Assert.Equal("/v3/mailer.example/messages", path);
+            Assert.StartsWith("Basic ", auth);
+            Assert.Contains("to=ann@example.com,bob@example.com", posted);
+            Assert.Contains("subject=Join us", posted);
+            Assert.Contains("html=<b>welcome</b>", posted);
+        }
+
         // J39: translations entered for a page come back for its code and language, whatever their case; an
         // inactive page gives none.
         [Fact]
@@ -124,12 +157,63 @@ namespace SELMELIN.Data.Tests
             var manager = new WebPagesManager();
             List<WebPageTranslation> english = manager.GetWebPageTranslations("EN", code.ToUpper());
 
+            Assert.Equal("title", english.Single().key);
             Assert.Equal("Orders", english.Single().Text);
             Assert.Equal("All orders", english.Single().Tooltip);
             Assert.Equal(2, manager.GetWebPageTranslationKeysCount(code));
             Assert.Equal(1, manager.GetWebPageTranslationCount("el", code));
             Assert.Empty(manager.GetWebPageTranslations("en", inactiveCode));
             Assert.Equal(0, manager.GetWebPageTranslationKeysCount(inactiveCode));
+        }
+
+        // J39: the active menu headers, sub-menus and a menu's tabs come back in menu order.
+        [Fact]
+        public void J39_MenuHeadersSubMenusAndTabsInOrder()
+        {
+            string code = NewName("menu'");
+            int header = Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code, tabs) values (0, true, 1, @p0, @p1, true) returning id", "Orders", code);
+            Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code) values (0, false, 2, 'hidden', @p0) returning id", code);
+            Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code) values (@p0, true, 1, 'Open orders', @p1) returning id", header, code);
+            int tab = Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name, internal_link) values (0, @p0, true, 1, 'Lists', '/orders') returning id", code);
+            Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (@p0, @p1, true, 2, 'Late') returning id", tab, code);
+            Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (@p0, @p1, true, 1, 'Early') returning id", tab, code);
+
+            var menus = new SELMELIN.Data.Services.MenuService(Db, "Npgsql");
+
+            Assert.Equal(new[] { "Orders" }, menus.getHeaders().Where(m => m.submenu_code == code).Select(m => m.name).ToArray());
+            Assert.True(menus.getHeaders().Single(m => m.id == header).tabs);
+            Assert.Equal(header, menus.getSubMenus().Single(m => m.submenu_code == code).parent_id);
+            Assert.Equal("/orders", menus.getTabHeaders(code).Single().internal_link);
+            Assert.Equal(new[] { "Early", "Late" }, menus.getTabSubMenus(code).Select(m => m.name).ToArray());
+        }
+
+        // J13: the search box offers the company's earlier requested products first, else its catalogue.
+        [Fact]
+        public void J13_AutocompleteFromRequestHistoryElseCatalogue()
+        {
+            int company = NewId();
+            using (var db = new ApplicationDbContext())
+            {
+                db.company_product.Add(new company_product { company_id = company, name = "Widget blue", code = "W1" });
+                db.company_product.Add(new company_product { company_id = company, name = "widget red", code = "W2" });
+                db.company_product.Add(new company_product { company_id = company, name = "Gadget", code = "G1" });
+                db.company_product.Add(new company_product { company_id = company + 1, name = "Widget other", code = "W3" });
+                db.company_product_category.Add(new company_product_category { company_id = company, category_id = 1, description = "Tools", active = true });
+                var quote = db.quote_request.Add(new quote_request { company_id = company, quote_descr = "q" });
+                db.SaveChanges();
+                db.quote_request_item.Add(new quote_request_item { quote_id = quote.quote_id, product_id = 77, product_descr = "Gadget XL" });
+                db.SaveChanges();
+            }
+            var user = new LoginInfo { company = company };
+
+            var auto = new Autocomplete(new ApplicationDbContext());
+            List<object> catalogue = auto.ProductHistory("WID", user).ToList();
+            List<object> history = auto.ProductHistory("gad", user).ToList();
+            List<object> categories = auto.ProductCategories("to", user).ToList();
+
+            Assert.Equal(new[] { "Widget blue", "widget red" }, catalogue.Select(o => (string)o.GetType().GetProperty("label").GetValue(o)).ToArray());
+            Assert.Equal(77, (int)history.Single().GetType().GetProperty("id").GetValue(history.Single()));
+            Assert.Equal("Tools", (string)categories.Single().GetType().GetProperty("label").GetValue(categories.Single()));
         }
 
         // J41: a comment on a wall post is listed under the post, then left out once marked deleted.
@@ -164,16 +248,17 @@ namespace SELMELIN.Data.Tests
             int receipt = Scalar<int>("insert into e_receipt (e_receipt_doc_num, e_receipt_email, e_receipt_pdf_location, e_receipt_status, e_receipt_customer_code) values (@p0, 'a@example.com', 'r.pdf', '1', 'C1') returning e_receipt_id", NewId());
             var repo = new EreceiptsRepo(Db, "Npgsql", "e_receipt_id");
 
-            ReceiptDTO readdressed = repo.UpdateReceiptTargetEmail(new ReceiptDTO { e_receipt_id = receipt, target_email = "o'neil@example.com" });
+            string email = "o'neil" + NewId() + "@example.com";
+            ReceiptDTO readdressed = repo.UpdateReceiptTargetEmail(new ReceiptDTO { e_receipt_id = receipt, target_email = email });
             bool queued = repo.sendReceipt(readdressed, 5, company);
-            long pending = Scalar<long>("select count(*) from e_receipt r join e_receipt_sent s on s.e_receipt_id = r.e_receipt_id where r.e_receipt_customer_code = 'C1' and r.e_receipt_email = @p0 and r.e_receipt_status = '0'", "o'neil@example.com");
+            long pending = Scalar<long>("select count(*) from e_receipt r join e_receipt_sent s on s.e_receipt_id = r.e_receipt_id where r.e_receipt_customer_code = 'C1' and r.e_receipt_email = @p0 and r.e_receipt_status = '0'", email);
             ReceiptEmail template = repo.AddUpdateReceiptEmail(new ReceiptEmail { type_id = 1, type_code = "INV", description = "invoice", subject = "Invoice [DOCNUM]", content = "Dear customer", placeholder_subject_docnum = true, create_user = 5, last_user = 5, company_id = company });
             template.content = "Store's receipt [STORE]";
             template.last_user = 6;
             repo.AddUpdateReceiptEmail(template);
             ReceiptEmail read = repo.GetReceiptEmailTemplateByID(template.template_id, company);
 
-            Assert.Equal("o'neil@example.com", readdressed.target_email);
+            Assert.Equal(email, readdressed.target_email);
             Assert.Equal("r.pdf", readdressed.source_file_name);
             Assert.True(queued);
             Assert.Equal(1, pending);
@@ -226,6 +311,98 @@ namespace SELMELIN.Data.Tests
             Assert.True(transfer.log_id > 0);
             Assert.True(request.Id > 0);
             Assert.Equal(text, requests.GetData("Id = " + request.Id).Single().Title);
+        }
+
+        // J22: a company schedule is saved, listed for its company only, changed and deleted.
+        [Fact]
+        public void J22_CompanyScheduleSavedListedChangedAndDeleted()
+        {
+            int company = NewId();
+            var manager = new CompanyScheduleManager();
+            CompanySchedule saved = manager.SaveCompanySchedule(new CompanySchedule { name = "nightly", schedule_code = "N1", typeEnum = ScheduleType.Recurring, enabled = true, freqRecursWeeklyEveryMonday = true, durationStartDate = DateTime.Today }, company, 5);
+            manager.SaveCompanySchedule(new CompanySchedule { name = "other company", schedule_code = "N2" }, company + 1, 5);
+
+            List<CompanySchedule> listed = manager.GetCompanySchedules(company);
+            saved.name = "weekly";
+            manager.SaveCompanySchedule(saved, company, 6);
+            CompanySchedule changed = manager.GetCompanySchedule(saved.schedule_id);
+            int deleted = manager.DeleteCompanySchedule(changed);
+
+            Assert.True(saved.schedule_id > 0);
+            Assert.Equal(new[] { saved.schedule_id }, listed.Select(c => c.schedule_id).ToArray());
+            Assert.True(listed[0].freqRecursWeeklyEveryMonday);
+            Assert.Equal(ScheduleType.Recurring, listed[0].typeEnum);
+            Assert.Equal("weekly", changed.name);
+            Assert.Equal(1, deleted);
+            Assert.Null(manager.GetCompanySchedule(saved.schedule_id));
+        }
+
+        // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
+        [Fact]
+        public void J38_DatasourceEntitiesAddedRenamedAndDeleted()
+        {
+            var user = new LoginInfo { company = NewId() };
+            var manager = new DatasourceEntityManager();
+            List<DatasourceEntity> added = manager.AddUpdateSaveDatasourceEntity(new List<DatasourceEntity> { new DatasourceEntity { title = "sales", comments = "c1" }, new DatasourceEntity { title = "stock" } }, user);
+            added[0].title = "sales 2024";
+            List<DatasourceEntity> renamed = manager.AddUpdateSaveDatasourceEntity(new List<DatasourceEntity> { added[0] }, user);
+
+            DatasourceEntity read = manager.GetDatasourceEntity(added[0].entity_id, user);
+            int deleted = manager.DeleteDatasourceEntity(added[1]);
+
+            Assert.True(added[0].entity_id > 0 && added[1].entity_id > added[0].entity_id);
+            Assert.Equal(added[0].entity_id, renamed.Single().entity_id);
+            Assert.Equal("sales 2024", read.title);
+            Assert.Equal("c1", read.comments);
+            Assert.Equal(user.company, read.company_id);
+            Assert.Equal(1, deleted);
+            Assert.Null(manager.GetDatasourceEntity(added[1].entity_id, user));
+        }
+
+        // J47: the SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
+        // a store QR code is deleted, and an unknown one reports false.
+        [Fact]
+        public void J47_SmtpTestAndQrCodeDeletion()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), NewName("pickup"));
+            Directory.CreateDirectory(folder);
+            var support = new SupportManager();
+            object sent = support.testSMTP(new SmtpTestingPoco("localhost", "25", "u", "p", null, null, "Pickup", null, false, false, "ops@example.com", "site@example.com", "SMTP test", "hello", 0, folder));
+            object bad = support.testSMTP(new SmtpTestingPoco("localhost", "25", "u", "p", null, null, "Pickup", null, false, false, "not an address", "site@example.com", "SMTP test", "hello", 0, folder));
+            int store = Scalar<int>("insert into sys_store_info (unique_id, company_id, store_id, create_date, expire_date, expire_usage_date, used_date) values (@p0, @p1, 3, now(), now(), now(), now()) returning store_info_id", Guid.NewGuid().ToString(), NewId());
+
+            bool deleted = support.DeleteQRCode(new QuickResponseCode { store_info_id = store }, new LoginInfo());
+            bool unknown = support.DeleteQRCode(new QuickResponseCode { store_info_id = store }, new LoginInfo());
+
+            Assert.Equal(true, sent);
+            Assert.Contains("hello", File.ReadAllText(Directory.GetFiles(folder).Single()));
+            Assert.IsType<string>(bad);
+            Assert.True(deleted);
+            Assert.False(unknown);
+            Assert.Equal(0L, Scalar<long>("select count(*) from sys_store_info where store_info_id = @p0", store));
+        }
+
+        // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
+        // the end date is checked on every change.
+        [Fact]
+        public void J65_EntityValidatedByTheRulesOfTheValidationType()
+        {
+            var rule = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today.AddDays(-1) };
+
+            bool onSave = rule.Validate("en", NewId(), ValidationType.Save);
+            List<CustomValidationResult> saveResults = rule.ValidationResults;
+            bool onChange = rule.Validate("en", NewId(), ValidationType.Always);
+            List<CustomValidationResult> changeResults = rule.ValidationResults;
+            var good = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today, hint = "call first" };
+
+            Assert.False(onSave);
+            Assert.Equal("Field Hint is required.", saveResults.Single().ErrorMessage);
+            Assert.Equal("hint", saveResults.Single().Field);
+            Assert.False(onChange);
+            Assert.Equal("date_to", changeResults.Single().Field);
+            Assert.Equal("Field End date Must be greater than or equal to Start date.", changeResults.Single().ErrorMessage);
+            Assert.True(good.Validate("en", NewId(), ValidationType.Save) && good.Validate("en", NewId(), ValidationType.Always));
+            Assert.True(good.IsValid);
         }
     }
 }
