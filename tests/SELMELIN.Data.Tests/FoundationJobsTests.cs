@@ -404,5 +404,30 @@ namespace SELMELIN.Data.Tests
             Assert.True(good.Validate("en", NewId(), ValidationType.Save) && good.Validate("en", NewId(), ValidationType.Always));
             Assert.True(good.IsValid);
         }
+
+        // J65: a scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
+        // the header carries the scorecard's messages; on change its period codes must differ.
+        [Fact]
+        public void J65_ScorecardValidatedWithItsListsAndHeader()
+        {
+            Func<string, ScorecardPeriod> period = code => new ScorecardPeriod { code = code, date_from = DateTime.Today, date_to = DateTime.Today.AddDays(30) };
+            var header = new Scorecard { title = "Q1", target_stores = "", targetList = new List<string>(), target_storesList = new List<string>() };
+            var scorecard = new ScorecardInfo { Header = header, Details = new List<ScorecardKPI>(), Categories = new List<ScorecardKPICategory>(), Periods = new List<ScorecardPeriod> { period("P1"), period("P1") } };
+
+            bool onPublish = scorecard.Validate("en", NewId(), ValidationType.Publish);
+            string[] publishMessages = scorecard.ValidationResults.Select(r => r.ErrorMessage).ToArray();
+            string[] headerMessages = header.ValidationResults.Select(r => r.ErrorMessage).ToArray();
+            bool onChange = scorecard.Validate("en", NewId(), ValidationType.Always);
+            header.target_stores = "4";
+            scorecard.Periods[1].code = "P2";
+
+            Assert.False(onPublish);
+            Assert.Equal(new[] { "Field KPIs is required.", "Field Categories is required." }, publishMessages);
+            Assert.Equal(new[] { "Field Users Target or Stores Target is required.", "Field KPIs is required.", "Field Categories is required." }, headerMessages);
+            Assert.False(onChange);
+            Assert.Equal("Field Code cannot be the same in more than one Periods.", scorecard.ValidationResults.Single().ErrorMessage);
+            Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));
+            Assert.True(header.Validate("en", NewId(), ValidationType.Publish));
+        }
     }
 }
