@@ -14,7 +14,7 @@ namespace Binarytree.Data.Enums
         POSTGRESQL_DB = PostgreSQL, POSTSQL = PostgreSQL, NPGSQL = PostgreSQL, psql = PostgreSQL, pgsql = PostgreSQL,
         PgSql = PostgreSQL, PGSql = PostgreSQL, PgSQL = PostgreSQL,
         SqlServer = SQLServer, sqlserver = SQLServer, SqlSERVER = SQLServer, MSSQL = SQLServer, MSSQLServer = SQLServer,
-        Standard = PostgreSQL, generic = PostgreSQL, MySQL = PostgreSQL
+        Standard = PostgreSQL, generic = PostgreSQL, MySQL = PostgreSQL, Normal = PostgreSQL, ANALYTICS = PostgreSQL
     }
 
     public enum dbSortDirection
