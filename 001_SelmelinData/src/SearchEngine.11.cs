@@ -368,7 +368,7 @@ namespace SELMELIN.Data
                 string sfilter = "1=1";
                 string srcdateformat = SELMELIN.Utilities.languagefunctions.convertDateFormat_ClnToSrv("dd/MM/yyyy");
                 string stimezone = "1430";
-                foreach (POCOs.FilterNode filter in Paging.filter)
+                foreach (FilterNode filter in Paging.filter)
                 {
                     switch (filter.key)
                     {
@@ -494,7 +494,7 @@ namespace SELMELIN.Data
             try
             {
 
-                var allMessages = db.Database.SqlQuery<POCOs.Messaging.ConvConversation>("select * from search_conversations(" + person_id.ToString() + ")").ToList();
+                var allMessages = db.Database.SqlQuery<ConvConversation>("select * from search_conversations(" + person_id.ToString() + ")").ToList();
                 int rCount = db.Database.SqlQuery<int>("select count(*) from search_conversations(" + person_id.ToString() + ")").ToList()[0];
                 int rem = 0;
                 int pgCount = rCount;
@@ -502,10 +502,10 @@ namespace SELMELIN.Data
                 var convWithMessages = allMessages.Where(s => s.last_msg_id == 0).ToList();
                 var convWithoutMessages = allMessages.Where(s => s.last_msg_id != 0).ToList();
 
-                List<POCOs.Messaging.ConvConversation> MsgsList = new List<POCOs.Messaging.ConvConversation>();
+                List<ConvConversation> MsgsList = new List<ConvConversation>();
                 MsgsList.AddRange(convWithMessages);
                 MsgsList.AddRange(convWithoutMessages);
-                foreach (POCOs.Messaging.ConvConversation s in MsgsList)
+                foreach (ConvConversation s in MsgsList)
                 {
                     s.last_activity_date = s.last_activity_date.Add(s.last_activity_time);
                     s.last_activity_date_descr = string.Format("{0:yyyy/MM/dd HH:mm}", s.last_activity_date);

@@ -60,15 +60,15 @@ namespace SELMELIN.Data
 
                         if (item.start_on != null)
                         {
-                            item.start_on = new TimeZoneConverter().ConvertTimeFromUtc(item.start_on, _Timezone_Code);
+                            item.start_on = new TimeZoneConverter().ConvertTimeFromUtc(_Timezone_Code, item.start_on);
                         }
                         if (item.end_on != null)
                         {
-                            item.end_on = new TimeZoneConverter().ConvertTimeFromUtc(item.end_on, _Timezone_Code);
+                            item.end_on = new TimeZoneConverter().ConvertTimeFromUtc(_Timezone_Code, item.end_on);
                         }
                         if (item.sending_time != null)
                         {
-                            item.sending_time = new TimeZoneConverter().ConvertTimeFromUtc(item.sending_time, _Timezone_Code);
+                            item.sending_time = new TimeZoneConverter().ConvertTimeFromUtc(_Timezone_Code, item.sending_time);
                         }
                         if (string.IsNullOrEmpty(item.timezone_name) == false)
                         {
