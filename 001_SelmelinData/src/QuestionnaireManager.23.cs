@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Timers;
+using SELMELIN.POCOs.Profile;
 
 namespace SELMELIN.Data
 {

@@ -36,7 +36,7 @@ namespace SELMELIN.Data
                 // With no recurrence job there is nothing to remove, so this counts as success.
                 if (cronInfo != null)
                 {
-                    SELMELIN.POCOs.Helpers.QuartzTaskOperation quartzOp = null;
+                    SELMELIN.POCOs.QuartzTaskOperation quartzOp = null;
                     using (SQLExecute dc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         QuartzTaskOperation qtask = new QuartzTaskOperation("deleteJob", cronInfo.job_id, 0,
@@ -108,9 +108,9 @@ namespace SELMELIN.Data
                         });
                         // A recovery record means the job is already scheduled, so it must be
                         // deleted and created again. Without one, a single createJob is enough.
-                        if (dc.Select<SELMELIN.POCOs.Helpers.QuartzRecoveryRecord>(pageExt.GetExtender<SELMELIN.POCOs.Helpers.QuartzRecoveryRecord>(dbType.PostgreSQL), true) == null)
+                        if (dc.Select<SELMELIN.POCOs.QuartzRecoveryRecord>(pageExt.GetExtender<SELMELIN.POCOs.QuartzRecoveryRecord>(dbType.PostgreSQL), true) == null)
                         {
-                            SELMELIN.POCOs.Helpers.QuartzTaskOperation quartzOp = new SELMELIN.POCOs.Helpers.QuartzTaskOperation(
+                            SELMELIN.POCOs.QuartzTaskOperation quartzOp = new SELMELIN.POCOs.QuartzTaskOperation(
                                 "createJob", cronInfo.job_id, scheduleID,
                                 CurrentProfile.LoginUser.person_id, string.Empty, CurrentProfile.LoginUser.company, "Edited Schedule of Published/Closed Questionnaire.Creating new Scheduled Task.");
 
@@ -119,7 +119,7 @@ namespace SELMELIN.Data
                         }
                         else
                         {
-                            SELMELIN.POCOs.Helpers.QuartzTaskOperation quartzOp = new SELMELIN.POCOs.Helpers.QuartzTaskOperation(
+                            SELMELIN.POCOs.QuartzTaskOperation quartzOp = new SELMELIN.POCOs.QuartzTaskOperation(
                                 "deleteJob", cronInfo.job_id, 0,
                                 CurrentProfile.LoginUser.person_id, string.Empty, CurrentProfile.LoginUser.company, "Edited Schedule of Published/Closed Questionnaire.Remove Scheduled Task to Reschedule.");
 
@@ -182,7 +182,7 @@ namespace SELMELIN.Data
                             // is queued, and the method still returns true.
                             if (detupd != null)
                             {
-                                quartzOp = new SELMELIN.POCOs.Helpers.QuartzTaskOperation(
+                                quartzOp = new SELMELIN.POCOs.QuartzTaskOperation(
                                 "createJob", cronInfo.job_id, newScheduleID,
                                 CurrentProfile.LoginUser.person_id, string.Empty, CurrentProfile.LoginUser.company, "Changed Schedule of Published/Closed Questionnaire.Create new Scheduled Task.");
 
@@ -223,7 +223,7 @@ namespace SELMELIN.Data
 
                     if (details != null)
                     {
-                        var quartzTask = dc.Insert(new POCOs.Helpers.QuartzTaskOperation(
+                        var quartzTask = dc.Insert(new POCOs.QuartzTaskOperation(
                             "createJob", (int)CronTemp.job_id, scheduleID,
                                 QuestLastUser, string.Empty,
                                 companyID, "Initial Quest Recurrence"));

@@ -76,7 +76,7 @@ namespace SELMELIN.Data
                         querySortExtender.sort = new List<SortNode>();
                         querySortExtender.quickFilter = new List<FilterNode>();
 
-                        var querySortExtenderResult = querySortExtender.GetExtender<CompanyCronJob>(Enums.dbType.PgSQL);
+                        var querySortExtenderResult = querySortExtender.GetExtender<CompanyCronJob>(dbType.PgSQL);
                         
                         if (null == (CompanyCronJob)db.Select<CompanyCronJob>(querySortExtenderResult, true))
                         {
@@ -166,7 +166,7 @@ namespace SELMELIN.Data
                                     {
                                         // The task operation asks for a "createJob" with the
                                         // questionnaire's attached schedule for the new job id.
-                                        db.Insert<QuartzTaskOperation>(new POCOs.Helpers.QuartzTaskOperation("createJob", cronJob.job_id, qInfo.Header.schedule_attached, qInfo.Header.last_user, string.Empty, qInfo.Header.company_id, "Initial Quest Recurrence"));    
+                                        db.Insert<QuartzTaskOperation>(new POCOs.QuartzTaskOperation("createJob", cronJob.job_id, qInfo.Header.schedule_attached, qInfo.Header.last_user, string.Empty, qInfo.Header.company_id, "Initial Quest Recurrence"));    
                                     }
                                 }
                             }

@@ -10,6 +10,7 @@ using SELMELIN.POCOs.QuestionnaireOverviews;
 using SELMELIN.POCOs.PersonEvents;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.Data_Helpers;
+using SELMELIN.POCOs.Profile;
 
 namespace SELMELIN.Data
 {

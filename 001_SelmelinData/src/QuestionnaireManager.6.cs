@@ -15,6 +15,7 @@ using System.Web;
 using System.Web.Script.Serialization;
 using Npgsql;
 using SELMELIN.POCOs.CompanyStoreEventsUsers;
+using SELMELIN.POCOs.Profile;
 
 namespace SELMELIN.Data
 {

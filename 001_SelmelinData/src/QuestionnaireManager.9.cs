@@ -304,7 +304,7 @@ namespace SELMELIN.Data
                         if (recurrenceData != null)
                         {
                             SQ.Insert<QuartzTaskOperation>(
-                                new POCOs.Helpers.QuartzTaskOperation("deleteJob",
+                                new POCOs.QuartzTaskOperation("deleteJob",
                                 recurrenceData.job_id, 0, person_id, string.Empty,
                                 company_id, "Force Questionnaire Closure.")
                                 );

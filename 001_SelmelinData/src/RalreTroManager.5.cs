@@ -241,7 +241,7 @@ namespace SELMELIN.Data
             }
             catch (Exception ex)
             {
-                POCOs.ErrorHandler.ErrorLog(ex.Message, "Data:RalreTroManager:FuelPriceReport", string.Empty);
+                ErrorHandler.ErrorLog(ex.Message, "Data:RalreTroManager:FuelPriceReport", string.Empty);
             }
             finally
             {
@@ -372,7 +372,7 @@ namespace SELMELIN.Data
             }
             catch (Exception ex)
             {
-                POCOs.ErrorHandler.ErrorLog(ex.Message, "Data:RalreTroManager:RulesReport", string.Empty);
+                ErrorHandler.ErrorLog(ex.Message, "Data:RalreTroManager:RulesReport", string.Empty);
             }
             finally
             {
