@@ -554,14 +554,14 @@ namespace SELMELIN.Data
                 else
                 {
                     Logger bt = new Logger();
-                    bt.LogMessage(LogType.INFO, LogModule.Backend, "RalreTroManager:CalculateRule failed validation ", "Platt ID: " + currentPlatt.platts_id + ", Rule ID: " + currentRule.param_id + " | Message:" + invalidMessage);
+                    bt.LogMessage(LogType.INFO, LogModule.RalreTroManagement, "RalreTroManager:CalculateRule failed validation ", "Platt ID: " + currentPlatt.platts_id + ", Rule ID: " + currentRule.param_id + " | Message:" + invalidMessage);
                 }
             }
             catch (Exception ex)
             {
                 Logger bt = new Logger();
                 ErrorHandler.ErrorLog(ex.Message, "Data:RalreTroManager:CalculateRule", string.Empty);
-                bt.LogMessage(LogType.ERROR, LogModule.Backend, "RalreTroManager:CalculateRule exception: ", ex.Message);
+                bt.LogMessage(LogType.ERROR, LogModule.RalreTroManagement, "RalreTroManager:CalculateRule exception: ", ex.Message);
             }
         }
     }
