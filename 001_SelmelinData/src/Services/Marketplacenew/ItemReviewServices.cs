@@ -17,6 +17,7 @@ using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.CAT;
 using Binarytree.Data.Extenders;
+using WalletBalanceRepository = SELMELIN.Data.Repositories.Classes.MyWallet.WalletBalanceRepository;
 
 namespace SELMELIN.Data.Services.Marketplacenew
 {

@@ -16,6 +16,7 @@ using System.Linq;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction;
 using Binarytree.Data.Extenders;
+using WalletBalanceRepository = SELMELIN.Data.Repositories.Classes.MyWallet.WalletBalanceRepository;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using Binarytree.Data.Extenders;
+using WalletBalanceRepository = SELMELIN.Data.Repositories.Classes.MyWallet.WalletBalanceRepository;
 
 namespace SELMELIN.Data.Services.MyWallet
 {
