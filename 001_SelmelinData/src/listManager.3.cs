@@ -251,9 +251,8 @@ namespace SELMELIN.Data
                 using (var se = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     List<CompanyStore> pagedTareas = se.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRE), false);
-                    // The group select reuses the extender built for CompanyStore, so the same
-                    // company_id filter and paging settings apply to both reads.
-                    pagedGroup = se.Select<CompanyStoreGroup>(pe.GetExtender<CompanyStore>(dbType.POSTGRE), false);
+                    // The group select uses the same company_id filter and paging settings.
+                    pagedGroup = se.Select<CompanyStoreGroup>(pe.GetExtender<CompanyStoreGroup>(dbType.POSTGRE), false);
                     foreach (var s in pagedTareas)
                     {
                         var store = new Generic_ListItem();

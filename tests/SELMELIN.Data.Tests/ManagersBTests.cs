@@ -63,5 +63,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Travel", item.description);
             Assert.True(item.id > 0);
         }
+
+        // J04 + J09: a store group renamed through CompanyManager shows under its new name, as a
+        // group ("d_" id), in the company's store pick-list; another company's login cannot rename it.
+        [Fact]
+        public void StoreGroupRenamedShowsInCompanyStoresList()
+        {
+            int companyID = NewCompanyID();
+            var manager = new CompanyManager(new ApplicationDbContext());
+            var group = manager.AddUpdateCompanyStoreGroup(new CompanyStoreGroup { group_code = "G" + companyID, description = "Coast" }, Login(companyID));
+            Assert.NotNull(group);
+            Assert.True(group.store_group_id > 0);
+
+            group.description = "Coast and islands";
+            Assert.NotNull(manager.AddUpdateCompanyStoreGroup(group, Login(companyID)));
+            Assert.Null(manager.AddUpdateCompanyStoreGroup(new CompanyStoreGroup { store_group_id = group.store_group_id, group_code = "X", description = "Taken" }, Login(companyID + 1)));
+
+            var list = new listManager(new ApplicationDbContext()).CompanyStores(companyID);
+            var item = Assert.Single(list);
+            Assert.Equal("group", item.code);
+            Assert.Equal("d_" + group.store_group_id, item.customid);
+            Assert.Equal("Coast and islands", item.description);
+        }
     }
 }
