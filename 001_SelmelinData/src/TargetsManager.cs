@@ -40,7 +40,7 @@ namespace SELMELIN.Data
             try
             {
 
-                if (!Validate(obj, language, company_id, ValidationType.Hint_Rule_ValidationType))
+                if (!obj.Validate(language, company_id, ValidationType.Hint_Rule_ValidationType))
                 {
                     return obj;
                 }
@@ -222,7 +222,7 @@ namespace SELMELIN.Data
 
             string employee = pm.GetPersonByID(personID).employee_code;
             CompanyManager cm = new CompanyManager(this.db);
-            PersonCompany pc = cm.GetCompanyPerson(company_id, personID);
+            var pc = cm.GetCompanyPerson(company_id, personID);
 
             PagingExtender salesTarExtender = new PagingExtender
             {
@@ -1495,8 +1495,8 @@ namespace SELMELIN.Data
                             while (oReader.Read())
                             {
                                 tlci = new TargetsLeadCalendarInfo(
-                                    Calls: oReader.GetInt32(0),
-                                    SalesTarget: oReader.GetDecimal(1)
+                                    oReader.GetInt32(0),
+                                    oReader.GetDecimal(1)
                                 );
                             }
                         }
