@@ -5,6 +5,7 @@ using System.Linq;
 using SynoTo.Data.Dapper;
 
 
+using SELMELIN.POCOs;
 using SELMELIN.POCOs.ProjectConfiguration;
 using System.Data.SqlClient;
 
