@@ -260,17 +260,17 @@ namespace SELMELIN.Data.Services.Magazine.Event
             // With no person given, the search is narrowed to the company, status 0 and not
             // deleted. These nodes are appended to the caller's Paging.filter list, so the same
             // PagingQuery passed twice collects duplicate filters.
-            Paging.filter.Add(new SELMELIN.Data.FilterNode(companyID.ToString(), "company_id", "equals", ""));
-            Paging.filter.Add(new SELMELIN.Data.FilterNode("0", "status", "equals", ""));
-            Paging.filter.Add(new SELMELIN.Data.FilterNode("false", "is_deleted", "equals", ""));
+            Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
+            Paging.filter.Add(new FilterNode("0", "status", "equals", ""));
+            Paging.filter.Add(new FilterNode("false", "is_deleted", "equals", ""));
             }
             else
             { 
                 // With a person given, the search is narrowed to records that person created in
                 // the company, of any status, still not deleted.
-                Paging.filter.Add(new SELMELIN.Data.FilterNode(companyID.ToString(), "company_id", "equals", ""));
-                Paging.filter.Add(new SELMELIN.Data.FilterNode(persion_id.ToString(), "create_user", "equals", ""));
-                Paging.filter.Add(new SELMELIN.Data.FilterNode("false", "is_deleted", "equals", ""));
+                Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
+                Paging.filter.Add(new FilterNode(persion_id.ToString(), "create_user", "equals", ""));
+                Paging.filter.Add(new FilterNode("false", "is_deleted", "equals", ""));
             }
             // pageIndex and pageSize are parsed from strings, and non-numeric text throws
             // FormatException. Unlike the CRUD methods, this search does not catch it.
@@ -334,7 +334,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
             // Only the company is enforced here, with no status, creator or deleted filter, so
             // deleted and non-pending requests in the company are returned too.
-            Paging.filter.Add(new SELMELIN.Data.FilterNode(companyID.ToString(), "company_id", "equals", ""));
+            Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
             PagingParams<string> pagingParams = new PagingParams<string>()
             {
                 pageIndex = int.Parse(Paging.pageIndex),
