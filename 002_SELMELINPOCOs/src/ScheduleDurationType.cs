@@ -28,6 +28,7 @@ namespace SELMELIN.POCOs
         /// <summary>
         /// Indefinitely
         /// </summary>
-        Indefinitely = 5000
+        Indefinitely = 5000,
+        SECS = 1000, MINS = 2000, HOURS = 3000, DAYS = 4000, INDEFINITELY = 5000
     }
 }

@@ -18,6 +18,7 @@ namespace SELMELIN.POCOs
         /// <summary>
         /// Days
         /// </summary>
-        Days = 4000
+        Days = 4000,
+        MINS = 2000, HOURS = 3000, DAYS = 4000
     }
 }
