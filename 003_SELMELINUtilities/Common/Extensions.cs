@@ -22,6 +22,13 @@ namespace SELMELIN.Utilities
             }
             return value.ToString();
         }
+
+        /// <summary>Every name of the value's enum type with its number, in the enum's order.</summary>
+        public static Dictionary<string, string> ToDictionary(this Enum value)
+        {
+            Type type = value.GetType();
+            return Enum.GetNames(type).ToDictionary(n => n, n => Convert.ToInt64(Enum.Parse(type, n)).ToString());
+        }
     }
 
     public static class EnumerableExtensions
