@@ -18,7 +18,6 @@ using System.Web;
 using Npgsql;
 using SELMELIN.Utilities;
 using Microsoft.AspNet.Identity.EntityFramework;
-using SELMELIN.POCOs.Store;
 using SELMELIN.Data.Repositories.Classes;
 
 namespace SELMELIN.Data.Repositories

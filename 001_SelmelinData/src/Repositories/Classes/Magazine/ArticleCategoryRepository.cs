@@ -1,14 +1,9 @@
 using SynoTo.Data.Dapper;
 using Dapper;
 using SELMELIN.POCOs;
-using SELMELIN.POCOs.Accounting;
 using static SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.Generic;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.Magazine;
-using SELMELIN.POCOs.POCOViews;
-using SELMELIN.POCOs.POCOViews.Accounting;
-using SELMELIN.POCOs.ViewModels.PR;
 using System;
 using System.Collections.Generic;
 using System.Data;

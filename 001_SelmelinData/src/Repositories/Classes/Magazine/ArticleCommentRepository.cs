@@ -7,7 +7,6 @@ using System.Linq;
 using Dapper;
 
 using BTInfra.Data.Dapper;
-using SELMELIN.POCOs.Audit;
 using static SELMELIN.POCOs.Enums;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;

@@ -6,7 +6,6 @@ using System.Linq;
 using Dapper;
 
 using BTInfra.Data.Dapper;
-using SELMELIN.POCOs.Audit;
 using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;

@@ -1,5 +1,4 @@
 using BTInfra.Data.Dapper;
-using SELMELIN.POCOs.Generic;
 using SELMELIN.POCOs.Magazine;
 using RestSharp;
 using Dapper;

@@ -5,6 +5,7 @@ using System.Linq;
 using Dapper;
 using SELMELIN.Utilities;
 using SELMELIN.POCOs.MarketplaceNew;
+using SELMELIN.POCOs.MarketPlaceItem;
 using static SELMELIN.POCOs.Enums;
 using BTInfra.Data.Dapper;
 

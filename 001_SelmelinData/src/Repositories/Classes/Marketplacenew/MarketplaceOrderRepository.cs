@@ -1,5 +1,4 @@
 using SELMELIN.POCOs.MarketplaceNew;
-using SELMELIN.POCOs.SwaggerSDK;
 using SELMELIN.Utilities;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using System.Linq.Dynamic;
 using System.Security.Cryptography;
 using System.Text;
 
-using SELMELIN.Data.Repository;
 using SELMELIN.Data.Repositories.Interfaces;
 using SynoTo.Data.Dapper;
 using SELMELIN.POCOs;
@@ -19,10 +17,9 @@ using SynoTo;
 using Dapper;
 using SELMELIN.POCOs.MarketplaceNew.Giftitem;
 using SELMELIN.POCOs.MarketPlaceItem;
-using SELMELIN.POCOs.MarketplaceNew.Giftitem.GiftordersDetail;
+using static SELMELIN.POCOs.MarketplaceNew.Giftitem.GiftordersDetail;
 using RestSharp;
 using Newtonsoft.Json;
-using SELMELIN.POCOs.ResponseModels.PayPal;
 
 namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
 {

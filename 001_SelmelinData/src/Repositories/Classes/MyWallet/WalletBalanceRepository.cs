@@ -4,6 +4,8 @@ using SynoTo.Data.Dapper;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
+using WalletBalance = SELMELIN.POCOs.MyWallet.WalletBalance;
+using WalletBalanceDetail = SELMELIN.POCOs.MyWallet.WalletBalanceDetail;
 
 namespace SELMELIN.Data.Repositories.Classes.MyWallet
 {

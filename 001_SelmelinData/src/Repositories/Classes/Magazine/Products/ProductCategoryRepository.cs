@@ -7,13 +7,7 @@ using System.Data;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;
 using SELMELIN.POCOs.Magazine.Products;
-using SELMELIN.POCOs.Library;
-using SELMELIN.POCOs.Dashboard;
-using SELMELIN.POCOs.Magazine.Ads;
 using static SELMELIN.POCOs.Enums;
-using SELMELIN.POCOs.Content.Pages;
-using static SELMELIN.POCOs.Person.Person;
-using SELMELIN.POCOs.Identity;
 
 namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
 {
