@@ -116,7 +116,7 @@ namespace SELMELIN.Data.Repositories
             }
             catch (Exception ex)
             {
-                DataContracts.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MyTasksService:RemoveAssignee", "taskID: " + task_id);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MyTasksService:RemoveAssignee", "taskID: " + task_id);
                 return false;
             }
         }
