@@ -117,5 +117,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("close store", listed.Single().text);
             Assert.Empty(repo.GetDifficultyLevelList(company));
         }
+
+        // J24: a file uploaded before its task exists is stored with its bytes, read back, and removed
+        // through the comma list, where blanks and non-numbers are dropped.
+        [Fact]
+        public void J24_PendingTaskMaterialStoredReadAndDeletedByIdList()
+        {
+            var repo = new TaskPendingMaterialRepository(Db, "Npgsql", "record_id");
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+            var saved = repo.Insert(new TaskPendingMaterial { file_name = "plan.pdf", file_extension = "pdf", file_data = bytes });
+
+            var read = repo.GetData("record_id = " + saved.record_id).Single();
+            repo.DeletePendingTaskMaterials(" x, " + saved.record_id + " ,");
+
+            Assert.Equal(bytes, read.file_data);
+            Assert.Equal("plan.pdf", read.file_name);
+            Assert.Empty(repo.GetData("record_id = " + saved.record_id));
+        }
     }
 }
