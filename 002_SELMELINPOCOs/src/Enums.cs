@@ -1960,7 +1960,8 @@ namespace SELMELIN.POCOs
             Error = 400,
             Exception = 500,
             INFO = Info,
-            ERROR = Error
+            ERROR = Error,
+            Debug = 600
         }
 
         public enum LogModule
@@ -1976,7 +1977,8 @@ namespace SELMELIN.POCOs
             Loyalty = 900,
             DATA = 1000,
             ENGINE = 1100,
-            FIXING = 1200
+            FIXING = 1200,
+            IncrementalRun = 1300
         }
         #endregion
         #region MyWallet
@@ -2093,7 +2095,9 @@ namespace SELMELIN.POCOs
             [Description("Active")]
             Active = 20,
             [Description("Closed")]
-            Closed = 30
+            Closed = 30,
+            [Description("Published")]
+            Published = 40
         }
         public enum MagMyProductMemberSegmentUserStatus
         {
