@@ -85,5 +85,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("d_" + group.store_group_id, item.customid);
             Assert.Equal("Coast and islands", item.description);
         }
+
+        // J05: a person's role in a company is set through the EF path and read back through SQL.
+        [Fact]
+        public void PersonManager_SetsAndReadsPersonCompanyRole()
+        {
+            int companyID = NewCompanyID();
+            int personID = companyID % 100000000 + 1;
+            var manager = new PersonManager(new ApplicationDbContext());
+
+            Assert.Equal(0, manager.GetPersonCompanyRoleID(personID, companyID));
+            Assert.True(manager.AddUpdatePersonCompanyRole(personID, companyID, 7, Login(companyID)));
+            Assert.True(manager.AddUpdatePersonCompanyRole(personID, companyID, 9, Login(companyID)));
+
+            Assert.Equal(9, manager.GetPersonCompanyRoleID(personID, companyID));
+            Assert.Single(new ApplicationDbContext().person_company_role.Where(r => r.person_id == personID && r.company_id == companyID).ToList());
+        }
     }
 }
