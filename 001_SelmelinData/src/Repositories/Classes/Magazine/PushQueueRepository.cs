@@ -1,5 +1,6 @@
 using SELMELIN.POCOs.PushNotification;
 using System.Linq;
+using Dapper;
 
 using BTInfra.Data.Dapper;
 
@@ -76,17 +77,17 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         /// </summary>
         public long GetTotalAudience(int notificationBatchID)
         {
-            return QueryContext<long>(string.Format("SELECT count(id) FROM push_queue WHERE notification_id = {0} AND is_deleted = false;", notificationBatchID)).First();
+            return context.conn.Query<long>("SELECT count(id) FROM push_queue WHERE notification_id = @notificationBatchID AND is_deleted = false;", new { notificationBatchID }).First();
         }
 
         public long GetTotalReceived(int notificationBatchID)
         {
-            return QueryContext<long>(string.Format("SELECT count(id) FROM push_queue WHERE notification_id = {0} AND is_deleted = false AND is_received = true;", notificationBatchID)).First();
+            return context.conn.Query<long>("SELECT count(id) FROM push_queue WHERE notification_id = @notificationBatchID AND is_deleted = false AND is_received = true;", new { notificationBatchID }).First();
         }
 
         public long GetTotalRead(int notificationBatchID)
         {
-            return QueryContext<long>(string.Format("SELECT count(id) FROM push_queue WHERE notification_id = {0} AND is_deleted = false AND is_read = true;", notificationBatchID)).First();
+            return context.conn.Query<long>("SELECT count(id) FROM push_queue WHERE notification_id = @notificationBatchID AND is_deleted = false AND is_read = true;", new { notificationBatchID }).First();
         }
 
         #endregion
