@@ -7,7 +7,9 @@ namespace SELMELIN.Data
 {
     public enum LicenseType
     {
-        Premium = 1
+        Premium = 1,
+        Admin = 1,
+        Supervisor = 2
     }
 
     public enum UserType

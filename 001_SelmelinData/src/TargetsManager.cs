@@ -325,7 +325,7 @@ namespace SELMELIN.Data
             CompanyManager cm = new CompanyManager(this.db);
             PersonManager pm = new PersonManager(this.db);
             CompanyStore cs = cm.GetCompanyStoreByCode(storeCode, company_id);
-            System.Collections.Generic.List<PersonDTO> sPersons = cm.GetPersonsByStore(company_id, cs.store_id);
+            System.Collections.Generic.List<PersonDTO> sPersons = cm.GetProfilePersonsByStore(company_id, cs.store_id);
 
             List<string> default_employee_categories = new List<string>
             {
@@ -336,7 +336,7 @@ namespace SELMELIN.Data
             };
 
             //Recalculate Target
-            CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(storeID: st.store, companyID: CurrentProfile.LoginUser.company);
+            CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(st.store, CurrentProfile.LoginUser.company);
             st.LoadSettings(companyStoreSettings);
             st.Recalculate();
 
@@ -483,7 +483,7 @@ namespace SELMELIN.Data
             TimeSpan tgtTime = new TimeSpan(tgtDate.Hour, 0, 0);
 
             CompanyStore cs = cm.GetCompanyStoreByCode(storeCode, company_id);
-            CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(storeID: cs.store_id, companyID: company_id);
+            CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(cs.store_id, company_id);
 
             List<DbStoreOperationHours> storeWeeklyShifts = sm.GetStoreWeeklyOperatingHours(1, storeCode);
             StoreTarget storeTarget_ = new StoreTarget(targetsTemp as List<DbStoreTarget>, targetsSalesman as List<DbSalesmanTarget>, actualsSalesman as List<DbSalesmanActual>,
@@ -839,7 +839,7 @@ namespace SELMELIN.Data
             {
 
                 CompanyManager cm = new CompanyManager(this.db);
-                CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(storeID: st.store, companyID: CurrentProfile.LoginUser.company);
+                CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(st.store, CurrentProfile.LoginUser.company);
                 st.LoadSettings(companyStoreSettings);
 
                 if (companyStoreSettings.submitTimeLimit > tgtDate.TimeOfDay)
@@ -874,7 +874,7 @@ namespace SELMELIN.Data
                 st.tel_sales_target = st.tel_sales_target_init;
 
                 CompanyManager cm = new CompanyManager(this.db);
-                CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(storeID: st.store, companyID: CurrentProfile.LoginUser.company);
+                CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(st.store, CurrentProfile.LoginUser.company);
                 st.LoadSettings(companyStoreSettings);
 
                 st.Recalculate();
@@ -1280,7 +1280,7 @@ namespace SELMELIN.Data
                 CompanyManager cm = new CompanyManager(this.db);
                 PersonManager pm = new PersonManager(this.db);
                 CompanyStore cs = cm.GetCompanyStoreByCode(storeCode, company_id);
-                System.Collections.Generic.List<PersonDTO> sPersons = cm.GetPersonsByStore(company_id, cs.store_id);
+                System.Collections.Generic.List<PersonDTO> sPersons = cm.GetProfilePersonsByStore(company_id, cs.store_id);
 
                 List<string> default_employee_categories = new List<string>
                 {
@@ -1292,7 +1292,7 @@ namespace SELMELIN.Data
 
                 //Recalculate Target
                 CompanyManager cm_ = new CompanyManager(db);
-                CompanyStoresSettings companyStoreSettings = cm_.GetCompanyStoresSettingsOrDefault(storeID: st.store, companyID: CurrentProfile.LoginUser.company);
+                CompanyStoresSettings companyStoreSettings = cm_.GetCompanyStoresSettingsOrDefault(st.store, CurrentProfile.LoginUser.company);
                 st.LoadSettings(companyStoreSettings);
                 st.Recalculate();
 

@@ -50,7 +50,7 @@ namespace SELMELIN.Data.Management
 
         public static List<Dashboards.DashboardPinnedItems> GetPinnedItems()
         {
-            List<DashboardPinnedItems> items = null;
+            List<Dashboards.DashboardPinnedItems> items = null;
             using (var SQL = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
             {
                 items = SQL.Select<Dashboards.DashboardPinnedItems>(new QueryExtender
