@@ -98,7 +98,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    queryResult = execute.Select<Poi>(q_extender.GetExtender<Poi>(), false);
+                    queryResult = execute.Select<POCOs.Poi>(q_extender.GetExtender<POCOs.Poi>(), false);
                 }
 
                 return queryResult;

@@ -71,7 +71,7 @@ namespace SELMELIN.Data.Management
 
                     string ids = string.Join(",", pois.Select(x => x.poi_id));
 
-                    var raw_pois = dbSql.Query<Poi>("select * from company_poi where id in(" + ids + ") order by id");
+                    var raw_pois = dbSql.Query<POCOs.Poi>("select * from company_poi where id in(" + ids + ") order by id");
                     PagingExtender page = new PagingExtender()
                     {
                         totalPages = 1,

@@ -9,7 +9,7 @@ using SELMELIN.POCOs.Notifications;
 
 namespace SELMELIN.Data.Repositories.Classes
 {
-    public class CompanyPoiRepository : DapperRepository<Poi>
+    public class CompanyPoiRepository : DapperRepository<POCOs.Poi>
     {
         public CompanyPoiRepository(string connstr, string providerName, string keyColumn)
             : base(connstr, providerName, keyColumn)

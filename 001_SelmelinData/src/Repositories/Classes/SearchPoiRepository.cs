@@ -11,7 +11,7 @@ namespace SELMELIN.Data.Repositories.Classes
     /// Read-only search over company points of interest; insert, update and delete throw
     /// NotSupportedException.
     /// </summary>
-    public class SearchPoiRepository : DapperRepository<Poi>
+    public class SearchPoiRepository : DapperRepository<POCOs.Poi>
     {
         public SearchPoiRepository(string connstr, string providerName, string keyColumn) : base(connstr, providerName, keyColumn)
         {
