@@ -434,7 +434,7 @@ namespace SELMELIN.Data
                         if (!String.IsNullOrWhiteSpace(Company.address))
                         {
                             // create POI
-                            Poi poi = new Poi()
+                            POCOs.Poi poi = new POCOs.Poi()
                             {
                                 company_id = cu.company_id,
                                 address = Company.address,
@@ -448,7 +448,7 @@ namespace SELMELIN.Data
                                 longitude = decimal.Parse(Company.longitude, System.Globalization.CultureInfo.InvariantCulture)
                             };
 
-                            poi = se.Insert<Poi>(poi);
+                            poi = se.Insert<POCOs.Poi>(poi);
 
 
                             // add POI ID to store
