@@ -53,5 +53,30 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(50, plan.viewers);
             Assert.DoesNotContain(offered, s => s.id == hiddenID);
         }
+
+        // J10: the no-work-days grid shows its company's days only, a page at a time, in key order.
+        [Fact]
+        public void SearchEngine_PagesCompanyNoWorkDays()
+        {
+            int companyID = NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into company_noworkdays (company_id, date, description) values (@p0, now(), 'day 1'), (@p0, now(), 'day 2'), (@p0, now(), 'day 3'), (@p1, now(), 'other')", conn))
+            {
+                cmd.Parameters.AddWithValue("p0", companyID);
+                cmd.Parameters.AddWithValue("p1", companyID + 1);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            var search = new SearchEngine(new ApplicationDbContext());
+            Func<string, PagingQuery> page = index => new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = index, pageSize = "2" };
+            var login = new LoginInfo { company = companyID, person_id = 1, username = "tests2", language = "en" };
+
+            var first = (List<SELMELIN.POCOs.Company.CompanyNoWorkDays>)search.SearchCompanyNoWorkDays(login, page("1"));
+            var second = (List<SELMELIN.POCOs.Company.CompanyNoWorkDays>)search.SearchCompanyNoWorkDays(login, page("2"));
+
+            Assert.Equal(new[] { "day 1", "day 2" }, first.Select(d => d.description));
+            Assert.Equal(new[] { "day 3" }, second.Select(d => d.description));
+            Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
+        }
     }
 }
