@@ -78,5 +78,34 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "day 3" }, second.Select(d => d.description));
             Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
         }
+
+        // J30: a new KPI is saved with its scales, and read back with them under its new id.
+        [Fact]
+        public void ScorecardManager_SavesKpiWithScalesAndReadsItBack()
+        {
+            int companyID = NewId(), personID = NewId(), scorecardID = NewId();
+            var manager = new ScorecardManager(new ApplicationDbContext());
+            var kpi = new ScorecardKPI
+            {
+                scorecard_id = scorecardID, company_id = companyID, code = "K" + scorecardID, title = "Sales", valuetype = 1, order_number = 1,
+                Scales = new List<ScorecardKPIScale>
+                {
+                    new ScorecardKPIScale { order_number = 1, description = "low", limitfrom = 0, limitto = 50, achievement_pct = 10 },
+                    new ScorecardKPIScale { order_number = 2, description = "high", limitfrom = 50, limitto = 100, achievement_pct = 90 }
+                }
+            };
+
+            var saved = manager.SaveScorecardKPI(kpi, companyID, personID);
+            Assert.NotNull(saved);
+            Assert.True(saved.kpi_id > 0);
+
+            var read = manager.GetScorecardKPI(saved.kpi_id);
+            Assert.NotNull(read);
+            Assert.Equal("K" + scorecardID, read.code);
+            Assert.Equal(scorecardID, read.scorecard_id);
+            Assert.Equal(new[] { "low", "high" }, read.Scales.OrderBy(x => x.order_number).Select(x => x.description));
+            Assert.All(read.Scales, x => Assert.Equal(saved.kpi_id, x.kpi_id));
+            Assert.Equal(saved.kpi_id, Assert.Single(manager.GetScorecardKPIs(scorecardID)).kpi_id);
+        }
     }
 }
