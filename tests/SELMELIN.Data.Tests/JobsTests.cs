@@ -107,5 +107,26 @@ namespace SELMELIN.Data.Tests
             Assert.All(read.Scales, x => Assert.Equal(saved.kpi_id, x.kpi_id));
             Assert.Equal(saved.kpi_id, Assert.Single(manager.GetScorecardKPIs(scorecardID)).kpi_id);
         }
+
+        // J15: a notification dispatched to a user shows in the user's list and unread count until it is read.
+        [Fact]
+        public void NotificationService_DispatchedNotificationIsListedAndCountedUntilRead()
+        {
+            int companyID = NewId(), issuerID = NewId(), targetID = NewId(), taskID = NewId();
+            var service = new SELMELIN.Data.Services.NotificationService(ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql");
+
+            var sent = service.DispatchNotification(issuerID, targetID, taskID, SELMELIN.POCOs.Enums.NotificationType.MyTasks_UserMadeComment, companyID, "Comment", "A comment on your task");
+            Assert.True(sent.notification_id > 0);
+
+            var listed = Assert.Single(service.GetNotificationsForUser(targetID, companyID));
+            Assert.Equal(sent.notification_id, listed.notification_id);
+            Assert.Equal("Comment", listed.title);
+            Assert.Equal(taskID, listed.related_object_id);
+            Assert.False(listed.read_by_target);
+            Assert.Equal(1, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
+
+            Assert.True(service.MarkNotificationAsRead(sent.notification_id, companyID));
+            Assert.Equal(0, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
+        }
     }
 }
