@@ -8,6 +8,7 @@ using Npgsql;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.POCOs;
+using SELMELIN.POCOs.Profile;
 using Xunit;
 
 namespace SELMELIN.Data.Tests
@@ -127,6 +128,25 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(service.MarkNotificationAsRead(sent.notification_id, companyID));
             Assert.Equal(0, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
+        }
+
+        // J08: a user's skills are set, then changed: a dropped skill goes, a kept one stays, a new one is added.
+        [Fact]
+        public void ProfileManager_UpdatesPersonSkillsToTheListGiven()
+        {
+            int personID = NewId(), skill = NewId();
+            var manager = new ProfileManager();
+
+            Assert.True(manager.updatePersonSkills(personID, new List<SystemPersonSkills> { new SystemPersonSkills { skill_id = skill }, new SystemPersonSkills { skill_id = skill + 1 } }));
+            var first = manager.getSelectedPersonSkills(personID);
+            int keptRowID = first.Single(s => s.skill_id == skill + 1).id;
+
+            Assert.True(manager.updatePersonSkills(personID, new List<SystemPersonSkills> { new SystemPersonSkills { skill_id = skill + 1 }, new SystemPersonSkills { skill_id = skill + 2 } }));
+            var second = manager.getSelectedPersonSkills(personID);
+
+            Assert.Equal(new[] { skill + 1, skill + 2 }, second.Select(s => s.skill_id).OrderBy(s => s));
+            Assert.Equal(keptRowID, second.Single(s => s.skill_id == skill + 1).id);
+            Assert.All(second, s => Assert.Equal(personID, s.person_id));
         }
     }
 }
