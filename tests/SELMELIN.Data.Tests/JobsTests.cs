@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Web;
+using Npgsql;
+using SELMELIN.Data.Entity;
+using SELMELIN.Data.EntityModels;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.Profile;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// Jobs whose entry classes came into the build late, called as the web site calls them.
+    /// </summary>
+    public class JobsTests
+    {
+        private static readonly Random rnd = new Random();
+        private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+        private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+
+        // J03: a live plan on sale today is offered with its users per licence type; a plan not live is not.
+        [Fact]
+        public void SubscriptionManager_OffersLivePlansWithTheirUsers()
+        {
+            string code = "T2" + NewId();
+            int liveID, hiddenID;
+            using (var db = new ApplicationDbContext())
+            {
+                var live = new sys_subscription { code = code, description = "Plan " + code, datefrom = DateTime.Now.AddDays(-1), dateto = DateTime.Now.AddDays(30), active = 1, live = 1, months = 12, original_price = 120, price = 99 };
+                var hidden = new sys_subscription { code = code + "h", description = "Hidden", datefrom = DateTime.Now.AddDays(-1), active = 1, live = 0, months = 1, original_price = 10, price = 9 };
+                db.sys_subscription.Add(live);
+                db.sys_subscription.Add(hidden);
+                db.SaveChanges();
+                liveID = live.id;
+                hiddenID = hidden.id;
+                db.sys_subscription_detail.Add(new sys_subscription_detail { subscription_id = liveID, license_type_id = 1, users = 5, active = true });
+                db.sys_subscription_detail.Add(new sys_subscription_detail { subscription_id = liveID, license_type_id = 2, users = 20, active = true });
+                db.sys_subscription_detail.Add(new sys_subscription_detail { subscription_id = liveID, license_type_id = 3, users = 50, active = true });
+                db.SaveChanges();
+            }
+
+            var offered = new SubscriptionManager(new ApplicationDbContext()).GetAllSubscriptions();
+
+            var plan = Assert.Single(offered, s => s.id == liveID);
+            Assert.Equal(code, plan.code);
+            Assert.Equal(12, plan.months);
+            Assert.Equal(99f, plan.price);
+            Assert.Equal(5, plan.power_users);
+            Assert.Equal(20, plan.simple_users);
+            Assert.Equal(50, plan.viewers);
+            Assert.DoesNotContain(offered, s => s.id == hiddenID);
+        }
+
+        // J10: the no-work-days grid shows its company's days only, a page at a time, in key order.
+        [Fact]
+        public void SearchEngine_PagesCompanyNoWorkDays()
+        {
+            int companyID = NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into company_noworkdays (company_id, date, description) values (@p0, now(), 'day 1'), (@p0, now(), 'day 2'), (@p0, now(), 'day 3'), (@p1, now(), 'other')", conn))
+            {
+                cmd.Parameters.AddWithValue("p0", companyID);
+                cmd.Parameters.AddWithValue("p1", companyID + 1);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            var search = new SearchEngine(new ApplicationDbContext());
+            Func<string, PagingQuery> page = index => new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = index, pageSize = "2" };
+            var login = new LoginInfo { company = companyID, person_id = 1, username = "tests2", language = "en" };
+
+            var first = (List<SELMELIN.POCOs.Company.CompanyNoWorkDays>)search.SearchCompanyNoWorkDays(login, page("1"));
+            var second = (List<SELMELIN.POCOs.Company.CompanyNoWorkDays>)search.SearchCompanyNoWorkDays(login, page("2"));
+
+            Assert.Equal(new[] { "day 1", "day 2" }, first.Select(d => d.description));
+            Assert.Equal(new[] { "day 3" }, second.Select(d => d.description));
+            Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
+        }
+
+        // J30: a new KPI is saved with its scales, and read back with them under its new id.
+        [Fact]
+        public void ScorecardManager_SavesKpiWithScalesAndReadsItBack()
+        {
+            int companyID = NewId(), personID = NewId(), scorecardID = NewId();
+            var manager = new ScorecardManager(new ApplicationDbContext());
+            var kpi = new ScorecardKPI
+            {
+                scorecard_id = scorecardID, company_id = companyID, code = "K" + scorecardID, title = "Sales", valuetype = 1, order_number = 1,
+                Scales = new List<ScorecardKPIScale>
+                {
+                    new ScorecardKPIScale { order_number = 1, description = "low", limitfrom = 0, limitto = 50, achievement_pct = 10 },
+                    new ScorecardKPIScale { order_number = 2, description = "high", limitfrom = 50, limitto = 100, achievement_pct = 90 }
+                }
+            };
+
+            var saved = manager.SaveScorecardKPI(kpi, companyID, personID);
+            Assert.NotNull(saved);
+            Assert.True(saved.kpi_id > 0);
+
+            var read = manager.GetScorecardKPI(saved.kpi_id);
+            Assert.NotNull(read);
+            Assert.Equal("K" + scorecardID, read.code);
+            Assert.Equal(scorecardID, read.scorecard_id);
+            Assert.Equal(new[] { "low", "high" }, read.Scales.OrderBy(x => x.order_number).Select(x => x.description));
+            Assert.All(read.Scales, x => Assert.Equal(saved.kpi_id, x.kpi_id));
+            Assert.Equal(saved.kpi_id, Assert.Single(manager.GetScorecardKPIs(scorecardID)).kpi_id);
+        }
+
+        // J15: a notification dispatched to a user shows in the user's list and unread count until it is read.
+        [Fact]
+        public void NotificationService_DispatchedNotificationIsListedAndCountedUntilRead()
+        {
+            int companyID = NewId(), issuerID = NewId(), targetID = NewId(), taskID = NewId();
+            var service = new SELMELIN.Data.Services.NotificationService(ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql");
+
+            var sent = service.DispatchNotification(issuerID, targetID, taskID, SELMELIN.POCOs.Enums.NotificationType.MyTasks_UserMadeComment, companyID, "Comment", "A comment on your task");
+            Assert.True(sent.notification_id > 0);
+
+            var listed = Assert.Single(service.GetNotificationsForUser(targetID, companyID));
+            Assert.Equal(sent.notification_id, listed.notification_id);
+            Assert.Equal("Comment", listed.title);
+            Assert.Equal(taskID, listed.related_object_id);
+            Assert.False(listed.read_by_target);
+            Assert.Equal(1, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
+
+            Assert.True(service.MarkNotificationAsRead(sent.notification_id, companyID));
+            Assert.Equal(0, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
+        }
+
+        // J08: a user's skills are set, then changed: a dropped skill goes, a kept one stays, a new one is added.
+        [Fact]
+        public void ProfileManager_UpdatesPersonSkillsToTheListGiven()
+        {
+            int personID = NewId(), skill = NewId();
+            var manager = new ProfileManager();
+
+            Assert.True(manager.updatePersonSkills(personID, new List<SystemPersonSkills> { new SystemPersonSkills { skill_id = skill }, new SystemPersonSkills { skill_id = skill + 1 } }));
+            var first = manager.getSelectedPersonSkills(personID);
+            int keptRowID = first.Single(s => s.skill_id == skill + 1).id;
+
+            Assert.True(manager.updatePersonSkills(personID, new List<SystemPersonSkills> { new SystemPersonSkills { skill_id = skill + 1 }, new SystemPersonSkills { skill_id = skill + 2 } }));
+            var second = manager.getSelectedPersonSkills(personID);
+
+            Assert.Equal(new[] { skill + 1, skill + 2 }, second.Select(s => s.skill_id).OrderBy(s => s));
+            Assert.Equal(keptRowID, second.Single(s => s.skill_id == skill + 1).id);
+            Assert.All(second, s => Assert.Equal(personID, s.person_id));
+        }
+    }
+}
