@@ -1080,7 +1080,9 @@ namespace SELMELIN.POCOs
             [Description("MarketPlace Items")]
             MarketPlaceItem = 5,
             [Description("Magazine Module")]
-            MagazineModule = 6
+            MagazineModule = 6,
+            [Description("Reward")]
+            Reward = 7
         }
 
         public enum ModuleToRedirect
@@ -1104,7 +1106,11 @@ namespace SELMELIN.POCOs
             [Description("User Wise Recalculation")]
             UserWiseRecalculation = 1,
             [Description("For All Users")]
-            ForAllUsers = 2
+            ForAllUsers = 2,
+            [Description("User Wise Recalculation")]
+            User = UserWiseRecalculation,
+            [Description("For All Users")]
+            All = ForAllUsers
         }
 
         #endregion
@@ -1344,7 +1350,10 @@ namespace SELMELIN.POCOs
             Role = 2,
             Store = 3,
             Area = 4,
-            Group = 5
+            Group = 5,
+            Unassigned = 6,
+            NotInitialized = Undefined,
+            Employee = Person
         }
 
         #region Tickets
@@ -1374,7 +1383,13 @@ namespace SELMELIN.POCOs
             [Description("Finalized")]
             Finalized = 2,
             [Description("Cancelled")]
-            Cancelled = 3
+            Cancelled = 3,
+            [Description("Completed")]
+            Completed = 4,
+            [Description("Completed")]
+            completed = Completed,
+            [Description("Completed")]
+            APPROVED = Completed
         }
 
         public enum ApprovalStatus
@@ -1384,7 +1399,9 @@ namespace SELMELIN.POCOs
             [Description("Rejected")]
             Rejected = 2,
             [Description("Approved")]
-            Approved = 3
+            Approved = 3,
+            [Description("Approved")]
+            APPROVED = Approved
         }
 
         public enum TaskActionHistory
@@ -1684,6 +1701,8 @@ namespace SELMELIN.POCOs
             Published = 20,
             [Description("Archived")]
             Archived = 30,
+            [Description("Draft")]
+            Unpublished = Draft,
         }
         #endregion
         #region ProductCategory
@@ -1854,7 +1873,11 @@ namespace SELMELIN.POCOs
             [Description("List")]
             List = 10,
             [Description("Detail")]
-            Detail = 20
+            Detail = 20,
+            [Description("List")]
+            ThumbNail = List,
+            [Description("Detail")]
+            Featured = Detail
         }
 
         public enum ArticleImageType

@@ -70,7 +70,7 @@ namespace SELMELIN.Data.Services.MobileApp
                        
                         // The id returned by the insert is not used, so the returned DTO for a new
                         // entry still has id 0.
-                        int getReturnID = notificationPrefRepo.UpsertNoficationPreferences(notificationPref, personID, companyID);
+                        int getReturnID = notificationPrefRepo.UpsertNoficationPreferences(notificationPref, personID, companyID).id;
                         
 
                     }
