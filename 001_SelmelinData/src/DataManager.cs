@@ -895,10 +895,7 @@ namespace SELMELIN.Data
             }
             public static T QuerySingle<T>(string sql)
             {
-                using (IDbConnection conn = Connection())
-                {
-                    return Dapper.SqlMapper.QueryFirstOrDefault<T>(conn, sql);
-                }
+                return SynoTo.Data.SQLExecute.QuerySingle<T>(sql);
             }
             public static int QueryInt(string sql)
             {
