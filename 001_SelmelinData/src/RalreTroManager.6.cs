@@ -106,8 +106,8 @@ namespace SELMELIN.Data
                         }
                     }
                     FiltersAndWhere(ref dynObject, ref query, Paging);
-                    result = repo.GetData(null, dynObject, query, pagingParams: param);
-                    int totalRows = repo.GetTotalCount(null, dynObject, query, pagingParams: param);
+                    result = repo.GetData(dynObject, query, pagingParams: param);
+                    int totalRows = repo.GetTotalCount(dynObject, query, pagingParams: param);
                 }
                 else
                 {

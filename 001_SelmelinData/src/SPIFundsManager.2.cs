@@ -149,11 +149,11 @@ namespace SELMELIN.Data
                             // with any other criteria type is returned without either one.
                             switch( c.criteria_type )
                             {
-                                case (int)SPIFCriteriaTypeEnum.SALES:
+                                case (int)Enums.SPIFConditionCriteria.BasicSales:
                                     c.SalesCriteriaParams =
                                         this.GetSPIFSalesConditionDetails( spifID, c.spif_condition_id, companyID, pagedDetails );
                                     break;
-                                case (int)SPIFCriteriaTypeEnum.SCORECARD:
+                                case (int)Enums.SPIFConditionCriteria.Scorecard:
                                     c.ScorecardCriteriaParams =
                                         this.GetSPIFScorecardConditionDetails( spifID, c.spif_condition_id, companyID );
                                     break;
@@ -225,22 +225,22 @@ namespace SELMELIN.Data
             // Each item lands in at most one of the six lists, by type and exclusion flag. An item
             // with any other type or exclusion value is read but appears in none of them.
             dtoSelectedItems =
-                iconditionItems.FindAll( x => x.type == (int)SPIFConditionItemTypeEnum.PRODUCT && x.is_excluded == (int)SPIFConditionItemExclusionEnum.NONE ).ToList();
+                iconditionItems.FindAll( x => x.type == (int)Enums.ConditionItemType.Item && x.is_excluded == (int)SPIFConditionItemExclusionEnum.NONE ).ToList();
 
             dtoExcludedItems =
-                iconditionItems.FindAll( x => x.type == (int)SPIFConditionItemTypeEnum.PRODUCT && x.is_excluded == (int)SPIFConditionItemExclusionEnum.EXCLUDED ).ToList();
+                iconditionItems.FindAll( x => x.type == (int)Enums.ConditionItemType.Item && x.is_excluded == (int)SPIFConditionItemExclusionEnum.EXCLUDED ).ToList();
 
             dtoSelectedExclusionLevels =
-                iconditionItems.FindAll( x => x.type == (int)SPIFConditionItemTypeEnum.SALES && x.is_excluded == (int)SPIFConditionItemExclusionEnum.NONE ).ToList();
+                iconditionItems.FindAll( x => x.type == (int)Enums.ConditionItemType.ExcludeItem && x.is_excluded == (int)SPIFConditionItemExclusionEnum.NONE ).ToList();
 
             dtoExcludedExclusionLevels =
-                iconditionItems.FindAll( x => x.type == (int)SPIFConditionItemTypeEnum.SALES && x.is_excluded == (int)SPIFConditionItemExclusionEnum.EXCLUDED ).ToList();
+                iconditionItems.FindAll( x => x.type == (int)Enums.ConditionItemType.ExcludeItem && x.is_excluded == (int)SPIFConditionItemExclusionEnum.EXCLUDED ).ToList();
 
             dtoSelectedBundleItems =
-                iconditionItems.FindAll( x => x.type == (int)SPIFConditionItemTypeEnum.BUNDLE && x.is_excluded == (int)SPIFConditionItemExclusionEnum.NONE ).ToList();
+                iconditionItems.FindAll( x => x.type == (int)Enums.ConditionItemType.BundleItem && x.is_excluded == (int)SPIFConditionItemExclusionEnum.NONE ).ToList();
 
             dtoExcludedBundleItems =
-                iconditionItems.FindAll( x => x.type == (int)SPIFConditionItemTypeEnum.BUNDLE && x.is_excluded == (int)SPIFConditionItemExclusionEnum.EXCLUDED ).ToList();
+                iconditionItems.FindAll( x => x.type == (int)Enums.ConditionItemType.BundleItem && x.is_excluded == (int)SPIFConditionItemExclusionEnum.EXCLUDED ).ToList();
 
             if( pagedDetails )
             {
@@ -476,8 +476,8 @@ namespace SELMELIN.Data
                                  mark = "in", 
                                  value = string.Format(
                                          "{0},{1}",
-                                         ( (int)SPIFStatusEnum.ACTIVE ).ToString(),
-                                         ( (int)SPIFStatusEnum.ACTIVE_REGISTRATION_CLOSED ).ToString()
+                                         ( (int)Enums.SPIFStatusDescr.Published ).ToString(),
+                                         ( (int)Enums.SPIFStatusDescr.PendingFinalization ).ToString()
                                      ) },
                              new Binarytree.Data.Extenders.FilterNode( "", "", "", "" ) { key = "finalize_date", mark = "<", value = DateTime.Now.Date.ToString( "o" ) }
                         },

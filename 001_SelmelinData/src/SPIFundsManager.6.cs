@@ -35,7 +35,7 @@ namespace SELMELIN.Data
             {
                 // Cancelling only changes the status and audit fields; dates stay as they are. The
                 // row is marked for recalculation so totals derived from it are refreshed.
-                spif.status = (int)SPIFProcessStatus.CANCELED;
+                spif.status = (int)Enums.SPIFStatusDescr.Cancelled;
                 spif.last_update = DateTime.Now;
                 // Zero or a negative personID leaves the previous last_user in place rather than
                 // overwriting it with an invalid id.
@@ -168,20 +168,20 @@ namespace SELMELIN.Data
                   spif_dates_log.new_end_date < DateTime.Now)
                 {
                     //En Finalizacion
-                    spif_dates_log.next_status = (int)SPIFProcessStatus.EnFinalizacion;
+                    spif_dates_log.next_status = (int)Enums.SPIFStatusDescr.PendingFinalization;
                 }
                 else if (spif_dates_log.new_finalize_date > DateTime.Now &&
                     spif_dates_log.new_end_date > DateTime.Now)
                 {
                     //En Curso
-                    spif_dates_log.next_status = (int)SPIFProcessStatus.ENFERIR;
+                    spif_dates_log.next_status = (int)Enums.SPIFStatusDescr.Published;
 
                 }
                 else if (spif_dates_log.new_finalize_date < DateTime.Now &&
                     spif_dates_log.new_end_date < DateTime.Now)
                 {
                     //Finalizado
-                    spif_dates_log.next_status = (int)SPIFProcessStatus.FINALIZADO;
+                    spif_dates_log.next_status = (int)Enums.SPIFStatusDescr.Closed;
 
                 }
                 
@@ -280,20 +280,20 @@ namespace SELMELIN.Data
                     spif_header.end_date < DateTime.Now)
                 {
                     //En Finalizacion
-                    spif_header.status = (int)SPIFProcessStatus.EnFinalizacion;
+                    spif_header.status = (int)Enums.SPIFStatusDescr.PendingFinalization;
                 }
                 else if (spif_header.finalize_date > DateTime.Now &&
                     spif_header.end_date > DateTime.Now)
                 {
                     //En Curso
-                    spif_header.status = (int)SPIFProcessStatus.ENFERIR;
+                    spif_header.status = (int)Enums.SPIFStatusDescr.Published;
 
                 }
                 else if (spif_header.finalize_date < DateTime.Now &&
                     spif_header.end_date < DateTime.Now)
                 {
                     //Finalizado
-                    spif_header.status = (int)SPIFProcessStatus.FINALIZADO;
+                    spif_header.status = (int)Enums.SPIFStatusDescr.Closed;
 
                 }
 
@@ -340,7 +340,7 @@ namespace SELMELIN.Data
             {
                 // The status is forced without checking the dates and without setting recalculate,
                 // unlike the date-change path.
-                spif.status = (int)SPIFProcessStatus.EnFinalizacion;
+                spif.status = (int)Enums.SPIFStatusDescr.PendingFinalization;
                 spif.last_update = DateTime.Now;
                 using (var executer = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
@@ -447,7 +447,7 @@ namespace SELMELIN.Data
                                     node_id = n.node_id,
                                     spif_id = spif.spif_id,
                                     person_id = x.person_id,
-                                    status = (int)SpifPersonApprovalProcessStatus.ENFERIR
+                                    status = (int)Enums.SPIFPersonApprovalStatus.WaitingForPhase
                                 }, spif.company_id));
                         });
                     });

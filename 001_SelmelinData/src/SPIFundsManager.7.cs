@@ -71,7 +71,7 @@ namespace SELMELIN.Data
             var spifListCondition = GetSPIFConditions(spifID, companyID);
             // All() is true for an empty list, so a fund with no conditions counts as
             // scorecard-only.
-            return spifListCondition.All(x => x.criteria_type == (int)CriteriaEnum.SCORECARD);
+            return spifListCondition.All(x => x.criteria_type == (int)Enums.SPIFConditionCriteria.Scorecard);
 
         }
 
@@ -106,7 +106,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                if(spif.status == (int)SPIFStageEnum.AWAITING_APPROVAL && spif.approval_phase == 0)
+                if(spif.status == (int)Enums.SPIFStatusDescr.PendingApproval && spif.approval_phase == 0)
                 {
                     if(InitializeApprovalPlaceholders(spif, defaultChartID))
                         return HandleSPIFApprovalPhase(spif, defaultChartID, mailSetts); //Start procedure from beginning
@@ -147,7 +147,7 @@ namespace SELMELIN.Data
                                 person_id = personID.person_id,
                                 node_id = personID.node_id,
                                 create_date = personID.create_date,
-                                status = (int)SPIFStageEnum.AWAITING_APPROVAL
+                                status = (int)Enums.SPIFPersonApprovalStatus.PendingAnswer
                             }, spif.company_id);
 
                             // Throwing here abandons the remaining nodes and e-mails; the outer
@@ -205,15 +205,15 @@ namespace SELMELIN.Data
                     response.messages.Add("Failed to retrieve your Approval record.");
                     return response;
                 }
-                else if(currentApproval.status > (int)ApprovalResponse.AWAITING)
+                else if(currentApproval.status > (int)Enums.SPIFPersonApprovalStatus.PendingAnswer)
                 {
                     response.operationSuccess = true;
-                    switch ((ApprovalResponse)currentApproval.status)
+                    switch ((Enums.SPIFPersonApprovalStatus)currentApproval.status)
                     {
-                        case ApprovalResponse.APPROVED:
+                        case Enums.SPIFPersonApprovalStatus.Approved:
                             response.messages.Add("You have already Approved this SPIF!");
                             break;
-                        case ApprovalResponse.DENIED:
+                        case Enums.SPIFPersonApprovalStatus.Rejected:
                             response.messages.Add("You have already Rejected this SPIF!");
                             break;
                     }
@@ -247,13 +247,13 @@ namespace SELMELIN.Data
                 //Save statuses
                 if (accepted) //The action was ACCEPT
                 {
-                    currentApproval.status = (int)ApprovalResponse.APPROVED;
+                    currentApproval.status = (int)Enums.SPIFPersonApprovalStatus.Approved;
                     currentApproval = SaveSPIFPersonApproval(currentApproval, currentApproval.company_id);
                 }
                 else if (!accepted && !string.IsNullOrEmpty(rejectReason)) //The action was REJECT with a reason
                 {
                     currentApproval.approver_comments = rejectReason;
-                    currentApproval.status = (int)ApprovalResponse.DENIED;
+                    currentApproval.status = (int)Enums.SPIFPersonApprovalStatus.Rejected;
                     currentApproval = SaveSPIFPersonApproval(currentApproval, currentApproval.company_id);
                 }
                 else if(!accepted && string.IsNullOrEmpty(rejectReason)) //The action was REJECT without a reason
@@ -280,7 +280,7 @@ namespace SELMELIN.Data
                 //If SPIF is rejected
                 else if (!accepted && !string.IsNullOrEmpty(rejectReason))
                 {
-                    spif.status = (int)SPIFStageEnum.STOPPED_APPROVAL;
+                    spif.status = (int)Enums.SPIFStatusDescr.Rejected;
                     spif.reason_finished = "Rejected";
                     isFinal = true;
                 }

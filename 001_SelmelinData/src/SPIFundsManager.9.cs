@@ -94,6 +94,24 @@ namespace SELMELIN.Data
                 ErrorHandler.ErrorLog(e.Message, "Data:SPIFundsManager:HandleSPIFApprovalStage", spif.ToString());
             }
         }
+
+        /// <summary>
+        /// The chart nodes of the SPIF's organisation: the nodes of its company's default approval
+        /// chart (spif_company_settings). Null after an error.
+        /// </summary>
+        public List<CompanyChartNode> GetOrgBySPIF(SPIFHeader spif)
+        {
+            try
+            {
+                var settings = GetCompanySPIFSettings(spif.company_id);
+                return new AdmininistrationManager(this.db).GetCompanyChartNodes(settings.default_approval_chart_id, spif.company_id);
+            }
+            catch (Exception e)
+            {
+                ErrorHandler.ErrorLog(e.Message, "Data:SPIFundsManager:GetOrgBySPIF", "SpifID: " + spif.spif_id);
+                return null;
+            }
+        }
         #endregion
     }
 }

@@ -77,7 +77,7 @@ namespace SELMELIN.Data
                 // header is written, so both go out in the same upsert.
                 if (publish)
                 {
-                    spif.Header.status = (int)SpifStatus.Pending;
+                    spif.Header.status = (int)Enums.SpifStatus.Pending;
                     spif.Header.release_date = DateTime.Now;
                 }
 
@@ -296,12 +296,12 @@ namespace SELMELIN.Data
                     // is complete once the spif_condition row is stored.
                     switch (condition.criteria_type)
                     {
-                        case (int)SpifCriteriaType.Sales_Basic:
+                        case (int)Enums.SPIFConditionCriteria.BasicSales:
                             // The result is not checked, so a failed detail save still returns the
                             // saved condition.
                             this.SaveBasicSalesConditionDetails(condition);
                             break;
-                        case (int)SpifCriteriaType.Scorecard:
+                        case (int)Enums.SPIFConditionCriteria.Scorecard:
                             this.SaveScorecardConditionDetails(condition);
                             break;
                         default:

@@ -79,7 +79,7 @@ namespace SELMELIN.Data
             {
                 ScorecardExcelImportResult mr = new ScorecardExcelImportResult();
                 ScorecardExcelImportResult result = new ScorecardExcelImportResult();
-                ScorecardHeaderList theScorecard = GetScorecardHeader(scorecard_id, "en");
+                Scorecard theScorecard = GetScorecardHeader(scorecard_id, "en");
                 // A Person/Store/Group enum value not listed falls to default and returns an empty
                 // result, with no response or message set.
                 switch ((ScorecardType)theScorecard.target_type)
@@ -499,7 +499,7 @@ namespace SELMELIN.Data
                     return result;
                 }
 
-                ScorecardHeaderList theScorecard = GetScorecardHeader(scorecard_id, "en");
+                Scorecard theScorecard = GetScorecardHeader(scorecard_id, "en");
                 switch ((ScorecardType)theScorecard.target_type)
                 {
                     case ScorecardType.Person:
@@ -545,7 +545,7 @@ namespace SELMELIN.Data
                     return result;
                 }
 
-                ScorecardHeaderList theScorecard = GetScorecardHeader(scorecard_id, "en");
+                Scorecard theScorecard = GetScorecardHeader(scorecard_id, "en");
                 switch ((ScorecardType)theScorecard.target_type)
                 {
                     case ScorecardType.Person:
@@ -599,7 +599,7 @@ namespace SELMELIN.Data
                     return result;
                 }
 
-                ScorecardHeaderList theScorecard = GetScorecardHeader(scorecard_id, "en");
+                Scorecard theScorecard = GetScorecardHeader(scorecard_id, "en");
                 switch ((ScorecardType)theScorecard.target_type)
                 {
                     case ScorecardType.Person:
@@ -641,7 +641,7 @@ namespace SELMELIN.Data
                     return result;
                 }
 
-                ScorecardHeaderList theScorecard = GetScorecardHeader(scorecard_id, "en");
+                Scorecard theScorecard = GetScorecardHeader(scorecard_id, "en");
                 switch ((ScorecardType)theScorecard.target_type)
                 {
                     case ScorecardType.Person:

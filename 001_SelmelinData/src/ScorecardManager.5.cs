@@ -230,14 +230,14 @@ namespace SELMELIN.Data
                         /*
                          * Perform Calculations
                          */
-                        if (!CalculatePercentage(ScorecardType.STORE, batchGuid.ToString()))
+                        if (!CalculatePercentage(ScorecardType.Store, batchGuid.ToString()))
                         {
                             // The result's row_messages is added to here without being assigned in
                             // this path, so this relies on ScorecardExcelImportResult creating the
                             // list itself.
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in percentage calculation");
                         }
-                        else if (!CalculatePoints(ScorecardType.STORE, batchGuid.ToString()))
+                        else if (!CalculatePoints(ScorecardType.Store, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in points calculation");
                         }
@@ -292,11 +292,11 @@ namespace SELMELIN.Data
                         /*
                          * Perform Calculations
                          */
-                        if (!CalculatePercentage_Preview(ScorecardType.STORE, batchGuid.ToString()))
+                        if (!CalculatePercentage_Preview(ScorecardType.Store, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in percentage calculation");
                         }
-                        else if (!CalculatePoints_Preview(ScorecardType.STORE, batchGuid.ToString()))
+                        else if (!CalculatePoints_Preview(ScorecardType.Store, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in points calculation");
                         }
@@ -344,11 +344,11 @@ namespace SELMELIN.Data
                         retVal.response = "success";
                         retVal.batch_guid = batchGuid;
 
-                        if (!CalculatePercentage(ScorecardType.PERSON, batchGuid.ToString()))
+                        if (!CalculatePercentage(ScorecardType.Person, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in percentage calculation");
                         }
-                        else if (!CalculatePoints(ScorecardType.PERSON, batchGuid.ToString()))
+                        else if (!CalculatePoints(ScorecardType.Person, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in points calculation");
                         }
@@ -392,11 +392,11 @@ namespace SELMELIN.Data
                         retVal.response = "success";
                         retVal.batch_guid = batchGuid;
 
-                        if (!CalculatePercentage_Preview(ScorecardType.PERSON, batchGuid.ToString()))
+                        if (!CalculatePercentage_Preview(ScorecardType.Person, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in percentage calculation");
                         }
-                        else if (!CalculatePoints_Preview(ScorecardType.PERSON, batchGuid.ToString()))
+                        else if (!CalculatePoints_Preview(ScorecardType.Person, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in points calculation");
                         }
@@ -443,11 +443,11 @@ namespace SELMELIN.Data
                         retVal.response = "success";
                         retVal.batch_guid = batchGuid;
 
-                        if (!CalculatePercentage(ScorecardType.ORGANISATION, batchGuid.ToString()))
+                        if (!CalculatePercentage(ScorecardType.Group, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in percentage calculation");
                         }
-                        else if (!CalculatePoints(ScorecardType.ORGANISATION, batchGuid.ToString()))
+                        else if (!CalculatePoints(ScorecardType.Group, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in points calculation");
                         }
@@ -491,11 +491,11 @@ namespace SELMELIN.Data
                         retVal.response = "success";
                         retVal.batch_guid = batchGuid;
 
-                        if (!CalculatePercentage_Preview(ScorecardType.ORGANISATION, batchGuid.ToString()))
+                        if (!CalculatePercentage_Preview(ScorecardType.Group, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in percentage calculation");
                         }
-                        else if (!CalculatePoints_Preview(ScorecardType.ORGANISATION, batchGuid.ToString()))
+                        else if (!CalculatePoints_Preview(ScorecardType.Group, batchGuid.ToString()))
                         {
                             retVal.response = "calculation_error"; retVal.row_messages.Add("Error in points calculation");
                         }
@@ -528,8 +528,8 @@ namespace SELMELIN.Data
                         // The preview recalculation runs without a guid, which covers the whole
                         // preview set rather than one batch. The points calculation runs only if
                         // the percentage calculation succeeds.
-                        if (CalculatePercentage_Preview(ScorecardType.ORGANISATION)
-                            && CalculatePoints_Preview(ScorecardType.ORGANISATION))
+                        if (CalculatePercentage_Preview(ScorecardType.Group)
+                            && CalculatePoints_Preview(ScorecardType.Group))
                         {
                             retVal = true;
                         }
@@ -554,8 +554,8 @@ namespace SELMELIN.Data
 
                     // Unlike the organisation path, no copy function is called here. The method
                     // only reruns the preview calculations for stores.
-                    if (CalculatePercentage_Preview(ScorecardType.STORE)
-                        && CalculatePoints_Preview(ScorecardType.STORE))
+                    if (CalculatePercentage_Preview(ScorecardType.Store)
+                        && CalculatePoints_Preview(ScorecardType.Store))
                     {
                         retVal = true;
                     }
@@ -579,8 +579,8 @@ namespace SELMELIN.Data
 
                     // As with stores, no copy step is taken. Only the person preview calculations
                     // are rerun.
-                    if (CalculatePercentage_Preview(ScorecardType.PERSON)
-                        && CalculatePoints_Preview(ScorecardType.PERSON))
+                    if (CalculatePercentage_Preview(ScorecardType.Person)
+                        && CalculatePoints_Preview(ScorecardType.Person))
                     {
                         retVal = true;
                     }
@@ -722,13 +722,13 @@ namespace SELMELIN.Data
                 // that default response equals "success".
                 switch ((ScorecardType)scorecard.target_type)
                 {
-                    case ScorecardType.PERSON:
+                    case ScorecardType.Person:
                         importResult = PerformImport_Person(scorecard_id, batchGuid);
                         break;
-                    case ScorecardType.STORE:
+                    case ScorecardType.Store:
                         importResult = PerformImport_Store(scorecard_id, batchGuid);
                         break;
-                    case ScorecardType.ORGANISATION:
+                    case ScorecardType.Group:
                         importResult = PerformImport_Group(scorecard_id, batchGuid);
                         break;
                 }

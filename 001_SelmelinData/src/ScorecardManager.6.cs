@@ -134,7 +134,7 @@ namespace SELMELIN.Data
                 // source of the description. For any other target type sc_score stays unset.
                 switch (retVal.sc_head.target_type)
                 {
-                    case (int)scorecardTargetType.Person:
+                    case (int)ScorecardType.Person:
                         if (preview_data)
                         {
                             retVal.sc_score = GetScores<PersonScorePreview>(scorecard_id, company_id, table_id, period_id);
@@ -148,7 +148,7 @@ namespace SELMELIN.Data
                         // become empty strings.
                         retVal.Description = String.Format("{0} {1}", pers == null ? "" : pers.first_name, pers == null ? "" : pers.last_name);
                         break;
-                    case (int)scorecardTargetType.Store:
+                    case (int)ScorecardType.Store:
                         if (preview_data)
                         {
                             retVal.sc_score = GetScores<StoreScorePreview>(scorecard_id, company_id, table_id, period_id);
@@ -160,7 +160,7 @@ namespace SELMELIN.Data
                         var comp_store = CS.getCompanyStoreByID(table_id);
                         retVal.Description = comp_store.description;
                         break;
-                    case (int)scorecardTargetType.StoreGroup:
+                    case (int)ScorecardType.Group:
                         if (preview_data)
                         {
                             retVal.sc_score = GetScores<GroupScorePreview>(scorecard_id, company_id, table_id, period_id);
@@ -219,17 +219,17 @@ namespace SELMELIN.Data
 
                         switch (retVal.sc_head.target_type)
                         {
-                            case (int)scorecardTargetType.Person:
+                            case (int)ScorecardType.Person:
                                 var person = PS.GetPersonByID(table_id);
                                 x.table_code = person == null ? "" : person.employee_code;
                                 x.table_description = person == null ? "" : person.username;
                                 break;
-                            case (int)scorecardTargetType.Store:
+                            case (int)ScorecardType.Store:
                                 var store = CS.getCompanyStoreByID(table_id);
                                 x.table_code = store.store_code;
                                 x.table_description = store.description;
                                 break;
-                            case (int)scorecardTargetType.StoreGroup:
+                            case (int)ScorecardType.Group:
                                 var stgroup = CS.getCompanyStoreGroupByID(table_id);
                                 x.table_code = stgroup.group_code;
                                 x.table_description = stgroup.description;
@@ -283,7 +283,7 @@ namespace SELMELIN.Data
                 var pM = new PersonManager(db);
                 var scor = GetScorecardByID(scorecard_id, company_id);
 
-                if (scor.target_type == (int)scorecardTargetType.Person)
+                if (scor.target_type == (int)ScorecardType.Person)
                 {
                     // Even when target is set, only r_ entries are read for person scorecards.
                     // Entries without r_ are skipped.
@@ -326,7 +326,7 @@ namespace SELMELIN.Data
                         }
                     }
                 }
-                else if (scor.target_type == (int)scorecardTargetType.Store)
+                else if (scor.target_type == (int)ScorecardType.Store)
                 {
                     if (string.IsNullOrWhiteSpace(scor.target_stores))
                     {
@@ -382,7 +382,7 @@ namespace SELMELIN.Data
                         }
                     }
                 }
-                else if (scor.target_type == (int)scorecardTargetType.StoreGroup)
+                else if (scor.target_type == (int)ScorecardType.Group)
                 {
                     if (string.IsNullOrWhiteSpace(scor.target_stores))
                     {
@@ -445,7 +445,7 @@ namespace SELMELIN.Data
 
                 foreach (var entry in targets)
                 {
-                    if (scor.target_type == (int)scorecardTargetType.Person)
+                    if (scor.target_type == (int)ScorecardType.Person)
                     {
                         if (string.IsNullOrWhiteSpace(scor.target))
                         {
@@ -473,7 +473,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    else if (scor.target_type == (int)scorecardTargetType.Store)
+                    else if (scor.target_type == (int)ScorecardType.Store)
                     {
                         if (string.IsNullOrWhiteSpace(scor.target_stores))
                         {
@@ -570,7 +570,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    else if (scor.target_type == (int)scorecardTargetType.StoreGroup)
+                    else if (scor.target_type == (int)ScorecardType.Group)
                     {
                         if (string.IsNullOrWhiteSpace(scor.target_stores))
                         {

@@ -405,7 +405,7 @@ namespace SELMELIN.Data
                 {
                     if (target_type == 1)
                     {
-                        List<ScorecardEditPerson> existingScore = scoreExec.Select<ScorecardEditPerson>(request.GetExtender<ScorecardEditPerson>(dbType: Binarytree.Data.Enums.dbType.postgres));
+                        List<ScorecardEditPerson> existingScore = scoreExec.Select<ScorecardEditPerson>(request.GetExtender<ScorecardEditPerson>(Binarytree.Data.Enums.dbType.postgres));
 
                         // If no row matches value_id, indexing [0] throws, and the method returns
                         // null after logging.
@@ -424,7 +424,7 @@ namespace SELMELIN.Data
                     }
                     else if (target_type == 2)
                     {
-                        List<ScorecardEditStore> existingScore = scoreExec.Select<ScorecardEditStore>(request.GetExtender<ScorecardEditStore>(dbType: Binarytree.Data.Enums.dbType.postgres));
+                        List<ScorecardEditStore> existingScore = scoreExec.Select<ScorecardEditStore>(request.GetExtender<ScorecardEditStore>(Binarytree.Data.Enums.dbType.postgres));
 
                         existingScore[0].value = score_info.value;
                         existingScore[0].target = score_info.target;
@@ -437,7 +437,7 @@ namespace SELMELIN.Data
                     }
                     else if (target_type == 3)
                     {
-                        List<ScorecardEditGroup> existingScore = scoreExec.Select<ScorecardEditGroup>(request.GetExtender<ScorecardEditGroup>(dbType: Binarytree.Data.Enums.dbType.postgres));
+                        List<ScorecardEditGroup> existingScore = scoreExec.Select<ScorecardEditGroup>(request.GetExtender<ScorecardEditGroup>(Binarytree.Data.Enums.dbType.postgres));
 
                         existingScore[0].value = score_info.value;
                         existingScore[0].target = score_info.target;
@@ -533,7 +533,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute companyExec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    scopes = companyExec.Select<ScorecardKPIScopeType>(request.GetExtender<ScorecardKPIScopeType>(dbType: Binarytree.Data.Enums.dbType.postgres));
+                    scopes = companyExec.Select<ScorecardKPIScopeType>(request.GetExtender<ScorecardKPIScopeType>(Binarytree.Data.Enums.dbType.postgres));
                     return scopes;
                 }
 

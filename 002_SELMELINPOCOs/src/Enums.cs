@@ -1024,7 +1024,13 @@ namespace SELMELIN.POCOs
             [Description("KPI Points")]
             KPI_Points = 4,
             [Description("KPI Value")]
-            KPI_Value = 5
+            KPI_Value = 5,
+            [Description("Store KPI")]
+            Storekpi = 6,
+            [Description("Scorecard")]
+            ScoreCard = 7,
+            [Description("Scorecard KPI")]
+            ScorecardKpi = 8
         }
         public enum MyWalletRuleConditionValue
         {
@@ -1480,7 +1486,23 @@ namespace SELMELIN.POCOs
             [Description("Coupons")]
             Coupons = 3,
             [Description("Badges")]
-            Badges = 4
+            Badges = 4,
+            [Description("Boolean")]
+            Boolean = 5,
+            [Description("Target")]
+            Target = 6,
+            [Description("Scaled")]
+            Scaled = 7,
+            [Description("Request Based")]
+            RequestBased = 8,
+            [Description("Financial")]
+            Finantial = 9,
+            [Description("Recognition")]
+            Recognition = 10,
+            [Description("Work Schedules")]
+            Work_Schedules = 11,
+            [Description("Holidays")]
+            Holidays = 12
         }
         
         // Action Types

@@ -9,6 +9,7 @@ using Dapper;
 using System.Collections.Generic;
 using SELMELIN.Data.Repositories.Interfaces;
 using static SELMELIN.POCOs.Enums;
+using static SELMELIN.POCOs.EnumDescriptionExtensions;
 
 namespace SELMELIN.Data.Repositories
 { 

@@ -247,13 +247,13 @@ namespace SELMELIN.Data.Repositories
                             item.RuleItems = scorecardRuleItemRepository.GetAllScorecardRuleItem(company_id, scorecard_id, item.id);
                         }
 
-                        scorecardDto.HyperAchRules = rulesList.Where(x => x.rule_type == (int)RuleType.HyperAchievement).ToList();
-                        scorecardDto.IncrementalRules = rulesList.Where(x => x.rule_type == (int)RuleType.Incremental).ToList();
+                        scorecardDto.HyperAchRules = rulesList.Where(x => x.rule_type == (int)ScorecardRuleType.HyperAchievement).ToList();
+                        scorecardDto.IncrementalRules = rulesList.Where(x => x.rule_type == (int)ScorecardRuleType.IncrementalFactor).ToList();
                     }
 
                     scorecardDto.TargetList = getScoreCardTargets(company_id, scorecard_id);
 
-                    List<ScorecardRewards> rewardsList = rewardsRepo.GetdataByID(scorecard_id);
+                    List<ScorecardRulesRewards> rewardsList = rewardsRepo.GetdataByID(scorecard_id);
                     if (rewardsList != null) {
                         for (int m = 0; m < rewardsList.Count; m++) {
                             rewardsList[m].serial_number = m + 1;
@@ -424,19 +424,19 @@ namespace SELMELIN.Data.Repositories
                     //Targets
                     scorecardTargetsRepository.DeleteAllScorecardItems(company_id, scorecard.id);
                     if (scorecardDTO.TargetUsersRolesSelected != null) {
-                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.TargetUsersRolesSelected, (int)TargetType.Owner);
+                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.TargetUsersRolesSelected, (int)ScorecardTargetWatcher.Target);
                     }
                     if (scorecardDTO.TargetStoreGroupAreaSelected != null) {
-                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.TargetStoreGroupAreaSelected, (int)TargetType.Owner);
+                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.TargetStoreGroupAreaSelected, (int)ScorecardTargetWatcher.Target);
                     }
                     if (scorecardDTO.TargetAreaSelected != null) {
-                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.TargetAreaSelected, (int)TargetType.Owner);
+                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.TargetAreaSelected, (int)ScorecardTargetWatcher.Target);
                     }
                     if (scorecardDTO.WatcherUsersRolesSelected != null) {
-                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.WatcherUsersRolesSelected, (int)TargetType.Watcher);
+                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.WatcherUsersRolesSelected, (int)ScorecardTargetWatcher.Watcher);
                     }
                     if (scorecardDTO.WatcherStoreGroupAreaSelected != null) {
-                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.WatcherStoreGroupAreaSelected, (int)TargetType.Watcher);
+                        var result = insertScorecardTarget(scorecard.id, company_id, person_id, scorecardDTO.WatcherStoreGroupAreaSelected, (int)ScorecardTargetWatcher.Watcher);
                     }
 
                     transaction.Commit();
@@ -857,7 +857,7 @@ namespace SELMELIN.Data.Repositories
             {
                 ScorecardDTO scorecard = GetScorecardById(scorecard_id, company_id);
                 string query = "";
-                if (scorecard.BasicInfo.target_type_id == (int)TargetType.Owner) {
+                if (scorecard.BasicInfo.target_type_id == (int)ScorecardTargetType.Personal) {
                     query = string.Format("SELECT COUNT(r.scorecard_id) OVER() AS RowsCount, r.scorecard_id, r.period_id, r.entity_id, s.target_type_id, p.first_name || ' ' || p.last_name AS description, cs.description AS store_description, SUM(CASE r.ranking_parameter_id WHEN 2 THEN r.ranking_value ELSE 0 END) as company_ranking, SUM(CASE r.ranking_parameter_id WHEN 1 THEN r.ranking_value ELSE 0 END) as store_ranking, i.entity_value as working_hours, CASE WHEN e.excluded IS NULL THEN false ELSE e.excluded END AS excluded FROM scn_scorecard_data_ranking r INNER JOIN scn_scorecard s ON s.id = r.scorecard_id AND s.company_id = r.company_id AND s.is_deleted = false INNER JOIN person p ON p.person_id = r.entity_id INNER JOIN company_people c ON c.person_id = p.person_id AND c.company_id = r.company_id INNER JOIN company_store_users su ON su.user_id = p.person_id AND su.company_id = r.company_id INNER JOIN company_stores cs ON cs.store_id = su.store_id AND cs.company_id = r.company_id LEFT JOIN scn_scorecard_data_exclusion e on e.scorecard_id = r.scorecard_id AND e.period_id = r.period_id AND e.entity_id = r.entity_id AND e.is_deleted = false LEFT JOIN scn_scorecard_imported_values i ON i.scorecard_id = r.scorecard_id AND i.period_id = r.period_id AND mapping_name = 'TotalWorkHours' AND i.company_id = r.company_id AND i.entity_id = r.entity_id WHERE r.company_id = {0} AND r.scorecard_id = {1} AND r.period_id = {2} AND r.is_deleted = false GROUP BY r.scorecard_id, r.period_id, r.entity_id, s.target_type_id, p.first_name || ' ' || p.last_name, e.excluded, i.entity_value, cs.description ORDER BY company_ranking, store_description, store_ranking, working_hours LIMIT {3} OFFSET {4}", company_id, scorecard_id, period_id, pageSize, offsetRecord);
                 } else {
                     query = string.Format("SELECT COUNT(r.scorecard_id) OVER() AS RowsCount, r.scorecard_id, r.period_id, r.entity_id, s.target_type_id, c.description as description, c.description as store_description, SUM(CASE r.ranking_parameter_id WHEN 2 THEN r.ranking_value ELSE 0 END) as company_ranking, 0 as store_ranking, 0 as working_hours, CASE WHEN e.excluded IS NULL THEN false ELSE e.excluded END AS excluded FROM scn_scorecard_data_ranking r INNER JOIN scn_scorecard s ON s.id = r.scorecard_id AND s.company_id = r.company_id AND s.is_deleted = false INNER JOIN company_stores c ON c.store_id = r.entity_id AND c.company_id = r.company_id LEFT JOIN scn_scorecard_data_exclusion e on e.scorecard_id = r.scorecard_id AND e.period_id = r.period_id AND e.entity_id = r.entity_id AND e.is_deleted = false WHERE r.company_id = {0} AND r.scorecard_id = {1} AND r.period_id = {2} AND r.is_deleted = false GROUP BY r.scorecard_id, r.period_id, r.entity_id, s.target_type_id, c.description, e.excluded ORDER BY company_ranking, store_ranking, working_hours LIMIT {3} OFFSET {4}", company_id, scorecard_id, period_id, pageSize, offsetRecord);
@@ -953,7 +953,7 @@ namespace SELMELIN.Data.Repositories
                 string query = string.Format(@"SELECT k.id, k.title, k.description, k.category_management_id, c.title as category_title, c.description as category_description, d.points_spnp as points_spnp, k.symbol, k.color, c.color as category_color, CASE WHEN d.value IS NULL THEN 0 ELSE d.value END as points, CASE WHEN d.target IS NULL THEN 0 ELSE d.target END as target, CASE WHEN d.coverage IS NULL THEN 0 ELSE d.coverage END as coverage, CASE WHEN d.hyper_achievement_enabled = true THEN CASE WHEN d.points_with_ha IS NULL THEN 0 ELSE d.points_with_ha END ELSE CASE WHEN d.points IS NULL THEN 0 ELSE d.points END END AS calculated_points, k.lower_point_limit, k.upper_point_limit, k.calculation_type_id, k.incremental_type, k.per_item_ratio, k.malus_bonus, k.negative, k.hyper_achievement, d.hyper_achievement_enabled, k.order_no, c.order_no as category_order_no FROM scn_scorecard_kpi k LEFT JOIN scn_category_management c ON c.id = k.category_management_id AND c.company_id = k.company_id LEFT JOIN scn_scorecard_data d ON d.scorecard_id = k.scorecard_id AND d.kpi_id = k.id AND d.entity_id = {3} AND d.period_id = {2} AND d.company_id = k.company_id AND d.is_deleted = false WHERE k.company_id = {0} AND k.scorecard_id = {1} AND k.is_deleted = false ", company_id, scorecard_id, period_id, entity_id, (int)(KpiDisabled.enabled));
                 List<ScorecardPreviewKpiDTO> kpis =QueryContext<ScorecardPreviewKpiDTO>(query).ToList();
                 foreach (var item in kpis) {
-                    if (item.calculation_type_id == (int)CalculationType.ScaleBased) {
+                    if (item.calculation_type_id == (int)CalculationType.Scale) {
                         string queryItems = string.Format(@"SELECT * FROM scnf_scorecard_kpi_scale_item_view WHERE company_id = {0} AND scorecard_kpi_id = {1} AND is_deleted = false ORDER BY from_value ASC", CurrentProfile.LoginUser.company, item.id);
                         item.ScaleItems = QueryContext<ScorecardKpiScaleItem>(queryItems).ToList();
                     }
@@ -1005,7 +1005,7 @@ namespace SELMELIN.Data.Repositories
         {
             try
             {
-                string query = string.Format(@"SELECT sd.comment from scn_scorecard_data sd join scn_scorecard ss on ss.id =sd.scorecard_id  where sd.scorecard_id = {0} and sd.entity_id = {1} and sd.company_id = {2} and ss.title_type_id = {3} and sd.is_deleted = false and sd.period_id={4} limit 1 ", scorecard_id, entity_id, company_id, (int)ScorecardTitleType.MANUAL,period_id);
+                string query = string.Format(@"SELECT sd.comment from scn_scorecard_data sd join scn_scorecard ss on ss.id =sd.scorecard_id  where sd.scorecard_id = {0} and sd.entity_id = {1} and sd.company_id = {2} and ss.title_type_id = {3} and sd.is_deleted = false and sd.period_id={4} limit 1 ", scorecard_id, entity_id, company_id, (int)ScorecardTitleType.Custom,period_id);
                 return QueryContext<string>(query).FirstOrDefault();
             }
             catch (Exception ex)

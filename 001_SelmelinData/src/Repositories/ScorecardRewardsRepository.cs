@@ -100,7 +100,7 @@ namespace SELMELIN.Data.Repositories
 				{
 					// Scale items are loaded only for KPIs that use scaled calculation, which
 					// means one extra query per scaled KPI.
-					if (scorecard_kpi.calculation_type_id == (int)Enums.CalculationType.Scaled)
+					if (scorecard_kpi.calculation_type_id == (int)Enums.CalculationType.Scale)
 					{
 						string sql_items = string.Format("SELECT * FROM scn_scorecard_kpi_scale_item WHERE company_id = {0} AND scorecard_kpi_id = {1} AND is_deleted = false ORDER BY title ASC",
 						CurrentProfile.LoginUser.company.ToString(), scorecard_kpi.id);

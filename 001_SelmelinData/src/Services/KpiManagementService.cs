@@ -6,6 +6,7 @@ using Npgsql;
 using SELMELIN.Data.Repositories;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.ScorecardsNew;
+using ScorecardsNew = SELMELIN.POCOs.ScorecardsNew;
 
 namespace SELMELIN.Data.Services
 {

@@ -244,13 +244,13 @@ namespace SELMELIN.Data.Services
                 case ((int)HistoryAttributionStatus.ResolvedApproved):
                     {
                         Paging.filter.Add(new FilterNode("true", "attribution_resolved", "equals"));
-                        Paging.filter.Add(new FilterNode(((int)AttritutionStatus.Approved).ToString(), "attribution_status", "equals"));
+                        Paging.filter.Add(new FilterNode(((int)LoyaltyPointsAttributionStatus.Accepted).ToString(), "attribution_status", "equals"));
                         break;
                     }
                 case ((int)HistoryAttributionStatus.ResolvedDiscarded):
                     {
                         Paging.filter.Add(new FilterNode("true", "attribution_resolved", "equals"));
-                        Paging.filter.Add(new FilterNode(((int)AttritutionStatus.Rejected).ToString(), "attribution_status", "equals"));
+                        Paging.filter.Add(new FilterNode(((int)LoyaltyPointsAttributionStatus.Rejected).ToString(), "attribution_status", "equals"));
                         break;
                     }
                 default:
@@ -413,13 +413,13 @@ namespace SELMELIN.Data.Services
                 case ((int)RewardRequestPossibleStatus.ByUserApproved):
                     {
                         Paging.filter.Add(new FilterNode("true", "resolved", "equals"));
-                        Paging.filter.Add(new FilterNode(((int)ResolutionStatus.Approved).ToString(), "resolution_status", "equals"));
+                        Paging.filter.Add(new FilterNode(((int)LoyaltyRewardRequestResolutionType.Approved).ToString(), "resolution_status", "equals"));
                         break;
                     }
                 case ((int)RewardRequestPossibleStatus.ByUserDiscarded):
                     {
                         Paging.filter.Add(new FilterNode("true", "resolved", "equals"));
-                        Paging.filter.Add(new FilterNode(((int)ResolutionStatus.Rejected).ToString(), "resolution_status", "equals"));
+                        Paging.filter.Add(new FilterNode(((int)LoyaltyRewardRequestResolutionType.Rejected).ToString(), "resolution_status", "equals"));
                         break;
                     }
                 case ((int)RewardRequestPossibleStatus.All):
@@ -641,13 +641,13 @@ namespace SELMELIN.Data.Services
                     case ((int)HistoryAttributionStatus.ResolvedApproved):
                         {
                             Paging.filter.Add(new FilterNode("true", "attribution_resolved", "equals"));
-                            Paging.filter.Add(new FilterNode(((int)AttritutionStatus.Approved).ToString(), "attribution_status", "equals"));
+                            Paging.filter.Add(new FilterNode(((int)LoyaltyPointsAttributionStatus.Accepted).ToString(), "attribution_status", "equals"));
                             break;
                         }
                     case ((int)HistoryAttributionStatus.ResolvedDiscarded):
                         {
                             Paging.filter.Add(new FilterNode("true", "attribution_resolved", "equals"));
-                            Paging.filter.Add(new FilterNode(((int)AttritutionStatus.Rejected).ToString(), "attribution_status", "equals"));
+                            Paging.filter.Add(new FilterNode(((int)LoyaltyPointsAttributionStatus.Rejected).ToString(), "attribution_status", "equals"));
                             break;
                         }
                     default:
@@ -1006,7 +1006,7 @@ namespace SELMELIN.Data.Services
                 authorized_by = personID,
                 authorized_on = DateTime.Now,
                 company_id = requestInfo.company_id,
-                transaction_type = (int)LoyaltyTransactionType.Redemption
+                transaction_type = (int)LoyaltyTransactionType.PointsRedemption
             });
 
             return 0;

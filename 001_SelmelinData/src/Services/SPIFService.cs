@@ -19,6 +19,7 @@ using System.Drawing;
 using System.IO;
 using SELMELIN.POCOs.SPIFNew;
 using SELMELIN.Data.Data_POCOS.SpifNew;
+using Binarytree.Data.Extenders;
 #endregion
 
 namespace SELMELIN.Data.Services
@@ -138,7 +139,7 @@ namespace SELMELIN.Data.Services
                 dynamic JSONResult = new ExpandoObject();
                 using (Binarytree.Data.SQLExecute SQLExec = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    JSONResult = SQLExec.Select<SPFHeader>(ExtendedPaging.GetExtender<SPFHeader>(Binarytree.Data.Enums.dbType.SqlServer), forOutput: false);
+                    JSONResult = SQLExec.Select<SPFHeader>(ExtendedPaging.GetExtender<SPFHeader>(Binarytree.Data.Enums.dbType.SqlServer), false);
                 }
                 JSONResult.Folder = status;
                 return JSONResult;

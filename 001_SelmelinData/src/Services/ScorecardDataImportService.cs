@@ -89,11 +89,11 @@ namespace SELMELIN.Data.Services
             // An origin with no matching case returns null.
             switch (importSettings.import_origin)
             {
-                case ScorecardDataImportOrigin.ExcelFile:
+                case ScorecardDataImportOrigin.ManualExcelImport:
                     result = ImportBatch_ExcelFile(importSettings, company_id, person_id);
                     break;
 
-                case ScorecardDataImportOrigin.AutomatizedExcelFile:
+                case ScorecardDataImportOrigin.AutomatedExcelImport:
                     result = ImportBatch_AutomatedExcelFile(importSettings, company_id, person_id);
                     break;
 
@@ -133,7 +133,7 @@ namespace SELMELIN.Data.Services
             }
             // All incoming items are flattened into one list and inserted in a single call, marked
             // with the API origin.
-            var result = scorecardImportedValuesPreImportStageRepository.InsertScorecardImportedValuesPreStage(scorecardValues, company_id, (int)ScorecardImportOriginType.ScorecardImportWithApi, 53, false);
+            var result = scorecardImportedValuesPreImportStageRepository.InsertScorecardImportedValuesPreStage(scorecardValues, company_id, (int)ScorecardDataImportOrigin.Api, 53, false);
             // The token is taken from the first item, so an empty array throws here, after the
             // insert has already run.
             scorecardImportedValuesPreImportStageRepository.UpdateScorecardPreimportStageType(importedData[0].mtoken);
@@ -178,7 +178,7 @@ namespace SELMELIN.Data.Services
             {
                 result = new ScorecardBatchImportResult
                 {
-                    status = ScorecardBatchImportScenarioExecutionStatus.ExecutionException,
+                    status = ScorecardBatchImportScenarioExecutionStatus.ExecutionExceptionError,
                     response_msg = "ExecutionExceptionError: File type should be an excel file.",
                     batch_guid = batchGuid,
                     invalid_row_count = 0,
@@ -201,14 +201,14 @@ namespace SELMELIN.Data.Services
 
                 ScorecardDTO selectedScorecard = scorecardManagementRepo.GetScorecardById(scenario.selected_scorecard_id, company_id);
 
-                if (scenario.imported_data_type == ScorecardDataTypeForImport.Value)
+                if (scenario.imported_data_type == ScorecardDataTypeForImport.TemplateValue)
                 {
                     // Checking template type (it must be the same with the imported_data_type value
                     if (sheet.GetCell(0, 1).Value.ToString() != "Value" || sheet.Columns.Count != 2)
                     {
                         result = new ScorecardBatchImportResult
                         {
-                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionException,
+                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionExceptionError,
                             response_msg = "ExecutionExceptionError: Wrong Template! Download 'Values' template and try again.",
                             batch_guid = batchGuid,
                             invalid_row_count = 0,
@@ -218,13 +218,13 @@ namespace SELMELIN.Data.Services
                         return result;
                     }
                 }
-                else if (scenario.imported_data_type == ScorecardDataTypeForImport.Target)
+                else if (scenario.imported_data_type == ScorecardDataTypeForImport.TemplateTarget)
                 {
                     if (sheet.GetCell(0, 1).Value.ToString() != "Target")
                     {
                         result = new ScorecardBatchImportResult
                         {
-                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionException,
+                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionExceptionError,
                             response_msg = "ExecutionExceptionError: Wrong Template! Download 'Targets' template and try again!",
                             batch_guid = batchGuid,
                             invalid_row_count = 0,
@@ -234,13 +234,13 @@ namespace SELMELIN.Data.Services
                         return result;
                     }
                 }
-                else if (scenario.imported_data_type == ScorecardDataTypeForImport.ValueAndTarget)
+                else if (scenario.imported_data_type == ScorecardDataTypeForImport.TemplateValueTarget)
                 {
                     if (sheet.GetCell(0, 1).Value.ToString() != "Value" || sheet.GetCell(0, 2).Value.ToString() != "Target")
                     {
                         result = new ScorecardBatchImportResult
                         {
-                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionException,
+                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionExceptionError,
                             response_msg = "ExecutionExceptionError: Wrong Template! Download 'Values and Targets' template and try again!",
                             batch_guid = batchGuid,
                             invalid_row_count = 0,
@@ -291,7 +291,7 @@ namespace SELMELIN.Data.Services
                     {
                         result = new ScorecardBatchImportResult
                         {
-                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionException,
+                            status = ScorecardBatchImportScenarioExecutionStatus.ExecutionExceptionError,
                             response_msg = "ExecutionExceptionError: Wrong Template! Download 'Rankings' template and try again!",
                             batch_guid = batchGuid,
                             invalid_row_count = 0,
@@ -316,7 +316,7 @@ namespace SELMELIN.Data.Services
                         if (sheet[rowCounter, 0].Value == null)
                             throw new Exception();
 
-                        if (scenario.imported_data_type == ScorecardDataTypeForImport.Value || scenario.imported_data_type == ScorecardDataTypeForImport.Target)
+                        if (scenario.imported_data_type == ScorecardDataTypeForImport.TemplateValue || scenario.imported_data_type == ScorecardDataTypeForImport.TemplateTarget)
                         {
                             if (sheet[rowCounter, 1].Value == null)
                                 throw new Exception();
@@ -325,7 +325,7 @@ namespace SELMELIN.Data.Services
 
                             importedStageValues.Add(preImportedValue);
                         }
-                        else if (scenario.imported_data_type == ScorecardDataTypeForImport.ValueAndTarget)
+                        else if (scenario.imported_data_type == ScorecardDataTypeForImport.TemplateValueTarget)
                         {
                             if (sheet[rowCounter, 1].Value == null)
                                 throw new Exception();
@@ -333,8 +333,8 @@ namespace SELMELIN.Data.Services
                             if (sheet[rowCounter, 2].Value == null)
                                 throw new Exception();
 
-                            ScorecardImportedValuesPreImportStage valuePreImportedValue = GetImportRecordFromExcelRow_SpecificScorecardKPI(sheet, rowCounter, 1, ScorecardDataTypeForImport.Value, scenario.selected_scorecard_id, scenario.selected_period_id, scenario.selected_kpi_id, selectedScorecard, batchGuid);
-                            ScorecardImportedValuesPreImportStage targetPreImportedValue = GetImportRecordFromExcelRow_SpecificScorecardKPI(sheet, rowCounter, 2, ScorecardDataTypeForImport.Target, scenario.selected_scorecard_id, scenario.selected_period_id, scenario.selected_kpi_id, selectedScorecard, batchGuid);
+                            ScorecardImportedValuesPreImportStage valuePreImportedValue = GetImportRecordFromExcelRow_SpecificScorecardKPI(sheet, rowCounter, 1, ScorecardDataTypeForImport.TemplateValue, scenario.selected_scorecard_id, scenario.selected_period_id, scenario.selected_kpi_id, selectedScorecard, batchGuid);
+                            ScorecardImportedValuesPreImportStage targetPreImportedValue = GetImportRecordFromExcelRow_SpecificScorecardKPI(sheet, rowCounter, 2, ScorecardDataTypeForImport.TemplateTarget, scenario.selected_scorecard_id, scenario.selected_period_id, scenario.selected_kpi_id, selectedScorecard, batchGuid);
 
                             importedStageValues.Add(valuePreImportedValue);
                             importedStageValues.Add(targetPreImportedValue);
@@ -363,7 +363,7 @@ namespace SELMELIN.Data.Services
                         // All records from one row go in with a single insert call. A row counts
                         // once as inserted or failed, even when it produced two records
                         // (ValueAndTarget) or one per ranking column.
-                        if (scorecardImportedValuesPreImportStageRepository.InsertScorecardImportedValuesPreStage(importedStageValues, company_id, (int)ScorecardImportOriginType.ScorecardImportWithExcel, person_id, false))
+                        if (scorecardImportedValuesPreImportStageRepository.InsertScorecardImportedValuesPreStage(importedStageValues, company_id, (int)ScorecardDataImportOrigin.ManualExcelImport, person_id, false))
                             rowCounterImportStageInserted++;
                         else
                             rowCounterImportStageFailInserted++;
@@ -426,7 +426,7 @@ namespace SELMELIN.Data.Services
 
             // mapping_name is set only for rankings. It comes from the header cell of the value's
             // column.
-            if (dataTypeId == ScorecardDataTypeForImport.Rankings)
+            if (dataTypeId == ScorecardDataTypeForImport.TemplateRankings)
                 importRecord.mapping_name = sheet.GetCell(0, valueSourceColumnIndex).Value.ToString();
 
 

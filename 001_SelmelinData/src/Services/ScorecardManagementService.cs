@@ -501,7 +501,7 @@ namespace SELMELIN.Data.Services
                             newItem.entity_id = Int32.Parse((currentSheet.GetCell(row, 0).Value).ToString());
                             newItem.entity_value = decimal.Parse((currentSheet.GetCell(row, 1).Value).ToString());
                             newItem.data_type_id = data_type_id;
-                            newItem.origin = (int)ValueOriginsEnum.Upload;
+                            newItem.origin = (int)Enums.ScorecardDataImportOrigin.ManualExcelImport;
 
                             newScorecardValues.Add(newItem);
                         }
@@ -512,14 +512,14 @@ namespace SELMELIN.Data.Services
                             ScorecardImportedValues newItem = new POCOs.ScorecardsNew.ScorecardImportedValues();
                             newItem.entity_id = Int32.Parse((currentSheet.GetCell(row, 0).Value).ToString());
                             newItem.entity_value = decimal.Parse((currentSheet.GetCell(row, 1).Value).ToString());
-                            newItem.data_type_id = (int)ValueTypesEnum.Value;
-                            newItem.origin = (int)ValueOriginsEnum.Upload;
+                            newItem.data_type_id = (int)Enums.ScorecardDataTypeForImport.TemplateValue;
+                            newItem.origin = (int)Enums.ScorecardDataImportOrigin.ManualExcelImport;
                             newScorecardValues.Add(newItem);
                             ScorecardImportedValues newItem2 = new POCOs.ScorecardsNew.ScorecardImportedValues();
                             newItem2.entity_id = Int32.Parse((currentSheet.GetCell(row, 0).Value).ToString());
                             newItem2.entity_value = decimal.Parse((currentSheet.GetCell(row, 2).Value).ToString());
-                            newItem2.data_type_id = (int)ValueTypesEnum.Target;
-                            newItem2.origin = (int)ValueOriginsEnum.Upload;
+                            newItem2.data_type_id = (int)Enums.ScorecardDataTypeForImport.TemplateTarget;
+                            newItem2.origin = (int)Enums.ScorecardDataImportOrigin.ManualExcelImport;
                             newScorecardValues.Add(newItem2);
                         }
                         else
@@ -534,7 +534,7 @@ namespace SELMELIN.Data.Services
                                 newItem.entity_value = decimal.Parse((currentSheet.GetCell(row, col).Value).ToString());
                                 newItem.mapping_name = (currentSheet.GetCell(0, col).Value).ToString();
                                 newItem.data_type_id = data_type_id;
-                                newItem.origin = (int)ValueOriginsEnum.Upload;
+                                newItem.origin = (int)Enums.ScorecardDataImportOrigin.ManualExcelImport;
                                 
                                 newScorecardValues.Add(newItem);
                             }
@@ -583,7 +583,7 @@ namespace SELMELIN.Data.Services
                 scorecard_data_ranking.ranking_parameter_id = (int)ScorecardRankingCalculationMethodsEnum.Excluded;
 
                 scorecardDataRankingRepository.InsertScorecardDataRanking(company_id, scorecard_id, scorecard_data_ranking);
-                if (scorecard.BasicInfo.target_type_id == (int)TargetTypesEnum.Personal)
+                if (scorecard.BasicInfo.target_type_id == (int)Enums.ScorecardTargetType.Personal)
                 {
                     ScorecardCalculatedDataRanking scorecard_data_ranking2 = new ScorecardCalculatedDataRanking();
                     scorecard_data_ranking2.scorecard_id = scorecard_id;
@@ -652,12 +652,12 @@ namespace SELMELIN.Data.Services
                     }
                 }
                 List<ScorecardPreviewDTO> scorecardsPreviewData;
-                if (target_type_id == (int)TargetTypesEnum.Personal)
+                if (target_type_id == (int)Enums.ScorecardTargetType.Personal)
                 {
                     string filter = ConstructWhereForScorecardPreviewData(entity_id, "p.person_id", entity_name, "p.first_name || ' ' || p.last_name", entity_code, "p.employee_code");
                     scorecardsPreviewData = scorecardManagementRepo.GetAllPersonsByScorecardTargetScorecardPreview(company_id, scorecard_id, pageSize, pageOffset, filter);
                 }
-                else if (target_type_id == (int)TargetTypesEnum.Store)
+                else if (target_type_id == (int)Enums.ScorecardTargetType.Team)
                 {
                     string filter = ConstructWhereForScorecardPreviewData(entity_id, "str.store_id", entity_name, "str.description", entity_code, "str.store_code");
                     scorecardsPreviewData = scorecardManagementRepo.GetAllStoresByScorecardTargetScorecardPreview(company_id, scorecard_id, pageSize, pageOffset, filter);
