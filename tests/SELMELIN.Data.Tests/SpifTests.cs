@@ -8,6 +8,7 @@ using System.Security.Principal;
 using System.Web;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
+using SELMELIN.POCOs.Spif;
 using Xunit;
 
 namespace SELMELIN.Data.Tests
@@ -39,6 +40,61 @@ namespace SELMELIN.Data.Tests
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(System.Web.Configuration.WebConfigurationManager).TypeHandle);
             configSystem.SetValue(null, appConfig);
             CurrentProfile.usersCache[username] = new LoginInfo { person_id = personID, username = username, company = companyID, language = "en" };
+        }
+
+        private static SPIFund NewSpif(string title)
+        {
+            var header = new SPIFHeader { title = title, description = "Sell more", scope = "", spif_type = 10, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(10), finalize_date = DateTime.Today.AddDays(20), release_date = DateTime.Today, country = 1 };
+            var condition = new SPIFCondition
+            {
+                title = "Top ranks",
+                criteria_type = (int)Enums.SPIFConditionCriteria.Scorecard,
+                SalesCriteriaParams = new SalesConditionDetails(),
+                ScorecardCriteriaParams = new ScorecardConditionDetails { selected_period_id = 3, min_eligible_rank = 5 }
+            };
+            var reward = new SPIFReward { reward_type = (int)Enums.SPIFRewardType.money, reward_quantity = 150m, calculation_method = 1, calculation_quantity = 1, ScaleSteps = new List<SPIFRewardScale>() };
+            return new SPIFund(header, new List<SPIFCondition> { condition }, new List<SPIFReward> { reward });
+        }
+
+        // J28: a SPIF published with a scorecard condition and a money reward is read back whole,
+        // pending approval.
+        [Fact]
+        public void SPIFundsManager_PublishesSpifAndReadsItBack()
+        {
+            int companyID = NewId(), personID = NewId();
+            string title = "SPIF " + NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+
+            var saved = manager.SaveSPIF(NewSpif(title), personID, companyID, publish: true);
+
+            Assert.NotNull(saved);
+            int spifID = saved.Header.spif_id;
+            var header = Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.PendingApproval, companyID));
+            Assert.Equal(spifID, header.spif_id);
+            Assert.Equal(title, header.title);
+            Assert.Equal(personID, header.create_user);
+            var condition = Assert.Single(manager.GetSPIFConditions(spifID, companyID));
+            Assert.Equal((int)Enums.SPIFConditionCriteria.Scorecard, condition.criteria_type);
+            Assert.Equal(150m, Assert.Single(manager.GetSPIFRewards(spifID, companyID)).reward_quantity);
+            Assert.True(manager.AreSpifConditionScorecard(saved.Header.spif_id, companyID));
+        }
+
+        // J28: cancelling without a person keeps the last editor, stores the reason, and moves the
+        // SPIF out of the pending folder into the cancelled one.
+        [Fact]
+        public void SPIFundsManager_CancelKeepsLastEditorAndStoresReason()
+        {
+            int companyID = NewId(), personID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var saved = manager.SaveSPIF(NewSpif("SPIF " + NewId()), personID, companyID, publish: true);
+
+            Assert.True(manager.CancelSPIF(saved.Header, 0, "Budget cut"));
+
+            Assert.Empty(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.PendingApproval, companyID));
+            var cancelled = Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.Cancelled, companyID));
+            Assert.Equal("Budget cut", cancelled.reason_finished);
+            Assert.Equal(personID, cancelled.last_user);
+            Assert.True(cancelled.recalculate);
         }
 
         // J32: a ship is saved for the signed-in user's company and listed with it; a second ship
