@@ -97,6 +97,35 @@ namespace SELMELIN.Data.Tests
             Assert.True(cancelled.recalculate);
         }
 
+        // J29: a new-model SPIF is saved with its user and role targets and a reward, and read back
+        // with them.
+        [Fact]
+        public void SPIFService_SavesSpifWithTargetsAndReward()
+        {
+            int companyID = NewId(), personID = NewId(), userID = NewId();
+            string code = "N" + NewId();
+            var service = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext());
+            var vm = new SELMELIN.Data.Data_POCOS.SpifNew.SpifVM
+            {
+                BasicInfo = new SELMELIN.POCOs.SpifNew.SPFHeader { code = code, title = "Summer", description = "Sell more", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30), finalize_date = DateTime.Today.AddDays(40), frontend_visible_end_date = DateTime.Today.AddDays(45), status = (int)Enums.SpifStatus.Draft, is_active = true },
+                Rewards = new List<SELMELIN.POCOs.SpifNew.SPFReward> { new SELMELIN.POCOs.SpifNew.SPFReward { reward_system_id = (int)Enums.SpifRewardSystem.Fixed, reward_type_id = (int)Enums.SpifRewardType.Euros, reward_amount = 75m } },
+                TargetUsersRolesSelected = new[] { "u_" + userID, "r_7" },
+                TargetStoreGroupAreaSelected = new string[0],
+                TargetAreaSelected = new string[0]
+            };
+
+            var saved = service.SaveSpif(vm, personID, companyID);
+
+            Assert.NotNull(saved);
+            int spifID = saved.BasicInfo.id;
+            Assert.True(spifID > 0);
+            var read = service.GetSpif(spifID);
+            Assert.Equal(code, read.code);
+            Assert.Equal(companyID, read.company_id);
+            Assert.Equal(75m, Assert.Single(service.GetRewards(spifID)).reward_amount);
+            Assert.Equal(new[] { "r_7", "u_" + userID }, service.GetTargetUserRoles(spifID, companyID).OrderBy(t => t).ToArray());
+        }
+
         // J32: a ship is saved for the signed-in user's company and listed with it; a second ship
         // with the same code is refused.
         [Fact]
