@@ -9,6 +9,7 @@ using System.Web;
 using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Spif;
+using SELMELIN.POCOs.ScorecardsNew;
 using Xunit;
 
 namespace SELMELIN.Data.Tests
@@ -124,6 +125,48 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(companyID, read.company_id);
             Assert.Equal(75m, Assert.Single(service.GetRewards(spifID)).reward_amount);
             Assert.Equal(new[] { "r_7", "u_" + userID }, service.GetTargetUserRoles(spifID, companyID).OrderBy(t => t).ToArray());
+        }
+
+        // J31: a scorecard is saved with a period, a KPI, its targets and watchers, and read back
+        // whole.
+        [Fact]
+        public void ScorecardManagementService_SavesScorecardAndReadsItBack()
+        {
+            int companyID = NewId(), personID = NewId(), userID = NewId(), watcherID = NewId();
+            string code = "SC" + NewId();
+            SignIn(personID, companyID);
+            var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            var dto = new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = code, title = "Sales Q1", description = "Quarter", total_score = 100, target_type_id = (int)Enums.ScorecardTargetType.Personal, status = (int)Enums.ScorecardStatus.Draft, decimal_places = 2, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals>
+                {
+                    new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem>
+                    {
+                        new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) }
+                    } }
+                },
+                Kpis = new List<ScorecardKpi>
+                {
+                    new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "EUR", color = "#ff0000", target = 1000, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed, upper_point_limit = 50, ScaleItems = new List<ScorecardKpiScaleItem>() }
+                },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>(),
+                TargetUsersRolesSelected = new[] { "u_" + userID },
+                WatcherUsersRolesSelected = new[] { "u_" + watcherID }
+            };
+
+            var saved = service.SaveScorecard(dto, personID, companyID);
+
+            Assert.NotNull(saved);
+            var read = service.GetScorecardById(saved.BasicInfo.id, companyID);
+            Assert.Equal(code, read.BasicInfo.code);
+            Assert.Equal("January", Assert.Single(Assert.Single(read.Periods).PeriodItems).title);
+            var kpi = Assert.Single(read.Kpis);
+            Assert.Equal("Turnover", kpi.title);
+            Assert.Equal(1000m, kpi.target);
+            Assert.Equal(userID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Target).entity_id);
+            Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
         }
 
         // J32: a ship is saved for the signed-in user's company and listed with it; a second ship

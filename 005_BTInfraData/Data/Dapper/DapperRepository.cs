@@ -215,9 +215,9 @@ namespace BTInfra.Data.Dapper
         #region Writes
 
         /// <summary>
-        /// Runs insertSql with the object's values. Returns the row that its RETURNING clause gives
-        /// back (null when that is empty) and copies the new key onto the object passed in; an
-        /// insertSql without RETURNING returns the object itself.
+        /// Runs insertSql with the object's values. Returns the object passed in with the values of
+        /// the row that its RETURNING clause gives back, the new key among them (null when no row
+        /// comes back); an insertSql without RETURNING returns the object itself.
         /// </summary>
         public T Insert(T entity)
         {
@@ -229,8 +229,9 @@ namespace BTInfra.Data.Dapper
         }
 
         /// <summary>
-        /// Runs updateSql with the object's values. Returns the row its RETURNING clause gives back,
-        /// or null when no row matched; an updateSql without RETURNING returns the object itself.
+        /// Runs updateSql with the object's values. Returns the object passed in with the values of
+        /// the row its RETURNING clause gives back, or null when no row matched; an updateSql without
+        /// RETURNING returns the object itself.
         /// </summary>
         public T Update(T entity)
         {
@@ -241,7 +242,20 @@ namespace BTInfra.Data.Dapper
         {
             using (IDataReader reader = context.conn.ExecuteReader(sql, entity))
             {
-                return reader.FieldCount == 0 ? entity : reader.Parse<T>().FirstOrDefault();
+                if (reader.FieldCount == 0)
+                    return entity;
+                T stored = reader.Parse<T>().FirstOrDefault();
+                if (stored == null)
+                    return stored;
+                // The returned columns are copied onto the object passed in, which keeps its lists
+                // of child rows for the caller to save next.
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    PropertyInfo column = typeof(T).GetProperty(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                    if (column != null && column.CanRead && column.CanWrite)
+                        column.SetValue(entity, column.GetValue(stored));
+                }
+                return entity;
             }
         }
 
