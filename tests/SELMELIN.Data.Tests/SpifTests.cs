@@ -169,6 +169,68 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
         }
 
+        /// <summary>
+        /// A loyalty member of the company, as the registration leaves him: his person, his
+        /// loyalty code and his place in the company.
+        /// </summary>
+        private static int NewLoyaltyMember(string loyaltyID, int companyID)
+        {
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into person(first_name, last_name, username, email) values ('Loyal', 'Member', @u, @u) returning person_id", cnn);
+                cmd.Parameters.AddWithValue("u", loyaltyID + "@example.com");
+                int personID = (int)cmd.ExecuteScalar();
+                cmd = new Npgsql.NpgsqlCommand("insert into loyalty_person(person_id, loyalty_code) values (@p, @l); insert into company_people(companyid, person_id, company_id) values (@c, @p, @c)", cnn);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("l", loyaltyID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+                return personID;
+            }
+        }
+
+        // J43: a member given points redeems a reward item; the approved request withdraws its
+        // cost from his account.
+        [Fact]
+        public void LoyaltyService_ApprovedRewardRequestWithdrawsItsPoints()
+        {
+            int companyID = NewId(), adminID = NewId();
+            string loyaltyID = "L" + NewId();
+            int personID = NewLoyaltyMember(loyaltyID, companyID);
+            var service = new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext());
+
+            Assert.True(service.RegisterAdhocTransaction(new SELMELIN.POCOs.Loyalty.LoyaltyAdhocTransactionRequest { loyalty_id = loyaltyID, actionType = (int)Enums.LoyaltyTransactionType.GiftPoints, points = 300, actionReason = "Welcome" }, adminID, companyID));
+            var item = service.AddUpdateRewardItem(new SELMELIN.POCOs.Loyalty.LoyaltyRewardItem { code = "R" + NewId(), title = "Mug", description = "", points_cost = 100m, stock_ammount = 10 }, adminID, companyID);
+            Assert.Contains(service.GetAvailableRewardItemsForRedemption(companyID), i => i.reward_item_id == item.reward_item_id);
+            int requestID = service.SubmitRewardRequest(item.reward_item_id, 2, loyaltyID, companyID);
+
+            Assert.Equal(0, service.ApproveRewardRequest(requestID, adminID, companyID));
+
+            var history = service.LoadUserTransactionsHistory(personID, companyID, 0);
+            Assert.Equal(2, history.Count);
+            var redemption = Assert.Single(history, t => t.transaction_type == (int)Enums.LoyaltyTransactionType.PointsRedemption);
+            Assert.Equal(-200m, redemption.amount);
+            Assert.Equal(100m, history.Sum(t => t.amount));
+        }
+
+        // J43: a request the member's balance cannot cover is refused and withdraws nothing.
+        [Fact]
+        public void LoyaltyService_RewardRequestBeyondBalanceIsRefused()
+        {
+            int companyID = NewId(), adminID = NewId();
+            string loyaltyID = "L" + NewId();
+            int personID = NewLoyaltyMember(loyaltyID, companyID);
+            var service = new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext());
+            service.RegisterAdhocTransaction(new SELMELIN.POCOs.Loyalty.LoyaltyAdhocTransactionRequest { loyalty_id = loyaltyID, actionType = (int)Enums.LoyaltyTransactionType.GiftPoints, points = 150, actionReason = "Welcome" }, adminID, companyID);
+            var item = service.AddUpdateRewardItem(new SELMELIN.POCOs.Loyalty.LoyaltyRewardItem { code = "R" + NewId(), title = "Bike", description = "", points_cost = 100m, stock_ammount = 1 }, adminID, companyID);
+            int requestID = service.SubmitRewardRequest(item.reward_item_id, 2, loyaltyID, companyID);
+
+            Assert.Equal(-1, service.ApproveRewardRequest(requestID, adminID, companyID));
+
+            Assert.Equal(150m, Assert.Single(service.LoadUserTransactionsHistory(personID, companyID, 0)).amount);
+        }
+
         // J32: a ship is saved for the signed-in user's company and listed with it; a second ship
         // with the same code is refused.
         [Fact]
