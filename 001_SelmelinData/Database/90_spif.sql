@@ -66,3 +66,6 @@ alter table loyalty_transaction alter column issued_on set default now();
 
 -- A reward item is inserted without is_deleted; a new item is a live one.
 alter table loyalty_reward_item alter column is_deleted set default false;
+
+-- The wallet reads spif_is_locked as the salesman's lock flag (MyWalletMessages.IsLocked).
+alter table spif_salesman_details alter column spif_is_locked type boolean using spif_is_locked::boolean;

@@ -98,6 +98,41 @@ namespace SELMELIN.Data.Tests
             Assert.True(cancelled.recalculate);
         }
 
+        // J28: a salesman's wallet lists the running SPIF he takes part in with his reward, and
+        // not once it is closed.
+        [Fact]
+        public void MyWalletMessages_ListsSalesmansRunningSpif()
+        {
+            int companyID = NewId(), personID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = NewSpif("Wallet " + NewId());
+            spif.Header.status = (int)Enums.SPIFStatusDescr.Published;
+            spif.Header.spif_type = (int)Enums.SpifType.simple;
+            spif.Header.start_date = DateTime.Today.AddDays(-1);
+            int spifID = manager.SaveSPIF(spif, personID, companyID).Header.spif_id;
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spif_salesman_details(spif_header_id, person_id, reward_type, reward_value, spif_is_locked) values (@s, @p, @t, 12.345, false)", cnn);
+                cmd.Parameters.AddWithValue("s", spifID);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("t", (int)Enums.SPIFRewardType.money);
+                cmd.ExecuteNonQuery();
+            }
+            SignIn(personID, companyID);
+            string now = DateTime.Now.ToString("o");
+
+            var message = Assert.Single(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
+
+            Assert.Equal(spifID, message.ID);
+            Assert.Equal(12.345m, message.RewardValue);
+            Assert.False(message.IsLocked);
+            Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletCompetitions.GetCompetitions(now, false, true));
+            spif.Header.spif_id = spifID;
+            manager.CancelSPIF(spif.Header, personID);
+            Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
+        }
+
         // J29: a new-model SPIF is saved with its user and role targets and a reward, and read back
         // with them.
         [Fact]
