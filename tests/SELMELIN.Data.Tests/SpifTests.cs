@@ -266,6 +266,52 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(150m, Assert.Single(service.LoadUserTransactionsHistory(personID, companyID, 0)).amount);
         }
 
+        // J32: a rule's price for the day is (gas oil quote + coefficient) / 1000 in dollars, and
+        // that over the fixing in euros; calculating the same day again updates its archive row.
+        [Fact]
+        public void RalreTroManager_CalculateRuleArchivesDailyPriceOncePerDay()
+        {
+            int companyID = NewId(), personID = NewId(), ruleID = NewId();
+            SignIn(personID, companyID);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, platts_edit_time_window = 5, input_currency = "USD", results_decimal_precision = 5, admin_edit_time_window = 12 });
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "P" + ruleID, description = "Year", valid_from = DateTime.Today.AddDays(-30), valid_until = DateTime.Today.AddDays(30), company_id = companyID });
+            var fuels = new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = "GO" } };
+            var ports = new List<Port> { new Port { port_id = 1, port_code = "PIR" } };
+            var oilers = new List<Oiler> { new Oiler { oiler_id = 2, oiler_code = "OIL" } };
+            var rule = new RalreTroParam { param_id = ruleID, param_code = "R" + ruleID, param_value = 12.5m, fuel_id = 5, port_id = 1, oiler_id = 2, create_date = DateTime.Today.AddDays(-1), company_id = companyID };
+            var platt = new RalreTroDailyPlatts { platts_id = NewId(), platt_date = DateTime.Today, gas_oil = 650.25m, fixing_price = 1.1m, company_id = companyID };
+
+            // The site reads dates day first, as the rules write them in their filters.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                manager.CalculateRule(platt, rule, fuels, ports, oilers);
+                platt.gas_oil = 700m;
+                manager.CalculateRule(platt, rule, fuels, ports, oilers);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select rule_result_dollar, rule_result_euro, gas_oil_price from company_ralretro_archive where rule_id = @r", cnn);
+                cmd.Parameters.AddWithValue("r", ruleID);
+                using (var reader = cmd.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(0.7125m, reader.GetDecimal(0));
+                    Assert.Equal(Math.Round(0.7125m / 1.1m, 5), Math.Round(reader.GetDecimal(1), 5));
+                    Assert.Equal(700m, reader.GetDecimal(2));
+                    Assert.False(reader.Read());
+                }
+            }
+        }
+
         // J32: a ship is saved for the signed-in user's company and listed with it; a second ship
         // with the same code is refused.
         [Fact]
