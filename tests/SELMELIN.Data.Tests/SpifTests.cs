@@ -266,6 +266,32 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(150m, Assert.Single(service.LoadUserTransactionsHistory(personID, companyID, 0)).amount);
         }
 
+        // J31: saving a KPI again makes a new current version under the same id; the history lists
+        // both, the earlier one no longer current.
+        [Fact]
+        public void KpiManagementService_SavingAgainMakesNewVersion()
+        {
+            int companyID = NewId(), personID = NewId();
+            SignIn(personID, companyID);
+            var service = new SELMELIN.Data.Services.KpiManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql");
+            var kpi = new KpiManagement { State = BTInfra.Data.State.New, code = "K" + NewId(), title = "Turnover", description = "", symbol = "EUR", color = "", comment = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed };
+
+            var first = service.SaveKpiManagement(kpi, personID, companyID);
+            Assert.NotNull(first);
+            int kpiID = first.id;
+            Assert.Equal(first.rec_no, kpiID);
+            var second = service.SaveKpiManagement(new KpiManagement { State = BTInfra.Data.State.New, id = kpiID, code = first.code, title = "Turnover net", description = "", symbol = "EUR", color = "", comment = "", target = 120, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed }, personID, companyID);
+
+            Assert.Equal(kpiID, second.id);
+            Assert.Equal(2, second.version);
+            object history = service.SearchKpiManagementHistory(companyID, kpiID, new PagingQuery { pageIndex = "1", pageSize = "10" });
+            var versions = (List<KpiManagement>)history.GetType().GetProperty("list").GetValue(history);
+            Assert.Equal(new[] { 2, 1 }, versions.Select(v => v.version).ToArray());
+            Assert.True(versions[0].current_version);
+            Assert.False(versions[1].current_version);
+            Assert.Equal("Turnover net", versions[0].title);
+        }
+
         // J32: a rule's price for the day is (gas oil quote + coefficient) / 1000 in dollars, and
         // that over the fixing in euros; calculating the same day again updates its archive row.
         [Fact]
