@@ -47,7 +47,7 @@ namespace SELMELIN.Data
                     new SQLExecute( ConnectionHelpers.GetConnectionInfo() ))
                 {
                     h = sql.Select<SPIFHeader>(
-                        pgx );
+                        pgx, true );
                 }
 
                 /// if is funded by vendor, need to get funding_vendor_description:
@@ -199,7 +199,7 @@ namespace SELMELIN.Data
                 new SQLExecute( ConnectionHelpers.GetConnectionInfo() ))
             {
                 d = sql.Select<SalesConditionDetails>(
-                    pgx );
+                    pgx, true );
             }
 
             /// conditions for condition items:
@@ -332,7 +332,7 @@ namespace SELMELIN.Data
                     new SQLExecute( ConnectionHelpers.GetConnectionInfo() ))
                 {
                     d = sql.Select<ScorecardConditionDetails>(
-                        pgx );
+                        pgx, true );
                 }
 
                 /// build the rest of the stuff:

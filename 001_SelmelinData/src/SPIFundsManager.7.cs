@@ -36,7 +36,7 @@ namespace SELMELIN.Data
                 };
 
                 using (SQLExecute ex = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
-                    return ex.Select<SPIFPersonApproval>(pg.GetExtender<SPIFPersonApproval>(dbType.Postgres));
+                    return ex.Select<SPIFPersonApproval>(pg.GetExtender<SPIFPersonApproval>(dbType.Postgres), true);
             }
 
             catch (Exception e)
@@ -403,7 +403,7 @@ namespace SELMELIN.Data
                 };
                 CompanySPIFSettings result = null;
                 using (SQLExecute ex = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
-                    result = ex.Select<CompanySPIFSettings>(pg.GetExtender<CompanySPIFSettings>(dbType.Postgres));
+                    result = ex.Select<CompanySPIFSettings>(pg.GetExtender<CompanySPIFSettings>(dbType.Postgres), true);
 
                 // When the company has no settings yet, a default row is created and returned, so
                 // callers get a record on first access. Chart id 0 then means no approval chart is

@@ -70,13 +70,15 @@ namespace SELMELIN.Data.Tests
 
             Assert.NotNull(saved);
             int spifID = saved.Header.spif_id;
-            var header = Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.PendingApproval, companyID));
-            Assert.Equal(spifID, header.spif_id);
-            Assert.Equal(title, header.title);
-            Assert.Equal(personID, header.create_user);
-            var condition = Assert.Single(manager.GetSPIFConditions(spifID, companyID));
+            Assert.Equal(spifID, Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.PendingApproval, companyID)).spif_id);
+            var read = manager.GetSPIF(spifID, companyID);
+            Assert.Equal(title, read.Header.title);
+            Assert.Equal(personID, read.Header.create_user);
+            var condition = Assert.Single(read.Conditions);
             Assert.Equal((int)Enums.SPIFConditionCriteria.Scorecard, condition.criteria_type);
-            Assert.Equal(150m, Assert.Single(manager.GetSPIFRewards(spifID, companyID)).reward_quantity);
+            Assert.Equal(5, condition.ScorecardCriteriaParams.min_eligible_rank);
+            Assert.Equal(3, condition.ScorecardCriteriaParams.selected_period_id);
+            Assert.Equal(150m, Assert.Single(read.Rewards).reward_quantity);
             Assert.True(manager.AreSpifConditionScorecard(saved.Header.spif_id, companyID));
         }
 
@@ -96,6 +98,41 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Budget cut", cancelled.reason_finished);
             Assert.Equal(personID, cancelled.last_user);
             Assert.True(cancelled.recalculate);
+        }
+
+        // J28: an approver who rejects with a reason stops the SPIF's approval; answering the same
+        // link again is told it was already rejected.
+        [Fact]
+        public void SPIFundsManager_RejectionWithReasonStopsApproval()
+        {
+            int companyID = NewId(), personID = NewId(), approverID = NewId(), nodeID;
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var saved = manager.SaveSPIF(NewSpif("SPIF " + NewId()), personID, companyID, publish: true);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (1, 0, 1, @c) returning node_id", cnn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                int rootID = (int)cmd.ExecuteScalar();
+                cmd = new Npgsql.NpgsqlCommand("insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (1, @p, 2, @c) returning node_id", cnn);
+                cmd.Parameters.AddWithValue("p", rootID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                nodeID = (int)cmd.ExecuteScalar();
+            }
+            string guid = Guid.NewGuid().ToString();
+            Assert.NotNull(manager.SaveSPIFPersonApproval(new SPIFPersonApproval { approval_guid = guid, spif_id = saved.Header.spif_id, person_id = approverID, node_id = nodeID, approval_chart_id = 1, status = (int)Enums.SPIFPersonApprovalStatus.PendingAnswer }, companyID));
+
+            var pending = manager.HandleSPIFApprovalResponse(guid, false);
+            Assert.True(pending.pendingRejectionReason);
+            var response = manager.HandleSPIFApprovalResponse(guid, false, "Too costly");
+
+            Assert.True(response.operationSuccess);
+            var header = Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.Rejected, companyID));
+            Assert.Equal("Rejected", header.reason_finished);
+            var approval = manager.GetSPIFPersonApprovalByGuid(guid);
+            Assert.Equal((int)Enums.SPIFPersonApprovalStatus.Rejected, approval.status);
+            Assert.Equal("Too costly", approval.approver_comments);
+            Assert.Contains("You have already Rejected this SPIF!", manager.HandleSPIFApprovalResponse(guid, true).messages);
         }
 
         // J28: a salesman's wallet lists the running SPIF he takes part in with his reward, and
