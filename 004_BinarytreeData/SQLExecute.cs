@@ -171,7 +171,8 @@ namespace Binarytree.Data
 
         /// <summary>
         /// Updates the object's row if it exists, else inserts it. With an extender the row exists
-        /// when the extender finds one; without, when the object's key values are set.
+        /// when the extender finds one; without, a database-generated key exists when it is set,
+        /// any other key when the table holds a row with its values.
         /// </summary>
         public T UpSert<T>(T entity, QueryExtender queryExtender = null)
         {
@@ -182,8 +183,16 @@ namespace Binarytree.Data
         {
             if (queryExtender != null)
                 return (object)Select<T>(queryExtender, true) != null;
-            List<PropertyMap> keys = MapCache.Get(typeof(T)).Properties.Where(p => p.IsKey).ToList();
-            return keys.Count > 0 && keys.All(p => !Values.IsDefault(p.Property.GetValue(entity)));
+            IEntityMap map = MapCache.Get(typeof(T));
+            List<PropertyMap> keys = map.Properties.Where(p => p.IsKey).ToList();
+            if (keys.Count == 0)
+                return false;
+            if (keys.All(p => !p.Writes(dbCommandType.Insert)))
+                return keys.All(p => !Values.IsDefault(p.Property.GetValue(entity)));
+            var parameters = new Dictionary<string, object>();
+            string sql = "SELECT COUNT(*) FROM " + map.EntityName + " WHERE " + KeyCondition(map, entity, parameters, info.DatabaseType);
+            using (IDbCommand command = Command(sql, parameters))
+                return Convert.ToInt64(command.ExecuteScalar()) > 0;
         }
 
         public List<T> UpSert<T>(List<T> entities, QueryExtender queryExtender = null)

@@ -1,0 +1,473 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.Web;
+using Npgsql;
+using SELMELIN.Data.Entity;
+using SELMELIN.Data.EntityModels;
+using SELMELIN.Data.Management;
+using SELMELIN.Data.Services;
+using SELMELIN.Data.Services.Magazine;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.Magazine;
+using SELMELIN.POCOs.Targets;
+using Xunit;
+using ShiftRecord = SELMELIN.POCOs.Shift.Shift;
+using PersonShiftView = SELMELIN.POCOs.Shift.PersonShiftView;
+using ShiftManager = SELMELIN.Data.Shift.ShiftManager;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// The table maps' upsert, and the jobs of roles, org chart, master lists, POIs, campaigns, shifts, targets,
+    /// imports, data transfers, Shopify intake and notification batches, called as the web site calls them.
+    /// </summary>
+    public class InfraTests
+    {
+        private static readonly Random rnd = new Random();
+        // Read before the code under test runs (and before any request is made).
+        private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+        private static readonly string FilesDb = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
+        private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+        private static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 12); }
+
+        private static T Scalar<T>(string connection, string sql, params object[] values)
+        {
+            using (var conn = new NpgsqlConnection(connection))
+            using (var cmd = new NpgsqlCommand(sql, conn))
+            {
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("p" + i, values[i] ?? DBNull.Value);
+                conn.Open();
+                object value = cmd.ExecuteScalar();
+                return value == null || value is DBNull ? default(T) : (T)value;
+            }
+        }
+
+        /// <summary>
+        /// A signed-in web request of the given user, as CurrentProfile sees it: HttpContext.Current with the
+        /// user's identity and the profile in CurrentProfile's cache. Under Mono the first HttpContext makes
+        /// System.Web take over the process's configuration (which then reads the test host's own file), so the
+        /// configuration the tests were given is put back.
+        /// </summary>
+        private sealed class SignedIn : IDisposable
+        {
+            public SignedIn(LoginInfo user)
+            {
+                FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+                object own = system == null ? null : system.GetValue(null);
+                var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
+                if (own != null)
+                    system.SetValue(null, own);
+                context.User = new GenericPrincipal(new GenericIdentity(user.username), new string[0]);
+                CurrentProfile.setLoginUserData(user.username, user);
+                HttpContext.Current = context;
+            }
+
+            public void Dispose()
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        private static LoginInfo NewUser(int company = 0)
+        {
+            int person = NewId();
+            return new LoginInfo { company = company == 0 ? NewId() : company, person_id = person, username = "infra" + person, language = "en", timezone_id = 1, timezonecode = "UTC" };
+        }
+
+        // Issue 3: a map whose key the caller gives (score_scorecard_kpi_constraint) is inserted by UpSert when its
+        // row is not there yet, and updated in place when it is.
+        [Fact]
+        public void ScorecardManager_SavesTheKpiConstraintOfANewKpiThenUpdatesIt()
+        {
+            var manager = new ScorecardManager(new ApplicationDbContext());
+            int company = NewId(), person = NewId();
+            var kpi = new ScorecardKPI { scorecard_id = NewId(), category_id = NewId(), code = NewName("k"), title = "KPI", Constraint = new ScorecardKPIConstraint { maxpoints = 10, minpoints = 2 } };
+
+            ScorecardKPI saved = manager.SaveScorecardKPI(kpi, company, person);
+            ScorecardKPIConstraint first = manager.GetScorecardKPIConstraint(saved.kpi_id);
+            saved.Constraint.maxpoints = 20;
+            manager.SaveScorecardKPI(saved, company, person);
+            ScorecardKPIConstraint second = manager.GetScorecardKPIConstraint(saved.kpi_id);
+
+            Assert.NotNull(first);
+            Assert.Equal(10, first.maxpoints);
+            Assert.Equal(saved.scorecard_id, first.scorecard_id);
+            Assert.Equal(20, second.maxpoints);
+            Assert.Equal(1L, Scalar<long>(Db, "select count(*) from score_scorecard_kpi_constraint where kpi_id = @p0", saved.kpi_id));
+        }
+
+        // J18: a master list and its items are saved for the signed-in user's company; a deleted item leaves the list.
+        [Fact]
+        public void MasterListManager_SavesListAndItemsAndDeletesAnItem()
+        {
+            LoginInfo user = NewUser();
+            var manager = new MasterListManager();
+            MasterList list;
+            MasterListItem keep, drop;
+            using (new SignedIn(user))
+            {
+                list = manager.SaveMasterItem(new MasterList { code = NewName("ml"), title = "Colours" });
+                keep = manager.SaveMasterListItem(new MasterListItem { master_list_id = list.id, code = "R", title = "Red" });
+                drop = manager.SaveMasterListItem(new MasterListItem { master_list_id = list.id, code = "G", title = "Green" });
+                list.title = "Colours 2";
+                manager.SaveMasterItem(list);
+            }
+            int deleted = manager.DeleteMasterListItem(drop);
+
+            MasterList stored = MasterListManager.GetMasterList(list.id);
+            List<MasterListItem> items = MasterListManager.GetMasterListItemsByMasterListID(list.id);
+
+            Assert.Equal(1, deleted);
+            Assert.Equal("Colours 2", stored.title);
+            Assert.Equal(user.company, stored.company_id);
+            Assert.Equal(user.person_id, stored.create_user);
+            Assert.Equal("R", Assert.Single(items).code);
+            Assert.Equal(keep.id, items[0].id);
+        }
+
+        // J18: an item in use is kept when deleted.
+        [Fact]
+        public void MasterListManager_KeepsAnItemInUse()
+        {
+            LoginInfo user = NewUser();
+            var manager = new MasterListManager();
+            MasterListItem used;
+            int listID;
+            using (new SignedIn(user))
+            {
+                listID = manager.SaveMasterItem(new MasterList { code = NewName("ml"), title = "Sizes" }).id;
+                used = manager.SaveMasterListItem(new MasterListItem { master_list_id = listID, code = "S", title = "Small", is_used = true });
+            }
+
+            manager.DeleteMasterListItem(used);
+
+            Assert.Single(MasterListManager.GetMasterListItemsByMasterListID(listID));
+        }
+
+        // J21: a shift is defined, users are put in it and a person's shifts are read back.
+        [Fact]
+        public void ShiftManager_DefinesShiftAndAssignsUsers()
+        {
+            LoginInfo user = NewUser();
+            int worker = NewId();
+            var manager = new ShiftManager();
+            ShiftRecord shift;
+            List<PersonShiftView> assigned;
+            using (new SignedIn(user))
+            {
+                shift = manager.AddUpdateShift(new ShiftRecord { company_id = user.company, code = NewName("s"), description = "Morning", start_time = new TimeSpan(6, 0, 0), end_time = new TimeSpan(14, 0, 0) });
+                assigned = manager.AddUpdateUsersInShift(new List<PersonShiftView> { new PersonShiftView { person_id = worker, shift_id = shift.shift_id } });
+            }
+
+            List<ShiftRecord> shifts = manager.GetShiftsByCompanyID(user);
+            List<int> ofWorker = manager.SearchPersonShifts(user, worker);
+
+            Assert.Equal("Morning", Assert.Single(shifts).description);
+            Assert.Equal(new TimeSpan(14, 0, 0), shifts[0].end_time);
+            Assert.True(Assert.Single(assigned).shift_person_id > 0);
+            Assert.Equal(new[] { shift.shift_id }, ofWorker);
+        }
+
+        // J21: a shift that starts when it ends is refused, and a second save of a known shift updates it.
+        [Fact]
+        public void ShiftManager_RefusesEmptyShiftAndUpdatesKnownOne()
+        {
+            LoginInfo user = NewUser();
+            var manager = new ShiftManager();
+            ShiftRecord empty, first, again;
+            using (new SignedIn(user))
+            {
+                empty = manager.AddUpdateShift(new ShiftRecord { company_id = user.company, code = "e", description = "Empty", start_time = new TimeSpan(8, 0, 0), end_time = new TimeSpan(8, 0, 0) });
+                first = manager.AddUpdateShift(new ShiftRecord { company_id = user.company, code = "n", description = "Night", start_time = new TimeSpan(22, 0, 0), end_time = new TimeSpan(6, 0, 0) });
+                first.description = "Night shift";
+                again = manager.AddUpdateShift(first);
+            }
+
+            Assert.Null(empty);
+            Assert.Equal(first.shift_id, again.shift_id);
+            Assert.Equal("Night shift", Assert.Single(manager.GetShiftsByCompanyID(user)).description);
+        }
+
+        // J27: a daily agenda file is stored for a day and the days up to its end; each day's file comes back
+        // with its bytes from the files database.
+        [Fact]
+        public void TargetsService_StoresDailyAgendaFileForEachDay()
+        {
+            var service = new TargetsService(Db, "Npgsql", FilesDb, "Npgsql");
+            DateTime day = new DateTime(2200, 1, 1).AddDays(NewId() % 30000);
+            byte[] bytes = { 0, 1, 2, 250, 255 };
+            int company = NewId();
+
+            service.InsertAgendaRecord(new DailyAgendaRecord { company_id = company, reference_date = day, file_name = "agenda", file_extension = ".pdf", file_data = bytes, create_user = 7 }, day.AddDays(2));
+            List<DailyAgendaRecord> records = service.GetDailyAgendaRecords(day, day.AddDays(2));
+            DailyAgendaRecord last = service.GetDailyAgendaFile(records.Single(r => r.reference_date == day.AddDays(2)).record_id);
+
+            Assert.Equal(3, records.Count);
+            Assert.All(records, r => Assert.Equal(company, r.company_id));
+            Assert.Equal(bytes, last.file_data);
+            Assert.Equal("agenda", last.file_name);
+        }
+
+        // J27: a new file for a day replaces the day's file.
+        [Fact]
+        public void TargetsService_ReplacesTheFileOfADay()
+        {
+            var service = new TargetsService(Db, "Npgsql", FilesDb, "Npgsql");
+            DateTime day = new DateTime(2200, 1, 1).AddDays(NewId() % 30000);
+
+            service.InsertAgendaRecord(new DailyAgendaRecord { company_id = 1, reference_date = day, file_name = "old", file_extension = ".pdf", file_data = new byte[] { 1 } }, day);
+            service.InsertAgendaRecord(new DailyAgendaRecord { company_id = 1, reference_date = day, file_name = "new", file_extension = ".pdf", file_data = new byte[] { 2 } }, day);
+            DailyAgendaRecord record = Assert.Single(service.GetDailyAgendaRecords(day, day));
+
+            Assert.Equal("new", record.file_name);
+            Assert.Equal(new byte[] { 2 }, service.GetDailyAgendaFile(record.record_id).file_data);
+            Assert.Equal(0L, Scalar<long>(FilesDb, "select count(*) from company_store_target_daily_agenda_data d where not exists (select 1 from company_store_target_daily_agenda_data x where x.record_id = d.record_id and x.file_data is not null)"));
+        }
+
+        // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
+        // audience is the one given.
+        [Fact]
+        public void NotificationBatchService_ComposesBatchWithAudience()
+        {
+            LoginInfo user = NewUser();
+            user.timezonecode = "Europe/Athens";
+            var batches = new NotificationBatchService(Db, "Npgsql");
+            var audiences = new NotificationTargetAudienceService(Db, "Npgsql");
+            DateTime start = new DateTime(2031, 7, 1, 10, 0, 0);
+            NotificationBatchDetail saved;
+            List<NotificationTargetAudienceDetail> audience;
+            using (new SignedIn(user))
+            {
+                saved = batches.UpsertNotificationBatch(new NotificationBatchDetail { title = "Sale", content = "Today only", start_on = start, sending_time = start, status = 1, timezone_id = user.timezone_id }, user.person_id, user.company, user);
+                audiences.UpsertNotificationBatch(new List<NotificationTargetAudienceDetail> { new NotificationTargetAudienceDetail { audience_type = 1, item_id = 5 }, new NotificationTargetAudienceDetail { audience_type = 2, item_id = 9 } }, saved.id, user.person_id, user.company);
+                audience = audiences.UpsertNotificationBatch(new List<NotificationTargetAudienceDetail> { new NotificationTargetAudienceDetail { audience_type = 2, item_id = 9 } }, saved.id, user.person_id, user.company);
+            }
+            NotificationBatchDetail read = batches.GetNotificationBatch(saved.id, user.company, user);
+
+            Assert.Equal("Sale", read.title);
+            Assert.Equal(start, read.start_on);
+            Assert.Equal(new DateTime(2031, 7, 1, 7, 0, 0), Scalar<DateTime>(Db, "select start_on from mag_notification_batch where id = @p0", saved.id));
+            var member = Assert.Single(read.notification_target_audience);
+            Assert.Equal(9, member.item_id);
+            Assert.Single(audience);
+        }
+        // J06: a role is saved with its module permissions and a related role; another company cannot delete it.
+        [Fact]
+        public void AdministrationService_SavesRoleWithPermissionsAndRelatedRole()
+        {
+            int company = NewId(), person = NewId();
+            var service = new AdministrationService(Db, "Npgsql", new ApplicationDbContext());
+            Role lead = service.SaveRole(new Role { code = NewName("r"), description = "Lead", active = true, relatedRoles = new List<string>() }, company, person);
+
+            RoleDTO saved = service.SaveRoleWithPermissions(new RoleDTO
+            {
+                role = new Role { code = NewName("r"), description = "Seller", active = true, relatedRoles = new List<string> { lead.code } },
+                permissions = new List<RolePermissionDTO> { new RolePermissionDTO { pcode = 100, permission_type = 2000 }, new RolePermissionDTO { pcode = 200, permission_type = 1000 } }
+            }, person, company);
+            bool byOther = service.DeleteRole(saved.role.role_id, company + 1);
+
+            Assert.True(saved.role.role_id > 0);
+            Assert.Equal(new List<int> { lead.role_id }, service.GetCompanyRoleRelatedRoleIDsByRoleID(saved.role.role_id));
+            Assert.Equal(2L, Scalar<long>(Db, "select count(*) from company_role_module_permissions where role_id = @p0 and company_id = @p1", saved.role.role_id, company));
+            Assert.Equal(2000L, Scalar<long>(Db, "select max(permission_value_pcode::bigint) from company_role_module_permissions where role_id = @p0", saved.role.role_id));
+            Assert.False(byOther);
+            Assert.Equal(1L, Scalar<long>(Db, "select count(*) from company_role where role_id = @p0", saved.role.role_id));
+            Assert.True(service.DeleteRole(saved.role.role_id, company));
+            Assert.Equal(0L, Scalar<long>(Db, "select count(*) from company_role where role_id = @p0", saved.role.role_id));
+        }
+
+        // J06: a users-bridge category maps to one role; a second record for the same source category is refused.
+        [Fact]
+        public void AdministrationService_MapsBridgeCategoryOnce()
+        {
+            int company = NewId();
+            string source = NewName("cat");
+            var service = new AdministrationService(Db, "Npgsql", new ApplicationDbContext());
+
+            SELMELIN.POCOs.Company.UsersBridgeMapRecord first = service.AddUpdateUsersBridgeMap(new SELMELIN.POCOs.Company.UsersBridgeMapRecord { source_category = " " + source + " ", selmelin_role = "SALES" }, 5, company);
+            SELMELIN.POCOs.Company.UsersBridgeMapRecord second = service.AddUpdateUsersBridgeMap(new SELMELIN.POCOs.Company.UsersBridgeMapRecord { source_category = source, selmelin_role = "HQ" }, 5, company);
+
+            Assert.True(first.category_id > 0);
+            Assert.Null(second);
+            var stored = Assert.Single(service.GetUserBridgeMapRecordBySource(source));
+            Assert.Equal("SALES", stored.selmelin_role);
+            Assert.Equal(company, stored.company_id);
+        }
+
+        // J07: a job title is added and changed for the signed-in company; a title placed in a chart is not deleted.
+        [Fact]
+        public void AdmininistrationManager_MaintainsTitlesAndKeepsCharted()
+        {
+            LoginInfo user = NewUser();
+            var titles = new AdmininistrationManager(new ApplicationDbContext());
+            company_titles added = titles.AddUpdateTitle(new company_titles { code = NewName("t"), description = "Clerk", active = true }, user);
+            company_titles charted = titles.AddUpdateTitle(new company_titles { code = NewName("t"), description = "Manager", active = true }, user);
+            titles.AddUpdateTitle(new company_titles { title_id = added.title_id, code = added.code, description = "Senior clerk", active = true }, user);
+            using (var db = new ApplicationDbContext())
+            {
+                db.company_titles_chart.Add(new company_titles_chart { title_id = charted.title_id, company_id = user.company, chart_id = NewId() });
+                db.SaveChanges();
+            }
+
+            var next = new AdmininistrationManager(new ApplicationDbContext());
+            int keptCharted = next.DeleteTitle(charted, user);
+
+            Assert.Equal("Senior clerk", next.getTitleByID(added.title_id).description);
+            Assert.Equal(user.company, next.getTitleByID(added.title_id).company_id);
+            Assert.Equal(-1, keptCharted);
+            Assert.NotNull(next.getTitleByID(charted.title_id));
+            Assert.Equal(1, next.DeleteTitle(added, user));
+            Assert.Null(new AdmininistrationManager(new ApplicationDbContext()).getTitleByID(added.title_id));
+        }
+
+        // J07: a user group is added and its people are listed; a group of another company is not changed.
+        [Fact]
+        public void AdmininistrationManager_AddsUserGroupWithPeople()
+        {
+            LoginInfo user = NewUser();
+            var manager = new AdmininistrationManager(new ApplicationDbContext());
+            company_groups group = manager.AddUpdateUserGroup(new company_groups { code = NewName("g"), description = "Night team", active = true }, user);
+            int personID;
+            using (var db = new ApplicationDbContext())
+            {
+                var member = new person { first_name = "Ann", last_name = NewName("L"), username = NewName("u") };
+                db.person.Add(member);
+                db.SaveChanges();
+                personID = member.person_id;
+            }
+            manager.addNewgroupPerson(new person { person_id = personID }, group.group_id, user);
+            company_groups other = new AdmininistrationManager(new ApplicationDbContext()).AddUpdateUserGroup(new company_groups { group_id = group.group_id, code = group.code, description = "Taken over" }, NewUser());
+
+            List<person> people = new AdmininistrationManager(new ApplicationDbContext()).getgroupPeopleById(group.group_id);
+
+            Assert.Equal(personID, Assert.Single(people).person_id);
+            Assert.Null(other);
+            Assert.Equal("Night team", new AdmininistrationManager(new ApplicationDbContext()).getUserGroupByID(group.group_id).description);
+        }
+
+        // J19: POIs are saved and grouped; the group lists them and a POI added twice stays once.
+        [Fact]
+        public void PoiService_GroupsPoisAndListsThem()
+        {
+            LoginInfo user = NewUser();
+            int company = user.company, person = user.person_id;
+            var service = new SELMELIN.Data.Poi.PoiService(Db, "Npgsql");
+            PoiType type;
+            using (new SignedIn(user))
+            {
+                type = service.AddUpdatePoiType(new PoiType { type_name = "Shops", type_code = "SH", company_id = company }, person, company);
+            }
+            SELMELIN.POCOs.Poi shop = service.SavePoi(new SELMELIN.POCOs.Poi { type = type.id, name = "Shop", description = "Corner shop", latitude = 37.9m, longitude = 23.7m }, person, company);
+            SELMELIN.POCOs.Poi kiosk = service.SavePoi(new SELMELIN.POCOs.Poi { type = type.id, name = "Kiosk", description = "Station kiosk", latitude = 38.0m, longitude = 23.8m }, person, company);
+            PoiGroup group = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Centre" }, company, person);
+            PoiGroup sameCode = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = group.code, title = "Again" }, company, person);
+
+            service.AddPoisInPoiGroup(new List<PoiGroupDetail> { new PoiGroupDetail { company_group_poi_id = group.company_group_poi_id, poi_id = shop.id }, new PoiGroupDetail { company_group_poi_id = group.company_group_poi_id, poi_id = kiosk.id }, new PoiGroupDetail { company_group_poi_id = group.company_group_poi_id, poi_id = shop.id } }, person, company);
+            List<Generic_ListItemCustom> inGroup = service.GetPoiByGroup(group.company_group_poi_id, company, "");
+
+            Assert.Equal(2, service.GetPois(company).Count);
+            Assert.Null(sameCode);
+            Assert.Equal(new[] { kiosk.id, shop.id }.OrderBy(i => i), inGroup.Select(i => i.idPlus).OrderBy(i => i));
+            Assert.All(inGroup, i => Assert.Equal(type.id, i.id));
+            Assert.Equal(2L, Scalar<long>(Db, "select count(*) from company_group_poi_detail where company_group_poi_id = @p0", group.company_group_poi_id));
+        }
+
+        // J20: a campaign is created with a task on a POI group; each POI of the group gets an equal share of the
+        // task's load, and the closed campaign is listed as closed.
+        [Fact]
+        public void CampaignManager_CreatesCampaignWithTaskPoisAndClosesIt()
+        {
+            LoginInfo user = NewUser();
+            var pois = new SELMELIN.Data.Poi.PoiService(Db, "Npgsql");
+            PoiGroup group = pois.AddUpdatePoiGroup(new PoiGroup { company_id = user.company, code = NewName("pg"), title = "Route" }, user.company, user.person_id);
+            var poiIDs = new List<int>();
+            for (int i = 0; i < 3; i++)
+            {
+                int id = pois.SavePoi(new SELMELIN.POCOs.Poi { name = "P" + i, latitude = 1, longitude = 1 }, user.person_id, user.company).id;
+                poiIDs.Add(id);
+                pois.AddPoiInPoiGroup(new PoiGroupDetail { company_group_poi_id = group.company_group_poi_id, poi_id = id }, user.person_id, user.company);
+            }
+            var campaign = new SELMELIN.POCOs.Campaign.Campaign { code = NewName("c"), title = "Summer", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) };
+            var task = new SELMELIN.POCOs.Campaign.CampaignTask { person_id = user.person_id, questionnaire_id = NewId(), total_load = 10, poi_group_id = group.company_group_poi_id, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(7), description = "Visit" };
+            using (new SignedIn(user))
+            {
+                CampaignManager.CreateCampaign(campaign, new List<SELMELIN.POCOs.Campaign.CampaignTask> { task }, new List<SELMELIN.POCOs.Campaign.CampaignAssignment>(), new List<SELMELIN.POCOs.Campaign.CampaignTaskPoi>());
+            }
+            int taskID = Scalar<int>(Db, "select task_id from campaign_task where campaign_id = @p0", campaign.campaign_id);
+            List<SELMELIN.POCOs.Campaign.CampaignTaskPoi> taskPois = CampaignManager.GetTaskPoisByTaskId(taskID);
+            CampaignManager.CloseCampaign(campaign.campaign_id);
+            SELMELIN.POCOs.Campaign.Campaign stored = CampaignManager.GetCampaignByCampaignId(campaign.campaign_id);
+
+            Assert.Equal(user.company, stored.company_id);
+            Assert.Equal("Summer", stored.title);
+            Assert.Equal(poiIDs.OrderBy(i => i), taskPois.Select(p => p.poi_id).OrderBy(i => i));
+            Assert.All(taskPois, p => Assert.Equal(3, p.load));
+            Assert.Equal((int)Enums.CampaignStatus.Closed, stored.status);
+            Assert.Contains(CampaignManager.GetCampaigns((int)Enums.CampaignStatus.Closed), c => c.campaign_id == campaign.campaign_id);
+        }
+
+        // J37: connection strings are stored and tested, and running a transfer records an execution with copies of
+        // the transfer and its connection strings, waiting to be picked up.
+        [Fact]
+        public void DataTransferManager_RecordsExecutionOfATransfer()
+        {
+            int company = NewId(), person = NewId();
+            var manager = new DataTransferManager(new ApplicationDbContext());
+            DataTransferConnectionString source = manager.SaveConnectionString(new DataTransferConnectionString { description = "Here", connection_string = Db, db_type_code = (int)DatabaseTypeCode.PostgreSQL, active = true }, company, person);
+            DataTransferConnectionString target = manager.SaveConnectionString(new DataTransferConnectionString { description = "Nowhere", connection_string = "Host=localhost;Port=1;Database=none;Username=none;Password=none;Timeout=2", db_type_code = (int)DatabaseTypeCode.PostgreSQL, active = true }, company, person);
+            string table = "t_" + NewId();
+
+            DataTransfer run = manager.ExecuteDataTransfer(new DataTransfer { description = "Nightly", source_connection_string = source.id, target_connection_string = target.id, target_table_name = table, query_string = "select 1" }, company, person, "/bin/true", 100, "en", "");
+            DataTransferExecution execution = manager.GetDataTransferExecutions(DataTransferExecutionStatus.Ready).Single(e => e.transfer_id == run.transfer_id);
+
+            Assert.True(manager.TestConnection(manager.GetConnectionString(source.id)));
+            Assert.False(manager.TestConnection(target));
+            Assert.Equal("Nightly", manager.GetDataTransfer(run.transfer_id).description);
+            Assert.Equal(table, execution.target_table_name);
+            Assert.Equal("Nightly", execution.transfer_description);
+            Assert.Equal(Db, manager.GetExecutionConnectionString(execution.source_connection_string).connection_string);
+            Assert.Equal("Nowhere", manager.GetExecutionConnectionString(execution.target_connection_string).description);
+        }
+
+        // J37: a target table name with capitals or spaces is refused and nothing is stored.
+        [Fact]
+        public void DataTransferManager_RefusesBadTargetTableName()
+        {
+            int company = NewId();
+            var manager = new DataTransferManager(new ApplicationDbContext());
+
+            DataTransfer refused = manager.SaveDataTransfer(new DataTransfer { description = "Bad", target_table_name = "My Table", query_string = "select 1" }, company, 1, "/bin/true", 100, "en", "");
+
+            Assert.False(refused.IsValid);
+            Assert.Contains(refused.ValidationResults, r => r.Field == "target_table_name");
+            Assert.Equal(0L, Scalar<long>(Db, "select count(*) from data_transfer where company_id = @p0", company));
+        }
+
+        // J46: a Shopify product payload replaces the stored products, and an API call is logged.
+        [Fact]
+        public void ShopifyManager_ReloadsProductsAndLogsCall()
+        {
+            LoginInfo user = NewUser();
+            string vendor = NewName("v");
+            using (new SignedIn(user))
+            {
+                var manager = new ShopifyManager(new ApplicationDbContext());
+                manager.AddShopifyProducts(new SELMELIN.POCOs.MarketplaceNew.Products { products = new List<SELMELIN.POCOs.MarketplaceNew.shopify_product> { new SELMELIN.POCOs.MarketplaceNew.shopify_product { id = 1, title = "Old", vendor = vendor, created_at = DateTime.Today, updated_at = DateTime.Today } } });
+                manager.AddShopifyProducts(new SELMELIN.POCOs.MarketplaceNew.Products { products = new List<SELMELIN.POCOs.MarketplaceNew.shopify_product> { new SELMELIN.POCOs.MarketplaceNew.shopify_product { id = 2, title = "Mug", vendor = vendor, created_at = DateTime.Today, updated_at = DateTime.Today }, new SELMELIN.POCOs.MarketplaceNew.shopify_product { id = 3, title = "Cup", vendor = vendor, created_at = DateTime.Today, updated_at = DateTime.Today } } });
+                manager.ShopifyApiLog("https://shop.example/products", "GET", "{}", "tests", user.username, "200");
+            }
+
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.Equal(new[] { "Cup", "Mug" }, db.shopify_product.Where(p => p.vendor == vendor).Select(p => p.title).OrderBy(t => t).ToArray());
+            }
+            Assert.Equal(1L, Scalar<long>(Db, "select count(*) from api_log where users = @p0 and action = 'GET'", user.username));
+        }
+    }
+}
