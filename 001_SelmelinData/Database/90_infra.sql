@@ -222,3 +222,32 @@ alter table company_store_target_daily_agenda alter column create_date set defau
 -- (SearchEngine.CompanyStoreUsers) take role_id from company_store_users, and the unqualified role_id of
 -- RewardTransactionDetailRepository.Getperson_company_roleList (person joined with person_company_role)
 -- would become ambiguous.
+
+-- company_people: the EF model (company_people) and the SQL name a person's company company_id, the table map
+-- (company_peopleMap) companyid; a row written through either carries the company in both.
+create or replace function company_people_company() returns trigger language plpgsql as $$
+begin
+    if tg_op = 'UPDATE' and new.company_id is distinct from old.company_id then
+        new.companyid := new.company_id;
+    elsif tg_op = 'UPDATE' and new.companyid is distinct from old.companyid then
+        new.company_id := new.companyid;
+    else
+        new.company_id := coalesce(new.company_id, new.companyid);
+        new.companyid := coalesce(new.companyid, new.company_id);
+    end if;
+    return new;
+end $$;
+
+do $$
+begin
+    if exists (select 1 from information_schema.key_column_usage where table_name = 'company_people' and column_name = 'companyid'
+               and constraint_name = 'company_people_pkey') then
+        alter table company_people drop constraint company_people_pkey;
+        alter table company_people alter column companyid drop not null;
+        alter table company_people add primary key (company_id, person_id);
+    end if;
+end $$;
+
+drop trigger if exists company_people_company on company_people;
+create trigger company_people_company before insert or update on company_people
+    for each row execute function company_people_company();

@@ -56,15 +56,24 @@ namespace SELMELIN.Data.Tests
         /// </summary>
         private sealed class SignedIn : IDisposable
         {
-            public SignedIn(LoginInfo user)
+            public SignedIn(LoginInfo user) : this(user.username)
+            {
+                CurrentProfile.setLoginUserData(user.username, user);
+            }
+
+            /// <summary>
+            /// A request of a user whose profile is not cached yet; the request's OWIN context holds its
+            /// ApplicationDbContext, as the site's start-up puts it there.
+            /// </summary>
+            public SignedIn(string username)
             {
                 FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
                 object own = system == null ? null : system.GetValue(null);
                 var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
                 if (own != null)
                     system.SetValue(null, own);
-                context.User = new GenericPrincipal(new GenericIdentity(user.username), new string[0]);
-                CurrentProfile.setLoginUserData(user.username, user);
+                context.User = new GenericPrincipal(new GenericIdentity(username), new string[0]);
+                context.Items["owin.Environment"] = new Dictionary<string, object> { { "AspNet.Identity.Owin:" + typeof(ApplicationDbContext).AssemblyQualifiedName, new ApplicationDbContext() } };
                 HttpContext.Current = context;
             }
 
@@ -468,6 +477,63 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(new[] { "Cup", "Mug" }, db.shopify_product.Where(p => p.vendor == vendor).Select(p => p.title).OrderBy(t => t).ToArray());
             }
             Assert.Equal(1L, Scalar<long>(Db, "select count(*) from api_log where users = @p0 and action = 'GET'", user.username));
+        }
+        // J02: a signed-in user's profile is loaded once from the database (company, permission level, roles)
+        // and then served from the cache, whatever the case of the name.
+        [Fact]
+        public void CurrentProfile_LoadsSignedInUsersProfileOnce()
+        {
+            string name = NewName("User");
+            int company = NewId(), role = NewId();
+            var env = new Dictionary<string, object> { { "AspNet.Identity.Owin:" + typeof(ApplicationDbContext).AssemblyQualifiedName, ApplicationDbContext.Create() } };
+            Assert.True(ApplicationUserManager.Create(new Microsoft.AspNet.Identity.Owin.IdentityFactoryOptions<ApplicationUserManager>(), new Microsoft.Owin.OwinContext(env)).Create(new ApplicationUser { UserName = name, Email = name + "@example.com" }, "Start#123").Succeeded);
+            int person = Scalar<int>(Db, "insert into person (username, first_name, last_name, timezone_id) values (@p0, 'Ann', 'Lee', 0) returning person_id", name);
+            Scalar<int>(Db, "insert into company_people (person_id, company_id, create_date) values (@p0, @p1, now()) returning person_id", person, company);
+            Scalar<int>(Db, "insert into person_permissions (person_id, company_id, user_type) values (@p0, @p1, 3) returning person_id", person, company);
+            Scalar<int>(Db, "insert into person_company_role (person_id, company_id, role_id) values (@p0, @p1, @p2) returning person_id", person, company, role);
+
+            LoginInfo loaded, again;
+            using (new SignedIn(name.ToUpper() + " "))
+            {
+                loaded = CurrentProfile.LoginUser;
+            }
+            using (new SignedIn(name.ToLower()))
+            {
+                again = CurrentProfile.LoginUser;
+            }
+
+            Assert.Equal(person, loaded.person_id);
+            Assert.Equal(company, loaded.company);
+            Assert.Equal(3, loaded.permission);
+            Assert.Equal("Lee Ann", loaded.name);
+            Assert.Equal(role, Assert.Single(loaded.PersonCompanyRoles).role_id);
+            Assert.Same(loaded, again);
+        }
+
+        // J34: a user pins pages to the dashboard, renames one and unpins another; only the user's own remaining
+        // pins are listed.
+        [Fact]
+        public void DashboardManager_PinsRenamesAndUnpinsItems()
+        {
+            LoginInfo user = NewUser(), colleague = NewUser(0);
+            colleague.company = user.company;
+            List<Dashboards.DashboardPinnedItems> pins;
+            using (new SignedIn(colleague))
+            {
+                DashboardManager.AddPinnedItem("/stores", "Stores", "");
+            }
+            using (new SignedIn(user))
+            {
+                var first = DashboardManager.AddPinnedItem("/targets", "Targets", "mine");
+                var second = DashboardManager.AddPinnedItem("/shifts", "Shifts", "");
+                DashboardManager.UpdatePinnedItem(first.dashboard_id, "My targets");
+                DashboardManager.RemovePinnedItem(second.dashboard_id);
+                pins = DashboardManager.GetPinnedItems();
+            }
+
+            var pin = Assert.Single(pins);
+            Assert.Equal("My targets", pin.name);
+            Assert.Equal("/targets", pin.link);
         }
     }
 }
