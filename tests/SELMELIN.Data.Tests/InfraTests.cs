@@ -535,5 +535,72 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("My targets", pin.name);
             Assert.Equal("/targets", pin.link);
         }
+        private static byte[] Sheet(params string[][] rows)
+        {
+            var book = new C1.C1Excel.C1XLBook();
+            C1.C1Excel.XLSheet sheet = book.Sheets[0];
+            for (int i = 0; i < rows.Length; i++)
+                for (int j = 0; j < rows[i].Length; j++)
+                    sheet[i, j].Value = rows[i][j] == "" ? null : rows[i][j];
+            using (var stream = new MemoryStream())
+            {
+                book.Save(stream, C1.C1Excel.FileFormat.OpenXml);
+                return stream.ToArray();
+            }
+        }
+
+        private static SELMELIN.Data.DataImport.ExcelImportService MasterListImport(LoginInfo user, int listID, byte[] file, SELMELIN.Data.DataImport.DataImportRequest request)
+        {
+            var service = new SELMELIN.Data.DataImport.ExcelImportService(request, user.person_id, user.company, "brands.xlsx", Db, "Npgsql", "@", new ApplicationDbContext());
+            service.template = new DataTransferManager(new ApplicationDbContext()).GetExcelDataImportTemplateByTypeID(request.entityType);
+            return service;
+        }
+
+        // J36: a master list's items are imported from a sheet: loaded, validated, staged with the batch's header
+        // and moved into the list by the import procedure; a known code takes the sheet's title, a new one is added.
+        [Fact]
+        public void ExcelImportService_ImportsMasterListItemsFromSheet()
+        {
+            LoginInfo user = NewUser();
+            var lists = new MasterListManager();
+            int listID;
+            using (new SignedIn(user))
+            {
+                listID = lists.SaveMasterItem(new MasterList { code = NewName("ml"), title = "Brands" }).id;
+                lists.SaveMasterListItem(new MasterListItem { master_list_id = listID, code = "A", title = "Old A" });
+            }
+            byte[] file = Sheet(new[] { "code", "title", "description", "comments" }, new[] { "A", "Alpha", "first", "" }, new[] { "B", "Beta", "second", "" });
+            var request = new SELMELIN.Data.DataImport.DataImportRequest { entityID = listID, entityType = (int)Enums.SysEntityType.MasterListItem, excelFile = file, batchGuid = Guid.NewGuid() };
+            var service = MasterListImport(user, listID, file, request);
+
+            bool loaded = service.LoadExcel(file);
+            bool valid = service.ValidateImportData();
+            bool logged = service.LogDataImportHeader(new SELMELIN.Data.DataImport.DataImportHeader(request.batchGuid, file, 2, 1, listID, user.person_id, user.company, "brands.xlsx", false, Db, "Npgsql", "@"));
+            bool staged = service.InsertToIntermediate();
+            bool imported = service.ExecuteImportProcedure();
+            List<MasterListItem> items = MasterListManager.GetMasterListItemsByMasterListID(listID);
+
+            Assert.True(loaded && valid && logged && staged && imported, string.Join("; ", service.response.messages));
+            Assert.Equal(2, service.response.importedCount);
+            Assert.Equal(1, service.response.insertedCount);
+            Assert.Equal(1, service.response.updatedCount);
+            Assert.Equal(new[] { "Alpha", "Beta" }, items.OrderBy(i => i.code).Select(i => i.title));
+            Assert.Equal(2L, Scalar<long>(Db, "select count(*) from import_master_list_items where batch_id = @p0 and company_id = @p1", request.batchGuid, user.company));
+        }
+
+        // J36: a row with a code but no title fails the master list's validation.
+        [Fact]
+        public void ExcelImportService_RefusesRowWithoutTitle()
+        {
+            LoginInfo user = NewUser();
+            byte[] file = Sheet(new[] { "code", "title" }, new[] { "A", "Alpha" }, new[] { "B", "" });
+            var request = new SELMELIN.Data.DataImport.DataImportRequest { entityID = NewId(), entityType = (int)Enums.SysEntityType.MasterListItem, excelFile = file, batchGuid = Guid.NewGuid() };
+            var service = MasterListImport(user, request.entityID, file, request);
+
+            service.LoadExcel(file);
+
+            Assert.False(service.ValidateImportData());
+            Assert.Contains("Error at Row:2, Title field not valid!", service.response.messages);
+        }
     }
 }
