@@ -239,6 +239,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>(FilesDb, "select count(*) from company_store_target_daily_agenda_data d where not exists (select 1 from company_store_target_daily_agenda_data x where x.record_id = d.record_id and x.file_data is not null)"));
         }
 
+        // J27: each visit of a person to the targets page is logged as a row of its own.
+        [Fact]
+        public void TargetsManager_LogsEachTargetVisit()
+        {
+            int person = NewId();
+            var targets = new TargetsManager(new ApplicationDbContext());
+
+            LogPersonTargetVisit first = targets.LogPersonTargetVisit(person);
+            LogPersonTargetVisit second = targets.LogPersonTargetVisit(person);
+
+            Assert.True(first.log_id > 0);
+            Assert.NotEqual(first.log_id, second.log_id);
+            Assert.Equal(2L, Scalar<long>(Db, "select count(*) from log_person_target_visit where person_id = @p0", person));
+        }
+
         // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
         // audience is the one given.
         [Fact]
@@ -515,8 +530,7 @@ namespace SELMELIN.Data.Tests
         [Fact]
         public void DashboardManager_PinsRenamesAndUnpinsItems()
         {
-            LoginInfo user = NewUser(), colleague = NewUser(0);
-            colleague.company = user.company;
+            LoginInfo user = NewUser(), colleague = NewUser(user.company);
             List<Dashboards.DashboardPinnedItems> pins;
             using (new SignedIn(colleague))
             {
@@ -549,7 +563,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        private static SELMELIN.Data.DataImport.ExcelImportService MasterListImport(LoginInfo user, int listID, byte[] file, SELMELIN.Data.DataImport.DataImportRequest request)
+        private static SELMELIN.Data.DataImport.ExcelImportService MasterListImport(LoginInfo user, SELMELIN.Data.DataImport.DataImportRequest request)
         {
             var service = new SELMELIN.Data.DataImport.ExcelImportService(request, user.person_id, user.company, "brands.xlsx", Db, "Npgsql", "@", new ApplicationDbContext());
             service.template = new DataTransferManager(new ApplicationDbContext()).GetExcelDataImportTemplateByTypeID(request.entityType);
@@ -571,7 +585,7 @@ namespace SELMELIN.Data.Tests
             }
             byte[] file = Sheet(new[] { "code", "title", "description", "comments" }, new[] { "A", "Alpha", "first", "" }, new[] { "B", "Beta", "second", "" });
             var request = new SELMELIN.Data.DataImport.DataImportRequest { entityID = listID, entityType = (int)Enums.SysEntityType.MasterListItem, excelFile = file, batchGuid = Guid.NewGuid() };
-            var service = MasterListImport(user, listID, file, request);
+            var service = MasterListImport(user, request);
 
             bool loaded = service.LoadExcel(file);
             bool valid = service.ValidateImportData();
@@ -595,7 +609,7 @@ namespace SELMELIN.Data.Tests
             LoginInfo user = NewUser();
             byte[] file = Sheet(new[] { "code", "title" }, new[] { "A", "Alpha" }, new[] { "B", "" });
             var request = new SELMELIN.Data.DataImport.DataImportRequest { entityID = NewId(), entityType = (int)Enums.SysEntityType.MasterListItem, excelFile = file, batchGuid = Guid.NewGuid() };
-            var service = MasterListImport(user, request.entityID, file, request);
+            var service = MasterListImport(user, request);
 
             service.LoadExcel(file);
 
