@@ -144,22 +144,14 @@ select a.person_company_attribute_id, a.person_id, a.attribute_id, a.company_id,
 from person_company_attribute a
 join company_store_users u on u.user_id = a.person_id and u.company_id = a.company_id;
 
--- Question groups of a questionnaire (QuestionnairePointsGroupMap); below, the keys that the maps and inserts
--- leave to the database (company tags, question groups, campaigns, users-bridge categories).
-alter table questionnaire_question_group add column if not exists comments text;
-alter table questionnaire_question_group add column if not exists company_id integer;
-alter table questionnaire_question_group add column if not exists create_date timestamp;
-alter table questionnaire_question_group add column if not exists create_user integer;
-alter table questionnaire_question_group add column if not exists description text;
-alter table questionnaire_question_group add column if not exists total_points integer;
-alter table questionnaire_question_group add column if not exists used_only_for_rule_condition boolean;
-
+-- Keys that the maps and inserts leave to the database (company tags, campaigns, users-bridge categories, SPIF
+-- favourites).
 do $$
 declare
     t record;
 begin
-    for t in select * from (values ('company_tag', 'tag_id'), ('questionnaire_question_group', 'question_group_id'), ('campaign', 'campaign_id'),
-                                   ('import_sync_daily_salesman_role_trans', 'category_id')) v(tab, col)
+    for t in select * from (values ('company_tag', 'tag_id'), ('campaign', 'campaign_id'),
+                                   ('import_sync_daily_salesman_role_trans', 'category_id'), ('spif_favourite', 'spif_favourite_id')) v(tab, col)
     loop
         if not exists (select 1 from information_schema.columns
                        where table_name = t.tab and column_name = t.col and (is_identity = 'YES' or column_default is not null)) then
@@ -169,7 +161,6 @@ begin
     end loop;
 end $$;
 
-alter table questionnaire add column if not exists questionnaire_pool_id integer;
 alter table scn_scorecard_rules add column if not exists order_no integer;
 alter table spf_spif_reward_system_scales add column if not exists status integer;
 alter table sys_dashboard_translation add column if not exists custom_control integer;
