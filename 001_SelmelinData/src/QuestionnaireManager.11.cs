@@ -250,7 +250,7 @@ namespace SELMELIN.Data
                             DataContext.Delete<QuestionnaireRelationAnswerValue>(obj.Details[i]);
                         }
                     }
-                    DataContext.Delete<QuestionnaireQuestionAnswer>(obj);
+                    DataContext.Delete<QuestionnaireRelationAnswer>(obj);
                 }
                 return 1;
             }

@@ -83,7 +83,7 @@ namespace SELMELIN.Data
         return true;
       }
       catch (Exception exc) {
-        SELMELIN.Utilities.ErrorHandler.ErrorLog(exc.Message, "Data:QuestionnaireManager:InitializeQQAnswerDetails", "");
+        ErrorHandler.ErrorLog(exc.Message, "Data:QuestionnaireManager:InitializeQQAnswerDetails", "");
         return false;
       }
     }
@@ -160,7 +160,7 @@ namespace SELMELIN.Data
         return true;
       }
       catch (Exception exc) {
-        SELMELIN.Utilities.ErrorHandler.ErrorLog(exc.Message, "Data:QuestionnaireManager:InitializeQQAnswerDetails", "");
+        ErrorHandler.ErrorLog(exc.Message, "Data:QuestionnaireManager:InitializeQQAnswerDetails", "");
         return false;
       }
     }
@@ -219,7 +219,7 @@ namespace SELMELIN.Data
         return true;
       }
       catch (Exception exc) {
-        SELMELIN.Utilities.ErrorHandler.ErrorLog(exc.Message, "Data:QuestionnaireManager:InitializeQQAnswerDetails", "");
+        ErrorHandler.ErrorLog(exc.Message, "Data:QuestionnaireManager:InitializeQQAnswerDetails", "");
         return false;
       }
     }
@@ -438,7 +438,7 @@ namespace SELMELIN.Data
       }
       catch (Exception e)
       {
-        SELMELIN.Utilities.ErrorHandler.ErrorLog(e.Message, "Data:QuestionnaireManager:GetQuestionnaireAnswerInfo", questionnaire_answer_id.ToString());
+        ErrorHandler.ErrorLog(e.Message, "Data:QuestionnaireManager:GetQuestionnaireAnswerInfo", questionnaire_answer_id.ToString());
         return null;
 
       }
@@ -537,7 +537,7 @@ namespace SELMELIN.Data
       }
       catch (Exception e)
       {
-        SELMELIN.Utilities.ErrorHandler.ErrorLog(e.Message, "Data:QuestionnaireManager:GetQuestionnaireAnswersByQuestionnaireID", questionnaire_id.ToString());
+        ErrorHandler.ErrorLog(e.Message, "Data:QuestionnaireManager:GetQuestionnaireAnswersByQuestionnaireID", questionnaire_id.ToString());
         return null;
 
       }

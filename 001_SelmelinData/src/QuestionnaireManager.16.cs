@@ -414,7 +414,7 @@ namespace SELMELIN.Data
 
                 // -3 marks an unpublished questionnaire. Other results come from the creation
                 // call, and null means an exception was thrown.
-                if (questInfo.Header.status != (int)QuestionnaireStatus.Published) return -3;
+                if (questInfo.Header.status != (int)Enums.QuestionnaireStatusDescr.Published) return -3;
 
                 string error;
 

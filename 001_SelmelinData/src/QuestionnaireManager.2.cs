@@ -45,9 +45,9 @@ namespace SELMELIN.Data
 					//set by the provided target_status
 					//if current status is template and target is publish
 					//UPDATE ALL ELEMENT IDS TO ZERO FOR DUPLICATION
-					if (questionnaireInfo.Header.status != (int)QuestionnaireStatus.Template)
+					if (questionnaireInfo.Header.status != (int)QuestionnaireStatusDescr.Template)
                     {
-                        if (target_status == (int)QuestionnaireStatus.Template)
+                        if (target_status == (int)QuestionnaireStatusDescr.Template)
                         {
                             questionnaireInfo.Header.status = (int)target_status;
                             questionnaireInfo.Header.questionnaire_id = 0;
@@ -70,7 +70,7 @@ namespace SELMELIN.Data
                         }
                         else
                         {
-                            if (target_status == (int)QuestionnaireStatus.Published_Invalid)
+                            if (target_status == (int)QuestionnaireStatusDescr.Published)
                             {
                                 // THIS IS TO CONFIRM THE PUBLISH DATE ALL THE TIME...
                                 questionnaireInfo.Header.release_date = DateTime.Now; 
@@ -340,7 +340,7 @@ namespace SELMELIN.Data
 						//RULE 5 RELATED
 						var queZero = string.Format(@"DELETE FROM questionnaire_point_system_rule_questions_zero_sections WHERE rule_id={0};", rule.rule_id);
 						DataContext.NonQuery(queZero);
-						if (rule.type == (byte)PointSystemRuleType.TotalPagePointsPercentageRepeat && rule.QuestionsZeroQuestionGroup != null && rule.QuestionsZeroQuestionGroup.Count > 0)
+						if (rule.type == (byte)PointRuleType.ZeroOutGroup && rule.QuestionsZeroQuestionGroup != null && rule.QuestionsZeroQuestionGroup.Count > 0)
 						{
 							var insertQuery = string.Empty;
 							rule.QuestionsZeroQuestionGroup.ForEach(i =>
@@ -379,12 +379,12 @@ namespace SELMELIN.Data
 							if (mail.StartsWith("u_"))
 							{
 								targetMailId = mail.Replace("u_", "");
-								targetType = QuestionnaireNotifyType.Userlist;
+								targetType = QuestionnaireNotifyType.User;
 							}
 							else if (mail.StartsWith("r_"))
 							{
 								targetMailId = mail.Replace("r_", "");
-								targetType = QuestionnaireNotifyType.Rolelist;
+								targetType = QuestionnaireNotifyType.Role;
 							}
 							else
 								continue;
@@ -494,7 +494,7 @@ namespace SELMELIN.Data
                     var startDateText = questionnaireInfo.Header.start_date.ToString("dd/MM/yyyy");
                     var currentDateText = DateTime.Now.ToString("dd/MM/yyyy");
                     //save the program
-                    if (startDateText == currentDateText && target_status == (int)QuestionnaireStatus.Publish_Indication)
+                    if (startDateText == currentDateText && target_status == (int)QuestionnaireStatusDescr.Pending)
                     {
                         questionnaireInfo =  PublishQuestionnaire(dbQuestionnaire.questionnaire_id, 
                             "EN", "SYSTEM BEFORE PENDING");

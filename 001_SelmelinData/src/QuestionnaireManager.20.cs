@@ -860,15 +860,15 @@ namespace SELMELIN.Data {
                 switch (q.question_type) {
                     // Both multiple choice and yes/no questions need at least two choices. Choices
                     // must not be null for these types.
-                    case (int)QuestionTypes.MultipleChoice:
+                    case (int)QuestionType.MultipleMany:
                         if (q.Choices.Count < 2)
                             q.ValidationResults.Add(new CustomValidationResult { Field = "Choices", ErrorMessage = "Field Choices requires at least 2 Choices." });
                         break;
-                    case (int)QuestionTypes.YesNo:
+                    case (int)QuestionType.Boolean:
                         if (q.Choices.Count < 2)
                              q.ValidationResults.Add(new CustomValidationResult { Field= "Choices", ErrorMessage= "Field Choices requires at least 2 Choices." });
                         break;
-                    case (int)QuestionTypes.IntegerRange:
+                    case (int)QuestionType.RangeSlider:
                         int rFrom = 0;
                         int rTo = 0;
                         int step = 0;

@@ -77,7 +77,7 @@ namespace SELMELIN.Data
                 pageSize = 10,
                 filter = new List<FilterNode>()
                 {
-                    new FilterNode(){key="job_type",mark="equals",value=((int)QuartzJobType.RecurringQuestionnaire).ToString()},
+                    new FilterNode(){key="job_type",mark="equals",value=((int)SELMELIN.POCOs.Enums.QuartzJobTypes.QuestionnaireRecurrence).ToString()},
                     new FilterNode(){key="target_id",mark="equals",value=questionnaireID.ToString()}
                 },
                 sort = new List<SortNode>(),
@@ -166,8 +166,8 @@ namespace SELMELIN.Data
                 {
                     // Nothing is rescheduled unless the old schedule has a recovery entry. In that
                     // case the method still returns true without changing anything.
-                    int? recoveryOldScheduleExists = qmngr.RecoveryEntryExists(cronInfo.job_id, oldScheduleID);
-                    if (recoveryOldScheduleExists.HasValue)
+                    bool? recoveryOldScheduleExists = qmngr.RecoveryEntryExists(cronInfo.job_id, oldScheduleID);
+                    if (recoveryOldScheduleExists == true)
                     {
                         QuartzTaskOperation quartzOp = new QuartzTaskOperation(
                             "deleteJob", cronInfo.job_id, 0,
@@ -251,7 +251,7 @@ namespace SELMELIN.Data
                     {
                         create_date = DateTime.Now,
                         create_user = createUser,
-                        job_type = (int)QuartzJobType.RecurringQuestionnaire,
+                        job_type = (int)SELMELIN.POCOs.Enums.QuartzJobTypes.QuestionnaireRecurrence,
                         description = "Questionnaire Recurrence.QuestionnaireID: " + questionnaireID,
                         comments = "Daemon",
                         last_update = DateTime.Now,
@@ -363,7 +363,7 @@ namespace SELMELIN.Data
         {
             // A daemon call publishes whatever the campaign status is. A user call only publishes
             // Published campaigns.
-            if (cmp.status == (int)SELMELIN.POCOs.Campaign.CampaignStatus.Published ||
+            if (cmp.status == (int)SELMELIN.POCOs.Enums.CampaignStatus.Published ||
                 isFromDaemon)
             {
                 using (SQLExecute dc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
@@ -379,7 +379,7 @@ namespace SELMELIN.Data
                         SELMELIN.POCOs.QuestionnaireInfo qstInfo = GetQuestionnaireInfo(task.questionnaire_id, CurrentProfile.LoginUser.language);
                         // Any validation result stops publishing by throwing, and only the first
                         // error message is reported.
-                        List<CustomValidationResult> vRes = qstInfo.ValidateQuestionnaireFromCampaign(ValidationType.ValidateQuestionnaireOnPublish, true);
+                        List<CustomValidationResult> vRes = qstInfo.ValidateQuestionnaireFromCampaign(ValidationType.Publish, true);
                         if (vRes != null && vRes.Count() > 0)
                         {
                             qstInfo.IsValid = false;
@@ -394,7 +394,7 @@ namespace SELMELIN.Data
                             // questionnaire takes the campaign's start and end dates.
                             dc.NonQuery("UPDATE questionnaire SET start_date = '" + cmp.start_date.ToString("o") + "',end_date ='" + cmp.end_date.ToString("o") +
                                 "', last_update = '" + System.DateTime.Now.ToString("o") + "',last_time = '" + System.DateTime.Now.TimeOfDay.ToString() +
-                                "', status = " + ((int)SELMELIN.POCOs.Questionnaire.Status.Publish) + " where questionnaire_id = " + task.questionnaire_id);
+                                "', status = " + ((int)SELMELIN.POCOs.Enums.QuestionnaireStatusDescr.Published) + " where questionnaire_id = " + task.questionnaire_id);
                         }
                         else
                         {
@@ -405,7 +405,7 @@ namespace SELMELIN.Data
                     }
                 }
             }
-            else if (cmp.status == (int)SELMELIN.POCOs.Campaign.CampaignStatus.Closed)
+            else if (cmp.status == (int)SELMELIN.POCOs.Enums.CampaignStatus.Closed)
             {
                 CampaignManager.CloseCampaign(cmp.campaign_id);
             }

@@ -53,9 +53,9 @@ namespace SELMELIN.Data
                 _quest.Relations = Relations.OrderBy(r => r.order_no).ToList();
 
                 DropdownSelectionsHelper vmHelper = new DropdownSelectionsHelper();
-                if (Relations.Any(r => r.question_type == (int)RelationshipQuestionTypesEnum.UserList) && RelationsAnswerValues.Count > 0)
+                if (Relations.Any(r => r.question_type == (int)QuestionType.SingleUser) && RelationsAnswerValues.Count > 0)
                 {
-                    var userRelations = Relations.Where(r => r.question_type == (int)RelationshipQuestionTypesEnum.UserList).Select(r => r.questionnaire_relationship_id).ToList();
+                    var userRelations = Relations.Where(r => r.question_type == (int)QuestionType.SingleUser).Select(r => r.questionnaire_relationship_id).ToList();
                     var userRelationAnswers = RelationsAnswers.FindAll(ra=> userRelations.Contains(ra.questionnaire_relation_id)).Select(r => r.questionnaire_relation_answer_id).ToList();
                     using (var DataContext = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {

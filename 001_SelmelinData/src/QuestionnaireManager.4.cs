@@ -39,9 +39,9 @@ namespace SELMELIN.Data
                     // The first publish sets the status to finished and stamps the release date.
                     // Publishing an already finished questionnaire instead counts one more
                     // iteration, and that number is passed on to the answer sheets created below.
-                    if (qInfo.Header.status != (int) Statuses.QUESTIONNAIRE_FINISHED)
+                    if (qInfo.Header.status != (int) QuestionnaireStatusDescr.Published)
                     {
-                        qInfo.Header.status = (int)Statuses.QUESTIONNAIRE_FINISHED;
+                        qInfo.Header.status = (int)QuestionnaireStatusDescr.Published;
                         qInfo.Header.release_date = DateTime.Now;
                     }
                     else
@@ -97,7 +97,7 @@ namespace SELMELIN.Data
                         // publish. The header upsert above has already been written by then.
                         if (!CreateQuestionnaireAnswers(qInfo, qInfo.last_user, qInfo.Header.company_id, qInfo.Header.questionnaire_iterations))
                         {
-                            SaveQuestionnaire(qInfo, (int)Statuses.QUESTIONNAIRE_NOT_STARTED, qInfo.Header.company_id, qInfo.last_user, language, page_code);
+                            SaveQuestionnaire(qInfo, (int)QuestionnaireStatusDescr.Draft, qInfo.Header.company_id, qInfo.last_user, language, page_code);
                             return null;
                         }
                         else
@@ -196,7 +196,7 @@ namespace SELMELIN.Data
                     // fields change here.
                     POCOs.Questionnaire qInfo = GetQuestionnaireHeader(questionnaire_id, language);
 
-                    qInfo.status = (int)Statuses.QUESTIONNAIRE_STOPPED;
+                    qInfo.status = (int)QuestionnaireStatusDescr.Closed;
                     qInfo.date_finished = DateTime.Now;
                     qInfo.reason_finished = reason;
 

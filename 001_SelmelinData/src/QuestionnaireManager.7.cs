@@ -427,7 +427,7 @@ namespace SELMELIN.Data
                         {
 
                             // Subquestions are deleted by id without being looked up first.
-                            sqlExecute.Delete<QuestionnaireQuestionSubquestion>(subquestion_id);
+                            sqlExecute.Delete(new QuestionnaireQuestionSubquestion { subquestion_id = subquestion_id });
                            
                         }
                     }
