@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
-using SELMELIN.Data.Entity;
 using Npgsql;
+using SELMELIN.Data.Entity;
 using SELMELIN.POCOs;
 using Xunit;
 
@@ -17,6 +17,28 @@ namespace SELMELIN.Data.Tests
         static int NewCompanyID()
         {
             return 800000000 + new Random(Guid.NewGuid().GetHashCode()).Next(1, 99999999);
+        }
+
+        static void LinkStoreUser(int companyID, int storeID, int personID)
+        {
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into company_store_users (store_id, company_id, user_id, role_id) values (@s, @c, @u, 1)", conn);
+                cmd.Parameters.AddWithValue("s", storeID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("u", personID);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        // A draft with one question, published to one person in one store; returns its id.
+        static int PublishedQuestionnaire(QuestionnaireManager manager, int companyID)
+        {
+            LinkStoreUser(companyID, companyID, companyID);
+            var saved = manager.SaveQuestionnaire(NewQuestionnaire("Quest " + companyID, companyID, companyID), (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest");
+            Assert.NotNull(manager.PublishQuestionnaire(saved.Header.questionnaire_id, "en", "quest"));
+            return saved.Header.questionnaire_id;
         }
 
         static QuestionnaireInfo NewQuestionnaire(string title, int personID, int storeID)
@@ -49,23 +71,15 @@ namespace SELMELIN.Data.Tests
         }
 
         // J16: a questionnaire with a section and a question with choices is saved as a draft,
-        // read back whole, published (an answer sheet
-        // for the targeted person and store), then stopped.
+        // read back whole, published (an answer sheet for the targeted person and store), then
+        // stopped.
         [Fact]
         public void QuestionnaireManager_SavesReadsPublishesAndStopsQuestionnaire()
         {
             int companyID = NewCompanyID();
             int personID = companyID;
             int storeID = companyID;
-            using (var conn = new NpgsqlConnection(Db))
-            {
-                conn.Open();
-                var cmd = new NpgsqlCommand("insert into company_store_users (store_id, company_id, user_id, role_id) values (@s, @c, @u, 1)", conn);
-                cmd.Parameters.AddWithValue("s", storeID);
-                cmd.Parameters.AddWithValue("c", companyID);
-                cmd.Parameters.AddWithValue("u", personID);
-                cmd.ExecuteNonQuery();
-            }
+            LinkStoreUser(companyID, storeID, personID);
             string title = "Shelf check " + companyID;
             var manager = new QuestionnaireManager(new ApplicationDbContext());
 
@@ -99,6 +113,83 @@ namespace SELMELIN.Data.Tests
             header = manager.GetQuestionnaireInfo(questionnaireID, "en").Header;
             Assert.Equal((int)Enums.QuestionnaireStatusDescr.Closed, header.status);
             Assert.Equal("season over", header.reason_finished);
+        }
+    
+        // J16 answering: a sheet whose questions are all confirmed is finished on save, and the
+        // company task it answers goes to review (60) when the task requires review.
+        [Fact]
+        public void SaveQuestionnaireAnswer_AllConfirmedFinishesSheetAndSendsTaskToReview()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            PublishedQuestionnaire(manager, companyID);
+            int taskID;
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into company_task (company_id, status, requires_review) values (@c, 40, true) returning task_id", conn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                taskID = (int)cmd.ExecuteScalar();
+            }
+
+            var sheet = Assert.Single(manager.GetQuestionnaireAnswers(companyID, companyID, companyID));
+            var answer = manager.GetQuestionnaireAnswerInfo(sheet.questionnaire_answer_id);
+            Assert.False(answer.QuestionnaireAnswer.finished);
+            var questionAnswer = Assert.Single(answer.QuestionAnswers);
+            Assert.Equal(2, questionAnswer.Details.Count);
+            int chosen = questionAnswer.Details[0].base_value_id;
+            questionAnswer.Details[0].answer_selected = true;
+            questionAnswer.confirmed = true;
+            answer.QuestionnaireAnswer.answer_for_company_task_id = taskID;
+            Assert.NotNull(manager.SaveQuestionnaireAnswer(answer, companyID, companyID));
+
+            var read = manager.GetQuestionnaireAnswerInfo(sheet.questionnaire_answer_id);
+            Assert.True(read.QuestionnaireAnswer.finished);
+            Assert.NotNull(read.QuestionnaireAnswer.date_finished);
+            var selected = Assert.Single(Assert.Single(read.QuestionAnswers).Details, d => d.answer_selected);
+            Assert.Equal(chosen, selected.base_value_id);
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("select status from company_task where task_id = @t", conn);
+                cmd.Parameters.AddWithValue("t", taskID);
+                Assert.Equal(60, (int)cmd.ExecuteScalar());
+            }
+        }
+
+        // J16 schedule: publishing again a published questionnaire counts one more iteration and
+        // gives the targets a new sheet for it, beside the first one.
+        [Fact]
+        public void PublishQuestionnaire_RepublishAddsSheetOfNextIteration()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            int questionnaireID = PublishedQuestionnaire(manager, companyID);
+
+            Assert.NotNull(manager.PublishQuestionnaire(questionnaireID, "en", "quest"));
+
+            Assert.Equal(1, manager.GetQuestionnaireInfo(questionnaireID, "en").Header.questionnaire_iterations);
+            var sheets = manager.GetQuestionnaireAnswers(companyID, companyID, companyID);
+            Assert.Equal(new[] { 0, 1 }, sheets.Select(a => a.questionnaire_iteration).OrderBy(i => i).ToArray());
+        }
+
+        // J16 schedule: a questionnaire republished on a schedule ends its completion limit after
+        // the last recurrence, not after the start date.
+        [Fact]
+        public void SaveQuestionnaire_ScheduledRepublishEndsAfterLastRecurrence()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            var info = NewQuestionnaire("Scheduled " + companyID, companyID, companyID);
+            var lastRecurrence = DateTime.Today.AddDays(30);
+            info.Header.scheduled_republish = true;
+            info.Header.last_recurrence_at = lastRecurrence;
+
+            var saved = manager.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest");
+
+            var header = manager.GetQuestionnaireInfo(saved.Header.questionnaire_id, "en").Header;
+            Assert.Equal(lastRecurrence.AddDays(7), header.end_date);
+            Assert.Equal(DateTime.Today.AddDays(1), header.start_date);
         }
     }
 }
