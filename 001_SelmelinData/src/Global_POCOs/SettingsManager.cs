@@ -18,15 +18,10 @@ namespace SELMELIN.POCOs.Global_POCOs.Base_Objects.Managers
             var app = ConfigurationManager.AppSettings;
             var settings = new EmailSettings()
             {
-                MailFrom = app["MailFrom"],
-                MailFromDescr = app["MailFromDescr"],
                 MailServer = app["MailServer"],
                 MailPort = Convert.ToInt32("0" + app["MailPort"]),
-                UseEmailCredentials = !string.IsNullOrEmpty(app["MailUser"]),
-                MailUser = app["MailUser"],
-                MailPass = app["MailPass"],
                 SelmelinHost = app["Url"],
-                senderEmail = app["senderEmail"] ?? app["MailFrom"],
+                senderEmail = app["senderEmail"],
                 senderDisplayName = app["senderDisplayName"],
                 serviceToken = app["serviceToken"],
                 baseUrl = app["baseUrl"],
