@@ -69,3 +69,53 @@ alter table loyalty_reward_item alter column is_deleted set default false;
 
 -- The wallet reads spif_is_locked as the salesman's lock flag (MyWalletMessages.IsLocked).
 alter table spif_salesman_details alter column spif_is_locked type boolean using spif_is_locked::boolean;
+
+-- The import handler opens the batch's log row when the import did not (Excel and SQL imports), and records the
+-- outcome with ScorecardBatchImportScenarioExecutionStatus: Success (10) or InvalidDataFoundError (20). Rows staged
+-- without ids (0) get them from their codes.
+create or replace function scnf_import_data_process_handler(p_batch_id text, p_data_type integer) returns integer language plpgsql as
+$$
+declare v_total integer; v_invalid integer;
+begin
+    insert into scn_scorecard_imported_values_batch_info_log(origin, batch_id, status, create_date, create_user, import_begin_datetime,
+                                                             company_id, is_deleted, execution_status)
+    select min(st.origin), p_batch_id::uuid, 0, utcnow(), min(st.create_user), utcnow(), min(st.company_id), false, 0
+      from scn_scorecard_imported_values_preimport_stage st
+     where st.batch_id = p_batch_id::uuid
+       and not exists (select 1 from scn_scorecard_imported_values_batch_info_log l where l.batch_id = p_batch_id::uuid)
+    having count(*) > 0;
+    update scn_scorecard_imported_values_preimport_stage st
+       set scorecard_id = coalesce(nullif(st.scorecard_id, 0), (select s.id from scn_scorecard s where s.code = st.scorecard_code and s.company_id = st.company_id and coalesce(s.is_deleted, false) = false limit 1)),
+           kpi_id = coalesce(nullif(st.kpi_id, 0), (select k.id from scn_scorecard_kpi k where k.code = st.kpi_code and k.company_id = st.company_id and coalesce(k.is_deleted, false) = false limit 1)),
+           period_id = coalesce(nullif(st.period_id, 0), (select p.id from scn_scorecard_period_item p where p.code = st.period_code and p.company_id = st.company_id and coalesce(p.is_deleted, false) = false limit 1)),
+           entity_id = coalesce(nullif(st.entity_id, 0), case st.entity_type
+                when 1 then (select s.store_id from company_stores s where s.store_code = st.entity_code and s.company_id = st.company_id limit 1)
+                when 2 then (select a.store_area_id from company_store_area a where a.area_code = st.entity_code and a.company_id = st.company_id limit 1)
+                else (select p.person_id from person p join company_people cp on cp.person_id = p.person_id
+                       where p.employee_code = st.entity_code and cp.company_id = st.company_id limit 1) end)
+     where st.batch_id = p_batch_id::uuid;
+    update scn_scorecard_imported_values_preimport_stage
+       set has_error = (scorecard_id is null or kpi_id is null or period_id is null or entity_id is null),
+           validation_outcome = concat_ws(', ', case when scorecard_id is null then 'unknown scorecard' end,
+                                                case when kpi_id is null then 'unknown kpi' end,
+                                                case when period_id is null then 'unknown period' end,
+                                                case when entity_id is null then 'unknown entity' end)
+     where batch_id = p_batch_id::uuid;
+    insert into scn_scorecard_imported_values(scorecard_id, kpi_id, period_id, entity_id, entity_code, batch_id, entity_value, entity_type,
+                                              data_type_id, mapping_name, origin, create_user, last_user, create_date, last_update, company_id, is_deleted)
+    select scorecard_id, kpi_id, period_id, entity_id, entity_code, batch_id, entity_value, entity_type,
+           case when p_data_type >= 0 then p_data_type else data_type_id end, mapping_name, origin, create_user, create_user,
+           utcnow(), utcnow(), company_id, false
+      from scn_scorecard_imported_values_preimport_stage
+     where batch_id = p_batch_id::uuid and not has_error and coalesce(is_imported, false) = false;
+    update scn_scorecard_imported_values_preimport_stage set is_imported = not has_error, success = not has_error where batch_id = p_batch_id::uuid;
+    select count(*), count(*) filter (where has_error) into v_total, v_invalid
+      from scn_scorecard_imported_values_preimport_stage where batch_id = p_batch_id::uuid;
+    update scn_scorecard_imported_values_batch_info_log
+       set total_row_count = v_total, invalid_row_count = v_invalid, import_end_datetime = utcnow(),
+           status = case when v_invalid = 0 then 10 else 20 end, execution_status = case when v_invalid = 0 then 10 else 20 end,
+           response_msg = case when v_invalid = 0 then 'OK' else v_invalid || ' invalid rows' end
+     where batch_id = p_batch_id::uuid;
+    return v_total - v_invalid;
+end
+$$;

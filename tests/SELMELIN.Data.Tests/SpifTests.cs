@@ -329,6 +329,69 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Turnover net", versions[0].title);
         }
 
+        // J31: values imported by the scenario's SQL land on the scorecard's KPI and period for the
+        // employee whose code the query gives; a code nobody has makes the batch report it.
+        [Fact]
+        public void ScorecardDataImportService_ImportsValuesFromSql()
+        {
+            int companyID = NewId(), personID = NewId();
+            string employeeCode = "E" + NewId();
+            SignIn(personID, companyID);
+            int employeeID = NewLoyaltyMember("L" + NewId(), companyID);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("update person set employee_code = @e where person_id = @p", cnn);
+                cmd.Parameters.AddWithValue("e", employeeCode);
+                cmd.Parameters.AddWithValue("p", employeeID);
+                cmd.ExecuteNonQuery();
+            }
+            string files = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
+            var scorecards = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", files, "Npgsql", new ApplicationDbContext());
+            var saved = scorecards.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
+                Kpis = new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed, ScaleItems = new List<ScorecardKpiScaleItem>() } },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+            int scorecardID = saved.BasicInfo.id, kpiID = saved.Kpis[0].id, periodID = saved.Periods[0].PeriodItems[0].id;
+            var service = new SELMELIN.Data.Services.ScorecardDataImportService(Db, "Npgsql", files, "Npgsql");
+            var scenario = new ScorecardDataImportScenario
+            {
+                import_origin = Enums.ScorecardDataImportOrigin.SqlImport,
+                selected_scorecard_id = scorecardID,
+                selected_kpi_id = kpiID,
+                selected_period_id = periodID,
+                imported_data_type = Enums.ScorecardDataTypeForImport.TemplateValue,
+                sqlimport_databasetype = Enums.DatabaseTypeCode.PostgreSQL,
+                sqlimport_sqlconnectionstring = Db,
+                sqlimport_sql_expression = "select '" + employeeCode + "' as code, 42.5 as \"Value\" union all select 'nobody', 7 as \"Value\""
+            };
+
+            var result = service.ImportBatch(scenario, companyID, personID);
+
+            Assert.NotNull(result);
+            Assert.Equal(Enums.ScorecardBatchImportScenarioExecutionStatus.InvalidDataFoundError, result.status);
+            Assert.Equal(1, result.invalid_row_count);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select entity_id, entity_value, kpi_id, period_id from scn_scorecard_imported_values where batch_id = @b", cnn);
+                cmd.Parameters.AddWithValue("b", result.batch_guid);
+                using (var reader = cmd.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(employeeID, reader.GetInt32(0));
+                    Assert.Equal(42.5m, reader.GetDecimal(1));
+                    Assert.Equal(kpiID, reader.GetInt32(2));
+                    Assert.Equal(periodID, reader.GetInt32(3));
+                    Assert.False(reader.Read());
+                }
+            }
+        }
+
         // J32: a rule's price for the day is (gas oil quote + coefficient) / 1000 in dollars, and
         // that over the fixing in euros; calculating the same day again updates its archive row.
         [Fact]
