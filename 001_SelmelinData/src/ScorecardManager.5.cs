@@ -411,7 +411,7 @@ namespace SELMELIN.Data
         }
         /// <summary>
         /// Organisation scorecards are validated through the group validation function and
-        /// calculated as ORGANISATION.
+        /// calculated as Group.
         /// </summary>
         private ScorecardExcelImportResult PerformImport_Group(int scorecard_id, Guid batchGuid)
         {
