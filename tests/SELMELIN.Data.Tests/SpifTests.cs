@@ -392,6 +392,27 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J31: a KPI scale template of the signed-in user's company is saved, read back by id and
+        // then kept only as deleted.
+        [Fact]
+        public void ScorecardNewManager_SavesKpiScaleTemplate()
+        {
+            int companyID = NewId(), personID = NewId();
+            SignIn(personID, companyID);
+            var manager = new ScorecardNewManager(new ApplicationDbContext());
+
+            var saved = manager.AddUpdateKpiScaleTemplates(new KpiScaleTemplates { title = "Five steps", description = "0-100", comment = "", company_id = companyID });
+
+            Assert.NotNull(saved);
+            Assert.True(saved.id > 0);
+            var read = manager.getKpiScaleTemplateByID(saved.id);
+            Assert.Equal("Five steps", read.title);
+            Assert.Equal(personID, read.create_user);
+            Assert.False(read.is_deleted);
+            Assert.True(manager.DeleteKpiScaleTemplates(read));
+            Assert.True(manager.getKpiScaleTemplateByID(saved.id).is_deleted);
+        }
+
         // J32: a rule's price for the day is (gas oil quote + coefficient) / 1000 in dollars, and
         // that over the fixing in euros; calculating the same day again updates its archive row.
         [Fact]
