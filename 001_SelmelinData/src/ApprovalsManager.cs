@@ -104,6 +104,16 @@ namespace SELMELIN.Data
                     }
                 }                
 
+                // with notifications on, a chain that needs approval starts at its first step
+                if (Sendnotifications && ApprovalsRequired)
+                {
+                    quote_request_approval_details firstStep = db.quote_request_approval_details.Where(d => d.quote_id == request.quote_id).OrderBy(d => d.lineOrder).FirstOrDefault();
+                    if (firstStep != null)
+                    {
+                        NotifyApprovalStep(approval_req, firstStep);
+                    }
+                }
+
                 return true;
             }
             catch (Exception err)
@@ -223,6 +233,122 @@ namespace SELMELIN.Data
         {            
             string u = string.Empty;
             return SubmitApproval(Response, LoginUser.company, LoginUser.person_id, LoginUser.username, out u);
+        }
+
+
+        /// <summary>
+        /// Records an approver's answer on a request waiting for approval (status 3), for the
+        /// waiting step of the approver's title. A rejection cancels the request (status and folder
+        /// 50). An approval finishes the approvals (status 4, ready for publish) when no step is
+        /// left or the approver's title can override the rest of the chain; otherwise the next
+        /// step is notified. mail gets the mail text that was sent. Returns null when the person
+        /// has no waiting step on the request, or on error.
+        /// </summary>
+        public Approval SubmitApproval(Approval Response, int company, int person_id, string username, out string mail)
+        {
+            mail = string.Empty;
+            try
+            {
+                int title_id = db.company_titles_people.Where(o => o.company == company && o.person_id == person_id).Select(o => o.title_id).FirstOrDefault();
+
+                quote_request rq = db.quote_request.Where(q => q.quote_id == Response.id & q.company_id == company).FirstOrDefault();
+                quote_request_approval approval = db.quote_request_approval.Where(a => a.quote_id == Response.id && a.company_id == company).FirstOrDefault();
+                quote_request_approval_details step = db.quote_request_approval_details.Where(d => d.quote_id == Response.id && d.title_id == title_id && d.approved == 1).FirstOrDefault();
+
+                if (rq == null || approval == null || step == null || rq.status != 3)
+                {
+                    return null;
+                }
+
+                quote_request_approval_responses resp = new quote_request_approval_responses();
+                resp.quote_id = rq.quote_id;
+                resp.title_id = title_id;
+                resp.person_id = person_id;
+                resp.approved = Response.response;
+                resp.comments = Response.comments ?? "";
+                resp.approval_date = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString();
+                db.quote_request_approval_responses.Add(resp);
+
+                step.approved = Response.response ? 2 : 3; //answered: approved or rejected
+                step.comments = resp.comments;
+                step.approval_date = DateTime.Now;
+                step.approval_time = DateTime.Now.TimeOfDay;
+
+                approval.approvals_current = approval.approvals_current + 1;
+                approval.last_update = resp.approval_date;
+                approval.last_user = username;
+
+                quote_request_approval_details nextStep = db.quote_request_approval_details.Where(d => d.quote_id == rq.quote_id && d.approved == 0).OrderBy(d => d.lineOrder).FirstOrDefault();
+
+                bool closed = !Response.response || nextStep == null || step.canoveride;
+                if (closed)
+                {
+                    approval.status = Response.response ? 2 : 3;
+                    rq.status = Response.response ? 4 : 50;   //approvals finished - ready for publish, or cancelled
+                    if (!Response.response)
+                    {
+                        rq.folder = 50;
+                    }
+                }
+                db.SaveChanges();
+
+                if (closed)
+                {
+                    if (!Response.response)
+                    {
+                        db.Database.ExecuteSqlCommand(" SELECT update_person_request_values_cancel({0}); ", company);
+                    }
+
+                    notificationManager notMan = new notificationManager(db);
+                    person requestor = db.person.Where(p => p.username == rq.create_user).FirstOrDefault();
+                    string verdict = Response.response ? "approved" : "rejected";
+
+                    mail = "Your quote request #" + rq.quote_id + ": '" + WebUtility.HtmlEncode(rq.quote_descr) + "' has been " + verdict + ".";
+                    mail += "<br/><br/>" + "Comments: '" + WebUtility.HtmlEncode(resp.comments) + "'";
+
+                    if (requestor != null)
+                    {
+                        notMan.CreateNewNotification(requestor.person_id, "Request", mail, "Request #" + rq.quote_id + ": '" + rq.quote_descr + "' " + verdict, "Approval", 1, company);
+                        OldMessenger.SendGeneralNotificationMail(requestor.email, mail, "SELMELIN: Request #" + rq.quote_id + " " + verdict, "en");
+                    }
+                }
+                else
+                {
+                    mail = NotifyApprovalStep(approval, nextStep);
+                }
+
+                return new Approval { id = rq.quote_id, comments = Response.comments, response = Response.response };
+            }
+            catch (Exception err)
+            {
+                ErrorHandler.ErrorLog(err.Message, "Data:ApprovalsManager:SubmitApproval", username);
+                return null;
+            }
+        }
+
+
+        //marks a step of the chain as waiting (approved = 1) and tells the people holding its title. returns the text sent.
+        private string NotifyApprovalStep(quote_request_approval approval, quote_request_approval_details step)
+        {
+            step.approved = 1;
+            step.notified = true;
+            db.SaveChanges();
+
+            string ntext = ApprovelNotificationText(approval);
+            notificationManager notMan = new notificationManager(db);
+
+            List<person> approvers = (from tp in db.company_titles_people
+                                      join p in db.person on tp.person_id equals p.person_id
+                                      where tp.title_id == step.title_id && tp.company == approval.company_id
+                                      select p).ToList();
+
+            foreach (person prs in approvers)
+            {
+                notMan.CreateNewNotification(prs.person_id, "Request", ntext, "Request #" + approval.quote_id + " waits for your approval", "Approval", 1, approval.company_id);
+                OldMessenger.SendGeneralNotificationMail(prs.email, ntext, "SELMELIN: Request #" + approval.quote_id + " - Approval required", "en");
+            }
+
+            return ntext;
         }
 
 

@@ -54,18 +54,24 @@ namespace SELMELIN.Data.DTO
         /// </summary>
         public enum ApprovalStatuses
         {
-            Created = 1
+            Created = 1,
+            Approved = 2,
+            Rejected = 3
         }
     }
 
     public class Helpers
     {
         /// <summary>
-        /// expense_approval_details.approved: 0 not yet answered (as in ApprovalsManager).
+        /// expense_approval_details.approved: 0 not yet reached (as in ApprovalsManager), 1 waiting
+        /// on this approver, then the answer; the approver's lists show the steps from 1 on.
         /// </summary>
         public enum ApprovalResults
         {
-            Pending = 0
+            Pending = 0,
+            Awaiting = 1,
+            Approved = 2,
+            Rejected = 3
         }
     }
 }

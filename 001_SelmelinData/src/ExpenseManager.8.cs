@@ -24,8 +24,7 @@ namespace SELMELIN.Data
         {
             // Rebuilds the approval records for an expense: one expense_approval header holding
             // the requester's own role limits, plus one pending expense_approval_details row for
-            // every other role in RequestChart. Any exception is logged and reported as false, and
-            // Sendnotifications is not read here.
+            // every other role in RequestChart. Any exception is logged and reported as false.
             try
             {
                 // The header is always written; only the reason "notrequired" marks it as not
@@ -111,6 +110,15 @@ namespace SELMELIN.Data
                     }
                 }
 
+                // With notifications on, a chain that needs approval starts at its first step.
+                if (Sendnotifications && a)
+                {
+                    var firstStep = db.expense_approval_details.Where(d => d.expense_id == expense.expense_id).OrderBy(d => d.lineOrder).FirstOrDefault();
+                    if (firstStep != null)
+                    {
+                        NotifyExpenseApprovalStep(r, firstStep);
+                    }
+                }
 
                 return true;
             }
@@ -329,6 +337,135 @@ namespace SELMELIN.Data
         {
             string mail = string.Empty;
             return SubmitApproval(Response, LoginUser.company, LoginUser.person_id, LoginUser.username, out mail);
+        }
+
+        /// <summary>
+        /// Records an approver's answer on an expense waiting for approval (Requested). The
+        /// approver answers for the waiting step of their expense role; approved amounts sent with
+        /// the items replace the stored ones. A rejection closes the expense as Cancelled. An
+        /// approval closes it as Approved when no step is left or the approver's role can override
+        /// the rest of the chain; otherwise the next step is notified. mail gets the mail text that
+        /// was sent. Returns null when the person has no waiting step on the expense, or on error.
+        /// </summary>
+        public Approval SubmitApproval(ExpenseApproval Response, int company_id, int person_id, string username, out string mail)
+        {
+            mail = string.Empty;
+            try
+            {
+                int role_id = db.expense_roles_people.Where(o => o.company_id == company_id && o.person_id == person_id).Select(o => o.role_id).FirstOrDefault();
+
+                expense DB_Expense = db.expense.Where(q => q.expense_id == Response.id & q.company_id == company_id).FirstOrDefault();
+                expense_approval approval = db.expense_approval.Where(a => a.expense_id == Response.id && a.company_id == company_id).FirstOrDefault();
+                expense_approval_details step = db.expense_approval_details.Where(d => d.expense_id == Response.id && d.role_id == role_id && d.approved == (int)Helpers.ApprovalResults.Awaiting).FirstOrDefault();
+
+                if (DB_Expense == null || approval == null || step == null || DB_Expense.status != (int)ExpenseEnums.States.Requested)
+                {
+                    return null;
+                }
+
+                if (Response.items != null)
+                {
+                    foreach (ExpenseItem item in Response.items)
+                    {
+                        expense_item dbItem = db.expense_item.Where(i => i.expense_item_id == item.expense_item_id && i.expense_id == DB_Expense.expense_id).FirstOrDefault();
+                        if (dbItem != null)
+                        {
+                            dbItem.expense_amount_approved = item.expense_amount_approved;
+                        }
+                    }
+                    db.SaveChanges();
+                    DB_Expense.total_approved_value = db.expense_item.Where(i => i.expense_id == DB_Expense.expense_id && i.is_accountable == true).ToList().Sum(i => i.expense_amount_approved);
+                }
+
+                expense_approval_responses resp = new expense_approval_responses();
+                resp.expense_id = DB_Expense.expense_id;
+                resp.role_id = role_id;
+                resp.person_id = person_id;
+                resp.approved = Response.response;
+                resp.comments = Response.comments ?? "";
+                resp.approval_date = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString();
+                db.expense_approval_responses.Add(resp);
+
+                step.approved = Response.response ? (int)Helpers.ApprovalResults.Approved : (int)Helpers.ApprovalResults.Rejected;
+                step.comments = resp.comments;
+                step.approval_date = DateTime.Now;
+                step.approval_time = DateTime.Now.TimeOfDay;
+
+                approval.approvals_current = approval.approvals_current + 1;
+                approval.last_update = resp.approval_date;
+                approval.last_user = username;
+
+                var nextStep = db.expense_approval_details.Where(d => d.expense_id == DB_Expense.expense_id && d.approved == (int)Helpers.ApprovalResults.Pending).OrderBy(d => d.lineOrder).FirstOrDefault();
+
+                bool closed = !Response.response || nextStep == null || step.canoveride;
+                if (closed)
+                {
+                    approval.status = Response.response ? (int)ExpenseEnums.ApprovalStatuses.Approved : (int)ExpenseEnums.ApprovalStatuses.Rejected;
+                    DB_Expense.status = Response.response ? (int)expenseStatus.Approved : (int)expenseStatus.Cancelled;
+                    DB_Expense.folder = (int)this.getExpenseFolderFromStatus(DB_Expense.status);
+                }
+                db.SaveChanges();
+
+                if (closed)
+                {
+                    CompanyManager cM = new CompanyManager(db);
+                    PersonManager pManager = new PersonManager(db);
+                    notificationManager nM = new notificationManager(db);
+
+                    var db_company = cM.getCompanyByID(company_id);
+                    string companyname = (db_company != null) ? db_company.name : "";
+                    var requestor = pManager.getPersonByUserID(DB_Expense.create_user);
+                    var expenseHeader = this.getExpenseHeader(DB_Expense.expense_id);
+                    string verdict = Response.response ? "Approved" : "Rejected";
+
+                    string ntext = Response.response ? getExpenseApprovalAcceptedNotificationText(expenseHeader, Response, "en") : getExpenseApprovalRejectedNotificationText(expenseHeader, Response, "en");
+                    mail = Response.response ? getExpenseApprovalAcceptedMailText(expenseHeader, Response, "en") : getExpenseApprovalRejectedMailText(expenseHeader, Response, "en");
+
+                    nM.CreateNewNotification(DB_Expense.create_user, "Expense Approval", ntext, verdict.ToUpper() + " Expense #" + expenseHeader.expense_id + " - " + expenseHeader.title, "Approval", 1, company_id);
+                    if (requestor != null)
+                    {
+                        SELMELIN.Data.Messaging.OldMessenger.SendGeneralNotificationMail(requestor.email, mail, "SELMELIN - " + companyname + " : Expense #" + DB_Expense.expense_id + " -  " + verdict, cM.GetCompanyThumbnailByID(company_id), "en");
+                    }
+                }
+                else
+                {
+                    mail = NotifyExpenseApprovalStep(approval, nextStep);
+                }
+
+                return new Approval { id = DB_Expense.expense_id, comments = Response.comments, response = Response.response };
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:ExpenseManager:SubmitApproval", username);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Marks a step of the chain as waiting and tells the people holding its role, in-app and
+        /// by mail. Returns the text sent.
+        /// </summary>
+        private string NotifyExpenseApprovalStep(expense_approval approval, expense_approval_details step)
+        {
+            step.approved = (int)Helpers.ApprovalResults.Awaiting;
+            step.notified = true;
+            db.SaveChanges();
+
+            string ntext = ExpenseApprovalNotificationText(approval);
+            notificationManager nM = new notificationManager(db);
+
+            List<person> approvers = (from rp in db.expense_roles_people
+                                      join p in db.person on rp.person_id equals p.person_id
+                                      where rp.role_id == step.role_id && rp.company_id == approval.company_id
+                                      select p).ToList();
+
+            foreach (person approver in approvers)
+            {
+                nM.CreateNewNotification(approver.person_id, "Expense Approval", ntext, "Expense #" + approval.expense_id + " waits for your approval", "Approval", 1, approval.company_id);
+                SELMELIN.Data.Messaging.OldMessenger.SendGeneralNotificationMail(approver.email, ntext, "SELMELIN: Expense #" + approval.expense_id + " - Approval required", "en");
+            }
+
+            return ntext;
         }
 
         /// <summary>

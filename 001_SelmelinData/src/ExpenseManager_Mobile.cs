@@ -39,7 +39,7 @@ namespace SELMELIN.Data
 
                 if (folder == "Pending")
                 {
-                    return expenses.Where(p => p.status == (int)Status.Awaiting_Approval && responses.FirstOrDefault(r => r.expense_id == p.expense_id) == null).Count();
+                    return expenses.Where(p => p.status == (int)expenseStatus.FinancialReview && responses.FirstOrDefault(r => r.expense_id == p.expense_id) == null).Count();
                 }
                 if (folder == "Approved")
                 {
@@ -448,6 +448,253 @@ namespace SELMELIN.Data
             {
                 ErrorHandler.ErrorLog(d.Message, "Data:ExpenseManager:Mobile_SaveMileage", "");
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Active item types of the company. A person with an expense role gets only the types
+        /// assigned to that role; a person without one gets them all. Returns null on error.
+        /// </summary>
+        public List<ExpenseItemTypeVM> Mobile_GetExpenseItemTypes(int person_id, int company_id)
+        {
+            try
+            {
+                int role_id = db.expense_roles_people.Where(r => r.person_id == person_id && r.company_id == company_id).Select(r => r.role_id).FirstOrDefault();
+
+                var types = db.expense_item_type.Where(t => t.company_id == company_id && t.active == true);
+                if (role_id != 0)
+                {
+                    types = types.Where(t => db.expense_role_item_type.Any(rt => rt.type_id == t.type_id && rt.role_id == role_id && rt.company_id == company_id));
+                }
+
+                List<sys_expense_item_base_type> baseTypes = getExpenseItemBaseTypes();
+
+                return types.OrderBy(t => t.description).ToList().Select(t => new ExpenseItemTypeVM
+                {
+                    ID = 0,
+                    type_id = t.type_id,
+                    company_id = t.company_id,
+                    code = t.code,
+                    description = t.description,
+                    comments = t.comments,
+                    amount = 0,
+                    active = t.active,
+                    base_type_id = t.base_type_id,
+                    base_type_code = baseTypes.Where(b => b.type_id == t.base_type_id).Select(b => b.code).FirstOrDefault(),
+                    is_away = t.is_away,
+                    company_internal_supplier_category_id = t.company_internal_supplier_category_id,
+                    tax_category_id = t.tax_category_id,
+                    payment_type_id = t.payment_type_id,
+                    price_limit = t.price_limit,
+                    price_limit_action = t.price_limit_action
+                }).ToList();
+            }
+            catch (Exception s)
+            {
+                ErrorHandler.ErrorLog(s.Message, "Data:ExpenseManager:Mobile_GetExpenseItemTypes", "person:" + person_id + ", company:" + company_id);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// A person's own claim with its lines, mileage and attachments, as the app syncs it.
+        /// Returns null when the claim is not the person's, or on error.
+        /// </summary>
+        public ExpenseVM Mobile_GetExpenseDetail(int expense_id, int person_id)
+        {
+            try
+            {
+                expense e = db.expense.Where(x => x.expense_id == expense_id && x.person_id == person_id).FirstOrDefault();
+                if (e == null)
+                {
+                    return null;
+                }
+
+                person requestor = db.person.Where(p => p.person_id == e.person_id).FirstOrDefault();
+                expense_approval_responses lastResponse = db.expense_approval_responses.Where(r => r.expense_id == expense_id).ToList().LastOrDefault();
+
+                ExpenseVM vm = new ExpenseVM();
+                vm.company_id = e.company_id;
+                vm.expense_details = new ExpenseDetails
+                {
+                    ID = 0,
+                    expense_id = e.expense_id,
+                    company_id = e.company_id,
+                    person_id = e.person_id,
+                    requestor = requestor != null ? requestor.first_name + " " + requestor.last_name : string.Empty,
+                    category_id = e.category_id,
+                    categoryStr = GetExpenseCategoryName(e.category_id),
+                    status = e.status,
+                    statusStr = e.status == 10 ? "Open" : e.status == 20 ? "Pending" : e.status == 30 ? "Approved" : "Rejected",
+                    folder = e.folder,
+                    folderStr = e.folder == 10 ? "Open" : e.folder == 20 ? "Pending" : "Closed",
+                    title = e.title,
+                    description = e.description,
+                    comments = e.comments,
+                    startdate = e.startdate,
+                    enddate = e.enddate,
+                    is_away = e.is_away,
+                    synced = true,
+                    approval_date = lastResponse != null ? lastResponse.approval_date : null,
+                    approval_comments = lastResponse != null ? lastResponse.comments : null,
+                    total_expense_value = e.total_expense_value,
+                    total_approved_value = e.total_approved_value,
+                    deleted = false,
+                    mileage_finalized = e.mileage_finalized
+                };
+
+                List<expense_item_type> types = getExpenseItemTypes(e.company_id);
+                List<expense_payment_type> payments = db.expense_payment_type.Where(t => t.company_id == e.company_id).ToList();
+                List<company_tax_category> taxes = db.company_tax_category.Where(t => t.company_id == e.company_id).ToList();
+
+                foreach (expense_item i in db.expense_item.Where(x => x.expense_id == expense_id).OrderBy(x => x.expense_date).ToList())
+                {
+                    vm.expense_items.Add(new ExpenseItemVM
+                    {
+                        ID = 0,
+                        expense_item_id = i.expense_item_id,
+                        expense_id = i.expense_id,
+                        expense_mobile_id = 0,
+                        company_id = i.company_id,
+                        person_id = i.person_id,
+                        status = i.status,
+                        type_id = i.type_id,
+                        typeStr = types.Where(t => t.type_id == i.type_id).Select(t => t.description).FirstOrDefault(),
+                        internal_supplier_id = i.internal_supplier_id,
+                        internal_supplier = i.supplier_description,
+                        description = i.description,
+                        comments = i.comments,
+                        expense_amount = i.expense_amount,
+                        invoice_code = i.invoice_code,
+                        invoice_number = i.invoice_number,
+                        group_a = i.group_a,
+                        group_b = i.group_b,
+                        group_c = i.group_c,
+                        expense_date = i.expense_date,
+                        is_away = i.is_away,
+                        payment_type = i.payment_type,
+                        payment_typeStr = payments.Where(t => t.type_id == i.payment_type).Select(t => t.description).FirstOrDefault(),
+                        expense_amount_approved = i.expense_amount_approved,
+                        tax_category = i.tax_category,
+                        tax_categoryStr = taxes.Where(t => t.category_id == i.tax_category).Select(t => t.description).FirstOrDefault(),
+                        fuel_liters = i.fuel_liters,
+                        fuel_kilometers = i.fuel_kilometers,
+                        is_locked = i.is_locked,
+                        is_accountable = i.is_accountable,
+                        is_hidden = i.is_hidden,
+                        deleted = false,
+                        fuel_vehicle = i.fuel_vehicle,
+                        voucher_type = i.voucher_type
+                    });
+                    vm.expense_attachments.AddRange(Mobile_GetExpenseItemAttachments(i.expense_item_id));
+                }
+
+                vm.expense_mileage = Mobile_GetExpenseMileage(expense_id);
+
+                return vm;
+            }
+            catch (Exception s)
+            {
+                ErrorHandler.ErrorLog(s.Message, "Data:ExpenseManager:Mobile_GetExpenseDetail", "expense_id" + expense_id);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Header of a claim as its approver sees it, with the approver's own answer when given
+        /// (folder Pending, Approved or Disapproved, as in the approvals lists). Null on error.
+        /// </summary>
+        private ExpenseApprovalDetails Mobile_GetExpenseApprovalDetails(int person_id, int expense_id)
+        {
+            try
+            {
+                var response = db.expense_approval_responses.Where(r => r.person_id == person_id && r.expense_id == expense_id).FirstOrDefault();
+
+                expense e = db.expense.Where(x => x.expense_id == expense_id).FirstOrDefault();
+                person requestor = db.person.Where(p => p.person_id == e.person_id).FirstOrDefault();
+
+                ExpenseApprovalDetails approval = new ExpenseApprovalDetails
+                {
+                    ID = 0,
+                    expense_id = e.expense_id,
+                    reponse_person_id = response != null ? response.person_id : 0,
+                    company_id = e.company_id,
+                    folder = response == null ? "Pending" : response.approved ? "Approved" : "Disapproved",
+                    startdate = e.startdate,
+                    enddate = e.enddate,
+                    title = e.title,
+                    description = e.description,
+                    comments = e.comments,
+                    expense_amount = e.total_expense_value,
+                    requestor = requestor != null ? requestor.first_name + " " + requestor.last_name : string.Empty,
+                    category = GetExpenseCategoryName(e.category_id),
+                    status_id = e.status,
+                    status = e.status == 10 ? "Open" : e.status == 20 ? "Pending" : e.status == 30 ? "Approved" : "Rejected",
+                    is_away = e.is_away,
+                    synced = true,
+                    approval_date = response != null ? response.approval_date : string.Empty,
+                    approval_comments = response != null ? response.comments : string.Empty,
+                    total_expense_value = e.total_expense_value,
+                    total_approved_value = e.total_approved_value
+                };
+
+                return approval;
+            }
+            catch (Exception s)
+            {
+                ErrorHandler.ErrorLog(s.Message, "Data:ExpenseManager:Mobile_GetExpenseApprovalDetails", "");
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Lines of a claim under approval, with the type, payment and tax texts. Null on error.
+        /// </summary>
+        private List<ExpenseApprovalItem> Mobile_GetExpenseItems(int expense_id)
+        {
+            try
+            {
+                List<expense_item> items = db.expense_item.Where(i => i.expense_id == expense_id).OrderBy(i => i.expense_date).ToList();
+                int company_id = items.Select(i => i.company_id).FirstOrDefault();
+
+                List<expense_item_type> types = getExpenseItemTypes(company_id);
+                List<expense_payment_type> payments = db.expense_payment_type.Where(t => t.company_id == company_id).ToList();
+                List<company_tax_category> taxes = db.company_tax_category.Where(t => t.company_id == company_id).ToList();
+
+                return items.Select(i => new ExpenseApprovalItem
+                {
+                    ID = 0,
+                    expense_id = i.expense_id,
+                    description = i.description,
+                    type = types.Where(t => t.type_id == i.type_id).Select(t => t.description).FirstOrDefault(),
+                    payment = payments.Where(t => t.type_id == i.payment_type).Select(t => t.description).FirstOrDefault(),
+                    date = i.expense_date,
+                    amount = i.expense_amount,
+                    approved_amount = i.expense_amount_approved,
+                    tax_category = taxes.Where(t => t.category_id == i.tax_category).Select(t => t.description).FirstOrDefault(),
+                    is_away = i.is_away,
+                    is_accountable = i.is_accountable,
+                    invoice_code = i.invoice_code,
+                    invoice_number = i.invoice_number,
+                    group_a = i.group_a,
+                    group_b = i.group_b,
+                    group_c = i.group_c,
+                    comments = i.comments,
+                    type_id = i.type_id,
+                    fuel_liters = i.fuel_liters,
+                    fuel_kilometers = i.fuel_kilometers,
+                    internal_supplier_id = i.internal_supplier_id,
+                    internal_supplier = i.supplier_description,
+                    expense_item_id = i.expense_item_id,
+                    company_id = i.company_id,
+                    fuel_vehicle = i.fuel_vehicle,
+                    voucher_type = i.voucher_type
+                }).ToList();
+            }
+            catch (Exception s)
+            {
+                ErrorHandler.ErrorLog(s.Message, "Data:ExpenseManager:Mobile_GetExpenseItems", "expense_id" + expense_id);
+                return null;
             }
         }
     }

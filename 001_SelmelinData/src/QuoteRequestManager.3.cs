@@ -52,7 +52,7 @@ namespace SELMELIN.Data
                     // Uses the first company of the current profile's user, not the reqID
                     // argument, to list company users.
                     var companies = CompanyManager.getCompaniesForUserID(CurrentProfile.LoginUser.person_id);
-                    List<CompanyUser> users = CompanyManager.getAllCompanyUsers(companies[0].company_id);
+                    List<person> users = CompanyManager.getAllCompanyUsers(companies[0].company_id);
 
                     var selectedPeopleIds = languagefunctions.convertCommaSepStrToIntList(qRequestNotifSettings.individuals);
 
@@ -192,6 +192,82 @@ namespace SELMELIN.Data
             catch (Exception err)
             {
                 ErrorHandler.ErrorLog(err.Message, "Data:QuoteRequestManager:GetOffer", "");
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The request's items, each joined with the login company's offer line for it when there
+        /// is one (itemIsOffered 1). The maximum cost and the best offered price are shown only
+        /// where the request's settings make them visible. Returns null on any exception.
+        /// </summary>
+        public List<RunningRequestItem> GetRunningRequestItems(LoginInfo loginUser, int quoteid, string language = "en")
+        {
+            try
+            {
+                string srvDateFormat = languagefunctions.convertDateFormat_ClnToSrv("dd/MM/yyyy");
+                string decimalSeparator = ".";
+
+                quote_request_setting setting = db.quote_request_setting.Where(s => s.quote_id == quoteid).FirstOrDefault();
+                bool showMaxCost = setting != null && setting.visiblemaxcost == 1;
+                bool showBestOffer = setting != null && setting.visiblebestoffer == 1;
+
+                quote_offer offer = db.quote_offer.Where(o => o.quote_id == quoteid && o.company_id == loginUser.company).FirstOrDefault();
+                List<quote_offer_item> offerItems = new List<quote_offer_item>();
+                if (offer != null)
+                    offerItems = db.quote_offer_item.Where(oi => oi.offer_id == offer.offer_id).ToList();
+
+                // Best prices come from submitted offers only (status above 1), as in the rankings.
+                List<int> submittedOfferIds = db.quote_offer.Where(o => o.quote_id == quoteid && o.status > 1).Select(o => o.offer_id).ToList();
+                List<quote_offer_item> submittedItems = db.quote_offer_item.Where(oi => submittedOfferIds.Contains(oi.offer_id)).ToList();
+
+                List<RunningRequestItem> runningRequestItems = new List<RunningRequestItem>();
+                foreach (quote_request_item reqItem in db.quote_request_item.Where(i => i.quote_id == quoteid).OrderBy(i => i.request_item_id).ToList())
+                {
+                    RunningRequestItem item = new RunningRequestItem();
+                    item.quote_item_id = reqItem.request_item_id;
+                    item.quote_id = reqItem.quote_id;
+                    item.itemCode = reqItem.product_id.ToString();
+                    item.itemDescr = reqItem.product_descr;
+                    item.itemGroup = reqItem.category_id.ToString();
+                    item.itemGroupdescr = reqItem.category_descr;
+                    item.UOM = reqItem.uom_id.ToString();
+                    item.UOMdescr = reqItem.uom_descr;
+                    item.QTY = languagefunctions.renderDecimal(reqItem.qty, decimalSeparator);
+                    item.maxCpUOM = showMaxCost ? languagefunctions.renderDecimal(reqItem.target_cost, decimalSeparator) : "";
+
+                    quote_offer_item best = submittedItems.Where(oi => oi.request_item_id == reqItem.request_item_id).OrderBy(oi => oi.price).FirstOrDefault();
+                    item.best_offer_item_price = (showBestOffer && best != null) ? languagefunctions.renderDecimal(best.price, decimalSeparator) : "";
+
+                    quote_offer_item offItem = offerItems.Where(oi => oi.request_item_id == reqItem.request_item_id).FirstOrDefault();
+                    if (offItem != null)
+                    {
+                        item.itemIsOffered = 1;
+                        item.offer_item_id = offItem.offer_item_id;
+                        item.offer_product_id = offItem.product_id;
+                        item.offer_productDescr = offItem.product_descr;
+                        item.offer_source_id = offItem.source_id.ToString();
+                        item.offer_itemGroup = offItem.product_group.ToString();
+                        item.offer_itemGroupdescr = offItem.product_group_descr;
+                        item.offer_QTY = languagefunctions.renderDecimal(offItem.qty, decimalSeparator);
+                        item.offer_price = languagefunctions.renderDecimal(offItem.price, decimalSeparator);
+                        item.offer_UOM = offItem.uom.ToString();
+                        item.offer_expire_date = languagefunctions.formatDate(offItem.expire_date, srvDateFormat);
+                        item.offer_status = offItem.status;
+                        item.enable_upgrade_offer = offItem.enable_upgrade_offer;
+                        item.deliverydate = languagefunctions.formatDate(offItem.deliverydate, srvDateFormat);
+                        item.deliverycost = languagefunctions.renderDecimal(offItem.deliverycost, decimalSeparator);
+                        item.isInTopRanking = offerItemIsInTopOffers(offItem.offer_id, offItem.request_item_id, (int)OfferInTopRankingArea.MyRunningRequests);
+                    }
+
+                    runningRequestItems.Add(item);
+                }
+
+                return runningRequestItems;
+            }
+            catch (Exception err)
+            {
+                ErrorHandler.ErrorLog(err.Message, "Data:QuoteRequestManager:GetRunningRequestItems", "");
                 return null;
             }
         }

@@ -148,5 +148,32 @@ namespace SELMELIN.Data
                 return 0;
             }
         }
+
+        /// <summary>
+        /// 1 when the offer is among the rankThreshold cheapest submitted offers (status above 1)
+        /// of its request, counted by the total of its items (price times quantity), else 0.
+        /// </summary>
+        public int offerIsInTopOffers(int offerID, int rankThreshold)
+        {
+            try
+            {
+                var offer = db.quote_offer.Where(o => o.offer_id == offerID && o.status > 1).FirstOrDefault();
+
+                if (offer == null)
+                    return 0;
+
+                List<int> offerIds = db.quote_offer.Where(o => o.quote_id == offer.quote_id && o.status > 1).Select(o => o.offer_id).ToList();
+                List<quote_offer_item> items = db.quote_offer_item.Where(oi => offerIds.Contains(oi.offer_id)).ToList();
+
+                var rankedOffers = offerIds.OrderBy(id => items.Where(oi => oi.offer_id == id).Sum(oi => oi.price * oi.qty)).Take(rankThreshold).ToList();
+
+                return rankedOffers.Contains(offerID) ? 1 : 0;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:QuoteRequestManager:offerIsInTopOffers", "");
+                return 0;
+            }
+        }
     }
 }
