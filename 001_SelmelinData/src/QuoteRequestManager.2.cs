@@ -251,7 +251,7 @@ namespace SELMELIN.Data
                         if (QuoteRequest.status == 3)
                         {
                             Request.folder = 2;
-                            if (!ExpenseChartExists(CurrentProfile.LoginUser.company))
+                            if (!ExpenseChartExists(LoginUser.company))
                             {
                                 person_permissions perm = db.person_permissions.Where(p => p.person_id == LoginUser.person_id && p.company_id == LoginUser.company).FirstOrDefault();
                                 QuoteRequest.status = 4;
@@ -444,7 +444,7 @@ namespace SELMELIN.Data
                     if (Request.status == 3)
                     {
                         Request.folder = 2;
-                        if (!ExpenseChartExists(CurrentProfile.LoginUser.company))
+                        if (!ExpenseChartExists(LoginUser.company))
                         {
                             person_permissions perm = db.person_permissions.Where(p => p.person_id == LoginUser.person_id && p.company_id == LoginUser.company).FirstOrDefault();
                             QuoteRequest.status = 4;

@@ -90,6 +90,7 @@ namespace SELMELIN.Data.Entity
             // per-role details and per-person responses fan out beneath it on (expense_id,
             // role_id[, person_id]).
             builder.Entity<expense_approval>().HasKey(t => t.expense_id);
+            builder.Entity<expense_approval>().Property(t => t.expense_id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
             builder.Entity<expense_approval_details>().HasKey(t => new { t.expense_id, t.role_id });
             builder.Entity<expense_approval_responses>().HasKey(t => new { t.expense_id, t.role_id, t.person_id });
             builder.Entity<expense_attachment>().HasKey(t => t.attachment_id);
@@ -109,6 +110,7 @@ namespace SELMELIN.Data.Entity
             builder.Entity<expense_payment_type>().HasKey(t => t.type_id);
             builder.Entity<expense_role_item_type>().HasKey(t => t.id);
             builder.Entity<expense_roles>().HasKey(t => new { t.role_id, t.company_id });
+            builder.Entity<expense_roles>().Property(t => t.role_id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
             builder.Entity<expense_roles_chart>().HasKey(t => new { t.role_id, t.company_id, t.chart_id });
             builder.Entity<expense_roles_people>().HasKey(t => new { t.company_id, t.role_id, t.person_id });
             builder.Entity<expense_view_status>().HasKey(t => new { t.expense_id, t.person_id });
@@ -174,6 +176,7 @@ namespace SELMELIN.Data.Entity
             // Like expense approval: at most one approval header per quote, with details keyed by
             // title and responses by title and person.
             builder.Entity<quote_request_approval>().HasKey(t => t.quote_id);
+            builder.Entity<quote_request_approval>().Property(t => t.quote_id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
             builder.Entity<quote_request_approval_details>().HasKey(t => new { t.quote_id, t.title_id });
             builder.Entity<quote_request_approval_responses>().HasKey(t => new { t.quote_id, t.title_id, t.person_id });
             builder.Entity<quote_request_attachment>().HasKey(t => t.attachment_id);

@@ -1,0 +1,324 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SELMELIN.Data.Entity;
+using SELMELIN.Data.EntityModels;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    // Jobs J11 (expense claims) and J12 (quote requests, offers, approvals), through the managers
+    // as the web site builds them.
+    public class ApprovalsTests
+    {
+        static int NewCompanyID()
+        {
+            return 800000000 + new Random(Guid.NewGuid().GetHashCode()).Next(1, 99999999);
+        }
+
+        static LoginInfo Login(int companyID, int personID)
+        {
+            return new LoginInfo { company = companyID, person_id = personID, username = "appr" + personID, language = "en", license = 1 };
+        }
+
+        static int NewPerson(string name)
+        {
+            using (var db = new ApplicationDbContext())
+            {
+                var p = new person { first_name = name, last_name = "Tester", username = name.ToLower() + Guid.NewGuid().ToString("N").Substring(0, 8) };
+                db.person.Add(p);
+                db.SaveChanges();
+                return p.person_id;
+            }
+        }
+
+        static int NewCompany(string name)
+        {
+            using (var db = new ApplicationDbContext())
+            {
+                var c = new company { name = name, description = name, active = 1, create_date = DateTime.Now };
+                db.company.Add(c);
+                db.SaveChanges();
+                return c.company_id;
+            }
+        }
+
+        static string Today { get { return DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture); } }
+
+        static ExpenseInfo NewExpense(int categoryID, int typeID, decimal amount)
+        {
+            return new ExpenseInfo
+            {
+                Header = new ExpenseMain { category_id = categoryID, title = "Trip " + amount, description = "Customer visit", comments = "", startdate = Today, enddate = Today },
+                DetailIdsToDelete = new List<int>(),
+                Details = new List<ExpenseItem>
+                {
+                    new ExpenseItem { type_id = typeID, description = "Hotel", comments = "", expense_amount = amount, expense_date = Today, is_accountable = true, invoice_code = "A", invoice_number = "1" }
+                }
+            };
+        }
+
+        // Expense roles, set up as the web site does: each role reports to the one before it and
+        // person i holds role i. The low limits make every expense of the last role need approval.
+        static void NewExpenseChart(int companyID, params int[] people)
+        {
+            var manager = new ExpenseManager(new ApplicationDbContext());
+            var admin = Login(companyID, people[0]);
+            int parent = 0;
+            foreach (int personID in people)
+            {
+                var role = manager.AddUpdateExpenseRole(new expense_roles { code = "R" + personID, description = "Role of " + personID, active = true }, admin);
+                Assert.True(manager.AddChartRole(new ChartTitlesNode { id = role.role_id, parent = parent, max_day = 10, max_month = 10, max_year = 10 }, admin));
+                Assert.Equal(role.role_id, manager.AddNewExpenseRolePerson(new person { person_id = personID }, role.role_id, admin));
+                parent = role.role_id;
+            }
+        }
+
+        static int NewCategory(int companyID)
+        {
+            return new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseCategory(new expense_category { code = "TRV", description = "Travel", active = true }, Login(companyID, 1)).category_id;
+        }
+
+        // J11: an expense is saved with a line, submitted in a company without an approval chart
+        // (so it is approved at once), and read back on the web and on the mobile app.
+        [Fact]
+        public void J11_ExpenseSavedSubmittedAndReadBack()
+        {
+            int companyID = NewCompanyID();
+            int personID = NewPerson("Claire");
+            var login = Login(companyID, personID);
+            var manager = new ExpenseManager(new ApplicationDbContext());
+            var type = manager.AddUpdateExpenseItemType(new expense_item_type { code = "HTL", description = "Hotel", active = true }, login);
+
+            ExpenseInfo info = NewExpense(NewCategory(companyID), type.type_id, 120.50m);
+            Assert.NotNull(manager.SaveExpense(info, login));
+            int expenseID = info.Header.expense_id;
+            Assert.True(expenseID > 0);
+            Assert.Equal((int)expenseStatus.Incomplete, new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(expenseID).status);
+
+            Assert.True(new ExpenseManager(new ApplicationDbContext()).SubmitExpense(info, login).success);
+
+            var web = new ExpenseManager(new ApplicationDbContext()).getExpenseInfo(expenseID, login);
+            Assert.Equal("Trip 120.50", web.Header.title);
+            Assert.Equal((int)expenseStatus.Approved, web.Header.status);
+            var line = Assert.Single(web.Details);
+            Assert.Equal(120.50m, line.expense_amount);
+
+            var mobile = new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseDetail(expenseID, personID);
+            Assert.Equal("Approved", mobile.expense_details.statusStr);
+            Assert.Equal(120.50m, mobile.expense_details.total_expense_value);
+            var mline = Assert.Single(mobile.expense_items);
+            Assert.Equal("Hotel", mline.typeStr);
+            Assert.Null(new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseDetail(expenseID, personID + 1));
+        }
+
+        // Issue 13: through ExpenseManager, a query, an insert with a database-generated key, an
+        // update and a delete round-trip through ApplicationDbContext on PostgreSQL.
+        [Fact]
+        public void Issue13_ExpenseItemTypeInsertQueryUpdateDelete()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID, 7);
+            var manager = new ExpenseManager(new ApplicationDbContext());
+
+            var added = manager.AddUpdateExpenseItemType(new expense_item_type { code = "TAX", description = "Taxi", active = true, price_limit = 50 }, login);
+            Assert.True(added.type_id > 0);
+
+            var read = Assert.Single(new ExpenseManager(new ApplicationDbContext()).getExpenseItemTypes(companyID));
+            Assert.Equal(added.type_id, read.type_id);
+            Assert.Equal(50m, read.price_limit);
+
+            read.description = "Taxi and bus";
+            Assert.NotNull(new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseItemType(read, login));
+            Assert.Equal("Taxi and bus", Assert.Single(new ExpenseManager(new ApplicationDbContext()).getExpenseItemTypes(companyID)).description);
+
+            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemType(read));
+            Assert.Empty(new ExpenseManager(new ApplicationDbContext()).getExpenseItemTypes(companyID));
+        }
+
+        // J11 rule: with a chart, a submitted expense waits on the requester's superior; the first
+        // approval hands it on to the next role up, whose approval closes it as approved.
+        [Fact]
+        public void ExpenseApprovalChain_PassesUpTheRolesUntilApproved()
+        {
+            int companyID = NewCompanyID();
+            int boss = NewPerson("Boss"), manager = NewPerson("Manager"), clerk = NewPerson("Clerk");
+            NewExpenseChart(companyID, boss, manager, clerk);
+            var login = Login(companyID, clerk);
+            var expenses = new ExpenseManager(new ApplicationDbContext());
+            var type = expenses.AddUpdateExpenseItemType(new expense_item_type { code = "FUE", description = "Fuel", active = true }, login);
+
+            ExpenseInfo info = NewExpense(NewCategory(companyID), type.type_id, 80m);
+            Assert.True(expenses.SubmitExpense(info, login).success);
+            int expenseID = info.Header.expense_id;
+            Assert.Equal((int)expenseStatus.FinancialReview, new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(expenseID).status);
+            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseApprovalsCount(manager, companyID, "Pending"));
+            Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseApprovalsCount(boss, companyID, "Pending"));
+
+            // The boss's step is not reached yet, so the boss cannot answer.
+            Assert.Null(new ExpenseManager(new ApplicationDbContext()).SubmitApproval(new ExpenseApproval { id = expenseID, response = true, comments = "early" }, Login(companyID, boss)));
+
+            var first = new ExpenseManager(new ApplicationDbContext()).SubmitApproval(new ExpenseApproval { id = expenseID, response = true, comments = "fine" }, Login(companyID, manager));
+            Assert.True(first.response);
+            Assert.Equal((int)expenseStatus.FinancialReview, new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(expenseID).status);
+            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseApprovalsCount(manager, companyID, "Approved"));
+            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseApprovalsCount(boss, companyID, "Pending"));
+
+            Assert.NotNull(new ExpenseManager(new ApplicationDbContext()).SubmitApproval(new ExpenseApproval { id = expenseID, response = true, comments = "ok" }, Login(companyID, boss)));
+            var header = new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(expenseID);
+            Assert.Equal((int)expenseStatus.Approved, header.status);
+            var details = new ExpenseManager(new ApplicationDbContext()).Mobile_GetApprovalDetailsVM(boss, expenseID);
+            Assert.Equal("Approved", details.approval.folder);
+            Assert.Equal("ok", details.approval.approval_comments);
+            Assert.Equal(80m, Assert.Single(details.items).amount);
+        }
+
+        // J11 rule: a rejection closes the expense as cancelled, and the approver's lower approved
+        // amount for a line is kept.
+        [Fact]
+        public void ExpenseApproval_RejectionCancelsAndKeepsApprovedAmounts()
+        {
+            int companyID = NewCompanyID();
+            int manager = NewPerson("Manager"), clerk = NewPerson("Clerk");
+            NewExpenseChart(companyID, manager, clerk);
+            var login = Login(companyID, clerk);
+            var expenses = new ExpenseManager(new ApplicationDbContext());
+            var type = expenses.AddUpdateExpenseItemType(new expense_item_type { code = "MEA", description = "Meals", active = true }, login);
+            ExpenseInfo info = NewExpense(NewCategory(companyID), type.type_id, 60m);
+            Assert.True(expenses.SubmitExpense(info, login).success);
+            int expenseID = info.Header.expense_id;
+            var line = new ExpenseManager(new ApplicationDbContext()).getExpenseItems(expenseID, clerk, companyID).Single();
+            line.expense_amount_approved = 40m;
+
+            string mail;
+            var answer = new ExpenseManager(new ApplicationDbContext()).SubmitApproval(new ExpenseApproval { id = expenseID, response = false, comments = "too much", items = new List<ExpenseItem> { line } }, companyID, manager, "manager", out mail);
+
+            Assert.False(answer.response);
+            Assert.Contains("has been rejected", mail);
+            var header = new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(expenseID);
+            Assert.Equal((int)expenseStatus.Cancelled, header.status);
+            Assert.Equal(40m, header.total_approved_value);
+            Assert.Null(new ExpenseManager(new ApplicationDbContext()).SubmitApproval(new ExpenseApproval { id = expenseID, response = true }, Login(companyID, manager)));
+        }
+
+        // J11 rule: with the month-limit warning on, a line over its type's monthly limit stops
+        // the save and is reported instead.
+        [Fact]
+        public void ExpenseOverMonthLimit_IsReportedAndNotSaved()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID, NewPerson("Clerk"));
+            var manager = new ExpenseManager(new ApplicationDbContext());
+            var type = manager.AddUpdateExpenseItemType(new expense_item_type { code = "PHN", description = "Phone", active = true, price_month_limit = 100, month_limit_action = 1 }, login);
+
+            ExpenseInfo info = NewExpense(NewCategory(companyID), type.type_id, 150m);
+            info.EnableMonthLimitWarning = true;
+            var result = manager.SaveExpense(info, login);
+
+            var over = Assert.Single(result.MonthExpenseTypeOverLimit);
+            Assert.Equal(type.type_id, over.expense_type);
+            Assert.Equal(150m, over.total);
+            Assert.Equal(0, info.Header.expense_id);
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.False(db.expense.Any(e => e.company_id == companyID));
+            }
+        }
+
+        static QuoteRequestInfo NewRequest(string descr)
+        {
+            string inAWeek = DateTime.Now.AddDays(7).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            return new QuoteRequestInfo
+            {
+                Header = new QuoteRequest
+                {
+                    quote_descr = descr, comments = "", datefrom = Today, dateto = inAWeek, timefrom = "08:00", timeto = "18:00",
+                    delivery_date = inAWeek, deliverycostin = "0", extrarules = new List<string>(), visiblebestoffer = 1, visiblemaxcost = 1
+                },
+                Items = new List<QuoteRequestItem>
+                {
+                    new QuoteRequestItem { product_id = 11, product_descr = "Paper A4", category_id = 2, category_descr = "Office", uom_id = 1, uom_descr = "box", qty = 10, target_cost = "4.50", source_id = 1 }
+                }
+            };
+        }
+
+        // J12: a request is saved with its items and read back; a supplier company offers for it
+        // and sees its offer against the request's items.
+        [Fact]
+        public void J12_QuoteRequestSavedAndOfferedBySupplier()
+        {
+            int buyer = NewCompany("Buyer Ltd"), supplier = NewCompany("Seller Ltd");
+            var buyerLogin = Login(buyer, NewPerson("Buyer"));
+            var supplierLogin = Login(supplier, NewPerson("Seller"));
+
+            int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Paper for Q1"), buyerLogin);
+            Assert.True(quoteID > 0);
+
+            var reader = new QuoteRequestManager(new ApplicationDbContext());
+            var header = reader.getRequest(quoteID, buyerLogin);
+            Assert.Equal("Paper for Q1", header.quote_descr);
+            Assert.Equal(1, header.status);
+            var item = Assert.Single(reader.getRequestItems(quoteID, buyerLogin));
+            Assert.Equal("4.50", item.target_cost);
+
+            var offer = new RunningRequestInfo
+            {
+                runningRequest = new RunningRequestMain { quote_id = quoteID.ToString(), offer_comments = "best price", offer_deliverycost = "5", offer_Deliverydate = Today, offer_expiredate = Today },
+                runningRequestItems = new List<RunningRequestItem>
+                {
+                    new RunningRequestItem { quote_item_id = item.request_item_id, itemIsOffered = 1, offer_price = "4.20", offer_productDescr = "Paper A4 80g", offer_itemGroup = "2", offer_itemGroupdescr = "Office", offer_product_id = 11, offer_source_id = "1", offer_QTY = "10", offer_UOM = "1", offer_expire_date = Today, deliverydate = Today, deliverycost = "0" }
+                }
+            };
+            var saved = new QuoteRequestManager(new ApplicationDbContext()).SaveOffer(offer, supplierLogin, (int)eOfferStatus.Submitted);
+            Assert.NotNull(saved);
+            Assert.Equal("Submitted", saved.runningRequest.offer_status_descr);
+            Assert.Equal(1, saved.runningRequest.isInTopRanking);
+
+            var seen = new QuoteRequestManager(new ApplicationDbContext()).GetRunningRequestOfferAndItems(supplierLogin, quoteID);
+            Assert.Equal("best price", seen.quoteOffer.comments);
+            Assert.Equal((int)eOfferStatus.Submitted, seen.quoteOffer.status);
+            var line = Assert.Single(seen.runningRequestItems);
+            Assert.Equal(1, line.itemIsOffered);
+            Assert.Equal("4.20", line.offer_price);
+            Assert.Equal("4.20", line.best_offer_item_price);
+            Assert.Equal("4.50", line.maxCpUOM);
+        }
+
+        // J12 rule: a request submitted in a company with a titles chart waits on the superior's
+        // title; the superior's rejection cancels it, and only the waiting title may answer.
+        [Fact]
+        public void QuoteRequestApproval_RejectionCancelsRequest()
+        {
+            int companyID = NewCompanyID();
+            int boss = NewPerson("Boss"), buyer = NewPerson("Buyer");
+            int bossTitle = 1, buyerTitle = 2;
+            using (var db = new ApplicationDbContext())
+            {
+                db.company_titles_chart.Add(new company_titles_chart { company_id = companyID, title_id = bossTitle, parent_id = 0, max_day = 100000, max_month = 100000, max_year = 100000, mustapproved = true, last_update = "", last_user = "" });
+                db.company_titles_chart.Add(new company_titles_chart { company_id = companyID, title_id = buyerTitle, parent_id = bossTitle, max_day = 10, max_month = 10, max_year = 10, last_update = "", last_user = "" });
+                db.company_titles.Add(new company_titles { company_id = companyID, title_id = bossTitle, code = "B", description = "Boss", active = true });
+                db.company_titles.Add(new company_titles { company_id = companyID, title_id = buyerTitle, code = "P", description = "Purchaser", active = true });
+                db.company_titles_people.Add(new company_titles_people { company = companyID, title_id = bossTitle, person_id = boss });
+                db.company_titles_people.Add(new company_titles_people { company = companyID, title_id = buyerTitle, person_id = buyer });
+                db.SaveChanges();
+            }
+            var buyerLogin = Login(companyID, buyer);
+            int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Chairs"), buyerLogin);
+
+            Assert.Equal(quoteID, new QuoteRequestManager(new ApplicationDbContext()).submitRequest(quoteID, buyerLogin));
+            Assert.Equal(3, new QuoteRequestManager(new ApplicationDbContext()).getRequest(quoteID, buyerLogin).status);
+            var approvals = new ApprovalsManager(new ApplicationDbContext());
+            Assert.Equal(1, approvals.Mobile_GetApprovalsCount(boss, companyID, "Pending"));
+            Assert.Null(approvals.SubmitApproval(new Approval { id = quoteID, response = true, comments = "mine" }, buyerLogin));
+
+            var answer = new ApprovalsManager(new ApplicationDbContext()).SubmitApproval(new Approval { id = quoteID, response = false, comments = "not now" }, Login(companyID, boss));
+
+            Assert.False(answer.response);
+            var request = new QuoteRequestManager(new ApplicationDbContext()).getRequest(quoteID, buyerLogin);
+            Assert.Equal(50, request.status);
+            Assert.Equal(50, request.folder);
+            Assert.Equal(1, new ApprovalsManager(new ApplicationDbContext()).Mobile_GetApprovalsCount(boss, companyID, "Disapproved"));
+            Assert.Equal(-1, new QuoteRequestManager(new ApplicationDbContext()).setQuoteRequestDraft(quoteID, buyerLogin));
+        }
+    }
+}
