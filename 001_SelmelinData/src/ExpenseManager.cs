@@ -307,6 +307,8 @@ namespace SELMELIN.Data
                     var receivedExpenseItemsIDs = new List<int>();
 
                     receivedExpenseItemsIDs = expenseInfo.Details.Select(o => o.expense_item_id).ToList();
+                    if (expenseInfo.DetailIdsToDelete == null)
+                        expenseInfo.DetailIdsToDelete = new List<int>();
 
                     // Filters: Not received Items, Not deleted Items and Accountable
                     var remainingExpenseItems = db.expense_item.Where(ei => ei.expense_id == expenseInfo.Header.expense_id && ei.company_id == company_id

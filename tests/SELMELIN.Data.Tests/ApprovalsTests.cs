@@ -79,10 +79,10 @@ namespace SELMELIN.Data.Tests
             return new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseCategory(new expense_category { code = "TRV", description = "Travel", active = true }, Login(companyID, 1)).category_id;
         }
 
-        // J11: an expense is saved with a line, submitted in a company without an approval chart
-        // (so it is approved at once), and read back on the web and on the mobile app.
+        // J11: an expense is saved on the web as a draft, read back, then edited and submitted
+        // from the mobile app in a company without an approval chart, so it is approved at once.
         [Fact]
-        public void J11_ExpenseSavedSubmittedAndReadBack()
+        public void J11_ExpenseSavedOnWebSubmittedFromMobile()
         {
             int companyID = NewCompanyID();
             int personID = NewPerson("Claire");
@@ -94,22 +94,24 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(manager.SaveExpense(info, login));
             int expenseID = info.Header.expense_id;
             Assert.True(expenseID > 0);
-            Assert.Equal((int)expenseStatus.Incomplete, new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(expenseID).status);
-
-            Assert.True(new ExpenseManager(new ApplicationDbContext()).SubmitExpense(info, login).success);
-
-            var web = new ExpenseManager(new ApplicationDbContext()).getExpenseInfo(expenseID, login);
-            Assert.Equal("Trip 120.50", web.Header.title);
-            Assert.Equal((int)expenseStatus.Approved, web.Header.status);
-            var line = Assert.Single(web.Details);
-            Assert.Equal(120.50m, line.expense_amount);
+            var draft = new ExpenseManager(new ApplicationDbContext()).getExpenseInfo(expenseID, login);
+            Assert.Equal("Trip 120.50", draft.Header.title);
+            Assert.Equal((int)expenseStatus.Incomplete, draft.Header.status);
+            Assert.Equal(120.50m, Assert.Single(draft.Details).expense_amount);
 
             var mobile = new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseDetail(expenseID, personID);
-            Assert.Equal("Approved", mobile.expense_details.statusStr);
-            Assert.Equal(120.50m, mobile.expense_details.total_expense_value);
-            var mline = Assert.Single(mobile.expense_items);
-            Assert.Equal("Hotel", mline.typeStr);
+            Assert.Equal("Open", mobile.expense_details.statusStr);
+            Assert.Equal("Hotel", Assert.Single(mobile.expense_items).typeStr);
             Assert.Null(new ExpenseManager(new ApplicationDbContext()).Mobile_GetExpenseDetail(expenseID, personID + 1));
+            mobile.expense_items[0].expense_amount = 130m;
+
+            var submitted = new ExpenseManager(new ApplicationDbContext()).Mobile_SubmitExpense(mobile, personID, login.username, login.license);
+
+            Assert.Equal("Approved", submitted.expense_details.statusStr);
+            Assert.Equal(130m, submitted.expense_details.total_expense_value);
+            var web = new ExpenseManager(new ApplicationDbContext()).getExpenseInfo(expenseID, login);
+            Assert.Equal((int)expenseStatus.Approved, web.Header.status);
+            Assert.Equal(130m, Assert.Single(web.Details).expense_amount);
         }
 
         // Issue 13: through ExpenseManager, a query, an insert with a database-generated key, an
