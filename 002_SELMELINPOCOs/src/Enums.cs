@@ -1353,7 +1353,8 @@ namespace SELMELIN.POCOs
             Group = 5,
             Unassigned = 6,
             NotInitialized = Undefined,
-            Employee = Person
+            Employee = Person,
+            Company = 7
         }
 
         #region Tickets

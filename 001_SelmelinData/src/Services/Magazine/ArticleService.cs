@@ -117,10 +117,10 @@ namespace SELMELIN.Data.Services.Magazine
                     {
                         articleDetail.published_date = new TimeZoneConverter().ConvertTimeFromUtc(loginInfo.timezonecode, articleDetail.published_date);
                     }
-                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.BackGroundImage));
+                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.Detail));
                     articleDetail.attachmentId = articleDetail != null && articleDetail.Attachments != null ? articleDetail.Attachments.id : 0;
 
-                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.ThumbnailImage));
+                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.List));
                     articleDetail.attachmentId2 = articleDetail != null && articleDetail.Attachments != null ? articleDetail.Attachments.id : 0;
                     articleDetail.Attachments = null;
 
@@ -431,10 +431,10 @@ namespace SELMELIN.Data.Services.Magazine
                 }
                 if(articleDetail != null)
                 {
-                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleDetail.id, companyID, Convert.ToInt32(ArticleImageType.BackGroundImage));
+                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleDetail.id, companyID, Convert.ToInt32(ArticleImageType.Detail));
                     articleDetail.attachmentId = articleDetail != null && articleDetail.Attachments != null ? articleDetail.Attachments.id : 0;
 
-                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleDetail.id, companyID, Convert.ToInt32(ArticleImageType.ThumbnailImage));
+                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleDetail.id, companyID, Convert.ToInt32(ArticleImageType.List));
                     articleDetail.attachmentId2 = articleDetail != null && articleDetail.Attachments != null ? articleDetail.Attachments.id : 0;
                     articleDetail.Attachments = null;
                     return articleDetail;
@@ -546,10 +546,10 @@ namespace SELMELIN.Data.Services.Magazine
                 {
                     articleDetail = articleRepo.GetArticleDetailById(articleID, companyID, person_id);
 
-                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.ThumbnailImage));
+                    articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.List));
                     if (articleDetail.Attachments == null)
                     {
-                        articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.BackGroundImage));
+                        articleDetail.Attachments = GetArticleAttachmentByArticleID(articleID, companyID, Convert.ToInt32(ArticleImageType.Detail));
                     }
                     if (articleDetail.Attachments != null)
                     {
@@ -689,7 +689,7 @@ namespace SELMELIN.Data.Services.Magazine
 
                 if (articleList != null && articleList.Count() > 0)
                 {
-                    int status = (int)ArticleStatus.Archived;
+                    int status = (int)ArticleStatus.Archive;
 
                     foreach (var item in articleList)
                     {
@@ -697,7 +697,7 @@ namespace SELMELIN.Data.Services.Magazine
                         {
                             articleRepo.Update_Scheduled_Article_Status(item, status);
 
-                            if (item.status == (int)ArticleStatus.Archived)
+                            if (item.status == (int)ArticleStatus.Archive)
                             {
                                 string strDomain = string.Empty;
                                 strDomain = "admin.example";

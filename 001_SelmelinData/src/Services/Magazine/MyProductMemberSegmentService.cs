@@ -207,7 +207,7 @@ namespace SELMELIN.Data.Services.Magazine
             try
             {
                 var myProductMemberSegmentList = myProductMemberSegmentRepo.Get_Member_Segments_To_Archive();
-                MagMyProductMemberSegmentStatus magProductMemberSegmentStatus = MagMyProductMemberSegmentStatus.Archived;
+                MagMyProductMemberSegmentStatus magProductMemberSegmentStatus = MagMyProductMemberSegmentStatus.Closed;
                 foreach (var myProductMemberSegment in myProductMemberSegmentList)
                 {
                     try

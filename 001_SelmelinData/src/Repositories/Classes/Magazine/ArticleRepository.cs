@@ -231,11 +231,11 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             // filters on category_id = 0 literally.
             if (isPublishedOnly && category_id > 0)
             {
-                query = string.Format("SELECT id,title FROM mag_article WHERE company_id = {0} AND category_id = {1} AND status = {2};", company_id, category_id, (int)Status.Publish);
+                query = string.Format("SELECT id,title FROM mag_article WHERE company_id = {0} AND category_id = {1} AND status = {2};", company_id, category_id, (int)Enums.ArticleStatus.Published);
             }
             else if (isPublishedOnly && category_id == 0)
             {
-                query = string.Format("SELECT id,title FROM mag_article WHERE company_id = {0} AND status = {1};", company_id, (int)Status.Publish);
+                query = string.Format("SELECT id,title FROM mag_article WHERE company_id = {0} AND status = {1};", company_id, (int)Enums.ArticleStatus.Published);
             }
             else
             {
@@ -281,7 +281,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         {
             // Only the miniature attachment is joined, so each article yields at most as many rows
             // as it has miniatures. Newest edits come first.
-            string query = $"SELECT ma.id,ma.title,ma.article_full_name,ma.embed_url,ma.Reward_type_id,ma.reward_for_shearing,ma.category_id,ma.published_date, ma.min_heart,ma.min_view,mac.file_data image,ma.total_favorites FROM mag_article ma LEFT OUTER JOIN mag_article_attachment mac ON (ma.id = mac.article_id AND mac.flag = {(int)AttachmentFlag.Miniature}) WHERE ma.company_id = {company_id} AND ma.category_id = {category_id} AND ma.status = {(int)Status.Publish} AND ma.active = true order by ma.last_update desc;";
+            string query = $"SELECT ma.id,ma.title,ma.article_full_name,ma.embed_url,ma.Reward_type_id,ma.reward_for_shearing,ma.category_id,ma.published_date, ma.min_heart,ma.min_view,mac.file_data image,ma.total_favorites FROM mag_article ma LEFT OUTER JOIN mag_article_attachment mac ON (ma.id = mac.article_id AND mac.flag = {(int)Enums.ArticleImageType.List}) WHERE ma.company_id = {company_id} AND ma.category_id = {category_id} AND ma.status = {(int)Enums.ArticleStatus.Published} AND ma.active = true order by ma.last_update desc;";
             var result = QueryContext<ArticleView>(query).ToList();
             var list = new List<ArticleDTO>();
             foreach (var item in result)
@@ -308,7 +308,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         {
             // This joins every attachment with no flag filter, so an article with several
             // attachments appears once per attachment.
-            string query = $"SELECT ma.id,ma.title,ma.category_id,ma.published_date, ma.min_heart,ma.min_view,mac.file_data image,ma.total_favorites FROM mag_article ma LEFT OUTER JOIN mag_article_attachment mac ON ma.id = mac.article_id WHERE (ma.is_deleted IS NULL OR ma.is_deleted=false) AND ma.company_id = {company_id} AND ma.status={(int)Status.Publish};";
+            string query = $"SELECT ma.id,ma.title,ma.category_id,ma.published_date, ma.min_heart,ma.min_view,mac.file_data image,ma.total_favorites FROM mag_article ma LEFT OUTER JOIN mag_article_attachment mac ON ma.id = mac.article_id WHERE (ma.is_deleted IS NULL OR ma.is_deleted=false) AND ma.company_id = {company_id} AND ma.status={(int)Enums.ArticleStatus.Published};";
             var result = QueryContext<ArticleView>(query).ToList();
             var list = new List<ArticleDTO>();
             foreach (var item in result)
@@ -372,7 +372,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                 string safeIds = string.Join(",", (ids ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => int.TryParse(s, out parsedId)));
                 // Counts published, undeleted articles in those categories that this person has
                 // not marked read.
-                string sql = $"Select count(*) from mag_article where category_id in ({safeIds}) and status = {(int)Status.Publish} and is_deleted = false and id not in (select article_id from mag_artilce_read where person_id = {persionid} and is_read = true and is_deleted = false);";
+                string sql = $"Select count(*) from mag_article where category_id in ({safeIds}) and status = {(int)Enums.ArticleStatus.Published} and is_deleted = false and id not in (select article_id from mag_artilce_read where person_id = {persionid} and is_read = true and is_deleted = false);";
 
                 return QueryContext<int>(sql).SingleOrDefault();
             }
@@ -391,7 +391,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                 // The comparison uses the database's now(), not server time.
                 string test = QueryContext<string>("select now()").SingleOrDefault();
 
-                string sql = $"SELECT * FROM mag_article WHERE status = {(int)Status.Draft} AND is_auto_publish = true AND auto_publish_date <= now()";
+                string sql = $"SELECT * FROM mag_article WHERE status = {(int)Enums.ArticleStatus.Draft} AND is_auto_publish = true AND auto_publish_date <= now()";
                 ErrorHandler.ErrorLog(sql, "Data:ArticleRepository:Query", "Article Id : " + test);
                 return QueryContext<Article>(sql).ToList();
             }

@@ -574,7 +574,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             }
             else
             {
-                return widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)MagWidgetPage.Events, company_id);
+                return widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)Enums.WidgetPages.Event, company_id);
             }
         }
 
@@ -586,7 +586,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             }
             else
             {
-                WidgetSettingDetail result = widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)MagWidgetPage.Events, company_id);
+                WidgetSettingDetail result = widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)Enums.WidgetPages.Event, company_id);
 
                 if (result != null)
                 {

@@ -1,7 +1,6 @@
 using BTInfra.Data;
 using BTInfra.Data.Dapper;
 using Dapper;
-using SELMELIN.Data.POCOsWithAdapter.Magazine;
 using SELMELIN.POCOs.Magazine;
 using System;
 using System.Collections.Generic;

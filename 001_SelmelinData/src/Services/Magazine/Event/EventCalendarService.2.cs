@@ -23,7 +23,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
     public partial class EventCalendarService
     {
 
-         public byte[] GetExportPerMonthFlightPlanV1(FlightPlanViewModel filterObject, int personID, int companyID, TargetType tType = POCOs.Enums.TargetType.None)
+         public byte[] GetExportPerMonthFlightPlanV1(FlightPlanViewModel filterObject, int personID, int companyID, TargetType tType = POCOs.Enums.TargetType.Undefined)
         {
             try
             {
@@ -32,7 +32,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 List<string> lstColumns = new List<string>();
                 //Get Store Targets
                 bool isAllStoresSelected = false;
-                List<int> StoreTargets = GetStoreTargets(filterObject, tType, personID, companyID, out isAllStoresSelected);
+                List<int> StoreTargets = GetStoreTargets(filterObject, tType, personID, companyID, ref isAllStoresSelected);
                 // The selected store ids are passed as a comma-separated list into the filter
                 // clause.
                 string strWhereCondition = ConstructWhereForFlightPlanFilters(filterObject, personID, companyID, tType, isAllStoresSelected, string.Join(",", StoreTargets));

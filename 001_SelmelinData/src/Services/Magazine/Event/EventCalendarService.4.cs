@@ -192,14 +192,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
         /// Works out which stores to query from the target type or the special store ids, then runs
         /// the built filter. Returns null on any exception, so callers must check for null.
         /// </summary>
-        public List<FlightPlanViewModel> GetStoreFlightPlanActions(FlightPlanViewModel filterObject, int companyID, int personID = 0, POCOs.Enums.TargetType tType = POCOs.Enums.TargetType.NoSelect, bool IsFirstSearch = false)
+        public List<FlightPlanViewModel> GetStoreFlightPlanActions(FlightPlanViewModel filterObject, int companyID, int personID = 0, POCOs.Enums.TargetType tType = POCOs.Enums.TargetType.Undefined, bool IsFirstSearch = false)
         {
             try
             {
                 string filteredStores = "";
                 bool anyMultiStores = false;
 
-                if (tType != POCOs.Enums.TargetType.NoSelect)
+                if (tType != POCOs.Enums.TargetType.Undefined)
                 {
                     CompanyManager cm = new CompanyManager(db);
 

@@ -9,7 +9,6 @@ using SELMELIN.Utilities;
 using SELMELIN.Data.Entity;
 
 
-using ANALYTICS = SELMELIN.Data.Services.Analytics;
 
 
 using SELMELIN.POCOs.Tasks;
@@ -191,7 +190,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                             AddToGanttChart(items, catgoryChartItem, SelectedAction, action_title, bgcolor);
                         }
                         break;
-                    case (int)POCOs.Enums.TaskActionStatusTargetType.Completed:
+                    case (int)POCOs.Enums.TaskActionStatusTargetType.Complete:
                         if (isCompleted)
                         {
                             AddToGanttChart(items, catgoryChartItem, SelectedAction, action_title, bgcolor);

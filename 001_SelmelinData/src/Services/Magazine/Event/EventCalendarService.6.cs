@@ -1,4 +1,3 @@
-using EC = SELMELIN.POCOs.EventCalendar;
 using static SELMELIN.POCOs.Enums;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs;
@@ -159,8 +158,8 @@ namespace SELMELIN.Data.Services.Magazine.Event
                     bar_color = "#0277BD";
                 }
 
-                // The status filter uses the same two flags as the colour. Pending keeps only blue
-                // bars, Behind only red ones and Completed only green ones. All, and any value not
+                // The status filter uses the same two flags as the colour. InProgress keeps only blue
+                // bars, Overdue only red ones and Complete only green ones. All, and any value not
                 // listed, keeps every bar.
                 switch ((int)filter_action_status_target_type)
                 {
@@ -168,21 +167,21 @@ namespace SELMELIN.Data.Services.Magazine.Event
                         AddToGanttChart(GanttChartItems, match, SelectedAction, title_name,
                             bar_color);
                         break;
-                    case (int)TaskActionStatusTargetType.Pending:
+                    case (int)TaskActionStatusTargetType.InProgress:
                         if (!isAllTasksOverdue && !isAllTasksCompleted)
                         {
                             AddToGanttChart(GanttChartItems, match, SelectedAction, title_name,
                                 bar_color);
                         }
                         break;
-                    case (int)TaskActionStatusTargetType.Behind:
+                    case (int)TaskActionStatusTargetType.Overdue:
                         if (isAllTasksOverdue)
                         {
                             AddToGanttChart(GanttChartItems, match, SelectedAction, title_name,
                                 bar_color);
                         }
                         break;
-                    case (int)TaskActionStatusTargetType.Completed:
+                    case (int)TaskActionStatusTargetType.Complete:
                         if (isAllTasksCompleted)
                         {
                             AddToGanttChart(GanttChartItems, match, SelectedAction, title_name,

@@ -31,10 +31,10 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 // Store and any unknown category use the single id.
                 switch (target_type)
                 {
-                    case (int)UserCategory.Store:
+                    case (int)Enums.TargetType.Store:
                         storeIDs.Add(SelectedStore);
                         break;
-                    case (int)UserCategory.Area:
+                    case (int)Enums.TargetType.Area:
                         var AllareaIDs = companyManager.getAreaStoresByID(SelectedStore);
                         // If the area lookup returns null, storeIDs stays empty and the statistics
                         // query runs with no stores.
@@ -43,7 +43,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                             storeIDs = AllareaIDs.Select(a => a.store_id).ToList();
                         }
                         break;
-                    case (int)UserCategory.Group:
+                    case (int)Enums.TargetType.Group:
                         storeIDs = companyManager.GetStoresByGroup(companyID, SelectedStore);
                         break;
                     default:

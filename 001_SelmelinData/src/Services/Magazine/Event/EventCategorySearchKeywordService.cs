@@ -91,7 +91,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                         eska.last_update = DateTime.Now;
                         // The audit user comes from the logged-in profile, not from personID,
                         // which is only passed on to the repository.
-                        eska.last_user = SELMELIN.Data.Common.CurrentProfile.LoginUser.person_id;
+                        eska.last_user = SELMELIN.Data.CurrentProfile.LoginUser.person_id;
                         this.eventCategorySearchKeywordRepo.UpsertEventCategorySearchKeyword(eska, personID, companyID);
                     }
                     foreach (var neask in newSearchKeywordsToInsert)
@@ -99,8 +99,8 @@ namespace SELMELIN.Data.Services.Magazine.Event
                         neask.event_category_id = eventCategoryID;
                         neask.company_id = companyID;
                         neask.last_update = DateTime.Now;
-                        neask.last_user = SELMELIN.Data.Common.CurrentProfile.LoginUser.person_id;
-                        neask.create_user = SELMELIN.Data.Common.CurrentProfile.LoginUser.person_id;
+                        neask.last_user = SELMELIN.Data.CurrentProfile.LoginUser.person_id;
+                        neask.create_user = SELMELIN.Data.CurrentProfile.LoginUser.person_id;
                         neask.create_date = DateTime.Now;
                         this.eventCategorySearchKeywordRepo.UpsertEventCategorySearchKeyword(neask, personID, companyID);
                     }

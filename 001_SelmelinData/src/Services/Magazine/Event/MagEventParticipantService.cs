@@ -4,8 +4,6 @@ using SELMELIN.Data.Repositories;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.AspNet.Identity.EntityFramework;
-using EFModels = SELMELIN.Data.EntityModels.Context;
-using TTModels = SELMELIN.Data.TableTypeModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using POCOS = SELMELIN.POCOs;

@@ -89,7 +89,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                     objMagEvent.event_date = (objMagEvent.event_date!=null) ? getFullDateFormat(objMagEvent.date_time.Value) : "" ;
                     SELMELIN.POCOs.Enums.EventStatus enumstatus = (SELMELIN.POCOs.Enums.EventStatus)objMagEvent.status;
                     objMagEvent.status_label = enumstatus.ToString();
-                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID,companyID, Convert.ToInt16(EventImageType.Main));
+                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID,companyID, Convert.ToInt16(EventImageType.Detail));
                     objMagEvent.category_description = eventCategoryRepo.GetEventCategoryBreadcrumb(objMagEvent.event_category_id);
                     if(objMagEvent.Attachments != null)
                     {
@@ -110,7 +110,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetEvent", "eventID: " + eventID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetEvent", "eventID: " + eventID);
                 return null;
 
             }
@@ -129,7 +129,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:UpsertMagEvent", "Company ID |" + companyID.ToString());
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:UpsertMagEvent", "Company ID |" + companyID.ToString());
                 return null;
             }
         }
@@ -143,7 +143,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:DeleteMagEvent", "Event ID : " + eventId);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:DeleteMagEvent", "Event ID : " + eventId);
                 return 0;
             }
         }
@@ -174,7 +174,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN:Data:MagEventService:InsertPendingMagEventAttachment", "Company ID: " + companyID + " | " + "Person ID: " + personID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN:Data:MagEventService:InsertPendingMagEventAttachment", "Company ID: " + companyID + " | " + "Person ID: " + personID);
                 return null;
             }
         }
@@ -199,7 +199,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             catch (Exception ex)
             {
 
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:DeleteMagEventAttachment", "companyID |" + companyID.ToString());
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:DeleteMagEventAttachment", "companyID |" + companyID.ToString());
                 return false;
             }
 
@@ -214,7 +214,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             catch (Exception ex)
             {
 
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:GetMagEventAttachmentByID", "companyID |" + companyID.ToString());
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:GetMagEventAttachmentByID", "companyID |" + companyID.ToString());
                 return null;
             }
 
@@ -246,7 +246,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:GetMagEventImage", "Event ID : " + mag_event_id);
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:GetMagEventImage", "Event ID : " + mag_event_id);
                 return null;
             }
         }
@@ -268,7 +268,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:GetEventImage", "Event ID : " + eventId);
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:GetEventImage", "Event ID : " + eventId);
                 return null;
             }
         }
@@ -324,7 +324,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:getGannChartData", "Company ID : " + companyId);
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:getGannChartData", "Company ID : " + companyId);
                 return null;
 
             }
@@ -343,13 +343,13 @@ namespace SELMELIN.Data.Services.Magazine.Event
                     SELMELIN.POCOs.Enums.EventStatus enumstatus = (SELMELIN.POCOs.Enums.EventStatus)objMagEvent.status;
                     objMagEvent.status_label = enumstatus.ToString();
                     objMagEvent.category_description = eventCategoryRepo.GetEventCategoryBreadcrumb(objMagEvent.event_category_id);
-                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.Main));
+                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.Detail));
                     if (objMagEvent.Attachments != null)
                     {
                         objMagEvent.attachmentImage1 = objMagEvent.Attachments.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(objMagEvent.Attachments.file_data) : "";
                     }
                     objMagEvent.Attachments = null;
-                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.Second));
+                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.List));
                     if (objMagEvent.Attachments != null)
                     {
                         objMagEvent.attachmentImage2 = objMagEvent.Attachments.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(objMagEvent.Attachments.file_data) : "";
@@ -384,7 +384,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetEvent", "eventID: " + eventID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetEvent", "eventID: " + eventID);
                 return null;
             }
         }
@@ -401,7 +401,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             catch (Exception ex)
             {
 
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:UpdateEventDates", "Event ID : " + data.task_action_id);
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:UpdateEventDates", "Event ID : " + data.task_action_id);
                 return false;
             }
         }
@@ -418,7 +418,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MyTasksActionService:exportXLs", "");
+                ErrorHandler.ErrorLog(ex.Message, "Data:MyTasksActionService:exportXLs", "");
                 return new ExcelReport<int>().ExportExcel(new List<int>(), "Error", false);
             }
         }
@@ -436,7 +436,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MyTasksActionService:GetExportForFlightPlanActions", "");
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MyTasksActionService:GetExportForFlightPlanActions", "");
                 return new ExcelReport<int>().ExportExcel(new List<int>(), "Error", false);
             }
         }
@@ -453,10 +453,10 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
                 if (returnData != null)
                 {
-                    returnData.Attachments = GetMagEventAttachmentByMagEventID(returnData.id, companyID, Convert.ToInt32(EventImageType.Main));
+                    returnData.Attachments = GetMagEventAttachmentByMagEventID(returnData.id, companyID, Convert.ToInt32(EventImageType.Detail));
                     returnData.attachmentId = (returnData != null && returnData.Attachments != null) ? returnData.Attachments.id : 0;
 
-                    returnData.Attachments = GetMagEventAttachmentByMagEventID(returnData.id, companyID, Convert.ToInt32(EventImageType.Second));
+                    returnData.Attachments = GetMagEventAttachmentByMagEventID(returnData.id, companyID, Convert.ToInt32(EventImageType.List));
                     returnData.attachmentId2 = (returnData != null && returnData.Attachments != null) ? returnData.Attachments.id : 0;
 
                     returnData.Attachments = null;
@@ -471,7 +471,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             catch (Exception ex)
             {
 
-                Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetTempEvent", "PersonID: " + PersonID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetTempEvent", "PersonID: " + PersonID);
                 return null;
             }
         }
@@ -495,7 +495,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:ProductService:GetEventsByCategory", "Category ID : " + category_id);
+                ErrorHandler.ErrorLog(ex.Message, "Data:ProductService:GetEventsByCategory", "Category ID : " + category_id);
                 return null;
             }
 
@@ -513,11 +513,11 @@ namespace SELMELIN.Data.Services.Magazine.Event
                     objMagEvent.event_date = getFullDateFormat(objMagEvent.date_time.Value);
                     SELMELIN.POCOs.Enums.EventStatus enumstatus = (SELMELIN.POCOs.Enums.EventStatus)objMagEvent.status;
                     objMagEvent.status_label = enumstatus.ToString();
-                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.Second));
+                    objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.List));
                     objMagEvent.category_description = eventCategoryRepo.GetEventCategoryBreadcrumb(objMagEvent.event_category_id);
                     if (objMagEvent.Attachments == null)
                     {
-                        objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.Main));
+                        objMagEvent.Attachments = GetMagEventAttachmentByMagEventID(eventID, companyID, Convert.ToInt16(EventImageType.Detail));
                     }
                     objMagEvent.Tags = magEventTagRepo.GetExistingTagsByEvent(companyID, eventID);
                     objMagEvent.MagEventVisibleToUser = magEventVisibleToUserRepo.GetExistingVisibleTo(companyID, eventID);
@@ -527,7 +527,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetEvent", "eventID: " + eventID);
+                ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:MagEventService:GetEvent", "eventID: " + eventID);
                 return null;
             }
         }
@@ -548,14 +548,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
                         }
                         catch (Exception ex)
                         {
-                            Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Published", "Event Id : " + eventDetail.id);
+                            ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Published", "Event Id : " + eventDetail.id);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Published", "");
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Published", "");
             }
         }
 
@@ -577,14 +577,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
                         }
                         catch (Exception ex)
                         {
-                            Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Archived", "Event Id : " + eventDetail.id);
+                            ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Archived", "Event Id : " + eventDetail.id);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                Services.ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Archived", "");
+                ErrorHandler.ErrorLog(ex.Message, "Data:MagEventService:Update_Scheduled_Event_Status_To_Archived", "");
             }
         }
     }

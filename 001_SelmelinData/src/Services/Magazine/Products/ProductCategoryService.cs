@@ -347,7 +347,7 @@ namespace SELMELIN.Data.Services.Magazine.Products
                 var product_categories_to_publish_list = productCategoryRepo.Get_Product_Categories_To_Publish();
                 if (product_categories_to_publish_list != null && product_categories_to_publish_list.Count() > 0)
                 {
-                    int intstatus = (int)ProductStatus.Published;
+                    int intstatus = (int)Enums.ProductStatus.Published;
 
                     foreach (var row in product_categories_to_publish_list)
                     {
@@ -379,7 +379,7 @@ namespace SELMELIN.Data.Services.Magazine.Products
                 var product_categories_to_archive_list = productCategoryRepo.Get_Product_Categories_To_Archive();
                 if (product_categories_to_archive_list != null && product_categories_to_archive_list.Count() > 0)
                 {
-                    int intstatus = (int)ProductStatus.Archived;
+                    int intstatus = (int)Enums.ProductStatus.Archived;
 
                     foreach (var row in product_categories_to_archive_list)
                     {

@@ -8,6 +8,7 @@ namespace SELMELIN.Data.Services.Magazine.Products
     using SELMELIN.Utilities;
     using SELMELIN.Data.Messaging;
     using SELMELIN.Data.Repositories.Classes.Magazine.Products;
+    using SELMELIN.POCOs.Profile;
 
     public class ProductService
     {

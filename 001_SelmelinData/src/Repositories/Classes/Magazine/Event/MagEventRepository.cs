@@ -235,7 +235,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             {
                 // With isPublishedOnly, only events in Publish status are listed; otherwise every
                 // status and deleted events are included.
-                query = $"SELECT id,title FROM mag_event WHERE company_id = {company_id} AND event_category_id = {category_id} AND status = {(int)enumMagEventStatus.Publish};";
+                query = $"SELECT id,title FROM mag_event WHERE company_id = {company_id} AND event_category_id = {category_id} AND status = {(int)Enums.EventStatus.Published};";
             }
             else
             {
@@ -387,7 +387,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
                                 $"FROM mag_event ma " +
                                 $"LEFT OUTER JOIN mag_event_participant mep " +
                                 $"ON mep.mag_event_id = ma.id AND mep.person_id = {person_id} " +
-                                $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)enumMagEventStatus.Publish} AND ma.active = true " +
+                                $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)Enums.EventStatus.Published} AND ma.active = true " +
                                 $"AND ma.id NOT IN (select distinct mag_event_id from mag_event_visible_to_user " +
                                 $"inner join mag_event on mag_event.id = mag_event_visible_to_user.mag_event_id where mag_event_visible_to_user.company_id = {company_id} " +
                                 $"and mag_event_visible_to_user.is_deleted = false and event_category_id = {category_id}) " +
@@ -406,14 +406,14 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
                             $"FROM mag_event ma " +
                             $"LEFT OUTER JOIN mag_event_participant mep " +
                             $"ON mep.mag_event_id = ma.id AND mep.person_id = {person_id} " +
-                            $"left join (select distinct mag_member_group_member.person_id, mag_event_visible_to_user.mag_event_id from mag_member_group_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_member_group_member.member_group_id where user_type = {(int)enumMagEventVisibleToUser.Audience} " +
+                            $"left join (select distinct mag_member_group_member.person_id, mag_event_visible_to_user.mag_event_id from mag_member_group_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_member_group_member.member_group_id where user_type = {(int)Enums.MagEventUserType.MemberGroups} " +
                                     $"and mag_event_visible_to_user.company_id = {company_id} " +
-                                    $"UNION select person_id, mag_event_visible_to_user.mag_event_id from mag_event_visible_to_user where user_type = {(int)enumMagEventVisibleToUser.Member} " +
+                                    $"UNION select person_id, mag_event_visible_to_user.mag_event_id from mag_event_visible_to_user where user_type = {(int)Enums.MagEventUserType.IndividualMembers} " +
                                     $"and mag_event_visible_to_user.company_id = {company_id} " +
-                                    $"union select member_id as person_id, mag_event_visible_to_user.mag_event_id from mag_my_product_member_segment_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_my_product_member_segment_member.member_segment_id where user_type = {(int)enumMagEventVisibleToUser.MemberSegment} " +
+                                    $"union select member_id as person_id, mag_event_visible_to_user.mag_event_id from mag_my_product_member_segment_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_my_product_member_segment_member.member_segment_id where user_type = {(int)Enums.MagEventUserType.MemberSegments} " +
                                     $"and mag_event_visible_to_user.company_id = {company_id}) as Visible_user " +
                                     $"on Visible_user.mag_event_id = ma.id " +
-                                    $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)enumMagEventStatus.Publish} AND ma.active = true AND Visible_user.person_id = {person_id} " +
+                                    $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)Enums.EventStatus.Published} AND ma.active = true AND Visible_user.person_id = {person_id} " +
                                     $"AND ma.id IN (select distinct mag_event_id from mag_event_visible_to_user " +
                                     $"inner join mag_event on mag_event.id = mag_event_visible_to_user.mag_event_id where mag_event_visible_to_user.company_id = {company_id} " +
                                     $"and mag_event_visible_to_user.is_deleted = false and event_category_id = {category_id}) " +
@@ -468,7 +468,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
                                $"FROM mag_event ma " +
                                $"LEFT OUTER JOIN mag_event_participant mep " +
                                $"ON mep.mag_event_id = ma.id AND mep.person_id = {person_id} " +
-                               $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)enumMagEventStatus.Publish} AND ma.active = true " +
+                               $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)Enums.EventStatus.Published} AND ma.active = true " +
                                $"AND ma.id NOT IN (select distinct mag_event_id from mag_event_visible_to_user " +
                                $"inner join mag_event on mag_event.id = mag_event_visible_to_user.mag_event_id where mag_event_visible_to_user.company_id = {company_id} " +
                                $"and mag_event_visible_to_user.is_deleted = false and event_category_id = {category_id}) " +
@@ -482,14 +482,14 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
                             $"FROM mag_event ma " +
                             $"LEFT OUTER JOIN mag_event_participant mep " +
                             $"ON mep.mag_event_id = ma.id AND mep.person_id = {person_id} " +
-                            $"left join (select distinct mag_member_group_member.person_id, mag_event_visible_to_user.mag_event_id from mag_member_group_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_member_group_member.member_group_id where user_type = {(int)enumMagEventVisibleToUser.Audience} " +
+                            $"left join (select distinct mag_member_group_member.person_id, mag_event_visible_to_user.mag_event_id from mag_member_group_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_member_group_member.member_group_id where user_type = {(int)Enums.MagEventUserType.MemberGroups} " +
                                     $"and mag_event_visible_to_user.company_id = {company_id} " +
-                                    $"UNION select person_id, mag_event_visible_to_user.mag_event_id from mag_event_visible_to_user where user_type = {(int)enumMagEventVisibleToUser.Member} " +
+                                    $"UNION select person_id, mag_event_visible_to_user.mag_event_id from mag_event_visible_to_user where user_type = {(int)Enums.MagEventUserType.IndividualMembers} " +
                                     $"and mag_event_visible_to_user.company_id = {company_id} " +
-                                    $"union select member_id as person_id, mag_event_visible_to_user.mag_event_id from mag_my_product_member_segment_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_my_product_member_segment_member.member_segment_id where user_type = {(int)enumMagEventVisibleToUser.MemberSegment} " +
+                                    $"union select member_id as person_id, mag_event_visible_to_user.mag_event_id from mag_my_product_member_segment_member inner join mag_event_visible_to_user on mag_event_visible_to_user.person_id = mag_my_product_member_segment_member.member_segment_id where user_type = {(int)Enums.MagEventUserType.MemberSegments} " +
                                     $"and mag_event_visible_to_user.company_id = {company_id}) as Visible_user " +
                                     $"on Visible_user.mag_event_id = ma.id " +
-                                    $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)enumMagEventStatus.Publish} AND ma.active = true AND Visible_user.person_id = {person_id} " +
+                                    $"WHERE ma.company_id = {company_id} AND ma.event_category_id = {category_id} AND ma.status = {(int)Enums.EventStatus.Published} AND ma.active = true AND Visible_user.person_id = {person_id} " +
                                     $"AND ma.id IN (select distinct mag_event_id from mag_event_visible_to_user " +
                                     $"inner join mag_event on mag_event.id = mag_event_visible_to_user.mag_event_id where mag_event_visible_to_user.company_id = {company_id} " +
                                     $"and mag_event_visible_to_user.is_deleted = false and event_category_id = {category_id}) " +
@@ -566,7 +566,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             // Only Draft events are picked up, so an event already published or archived is not
             // republished. now() compares against auto_publish_date, which UpsertEvent stores in
             // UTC.
-            var query = $"SELECT * FROM mag_event WHERE status = {(int)enumMagEventStatus.Draft} AND is_auto_publish = true AND auto_publish_date <= now()";
+            var query = $"SELECT * FROM mag_event WHERE status = {(int)Enums.EventStatus.Draft} AND is_auto_publish = true AND auto_publish_date <= now()";
             return QueryContext<MagEvent>(query).ToList();
         }
 

@@ -467,7 +467,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
             if (widget_id != 0)
                 return widgetSettingRepo.getWidgetSettingDetailById(widget_id, company_id);
 
-            return widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)WidgetSettingApplicationPage.ProductCategory, company_id);
+            return widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)Enums.WidgetPages.Product, company_id);
         }
 
 
@@ -476,7 +476,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
             if (widget_id != 0)
                 return widget_id;
 
-            var widgetSettings = widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)WidgetSettingApplicationPage.ProductCategory, company_id);
+            var widgetSettings = widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)Enums.WidgetPages.Product, company_id);
 
             if (widgetSettings != null)
                 return widgetSettings.id;
