@@ -67,3 +67,7 @@ select p.*,
        (select title from master_list_item where id = p.master_list_parametre_15) as master_list_title_15,
        (select title from master_list_item where id = p.master_list_parametre_16) as master_list_title_16
 from mag_product_params p;
+
+-- ProductCustomFieldRoleVisibleRepository keeps one row per field (id) and role; its delete matches both.
+alter table mag_product_custom_field_role_visible drop constraint if exists mag_product_custom_field_role_visible_pkey;
+alter table mag_product_custom_field_role_visible add primary key (id, role_id);

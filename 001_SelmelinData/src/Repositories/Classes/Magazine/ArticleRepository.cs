@@ -158,10 +158,9 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                 person_company_role = db.Query<POCOs.Company.CompanyRoleRelatedRole>(query);
             }
 
-            // This only checks for null. An empty result makes [0] throw after the article has
-            // already been saved. When it succeeds, create_user on the returned object holds the
-            // first role_id, not a person id.
-            if (person_company_role != null)
+            // A person with no role row gets the saved article back unchanged. Otherwise
+            // create_user on the returned object holds the first role_id, not a person id.
+            if (person_company_role != null && person_company_role.Count > 0)
             {
                 result.create_user = person_company_role[0].role_id;
             }

@@ -1,0 +1,221 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using Npgsql;
+using SELMELIN.Data.Services.Magazine;
+using SELMELIN.Data.Services.Magazine.Event;
+using SELMELIN.Data.Services.Magazine.Products;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.Magazine;
+using SELMELIN.POCOs.Magazine.Events;
+using SELMELIN.POCOs.Magazine.Products;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// Jobs of the magazine: articles, events, the product catalogue and member groups, through
+    /// the services as the web site builds them.
+    /// </summary>
+    public class MagazineTests
+    {
+        private static string Db { get { return ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString; } }
+        private static string FilesDb { get { return ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString; } }
+        private static readonly Random rnd = new Random();
+        private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+        private static LoginInfo Login(int person, int company) { return new LoginInfo { person_id = person, company = company, timezonecode = "UTC" }; }
+
+        private static object Field(object anonymous, string name) { return anonymous.GetType().GetProperty(name).GetValue(anonymous); }
+
+        // A company role with the person in it, as the role administration stores them.
+        private static int NewRole(int company, int person, string code)
+        {
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand("insert into company_role(company_id, code, description, active) values (@c, @code, @code, true) returning role_id", cn);
+                cmd.Parameters.AddWithValue("c", company);
+                cmd.Parameters.AddWithValue("code", code);
+                int role = (int)cmd.ExecuteScalar();
+                if (person > 0)
+                {
+                    cmd = new NpgsqlCommand("insert into person_company_role(person_id, company_id, role_id) values (@p, @c, @r)", cn);
+                    cmd.Parameters.AddWithValue("p", person);
+                    cmd.Parameters.AddWithValue("c", company);
+                    cmd.Parameters.AddWithValue("r", role);
+                    cmd.ExecuteNonQuery();
+                }
+                return role;
+            }
+        }
+
+        // J60: a published article saved into a new category is listed under that category and
+        // reads back with its category's description.
+        [Fact]
+        public void J60_PublishedArticleIsListedUnderItsCategory()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+
+            ArticleCategoryDetail category = categories.UpsertCategory(new ArticleCategoryDetail { description = "Skin care " + company, status = (int)Enums.ArticleCategoryStatus.Published, active = true }, person, company, Login(person, company));
+            ArticleDetail saved = articles.UpsertArticle(new ArticleDetail { title = "Summer routine", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            articles.UpsertArticle(new ArticleDetail { title = "Still a draft", category_id = category.id, status = (int)Enums.ArticleStatus.Draft, active = true }, person, company, Login(person, company));
+
+            Assert.NotNull(saved);
+            var listed = Assert.Single(articles.GetArticlesByCategory(company, category.id, false));
+            Assert.Equal("Summer routine", listed.title);
+            ArticleDetail read = articles.GetArticle(saved.id, company, Login(person, company));
+            Assert.Equal("Skin care " + company, read.category_description);
+        }
+        // J61: a member confirms a published event; the event is listed in its category with the
+        // member's participation status.
+        [Fact]
+        public void J61_ConfirmedParticipationShowsOnTheCategorysEventList()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
+            var participants = new MagEventParticipantService(Db, "Npgsql", FilesDb, "Npgsql");
+
+            EventCategoryDetail category = categories.UpsertEventCategory(new EventCategoryDetail { description = "Workshops", status = (int)Enums.EventCategoryStatus.Published, active = true }, person, company, Login(person, company));
+            MagEventDetail saved = events.UpsertMagEvent(new MagEventDetail { title = "Make-up class", event_category_id = category.id, place = "Main store", date_time = new DateTime(2030, 5, 14, 18, 30, 0), max_registrations = 20, status = (int)Enums.EventStatus.Published, active = true }, person, company, Login(person, company));
+            object reply = participants.UpsertMagEventParticipant(new MagEventParticipantDTO { event_id = saved.id, status = 10 }, person, company);
+
+            Assert.Equal(1, Field(reply, "status"));
+            var listed = Assert.Single(events.GetEventsByCategory(company, category.id, person));
+            Assert.Equal("Make-up class", listed.title);
+            Assert.Equal("Main store", listed.event_location);
+            Assert.Equal(10, listed.participation_status);
+        }
+
+        // J61: once an event's places are taken, a further confirmation is stored as interest (40)
+        // and the member is told the event is full.
+        [Fact]
+        public void J61_ConfirmationBeyondTheLimitIsStoredAsInterest()
+        {
+            int company = NewId(), first = NewId(), second = NewId();
+            var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
+            var participants = new MagEventParticipantService(Db, "Npgsql", FilesDb, "Npgsql");
+            MagEventDetail saved = events.UpsertMagEvent(new MagEventDetail { title = "Small tasting", event_category_id = NewId(), date_time = new DateTime(2030, 6, 1, 10, 0, 0), max_registrations = 1, status = (int)Enums.EventStatus.Published, active = true }, first, company, Login(first, company));
+
+            object accepted = participants.UpsertMagEventParticipant(new MagEventParticipantDTO { event_id = saved.id, status = 10 }, first, company);
+            object full = participants.UpsertMagEventParticipant(new MagEventParticipantDTO { event_id = saved.id, status = 10 }, second, company);
+
+            Assert.Equal("Your participation is confirmed.", Field(accepted, "msg"));
+            Assert.Equal("Thank you for your interest. Event is fully subscribed.", Field(full, "msg"));
+            Assert.Equal(40, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, second)).participation_status);
+            Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, first)).participation_status);
+        }
+
+        // J62: a product saved with its custom field values reads back with the labels and values
+        // of the company's active fields.
+        [Fact]
+        public void J62_ProductReadsBackWithItsActiveCustomFields()
+        {
+            int company = NewId(), person = NewId();
+            NewRole(company, person, "ADMIN");
+            var fields = new ProductCustomFieldSettingService(Db, "Npgsql", FilesDb, "Npgsql");
+            var products = new ProductService(Db, "Npgsql", FilesDb, "Npgsql");
+
+            var seeded = fields.UpsertMyProductCustomFieldSettings(new System.Collections.Generic.List<ProductCustomFieldSetting>(), person, company);
+            ProductCustomFieldSetting colour = seeded.Single(x => x.param_column == "text_parametre_1");
+            colour.id = fields.GetMyProductCustomFieldSetting(company).Single(x => x.param_column == "text_parametre_1").id;
+            colour.active = true;
+            colour.title = "Colour";
+            fields.UpsertMyProductCustomFieldSettings(colour, person, company);
+
+            ProductDetail saved = products.UpsertProduct(new ProductDetail { name = "Lipstick " + company, status = (int)Enums.ProductStatus.Published, active = true, ProductParametres = new ProductParamsDetail { text_parametre_1 = "Red", text_parametre_2 = "not a field in use" } }, person, company, Login(person, company));
+            ProductDetail read = products.GetProductById(saved.id, person, company);
+
+            Assert.Equal("Lipstick " + company, read.name);
+            var property = Assert.Single(read.CustomProperties);
+            Assert.Equal("Colour", property.label);
+            Assert.Equal("Red", property.value);
+        }
+
+        // J63: a member group and a member segment saved for a company are offered in the
+        // company's drop-downs, and the segment reads back with its status.
+        [Fact]
+        public void J63_MemberGroupAndSegmentAreOfferedToTheCompany()
+        {
+            int company = NewId(), person = NewId();
+            var groups = new MemberGroupService(Db, "Npgsql", FilesDb, "Npgsql");
+            var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
+
+            MemberGroupDetail group = groups.UpsertMemberGroup(new MemberGroupDetail { title = "VIP clients", active = true }, person, company);
+            MyProductMemberSegmentDetail segment = segments.UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Young adults", description = "18 to 25", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, person, company);
+
+            Assert.Equal("VIP clients", Assert.Single(groups.GetMemberGroupList(company)).text);
+            Assert.Equal(segment.id, Assert.Single(segments.GetMemberSegmentList(company)).value);
+            MyProductMemberSegmentDetail read = segments.GetMyProductMemberSegment(segment.id, company);
+            Assert.Equal("Young adults", read.name);
+            Assert.Equal("Active", read.status_label);
+        }
+        // J60: the scheduled run publishes a draft whose publish date has passed, and the article
+        // then appears in its category.
+        [Fact]
+        public void J60_ScheduledRunPublishesDueDrafts()
+        {
+            int company = NewId(), person = NewId(), category = NewId();
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+            articles.UpsertArticle(new ArticleDetail { title = "Due", category_id = category, status = (int)Enums.ArticleStatus.Draft, active = true, is_auto_publish = true, auto_publish_date = DateTime.UtcNow.AddHours(-1) }, person, company, Login(person, company));
+            articles.UpsertArticle(new ArticleDetail { title = "Later", category_id = category, status = (int)Enums.ArticleStatus.Draft, active = true, is_auto_publish = true, auto_publish_date = DateTime.UtcNow.AddDays(3) }, person, company, Login(person, company));
+            Assert.Empty(articles.GetArticlesByCategory(company, category, false));
+
+            articles.Update_Scheduled_Article_Status_To_Published();
+
+            Assert.Equal("Due", Assert.Single(articles.GetArticlesByCategory(company, category, false)).title);
+        }
+
+        // Seeds the company's product fields, visible to every role, and turns on the first text
+        // field under the given title; returns its id.
+        private static int ActiveTextField(ProductCustomFieldSettingService fields, int person, int company, string title)
+        {
+            Assert.NotNull(fields.UpsertMyProductCustomFieldSettings(new System.Collections.Generic.List<ProductCustomFieldSetting>(), person, company));
+            ProductCustomFieldSetting field = fields.GetMyProductCustomFieldSetting(company).Single(x => x.param_column == "text_parametre_1");
+            field.active = true;
+            field.title = title;
+            fields.UpsertMyProductCustomFieldSettings(field, person, company);
+            return field.id;
+        }
+
+        // J62: a field made visible to another role only is left out of the product for a person
+        // whose role may not see it.
+        [Fact]
+        public void J62_FieldHiddenFromThePersonsRoleIsLeftOut()
+        {
+            int company = NewId(), person = NewId();
+            NewRole(company, person, "STORE");
+            int office = NewRole(company, 0, "OFFICE");
+            var fields = new ProductCustomFieldSettingService(Db, "Npgsql", FilesDb, "Npgsql");
+            var products = new ProductService(Db, "Npgsql", FilesDb, "Npgsql");
+            int field = ActiveTextField(fields, person, company, "Cost price");
+
+            Assert.True(fields.UpsertParamRolesVisibility(new System.Collections.Generic.List<int> { office }, field, person, company));
+            ProductDetail saved = products.UpsertProduct(new ProductDetail { name = "Serum", active = true, ProductParametres = new ProductParamsDetail { text_parametre_1 = "12.50" } }, person, company, Login(person, company));
+
+            Assert.Equal(new[] { office }, fields.GetParamByRoleVisibility(field, company));
+            Assert.Empty(products.GetProductById(saved.id, person, company).CustomProperties);
+        }
+
+        // J62: saving a product's custom values changes the fields in use and keeps the stored
+        // value of a field that is not.
+        [Fact]
+        public void J62_SavingCustomValuesChangesOnlyFieldsInUse()
+        {
+            int company = NewId(), person = NewId();
+            NewRole(company, person, "ADMIN");
+            var fields = new ProductCustomFieldSettingService(Db, "Npgsql", FilesDb, "Npgsql");
+            var products = new ProductService(Db, "Npgsql", FilesDb, "Npgsql");
+            ActiveTextField(fields, person, company, "Colour");
+            ProductDetail saved = products.UpsertProduct(new ProductDetail { name = "Nail polish", active = true, ProductParametres = new ProductParamsDetail { text_parametre_1 = "Red", text_parametre_2 = "kept" } }, person, company, Login(person, company));
+
+            ProductParamsResult result = products.SaveTicketCustomParams(new ProductParams { product_id = saved.id, text_parametre_1 = "Blue", text_parametre_2 = "overwritten" }, false, person, company, false, "en");
+
+            Assert.Equal("Blue", result.ProductParams.text_parametre_1);
+            Assert.Equal("kept", result.ProductParams.text_parametre_2);
+            Assert.Equal(person, result.ProductParams.last_user);
+        }
+    }
+}
