@@ -217,5 +217,32 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("kept", result.ProductParams.text_parametre_2);
             Assert.Equal(person, result.ProductParams.last_user);
         }
+        // J61: an approved event request pre-fills the event form with its own details until an
+        // event has been made from it; from then on that event is shown instead.
+        [Fact]
+        public void J61_EventRequestLeadsToTheEventMadeFromIt()
+        {
+            int company = NewId(), admin = NewId(), member = NewId();
+            var requests = new EventRequestService(Db, "Npgsql", FilesDb, "Npgsql");
+            var categories = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
+            EventRequest_Detail request = requests.UpsertRewardTypeGroup(new EventRequest_Detail { title = "Perfume evening", place = "Downtown", duration = 2, event_date_time = new DateTime(2030, 9, 1), Hours = 19, Minute = 30 }, member, company, Login(member, company));
+            Assert.Equal(request.id, requests.ApproveRequest(request.id));
+
+            MagEventDetail prefilled = events.GetTempEvent(request.id, company);
+
+            Assert.Equal(0, prefilled.id);
+            Assert.Equal("Perfume evening", prefilled.title);
+            Assert.Equal(new DateTime(2030, 9, 1, 19, 30, 0), prefilled.date_time);
+
+            EventCategoryDetail category = categories.UpsertEventCategory(new EventCategoryDetail { description = "Evenings", status = (int)Enums.EventCategoryStatus.Published, active = true }, admin, company, Login(admin, company));
+            MagEventDetail made = events.UpsertMagEvent(new MagEventDetail { title = "Perfume evening at Downtown", event_category_id = category.id, place = "Downtown", date_time = prefilled.date_time, max_registrations = 30, status = (int)Enums.EventStatus.Published, active = true }, admin, company, Login(admin, company));
+            requests.UpdateEventReq(request.id, made.id);
+            requests.UpdateEventReqstatus(request.id);
+
+            MagEventDetail shown = events.GetTempEvent(request.id, company);
+            Assert.Equal(made.id, shown.id);
+            Assert.Equal("Perfume evening at Downtown", shown.title);
+        }
     }
 }

@@ -297,6 +297,11 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             // a Submitted request counts.
             var query1 = $"SELECT mag_event_id as id from mag_event_request where id = {PersonID} and company_id = {companyID} and status = {(int)enumMagEventRequestStatus.Submitted} ;";
             tempData = QueryContext<MagEventDetail>(query1).FirstOrDefault();
+            // A request with no event made from it yet has no temporary event.
+            if (tempData == null)
+            {
+                return null;
+            }
 
             // Deleted events are excluded here but not in GetMagEventDetail.
             var query = $"SELECT me.*, me.place AS event_location, TRIM(to_char(date_time, 'Day')) || to_char(date_time, ', Mon DD, YYYY at HH12:MI AM') AS event_date,mec.description as event_category_description FROM mag_event me INNER JOIN mag_event_category mec ON me.event_category_id = mec.id WHERE me.id = {tempData.id} AND me.company_id = {companyID} AND me.is_deleted = false;";
