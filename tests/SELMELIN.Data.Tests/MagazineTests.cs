@@ -244,5 +244,34 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(made.id, shown.id);
             Assert.Equal("Perfume evening at Downtown", shown.title);
         }
+        // J63: the scheduled run publishes a due segment and fills it with the members whose custom
+        // field holds the segment's attribute; the archive run closes it and empties it again.
+        [Fact]
+        public void J63_ScheduledRunsFillAndEmptyADueSegment()
+        {
+            int company = NewId(), admin = NewId(), blonde = NewId(), dark = NewId(), hairColour = NewId();
+            var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
+            var attributes = new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql");
+            var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");
+            memberFields.UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = blonde, custom_field_setting_id = hairColour, value = 1 }, admin, company);
+            memberFields.UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = dark, custom_field_setting_id = hairColour, value = 2 }, admin, company);
+            MyProductMemberSegmentDetail segment = segments.UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Blondes", status = (int)Enums.MagMyProductMemberSegmentStatus.Pending, is_auto_active = true, auto_active_date = DateTime.UtcNow.AddHours(-1) }, admin, company);
+            attributes.UpsertMyProductMemberSegmentCustomAttribute(new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeVM> { new MyProductMemberSegmentCustomAttributeVM { param_id = hairColour, items = new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeListValue> { new MyProductMemberSegmentCustomAttributeListValue { attribute_id = 1 } } } }, segment.id, admin, company);
+
+            segments.Update_Scheduled_Member_Segment_Status_To_Published();
+
+            MyProductMemberSegmentDetail published = segments.GetMyProductMemberSegment(segment.id, company);
+            Assert.Equal((int)Enums.MagMyProductMemberSegmentStatus.Published, published.status);
+            Assert.Equal(1, published.current_member_count);
+
+            published.is_auto_archive = true;
+            published.auto_archive_date = DateTime.UtcNow.AddMinutes(-1);
+            segments.UpsertMyProductMemberSegment(published, admin, company);
+            segments.Update_Scheduled_Member_Segment_Status_To_Archived();
+
+            MyProductMemberSegmentDetail closed = segments.GetMyProductMemberSegment(segment.id, company);
+            Assert.Equal("Closed", closed.status_label);
+            Assert.Equal(0, closed.current_member_count);
+        }
     }
 }
