@@ -273,5 +273,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Closed", closed.status_label);
             Assert.Equal(0, closed.current_member_count);
         }
+        // J62: product categories saved under a parent form the company's category tree.
+        [Fact]
+        public void J62_CategoriesFormTheCompanysTree()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            ProductCategoryDetail hair = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Hair", active = true, status = (int)Enums.ProductCategoryStatus.Published }, person, company);
+            categories.UpsertProductCategory(new ProductCategoryDetail { description = "Shampoo", parent_id = hair.id, active = true, status = (int)Enums.ProductCategoryStatus.Draft }, person, company);
+            categories.UpsertProductCategory(new ProductCategoryDetail { description = "Elsewhere", active = true }, person, company + 1);
+
+            ProductCategoryTree tree = categories.GetProductCategoryTree(company);
+
+            var root = Assert.Single(tree.nodes);
+            Assert.Equal("Hair", root.description);
+            Assert.True(root.folder);
+            var child = Assert.Single(root.children);
+            Assert.Equal("Shampoo", child.description);
+            Assert.Equal("Draft", child.status_label);
+        }
     }
 }

@@ -140,7 +140,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         /// </summary>
         public List<ProductParamDTO> GetProductParamDetail(int product_id, int personID, int companyID, bool privateAccess)
         {
-            var data = GetTicketParamDetail(product_id, personID, companyID, true);
+            var data = GetTicketParamDetail(product_id, personID, companyID, privateAccess);
             var result = new List<ProductParamDTO>();
             if (data == null)
             {
