@@ -281,18 +281,18 @@ namespace SELMELIN.Data
         {
             try
             {
-                var list = new List<Poi>();
+                var list = new List<POCOs.Poi>();
 
                 string sql = string.Format("SELECT DISTINCT id, description, address, phone from company_poi WHERE lower(description) like '%{0}%' AND company_id = {1} AND id NOT IN (SELECT poi_id FROM company_group_poi_detail where company_group_poi_id = {2} AND is_deleted = false)", param.Replace("'", "''").ToLower(), LoginUser.company, company_group_poi);
 
-                List<Poi> result = null;
+                List<POCOs.Poi> result = null;
 
                 using (Binarytree.Data.SQLExecute _SQLExecute = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
-                    result = _SQLExecute.Query<Poi>(sql);
+                    result = _SQLExecute.Query<POCOs.Poi>(sql);
 
-                foreach (Poi item in result)
+                foreach (POCOs.Poi item in result)
                 {
-                    Poi listItem = new Poi();
+                    POCOs.Poi listItem = new POCOs.Poi();
 
                     listItem.description = item.description;
                     listItem.id = item.id;
@@ -493,7 +493,7 @@ namespace SELMELIN.Data
                 object list = new ExpandoObject();
 
                 using (Binarytree.Data.SQLExecute _SQLExecute = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
-                    list = _SQLExecute.Select<Shift>(pe.GetExtender<Shift>(Binarytree.Data.Enums.dbType.POSTGRE), false);
+                    list = _SQLExecute.Select<POCOs.Shift.Shift>(pe.GetExtender<POCOs.Shift.Shift>(Binarytree.Data.Enums.dbType.POSTGRE), false);
 
                 return list;
             }

@@ -309,7 +309,7 @@ namespace SELMELIN.Data
                                             LEFT JOIN sys_module_permissions m ON m.pcode = p.pcode
                                             WHERE
                                             	company_role.company_id ={1}
-                                            AND (	(p.pcode = {3} AND p.permission_value_pcode = {2}) OR (company_role.role_id IN (SELECT * FROM area_managers)) OR (p.pcode ={4} AND p.permission_value_pcode < {2}) ) ;", param.Replace("'", "''").ToLower(), companyID, (int)eModulePermissionValue.ALLARMROLES, (int)ePermission.SEE_ALL_ARM_ROLES, (int)ePermission.CAN_SEE_ALL_STORES);
+                                            AND (	(p.pcode = {3} AND p.permission_value_pcode = {2}) OR (company_role.role_id IN (SELECT * FROM area_managers)) OR (p.pcode ={4} AND p.permission_value_pcode < {2}) ) ;", param.Replace("'", "''").ToLower(), companyID, (int)PermissionType.Enabled, (int)ModulePermission.SelmelinStore_ManageAreaTasks, (int)ModulePermission.SelmelinStore_AccessAllStores);
 
                 using (SQLExecute _executor = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {

@@ -7,6 +7,7 @@ using SELMELIN.Data.Entity;
 using System.Data.SqlClient;
 using Npgsql;
 using SELMELIN.POCOs.MarketplaceNew.Giftitem;
+using SELMELIN.POCOs.MobileApp.HomePage;
 using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data

@@ -134,16 +134,16 @@ namespace SELMELIN.Data
                 using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     Generic_DropdownList item = new Generic_DropdownList();
-                    item.text = CampaignStatus.DRAFT.ToString();
-                    item.value = (int)CampaignStatus.DRAFT;
+                    item.text = CampaignStatus.Draft.ToString();
+                    item.value = (int)CampaignStatus.Draft;
 
                     Generic_DropdownList item2 = new Generic_DropdownList();
-                    item2.text = CampaignStatus.ACTIVE.ToString();
-                    item2.value = (int)CampaignStatus.ACTIVE;
+                    item2.text = CampaignStatus.Open.ToString();
+                    item2.value = (int)CampaignStatus.Open;
 
                     Generic_DropdownList item3 = new Generic_DropdownList();
-                    item3.text = CampaignStatus.CLOSED.ToString();
-                    item3.value = (int)CampaignStatus.CLOSED;
+                    item3.text = CampaignStatus.Closed.ToString();
+                    item3.value = (int)CampaignStatus.Closed;
 
                     result.Add(item);
                     result.Add(item2);

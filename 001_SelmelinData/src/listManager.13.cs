@@ -485,7 +485,7 @@ namespace SELMELIN.Data
                 using (SQLExecute eSQL = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
 
-                    List<Shift> items = eSQL.Select<Shift>(
+                    List<POCOs.Shift.Shift> items = eSQL.Select<POCOs.Shift.Shift>(
                         new Binarytree.Data.Extenders.PagingExtender
                         {
                             totalPages = 1,
@@ -498,7 +498,7 @@ namespace SELMELIN.Data
                             },
                             sort = new List<Binarytree.Data.Extenders.SortNode>(),
                             quickFilter = new List<Binarytree.Data.Extenders.FilterNode>()
-                        }.GetExtender<Shift>(Binarytree.Data.Enums.dbType.POSTGRESQL), false);
+                        }.GetExtender<POCOs.Shift.Shift>(Binarytree.Data.Enums.dbType.POSTGRESQL), false);
 
                     foreach (var item in items)
                     {

@@ -383,15 +383,15 @@ namespace SELMELIN.Data
 
                     foreach (Generic_ListItem obj in lReturn)
                     {
-                        if (obj.code == ScorecardDataTypeForImport.Value.ToString())
+                        if (obj.code == ScorecardDataTypeForImport.TemplateValue.ToString())
                         {
                             obj.custom_int_id = 0;
                         }
-                        else if (obj.code == ScorecardDataTypeForImport.Target.ToString())
+                        else if (obj.code == ScorecardDataTypeForImport.TemplateTarget.ToString())
                         {
                             obj.custom_int_id = 1;
                         }
-                        else if (obj.code == ScorecardDataTypeForImport.ValueTarget.ToString())
+                        else if (obj.code == ScorecardDataTypeForImport.TemplateValueTarget.ToString())
                         {
                             obj.custom_int_id = 2;
                         }

@@ -496,7 +496,7 @@ namespace SELMELIN.Data
                 // same id after mapping. Because OrderBy is a stable sort, keeping either one
                 // leaves the output order unchanged. The column names timezone_id and description
                 // must match the TimeZones properties for the mapping to fill them.
-                return SQLExecute.QueryList<TimeZones>(@" Select timezone_id, description from sys_timezones order by timezone_id ").Select(m => new Generic_DropdownList { value = m.timezone_id, text = m.description }).OrderBy(f => f.value).ToList();
+                return DataManager.SQLExecute.QueryList<TimeZones>(@" Select timezone_id, description from sys_timezones order by timezone_id ").Select(m => new Generic_DropdownList { value = m.timezone_id, text = m.description }).OrderBy(f => f.value).ToList();
             }
             catch (Exception e)
             {
@@ -517,7 +517,7 @@ namespace SELMELIN.Data
                 // The aliases ID and code must match the Language property names, or the mapped
                 // entries come back with default values. As with TimeZoneList, both the SQL and
                 // the LINQ sort by id.
-                return SQLExecute.QueryList<Language>(@" Select language_id ID, language_code code from sys_language where sys_language.active = 1  order by language_id ").Select(m => new Generic_DropdownList { value = m.ID, text = m.code }).OrderBy(f => f.value).ToList();
+                return DataManager.SQLExecute.QueryList<Language>(@" Select language_id ID, language_code code from sys_language where sys_language.active = 1  order by language_id ").Select(m => new Generic_DropdownList { value = m.ID, text = m.code }).OrderBy(f => f.value).ToList();
             }
             catch (Exception e)
             {

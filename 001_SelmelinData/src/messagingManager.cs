@@ -129,6 +129,87 @@ namespace SELMELIN.Data
             }
         }
 
+        public List<message> GetMessagesByPerson(int person_id, string folder)
+        {
+            try
+            {
+                int folder_id = int.Parse(folder);
+                List<message> List = new List<message>();
+                var recpresult = db.messaging_recipient.Where(c => c.person_id == person_id && c.folder_id == folder_id).OrderByDescending(c => c.message_id).ToList();
+                foreach (var recp in recpresult)
+                {
+                    messaging_message mmessage = db.messaging_message.Where(c => c.message_id == recp.message_id).FirstOrDefault();
+                    if (mmessage != null)
+                    {
+                        List.Add(ToMessage(mmessage, recp.person_id, recp.read, folder));
+                    }
+                }
+                return List;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:messagingManager:GetMessagesByPerson", "person_id:" + person_id + " folder:" + folder);
+                return null;
+            }
+        }
+
+        public List<message> GetSentMessagesByPerson(int person_id, string folder)
+        {
+            try
+            {
+                int folder_id = int.Parse(folder);
+                List<message> List = new List<message>();
+                var msgresult = db.messaging_message.Where(c => c.person_id == person_id).OrderByDescending(c => c.message_id).ToList();
+                foreach (var mmessage in msgresult)
+                {
+                    var recpresult = db.messaging_recipient.Where(c => c.message_id == mmessage.message_id && c.folder_id == folder_id).OrderBy(c => c.recipient_order).ToList();
+                    if (recpresult.Count() > 0)
+                    {
+                        List.Add(ToMessage(mmessage, recpresult[0].person_id, recpresult.Min(c => c.read), folder));
+                    }
+                }
+                return List;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:messagingManager:GetSentMessagesByPerson", "person_id:" + person_id + " folder:" + folder);
+                return null;
+            }
+        }
+
+        //builds the mailbox message with the names of its sender and of all its recipients
+        private message ToMessage(messaging_message mmessage, int recipient_id, int read, string folder)
+        {
+            person sender = db.person.Where(p => p.person_id == mmessage.person_id).FirstOrDefault();
+            person recipient = db.person.Where(p => p.person_id == recipient_id).FirstOrDefault();
+            List<string> names = new List<string>();
+            foreach (var id in (mmessage.recipients ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int recpid = Convert.ToInt32(id);
+                person prs = db.person.Where(p => p.person_id == recpid).FirstOrDefault();
+                if (prs != null)
+                {
+                    names.Add(prs.first_name + " " + prs.last_name);
+                }
+            }
+            message msg = new message();
+            msg.message_id = mmessage.message_id.ToString();
+            msg.subject = mmessage.subject;
+            msg.messagecontent = mmessage.message;
+            msg.sender = sender != null ? sender.username : "";
+            msg.sendername = sender != null ? sender.first_name + " " + sender.last_name : "";
+            msg.senderid = mmessage.person_id.ToString();
+            msg.recipient = recipient != null ? recipient.username : "";
+            msg.recipientname = recipient != null ? recipient.first_name + " " + recipient.last_name : "";
+            msg.messagedate = mmessage.last_date.ToShortDateString();
+            msg.messagetime = mmessage.last_time.Hours + ":" + mmessage.last_time.Minutes;
+            msg.read = read.ToString();
+            msg.folder = folder;
+            msg.allrecipientsname = string.Join(",", names);
+            msg.allrecipients_id = mmessage.recipients;
+            return msg;
+        }
+
         public message saveMessage(message msg, List<ProfileEmails> recipients, int person_id, int folder)
         {
             try
@@ -1224,6 +1305,153 @@ namespace SELMELIN.Data
                 return null;
             }
 
+        }
+        public List<MessageInfo> GetMessagesInfoByPerson(int person_id, int folder)
+        {
+            try
+            {
+                List<message> msgs = (folder == 3 || folder == 4) ? GetSentMessagesByPerson(person_id, folder.ToString()) : GetMessagesByPerson(person_id, folder.ToString());
+                List<MessageInfo> List = new List<MessageInfo>();
+                foreach (var item in msgs)
+                {
+                    MessageVM msg = GetMessageDetails(int.Parse(item.message_id));
+                    List.Add(new MessageInfo
+                    {
+                        message_id = msg.message_id,
+                        subject = msg.subject,
+                        create_date = msg.create_date,
+                        folder_id = folder,
+                        read = int.Parse(item.read),
+                        folder = db.messaging_folder.Where(f => f.folder_id == folder).Select(f => f.folder_description).FirstOrDefault(),
+                        sender = msg.sender,
+                        sender_username = msg.sender_username,
+                        receipients = msg.receipients,
+                        receipient_usernames = msg.receipient_usernames
+                    });
+                }
+                return List;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:messagingManager:GetMessagesInfoByPerson", string.Format("person_id:{0}, folder:{1}", person_id, folder));
+                return null;
+            }
+        }
+
+        public MessageVM GetMessageDetails(int message_id)
+        {
+            try
+            {
+                messaging_message mmessage = db.messaging_message.Where(c => c.message_id == message_id).FirstOrDefault();
+                if (mmessage == null)
+                {
+                    return null;
+                }
+                messaging_recipient recp = db.messaging_recipient.Where(c => c.message_id == message_id).FirstOrDefault();
+                person sender = db.person.Where(p => p.person_id == mmessage.person_id).FirstOrDefault();
+                List<string> names = new List<string>();
+                List<string> usernames = new List<string>();
+                foreach (var id in (mmessage.recipients ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int recpid = Convert.ToInt32(id);
+                    person prs = db.person.Where(p => p.person_id == recpid).FirstOrDefault();
+                    if (prs != null)
+                    {
+                        names.Add(prs.first_name + " " + prs.last_name);
+                        usernames.Add(prs.username);
+                    }
+                }
+                MessageVM msg = new MessageVM();
+                msg.message_id = mmessage.message_id;
+                msg.person_id = mmessage.person_id;
+                msg.message = mmessage.message;
+                msg.subject = mmessage.subject;
+                msg.delivered = mmessage.delivered;
+                msg.message_type = mmessage.message_type;
+                msg.create_date = mmessage.create_date.Date + mmessage.create_time;
+                msg.last_date = mmessage.last_date.Date + mmessage.last_time;
+                if (recp != null)
+                {
+                    msg.read = recp.read;
+                    msg.folder_id = recp.folder_id;
+                    msg.folder = db.messaging_folder.Where(f => f.folder_id == recp.folder_id).Select(f => f.folder_description).FirstOrDefault();
+                }
+                msg.sender = sender != null ? sender.first_name + " " + sender.last_name : "";
+                msg.sender_username = sender != null ? sender.username : "";
+                msg.receipients = string.Join(",", names);
+                msg.receipient_usernames = string.Join(",", usernames);
+                return msg;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:messagingManager:GetMessageDetails", string.Format("message_id:{0}", message_id));
+                return null;
+            }
+        }
+
+        //all messages of the conversation; those of others after the person's last viewed one are unread
+        public List<ConvMessage> GetAllConvMessages(int convID, int persID)
+        {
+            try
+            {
+                conv_viewstate convVst = db.conv_viewstate.Where(v => v.conv_id == convID && v.person_id == persID).FirstOrDefault();
+                int lastViewedMsgID = convVst != null ? convVst.last_viewed_msg_id : 0;
+                var msgs = db.conv_message.Where(m => m.conv_id == convID).OrderBy(m => m.msg_id).ToList();
+                return msgs.Select(m => ToConvMessage(m, (m.sender_id != persID && m.msg_id > lastViewedMsgID) ? 1 : 0)).ToList();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:messagingManager:GetAllConvMessages", string.Format("convID:{0}, persID:{1}", convID, persID));
+                return null;
+            }
+        }
+
+        //messages of others in the conversation after the given last message
+        public List<ConvMessage> GetUnreadConvMessages(int convID, int lastMsgID, int persID)
+        {
+            try
+            {
+                var msgs = db.conv_message.Where(m => m.conv_id == convID && m.msg_id > lastMsgID && m.sender_id != persID).OrderBy(m => m.msg_id).ToList();
+                return msgs.Select(m => ToConvMessage(m, 1)).ToList();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:messagingManager:GetUnreadConvMessages", string.Format("convID:{0}, lastMsgID:{1}, persID:{2}", convID, lastMsgID, persID));
+                return null;
+            }
+        }
+
+        public int GetUnreadConvMessages_Count(int convID, int lastMsgID, int persID)
+        {
+            try
+            {
+                return db.conv_message.Where(m => m.conv_id == convID && m.msg_id > lastMsgID && m.sender_id != persID).Count();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorLog(ex.Message, "Data:messagingManager:GetUnreadConvMessages_Count", string.Format("convID:{0}, lastMsgID:{1}, persID:{2}", convID, lastMsgID, persID));
+                return 0;
+            }
+        }
+
+        private ConvMessage ToConvMessage(conv_message msg, int unread_status)
+        {
+            person pers = db.person.Where(p => p.person_id == msg.sender_id).FirstOrDefault();
+            string compDescr = db.company.Where(c => c.company_id == msg.company_id).Select(c => c.description).FirstOrDefault();
+            return new ConvMessage
+            {
+                conv_id = msg.conv_id,
+                msg_id = msg.msg_id,
+                text = msg.message,
+                unread_status = unread_status,
+                person_id = msg.sender_id,
+                company_id = msg.company_id,
+                person_descr = pers != null ? pers.first_name + " " + pers.last_name : "",
+                person_username = pers != null ? pers.username : "",
+                company_descr = compDescr,
+                dateSent = msg.send_date,
+                dateSentDescr = string.Format("{0:yyyy/MM/dd HH:mm}", msg.send_date)
+            };
         }
     #region mobile app
     

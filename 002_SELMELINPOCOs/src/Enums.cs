@@ -237,7 +237,9 @@ namespace SELMELIN.POCOs
             [Description("PICK NEXT Question from a Level")]
             Pick_NEXT_Question_based_on_Question_Ordering_Level_Question = 5,
             [Description("Complete CAT")]
-            Complete_CAT = 6
+            Complete_CAT = 6,
+            [Description("Multiple Selections")]
+            Multiple_Selections = 7
         }
 
         #endregion
@@ -1742,7 +1744,9 @@ namespace SELMELIN.POCOs
             [Description("Published")]
             Published = 20,
             [Description("Archive")]
-            Archive = 30
+            Archive = 30,
+            [Description("Being reviewed")]
+            BeingReviewed = 40
         }
         #endregion
 

@@ -47,6 +47,7 @@ namespace Binarytree.Data.Extenders
         public string key { get; set; }
         public string mark { get; set; }
         public string type { get; set; }
+        public string options { get; set; }
     }
 
     public class SortNode

@@ -157,7 +157,7 @@ namespace SELMELIN.Data.Data_POCOS
                           + " UNION select distinct on(spif_header.spif_id) spif_header.spif_id ID,LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked, COALESCE((select result_value::int from spif_condition_basic_sales_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type=" + (int)Enum.SpifType.Message + andSpifFavourite + " and spif_condition.criteria_type="+(int)Enum.SpifConditionClause.Value+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id
                           + " order by ID;";
 
-            return SQLExecute.QueryList<MyWalletMessages>(sqlQuery);
+            return DataManager.SQLExecute.QueryList<MyWalletMessages>(sqlQuery);
         }
     }
 
@@ -213,7 +213,7 @@ namespace SELMELIN.Data.Data_POCOS
                               + " UNION select distinct on(spif_header.spif_id) spif_header.spif_id ID, LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked , COALESCE((select result_value::int from spif_condition_basic_sales_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type= " + (int)Enum.SpifType.Competiton + andSpifFavourite + "and spif_condition.criteria_type="+(int)Enum.SpifConditionClause.Value+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id + " order by ID;";
 
 
-            return SQLExecute.QueryList<MyWalletCompetitions>(sqlQuery);
+            return DataManager.SQLExecute.QueryList<MyWalletCompetitions>(sqlQuery);
         }
     }
 
