@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SELMELIN.Data.Entity;
+using SELMELIN.Data.EntityModels;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// Jobs of the misc part (internal messaging), called as the web site and the mobile app call them.
+    /// </summary>
+    public class MiscTests
+    {
+        private static readonly Random rnd = new Random();
+        private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+
+        private static person NewPerson(string first, string last)
+        {
+            using (var db = new ApplicationDbContext())
+            {
+                var p = new person { username = "misc" + NewId() + "@test", first_name = first, last_name = last, activated = 1, create_date = DateTime.Now, last_update = DateTime.Now, activation_date = DateTime.Now };
+                db.person.Add(p);
+                db.SaveChanges();
+                return p;
+            }
+        }
+
+        // J14: a sent message lands unread in the recipient's inbox and in the sender's sent folder; reading it flags it.
+        [Fact]
+        public void MessagingManager_SendsMessageToInboxAndSentFolder()
+        {
+            person sender = NewPerson("Ann", "Sender");
+            person recipient = NewPerson("Bob", "Reader");
+            string subject = "Stock count " + NewId();
+            var recipients = new List<ProfileEmails> { new ProfileEmails { person_id = recipient.person_id.ToString(), email = recipient.username, name = "Bob Reader" } };
+
+            message sent = new messagingManager(new ApplicationDbContext()).SendMessage(new message { message_id = "0", subject = subject, messagecontent = "Count the shelves." }, recipients, sender.username);
+
+            Assert.NotNull(sent);
+            var mailbox = new messagingManager(new ApplicationDbContext());
+            message inboxed = Assert.Single(mailbox.GetInbox(recipient.username));
+            Assert.Equal(sent.message_id, inboxed.message_id);
+            Assert.Equal(subject, inboxed.subject);
+            Assert.Equal("Count the shelves.", inboxed.messagecontent);
+            Assert.Equal("Ann Sender", inboxed.sendername);
+            Assert.Equal("0", inboxed.read);
+            Assert.Equal("Bob Reader", inboxed.allrecipientsname);
+            Assert.Equal(1, mailbox.GetPending_Count(recipient.person_id, 0));
+            message outgoing = Assert.Single(mailbox.GetSent(sender.username));
+            Assert.Equal(sent.message_id, outgoing.message_id);
+            Assert.Equal(recipient.username, outgoing.recipient);
+            Assert.Empty(mailbox.GetInbox(sender.username));
+            Assert.Empty(mailbox.GetDrafts(sender.username));
+
+            Assert.True(mailbox.FlagRead(int.Parse(sent.message_id), recipient.username));
+
+            var again = new messagingManager(new ApplicationDbContext());
+            Assert.Equal("1", Assert.Single(again.GetInbox(recipient.username)).read);
+            Assert.Equal(0, again.GetPending_Count(recipient.person_id, 0));
+            var details = again.GetMessageDetails(int.Parse(sent.message_id));
+            Assert.Equal(recipient.username, details.receipient_usernames);
+            Assert.Equal(sender.username, details.sender_username);
+        }
+
+        // J14: in a conversation a participant's unread messages are the others' ones after the last he has seen.
+        [Fact]
+        public void MessagingManager_ConversationUnreadMessagesAreOthersAfterTheLastSeen()
+        {
+            int companyID = NewId();
+            person ann = NewPerson("Ann", "Chat");
+            person bob = NewPerson("Bob", "Chat");
+            int convID;
+            using (var db = new ApplicationDbContext())
+            {
+                var conv = new conv_conversation { company_id = companyID, title = "Shelf layout", description = "", create_date = DateTime.Now, create_time = DateTime.Now.TimeOfDay, last_date = DateTime.Now, last_time = DateTime.Now.TimeOfDay };
+                db.conv_conversation.Add(conv);
+                db.SaveChanges();
+                convID = conv.conv_id;
+            }
+
+            var first = new messagingManager(new ApplicationDbContext()).Mobile_AddConversationMessage(ChatConversationMessageFor(convID, ann.person_id, companyID, "Is the new layout in?"));
+            var reply = new messagingManager(new ApplicationDbContext()).Mobile_AddConversationMessage(ChatConversationMessageFor(convID, bob.person_id, companyID, "Yes, since Monday."));
+            var last = new messagingManager(new ApplicationDbContext()).Mobile_AddConversationMessage(ChatConversationMessageFor(convID, ann.person_id, companyID, "Thanks."));
+
+            var chat = new messagingManager(new ApplicationDbContext());
+            Assert.Equal(new[] { first.message_id, reply.message_id, last.message_id }, chat.Mobile_GetConversationMessages(bob.person_id, convID).Select(m => m.message_id));
+            Assert.Equal("Bob Chat", chat.Mobile_GetConversationMessages(ann.person_id, convID)[1].sender_name);
+            Assert.Equal(new[] { first.message_id, last.message_id }, chat.Mobile_GetUnreadConversationMessages(bob.person_id, convID, 0).Select(m => m.message_id));
+            Assert.Equal(new[] { last.message_id }, chat.Mobile_GetUnreadConversationMessages(bob.person_id, convID, reply.message_id).Select(m => m.message_id));
+            Assert.Empty(chat.Mobile_GetUnreadConversationMessages(ann.person_id, convID, reply.message_id));
+
+            var unread = Assert.Single(chat.Mobile_GetAllConversations(bob.person_id, companyID, new List<Tuple<int, int>> { Tuple.Create(convID, reply.message_id) }));
+            Assert.Equal(0, unread.read);
+            var seen = Assert.Single(chat.Mobile_GetAllConversations(bob.person_id, companyID, new List<Tuple<int, int>> { Tuple.Create(convID, last.message_id) }));
+            Assert.Equal(1, seen.read);
+        }
+
+        private static SELMELIN.Data.Mobile.Objects.ChatConversationMessage ChatConversationMessageFor(int convID, int senderID, int companyID, string text)
+        {
+            return new SELMELIN.Data.Mobile.Objects.ChatConversationMessage { conversation_id = convID, sender_id = senderID, company_id = companyID, message = text };
+        }
+    }
+}
