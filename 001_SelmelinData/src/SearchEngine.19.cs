@@ -111,9 +111,9 @@ namespace SELMELIN.Data
                 int SpifCategoryID = Convert.ToInt32(Paging.filter.FirstOrDefault(f => f.key == "folder").value);
                 Paging.filter.FirstOrDefault(f => f.key == "folder").key = "status";
 
-                if (Paging.filter.Find(f => f.key.Equals("status")).value == ((int)eSpifHeader_Status.Approved).ToString())
+                if (Paging.filter.Find(f => f.key.Equals("status")).value == ((int)Enums.SPIFStatusDescr.Approved).ToString())
                 {
-                    Paging.filter.Find(f => f.key.Equals("status")).value = string.Format("{0},{1},{2}", ((int)eSpifHeader_Status.Approved), ((int)eSpifHeader_Status.Editing), ((int)eSpifHeader_Status.AdoptedTemplate));
+                    Paging.filter.Find(f => f.key.Equals("status")).value = string.Format("{0},{1},{2}", ((int)Enums.SPIFStatusDescr.Approved), ((int)Enums.SPIFStatusDescr.Draft), ((int)Enums.SPIFStatusDescr.AdoptedTemplate));
                     Paging.filter.Find(f => f.key.Equals("status")).mark = "in";
                 }
 

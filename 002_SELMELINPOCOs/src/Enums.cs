@@ -574,7 +574,10 @@ namespace SELMELIN.POCOs
             Cancelled = 40,
             Rejected = 41,
             Closed = 50,
-            PendingFinalization = 60
+            PendingFinalization = 60,
+            Approved = 70,
+            AdoptedTemplate = 80,
+            EarningsPaid = 90
         }
 
         public enum SPIFPersonApprovalStatus

@@ -93,7 +93,7 @@ namespace SELMELIN.Data.Data_POCOS
                 }
                 // Both lookup dictionaries are built from enum values, so their entries follow the
                 // enum definitions, not the queries.
-                result.reward_type = Enum.SPIFRewardType.Money.ToDictionary();
+                result.reward_type = Enum.SPIFRewardType.money.ToDictionary();
                 result.spif_type = default(Enum.SpifType).ToDictionary();
                 return result;
             }
@@ -143,18 +143,18 @@ namespace SELMELIN.Data.Data_POCOS
             // and that currentTime lies between start_date and end_date inclusive.
             if (!showActive)
             {
-                andSpifFavourite += $" and status in ({(int)Enum.SpifHeaderStatus.HasEnded},{(int)Enum.SpifHeaderStatus.EarningsPaid})";
+                andSpifFavourite += $" and status in ({(int)Enum.SPIFStatusDescr.Closed},{(int)Enum.SPIFStatusDescr.EarningsPaid})";
             }
             else
             {
-                andSpifFavourite += " and status = " + (int)Enum.SpifHeaderStatus.Active + " and start_date <= '" + currentTime + "' and end_date >= '" + currentTime + "'";
+                andSpifFavourite += " and status = " + (int)Enum.SPIFStatusDescr.Published + " and start_date <= '" + currentTime + "' and end_date >= '" + currentTime + "'";
             }
 
             // distinct on(spif_id) keeps one row per spif within each half. Without an order by
             // spif_id inside each half, the joined row it keeps is arbitrary.
-            string sqlQuery = "select distinct on(spif_header.spif_id) spif_header.spif_id ID,LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked, COALESCE((select result_value::int from spif_condition_scorecard_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type=" + (int)Enum.SpifType.Message + andSpifFavourite + " and spif_condition.criteria_type="+(int)Enum.SpifConditionClause.Picklist+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id
+            string sqlQuery = "select distinct on(spif_header.spif_id) spif_header.spif_id ID,LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked, COALESCE((select result_value::int from spif_condition_scorecard_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type=" + (int)Enum.SpifType.simple + andSpifFavourite + " and spif_condition.criteria_type="+(int)Enum.SPIFConditionCriteria.Scorecard+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id
 
-                          + " UNION select distinct on(spif_header.spif_id) spif_header.spif_id ID,LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked, COALESCE((select result_value::int from spif_condition_basic_sales_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type=" + (int)Enum.SpifType.Message + andSpifFavourite + " and spif_condition.criteria_type="+(int)Enum.SpifConditionClause.Value+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id
+                          + " UNION select distinct on(spif_header.spif_id) spif_header.spif_id ID,LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked, COALESCE((select result_value::int from spif_condition_basic_sales_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type=" + (int)Enum.SpifType.simple + andSpifFavourite + " and spif_condition.criteria_type="+(int)Enum.SPIFConditionCriteria.BasicSales+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id
                           + " order by ID;";
 
             return DataManager.SQLExecute.QueryList<MyWalletMessages>(sqlQuery);
@@ -198,19 +198,19 @@ namespace SELMELIN.Data.Data_POCOS
 
             if (!showActive)
             {
-                andSpifFavourite += $" and status in ({(int)Enum.SpifHeaderStatus.HasEnded},{(int)Enum.SpifHeaderStatus.EarningsPaid})";
+                andSpifFavourite += $" and status in ({(int)Enum.SPIFStatusDescr.Closed},{(int)Enum.SPIFStatusDescr.EarningsPaid})";
             }
             else
             {
-                andSpifFavourite += " and status = " + (int)Enum.SpifHeaderStatus.Active + " and start_date <= '" + currentTime + "' and end_date >= '" + currentTime + "'";
+                andSpifFavourite += " and status = " + (int)Enum.SPIFStatusDescr.Published + " and start_date <= '" + currentTime + "' and end_date >= '" + currentTime + "'";
             }
 
 
             // The favourite and status fragment is concatenated directly before "and
             // spif_condition", with no separating space here. It relies on the fragment ending in
             // a quote or a space.
-            sqlQuery = " select distinct on(spif_header.spif_id) spif_header.spif_id ID, LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked , COALESCE((select result_value::int from spif_condition_scorecard_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type= " + (int)Enum.SpifType.Competiton + andSpifFavourite + "and spif_condition.criteria_type="+(int)Enum.SpifConditionClause.Picklist+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id
-                              + " UNION select distinct on(spif_header.spif_id) spif_header.spif_id ID, LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked , COALESCE((select result_value::int from spif_condition_basic_sales_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type= " + (int)Enum.SpifType.Competiton + andSpifFavourite + "and spif_condition.criteria_type="+(int)Enum.SpifConditionClause.Value+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id + " order by ID;";
+            sqlQuery = " select distinct on(spif_header.spif_id) spif_header.spif_id ID, LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked , COALESCE((select result_value::int from spif_condition_scorecard_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type= " + (int)Enum.SpifType.competition + andSpifFavourite + "and spif_condition.criteria_type="+(int)Enum.SPIFConditionCriteria.Scorecard+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id
+                              + " UNION select distinct on(spif_header.spif_id) spif_header.spif_id ID, LPAD(spif_header.spif_id::text, 5, '0') || ' - ' || spif_header.title Description,spif_header.description HoverMessage,spif_header.start_date StartDate,spif_header.end_date EndDate,coalesce(spif_favourite.is_favourite,false) IsFavourite,spif_salesman_details.reward_type as RewardType,spif_salesman_details.reward_value RewardValue,spif_salesman_details.spif_is_locked IsLocked , COALESCE((select result_value::int from spif_condition_basic_sales_result where spif_id = spif_header.spif_id AND employee_code = ( select employee_code from person where person_id = spif_salesman_details.person_id  )),0) ranking_data from spif_header join spif_salesman_details on spif_header.spif_id = spif_salesman_details.spif_header_id LEFT JOIN spif_favourite ON (spif_header.spif_id = spif_favourite.spif_id and spif_favourite.person_id = spif_salesman_details.person_id) LEFT JOIN spif_condition ON  spif_condition.spif_id=spif_header.spif_id where spif_header.spif_type= " + (int)Enum.SpifType.competition + andSpifFavourite + "and spif_condition.criteria_type="+(int)Enum.SPIFConditionCriteria.BasicSales+" and spif_salesman_details.person_id = " + CurrentProfile.LoginUser.person_id + " order by ID;";
 
 
             return DataManager.SQLExecute.QueryList<MyWalletCompetitions>(sqlQuery);
@@ -227,38 +227,38 @@ namespace SELMELIN.Data.Data_POCOS
         public bool ActiveChosen { get; set; }
 
         /// <summary>
-        /// Maps the 2x2x2 toggle combination to a SpifTotalType. The eight conditions are mutually
-        /// exclusive and cover every case, so exactly one assignment runs and the StillToEarn
+        /// Maps the 2x2x2 toggle combination to a SpifTotalTypes value. The eight conditions are mutually
+        /// exclusive and cover every case, so exactly one assignment runs and the ALL_ALL_SPIFS_ALL_COMPETITIONS
         /// default is always overwritten. For example, Active on with only competition favourites
-        /// on gives ActiveMessagesCompetitions.
+        /// on gives ACTIVE_ALL_SPIFS_FAVOURITE_COMPETITIONS.
         /// </summary>
         public static int FindSpifTotalType(AdvancedSearchFilters field)
         {
-            int SpifTotalType = (int)Enum.SpifTotalType.StillToEarn;
+            int SpifTotalType = (int)Enum.SpifTotalTypes.ALL_ALL_SPIFS_ALL_COMPETITIONS;
 
             if (field.ActiveChosen && !field.MessagesFavouritesChosen && !field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.ActiveMessagesMessages;
+                SpifTotalType = (int)Enum.SpifTotalTypes.ACTIVE_ALL_SPIFS_ALL_COMPETITIONS;
 
             if (field.ActiveChosen && !field.MessagesFavouritesChosen && field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.ActiveMessagesCompetitions;
+                SpifTotalType = (int)Enum.SpifTotalTypes.ACTIVE_ALL_SPIFS_FAVOURITE_COMPETITIONS;
 
             if (field.ActiveChosen && field.MessagesFavouritesChosen && !field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.ActiveFavouriteMessages;
+                SpifTotalType = (int)Enum.SpifTotalTypes.ACTIVE_FAVOURITE_SPIFS_ALL_COMPETITIONS;
 
             if (field.ActiveChosen && field.MessagesFavouritesChosen && field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.ActiveFavourites;
+                SpifTotalType = (int)Enum.SpifTotalTypes.ACTIVE_FAVOURITE_SPIFS_FAVOURITE_COMPETITIONS;
 
             if (!field.ActiveChosen && !field.MessagesFavouritesChosen && !field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.NonActiveMessagesMessages;
+                SpifTotalType = (int)Enum.SpifTotalTypes.CLOSED_ALL_SPIFS_ALL_COMPETITIONS;
 
             if (!field.ActiveChosen && !field.MessagesFavouritesChosen && field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.NonActiveMessagesCompetitions;
+                SpifTotalType = (int)Enum.SpifTotalTypes.CLOSED_ALL_SPIFS_FAVOURITE_COMPETITIONS;
 
             if (!field.ActiveChosen && field.MessagesFavouritesChosen && !field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.NonActiveFavouriteMessages;
+                SpifTotalType = (int)Enum.SpifTotalTypes.CLOSED_FAVOURITE_SPIFS_ALL_COMPETITIONS;
 
             if (!field.ActiveChosen && field.MessagesFavouritesChosen && field.CompetitionsFavouritesChosen)
-                SpifTotalType = (int)Enum.SpifTotalType.NonActiveFavourites;
+                SpifTotalType = (int)Enum.SpifTotalTypes.CLOSED_FAVOURITE_SPIFS_FAVOURITE_COMPETITIONS;
 
             return SpifTotalType;
         }
