@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
+using Npgsql;
+using SELMELIN.Data.Entity;
+using SELMELIN.POCOs;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    // J16 (questionnaires), through QuestionnaireManager as the web site builds it.
+    public class QuestTests
+    {
+        private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+
+        static int NewCompanyID()
+        {
+            return 800000000 + new Random(Guid.NewGuid().GetHashCode()).Next(1, 99999999);
+        }
+
+        static void LinkStoreUser(int companyID, int storeID, int personID)
+        {
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into company_store_users (store_id, company_id, user_id, role_id) values (@s, @c, @u, 1)", conn);
+                cmd.Parameters.AddWithValue("s", storeID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("u", personID);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        // A draft with one question, published to one person in one store; returns its id.
+        static int PublishedQuestionnaire(QuestionnaireManager manager, int companyID)
+        {
+            LinkStoreUser(companyID, companyID, companyID);
+            var saved = manager.SaveQuestionnaire(NewQuestionnaire("Quest " + companyID, companyID, companyID), (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest");
+            Assert.NotNull(manager.PublishQuestionnaire(saved.Header.questionnaire_id, "en", "quest"));
+            return saved.Header.questionnaire_id;
+        }
+
+        static QuestionnaireInfo NewQuestionnaire(string title, int personID, int storeID)
+        {
+            var section = new QuestionnaireSection { questionnaire_section_id = -1, title = "Shelf", order_no = 1, ValidationResults = new List<CustomValidationResult>() };
+            var question = new QuestionnaireQuestion
+            {
+                questionnaire_question_id = 0,
+                questionnaire_section_id = -1,
+                description = "Is the shelf full?",
+                question_type = (int)QuestionType.MultipleSingle,
+                order_no = 1,
+                estimated_completion_seconds = 30,
+                Choices = new List<QuestionnaireQuestionChoice>
+                {
+                    new QuestionnaireQuestionChoice { description = "Yes", order_no = 1 },
+                    new QuestionnaireQuestionChoice { description = "No", order_no = 2 }
+                }
+            };
+            return new QuestionnaireInfo
+            {
+                Header = new Questionnaire { title = title, description = "Weekly shelf check", start_date = DateTime.Today.AddDays(1), completion_days_limit = 7, target = "u_" + personID, target_stores = "s_" + storeID },
+                Sections = new List<QuestionnaireSection> { section },
+                Details = new List<QuestionnaireQuestion> { question },
+                Relations = new List<QuestionnaireRelation>(),
+                Resources = new List<QuestionnaireResource>(),
+                QuestionGroups = new List<QuestionnaireQuestionGroup>(),
+                PointSystemRules = new List<PointSystemRule>()
+            };
+        }
+
+        // J16: a questionnaire with a section and a question with choices is saved as a draft,
+        // read back whole, published (an answer sheet for the targeted person and store), then
+        // stopped.
+        [Fact]
+        public void QuestionnaireManager_SavesReadsPublishesAndStopsQuestionnaire()
+        {
+            int companyID = NewCompanyID();
+            int personID = companyID;
+            int storeID = companyID;
+            LinkStoreUser(companyID, storeID, personID);
+            string title = "Shelf check " + companyID;
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+
+            var saved = manager.SaveQuestionnaire(NewQuestionnaire(title, personID, storeID), (int)Enums.QuestionnaireStatusDescr.Draft, companyID, personID, "en", "quest");
+            Assert.NotNull(saved);
+            Assert.True(saved.IsValid);
+            int questionnaireID = saved.Header.questionnaire_id;
+            Assert.True(questionnaireID > 0);
+
+            var read = manager.GetQuestionnaireInfo(questionnaireID, "en");
+            Assert.Equal(title, read.Header.title);
+            Assert.Equal((int)Enums.QuestionnaireStatusDescr.Draft, read.Header.status);
+            Assert.Equal(companyID, read.Header.company_id);
+            var section = Assert.Single(read.Sections);
+            Assert.Equal("Shelf", section.title);
+            var question = Assert.Single(read.Details);
+            Assert.Equal("Is the shelf full?", question.description);
+            Assert.Equal(section.questionnaire_section_id, question.questionnaire_section_id);
+            Assert.Equal(new[] { "Yes", "No" }, question.Choices.OrderBy(c => c.order_no).Select(c => c.description).ToArray());
+
+            var published = manager.PublishQuestionnaire(questionnaireID, "en", "quest");
+            Assert.NotNull(published);
+            var header = manager.GetQuestionnaireInfo(questionnaireID, "en").Header;
+            Assert.Equal((int)Enums.QuestionnaireStatusDescr.Published, header.status);
+            Assert.NotNull(header.release_date);
+            var sheet = Assert.Single(manager.GetQuestionnaireAnswers(companyID, personID, storeID));
+            Assert.Equal(questionnaireID, sheet.questionnaire_id);
+
+            var stopped = manager.StopQuestionnaire(questionnaireID, "en", "quest", "season over");
+            Assert.NotNull(stopped);
+            header = manager.GetQuestionnaireInfo(questionnaireID, "en").Header;
+            Assert.Equal((int)Enums.QuestionnaireStatusDescr.Closed, header.status);
+            Assert.Equal("season over", header.reason_finished);
+        }
+    
+        // J16 answering: a sheet whose questions are all confirmed is finished on save, and the
+        // company task it answers goes to review (60) when the task requires review.
+        [Fact]
+        public void SaveQuestionnaireAnswer_AllConfirmedFinishesSheetAndSendsTaskToReview()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            PublishedQuestionnaire(manager, companyID);
+            int taskID;
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into company_task (company_id, status, requires_review) values (@c, 40, true) returning task_id", conn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                taskID = (int)cmd.ExecuteScalar();
+            }
+
+            var sheet = Assert.Single(manager.GetQuestionnaireAnswers(companyID, companyID, companyID));
+            var answer = manager.GetQuestionnaireAnswerInfo(sheet.questionnaire_answer_id);
+            Assert.False(answer.QuestionnaireAnswer.finished);
+            var questionAnswer = Assert.Single(answer.QuestionAnswers);
+            Assert.Equal(2, questionAnswer.Details.Count);
+            int chosen = questionAnswer.Details[0].base_value_id;
+            questionAnswer.Details[0].answer_selected = true;
+            questionAnswer.confirmed = true;
+            answer.QuestionnaireAnswer.answer_for_company_task_id = taskID;
+            Assert.NotNull(manager.SaveQuestionnaireAnswer(answer, companyID, companyID));
+
+            var read = manager.GetQuestionnaireAnswerInfo(sheet.questionnaire_answer_id);
+            Assert.True(read.QuestionnaireAnswer.finished);
+            Assert.NotNull(read.QuestionnaireAnswer.date_finished);
+            var selected = Assert.Single(Assert.Single(read.QuestionAnswers).Details, d => d.answer_selected);
+            Assert.Equal(chosen, selected.base_value_id);
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("select status from company_task where task_id = @t", conn);
+                cmd.Parameters.AddWithValue("t", taskID);
+                Assert.Equal(60, (int)cmd.ExecuteScalar());
+            }
+        }
+
+        // J16 schedule: publishing again a published questionnaire counts one more iteration and
+        // gives the targets a new sheet for it, beside the first one.
+        [Fact]
+        public void PublishQuestionnaire_RepublishAddsSheetOfNextIteration()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            int questionnaireID = PublishedQuestionnaire(manager, companyID);
+
+            Assert.NotNull(manager.PublishQuestionnaire(questionnaireID, "en", "quest"));
+
+            Assert.Equal(1, manager.GetQuestionnaireInfo(questionnaireID, "en").Header.questionnaire_iterations);
+            var sheets = manager.GetQuestionnaireAnswers(companyID, companyID, companyID);
+            Assert.Equal(new[] { 0, 1 }, sheets.Select(a => a.questionnaire_iteration).OrderBy(i => i).ToArray());
+        }
+
+        // J16 schedule: a questionnaire republished on a schedule ends its completion limit after
+        // the last recurrence, not after the start date.
+        [Fact]
+        public void SaveQuestionnaire_ScheduledRepublishEndsAfterLastRecurrence()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            var info = NewQuestionnaire("Scheduled " + companyID, companyID, companyID);
+            var lastRecurrence = DateTime.Today.AddDays(30);
+            info.Header.scheduled_republish = true;
+            info.Header.last_recurrence_at = lastRecurrence;
+
+            var saved = manager.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest");
+
+            var header = manager.GetQuestionnaireInfo(saved.Header.questionnaire_id, "en").Header;
+            Assert.Equal(lastRecurrence.AddDays(7), header.end_date);
+            Assert.Equal(DateTime.Today.AddDays(1), header.start_date);
+        }
+    }
+}
