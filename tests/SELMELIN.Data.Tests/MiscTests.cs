@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
+using Npgsql;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
+using SELMELIN.Data.Management;
+using SELMELIN.POCOs;
 using Xunit;
 
 namespace SELMELIN.Data.Tests
@@ -14,6 +18,7 @@ namespace SELMELIN.Data.Tests
     {
         private static readonly Random rnd = new Random();
         private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+        private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
 
         private static person NewPerson(string first, string last)
         {
@@ -94,6 +99,54 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, unread.read);
             var seen = Assert.Single(chat.Mobile_GetAllConversations(bob.person_id, companyID, new List<Tuple<int, int>> { Tuple.Create(convID, last.message_id) }));
             Assert.Equal(1, seen.read);
+        }
+
+        // J22: the scheduler's report of a questionnaire recurrence job is booked once for recovery and attaches the
+        // schedule to the questionnaire; the job's deletion drops the booking and detaches the schedule.
+        [Fact]
+        public void QuartzManager_BooksScheduledQuestionnaireJobOnceAndDetachesItOnDeletion()
+        {
+            int companyID = NewId();
+            int scheduleID = NewId();
+            var questionnaires = new QuestionnaireManager(new ApplicationDbContext());
+            var info = new QuestionnaireInfo
+            {
+                Header = new Questionnaire { title = "Recurring " + companyID, description = "Monthly audit", start_date = DateTime.Today.AddDays(1), completion_days_limit = 7, target = "u_" + companyID, target_stores = "s_" + companyID },
+                Sections = new List<QuestionnaireSection>(),
+                Details = new List<QuestionnaireQuestion>(),
+                Relations = new List<QuestionnaireRelation>(),
+                Resources = new List<QuestionnaireResource>(),
+                QuestionGroups = new List<QuestionnaireQuestionGroup>(),
+                PointSystemRules = new List<PointSystemRule>()
+            };
+            int questionnaireID = questionnaires.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "misc").Header.questionnaire_id;
+            int jobID;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into company_cron_jobs (job_type, description, target_id, create_date) values (@t, 'audit', @q, now()) returning job_id", conn))
+            {
+                cmd.Parameters.AddWithValue("t", (int)Enums.QuartzJobTypes.QuestionnaireRecurrence);
+                cmd.Parameters.AddWithValue("q", questionnaireID);
+                conn.Open();
+                jobID = (int)cmd.ExecuteScalar();
+            }
+            var quartz = new QuartzManager();
+
+            Assert.True(quartz.HandleTaskScheduledEvent(jobID, scheduleID, "Monthly audit"));
+            Assert.False(quartz.UpSertQuartzRecoveryEntry(jobID, scheduleID, "Monthly audit again"));
+
+            var booked = Assert.Single(quartz.getTasksForRecovery(), r => r.job_id == jobID);
+            Assert.Equal(scheduleID, booked.cron_schedule_id);
+            Assert.Equal("Monthly audit", booked.description);
+            var header = new QuestionnaireManager(new ApplicationDbContext()).GetQuestionnaireHeader(questionnaireID, "en");
+            Assert.True(header.scheduled_republish);
+            Assert.Equal(scheduleID, header.schedule_attached);
+
+            Assert.True(quartz.HandleJobDeletedEvent(jobID));
+
+            Assert.False(quartz.RecoveryEntryExists(jobID, scheduleID));
+            header = new QuestionnaireManager(new ApplicationDbContext()).GetQuestionnaireHeader(questionnaireID, "en");
+            Assert.False(header.scheduled_republish);
+            Assert.Equal(0, header.schedule_attached);
         }
 
         private static SELMELIN.Data.Mobile.Objects.ChatConversationMessage ChatConversationMessageFor(int convID, int senderID, int companyID, string text)
