@@ -33,14 +33,14 @@ namespace SELMELIN.Data
             #region Custom Code that handles the request for the in progress status
             Paging.filter.Find(f => f.key == "folder").key = "status";
 
-            POCOs.Enums.TaskStatus status = POCOs.Enums.TaskStatus.INPROGRESS;
+            POCOs.Enums.TaskStatus status = POCOs.Enums.TaskStatus.InProgress;
             Enum.TryParse<POCOs.Enums.TaskStatus>(Paging.filter.Find(f => f.key == "status").value, out status);
 
             switch (status)
             {
-                case TaskStatus.INPROGRESS:
+                case TaskStatus.InProgress:
                     Paging.filter.Find(f => f.key == "status").value = String.Join(",", new List<String> {
-                                            ((int)POCOs.Enums.TaskStatus.INPROGRESS).ToString(),
+                                            ((int)POCOs.Enums.TaskStatus.InProgress).ToString(),
                                             ((int)POCOs.Enums.TaskStatus.MYINPROGRESS).ToString(),
                                             ((int)POCOs.Enums.TaskStatus.PROJECT).ToString()
                                         });

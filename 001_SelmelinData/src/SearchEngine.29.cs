@@ -60,8 +60,8 @@ namespace SELMELIN.Data
             if (Paging.filter.Count > 0)
             {
                 this.FiltersAndWhere(ref SearchParams, ref SearchQuery, Paging);
-                records = repository.GetData(null, SearchParams, SearchQuery, pagingParams: pagingParams);
-                count = repository.GetTotalCount(null, SearchParams, SearchQuery, pagingParams: pagingParams);
+                records = repository.GetData(SearchParams, SearchQuery, pagingParams: pagingParams);
+                count = repository.GetTotalCount(SearchParams, SearchQuery, pagingParams: pagingParams);
             }
             else
             {

@@ -592,7 +592,7 @@ namespace SELMELIN.Data
                 var fileConnection = System.Configuration.ConfigurationManager.ConnectionStrings["FilesDb"].ToString();
                 var fileProvider = "Npgsql";
 
-                var providerService = new MyWalletProductService(connection, provider, fileConnection, fileProvider);
+                var providerService = new Services.MyWallet.Product.ProductVersion.MyWalletProductService(connection, provider, fileConnection, fileProvider);
 
                 return providerService.GetProductVersionList(companyId, product_id);
             }
