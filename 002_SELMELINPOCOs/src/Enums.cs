@@ -10,7 +10,7 @@ namespace SELMELIN.POCOs
     /// Enums.TaskStatus and so on. Most enums set explicit numbers, which stay fixed when members
     /// are reordered. Enums without a member at 0 have a default(T) that is not a declared member.
     /// </summary>
-    public class Enums
+    public partial class Enums
     {
         /// <summary>
         /// Display text for a task event, taken from its Description attribute, else the member
@@ -283,7 +283,8 @@ namespace SELMELIN.POCOs
             /// </summary>
             Simple = 0,
             Audit = 20,
-            TeamPVR = 30
+            TeamPVR = 30,
+            TeamManagerMidYearAppraisalReview = 40
 
         }
 
@@ -345,7 +346,9 @@ namespace SELMELIN.POCOs
             Normal = 20,
             High = 30,
             Critical = 40,
-            ShowStopper = 50
+            ShowStopper = 50,
+            Low = 10,
+            Medium = 25
         }
 
         /// <summary>
@@ -361,7 +364,10 @@ namespace SELMELIN.POCOs
             NotDoable = 55,
             PendingReview = 60,
             Resolved = 70,
-            Aborted = 80
+            Aborted = 80,
+            Stopped = 90,
+            Reclassified = 100,
+            PendingDistribution = 110
         }
 
         /// <summary>
@@ -388,7 +394,8 @@ namespace SELMELIN.POCOs
             Published = 30,
             Cancelled = 50,
             Overdue = 60,
-            Completed = 70
+            Completed = 70,
+            Open = 80
         }
 
         public enum ActionIterationDates
@@ -630,7 +637,9 @@ namespace SELMELIN.POCOs
             QuestionnaireSubmission = 2,
             MarkAsCompleted = 3,
             QuickResponse = 4,
-            TeamPVR = 5
+            TeamPVR = 5,
+            NONE = 0,
+            FILE_UPLOAD_WAYFINDING = 6
         }
 
         public enum ScorecardImportParameterSource
@@ -1689,6 +1698,7 @@ namespace SELMELIN.POCOs
             MyTasks_NewTeamTask = 290,
             MyTasks_ClientMadeComment = 300,
             MyTasks_EmailDailyPlannerActions = 400,
+            TASK_DELETED = 410,
         }
         #endregion
 

@@ -28,6 +28,7 @@ namespace SELMELIN.POCOs
         /// When publishing a questionnaire
         /// <para>This is used in edit</para>
         Publish = 300,
-        UI_Validation = 400, Hint_Rule_ValidationType = 500, Schedule = 600
+        UI_Validation = 400, Hint_Rule_ValidationType = 500, Schedule = 600,
+        Distribution = 1300
     }
 }

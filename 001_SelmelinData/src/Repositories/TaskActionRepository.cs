@@ -1114,11 +1114,11 @@ namespace SELMELIN.Data.Repositories
         }
         public List<TaskAction> GetCandidateForClosingTaskActions()
         {
-            return base.GetData("status = " + (int)TaskStatus.Approved + " OR status = " + (int)TaskStatus.Published).ToList();
+            return base.GetData("status = " + (int)TaskActionStatus.Published + " OR status = " + (int)TaskActionStatus.Published).ToList();
         }
         public List<TaskAction> GetTaskActionsQueued()
         {
-            return base.GetData("status = " + (int)TaskStatus.Queued).ToList();
+            return base.GetData("status = " + (int)TaskActionStatus.Queued).ToList();
         }
         public List<TaskActionSelectedTargetNode> GetSelectedTargetsNodesByTaskActionID(int taskActionID)
         {
@@ -1320,7 +1320,7 @@ namespace SELMELIN.Data.Repositories
             sql = string.Format(@"UPDATE questionnaire 
 									SET status = {0},
 									end_date = ( select finalize_date from task_action_header where task_action_id = {1}) 
-									WHERE questionnaire_id = {2} AND company_id = {3};", (int)QuestionnaireStatus.Published, taskActionID, questionnaireID, companyID);
+									WHERE questionnaire_id = {2} AND company_id = {3};", (int)QuestionnaireStatusDescr.Published, taskActionID, questionnaireID, companyID);
             base.ExecuteQuery(sql);
         }
         public bool UpdateTaskActionDates(POCOs.Tasks.TaskActionUpdateDatesRequest data, int personID, int companyID)
@@ -1404,7 +1404,7 @@ namespace SELMELIN.Data.Repositories
             string sql = String.Format(@"SELECT status FROM task_action_header
 											WHERE task_action_id={0} AND company_id={1};", actionID, companyID);
             int taskActionStatus = QueryContext<int>(sql).FirstOrDefault();
-            return taskActionStatus == (int)TaskStatus.Approved || taskActionStatus == (int)TaskStatus.Published;
+            return taskActionStatus == (int)TaskActionStatus.Published || taskActionStatus == (int)TaskActionStatus.Published;
         }
         public bool DeleteTaskAction(int actionID, int personID, int companyID)
         {

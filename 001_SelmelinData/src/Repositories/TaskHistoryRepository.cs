@@ -79,17 +79,17 @@ namespace SELMELIN.Data.Repositories
 		/// </summary>
 		public void LogStartStopAction(int taskID, POCOs.Enums.MyTasksEvent evnt, int createUser, int companyID)
 		{
-			if (evnt != POCOs.Enums.MyTasksEvent.start_task && evnt != POCOs.Enums.MyTasksEvent.stop_task) { return; }
+			if (evnt != POCOs.Enums.MyTasksEvent.StartTask && evnt != POCOs.Enums.MyTasksEvent.StopTask) { return; }
 
 			string strsql = "";
-			if (evnt == POCOs.Enums.MyTasksEvent.start_task)
+			if (evnt == POCOs.Enums.MyTasksEvent.StartTask)
 			{
 
 				// event_description stores the enum name inside quotes. This is safe because the
 				// name is a fixed identifier.
 				strsql = string.Format(@"INSERT INTO company_task_start_stop_history(task_id, event_id, create_user, company_id, event_description)
-											VALUES ({0},{1},{2},{3},'{4}');", taskID, (int)POCOs.Enums.MyTasksEvent.start_task
-											, createUser, companyID,POCOs.Enums.MyTasksEvent.start_task.ToString());
+											VALUES ({0},{1},{2},{3},'{4}');", taskID, (int)POCOs.Enums.MyTasksEvent.StartTask
+											, createUser, companyID,POCOs.Enums.MyTasksEvent.StartTask.ToString());
 
 			}
 			else
@@ -98,8 +98,8 @@ namespace SELMELIN.Data.Repositories
 				// returns for the task. The order of calls matters: a stop logged with no earlier
 				// start depends on what that function returns.
 				strsql = string.Format(@"INSERT INTO company_task_start_stop_history(task_id, event_id, create_user, company_id, event_description,start_record_id)
-											VALUES ({0},{1},{2},{3},'{4}',tasks_comp_task_hist_max_start({0}));", taskID, (int)POCOs.Enums.MyTasksEvent.stop_task
-											, createUser, companyID, POCOs.Enums.MyTasksEvent.stop_task.ToString());
+											VALUES ({0},{1},{2},{3},'{4}',tasks_comp_task_hist_max_start({0}));", taskID, (int)POCOs.Enums.MyTasksEvent.StopTask
+											, createUser, companyID, POCOs.Enums.MyTasksEvent.StopTask.ToString());
 
 			}
 

@@ -86,16 +86,16 @@ namespace SELMELIN.Data.Repositories
             var parentTask = context.conn.Query<Task>(string.Format(@"SELECT company_task.* FROM company_task WHERE task_id = {0};", task.parent_task_id)).ToList().FirstOrDefault();
             if (parentTask != null)
             {
-                if (parentTask.completion_number == 100 && parentTask.status == (int)TaskStatus.Completed)
+                if (parentTask.completion_number == 100 && parentTask.status == (int)TaskStatus.Resolved)
                 {
                     var siblingTasks = context.conn.Query<Task>(@"SELECT * FROM company_task where parent_task_id = :parent_task_id ", new { parent_task_id = parentTask.task_id }).ToList();
-                    ExecuteQuery("update company_task set status = " + (int)TaskStatus.Started + ", completion_number = " + siblingTasks.Sum(t => t.completion_number) / siblingTasks.Count + " , last_update = utcnow(), last_user = " + personID  + " where company_id = " + companyID + " and task_id = " + parentTask.task_id);
+                    ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", completion_number = " + siblingTasks.Sum(t => t.completion_number) / siblingTasks.Count + " , last_update = utcnow(), last_user = " + personID  + " where company_id = " + companyID + " and task_id = " + parentTask.task_id);
                 }
                 else
                 {
-                    ExecuteQuery("update company_task set status = " + (int)TaskStatus.Started + ", last_update = utcnow(), last_user = " + personID + " where task_id = " + parentTask.task_id + " and company_id = " + companyID);
+                    ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", last_update = utcnow(), last_user = " + personID + " where task_id = " + parentTask.task_id + " and company_id = " + companyID);
                 }
-                histories.LogStartStopAction(parentTask.task_id, MyTasksEvent.Start, personID, companyID);
+                histories.LogStartStopAction(parentTask.task_id, MyTasksEvent.StartTask, personID, companyID);
             }
         }
 
@@ -111,11 +111,11 @@ namespace SELMELIN.Data.Repositories
 
             if (task.parent_task_id != 0)
             {
-                var subTasks = context.conn.Query<Task>(string.Format(@"SELECT company_task.* FROM company_task where parent_task_id = {0} and status = {1}; ", task.parent_task_id, (int)TaskStatus.Started)).ToList();
+                var subTasks = context.conn.Query<Task>(string.Format(@"SELECT company_task.* FROM company_task where parent_task_id = {0} and status = {1}; ", task.parent_task_id, (int)TaskStatus.InProgress)).ToList();
                 if (subTasks.Count == 0)
                 {
                     ExecuteQuery(string.Format(@"UPDATE company_task SET status = {0}, last_update = utcnow(), last_user = {1} where task_id = {2} and company_id = {3};", (int)TaskStatus.Stopped, person_id, task.parent_task_id, company_id));
-                    histories.LogStartStopAction(task.parent_task_id, MyTasksEvent.Stop, person_id, company_id);
+                    histories.LogStartStopAction(task.parent_task_id, MyTasksEvent.StopTask, person_id, company_id);
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace SELMELIN.Data.Repositories
             var task = context.conn.Query<Task>(@" SELECT company_task.* FROM company_task  where task_id =:task_id", new { task_id }).FirstOrDefault();
             var parentTask = context.conn.Query<Task>(@" SELECT company_task.* FROM company_task  where task_id =:task_id", new { task_id = task.parent_task_id }).FirstOrDefault();
 
-            if (parentTask != null && parentTask.status != (int)TaskStatus.Completed)
+            if (parentTask != null && parentTask.status != (int)TaskStatus.Resolved)
             {
                 var siblingTasks = context.conn.Query<Task>(@" SELECT company_task.* FROM company_task  where parent_task_id = :task_id  ", new { task_id = parentTask.task_id }).ToList();
                 ExecuteQuery("update company_task set completion_number = " + siblingTasks.Sum(t => t.completion_number) / siblingTasks.Count + ", last_update = utcnow(), last_user = " + personID + " where task_id = " + parentTask.task_id + " and company_id = " + companyID);
@@ -220,21 +220,21 @@ namespace SELMELIN.Data.Repositories
             {
                 var siblingTasks = context.conn.Query<Task>(@" SELECT company_task.* FROM company_task  where parent_task_id = :task_id  ", new { task_id = parentTask.task_id }).ToList();
 
-                if (parentTask.status != (int)TaskStatus.Completed)
+                if (parentTask.status != (int)TaskStatus.Resolved)
                 {
-                    if (!siblingTasks.Any(x => x.status != (int)TaskStatus.Completed))
+                    if (!siblingTasks.Any(x => x.status != (int)TaskStatus.Resolved))
                     {
-                        ExecuteQuery("update company_task set completion_number = 100, completion_date = utcnow(), status = " + (int)TaskStatus.Completed + " where task_id = " + parentTask.task_id);
+                        ExecuteQuery("update company_task set completion_number = 100, completion_date = utcnow(), status = " + (int)TaskStatus.Resolved + " where task_id = " + parentTask.task_id);
                         SetTaskToOld(parentTask.task_id);
-                        histories.LogStartStopAction(parentTask.task_id, MyTasksEvent.Stop, person_id, company_id);
+                        histories.LogStartStopAction(parentTask.task_id, MyTasksEvent.StopTask, person_id, company_id);
                     }
                 }
                 else
                 {
-                    if (siblingTasks.Any(x => x.status == (int)TaskStatus.Started))
+                    if (siblingTasks.Any(x => x.status == (int)TaskStatus.InProgress))
                     {
-                        ExecuteQuery("update company_task set status = " + (int)TaskStatus.Started + " where task_id = " + parentTask.task_id);
-                        histories.LogStartStopAction(parentTask.task_id, MyTasksEvent.Start, person_id, company_id);
+                        ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + " where task_id = " + parentTask.task_id);
+                        histories.LogStartStopAction(parentTask.task_id, MyTasksEvent.StartTask, person_id, company_id);
                     }
                 }
             }
@@ -309,7 +309,7 @@ namespace SELMELIN.Data.Repositories
 	                                                     CASE
 		                                                    WHEN company_task.is_pinned THEN - 2
                                                             WHEN company_task.status = '60' THEN - 1
-                                                            WHEN company_task.status = '{(int)TaskStatus.Started}' THEN 0
+                                                            WHEN company_task.status = '{(int)TaskStatus.InProgress}' THEN 0
                                                             WHEN company_task.is_new = TRUE THEN 1
                                                             ELSE 2
                                                         END AS sorting,
@@ -347,7 +347,7 @@ namespace SELMELIN.Data.Repositories
 	                                                       CASE
 		                                                        WHEN company_task.is_pinned THEN - 2
                                                                 WHEN company_task.status = '60' THEN - 1
-                                                                WHEN company_task.status = '{(int)TaskStatus.Started}' THEN 0
+                                                                WHEN company_task.status = '{(int)TaskStatus.InProgress}' THEN 0
                                                                 WHEN company_task.is_new = TRUE THEN 1
                                                                 ELSE 2
                                                            END AS sorting,
@@ -398,7 +398,7 @@ namespace SELMELIN.Data.Repositories
 	                                                                CASE
 		                                                                WHEN company_task.is_pinned THEN - 2
                                                                         WHEN company_task.status = '60' THEN - 1
-                                                                        WHEN company_task.status = '{(int)TaskStatus.Started}' THEN 0
+                                                                        WHEN company_task.status = '{(int)TaskStatus.InProgress}' THEN 0
                                                                         WHEN company_task.is_new = TRUE THEN 1
                                                                         ELSE 2
                                                                     END AS sorting,

@@ -350,7 +350,7 @@ namespace SELMELIN.Data.Repositories
                 }
                 else
                 {
-                    if (filteredTeamTasks[i].assignment_type == (int)AssignmentType.SupervisorAssignment && !filteredTeamTasks[i].dropbox_taken)
+                    if (filteredTeamTasks[i].assignment_type == (int)SELMELIN.POCOs.Enums.TaskAssignmentType.DropBox && !filteredTeamTasks[i].dropbox_taken)
                     {
                         filteredTeamTasks[i].full_name_of_create_user = personManager.GetFullNameOfTaskCreator(filteredTeamTasks[i].create_user);
                         filteredTeamTasks[i].person_description = string.Empty;
@@ -390,7 +390,7 @@ namespace SELMELIN.Data.Repositories
                 }
                 else
                 {
-                    if (dt[i].assignment_type == (int)AssignmentType.SupervisorAssignment && !dt[i].dropbox_taken)
+                    if (dt[i].assignment_type == (int)SELMELIN.POCOs.Enums.TaskAssignmentType.DropBox && !dt[i].dropbox_taken)
                     {
                         dt[i].full_name_of_create_user = personManager.GetFullNameOfTaskCreator(dt[i].create_user);
                         dt[i].person_description = string.Empty;

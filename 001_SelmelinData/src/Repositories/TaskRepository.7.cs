@@ -17,11 +17,13 @@ using SELMELIN.POCOs.Notifications;
 using System.Web;
 using Npgsql;
 using SELMELIN.Utilities;
+using static SELMELIN.POCOs.Enums;
 using Microsoft.AspNet.Identity.EntityFramework;
 using SELMELIN.Data.Repositories.Classes;
 
 namespace SELMELIN.Data.Repositories
 {
+    using Notification = SELMELIN.POCOs.Notifications.Notification;
     public partial class TaskRepository : DapperRepository<POCOs.Tasks.Task>, ITaskRepository
     {
 
@@ -571,7 +573,7 @@ namespace SELMELIN.Data.Repositories
         {
             // Withdraws the task from the gatekeeper and puts it back to INITIAL. The company
             // filter limits the change to the login user's company.
-            string query = $"UPDATE company_task SET is_sent_to_gatekeeper = false, status = {(int)TaskStatus.INITIAL}, last_user = {LoginUser.person_id}, last_update = utcnow() WHERE task_id = {task_id} AND company_id = {LoginUser.company};";
+            string query = $"UPDATE company_task SET is_sent_to_gatekeeper = false, status = {(int)TaskStatus.Assigned}, last_user = {LoginUser.person_id}, last_update = utcnow() WHERE task_id = {task_id} AND company_id = {LoginUser.company};";
             this.ExecuteQuery(query);
         }
 
@@ -580,13 +582,13 @@ namespace SELMELIN.Data.Repositories
             // When a resolved or under-review task is restarted at 100%, completion drops to 90 so
             // it no longer counts as finished. In every other case only the status moves to
             // STARTED.
-            if (selectedTask.status == (int)TaskStatus.RESOLVED || selectedTask.status == (int)TaskStatus.WAITING_REVIEW)
+            if (selectedTask.status == (int)TaskStatus.Resolved || selectedTask.status == (int)TaskStatus.PendingReview)
                 if (selectedTask.completion_number == 100)
-                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.STARTED + ", completion_number = 90, last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + selectedTask.task_id);
+                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", completion_number = 90, last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + selectedTask.task_id);
                 else
-                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.STARTED + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + selectedTask.task_id);
+                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + selectedTask.task_id);
             else
-                this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.STARTED + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + selectedTask.task_id);
+                this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + selectedTask.task_id);
             // After the task itself is updated, the started state is passed on to related tasks.
             StartTaskStatusIfSubTasksAreStarted(selectedTask, personID, companyID);
         }
@@ -598,10 +600,10 @@ namespace SELMELIN.Data.Repositories
             if (completion_number == 100)
             {
                 SetTaskToOld(task_id);
-                this.ExecuteQuery("update company_task set completion_date = utcnow(), completion_number = " + completion_number + ", status = " + (int)TaskStatus.RESOLVED + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
+                this.ExecuteQuery("update company_task set completion_date = utcnow(), completion_number = " + completion_number + ", status = " + (int)TaskStatus.Resolved + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
             }
             else
-                this.ExecuteQuery("update company_task set completion_number = " + completion_number + ", status = " + (int)TaskStatus.STARTED + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
+                this.ExecuteQuery("update company_task set completion_number = " + completion_number + ", status = " + (int)TaskStatus.InProgress + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
             // Runs after either branch so the parent's figure reflects the new value.
             ChangeTaskCompletionNumberBySubTask(task_id, personID, companyID);
         }
@@ -613,8 +615,8 @@ namespace SELMELIN.Data.Repositories
             POCOs.Tasks.Task task = this.Find(task_id);
             string query = string.Empty;
             //If complete 90 and wasnt complete before, change state to Started, if was a manger or review and users has become 100%, there is no need for the states
-            if ((!IsIncrease && completion_number == 90) || task.status == (int)TaskStatus.INITIAL)
-                query = "update company_task set completion_number = " + completion_number + ", status = " + (int)TaskStatus.STARTED + ", last_update = utcnow(), last_user = " + personID + " where task_id = " + task_id + " and company_id = " + companyID;
+            if ((!IsIncrease && completion_number == 90) || task.status == (int)TaskStatus.Assigned)
+                query = "update company_task set completion_number = " + completion_number + ", status = " + (int)TaskStatus.InProgress + ", last_update = utcnow(), last_user = " + personID + " where task_id = " + task_id + " and company_id = " + companyID;
             else //just update the completion, we dont need to  change the status, a manager might be working on the same task as a user
                 query = "update company_task set completion_number = " + completion_number + ", last_update = utcnow(), last_user = " + personID + " where task_id = " + task_id + " and company_id = " + companyID;
 
@@ -625,10 +627,10 @@ namespace SELMELIN.Data.Repositories
             if (completion_number == 100)
             {
                 if (RequiresReview && !IsManager && !IsUserReviewer)
-                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.WAITING_REVIEW + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
+                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.PendingReview + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
                 else
                 {
-                    this.ExecuteQuery("update company_task set completion_date = utcnow(), status = " + (int)TaskStatus.RESOLVED + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
+                    this.ExecuteQuery("update company_task set completion_date = utcnow(), status = " + (int)TaskStatus.Resolved + ", last_update = utcnow(), last_user = " + personID + "  where task_id = " + task_id + " and company_id = " + companyID);
                     // Only the resolved path clears the new flag and rolls the resolution up. A
                     // task waiting for review keeps both untouched.
                     SetTaskToOld(task_id);
@@ -647,14 +649,14 @@ namespace SELMELIN.Data.Repositories
         {
             // Stopping returns the task to INITIAL, and the stop is then passed on to related
             // tasks.
-            this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.INITIAL + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
+            this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.Assigned + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
             StopTaskIfAllSubtasksAreStopped(task_id, companyID, personID);
         }
 
         public void CannotBeDone(int task_id, int companyID, int personID)
         {
             // Only the status changes here; completion_number and completion_date are kept.
-            this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.CANNOT_BE_DONE + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
+            this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.NotDoable + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
         }
         /*Can be done will go back into Initial state*/
         public void CanBeDone(int task_id, int companyID, int personID)
@@ -664,11 +666,11 @@ namespace SELMELIN.Data.Repositories
             // that flag is also cleared, so the task is no longer sent.
             if (!task.is_sent_to_gatekeeper)
             {
-                this.ExecuteQuery($"update company_task set status = {(int)TaskStatus.INITIAL}, last_update = utcnow(), last_user = {personID} where company_id = {companyID} and task_id = {task_id};");
+                this.ExecuteQuery($"update company_task set status = {(int)TaskStatus.Assigned}, last_update = utcnow(), last_user = {personID} where company_id = {companyID} and task_id = {task_id};");
             }
             else
             {
-                this.ExecuteQuery($"update company_task set status = {(int)TaskStatus.INITIAL}, last_update = utcnow(), last_user = {personID}, is_sent_to_gatekeeper = false where company_id = {companyID} and task_id = {task_id};");
+                this.ExecuteQuery($"update company_task set status = {(int)TaskStatus.Assigned}, last_update = utcnow(), last_user = {personID}, is_sent_to_gatekeeper = false where company_id = {companyID} and task_id = {task_id};");
             }
         }
 
@@ -680,7 +682,7 @@ namespace SELMELIN.Data.Repositories
             if(theTask != null)
             {
                 // Asking for review also forces completion to 100.
-                this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.WAITING_REVIEW + ", completion_number = 100, last_update = utcnow(), last_user = " + personID + " where company_id = " + company_id + " and task_id = " + task_id);
+                this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.PendingReview + ", completion_number = 100, last_update = utcnow(), last_user = " + personID + " where company_id = " + company_id + " and task_id = " + task_id);
 
                 // A parent_task_id of 0 means the task has no parent, so there is nothing to roll
                 // up.
@@ -694,14 +696,14 @@ namespace SELMELIN.Data.Repositories
                     // The parent's completion is the integer average of its children's completion,
                     // and the parent becomes STARTED. For example, children at 100, 50 and 50 give
                     // 200 / 3 = 66, because the remainder is dropped.
-                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.STARTED + ", completion_number = " + (childTasks.Sum(t => t.completion_number) / childTasks.Count()) + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + company_id + " and task_id = " + parentTask.task_id);
+                    this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", completion_number = " + (childTasks.Sum(t => t.completion_number) / childTasks.Count()) + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + company_id + " and task_id = " + parentTask.task_id);
                 }
             }
         }
 
         public POCOs.Tasks.Task CancelTask(int task_id, int companyID, int personID)
         {
-            this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.CANCELED + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
+            this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.Cancelled + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
             // Returns the task as reloaded after the change, or null when no row matches this task
             // and company.
             return this.GetData("task_id=" + task_id + " and company_id=" + companyID).FirstOrDefault();
@@ -718,7 +720,7 @@ namespace SELMELIN.Data.Repositories
         {
             // Marks the task resolved at 100 and stamps completion_date, whatever its status was
             // before.
-            this.ExecuteQuery("update company_task set completion_date = utcnow(), status = " + (int)TaskStatus.RESOLVED + ",completion_number = 100, last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
+            this.ExecuteQuery("update company_task set completion_date = utcnow(), status = " + (int)TaskStatus.Resolved + ",completion_number = 100, last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
         }
 
         public void updatePlatformOfTask(int companyID, int task_id, int personID, string platformname)
@@ -785,7 +787,7 @@ namespace SELMELIN.Data.Repositories
             // to 90, which marks the task as in progress but never as finished.
             foreach (POCOs.Tasks.Task questionnaireAsTask in GetTaskByUser(person_id, questionnaire_id))
             {
-                this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.STARTED + ", last_update = utcnow(), completion_number = 90, last_user = " + person_id + " where task_id = " + questionnaireAsTask.task_id + " and company_id = " + companyID);
+                this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", last_update = utcnow(), completion_number = 90, last_user = " + person_id + " where task_id = " + questionnaireAsTask.task_id + " and company_id = " + companyID);
                 StartTaskStatusIfSubTasksAreStarted(questionnaireAsTask, person_id, companyID);
             }
         }
@@ -799,7 +801,7 @@ namespace SELMELIN.Data.Repositories
                     SetTaskToOld(questionnaireAsTask.task_id);
                 // Completing the questionnaire resolves each linked task at 100 with a completion
                 // date, and then rolls the resolution up.
-                this.ExecuteQuery("update company_task set completion_date = utcnow(), status = " + (int)TaskStatus.RESOLVED + ",completion_number = 100, last_update = utcnow(), last_user = " + person_id + " where task_id = " + questionnaireAsTask.task_id + " and company_id = " + companyID);
+                this.ExecuteQuery("update company_task set completion_date = utcnow(), status = " + (int)TaskStatus.Resolved + ",completion_number = 100, last_update = utcnow(), last_user = " + person_id + " where task_id = " + questionnaireAsTask.task_id + " and company_id = " + companyID);
                 ResolveTaskStatusIfSubTasksAreResolved(questionnaireAsTask.task_id, person_id, companyID);
             }
         }
@@ -808,7 +810,7 @@ namespace SELMELIN.Data.Repositories
         {
             // Only reminder notifications for this task, company and assignee are matched. An
             // empty list means no reminder has been sent.
-            string sql = $@"select * from company_user_notification where related_object_id = {task_id} and company_id = {company_id} and type = {(int)NotificationType.COMPANY_TASK_REMINDER} and target_id = {assignee}";
+            string sql = $@"select * from company_user_notification where related_object_id = {task_id} and company_id = {company_id} and type = {(int)NotificationType.MyTasks_EmailTaskReminder} and target_id = {assignee}";
             List<Notification> notifications = new List<Notification>();
             using (SQLExecute execute = new SQLExecute(Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
             {

@@ -55,7 +55,7 @@ namespace SELMELIN.Data.Repositories
                                           status = {1},
                                           is_new = false
                                           WHERE task_action_header_id = {2} AND company_id = {3} AND status NOT IN ({4},{5}) RETURNING *;
-                                       ", personID, (int)TaskStatus.Closed, task_action_id, companyID, (int)TaskStatus.CompletedFailed,(int)TaskStatus.CompletedSuccessfully);
+                                       ", personID, (int)TaskStatus.Aborted, task_action_id, companyID, (int)TaskStatus.NotDoable,(int)TaskStatus.Resolved);
 
             return QueryContext<SELMELIN.POCOs.Tasks.Task>(sql).ToList();
         }
@@ -200,7 +200,7 @@ namespace SELMELIN.Data.Repositories
                 review = dto.TaskViewDTO.requires_review || dto.ListTaskViewDTO.Any(x => x.requires_review);
                 foreach (SELMELIN.POCOs.Tasks.Task t in dto.ListTaskViewDTO)
                 {
-                    if (t.completion_type == (int)TaskCompletionType.Confirmation)
+                    if (t.completion_type == (int)CompletionType.MarkAsCompleted)
                     {
                         t.FeedBacks = context.conn.Query<TaskFeedback>(string.Format(@"SELECT feedback_id, task_id, person_id, file_extension, file_name FROM company_task_feedback WHERE is_deleted = false and task_id = {0}; ",t.task_id)).ToList();
                     }

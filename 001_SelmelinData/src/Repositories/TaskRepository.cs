@@ -161,7 +161,7 @@ namespace SELMELIN.Data.Repositories
             task.visible_from = default(DateTime);
             task.start_date = default(DateTime);
             task.deadline = default(DateTime);
-            task.completion_type = (int)AssigmentCompletionType.ANSWERED_OR_UPLOADED;
+            task.completion_type = (int)Enums.CompletionType.MarkAsCompleted;
 
             if (relatedTask.is_subtask)
             {
@@ -210,7 +210,7 @@ namespace SELMELIN.Data.Repositories
 
             if (context.conn.Query<int>(string.Format(" SELECT feedback_id from company_task_feedback WHERE is_deleted = false AND task_id = {0};", taskFeedback.task_id)).ToList().Count == 0)
             {
-                ExecuteQuery(string.Format("UPDATE company_task SET status = {0}, completion_number = 90, file_uploaded = false, last_user = {1}, last_update = utcnow() WHERE task_id = {2}", (int)TaskStates.Task_Not_Started, personID, taskFeedback.task_id));
+                ExecuteQuery(string.Format("UPDATE company_task SET status = {0}, completion_number = 90, file_uploaded = false, last_user = {1}, last_update = utcnow() WHERE task_id = {2}", (int)Enums.TaskStatus.Assigned, personID, taskFeedback.task_id));
             }
 
             return taskFeedback.feedback_id;
@@ -223,7 +223,7 @@ namespace SELMELIN.Data.Repositories
 
             if (feedbackCount == 0)
             {
-                updateSql = string.Format("UPDATE company_task SET file_uploaded = false, completion_number = 90, status = {0}, last_update = utcnow(), last_user = {1} WHERE task_id = {2};", (int)TaskStates.Task_Not_Started, person_id, task_id);
+                updateSql = string.Format("UPDATE company_task SET file_uploaded = false, completion_number = 90, status = {0}, last_update = utcnow(), last_user = {1} WHERE task_id = {2};", (int)Enums.TaskStatus.Assigned, person_id, task_id);
             }
             else
             {

@@ -14,7 +14,6 @@ using BarcodeLib;
 using SELMELIN.Utilities;
 using System.Data.SqlClient;
 using System.Dynamic;
-using enumOptionCategory = SELMELIN.Data.Entity.TaskFlightPlan.enumOptionCategory;
 using System.Threading.Tasks;
 using C1.C1Excel;
 using System.Data;

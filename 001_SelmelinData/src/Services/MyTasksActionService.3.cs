@@ -1,4 +1,5 @@
 using Binarytree.Data.Enums;
+using Binarytree.Data.Extenders;
 using SELMELIN.Data.Repositories;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.POCOs;

@@ -78,7 +78,7 @@ namespace SELMELIN.Data.Services
         public List<int> GetStoreTargets(FlightPlanViewModel filterObject, TargetType tType, int personID, int companyID, ref bool multipleStores)
         {
             List<int> result = new List<int>();
-            if (tType != TargetType.None)
+            if (tType != TargetType.Undefined)
             {
                 CompanyManager cmanager = new CompanyManager(this.db);
                 switch (tType)
@@ -553,11 +553,11 @@ namespace SELMELIN.Data.Services
 
                 switch (assignment_type)
                 {
-                    case (int)AssignmentType.My:
-                        ns.DispatchNotification(create_user, targetID, taskID, NotificationType.NewTaskMe, companyID, "New Task " + task_code + " " + task_title, task_code + " - " + task_title);
+                    case (int)TaskAssignmentType.Direct:
+                        ns.DispatchNotification(create_user, targetID, taskID, NotificationType.MyTasks_NewTask, companyID, "New Task " + task_code + " " + task_title, task_code + " - " + task_title);
                         break;
-                    case (int)AssignmentType.InDropbox:
-                        ns.DispatchNotification(create_user, targetID, taskID, NotificationType.NewTaskDropbox, companyID, "New Dropbox Task " + task_code + " " + task_title, task_code + " - " + task_title);
+                    case (int)TaskAssignmentType.DropBox:
+                        ns.DispatchNotification(create_user, targetID, taskID, NotificationType.MyTasks_NewDropboxTask, companyID, "New Dropbox Task " + task_code + " " + task_title, task_code + " - " + task_title);
                         break;
                     default: break;
                 }
@@ -581,18 +581,18 @@ namespace SELMELIN.Data.Services
 
                 task_code = GetTaskCode(taskID);
 
-                int[] targetTypeID = { (int)NotificationTargetType.Person };
+                int[] targetTypeID = { (int)NotifyTarget.Person };
 
                 switch (assignment_type)
                 {
-                    case (int)AssignmentType.My:
-                        ns.DispatchFutureNotification(create_user, target_id, taskID, (int)NotificationType.NewTaskMe, companyID, visibleFromDate, "New Task " + task_code + " " + task_title, task_code + " - " + task_title, (int)NotificationTargetType.Person, targetTypeID);
+                    case (int)TaskAssignmentType.Direct:
+                        ns.DispatchFutureNotification(create_user, target_id, taskID, (int)NotificationType.MyTasks_NewTask, companyID, visibleFromDate, "New Task " + task_code + " " + task_title, task_code + " - " + task_title, (int)NotifyTarget.Person, targetTypeID);
                         break;
-                    case (int)AssignmentType.InDropbox:
-                        ns.DispatchFutureNotification(create_user, target_id, taskID, (int)NotificationType.NewTaskDropbox, companyID, visibleFromDate, "New Dropbox Task " + task_code + " " + task_title, task_code + " - " + task_title, (int)NotificationTargetType.Person, targetTypeID);
+                    case (int)TaskAssignmentType.DropBox:
+                        ns.DispatchFutureNotification(create_user, target_id, taskID, (int)NotificationType.MyTasks_NewDropboxTask, companyID, visibleFromDate, "New Dropbox Task " + task_code + " " + task_title, task_code + " - " + task_title, (int)NotifyTarget.Person, targetTypeID);
                         break;
                     default:
-                        ns.DispatchFutureNotification(create_user, target_id, taskID, (int)NotificationType.NewTaskMe, companyID, visibleFromDate, "New Task " + task_code + " " + task_title, task_code + " - " + task_title, (int)NotificationTargetType.Person, targetTypeID);
+                        ns.DispatchFutureNotification(create_user, target_id, taskID, (int)NotificationType.MyTasks_NewTask, companyID, visibleFromDate, "New Task " + task_code + " " + task_title, task_code + " - " + task_title, (int)NotifyTarget.Person, targetTypeID);
                         break;
                 }
 
@@ -673,7 +673,7 @@ namespace SELMELIN.Data.Services
 
                 result.HeaderMeta = this.GetTaskBuildHeaderMeta(template.ActionID, showDepartment, showTargets, showCategory, showSchedule, showReviewers, showReAssigners, !String.IsNullOrWhiteSpace(IncludeCustomRolesForAllRoles));
 
-                result.HeaderMeta.questionnairesMeta = this.GetTaskBuildTasksQuestionnairesMeta(result.Header.task_action_id, LoginUser.company, QuestionnaireType.Standar);
+                result.HeaderMeta.questionnairesMeta = this.GetTaskBuildTasksQuestionnairesMeta(result.Header.task_action_id, LoginUser.company, QuestionnaireType.Simple);
 
                 result.HeaderMeta.questionnairesTeamPVRMeta = this.GetTaskBuildTasksQuestionnairesMeta(result.Header.task_action_id, LoginUser.company, QuestionnaireType.TeamPVR);
 
@@ -719,7 +719,7 @@ namespace SELMELIN.Data.Services
 
             result.HeaderMeta = this.GetTaskBuildHeaderMeta(taskActionID, showDepartment, showTargets, showCategory, showSchedule, showReviewers, showReAssigners, !String.IsNullOrWhiteSpace(IncludeCustomRolesForAllRoles));
 
-            result.HeaderMeta.questionnairesMeta = this.GetTaskBuildTasksQuestionnairesMeta(result.Header.task_action_id, companyID, QuestionnaireType.Standar);
+            result.HeaderMeta.questionnairesMeta = this.GetTaskBuildTasksQuestionnairesMeta(result.Header.task_action_id, companyID, QuestionnaireType.Simple);
 
             result.HeaderMeta.questionnairesTeamPVRMeta = this.GetTaskBuildTasksQuestionnairesMeta(result.Header.task_action_id, companyID, QuestionnaireType.TeamPVR);
 

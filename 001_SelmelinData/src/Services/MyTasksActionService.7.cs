@@ -131,7 +131,7 @@ namespace SELMELIN.Data.Services
             {
                 tasko = tasksService.GetTaskInfoDetails(keyid, true);
                 canEdit = authManager.UserHasPermission(ModulePermission.SelmelinStore_MyTasks_ManageTeamTasks, PermissionType.Enabled, userData.PersonRolePermissions);
-                if (tasko.assignment_type == (int)TaskAssignment.BucketMausual)
+                if (tasko.assignment_type == (int)TaskAssignmentType.Direct)
                 {
                     if (tasko.Assignees != null && tasko.Assignees.Count > 0)
                     {
@@ -139,7 +139,7 @@ namespace SELMELIN.Data.Services
                         isMe = userData.person_id == tasko.Assignees[0].person_id;
                     }
                 }
-                else if (tasko.assignment_type == (int)TaskAssignment.BucketofTasks)
+                else if (tasko.assignment_type == (int)TaskAssignmentType.DropBox)
                 {
                     if (tasko.dropbox_taken == false)
                     {
@@ -172,7 +172,7 @@ namespace SELMELIN.Data.Services
                     FeedBacks = new List<TaskFeedback>(),
                     RelatedTasks = new List<RelatedTaskDTO>(),
                     RequiredFeedBacks = new List<TaskRequiredFeedback>(),
-                    assignment_type = (int)TaskAssignment.BucketMausual,
+                    assignment_type = (int)TaskAssignmentType.Direct,
                     store_id = userData.store,
                     store_code = userData.storecode,
                     store_description = storeInfo.description
@@ -225,20 +225,20 @@ namespace SELMELIN.Data.Services
 
                 switch (task_action.status)
                 {
-                    case (int)TaskStatus.Open:
-                    case (int)TaskStatus.PastDue:
+                    case (int)TaskActionStatus.Open:
+                    case (int)TaskActionStatus.Overdue:
                         task_action.finalize_date = new_finalize_date;
                         taskBuildRepo.Update(task_action);
                         break;
-                    case (int)TaskStatus.Published:
+                    case (int)TaskActionStatus.Published:
                         task_action.finalize_date = new_finalize_date;
                         if (task_action.due_date < DateTime.Now)
                         {
-                            task_action.status = (int)TaskStatus.PastDue;
+                            task_action.status = (int)TaskActionStatus.Overdue;
                         }
                         else if (task_action.due_date >= DateTime.Now)
                         {
-                            task_action.status = (int)TaskStatus.Open;
+                            task_action.status = (int)TaskActionStatus.Open;
                         }
                         taskBuildRepo.Update(task_action);
 
@@ -285,10 +285,10 @@ namespace SELMELIN.Data.Services
                 if (ValidateTaskAction(_action_header, ValidationType.Distribution))
                 {
                     _action_header.last_user = personID;
-                    _action_header.status = (int)TaskStatus.PendingDistribution;
+                    _action_header.status = (int)TaskActionStatus.PendingApproval;
                     _action_header = taskBuildRepo.Update(_action_header);
                     taskBuildRepo.InsertRequestApprovalLog(taskActionID, personID, companyID);
-                    if (_action_header.status == (int)TaskStatus.PendingDistribution)
+                    if (_action_header.status == (int)TaskActionStatus.PendingApproval)
                     {
                         serviceResponse.requestSuccess = true;
                         serviceResponse.resultStatus = _action_header.status;
@@ -337,10 +337,10 @@ namespace SELMELIN.Data.Services
                     });
 
                     _action_header.last_user = personID;
-                    _action_header.status = (int)TaskStatus.WaitingToActivate;
+                    _action_header.status = (int)TaskActionStatus.Queued;
                     _action_header = taskBuildRepo.Update(_action_header);
 
-                    if (_action_header != null && _action_header.status == (int)TaskStatus.WaitingToActivate)
+                    if (_action_header != null && _action_header.status == (int)TaskActionStatus.Queued)
                     {
                         serviceResponse = new ApprovalActionResponse
                         {
@@ -485,10 +485,10 @@ namespace SELMELIN.Data.Services
                 ApprovalActionResponse serviceResponse = new ApprovalActionResponse();
 
                 header.last_user = personID;
-                header.status = (int)TaskStatus.WaitingToActivate;
+                header.status = (int)TaskActionStatus.Queued;
                 header = taskBuildRepo.Update(header);
 
-                if (header != null && header.status == (int)TaskStatus.WaitingToActivate)
+                if (header != null && header.status == (int)TaskActionStatus.Queued)
                 {
                     serviceResponse = new ApprovalActionResponse
                     {

@@ -159,7 +159,7 @@ namespace SELMELIN.Data.Services
                     newTaskAction.task_action_id = 0;
                     newTaskAction.is_recurring = false;
                     newTaskAction.recurrence_schedule = 0;
-                    newTaskAction.status = (int)Enums.TaskActionStatus.SAVED;
+                    newTaskAction.status = (int)Enums.TaskActionStatus.Draft;
                     newTaskAction.iteration_number = newReccurenceDate.Key;
                     newTaskAction.base_schedule_action_id = masterTaskAction.task_action_id;
                     foreach (var task in newTaskAction.Tasks)
@@ -228,7 +228,7 @@ namespace SELMELIN.Data.Services
                 }
 
                 // If the validation is done for Publish
-                if (valType == ValidationType.PUBLISH)
+                if (valType == ValidationType.Publish)
                 {
                     if (new[] { data.priority, data.department, data.category }.Any(x => x == 0))
                     {
@@ -272,10 +272,10 @@ namespace SELMELIN.Data.Services
                     // type; file uploads need allowed types, and questionnaire and wayfinding
                     // types need a completion object.
                     if (data.Tasks.Any(x => !(!string.IsNullOrWhiteSpace(x.title) && x.estimated_time != 0 && x.completion_type != (int)Enums.CompletionType.NONE &&
-                        (x.completion_type != (int)Enums.CompletionType.FILE_UPLOAD || x.allowed_file_types.Count() != 0) && (x.completion_type != (int)Enums.CompletionType.QUESTIONNAIRE || x.completion_object_id != 0) &&
+                        (x.completion_type != (int)Enums.CompletionType.FileUpload || x.allowed_file_types.Count() != 0) && (x.completion_type != (int)Enums.CompletionType.QuestionnaireSubmission || x.completion_object_id != 0) &&
                         (x.completion_type != (int)Enums.CompletionType.FILE_UPLOAD_WAYFINDING || x.completion_object_id != 0)) ||
                     x.subtasks.Any(y => !(!string.IsNullOrWhiteSpace(y.title) && y.estimated_time != 0 && y.completion_type != (int)Enums.CompletionType.NONE &&
-                (y.completion_type != (int)Enums.CompletionType.FILE_UPLOAD || y.allowed_file_types.Count() != 0) && (y.completion_type != (int)Enums.CompletionType.QUESTIONNAIRE || y.completion_object_id != 0) &&
+                (y.completion_type != (int)Enums.CompletionType.FileUpload || y.allowed_file_types.Count() != 0) && (y.completion_type != (int)Enums.CompletionType.QuestionnaireSubmission || y.completion_object_id != 0) &&
                         (y.completion_type != (int)Enums.CompletionType.FILE_UPLOAD_WAYFINDING || y.completion_object_id != 0)))
                 ))
                     {
@@ -287,7 +287,7 @@ namespace SELMELIN.Data.Services
                     }
                     
                     // If any of the tasks has a questionnaire, none of the selected roles may have permission to disable questionnaires.
-                    if (data.Tasks.Any(x => x.completion_type == (int)Enums.CompletionType.QUESTIONNAIRE || x.subtasks.Any(y => y.completion_type == (int)Enums.CompletionType.QUESTIONNAIRE)))
+                    if (data.Tasks.Any(x => x.completion_type == (int)Enums.CompletionType.QuestionnaireSubmission || x.subtasks.Any(y => y.completion_type == (int)Enums.CompletionType.QuestionnaireSubmission)))
                     {
                         listManager lstMangr = new listManager(db);
                         var RoleQuestDisablePermArray = lstMangr.GetRolesWithQuestionnaireDisablePermission(CurrentProfile.LoginUser.company);

@@ -134,8 +134,8 @@ namespace SELMELIN.Data.Services
             filters.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
 
             //add filtering property
-            filters.Add(new FilterNode(Convert.ToInt32(CompanyActionAssociationStatus.TaskAssgiend).ToString(), "status", "<>", ""));
-            filters.Add(new FilterNode(Convert.ToInt32(CompanyActionAssociationStatus.Draft).ToString(), "status", "<>", ""));
+            filters.Add(new FilterNode(Convert.ToInt32(TaskActionStatus.PendingApproval).ToString(), "status", "<>", ""));
+            filters.Add(new FilterNode(Convert.ToInt32(TaskActionStatus.Draft).ToString(), "status", "<>", ""));
             //exception for Store ID parmater. If Company Level is selected we have to get all stores Ids.
             if (filters.Any(f => f.key == "store_selection_type"))
             {
@@ -144,14 +144,14 @@ namespace SELMELIN.Data.Services
                 //This will get all the stores under selected region or group. Flight plan tasks should be also filtered by these stores
                 switch ((TargetType)Convert.ToInt32(filters.FirstOrDefault(f => f.key == "store_selection_type").value))
                 {
-                    case TargetType.TARGET_AREA:
+                    case TargetType.Store:
                         break;
-                    case TargetType.TARGET_REGION:
+                    case TargetType.Area:
                         List<CompanyStoreAreaStores> store_region_stores = cm.getAreaStoresByID(Convert.ToInt32(filters.FirstOrDefault(f => f.key == "store_id").value));
                         if (store_region_stores != null)
                             filters.FirstOrDefault(f => f.key == "store_id").value = String.Join(",", store_region_stores.Select(a => a.store_id));
                         break;
-                    case TargetType.TARGET_GROUP:
+                    case TargetType.Group:
                         List<int> store_ids = cm.GetStoresByGroup(companyID, Convert.ToInt32(filters.FirstOrDefault(f => f.key == "store_id").value));
                         if (store_ids != null)
                             filters.FirstOrDefault(f => f.key == "store_id").value = String.Join(",", store_ids);
@@ -384,7 +384,7 @@ namespace SELMELIN.Data.Services
 
 
             result += " AND company_id= " + companyID;
-            result += string.Format(" AND status not in ({0},{1})", Convert.ToInt32(CompanyActionAssociationStatus.TaskAssgiend),Convert.ToInt32(CompanyActionAssociationStatus.Draft));
+            result += string.Format(" AND status not in ({0},{1})", Convert.ToInt32(TaskActionStatus.PendingApproval),Convert.ToInt32(TaskActionStatus.Draft));
 
             return result;
         }
@@ -396,20 +396,20 @@ namespace SELMELIN.Data.Services
                 string storesWherecond = "";
                 bool muliple_stores = false;
 
-                if (tType != TargetType.EMPTY)
+                if (tType != TargetType.Undefined)
                 {
                     CompanyManager cm = new CompanyManager(db);
                     switch (tType)
                     {
-                        case TargetType.TARGET_AREA:
+                        case TargetType.Store:
                             break;
-                        case TargetType.TARGET_REGION:
+                        case TargetType.Area:
                             List<CompanyStoreAreaStores> store_region_stores = cm.getAreaStoresByID(filterObject.filter_store_id);
                             if (store_region_stores != null)
                                 storesWherecond = String.Join(",", store_region_stores.Select(a => a.store_id));
                             muliple_stores = true;
                             break;
-                        case TargetType.TARGET_GROUP:
+                        case TargetType.Group:
                             List<int> store_ids = cm.GetStoresByGroup(companyID, filterObject.filter_store_id);
                             if (store_ids != null)
                                 storesWherecond = String.Join(",", store_ids);

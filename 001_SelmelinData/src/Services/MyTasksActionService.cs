@@ -152,7 +152,7 @@ namespace SELMELIN.Data.Services
             try
             {
                 TaskAction actionHeader = data.Header;
-                if (this.ValidateTaskAction(actionHeader, ValidationType.ForActionDraft))
+                if (this.ValidateTaskAction(actionHeader, ValidationType.Save))
                 {
                     actionHeader.company_id = companyID;
                     actionHeader.last_user = personID;
@@ -215,7 +215,7 @@ namespace SELMELIN.Data.Services
                         data.HeaderMeta.questionnairesMeta = GetTaskBuildTasksQuestionnairesMeta(
                             data.Header.task_action_id,
                             companyID,
-                            QuestionnaireType.Normal
+                            QuestionnaireType.Simple
                             );
                         data.HeaderMeta.questionnairesTeamPVRMeta = GetTaskBuildTasksQuestionnairesMeta(
                             data.Header.task_action_id,
@@ -559,13 +559,13 @@ namespace SELMELIN.Data.Services
                         // Service-triggered publishes use sender 0 in place of the creator, and
                         // republishes use their own notification type and message.
                         if (fromService==false)
-                            ns.DispatchNotification(data.create_user, s, data.task_action_id, NotificationType.action_released, companyID,"Action " + taskCode + " " + data.title + " is now Published",taskCode+" - "+data.title);
+                            ns.DispatchNotification(data.create_user, s, data.task_action_id, NotificationType.MyTasks_TaskActionPublished, companyID,"Action " + taskCode + " " + data.title + " is now Published",taskCode+" - "+data.title);
                         else
                         {
                             if (isRepublish == false)
-                                ns.DispatchNotification(0, s, data.task_action_id, NotificationType.action_released, companyID, "Action " + taskCode + " "+data.title + " is now Published", taskCode + " - " + data.title);
+                                ns.DispatchNotification(0, s, data.task_action_id, NotificationType.MyTasks_TaskActionPublished, companyID, "Action " + taskCode + " "+data.title + " is now Published", taskCode + " - " + data.title);
                             else
-                                ns.DispatchNotification(0, s, data.task_action_id, NotificationType.republishedAction, companyID, "Action " + taskCode + " " + data.title + " was Re-published according to given Scheduler", taskCode + " - " + data.title);
+                                ns.DispatchNotification(0, s, data.task_action_id, NotificationType.MyTasks_TaskActionRePublished, companyID, "Action " + taskCode + " " + data.title + " was Re-published according to given Scheduler", taskCode + " - " + data.title);
                         }
 
                     });
@@ -582,13 +582,13 @@ namespace SELMELIN.Data.Services
                         else
                             applyOn = new int[] { 1 };
                         if (fromService == false)
-                            ns.DispatchFutureNotification(data.create_user, s, data.task_action_id, (int)NotificationType.action_released, companyID, (DateTime)data.start_date,"Action " + taskCode + " " +data.title + " is now Published", taskCode + " - " + data.title, 2, applyOn);
+                            ns.DispatchFutureNotification(data.create_user, s, data.task_action_id, (int)NotificationType.MyTasks_TaskActionPublished, companyID, (DateTime)data.start_date,"Action " + taskCode + " " +data.title + " is now Published", taskCode + " - " + data.title, 2, applyOn);
                         else
                         {
                             if (isRepublish == false)
-                                ns.DispatchFutureNotification(0, s, data.task_action_id, (int)NotificationType.action_released, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, applyOn);
+                                ns.DispatchFutureNotification(0, s, data.task_action_id, (int)NotificationType.MyTasks_TaskActionPublished, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, applyOn);
                             else
-                                ns.DispatchFutureNotification(0, s, data.task_action_id, (int)NotificationType.republishedAction, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, applyOn);
+                                ns.DispatchFutureNotification(0, s, data.task_action_id, (int)NotificationType.MyTasks_TaskActionRePublished, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, applyOn);
                         }
                     });
 
@@ -597,13 +597,13 @@ namespace SELMELIN.Data.Services
                     foreach (int x in watchers)
                     {
                         if (fromService == false)
-                            ns.DispatchFutureNotification(data.create_user, x, data.task_action_id, (int)NotificationType.action_released, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, new int[] { 2 });
+                            ns.DispatchFutureNotification(data.create_user, x, data.task_action_id, (int)NotificationType.MyTasks_TaskActionPublished, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, new int[] { 2 });
                         else
                         {
                             if (isRepublish == false)
-                                ns.DispatchFutureNotification(0, x, data.task_action_id, (int)NotificationType.action_released, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, new int[] { 2 });
+                                ns.DispatchFutureNotification(0, x, data.task_action_id, (int)NotificationType.MyTasks_TaskActionPublished, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, new int[] { 2 });
                             else
-                                ns.DispatchFutureNotification(0, x, data.task_action_id, (int)NotificationType.republishedAction, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, new int[] { 2 });
+                                ns.DispatchFutureNotification(0, x, data.task_action_id, (int)NotificationType.MyTasks_TaskActionRePublished, companyID, (DateTime)data.start_date, "Action " + taskCode + " " + data.title + " is now Published", taskCode + " - " + data.title, 2, new int[] { 2 });
                         }
                     }
                 }

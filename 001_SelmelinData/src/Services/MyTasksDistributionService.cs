@@ -47,13 +47,13 @@ namespace SELMELIN.Data.Services
             // Only selections with a nonzero person_id are taken here. Direct entries are handled
             // first because the append call below then strips them from dataSource.
             var directAssignmentSelectionList = dataSource
-                .FindAll(t => t.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DirectIndividualAssignment && t.person_id != 0);
-            AppendStoreLevelAssignmentFromSelectionList(targetCalculator, directAssignmentSelectionList, POCOs.Enums.TaskAssignmentType.DirectIndividualAssignment);
+                .FindAll(t => t.assignment_type == (int)POCOs.Enums.TaskAssignmentType.Direct && t.person_id != 0);
+            AppendStoreLevelAssignmentFromSelectionList(targetCalculator, directAssignmentSelectionList, POCOs.Enums.TaskAssignmentType.Direct);
 
             // Built after the direct pass has run, so by now dataSource no longer holds
             // DirectIndividualAssignment entries.
-            var eligibleListLeftovers = dataSource.FindAll(t => t.assignment_type == (int)POCOs.Enums.TaskAssignmentType.EligibleList && t.person_id != 0);
-            AppendStoreLevelAssignmentFromSelectionList(targetCalculator, eligibleListLeftovers, POCOs.Enums.TaskAssignmentType.EligibleList);
+            var eligibleListLeftovers = dataSource.FindAll(t => t.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DropBox && t.person_id != 0);
+            AppendStoreLevelAssignmentFromSelectionList(targetCalculator, eligibleListLeftovers, POCOs.Enums.TaskAssignmentType.DropBox);
 
             // Each dictionary entry becomes one result. The person set is copied into a list, so
             // its order follows the HashSet and is not defined.
@@ -99,7 +99,7 @@ namespace SELMELIN.Data.Services
                 });
                 // Direct selections are removed from the shared dataSource after any non-empty
                 // pass, so later filters on dataSource no longer see them.
-                dataSource.RemoveAll(r => r.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DirectIndividualAssignment);
+                dataSource.RemoveAll(r => r.assignment_type == (int)POCOs.Enums.TaskAssignmentType.Direct);
             }
         }
 
@@ -162,7 +162,7 @@ namespace SELMELIN.Data.Services
                     var tasksForTheseTargets = new List<SELMELIN.POCOs.Tasks.Task>();
                     switch (target.assignment_type)
                     {
-                        case POCOs.Enums.TaskAssignmentType.DirectIndividualAssignment:
+                        case POCOs.Enums.TaskAssignmentType.Direct:
                             target.personIDs.ForEach(p =>
                             {
                                 // Each person gets fresh clones so assignee lists are never
@@ -215,7 +215,7 @@ namespace SELMELIN.Data.Services
                                 tasksForTheseTargets.AddRange(distributedTasks);
                             });
                             break;
-                        case POCOs.Enums.TaskAssignmentType.EligibleList:
+                        case POCOs.Enums.TaskAssignmentType.DropBox:
                             // One clone set per store; every person in the target is attached to
                             // each clone as an eligible assignee.
                             var distributedEligibleTasks = new List<SELMELIN.POCOs.Tasks.Task>(template.Select(t => SELMELIN.Utilities.ObjectCloner.Clone<SELMELIN.POCOs.Tasks.Task>(t)));
@@ -278,7 +278,7 @@ namespace SELMELIN.Data.Services
                     {
                         // A main task that fails validation is skipped together with all of its
                         // subtasks.
-                        temporalTask = t.ConvertToDistributedTask(taskAction, uniqueTaskID--);
+                        temporalTask = t.ConvertToDistributedTask(taskAction, uniqueTaskID--, false);
                         currentMainTaskID = temporalTask.task_id;
                         template.Add(temporalTask);
                         if (t.subtasks != null && t.subtasks.Count > 0)
@@ -386,16 +386,16 @@ namespace SELMELIN.Data.Services
                     switch (match.Value.Substring(0, 1))
                     {
                         case "u":
-                            mappedTargets.Add(new POCOs.Tasks.SmartAttachDistributionHelper() { targetType = POCOs.Enums.TargetType.User, targetCode = match.Value.Substring(1), actionMaterialID = m.record_id });
+                            mappedTargets.Add(new POCOs.Tasks.SmartAttachDistributionHelper() { targetType = POCOs.Enums.TargetType.Employee, targetCode = match.Value.Substring(1), actionMaterialID = m.record_id });
                             break;
                         case "r":
                             mappedTargets.Add(new POCOs.Tasks.SmartAttachDistributionHelper() { targetType = POCOs.Enums.TargetType.Role, targetCode = match.Value.Substring(1), actionMaterialID = m.record_id });
                             break;
                         case "t":
-                            mappedTargets.Add(new POCOs.Tasks.SmartAttachDistributionHelper() { targetType = POCOs.Enums.TargetType.Team, targetCode = match.Value.Substring(1), actionMaterialID = m.record_id });
+                            mappedTargets.Add(new POCOs.Tasks.SmartAttachDistributionHelper() { targetType = POCOs.Enums.TargetType.Store, targetCode = match.Value.Substring(1), actionMaterialID = m.record_id });
                             break;
                         case "a":
-                            mappedTargets.Add(new POCOs.Tasks.SmartAttachDistributionHelper() { targetType = POCOs.Enums.TargetType.Geography, targetCode = match.Value.Substring(1), actionMaterialID = m.record_id });
+                            mappedTargets.Add(new POCOs.Tasks.SmartAttachDistributionHelper() { targetType = POCOs.Enums.TargetType.Area, targetCode = match.Value.Substring(1), actionMaterialID = m.record_id });
                             break;
 
                     }

@@ -19,6 +19,7 @@ using SELMELIN.Utilities;
 
 namespace SELMELIN.Data.Services
 {
+    using Notification = SELMELIN.POCOs.Notifications.Notification;
     /// <summary>
     /// Service for store task operations: status changes, comments, assignees, files, materials,
     /// filter and calendar query fragments, and the in-app and email notifications that go with
@@ -243,7 +244,7 @@ namespace SELMELIN.Data.Services
                 person_id = personID,
                 company_id = companyID,
                 action_date = DateTime.Now,
-                action_type = (int)TaskHistoryEnum.QUICK_RESPONSE_22,
+                action_type = (int)MyTasksEvent.TaskResponse,
                 task_id = data.task_id
             });
 
@@ -262,7 +263,7 @@ namespace SELMELIN.Data.Services
                 person_id = personID,
                 company_id = companyID,
                 action_date = DateTime.Now,
-                action_type = (int)TaskHistoryEnum.QUICK_RESPONSE_22,
+                action_type = (int)MyTasksEvent.TaskResponse,
                 task_id = data.task_id
             });
 
@@ -342,7 +343,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.REJECTED_5,
+                    action_type = (int)MyTasksEvent.RejectedTask,
                     task_id = task_id
                 });
 
@@ -354,7 +355,7 @@ namespace SELMELIN.Data.Services
 
                 // The notification is sent with the TASK_STARTED type and a rejection text, so
                 // readers filtering by type see it as a start.
-                notificationsSrv.DispatchNotification(personID, TaskAssigneeID, task_id, NotificationType.TASK_STARTED, companyID, "Approval Request Rejected", task_code + " - " + TaskTitle);
+                notificationsSrv.DispatchNotification(personID, TaskAssigneeID, task_id, NotificationType.MyTasks_Restart_Task, companyID, "Approval Request Rejected", task_code + " - " + TaskTitle);
 
                 return true;
             }
@@ -381,7 +382,7 @@ namespace SELMELIN.Data.Services
                 // Reopening a finished task is detected only when the status is resolved or
                 // completed and the completion number is exactly 100. Only then are the "back to
                 // In Progress" notifications sent and the questionnaire reopened.
-                if (selectedTask.status == (int)TaskStatus.RESOLVED_60 || selectedTask.status == (int)TaskStatus.COMPLETED_70)
+                if (selectedTask.status == (int)TaskStatus.PendingReview || selectedTask.status == (int)TaskStatus.Resolved)
                 {
                     if (selectedTask.completion_number == 100)
                     {
@@ -417,7 +418,7 @@ namespace SELMELIN.Data.Services
 
                         // A questionnaire-based task gets its questionnaire marked unfinished, so
                         // it can be answered again after the restart.
-                        if (selectedTask.completion_type == (int)TaskCompletionType.QUESTIONNAIRE_BASED_2)
+                        if (selectedTask.completion_type == (int)CompletionType.QuestionnaireSubmission)
                         {
                             QuestionnaireManager man = new QuestionnaireManager(db);
                             man.SetQuestionnaireNotFinished(selectedTask.questionnaire_id);
@@ -433,7 +434,7 @@ namespace SELMELIN.Data.Services
 
                 // Files are cleared only on a back-end restart of a FILE_UPLOAD_1 task. A
                 // front-end restart keeps the uploaded files.
-                if (isFromRestartFromBackEnd == true && selectedTask.completion_type == (int)TaskCompletionType.FILE_UPLOAD_1)
+                if (isFromRestartFromBackEnd == true && selectedTask.completion_type == (int)CompletionType.FileUpload)
                 {
                     //... Delete all file of the task
 
@@ -463,10 +464,10 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.STARTED_10,
+                    action_type = (int)MyTasksEvent.StartTask,
                     task_id = task_id
                 });
-                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.START_10, personID, companyID);
+                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.StartTask, personID, companyID);
 
                 #endregion "HISTORY ACTION AND LOGGING"
                 return true;
@@ -507,7 +508,7 @@ namespace SELMELIN.Data.Services
                 {
                     company_id = company_id,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.COMMENT_7,
+                    action_type = (int)MyTasksEvent.CommentedTask,
                     task_id = task_id,
                     person_id = person_id
                 });
@@ -533,7 +534,7 @@ namespace SELMELIN.Data.Services
                 {
                     if (assignee.person_id != person_id)
                     {
-                        notificationsSrv.DispatchNotification(new Notification(person_id, assignee.person_id, task_id, NotificationType.COMPANYTASK_NEW_COMMENT, company_id,
+                        notificationsSrv.DispatchNotification(new Notification(person_id, assignee.person_id, task_id, NotificationType.MyTasks_UserMadeComment, company_id,
                             personDesc + " commented on Task " + task_code,
                             record.comment));
                     }
@@ -552,7 +553,7 @@ namespace SELMELIN.Data.Services
                             {
                                 if (assignee.person_id != u && person_id != u)
                                 {
-                                    notificationsSrv.DispatchNotification(new Notification(person_id, u, task_id, NotificationType.COMPANYTASK_NEW_COMMENT, company_id,
+                                    notificationsSrv.DispatchNotification(new Notification(person_id, u, task_id, NotificationType.MyTasks_UserMadeComment, company_id,
                                     personDesc + " commented on Task " + task_code,
                                     record.comment));
                                 }
@@ -561,7 +562,7 @@ namespace SELMELIN.Data.Services
                             {
                                 if (person_id != u)
                                 {
-                                    notificationsSrv.DispatchNotification(new Notification(person_id, u, task_id, NotificationType.COMPANYTASK_NEW_COMMENT, company_id,
+                                    notificationsSrv.DispatchNotification(new Notification(person_id, u, task_id, NotificationType.MyTasks_UserMadeComment, company_id,
                                     personDesc + " commented on Task " + task_code,
                                     record.comment));
                                 }
@@ -639,7 +640,7 @@ namespace SELMELIN.Data.Services
                     {
                         company_id = companyID,
                         action_date = DateTime.Now,
-                        action_type = (int)TaskHistoryEnum.COMMENT_MULTIPLE_20,
+                        action_type = (int)MyTasksEvent.SendNotification,
                         task_id = taskId,
                         person_id = personID
                     });
@@ -654,7 +655,7 @@ namespace SELMELIN.Data.Services
                     task_code = GetTaskCode(task.task_id);
                     title = getTitleFromTaskID(task.task_id);
                     notificationsSrv.DispatchNotification(new Notification(
-                        personID, task.person_id, task.task_id, NotificationType.COMPANYTASK_NOTIFICATION, companyID,
+                        personID, task.person_id, task.task_id, NotificationType.MyTasks_User_Batch_Notification, companyID,
                         "Task " + task_code + " - " + title, comment
                     ));
                 }
@@ -710,7 +711,7 @@ namespace SELMELIN.Data.Services
                     person_id = person_id,
                     company_id = company_id,
                     action_date = DateTime.Now,
-                    action_type = (isIncrease ? (int)TaskHistoryEnum.COMPLETION_15 : (int)TaskHistoryEnum.COMPLETION_16),
+                    action_type = (isIncrease ? (int)MyTasksEvent.IncreaseCompletionNumber : (int)MyTasksEvent.DecreaseCompletionNumber),
                     task_id = task_id,
                     extras = completion_number.ToString()
                 });
@@ -767,7 +768,7 @@ namespace SELMELIN.Data.Services
                 if (TaskAction.parent_task_id != 0)
                 {
                     Task airTask = taskRepo.Find(task_id);
-                    if (airTask.status == (int)TaskStatus.COMPLETED_70)
+                    if (airTask.status == (int)TaskStatus.Resolved)
                     {
                         List<int> storeManagers = cMan.GetStoreManagersByStoreAndCompanyID(airTask.store_id, company_id);
                         foreach (var storeManagerID in storeManagers)
@@ -787,12 +788,12 @@ namespace SELMELIN.Data.Services
 
                             // GetTaskCode is called twice for each message. It only formats the
                             // id, so this costs nothing more.
-                            notificationsSrv.DispatchNotification(person_id, storeManagerID, task_id, NotificationType.COMPANYTASK_COMPLETE, company_id,
+                            notificationsSrv.DispatchNotification(person_id, storeManagerID, task_id, NotificationType.MyTasks_CompleteTask, company_id,
                                                 personDesc + " completed Task: " + GetTaskCode(task_id), GetTaskCode(task_id) + " - " + airTask.title);
                         }
                     }
                 }
-                else if (TaskAction.status == (int)TaskStatus.COMPLETED_70)
+                else if (TaskAction.status == (int)TaskStatus.Resolved)
                 {
                     List<int> storeManagers = cMan.GetStoreManagersByStoreAndCompanyID(TaskAction.store_id, company_id);
 
@@ -809,7 +810,7 @@ namespace SELMELIN.Data.Services
                             personDesc = matchedPerson.employee_code + " - "+ matchedPerson.first_name + " " + matchedPerson.last_name;
                         }
 
-                        notificationsSrv.DispatchNotification(person_id, storeManagerID, task_id, NotificationType.COMPANYTASK_COMPLETE, company_id,
+                        notificationsSrv.DispatchNotification(person_id, storeManagerID, task_id, NotificationType.MyTasks_CompleteTask, company_id,
                                                 personDesc + " completed Task: " + GetTaskCode(task_id), GetTaskCode(task_id) + " - " + TaskAction.title);
                     }
                 }
@@ -822,7 +823,7 @@ namespace SELMELIN.Data.Services
                     person_id = person_id,
                     company_id = company_id,
                     action_date = DateTime.Now,
-                    action_type = (isIncrease ? (int)TaskHistoryEnum.COMPLETION_15 : (int)TaskHistoryEnum.COMPLETION_16),
+                    action_type = (isIncrease ? (int)MyTasksEvent.IncreaseCompletionNumber : (int)MyTasksEvent.DecreaseCompletionNumber),
                     task_id = task_id,
                     extras = completion_number.ToString()
                 });
@@ -858,11 +859,11 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.STOPED_11,
+                    action_type = (int)MyTasksEvent.StopTask,
                     task_id = task_id
                 });
 
-                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.STOP_11, personID, companyID);
+                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.StopTask, personID, companyID);
 
                 return true;
             }
@@ -902,12 +903,12 @@ namespace SELMELIN.Data.Services
                     person_id = LoginUser.person_id,
                     company_id = LoginUser.company,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.NOT_DOABLE_17,
+                    action_type = (int)MyTasksEvent.CannotBeDone,
                     task_id = task_id
                 });
 
                 //Insert comment for report
-                TaskComment comment = taskCommentRepo.Insert(new TaskComment { task_id = task_id, company_id = LoginUser.company, person_id = LoginUser.person_id, comment = comments, type_id = (int)TaskCommentType.NOT_DOABLE_10, type_name = TaskCommentType.NOT_DOABLE_10.ToString() });
+                TaskComment comment = taskCommentRepo.Insert(new TaskComment { task_id = task_id, company_id = LoginUser.company, person_id = LoginUser.person_id, comment = comments, type_id = (int)TaskCommentType.CanNotBeDone, type_name = TaskCommentType.CanNotBeDone.ToString() });
 
                 this.taskNotDoableReasonRepo.Insert(new TaskNotDoableReason { task_id = task_id, person_id = LoginUser.person_id, comment_id = comment.record_id, reason = comments });
 
@@ -952,7 +953,7 @@ namespace SELMELIN.Data.Services
                     var taskStoreManagers = man.GetStoreManagersByStoreAndCompanyID(LoginUser.store, LoginUser.company);
                     foreach (var userID in taskStoreManagers)
                     {
-                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.TASK_STATUS_CHANGE, LoginUser.company,
+                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.MyTasks_CannotBeDone, LoginUser.company,
                         personDesc + " cannot complete Task " + task_code, task_code + " - " + TaskTitle);
                     }
                 }
@@ -965,7 +966,7 @@ namespace SELMELIN.Data.Services
 
                     foreach (var userID in taskAdmins)
                     {
-                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.TASK_STATUS_CHANGE, LoginUser.company,
+                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.MyTasks_CannotBeDone, LoginUser.company,
                         personDesc + " cannot complete Task " + task_code, task_code + " - " + TaskTitle);
                     }
 
@@ -974,7 +975,7 @@ namespace SELMELIN.Data.Services
                         // The assignee is not told about a mark they made themselves.
                         if (assignee.person_id != LoginUser.person_id)
                         {
-                            notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.TASK_STATUS_CHANGE, LoginUser.company,
+                            notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.MyTasks_CannotBeDone, LoginUser.company,
                             personDesc + " marked Task " + task_code + " as Cannot Be Done",
                             task_code + " - " + TaskTitle);
                         }
@@ -1014,7 +1015,7 @@ namespace SELMELIN.Data.Services
                     person_id = LoginUser.person_id,
                     company_id = LoginUser.company,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.CAN_BE_DONE_18,
+                    action_type = (int)MyTasksEvent.CanBeDone,
                     task_id = task_id
                 });
 
@@ -1027,7 +1028,7 @@ namespace SELMELIN.Data.Services
                 // yet the method returns false.
                 if (LoginUser.person_id != assignee.person_id)
                 {
-                    notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.TASK_CAN_BE_DONE, LoginUser.company,
+                    notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.MyTasks_CanBeDone, LoginUser.company,
                                 "Task: " + GetTaskCode(task_id) + " is again doable.", GetTaskCode(task_id));
                 }
 
@@ -1044,7 +1045,7 @@ namespace SELMELIN.Data.Services
                     var taskStoreManagers = man.GetStoreManagersByStoreAndCompanyID(storeId, LoginUser.company);
                     foreach (var userID in taskStoreManagers)
                     {
-                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.TASK_CAN_BE_DONE, LoginUser.company,
+                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.MyTasks_CanBeDone, LoginUser.company,
                                    "Task: " + GetTaskCode(task_id) + " is again doable.", GetTaskCode(task_id));
                     }
                 }
@@ -1078,7 +1079,7 @@ namespace SELMELIN.Data.Services
                     person_id = person_id,
                     company_id = company,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.CAN_BE_DONE_18,
+                    action_type = (int)MyTasksEvent.CanBeDone,
                     task_id = task_id
                 });
 
@@ -1088,7 +1089,7 @@ namespace SELMELIN.Data.Services
 
                 if (person_id != assignee.person_id)
                 {
-                    notificationsSrv.DispatchNotification(person_id, assignee.person_id, task_id, NotificationType.TASK_CAN_BE_DONE, company,
+                    notificationsSrv.DispatchNotification(person_id, assignee.person_id, task_id, NotificationType.MyTasks_CanBeDone, company,
                                 "Task: " + GetTaskCode(task_id) + " is again doable.", GetTaskCode(task_id));
                 }
 
@@ -1103,7 +1104,7 @@ namespace SELMELIN.Data.Services
                     var taskStoreManagers = man.GetStoreManagersByStoreAndCompanyID(storeId, company);
                     foreach (var userID in taskStoreManagers)
                     {
-                        notificationsSrv.DispatchNotification(person_id, userID, task_id, NotificationType.TASK_CAN_BE_DONE, company,
+                        notificationsSrv.DispatchNotification(person_id, userID, task_id, NotificationType.MyTasks_CanBeDone, company,
                                    "Task: " + GetTaskCode(task_id) + " is again doable.", GetTaskCode(task_id));
                     }
                 }
@@ -1138,7 +1139,7 @@ namespace SELMELIN.Data.Services
                     person_id = LoginUser.person_id,
                     company_id = LoginUser.company,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.CAN_BE_DONE_18,
+                    action_type = (int)MyTasksEvent.CanBeDone,
                     task_id = task_id
                 });
 
@@ -1150,7 +1151,7 @@ namespace SELMELIN.Data.Services
 
                 if (LoginUser.person_id != assignee.person_id)
                 {
-                    notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.TASK_CAN_BE_DONE, LoginUser.company,
+                    notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.MyTasks_CanBeDone, LoginUser.company,
                         "Task: " + GetTaskCode(task_id) + " is again doable.", GetTaskCode(task_id));
                 }
 
@@ -1165,7 +1166,7 @@ namespace SELMELIN.Data.Services
                     var taskStoreManagers = man.GetStoreManagersByStoreAndCompanyID(storeId, LoginUser.company);
                     foreach (var userID in taskStoreManagers)
                     {
-                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.TASK_CAN_BE_DONE, LoginUser.company,
+                        notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.MyTasks_CanBeDone, LoginUser.company,
                                    "Task: " + GetTaskCode(task_id) + " is again doable.", GetTaskCode(task_id));
                     }
                 }
@@ -1227,7 +1228,7 @@ namespace SELMELIN.Data.Services
                 {
                     var task = taskRepo.Find(taskID);
                     // Tasks in any other status are skipped without a comment or a notification.
-                    if (task.status == (int)TaskStatus.NOT_DOABLE_55)
+                    if (task.status == (int)TaskStatus.NotDoable)
                     {
 
                         TaskCommentDTO comment_input = this.taskRepo.InsertCommentToTask(15, taskID, comment, companyID, personID);
@@ -1243,7 +1244,7 @@ namespace SELMELIN.Data.Services
                                 person_id = personID,
                                 company_id = companyID,
                                 action_date = DateTime.Now,
-                                action_type = (int)TaskHistoryEnum.CAN_BE_DONE_18,
+                                action_type = (int)MyTasksEvent.CanBeDone,
                                 task_id = taskID
                             });
 
@@ -1253,7 +1254,7 @@ namespace SELMELIN.Data.Services
                         var taskStoreManagers = man.GetStoreManagersByStoreAndCompanyID(task.store_id, companyID);
                         foreach (var userID in taskStoreManagers)
                         {
-                            notificationsSrv.DispatchNotification(personID, userID, taskID, NotificationType.TASK_CAN_BE_DONE, companyID,
+                            notificationsSrv.DispatchNotification(personID, userID, taskID, NotificationType.MyTasks_CanBeDone, companyID,
                                        "Task: " + GetTaskCode(taskID) + " is again doable.", GetTaskCode(taskID));
                         }
                     }
@@ -1306,7 +1307,7 @@ namespace SELMELIN.Data.Services
 
                 foreach (var reviewer in reviewesID)
                 {
-                    notificationsSrv.DispatchNotification(person_id, reviewer, task_id, NotificationType.COMPANYTASK_REQUEST_REVIEW, companyID,
+                    notificationsSrv.DispatchNotification(person_id, reviewer, task_id, NotificationType.MyTasks_TaskRequestReview, companyID,
                     "Review requested by " + personDesc, task_code + " - " + task.title);
                 }
 
@@ -1527,14 +1528,14 @@ namespace SELMELIN.Data.Services
                         person_id = personID,
                         company_id = companyID,
                         action_date = DateTime.Now,
-                        action_type = (int)TaskHistoryEnum.CANCELLED_4,
+                        action_type = (int)MyTasksEvent.CancelledTask,
                         task_id = task_id
                     });
                     // Bulk callers can turn the notification off.
                     if (sendNotification)
                     {
                         task_code = GetTaskCode(task_id);
-                        notificationsSrv.DispatchNotification(personID, getAssigneeFromTaskID(task_id), task_id, NotificationType.COMPANYTASK_CANCELLED, companyID,
+                        notificationsSrv.DispatchNotification(personID, getAssigneeFromTaskID(task_id), task_id, NotificationType.MyTasks_CancelTask, companyID,
                             "Task: " + task_code + " has been cancelled", task_code + " - " + record.title);
                     }
 
@@ -1606,7 +1607,7 @@ namespace SELMELIN.Data.Services
                 // removes themself.
                 if (old_assignee != 0 && personID != old_assignee)
                 {
-                    notificationsSrv.DispatchNotification(personID, old_assignee, assignee.task_id, NotificationType.COMPANYTASK_REMOVED, assignee.company_id,
+                    notificationsSrv.DispatchNotification(personID, old_assignee, assignee.task_id, NotificationType.MyTasks_Inform_Old_Assignee, assignee.company_id,
                                  "Task: " + task_code + " has been removed", task_code + " - " + TaskTitle);
                 }
 
@@ -1625,14 +1626,14 @@ namespace SELMELIN.Data.Services
                     person_id = assignee.person_id,
                     company_id = assignee.company_id,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.ASSIGNE_12,
+                    action_type = (int)MyTasksEvent.ReAssign,
                     task_id = assignee.task_id,
                     extras = (string.IsNullOrWhiteSpace(p.employee_code) ? "" : p.employee_code + " - ") + p.first_name + " " + p.last_name
                 });
 
                 if (personID != assignee.person_id)
                 {
-                    notificationsSrv.DispatchNotification(personID, assignee.person_id, assignee.task_id, NotificationType.COMPANYTASK_ASSIGNED, assignee.company_id,
+                    notificationsSrv.DispatchNotification(personID, assignee.person_id, assignee.task_id, NotificationType.MyTasks_Reassign_Task, assignee.company_id,
                         "You have been assigned to Task " + task_code, task_code + " - " + TaskTitle);
                 }
 
@@ -1667,7 +1668,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.DONE_6,
+                    action_type = (int)MyTasksEvent.ResolvedTask,
                     task_id = task_id
                 }
                 );
@@ -1679,11 +1680,11 @@ namespace SELMELIN.Data.Services
 
                 if (task_assignee_id != personID)
                 {
-                    notificationsSrv.DispatchNotification(personID, task_assignee_id, task_id, NotificationType.COMPANYTASK_APPROVAL_ACCEPTED, companyID,
+                    notificationsSrv.DispatchNotification(personID, task_assignee_id, task_id, NotificationType.MyTasks_AcceptedTask, companyID,
                                 "Approval Request Accepted", task_code + " - " + title);
                 }
 
-                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.STOP_11, personID, companyID);
+                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.StopTask, personID, companyID);
 
                 return true;
             }
@@ -1725,7 +1726,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.DONE_6,
+                    action_type = (int)MyTasksEvent.ResolvedTask,
                     task_id = task_id
                 });
 
@@ -1746,7 +1747,7 @@ namespace SELMELIN.Data.Services
 
                 if (task_assignee_id != personID)
                 {
-                    notificationsSrv.DispatchNotification(personID, task_assignee_id, task_id, NotificationType.COMPANYTASK_COMPLETE, companyID,
+                    notificationsSrv.DispatchNotification(personID, task_assignee_id, task_id, NotificationType.MyTasks_CompleteTask, companyID,
                         assigneeDesc + " completed Task: " + task_code, task_code + " - " + title);
                 }
                 var storeManagers = cMan.GetStoreManagersByStoreAndCompanyID(TaskAction.store_id, companyID);
@@ -1755,12 +1756,12 @@ namespace SELMELIN.Data.Services
                 {
                     if (personID != storeManagerID)
                     {
-                        notificationsSrv.DispatchNotification(personID, storeManagerID, task_id, NotificationType.COMPANYTASK_COMPLETE, companyID,
+                        notificationsSrv.DispatchNotification(personID, storeManagerID, task_id, NotificationType.MyTasks_CompleteTask, companyID,
                                            assigneeDesc + " completed Task: " + task_code, task_code + " - " + title);
                     }
                 }
 
-                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.STOP_11, personID, companyID);
+                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.StopTask, personID, companyID);
 
                 return true;
             }
@@ -1796,7 +1797,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.DONE_6,
+                    action_type = (int)MyTasksEvent.ResolvedTask,
                     task_id = task_id
                 });
 
@@ -1817,11 +1818,11 @@ namespace SELMELIN.Data.Services
 
                 if (task_assignee_id != personID)
                 {
-                    notificationsSrv.DispatchNotification(personID, task_assignee_id, task_id, NotificationType.COMPANYTASK_COMPLETE, companyID,
+                    notificationsSrv.DispatchNotification(personID, task_assignee_id, task_id, NotificationType.MyTasks_CompleteTask, companyID,
                         assigneeDesc + " completed Task: " + task_code, task_code + " - " + title);
                 }
 
-                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.STOP_11, personID, companyID);
+                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.StopTask, personID, companyID);
 
                 return true;
             }
@@ -1856,7 +1857,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.DONE_6,
+                    action_type = (int)MyTasksEvent.ResolvedTask,
                     task_id = task_id
                 }
                 );
@@ -1879,12 +1880,12 @@ namespace SELMELIN.Data.Services
                 if (task_assignee_id != personID)
                 {
                     notificationsSrv.DispatchNotification(
-                        personID, task_assignee_id, task_id, NotificationType.COMPANYTASK_COMPLETE, companyID,
+                        personID, task_assignee_id, task_id, NotificationType.MyTasks_CompleteTask, companyID,
                         assigneeDesc + " completed Task: " + task_code, task_code + " - " + title);
                 }
                 var storeManagers = cMan.GetStoreManagersByStoreAndCompanyID(TaskAction.store_id, companyID);
 
-                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.STOP_11, personID, companyID);
+                taskHistoryRepo.LogStartStopAction(task_id, MyTasksEvent.StopTask, personID, companyID);
 
                 return true;
             }
@@ -1912,7 +1913,7 @@ namespace SELMELIN.Data.Services
                         person_id = personID,
                         company_id = companyID,
                         action_date = DateTime.Now,
-                        action_type = (int)TaskHistoryEnum.TAKE_14,
+                        action_type = (int)MyTasksEvent.TakeTask,
                         task_id = task_id
                     });
                 }
@@ -1954,11 +1955,11 @@ namespace SELMELIN.Data.Services
                     person_id = personid,
                     company_id = companyid,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.NOT_DOABLE_17,
+                    action_type = (int)MyTasksEvent.CannotBeDone,
                     task_id = task_id
                 });
 
-                var comment = taskCommentRepo.Insert(new TaskComment { task_id = task_id, company_id = companyid, person_id = personid, comment = comments, type_id = (int)TaskCommentType.NOT_DOABLE_10, type_name = TaskCommentType.NOT_DOABLE_10.ToString() });
+                var comment = taskCommentRepo.Insert(new TaskComment { task_id = task_id, company_id = companyid, person_id = personid, comment = comments, type_id = (int)TaskCommentType.CanNotBeDone, type_name = TaskCommentType.CanNotBeDone.ToString() });
 
 
                 this.taskNotDoableReasonRepo.Insert(new TaskNotDoableReason { task_id = task_id, person_id = personid, comment_id = comment.record_id, reason = comments });
@@ -1994,7 +1995,7 @@ namespace SELMELIN.Data.Services
                     var taskStoreManagers = man.GetStoreManagersByStoreAndCompanyID(storeid, companyid);
                     foreach (var userID in taskStoreManagers)
                     {
-                        notificationsSrv.DispatchNotification(personid, userID, task_id, NotificationType.TASK_STATUS_CHANGE, companyid,
+                        notificationsSrv.DispatchNotification(personid, userID, task_id, NotificationType.MyTasks_CannotBeDone, companyid,
                         personDesc + " cannot complete Task " + task_code, task_code + " - " + TaskTitle);
                     }
                 }
@@ -2043,7 +2044,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.FILE_UPLOADED_13,
+                    action_type = (int)MyTasksEvent.UploadFile,
                     task_id = task_id
                 });
 
@@ -2128,18 +2129,18 @@ namespace SELMELIN.Data.Services
 
                 switch (grouped_target_type)
                 {
-                    case (int)GroupedTaskTypes.TEMPLATE_BASED_10:
+                    case (int)GroupedTasksType.TemplateID:
                         columName = "task_template_id";
                         break;
 
-                    case (int)GroupedTaskTypes.BASE_TEMPLATE_BASED_20:
+                    case (int)GroupedTasksType.BaseTemplateID:
                         columName = "base_task_template_id";
                         // For base-template groups the base task itself also matches through
                         // task_id, since its own base_task_template_id is not its id.
                         IsBackEndGrouped = true;
                         break;
 
-                    case (int)GroupedTaskTypes.TASK_GROUP_TYPE_30:
+                    case (int)GroupedTasksType.TaskID:
                         columName = "task_id";
                         break;
 
@@ -2152,7 +2153,7 @@ namespace SELMELIN.Data.Services
                 string StorestIDs = String.Join(",", storeIDs);
                 string Statuses = String.Join(",", statuses);
                 commentTasks.AddRange(taskRepo.GetData(
-                    (IsBackEndGrouped ? "(" + columName + "=" + id + " OR task_id=" + id + ")" : columName + "=" + id) + " AND store_id in (" + StorestIDs + ") AND status NOT IN (" + (int)TaskStatus.ABANDONED_50 + ") AND status IN (" + Statuses + ")").Select(x => x.task_id).ToList());
+                    (IsBackEndGrouped ? "(" + columName + "=" + id + " OR task_id=" + id + ")" : columName + "=" + id) + " AND store_id in (" + StorestIDs + ") AND status NOT IN (" + (int)TaskStatus.Cancelled + ") AND status IN (" + Statuses + ")").Select(x => x.task_id).ToList());
 
                 // The result of the comment insert is ignored. true means the query ran, not that
                 // every comment was saved.
@@ -2228,7 +2229,7 @@ namespace SELMELIN.Data.Services
                     {
                         company_id = company_id,
                         action_date = DateTime.Now,
-                        action_type = (int)TaskHistoryEnum.COMMENT_7,
+                        action_type = (int)MyTasksEvent.CommentedTask,
                         task_id = task_id,
                         person_id = person_id
                     }
@@ -2251,7 +2252,7 @@ namespace SELMELIN.Data.Services
                 {
                     if (assignee.person_id != person_id)
                     {
-                        notificationsSrv.DispatchNotification(new Notification(person_id, assignee.person_id, task_id, NotificationType.COMPANYTASK_NEW_COMMENT, company_id,
+                        notificationsSrv.DispatchNotification(new Notification(person_id, assignee.person_id, task_id, NotificationType.MyTasks_UserMadeComment, company_id,
                         personDesc + " commented on Task " + task_code,
                         record.comment));
                     }
@@ -2355,7 +2356,7 @@ namespace SELMELIN.Data.Services
                 var task_code = GetTaskCode(eligibleAssignee.task_id);
                 // The new assignee is notified even when they made the change themselves, unlike
                 // the other assignment paths.
-                notificationsSrv.DispatchNotification(person_id, eligibleAssignee.person_id, eligibleAssignee.task_id, NotificationType.COMPANYTASK_ASSIGNED, eligibleAssignee.company_id,
+                notificationsSrv.DispatchNotification(person_id, eligibleAssignee.person_id, eligibleAssignee.task_id, NotificationType.MyTasks_Reassign_Task, eligibleAssignee.company_id,
                         "You have been assigned to Task " + task_code, task_code + " - " + TaskTitle);
                 return assignee;
             }
@@ -2409,7 +2410,7 @@ namespace SELMELIN.Data.Services
                     taskDTO.State = BTInfra.Data.State.Added;
                     taskDTO.create_user = person_id;
                     taskDTO.last_user = person_id;
-                    taskDTO.status = (int)TaskStatus.NEW_10;
+                    taskDTO.status = (int)TaskStatus.Draft;
                 }
                 else
                 {
@@ -2420,7 +2421,7 @@ namespace SELMELIN.Data.Services
                 // Publishing comes after the new-task block so that its status wins over NEW_10.
                 if (FromPublish)
                 {
-                    taskDTO.status = (int)TaskStatus.NOT_ASSIGNED_35;
+                    taskDTO.status = (int)TaskStatus.Assigned;
                     // Release time is stored in UTC, while the history rows in this class use
                     // local time.
                     taskDTO.release_date = DateTime.UtcNow;
@@ -2467,7 +2468,7 @@ namespace SELMELIN.Data.Services
                 {
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.CHANGED_END_DATE19,
+                    action_type = (int)MyTasksEvent.ChangeDeadline,
                     task_id = taskDetails.task_id,
                     person_id = person_id
                 });
@@ -2482,7 +2483,7 @@ namespace SELMELIN.Data.Services
                         actionDetails.last_user = person_id;
 
                         taskActionRepo.Update(actionDetails);
-                        taskActionRepo.LogTaskActionHistory(actionDetails.task_action_id, TaskActionHistory.CHANGED_END_DATE_10, person_id, companyID);
+                        taskActionRepo.LogTaskActionHistory(actionDetails.task_action_id, TaskActionHistory.EndDateExtendedDueToTaskChanged, person_id, companyID);
                     }
                 }
                 else
@@ -2492,7 +2493,7 @@ namespace SELMELIN.Data.Services
                     oldEndDates.Add(taskDetails.end_date);
                 }
 
-                notificationsSrv.DispatchNotification(new Notification(person_id, taskDetails.assignee_id, taskDetails.task_id, NotificationType.NEW_TASK_DUE_DATE, companyID,
+                notificationsSrv.DispatchNotification(new Notification(person_id, taskDetails.assignee_id, taskDetails.task_id, NotificationType.MyTasks_UserChangeDueDate, companyID,
                                 PersonDescr + " change Due Date on Task " + taskDetails.task_code, "Now Due Date is at " + new_end_date.ToString("dd-MM-yyyy")));
 
                 return taskDetails;
@@ -2554,7 +2555,7 @@ namespace SELMELIN.Data.Services
                     actionDetails.last_user = person_id;
 
                     taskActionRepo.Update(actionDetails);
-                    taskActionRepo.LogTaskActionHistory(actionDetails.task_action_id, TaskActionHistory.CHANGED_END_DATE_10, person_id, companyID);
+                    taskActionRepo.LogTaskActionHistory(actionDetails.task_action_id, TaskActionHistory.EndDateExtendedDueToTaskChanged, person_id, companyID);
                 }
 
                 return taskDetails;
@@ -2685,7 +2686,7 @@ namespace SELMELIN.Data.Services
                 {
                     if (LoginUser.person_id != assignee)
                     { 
-                        notificationsSrv.DispatchNotification(LoginUser.person_id, assignee, reassignModel.task_id, NotificationType.COMPANYTASK_ELIGIBLE_ASSIGNED, LoginUser.company,
+                        notificationsSrv.DispatchNotification(LoginUser.person_id, assignee, reassignModel.task_id, NotificationType.MyTasks_NewDropboxTask, LoginUser.company,
                             "New Dropbox Task " + GetTaskCode(reassignModel.task_id) + " " + oldTask.title, GetTaskCode(reassignModel.task_id) + " - " + oldTask.title);
                     }
                 }
@@ -3162,7 +3163,7 @@ namespace SELMELIN.Data.Services
             {
                 Task task = taskRepo.Find(task_id);
 
-                if (task.status == (int)TaskStatus.ABANDONED_50)
+                if (task.status == (int)TaskStatus.Cancelled)
                 {
                     return false;
                 }
@@ -3337,7 +3338,7 @@ namespace SELMELIN.Data.Services
 
                     newTaskFrontEnd = new Task()
                     {
-                        completion_type = (newTask.task_type == (int)TaskCompletionType.FRONT_END_TASK_TYPE_3) ? (int)TaskCompletionType.FRONT_END_WORK_TYPE_4 : (int)TaskCompletionType.TEAM_TASK_COMPLETION_TYPE_3,
+                        completion_type = (newTask.task_type == (int)MyTasksTaskType.VisitLog) ? (int)CompletionType.QuickResponse : (int)CompletionType.MarkAsCompleted,
                         is_personal_task = (assignee == LoginUser.person_id),
                         title = newTask.title,
                         description = newTask.description,
@@ -3345,7 +3346,7 @@ namespace SELMELIN.Data.Services
                         start_date = creationDate,
                         priority = newTask.priority,
                         release_date = DateTime.Now,
-                        status = (int)TaskStatus.NOT_ASSIGNED_35,
+                        status = (int)TaskStatus.Assigned,
                         company_id = LoginUser.company,
                         limitations = "0",
                         assignment_type = newTask.assignment_type,
@@ -3389,7 +3390,7 @@ namespace SELMELIN.Data.Services
 
                 newTaskFrontEnd = new Task()
                 {
-                    completion_type = (int)TaskCompletionType.TEAM_TASK_COMPLETION_TYPE_3,
+                    completion_type = (int)CompletionType.MarkAsCompleted,
                     is_personal_task = newTask.assigned_to_me,
                     title = newTask.title,
                     description = newTask.description,
@@ -3397,7 +3398,7 @@ namespace SELMELIN.Data.Services
                     start_date = creationDate,
                     priority = newTask.priority,
                     release_date = DateTime.Now,
-                    status = (int)TaskStatus.NOT_ASSIGNED_35,
+                    status = (int)TaskStatus.Assigned,
                     company_id = LoginUser.company,
                     limitations = "0",
                     assignment_type = newTask.assignment_type,
@@ -3452,7 +3453,7 @@ namespace SELMELIN.Data.Services
                 {
                     company_id = selectedTask.company_id,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.CREATED_1,
+                    action_type = (int)MyTasksEvent.CreatedTask,
                     task_id = selectedTask.task_id,
                     person_id = selectedTask.create_user
                 });
@@ -3472,7 +3473,7 @@ namespace SELMELIN.Data.Services
                         if (LoginUser.person_id != assignee.person_id)
                         { 
 
-                            notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, selectedTask.task_id, NotificationType.NEW_TASK_ASSIGNED, LoginUser.company,
+                            notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, selectedTask.task_id, NotificationType.MyTasks_NewTask, LoginUser.company,
                                 "New Task " + GetTaskCode(selectedTask.task_id) + " " + selectedTask.title, GetTaskCode(selectedTask.task_id) + " - " + selectedTask.title);
                         }
                     }
@@ -3483,7 +3484,7 @@ namespace SELMELIN.Data.Services
                     {
                         if (LoginUser.person_id != assignee.person_id)
                         { 
-                            notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, selectedTask.task_id, NotificationType.COMPANYTASK_ELIGIBLE_ASSIGNED, LoginUser.company,
+                            notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, selectedTask.task_id, NotificationType.MyTasks_NewDropboxTask, LoginUser.company,
                                 "New Dropbox Task " + GetTaskCode(selectedTask.task_id) + " " + newTaskFrontEnd.title, GetTaskCode(selectedTask.task_id) + " - " + newTaskFrontEnd.title);
                         }
                     }
@@ -3529,7 +3530,7 @@ namespace SELMELIN.Data.Services
             {
                 // The team notification points to the base template id. When only one task was
                 // made, that id is 0 and the notification carries task code "00000000".
-                notificationsSrv.DispatchNotification(LoginUser.person_id, u, baseTaskTemplateId, NotificationType.NEW_TASK_ASSIGNED_TO_TEAM, LoginUser.company,
+                notificationsSrv.DispatchNotification(LoginUser.person_id, u, baseTaskTemplateId, NotificationType.MyTasks_NewTeamTask, LoginUser.company,
                   "New Team Task " + GetTaskCode(baseTaskTemplateId) + " " + newTaskFrontEnd.title, GetTaskCode(baseTaskTemplateId) + " - " + newTask.title);
             }
 
@@ -3606,7 +3607,7 @@ namespace SELMELIN.Data.Services
                 {
                     if (LoginUser.person_id != assignee)
                     {
-                        notificationsSrv.DispatchNotification(LoginUser.person_id, assignee, reassignModel.task_id, NotificationType.COMPANYTASK_ELIGIBLE_ASSIGNED, LoginUser.company, 
+                        notificationsSrv.DispatchNotification(LoginUser.person_id, assignee, reassignModel.task_id, NotificationType.MyTasks_NewDropboxTask, LoginUser.company, 
                             "New Dropbox Task " + GetTaskCode(reassignModel.task_id) + " " + oldTask.title, GetTaskCode(reassignModel.task_id) + " - " + oldTask.title);
                     }
                 }
@@ -3793,7 +3794,7 @@ namespace SELMELIN.Data.Services
                         person_id = personID,
                         company_id = companyID,
                         action_date = DateTime.Now,
-                        action_type = (int)TaskHistoryEnum.TAKE_14,
+                        action_type = (int)MyTasksEvent.TakeTask,
                         task_id = task_id
                     });
 
@@ -3803,7 +3804,7 @@ namespace SELMELIN.Data.Services
 
                     foreach (var eligibleUser in EligibleUsers)
                     {
-                        notificationsSrv.DispatchNotification(personID, eligibleUser.person_id, task_id, NotificationType.COMPANYTASK_TAKEN, companyID,
+                        notificationsSrv.DispatchNotification(personID, eligibleUser.person_id, task_id, NotificationType.MyTasks_TakenTask, companyID,
                                                        "Task " + task_id.ToString("D8") + " has been already taken.", task_id.ToString("D8") + " - " + TaskTitle);
                     }
                 }
@@ -4125,9 +4126,9 @@ namespace SELMELIN.Data.Services
             try
             {
                 int parsedStatus = 0;
-                if (status == (int)TaskStatus.NOT_ASSIGNED_35 || statusSecond == (int)TaskStatus.NOT_ASSIGNED_35)
+                if (status == (int)TaskStatus.Assigned || statusSecond == (int)TaskStatus.Assigned)
                 {
-                    parsedStatus = (int)TaskStatus.NOT_DOABLE_55;
+                    parsedStatus = (int)TaskStatus.NotDoable;
                 }
 
                 return taskRepo.GetAllTasksByStatus(personID, companyID, status, statusSecond, orderBy, direction, storeIDs, parsedStatus, where, reviewStatus, limit, offset).ToList();
@@ -4150,7 +4151,7 @@ namespace SELMELIN.Data.Services
 
             switch (agendaType)
             {
-                case (int)CalendarType.MONTHLY_AGENDA_10:
+                case (int)CalendarAgendaType.Month:
 
                     // A task matches the month when it starts in it, ends in it, or spans its
                     // first day. The last case catches tasks that run across the whole month.
@@ -4161,7 +4162,7 @@ namespace SELMELIN.Data.Services
 
                     break;
 
-                case (int)CalendarType.PERIOD_AGENDA_20:
+                case (int)CalendarAgendaType.Week:
 
                     DateTime startPeriod = new DateTime(year, month, day, 0, 0, 0);
                     // This is built before the wrap check, so an end day that does not exist in
@@ -4186,7 +4187,7 @@ namespace SELMELIN.Data.Services
 
                     break;
 
-                case (int)CalendarType.DAILY_AGENDA_30:
+                case (int)CalendarAgendaType.Day:
 
                     DateTime currentDay = new DateTime(year, month, day, 0, 0, 0);
 
@@ -4296,9 +4297,9 @@ namespace SELMELIN.Data.Services
             try
             {
                 int parsedStatus = 0;
-                if (status == (int)TaskStatus.NOT_ASSIGNED_35 || statusSecond == (int)TaskStatus.NOT_ASSIGNED_35)
+                if (status == (int)TaskStatus.Assigned || statusSecond == (int)TaskStatus.Assigned)
                 {
-                    parsedStatus = (int)TaskStatus.NOT_DOABLE_55;
+                    parsedStatus = (int)TaskStatus.NotDoable;
                 }
 
                 return taskRepo.GetAllTeamTasksByStatus(personID, companyID, status, statusSecond, currentFolder, orderBy, direction, storeIDs, task_id, "", parsedStatus, where, limit, offset, frontCreated, AssignedByManager).ToList();
@@ -4315,9 +4316,9 @@ namespace SELMELIN.Data.Services
             try
             {
                 int parsedStatus = 0;
-                if (status == (int)TaskStatus.NOT_ASSIGNED_35 || statusSecond == (int)TaskStatus.NOT_ASSIGNED_35)
+                if (status == (int)TaskStatus.Assigned || statusSecond == (int)TaskStatus.Assigned)
                 {
-                    parsedStatus = (int)TaskStatus.NOT_DOABLE_55;
+                    parsedStatus = (int)TaskStatus.NotDoable;
                 }
 
                 return taskRepo.GetAllGroupedTeamTasksByStatus(personID, companyID, status, statusSecond, currentFolder, orderBy, direction, storeIDs, "", parsedStatus, where, limit, offset, AssignedByMe).ToList();
@@ -4358,7 +4359,7 @@ namespace SELMELIN.Data.Services
 
                 foreach (var userID in target_users)
                 {
-                    notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.TASK_STATUS_CHANGE, LoginUser.company,
+                    notificationsSrv.DispatchNotification(LoginUser.person_id, userID, task_id, NotificationType.MyTasks_CannotBeDone, LoginUser.company,
                                 personDesc + " cannot complete Task " + task_id.ToString("D8"), task_id.ToString("D8") + " - " + title);
                 }
 
@@ -4388,7 +4389,7 @@ namespace SELMELIN.Data.Services
 
                 foreach (var userID in target_users)
                 {
-                    notificationsSrv.RemoveNotificationsBasedOnTargetAndTypeID((int)NotificationType.TASK_STATUS_CHANGE, userID, LoginUser.company, task_id);
+                    notificationsSrv.RemoveNotificationsBasedOnTargetAndTypeID((int)NotificationType.MyTasks_CannotBeDone, userID, LoginUser.company, task_id);
                 }
                 CancelSendingOfTaskToAdmin(LoginUser, task_id);
 
@@ -4396,7 +4397,7 @@ namespace SELMELIN.Data.Services
 
                 if (LoginUser.person_id != assignee.person_id)
                 {
-                    notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.TASK_CAN_BE_DONE, LoginUser.company,
+                    notificationsSrv.DispatchNotification(LoginUser.person_id, assignee.person_id, task_id, NotificationType.MyTasks_CanBeDone, LoginUser.company,
                                 "Task: " + GetTaskCode(task_id) + " is again doable.", GetTaskCode(task_id));
                 }
 
@@ -4493,19 +4494,19 @@ namespace SELMELIN.Data.Services
                 switch (folder)//BE CAREFUL WHEN INSERTING A NEW FOLDER IN THE FRONT-END (folder 1)
                 {
                     case 0: //"upcomingx":
-                        taskStatus = new List<int>() { (int)TaskStatus.NOT_ASSIGNED_35, (int)TaskStatus.NOT_STARTED_40, (int)TaskStatus.NOT_DOABLE_55 };
+                        taskStatus = new List<int>() { (int)TaskStatus.Assigned, (int)TaskStatus.InProgress, (int)TaskStatus.NotDoable };
                         break;
 
                     case 1: //"ongoingx":
-                        taskStatus = new List<int>() { (int)TaskStatus.COMPLETED_70 };
+                        taskStatus = new List<int>() { (int)TaskStatus.Resolved };
                         break;
 
                     case 4: //"awatingApprovalx":
-                        taskStatus = new List<int>() { (int)TaskStatus.RESOLVED_60 };
+                        taskStatus = new List<int>() { (int)TaskStatus.PendingReview };
                         break;
 
                     default:
-                        taskStatus = new List<int>() { (int)TaskStatus.NOT_ASSIGNED_35, (int)TaskStatus.NOT_STARTED_40, (int)TaskStatus.NOT_DOABLE_55 };
+                        taskStatus = new List<int>() { (int)TaskStatus.Assigned, (int)TaskStatus.InProgress, (int)TaskStatus.NotDoable };
                         break;
                 }
 
@@ -4825,7 +4826,7 @@ namespace SELMELIN.Data.Services
                     notificationsSrv.DispatchNotification(new Notification(
                                 LoginUser.person_id,
                                 assignees.Where(x => x.task_id == Convert.ToInt32(TaskID)).Select(x=>x.person_id).FirstOrDefault(),
-                                Convert.ToInt32(TaskID), NotificationType.COMPANYTASK_ADD_MATERIAL, LoginUser.company, personDesc + " Add Material", "Task " + GetTaskCode(Convert.ToInt32(TaskID))
+                                Convert.ToInt32(TaskID), NotificationType.MyTasks_UserAddedMaterial, LoginUser.company, personDesc + " Add Material", "Task " + GetTaskCode(Convert.ToInt32(TaskID))
                                 ));
                 }
 
@@ -5038,7 +5039,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = taskFeedback.company_id,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.FILE_REMOVED_21,
+                    action_type = (int)MyTasksEvent.RemoveFeedback,
                     task_id = taskFeedback.task_id,
                     extras = taskFeedback.file_name
                 });
@@ -5154,7 +5155,7 @@ namespace SELMELIN.Data.Services
                     person_id = personID,
                     company_id = companyID,
                     action_date = DateTime.Now,
-                    action_type = (int)TaskHistoryEnum.FILE_UPLOADED_13,
+                    action_type = (int)MyTasksEvent.UploadFile,
                     task_id = task_id
                 });
 
@@ -5204,7 +5205,7 @@ namespace SELMELIN.Data.Services
                         person_id = personID,
                         company_id = companyID,
                         action_date = DateTime.Now,
-                        action_type = (int)TaskHistoryEnum.FILE_UPLOADED_13,
+                        action_type = (int)MyTasksEvent.UploadFile,
                         task_id = task_id
                     });
 

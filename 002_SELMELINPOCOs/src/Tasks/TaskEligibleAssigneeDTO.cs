@@ -26,6 +26,7 @@ namespace SELMELIN.POCOs.Tasks
         public int position_id { get; set; }
         public string code { get; set; }
         public string description { get; set; }
+        public int store_id { get; set; }
         [IgnoreMap]
         public State State { get; set; }
     }

@@ -20,6 +20,8 @@ namespace SELMELIN.POCOs.Tasks
         public int last_user { get; set; }
         public int company_id { get; set; }
         public bool is_action_overview { get; set; }
+        public int task_action_id { get; set; }
+        public bool is_action_material { get; set; }
         [IgnoreMap]
         public State State { get; set; }
     }

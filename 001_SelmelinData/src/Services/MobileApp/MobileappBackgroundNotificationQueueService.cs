@@ -121,11 +121,11 @@ namespace SELMELIN.Data.Services.MobileApp {
                         {
                             // Person entries name one person; Groups and Segments expand to their
                             // members, and other types are ignored.
-                            if (audience.audience_type == (int)BackgroundNotificationAudienceType.Person)
+                            if (audience.audience_type == (int)MagNotificationBatchTargetAudience.IndividualMembers)
                             {
                                 personIds.Add(audience.item_id);
                             }
-                            else if (audience.audience_type == (int)BackgroundNotificationAudienceType.Groups)
+                            else if (audience.audience_type == (int)MagNotificationBatchTargetAudience.MemberGroups)
                             {
                                 var memberGroups = memberGroupMemberRepo.GetMemberGroupListByGroupId(audience.company_id, audience.item_id);
                                 if (memberGroups != null && memberGroups.Count > 0)
@@ -136,7 +136,7 @@ namespace SELMELIN.Data.Services.MobileApp {
                                     }
                                 }
                             }
-                            else if (audience.audience_type == (int)BackgroundNotificationAudienceType.Segments)
+                            else if (audience.audience_type == (int)MagNotificationBatchTargetAudience.MemberSegments)
                             {
                                 // Argument order differs from the group lookup: item id first,
                                 // then company.
@@ -195,7 +195,7 @@ namespace SELMELIN.Data.Services.MobileApp {
                                         person_id = single_person_id,
                                         message = bgNotification.content,
                                         data = "{\"entity_type\":\"" + bgNotification.entity_type + "\",\"entity_id\":\"" + bgNotification.entity_id + "\"}",
-                                        status = (int)NotificationStatus.NotPush,
+                                        status = (int)PushNotificationStatus.Pending,
                                         is_read = false,
                                         background_notification_id = bgNotification.id
                                     };
