@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
+using SELMELIN.Data.Repositories;
+using SELMELIN.Data.Repositories.Classes.MobileApp;
+using SELMELIN.Data.Services;
+using SELMELIN.Data.Services.MobileApp;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.MobileApp;
+using Xunit;
+using Task = SELMELIN.POCOs.Tasks.Task;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// Jobs J23 (task actions and their distribution), J24 (task execution) and J58 (mobile
+    /// background notification queue), run as the web site builds their classes.
+    /// </summary>
+    public class TasksTests
+    {
+        private static readonly Random rnd = new Random();
+        // Read once, before the code under test runs: under Mono a later read here found only the machine-level strings.
+        private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+        private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+
+        private static BackgroundNotification NewBackgroundNotification(int company, params int[] persons)
+        {
+            var notification = new BackgroundNotificationRepository(Db, "Npgsql", "id").Insert(new BackgroundNotification
+            {
+                title = "Opening", content = "New store opens " + Guid.NewGuid(), entity_type = 3, entity_id = 77,
+                status = (int)Enums.BackgroundNotificationStatus.Active, start_on = DateTime.Now, create_user = 1, last_user = 1, company_id = company
+            });
+            var audiences = new BackgroundNotificationTargetAudienceRepository(Db, "Npgsql", "id");
+            foreach (int person in persons)
+            {
+                audiences.Insert(new BackgroundNotificationTargetAudience
+                {
+                    background_notification_id = notification.id, audience_type = (int)Enums.MagNotificationBatchTargetAudience.IndividualMembers,
+                    item_id = person, create_user = 1, last_user = 1, company_id = company
+                });
+            }
+            return notification;
+        }
+
+        // J58: a background notification aimed at two people puts one pending, unread push queue row
+        // per person, carrying the notification's text and entity.
+        [Fact]
+        public void J58_BackgroundNotificationQueuedForEachPersonOfItsAudience()
+        {
+            int company = NewId(), first = NewId(), second = NewId();
+            var notification = NewBackgroundNotification(company, first, second);
+
+            new MobileappBackgroundNotificationQueueService(Db, "Npgsql").AddNewUserNotificationQueue(5, company, notification.id);
+
+            var queue = new MobileappBackgroundNotificationQueueRepository(Db, "Npgsql", "id").GetData("background_notification_id = " + notification.id).ToList();
+            Assert.Equal(new[] { first, second }.OrderBy(p => p), queue.Select(q => q.person_id).OrderBy(p => p));
+            Assert.All(queue, q =>
+            {
+                Assert.Equal(notification.content, q.message);
+                Assert.Equal((int)Enums.PushNotificationStatus.Pending, q.status);
+                Assert.False(q.is_read);
+                Assert.Equal("{\"entity_type\":\"3\",\"entity_id\":\"77\"}", q.data);
+            });
+        }
+
+        // J58: rebuilding the queue after a person left the audience drops that person's row and
+        // keeps the other row as it was.
+        [Fact]
+        public void J58_RebuiltQueueDropsPersonsNoLongerInTheAudience()
+        {
+            int company = NewId(), stays = NewId(), leaves = NewId();
+            var notification = NewBackgroundNotification(company, stays, leaves);
+            var service = new MobileappBackgroundNotificationQueueService(Db, "Npgsql");
+            var queueRepo = new MobileappBackgroundNotificationQueueRepository(Db, "Npgsql", "id");
+            service.AddNewUserNotificationQueue(5, company, notification.id);
+            int keptRow = queueRepo.GetData("background_notification_id = " + notification.id + " AND person_id = " + stays).Single().id;
+
+            var audiences = new BackgroundNotificationTargetAudienceRepository(Db, "Npgsql", "id");
+            audiences.DeleteBackgroundNotificationTargetAudience(audiences.GetValidTargetAudience(notification.id).Single(a => a.item_id == leaves).id);
+            service.AddNewUserNotificationQueue(5, company, notification.id);
+
+            var queue = queueRepo.GetData("background_notification_id = " + notification.id).ToList();
+            Assert.Equal(keptRow, queue.Single().id);
+            Assert.Equal(stays, queue.Single().person_id);
+        }
+
+        // J23: the distribution of an action's selected targets gives one direct target per store
+        // for the named people, and one drop-box list per store for the eligible people.
+        [Fact]
+        public void J23_DistributionGroupsSelectedPeopleByStoreAndAssignmentType()
+        {
+            int company = NewId();
+            var selected = new List<TaskActionSelectedTargetNode>
+            {
+                new TaskActionSelectedTargetNode { company_id = company, area_id = 1, store_id = 10, role_id = 2, person_id = 101, assignment_type = (int)Enums.TaskAssignmentType.Direct },
+                new TaskActionSelectedTargetNode { company_id = company, area_id = 1, store_id = 10, role_id = 2, person_id = 102, assignment_type = (int)Enums.TaskAssignmentType.Direct },
+                new TaskActionSelectedTargetNode { company_id = company, area_id = 1, store_id = 20, role_id = 2, person_id = 201, assignment_type = (int)Enums.TaskAssignmentType.DropBox },
+                new TaskActionSelectedTargetNode { company_id = company, area_id = 1, store_id = 20, role_id = 2, person_id = 202, assignment_type = (int)Enums.TaskAssignmentType.DropBox },
+            };
+            var service = new MyTasksDistributionService(new List<TaskActionEligibleTargetsTreeNode>(), selected, new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            var results = service.mapTargets();
+
+            Assert.True(results.success);
+            var direct = results.outputTargets.Single(r => r.storeID == 10);
+            var dropBox = results.outputTargets.Single(r => r.storeID == 20);
+            Assert.Equal(Enums.TaskAssignmentType.Direct, direct.assignment_type);
+            Assert.Equal(new[] { 101, 102 }, direct.personIDs.OrderBy(p => p));
+            Assert.Equal(Enums.TaskAssignmentType.DropBox, dropBox.assignment_type);
+            Assert.Equal(new[] { 201, 202 }, dropBox.personIDs.OrderBy(p => p));
+        }
+
+        // J23: an action header saved as published counts as published; one saved as queued is
+        // listed among the queued actions and does not count as published.
+        [Fact]
+        public void J23_PublishedAndQueuedActionHeadersAreToldApart()
+        {
+            int company = NewId();
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            TaskAction published = repo.Insert(new TaskAction { title = "Window display", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 3, last_user = 3 });
+            TaskAction queued = repo.Insert(new TaskAction { title = "Shelf audit", status = (int)Enums.TaskActionStatus.Queued, priority = 20, department = 1, category = 1, company_id = company, create_user = 3, last_user = 3 });
+
+            Assert.True(repo.IsTaskActionPublished(published.task_action_id, company));
+            Assert.False(repo.IsTaskActionPublished(queued.task_action_id, company));
+            Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == queued.task_action_id);
+        }
+
+        private static Task NewTask(TaskRepository repo, int company, int parent, int status, int completion)
+        {
+            return repo.Insert(new Task
+            {
+                title = "Count stock " + Guid.NewGuid(), description = "", company_id = company, store_id = 4, parent_task_id = parent,
+                status = status, completion_number = completion, priority = 20, create_user = 8, last_user = 8,
+                visible_from = DateTime.Now, start_date = DateTime.Now, deadline = DateTime.Now.AddDays(2)
+            });
+        }
+
+        // J24: when the last open subtask is resolved, its parent becomes resolved at 100% and a
+        // stop event is logged for it; while a subtask is still in progress the parent stays open.
+        [Fact]
+        public void J24_ParentTaskResolvesOnlyWhenAllSubtasksAreResolved()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task parent = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 50);
+            Task done = NewTask(repo, company, parent.task_id, (int)Enums.TaskStatus.Resolved, 100);
+            Task working = NewTask(repo, company, parent.task_id, (int)Enums.TaskStatus.InProgress, 40);
+
+            repo.ResolveTaskStatusIfSubTasksAreResolved(done.task_id, 8, company);
+            Task stillOpen = repo.GetData("task_id = " + parent.task_id).Single();
+
+            repo.ExecuteQuery("update company_task set status = " + (int)Enums.TaskStatus.Resolved + ", completion_number = 100 where task_id = " + working.task_id);
+            repo.ResolveTaskStatusIfSubTasksAreResolved(working.task_id, 8, company);
+            Task resolved = repo.GetData("task_id = " + parent.task_id).Single();
+            var stops = repo.QueryContext<int>("select event_id from company_task_start_stop_history where task_id = " + parent.task_id).ToList();
+
+            Assert.Equal((int)Enums.TaskStatus.InProgress, stillOpen.status);
+            Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
+            Assert.Equal(100, resolved.completion_number);
+            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StopTask }, stops);
+        }
+    }
+}
