@@ -22,7 +22,7 @@ namespace BTInfra.Data
 
     public class PagingParams<T> : PagingParams
     {
-        public List<T> orderByColumns { get; set; }
+        public List<T> orderByColumns { get; set; } = new List<T>();
 
         public override IEnumerable<string> OrderByColumnNames()
         {
