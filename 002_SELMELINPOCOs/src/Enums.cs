@@ -365,9 +365,8 @@ namespace SELMELIN.POCOs
             PendingReview = 60,
             Resolved = 70,
             Aborted = 80,
-            Stopped = 90,
-            Reclassified = 100,
-            PendingDistribution = 110
+            Reclassified = 90,
+            PendingDistribution = 100
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace SELMELIN.Data.Repositories
                 var subTasks = context.conn.Query<Task>(string.Format(@"SELECT company_task.* FROM company_task where parent_task_id = {0} and status = {1}; ", task.parent_task_id, (int)TaskStatus.InProgress)).ToList();
                 if (subTasks.Count == 0)
                 {
-                    ExecuteQuery(string.Format(@"UPDATE company_task SET status = {0}, last_update = utcnow(), last_user = {1} where task_id = {2} and company_id = {3};", (int)TaskStatus.Stopped, person_id, task.parent_task_id, company_id));
+                    ExecuteQuery(string.Format(@"UPDATE company_task SET status = {0}, last_update = utcnow(), last_user = {1} where task_id = {2} and company_id = {3};", (int)TaskStatus.Assigned, person_id, task.parent_task_id, company_id));
                     histories.LogStartStopAction(task.parent_task_id, MyTasksEvent.StopTask, person_id, company_id);
                 }
             }

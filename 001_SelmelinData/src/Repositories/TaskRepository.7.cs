@@ -571,7 +571,7 @@ namespace SELMELIN.Data.Repositories
 
         public void CancelSendingTaskToGateKeeper(LoginInfo LoginUser, int task_id)
         {
-            // Withdraws the task from the gatekeeper and puts it back to INITIAL. The company
+            // Withdraws the task from the gatekeeper and puts it back to Assigned. The company
             // filter limits the change to the login user's company.
             string query = $"UPDATE company_task SET is_sent_to_gatekeeper = false, status = {(int)TaskStatus.Assigned}, last_user = {LoginUser.person_id}, last_update = utcnow() WHERE task_id = {task_id} AND company_id = {LoginUser.company};";
             this.ExecuteQuery(query);
@@ -581,7 +581,7 @@ namespace SELMELIN.Data.Repositories
         {
             // When a resolved or under-review task is restarted at 100%, completion drops to 90 so
             // it no longer counts as finished. In every other case only the status moves to
-            // STARTED.
+            // InProgress.
             if (selectedTask.status == (int)TaskStatus.Resolved || selectedTask.status == (int)TaskStatus.PendingReview)
                 if (selectedTask.completion_number == 100)
                     this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", completion_number = 90, last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + selectedTask.task_id);
@@ -596,7 +596,7 @@ namespace SELMELIN.Data.Repositories
         public void UpdateTaskCompletionBack(int task_id, int completion_number, int personID, int companyID)
         {
             // Reaching 100 resolves the task and stamps completion_date. Any other value sets the
-            // task back to STARTED without a completion date.
+            // task back to InProgress without a completion date.
             if (completion_number == 100)
             {
                 SetTaskToOld(task_id);
@@ -622,7 +622,7 @@ namespace SELMELIN.Data.Repositories
 
             this.ExecuteQuery(query);
 
-            // At 100 the task goes to WAITING_REVIEW only when review is required and the caller
+            // At 100 the task goes to PendingReview only when review is required and the caller
             // is neither a manager nor a reviewer. Managers and reviewers resolve it directly.
             if (completion_number == 100)
             {
@@ -647,7 +647,7 @@ namespace SELMELIN.Data.Repositories
 
         public void StopTask(int task_id, int companyID, int personID)
         {
-            // Stopping returns the task to INITIAL, and the stop is then passed on to related
+            // Stopping returns the task to Assigned, and the stop is then passed on to related
             // tasks.
             this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.Assigned + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + companyID + " and task_id = " + task_id);
             StopTaskIfAllSubtasksAreStopped(task_id, companyID, personID);
@@ -662,7 +662,7 @@ namespace SELMELIN.Data.Repositories
         public void CanBeDone(int task_id, int companyID, int personID)
         {
             POCOs.Tasks.Task task = this.Find(task_id);
-            // Both branches return the task to INITIAL. When it had been sent to the gatekeeper,
+            // Both branches return the task to Assigned. When it had been sent to the gatekeeper,
             // that flag is also cleared, so the task is no longer sent.
             if (!task.is_sent_to_gatekeeper)
             {
@@ -694,7 +694,7 @@ namespace SELMELIN.Data.Repositories
                     List<POCOs.Tasks.Task> childTasks = this.context.conn.Query<POCOs.Tasks.Task>($"SELECT * FROM company_task WHERE parent_task_id = {theTask.parent_task_id};").ToList();
 
                     // The parent's completion is the integer average of its children's completion,
-                    // and the parent becomes STARTED. For example, children at 100, 50 and 50 give
+                    // and the parent becomes InProgress. For example, children at 100, 50 and 50 give
                     // 200 / 3 = 66, because the remainder is dropped.
                     this.ExecuteQuery("update company_task set status = " + (int)TaskStatus.InProgress + ", completion_number = " + (childTasks.Sum(t => t.completion_number) / childTasks.Count()) + ", last_update = utcnow(), last_user = " + personID + " where company_id = " + company_id + " and task_id = " + parentTask.task_id);
                 }

@@ -51,7 +51,7 @@ namespace SELMELIN.Data.Services
             AppendStoreLevelAssignmentFromSelectionList(targetCalculator, directAssignmentSelectionList, POCOs.Enums.TaskAssignmentType.Direct);
 
             // Built after the direct pass has run, so by now dataSource no longer holds
-            // DirectIndividualAssignment entries.
+            // Direct entries.
             var eligibleListLeftovers = dataSource.FindAll(t => t.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DropBox && t.person_id != 0);
             AppendStoreLevelAssignmentFromSelectionList(targetCalculator, eligibleListLeftovers, POCOs.Enums.TaskAssignmentType.DropBox);
 

@@ -353,7 +353,7 @@ namespace SELMELIN.Data.Services
                 var TaskTitle = this.getTitleFromTaskID(task_id);
                 var task_code = GetTaskCode(task_id);
 
-                // The notification is sent with the TASK_STARTED type and a rejection text, so
+                // The notification is sent with the MyTasks_Restart_Task type and a rejection text, so
                 // readers filtering by type see it as a start.
                 notificationsSrv.DispatchNotification(personID, TaskAssigneeID, task_id, NotificationType.MyTasks_Restart_Task, companyID, "Approval Request Rejected", task_code + " - " + TaskTitle);
 
@@ -432,7 +432,7 @@ namespace SELMELIN.Data.Services
 
                 #endregion "TASK STATUS"
 
-                // Files are cleared only on a back-end restart of a FILE_UPLOAD_1 task. A
+                // Files are cleared only on a back-end restart of a FileUpload task. A
                 // front-end restart keeps the uploaded files.
                 if (isFromRestartFromBackEnd == true && selectedTask.completion_type == (int)CompletionType.FileUpload)
                 {
@@ -623,7 +623,7 @@ namespace SELMELIN.Data.Services
         }
 
         /// <summary>
-        /// Writes a COMMENT_MULTIPLE history row for every listed task, but sends notifications
+        /// Writes a SendNotification history row for every listed task, but sends notifications
         /// only for the tasks that have an assignee. The comment text is not saved as a task
         /// comment here.
         /// </summary>
@@ -1182,7 +1182,7 @@ namespace SELMELIN.Data.Services
 
         /// <summary>
         /// Bulk version. It first marks every unread not-doable comment of these tasks as read for
-        /// the caller, then makes each NOT_DOABLE_55 task doable with a comment. Returns the
+        /// the caller, then makes each NotDoable task doable with a comment. Returns the
         /// details object, or null for a null list or a failed lookup.
         /// </summary>
         public object CanBeDoneMultipleTaskWithComment(int personID, int companyID, List<int> taskIDs, string comment)
@@ -2418,7 +2418,7 @@ namespace SELMELIN.Data.Services
                     taskDTO.last_user = person_id;
                 }
 
-                // Publishing comes after the new-task block so that its status wins over NEW_10.
+                // Publishing comes after the new-task block so that its status wins over Draft.
                 if (FromPublish)
                 {
                     taskDTO.status = (int)TaskStatus.Assigned;
