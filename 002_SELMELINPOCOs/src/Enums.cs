@@ -337,7 +337,7 @@ namespace SELMELIN.POCOs
             TaskID = 30
         }
         /// <summary>
-        /// Invalid at 0 is the default value. Real priorities start at 20 and rise with severity,
+        /// Invalid at 0 is the default value. Real priorities start at 10 (Low) and rise with severity,
         /// so High &gt; Normal holds numerically.
         /// </summary>
         public enum TaskPriority
