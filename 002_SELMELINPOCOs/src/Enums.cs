@@ -10,7 +10,7 @@ namespace SELMELIN.POCOs
     /// Enums.TaskStatus and so on. Most enums set explicit numbers, which stay fixed when members
     /// are reordered. Enums without a member at 0 have a default(T) that is not a declared member.
     /// </summary>
-    public class Enums
+    public partial class Enums
     {
         /// <summary>
         /// Display text for a task event, taken from its Description attribute, else the member
@@ -285,7 +285,8 @@ namespace SELMELIN.POCOs
             /// </summary>
             Simple = 0,
             Audit = 20,
-            TeamPVR = 30
+            TeamPVR = 30,
+            TeamManagerMidYearAppraisalReview = 40
 
         }
 
@@ -338,7 +339,7 @@ namespace SELMELIN.POCOs
             TaskID = 30
         }
         /// <summary>
-        /// Invalid at 0 is the default value. Real priorities start at 20 and rise with severity,
+        /// Invalid at 0 is the default value. Real priorities start at 10 (Low) and rise with severity,
         /// so High &gt; Normal holds numerically.
         /// </summary>
         public enum TaskPriority
@@ -347,7 +348,9 @@ namespace SELMELIN.POCOs
             Normal = 20,
             High = 30,
             Critical = 40,
-            ShowStopper = 50
+            ShowStopper = 50,
+            Low = 10,
+            Medium = 25
         }
 
         /// <summary>
@@ -363,7 +366,9 @@ namespace SELMELIN.POCOs
             NotDoable = 55,
             PendingReview = 60,
             Resolved = 70,
-            Aborted = 80
+            Aborted = 80,
+            Reclassified = 90,
+            PendingDistribution = 100
         }
 
         /// <summary>
@@ -390,7 +395,8 @@ namespace SELMELIN.POCOs
             Published = 30,
             Cancelled = 50,
             Overdue = 60,
-            Completed = 70
+            Completed = 70,
+            Open = 80
         }
 
         public enum ActionIterationDates
@@ -635,7 +641,9 @@ namespace SELMELIN.POCOs
             QuestionnaireSubmission = 2,
             MarkAsCompleted = 3,
             QuickResponse = 4,
-            TeamPVR = 5
+            TeamPVR = 5,
+            NONE = 0,
+            FILE_UPLOAD_WAYFINDING = 6
         }
 
         public enum ScorecardImportParameterSource
@@ -1695,6 +1703,7 @@ namespace SELMELIN.POCOs
             MyTasks_NewTeamTask = 290,
             MyTasks_ClientMadeComment = 300,
             MyTasks_EmailDailyPlannerActions = 400,
+            TASK_DELETED = 410,
         }
         #endregion
 
