@@ -252,7 +252,9 @@ namespace SELMELIN.POCOs
         public enum CAT_TeamsTargetType
         {
             User = 10,
-            User_Group = 20
+            User_Group = 20,
+            Store = 30,
+            StoreGroup = 40
         }
 
         /// <summary>
@@ -1389,7 +1391,9 @@ namespace SELMELIN.POCOs
             [Description("Completed")]
             completed = Completed,
             [Description("Completed")]
-            APPROVED = Completed
+            APPROVED = Completed,
+            [Description("Initiate")]
+            Initiate = 5
         }
 
         public enum ApprovalStatus

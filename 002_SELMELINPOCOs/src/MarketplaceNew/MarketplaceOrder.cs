@@ -203,4 +203,17 @@ namespace SELMELIN.POCOs.MarketplaceNew
         public int reward_value { get; set; }
         public string image { get; set; }
     }
+
+    /// <summary>
+    /// An order placed from the mobile app: the items and quantities wanted, the shipping price
+    /// and the delivery choice with its addresses.
+    /// </summary>
+    public class MarketPlaceOrderDetail
+    {
+        public List<MarketplaceOrderDetail_Detail> itemList { get; set; }
+        public decimal shipping_price { get; set; }
+        public int deliver_option_id { get; set; }
+        public string billing_address { get; set; }
+        public string deliver_address { get; set; }
+    }
 }

@@ -105,19 +105,19 @@ namespace SELMELIN.Data.Services.MarketPlaceItem
 
                 // Each image slot is looked up by its flag. A slot with no attachment gets id 0,
                 // which callers can treat as "no image".
-                MarketPlaceItemAttachment imageMarketplace1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketplaceThumbnail));
+                MarketPlaceItemAttachment imageMarketplace1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketPlaceList));
                 product.attachment_marketplace_id1 = imageMarketplace1 == null ? 0 : (imageMarketplace1 == null ? 0 : imageMarketplace1.id);
 
-                MarketPlaceItemAttachment imageMarketplace2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketplaceDetail));
+                MarketPlaceItemAttachment imageMarketplace2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketPlaceDetail));
                 product.attachment_marketplace_id2 = imageMarketplace2 == null ? 0 : (imageMarketplace2 == null ? 0 : imageMarketplace2.id);
 
-                MarketPlaceItemAttachment imageMobile1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MobileThumbnail));
+                MarketPlaceItemAttachment imageMobile1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MobileList));
                 product.attachment_mobile_id1 = imageMobile1 == null ? 0 : (imageMobile1 == null ? 0 : imageMobile1.id);
 
                 MarketPlaceItemAttachment imageMobile2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MobileDetail));
                 product.attachment_mobile_id2 = imageMobile2 == null ? 0 : (imageMobile2 == null ? 0 : imageMobile2.id);
 
-                MarketPlaceItemAttachment imageStore1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.StoreThumbnail));
+                MarketPlaceItemAttachment imageStore1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.StoreList));
                 product.attachment_store_id1 = imageStore1 == null ? 0 : (imageStore1 == null ? 0 : imageStore1.id);
 
                 MarketPlaceItemAttachment imageStore2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.StoreDetail));
@@ -161,19 +161,19 @@ namespace SELMELIN.Data.Services.MarketPlaceItem
                     product = itemRepo.GetMarketPlaceItemDetailView(productID, companyID);
                 }
 
-                MarketPlaceItemAttachment imageMarketplace1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketplaceThumbnail));
+                MarketPlaceItemAttachment imageMarketplace1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketPlaceList));
                 product.attachment_marketplace_id1 = imageMarketplace1 == null ? 0 : (imageMarketplace1 == null ? 0 : imageMarketplace1.id);
 
-                MarketPlaceItemAttachment imageMarketplace2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketplaceDetail));
+                MarketPlaceItemAttachment imageMarketplace2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MarketPlaceDetail));
                 product.attachment_marketplace_id2 = imageMarketplace2 == null ? 0 : (imageMarketplace2 == null ? 0 : imageMarketplace2.id);
 
-                MarketPlaceItemAttachment imageMobile1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MobileThumbnail));
+                MarketPlaceItemAttachment imageMobile1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MobileList));
                 product.attachment_mobile_id1 = imageMobile1 == null ? 0 : (imageMobile1 == null ? 0 : imageMobile1.id);
 
                 MarketPlaceItemAttachment imageMobile2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.MobileDetail));
                 product.attachment_mobile_id2 = imageMobile2 == null ? 0 : (imageMobile2 == null ? 0 : imageMobile2.id);
 
-                MarketPlaceItemAttachment imageStore1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.StoreThumbnail));
+                MarketPlaceItemAttachment imageStore1 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.StoreList));
                 product.attachment_store_id1 = imageStore1 == null ? 0 : (imageStore1 == null ? 0 : imageStore1.id);
 
                 MarketPlaceItemAttachment imageStore2 = GetArticleAttachmentByArticleID(productID, companyID, Convert.ToInt32(ItemImageType.StoreDetail));
@@ -557,7 +557,7 @@ namespace SELMELIN.Data.Services.MarketPlaceItem
         {
             try
             {
-                var image_path = itemRepo.GetItemImages(product_id, company_id, (int)SELMELIN.POCOs.Enums.ItemImageType.MobileThumbnail);
+                var image_path = itemRepo.GetItemImages(product_id, company_id, (int)SELMELIN.POCOs.Enums.ItemImageType.MobileList);
                 return image_path;
             }
             catch (Exception ex)

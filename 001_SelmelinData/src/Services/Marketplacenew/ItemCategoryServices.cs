@@ -4,6 +4,7 @@ using System.Linq;
 using SELMELIN.POCOs;
 using SynoTo.Data;
 using SELMELIN.POCOs.MarketplaceNew;
+using SELMELIN.POCOs.MarketPlaceItem;
 using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using System.IO;
 using System.Web;

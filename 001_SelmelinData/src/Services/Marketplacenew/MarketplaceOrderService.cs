@@ -391,7 +391,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 rateData.redeem_reward_point = 0;
                 rateData.person_id = personID;
                 rateData.company_id = companyID;
-                rateData.order_status = Convert.ToInt16(Enums.OrderStatus.Submitted);
+                rateData.order_status = Convert.ToInt16(Enums.OrderStatus.Pending);
                 rateData.order_delivery_date = DateTime.Now;
                 rateData.deliver_option_id = orderDetail.deliver_option_id;
                 rateData.billing_address = orderDetail.billing_address;

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using Binarytree.Data.Extenders;
+using SelmeLin.Utilities.Services;
 
 namespace SELMELIN.Data.Services.MyWallet
 {

@@ -17,6 +17,7 @@ using SELMELIN.Data.Repositories.Classes.Marketplacenew;
 using SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction;
 using Binarytree.Data.Extenders;
 using WalletBalanceRepository = SELMELIN.Data.Repositories.Classes.MyWallet.WalletBalanceRepository;
+using WalletBalance = SELMELIN.POCOs.MyWallet.WalletBalance;
 
 namespace SELMELIN.Data.Services.MyWallet
 {
@@ -434,9 +435,9 @@ namespace SELMELIN.Data.Services.MyWallet
                         // For example, a share reward of 2.5 is recorded as 2.5 in the detail and
                         // adds 2 to the balance.
                         rewardDetail.reward_value = (decimal)data.reward_for_shearing;
-                        rewardDetail.transaction_status_id = Convert.ToInt16(POCOs.Enums.TransactionStatus.Awarded);
+                        rewardDetail.transaction_status_id = Convert.ToInt16(POCOs.Enums.TransactionStatus.Completed);
                         rewardDetail.approval_status_id = Convert.ToInt32(POCOs.Enums.ApprovalStatus.Approved);
-                        rewardDetail.module_transaction_id = Convert.ToInt32(POCOs.Enums.TransactionTypeModules.Article);
+                        rewardDetail.module_transaction_id = Convert.ToInt32(POCOs.Enums.TransactionTypeModules.MagazineModule);
                         rewardDetail.entity_id = personID;
                         rewardDetail.type = transactionType != null ? transactionType.id : 0;
                         rewardDetail.wallet_id = personID;
@@ -450,7 +451,7 @@ namespace SELMELIN.Data.Services.MyWallet
                         // Share - facebook - 17". Nothing here stops repeat shares of the same
                         // article from crediting again.
                         headerDetail.title = "Article Share - " + source + " - " + data.id;
-                        headerDetail.module_id = Convert.ToInt32(POCOs.Enums.TransactionTypeModules.Article);
+                        headerDetail.module_id = Convert.ToInt32(POCOs.Enums.TransactionTypeModules.MagazineModule);
                         headerDetail.transaction_type = transactionType != null ? transactionType.id : 0;
                         headerDetail.poi_id = poiId;
                         // The header must be saved before the detail because its id becomes

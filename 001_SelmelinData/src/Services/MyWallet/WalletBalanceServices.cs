@@ -13,6 +13,8 @@ using System.Dynamic;
 using System.Linq;
 using Binarytree.Data.Extenders;
 using WalletBalanceRepository = SELMELIN.Data.Repositories.Classes.MyWallet.WalletBalanceRepository;
+using WalletBalanceDetail = SELMELIN.POCOs.MyWallet.WalletBalanceDetail;
+using WalletBalance = SELMELIN.POCOs.MyWallet.WalletBalance;
 
 namespace SELMELIN.Data.Services.MyWallet
 {
@@ -159,7 +161,7 @@ namespace SELMELIN.Data.Services.MyWallet
                         detail.reward_value = (decimal)(balanceDetail.balance_value * item.quantity);
                         detail.transaction_status_id = Convert.ToInt16(TransactionStatus.Completed);
                         detail.approval_status_id = Convert.ToInt32(ApprovalStatus.Approved);
-                        detail.module_transaction_id = Convert.ToInt32(TransactionTypeModules.Marketplace);
+                        detail.module_transaction_id = Convert.ToInt32(TransactionTypeModules.MarketPlaceItem);
                         detail.entity_id = orderDetail != null ? orderDetail.id : 0;
                         detail.type = transactionType != null ? transactionType.id : 0;
                         detail.wallet_id = personID;
@@ -178,7 +180,7 @@ namespace SELMELIN.Data.Services.MyWallet
                 }
 
                 header.title = "Store Purchase - " + order_id;
-                header.module_id = Convert.ToInt32(TransactionTypeModules.Marketplace);
+                header.module_id = Convert.ToInt32(TransactionTypeModules.MarketPlaceItem);
                 header.transaction_type = transactionType != null ? transactionType.id : 0;
                 header.poi_id = poiId;
                 // The header is saved before the lines because each line needs its id.

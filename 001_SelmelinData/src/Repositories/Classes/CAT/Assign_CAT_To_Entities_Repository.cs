@@ -173,7 +173,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                         {
                             users_targets = users_targets + "," + users_target;
                         }
-                        users_target_type = CAT_UsersTargetType.User;
+                        users_target_type = CAT_UsersTargetType.Person;
                         data.users_target_list[i].Users_target_type = Convert.ToInt32(users_target_type);
                     }
                     else if (data.users_target_list[i].label.StartsWith("r : "))
@@ -188,7 +188,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                             users_targets = users_targets + "," + users_target;
                         }
 
-                        users_target_type = CAT_UsersTargetType.Role;
+                        users_target_type = CAT_UsersTargetType.Company_role;
                         data.users_target_list[i].Users_target_type = Convert.ToInt32(users_target_type);
                     }
                     else if (data.users_target_list[i].label.StartsWith("t : "))
@@ -202,7 +202,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                         {
                             users_targets = users_targets + "," + users_target;
                         }
-                        users_target_type = CAT_UsersTargetType.Tag;
+                        users_target_type = CAT_UsersTargetType.Company_tag;
                         data.users_target_list[i].Users_target_type = Convert.ToInt32(users_target_type);
                     }
                 }

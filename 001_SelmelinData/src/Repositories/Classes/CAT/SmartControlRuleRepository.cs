@@ -157,7 +157,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
 
         }
         /// <summary>
-        /// Builds a dropdown list of the company's live rules for the ScoreCards module, ordered by
+        /// Builds a dropdown list of the company's live rules for the Scorecard module, ordered by
         /// id so new rules appear last.
         /// </summary>
         public List<Generic_DropdownList> GetRewardListForScorecards(int company_id)
@@ -165,7 +165,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             List<Generic_DropdownList> NameSortLists = new List<Generic_DropdownList>();
             // The module column holds the enum's numeric value, so changing the Modules numbering
             // breaks this lookup for rows already stored.
-            int moduleID = Convert.ToInt16(Modules.ScoreCards);
+            int moduleID = Convert.ToInt16(Modules.Scorecard);
 
             // Placeholder {1} is the module and {0} is the company; the arguments are passed in
             // reverse of their order in the text.
@@ -181,12 +181,12 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         }
 
         /// <summary>
-        /// Same as the scorecard list, but for rules of the SmarterCafeTasks module.
+        /// Same as the scorecard list, but for rules of the Tasks module.
         /// </summary>
         public List<Generic_DropdownList> GetRewardListForTasks(int company_id)
         {
             List<Generic_DropdownList> NameSortLists = new List<Generic_DropdownList>();
-            int moduleID = Convert.ToInt16(Modules.SmarterCafeTasks);
+            int moduleID = Convert.ToInt16(Modules.Tasks);
 
             string query = string.Format("select id,title from mywallet_smart_control_rule where module = {1} and is_deleted = false and company_id = {0} order by id asc;", company_id, moduleID);
 

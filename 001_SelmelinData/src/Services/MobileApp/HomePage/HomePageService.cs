@@ -9,6 +9,7 @@ using System.Web;
 using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Repositories.Classes.MobileApp.HomePage;
+using SELMELIN.POCOs.MobileApp.HomePage;
 using Binarytree.Data.Extenders;
 
 namespace SELMELIN.Data.Services.MobileApp.HomePage

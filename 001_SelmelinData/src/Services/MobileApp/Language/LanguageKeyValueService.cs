@@ -3,6 +3,7 @@ using Microsoft.Win32.TaskScheduler;
 using RestSharp;
 using SELMELIN.Data.Repositories.Classes.CAT;
 using SELMELIN.Data.Repositories.Classes.MobileApp.Language;
+using SELMELIN.POCOs.MobileApp.Language;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.CAT;

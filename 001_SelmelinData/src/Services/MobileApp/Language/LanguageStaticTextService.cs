@@ -1,5 +1,6 @@
 using BTInfra.Data;
 using SELMELIN.Data.Repositories.Classes.MobileApp.Language;
+using SELMELIN.POCOs.MobileApp.Language;
 using SELMELIN.Data.Services.CAT;
 using System;
 using System.Collections.Generic;

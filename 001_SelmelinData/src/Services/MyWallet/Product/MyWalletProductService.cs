@@ -177,14 +177,14 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             try
             {
                 var cnt = new MyWalletProductDetail();
-                if (flag == Convert.ToInt32(ProductImageType.Image))
+                if (flag == Convert.ToInt32(ProductImageType.List))
                 {
-                    cnt.attachments = productAttachmentRepo.getProductImages(company_id, product_id, Convert.ToInt32(ProductImageType.Image));
+                    cnt.attachments = productAttachmentRepo.getProductImages(company_id, product_id, Convert.ToInt32(ProductImageType.List));
                 }
 
-                else if (flag == Convert.ToInt32(ProductImageType.Attachment))
+                else if (flag == Convert.ToInt32(ProductImageType.Detail))
                 {
-                    cnt.attachments2 = productAttachmentRepo.getProductDetailImages(company_id, product_id, Convert.ToInt32(ProductImageType.Attachment));
+                    cnt.attachments2 = productAttachmentRepo.getProductDetailImages(company_id, product_id, Convert.ToInt32(ProductImageType.Detail));
                 }
                 return cnt;
             }
@@ -439,7 +439,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             {
                 var cnt = new MyWalletProductDetail();
                 
-                    cnt.attachments2 = productAttachmentRepo.getProductDetailImages(company_id, product_id, Convert.ToInt32(MarketPlaceProductImageType.Attachment));
+                    cnt.attachments2 = productAttachmentRepo.getProductDetailImages(company_id, product_id, Convert.ToInt32(MarketPlaceProductImageType.Detail));
                 
                 return cnt;
             }
@@ -538,9 +538,9 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                     cnt.total_favorites = (Convert.ToInt32(cnt.total_favorites) + Convert.ToInt32(cnt.min_favorite));
                     cnt.related_products = productSuggestedRepo.GetExistingProductSuggested(companyID, productID);
                     cnt.categories = productMultipleCategoryRepo.GetExistingProductCategory(companyID, productID);
-                    // This method fills attachments with the Attachment type. GetProductImage puts
+                    // This method fills attachments with the Detail type. GetProductImage puts
                     // that type in attachments2.
-                    cnt.attachments = productAttachmentRepo.getProductImages(companyID, productID, Convert.ToInt32(ProductImageType.Attachment));
+                    cnt.attachments = productAttachmentRepo.getProductImages(companyID, productID, Convert.ToInt32(ProductImageType.Detail));
                     cnt.CustomProperties = productParamsRepo.GetProductParamDetail(productID, personID, companyID);
 
                     if (cnt.status > 0)
@@ -627,7 +627,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         #endregion
 
         /// <summary>
-        /// Scheduled job that moves every product due for publishing to Publish. Each product is
+        /// Scheduled job that moves every product due for publishing to Published. Each product is
         /// updated in its own try/catch, so one failure is logged and the rest still proceed.
         /// </summary>
         public void Update_Scheduled_Product_Status_To_Published()
@@ -639,7 +639,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                 // A null or empty result from the repository means there is nothing to do.
                 if (GetProducts != null && GetProducts.Count() > 0)
                 {
-                    int statusID = (int)ProductStatus.Publish;
+                    int statusID = (int)ProductStatus.Published;
                     foreach (var product in GetProducts)
                     {
                         try

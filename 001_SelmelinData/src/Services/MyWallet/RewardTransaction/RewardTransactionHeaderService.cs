@@ -377,9 +377,9 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                             if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5).Text) == false)
                             {
 
-                                if (sheet.GetCell(rIndex, 5).Text.ToLower() != ApprovalStatus.Accepted.ToString().ToLower())
+                                if (sheet.GetCell(rIndex, 5).Text.ToLower() != ApprovalStatus.Approved.ToString().ToLower())
                                 {
-                                    if (sheet.GetCell(rIndex, 5).Text.ToLower() != ApprovalStatus.Pending.ToString().ToLower())
+                                    if (sheet.GetCell(rIndex, 5).Text.ToLower() != ApprovalStatus.PendingApproval.ToString().ToLower())
                                     {
                                         if (sheet.GetCell(rIndex, 5).Text.ToLower() != ApprovalStatus.Rejected.ToString().ToLower())
                                         {
@@ -590,17 +590,17 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                         }
                                         if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5).Text) == false)
                                         {
-                                            if (sheet.GetCell(rIndex, 5).Text.ToLower() == ApprovalStatus.Accepted.ToString().ToLower())
+                                            if (sheet.GetCell(rIndex, 5).Text.ToLower() == ApprovalStatus.Approved.ToString().ToLower())
                                             {
-                                                TransactionHeaderDetail.approval_status_id = Convert.ToInt32(ApprovalStatus.Accepted);
+                                                TransactionHeaderDetail.approval_status_id = Convert.ToInt32(ApprovalStatus.Approved);
                                             }
                                             else if (sheet.GetCell(rIndex, 5).Text.ToLower() == ApprovalStatus.Rejected.ToString().ToLower())
                                             {
                                                 TransactionHeaderDetail.approval_status_id = Convert.ToInt32(ApprovalStatus.Rejected);
                                             }
-                                            else if (sheet.GetCell(rIndex, 5).Text.ToLower() == ApprovalStatus.Pending.ToString().ToLower())
+                                            else if (sheet.GetCell(rIndex, 5).Text.ToLower() == ApprovalStatus.PendingApproval.ToString().ToLower())
                                             {
-                                                TransactionHeaderDetail.approval_status_id = Convert.ToInt32(ApprovalStatus.Pending);
+                                                TransactionHeaderDetail.approval_status_id = Convert.ToInt32(ApprovalStatus.PendingApproval);
                                             }
                                         }
 

@@ -156,15 +156,15 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
             try
             {
                 MyWalletProductDetail detail = new MyWalletProductDetail();
-                // Only the Thumbnail and Main flags load anything; any other flag returns a detail
+                // Only the ThumbNail and Detail flags load anything; any other flag returns a detail
                 // with no attachments. Thumbnails go into attachments, main images into
                 // attachments2.
-                if(flag == Convert.ToInt32(ProductImageType.Thumbnail))
+                if(flag == Convert.ToInt32(ProductImageType.ThumbNail))
                 {
-                    detail.attachments = productAttachmentRepo.getProductImages(company_id, product_id, Convert.ToInt32(ProductImageType.Thumbnail));
-                }else if (flag == Convert.ToInt32(ProductImageType.Main))
+                    detail.attachments = productAttachmentRepo.getProductImages(company_id, product_id, Convert.ToInt32(ProductImageType.ThumbNail));
+                }else if (flag == Convert.ToInt32(ProductImageType.Detail))
                 {
-                    detail.attachments2 = productAttachmentRepo.getProductDetailImages(company_id, product_id, Convert.ToInt32(ProductImageType.Main));
+                    detail.attachments2 = productAttachmentRepo.getProductDetailImages(company_id, product_id, Convert.ToInt32(ProductImageType.Detail));
                 }
                 return detail;
             }
@@ -401,9 +401,9 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
                     returnObj.total_favorites = Convert.ToInt32(returnObj.total_favorites) + Convert.ToInt32(returnObj.min_favorite);
                     returnObj.related_products = productSuggestedRepo.GetExistingProductSuggested(companyID, productID);
                     returnObj.categories = productMultipleCategoryRepo.GetExistingProductCategory(companyID, productID);
-                    // Unlike GetProduct, this loads Main images into attachments and fills
+                    // Unlike GetProduct, this loads Detail images into attachments and fills
                     // CustomProperties rather than MyWalletProductParametres and pricing.
-                    returnObj.attachments = productAttachmentRepo.getProductImages(companyID, productID, Convert.ToInt32(ProductImageType.Main));
+                    returnObj.attachments = productAttachmentRepo.getProductImages(companyID, productID, Convert.ToInt32(ProductImageType.Detail));
                     returnObj.CustomProperties = productParamsRepo.GetProductParamDetail(productID, personID, companyID, false);
 
                     if (returnObj.status > 0)

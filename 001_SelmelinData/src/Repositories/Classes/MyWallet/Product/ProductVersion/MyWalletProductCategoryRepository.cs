@@ -600,7 +600,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 
             // With no widget of its own, the category uses the main-page widget setting for its
             // company.
-            return widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)MyWalletSettingEnum.ElrimexMainPage, company_id);
+            return widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)WidgetPages.Product, company_id);
         }
 
         /// <summary>
@@ -614,7 +614,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
                 return widget_id;
             }
 
-            var result = widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)MyWalletSettingEnum.ElrimexMainPage, company_id);
+            var result = widgetSettingRepo.getSingleWidgetSettingDetailByPage((int)WidgetPages.Product, company_id);
             if (result != null)
             {
                 return result.id;
@@ -703,9 +703,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 
         public List<MyWalletProductCategory> Get_Product_Categories_To_Publish()
         {
-            // Only categories still in DOT_Created status with a due publish date are picked. Once
+            // Only categories still in Draft status with a due publish date are picked. Once
             // their status changes, they are not returned again.
-            var query = $@"SELECT * FROM mywallet_product_category WHERE status = {(int)ProductCategoryStatus.DOT_Created} AND is_auto_publish = true AND auto_publish_date <= now()";
+            var query = $@"SELECT * FROM mywallet_product_category WHERE status = {(int)ProductCategoryStatus.Draft} AND is_auto_publish = true AND auto_publish_date <= now()";
             return base.QueryContext<MyWalletProductCategory>(query).ToList();
         }
 
