@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
+using Npgsql;
+using SELMELIN.Data.Services.CAT;
+using SELMELIN.Data.Services.MarketPlaceItem;
+using SELMELIN.Data.Services.Marketplacenew;
+using SELMELIN.Data.Services.MobileApp;
+using SELMELIN.Data.Services.MobileApp.HomePage;
+using SELMELIN.Data.Services.MyWallet;
+using SELMELIN.Data.Services.MyWallet.Product;
+using SELMELIN.Data.Services.PoiMembers;
+using SELMELIN.POCOs.CAT;
+using SELMELIN.POCOs.Helpers;
+using SELMELIN.POCOs.MarketPlaceItem;
+using SELMELIN.POCOs.MarketplaceNew;
+using SELMELIN.POCOs.MobileApp;
+using SELMELIN.POCOs.MobileApp.HomePage;
+using SELMELIN.POCOs.MyWallet;
+using SELMELIN.POCOs.MyWallet.Product;
+using SELMELIN.POCOs.PoiMember;
+using SELMELIN.POCOs.Profile;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// Jobs of the wallet part (CAT assignment, rewards, wallet ledger, rewards catalogue,
+    /// marketplace, POI members, mobile app), through their services as the web site builds them.
+    /// </summary>
+    public class WalletTests
+    {
+        private static string Db { get { return ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString; } }
+        private static readonly Random rnd = new Random();
+        private static int NewCompany() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+
+        private static T Scalar<T>(string sql, params object[] values)
+        {
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                using (var cmd = new NpgsqlCommand(sql, conn))
+                {
+                    for (int i = 0; i < values.Length; i++)
+                        cmd.Parameters.AddWithValue("p" + i, values[i]);
+                    object result = cmd.ExecuteScalar();
+                    return result == null || result is DBNull ? default(T) : (T)Convert.ChangeType(result, typeof(T));
+                }
+            }
+        }
+
+        private static int NewPerson(int company, int poi = 0)
+        {
+            return Scalar<int>("insert into person(first_name, last_name, username, email, default_pharmacy_id) values ('Ann', @p0, @p0, @p0 || '@x.test', @p1) returning person_id", "u" + Guid.NewGuid().ToString("N"), poi);
+        }
+
+        private static int NewRole(int company, int person)
+        {
+            int role = Scalar<int>("insert into company_role(company_id, code, description, active) values (@p0, 'R', 'Cashier', true) returning role_id", company);
+            Scalar<int>("insert into person_company_role(person_id, company_id, role_id) values (@p0, @p1, @p2) returning person_company_role_id", person, company, role);
+            return role;
+        }
+
+        // Price list row of today for an item: its price and the reward points one unit earns.
+        private static int PriceItem(int company, int item, decimal price, int points)
+        {
+            int rewardType = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_pricelists_detail(item_id, company_id, is_deleted, isactive, initial_price, price_list_value, reward_value, reward_type_id, date_from, date_to) values (@p0, @p1, false, true, @p2, @p2, @p3, @p4, now() - interval '2 days', now() + interval '2 days') returning id", item, company, price, points, rewardType);
+            return rewardType;
+        }
+
+        // J49: a CAT assigned to a store and to a role is stored with those targets, by type, and
+        // read back with their labels.
+        [Fact]
+        public void J49_CatAssignedToAStoreAndARoleIsReadBackWithItsTargets()
+        {
+            int company = NewCompany();
+            int store = Scalar<int>("insert into company_stores(company_id, description, active) values (@p0, 'Main street', true) returning store_id", company);
+            int role = Scalar<int>("insert into company_role(company_id, code, description, active) values (@p0, 'C', 'Cashier', true) returning role_id", company);
+            var service = new Assign_CAT_To_Entities_Service(Db, "Npgsql");
+
+            var saved = service.UpsertEntities(new Assign_CAT_To_Entities_Detail
+            {
+                assignment_title = "Safety " + company,
+                cat_to_assign = 7,
+                valid_from = DateTime.Today,
+                valid_to = DateTime.Today.AddDays(30),
+                teams_target_list = new List<Assign_CAT_To_Entities_Teams_Target> { new Assign_CAT_To_Entities_Teams_Target { id = store, label = "s : Main street" } },
+                users_target_list = new List<Assign_CAT_To_Entities_Users_Target> { new Assign_CAT_To_Entities_Users_Target { id = role, label = "r : Cashier" } },
+                notified_user_list = new List<Assign_CAT_To_Entities_Notified_Users>()
+            }, 5, company);
+            var read = service.GetDATA(saved.id, company);
+
+            Assert.Equal("s_" + store, read.teams_target);
+            Assert.Equal("r_" + role, read.users_target);
+            var team = Assert.Single(read.teams_target_list);
+            Assert.Equal("s : Main street", team.label);
+            var user = Assert.Single(read.users_target_list);
+            Assert.Equal("r : Cashier", user.label);
+            Assert.Equal("30", Scalar<string>("select teams_target_type from cat_assign_entities_teams_target where assign_cat_to_entities_id = @p0", saved.id));
+            Assert.Equal(20, Scalar<int>("select users_target_type from cat_assign_entities_users_target where assign_cat_to_entities_id = @p0", saved.id));
+        }
+
+        // J51: a smart-control rule of the scorecard module is read back and offered in the
+        // scorecards' reward list only, until it is deleted.
+        [Fact]
+        public void J51_ScorecardRuleListedForScorecardsOnlyUntilDeleted()
+        {
+            int company = NewCompany();
+            var service = new SmartControlRuleService(Db, "Npgsql");
+
+            var saved = service.UpsertSmartControlRule(new SmartControlRulesDetail
+            {
+                title = "Ten sales",
+                is_active = true,
+                rule_valid_from = DateTime.Today,
+                rule_valid_to = DateTime.Today.AddDays(10),
+                amount = 25,
+                module = (int)POCOs.Enums.Modules.Scorecard
+            }, 5, company);
+
+            Assert.Equal("Ten sales", service.GetRule(saved.id, company).title);
+            var offered = Assert.Single(service.GetRewardListForScorecards(company));
+            Assert.Equal(saved.id, offered.value);
+            Assert.Empty(service.GetRewardListForTasks(company));
+
+            service.DeleteSmartControlRule(saved.id);
+            Assert.Empty(service.GetRewardListForScorecards(company));
+        }
+
+        // J52: a store purchase credits the buyer's wallet with the item's points times the
+        // quantity, under the item's reward type, on one transaction header.
+        [Fact]
+        public void J52_StorePurchaseCreditsPointsTimesQuantityToTheBuyersBalance()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int item = NewCompany();
+            int rewardType = PriceItem(company, item, 10m, 5);
+            Scalar<int>("insert into transaction_type(title, operator, is_active, company_id, is_deleted) values ('Credit', 1, true, @p0, false) returning id", company);
+            var service = new WalletBalanceServices(Db, "Npgsql");
+
+            bool done = service.UpsertcalculateBalanceByApi(new List<itemcartDTO> { new itemcartDTO { item_id = item, quantity = 3 } }, 0, person, company);
+
+            Assert.True(done);
+            Assert.Equal(15, Scalar<int>("select sum(balance_value) from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1 and company_id = @p2", person, rewardType, company));
+            Assert.Equal(1, Scalar<int>("select count(*) from mywallet_reward_trans_header where company_id = @p0 and title like 'Store Purchase%'", company));
+        }
+
+        // J53: a rewards product is saved with its custom fields; its marketplace view shows the
+        // fields the person's role may see, by their titles, and hides the others.
+        [Fact]
+        public void J53_ProductCustomFieldsShownByTitleOnlyToTheRolesAllowed()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int role = NewRole(company, person);
+            int colour = Scalar<int>("insert into mywallet_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted, visible_during_create_product) values ('colour', 'text_parametre_1', 1, true, 'Colour', @p0, false, true) returning id", company);
+            Scalar<int>("insert into mywallet_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted, visible_during_create_product) values ('cost', 'int_parametre_2', 2, true, 'Cost', @p0, false, true) returning id", company);
+            Scalar<int>("insert into mywallet_product_custom_field_role_visible(id, role_id, company_id) values (@p0, @p1, @p2) returning id", colour, role, company);
+            var service = new MyWalletProductService(Db, "Npgsql");
+
+            var product = new MyWalletProductDetail { name = "Mug", code = "M" + company, description = "A mug" };
+            product.MyWalletProductParametres.text_parametre_1 = "Red";
+            product.MyWalletProductParametres.int_parametre_2 = 7;
+            var saved = service.UpsertProduct(product, person, company, new LoginInfo());
+            var view = service.GetProductById(saved.id, person, company);
+
+            Assert.NotNull(saved);
+            var field = Assert.Single(view.CustomProperties);
+            Assert.Equal("Colour", field.label);
+            Assert.Equal("Red", field.value);
+            Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
+        }
+
+        // J54: an item saved in the marketplace catalogue is found by its barcode.
+        [Fact]
+        public void J54_ItemSavedInTheCatalogueIsFoundByItsBarcode()
+        {
+            int company = NewCompany();
+            var service = new MarketPlaceItemServices(Db, "Npgsql");
+            string barcode = "BC" + Guid.NewGuid().ToString("N");
+
+            var saved = service.UpsertItem(new MarketPlaceItemDetail { title = "Soap", item_full_title = "Olive soap", barcode = barcode, item_code = "S1", active = true, visible = true }, 5, company, new LoginInfo());
+            var found = service.GetItemByBarcode(barcode, company);
+
+            Assert.True(saved.id > 0);
+            Assert.Equal(saved.id, found.id);
+            Assert.Equal("Olive soap", found.item_full_title);
+            Assert.Null(service.GetItemByBarcode(barcode, company + 1));
+        }
+
+        // J55: an order placed from the app is priced from today's price list, plus shipping, and
+        // shows in the buyer's order history as pending.
+        [Fact]
+        public void J55_AppOrderPricedFromThePriceListShowsInOrderHistory()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
+            PriceItem(company, item, 12.5m, 4);
+            var service = new MarketplaceOrderService(Db, "Npgsql");
+
+            int orderId = service.UpsertMarketplaceOrderByApi(new MarketPlaceOrderDetail
+            {
+                itemList = new List<MarketplaceOrderDetail_Detail> { new MarketplaceOrderDetail_Detail { item_id = item, quantity = 2 } },
+                shipping_price = 3m,
+                deliver_option_id = 1,
+                deliver_address = "1 High St"
+            }, person, company);
+            var history = service.GetMarketPlaceOrderHistory(person, company);
+
+            Assert.True(orderId > 0);
+            var order = Assert.Single(history);
+            Assert.Equal(orderId, order.id);
+            Assert.Equal(28m, order.final_price);
+            Assert.Equal((int)POCOs.Enums.OrderStatus.Pending, order.order_status);
+        }
+
+        // J56: a redemption item is saved, priced in points of a reward type, and read back
+        // with its point prices.
+        [Fact]
+        public void J56_RedemptionItemReadBackWithItsPointPrices()
+        {
+            int company = NewCompany();
+            int stars = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
+            var service = new RedemptionItemService(Db, "Npgsql");
+
+            var saved = service.UpsertRedemptionItem(new RedemptionItemDetail { title = "Towel", item_full_title = "Beach towel", barcode = "T" + company, is_active = true }, 5, company, new LoginInfo());
+            new RedemptionItemRewardPointService(Db, "Npgsql").UpsertRedemptionItemRewardPoint(new Repositories.Classes.PoiMember.RedemptionItemRewardPointDetail { redemption_item_master_id = saved.id, reward_type_id = stars, reward_value = 40 }, 5, company);
+            var read = service.GetRedemptionlistdata(saved.id, company);
+
+            Assert.Equal("Beach towel", read.item_full_title);
+            var price = Assert.Single(read.itemRewardPointdetail);
+            Assert.Equal(40, price.reward_value);
+            Assert.Equal("Stars", price.title);
+        }
+
+        // J57: home page tiles are sent to the app in the order they were added, until one is
+        // moved up.
+        [Fact]
+        public void J57_HomePageTilesSentToTheAppInTheirOrder()
+        {
+            int company = NewCompany();
+            var service = new HomePageService(Db, "Npgsql");
+
+            service.UpsertHomePageDetail(new HomePageDetail { title = "News" }, 5, company);
+            var offers = service.UpsertHomePageDetail(new HomePageDetail { title = "Offers" }, 5, company);
+            var before = service.GetAllHomepagedataList(company, false).Select(t => t.title).ToArray();
+            service.UpdateOrder(offers.id, "UP");
+            var after = service.GetAllHomepagedataList(company, false).Select(t => t.title).ToArray();
+
+            Assert.Equal(new[] { "News", "Offers" }, before);
+            Assert.Equal(new[] { "Offers", "News" }, after);
+        }
+
+        // J59: a POI added in the locator becomes a member's favourite and is listed as such,
+        // until the member removes it.
+        [Fact]
+        public void J59_PoiMarkedFavouriteIsListedUntilRemoved()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            var poi = new MobileAppPOIService(Db, "Npgsql").UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Pharmacy " + company, location = "Harbour", latitude = "38.1", longitude = "23.7" }, 5, company, "");
+            var favourites = new UserFavouritePOIService(Db, "Npgsql");
+
+            favourites.UpsertUserFavouritePOI(new List<FavouritePharmacyVM> { new FavouritePharmacyVM { id = poi.id, order_no = 1 } }, person, company);
+            var listed = Assert.Single(favourites.GetUserFavouritePOI(person, company));
+            favourites.UpsertUserFavouritePOI(new List<FavouritePharmacyVM> { new FavouritePharmacyVM { id = poi.id, order_no = 1, is_deleted = true } }, person, company);
+
+            Assert.Equal(poi.id, listed.id);
+            Assert.Equal("Pharmacy " + company, listed.name);
+            Assert.Empty(favourites.GetUserFavouritePOI(person, company));
+        }
+    }
+}
