@@ -10,6 +10,7 @@ using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.Data.Services.MobileApp.HomePage;
 using SELMELIN.Data.Services.MyWallet;
 using SELMELIN.Data.Services.MyWallet.Product;
+using SELMELIN.Data.Services.MyWallet.RewardTransaction;
 using SELMELIN.Data.Services.PoiMembers;
 using SELMELIN.POCOs.CAT;
 using SELMELIN.POCOs.Helpers;
@@ -19,6 +20,7 @@ using SELMELIN.POCOs.MobileApp;
 using SELMELIN.POCOs.MobileApp.HomePage;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.Product;
+using SELMELIN.POCOs.MyWallet.RewardTransaction;
 using SELMELIN.POCOs.PoiMember;
 using SELMELIN.POCOs.Profile;
 using Xunit;
@@ -139,7 +141,7 @@ namespace SELMELIN.Data.Tests
             int item = NewCompany();
             int rewardType = PriceItem(company, item, 10m, 5);
             Scalar<int>("insert into transaction_type(title, operator, is_active, company_id, is_deleted) values ('Credit', 1, true, @p0, false) returning id", company);
-            var service = new WalletBalanceServices(Db, "Npgsql");
+            var service = new Services.MyWallet.WalletBalanceServices(Db, "Npgsql");
 
             bool done = service.UpsertcalculateBalanceByApi(new List<itemcartDTO> { new itemcartDTO { item_id = item, quantity = 3 } }, 0, person, company);
 
@@ -272,6 +274,76 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(poi.id, listed.id);
             Assert.Equal("Pharmacy " + company, listed.name);
             Assert.Empty(favourites.GetUserFavouritePOI(person, company));
+        }
+
+        // J52: an approved debit (a transaction type whose operator is 2) lowers the spendable
+        // balance, and a credit still pending approval goes to the pending balance only.
+        [Fact]
+        public void J52_DebitLowersTheBalanceAndAnUnapprovedCreditOnlyPends()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int stars = NewCompany();
+            int credit = Scalar<int>("insert into transaction_type(title, operator, company_id, is_deleted) values ('Credit', 1, @p0, false) returning id", company);
+            int debit = Scalar<int>("insert into transaction_type(title, operator, company_id, is_deleted) values ('Debit', 2, @p0, false) returning id", company);
+            int creditHeader = Scalar<int>("insert into mywallet_reward_trans_header(title, transaction_type, company_id, is_deleted) values ('In', @p0, @p1, false) returning id", credit, company);
+            int debitHeader = Scalar<int>("insert into mywallet_reward_trans_header(title, transaction_type, company_id, is_deleted) values ('Out', @p0, @p1, false) returning id", debit, company);
+            var service = new RewardTransactionDetaiService(Db, "Npgsql");
+            int approved = (int)POCOs.Enums.ApprovalStatus.Approved, completed = (int)POCOs.Enums.TransactionStatus.Completed;
+
+            Action<int, decimal, int> post = (header, points, approval) =>
+            {
+                var line = service.UpsertRewardTransactionDetail(new RewardTransactionDetailDetail { mywallet_reward_trans_header_id = header, reward_value = points, wallet_id = person, reward_type_id = stars, transaction_status_id = completed, approval_status_id = approval }, 5, company);
+                service.UpdateBalance(line.id, points, person, stars, completed, approval, header, 0, company, 5);
+            };
+            post(creditHeader, 50, approved);
+            post(debitHeader, 20, approved);
+            post(creditHeader, 7, (int)POCOs.Enums.ApprovalStatus.PendingApproval);
+
+            Assert.Equal(30, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+            Assert.Equal(7, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+        }
+
+        // J55: reviewing an item earns the reviewer the comment reward (10 points) and counts in
+        // the item's rating.
+        [Fact]
+        public void J55_ReviewEarnsTheReviewerTenPointsAndCountsInTheRating()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
+            var service = new ItemReviewServices(Db, "Npgsql");
+
+            var first = service.UpsertItemCommentAndRating(new ItemReviews_Detail { item_id = item, description = "Smells good", display_name = "Ann", rating = 4 }, person, company);
+            var second = service.UpsertItemCommentAndRating(new ItemReviews_Detail { item_id = item, description = "Dries skin", display_name = "Bo", rating = 2 }, person, company);
+
+            Assert.Equal(1, first.Count);
+            Assert.Equal(2, second.Count);
+            Assert.Equal(3, second.AVG);
+            Assert.Equal(20, Scalar<int>("select sum(balance_value) from mywallet_balance_current where wallet_id = @p0 and company_id = @p1 and reward_type_id = 15", person, company));
+        }
+
+        // J53: saving a product's custom fields changes only the fields shown to the person's
+        // role; the others keep what was stored.
+        [Fact]
+        public void J53_SavingCustomFieldsChangesOnlyTheFieldsTheRoleSees()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int role = NewRole(company, person);
+            int colour = Scalar<int>("insert into mywallet_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted) values ('colour', 'text_parametre_1', 1, true, 'Colour', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted) values ('size', 'text_parametre_2', 1, true, 'Size', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_product_custom_field_role_visible(id, role_id, company_id) values (@p0, @p1, @p2) returning id", colour, role, company);
+            var service = new MyWalletProductService(Db, "Npgsql");
+            var product = new MyWalletProductDetail { name = "Mug", code = "M" + company };
+            product.MyWalletProductParametres.text_parametre_1 = "Red";
+            product.MyWalletProductParametres.text_parametre_2 = "Large";
+            int id = service.UpsertProduct(product, person, company, new LoginInfo()).id;
+
+            var result = service.SaveTicketCustomParams(new MyWalletProductParams { product_id = id, text_parametre_1 = "Blue", text_parametre_2 = "Small" }, false, person, company, false, "en");
+
+            Assert.Equal("Blue", result.MyWalletProductParams.text_parametre_1);
+            Assert.Equal("Large", result.MyWalletProductParams.text_parametre_2);
         }
     }
 }
