@@ -345,5 +345,33 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Blue", result.MyWalletProductParams.text_parametre_1);
             Assert.Equal("Large", result.MyWalletProductParams.text_parametre_2);
         }
+
+        // J53: each save of a product makes a new version, numbered in turn, that keeps its own
+        // custom fields.
+        [Fact]
+        public void J53_EachSaveMakesANumberedVersionWithItsOwnCustomFields()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int role = NewRole(company, person);
+            int colour = Scalar<int>("insert into mywallet_version_history_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted) values ('colour', 'text_parametre_1', 1, true, 'Colour', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_version_history_product_custom_field_role_visible(id, role_id, company_id) values (@p0, @p1, @p2) returning id", colour, role, company);
+            var service = new Services.MyWallet.Product.ProductVersion.MyWalletProductService(Db, "Npgsql");
+            int product = NewCompany();
+            Func<string, POCOs.MyWallet.Product.ProductVersion.MyWalletProductDetail> save = value =>
+            {
+                var detail = new POCOs.MyWallet.Product.ProductVersion.MyWalletProductDetail { id = product, name = "Mug", code = "M" + company };
+                detail.MyWalletProductParametres.text_parametre_1 = value;
+                return service.UpsertProduct(detail, person, company);
+            };
+
+            var first = save("Red");
+            var second = save("Blue");
+
+            Assert.Equal("Version 1", first.product_version);
+            Assert.Equal("Version 2", second.product_version);
+            Assert.Equal("Red", Assert.Single(service.GetProductById(first.id, person, company).CustomProperties).value);
+            Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
+        }
     }
 }
