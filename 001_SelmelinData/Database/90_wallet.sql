@@ -139,3 +139,10 @@ begin
         alter table marketplace_item_master add primary key (id);
     end if;
 end $$;
+
+-- MyWalletProductCustomFieldRoleVisibleRepository (both versions) keeps one row per field (id)
+-- and role; its delete matches both.
+alter table mywallet_product_custom_field_role_visible drop constraint if exists mywallet_product_custom_field_role_visible_pkey;
+alter table mywallet_product_custom_field_role_visible add primary key (id, role_id);
+alter table mywallet_version_history_product_custom_field_role_visible drop constraint if exists mywallet_version_history_product_custom_field_role_visible_pkey;
+alter table mywallet_version_history_product_custom_field_role_visible add primary key (id, role_id);
