@@ -373,5 +373,30 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Red", Assert.Single(service.GetProductById(first.id, person, company).CustomProperties).value);
             Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
         }
+
+        // J54: a category moved under another parent goes last there, and the siblings it leaves
+        // close the gap.
+        [Fact]
+        public void J54_CategoryMovedUnderAnotherParentGoesLastAndClosesTheGap()
+        {
+            int company = NewCompany();
+            var service = new ItemCategoryServices(Db, "Npgsql");
+            Func<string, int, int, ItemCategoryDetail> add = (name, parent, order) =>
+                service.UpsertItemCategory(new ItemCategoryDetail { description = name, parent_id = parent, order = order, active = true }, 5, company);
+            var soaps = add("Soaps", 0, 0);
+            var towels = add("Towels", 0, 1);
+            var olive = add("Olive", soaps.id, 0);
+            add("Lemon", soaps.id, 1);
+            add("Rose", soaps.id, 2);
+            add("Beach", towels.id, 0);
+
+            olive.parent_id = towels.id;
+            var moved = service.UpsertItemCategory(olive, 5, company);
+            Func<int, string> orders = parent => Scalar<string>("select string_agg(description || ':' || \"order\", ',' order by \"order\") from marketplace_category where parent_id = @p0", parent);
+
+            Assert.Equal(1, moved.order);
+            Assert.Equal("Beach:0,Olive:1", orders(towels.id));
+            Assert.Equal("Lemon:0,Rose:1", orders(soaps.id));
+        }
     }
 }
