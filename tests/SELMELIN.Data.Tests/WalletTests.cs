@@ -206,7 +206,7 @@ namespace SELMELIN.Data.Tests
 
             int orderId = service.UpsertMarketplaceOrderByApi(new MarketPlaceOrderDetail
             {
-                itemList = new List<MarketplaceOrderDetail_Detail> { new MarketplaceOrderDetail_Detail { item_id = item, quantity = 2 } },
+                itemList = new List<itemcartDTO> { new itemcartDTO { item_id = item, quantity = 2 } },
                 shipping_price = 3m,
                 deliver_option_id = 1,
                 deliver_address = "1 High St"

@@ -205,12 +205,12 @@ namespace SELMELIN.POCOs.MarketplaceNew
     }
 
     /// <summary>
-    /// An order placed from the mobile app: the items and quantities wanted, the shipping price
+    /// An order placed from the mobile app: the cart's items and quantities, the shipping price
     /// and the delivery choice with its addresses.
     /// </summary>
     public class MarketPlaceOrderDetail
     {
-        public List<MarketplaceOrderDetail_Detail> itemList { get; set; }
+        public List<itemcartDTO> itemList { get; set; }
         public decimal shipping_price { get; set; }
         public int deliver_option_id { get; set; }
         public string billing_address { get; set; }
