@@ -584,8 +584,7 @@ namespace SELMELIN.POCOs
             Closed = 50,
             PendingFinalization = 60,
             Approved = 70,
-            AdoptedTemplate = 80,
-            EarningsPaid = 90
+            AdoptedTemplate = 80
         }
 
         public enum SPIFPersonApprovalStatus
@@ -1039,7 +1038,13 @@ namespace SELMELIN.POCOs
             [Description("KPI Points")]
             KPI_Points = 4,
             [Description("KPI Value")]
-            KPI_Value = 5
+            KPI_Value = 5,
+            [Description("Store KPI")]
+            Storekpi = 6,
+            [Description("Scorecard")]
+            ScoreCard = 7,
+            [Description("Scorecard KPI")]
+            ScorecardKpi = 8
         }
         public enum MyWalletRuleConditionValue
         {
@@ -1498,7 +1503,23 @@ namespace SELMELIN.POCOs
             [Description("Coupons")]
             Coupons = 3,
             [Description("Badges")]
-            Badges = 4
+            Badges = 4,
+            [Description("Boolean")]
+            Boolean = 5,
+            [Description("Target")]
+            Target = 6,
+            [Description("Scaled")]
+            Scaled = 7,
+            [Description("Request Based")]
+            RequestBased = 8,
+            [Description("Financial")]
+            Finantial = 9,
+            [Description("Recognition")]
+            Recognition = 10,
+            [Description("Work Schedules")]
+            Work_Schedules = 11,
+            [Description("Holidays")]
+            Holidays = 12
         }
         
         // Action Types

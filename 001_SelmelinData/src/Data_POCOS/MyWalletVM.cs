@@ -143,7 +143,7 @@ namespace SELMELIN.Data.Data_POCOS
             // and that currentTime lies between start_date and end_date inclusive.
             if (!showActive)
             {
-                andSpifFavourite += $" and status in ({(int)Enum.SPIFStatusDescr.Closed},{(int)Enum.SPIFStatusDescr.EarningsPaid})";
+                andSpifFavourite += $" and status in ({(int)Enum.SPIFStatusDescr.PendingFinalization},{(int)Enum.SPIFStatusDescr.Closed})";
             }
             else
             {
@@ -198,7 +198,7 @@ namespace SELMELIN.Data.Data_POCOS
 
             if (!showActive)
             {
-                andSpifFavourite += $" and status in ({(int)Enum.SPIFStatusDescr.Closed},{(int)Enum.SPIFStatusDescr.EarningsPaid})";
+                andSpifFavourite += $" and status in ({(int)Enum.SPIFStatusDescr.PendingFinalization},{(int)Enum.SPIFStatusDescr.Closed})";
             }
             else
             {
@@ -228,13 +228,13 @@ namespace SELMELIN.Data.Data_POCOS
 
         /// <summary>
         /// Maps the 2x2x2 toggle combination to a SpifTotalTypes value. The eight conditions are mutually
-        /// exclusive and cover every case, so exactly one assignment runs and the ALL_ALL_SPIFS_ALL_COMPETITIONS
+        /// exclusive and cover every case, so exactly one assignment runs and the undefined
         /// default is always overwritten. For example, Active on with only competition favourites
         /// on gives ACTIVE_ALL_SPIFS_FAVOURITE_COMPETITIONS.
         /// </summary>
         public static int FindSpifTotalType(AdvancedSearchFilters field)
         {
-            int SpifTotalType = (int)Enum.SpifTotalTypes.ALL_ALL_SPIFS_ALL_COMPETITIONS;
+            int SpifTotalType = (int)Enum.SpifTotalTypes.undefined;
 
             if (field.ActiveChosen && !field.MessagesFavouritesChosen && !field.CompetitionsFavouritesChosen)
                 SpifTotalType = (int)Enum.SpifTotalTypes.ACTIVE_ALL_SPIFS_ALL_COMPETITIONS;

@@ -1,0 +1,399 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.Web;
+using SELMELIN.Data.Entity;
+using SELMELIN.POCOs;
+using SELMELIN.POCOs.Spif;
+using SELMELIN.POCOs.ScorecardsNew;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    /// <summary>
+    /// SPIF, scorecard, RalreTro and loyalty jobs, called as the web site calls them.
+    /// </summary>
+    public class SpifTests
+    {
+        private static readonly Random rnd = new Random();
+        private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+        private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
+
+        /// <summary>
+        /// A signed-in web request of a user of the company, as the site has while a page is served.
+        /// </summary>
+        private static void SignIn(int personID, int companyID)
+        {
+            string username = "spif" + personID;
+            // System.Web puts its own settings reader in place, which outside a hosted web
+            // application finds none of the application's settings; the application's own reader
+            // is kept.
+            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object appConfig = configSystem.GetValue(null);
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()))
+            {
+                User = new GenericPrincipal(new GenericIdentity(username), new string[0])
+            };
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(System.Web.Configuration.WebConfigurationManager).TypeHandle);
+            configSystem.SetValue(null, appConfig);
+            CurrentProfile.usersCache[username] = new LoginInfo { person_id = personID, username = username, company = companyID, language = "en" };
+        }
+
+        private static SPIFund NewSpif(string title)
+        {
+            var header = new SPIFHeader { title = title, description = "Sell more", scope = "", spif_type = 10, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(10), finalize_date = DateTime.Today.AddDays(20), release_date = DateTime.Today, country = 1 };
+            var condition = new SPIFCondition
+            {
+                title = "Top ranks",
+                criteria_type = (int)Enums.SPIFConditionCriteria.Scorecard,
+                SalesCriteriaParams = new SalesConditionDetails(),
+                ScorecardCriteriaParams = new ScorecardConditionDetails { selected_period_id = 3, min_eligible_rank = 5 }
+            };
+            var reward = new SPIFReward { reward_type = (int)Enums.SPIFRewardType.money, reward_quantity = 150m, calculation_method = 1, calculation_quantity = 1, ScaleSteps = new List<SPIFRewardScale>() };
+            return new SPIFund(header, new List<SPIFCondition> { condition }, new List<SPIFReward> { reward });
+        }
+
+        // J28: a SPIF published with a scorecard condition and a money reward is read back whole,
+        // pending approval.
+        [Fact]
+        public void SPIFundsManager_PublishesSpifAndReadsItBack()
+        {
+            int companyID = NewId(), personID = NewId();
+            string title = "SPIF " + NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+
+            var saved = manager.SaveSPIF(NewSpif(title), personID, companyID, publish: true);
+
+            Assert.NotNull(saved);
+            int spifID = saved.Header.spif_id;
+            Assert.Equal(spifID, Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.PendingApproval, companyID)).spif_id);
+            var read = manager.GetSPIF(spifID, companyID);
+            Assert.Equal(title, read.Header.title);
+            Assert.Equal(personID, read.Header.create_user);
+            var condition = Assert.Single(read.Conditions);
+            Assert.Equal((int)Enums.SPIFConditionCriteria.Scorecard, condition.criteria_type);
+            Assert.Equal(5, condition.ScorecardCriteriaParams.min_eligible_rank);
+            Assert.Equal(3, condition.ScorecardCriteriaParams.selected_period_id);
+            Assert.Equal(150m, Assert.Single(read.Rewards).reward_quantity);
+            Assert.True(manager.AreSpifConditionScorecard(saved.Header.spif_id, companyID));
+        }
+
+        // J28: cancelling without a person keeps the last editor, stores the reason, and moves the
+        // SPIF out of the pending folder into the cancelled one.
+        [Fact]
+        public void SPIFundsManager_CancelKeepsLastEditorAndStoresReason()
+        {
+            int companyID = NewId(), personID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var saved = manager.SaveSPIF(NewSpif("SPIF " + NewId()), personID, companyID, publish: true);
+
+            Assert.True(manager.CancelSPIF(saved.Header, 0, "Budget cut"));
+
+            Assert.Empty(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.PendingApproval, companyID));
+            var cancelled = Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.Cancelled, companyID));
+            Assert.Equal("Budget cut", cancelled.reason_finished);
+            Assert.Equal(personID, cancelled.last_user);
+            Assert.True(cancelled.recalculate);
+        }
+
+        // J28: an approver who rejects with a reason stops the SPIF's approval; answering the same
+        // link again is told it was already rejected.
+        [Fact]
+        public void SPIFundsManager_RejectionWithReasonStopsApproval()
+        {
+            int companyID = NewId(), personID = NewId(), approverID = NewId(), nodeID;
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var saved = manager.SaveSPIF(NewSpif("SPIF " + NewId()), personID, companyID, publish: true);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (1, 0, 1, @c) returning node_id", cnn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                int rootID = (int)cmd.ExecuteScalar();
+                cmd = new Npgsql.NpgsqlCommand("insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (1, @p, 2, @c) returning node_id", cnn);
+                cmd.Parameters.AddWithValue("p", rootID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                nodeID = (int)cmd.ExecuteScalar();
+            }
+            string guid = Guid.NewGuid().ToString();
+            Assert.NotNull(manager.SaveSPIFPersonApproval(new SPIFPersonApproval { approval_guid = guid, spif_id = saved.Header.spif_id, person_id = approverID, node_id = nodeID, approval_chart_id = 1, status = (int)Enums.SPIFPersonApprovalStatus.PendingAnswer }, companyID));
+
+            var pending = manager.HandleSPIFApprovalResponse(guid, false);
+            Assert.True(pending.pendingRejectionReason);
+            var response = manager.HandleSPIFApprovalResponse(guid, false, "Too costly");
+
+            Assert.True(response.operationSuccess);
+            var header = Assert.Single(manager.GetSPIFHeadersByStatus((int)Enums.SPIFStatusDescr.Rejected, companyID));
+            Assert.Equal("Rejected", header.reason_finished);
+            var approval = manager.GetSPIFPersonApprovalByGuid(guid);
+            Assert.Equal((int)Enums.SPIFPersonApprovalStatus.Rejected, approval.status);
+            Assert.Equal("Too costly", approval.approver_comments);
+            Assert.Contains("You have already Rejected this SPIF!", manager.HandleSPIFApprovalResponse(guid, true).messages);
+        }
+
+        // J28: a salesman's wallet lists the running SPIF he takes part in with his reward, and
+        // not once it is closed.
+        [Fact]
+        public void MyWalletMessages_ListsSalesmansRunningSpif()
+        {
+            int companyID = NewId(), personID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = NewSpif("Wallet " + NewId());
+            spif.Header.status = (int)Enums.SPIFStatusDescr.Published;
+            spif.Header.spif_type = (int)Enums.SpifType.simple;
+            spif.Header.start_date = DateTime.Today.AddDays(-1);
+            int spifID = manager.SaveSPIF(spif, personID, companyID).Header.spif_id;
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spif_salesman_details(spif_header_id, person_id, reward_type, reward_value, spif_is_locked) values (@s, @p, @t, 12.345, false)", cnn);
+                cmd.Parameters.AddWithValue("s", spifID);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("t", (int)Enums.SPIFRewardType.money);
+                cmd.ExecuteNonQuery();
+            }
+            SignIn(personID, companyID);
+            string now = DateTime.Now.ToString("o");
+
+            var message = Assert.Single(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
+
+            Assert.Equal(spifID, message.ID);
+            Assert.Equal(12.345m, message.RewardValue);
+            Assert.False(message.IsLocked);
+            Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletCompetitions.GetCompetitions(now, false, true));
+            spif.Header.spif_id = spifID;
+            manager.CancelSPIF(spif.Header, personID);
+            Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
+        }
+
+        // J29: a new-model SPIF is saved with its user and role targets and a reward, and read back
+        // with them.
+        [Fact]
+        public void SPIFService_SavesSpifWithTargetsAndReward()
+        {
+            int companyID = NewId(), personID = NewId(), userID = NewId();
+            string code = "N" + NewId();
+            var service = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext());
+            var vm = new SELMELIN.Data.Data_POCOS.SpifNew.SpifVM
+            {
+                BasicInfo = new SELMELIN.POCOs.SpifNew.SPFHeader { code = code, title = "Summer", description = "Sell more", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30), finalize_date = DateTime.Today.AddDays(40), frontend_visible_end_date = DateTime.Today.AddDays(45), status = (int)Enums.SpifStatus.Draft, is_active = true },
+                Rewards = new List<SELMELIN.POCOs.SpifNew.SPFReward> { new SELMELIN.POCOs.SpifNew.SPFReward { reward_system_id = (int)Enums.SpifRewardSystem.Fixed, reward_type_id = (int)Enums.SpifRewardType.Euros, reward_amount = 75m } },
+                TargetUsersRolesSelected = new[] { "u_" + userID, "r_7" },
+                TargetStoreGroupAreaSelected = new string[0],
+                TargetAreaSelected = new string[0]
+            };
+
+            var saved = service.SaveSpif(vm, personID, companyID);
+
+            Assert.NotNull(saved);
+            int spifID = saved.BasicInfo.id;
+            Assert.True(spifID > 0);
+            var read = service.GetSpif(spifID);
+            Assert.Equal(code, read.code);
+            Assert.Equal(companyID, read.company_id);
+            Assert.Equal(75m, Assert.Single(service.GetRewards(spifID)).reward_amount);
+            Assert.Equal(new[] { "r_7", "u_" + userID }, service.GetTargetUserRoles(spifID, companyID).OrderBy(t => t).ToArray());
+        }
+
+        // J31: a scorecard is saved with a period, a KPI, its targets and watchers, and read back
+        // whole.
+        [Fact]
+        public void ScorecardManagementService_SavesScorecardAndReadsItBack()
+        {
+            int companyID = NewId(), personID = NewId(), userID = NewId(), watcherID = NewId();
+            string code = "SC" + NewId();
+            SignIn(personID, companyID);
+            var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            var dto = new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = code, title = "Sales Q1", description = "Quarter", total_score = 100, target_type_id = (int)Enums.ScorecardTargetType.Personal, status = (int)Enums.ScorecardStatus.Draft, decimal_places = 2, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals>
+                {
+                    new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem>
+                    {
+                        new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) }
+                    } }
+                },
+                Kpis = new List<ScorecardKpi>
+                {
+                    new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "EUR", color = "#ff0000", target = 1000, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed, upper_point_limit = 50, ScaleItems = new List<ScorecardKpiScaleItem>() }
+                },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>(),
+                TargetUsersRolesSelected = new[] { "u_" + userID },
+                WatcherUsersRolesSelected = new[] { "u_" + watcherID }
+            };
+
+            var saved = service.SaveScorecard(dto, personID, companyID);
+
+            Assert.NotNull(saved);
+            var read = service.GetScorecardById(saved.BasicInfo.id, companyID);
+            Assert.Equal(code, read.BasicInfo.code);
+            Assert.Equal("January", Assert.Single(Assert.Single(read.Periods).PeriodItems).title);
+            var kpi = Assert.Single(read.Kpis);
+            Assert.Equal("Turnover", kpi.title);
+            Assert.Equal(1000m, kpi.target);
+            Assert.Equal(userID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Target).entity_id);
+            Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
+        }
+
+        /// <summary>
+        /// A loyalty member of the company, as the registration leaves him: his person, his
+        /// loyalty code and his place in the company.
+        /// </summary>
+        private static int NewLoyaltyMember(string loyaltyID, int companyID)
+        {
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into person(first_name, last_name, username, email) values ('Loyal', 'Member', @u, @u) returning person_id", cnn);
+                cmd.Parameters.AddWithValue("u", loyaltyID + "@example.com");
+                int personID = (int)cmd.ExecuteScalar();
+                cmd = new Npgsql.NpgsqlCommand("insert into loyalty_person(person_id, loyalty_code) values (@p, @l); insert into company_people(companyid, person_id, company_id) values (@c, @p, @c)", cnn);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("l", loyaltyID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+                return personID;
+            }
+        }
+
+        // J43: a member given points redeems a reward item; the approved request withdraws its
+        // cost from his account.
+        [Fact]
+        public void LoyaltyService_ApprovedRewardRequestWithdrawsItsPoints()
+        {
+            int companyID = NewId(), adminID = NewId();
+            string loyaltyID = "L" + NewId();
+            int personID = NewLoyaltyMember(loyaltyID, companyID);
+            var service = new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext());
+
+            Assert.True(service.RegisterAdhocTransaction(new SELMELIN.POCOs.Loyalty.LoyaltyAdhocTransactionRequest { loyalty_id = loyaltyID, actionType = (int)Enums.LoyaltyTransactionType.GiftPoints, points = 300, actionReason = "Welcome" }, adminID, companyID));
+            var item = service.AddUpdateRewardItem(new SELMELIN.POCOs.Loyalty.LoyaltyRewardItem { code = "R" + NewId(), title = "Mug", description = "", points_cost = 100m, stock_ammount = 10 }, adminID, companyID);
+            Assert.Contains(service.GetAvailableRewardItemsForRedemption(companyID), i => i.reward_item_id == item.reward_item_id);
+            int requestID = service.SubmitRewardRequest(item.reward_item_id, 2, loyaltyID, companyID);
+
+            Assert.Equal(0, service.ApproveRewardRequest(requestID, adminID, companyID));
+
+            var history = service.LoadUserTransactionsHistory(personID, companyID, 0);
+            Assert.Equal(2, history.Count);
+            var redemption = Assert.Single(history, t => t.transaction_type == (int)Enums.LoyaltyTransactionType.PointsRedemption);
+            Assert.Equal(-200m, redemption.amount);
+            Assert.Equal(100m, history.Sum(t => t.amount));
+        }
+
+        // J43: a request the member's balance cannot cover is refused and withdraws nothing.
+        [Fact]
+        public void LoyaltyService_RewardRequestBeyondBalanceIsRefused()
+        {
+            int companyID = NewId(), adminID = NewId();
+            string loyaltyID = "L" + NewId();
+            int personID = NewLoyaltyMember(loyaltyID, companyID);
+            var service = new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext());
+            service.RegisterAdhocTransaction(new SELMELIN.POCOs.Loyalty.LoyaltyAdhocTransactionRequest { loyalty_id = loyaltyID, actionType = (int)Enums.LoyaltyTransactionType.GiftPoints, points = 150, actionReason = "Welcome" }, adminID, companyID);
+            var item = service.AddUpdateRewardItem(new SELMELIN.POCOs.Loyalty.LoyaltyRewardItem { code = "R" + NewId(), title = "Bike", description = "", points_cost = 100m, stock_ammount = 1 }, adminID, companyID);
+            int requestID = service.SubmitRewardRequest(item.reward_item_id, 2, loyaltyID, companyID);
+
+            Assert.Equal(-1, service.ApproveRewardRequest(requestID, adminID, companyID));
+
+            Assert.Equal(150m, Assert.Single(service.LoadUserTransactionsHistory(personID, companyID, 0)).amount);
+        }
+
+        // J31: saving a KPI again makes a new current version under the same id; the history lists
+        // both, the earlier one no longer current.
+        [Fact]
+        public void KpiManagementService_SavingAgainMakesNewVersion()
+        {
+            int companyID = NewId(), personID = NewId();
+            SignIn(personID, companyID);
+            var service = new SELMELIN.Data.Services.KpiManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql");
+            var kpi = new KpiManagement { State = BTInfra.Data.State.New, code = "K" + NewId(), title = "Turnover", description = "", symbol = "EUR", color = "", comment = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed };
+
+            var first = service.SaveKpiManagement(kpi, personID, companyID);
+            Assert.NotNull(first);
+            int kpiID = first.id;
+            Assert.Equal(first.rec_no, kpiID);
+            var second = service.SaveKpiManagement(new KpiManagement { State = BTInfra.Data.State.New, id = kpiID, code = first.code, title = "Turnover net", description = "", symbol = "EUR", color = "", comment = "", target = 120, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed }, personID, companyID);
+
+            Assert.Equal(kpiID, second.id);
+            Assert.Equal(2, second.version);
+            object history = service.SearchKpiManagementHistory(companyID, kpiID, new PagingQuery { pageIndex = "1", pageSize = "10" });
+            var versions = (List<KpiManagement>)history.GetType().GetProperty("list").GetValue(history);
+            Assert.Equal(new[] { 2, 1 }, versions.Select(v => v.version).ToArray());
+            Assert.True(versions[0].current_version);
+            Assert.False(versions[1].current_version);
+            Assert.Equal("Turnover net", versions[0].title);
+        }
+
+        // J32: a rule's price for the day is (gas oil quote + coefficient) / 1000 in dollars, and
+        // that over the fixing in euros; calculating the same day again updates its archive row.
+        [Fact]
+        public void RalreTroManager_CalculateRuleArchivesDailyPriceOncePerDay()
+        {
+            int companyID = NewId(), personID = NewId(), ruleID = NewId();
+            SignIn(personID, companyID);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, platts_edit_time_window = 5, input_currency = "USD", results_decimal_precision = 5, admin_edit_time_window = 12 });
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "P" + ruleID, description = "Year", valid_from = DateTime.Today.AddDays(-30), valid_until = DateTime.Today.AddDays(30), company_id = companyID });
+            var fuels = new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = "GO" } };
+            var ports = new List<Port> { new Port { port_id = 1, port_code = "PIR" } };
+            var oilers = new List<Oiler> { new Oiler { oiler_id = 2, oiler_code = "OIL" } };
+            var rule = new RalreTroParam { param_id = ruleID, param_code = "R" + ruleID, param_value = 12.5m, fuel_id = 5, port_id = 1, oiler_id = 2, create_date = DateTime.Today.AddDays(-1), company_id = companyID };
+            var platt = new RalreTroDailyPlatts { platts_id = NewId(), platt_date = DateTime.Today, gas_oil = 650.25m, fixing_price = 1.1m, company_id = companyID };
+
+            // The site reads dates day first, as the rules write them in their filters.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                manager.CalculateRule(platt, rule, fuels, ports, oilers);
+                platt.gas_oil = 700m;
+                manager.CalculateRule(platt, rule, fuels, ports, oilers);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select rule_result_dollar, rule_result_euro, gas_oil_price from company_ralretro_archive where rule_id = @r", cnn);
+                cmd.Parameters.AddWithValue("r", ruleID);
+                using (var reader = cmd.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(0.7125m, reader.GetDecimal(0));
+                    Assert.Equal(Math.Round(0.7125m / 1.1m, 5), Math.Round(reader.GetDecimal(1), 5));
+                    Assert.Equal(700m, reader.GetDecimal(2));
+                    Assert.False(reader.Read());
+                }
+            }
+        }
+
+        // J32: a ship is saved for the signed-in user's company and listed with it; a second ship
+        // with the same code is refused.
+        [Fact]
+        public void RalreTroManager_SavesShipAndRefusesItsCodeTwice()
+        {
+            int companyID = NewId(), personID = NewId();
+            string code = "s" + NewId();
+            SignIn(personID, companyID);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+
+            var saved = manager.AddUpdateShip(new Ship { ship_code = code, company_id = companyID, ship_description = "Tanker", enabled = true });
+
+            Assert.NotNull(saved);
+            Assert.True(saved.ship_id > 0);
+            var listed = Assert.Single(manager.GetCompanyShipsTypes(companyID, true));
+            Assert.Equal(code, listed.ship_code);
+            Assert.Equal(personID, listed.create_user);
+            Assert.Null(manager.AddUpdateShip(new Ship { ship_code = code, company_id = companyID, ship_description = "Other", enabled = true }));
+            Assert.Single(manager.GetCompanyShipsTypes(companyID));
+        }
+    }
+}
