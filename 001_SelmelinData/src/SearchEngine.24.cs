@@ -33,14 +33,14 @@ namespace SELMELIN.Data
             #region Custom Code that handles the request for the in progress status
             Paging.filter.Find(f => f.key == "folder").key = "status";
 
-            POCOs.Enums.TaskStatus status = POCOs.Enums.TaskStatus.INPROGRESS;
+            POCOs.Enums.TaskStatus status = POCOs.Enums.TaskStatus.InProgress;
             Enum.TryParse<POCOs.Enums.TaskStatus>(Paging.filter.Find(f => f.key == "status").value, out status);
 
             switch (status)
             {
-                case TaskStatus.INPROGRESS:
+                case TaskStatus.InProgress:
                     Paging.filter.Find(f => f.key == "status").value = String.Join(",", new List<String> {
-                                            ((int)POCOs.Enums.TaskStatus.INPROGRESS).ToString(),
+                                            ((int)POCOs.Enums.TaskStatus.InProgress).ToString(),
                                             ((int)POCOs.Enums.TaskStatus.MYINPROGRESS).ToString(),
                                             ((int)POCOs.Enums.TaskStatus.PROJECT).ToString()
                                         });
@@ -309,7 +309,7 @@ namespace SELMELIN.Data
                                             LEFT JOIN sys_module_permissions m ON m.pcode = p.pcode
                                             WHERE
                                             	company_role.company_id ={1}
-                                            AND (	(p.pcode = {3} AND p.permission_value_pcode = {2}) OR (company_role.role_id IN (SELECT * FROM area_managers)) OR (p.pcode ={4} AND p.permission_value_pcode < {2}) ) ;", param.Replace("'", "''").ToLower(), companyID, (int)eModulePermissionValue.ALLARMROLES, (int)ePermission.SEE_ALL_ARM_ROLES, (int)ePermission.CAN_SEE_ALL_STORES);
+                                            AND (	(p.pcode = {3} AND p.permission_value_pcode = {2}) OR (company_role.role_id IN (SELECT * FROM area_managers)) OR (p.pcode ={4} AND p.permission_value_pcode < {2}) ) ;", param.Replace("'", "''").ToLower(), companyID, (int)PermissionType.Enabled, (int)ModulePermission.SelmelinStore_ManageAreaTasks, (int)ModulePermission.SelmelinStore_AccessAllStores);
 
                 using (SQLExecute _executor = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {

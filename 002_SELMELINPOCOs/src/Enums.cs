@@ -10,7 +10,7 @@ namespace SELMELIN.POCOs
     /// Enums.TaskStatus and so on. Most enums set explicit numbers, which stay fixed when members
     /// are reordered. Enums without a member at 0 have a default(T) that is not a declared member.
     /// </summary>
-    public class Enums
+    public partial class Enums
     {
         /// <summary>
         /// Display text for a task event, taken from its Description attribute, else the member
@@ -237,7 +237,9 @@ namespace SELMELIN.POCOs
             [Description("PICK NEXT Question from a Level")]
             Pick_NEXT_Question_based_on_Question_Ordering_Level_Question = 5,
             [Description("Complete CAT")]
-            Complete_CAT = 6
+            Complete_CAT = 6,
+            [Description("Multiple Selections")]
+            Multiple_Selections = 7
         }
 
         #endregion
@@ -252,7 +254,9 @@ namespace SELMELIN.POCOs
         public enum CAT_TeamsTargetType
         {
             User = 10,
-            User_Group = 20
+            User_Group = 20,
+            Store = 30,
+            StoreGroup = 40
         }
 
         /// <summary>
@@ -283,7 +287,8 @@ namespace SELMELIN.POCOs
             /// </summary>
             Simple = 0,
             Audit = 20,
-            TeamPVR = 30
+            TeamPVR = 30,
+            TeamManagerMidYearAppraisalReview = 40
 
         }
 
@@ -336,7 +341,7 @@ namespace SELMELIN.POCOs
             TaskID = 30
         }
         /// <summary>
-        /// Invalid at 0 is the default value. Real priorities start at 20 and rise with severity,
+        /// Invalid at 0 is the default value. Real priorities start at 10 (Low) and rise with severity,
         /// so High &gt; Normal holds numerically.
         /// </summary>
         public enum TaskPriority
@@ -345,7 +350,9 @@ namespace SELMELIN.POCOs
             Normal = 20,
             High = 30,
             Critical = 40,
-            ShowStopper = 50
+            ShowStopper = 50,
+            Low = 10,
+            Medium = 25
         }
 
         /// <summary>
@@ -361,7 +368,9 @@ namespace SELMELIN.POCOs
             NotDoable = 55,
             PendingReview = 60,
             Resolved = 70,
-            Aborted = 80
+            Aborted = 80,
+            Reclassified = 90,
+            PendingDistribution = 100
         }
 
         /// <summary>
@@ -388,7 +397,8 @@ namespace SELMELIN.POCOs
             Published = 30,
             Cancelled = 50,
             Overdue = 60,
-            Completed = 70
+            Completed = 70,
+            Open = 80
         }
 
         public enum ActionIterationDates
@@ -572,7 +582,9 @@ namespace SELMELIN.POCOs
             Cancelled = 40,
             Rejected = 41,
             Closed = 50,
-            PendingFinalization = 60
+            PendingFinalization = 60,
+            Approved = 70,
+            AdoptedTemplate = 80
         }
 
         public enum SPIFPersonApprovalStatus
@@ -630,7 +642,9 @@ namespace SELMELIN.POCOs
             QuestionnaireSubmission = 2,
             MarkAsCompleted = 3,
             QuickResponse = 4,
-            TeamPVR = 5
+            TeamPVR = 5,
+            NONE = 0,
+            FILE_UPLOAD_WAYFINDING = 6
         }
 
         public enum ScorecardImportParameterSource
@@ -1359,7 +1373,8 @@ namespace SELMELIN.POCOs
             Group = 5,
             Unassigned = 6,
             NotInitialized = Undefined,
-            Employee = Person
+            Employee = Person,
+            Company = 7
         }
 
         #region Tickets
@@ -1395,7 +1410,9 @@ namespace SELMELIN.POCOs
             [Description("Completed")]
             completed = Completed,
             [Description("Completed")]
-            APPROVED = Completed
+            APPROVED = Completed,
+            [Description("Initiate")]
+            Initiate = 5
         }
 
         public enum ApprovalStatus
@@ -1711,6 +1728,7 @@ namespace SELMELIN.POCOs
             MyTasks_NewTeamTask = 290,
             MyTasks_ClientMadeComment = 300,
             MyTasks_EmailDailyPlannerActions = 400,
+            TASK_DELETED = 410,
         }
         #endregion
 
@@ -1764,7 +1782,9 @@ namespace SELMELIN.POCOs
             [Description("Published")]
             Published = 20,
             [Description("Archive")]
-            Archive = 30
+            Archive = 30,
+            [Description("Being reviewed")]
+            BeingReviewed = 40
         }
         #endregion
 
