@@ -370,7 +370,12 @@ namespace SELMELIN.POCOs
             Resolved = 70,
             Aborted = 80,
             Reclassified = 90,
-            PendingDistribution = 100
+            PendingDistribution = 100,
+            MYINPROGRESS = 110,
+            PROJECT = 120,
+            INON_HOLD = 130,
+            BLOCKED = 140,
+            WAITING = 150
         }
 
         /// <summary>
