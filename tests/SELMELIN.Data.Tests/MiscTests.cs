@@ -101,6 +101,35 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, seen.read);
         }
 
+        // J09: the Excel templates offered for a scorecard data import are numbered by the data type they load.
+        [Fact]
+        public void ListManager_NumbersImportTemplatesByDataType()
+        {
+            string path = "/templates/" + NewId() + "/";
+            var codes = new[] { "TemplateValue", "TemplateTarget", "TemplateValueTarget", "TemplateRankings" };
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                foreach (string code in codes)
+                {
+                    using (var cmd = new NpgsqlCommand("insert into sys_dload_files (code, filename, path, active) values (@c, @c || '.xlsx', @p || @c, true)", conn))
+                    {
+                        cmd.Parameters.AddWithValue("c", code);
+                        cmd.Parameters.AddWithValue("p", path);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+
+            var templates = new listManager(new ApplicationDbContext()).GetExcelTemplatesForDataImport().Where(t => t.description.StartsWith(path)).ToList();
+
+            Assert.Equal(4, templates.Count);
+            for (int i = 0; i < codes.Length; i++)
+            {
+                Assert.Equal(i, Assert.Single(templates, t => t.code == codes[i]).custom_int_id);
+            }
+        }
+
         // J22: the scheduler's report of a questionnaire recurrence job is booked once for recovery and attaches the
         // schedule to the questionnaire; the job's deletion drops the booking and detaches the schedule.
         [Fact]
