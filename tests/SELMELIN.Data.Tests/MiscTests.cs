@@ -130,6 +130,39 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J10: the tasks grid's "in progress" folder also lists the user's own in-progress tasks and the projects.
+        [Fact]
+        public void SearchEngine_InProgressTaskFolderTakesMineAndProjects()
+        {
+            int companyID = NewId();
+            var statuses = new[] { Enums.TaskStatus.InProgress, Enums.TaskStatus.MYINPROGRESS, Enums.TaskStatus.PROJECT, Enums.TaskStatus.Assigned, Enums.TaskStatus.BLOCKED };
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                foreach (var status in statuses)
+                {
+                    using (var cmd = new NpgsqlCommand("insert into company_task (company_id, title, status, priority) values (@c, @t, @s, 20)", conn))
+                    {
+                        cmd.Parameters.AddWithValue("c", companyID);
+                        cmd.Parameters.AddWithValue("t", status.ToString());
+                        cmd.Parameters.AddWithValue("s", (int)status);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+            var paging = new PagingQuery
+            {
+                filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "folder", value = ((int)Enums.TaskStatus.InProgress).ToString(), mark = "equals" }, new Binarytree.Data.Extenders.FilterNode { key = "company_id", value = companyID.ToString(), mark = "equals" } },
+                sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10"
+            };
+
+            object found = new SearchEngine(new ApplicationDbContext()).SearchCompanyTasks(paging, companyID);
+
+            Assert.Equal(3, (int)found.GetType().GetProperty("totalRows").GetValue(found));
+            var tasks = (IEnumerable<SELMELIN.POCOs.Tasks.SearchCompanyTask>)found.GetType().GetProperty("taskList").GetValue(found);
+            Assert.Equal(new[] { "InProgress", "MYINPROGRESS", "PROJECT" }, tasks.Select(t => t.title).OrderBy(t => t, StringComparer.Ordinal));
+        }
+
         // J22: the scheduler's report of a questionnaire recurrence job is booked once for recovery and attaches the
         // schedule to the questionnaire; the job's deletion drops the booking and detaches the schedule.
         [Fact]
