@@ -293,13 +293,13 @@ namespace SELMELIN.Data.Tests
         {
             int companyID = NewCompanyID();
             int boss = NewPerson("Boss"), buyer = NewPerson("Buyer");
-            int bossTitle = 1, buyerTitle = 2;
+            var admin = new AdmininistrationManager(new ApplicationDbContext());
+            int bossTitle = admin.AddUpdateTitle(new company_titles { code = "B", description = "Boss", active = true }, Login(companyID, boss)).title_id;
+            int buyerTitle = admin.AddUpdateTitle(new company_titles { code = "P", description = "Purchaser", active = true }, Login(companyID, boss)).title_id;
             using (var db = new ApplicationDbContext())
             {
-                db.company_titles_chart.Add(new company_titles_chart { company_id = companyID, title_id = bossTitle, parent_id = 0, max_day = 100000, max_month = 100000, max_year = 100000, mustapproved = true, last_update = "", last_user = "" });
+                db.company_titles_chart.Add(new company_titles_chart { company_id = companyID, title_id = bossTitle, parent_id = 0, max_day = 100000, max_month = 100000, max_year = 100000, last_update = "", last_user = "" });
                 db.company_titles_chart.Add(new company_titles_chart { company_id = companyID, title_id = buyerTitle, parent_id = bossTitle, max_day = 10, max_month = 10, max_year = 10, last_update = "", last_user = "" });
-                db.company_titles.Add(new company_titles { company_id = companyID, title_id = bossTitle, code = "B", description = "Boss", active = true });
-                db.company_titles.Add(new company_titles { company_id = companyID, title_id = buyerTitle, code = "P", description = "Purchaser", active = true });
                 db.company_titles_people.Add(new company_titles_people { company = companyID, title_id = bossTitle, person_id = boss });
                 db.company_titles_people.Add(new company_titles_people { company = companyID, title_id = buyerTitle, person_id = buyer });
                 db.SaveChanges();
