@@ -39,7 +39,7 @@ namespace Binarytree.Data
 
         /// <summary>
         /// Rows of T's table that match the extender (a PagingExtender is turned into one for T):
-        /// a List&lt;T&gt;, or with single the first row or null.
+        /// a SelectRows&lt;T&gt;, or with single the first row or null.
         /// </summary>
         public dynamic Select<T>(QueryExtender queryExtender = null, bool single = false)
         {
@@ -59,7 +59,7 @@ namespace Binarytree.Data
             List<T> rows = Read<T>(sql, queryExtender.Parameters);
             if (single)
                 return rows.FirstOrDefault();
-            return rows;
+            return new SelectRows<T>(rows);
         }
 
         public dynamic Select<T>(QueryExtender<T> queryExtender, bool single = false)
@@ -118,14 +118,14 @@ namespace Binarytree.Data
         }
 
         /// <summary>
-        /// Inserts the object's writable columns; generated values (serial keys, defaults) come
-        /// back into the object, which is returned.
+        /// Inserts the object's writable columns, less keys that are new (IsNew); generated values
+        /// (serial keys, defaults) come back into the object, which is returned.
         /// </summary>
         public T Insert<T>(T entity)
         {
             IEntityMap map = MapCache.Get(typeof(T));
             var parameters = new Dictionary<string, object>();
-            List<PropertyMap> columns = map.Properties.Where(p => p.Writes(dbCommandType.Insert) && !(p.IsKey && Values.IsDefault(p.Property.GetValue(entity)))).ToList();
+            List<PropertyMap> columns = map.Properties.Where(p => p.Writes(dbCommandType.Insert) && !(p.IsKey && IsNew(p, entity))).ToList();
             List<string> names = columns.Select(p => Parameter(p, entity, parameters)).ToList();
             bool sqlServer = info.DatabaseType == dbType.SQLServer;
             string sql = "INSERT INTO " + map.EntityName + (columns.Count == 0 ? (sqlServer ? " OUTPUT INSERTED.* DEFAULT VALUES" : " DEFAULT VALUES")
@@ -171,8 +171,8 @@ namespace Binarytree.Data
 
         /// <summary>
         /// Updates the object's row if it exists, else inserts it. With an extender the row exists
-        /// when the extender finds one; without, a database-generated key exists when it is set,
-        /// any other key when the table holds a row with its values.
+        /// when the extender finds one; without, a database-generated key exists when it is set
+        /// and above 0, any other key when the table holds a row with its values.
         /// </summary>
         public T UpSert<T>(T entity, QueryExtender queryExtender = null)
         {
@@ -188,7 +188,7 @@ namespace Binarytree.Data
             if (keys.Count == 0)
                 return false;
             if (keys.All(p => !p.Writes(dbCommandType.Insert)))
-                return keys.All(p => !Values.IsDefault(p.Property.GetValue(entity)));
+                return keys.All(p => !IsNew(p, entity));
             var parameters = new Dictionary<string, object>();
             string sql = "SELECT COUNT(*) FROM " + map.EntityName + " WHERE " + KeyCondition(map, entity, parameters, info.DatabaseType);
             using (IDbCommand command = Command(sql, parameters))
@@ -327,6 +327,15 @@ namespace Binarytree.Data
             string name = "@p" + parameters.Count;
             parameters.Add(name, value);
             return name;
+        }
+
+        /// <summary>
+        /// A key value that names no row yet: unset, or for a generated key a number of 0 or less.
+        /// </summary>
+        private static bool IsNew(PropertyMap key, object entity)
+        {
+            object value = key.Property.GetValue(entity);
+            return Values.IsDefault(value) || (key.IsGenerated && (value is int || value is long || value is short || value is decimal) && Convert.ToDecimal(value) <= 0);
         }
 
         private static string KeyCondition(IEntityMap map, object entity, Dictionary<string, object> parameters, dbType type)

@@ -30,8 +30,8 @@ namespace Binarytree.Data.Extenders
     /// <summary>
     /// A condition on one column: mark is the comparison, value the text of the value. "like"
     /// matches the start of the text ("*" first: anywhere), "likeAny" anywhere, both without
-    /// regard to case; "in" takes a comma list; then equals, greater, smallerequal ... or the
-    /// operators themselves.
+    /// regard to case; "in" takes a comma list; then equals (on text without regard to case, as
+    /// on SQL Server), greater, smallerequal ... or the operators themselves.
     /// </summary>
     public class FilterNode
     {
@@ -137,6 +137,8 @@ namespace Binarytree.Data.Extenders
                     List<string> values = (node.value ?? "").Split(',').Select(v => v.Trim().Trim('\'')).Where(v => v.Length > 0).ToList();
                     return values.Count == 0 ? "1 = 0" : target + " IN (" + string.Join(", ", values.Select(v => add(Values.ToType(v, valueType)))) + ")";
                 case "equals": case "equal": case "=":
+                    if (node.value != null && valueType == typeof(string) && type != dbType.SQLServer)
+                        return "lower(" + text + ") = lower(" + add(node.value) + ")";
                     return node.value == null ? column + " IS NULL" : target + " = " + add(Values.ToType(node.value, valueType));
                 case "<>": case "!=":
                     return node.value == null ? column + " IS NOT NULL" : target + " <> " + add(Values.ToType(node.value, valueType));
