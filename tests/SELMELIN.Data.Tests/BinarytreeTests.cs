@@ -21,23 +21,6 @@ namespace SELMELIN.Data.Tests
         private static readonly Random rnd = new Random();
         private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
-        /// <summary>
-        /// A signed-in web request of a user of the company, as the site has while a page is served.
-        /// </summary>
-        private static void SignIn(int personID, int companyID)
-        {
-            string username = "btree" + personID;
-            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            object appConfig = configSystem.GetValue(null);
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()))
-            {
-                User = new GenericPrincipal(new GenericIdentity(username), new string[0])
-            };
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(System.Web.Configuration.WebConfigurationManager).TypeHandle);
-            configSystem.SetValue(null, appConfig);
-            CurrentProfile.usersCache[username] = new LoginInfo { person_id = personID, username = username, company = companyID, language = "en" };
-        }
-
         // A select without "single" whose caller keeps one row (getPeriodTemplatePeriodforDelByID) gets that row.
         [Fact]
         public void CompanyManager_ReadsOnePeriodOfATemplateById()
@@ -62,7 +45,7 @@ namespace SELMELIN.Data.Tests
         {
             int companyID = NewId(), personID = NewId();
             string code = "SHIP" + NewId();
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             var manager = new RalreTroManager(new ApplicationDbContext());
 
             Assert.NotNull(manager.AddUpdateShip(new Ship { ship_code = code, company_id = companyID, ship_description = "Tanker", enabled = true }));
@@ -78,9 +61,9 @@ namespace SELMELIN.Data.Tests
             var manager = new RalreTroManager(new ApplicationDbContext());
             int first = NewId(), second = NewId();
 
-            SignIn(NewId(), first);
+            WebRequest.SignIn(NewId(), first);
             RalreTroSettings a = manager.GetRalreTroSettingsByCompanyID(first);
-            SignIn(NewId(), second);
+            WebRequest.SignIn(NewId(), second);
             RalreTroSettings b = manager.GetRalreTroSettingsByCompanyID(second);
 
             Assert.NotNull(a);

@@ -23,26 +23,6 @@ namespace SELMELIN.Data.Tests
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
         private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
-        /// <summary>
-        /// A signed-in web request of a user of the company, as the site has while a page is served.
-        /// </summary>
-        private static void SignIn(int personID, int companyID)
-        {
-            string username = "spif" + personID;
-            // System.Web puts its own settings reader in place, which outside a hosted web
-            // application finds none of the application's settings; the application's own reader
-            // is kept.
-            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            object appConfig = configSystem.GetValue(null);
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()))
-            {
-                User = new GenericPrincipal(new GenericIdentity(username), new string[0])
-            };
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(System.Web.Configuration.WebConfigurationManager).TypeHandle);
-            configSystem.SetValue(null, appConfig);
-            CurrentProfile.usersCache[username] = new LoginInfo { person_id = personID, username = username, company = companyID, language = "en" };
-        }
-
         private static SPIFund NewSpif(string title)
         {
             var header = new SPIFHeader { title = title, description = "Sell more", scope = "", spif_type = 10, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(10), finalize_date = DateTime.Today.AddDays(20), release_date = DateTime.Today, country = 1 };
@@ -156,7 +136,7 @@ namespace SELMELIN.Data.Tests
                 cmd.Parameters.AddWithValue("t", (int)Enums.SPIFRewardType.money);
                 cmd.ExecuteNonQuery();
             }
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             string now = DateTime.Now.ToString("o");
 
             var message = Assert.Single(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
@@ -206,7 +186,7 @@ namespace SELMELIN.Data.Tests
         {
             int companyID = NewId(), personID = NewId(), userID = NewId(), watcherID = NewId();
             string code = "SC" + NewId();
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
             var dto = new ScorecardDTO
             {
@@ -309,7 +289,7 @@ namespace SELMELIN.Data.Tests
         public void KpiManagementService_SavingAgainMakesNewVersion()
         {
             int companyID = NewId(), personID = NewId();
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             var service = new SELMELIN.Data.Services.KpiManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql");
             var kpi = new KpiManagement { State = BTInfra.Data.State.New, code = "K" + NewId(), title = "Turnover", description = "", symbol = "EUR", color = "", comment = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed };
 
@@ -336,7 +316,7 @@ namespace SELMELIN.Data.Tests
         {
             int companyID = NewId(), personID = NewId();
             string employeeCode = "E" + NewId();
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             int employeeID = NewLoyaltyMember("L" + NewId(), companyID);
             using (var cnn = new Npgsql.NpgsqlConnection(Db))
             {
@@ -398,7 +378,7 @@ namespace SELMELIN.Data.Tests
         public void ScorecardNewManager_SavesKpiScaleTemplate()
         {
             int companyID = NewId(), personID = NewId();
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             var manager = new ScorecardNewManager(new ApplicationDbContext());
 
             var saved = manager.AddUpdateKpiScaleTemplates(new KpiScaleTemplates { title = "Five steps", description = "0-100", comment = "", company_id = companyID });
@@ -419,7 +399,7 @@ namespace SELMELIN.Data.Tests
         public void RalreTroManager_CalculateRuleArchivesDailyPriceOncePerDay()
         {
             int companyID = NewId(), personID = NewId(), ruleID = NewId();
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             var manager = new RalreTroManager(new ApplicationDbContext());
             manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, platts_edit_time_window = 5, input_currency = "USD", results_decimal_precision = 5, admin_edit_time_window = 12 });
             manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "P" + ruleID, description = "Year", valid_from = DateTime.Today.AddDays(-30), valid_until = DateTime.Today.AddDays(30), company_id = companyID });
@@ -466,7 +446,7 @@ namespace SELMELIN.Data.Tests
         {
             int companyID = NewId(), personID = NewId();
             string code = "s" + NewId();
-            SignIn(personID, companyID);
+            WebRequest.SignIn(personID, companyID);
             var manager = new RalreTroManager(new ApplicationDbContext());
 
             var saved = manager.AddUpdateShip(new Ship { ship_code = code, company_id = companyID, ship_description = "Tanker", enabled = true });
