@@ -8,6 +8,7 @@ using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.MobileApp;
+using SELMELIN.POCOs.Tasks;
 using Xunit;
 using Task = SELMELIN.POCOs.Tasks.Task;
 
@@ -22,6 +23,7 @@ namespace SELMELIN.Data.Tests
         private static readonly Random rnd = new Random();
         // Read once, before the code under test runs: under Mono a later read here found only the machine-level strings.
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+        private static readonly string FilesDb = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
         private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
         private static BackgroundNotification NewBackgroundNotification(int company, params int[] persons)
@@ -159,6 +161,102 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
             Assert.Equal(100, resolved.completion_number);
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StopTask }, stops);
+        }
+            // J24: an assignee starts a task, which goes in progress, then stops it, which puts it back
+        // to open; the task's timeline holds the start and the stop, and the start/stop log pairs
+        // them.
+        [Fact]
+        public void J24_AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
+        {
+            int company = NewId(), person = NewId();
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.Assigned, 0);
+            new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = 8, last_user = 8, create_date = DateTime.Now, last_update = DateTime.Now });
+
+            bool started = service.StartTask(person, company, task.task_id);
+            Task running = repo.GetData("task_id = " + task.task_id).Single();
+            bool stopped = service.StopTask(person, company, task.task_id);
+            Task paused = repo.GetData("task_id = " + task.task_id).Single();
+
+            var timeline = service.LoadTaskHistory(task.task_id).Select(h => h.action_type).OrderBy(a => a);
+            var log = repo.QueryContext<int>("select event_id from company_task_start_stop_history where task_id = " + task.task_id + " order by event_id").ToList();
+            Assert.True(started);
+            Assert.True(stopped);
+            Assert.Equal((int)Enums.TaskStatus.InProgress, running.status);
+            Assert.Equal((int)Enums.TaskStatus.Assigned, paused.status);
+            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, timeline);
+            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, log);
+        }
+
+        // J24: a task finished by its assignee waits for review when review is required, while a
+        // manager finishing the same kind of task resolves it at once.
+        [Fact]
+        public void J24_FinishedTaskWaitsForReviewUnlessAManagerFinishesIt()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task byAssignee = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 50);
+            Task byManager = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 50);
+
+            repo.UpdateTaskCompletion(byAssignee.task_id, 100, true, 8, company, true, false, false);
+            repo.UpdateTaskCompletion(byManager.task_id, 100, true, 8, company, true, true, false);
+
+            Assert.Equal((int)Enums.TaskStatus.PendingReview, repo.GetData("task_id = " + byAssignee.task_id).Single().status);
+            Task resolved = repo.GetData("task_id = " + byManager.task_id).Single();
+            Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
+        }
+
+        // J23: an action asked for approval waits for it, with the request logged; once approved
+        // it is queued for publishing and the approval is recorded.
+        [Fact]
+        public void J23_ActionRequestedForApprovalThenApprovedIsQueued()
+        {
+            int company = NewId(), planner = NewId(), approver = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            TaskAction action = repo.Insert(new TaskAction { title = "Summer campaign", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+
+            RequestStatusChangeResult requested = service.RequestTaskBuildApproval(action.task_action_id, planner, company);
+            int requests = repo.QueryContext<int>("select count(*)::int from task_action_request_approval where task_action_id = " + action.task_action_id + " and person_id = " + planner).Single();
+            ApprovalActionResponse approved = service.ApproveTask(action.task_action_id, "fine", approver, company);
+
+            var approvals = new TaskActionHeaderPersonApprovalRepository(Db, "Npgsql", "record_id").GetData("task_action_id = " + action.task_action_id).ToList();
+            Assert.True(requested.requestSuccess);
+            Assert.Equal((int)Enums.TaskActionStatus.PendingApproval, requested.resultStatus);
+            Assert.Equal(1, requests);
+            Assert.True(approved.requestSuccess);
+            Assert.Equal((int)Enums.TaskActionStatus.Queued, repo.GetData("task_action_id = " + action.task_action_id).Single().status);
+            Assert.Equal(approver, approvals.Single().approval_user);
+            Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
+        }
+            // J23: an action planned with one task, one target store and one selected store is saved
+        // whole as a draft, and read back whole.
+        [Fact]
+        public void J23_PlannedActionIsSavedWithItsTaskAndTargetsAndReadBack()
+        {
+            int company = NewId(), planner = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            var action = new TaskAction
+            {
+                title = "Autumn window " + Guid.NewGuid(), description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget> { new TaskActionTarget { target_type_id = (int)Enums.TargetType.Store, target_id = 31 } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { area_id = 2, store_id = 31, assignment_type = (int)Enums.TaskAssignmentType.DropBox } },
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            };
+
+            TaskAction saved = service.SaveTaskAction(action, planner, company, "");
+            TaskAction read = new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id);
+
+            Assert.Equal(action.title, read.title);
+            Assert.Equal(company, read.company_id);
+            Assert.Equal((int)Enums.TaskActionStatus.Draft, read.status);
+            Assert.Equal("Dress the window", read.Tasks.Single().title);
+            Assert.Equal(31, read.Targets.Single().target_id);
+            Assert.Equal((int)Enums.TaskAssignmentType.DropBox, read.SelectedTreeNodes.Single().assignment_type);
         }
     }
 }
