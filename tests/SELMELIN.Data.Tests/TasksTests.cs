@@ -258,5 +258,37 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(31, read.Targets.Single().target_id);
             Assert.Equal((int)Enums.TaskAssignmentType.DropBox, read.SelectedTreeNodes.Single().assignment_type);
         }
+            // J23: an action file whose name ends in u<employee code> is smart-attached to the task of
+        // the assignee with that code only, bytes and name included.
+        [Fact]
+        public void J23_SmartAttachedFileGoesToTheTaskOfTheNamedEmployee()
+        {
+            int company = NewId(), planner = NewId();
+            string code = NewId().ToString();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var assignees = new TaskAssigneeRepository(Db, "Npgsql", "record_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Price labels", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+            int named = actions.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Ann', 'Lee', '" + code + "') returning person_id").Single();
+            int other = actions.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Bob', 'Ray', 'x" + code + "') returning person_id").Single();
+            var taskOf = new Dictionary<int, Task>();
+            foreach (int person in new[] { named, other })
+            {
+                Task task = tasks.Insert(new Task { title = "Relabel", description = "", company_id = company, store_id = 4, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner });
+                assignees.Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = planner, last_user = planner, create_date = DateTime.Now, last_update = DateTime.Now });
+                taskOf[person] = task;
+            }
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+            var material = new TaskActionSupportMaterialRepository(Db, "Npgsql", "record_id").Insert(new TaskActionSupportMaterial { task_action_header_id = action.task_action_id, file_name = "labels_u" + code + ".pdf", file_extension = "pdf", file_data = bytes, company_id = company, create_user = planner, last_user = planner });
+
+            var helper = new MyTasksDistributionService().MapMaterialsToTargets(new List<TaskActionSupportMaterialView> { new TaskActionSupportMaterialView(material) }).Single();
+            var copied = new TaskMaterialRepository(Db, "Npgsql", "material_id").CopyTaskActionMaterialToTarget(action.task_action_id, helper, planner, company);
+
+            var materials = new TaskMaterialRepository(Db, "Npgsql", "material_id");
+            Assert.Equal(Enums.TargetType.Employee, helper.targetType);
+            Assert.Equal(bytes, copied.Single().file_data);
+            Assert.Equal("labels_u" + code + ".pdf", materials.GetData("task_id = " + taskOf[named].task_id).Single().file_name);
+            Assert.Empty(materials.GetData("task_id = " + taskOf[other].task_id));
+        }
     }
 }
