@@ -30,3 +30,42 @@ select h.record_id,
 from company_task_history h
 left join person p on p.person_id = h.person_id
 left join sys_mytask_action_type t on t.action_id = h.action_type;
+
+-- The flight plan (TaskActionFlightplanRepository): one row per task of an action, with the
+-- action, its department and category, the task's store with its area and group, and the
+-- store's task counts for the action (resolved = 70).
+drop view if exists store_flightplan_view;
+create view store_flightplan_view as
+select h.task_action_id,
+       'A' || lpad(h.task_action_id::text, 7, '0') as action_code,
+       h.status,
+       h.description,
+       h.title as action_title,
+       h.start_date,
+       h.due_date,
+       h.department as department_id,
+       d.description as department_description,
+       h.category as category_id,
+       c.description as category_description,
+       t.store_id,
+       s.description as store_description,
+       t.task_id,
+       t.description as task_action_description,
+       d.description as task_action_department,
+       t.parent_task_id,
+       lpad(t.task_id::text, 8, '0') as task_code,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = t.store_id) as area_id,
+       (select min(g.store_group_id) from company_store_group_stores g where g.store_id = t.store_id) as group_id,
+       h.show_in_flight_plan,
+       h.base_schedule_action_id,
+       h.iteration_number,
+       count(*) over w as total_store_tasks,
+       count(*) filter (where t.status = 70) over w as completed_store_tasks,
+       count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70) over w as overdue_store_tasks,
+       h.company_id
+from task_action_header h
+join company_task t on t.task_action_header_id = h.task_action_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = h.department
+left join task_action_category c on c.id = h.category
+window w as (partition by h.task_action_id, t.store_id);

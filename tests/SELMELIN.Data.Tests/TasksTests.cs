@@ -290,5 +290,29 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("labels_u" + code + ".pdf", materials.GetData("task_id = " + taskOf[named].task_id).Single().file_name);
             Assert.Empty(materials.GetData("task_id = " + taskOf[other].task_id));
         }
+            // J23: a store's flight plan shows the published action that has tasks at the store, by
+        // its department, and leaves out a draft action with tasks at the same store.
+        [Fact]
+        public void J23_StoreFlightPlanShowsPublishedActionsButNotDrafts()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var ids = new List<int>();
+            foreach (int status in new[] { (int)Enums.TaskActionStatus.Published, (int)Enums.TaskActionStatus.Draft })
+            {
+                TaskAction action = actions.Insert(new TaskAction { title = "Flight " + status, status = status, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3), finalize_date = DateTime.Today.AddDays(3), show_in_flight_plan = true });
+                tasks.Insert(new Task { title = "Stock the shelf", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3), visible_from = DateTime.Today });
+                ids.Add(action.task_action_id);
+            }
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            string from = "", to = "";
+
+            FlightPlanModel plan = service.SearchFlightPlanActions(company, store, 2, false, ref from, ref to);
+
+            var shown = plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id).ToList();
+            Assert.Equal(new[] { ids[0] }, shown);
+            Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
+        }
     }
 }
