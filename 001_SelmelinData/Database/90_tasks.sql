@@ -69,3 +69,54 @@ left join company_stores s on s.store_id = t.store_id
 left join company_department d on d.id = h.department
 left join task_action_category c on c.id = h.category
 window w as (partition by h.task_action_id, t.store_id);
+
+-- A task's comments with their writer's name and picture (TaskRepository.InsertCommentToTask).
+drop view if exists company_task_comment_full;
+create view company_task_comment_full as
+select c.record_id,
+       c.task_id,
+       c.person_id,
+       c.comment,
+       c.type_id,
+       c.type_name,
+       c.create_date,
+       c.create_user,
+       c.last_update,
+       c.last_user,
+       c.company_id,
+       c.is_deleted,
+       p.first_name,
+       p.last_name,
+       i.image_thumbnail
+from company_task_comment c
+left join person p on p.person_id = c.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = c.person_id order by pi.image_id desc limit 1) i on true;
+
+-- A task's assignees with the task's store and title and the assignee's name, code and picture.
+drop view if exists company_task_assignee_full;
+create view company_task_assignee_full as
+select b.task_id,
+       b.record_id,
+       b.person_id,
+       t.store_id,
+       p.first_name,
+       p.last_name,
+       p.employee_code,
+       i.image_thumbnail,
+       b.create_date,
+       b.last_update,
+       b.create_user,
+       b.last_user,
+       b.company_id,
+       null::integer as position_id,
+       null::text as code,
+       null::text as description,
+       null::integer as related_task_id,
+       t.title,
+       b.person_id as assignee_id,
+       coalesce(t.parent_task_id, 0) = 0 as is_parent,
+       coalesce(t.parent_task_id, 0) <> 0 as is_subtask
+from company_task_assignee b
+left join company_task t on t.task_id = b.task_id
+left join person p on p.person_id = b.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true;

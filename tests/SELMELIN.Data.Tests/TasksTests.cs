@@ -314,5 +314,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
         }
+            // J24: a comment written on a task comes back with its text, type and writer's name, and
+        // the task's timeline records it.
+        [Fact]
+        public void J24_CommentOnTaskComesBackWithItsWriter()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            int writer = repo.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Nina', 'Stone', '') returning person_id").Single();
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 20);
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            TaskCommentDTO comment = service.InsertCommentToTask(task.task_id, "Shelf 3 is empty", writer, company);
+
+            Assert.Equal("Shelf 3 is empty", comment.comment);
+            Assert.Equal((int)Enums.TaskCommentType.AddCommentToTask, comment.type_id);
+            Assert.Equal("Nina", comment.first_name);
+            Assert.Equal(new[] { (int)Enums.MyTasksEvent.CommentedTask }, service.LoadTaskHistory(task.task_id).Select(h => h.action_type));
+        }
     }
 }
