@@ -120,3 +120,87 @@ from company_task_assignee b
 left join company_task t on t.task_id = b.task_id
 left join person p on p.person_id = b.person_id
 left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true;
+
+-- The action export's first sheet (TaskActionRepository.LoadActionsForExcel, flight plan per
+-- month): one row per action and store with the store's task statistics (resolved = 70).
+drop view if exists task_action_store_data_view;
+create view task_action_store_data_view as
+select c.description as category_action,
+       h.task_action_id,
+       h.start_date,
+       'A' || lpad(h.task_action_id::text, 7, '0') as code,
+       h.title,
+       h.description,
+       d.description as department_action,
+       h.due_date,
+       h.status,
+       h.priority,
+       h.show_in_flight_plan,
+       h.base_schedule_action_id,
+       h.recurrence_schedule,
+       h.last_recurrence_date,
+       h.date_iteration_type,
+       null::text as cron_trigger,
+       null::integer as yearly_count,
+       d.description as "Department",
+       c.description as "Category",
+       t.store_id as "StoreID",
+       h.company_id,
+       s.description as "Store",
+       count(*)::integer as "StoreStatisticsTotalTasks",
+       coalesce(sum(t.estimated_time), 0)::integer as "StoreStatisticsEstimatedWorkhoursTotal",
+       count(*) filter (where t.status = 70)::numeric as "StoreStatisticsCompletedTasks",
+       count(*) filter (where exists (select 1 from company_task_not_doable_reason nd where nd.task_id = t.task_id))::numeric as "StoreStatisticsNotDoableTasks",
+       count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70)::numeric as "StoreStatisticsLateTasks",
+       round(100.0 * count(*) filter (where t.status = 70) / count(*)) as "StoreStatisticsPctCompleted",
+       max(t.last_update)::text as store_last_update,
+       min(t.start_date)::text as store_start_date
+from task_action_header h
+join company_task t on t.task_action_header_id = h.task_action_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = h.department
+left join task_action_category c on c.id = h.category
+group by h.task_action_id, c.description, d.description, t.store_id, s.description;
+
+-- The action export's task sheet (TaskActionRepository.LoadTaskActionsForExcel): one row per
+-- task of an action, with its assignees, action and store.
+drop view if exists company_task_action_store_data_view;
+create view company_task_action_store_data_view as
+select lpad(t.task_id::text, 8, '0') as "TaskCode",
+       t.title as "TaskTitle",
+       t.status::text as "Status",
+       t.assignment_type::text as "AssignmentType",
+       t.priority::text as "Priority",
+       d.description as "Department",
+       t.start_date as "StartDate",
+       t.deadline as "DueDate",
+       t.company_id,
+       t.task_action_header_id,
+       case when coalesce(t.parent_task_id, 0) <> 0 then lpad(t.parent_task_id::text, 8, '0') end as "ParentTaskCode",
+       t.parent_task_id,
+       (select string_agg(p.first_name || ' ' || p.last_name, ', ')
+          from company_task_assignee a join person p on p.person_id = a.person_id
+         where a.task_id = t.task_id) as "Assignee",
+       t.completion_number as "CompletionNumber",
+       t.estimated_time as "EstimatedTime",
+       t.completion_type::text as "CompletionType",
+       t.visible_from as "VisibleFromDate",
+       t.required_file_type as "RequiredFileTypes",
+       t.calculated_actual_time,
+       t.user_actual_time as "ActualTime",
+       h.title as "Action",
+       s.description as "Store",
+       t.store_id,
+       t.quick_response,
+       exists (select 1 from company_task_not_doable_reason nd where nd.task_id = t.task_id) as marked_cannot_be_done_once,
+       t.last_update,
+       t.completion_date
+from company_task t
+join task_action_header h on h.task_action_id = t.task_action_header_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = t.department;
+
+-- An action's history (TaskActionRepository.LogTaskActionHistory) keeps several numbered events per
+-- action, matched with company_task_action_history_types.type_id.
+alter table company_task_action_history drop constraint if exists company_task_action_history_pkey;
+alter table company_task_action_history alter column action_type type integer using action_type::integer;

@@ -332,5 +332,32 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Nina", comment.first_name);
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.CommentedTask }, service.LoadTaskHistory(task.task_id).Select(h => h.action_type));
         }
+            // J23: the action export holds one row per store with its task counts and one row per
+        // task, and is written out as an Excel workbook.
+        [Fact]
+        public void J23_ActionExportCountsStoreTasksAndListsEachTask()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Spring reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+            foreach (int status in new[] { (int)Enums.TaskStatus.Resolved, (int)Enums.TaskStatus.InProgress })
+            {
+                tasks.Insert(new Task { title = "Reset bay " + status, description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = status, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3), visible_from = DateTime.Today });
+            }
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            ActionFullExcel data = service.GetActionFullDataForExcel(action.task_action_id);
+            byte[] workbook = service.exportXLSFromActionFullData(data);
+
+            ActionStoreExcel storeRow = data.ActionStoreData.Single();
+            Assert.Equal(2, storeRow.StoreStatisticsTotalTasks);
+            Assert.Equal(1, storeRow.StoreStatisticsCompletedTasks);
+            Assert.Equal(50, storeRow.StoreStatisticsPctCompleted);
+            Assert.Equal(30, storeRow.StoreStatisticsEstimatedWorkhoursTotal);
+            Assert.Equal(new[] { "Reset bay 40", "Reset bay 70" }, data.TaskStoreActionData.Select(t => t.TaskTitle).OrderBy(t => t));
+            Assert.Equal((byte)'P', workbook[0]);
+            Assert.Equal((byte)'K', workbook[1]);
+        }
     }
 }
