@@ -359,5 +359,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((byte)'P', workbook[0]);
             Assert.Equal((byte)'K', workbook[1]);
         }
+            // J23: moving the finalize date of a published action whose due date has passed marks it
+        // overdue, and its reclassified tasks wait for distribution again.
+        [Fact]
+        public void J23_NewFinalizeDateMakesPastDueActionOverdueAndRequeuesReclassifiedTasks()
+        {
+            int company = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Late promo", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today.AddDays(-5), due_date = DateTime.Today.AddDays(-1), finalize_date = DateTime.Today.AddDays(-1) });
+            Task reclassified = tasks.Insert(new Task { title = "Move stand", description = "", company_id = company, store_id = 6, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Reclassified, priority = 20, create_user = 2, last_user = 2 });
+            Task assigned = tasks.Insert(new Task { title = "Count stand", description = "", company_id = company, store_id = 6, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2 });
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            DateTime finalize = DateTime.Today.AddDays(7);
+
+            bool changed = service.ChangeFinalizeDateMultipleTask(action.task_action_id, finalize, 2, company);
+
+            TaskAction read = actions.GetData("task_action_id = " + action.task_action_id).Single();
+            Assert.True(changed);
+            Assert.Equal((int)Enums.TaskActionStatus.Overdue, read.status);
+            Assert.Equal(finalize, read.finalize_date);
+            Assert.Equal((int)Enums.TaskStatus.PendingDistribution, tasks.GetData("task_id = " + reclassified.task_id).Single().status);
+            Assert.Equal((int)Enums.TaskStatus.Assigned, tasks.GetData("task_id = " + assigned.task_id).Single().status);
+        }
     }
 }
