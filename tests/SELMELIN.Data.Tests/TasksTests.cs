@@ -382,5 +382,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskStatus.PendingDistribution, tasks.GetData("task_id = " + reclassified.task_id).Single().status);
             Assert.Equal((int)Enums.TaskStatus.Assigned, tasks.GetData("task_id = " + assigned.task_id).Single().status);
         }
+            // J58: a person with no stored notification preferences is offered the defaults, all off;
+        // a preference sent without id is stored, and sent again with its id it is switched off.
+        [Fact]
+        public void J58_NotificationPreferenceStoredThenSwitchedOffById()
+        {
+            int company = NewId(), person = NewId();
+            var service = new NotificationPreferencesService(Db, "Npgsql");
+            var defaults = service.getNoficationPreferencesByApi(person, company);
+
+            service.UpsertNoficationPreferencesByApi(new NotificationPreferenceList { NotificationPreferencelist = new List<NotificationPreferencesDTO> { new NotificationPreferencesDTO { value = "Rewards", is_active = true } } }, person, company);
+            NotificationPreferencesDTO stored = service.getNoficationPreferencesByApi(person, company).Single();
+            service.UpsertNoficationPreferencesByApi(new NotificationPreferenceList { NotificationPreferencelist = new List<NotificationPreferencesDTO> { new NotificationPreferencesDTO { id = stored.id, value = "Rewards", is_active = false } } }, person, company);
+            NotificationPreferencesDTO switchedOff = service.getNoficationPreferencesByApi(person, company).Single();
+
+            Assert.Contains(defaults, d => d.value == "Rewards");
+            Assert.All(defaults, d => Assert.False(d.is_active));
+            Assert.True(stored.id > 0);
+            Assert.True(stored.is_active);
+            Assert.Equal(stored.id, switchedOff.id);
+            Assert.False(switchedOff.is_active);
+        }
     }
 }
