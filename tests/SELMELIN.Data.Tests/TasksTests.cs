@@ -8,6 +8,7 @@ using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.MobileApp;
+using SELMELIN.POCOs.Tasks;
 using Xunit;
 using Task = SELMELIN.POCOs.Tasks.Task;
 
@@ -22,6 +23,7 @@ namespace SELMELIN.Data.Tests
         private static readonly Random rnd = new Random();
         // Read once, before the code under test runs: under Mono a later read here found only the machine-level strings.
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
+        private static readonly string FilesDb = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
         private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
         private static BackgroundNotification NewBackgroundNotification(int company, params int[] persons)
@@ -159,6 +161,247 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
             Assert.Equal(100, resolved.completion_number);
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StopTask }, stops);
+        }
+            // J24: an assignee starts a task, which goes in progress, then stops it, which puts it back
+        // to open; the task's timeline holds the start and the stop, and the start/stop log pairs
+        // them.
+        [Fact]
+        public void J24_AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
+        {
+            int company = NewId(), person = NewId();
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.Assigned, 0);
+            new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = 8, last_user = 8, create_date = DateTime.Now, last_update = DateTime.Now });
+
+            bool started = service.StartTask(person, company, task.task_id);
+            Task running = repo.GetData("task_id = " + task.task_id).Single();
+            bool stopped = service.StopTask(person, company, task.task_id);
+            Task paused = repo.GetData("task_id = " + task.task_id).Single();
+
+            var timeline = service.LoadTaskHistory(task.task_id).Select(h => h.action_type).OrderBy(a => a);
+            var log = repo.QueryContext<int>("select event_id from company_task_start_stop_history where task_id = " + task.task_id + " order by event_id").ToList();
+            Assert.True(started);
+            Assert.True(stopped);
+            Assert.Equal((int)Enums.TaskStatus.InProgress, running.status);
+            Assert.Equal((int)Enums.TaskStatus.Assigned, paused.status);
+            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, timeline);
+            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, log);
+        }
+
+        // J24: a task finished by its assignee waits for review when review is required, while a
+        // manager finishing the same kind of task resolves it at once.
+        [Fact]
+        public void J24_FinishedTaskWaitsForReviewUnlessAManagerFinishesIt()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task byAssignee = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 50);
+            Task byManager = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 50);
+
+            repo.UpdateTaskCompletion(byAssignee.task_id, 100, true, 8, company, true, false, false);
+            repo.UpdateTaskCompletion(byManager.task_id, 100, true, 8, company, true, true, false);
+
+            Assert.Equal((int)Enums.TaskStatus.PendingReview, repo.GetData("task_id = " + byAssignee.task_id).Single().status);
+            Task resolved = repo.GetData("task_id = " + byManager.task_id).Single();
+            Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
+        }
+
+        // J23: an action asked for approval waits for it, with the request logged; once approved
+        // it is queued for publishing and the approval is recorded.
+        [Fact]
+        public void J23_ActionRequestedForApprovalThenApprovedIsQueued()
+        {
+            int company = NewId(), planner = NewId(), approver = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            TaskAction action = repo.Insert(new TaskAction { title = "Summer campaign", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+
+            RequestStatusChangeResult requested = service.RequestTaskBuildApproval(action.task_action_id, planner, company);
+            int requests = repo.QueryContext<int>("select count(*)::int from task_action_request_approval where task_action_id = " + action.task_action_id + " and person_id = " + planner).Single();
+            ApprovalActionResponse approved = service.ApproveTask(action.task_action_id, "fine", approver, company);
+
+            var approvals = new TaskActionHeaderPersonApprovalRepository(Db, "Npgsql", "record_id").GetData("task_action_id = " + action.task_action_id).ToList();
+            Assert.True(requested.requestSuccess);
+            Assert.Equal((int)Enums.TaskActionStatus.PendingApproval, requested.resultStatus);
+            Assert.Equal(1, requests);
+            Assert.True(approved.requestSuccess);
+            Assert.Equal((int)Enums.TaskActionStatus.Queued, repo.GetData("task_action_id = " + action.task_action_id).Single().status);
+            Assert.Equal(approver, approvals.Single().approval_user);
+            Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
+        }
+            // J23: an action planned with one task, one target store and one selected store is saved
+        // whole as a draft, and read back whole.
+        [Fact]
+        public void J23_PlannedActionIsSavedWithItsTaskAndTargetsAndReadBack()
+        {
+            int company = NewId(), planner = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            var action = new TaskAction
+            {
+                title = "Autumn window " + Guid.NewGuid(), description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget> { new TaskActionTarget { target_type_id = (int)Enums.TargetType.Store, target_id = 31 } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { area_id = 2, store_id = 31, assignment_type = (int)Enums.TaskAssignmentType.DropBox } },
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            };
+
+            TaskAction saved = service.SaveTaskAction(action, planner, company, "");
+            TaskAction read = new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id);
+
+            Assert.Equal(action.title, read.title);
+            Assert.Equal(company, read.company_id);
+            Assert.Equal((int)Enums.TaskActionStatus.Draft, read.status);
+            Assert.Equal("Dress the window", read.Tasks.Single().title);
+            Assert.Equal(31, read.Targets.Single().target_id);
+            Assert.Equal((int)Enums.TaskAssignmentType.DropBox, read.SelectedTreeNodes.Single().assignment_type);
+        }
+            // J23: an action file whose name ends in u<employee code> is smart-attached to the task of
+        // the assignee with that code only, bytes and name included.
+        [Fact]
+        public void J23_SmartAttachedFileGoesToTheTaskOfTheNamedEmployee()
+        {
+            int company = NewId(), planner = NewId();
+            string code = NewId().ToString();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var assignees = new TaskAssigneeRepository(Db, "Npgsql", "record_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Price labels", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+            int named = actions.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Ann', 'Lee', '" + code + "') returning person_id").Single();
+            int other = actions.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Bob', 'Ray', 'x" + code + "') returning person_id").Single();
+            var taskOf = new Dictionary<int, Task>();
+            foreach (int person in new[] { named, other })
+            {
+                Task task = tasks.Insert(new Task { title = "Relabel", description = "", company_id = company, store_id = 4, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner });
+                assignees.Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = planner, last_user = planner, create_date = DateTime.Now, last_update = DateTime.Now });
+                taskOf[person] = task;
+            }
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+            var material = new TaskActionSupportMaterialRepository(Db, "Npgsql", "record_id").Insert(new TaskActionSupportMaterial { task_action_header_id = action.task_action_id, file_name = "labels_u" + code + ".pdf", file_extension = "pdf", file_data = bytes, company_id = company, create_user = planner, last_user = planner });
+
+            var helper = new MyTasksDistributionService().MapMaterialsToTargets(new List<TaskActionSupportMaterialView> { new TaskActionSupportMaterialView(material) }).Single();
+            var copied = new TaskMaterialRepository(Db, "Npgsql", "material_id").CopyTaskActionMaterialToTarget(action.task_action_id, helper, planner, company);
+
+            var materials = new TaskMaterialRepository(Db, "Npgsql", "material_id");
+            Assert.Equal(Enums.TargetType.Employee, helper.targetType);
+            Assert.Equal(bytes, copied.Single().file_data);
+            Assert.Equal("labels_u" + code + ".pdf", materials.GetData("task_id = " + taskOf[named].task_id).Single().file_name);
+            Assert.Empty(materials.GetData("task_id = " + taskOf[other].task_id));
+        }
+            // J23: a store's flight plan shows the published action that has tasks at the store, by
+        // its department, and leaves out a draft action with tasks at the same store.
+        [Fact]
+        public void J23_StoreFlightPlanShowsPublishedActionsButNotDrafts()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var ids = new List<int>();
+            foreach (int status in new[] { (int)Enums.TaskActionStatus.Published, (int)Enums.TaskActionStatus.Draft })
+            {
+                TaskAction action = actions.Insert(new TaskAction { title = "Flight " + status, status = status, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3), finalize_date = DateTime.Today.AddDays(3), show_in_flight_plan = true });
+                tasks.Insert(new Task { title = "Stock the shelf", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3), visible_from = DateTime.Today });
+                ids.Add(action.task_action_id);
+            }
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            string from = "", to = "";
+
+            FlightPlanModel plan = service.SearchFlightPlanActions(company, store, 2, false, ref from, ref to);
+
+            var shown = plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id).ToList();
+            Assert.Equal(new[] { ids[0] }, shown);
+            Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
+        }
+            // J24: a comment written on a task comes back with its text, type and writer's name, and
+        // the task's timeline records it.
+        [Fact]
+        public void J24_CommentOnTaskComesBackWithItsWriter()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            int writer = repo.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Nina', 'Stone', '') returning person_id").Single();
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 20);
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            TaskCommentDTO comment = service.InsertCommentToTask(task.task_id, "Shelf 3 is empty", writer, company);
+
+            Assert.Equal("Shelf 3 is empty", comment.comment);
+            Assert.Equal((int)Enums.TaskCommentType.AddCommentToTask, comment.type_id);
+            Assert.Equal("Nina", comment.first_name);
+            Assert.Equal(new[] { (int)Enums.MyTasksEvent.CommentedTask }, service.LoadTaskHistory(task.task_id).Select(h => h.action_type));
+        }
+            // J23: the action export holds one row per store with its task counts and one row per
+        // task, and is written out as an Excel workbook.
+        [Fact]
+        public void J23_ActionExportCountsStoreTasksAndListsEachTask()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Spring reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+            foreach (int status in new[] { (int)Enums.TaskStatus.Resolved, (int)Enums.TaskStatus.InProgress })
+            {
+                tasks.Insert(new Task { title = "Reset bay " + status, description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = status, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3), visible_from = DateTime.Today });
+            }
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            ActionFullExcel data = service.GetActionFullDataForExcel(action.task_action_id);
+            byte[] workbook = service.exportXLSFromActionFullData(data);
+
+            ActionStoreExcel storeRow = data.ActionStoreData.Single();
+            Assert.Equal(2, storeRow.StoreStatisticsTotalTasks);
+            Assert.Equal(1, storeRow.StoreStatisticsCompletedTasks);
+            Assert.Equal(50, storeRow.StoreStatisticsPctCompleted);
+            Assert.Equal(30, storeRow.StoreStatisticsEstimatedWorkhoursTotal);
+            Assert.Equal(new[] { "Reset bay 40", "Reset bay 70" }, data.TaskStoreActionData.Select(t => t.TaskTitle).OrderBy(t => t));
+            Assert.Equal((byte)'P', workbook[0]);
+            Assert.Equal((byte)'K', workbook[1]);
+        }
+            // J23: moving the finalize date of a published action whose due date has passed marks it
+        // overdue, and its reclassified tasks wait for distribution again.
+        [Fact]
+        public void J23_NewFinalizeDateMakesPastDueActionOverdueAndRequeuesReclassifiedTasks()
+        {
+            int company = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Late promo", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today.AddDays(-5), due_date = DateTime.Today.AddDays(-1), finalize_date = DateTime.Today.AddDays(-1) });
+            Task reclassified = tasks.Insert(new Task { title = "Move stand", description = "", company_id = company, store_id = 6, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Reclassified, priority = 20, create_user = 2, last_user = 2 });
+            Task assigned = tasks.Insert(new Task { title = "Count stand", description = "", company_id = company, store_id = 6, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2 });
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            DateTime finalize = DateTime.Today.AddDays(7);
+
+            bool changed = service.ChangeFinalizeDateMultipleTask(action.task_action_id, finalize, 2, company);
+
+            TaskAction read = actions.GetData("task_action_id = " + action.task_action_id).Single();
+            Assert.True(changed);
+            Assert.Equal((int)Enums.TaskActionStatus.Overdue, read.status);
+            Assert.Equal(finalize, read.finalize_date);
+            Assert.Equal((int)Enums.TaskStatus.PendingDistribution, tasks.GetData("task_id = " + reclassified.task_id).Single().status);
+            Assert.Equal((int)Enums.TaskStatus.Assigned, tasks.GetData("task_id = " + assigned.task_id).Single().status);
+        }
+            // J58: a person with no stored notification preferences is offered the defaults, all off;
+        // a preference sent without id is stored, and sent again with its id it is switched off.
+        [Fact]
+        public void J58_NotificationPreferenceStoredThenSwitchedOffById()
+        {
+            int company = NewId(), person = NewId();
+            var service = new NotificationPreferencesService(Db, "Npgsql");
+            var defaults = service.getNoficationPreferencesByApi(person, company);
+
+            service.UpsertNoficationPreferencesByApi(new NotificationPreferenceList { NotificationPreferencelist = new List<NotificationPreferencesDTO> { new NotificationPreferencesDTO { value = "Rewards", is_active = true } } }, person, company);
+            NotificationPreferencesDTO stored = service.getNoficationPreferencesByApi(person, company).Single();
+            service.UpsertNoficationPreferencesByApi(new NotificationPreferenceList { NotificationPreferencelist = new List<NotificationPreferencesDTO> { new NotificationPreferencesDTO { id = stored.id, value = "Rewards", is_active = false } } }, person, company);
+            NotificationPreferencesDTO switchedOff = service.getNoficationPreferencesByApi(person, company).Single();
+
+            Assert.Contains(defaults, d => d.value == "Rewards");
+            Assert.All(defaults, d => Assert.False(d.is_active));
+            Assert.True(stored.id > 0);
+            Assert.True(stored.is_active);
+            Assert.Equal(stored.id, switchedOff.id);
+            Assert.False(switchedOff.is_active);
         }
     }
 }
