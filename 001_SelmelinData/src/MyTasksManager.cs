@@ -228,7 +228,7 @@ namespace SELMELIN.Data
                         {
                             requestSuccess = false,
                             resultStatus = header.status,
-                            messages = new List<string> { "Status changed from " + ((TaskStatus)previousStatus).ToString() + " to " + ((TaskStatus)header.status).ToString() }
+                            messages = new List<string> { "Status changed from " + ((TaskActionStatus)previousStatus).ToString() + " to " + ((TaskActionStatus)header.status).ToString() }
                         };
                     }
                 }
