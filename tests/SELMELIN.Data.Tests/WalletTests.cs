@@ -398,5 +398,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Beach:0,Olive:1", orders(towels.id));
             Assert.Equal("Lemon:0,Rose:1", orders(soaps.id));
         }
+
+        // J51: sharing an article credits its share reward to the member's spendable balance,
+        // under the article's reward type, on a header that names the share.
+        [Fact]
+        public void J51_ArticleShareCreditsItsRewardToTheSpendableBalance()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int stars = NewCompany();
+            int article = Scalar<int>("insert into mag_article(title, company_id, is_deleted, active, min_heart, total_favorites, reward_type_id, reward_for_shearing) values ('Summer', @p0, false, true, 0, 0, @p1, 5) returning id", company, stars);
+            var service = new RewardTypeService(Db, "Npgsql");
+
+            bool credited = service.UpdateRewardPoint(article, "facebook", company, person);
+
+            Assert.True(credited);
+            Assert.Equal(5, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+            Assert.Equal(0, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+            Assert.Equal("Article Share - facebook - " + article, Scalar<string>("select title from mywallet_reward_trans_header where company_id = @p0", company));
+        }
     }
 }
