@@ -8,6 +8,7 @@ using SELMELIN.Data.Services.MarketPlaceItem;
 using SELMELIN.Data.Services.Marketplacenew;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.Data.Services.MobileApp.HomePage;
+using SELMELIN.Data.Services.MobileApp.Language;
 using SELMELIN.Data.Services.MyWallet;
 using SELMELIN.Data.Services.MyWallet.Product;
 using SELMELIN.Data.Services.MyWallet.RewardTransaction;
@@ -18,6 +19,7 @@ using SELMELIN.POCOs.MarketPlaceItem;
 using SELMELIN.POCOs.MarketplaceNew;
 using SELMELIN.POCOs.MobileApp;
 using SELMELIN.POCOs.MobileApp.HomePage;
+using SELMELIN.POCOs.MobileApp.Language;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.Product;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
@@ -416,6 +418,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(5, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
             Assert.Equal(0, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
             Assert.Equal("Article Share - facebook - " + article, Scalar<string>("select title from mywallet_reward_trans_header where company_id = @p0", company));
+        }
+
+        // J57: a static text translated by a company reaches the app in that language with the
+        // company's wording; another company gets the default wording for every language.
+        [Fact]
+        public void J57_CompanyTranslationSentForItsLanguageElseTheDefaultText()
+        {
+            int company = NewCompany();
+            string key = "BTN_BUY_" + company;
+            var languages = new MobileLanguageService(Db, "Npgsql");
+            var greek = languages.UpsertMobileLanguage(new MobileLanguageDetail { language_code = "el" + company, language_title = "Greek", is_active = true });
+            var texts = new LanguageStaticTextService(Db, "Npgsql");
+            var text = texts.UpsertLanguageStaticText(new LanguageStaticTextDetail { code = key, name = "Buy" }, 5, company);
+            text.LanguageDetail = new List<LanguageKeyValueDetail> { new LanguageKeyValueDetail { language_id = greek.language_id, value = "Agora" } };
+            texts.UpsertLanguageStaticTextWithKeyValue(text, 5, company);
+
+            var own = languages.GetMobileLanguageTranslations(company, null).Single(l => l.language_id == greek.language_id);
+            var other = languages.GetMobileLanguageTranslations(company + 1, null).Single(l => l.language_id == greek.language_id);
+
+            Assert.Equal("Agora", own.language_detail.Single(x => x.key == key).value);
+            Assert.Equal("Buy", other.language_detail.Single(x => x.key == key).value);
         }
     }
 }

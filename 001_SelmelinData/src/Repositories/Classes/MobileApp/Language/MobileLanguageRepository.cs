@@ -41,7 +41,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.Language
         {
             get
             {
-                return @"INSERT INTO mobile_app_language_static_text(language_code, language_title, is_active)
+                return @"INSERT INTO sys_mobile_language(language_code, language_title, is_active)
 						VALUES (:language_code, :language_title, :is_active)
                         RETURNING *;";
             }
@@ -50,7 +50,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.Language
         {
             get
             {
-                return @"UPDATE mobile_app_language_static_text 
+                return @"UPDATE sys_mobile_language 
                             SET language_code=:language_code,
                                 language_title=:language_title,
                                 is_active=:is_active
@@ -62,7 +62,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.Language
         {
             get
             {
-                return @"DELETE FROM mobile_app_language_static_text WHERE language_id=:language_id;";
+                return @"DELETE FROM sys_mobile_language WHERE language_id=:language_id;";
             }
         }
 
