@@ -440,5 +440,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Agora", own.language_detail.Single(x => x.key == key).value);
             Assert.Equal("Buy", other.language_detail.Single(x => x.key == key).value);
         }
+
+        // J59: the locator lists a company's POIs nearest first, with their distance in km from
+        // the caller.
+        [Fact]
+        public void J59_LocatorListsPoisNearestFirstWithTheirDistance()
+        {
+            int company = NewCompany();
+            var service = new MobileAppPOIService(Db, "Npgsql");
+            service.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Thessaloniki", latitude = "40.6401", longitude = "22.9444" }, 5, company, "");
+            service.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Athens", latitude = "37.9838", longitude = "23.7275" }, 5, company, "");
+            service.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Patras", latitude = "38.2466", longitude = "21.7346" }, 5, company, "");
+
+            var list = service.GetAllPOIListBylatandlagWithoutLogin(company, "23.7275", "37.9838");
+
+            Assert.Equal(new[] { "Athens", "Patras", "Thessaloniki" }, list.Select(p => p.name).ToArray());
+            Assert.Equal(0, list[0].distance);
+            Assert.InRange(list[1].distance, 170, 185);
+            Assert.InRange(list[2].distance, 295, 310);
+        }
     }
 }
