@@ -459,5 +459,25 @@ namespace SELMELIN.Data.Tests
             Assert.InRange(list[1].distance, 170, 185);
             Assert.InRange(list[2].distance, 295, 310);
         }
+
+        // J56: a member's delivery addresses start as not default, and the one set as default
+        // last is the only default.
+        [Fact]
+        public void J56_TheAddressSetAsDefaultLastIsTheOnlyDefault()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            var service = new UserAddressService(Db, "Npgsql");
+            var home = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "1 High St", city = "Patras" }, person, company);
+            var work = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "9 Port Rd", city = "Patras" }, person, company);
+
+            Assert.DoesNotContain(service.UserAddressList(company, person), a => a.default_address);
+            service.SetdefaultAddress(home.id, person);
+            service.SetdefaultAddress(work.id, person);
+
+            var addresses = service.UserAddressList(company, person);
+            Assert.Equal(2, addresses.Count);
+            Assert.Equal(work.id, Assert.Single(addresses, a => a.default_address).id);
+        }
     }
 }
