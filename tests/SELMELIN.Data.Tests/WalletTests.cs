@@ -8,6 +8,7 @@ using SELMELIN.Data.Services.MarketPlaceItem;
 using SELMELIN.Data.Services.Marketplacenew;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.Data.Services.MobileApp.HomePage;
+using SELMELIN.Data.Services.MobileApp.Language;
 using SELMELIN.Data.Services.MyWallet;
 using SELMELIN.Data.Services.MyWallet.Product;
 using SELMELIN.Data.Services.MyWallet.RewardTransaction;
@@ -18,6 +19,7 @@ using SELMELIN.POCOs.MarketPlaceItem;
 using SELMELIN.POCOs.MarketplaceNew;
 using SELMELIN.POCOs.MobileApp;
 using SELMELIN.POCOs.MobileApp.HomePage;
+using SELMELIN.POCOs.MobileApp.Language;
 using SELMELIN.POCOs.MyWallet;
 using SELMELIN.POCOs.MyWallet.Product;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
@@ -397,6 +399,85 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, moved.order);
             Assert.Equal("Beach:0,Olive:1", orders(towels.id));
             Assert.Equal("Lemon:0,Rose:1", orders(soaps.id));
+        }
+
+        // J51: sharing an article credits its share reward to the member's spendable balance,
+        // under the article's reward type, on a header that names the share.
+        [Fact]
+        public void J51_ArticleShareCreditsItsRewardToTheSpendableBalance()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int stars = NewCompany();
+            int article = Scalar<int>("insert into mag_article(title, company_id, is_deleted, active, min_heart, total_favorites, reward_type_id, reward_for_shearing) values ('Summer', @p0, false, true, 0, 0, @p1, 5) returning id", company, stars);
+            var service = new RewardTypeService(Db, "Npgsql");
+
+            bool credited = service.UpdateRewardPoint(article, "facebook", company, person);
+
+            Assert.True(credited);
+            Assert.Equal(5, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+            Assert.Equal(0, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+            Assert.Equal("Article Share - facebook - " + article, Scalar<string>("select title from mywallet_reward_trans_header where company_id = @p0", company));
+        }
+
+        // J57: a static text translated by a company reaches the app in that language with the
+        // company's wording; another company gets the default wording for every language.
+        [Fact]
+        public void J57_CompanyTranslationSentForItsLanguageElseTheDefaultText()
+        {
+            int company = NewCompany();
+            string key = "BTN_BUY_" + company;
+            var languages = new MobileLanguageService(Db, "Npgsql");
+            var greek = languages.UpsertMobileLanguage(new MobileLanguageDetail { language_code = "el" + company, language_title = "Greek", is_active = true });
+            var texts = new LanguageStaticTextService(Db, "Npgsql");
+            var text = texts.UpsertLanguageStaticText(new LanguageStaticTextDetail { code = key, name = "Buy" }, 5, company);
+            text.LanguageDetail = new List<LanguageKeyValueDetail> { new LanguageKeyValueDetail { language_id = greek.language_id, value = "Agora" } };
+            texts.UpsertLanguageStaticTextWithKeyValue(text, 5, company);
+
+            var own = languages.GetMobileLanguageTranslations(company, null).Single(l => l.language_id == greek.language_id);
+            var other = languages.GetMobileLanguageTranslations(company + 1, null).Single(l => l.language_id == greek.language_id);
+
+            Assert.Equal("Agora", own.language_detail.Single(x => x.key == key).value);
+            Assert.Equal("Buy", other.language_detail.Single(x => x.key == key).value);
+        }
+
+        // J59: the locator lists a company's POIs nearest first, with their distance in km from
+        // the caller.
+        [Fact]
+        public void J59_LocatorListsPoisNearestFirstWithTheirDistance()
+        {
+            int company = NewCompany();
+            var service = new MobileAppPOIService(Db, "Npgsql");
+            service.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Thessaloniki", latitude = "40.6401", longitude = "22.9444" }, 5, company, "");
+            service.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Athens", latitude = "37.9838", longitude = "23.7275" }, 5, company, "");
+            service.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Patras", latitude = "38.2466", longitude = "21.7346" }, 5, company, "");
+
+            var list = service.GetAllPOIListBylatandlagWithoutLogin(company, "23.7275", "37.9838");
+
+            Assert.Equal(new[] { "Athens", "Patras", "Thessaloniki" }, list.Select(p => p.name).ToArray());
+            Assert.Equal(0, list[0].distance);
+            Assert.InRange(list[1].distance, 170, 185);
+            Assert.InRange(list[2].distance, 295, 310);
+        }
+
+        // J56: a member's delivery addresses start as not default, and the one set as default
+        // last is the only default.
+        [Fact]
+        public void J56_TheAddressSetAsDefaultLastIsTheOnlyDefault()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            var service = new UserAddressService(Db, "Npgsql");
+            var home = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "1 High St", city = "Patras" }, person, company);
+            var work = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "9 Port Rd", city = "Patras" }, person, company);
+
+            Assert.DoesNotContain(service.UserAddressList(company, person), a => a.default_address);
+            service.SetdefaultAddress(home.id, person);
+            service.SetdefaultAddress(work.id, person);
+
+            var addresses = service.UserAddressList(company, person);
+            Assert.Equal(2, addresses.Count);
+            Assert.Equal(work.id, Assert.Single(addresses, a => a.default_address).id);
         }
     }
 }
