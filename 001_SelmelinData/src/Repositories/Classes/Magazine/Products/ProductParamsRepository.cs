@@ -113,11 +113,9 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         /// </summary>
         public ProductParamsDetail GetTicketParamDetail(int product_id, int personID, int companyID, bool privateAccess)
         {
-            string sql = string.Format(
-                @"SELECT * FROM mag_product_params_view WHERE product_id = {0} AND company_id = {1};",
-                    product_id, companyID);
+            string sql = @"SELECT * FROM mag_product_params_view WHERE product_id = @product_id AND company_id = @companyID;";
 
-            var data = QueryContext<ProductParamsDetail>(sql).FirstOrDefault();
+            var data = context.conn.Query<ProductParamsDetail>(sql, new { product_id, companyID }).FirstOrDefault();
 
             if (data != null && !privateAccess)
             {
@@ -212,12 +210,12 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
                                         FROM mag_product_custom_field_setting 
                                         WHERE active=true 
                                         AND is_deleted=false 
-                                        AND company_id = {0}
-                                        {1}
+                                        AND company_id = @companyID
+                                        {0}
                                         ORDER BY param_type ASC, id ASC;"
-                , companyID, (FromCreateTicket ? "AND visible_during_create_product = true" : ""));
+                , (FromCreateTicket ? "AND visible_during_create_product = true" : ""));
 
-            List<ProductCustomFieldSetting> productParamSettings = QueryContext<ProductCustomFieldSetting>(sql).ToList();
+            List<ProductCustomFieldSetting> productParamSettings = context.conn.Query<ProductCustomFieldSetting>(sql, new { companyID }).ToList();
 
             return productCustomFieldRoleVisibleRepo.DecideWhatParamsToShowBasedOnPersonRole(productParamSettings, personID, companyID);
         }

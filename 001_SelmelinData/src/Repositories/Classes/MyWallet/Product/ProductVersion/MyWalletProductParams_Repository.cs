@@ -1,4 +1,5 @@
 using BTInfra.Data.Dapper;
+using Dapper;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
 using System;
 using System.Collections.Generic;
@@ -80,8 +81,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
         /// </summary>
         public MyWalletProductParamsDetail GetTicketParamDetail(int product_id, int personID, int companyID, bool privateAccess = false)
         {
-            string sql = string.Format(@"SELECT * FROM mywallet_version_history_product_params WHERE product_id = {0} AND company_id = {1};", product_id, companyID);
-            var data = QueryContext<MyWalletProductParamsDetail>(sql).FirstOrDefault();
+            string sql = @"SELECT * FROM mywallet_version_history_product_params WHERE product_id = @product_id AND company_id = @companyID;";
+            var data = context.conn.Query<MyWalletProductParamsDetail>(sql, new { product_id, companyID }).FirstOrDefault();
 
             if (data != null && !privateAccess)
             {
@@ -130,11 +131,11 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
         public List<MyWalletProductCustomFieldSetting> GetActiveTicketParamSettings(int personID, int companyID, bool FromCreateTicket = false)
         {
             string sql = string.Format(@"SELECT * FROM mywallet_version_history_product_custom_field_setting
-                                        WHERE active = true AND is_deleted = false AND company_id = {0} {1}
+                                        WHERE active = true AND is_deleted = false AND company_id = @companyID {0}
                                         ORDER BY param_type ASC;",
-                companyID, (FromCreateTicket ? "AND visible_during_create_product = true" : ""));
+                (FromCreateTicket ? "AND visible_during_create_product = true" : ""));
 
-            var settings = QueryContext<MyWalletProductCustomFieldSetting>(sql).ToList();
+            var settings = context.conn.Query<MyWalletProductCustomFieldSetting>(sql, new { companyID }).ToList();
             paramRoleVisibleRepo.DecideWhatParamsToShowBasedOnPersonRole(settings, personID, companyID);
             return settings;
         }
