@@ -9,7 +9,7 @@ namespace SELMELIN.POCOs.MyWallet.Product {
     /// A field setting with the same columns as MyWalletProductCustomField. Changes to one usually
     /// need the same change in the other.
     /// </summary>
-    public class MyWalletProductCustomFieldSetting : IObjectWithState
+    public class MyWalletProductCustomFieldSetting : IObjectWithState, IMyWalletProductCustomFieldSetting
     {
 	    [Key]
 	    public int id { get; set; }

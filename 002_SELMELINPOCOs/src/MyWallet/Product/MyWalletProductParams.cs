@@ -10,7 +10,7 @@ namespace SELMELIN.POCOs.MyWallet.Product {
 	/// master-list values, each master-list slot with a title. A setting's param_column names which
 	/// slot a field uses. There is no Key attribute; product_id identifies the row.
 	/// </summary>
-	public class MyWalletProductParams : IObjectWithState
+	public class MyWalletProductParams : IObjectWithState, IMyWalletProductParams
 	{
 		public int product_id { get; set; }
 		/// <summary>
@@ -146,7 +146,7 @@ namespace SELMELIN.POCOs.MyWallet.Product {
 	}
 
 	//Esta clase solo es el resultado al consultar el modelo por ser join con tantas tablas
-	public class MyWalletProductParamsDetail
+	public class MyWalletProductParamsDetail : IMyWalletProductParams
 	{
 		/// <summary>
 		/// It mirrors MyWalletProductParams slot for slot, so the two constructors can copy across
@@ -281,7 +281,7 @@ namespace SELMELIN.POCOs.MyWallet.Product {
 	/// <summary>
 	/// One custom field as a label and value pair, both held as text whatever the slot type.
 	/// </summary>
-	public class MyWalletProductParamDTO
+	public class MyWalletProductParamDTO : IMyWalletProductParamDTO
 	{
 		public string label { get; set; }
 		public string value { get; set; }

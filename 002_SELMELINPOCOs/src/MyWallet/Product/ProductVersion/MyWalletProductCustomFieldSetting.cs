@@ -14,7 +14,7 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
 	/// <summary>
 	/// Custom field setting, with the same shape as MyWalletProductCustomField.
 	/// </summary>
-	public class MyWalletProductCustomFieldSetting : IObjectWithState
+	public class MyWalletProductCustomFieldSetting : IObjectWithState, IMyWalletProductCustomFieldSetting
     {
 		
 			[Key]

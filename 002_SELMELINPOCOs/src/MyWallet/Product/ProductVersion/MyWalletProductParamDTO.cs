@@ -3,7 +3,7 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
     /// <summary>
     /// A label and value pair of strings for one parameter entry.
     /// </summary>
-    public class MyWalletProductParamDTO
+    public class MyWalletProductParamDTO : IMyWalletProductParamDTO
     {
         public string label {
 			get;set;

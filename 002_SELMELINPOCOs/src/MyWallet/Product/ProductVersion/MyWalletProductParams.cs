@@ -8,7 +8,7 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
     /// Stored entity for a product's parameter set. The State property carries the BTInfra
     /// change-tracking state and is never copied from a detail object.
     /// </summary>
-    public class MyWalletProductParams : IObjectWithState
+    public class MyWalletProductParams : IObjectWithState, IMyWalletProductParams
     {
         public MyWalletProductParams()
         {

@@ -6,7 +6,7 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
     /// Detail view of the product parameters, used to pass values out of the stored entity without
     /// its tracking state.
     /// </summary>
-    public class MyWalletProductParamsDetail
+    public class MyWalletProductParamsDetail : IMyWalletProductParams
     {
         public MyWalletProductParamsDetail()
         {

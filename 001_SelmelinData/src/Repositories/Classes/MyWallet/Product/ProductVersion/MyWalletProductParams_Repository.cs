@@ -1,9 +1,6 @@
 using BTInfra.Data.Dapper;
-using Dapper;
 using SELMELIN.POCOs.MyWallet.Product.ProductVersion;
-using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 {
@@ -12,161 +9,28 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
     /// row in mywallet_version_history_product_params, keyed by product_id, with the fields of
     /// mywallet_version_history_product_custom_field_setting.
     /// </summary>
-    public class MyWalletProductParams_Repository : DapperRepository<MyWalletProductParams>
+    public class MyWalletProductParams_Repository : MyWalletProductParamsRepositoryBase<MyWalletProductParams, MyWalletProductParamsDetail, MyWalletProductCustomFieldSetting, MyWalletProductParamDTO>
     {
         public MyWalletProductCustomFieldRoleVisibleRepository paramRoleVisibleRepo;
 
-        public MyWalletProductParams_Repository(string connstr, string providerName, string keyColumn) : base(connstr, providerName, keyColumn)
+        public MyWalletProductParams_Repository(string connstr, string providerName, string keyColumn) : base(connstr, providerName, keyColumn, "mywallet_version_history_product_params", "mywallet_version_history_product_custom_field_setting")
         {
             paramRoleVisibleRepo = new MyWalletProductCustomFieldRoleVisibleRepository(connstr, providerName, "id");
         }
 
-        public MyWalletProductParams_Repository(DapperContext ctx, string keyColumn) : base(ctx, keyColumn)
+        public MyWalletProductParams_Repository(DapperContext ctx, string keyColumn) : base(ctx, keyColumn, "mywallet_version_history_product_params", "mywallet_version_history_product_custom_field_setting")
         {
             paramRoleVisibleRepo = new MyWalletProductCustomFieldRoleVisibleRepository(ctx, "id");
         }
 
-        public override string selectSql
+        protected override MyWalletProductParams NewParams(MyWalletProductParamsDetail data)
         {
-            get
-            {
-                return @"SELECT * FROM mywallet_version_history_product_params {where} {orderby};";
-            }
+            return new MyWalletProductParams(data);
         }
 
-        /// <summary>
-        /// product_id is the key but comes from the product, so it is inserted with the other
-        /// columns.
-        /// </summary>
-        public override string insertSql
+        protected override List<MyWalletProductCustomFieldSetting> DecideWhatParamsToShowBasedOnPersonRole(List<MyWalletProductCustomFieldSetting> settings, int personID, int companyID)
         {
-            get
-            {
-                var columns = ColumnNames().ToList();
-                return "INSERT INTO mywallet_version_history_product_params(" + string.Join(",", columns) + ") VALUES (" + string.Join(",", columns.Select(c => ":" + c)) + ") RETURNING *;";
-            }
-        }
-
-        /// <summary>
-        /// Writes the product's parameters from the editing model; companyID is stamped on the row.
-        /// </summary>
-        public MyWalletProductParams UpsertProductParam(MyWalletProductParamsDetail data, int companyID)
-        {
-            data.company_id = companyID;
-            return UpdateProductParam(new MyWalletProductParams(data));
-        }
-
-        /// <summary>
-        /// Inserts the row when the product has none yet, else overwrites every slot; the creator,
-        /// creation date and company of a stored row are kept.
-        /// </summary>
-        public MyWalletProductParams UpdateProductParam(MyWalletProductParams data)
-        {
-            var stored = Find(data.product_id);
-            data.last_update = DateTime.Now;
-            if (stored == null)
-            {
-                data.create_date = data.last_update;
-                return Insert(data);
-            }
-            data.create_date = stored.create_date;
-            data.create_user = stored.create_user;
-            data.company_id = stored.company_id;
-            return Update(data);
-        }
-
-        /// <summary>
-        /// The product's parameters, or null when it has none. Without privateAccess the slots of
-        /// fields that are not active or not shown to the person's role are cleared.
-        /// </summary>
-        public MyWalletProductParamsDetail GetTicketParamDetail(int product_id, int personID, int companyID, bool privateAccess = false)
-        {
-            string sql = @"SELECT * FROM mywallet_version_history_product_params WHERE product_id = @product_id AND company_id = @companyID;";
-            var data = context.conn.Query<MyWalletProductParamsDetail>(sql, new { product_id, companyID }).FirstOrDefault();
-
-            if (data != null && !privateAccess)
-            {
-                var settings = GetActiveTicketParamSettings(personID, companyID);
-                foreach (var propInfo in data.GetType().GetProperties().Where(x => x.Name.Contains("_parametre_")))
-                {
-                    if (!settings.Any(x => x.param_column == propInfo.Name))
-                    {
-                        propInfo.SetValue(data, null);
-                    }
-                }
-            }
-
-            return data;
-        }
-
-        /// <summary>
-        /// Copies into the stored row only the slots of the active fields shown to the person's
-        /// role. Product fields are never private, so a private save has nothing to copy and
-        /// returns the stored row unchanged.
-        /// </summary>
-        public MyWalletProductParams SaveTicketCustomParams(MyWalletProductParams parametres, bool is_private, int personID, int companyID, bool privateActionAccess)
-        {
-            var parametre = Find(parametres.product_id);
-            if (!is_private)
-            {
-                var settings = GetActiveTicketParamSettings(personID, companyID);
-                foreach (var propInfo in parametres.GetType().GetProperties())
-                {
-                    if (settings.Any(x => x.param_column == propInfo.Name))
-                    {
-                        propInfo.SetValue(parametre, propInfo.GetValue(parametres));
-                    }
-                }
-                parametre.last_user = parametres.last_user;
-                parametre.last_update = DateTime.Now;
-                parametre = Update(parametre);
-            }
-            return parametre;
-        }
-
-        /// <summary>
-        /// The company's active fields shown to the person's role, by type; FromCreateTicket keeps
-        /// only those shown while a product is created.
-        /// </summary>
-        public List<MyWalletProductCustomFieldSetting> GetActiveTicketParamSettings(int personID, int companyID, bool FromCreateTicket = false)
-        {
-            string sql = string.Format(@"SELECT * FROM mywallet_version_history_product_custom_field_setting
-                                        WHERE active = true AND is_deleted = false AND company_id = @companyID {0}
-                                        ORDER BY param_type ASC;",
-                (FromCreateTicket ? "AND visible_during_create_product = true" : ""));
-
-            var settings = context.conn.Query<MyWalletProductCustomFieldSetting>(sql, new { companyID }).ToList();
-            paramRoleVisibleRepo.DecideWhatParamsToShowBasedOnPersonRole(settings, personID, companyID);
-            return settings;
-        }
-
-        /// <summary>
-        /// The product's fields shown to the person as title and value; a master-list field shows
-        /// its title slot.
-        /// </summary>
-        public List<MyWalletProductParamDTO> GetProductParamDetail(int productID, int personID, int companyID, bool privateAccess = false)
-        {
-            var result = new List<MyWalletProductParamDTO>();
-            var data = GetTicketParamDetail(productID, personID, companyID, privateAccess);
-            if (data == null)
-            {
-                return result;
-            }
-
-            foreach (var setting in GetActiveTicketParamSettings(personID, companyID))
-            {
-                var propInfo = data.GetType().GetProperty(setting.param_column ?? "");
-                if (propInfo == null)
-                {
-                    continue;
-                }
-                if (setting.param_column.StartsWith("master_list_parametre_"))
-                {
-                    propInfo = data.GetType().GetProperty(setting.param_column.Replace("_parametre_", "_title_"));
-                }
-                result.Add(new MyWalletProductParamDTO { label = setting.title, value = Convert.ToString(propInfo.GetValue(data)) });
-            }
-            return result;
+            return paramRoleVisibleRepo.DecideWhatParamsToShowBasedOnPersonRole(settings, personID, companyID);
         }
     }
 }
