@@ -53,10 +53,15 @@ namespace Binarytree.Data
                 sql += " WHERE " + queryExtender.Where;
             if (!string.IsNullOrWhiteSpace(queryExtender.OrderBy))
                 sql += " ORDER BY " + queryExtender.OrderBy;
+            var parameters = new Dictionary<string, object>(queryExtender.Parameters);
             if (queryExtender.Limit > 0)
-                sql += sqlServer ? (string.IsNullOrWhiteSpace(queryExtender.OrderBy) ? " ORDER BY (SELECT NULL)" : "") + " OFFSET " + queryExtender.Offset + " ROWS FETCH NEXT " + queryExtender.Limit + " ROWS ONLY"
-                    : " LIMIT " + queryExtender.Limit + " OFFSET " + queryExtender.Offset;
-            List<T> rows = Read<T>(sql, queryExtender.Parameters);
+            {
+                sql += sqlServer ? (string.IsNullOrWhiteSpace(queryExtender.OrderBy) ? " ORDER BY (SELECT NULL)" : "") + " OFFSET @page_offset ROWS FETCH NEXT @page_limit ROWS ONLY"
+                    : " LIMIT @page_limit OFFSET @page_offset";
+                parameters.Add("@page_limit", queryExtender.Limit);
+                parameters.Add("@page_offset", queryExtender.Offset);
+            }
+            List<T> rows = Read<T>(sql, parameters);
             if (single)
                 return rows.FirstOrDefault();
             return new SelectRows<T>(rows);

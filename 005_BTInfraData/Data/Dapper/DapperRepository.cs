@@ -105,7 +105,6 @@ namespace BTInfra.Data.Dapper
         {
             string orderby = string.Empty;
             bool paged = pagingParams != null && pagingParams.pageSize > 0;
-            int offset = paged ? (pagingParams.pageIndex - 1) * pagingParams.pageSize : 0;
 
             if (pagingParams != null)
             {
@@ -117,10 +116,25 @@ namespace BTInfra.Data.Dapper
 
             return sql.Replace("{where}", string.IsNullOrWhiteSpace(where) ? string.Empty : " WHERE " + where)
                 .Replace("{orderby}", orderby)
-                .Replace("{page_offset}", paged ? " OFFSET " + offset : string.Empty)
-                .Replace("{page_limit}", paged ? " LIMIT " + pagingParams.pageSize : string.Empty)
-                .Replace("{page_start}", (offset + 1).ToString())
-                .Replace("{page_end}", paged ? (offset + pagingParams.pageSize).ToString() : int.MaxValue.ToString());
+                .Replace("{page_offset}", paged ? " OFFSET @page_offset" : string.Empty)
+                .Replace("{page_limit}", paged ? " LIMIT @page_limit" : string.Empty)
+                .Replace("{page_start}", "@page_start")
+                .Replace("{page_end}", "@page_end");
+        }
+
+        /// <summary>
+        /// filterParams with the values of the paging placeholders for the page of pagingParams.
+        /// </summary>
+        protected DynamicParameters PageParameters(object filterParams, PagingParams pagingParams)
+        {
+            bool paged = pagingParams != null && pagingParams.pageSize > 0;
+            int offset = paged ? (pagingParams.pageIndex - 1) * pagingParams.pageSize : 0;
+            var param = new DynamicParameters(filterParams);
+            param.Add("page_offset", offset);
+            param.Add("page_limit", paged ? pagingParams.pageSize : 0);
+            param.Add("page_start", offset + 1);
+            param.Add("page_end", paged ? offset + pagingParams.pageSize : int.MaxValue);
+            return param;
         }
 
         #endregion
@@ -137,7 +151,7 @@ namespace BTInfra.Data.Dapper
 
         public IQueryable<T> GetData(string where, PagingParams pagingParams)
         {
-            return context.conn.Query<T>(FillSql(selectSql, where, pagingParams)).AsQueryable();
+            return context.conn.Query<T>(FillSql(selectSql, where, pagingParams), PageParameters(null, pagingParams)).AsQueryable();
         }
 
         /// <summary>
@@ -146,7 +160,7 @@ namespace BTInfra.Data.Dapper
         /// </summary>
         public IQueryable<T> GetData(object filterParams, string where, PagingParams<string> pagingParams = null)
         {
-            return context.conn.Query<T>(FillSql(selectSql, where, pagingParams), filterParams).AsQueryable();
+            return context.conn.Query<T>(FillSql(selectSql, where, pagingParams), PageParameters(filterParams, pagingParams)).AsQueryable();
         }
 
         /// <summary>
@@ -159,7 +173,7 @@ namespace BTInfra.Data.Dapper
                 return GetData((string)null, pagingParams);
 
             var order = pagingParams == null ? null : new PagingParams<string> { orderByColumns = pagingParams.orderByColumns, orderByDesc = pagingParams.orderByDesc, orderByClause = pagingParams.orderByClause };
-            var rows = context.conn.Query<T>(FillSql(selectSql, null, order)).AsQueryable().Where(wherePredicate);
+            var rows = context.conn.Query<T>(FillSql(selectSql, null, order), PageParameters(null, order)).AsQueryable().Where(wherePredicate);
             if (pagingParams != null && pagingParams.pageSize > 0)
                 rows = rows.Skip((pagingParams.pageIndex - 1) * pagingParams.pageSize).Take(pagingParams.pageSize);
             return rows;
@@ -175,12 +189,12 @@ namespace BTInfra.Data.Dapper
         /// </summary>
         public int GetTotalCount(string where, PagingParams pagingParams)
         {
-            return context.conn.ExecuteScalar<int>(FillSql(countSql, where, null));
+            return context.conn.ExecuteScalar<int>(FillSql(countSql, where, null), PageParameters(null, null));
         }
 
         public int GetTotalCount(object filterParams, string where, PagingParams<string> pagingParams = null)
         {
-            return context.conn.ExecuteScalar<int>(FillSql(countSql, where, null), filterParams);
+            return context.conn.ExecuteScalar<int>(FillSql(countSql, where, null), PageParameters(filterParams, null));
         }
 
         public int GetTotalCount(Expression<Func<T, bool>> wherePredicate = null, PagingParams<string> pagingParams = null)
@@ -195,7 +209,7 @@ namespace BTInfra.Data.Dapper
         /// </summary>
         public T Find(object id)
         {
-            var param = new DynamicParameters();
+            var param = PageParameters(null, null);
             param.Add(keyColumn, id);
             return context.conn.Query<T>(FillSql(selectSql, keyColumn + " = @" + keyColumn, null), param).FirstOrDefault();
         }
