@@ -6,7 +6,6 @@ using SELMELIN.Data.EntityModels;
 using SELMELIN.Data.Entity;
 using System.Data.Entity.Validation;
 using System.Web;
-using System.Net;
 using SELMELIN.Utilities;
 using SELMELIN.Utilities.Translation;
 using System.Web.UI;
@@ -480,7 +479,7 @@ namespace SELMELIN.Data
 
             string res = "";
 
-            res += "Expense #" + expHeader.expense_id + " '" + WebUtility.HtmlEncode(expHeader.title) + "' has been accepted.";
+            res += "Expense #" + expHeader.expense_id + " '" + HttpUtility.HtmlEncode(expHeader.title) + "' has been accepted.";
             res += "<br/>";
             res += "Comments :  ";
             res += "Grand Total :  " + expHeader.total_expense_value.ToString("f2") + " EUR";
@@ -490,7 +489,7 @@ namespace SELMELIN.Data
             res += "<br/>";
             res += "<br/>";
             res += "Comments :  ";
-            res += "'" + WebUtility.HtmlEncode(response.comments) + "'";
+            res += "'" + HttpUtility.HtmlEncode(response.comments) + "'";
 
             res += "<br/>";
             res += "<br/>";
@@ -507,11 +506,11 @@ namespace SELMELIN.Data
             ITranslator translator = TranslatorFactory.GetTranslator(0, "", "", lang, "VSEX", TranslatorType.Mixed);
 
             string res = "";
-            res += "Expense #" + expHeader.expense_id + " '" + WebUtility.HtmlEncode(expHeader.title) + "' has been rejected.";
+            res += "Expense #" + expHeader.expense_id + " '" + HttpUtility.HtmlEncode(expHeader.title) + "' has been rejected.";
             res += "<br/>";
             res += "<br/>";
             res += "Comments :  ";
-            res += "'" + WebUtility.HtmlEncode(response.comments) + "'";
+            res += "'" + HttpUtility.HtmlEncode(response.comments) + "'";
 
             res += "<br/>";
             res += "<br/>";
@@ -531,7 +530,7 @@ namespace SELMELIN.Data
 
             string result = "";
 
-            result += "Expense #" + expHeader.expense_id + " '" + WebUtility.HtmlEncode(expHeader.title) + "' has been accepted.";
+            result += "Expense #" + expHeader.expense_id + " '" + HttpUtility.HtmlEncode(expHeader.title) + "' has been accepted.";
             result += "<br/>";
             result += "Comments :  ";
             result += "<br/>";
@@ -542,7 +541,7 @@ namespace SELMELIN.Data
             result += "<br/>";
             result += "<br/>";
             result += "Comments :  ";
-            result += "'" + WebUtility.HtmlEncode(response.comments) + "'";
+            result += "'" + HttpUtility.HtmlEncode(response.comments) + "'";
 
             result += "<br/>";
 
@@ -554,11 +553,11 @@ namespace SELMELIN.Data
         {
             ITranslator translator = TranslatorFactory.GetTranslator(0, "", "", lang, "VRSEA", TranslatorType.Mixed);
             string result = "";
-            result += "Expense #" + expHeader.expense_id + " '" + WebUtility.HtmlEncode(expHeader.title) + "' has been rejected.";
+            result += "Expense #" + expHeader.expense_id + " '" + HttpUtility.HtmlEncode(expHeader.title) + "' has been rejected.";
             result += "<br/>";
             result += "<br/>";
             result += "Comments :  ";
-            result += "'" + WebUtility.HtmlEncode(response.comments) + "'";
+            result += "'" + HttpUtility.HtmlEncode(response.comments) + "'";
 
             result += "<br/>";
 
@@ -715,11 +714,11 @@ namespace SELMELIN.Data
                 ntext += "You approval is required for the following expense";
                 ntext += "<br/><br/>";
                 ntext += "Expense #: " + Request.expense_id;
-                ntext += "<br/>Title: " + WebUtility.HtmlEncode(expHeader.title);
+                ntext += "<br/>Title: " + HttpUtility.HtmlEncode(expHeader.title);
                 ntext += "<br/>Target cost: " + expHeader.total_expense_value.ToString("f2") + " EUR";
                 ntext += "<br/>Start date: " + expHeader.startdate.ToShortDateString();
                 ntext += "<br/>End date: " + expHeader.enddate.ToShortDateString();
-                ntext += "<br/>Comments: " + WebUtility.HtmlEncode(expHeader.comments);
+                ntext += "<br/>Comments: " + HttpUtility.HtmlEncode(expHeader.comments);
                 ntext += "<br/><a  onclick=\"addnewTab('" + translator.Translate("ExpenseApproval") + " #" + Request.expense_id + "','','@language/Expenses/ExpenseRequestApproval/" + Request.expense_id + "'); return true;\" style=\"cursor:pointer; display: block; color: orange;\" >Click here to view details and approve.</a> ";
 
 

@@ -50,9 +50,7 @@ namespace SELMELIN.Data.Tests
 
         /// <summary>
         /// A signed-in web request of the given user, as CurrentProfile sees it: HttpContext.Current with the
-        /// user's identity and the profile in CurrentProfile's cache. Under Mono the first HttpContext makes
-        /// System.Web take over the process's configuration (which then reads the test host's own file), so the
-        /// configuration the tests were given is put back.
+        /// user's identity and the profile in CurrentProfile's cache.
         /// </summary>
         private sealed class SignedIn : IDisposable
         {
@@ -67,11 +65,7 @@ namespace SELMELIN.Data.Tests
             /// </summary>
             public SignedIn(string username)
             {
-                FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-                object own = system == null ? null : system.GetValue(null);
                 var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
-                if (own != null)
-                    system.SetValue(null, own);
                 context.User = new GenericPrincipal(new GenericIdentity(username), new string[0]);
                 context.Items["owin.Environment"] = new Dictionary<string, object> { { "AspNet.Identity.Owin:" + typeof(ApplicationDbContext).AssemblyQualifiedName, new ApplicationDbContext() } };
                 HttpContext.Current = context;
