@@ -45,6 +45,7 @@ namespace SELMELIN.Data
                     {
                         Where = "registration_id = " + profile.registration_id
                     }, false);
+                    cu.username = profile.email;
                     cu.email = profile.send_email_to;
                     cu.company_id = profile.registration_id;
                     cu.mobile = profile.mobile;

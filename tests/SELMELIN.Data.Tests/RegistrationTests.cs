@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web;
+using Microsoft.AspNet.Identity;
+using Microsoft.AspNet.Identity.Owin;
+using Microsoft.Owin;
+using Npgsql;
+using SELMELIN.Data.Entity;
+using SELMELIN.Data.EntityModels;
+using Xunit;
+
+namespace SELMELIN.Data.Tests
+{
+    // Job J03: a company registers on the site and, once activated, becomes a company with its administrator.
+    public class RegistrationTests
+    {
+        static string NewName(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        static long Count(string sql, params object[] values)
+        {
+            using (var conn = new NpgsqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            using (var cmd = new NpgsqlCommand(sql, conn))
+            {
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("p" + i, values[i]);
+                conn.Open();
+                return (long)cmd.ExecuteScalar();
+            }
+        }
+
+        // The request of the activation page: its OWIN context holds the user manager, as the site's start-up puts it there.
+        static void ActivationRequest()
+        {
+            var env = new Dictionary<string, object> { { "AspNet.Identity.Owin:" + typeof(ApplicationDbContext).AssemblyQualifiedName, ApplicationDbContext.Create() } };
+            env["AspNet.Identity.Owin:" + typeof(ApplicationUserManager).AssemblyQualifiedName] = ApplicationUserManager.Create(new IdentityFactoryOptions<ApplicationUserManager>(), new OwinContext(env));
+            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
+            context.Items["owin.Environment"] = env;
+            HttpContext.Current = context;
+        }
+
+        static RegistrationProfile NewProfile(string username, string email)
+        {
+            return new RegistrationProfile { username = username, email = email, keyword = "Start#123", mobile = "6900000000", phone = "2100000000", birthdate = "", termsaccept = true, cookiesaccept = true };
+        }
+
+        // J03: Registration keeps a pending registration under an activation token; completing it makes the company
+        // (with the registration's id) and its administrator, who holds the Administrator role with its permissions.
+        [Fact]
+        public void J03_RegistrationCompletedBecomesCompanyWithAdministrator()
+        {
+            string username = NewName("reg"), email = username + "@example.com", title = NewName("Company ");
+            var company = new RegistrationCompany { uid = NewName("U"), comptitle = title, description = "Shops", address = "Main 1", postcode = "10000", city = "Athens", first_name = "Anna", last_name = "Admin", phone = "2101234567" };
+            var manager = new RegistrationManager(new ApplicationDbContext());
+
+            string token = manager.Registration(company, NewProfile(username, email), "en");
+            registration_profiles pending = new ApplicationDbContext().registration_profiles.Single(p => p.activation_code == token);
+            ApplicationUserManager users = ApplicationUserManager.Create(new IdentityFactoryOptions<ApplicationUserManager>(), new OwinContext(new Dictionary<string, object> { { "AspNet.Identity.Owin:" + typeof(ApplicationDbContext).AssemblyQualifiedName, ApplicationDbContext.Create() } }));
+            Assert.True(users.Create(new ApplicationUser { UserName = username, Email = email }, "Start#123").Succeeded);
+            ActivationRequest();
+            bool completed;
+            try
+            {
+                completed = new RegistrationManager(new ApplicationDbContext()).CompleteCompanyRegistration(pending);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+
+            int companyID = pending.registration_id;
+            var pm = new PersonManager(new ApplicationDbContext());
+            int personID = pm.GetIDfromEmail(email);
+            Assert.NotNull(token);
+            Assert.Equal(username, pending.email);
+            Assert.Equal(email, pending.send_email_to);
+            Assert.True(completed);
+            Assert.Equal(1L, Count("select count(*) from registration_company where registration_id = @p0 and phone = @p1 and closed = 1", companyID, "2101234567"));
+            Assert.Equal(title, new CompanyManager(new ApplicationDbContext()).getCompanyByID(companyID).name);
+            Assert.True(personID > 0);
+            Assert.Equal(1L, Count("select count(*) from company_people where company_id = @p0 and person_id = @p1", companyID, personID));
+            Assert.Equal(1L, Count("select count(*) from person_company_role pcr join company_role r on r.role_id = pcr.role_id where pcr.person_id = @p0 and r.company_id = @p1 and r.code = 'Administrator'", personID, companyID));
+            Assert.Equal((long)Enum.GetValues(typeof(ModulePermissionForNewCompanies)).Length, Count("select count(*) from company_role_module_permissions m join company_role r on r.role_id = m.role_id where r.company_id = @p0 and r.code = 'Administrator'", companyID));
+            Assert.Equal(1L, Count("select count(*) from company_store_users u join company_stores s on s.store_id = u.store_id where s.company_id = @p0 and u.user_id = @p1", companyID, personID));
+        }
+    }
+}
