@@ -25,3 +25,19 @@ begin
     return p_registration_id;
 end
 $$;
+
+-- Registration sets its company row's company_id to the registration's id; the map takes that key as made by
+-- the database, so the database gives it the registration's id.
+alter table registration_company alter column company_id drop identity if exists;
+
+create or replace function registration_company_takes_registration_id() returns trigger language plpgsql as
+$$
+begin
+    new.company_id := coalesce(new.registration_id, new.company_id);
+    return new;
+end
+$$;
+
+drop trigger if exists registration_company_takes_registration_id on registration_company;
+create trigger registration_company_takes_registration_id before insert on registration_company
+    for each row execute function registration_company_takes_registration_id();

@@ -176,10 +176,10 @@ namespace SELMELIN.Data
                 {
                     return "0";
                 }
-                foreach (var row in db.registration_profiles.Where(u => u.email == Profile.email))
+                foreach (var row in db.registration_profiles.Where(u => u.email == Profile.email).ToList())
                 {
 
-                    foreach (var r in db.registration_company.Where(u => u.registration_id == row.registration_id))
+                    foreach (var r in db.registration_company.Where(u => u.registration_id == row.registration_id).ToList())
                     {
                         db.registration_company.Remove(r);
                         db.SaveChanges();

@@ -87,5 +87,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((long)Enum.GetValues(typeof(ModulePermissionForNewCompanies)).Length, Count("select count(*) from company_role_module_permissions m join company_role r on r.role_id = m.role_id where r.company_id = @p0 and r.code = 'Administrator'", companyID));
             Assert.Equal(1L, Count("select count(*) from company_store_users u join company_stores s on s.store_id = u.store_id where s.company_id = @p0 and u.user_id = @p1", companyID, personID));
         }
+
+        // J03: registering again under the same e-mail before activating drops the earlier pending registration
+        // (profile and company), so only the new token stays.
+        [Fact]
+        public void J03_RegisteringAgainReplacesThePendingRegistration()
+        {
+            string email = NewName("again") + "@example.com";
+            var company = new RegistrationCompany { uid = NewName("U"), comptitle = NewName("Company "), first_name = "Bob", last_name = "Again" };
+
+            string first = new RegistrationManager(new ApplicationDbContext()).Registration(company, NewProfile(email, email), "en");
+            string second = new RegistrationManager(new ApplicationDbContext()).Registration(company, NewProfile(email, email), "en");
+
+            Assert.NotNull(first);
+            Assert.NotNull(second);
+            Assert.Equal(new[] { second }, new ApplicationDbContext().registration_profiles.Where(p => p.send_email_to == email).Select(p => p.activation_code).ToArray());
+            Assert.Equal(1L, Count("select count(*) from registration_company where uid = @p0", company.uid));
+        }
     }
 }
