@@ -104,5 +104,32 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { second }, new ApplicationDbContext().registration_profiles.Where(p => p.send_email_to == email).Select(p => p.activation_code).ToArray());
             Assert.Equal(1L, Count("select count(*) from registration_company where uid = @p0", company.uid));
         }
+
+        // J03: Registration refuses a username that a person already has ("1"), then an e-mail a person already
+        // has ("0"), and a password short of the membership rules; none of them is stored.
+        [Fact]
+        public void J03_RegistrationRefusesTakenUsernameTakenEmailAndWeakPassword()
+        {
+            string username = NewName("taken"), email = username + "@example.com";
+            using (var db = new ApplicationDbContext())
+            {
+                db.person.Add(new person { username = username, email = email, first_name = "Taken", last_name = "Person" });
+                db.SaveChanges();
+            }
+            var company = new RegistrationCompany { uid = NewName("U"), comptitle = NewName("Company ") };
+            var manager = new RegistrationManager(new ApplicationDbContext());
+            RegistrationProfile weak = NewProfile(NewName("weak"), NewName("weak") + "@example.com");
+            weak.keyword = "abc";
+
+            string usernameTaken = manager.Registration(company, NewProfile(username, NewName("free") + "@example.com"), "en");
+            string emailTaken = manager.Registration(company, NewProfile(NewName("free"), email), "en");
+            string weakPassword = manager.Registration(company, weak, "en");
+
+            Assert.Equal("1", usernameTaken);
+            Assert.Equal("0", emailTaken);
+            Assert.Equal("passwordinvalidformat", weakPassword);
+            Assert.Equal(0L, Count("select count(*) from registration_company where uid = @p0", company.uid));
+            Assert.Equal(0L, Count("select count(*) from registration_profiles where email in (@p0, @p1)", username, weak.username));
+        }
     }
 }
