@@ -236,23 +236,26 @@ select 0, 0, 0, null::text, null::text, p_company_id, sum(t.offer_accepted_amoun
 from search_company_transactions_table(p_company_id, p_folder, p_filter, p_search, '') t
 $$;
 
--- Moves a completed registration into company, company_people and person_company_role.
+-- Moves a completed registration into company (under the registration's id) and company_people.
 create function transfer_from_company_registration_to_company(p_registration_id integer) returns integer language plpgsql as
 $$
-declare r registration_company%rowtype; new_id integer;
+declare r registration_company%rowtype;
 begin
     select * into r from registration_company where registration_id = p_registration_id;
     if not found then
         return 0;
     end if;
-    insert into company(name, description, uid, comments, create_date, create_time, verified, verified_date, active, country_id, create_user, is_public)
-    values (r.title, r.description, r.uid, r.comments, now(), localtime, coalesce(r.verified, 0), r.verified_date, 1, r.country_id, r.create_user, false)
-    returning company_id into new_id;
-    update registration_company set company_id = new_id, closed = 1 where registration_id = p_registration_id;
-    if r.person_id is not null then
-        insert into company_people(company_id, person_id, create_date) values (new_id, r.person_id, now());
+    insert into company(company_id, parent_id, name, description, uid, comments, primeaddress, create_date, create_time,
+                        verified, verified_date, verified_time, active, country_id, create_user, industry, is_public,
+                        primary_contact, last_update, last_user)
+    values (p_registration_id, 0, r.title, r.description, r.uid, r.comments, 0, now(), localtime,
+            coalesce(r.verified, 0), coalesce(r.verified_date, now()), coalesce(r.verified_time, localtime), 1, coalesce(r.country_id, 0),
+            coalesce(r.create_user, 0), 0, false, 0, now(), 0);
+    update registration_company set company_id = p_registration_id, closed = 1 where registration_id = p_registration_id;
+    if coalesce(r.person_id, 0) > 0 then
+        insert into company_people(company_id, person_id, create_date) values (p_registration_id, r.person_id, now());
     end if;
-    return new_id;
+    return p_registration_id;
 end
 $$;
 

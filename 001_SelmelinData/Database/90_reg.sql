@@ -4,28 +4,6 @@
 alter table registration_profiles alter column registration_id drop identity if exists;
 alter table registration_profiles alter column registration_id set default nextval(pg_get_serial_sequence('company', 'company_id'));
 
-create or replace function transfer_from_company_registration_to_company(p_registration_id integer) returns integer language plpgsql as
-$$
-declare r registration_company%rowtype;
-begin
-    select * into r from registration_company where registration_id = p_registration_id;
-    if not found then
-        return 0;
-    end if;
-    insert into company(company_id, parent_id, name, description, uid, comments, primeaddress, create_date, create_time,
-                        verified, verified_date, verified_time, active, country_id, create_user, industry, is_public,
-                        primary_contact, last_update, last_user)
-    values (p_registration_id, 0, r.title, r.description, r.uid, r.comments, 0, now(), localtime,
-            coalesce(r.verified, 0), coalesce(r.verified_date, now()), coalesce(r.verified_time, localtime), 1, coalesce(r.country_id, 0),
-            coalesce(r.create_user, 0), 0, false, 0, now(), 0);
-    update registration_company set company_id = p_registration_id, closed = 1 where registration_id = p_registration_id;
-    if coalesce(r.person_id, 0) > 0 then
-        insert into company_people(company_id, person_id, create_date) values (p_registration_id, r.person_id, now());
-    end if;
-    return p_registration_id;
-end
-$$;
-
 -- Registration sets its company row's company_id to the registration's id; the map takes that key as made by
 -- the database, so the database gives it the registration's id.
 alter table registration_company alter column company_id drop identity if exists;
