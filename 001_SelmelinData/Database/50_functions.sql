@@ -975,16 +975,25 @@ end
 $$;
 
 -- Checks the staged rows of a batch against scorecards, KPIs, periods and entities, moves the valid ones into
--- scn_scorecard_imported_values and records the outcome in the batch log.
+-- scn_scorecard_imported_values and records the outcome in the batch log. It opens the batch's log row when the import
+-- did not (Excel and SQL imports), and records the outcome with ScorecardBatchImportScenarioExecutionStatus: Success (10)
+-- or InvalidDataFoundError (20). Rows staged without ids (0) get them from their codes.
 create function scnf_import_data_process_handler(p_batch_id text, p_data_type integer) returns integer language plpgsql as
 $$
 declare v_total integer; v_invalid integer;
 begin
+    insert into scn_scorecard_imported_values_batch_info_log(origin, batch_id, status, create_date, create_user, import_begin_datetime,
+                                                             company_id, is_deleted, execution_status)
+    select min(st.origin), p_batch_id::uuid, 0, utcnow(), min(st.create_user), utcnow(), min(st.company_id), false, 0
+      from scn_scorecard_imported_values_preimport_stage st
+     where st.batch_id = p_batch_id::uuid
+       and not exists (select 1 from scn_scorecard_imported_values_batch_info_log l where l.batch_id = p_batch_id::uuid)
+    having count(*) > 0;
     update scn_scorecard_imported_values_preimport_stage st
-       set scorecard_id = coalesce(st.scorecard_id, (select s.id from scn_scorecard s where s.code = st.scorecard_code and s.company_id = st.company_id and coalesce(s.is_deleted, false) = false limit 1)),
-           kpi_id = coalesce(st.kpi_id, (select k.id from scn_scorecard_kpi k where k.code = st.kpi_code and k.company_id = st.company_id and coalesce(k.is_deleted, false) = false limit 1)),
-           period_id = coalesce(st.period_id, (select p.id from scn_scorecard_period_item p where p.code = st.period_code and p.company_id = st.company_id and coalesce(p.is_deleted, false) = false limit 1)),
-           entity_id = coalesce(st.entity_id, case st.entity_type
+       set scorecard_id = coalesce(nullif(st.scorecard_id, 0), (select s.id from scn_scorecard s where s.code = st.scorecard_code and s.company_id = st.company_id and coalesce(s.is_deleted, false) = false limit 1)),
+           kpi_id = coalesce(nullif(st.kpi_id, 0), (select k.id from scn_scorecard_kpi k where k.code = st.kpi_code and k.company_id = st.company_id and coalesce(k.is_deleted, false) = false limit 1)),
+           period_id = coalesce(nullif(st.period_id, 0), (select p.id from scn_scorecard_period_item p where p.code = st.period_code and p.company_id = st.company_id and coalesce(p.is_deleted, false) = false limit 1)),
+           entity_id = coalesce(nullif(st.entity_id, 0), case st.entity_type
                 when 1 then (select s.store_id from company_stores s where s.store_code = st.entity_code and s.company_id = st.company_id limit 1)
                 when 2 then (select a.store_area_id from company_store_area a where a.area_code = st.entity_code and a.company_id = st.company_id limit 1)
                 else (select p.person_id from person p join company_people cp on cp.person_id = p.person_id
@@ -1009,7 +1018,7 @@ begin
       from scn_scorecard_imported_values_preimport_stage where batch_id = p_batch_id::uuid;
     update scn_scorecard_imported_values_batch_info_log
        set total_row_count = v_total, invalid_row_count = v_invalid, import_end_datetime = utcnow(),
-           status = case when v_invalid = 0 then 1 else 2 end, execution_status = case when v_invalid = 0 then 1 else 2 end,
+           status = case when v_invalid = 0 then 10 else 20 end, execution_status = case when v_invalid = 0 then 10 else 20 end,
            response_msg = case when v_invalid = 0 then 'OK' else v_invalid || ' invalid rows' end
      where batch_id = p_batch_id::uuid;
     return v_total - v_invalid;

@@ -317,13 +317,3 @@ select d.spif_header_id as spif_id, p.employee_code, trim(coalesce(p.first_name,
        d.reward_type, d.reward_value, coalesce(d.last_date, d.create_date) as last_update
 from spif_salesman_details d
 left join person p on p.person_id = d.person_id;
-
--- map:002_SELMELINPOCOs/src/SPIFRelatedItemsCountMap.cs: item codes of the published SPIFs' conditions, counted per
--- condition, included and excluded apart
-create or replace function spifs_active_spifs_itemcodes_lookup()
-returns table(condition_id integer, is_included boolean, count integer) language sql as $$
-    select i.spif_condition_id, coalesce(i.is_excluded, 0) = 0, count(*)::integer
-    from spif_condition_item i
-    join spif_header h on h.spif_id = i.spif_id and h.status = 30
-    group by i.spif_condition_id, coalesce(i.is_excluded, 0) = 0;
-$$;
