@@ -1874,7 +1874,7 @@ create table mag_article_category
     no_rows text,
     image_height text,
     image_width text,
-    render_inline text,
+    render_inline boolean,
     show_article_title_mobile boolean,
     show_article_statistic boolean,
     category_description text,

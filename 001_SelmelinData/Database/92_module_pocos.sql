@@ -9,40 +9,6 @@ alter table mag_product_category_attachment alter column file_data type bytea us
 alter table mag_product_custom_field_setting alter column param_type type integer using param_type::integer;
 
 -- Column types the magazine article POCOs (002_SELMELINPOCOs/src/Magazine/Article*.cs) map to.
-drop view mag_category_view;
-alter table mag_article_category alter column render_inline type boolean using nullif(render_inline, '')::boolean;
-create view mag_category_view as
-select b.id,
-       b.parent_id,
-       b.code,
-       b.description,
-       b.comment,
-       b."order",
-       b.active,
-       b.company_id,
-       null::text as image,
-       b.is_deleted,
-       b.status,
-       null::text as status_label,
-       null::integer as category_count,
-       null::integer as article_count,
-       b.is_auto_publish,
-       b.auto_publish_date,
-       b.is_auto_archive,
-       b.auto_archive_date,
-       b.rendering_layout_template_id,
-       b.category_color,
-       b.title_alignment,
-       b.no_columns,
-       b.no_rows,
-       b.image_height,
-       b.image_width,
-       b.render_inline,
-       b.show_article_title_mobile,
-       b.show_article_statistic,
-       b.category_description,
-       b.widget_id
-from mag_article_category b;
 alter table mag_article_comment alter column display_image type bytea using convert_to(display_image, 'UTF8');
 alter table mag_article_comment_attachment alter column file_data type bytea using convert_to(file_data, 'UTF8');
 alter table mag_category_attachment alter column file_data type bytea using convert_to(file_data, 'UTF8');
