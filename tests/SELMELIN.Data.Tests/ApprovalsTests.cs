@@ -114,10 +114,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(130m, Assert.Single(web.Details).expense_amount);
         }
 
-        // Issue 13: through ExpenseManager, a query, an insert with a database-generated key, an
+        // J11: through ExpenseManager, a query, an insert with a database-generated key, an
         // update and a delete round-trip through ApplicationDbContext on PostgreSQL.
         [Fact]
-        public void Issue13_ExpenseItemTypeInsertQueryUpdateDelete()
+        public void J11_ExpenseItemTypeInsertedQueriedUpdatedAndDeleted()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID, 7);

@@ -83,7 +83,7 @@ namespace SELMELIN.Data.Tests
             return new LoginInfo { company = company == 0 ? NewId() : company, person_id = person, username = "infra" + person, language = "en", timezone_id = 1, timezonecode = "UTC" };
         }
 
-        // Issue 3: a map whose key the caller gives (score_scorecard_kpi_constraint) is inserted by UpSert when its
+        // J30: a map whose key the caller gives (score_scorecard_kpi_constraint) is inserted by UpSert when its
         // row is not there yet, and updated in place when it is.
         [Fact]
         public void ScorecardManager_SavesTheKpiConstraintOfANewKpiThenUpdatesIt()
