@@ -1894,7 +1894,7 @@ create table mag_article_comment
     article_id integer,
     description text,
     display_name text,
-    display_image text,
+    display_image bytea,
     create_date timestamp,
     create_user integer,
     last_update timestamp,

@@ -950,10 +950,31 @@ from loyalty_transaction b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleCommentRepository.cs
 create view mag_article_comments_view as
-select null::integer as company_id,
-       null::boolean as is_deleted,
-       null::integer as create_user
-where false;
+select c.id,
+       c.article_id,
+       c.description,
+       c.display_name,
+       coalesce(c.display_image, pi.image_thumbnail) as display_image,
+       c.status,
+       c.parent_id,
+       c.rating,
+       a.title as article_name,
+       ac.description as category_name,
+       c.create_date as comment_time,
+       c.create_date,
+       c.create_user,
+       c.last_update,
+       c.last_user,
+       c.company_id,
+       c.is_deleted,
+       p.skin_type,
+       case when p.birthdate ~ '^\d{4}-\d{2}-\d{2}' then left(p.birthdate, 10)::date end as birthdate,
+       p.age
+from mag_article_comment c
+left join mag_article a on a.id = c.article_id
+left join mag_article_category ac on ac.id = a.category_id
+left join person p on p.person_id = c.create_user
+left join lateral (select i.image_thumbnail from person_image i where i.person_id = c.create_user order by i.image_id desc limit 1) pi on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleRepository.cs
 create view mag_article_view as
@@ -1098,43 +1119,42 @@ from mag_event b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleRepository.cs
 create view mag_favorite_article_view as
-select null::integer as person_id,
-       b.company_id,
-       b.is_deleted,
-       b.id,
-       b.title,
-       b.article_full_name,
-       b.embed_url,
-       b.category_id,
-       b.reward_type_id,
-       b.reward_for_shearing,
-       b.reward_title,
-       b.category_description,
-       b.image,
-       b.description,
-       b.status,
-       b.is_auto_publish,
-       b.auto_publish_date,
-       b.is_auto_archive,
-       b.auto_archive_date,
-       b.rendering_layout_template_id,
-       b.rendering_layout_description,
-       b.published_date,
-       b.retracted_date,
-       b.active,
-       b.min_heart,
-       b.min_view,
-       b.total_favorites,
-       b.create_date,
-       b.create_user,
-       b.last_update,
-       b.last_user,
-       b.attachmentid,
-       b.attachmentid2,
-       b.is_favorite,
-       b.count,
-       b.avrage_count
-from mag_search_keyword b;
+select f.person_id,
+       f.company_id,
+       f.is_deleted,
+       a.id,
+       a.title,
+       a.article_full_name,
+       a.embed_url,
+       a.category_id,
+       a.reward_type_id,
+       a.reward_for_shearing,
+       a.reward_title,
+       ac.description as category_description,
+       im.file_data as image,
+       a.description,
+       a.status,
+       a.is_auto_publish,
+       a.auto_publish_date,
+       a.is_auto_archive,
+       a.auto_archive_date,
+       a.rendering_layout_template_id,
+       a.published_date,
+       a.retracted_date,
+       a.active,
+       a.min_heart,
+       a.min_view,
+       a.total_favorites,
+       a.create_date,
+       a.create_user,
+       a.last_update,
+       a.last_user,
+       a.attachmentid2,
+       true as is_favorite
+from mag_article_person_favorite f
+join mag_article a on a.id = f.article_id
+left join mag_article_category ac on ac.id = a.category_id
+left join lateral (select m.file_data from mag_article_attachment m where m.article_id = a.id and m.flag = 10 order by m.id limit 1) im on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/ItemCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketplaceCategoryRepository.cs
 create view mag_item_category_view as

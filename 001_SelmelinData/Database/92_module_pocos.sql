@@ -9,7 +9,6 @@ alter table mag_product_category_attachment alter column file_data type bytea us
 alter table mag_product_custom_field_setting alter column param_type type integer using param_type::integer;
 
 -- Column types the magazine article POCOs (002_SELMELINPOCOs/src/Magazine/Article*.cs) map to.
-alter table mag_article_comment alter column display_image type bytea using convert_to(display_image, 'UTF8');
 alter table mag_article_comment_attachment alter column file_data type bytea using convert_to(file_data, 'UTF8');
 alter table mag_category_attachment alter column file_data type bytea using convert_to(file_data, 'UTF8');
 -- Invitations are inserted without an id; the database hands it out.

@@ -68,6 +68,37 @@ namespace SELMELIN.Data.Tests
             ArticleDetail read = articles.GetArticle(saved.id, company, Login(person, company));
             Assert.Equal("Skin care " + company, read.category_description);
         }
+        // J60: comments on an article come back with their replies and the article's title, a
+        // member's favourite article is listed for that member, and a search category is renamed.
+        [Fact]
+        public void J60_CommentsAndFavouritesReadBackAndSearchCategoryRenamed()
+        {
+            int company = NewId(), person = NewId(), other = NewId();
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+            var comments = new ArticleCommentService(Db, "Npgsql", FilesDb, "Npgsql");
+            ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Hair " + company, status = (int)Enums.ArticleCategoryStatus.Published, active = true }, person, company, Login(person, company));
+            ArticleDetail article = articles.UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+
+            ArticleCommentDetail first = comments.UpsertArticleComment(new ArticleCommentDetail { article_id = article.id, description = "Lovely", display_name = "Ann", rating = 4 }, person, company);
+            comments.UpsertArticleComment(new ArticleCommentDetail { article_id = article.id, description = "Thanks", display_name = "Editor", parent_id = first.id, rating = 4 }, other, company);
+            new ArticlePersonFavoriteService(Db, "Npgsql").UpsertArticlePersonFavorite(new ArticlePersonFavoriteDetail { person_id = person, article_id = article.id }, person, company);
+            var searchCategories = new SearchCategoryService(Db, "Npgsql");
+            SearchCategoryDetail searchCategory = searchCategories.UpsertSearchCategory(new SearchCategoryDetail { description = "Hair", active = true }, person, company);
+            searchCategory.description = "Hair care";
+
+            var thread = Assert.Single(comments.GetArticleComments(article.id, person, company).comments);
+            Assert.Equal("Lovely", thread.description);
+            Assert.Equal("Thanks", Assert.Single(thread.replies).description);
+            var node = Assert.Single(comments.GetAll(new ArticleCommentSearch { articleId = article.id }, company).nodes);
+            Assert.Equal("Curls", node.article_name);
+            Assert.Equal("Ann", node.display_name);
+            Assert.Single(node.children);
+            ArticleDetail favourite = Assert.Single(articles.GetFavouriteArticle(person, company));
+            Assert.Equal("Hair " + company, favourite.category_description);
+            Assert.Empty(articles.GetFavouriteArticle(other, company));
+            Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
+        }
+
         // J61: a member confirms a published event; the event is listed in its category with the
         // member's participation status.
         [Fact]
@@ -272,6 +303,33 @@ namespace SELMELIN.Data.Tests
             MyProductMemberSegmentDetail closed = segments.GetMyProductMemberSegment(segment.id, company);
             Assert.Equal("Closed", closed.status_label);
             Assert.Equal(0, closed.current_member_count);
+        }
+        // J63: a member is put only in the active segments whose attribute one of the
+        // member's own custom fields holds, and a member group lists the people in it.
+        [Fact]
+        public void J63_MemberJoinsTheSegmentsOfItsOwnFieldsAndGroupsListTheirMembers()
+        {
+            int company = NewId(), admin = NewId(), blonde = NewId(), dark = NewId(), hairColour = NewId();
+            var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
+            var attributes = new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql");
+            var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");
+            memberFields.UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = blonde, custom_field_setting_id = hairColour, value = 1 }, admin, company);
+            memberFields.UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = dark, custom_field_setting_id = hairColour, value = 2 }, admin, company);
+            var segmentIds = new System.Collections.Generic.List<int>();
+            foreach (int colour in new[] { 1, 2 })
+            {
+                MyProductMemberSegmentDetail segment = segments.UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Hair " + colour, status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
+                attributes.UpsertMyProductMemberSegmentCustomAttribute(new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeVM> { new MyProductMemberSegmentCustomAttributeVM { param_id = hairColour, items = new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeListValue> { new MyProductMemberSegmentCustomAttributeListValue { attribute_id = colour } } } }, segment.id, admin, company);
+                segmentIds.Add(segment.id);
+            }
+            var groups = new MemberGroupMemberService(Db, "Npgsql", FilesDb, "Npgsql");
+            int group = NewId();
+            groups.UpsertMemberGroupMember(new MemberGroupMemberDetail { person_id = blonde, member_group_id = group }, admin, company);
+            groups.UpsertMemberGroupMember(new MemberGroupMemberDetail { person_id = dark, member_group_id = group }, admin, company);
+
+            Assert.Equal(segmentIds[0], Assert.Single(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company)).member_segment_id);
+            Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
+            Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
         }
         // J62: product categories saved under a parent form the company's category tree.
         [Fact]

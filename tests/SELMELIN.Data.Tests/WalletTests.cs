@@ -242,7 +242,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J57: home page tiles are sent to the app in the order they were added, until one is
-        // moved up.
+        // moved up past its company's neighbour; another company's tiles keep their places.
         [Fact]
         public void J57_HomePageTilesSentToTheAppInTheirOrder()
         {
@@ -250,6 +250,7 @@ namespace SELMELIN.Data.Tests
             var service = new HomePageService(Db, "Npgsql");
 
             service.UpsertHomePageDetail(new HomePageDetail { title = "News" }, 5, company);
+            var elsewhere = service.UpsertHomePageDetail(new HomePageDetail { title = "Elsewhere" }, 5, company + 1);
             var offers = service.UpsertHomePageDetail(new HomePageDetail { title = "Offers" }, 5, company);
             var before = service.GetAllHomepagedataList(company, false).Select(t => t.title).ToArray();
             service.UpdateOrder(offers.id, "UP");
@@ -257,25 +258,31 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(new[] { "News", "Offers" }, before);
             Assert.Equal(new[] { "Offers", "News" }, after);
+            Assert.Equal(elsewhere.serial_no, Assert.Single(service.GetAllHomepagedataList(company + 1, false)).serial_no);
         }
 
-        // J59: a POI added in the locator becomes a member's favourite and is listed as such,
-        // until the member removes it.
+        // J59: POIs added in the locator become a member's favourites, listed in the member's
+        // order until removed; the locator's search by name keeps to the company.
         [Fact]
         public void J59_PoiMarkedFavouriteIsListedUntilRemoved()
         {
             int company = NewCompany();
             int person = NewPerson(company);
-            var poi = new MobileAppPOIService(Db, "Npgsql").UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Pharmacy " + company, location = "Harbour", latitude = "38.1", longitude = "23.7" }, 5, company, "");
+            var pois = new MobileAppPOIService(Db, "Npgsql");
+            var poi = pois.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Pharmacy " + company, location = "Harbour", latitude = "38.1", longitude = "23.7" }, 5, company, "");
+            var second = pois.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Corner " + company, location = "Square", latitude = "38.2", longitude = "23.8" }, 5, company, "");
+            pois.UpsertMobileAppPOI(new MobileAppPOIDetail { name = "Pharmacy " + company, location = "Abroad", latitude = "40.1", longitude = "22.7" }, 5, company + 1, "");
             var favourites = new UserFavouritePOIService(Db, "Npgsql");
 
-            favourites.UpsertUserFavouritePOI(new List<FavouritePharmacyVM> { new FavouritePharmacyVM { id = poi.id, order_no = 1 } }, person, company);
-            var listed = Assert.Single(favourites.GetUserFavouritePOI(person, company));
-            favourites.UpsertUserFavouritePOI(new List<FavouritePharmacyVM> { new FavouritePharmacyVM { id = poi.id, order_no = 1, is_deleted = true } }, person, company);
+            favourites.UpsertUserFavouritePOI(new List<FavouritePharmacyVM> { new FavouritePharmacyVM { id = poi.id, order_no = 2 }, new FavouritePharmacyVM { id = second.id, order_no = 1 } }, person, company);
+            var listed = favourites.GetUserFavouritePOI(person, company);
+            favourites.UpsertUserFavouritePOI(new List<FavouritePharmacyVM> { new FavouritePharmacyVM { id = poi.id, order_no = 2, is_deleted = true } }, person, company);
 
-            Assert.Equal(poi.id, listed.id);
-            Assert.Equal("Pharmacy " + company, listed.name);
-            Assert.Empty(favourites.GetUserFavouritePOI(person, company));
+            Assert.Equal(new[] { second.id, poi.id }, listed.Select(f => f.id).ToArray());
+            Assert.Equal(new[] { 1, 2 }, listed.Select(f => f.order_no).ToArray());
+            Assert.Equal("Pharmacy " + company, listed[1].name);
+            Assert.Equal(second.id, Assert.Single(favourites.GetUserFavouritePOI(person, company)).id);
+            Assert.Equal("Harbour", Assert.Single(pois.GetPOIListByLocationbypoiname("Pharmacy " + company, "", company)).location);
         }
 
         // J52: an approved debit (a transaction type whose operator is 2) lowers the spendable
@@ -421,7 +428,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J57: a static text translated by a company reaches the app in that language with the
-        // company's wording; another company gets the default wording for every language.
+        // company's wording, and in its other languages with the default wording, as another
+        // company gets it for every language.
         [Fact]
         public void J57_CompanyTranslationSentForItsLanguageElseTheDefaultText()
         {
@@ -429,6 +437,7 @@ namespace SELMELIN.Data.Tests
             string key = "BTN_BUY_" + company;
             var languages = new MobileLanguageService(Db, "Npgsql");
             var greek = languages.UpsertMobileLanguage(new MobileLanguageDetail { language_code = "el" + company, language_title = "Greek", is_active = true });
+            var german = languages.UpsertMobileLanguage(new MobileLanguageDetail { language_code = "de" + company, language_title = "German", is_active = true });
             var texts = new LanguageStaticTextService(Db, "Npgsql");
             var text = texts.UpsertLanguageStaticText(new LanguageStaticTextDetail { code = key, name = "Buy" }, 5, company);
             text.LanguageDetail = new List<LanguageKeyValueDetail> { new LanguageKeyValueDetail { language_id = greek.language_id, value = "Agora" } };
@@ -439,6 +448,8 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("Agora", own.language_detail.Single(x => x.key == key).value);
             Assert.Equal("Buy", other.language_detail.Single(x => x.key == key).value);
+            var untranslated = languages.GetMobileLanguageTranslations(company, null).Single(l => l.language_id == german.language_id);
+            Assert.Equal("Buy", untranslated.language_detail.Single(x => x.key == key).value);
         }
 
         // J59: the locator lists a company's POIs nearest first, with their distance in km from

@@ -180,7 +180,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                return memberGroupMemberRepo.GetMemberGroupMemberList(company_id,group_id);
+                return memberGroupMemberRepo.GetMemberGroupListByGroupId(company_id, group_id);
             }
             catch (Exception ex)
             {

@@ -365,15 +365,15 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
 
 
-                // The inner joins keep only segments with at least one custom attribute matching a
-                // member field value. A segment with no attribute rows never matches. DISTINCT
+                // The inner joins keep only segments with at least one custom attribute matching one of
+                // the member's own field values. A segment with no attribute rows never matches. DISTINCT
                 // removes duplicates when several attributes match.
                 string query = "SELECT DISTINCT pms.id FROM mag_my_product_member_segment pms " +
                     "INNER JOIN mag_my_product_member_segment_custom_attribute msca ON msca.member_segment_id = pms.id " +
-                    "INNER JOIN mag_member_custom_field mcf ON(msca.custom_field_setting_id = mcf.custom_field_setting_id AND mcf.value = msca.attribute_id) " +
+                    "INNER JOIN mag_member_custom_field mcf ON(msca.custom_field_setting_id = mcf.custom_field_setting_id AND mcf.value = msca.attribute_id AND mcf.person_id = @memberId) " +
                     "WHERE " + sql + " ORDER BY pms.id";
 
-                return QueryContext<int>(query).ToList();
+                return context.conn.Query<int>(query, new { memberId }).ToList();
             }
             catch (Exception ex)
             {

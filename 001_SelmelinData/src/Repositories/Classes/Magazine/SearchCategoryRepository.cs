@@ -34,7 +34,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         {
             get
             {
-                return @"SELECT	id,parent_id,code,description,comment,order,active,create_date,create_user,last_update,last_user,company_id,is_deleted
+                return @"SELECT	id,parent_id,code,description,comment,""order"",active,create_date,create_user,last_update,last_user,company_id,is_deleted
                         FROM mag_search_category {where} {orderby};";
             }
         }

@@ -112,14 +112,14 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             // is_default is true only when the person's default_pharmacy_id equals this poi_id.
             // Favourites whose pharmacy is soft-deleted in mobile_app_poi are left out.
             var sqlStrings = string.Format(@"SELECT 
-	                                            UFP.poi_id AS id,
+	                                            UFP.poi_id AS id, UFP.order_no,
 	                                            MAP.name, MAP.location,
 	                                            (SELECT CASE WHEN COUNT(*) > 0 THEN TRUE ELSE FALSE END FROM person WHERE person_id = {0} AND default_pharmacy_id = UFP.poi_id) AS is_default
                                             FROM user_favorite_poi UFP
                                             INNER JOIN mobile_app_poi MAP
                                             ON MAP.id = UFP.poi_id
                                             WHERE UFP.person_id = {0} AND UFP.company_id = {1} AND UFP.is_deleted = false AND MAP.is_deleted = false
-                                            ORDER BY UFP.poi_id;", personID, companyID);
+                                            ORDER BY UFP.order_no;", personID, companyID);
             var data = base.QueryContext<FavouritePharmacyVM>(sqlStrings).ToList();
             return data;
         }

@@ -240,16 +240,16 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
 
                 if (name != null)
                 {
-                    sql = string.Format(@"SELECT * from mobile_app_POI WHERE is_deleted = false and postcode Like '%" + EscapeSqlLiteral(name) + "%' order by postcode limit 20 ");
-                    _result = QueryContext<MobileAppPOIDetail>(sql).ToList();
+                    sql = string.Format(@"SELECT * from mobile_app_POI WHERE is_deleted = false and company_id = @companyID and postcode Like '%" + EscapeSqlLiteral(name) + "%' order by postcode limit 20 ");
+                    _result = context.conn.Query<MobileAppPOIDetail>(sql, new { companyID }).ToList();
                     if (_result.Count == 0)
                     {
-                        sql = string.Format(@"SELECT * from mobile_app_POI WHERE is_deleted = false and LOWER(name) Like LOWER('%" + EscapeSqlLiteral(name) + "%') order by name limit 20 ");
-                        _result = QueryContext<MobileAppPOIDetail>(sql).ToList();
+                        sql = string.Format(@"SELECT * from mobile_app_POI WHERE is_deleted = false and company_id = @companyID and LOWER(name) Like LOWER('%" + EscapeSqlLiteral(name) + "%') order by name limit 20 ");
+                        _result = context.conn.Query<MobileAppPOIDetail>(sql, new { companyID }).ToList();
                         if (_result.Count == 0)
                         {
-                            sql = string.Format(@"SELECT * from mobile_app_POI WHERE is_deleted = false and LOWER(location) Like LOWER('%" + EscapeSqlLiteral(name) + "%') order by location limit 20 ");
-                            _result = QueryContext<MobileAppPOIDetail>(sql).ToList();
+                            sql = string.Format(@"SELECT * from mobile_app_POI WHERE is_deleted = false and company_id = @companyID and LOWER(location) Like LOWER('%" + EscapeSqlLiteral(name) + "%') order by location limit 20 ");
+                            _result = context.conn.Query<MobileAppPOIDetail>(sql, new { companyID }).ToList();
                         }
                     }
                 }

@@ -270,14 +270,14 @@ namespace SELMELIN.Data.Services.MobileApp.HomePage
             {
                 HomePageDetail detail1 = new HomePageDetail();
                 HomePageDetail detail2 = new HomePageDetail();
-                // Every entry is loaded without a company filter, so the positions span the whole
-                // table.
+                // Positions are those of the entry's company.
                 List<HomePageDetail> list = homepageRepo.GetAll("serial_no", "ASC");
                 detail1 = list.Where(x => x.id == id).FirstOrDefault();
+                list = list.Where(x => x.company_id == detail1.company_id).ToList();
                 int currentPos = list.IndexOf(detail1);
                 int newListItemIndex = 0;
-                // Moving the first entry UP, moving the last entry DOWN, or an unknown id indexes
-                // out of range. That is caught, logged and returned as false. Any movement other
+                // Moving the first entry UP or the last entry DOWN indexes out of range, and an
+                // unknown id has no entry. That is caught, logged and returned as false. Any movement other
                 // than UP or DOWN leaves detail2 empty.
                 if (movement == "UP")
                 {

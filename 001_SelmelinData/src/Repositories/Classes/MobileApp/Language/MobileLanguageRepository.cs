@@ -128,10 +128,12 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.Language
         {
             var sql = string.Format(@"SELECT maplst.code AS key, 
                                                 CASE WHEN malkv IS NOT NULL THEN malkv.value ELSE maplst.name END AS value,
-                                                CASE WHEN malkv IS NOT NULL THEN malkv.language_id ELSE 0 END AS language_id
+                                                sml.language_id
                                                 FROM mobile_app_language_static_text maplst
+                                                CROSS JOIN sys_mobile_language sml
                                                 LEFT OUTER JOIN mobile_app_language_key_value malkv 
                                                 ON malkv.mobile_app_language_static_text_id = maplst.id
+                                                AND malkv.language_id = sml.language_id
                                                 AND malkv.company_id = {0}", company_id);
 
             if (!string.IsNullOrEmpty(sync_date_string))
