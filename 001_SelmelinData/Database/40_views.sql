@@ -839,17 +839,18 @@ from company_ticket_params b;
 
 -- dapper:001_SelmelinData/src/EreceiptsRepo.cs
 create view ereceipt_view as
-select null::integer as e_receipt_id,
-       null::text as doc_number,
-       null::text as target_email,
-       null::text as source_file_name,
-       null::integer as status,
-       null::text as status_description,
-       null::text as customer_code,
-       null::timestamp as actual_send_date,
+select r.e_receipt_id,
+       r.e_receipt_doc_num::text as doc_number,
+       r.e_receipt_email as target_email,
+       r.e_receipt_pdf_location as source_file_name,
+       r.e_receipt_status as status,
+       r.e_receipt_customer_code as customer_code,
+       r.e_receipt_date_sent as actual_send_date,
        null::text as status_reason,
-       null::timestamp as requested_sent_date
-where false;
+       r.audit_date as requested_sent_date,
+       r.e_receipt_type as receipt_type,
+       r.is_deleted
+from e_receipt r;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
 create view flightplan_per_month_export_v1_view as
@@ -947,6 +948,31 @@ select b.person_id,
        b.point_attribution_batch_id,
        b.transaction_type
 from loyalty_transaction b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
+create view loyalty_user_profile as
+select lp.loyalty_code as loyalty_id,
+       p.username,
+       coalesce(f.first_name, p.first_name) as first_name,
+       coalesce(f.last_name, p.last_name) as last_name,
+       lp.person_id,
+       f.company_title,
+       f.contact_number,
+       coalesce((select round(sum(t.amount), 3) from loyalty_transaction t where t.person_id = lp.person_id and t.company_id = cp.company_id), 0) as balance,
+       cp.company_id,
+       f.tin,
+       f.tax_auth,
+       f.profession,
+       f.addr_city,
+       f.addr_postal_code,
+       f.addr_road_name,
+       f.addr_road_number,
+       f.contact_manager,
+       f.contact_email
+from loyalty_person lp
+join person p on p.person_id = lp.person_id
+join company_people cp on cp.person_id = lp.person_id
+left join lateral (select e.* from loyalty_user_entry_form e where e.loyalty_id = lp.loyalty_code and e.company_id = cp.company_id order by e.form_id desc limit 1) f on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleCommentRepository.cs
 create view mag_article_comments_view as

@@ -239,8 +239,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, view.GetTotalCount("wall_post_id = " + post));
         }
 
-        // J42: a receipt's target address is changed, the receipt queued again for sending, and an e-mail template
-        // added, changed and read back.
+        // J42: a receipt's target address is changed, the receipt queued again for sending (both are listed in the
+        // receipt search, the new one as pending), and an e-mail template added, changed and read back.
         [Fact]
         public void J42_ReceiptReaddressedQueuedAndTemplateKept()
         {
@@ -266,6 +266,14 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Store's receipt [STORE]", read.content);
             Assert.Equal("Invoice [DOCNUM]", read.subject);
             Assert.Null(repo.GetReceiptEmailTemplateByID(template.template_id, company + 1));
+            Func<string, PagingQuery> search = folder => new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("C1", "customer_code"), new Binarytree.Data.Extenders.FilterNode(email, "target_email"), new Binarytree.Data.Extenders.FilterNode(folder, "folder") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+            using (new InfraTests.SignedIn("receipts" + company))
+            {
+                var all = new SearchEngine(Db, "Npgsql").SearchReceipts(new LoginInfo { company = company, person_id = 5 }, search("-1"));
+                Assert.Equal(2, all.RecordCount);
+                Assert.Equal(new[] { 0, 1 }, all.Data.Select(r => r.status));
+                Assert.Equal("PENDING", Assert.Single(new SearchEngine(Db, "Npgsql").SearchReceipts(new LoginInfo { company = company, person_id = 5 }, search("0")).Data).status_description);
+            }
         }
 
         // J45: a role's report link is built from the configuration file (a role without one gets the default

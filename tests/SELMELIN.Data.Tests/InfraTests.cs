@@ -52,7 +52,7 @@ namespace SELMELIN.Data.Tests
         /// A signed-in web request of the given user, as CurrentProfile sees it: HttpContext.Current with the
         /// user's identity and the profile in CurrentProfile's cache.
         /// </summary>
-        private sealed class SignedIn : IDisposable
+        internal sealed class SignedIn : IDisposable
         {
             public SignedIn(LoginInfo user) : this(user.username)
             {

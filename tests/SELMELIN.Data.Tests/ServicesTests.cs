@@ -25,7 +25,8 @@ namespace SELMELIN.Data.Tests
         private static readonly Random rnd = new Random();
         private static int NewCompany() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
-        // J44: a review stored for a place is listed among that place's reviews.
+        // J44: a review stored for a place is listed among that place's reviews, and so is the same
+        // reviewer's review of a second place.
         [Fact]
         public void J44_StoredGoogleReviewIsListedForItsPlace()
         {
@@ -41,6 +42,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(name, review.name);
             Assert.Equal(4, review.rating);
             Assert.Equal("friendly staff", review.review);
+            string secondPlace = "place-" + Guid.NewGuid();
+            Assert.NotNull(service.InsertReview(new GoogleReviewsDetail { name = name }, "img.png", name, "quick service", "http://maps/r2", "en", 5, "today", secondPlace));
+            Assert.Equal("quick service", Assert.Single(service.Reviews(secondPlace)).review);
         }
     
         // J48: the question-library drop-down lists the company's active libraries and leaves out

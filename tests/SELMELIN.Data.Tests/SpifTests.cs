@@ -283,6 +283,53 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(150m, Assert.Single(service.LoadUserTransactionsHistory(personID, companyID, 0)).amount);
         }
 
+        // J43: pending registrations become members (a loyalty id already in use is refused, a
+        // taken username is numbered), and an invoice attributed to a member's "L..." loyalty id is
+        // credited to his account by the commit run.
+        [Fact]
+        public void J43_PendingMemberRegisteredThenCreditedWithItsAttributedInvoice()
+        {
+            int companyID = NewId(), adminID = NewId();
+            string loyaltyID = "L" + NewId(), taken = "L" + NewId(), later = "L" + NewId(), username = "member" + NewId();
+            NewLoyaltyMember(taken, companyID);
+            Func<string, int> register = code =>
+            {
+                using (var cnn = new Npgsql.NpgsqlConnection(Db))
+                {
+                    cnn.Open();
+                    var cmd = new Npgsql.NpgsqlCommand("insert into loyalty_person_registration(status, loyalty_id, username, first_name, last_name, company_id, create_date) values (0, @l, @u, 'Maria', 'Pappa', @c, now()) returning record_id", cnn);
+                    cmd.Parameters.AddWithValue("l", code);
+                    cmd.Parameters.AddWithValue("u", username);
+                    cmd.Parameters.AddWithValue("c", companyID);
+                    return (int)cmd.ExecuteScalar();
+                }
+            };
+            register(loyaltyID);
+            int refused = register(taken);
+            var service = new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext());
+
+            service.RegisterPendingUsers();
+            register(later);
+            var created = service.CreateUserFromPendingLoyaltyId(later);
+            int personID = service.GetPersonIDByLoyaltyID(loyaltyID, companyID);
+            bool attributed = service.InsertLoyaltyResolutionForm(new SELMELIN.POCOs.Loyalty.LoyaltyPointsAttribution { batch_id = Guid.NewGuid(), loyalty_id = loyaltyID, TIN = "099999999", invoiceSerial = "INV-" + NewId(), points = 40m, includedDocuments = new List<int> { NewId() }, invoiceItems = new List<SELMELIN.POCOs.Loyalty.ResolutionFormInvoiceItem> { new SELMELIN.POCOs.Loyalty.ResolutionFormInvoiceItem { itemID = 7, itemAmount = 2 } } }, adminID, companyID);
+            service.CommitAttributions();
+
+            Assert.True(attributed);
+            var account = service.GetUserAccountInfo(personID, companyID);
+            Assert.Equal(username, account.username);
+            Assert.Equal(loyaltyID, account.loyalty_id);
+            Assert.Equal(40m, account.balance);
+            Assert.Equal(SELMELIN.POCOs.Loyalty.LoyaltyPersonRegistrationStatus.Ok, created.Item1);
+            Assert.Equal(username + "1", Assert.Single(created.Item2));
+            Assert.True(service.GetPersonIDByLoyaltyID(later, companyID) > 0);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                Assert.Equal((int)SELMELIN.POCOs.Loyalty.LoyaltyPersonRegistrationStatus.Error, new Npgsql.NpgsqlCommand("select status from loyalty_person_registration where record_id = " + refused, cnn).ExecuteScalar());
+            }
+        }
+
         // J31: saving a KPI again makes a new current version under the same id; the history lists
         // both, the earlier one no longer current.
         [Fact]
