@@ -1782,6 +1782,72 @@ select null::integer as company_group_poi_user,
        null::boolean as is_deleted
 from person b;
 
+-- map:002_SELMELINPOCOs/src/QuestionnaireAnswersToExcell.cs
+-- One row per answer detail of a question of an answer sheet, with its questionnaire, section,
+-- question, choice, store, person, role and POI.
+create view questionnaire_answers_info as
+select qqa.questionnaire_question_answer_id,
+       q.title as questionnaire_title,
+       qa.comments as general_comments,
+       s.store_code,
+       s.description as store_description,
+       p.username,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as full_name,
+       p.employee_code,
+       sec.title as section_title,
+       t.type_code as question_type,
+       qq.description as question_title,
+       qq.hint as question_hint,
+       c.description as choice_description,
+       v.answer_text,
+       v.answer_integer,
+       case when qq.question_type = 90 and v.value_type = 1 then v.answer_integer end as answer_integer_from,
+       case when qq.question_type = 90 and v.value_type = 2 then v.answer_integer end as answer_integer_to,
+       v.answer_selected,
+       v.answer_boolean,
+       v.answer_date,
+       case when qq.question_type = 80 and v.value_type = 1 then v.answer_date end as answer_date_from,
+       case when qq.question_type = 80 and v.value_type = 2 then v.answer_date end as answer_date_to,
+       qqa.comments,
+       coalesce(qq.mandatory, false) as mandatory_question,
+       qqa.confirm_submission as question_answer_datetime,
+       qa.start_date,
+       qa.end_date::text as end_date,
+       qa.related_entity_code,
+       q.relation_title as related_entity_title,
+       null::text as related_entity_description,
+       qa.company_id,
+       qa.questionnaire_answer_id,
+       qa.questionnaire_id,
+       qa.finished,
+       qa.questionnaire_iteration,
+       qa.completion_time,
+       qa.is_deleted,
+       trim(coalesce(p.last_name, '') || ' ' || coalesce(p.first_name, '')) as person_descr,
+       s.description as store_descr,
+       (select count(*)::integer from questionnaire_question_answer_attachment a where a.questionnaire_question_answer_id = qqa.questionnaire_question_answer_id) as has_attachments,
+       qa.poi_id,
+       poi.description as poi_description,
+       qa.date_finished,
+       qa.questionnaire_open_date,
+       qa.final_submit_date,
+       case when qqa.confirmed then 'Yes' else 'No' end as confirmed_text,
+       case when qqa.answered then 'Yes' else 'No' end as answered_text,
+       r.description as role_description
+from questionnaire_answer qa
+join questionnaire_question_answer qqa on qqa.questionnaire_answer_id = qa.questionnaire_answer_id
+left join questionnaire q on q.questionnaire_id = qa.questionnaire_id
+left join questionnaire_question qq on qq.questionnaire_question_id = qqa.questionnaire_question_id
+left join questionnaire_section sec on sec.questionnaire_section_id = qq.questionnaire_section_id
+left join sys_questionnaire_question_type t on t.type_id = qq.question_type
+left join questionnaire_question_answer_value v on v.questionnaire_question_answer_id = qqa.questionnaire_question_answer_id
+left join questionnaire_question_choice c on c.questionnaire_question_choice_id = v.base_value_id and c.questionnaire_question_id = qqa.questionnaire_question_id
+left join company_stores s on s.store_id = qa.store_id
+left join person p on p.person_id = qa.person_id
+left join company_store_users su on su.store_id = qa.store_id and su.company_id = qa.company_id and su.user_id = qa.person_id
+left join company_role r on r.role_id = su.role_id and r.company_id = qa.company_id
+left join company_poi poi on poi.id = qa.poi_id;
+
 -- sql:001_SelmelinData/src/QuestionnaireManager.17.cs
 create view questionnaire_pool_view as
 select b.questionnaire_pool_id,
@@ -1895,6 +1961,68 @@ select null::text as code,
        b.store_id,
        b.category
 from company_ticket b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/SearchQuestionnaireAnswerRepository.cs, map:002_SELMELINPOCOs/src/QuestionnaireAnswerSearch.cs
+-- One row per answer detail of an answer sheet (answer, and mandatory of its question), so that a
+-- search can filter on them; the readers keep one row per sheet.
+create view search_questionnaire_answers as
+select qa.questionnaire_answer_id,
+       qa.questionnaire_id,
+       qa.company_id,
+       qa.store_id,
+       qa.person_id,
+       qa.rating,
+       qa.comments,
+       qa.start_date,
+       qa.end_date,
+       qa.completion_time,
+       qa.paused,
+       qa.stopped,
+       qa.total_questions,
+       qa.create_user,
+       qa.create_date,
+       qa.create_time,
+       qa.last_user,
+       qa.last_update,
+       qa.last_time,
+       qa.finished,
+       qa.date_finished,
+       s.description as store_descr,
+       trim(coalesce(p.last_name, '') || ' ' || coalesce(p.first_name, '')) as person_descr,
+       p.first_name as user_first_name,
+       p.last_name as user_last_name,
+       p.employee_code as user_employee_code,
+       qa.points,
+       qa.questionnaire_iteration,
+       qa.created_by_recurrence,
+       qa.allow_revision,
+       qa.revision_for,
+       qa.revision_number,
+       qa.revised_by,
+       qa.questionnaire_iteration as iteration,
+       (select sum(x.points) from questionnaire_question_answer x where x.questionnaire_answer_id = qa.questionnaire_answer_id) as totalpoints,
+       qq.mandatory,
+       qa.related_entity_code,
+       q.relation_title as related_entity_title,
+       null::text as related_entity_description,
+       qa.is_deleted,
+       qa.task_id,
+       qa.poi_id,
+       poi.description as poi_description,
+       s.store_code,
+       qa.confirmed_questions,
+       (round((qa.points / nullif(q.points, 0)) * 100, 2)::float)::text as tot_points,
+       coalesce(nullif(v.answer_text, ''), case when v.answer_selected then c.description end, v.answer_integer::text, v.answer_decimal::text,
+                v.answer_boolean::text, v.answer_date::text, v.free_text_answer) as answer
+from questionnaire_answer qa
+left join questionnaire q on q.questionnaire_id = qa.questionnaire_id
+left join questionnaire_question_answer qqa on qqa.questionnaire_answer_id = qa.questionnaire_answer_id
+left join questionnaire_question qq on qq.questionnaire_question_id = qqa.questionnaire_question_id
+left join questionnaire_question_answer_value v on v.questionnaire_question_answer_id = qqa.questionnaire_question_answer_id
+left join questionnaire_question_choice c on c.questionnaire_question_choice_id = v.base_value_id and c.questionnaire_question_id = qqa.questionnaire_question_id
+left join company_stores s on s.store_id = qa.store_id
+left join person p on p.person_id = qa.person_id
+left join company_poi poi on poi.id = qa.poi_id;
 
 -- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
 create view search_task_action_header as

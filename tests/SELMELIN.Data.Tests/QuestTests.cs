@@ -157,6 +157,54 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J16 export: the answers export of a questionnaire lists each answer detail of the
+        // finished sheets, of every person who answered, and nothing of a sheet left unanswered.
+        [Fact]
+        public void J16_AnswersExportListsDetailsOfEachFinishedSheet()
+        {
+            int companyID = NewCompanyID();
+            int[] persons = { companyID, companyID + 1, companyID + 2 };
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            var info = NewQuestionnaire("Export " + companyID, companyID, companyID);
+            info.Header.target = string.Join(",", persons.Select(p => "u_" + p));
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                foreach (int person in persons)
+                {
+                    LinkStoreUser(companyID, companyID, person);
+                    var cmd = new NpgsqlCommand("insert into person (person_id, first_name, last_name, username) values (@p, 'Ann', @l, @u)", conn);
+                    cmd.Parameters.AddWithValue("p", person);
+                    cmd.Parameters.AddWithValue("l", "P" + person);
+                    cmd.Parameters.AddWithValue("u", "user" + person);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            int questionnaireID = manager.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest").Header.questionnaire_id;
+            Assert.NotNull(manager.PublishQuestionnaire(questionnaireID, "en", "quest"));
+            foreach (int person in persons.Take(2))
+            {
+                var answer = manager.GetQuestionnaireAnswerInfo(Assert.Single(manager.GetQuestionnaireAnswers(companyID, person, companyID)).questionnaire_answer_id);
+                answer.QuestionAnswers[0].Details[0].answer_selected = true;
+                answer.QuestionAnswers[0].confirmed = true;
+                Assert.NotNull(manager.SaveQuestionnaireAnswer(answer, companyID, person));
+            }
+            WebRequest.SignIn(companyID, companyID);
+
+            byte[] file = manager.ExportQuestionnaireAnswers(new LoginInfo { person_id = companyID, company = companyID }, questionnaireID.ToString());
+
+            using (var package = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(file)))
+            {
+                var sheet = package.Workbook.Worksheets[1];
+                var columns = Enumerable.Range(1, sheet.Dimension.End.Column).ToDictionary(c => sheet.Cells[1, c].Text, c => c);
+                var rows = Enumerable.Range(2, sheet.Dimension.End.Row - 1).ToList();
+                Assert.Equal(4, rows.Count);
+                Assert.Equal(new[] { "Ann P" + persons[0], "Ann P" + persons[0], "Ann P" + persons[1], "Ann P" + persons[1] }, rows.Select(r => sheet.Cells[r, columns["Full Name"]].Text).OrderBy(n => n).ToArray());
+                Assert.Equal(new[] { "No", "No", "Yes", "Yes" }, rows.Select(r => sheet.Cells[r, columns["Choice Description"]].Text).OrderBy(n => n).ToArray());
+                Assert.All(rows, r => Assert.Equal("Is the shelf full?", sheet.Cells[r, columns["Question"]].Text));
+            }
+        }
+
         // J16 schedule: publishing again a published questionnaire counts one more iteration and
         // gives the targets a new sheet for it, beside the first one.
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -79,6 +80,40 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 31 }, answers.GetAnswerValuesForComparison(later.questionnaire_answer_id));
             Assert.Empty(answers.GetAnswerValuesForComparison(earlier.questionnaire_answer_id));
         }
+        // J17: the answer headers export of a questionnaire lists each of its answer sheets once,
+        // however many questions were answered, and leaves out a deleted sheet.
+        [Fact]
+        public void J17_AnswerHeadersExportListsEachSheetOnceButNotDeletedOnes()
+        {
+            int company = NewCompany();
+            int questionnaire;
+            using (var conn = new Npgsql.NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into questionnaire (company_id, title) values (@c, 'Shelf') returning questionnaire_id", conn);
+                cmd.Parameters.AddWithValue("c", company);
+                questionnaire = (int)cmd.ExecuteScalar();
+            }
+            var answers = new QuestionnaireAnswerRepo(Db, "Npgsql", "questionnaire_answer_id");
+            var questionAnswers = new QuestionnaireQuestionAnswerRepo(Db, "Npgsql", "questionnaire_question_answer_id");
+            var sheets = new[] { 5, 6, 7 }.Select(person => answers.Insert(new ROQuestionnaireAnswer { questionnaire_id = questionnaire, store_id = 4, person_id = person, start_date = DateTime.Today, end_date = DateTime.Today, company_id = company, is_deleted = person == 7, mobile_id = Guid.NewGuid() })).ToList();
+            foreach (var sheet in sheets)
+            {
+                questionAnswers.Insert(new ROQuestionnaireQuestionAnswer { questionnaire_answer_id = sheet.questionnaire_answer_id, questionnaire_question_id = 1, questionnaire_id = questionnaire, company_id = company, points = 1 });
+                questionAnswers.Insert(new ROQuestionnaireQuestionAnswer { questionnaire_answer_id = sheet.questionnaire_answer_id, questionnaire_question_id = 2, questionnaire_id = questionnaire, company_id = company, points = 2 });
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "questionnaire_id", mark = "equals", value = questionnaire.ToString() } } };
+
+            byte[] file = new QuestionnairesService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).ExportQuestsAnswerHeaders(paging, company);
+
+            using (var package = new OfficeOpenXml.ExcelPackage(new MemoryStream(file)))
+            {
+                var sheet = package.Workbook.Worksheets[1];
+                Assert.Equal("Answer", sheet.Cells[1, 1].Text);
+                Assert.Equal(sheets.Take(2).Select(a => a.questionnaire_answer_id.ToString()), Enumerable.Range(2, sheet.Dimension.End.Row - 1).Select(r => sheet.Cells[r, 1].Text));
+            }
+        }
+
         // J41: a post is put on a team's wall, listed newest first, and left out once deleted.
         [Fact]
         public void J41_TeamWallPostListedUntilDeleted()
