@@ -430,6 +430,70 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(CampaignManager.GetCampaigns((int)Enums.CampaignStatus.Closed), c => c.campaign_id == campaign.campaign_id);
         }
 
+        // J19: a POI taken out of a group is no longer listed in it; a group that has a member user is
+        // kept when deleted while one without members goes; the company's groups list holds only its own.
+        [Fact]
+        public void J19_PoiGroupsListRemovedPoisMembersAndCompany()
+        {
+            LoginInfo user = NewUser(), other = NewUser();
+            int company = user.company, person = user.person_id;
+            var service = new SELMELIN.Data.Poi.PoiService(Db, "Npgsql");
+            PoiGroup staffed = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Staffed" }, company, person);
+            PoiGroup unstaffed = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Unstaffed" }, company, person);
+            service.AddUpdatePoiGroup(new PoiGroup { company_id = other.company, code = NewName("pg"), title = "Other" }, other.company, other.person_id);
+            PoiType type;
+            using (new SignedIn(user))
+            {
+                type = service.AddUpdatePoiType(new PoiType { type_name = "Shops", type_code = "SH", company_id = company }, person, company);
+            }
+            int shop = service.SavePoi(new SELMELIN.POCOs.Poi { type = type.id, name = "Shop", latitude = 1, longitude = 1 }, person, company).id;
+            int kiosk = service.SavePoi(new SELMELIN.POCOs.Poi { type = type.id, name = "Kiosk", latitude = 2, longitude = 2 }, person, company).id;
+            service.AddPoisInPoiGroup(new List<PoiGroupDetail> { new PoiGroupDetail { company_group_poi_id = staffed.company_group_poi_id, poi_id = shop }, new PoiGroupDetail { company_group_poi_id = staffed.company_group_poi_id, poi_id = kiosk } }, person, company);
+            service.AddUpdateUserInGroupPoi(new PoiGroupUserView { person_id = person, company_group_poi = staffed.company_group_poi_id, company_id = company }, person, company);
+            int kioskRow = Scalar<int>(Db, "select company_group_poi_detail_id from company_group_poi_detail where company_group_poi_id = @p0 and poi_id = @p1", staffed.company_group_poi_id, kiosk);
+
+            service.DeletePoiInGroupPoi(new PoiGroupDetail { company_group_poi_detail_id = kioskRow }, person);
+            List<Generic_ListItemCustom> inGroup = service.GetPoiByGroup(staffed.company_group_poi_id, company, "");
+            int staffedDeleted = service.DeletePoiGroup(staffed, company, person);
+            int unstaffedDeleted = service.DeletePoiGroup(unstaffed, company, person);
+            List<PoiGroup> groups = service.GetPoiGroups(company).OrderBy(g => g.company_group_poi_id).ToList();
+
+            Assert.Equal(new[] { shop }, inGroup.Select(i => i.idPlus));
+            Assert.Equal(0, staffedDeleted);
+            Assert.Equal(1, unstaffedDeleted);
+            Assert.Equal(new[] { staffed.company_group_poi_id, unstaffed.company_group_poi_id }, groups.Select(g => g.company_group_poi_id));
+            Assert.Equal(new[] { false, true }, groups.Select(g => g.is_deleted));
+        }
+
+        // J20: the POIs listed for a task add their loads to the task's total once each, and publishing a
+        // draft campaign publishes it while another draft stays a draft.
+        [Fact]
+        public void J20_TaskLoadSumsItsPoisAndDraftCampaignIsPublished()
+        {
+            LoginInfo user = NewUser();
+            var campaign = new SELMELIN.POCOs.Campaign.Campaign { code = NewName("c"), title = "Autumn", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) };
+            var task = new SELMELIN.POCOs.Campaign.CampaignTask { person_id = user.person_id, questionnaire_id = NewId(), start_date = DateTime.Today, end_date = DateTime.Today.AddDays(7), description = "Visit" };
+            var taskPois = new List<SELMELIN.POCOs.Campaign.CampaignTaskPoi>
+            {
+                new SELMELIN.POCOs.Campaign.CampaignTaskPoi { questionnaire_id = task.questionnaire_id, person_id = user.person_id, poi_id = NewId(), load = 2 },
+                new SELMELIN.POCOs.Campaign.CampaignTaskPoi { questionnaire_id = task.questionnaire_id, person_id = user.person_id, poi_id = NewId(), load = 3 }
+            };
+            SELMELIN.POCOs.Campaign.Campaign draft, otherDraft;
+            using (new SignedIn(user))
+            {
+                CampaignManager.CreateCampaign(campaign, new List<SELMELIN.POCOs.Campaign.CampaignTask> { task }, new List<SELMELIN.POCOs.Campaign.CampaignAssignment>(), taskPois);
+                var manager = new CampaignManager(new ApplicationDbContext());
+                draft = manager.UpdateCampaign(new SELMELIN.POCOs.Campaign.Campaign { company_id = user.company, code = NewName("d"), title = "Draft", status = (int)Enums.CampaignStatus.Draft, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) });
+                otherDraft = manager.UpdateCampaign(new SELMELIN.POCOs.Campaign.Campaign { company_id = user.company, code = NewName("d"), title = "Later", status = (int)Enums.CampaignStatus.Draft, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) });
+            }
+
+            CampaignManager.PublishCampaign(draft.campaign_id, false);
+
+            Assert.Equal(5, Scalar<int>(Db, "select total_load from campaign_task where campaign_id = @p0", campaign.campaign_id));
+            Assert.Equal((int)Enums.CampaignStatus.Published, CampaignManager.GetCampaignByCampaignId(draft.campaign_id).status);
+            Assert.Equal((int)Enums.CampaignStatus.Draft, CampaignManager.GetCampaignByCampaignId(otherDraft.campaign_id).status);
+        }
+
         // J37: connection strings are stored and tested, and running a transfer records an execution with copies of
         // the transfer and its connection strings, waiting to be picked up.
         [Fact]

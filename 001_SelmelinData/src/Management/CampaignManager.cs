@@ -190,6 +190,8 @@ namespace SELMELIN.Data.Management
                     {
                         Where = " campaign_id = " + campaign_id
                     },true);
+                    cmp.status = (int)CampaignStatus.Published;
+                    dbSql.Update<Campaign>(cmp);
                 }
 
             }
@@ -394,9 +396,9 @@ namespace SELMELIN.Data.Management
                             taskpoi.task_id = task.task_id;
                             if(task_poi.Where(x=>x.task_id == task.task_id && x.load > 0).FirstOrDefault()!= null)
                             {
-                                // Add the loads of the task POIs now tied to this task to the
+                                // Add the load of this task POI, now tied to this task, to the
                                 // task's total load, and write the new total straight to the row.
-                                task.total_load = task.total_load + task_poi.Where(c=> c.task_id == task.task_id).Sum(x => x.load);
+                                task.total_load = task.total_load + taskpoi.load;
                                 dbSql.NonQuery("update campaign_task set total_load = " + task.total_load + " where task_id = " + task.task_id);
                             }
                         }

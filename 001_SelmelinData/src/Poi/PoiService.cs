@@ -280,7 +280,7 @@ namespace SELMELIN.Data.Poi
                 }
                 else
                 {
-                    if (PoiGroupRepo.GetPoiGroupUserByID(obj.company_group_poi_id) == null)
+                    if (PoiGroupRepo.GetPoiGroupUserByGroupID(obj.company_group_poi_id) == null)
                     {
                         obj.last_update = DateTime.Now;
                         obj.last_user = person_id;
@@ -317,7 +317,7 @@ namespace SELMELIN.Data.Poi
         {
             try
             {
-                return PoiGroupRepo.GetData(comapnyID, null).ToList();
+                return PoiGroupRepo.GetData(new { company_id = comapnyID }, "company_id = :company_id").ToList();
             }
             catch (Exception ex)
             {

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 
+using Dapper;
 using SynoTo.Data.Dapper;
 
 using SELMELIN.POCOs;
@@ -77,7 +78,7 @@ namespace SELMELIN.Data.Repositories.Classes
 
         public List<PoiGroupDetail> GePoiGroupDetailsByGroupID(int company_group_poi_id)
         {
-            string sql = string.Format(@"SELECT * FROM company_group_poi_detail WHERE company_group_poi_id = {0};", company_group_poi_id);
+            string sql = string.Format(@"SELECT * FROM company_group_poi_detail WHERE company_group_poi_id = {0} AND is_deleted = false;", company_group_poi_id);
             return this.QueryContext<PoiGroupDetail>(sql).ToList();
 
         }
@@ -127,6 +128,12 @@ namespace SELMELIN.Data.Repositories.Classes
         {
             string sql = string.Format(@"SELECT * FROM company_group_poi_user WHERE company_group_poi_user = {0};", company_group_poi_user);
             return this.QueryContext<PoiGroupUser>(sql).FirstOrDefault();
+        }
+
+        public PoiGroupUser GetPoiGroupUserByGroupID(int company_group_poi)
+        {
+            string sql = @"SELECT * FROM company_group_poi_user WHERE company_group_poi = :company_group_poi AND is_deleted = false;";
+            return this.context.conn.Query<PoiGroupUser>(sql, new { company_group_poi = company_group_poi }).FirstOrDefault();
         }
 
 
