@@ -530,7 +530,7 @@ create table datetime_schedules
     person_id integer,
     end_date timestamp,
     end_time time,
-    allday boolean,
+    "allDay" boolean,
     company_id integer,
     create_date timestamp,
     create_time time

@@ -720,10 +720,10 @@ namespace SELMELIN.Data
                             TimeSpan tt_randomDelay = new TimeSpan(0, 0, 0);
                             switch ((ScheduleRandomDelayType)schedule.advanced_random_delay_type)
                             {
-                                case ScheduleRandomDelayType.SECS: tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
-                                case ScheduleRandomDelayType.MINS: tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
-                                case ScheduleRandomDelayType.HOURS: tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
-                                case ScheduleRandomDelayType.DAYS: tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
+                                case ScheduleRandomDelayType.SECS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
+                                case ScheduleRandomDelayType.MINS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
+                                case ScheduleRandomDelayType.HOURS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
+                                case ScheduleRandomDelayType.DAYS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
                             }
 
                             tt.RandomDelay = tt_randomDelay;
@@ -745,10 +745,10 @@ namespace SELMELIN.Data
                             TimeSpan tt_randomDelay = new TimeSpan(0, 0, 0);
                             switch ((ScheduleRandomDelayType)schedule.advanced_random_delay_type)
                             {
-                                case ScheduleRandomDelayType.SECS: tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
-                                case ScheduleRandomDelayType.MINS: tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
-                                case ScheduleRandomDelayType.HOURS: tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
-                                case ScheduleRandomDelayType.DAYS: tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
+                                case ScheduleRandomDelayType.SECS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
+                                case ScheduleRandomDelayType.MINS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
+                                case ScheduleRandomDelayType.HOURS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
+                                case ScheduleRandomDelayType.DAYS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
                             }
 
                             dt.RandomDelay = tt_randomDelay;
@@ -760,39 +760,39 @@ namespace SELMELIN.Data
                     }
                     else if (schedule.trigger_type == (int)ScheduleTriggerType.Weekly)
                     {
-                        // The trigger is created with Sunday and a one-week interval, which
+                        // The trigger is created with no day and a one-week interval, which
                         // WeeksInterval then overrides with weekly_recur_every_weeks.
-                        var dt = new WeeklyTrigger(DaysOfTheWeek.Sunday, 1) { StartBoundary = schedule.start_date, Enabled = true, WeeksInterval = (short)schedule.weekly_recur_every_weeks };
+                        var dt = new WeeklyTrigger((DaysOfTheWeek)0, 1) { StartBoundary = schedule.start_date, Enabled = true, WeeksInterval = (short)schedule.weekly_recur_every_weeks };
 
                         // Days are matched by substring against English day names, so the stored
                         // list must use these exact spellings.
                         if (schedule.weekly_recur_every_days_of_week.Contains("Monday"))
                         {
-                            AddDay(dt.DaysOfWeek, DaysOfTheWeek.Monday);
+                            dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Monday);
                         }
                         if (schedule.weekly_recur_every_days_of_week.Contains("Tuesday"))
                         {
-                            AddDay(dt.DaysOfWeek, DaysOfTheWeek.Tuesday);
+                            dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Tuesday);
                         }
                         if (schedule.weekly_recur_every_days_of_week.Contains("Wednesday"))
                         {
-                            AddDay(dt.DaysOfWeek, DaysOfTheWeek.Wednesday);
+                            dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Wednesday);
                         }
                         if (schedule.weekly_recur_every_days_of_week.Contains("Thursday"))
                         {
-                            AddDay(dt.DaysOfWeek, DaysOfTheWeek.Thursday);
+                            dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Thursday);
                         }
                         if (schedule.weekly_recur_every_days_of_week.Contains("Friday"))
                         {
-                            AddDay(dt.DaysOfWeek, DaysOfTheWeek.Friday);
+                            dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Friday);
                         }
                         if (schedule.weekly_recur_every_days_of_week.Contains("Saturday"))
                         {
-                            AddDay(dt.DaysOfWeek, DaysOfTheWeek.Saturday);
+                            dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Saturday);
                         }
                         if (schedule.weekly_recur_every_days_of_week.Contains("Sunday"))
                         {
-                            AddDay(dt.DaysOfWeek, DaysOfTheWeek.Sunday);
+                            dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Sunday);
                         }
 
                         if (schedule.advanced_random_delay_active)
@@ -801,10 +801,10 @@ namespace SELMELIN.Data
                             TimeSpan tt_randomDelay = new TimeSpan(0, 0, 0);
                             switch ((ScheduleRandomDelayType)schedule.advanced_random_delay_type)
                             {
-                                case ScheduleRandomDelayType.SECS: tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
-                                case ScheduleRandomDelayType.MINS: tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
-                                case ScheduleRandomDelayType.HOURS: tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
-                                case ScheduleRandomDelayType.DAYS: tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
+                                case ScheduleRandomDelayType.SECS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
+                                case ScheduleRandomDelayType.MINS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
+                                case ScheduleRandomDelayType.HOURS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
+                                case ScheduleRandomDelayType.DAYS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
                             }
 
                             dt.RandomDelay = tt_randomDelay;
@@ -818,57 +818,57 @@ namespace SELMELIN.Data
                     {
                         if (schedule.monthly_recur_every_type == (int)ScheduleMonthlyType.Recurring)
                         {
-                            // The trigger is created for all months.
-                            var dt = new MonthlyTrigger(1, MonthsOfTheYear.AllMonths) { StartBoundary = schedule.start_date, Enabled = true };
+                            // The trigger is created with no month.
+                            var dt = new MonthlyTrigger(1, (MonthsOfTheYear)0) { StartBoundary = schedule.start_date, Enabled = true };
                             
                             // Months are matched by substring against English month names.
                             if (schedule.monthly_recur_every_months.Contains("January"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.January);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.January);
                             }
                             if (schedule.monthly_recur_every_months.Contains("February"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.February);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.February);
                             }
                             if (schedule.monthly_recur_every_months.Contains("March"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.March);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.March);
                             }
                             if (schedule.monthly_recur_every_months.Contains("April"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.April);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.April);
                             }
                             if (schedule.monthly_recur_every_months.Contains("May"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.May);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.May);
                             }
                             if (schedule.monthly_recur_every_months.Contains("June"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.June);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.June);
                             }
                             if (schedule.monthly_recur_every_months.Contains("July"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.July);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.July);
                             }
                             if (schedule.monthly_recur_every_months.Contains("August"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.August);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.August);
                             }
                             if (schedule.monthly_recur_every_months.Contains("September"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.September);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.September);
                             }
                             if (schedule.monthly_recur_every_months.Contains("October"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.October);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.October);
                             }
                             if (schedule.monthly_recur_every_months.Contains("November"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.November);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.November);
                             }
                             if (schedule.monthly_recur_every_months.Contains("December"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.December);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.December);
                             }
 
                             List<int> daysOfMonth = new List<int>();
@@ -903,10 +903,10 @@ namespace SELMELIN.Data
                                 TimeSpan tt_randomDelay = new TimeSpan(0, 0, 0);
                                 switch ((ScheduleRandomDelayType)schedule.advanced_random_delay_type)
                                 {
-                                    case ScheduleRandomDelayType.SECS: tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
-                                    case ScheduleRandomDelayType.MINS: tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
-                                    case ScheduleRandomDelayType.HOURS: tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
-                                    case ScheduleRandomDelayType.DAYS: tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
+                                    case ScheduleRandomDelayType.SECS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
+                                    case ScheduleRandomDelayType.MINS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
+                                    case ScheduleRandomDelayType.HOURS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
+                                    case ScheduleRandomDelayType.DAYS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
                                 }
 
                                 dt.RandomDelay = tt_randomDelay;
@@ -918,108 +918,108 @@ namespace SELMELIN.Data
                         }
                         else if (schedule.monthly_recur_every_type == (int)ScheduleMonthlyType.OnOrdinal)
                         {
-                            // The trigger is created with Sunday, all months and the first week.
-                            var dt = new MonthlyDOWTrigger(DaysOfTheWeek.Sunday, MonthsOfTheYear.AllMonths, WhichWeek.FirstWeek) { StartBoundary = schedule.start_date, Enabled = true };
+                            // The trigger is created with no day, month or week.
+                            var dt = new MonthlyDOWTrigger((DaysOfTheWeek)0, (MonthsOfTheYear)0, (WhichWeek)0) { StartBoundary = schedule.start_date, Enabled = true };
 
                             if (schedule.monthly_recur_every_months.Contains("January"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.January);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.January);
                             }
                             if (schedule.monthly_recur_every_months.Contains("February"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.February);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.February);
                             }
                             if (schedule.monthly_recur_every_months.Contains("March"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.March);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.March);
                             }
                             if (schedule.monthly_recur_every_months.Contains("April"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.April);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.April);
                             }
                             if (schedule.monthly_recur_every_months.Contains("May"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.May);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.May);
                             }
                             if (schedule.monthly_recur_every_months.Contains("June"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.June);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.June);
                             }
                             if (schedule.monthly_recur_every_months.Contains("July"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.July);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.July);
                             }
                             if (schedule.monthly_recur_every_months.Contains("August"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.August);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.August);
                             }
                             if (schedule.monthly_recur_every_months.Contains("September"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.September);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.September);
                             }
                             if (schedule.monthly_recur_every_months.Contains("October"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.October);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.October);
                             }
                             if (schedule.monthly_recur_every_months.Contains("November"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.November);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.November);
                             }
                             if (schedule.monthly_recur_every_months.Contains("December"))
                             {
-                                AddMonth(dt.MonthsOfYear, MonthsOfTheYear.December);
+                                dt.MonthsOfYear = AddMonth(dt.MonthsOfYear, MonthsOfTheYear.December);
                             }
 
                             // Ordinals are matched by substring, so "First", "Second", "Third",
                             // "Fourth" and "Last" must be spelled exactly like this.
                             if (schedule.monthly_recur_every_ordinal.Contains("First"))
                             {
-                                AddWeek(dt.WeeksOfMonth, WhichWeek.FirstWeek);
+                                dt.WeeksOfMonth = AddWeek(dt.WeeksOfMonth, WhichWeek.FirstWeek);
                             }
                             if (schedule.monthly_recur_every_ordinal.Contains("Second"))
                             {
-                                AddWeek(dt.WeeksOfMonth, WhichWeek.SecondWeek);
+                                dt.WeeksOfMonth = AddWeek(dt.WeeksOfMonth, WhichWeek.SecondWeek);
                             }
                             if (schedule.monthly_recur_every_ordinal.Contains("Third"))
                             {
-                                AddWeek(dt.WeeksOfMonth, WhichWeek.ThirdWeek);
+                                dt.WeeksOfMonth = AddWeek(dt.WeeksOfMonth, WhichWeek.ThirdWeek);
                             }
                             if (schedule.monthly_recur_every_ordinal.Contains("Fourth"))
                             {
-                                AddWeek(dt.WeeksOfMonth, WhichWeek.FourthWeek);
+                                dt.WeeksOfMonth = AddWeek(dt.WeeksOfMonth, WhichWeek.FourthWeek);
                             }
                             if (schedule.monthly_recur_every_ordinal.Contains("Last"))
                             {
-                                AddWeek(dt.WeeksOfMonth, WhichWeek.LastWeek);
+                                dt.WeeksOfMonth = AddWeek(dt.WeeksOfMonth, WhichWeek.LastWeek);
                             }
 
                             if (schedule.monthly_recur_every_ordinal_days_of_week.Contains("Monday"))
                             {
-                                AddDay(dt.DaysOfWeek, DaysOfTheWeek.Monday);
+                                dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Monday);
                             }
                             if (schedule.monthly_recur_every_ordinal_days_of_week.Contains("Tuesday"))
                             {
-                                AddDay(dt.DaysOfWeek, DaysOfTheWeek.Tuesday);
+                                dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Tuesday);
                             }
                             if (schedule.monthly_recur_every_ordinal_days_of_week.Contains("Wednesday"))
                             {
-                                AddDay(dt.DaysOfWeek, DaysOfTheWeek.Wednesday);
+                                dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Wednesday);
                             }
                             if (schedule.monthly_recur_every_ordinal_days_of_week.Contains("Thursday"))
                             {
-                                AddDay(dt.DaysOfWeek, DaysOfTheWeek.Thursday);
+                                dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Thursday);
                             }
                             if (schedule.monthly_recur_every_ordinal_days_of_week.Contains("Friday"))
                             {
-                                AddDay(dt.DaysOfWeek, DaysOfTheWeek.Friday);
+                                dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Friday);
                             }
                             if (schedule.monthly_recur_every_ordinal_days_of_week.Contains("Saturday"))
                             {
-                                AddDay(dt.DaysOfWeek, DaysOfTheWeek.Saturday);
+                                dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Saturday);
                             }
                             if (schedule.monthly_recur_every_ordinal_days_of_week.Contains("Sunday"))
                             {
-                                AddDay(dt.DaysOfWeek, DaysOfTheWeek.Sunday);
+                                dt.DaysOfWeek = AddDay(dt.DaysOfWeek, DaysOfTheWeek.Sunday);
                             }
 
                             if (schedule.advanced_random_delay_active)
@@ -1028,10 +1028,10 @@ namespace SELMELIN.Data
                                 TimeSpan tt_randomDelay = new TimeSpan(0, 0, 0);
                                 switch ((ScheduleRandomDelayType)schedule.advanced_random_delay_type)
                                 {
-                                    case ScheduleRandomDelayType.SECS: tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
-                                    case ScheduleRandomDelayType.MINS: tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
-                                    case ScheduleRandomDelayType.HOURS: tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
-                                    case ScheduleRandomDelayType.DAYS: tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
+                                    case ScheduleRandomDelayType.SECS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, 0, delay)); break;
+                                    case ScheduleRandomDelayType.MINS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, 0, delay, 0)); break;
+                                    case ScheduleRandomDelayType.HOURS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(0, delay, 0, 0)); break;
+                                    case ScheduleRandomDelayType.DAYS: tt_randomDelay = tt_randomDelay.Add(new TimeSpan(delay, 0, 0, 0)); break;
                                 }
 
                                 dt.RandomDelay = tt_randomDelay;
@@ -1056,6 +1056,11 @@ namespace SELMELIN.Data
                             if (existing_action.ActionType == TaskActionType.Execute)
                             {
                                 var execAction = existing_action as ExecAction;
+                                // The executor action of the last save is not copied: it is added again below.
+                                if (execAction.Path == executor_path && execAction.Arguments == string.Format("{0} {1}", "f", 0))
+                                {
+                                    continue;
+                                }
                                 // The copied action keeps its original Id, because
                                 // AddActionToWindowsScheduledTask and
                                 // RemoveActionFromWindowsScheduledTask find actions by Id. A copy
@@ -1130,10 +1135,10 @@ namespace SELMELIN.Data
                 // advanced_repeat_every_type must use the same numbering as that enum.
                 switch ((ScheduleRandomDelayType)schedule.advanced_repeat_every_type)
                 {
-                    case ScheduleRandomDelayType.SECS: tt_interval.Add(new TimeSpan(0, 0, 0, interval)); break;
-                    case ScheduleRandomDelayType.MINS: tt_interval.Add(new TimeSpan(0, 0, interval, 0)); break;
-                    case ScheduleRandomDelayType.HOURS: tt_interval.Add(new TimeSpan(0, interval, 0, 0)); break;
-                    case ScheduleRandomDelayType.DAYS: tt_interval.Add(new TimeSpan(interval, 0, 0, 0)); break;
+                    case ScheduleRandomDelayType.SECS: tt_interval = tt_interval.Add(new TimeSpan(0, 0, 0, interval)); break;
+                    case ScheduleRandomDelayType.MINS: tt_interval = tt_interval.Add(new TimeSpan(0, 0, interval, 0)); break;
+                    case ScheduleRandomDelayType.HOURS: tt_interval = tt_interval.Add(new TimeSpan(0, interval, 0, 0)); break;
+                    case ScheduleRandomDelayType.DAYS: tt_interval = tt_interval.Add(new TimeSpan(interval, 0, 0, 0)); break;
                 }
 
                 //Trigger Duration
@@ -1141,11 +1146,11 @@ namespace SELMELIN.Data
                 TimeSpan tt_duration = new TimeSpan(0, 0, 0);
                 switch ((ScheduleDurationType)schedule.advanced_repeat_every_duration_type)
                 {
-                    case ScheduleDurationType.SECS: tt_duration.Add(new TimeSpan(0, 0, 0, duration)); break;
-                    case ScheduleDurationType.MINS: tt_duration.Add(new TimeSpan(0, 0, duration, 0)); break;
-                    case ScheduleDurationType.HOURS: tt_duration.Add(new TimeSpan(0, duration, 0, 0)); break;
-                    case ScheduleDurationType.DAYS: tt_duration.Add(new TimeSpan(duration, 0, 0, 0)); break;
-                    case ScheduleDurationType.INDEFINITELY: tt_duration.Add(TimeSpan.MaxValue); break;
+                    case ScheduleDurationType.SECS: tt_duration = tt_duration.Add(new TimeSpan(0, 0, 0, duration)); break;
+                    case ScheduleDurationType.MINS: tt_duration = tt_duration.Add(new TimeSpan(0, 0, duration, 0)); break;
+                    case ScheduleDurationType.HOURS: tt_duration = tt_duration.Add(new TimeSpan(0, duration, 0, 0)); break;
+                    case ScheduleDurationType.DAYS: tt_duration = tt_duration.Add(new TimeSpan(duration, 0, 0, 0)); break;
+                    case ScheduleDurationType.INDEFINITELY: tt_duration = tt_duration.Add(TimeSpan.MaxValue); break;
                 }
 
                 trigger.Repetition.Interval = tt_interval;
@@ -1162,9 +1167,9 @@ namespace SELMELIN.Data
                 TimeSpan tt_limit = new TimeSpan(0, 0, 0);
                 switch ((ScheduleStopType)schedule.advanced_stop_if_longer_type)
                 {
-                    case ScheduleStopType.MINS: tt_limit.Add(new TimeSpan(0, 0, schedule.advanced_stop_if_longer, 0)); break;
-                    case ScheduleStopType.HOURS: tt_limit.Add(new TimeSpan(0, schedule.advanced_stop_if_longer, 0, 0)); break;
-                    case ScheduleStopType.DAYS: tt_limit.Add(new TimeSpan(schedule.advanced_stop_if_longer, 0, 0, 0)); break;
+                    case ScheduleStopType.MINS: tt_limit = tt_limit.Add(new TimeSpan(0, 0, schedule.advanced_stop_if_longer, 0)); break;
+                    case ScheduleStopType.HOURS: tt_limit = tt_limit.Add(new TimeSpan(0, schedule.advanced_stop_if_longer, 0, 0)); break;
+                    case ScheduleStopType.DAYS: tt_limit = tt_limit.Add(new TimeSpan(schedule.advanced_stop_if_longer, 0, 0, 0)); break;
                 }
 
                 trigger.ExecutionTimeLimit = tt_limit;
@@ -1181,7 +1186,7 @@ namespace SELMELIN.Data
             }
         }
 
-        private void AddDay(DaysOfTheWeek existing, DaysOfTheWeek new_day)
+        private DaysOfTheWeek AddDay(DaysOfTheWeek existing, DaysOfTheWeek new_day)
         {
             if (existing == (DaysOfTheWeek)0)
             {
@@ -1191,9 +1196,10 @@ namespace SELMELIN.Data
             {
                 existing = existing | new_day;
             }
+            return existing;
         }
 
-        private void AddWeek(WhichWeek existing, WhichWeek new_week)
+        private WhichWeek AddWeek(WhichWeek existing, WhichWeek new_week)
         {
             if (existing == (WhichWeek)0)
             {
@@ -1203,9 +1209,10 @@ namespace SELMELIN.Data
             {
                 existing = existing | new_week;
             }
+            return existing;
         }
 
-        private void AddMonth(MonthsOfTheYear existing, MonthsOfTheYear new_month)
+        private MonthsOfTheYear AddMonth(MonthsOfTheYear existing, MonthsOfTheYear new_month)
         {
             if (existing == (MonthsOfTheYear)0)
             {
@@ -1215,6 +1222,7 @@ namespace SELMELIN.Data
             {
                 existing = existing | new_month;
             }
+            return existing;
         }
 
 

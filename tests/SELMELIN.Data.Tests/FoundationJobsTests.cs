@@ -337,6 +337,50 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetCompanySchedule(saved.schedule_id));
         }
 
+        // J22: calendar events are stored for the signed-in user with their all-day flag.
+        [Fact]
+        public void J22_CalendarEventsStoredWithTheirAllDayFlag()
+        {
+            int person = NewId(), company = NewId();
+            string username = NewName("cal");
+            Scalar<int>("insert into person (person_id, username) values (@p0, @p1) returning person_id", person, username);
+            WebRequest.SignIn(person, company);
+            var manager = new schedulerManager(new ApplicationDbContext());
+
+            scheduleEvent holiday = manager.InsertEvent(username, new scheduleEvent { subject = "Holiday", startDate = "2026-12-24", endDate = "2026-12-26", allday_event = true });
+            scheduleEvent meeting = manager.InsertEvent(username, new scheduleEvent { subject = "Meeting", startDate = "2026-12-21", startTime = new TimeSpan(9, 0, 0), endTime = new TimeSpan(10, 0, 0) });
+
+            Assert.True(Scalar<bool>("select \"allDay\" from datetime_schedules where schedule_id = @p0 and person_id = @p1", holiday.schedule_id, person));
+            Assert.False(Scalar<bool>("select \"allDay\" from datetime_schedules where schedule_id = @p0 and person_id = @p1", meeting.schedule_id, person));
+        }
+
+        // J22: a weekly schedule's task runs on the chosen days with its random delay and repetition, and
+        // saving it again keeps one executor action beside an action added to the task.
+        [Fact]
+        public void J22_WeeklyScheduleTaskOnChosenDaysWithOneExecutorAction()
+        {
+            var manager = new schedulerManager(new ApplicationDbContext());
+            var schedule = new Schedule
+            {
+                title = NewName("weekly"), trigger_type = (int)ScheduleTriggerType.Weekly, start_date = DateTime.Today, weekly_recur_every_weeks = 1, weekly_recur_every_days_of_week = "Monday,Wednesday",
+                monthly_recur_every_months = "", monthly_recur_every_days_of_week = "", monthly_recur_every_ordinal = "", monthly_recur_every_ordinal_days_of_week = "",
+                advanced_random_delay_active = true, advanced_random_delay = 30, advanced_random_delay_type = (int)ScheduleRandomDelayType.MINS,
+                advanced_repeat_every_active = true, advanced_repeat_every = 2, advanced_repeat_every_type = (int)ScheduleRandomDelayType.HOURS, advanced_repeat_every_duration = 1, advanced_repeat_every_duration_type = (int)ScheduleDurationType.DAYS
+            };
+
+            Schedule saved = manager.SaveSchedule(schedule, NewId(), 5, "executor.exe", 100, "en", "schedules");
+            manager.AddActionToWindowsScheduledTask(saved.schedule_id, new Microsoft.Win32.TaskScheduler.ExecAction("report.exe", "daily") { Id = "report" });
+            manager.SaveSchedule(saved, saved.company_id, 5, "executor.exe", 100, "en", "schedules");
+
+            var task = new Microsoft.Win32.TaskScheduler.TaskService().RootFolder.AllTasks.Single(t => t.Name == "SELMELIN_Schedule_" + saved.schedule_id);
+            var trigger = (Microsoft.Win32.TaskScheduler.WeeklyTrigger)Assert.Single(task.Definition.Triggers);
+            Assert.Equal(Microsoft.Win32.TaskScheduler.DaysOfTheWeek.Monday | Microsoft.Win32.TaskScheduler.DaysOfTheWeek.Wednesday, trigger.DaysOfWeek);
+            Assert.Equal(TimeSpan.FromMinutes(30), trigger.RandomDelay);
+            Assert.Equal(TimeSpan.FromHours(2), trigger.Repetition.Interval);
+            Assert.Equal(TimeSpan.FromDays(1), trigger.Repetition.Duration);
+            Assert.Equal(new[] { "report.exe", "executor.exe" }, task.Definition.Actions.Cast<Microsoft.Win32.TaskScheduler.ExecAction>().Select(a => a.Path));
+        }
+
         // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
         [Fact]
         public void J38_DatasourceEntitiesAddedRenamedAndDeleted()
