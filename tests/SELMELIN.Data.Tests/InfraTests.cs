@@ -438,9 +438,9 @@ namespace SELMELIN.Data.Tests
             LoginInfo user = NewUser(), other = NewUser();
             int company = user.company, person = user.person_id;
             var service = new SELMELIN.Data.Poi.PoiService(Db, "Npgsql");
-            PoiGroup staffed = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Staffed" }, company, person);
             PoiGroup unstaffed = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Unstaffed" }, company, person);
             service.AddUpdatePoiGroup(new PoiGroup { company_id = other.company, code = NewName("pg"), title = "Other" }, other.company, other.person_id);
+            PoiGroup staffed = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Staffed" }, company, person);
             PoiType type;
             using (new SignedIn(user))
             {
@@ -461,8 +461,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { shop }, inGroup.Select(i => i.idPlus));
             Assert.Equal(0, staffedDeleted);
             Assert.Equal(1, unstaffedDeleted);
-            Assert.Equal(new[] { staffed.company_group_poi_id, unstaffed.company_group_poi_id }, groups.Select(g => g.company_group_poi_id));
-            Assert.Equal(new[] { false, true }, groups.Select(g => g.is_deleted));
+            Assert.Equal(new[] { unstaffed.company_group_poi_id, staffed.company_group_poi_id }, groups.Select(g => g.company_group_poi_id));
+            Assert.Equal(new[] { true, false }, groups.Select(g => g.is_deleted));
         }
 
         // J20: the POIs listed for a task add their loads to the task's total once each, and publishing a
