@@ -1,4 +1,5 @@
 using Binarytree.Data;
+using Dapper;
 using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using System;
@@ -66,13 +67,13 @@ namespace SELMELIN.Data
         {
             try
             {
-                using (SQLExecute ex = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (var conn = ConnectionHelpers.GetConnectionInfo().Connection)
                 {
                     string sqlStatement = $@"select x.id, 
                                                     x.code, 
                                                     x.description
-                                                    from spf_spif_category x   order by code ";
-                    return ex.Query<dynamic>(sqlStatement).ToList().Select(o => new Generic_DropdownList
+                                                    from spf_spif_category x where x.company_id = @company_id and x.is_deleted = false  order by code ";
+                    return conn.Query<dynamic>(sqlStatement, new { company_id }).ToList().Select(o => new Generic_DropdownList
                     {
                         value = o.id,
                         text = o.description

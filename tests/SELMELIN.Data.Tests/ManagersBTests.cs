@@ -64,6 +64,23 @@ namespace SELMELIN.Data.Tests
             Assert.True(item.id > 0);
         }
 
+        // J09: the SPIF category pick-list shows the company's categories, in code order, less the deleted ones.
+        [Fact]
+        public void J09_SpifCategoriesOfTheCompanyNotDeleted()
+        {
+            int companyID = NewCompanyID();
+            var spif = new SELMELIN.Data.Services.SPIFService(System.Configuration.ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            spif.AddUpdateSPIFCategory(1, companyID, new SELMELIN.POCOs.SpifNew.SPIFCategory { code = "B", description = "Bonus" });
+            spif.AddUpdateSPIFCategory(1, companyID, new SELMELIN.POCOs.SpifNew.SPIFCategory { code = "A", description = "Awards" });
+            var dropped = spif.AddUpdateSPIFCategory(1, companyID, new SELMELIN.POCOs.SpifNew.SPIFCategory { code = "C", description = "Dropped" });
+            spif.AddUpdateSPIFCategory(1, companyID + 1, new SELMELIN.POCOs.SpifNew.SPIFCategory { code = "A", description = "Other company" });
+            spif.DeleteSPIFCategory(1, companyID, dropped);
+
+            var list = new listManager(new ApplicationDbContext()).SPIFCategories(companyID);
+
+            Assert.Equal(new[] { "Awards", "Bonus" }, list.Select(c => c.text));
+        }
+
         // J04 + J09: a store group renamed through CompanyManager shows under its new name, as a
         // group ("d_" id), in the company's store pick-list; another company's login cannot rename it.
         [Fact]
