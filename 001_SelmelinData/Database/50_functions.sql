@@ -368,6 +368,36 @@ from app_notification an
 left join company_notification cn on cn.notification_type = an.id and cn.company_id = p_company_id
 $$;
 
+-- ------------------------------------------------------------------ site search
+-- Products, companies and requests whose texts hold the term (SearchEngine.GlobalSearch sends it in lower case),
+-- of the categories named between commas in p_categories (SearchCategoryEnum: 200 company, 300 product, 400
+-- request): public companies, their products, and requests open to offers (status 20). The numbers of the
+-- caller's paging clause (" LIMIT 20 OFFSET 40", " LIMIT ALL OFFSET 0" or '') are read as the page's limit and offset.
+create function search_global(p_term text, p_categories text, p_limits text)
+returns table(title text, description text, link text, category integer, itemid integer)
+language sql stable as
+$$
+select * from (
+    select p.name as title, p.description, 'product/' || p.product_id as link, 300 as category, p.product_id as itemid
+    from company_product p join company c on c.company_id = p.company_id and c.is_public
+    where p_categories like '%,300,%'
+      and (lower(p.name) like '%' || p_term || '%' or lower(p.code) like '%' || p_term || '%' or lower(p.description) like '%' || p_term || '%')
+    union all
+    select c.name, c.description, 'company/' || c.company_id, 200, c.company_id
+    from company c
+    where p_categories like '%,200,%' and c.is_public
+      and (lower(c.name) like '%' || p_term || '%' or lower(c.description) like '%' || p_term || '%')
+    union all
+    select q.quote_descr, q.comments, 'request/' || q.quote_id, 400, q.quote_id
+    from quote_request q
+    where p_categories like '%,400,%' and q.status = 20
+      and (lower(q.quote_descr) like '%' || p_term || '%' or lower(q.comments) like '%' || p_term || '%')
+) r
+order by r.category, r.itemid
+limit substring(p_limits from '(?i)limit\s+(\d+)')::integer
+offset coalesce(substring(p_limits from '(?i)offset\s+(\d+)')::integer, 0)
+$$;
+
 -- ------------------------------------------------------------------ tasks
 create function tasks_comp_task_hist_max_start(p_task_id integer) returns integer language sql stable as
 $$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type = 1 $$;

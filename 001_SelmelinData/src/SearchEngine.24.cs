@@ -79,7 +79,7 @@ namespace SELMELIN.Data
                 r = _repo.GetData(pagingParams: _p).ToList();
             }
 
-            pageIndex = totalPages / (Int32.Parse(Paging.pageSize) > 0 ? Int32.Parse(Paging.pageSize) : 1);
+            pageIndex = (int)Math.Ceiling((double)totalPages / (Int32.Parse(Paging.pageSize) > 0 ? Int32.Parse(Paging.pageSize) : 1));
             pageIndex = pageIndex > 0 ? pageIndex : 1;
 
             var result = new

@@ -80,6 +80,53 @@ namespace SELMELIN.Data.Tests
             Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
         }
 
+        // J10: the site search finds public companies, their products and open requests by the term, of the categories
+        // asked, a page at a time; the tasks grid, like the search, counts a part-filled last page as a page.
+        [Fact]
+        public void J10_SearchesFindByTermAndCountThePartLastPage()
+        {
+            string term = "zq" + NewId();
+            int companyID;
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                Func<string, int> insert = sql => { using (var cmd = new NpgsqlCommand(sql, conn)) { cmd.Parameters.AddWithValue("t", term); return (int)cmd.ExecuteScalar(); } };
+                companyID = insert("insert into company (name, description, is_public) values ('Acme ' || @t, 'tools', true) returning company_id");
+                insert("insert into company (name, is_public) values ('Hidden ' || @t, false) returning company_id");
+                insert("insert into company_product (company_id, name, code, description) values (" + companyID + ", 'Drill', 'D1', 'a ' || upper(@t) || ' drill') returning product_id");
+                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Need ' || @t, 20) returning quote_id");
+                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Draft ' || @t, 10) returning quote_id");
+                foreach (var status in new[] { Enums.TaskStatus.InProgress, Enums.TaskStatus.MYINPROGRESS, Enums.TaskStatus.PROJECT })
+                    insert("insert into company_task (company_id, title, status, priority) values (" + companyID + ", @t, " + (int)status + ", 20) returning task_id");
+            }
+            var search = new SearchEngine(new ApplicationDbContext());
+            Func<string, string, PagingQuery> paging = (index, category) => new PagingQuery
+            {
+                filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "term", value = term.ToUpper() }, new Binarytree.Data.Extenders.FilterNode { key = category, value = "1" } },
+                sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = index, pageSize = "2"
+            };
+            Func<object, string, object> read = (o, name) => o.GetType().GetProperty(name).GetValue(o);
+
+            object first = search.GlobalSearch(paging("1", "none"), "tests", "127.0.0.1", 1);
+            object last = search.GlobalSearch(paging("2", "none"), "tests", "127.0.0.1", 1);
+            object requests = search.GlobalSearch(paging("1", "categoryRequests"), "tests", "127.0.0.1", 1);
+            var tasksPaging = new PagingQuery
+            {
+                filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "folder", value = ((int)Enums.TaskStatus.InProgress).ToString(), mark = "equals" }, new Binarytree.Data.Extenders.FilterNode { key = "company_id", value = companyID.ToString(), mark = "equals" } },
+                sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "2"
+            };
+            object tasks = search.SearchCompanyTasks(tasksPaging, companyID);
+
+            Assert.Equal(3, read(first, "resultCount"));
+            Assert.Equal(2, read(first, "pages"));
+            Assert.Equal(new[] { "Acme " + term, "Drill" }, ((List<SearchResult>)read(first, "SearchResults")).Select(r => r.title));
+            Assert.Equal(new[] { 400 }, ((List<SearchResult>)read(last, "SearchResults")).Select(r => r.category));
+            SearchResult request = Assert.Single((List<SearchResult>)read(requests, "SearchResults"));
+            Assert.Equal("Need " + term, request.title);
+            Assert.Equal(3, read(tasks, "totalRows"));
+            Assert.Equal(2, read(tasks, "totalPages"));
+        }
+
         // J30: a new KPI is saved with its scales, and read back with them under its new id.
         [Fact]
         public void ScorecardManager_SavesKpiWithScalesAndReadsItBack()
