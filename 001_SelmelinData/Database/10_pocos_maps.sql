@@ -764,7 +764,6 @@ create table company_product
     global_group_id integer,
     name text,
     last_update text,
-    category_id integer,
     product_brand_title text
 );
 

@@ -1146,6 +1146,7 @@ namespace SELMELIN.Data
             int company_id = 0;
             try
             {
+                company_id = personMng.GetCompanyIdByUsername(username);
                 switch (warehouse)
                 {
                     case 0:
@@ -1168,6 +1169,7 @@ namespace SELMELIN.Data
             int company_id = 0;
             try
             {
+                company_id = personMng.GetCompanyIdByUsername(username);
                 List<GenericProduct> initial_result = null;
                 switch (warehouse)
                 {

@@ -216,6 +216,38 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Tools", (string)categories.Single().GetType().GetProperty("label").GetValue(categories.Single()));
         }
 
+        // J13: the company product search finds the signed-in user's company's products under their categories, a page
+        // at a time; another company's product of the same name is not found.
+        [Fact]
+        public void J13_CompanyProductSearchFindsTheUsersCompanyProductsWithTheirCategory()
+        {
+            int company = NewId();
+            string username = NewName("buyer") + "@example.com";
+            using (var db = new ApplicationDbContext())
+            {
+                var buyer = db.person.Add(new person { username = username, first_name = "Ann", last_name = "Buyer", create_date = DateTime.Now, last_update = DateTime.Now, activation_date = DateTime.Now });
+                db.SaveChanges();
+                db.company_people.Add(new company_people { company_id = company, person_id = buyer.person_id, create_date = DateTime.Now });
+                db.SaveChanges();
+            }
+            var warehouse = new warehouseManager(new ApplicationDbContext());
+            var user = new LoginInfo { company = company, person_id = 5, username = username };
+            var other = new LoginInfo { company = company + 1, person_id = 6, username = "other" };
+            int tools = warehouse.AddUpdateProductCategory(new SELMELIN.POCOs.Warehouse.CompanyProductCategory { code = "T", description = "Tools", active = true }, user).category_id;
+            warehouse.AddUpdateProduct(new SELMELIN.POCOs.Warehouse.CompanyProduct { code = "W1", name = "Widget blue", product_category = tools }, user);
+            warehouse.AddUpdateProduct(new SELMELIN.POCOs.Warehouse.CompanyProduct { code = "W2", name = "Widget red", product_category = tools }, user);
+            warehouse.AddUpdateProduct(new SELMELIN.POCOs.Warehouse.CompanyProduct { code = "W3", name = "Widget other", product_category = tools }, other);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "2", pageSize = "1" };
+
+            List<GenericProduct> found = warehouse.SearchProducts(1, 0, "widget", username);
+            object page = warehouse.SearchProductsPaged(1, 0, "widget", username, paging);
+
+            Assert.Equal(new[] { "Widget blue", "Widget red" }, found.Select(p => p.product_name));
+            Assert.All(found, p => Assert.Equal("Tools", p.Category_Description));
+            Assert.Equal(2, page.GetType().GetProperty("totalPages").GetValue(page));
+            Assert.Equal("W2", Assert.Single((List<GenericProduct>)page.GetType().GetProperty("ProductList").GetValue(page)).product_code);
+        }
+
         // J41: a comment on a wall post is listed under the post, then left out once marked deleted.
         [Fact]
         public void J41_WallPostCommentListedUntilDeleted()

@@ -33,6 +33,7 @@ namespace SELMELIN.Data.EntityModels
 
         public int company_id { get; set; }
 
+        [System.ComponentModel.DataAnnotations.Schema.Column("product_category")]
         public int category_id { get; set; }
 
         public int global_id { get; set; }
