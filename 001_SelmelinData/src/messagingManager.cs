@@ -1585,7 +1585,7 @@ namespace SELMELIN.Data
                     Tuple<int, int> last_message = last_message_ids.Where(m => m.Item1 == item.conversation_id).FirstOrDefault();
                     int last_message_id = last_message != null ? last_message.Item2 : 0;
                  
-                    item.read = Mobile_GetUnreadMessagesCount(person_id, company_id, last_message_id) == 0 ? 1 : 0;
+                    item.read = GetUnreadConvMessages_Count(item.conversation_id, last_message_id, person_id) == 0 ? 1 : 0;
                 }
                 return retl;                                                                                                       
             }
@@ -1661,7 +1661,7 @@ namespace SELMELIN.Data
                 Tuple<int, int> last_message = last_message_ids.Where(m => m.Item1 == conv.conv_id).FirstOrDefault();
                 int last_message_id = last_message != null ? last_message.Item2 : 0; 
 
-                count += Mobile_GetUnreadMessagesCount(person_id, company_id, last_message_id);
+                count += GetUnreadConvMessages_Count(conv.conv_id, last_message_id, person_id);
             }
             return count; 
         }

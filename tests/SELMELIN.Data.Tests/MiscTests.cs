@@ -101,6 +101,43 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, seen.read);
         }
 
+        // J14: a company's messaging roles each get their own id; a conversation lists a role and a person once each,
+        // and its unread flag and the unread total count each conversation's own messages after the last seen.
+        [Fact]
+        public void J14_ConversationRolesAndUnreadCountedPerConversation()
+        {
+            int companyID = NewId();
+            person ann = NewPerson("Ann", "Roles");
+            person bob = NewPerson("Bob", "Roles");
+            var login = new LoginInfo { company = companyID, person_id = ann.person_id, username = ann.username, language = "en" };
+            var manager = new messagingManager(new ApplicationDbContext());
+            messaging_roles buyers = manager.AddUpdateMessagesRole(new messaging_roles { code = "BUY", description = "Buyers", active = true }, login);
+            messaging_roles sellers = manager.AddUpdateMessagesRole(new messaging_roles { code = "SELL", description = "Sellers", active = true }, login);
+            int first, second;
+            using (var db = new ApplicationDbContext())
+            {
+                var a = db.conv_conversation.Add(new conv_conversation { company_id = companyID, title = "Prices", description = "", create_date = DateTime.Now, create_time = DateTime.Now.TimeOfDay, last_date = DateTime.Now, last_time = DateTime.Now.TimeOfDay });
+                var b = db.conv_conversation.Add(new conv_conversation { company_id = companyID, title = "Stock", description = "", create_date = DateTime.Now, create_time = DateTime.Now.TimeOfDay, last_date = DateTime.Now, last_time = DateTime.Now.TimeOfDay });
+                db.SaveChanges();
+                first = a.conv_id;
+                second = b.conv_id;
+            }
+            manager.AddParticipants(first, new List<ConvParticipant> { new ConvParticipant { person_id = ann.person_id }, new ConvParticipant { role_id = sellers.role_id } });
+            var asked = manager.Mobile_AddConversationMessage(ChatConversationMessageFor(first, ann.person_id, companyID, "New prices?"));
+            manager.Mobile_AddConversationMessage(ChatConversationMessageFor(first, bob.person_id, companyID, "Friday."));
+            manager.Mobile_AddConversationMessage(ChatConversationMessageFor(second, ann.person_id, companyID, "Count today."));
+            var seen = new List<Tuple<int, int>> { Tuple.Create(first, asked.message_id) };
+
+            var chat = new messagingManager(new ApplicationDbContext());
+            var conversations = chat.Mobile_GetAllConversations(bob.person_id, companyID, seen);
+
+            Assert.NotEqual(buyers.role_id, sellers.role_id);
+            Assert.Equal(new[] { "Sellers", "Ann Roles" }, chat.GetParticipants(first).Select(p => p.name));
+            Assert.Equal(1, conversations.Single(c => c.conversation_id == first).read);
+            Assert.Equal(0, conversations.Single(c => c.conversation_id == second).read);
+            Assert.Equal(1, chat.Mobile_GetAllUnreadMessagesCount(bob.person_id, companyID, seen));
+        }
+
         // J09: the Excel templates offered for a scorecard data import are numbered by the data type they load.
         [Fact]
         public void ListManager_NumbersImportTemplatesByDataType()

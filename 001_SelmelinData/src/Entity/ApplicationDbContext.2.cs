@@ -136,6 +136,7 @@ namespace SELMELIN.Data.Entity
             // message as long as placement or folder differs.
             builder.Entity<messaging_recipient>().HasKey(t => new { t.message_id, t.person_id, t.placement, t.folder_id });
             builder.Entity<messaging_roles>().HasKey(t => new { t.role_id, t.company_id });
+            builder.Entity<messaging_roles>().Property(t => t.role_id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
             builder.Entity<messaging_roles_chart>().HasKey(t => new { t.role_id, t.company_id, t.chart_id });
             builder.Entity<messaging_roles_people>().HasKey(t => new { t.company_id, t.role_id, t.person_id });
             builder.Entity<notification_folder>().HasKey(t => t.folder_id);
