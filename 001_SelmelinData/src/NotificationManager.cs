@@ -431,7 +431,7 @@ namespace SELMELIN.Data
                 notif.message = message;
                 notif.subject = subject;
                 notif.read = 0;  //new
-                notif.sticky = 0;
+                notif.sticky = notifSticky;
                 notif.type = notifType;
                 notif.create_date = DateTime.Now;
                 notif.create_time = DateTime.Now.TimeOfDay;

@@ -177,6 +177,41 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
         }
 
+        // J15: a company's first save of its notification settings keeps the send channels chosen for each; a
+        // notification created as sticky is listed as sticky.
+        [Fact]
+        public void J15_NotificationSettingsKeepTheirChannelsAndNotificationsTheirSticky()
+        {
+            int companyID = NewId(), personID = NewId();
+            int done, late;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into app_notification (title) values ('Task done'), ('Task late') returning id", conn))
+            {
+                conn.Open();
+                using (var reader = cmd.ExecuteReader())
+                {
+                    reader.Read(); done = reader.GetInt32(0);
+                    reader.Read(); late = reader.GetInt32(0);
+                }
+            }
+            WebRequest.SignIn(personID, companyID);
+            var settings = new SELMELIN.Data.Services.NotificationService(ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", Db, "Npgsql", companyID);
+            var saved = settings.UpsertCompanyNotifications(personID, companyID, new List<SELMELIN.POCOs.Notifications.CompanyNotification>
+            {
+                new SELMELIN.POCOs.Notifications.CompanyNotification { id = done, app_notification_type = done, title = "Done", active = true, notif_send_type_lst = new List<int> { 1, 2 } },
+                new SELMELIN.POCOs.Notifications.CompanyNotification { id = late, app_notification_type = late, title = "Late", active = true, notif_send_type_lst = new List<int> { 2 } }
+            });
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "id", value = done + "," + late, mark = "in" } }, sortField = "id", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            object grid = settings.GetCompanyNotifications(paging, companyID);
+            var rows = ((IEnumerable<SELMELIN.POCOs.Notifications.CompanyNotification>)grid.GetType().GetProperty("data").GetValue(grid)).ToList();
+            var notifications = new notificationManager(new ApplicationDbContext());
+            Assert.True(notifications.CreateNewNotification(personID, "Request", "Approved", "Request #1", "Approval", 1, companyID));
+
+            Assert.Equal(2, saved.Count);
+            Assert.Equal(new[] { "1,2", "2" }, rows.Select(r => r.notif_send_type));
+            Assert.Equal("1", Assert.Single(notifications.GetnotificationsByPerson(new LoginInfo { person_id = personID, company = companyID, username = "tests15" }, "1")).sticky);
+        }
+
         // J08: a user's skills are set, then changed: a dropped skill goes, a kept one stays, a new one is added.
         [Fact]
         public void ProfileManager_UpdatesPersonSkillsToTheListGiven()

@@ -289,8 +289,8 @@ namespace SELMELIN.Data.Services
         }
 
         /// <summary>
-        /// An id of 0 means insert; any other id means update. Send types are only rewritten on
-        /// update, so a newly inserted notification gets no send-type rows here. Any failure is
+        /// An id of 0 means insert; any other id means update. Either way the send types are
+        /// rewritten from the list, under the id of the company's notification row. Any failure is
         /// logged and null is returned.
         /// </summary>
         public CompanyNotification UpsertCompanyNotification(int person_id, int company_id, CompanyNotification company_notif)
@@ -298,7 +298,7 @@ namespace SELMELIN.Data.Services
             try
             {
                 // The list is captured before Insert or Update replaces company_notif, and it is
-                // put back after the update.
+                // put back after the send types are written.
                 var notif_send_types = company_notif.notif_send_type_lst;
 
                 company_notif.last_user = person_id;
@@ -309,35 +309,37 @@ namespace SELMELIN.Data.Services
                 {
                     company_notif.create_user = person_id;
                     company_notif = this.companyNotificationRepo.Insert(company_notif);
+                    company_notif.company_notification_id = company_notif.id;
                 }
                 else
                 {
-                    // On update, all existing send-type rows for this notification are deleted and
-                    // one row is inserted for each type in the list. If the list is empty, the
-                    // notification ends up with no send types. A null list throws, which makes the
-                    // method return null, possibly after the delete has already run.
                     company_notif = this.companyNotificationRepo.Update(company_notif);
-
-                    //delete all notif send type
-                    this.companyNotificationSendTypeRepo.Delete(new CompanyNotificationSendType() { company_id = company_id, notif_id = company_notif.company_notification_id, create_user = person_id });
-
-                    //insert types
-                    foreach (var notif_send_type in notif_send_types)
-                    {
-                        this.companyNotificationSendTypeRepo.Insert(new CompanyNotificationSendType()
-                        {
-                            company_id = company_id,
-                            notif_id = company_notif.company_notification_id,
-                            notif_send_type = notif_send_type,
-                            create_date = DateTime.Now,
-                            last_update = DateTime.Now,
-                            create_user = person_id,
-                            last_user = person_id
-                        });
-                    }
-
-                    company_notif.notif_send_type_lst = notif_send_types;
                 }
+
+                // All existing send-type rows for this notification are deleted and one row is
+                // inserted for each type in the list. If the list is empty, the notification ends
+                // up with no send types. A null list throws, which makes the method return null,
+                // possibly after the delete has already run.
+
+                //delete all notif send type
+                this.companyNotificationSendTypeRepo.Delete(new CompanyNotificationSendType() { company_id = company_id, notif_id = company_notif.company_notification_id, create_user = person_id });
+
+                //insert types
+                foreach (var notif_send_type in notif_send_types)
+                {
+                    this.companyNotificationSendTypeRepo.Insert(new CompanyNotificationSendType()
+                    {
+                        company_id = company_id,
+                        notif_id = company_notif.company_notification_id,
+                        notif_send_type = notif_send_type,
+                        create_date = DateTime.Now,
+                        last_update = DateTime.Now,
+                        create_user = person_id,
+                        last_user = person_id
+                    });
+                }
+
+                company_notif.notif_send_type_lst = notif_send_types;
 
                 return company_notif;
             }
