@@ -72,6 +72,8 @@ namespace SELMELIN.Data
                     description = expense.description,
                     is_away = expense.is_away,
                     person_id = expense.person_id,
+                    total_expense_value = expense.total_expense_value,
+                    total_approved_value = expense.total_approved_value,
                     startdate = languagefunctions.formatDate(expense.startdate, sDf),
                     enddate = languagefunctions.formatDate(expense.enddate, sDf),
                     status = expense.status,
@@ -90,9 +92,8 @@ namespace SELMELIN.Data
         }
 
         /// <summary>
-        /// This overload has no company check and also fills the total values, so it must only be
-        /// called where access was already decided; the status description uses the default
-        /// language.
+        /// This overload has no company check, so it must only be called where access was already
+        /// decided; the status description uses the default language.
         /// </summary>
         public ExpenseMain getExpenseHeader(int expenseID)
         {

@@ -114,6 +114,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(130m, Assert.Single(web.Details).expense_amount);
         }
 
+        // J11: the expense a user opens on the web shows the totals stored with it, of its accountable lines only.
+        [Fact]
+        public void J11_ExpenseOpenedByTheUserShowsItsStoredTotals()
+        {
+            int companyID = NewCompanyID();
+            int personID = NewPerson("Dora");
+            var login = Login(companyID, personID);
+            var manager = new ExpenseManager(new ApplicationDbContext());
+            var type = manager.AddUpdateExpenseItemType(new expense_item_type { code = "HTL", description = "Hotel", active = true }, login);
+            ExpenseInfo info = NewExpense(NewCategory(companyID), type.type_id, 80m);
+            info.Details.Add(new ExpenseItem { type_id = type.type_id, description = "Dinner", comments = "", expense_amount = 25.50m, expense_date = Today, is_accountable = true, invoice_code = "A", invoice_number = "2" });
+            info.Details.Add(new ExpenseItem { type_id = type.type_id, description = "Minibar", comments = "", expense_amount = 9m, expense_date = Today, is_accountable = false, invoice_code = "A", invoice_number = "3" });
+            Assert.NotNull(manager.SaveExpense(info, login));
+
+            ExpenseMain header = new ExpenseManager(new ApplicationDbContext()).getExpenseInfo(info.Header.expense_id, login).Header;
+
+            Assert.Equal(105.50m, header.total_expense_value);
+            Assert.Equal(105.50m, header.total_approved_value);
+        }
+
         // J11: through ExpenseManager, a query, an insert with a database-generated key, an
         // update and a delete round-trip through ApplicationDbContext on PostgreSQL.
         [Fact]
