@@ -9,13 +9,15 @@ select b.last_name,
        b.employee_code,
        null::text as store_code,
        null::text as description,
-       null::integer as log_id,
+       l.log_id,
        b.username,
        b.person_id,
-       null::timestamp as in_date,
-       null::time as in_time,
-       null::integer as company_id
-from person b;
+       l.in_date::date as in_date,
+       l.in_date::time as in_time,
+       p.company_id
+from log_logins l
+join person b on lower(b.username) = lower(l.username)
+join company_people p on p.person_id = b.person_id;
 
 -- map:002_SELMELINPOCOs/src/TargetSubmitAdminViewMap.cs
 create view activity_log_target_submits_view as

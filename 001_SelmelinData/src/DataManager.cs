@@ -19,7 +19,8 @@ namespace SELMELIN.Data
                 TableName TableSource = (TableName)Attribute.GetCustomAttribute(Type, typeof(TableName));
                 if (TableSource == null)
                 {
-                    return Type.Name.ToString();
+                    Type MapType = Type.Assembly.GetTypes().FirstOrDefault(t => typeof(Binarytree.Data.Mapping.EntityMap<T>).IsAssignableFrom(t));
+                    return MapType == null ? Type.Name.ToString() : ((Binarytree.Data.Mapping.IEntityMap)Activator.CreateInstance(MapType)).EntityName;
                 }
                 else
                 {

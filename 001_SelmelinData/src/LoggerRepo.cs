@@ -24,7 +24,7 @@ namespace SELMELIN.Data
                     {
                         // This runs after the request may have ended, so the closure still reads
                         // req at that later point.
-                        SQLExecute.NonQuery(@" Insert into log_logins
+                        DataManager.SQLExecute.NonQuery(@" Insert into log_logins
                               ( username
                                 , person_id
                                 , ip
@@ -54,7 +54,7 @@ namespace SELMELIN.Data
                 {
                     try
                     {
-                        SQLExecute.NonQuery(@" Insert into log_fail_logins
+                        DataManager.SQLExecute.NonQuery(@" Insert into log_fail_logins
                               ( username
                                 , ip
                                 )
@@ -111,8 +111,8 @@ namespace SELMELIN.Data
                             SET currently_active = false
                             WHERE person_id = " + loginUser.person_id + @" AND company_id = " + loginUser.company + @" AND currently_active = true ;
                         ";
-                        SQLExecute.NonQuery(query);
-                        SQLExecute.NonQuery(q);
+                        DataManager.SQLExecute.NonQuery(query);
+                        DataManager.SQLExecute.NonQuery(q);
                     }
                     catch (Exception ex)
                     {

@@ -519,6 +519,59 @@ namespace SELMELIN.Data.Tests
             Assert.Same(loaded, again);
         }
 
+        // J02: a user's permissions are read from person_permissions, each company's row for its company.
+        [Fact]
+        public void J02_PermissionsAreReadForTheUserInTheCompany()
+        {
+            int person = NewId(), company = NewId(), other = NewId();
+            Scalar<int>(Db, "insert into person_permissions (person_id, company_id, user_type, license_type, active) values (@p0, @p1, 2, 1, true) returning person_id", person, company);
+            Scalar<int>(Db, "insert into person_permissions (person_id, company_id, user_type, license_type, active) values (@p0, @p1, 3, 2, false) returning person_id", person, other);
+
+            SELMELIN.POCOs.Profile.PersonPermissions inCompany = ProfileRepo.Permissions(person, company);
+            SELMELIN.POCOs.Profile.PersonPermissions inOther = ProfileRepo.Permissions(person, other);
+
+            Assert.Equal(2, inCompany.user_type);
+            Assert.True(inCompany.active);
+            Assert.True(inCompany.permission_id > 0);
+            Assert.Equal(3, inOther.user_type);
+            Assert.False(inOther.active);
+        }
+
+        // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
+        // user, a failed sign-in apart.
+        [Fact]
+        public void J07_LoginsReportListsEachSignInLogged()
+        {
+            int company = NewId();
+            LoginInfo[] users = { NewUser(company), NewUser(company) };
+            foreach (LoginInfo user in users)
+            {
+                Scalar<int>(Db, "insert into person (person_id, username, first_name, last_name) values (@p0, @p1, 'Ann', 'Lee') returning person_id", user.person_id, user.username);
+                Scalar<int>(Db, "insert into company_people (person_id, company_id, create_date) values (@p0, @p1, now()) returning person_id", user.person_id, company);
+                using (new SignedIn(user))
+                {
+                    // The sign-in page's request, served by a worker request that gives the client's address.
+                    HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "", "", TextWriter.Null)) { User = HttpContext.Current.User };
+                    LoggerRepo.Login_Success(user.username, new HttpRequestWrapper(HttpContext.Current.Request));
+                    LoggerRepo.Login_Failure(user.username, new HttpRequestWrapper(HttpContext.Current.Request));
+                }
+            }
+            LoggerRepo.Logout(users[0]);
+            for (int i = 0; i < 100 && Scalar<long>(Db, "select count(*) from log_logins where person_id in (@p0, @p1)", users[0].person_id, users[1].person_id) + Scalar<long>(Db, "select count(*) from log_logouts where person_id = @p0", users[0].person_id) < 3; i++)
+                System.Threading.Thread.Sleep(100);
+
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            var book = new C1.C1Excel.C1XLBook();
+            book.Load(new MemoryStream(new AdmininistrationManager(new ApplicationDbContext()).LoginsReport(today, today)));
+            C1.C1Excel.XLSheet sheet = book.Sheets[0];
+            var names = Enumerable.Range(1, sheet.Rows.Count - 1).Select(r => Convert.ToString(sheet[r, 3].Value)).ToList();
+
+            Assert.Single(names, n => n == users[0].username);
+            Assert.Single(names, n => n == users[1].username);
+            Assert.Equal("127.0.0.1", Scalar<string>(Db, "select ip from log_logins where person_id = @p0", users[0].person_id));
+            Assert.Equal(company, Scalar<int>(Db, "select company_id from log_logouts where person_id = @p0", users[0].person_id));
+        }
+
         // J34: a user pins pages to the dashboard, renames one and unpins another; only the user's own remaining
         // pins are listed.
         [Fact]
