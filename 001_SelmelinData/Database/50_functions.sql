@@ -204,7 +204,7 @@ begin
 end
 $$;
 
--- Fees of the accepted offers of a company: the fee band of sys_transaction_fee that the offer amount falls in.
+-- Fees of the accepted offers of a company, as they are recorded in sys_company_transaction (folder 1 outstanding, 2 paid).
 create function search_company_transactions_table(p_company_id integer, p_folder text, p_filter text, p_search text, p_order text)
 returns table(id integer, quote_id integer, offer_id integer, quote_descr text, requestor_company_name text,
               requestor_company_id integer, offer_accepted_amount numeric, fee_percentage numeric, charge_amount numeric,
@@ -213,14 +213,9 @@ language plpgsql stable as
 $$
 begin
     return query execute
-       'select * from (select o.offer_id as id, o.quote_id, o.offer_id, q.quote_descr, c.name as requestor_company_name,
-               q.company_id as requestor_company_id, (o.price * o.qty)::numeric as offer_accepted_amount,
-               f.percentage::numeric as fee_percentage, round((o.price * o.qty * f.percentage / 100)::numeric, 2) as charge_amount,
-               o.last_date as resp_date, 1 as folder
-          from quote_offer o join quote_request q on q.quote_id = o.quote_id
-          left join company c on c.company_id = q.company_id
-          left join sys_transaction_fee f on o.price * o.qty >= f.amountfrom and o.price * o.qty < f.amountto and coalesce(f.active, 1) = 1
-         where o.company_id = $1 and o.status = 30) t where true '
+       'select * from (select id, quote_id, offer_id, quote_descr, requestor_company_name, requestor_company_id,
+               offer_accepted_amount, fee_percentage::numeric as fee_percentage, charge_amount, resp_date, folder
+          from sys_company_transaction where companyid = $1) t where true '
        || coalesce(p_folder, '') || ' ' || coalesce(p_filter, '') || ' ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '')
     using p_company_id;
 end

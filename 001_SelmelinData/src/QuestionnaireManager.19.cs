@@ -47,8 +47,9 @@ namespace SELMELIN.Data
             // while target_stores is an empty string. start_date is today's date with the time
             // part dropped, and completion_days_limit is 10. With a start on the 1st, this gives
             // ten days from that date. categories and categories_list are empty, and the header
-            // has no relations. Empty ValidationResults, DetailIdsToDelete and Choices lists are
-            // set explicitly, so code reading them sees an empty list rather than null.
+            // has no relations. Empty ValidationResults, DetailIdsToDelete, Choices, QuestionGroups
+            // and PointSystemRules lists are set explicitly, so code reading them sees an empty
+            // list rather than null.
             return new QuestionnaireInfo
             {
                 Header = new Questionnaire
@@ -81,6 +82,8 @@ namespace SELMELIN.Data
                     ValidationResults = new List<CustomValidationResult>()
                 },
                 Relations = new List<QuestionnaireRelation>(),
+                QuestionGroups = new List<QuestionnaireQuestionGroup>(),
+                PointSystemRules = new List<PointSystemRule>(),
                 Sections = new List<QuestionnaireSection>{
 
                     new QuestionnaireSection(){

@@ -130,7 +130,6 @@ namespace SELMELIN.Data
                             role_id = crd.role_id
                         };
                         csu = se.Insert<CompanyStoreUsers>(csu);
-                        cm.AddNewCompanyStoreUser(cu.person_id, cs.store_id, crd.role_id, cu.company_id, cu.username);
 
 
                         QuestionnaireManager qm_c = new QuestionnaireManager(db);

@@ -49,7 +49,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J03: Registration keeps a pending registration under an activation token; completing it makes the company
-        // (with the registration's id) and its administrator, who holds the Administrator role with its permissions.
+        // (with the registration's id) and its administrator, who holds the Administrator role with its permissions,
+        // and the company's two introductory questionnaires with their questions, with no error logged.
         [Fact]
         public void J03_RegistrationCompletedBecomesCompanyWithAdministrator()
         {
@@ -62,6 +63,7 @@ namespace SELMELIN.Data.Tests
             ApplicationUserManager users = ApplicationUserManager.Create(new IdentityFactoryOptions<ApplicationUserManager>(), new OwinContext(new Dictionary<string, object> { { "AspNet.Identity.Owin:" + typeof(ApplicationDbContext).AssemblyQualifiedName, ApplicationDbContext.Create() } }));
             Assert.True(users.Create(new ApplicationUser { UserName = username, Email = email }, "Start#123").Succeeded);
             ActivationRequest();
+            long lastError = Count("select coalesce(max(id), 0)::bigint from log_error_bucket");
             bool completed;
             try
             {
@@ -86,6 +88,34 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1L, Count("select count(*) from person_company_role pcr join company_role r on r.role_id = pcr.role_id where pcr.person_id = @p0 and r.company_id = @p1 and r.code = 'Administrator'", personID, companyID));
             Assert.Equal((long)Enum.GetValues(typeof(ModulePermissionForNewCompanies)).Length, Count("select count(*) from company_role_module_permissions m join company_role r on r.role_id = m.role_id where r.company_id = @p0 and r.code = 'Administrator'", companyID));
             Assert.Equal(1L, Count("select count(*) from company_store_users u join company_stores s on s.store_id = u.store_id where s.company_id = @p0 and u.user_id = @p1", companyID, personID));
+            Assert.Equal(new[] { 12L, 12L }, new[] { 0, 1 }.Select(i => Count("select count(*) from questionnaire_question where questionnaire_id = (select questionnaire_id from questionnaire where company_id = @p0 order by questionnaire_id offset @p1 limit 1)", companyID, i)));
+            Assert.Equal(0L, Count("select count(*) from log_error_bucket where id > @p0", lastError));
+        }
+
+        // J03: paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
+        // none left, and a charge already paid or of another company is not paid.
+        [Fact]
+        public void J03_OutstandingFeesArePaidOnce()
+        {
+            int company = new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue - 1);
+            using (var db = new ApplicationDbContext())
+            {
+                db.sys_company_transaction.Add(new sys_company_transaction { companyid = company, offer_id = 1, quote_descr = "Chairs", offer_accepted_amount = 1000, fee_percentage = 3, charge_amount = 30, resp_date = DateTime.Now, folder = 1 });
+                db.sys_company_transaction.Add(new sys_company_transaction { companyid = company, offer_id = 2, quote_descr = "Desks", offer_accepted_amount = 500, fee_percentage = 2.5f, charge_amount = 12.5m, resp_date = DateTime.Now, folder = 1 });
+                db.sys_company_transaction.Add(new sys_company_transaction { companyid = company, offer_id = 3, quote_descr = "Paid", offer_accepted_amount = 100, fee_percentage = 3, charge_amount = 3, resp_date = DateTime.Now, folder = 2 });
+                db.sys_company_transaction.Add(new sys_company_transaction { companyid = company + 1, offer_id = 4, quote_descr = "Other", offer_accepted_amount = 100, fee_percentage = 3, charge_amount = 3, resp_date = DateTime.Now, folder = 1 });
+                db.SaveChanges();
+            }
+
+            Assert.True(new TransactionFeesManager(new ApplicationDbContext()).payOutstandingFees(company, 7));
+            Assert.True(new TransactionFeesManager(new ApplicationDbContext()).payOutstandingFees(company, 7));
+
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.Equal(new[] { 42.5m, 0m }, db.sys_transaction_payment.Where(p => p.company_id == company).OrderBy(p => p.payment_id).Select(p => p.total_payment_amount).ToArray());
+                Assert.Equal(new[] { 1, 2 }, db.sys_transaction_payment_detail.Where(d => d.company_id == company).Select(d => d.offer_id).OrderBy(o => o).ToArray());
+            }
+            Assert.Equal(0L, Count("select count(*) from sys_company_transaction where companyid = @p0 and folder = 1", company));
         }
 
         // J03: registering again under the same e-mail before activating drops the earlier pending registration
