@@ -130,6 +130,35 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
         }
 
+        // J08: a user's company settings start as the defaults, stored under the user's id, and an update changes
+        // that user's settings alone.
+        [Fact]
+        public void J08_CompanySettingsAreKeptUnderTheUsersId()
+        {
+            string[] names = { "set" + NewId(), "set" + NewId() };
+            int[] ids = new int[2];
+            using (var db = new ApplicationDbContext())
+            {
+                var people = names.Select(n => db.person.Add(new person { username = n, email = n + "@example.com", first_name = "Set", last_name = "Tings" })).ToList();
+                db.SaveChanges();
+                ids = people.Select(p => p.person_id).ToArray();
+            }
+
+            var defaults = names.Select(n => new ProfileSettingsManager(new ApplicationDbContext()).getCurrentCompanySettings(n)).ToList();
+            defaults[0].currency = 200;
+            defaults[0].decimalMark = ",";
+            Assert.True(new ProfileSettingsManager(new ApplicationDbContext()).updateCurrentCompanySettings(defaults[0], new LoginInfo { person_id = ids[0] }));
+            var read = names.Select(n => new ProfileSettingsManager(new ApplicationDbContext()).getCurrentCompanySettings(n)).ToList();
+
+            Assert.Equal(ids, read.Select(r => r.person_id));
+            Assert.Equal(new[] { 200, 100 }, read.Select(r => r.currency));
+            Assert.Equal(new[] { ",", "." }, read.Select(r => r.decimalMark));
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.Equal(2, db.person_general_setting.Count(s => ids.Contains(s.person_id)));
+            }
+        }
+
         // J08: a user's skills are set, then changed: a dropped skill goes, a kept one stays, a new one is added.
         [Fact]
         public void ProfileManager_UpdatesPersonSkillsToTheListGiven()

@@ -42,6 +42,29 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(companyID, area.company_id);
         }
 
+        // J04: each company's financial info is stored under the company's id and read back for it; a second save
+        // changes the company's row in place.
+        [Fact]
+        public void J04_CompanyFinancialInfoIsKeptUnderTheCompanysId()
+        {
+            var companies = new[] { new company { company_id = NewCompanyID(), name = "Alpha" }, new company { company_id = NewCompanyID(), name = "Beta" } };
+            using (var db = new ApplicationDbContext())
+            {
+                foreach (company c in companies)
+                    db.Database.ExecuteSqlCommand("insert into company (company_id, name, parent_id, primeaddress, create_date, create_time, verified, verified_date, verified_time, active, country_id, create_user, industry, is_public, primary_contact, last_update, last_user) values (@p0, @p1, 0, 0, now(), localtime, 1, now(), localtime, 1, 0, 0, 0, false, 0, now(), 0)", c.company_id, c.name);
+            }
+            Func<company, string, companySettings> settings = (c, duns) => new companySettings { company = c, companyAddresses = new System.Collections.Generic.List<company_addresses>(), company_certifications = new System.Collections.Generic.List<company_custom_certification>(), company_custom_certifications = new System.Collections.Generic.List<company_custom_certification>(), company_business_types = new System.Collections.Generic.List<CompanyBusinessType>(), company_financial_info = new company_financial_info { duns_number = duns, year_founded = 1990 } };
+
+            Assert.NotNull(new CompanyManager(new ApplicationDbContext()).UpdateCompanySettings(companies[0].company_id, settings(companies[0], "D-A")));
+            Assert.NotNull(new CompanyManager(new ApplicationDbContext()).UpdateCompanySettings(companies[1].company_id, settings(companies[1], "D-B")));
+            Assert.NotNull(new CompanyManager(new ApplicationDbContext()).UpdateCompanySettings(companies[0].company_id, settings(companies[0], "D-A2")));
+
+            var manager = new CompanyManager(new ApplicationDbContext());
+            Assert.Equal("D-A2", manager.getCompanyFinancialInfoByID(companies[0].company_id).duns_number);
+            Assert.Equal("D-B", manager.getCompanyFinancialInfoByID(companies[1].company_id).duns_number);
+            Assert.Equal(1990, manager.getCompanyFinancialInfoByID(companies[1].company_id).year_founded);
+        }
+
         // J09: the expense category pick-list shows the company's active categories only.
         [Fact]
         public void ListManager_ExpenseCategoriesOfTheCompanyActiveOnly()
