@@ -626,20 +626,27 @@ begin
 end
 $$;
 
--- Questions of a level (or of the level's library when the level uses the entire library) with their points.
+-- Questions of a level (or of the level's library when the level uses the entire library) with their points: as the
+-- answer scoring counts them, the sum of the points of the question's choices at the level (the library's default
+-- points of its choices when the level uses the entire library).
 create function cat_level_questions(p_is_entire_library boolean, p_level_id integer, p_library_id integer)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer, display_order integer)
 language sql stable as
 $$
-select lq.id, lq.cat_question_id, lq.cat_setting_level_id, q.default_point::numeric, sl.weight::numeric, false, null::integer,
+select lq.id, lq.cat_question_id, lq.cat_setting_level_id,
+       coalesce((select sum(lqc.point) from cat_level_question_choice lqc
+                 join cat_question_choice c on c.choice_id = lqc.cat_question_choice_id
+                 where lqc.cat_level_question_id = lq.id), 0)::numeric, sl.weight::numeric, false, null::integer,
        q.library_id, lq.display_order
 from cat_level_question lq
 join cat_question q on q.id = lq.cat_question_id and coalesce(q.is_active, true)
 join cat_setting_level sl on sl.id = lq.cat_setting_level_id
 where not p_is_entire_library and lq.cat_setting_level_id = p_level_id and coalesce(lq.is_deleted, false) = false
 union all
-select null::integer, al.cat_que_id, p_level_id, q.default_point::numeric, sl.weight::numeric, true, al.id, al.library_id, al.display_order
+select null::integer, al.cat_que_id, p_level_id,
+       coalesce((select sum(c.default_point) from cat_question_choice c where c.question_id = al.cat_que_id), 0)::numeric,
+       sl.weight::numeric, true, al.id, al.library_id, al.display_order
 from cat_question_add_library al
 join cat_question q on q.id = al.cat_que_id and coalesce(q.is_active, true)
 join cat_setting_level sl on sl.id = p_level_id
@@ -670,7 +677,7 @@ $$
 select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.total_point, q.weight, q.is_entire_library,
        q.cat_question_add_library_id, q.library_id
 from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
-where q.cat_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}'))
+where (q.cat_level_question_id is null or q.cat_level_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}')))
 order by random() limit 1
 $$;
 
@@ -684,7 +691,7 @@ select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.tot
 from cat_setting_level sl
 cross join lateral cat_level_questions(coalesce(sl.is_entire_library, false), sl.id, sl.library_id) q
 where sl.cat_setting_id = p_cat_setting_id and coalesce(sl.is_deleted, false) = false
-  and q.cat_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}'))
+  and (q.cat_level_question_id is null or q.cat_level_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}')))
 order by random() limit 1
 $$;
 
@@ -707,7 +714,7 @@ $$
 select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.total_point, q.weight, q.is_entire_library,
        q.cat_question_add_library_id, q.library_id
 from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
-where q.cat_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}'))
+where (q.cat_level_question_id is null or q.cat_level_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}')))
 order by q.display_order nulls last, q.cat_question_id limit 1
 $$;
 

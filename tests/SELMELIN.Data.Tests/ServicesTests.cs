@@ -92,6 +92,56 @@ namespace SELMELIN.Data.Tests
             Assert.DoesNotContain("1=1", where);
         }
     
+        // J48: a question's choices are saved new (no choice id yet), edited and added, and the
+        // question lists them as saved.
+        [Fact]
+        public void J48_QuestionChoicesAreSavedEditedAndAdded()
+        {
+            int company = NewCompany();
+            int question = NewCompany();
+            var service = new QuestionChoiceService(Db, "Npgsql");
+
+            var yes = service.Upsertquestion(new CATQuestionChoiceDetail { description = "Yes", default_point = 3, correct_flag = true, question_id = question }, 5, company);
+            service.Upsertquestion(new CATQuestionChoiceDetail { description = "No", default_point = 0, question_id = question }, 5, company);
+            yes.description = "Yes, always";
+            var edited = service.Upsertquestion(yes, 5, company);
+            bool added = service.AddQuestionChoice(new CATQuestionChoice { description = "Sometimes", default_point = 1, question_id = question, company_id = company });
+
+            Assert.Equal(yes.choice_id, edited.choice_id);
+            Assert.True(added);
+            Assert.Equal(new[] { "Yes, always", "No", "Sometimes" }, service.Get_CAT_QuestionChoice(question).OrderBy(c => c.choice_id).Select(c => c.description).ToArray());
+        }
+
+        // J50: a CAT's highest score adds up all its questions, each worth the points of its
+        // choices at the level times the level's weight; "next question" asks each question once.
+        [Fact]
+        public void J50_MaxScoreAddsThePointsOfEveryQuestionAsked()
+        {
+            int company = NewCompany();
+            var questions = new CATQuestionRepository(Db, "Npgsql", "id");
+            var choices = new CATQuestionChoiceRepository(Db, "Npgsql", "choice_id");
+            Func<string, int[], int> question = (text, points) =>
+            {
+                int id = questions.Insert(new CATQuestion { que_description = text, is_active = true, company_id = company }).id;
+                foreach (int point in points)
+                    choices.Insert(new CATQuestionChoice { description = text + point, default_point = point, question_id = id, company_id = company });
+                return id;
+            };
+            int a = question("A", new[] { 2, 3 }), b = question("B", new[] { 4, 0 }), c = question("C", new[] { 8 });
+            var setting = new CATSettingRepository(Db, "Npgsql", "id").Insert(new CATSetting { title = "Safety", company_id = company, is_active = true, valid_from = DateTime.Today, valid_to = DateTime.Today, starting_action = (int)POCOs.Enums.CAT_Setting_Starting_Action.NEXTQUESTION });
+            int level = new CATSettingLevelRepository(Db, "Npgsql", "id").Insert(new CATSettingLevel { cat_setting_id = setting.id, title = "Easy", weight = 1, active = true, company_id = company }).id;
+            new CATLevelQuestionService(Db, "Npgsql").UpsertCATSettingLevelQuestion(new List<CATLevelQuestionDetail>
+            {
+                new CATLevelQuestionDetail { cat_setting_level_id = level, cat_question_id = c, display_order = 3 },
+                new CATLevelQuestionDetail { cat_setting_level_id = level, cat_question_id = a, display_order = 1 },
+                new CATLevelQuestionDetail { cat_setting_level_id = level, cat_question_id = b, display_order = 2 }
+            }, 5, company);
+
+            decimal max = new CATMaxScoreModule(Db, "Npgsql").CalculateMaxScore(new CATSettingDetail { id = setting.id, no_of_questions = 3, starting_level = level, starting_action = setting.starting_action });
+
+            Assert.Equal(17, max);
+        }
+    
         // J47: the nightly sync publishes a product whose publish date has passed, archives one
         // whose archive date has passed, and leaves a product scheduled for later as a draft.
         [Fact]

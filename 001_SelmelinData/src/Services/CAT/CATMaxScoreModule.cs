@@ -69,11 +69,11 @@ namespace SELMELIN.Data.Services.CAT
             this.catQuestionLibraryVisibleToRepository = catQuestionLibraryVisibleToRepository;
         }
         /// <summary>
-        /// Only the starting question counts toward the returned score, and it is treated as
-        /// answered correctly. Its points are reference_max_points when is_reference_max_points is
-        /// set, otherwise the question's total_point, and they are multiplied by its weight. For
-        /// example, 10 points at weight 1.5 gives 15. The method returns 0 when no_of_questions or
-        /// starting_level is zero or negative.
+        /// Adds up no_of_questions questions, each treated as answered correctly: the starting
+        /// question, then each one GenerateNextAction picks after it. A question's points are
+        /// reference_max_points when is_reference_max_points is set, otherwise the question's
+        /// total_point, and they are multiplied by its weight. For example, 10 points at weight 1.5
+        /// gives 15. The method returns 0 when no_of_questions or starting_level is zero or negative.
         /// </summary>
         public decimal CalculateMaxScore(CATSettingDetail catSettingDetails) {
             decimal maxscore = 0;
@@ -123,6 +123,22 @@ namespace SELMELIN.Data.Services.CAT
                 currentCondition.cat_question_add_library_id = nextAction.cat_question_add_library_id;
                 //ADD HIGHEST POSSIBLE SCORE ON THE MY ABILITY SCENARIO
                 maxscore = maxscore + ((catSettingDetails.is_reference_max_points ? (decimal)catSettingDetails.reference_max_points : nextAction.total_point) * nextAction.weight);
+                //NEXT ITEMS PART
+                for (int i = 1; i < maxquestions; i++)
+                {
+                    nextAction = GenerateNextAction(currentCondition, questions);
+                    if (nextAction == null)
+                    {
+                        break;
+                    }
+                    questions.Add(nextAction);
+                    currentCondition.current_level = nextAction.cat_setting_level_id;
+                    currentCondition.current_answer_points = catSettingDetails.is_reference_max_points ? (decimal)catSettingDetails.reference_max_points : nextAction.total_point;
+                    currentCondition.current_answer_score = currentCondition.current_answer_points * nextAction.weight;
+                    currentCondition.number_of_correct_answers += 1;
+                    currentCondition.number_of_questions_answered += 1;
+                    maxscore = maxscore + currentCondition.current_answer_score;
+                }
             }
             return maxscore;
         }

@@ -54,7 +54,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 return
                 @"UPDATE cat_question_choice 
                             SET description=:description,comment=:comment,default_point=:default_point,correct_flag=:correct_flag
-                         WHERE id=:id
+                         WHERE choice_id=:choice_id
                             RETURNING choice_id,description,comment,default_point,correct_flag,question_id,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
@@ -76,7 +76,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         public CATQuestionChoiceDetail UpsertCATQuestionChoice(CATQuestionChoiceDetail data, int personID, int companyID)
         {
             CATQuestionChoice detail = new CATQuestionChoice();
-            if (data.choice_id == 0)
+            if (data.choice_id.GetValueOrDefault() == 0)
             {
                 data.company_id = companyID;
                 data.create_date = DateTime.Now;
@@ -132,10 +132,9 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             catque.create_date = DateTime.Now;
             catque.last_update = DateTime.Now;
 
-            string query = string.Empty;
             if (catque != null)
             {               
-                this.ExecuteQuery(query);
+                this.Insert(catque);
                 return true;
             }
             else
