@@ -1147,7 +1147,7 @@ select b.id,
        b.image,
        b.is_deleted,
        b.status,
-       b.status_label,
+       null::text as status_label,
        null::integer as category_count,
        null::integer as product_count,
        b.is_auto_publish,
@@ -1155,7 +1155,7 @@ select b.id,
        b.is_auto_archive,
        b.auto_archive_date,
        b.rendering_layout_template_id
-from mag_search_category b;
+from marketplace_category b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MemberGroupRepository.cs
 create view mag_member_group_view as
@@ -1683,20 +1683,20 @@ select b.id,
        b.company_id,
        b.is_deleted,
        b.reward_type_group_id,
-       null::text as rewardgroupname,
-       null::integer as value,
-       null::text as redumion_price,
+       b.rewardgroupname,
+       b.value,
+       b.redumion_price,
        b.comment,
        b.from_date,
        b.to_date,
-       null::boolean as visible_in_rules,
-       null::numeric as weight_vs_money,
+       b.visible_in_rules,
+       b.weight_vs_money,
        null::boolean as mandatory_equiv,
        null::integer as attachmentid,
        null::integer as detail_id,
-       null::bytea as icon,
+       b.icon,
        null::text as image
-from mywallet_reward_type b;
+from mywallet_reward_type_header b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/SmartControlruleViewRepository.cs
 create view mywallet_smart_control_rule_view as

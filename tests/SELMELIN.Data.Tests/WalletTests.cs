@@ -469,7 +469,7 @@ namespace SELMELIN.Data.Tests
             int person = NewPerson(company);
             var service = new UserAddressService(Db, "Npgsql");
             var home = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "1 High St", city = "Patras" }, person, company);
-            var work = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "9 Port Rd", city = "Patras" }, person, company);
+            var work = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "9 Port Rd", city = "Athens" }, person, company);
 
             Assert.DoesNotContain(service.UserAddressList(company, person), a => a.default_address);
             service.SetdefaultAddress(home.id, person);
@@ -478,6 +478,129 @@ namespace SELMELIN.Data.Tests
             var addresses = service.UserAddressList(company, person);
             Assert.Equal(2, addresses.Count);
             Assert.Equal(work.id, Assert.Single(addresses, a => a.default_address).id);
+            Assert.Equal("Patras", addresses.Single(a => a.id == home.id).city);
+        }
+
+        // J56: POI price list entries keep their title and price list value when saved and
+        // edited.
+        [Fact]
+        public void J56_PoiPriceListEntriesKeepTitleAndPriceListValue()
+        {
+            int company = NewCompany();
+            WebRequest.SignIn(5, company);
+            var service = new PoiPricelistService(Db, "Npgsql");
+            Func<PoiPricelist_Detail, PoiPricelist_Detail> save = entry => service.UpsertPoiPriceListDetails(entry, 5, company);
+
+            var soap = save(new PoiPricelist_Detail { Item_ID = 1, title = "Soap", price_value = 3, price_list_value = 4, date_from = DateTime.Today, date_to = DateTime.Today.AddDays(7) });
+            save(new PoiPricelist_Detail { Item_ID = 2, title = "Towel", price_value = 9, price_list_value = 8, date_from = DateTime.Today, date_to = DateTime.Today.AddDays(7) });
+            soap.price_list_value = 5;
+            var edited = save(soap);
+
+            Assert.Equal("Soap", edited.title);
+            Assert.Equal("Soap:5,Towel:8", Scalar<string>("select string_agg(title || ':' || price_list_value, ',' order by id) from poi_pricelist where company_id = @p0", company));
+        }
+
+        // J51: wallet entries are stored with the action they reward, and an edit changes it.
+        [Fact]
+        public void J51_WalletEntriesKeepTheActionTheyReward()
+        {
+            int company = NewCompany();
+            var service = new MyWalletEntriesService(Db, "Npgsql");
+            Func<int, int, MyWalletEntriesDetail> entry = (action, amount) => service.UpsertMywalletEntries(new MyWalletEntriesDetail { action_id_id = action, rewardtype_id = 7, amount = amount, reward_valid_from = DateTime.Today, reward_valid_to = DateTime.Today.AddDays(9) }, 5, company);
+
+            var share = entry(3, 5);
+            entry(4, 10);
+            share.action_id_id = 6;
+            service.UpsertMywalletEntries(share, 5, company);
+
+            Assert.Equal("6:5,4:10", Scalar<string>("select string_agg(action_id || ':' || amount, ',' order by id) from mywallet_entries where company_id = @p0", company));
+        }
+
+        // J51: reward types saved on the rewards screen are listed by its search, for their
+        // company only, and a title already taken is found whatever its case.
+        [Fact]
+        public void J51_SavedRewardTypesAreListedAndATakenTitleIsFound()
+        {
+            int company = NewCompany();
+            var service = new RewardTypeService(Db, "Npgsql");
+            Action<string, int> save = (title, owner) => service.UpsertRewardType(new RewardTypeDetail { title = title + " " + company, Detail = new List<RewardTypeDet>() }, 5, owner);
+            save("Stars", company);
+            save("Miles", company);
+            save("Coins", company + 1);
+
+            object found = service.SearchRewardType(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "title", sortOrder = "ASC" }, company);
+            var listed = ((IEnumerable<RewardType>)found.GetType().GetProperty("Data").GetValue(found)).Select(r => r.title).ToArray();
+
+            Assert.Equal(new[] { "Miles " + company, "Stars " + company }, listed);
+            Assert.Single(service.IsExist_List("STARS " + company, DateTime.Today, DateTime.Today));
+        }
+
+        // J53: products put in the cart get lines of their own, and the cart totals their
+        // redemption prices by reward type, for reward types saved on the rewards screen.
+        [Fact]
+        public void J53_CartLinesHaveTheirOwnIdsAndTotalByRewardType()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            var types = new RewardTypeService(Db, "Npgsql");
+            int stars = types.UpsertRewardType(new RewardTypeDetail { title = "Stars", Detail = new List<RewardTypeDet>() }, 5, company).id;
+            int miles = types.UpsertRewardType(new RewardTypeDetail { title = "Miles", Detail = new List<RewardTypeDet>() }, 5, company).id;
+            int mug = NewCompany(), cap = NewCompany();
+            Scalar<int>("insert into mywallet_product_redemption_price(product_id, rewardtype_id, value, is_deleted) values (@p0, @p1, 30, false), (@p2, @p1, 20, false), (@p2, @p3, 4, false) returning id", mug, stars, cap, miles);
+            var cart = new MyWalletProductCartService(Db, "Npgsql");
+            Func<int, int, string, MyWalletProductCartDetail> put = (product, type, name) => cart.UpsertProductInCart(new MyWalletProductCartDetail { product_id = product, rewardtype_id = type, rewardtype_name = name }, person, company);
+
+            var first = put(mug, stars, "Stars");
+            var second = put(cap, miles, "Miles");
+            cart.UpdateProductQtyInCart(second.id, 2);
+            WebRequest.SignIn(person, company);
+            var totals = cart.GetTotalCartPrice(company);
+
+            Assert.NotEqual(0, first.id);
+            Assert.NotEqual(first.id, second.id);
+            Assert.Equal(new[] { "Miles:12", "Stars:30" }, totals.Select(t => t.rewardtype_name + ":" + t.total_qty).ToArray());
+        }
+
+        // J54: the category tree shows the item categories saved, each under its parent in
+        // order.
+        [Fact]
+        public void J54_CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
+        {
+            int company = NewCompany();
+            var service = new ItemCategoryServices(Db, "Npgsql");
+            Func<string, int, int, ItemCategoryDetail> add = (name, parent, order) =>
+                service.UpsertItemCategory(new ItemCategoryDetail { description = name, parent_id = parent, order = order, active = true }, 5, company);
+            var soaps = add("Soaps", 0, 0);
+            add("Rose", soaps.id, 1);
+            add("Olive", soaps.id, 0);
+
+            var tree = service.GetItemCategoryTree(company);
+
+            var root = Assert.Single(tree.nodes);
+            Assert.Equal("Soaps", root.description);
+            Assert.Equal(new[] { "Olive", "Rose" }, root.children.Select(c => c.description).ToArray());
+        }
+
+        // J55: the cart lists every item put in it, with or without an image, under the cart
+        // line's id, and deleting that line leaves the other.
+        [Fact]
+        public void J55_CartListsEveryItemAndDeletesALineByItsId()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            Func<string, int> item = title => Scalar<int>("insert into marketplace_item_master(id, title, item_full_title, company_id, is_deleted, active, visible) values (@p0, @p1, @p1, @p2, false, true, true) returning id", NewCompany(), title, company);
+            int soap = item("Soap"), towel = item("Towel");
+            Scalar<int>("insert into marketplace_item_attachment(market_place_item_master_id, file_data, flag, company_id) values (@p0, @p1, 40, @p2) returning id", soap, new byte[] { 1, 2 }, company);
+            var service = new ItemCartServices(Db, "Npgsql");
+            service.UpsertItemCartbyApi(new itemcartDTO { item_id = soap, quantity = 1 }, person, company);
+            service.UpsertItemCartbyApi(new itemcartDTO { item_id = towel, quantity = 2 }, person, company);
+
+            var lines = service.GetItemCart(person, company);
+            bool deleted = service.DeleteItemcartByAPI(lines.Single(l => l.title == "Soap").id, company, person);
+
+            Assert.Equal(new[] { "Soap", "Towel" }, lines.OrderBy(l => l.title).Select(l => l.title).ToArray());
+            Assert.True(deleted);
+            Assert.Equal("Towel", Assert.Single(service.GetItemCart(person, company)).title);
         }
     }
 }

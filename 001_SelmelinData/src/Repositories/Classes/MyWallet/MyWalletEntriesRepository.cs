@@ -51,7 +51,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                 // Rows returned by Insert and Update carry only table columns, so fields that
                 // exist only in the view stay unset on them.
                 return @"INSERT INTO mywallet_entries(action_id, rewardtype_group_id, rewardtype_id, amount, reward_valid_from, reward_valid_to, status_id,source_id,create_date,create_user,last_update,last_user,company_id,is_deleted)
-						VALUES (:action_id, :rewardtype_group_id, :rewardtype_id, :amount, :reward_valid_from, :reward_valid_to, :status_id,:source_id,now(),:create_user,now(),:last_user,:company_id,:is_deleted)
+						VALUES (:action_id_id, :rewardtype_group_id, :rewardtype_id, :amount, :reward_valid_from, :reward_valid_to, :status_id,:source_id,now(),:create_user,now(),:last_user,:company_id,:is_deleted)
                         RETURNING id,action_id, rewardtype_group_id, rewardtype_id, amount, reward_valid_from, reward_valid_to, status_id,source_id,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
@@ -63,7 +63,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                 // last_update is set to now() here, so the value put on data.last_update is not
                 // stored; company_id and create_* are never changed by an update.
                 return @"UPDATE mywallet_entries 
-                            SET action_id=:action_id,
+                            SET action_id=:action_id_id,
                                 rewardtype_group_id=:rewardtype_group_id,
                                 rewardtype_id=:rewardtype_id,
                                 amount=:amount,

@@ -66,7 +66,8 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
 
         /// <summary>
         /// An id of 0 means a new entry, stamped with the company and creator and active; any other
-        /// id updates that row. The entry returned is built from the stored row.
+        /// id updates that row. The entry returned is built from the stored row. The copy
+        /// constructors leave out title and price_list_value, so both are carried across here.
         /// </summary>
         public PoiPricelist_Detail UpsertpoipricelistDetail(PoiPricelist_Detail data, int personID, int companyID)
         {
@@ -77,9 +78,10 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
                 data.create_user = personID;
                 data.is_deleted = false;
                 data.is_active = true;
-                return new PoiPricelist_Detail(Insert(new PoiPricelist(data)));
             }
-            return new PoiPricelist_Detail(Update(new PoiPricelist(data)));
+            PoiPricelist row = new PoiPricelist(data) { title = data.title, price_list_value = data.price_list_value };
+            PoiPricelist stored = data.id == 0 ? Insert(row) : Update(row);
+            return new PoiPricelist_Detail(stored) { title = stored.title, price_list_value = stored.price_list_value };
         }
 
         /// <summary>

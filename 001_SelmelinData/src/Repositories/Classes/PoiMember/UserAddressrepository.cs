@@ -41,8 +41,8 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
             {
                 // create_date and last_update come from the database clock, so the DateTime.Now
                 // values set in UpsertAddress are not stored.
-                return @"INSERT INTO user_addresses(address,surname,name,mobile,postcode,description,country,person_id,isactive,create_date,create_user,last_update,last_user,company_id,is_deleted,state,default_address)
-						VALUES (:address,:surname,:name,:mobile,:postcode,:description,:country,:person_id,:isactive,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:state,:default_address)
+                return @"INSERT INTO user_addresses(address,surname,name,mobile,postcode,description,country,city,person_id,isactive,create_date,create_user,last_update,last_user,company_id,is_deleted,state,default_address)
+						VALUES (:address,:surname,:name,:mobile,:postcode,:description,:country,:city,:person_id,:isactive,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:state,:default_address)
                         RETURNING id,address,surname,isactive,person_id,is_deleted,name,mobile,postcode,country;";
 
             }
