@@ -230,20 +230,20 @@ namespace SELMELIN.Data
                 paging.sort = new List<SortNode>();
                 paging.quickFilter = new List<FilterNode>();
 
-                // The latest period is taken across the whole table, not filtered by company, so
-                // another company's latest period decides whether this one overlaps. The paging
-                // built above is not used by this query.
-                string query = @"
-                                    select * from company_hsoilrule_period
-                                    where valid_until = (select MAX(valid_until)
-                                                           from company_hsoilrule_period)
-                                    "; 
+                // The latest period of the user's company decides whether this one overlaps. The
+                // paging built above is not used by this query.
+                QueryExtender query = new QueryExtender()
+                {
+                    Where = @"company_id = @company_id and valid_until = (select MAX(valid_until)
+                                                           from company_hsoilrule_period where company_id = @company_id)"
+                };
+                query.Parameters.Add("@company_id", CurrentProfile.LoginUser.company);
 
                 using (SQLExecute sqlEx = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // When several periods share the greatest valid_until, only the first row
                     // returned is checked.
-                    var result = sqlEx.Query<RalreTroRulePeriod>(query).FirstOrDefault();
+                    RalreTroRulePeriod result = sqlEx.Select<RalreTroRulePeriod>(query, true);
                     
                     if (result != null)
                     {

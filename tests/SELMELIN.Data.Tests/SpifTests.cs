@@ -459,5 +459,23 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.AddUpdateShip(new Ship { ship_code = code, company_id = companyID, ship_description = "Other", enabled = true }));
             Assert.Single(manager.GetCompanyShipsTypes(companyID));
         }
+
+        // J32: a rule period is checked against the latest period of its own company: one covering
+        // today is saved though another company's period runs later, and one starting on the day
+        // the first ends is refused.
+        [Fact]
+        public void J32_RulePeriodOverlapIsCheckedWithinTheCompany()
+        {
+            int companyID = NewId(), otherID = NewId();
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            WebRequest.SignIn(NewId(), otherID);
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "Later", description = "", valid_from = DateTime.Today.AddYears(50), valid_until = DateTime.Today.AddYears(51), company_id = otherID });
+            WebRequest.SignIn(NewId(), companyID);
+
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "Now", description = "", valid_from = DateTime.Today.AddDays(-30), valid_until = DateTime.Today.AddDays(30), company_id = companyID });
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "Overlap", description = "", valid_from = DateTime.Today.AddDays(30), valid_until = DateTime.Today.AddDays(60), company_id = companyID });
+
+            Assert.Equal("Now", Assert.Single(manager.GetPeriodsByCompanyId(companyID)).code);
+        }
     }
 }
