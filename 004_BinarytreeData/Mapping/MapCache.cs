@@ -77,8 +77,9 @@ namespace Binarytree.Data.Mapping
                 return value is DateTime time ? time.TimeOfDay : TimeSpan.Parse(value.ToString(), CultureInfo.InvariantCulture);
             if (target == typeof(DateTimeOffset))
                 return value is DateTime date ? new DateTimeOffset(date) : DateTimeOffset.Parse(value.ToString(), CultureInfo.InvariantCulture);
+            // The callers write filter dates day first (dd/MM/yyyy), whatever the culture.
             if (value is string text && target == typeof(DateTime))
-                return DateTime.Parse(text, CultureInfo.CurrentCulture);
+                return DateTime.TryParseExact(text, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime day) ? day : DateTime.Parse(text, CultureInfo.CurrentCulture);
             return System.Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -71,6 +72,51 @@ namespace SELMELIN.Data.Tests
             Assert.True(a.settings_id > 0 && b.settings_id > 0 && a.settings_id != b.settings_id);
             Assert.Equal(second, manager.GetRalreTroSettingsByCompanyID(second).company_id);
             Assert.Equal(b.settings_id, manager.GetRalreTroSettingsByCompanyID(second).settings_id);
+        }
+
+        // J32: the rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
+        // a changed rule prices the platts of its period, and not one after it.
+        [Fact]
+        public void J32_RuleChangedReadsDayFirstFilterDatesInAnyCulture()
+        {
+            int companyID = NewId(), ruleID = NewId();
+            DateTime from = new DateTime(2100 + NewId() % 700, 3, 14);
+            WebRequest.SignIn(NewId(), companyID);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, results_decimal_precision = 5, bypass_restrictions = true });
+            var period = manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "P" + ruleID, description = "", valid_from = from, valid_until = from.AddDays(10), company_id = companyID });
+            using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into company_daily_platts(platt_date, gas_oil, fixing_price, company_id) values (@d, 648, 1.085, @c), (@d + 6, 700, 1.1, @c), (@d + 11, 800, 1, @c)", cnn);
+                cmd.Parameters.AddWithValue("d", NpgsqlTypes.NpgsqlDbType.Date, from);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+            }
+            var rule = new RalreTroParam { param_id = ruleID, param_code = "R" + ruleID, param_value = 12.5m, fuel_id = 5, port_id = 1, oiler_id = 2, rule_period_id = period.period_id, company_id = companyID };
+
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                Assert.True(manager.ruleChanged(rule, new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = "GO" } }, new List<Port> { new Port { port_id = 1, port_code = "PIR" } }, new List<Oiler> { new Oiler { oiler_id = 2, oiler_code = "OIL" } }));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            var prices = new List<string>();
+            using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select reference_date, rule_result_dollar, round(rule_result_euro, 5) from company_ralretro_archive where rule_id = @r order by reference_date", cnn);
+                cmd.Parameters.AddWithValue("r", ruleID);
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        prices.Add(reader.GetDateTime(0).ToString("yyyy-MM-dd") + " " + reader.GetDecimal(1) + " " + reader.GetDecimal(2));
+            }
+            Assert.Equal(new[] { from.ToString("yyyy-MM-dd") + " 0.6605 0.60876", from.AddDays(6).ToString("yyyy-MM-dd") + " 0.7125 0.64773" }, prices);
         }
     }
 }
