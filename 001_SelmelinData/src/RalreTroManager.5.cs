@@ -40,7 +40,7 @@ namespace SELMELIN.Data
 
             try
             {
-                var pagingMonth = new Binarytree.Data.Extenders.PagingExtender { totalPages = 1, totalRows = 1, pageIndex = 0, pageSize = 10, filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("", "", "", "") { key = "reference_date", mark = ">=", value = dateFrom }, new Binarytree.Data.Extenders.FilterNode("", "", "", "") { key = "reference_date", mark = "<=", value = dateTo } }, sort = new List<Binarytree.Data.Extenders.SortNode>(), quickFilter = new List<Binarytree.Data.Extenders.FilterNode>() };
+                var pagingMonth = new Binarytree.Data.Extenders.PagingExtender { totalPages = 1, totalRows = 1, pageIndex = 0, pageSize = 10, filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("", "", "", "") { key = "reference_date", mark = ">=", value = dateFrom }, new Binarytree.Data.Extenders.FilterNode("", "", "", "") { key = "reference_date", mark = "<=", value = dateTo }, new Binarytree.Data.Extenders.FilterNode("", "", "", "") { key = "company_id", mark = "equals", value = CurrentProfile.LoginUser.company.ToString() } }, sort = new List<Binarytree.Data.Extenders.SortNode>(), quickFilter = new List<Binarytree.Data.Extenders.FilterNode>() };
 
                 List<RalreTroRuleArchive> sourceList;
 				List<RalreTroParam> outerList;

@@ -477,5 +477,39 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("Now", Assert.Single(manager.GetPeriodsByCompanyId(companyID)).code);
         }
+
+        // J32: the fuel price report lists the company's own rule prices per day, in dollars and
+        // euros under its fuel and oiler, whatever another company archived for the same day.
+        [Fact]
+        public void J32_FuelPriceReportListsTheCompanysOwnRules()
+        {
+            int companyID = NewId(), otherID = NewId(), id = NewId();
+            DateTime day = new DateTime(2100, 1, 1).AddDays(NewId() % 200000);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            WebRequest.SignIn(NewId(), otherID);
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = otherID, bypass_restrictions = true });
+            manager.CalculateRule(new RalreTroDailyPlatts { platt_date = day, gas_oil = 500m, fixing_price = 1m, company_id = otherID },
+                new RalreTroParam { param_id = NewId(), param_code = "X" + id, param_value = 1m, fuel_id = 5, port_id = 1, oiler_id = 2, company_id = otherID },
+                new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = "X" + id } }, new List<Port> { new Port { port_id = 1, port_code = "X" + id } }, new List<Oiler> { new Oiler { oiler_id = 2, oiler_code = "X" + id } });
+            WebRequest.SignIn(NewId(), companyID);
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, results_decimal_precision = 5, bypass_restrictions = true });
+            var fuel = manager.AddUpdateFuelType(new FuelType { fuel_code = "go" + id, fuel_description = "Gas oil", company_id = companyID, enabled = true });
+            var oiler = manager.AddUpdateOiler(new Oiler { oiler_code = "oil" + id, oiler_description = "Truck", company_id = companyID, enabled = true });
+            var port = manager.AddUpdatePort(new Port { port_code = "pir" + id, port_description = "Piraeus", company_id = companyID, enabled = true });
+            var rule = new RalreTroParam { param_id = id, param_code = "R" + id, param_value = 12.5m, fuel_id = 5, port_id = port.port_id, oiler_id = oiler.oiler_id, company_id = companyID };
+            var fuels = new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = fuel.fuel_code } };
+            manager.CalculateRule(new RalreTroDailyPlatts { platt_date = day, gas_oil = 648m, fixing_price = 1.085m, company_id = companyID }, rule, fuels, new List<Port> { port }, new List<Oiler> { oiler });
+            manager.CalculateRule(new RalreTroDailyPlatts { platt_date = day.AddDays(1), gas_oil = 700m, fixing_price = 1.1m, company_id = companyID }, rule, fuels, new List<Port> { port }, new List<Oiler> { oiler });
+
+            var book = new C1.C1Excel.C1XLBook();
+            book.Load(new MemoryStream(manager.FuelPriceReport(day.ToString("dd/MM/yyyy"), day.AddDays(1).ToString("dd/MM/yyyy"))));
+
+            var sheet = book.Sheets[0];
+            Assert.Equal("pir" + id, sheet[0, 2].Value);
+            Assert.Equal("Gas oil       Truck       $/KG", sheet[1, 2].Value);
+            Assert.Equal(new object[] { day.AddDays(1).ToString("dd-MM-yyyy"), "1.10000", "0.71250", "0.64773" }, Enumerable.Range(0, 4).Select(c => sheet[2, c].Value).ToArray());
+            Assert.Equal(new object[] { day.ToString("dd-MM-yyyy"), "1.08500", "0.66050", "0.60876" }, Enumerable.Range(0, 4).Select(c => sheet[3, c].Value).ToArray());
+            Assert.Null(sheet[1, 4].Value);
+        }
     }
 }
