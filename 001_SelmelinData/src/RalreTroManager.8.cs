@@ -36,7 +36,8 @@ namespace SELMELIN.Data
                 // without a proxy.
                 System.Boolean.TryParse(System.Configuration.ConfigurationManager.AppSettings["isBehindProxy"], out isBehindProxy);
 
-                _path =
+                // The address of the ECB's history file, unless the EcbFixingsUrl setting gives another.
+                _path = System.Configuration.ConfigurationManager.AppSettings["EcbFixingsUrl"] ??
                     "https://www.ecb.europa.eu/stats/eurofxref/eurofxref-hist.xml?814c24c23476cd3a35426786f73d433b";
 
                 if (isBehindProxy)

@@ -511,5 +511,48 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new object[] { day.ToString("dd-MM-yyyy"), "1.08500", "0.66050", "0.60876" }, Enumerable.Range(0, 4).Select(c => sheet[3, c].Value).ToArray());
             Assert.Null(sheet[1, 4].Value);
         }
+
+        // J32: the ECB's history file is read from the address set for it; each fixing's dollar
+        // rate is stored for its day and the days up to the next fixing, other currencies not.
+        [Fact]
+        public void J32_EcbFixingsAreStoredFromTheConfiguredFile()
+        {
+            DateTime day = new DateTime(100, 1, 1).AddDays(NewId() % 600000);
+            string file = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><gesmes:Envelope xmlns:gesmes=\"http://www.gesmes.org/xml/2002-08-01\" xmlns=\"http://www.ecb.int/vocabulary/2002-08-01/eurofxref\">"
+                + "<gesmes:subject>Reference rates</gesmes:subject><Cube>"
+                + "<Cube time=\"" + day.AddDays(3).ToString("yyyy-MM-dd") + "\"><Cube currency=\"USD\" rate=\"1.0426\"/><Cube currency=\"JPY\" rate=\"164.15\"/></Cube>"
+                + "<Cube time=\"" + day.ToString("yyyy-MM-dd") + "\"><Cube currency=\"JPY\" rate=\"162.39\"/><Cube currency=\"USD\" rate=\"1.0286\"/></Cube>"
+                + "</Cube></gesmes:Envelope>";
+            using (var listener = new System.Net.HttpListener())
+            {
+                string url = ConfigurationManager.AppSettings["EcbFixingsUrl"];
+                listener.Prefixes.Add(url.Substring(0, url.LastIndexOf('/') + 1));
+                listener.Start();
+                var served = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var ctx = listener.GetContext();
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes(file);
+                    ctx.Response.ContentType = "text/xml";
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                });
+
+                new RalreTroManager(new ApplicationDbContext()).initFixings();
+                served.Wait(5000);
+            }
+
+            var stored = new List<Tuple<DateTime, decimal>>();
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select reference_date, fixing_price from sys_euro_dollar_fixing where reference_date between @f and @t order by reference_date", cnn);
+                cmd.Parameters.AddWithValue("f", day.AddDays(-1));
+                cmd.Parameters.AddWithValue("t", day.AddDays(4));
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        stored.Add(Tuple.Create(reader.GetDateTime(0), reader.GetDecimal(1)));
+            }
+            Assert.Equal(new[] { Tuple.Create(day, 1.0286m), Tuple.Create(day.AddDays(1), 1.0286m), Tuple.Create(day.AddDays(2), 1.0286m), Tuple.Create(day.AddDays(3), 1.0426m) }, stored);
+        }
     }
 }
