@@ -2002,29 +2002,7 @@ create table person_company_role
     create_time time,
     last_user integer,
     last_update timestamp,
-    last_time time,
-    event_time timestamp,
-    type_id integer,
-    event_id integer,
-    user_id integer,
-    user_code text,
-    module_id integer,
-    source_id integer,
-    agent_details text,
-    address_ip text,
-    reference_id integer,
-    reference_code text,
-    is_favourite boolean,
-    is_pinned boolean,
-    store_id integer,
-    mobile_version integer,
-    entity_type integer,
-    latitude text,
-    longitude text,
-    os_version text,
-    location_time timestamp,
-    relationship_id integer,
-    related_role_code text
+    last_time time
 );
 
 -- map:002_SELMELINPOCOs/src/Profile/PersonDegress.cs

@@ -543,6 +543,31 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("My targets", pin.name);
             Assert.Equal("/targets", pin.link);
         }
+
+        // J34: the activity chart counts the company's events of its type per day, a label a day; the view
+        // pinned to the home page is listed with its type's name.
+        [Fact]
+        public void J34_ActivityChartCountsEventsPerDayAndPinnedViewIsListed()
+        {
+            LoginInfo user = NewUser();
+            DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
+            int type = Scalar<int>(Db, "insert into analytics_activity_event_type(module_id, code, description, active) values (99, 'login', 'Logins', true) returning type_id");
+            Scalar<int>(Db, "insert into analytics_activity(company_id, user_id, event_time, type_id) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p3), (@p5, @p1, @p4, @p3)",
+                user.company, user.person_id, day, type, day.AddDays(1), user.company + 1);
+            var manager = new AnalyticsManager(new ApplicationDbContext());
+            Analytics chart;
+            List<Selmelin.Data.Services.SavedEvents> saved;
+            using (new SignedIn(user))
+            {
+                chart = manager.CalculateChart(new Analytics { type_id = type, aggreLevel = 2, start_date = day.Date, end_date = day.Date.AddDays(1) });
+                manager.PinToHomePage(user.person_id, type, name: "Logins", addAsPin: true);
+                saved = Selmelin.Data.Services.SavedEvents.GetSaved();
+            }
+
+            Assert.Equal(new[] { "10 Mar", "11 Mar" }, chart.labels);
+            Assert.Equal(new[] { 2, 1 }, chart.event_counter);
+            Assert.Equal("Logins", Assert.Single(saved).type_descr);
+        }
         private static byte[] Sheet(params string[][] rows)
         {
             var book = new C1.C1Excel.C1XLBook();

@@ -24,6 +24,9 @@ namespace SELMELIN.Data.Tests
             HttpUtility.HtmlEncode("");
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(System.Web.Configuration.WebConfigurationManager).TypeHandle);
             configSystem.SetValue(null, appConfig);
+            // HttpRuntime.Cache reads whether expiry is off from the site's settings, which cannot be opened
+            // outside a hosted site (an Insert with an expiry then throws); the site's default (expiry on) is set.
+            typeof(System.Web.Caching.Cache).GetField("disableExpiration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(HttpRuntime.Cache, (bool?)false);
         }
 
         /// <summary>
