@@ -53,6 +53,20 @@ namespace SynoTo.Data.Dapper
         {
         }
 
+        /// <summary>
+        /// The where-text reads of the base, so that a call such as GetData("title = 'x'", null)
+        /// is not taken by the filters form below as its filters object.
+        /// </summary>
+        public new IQueryable<T> GetData(string where, BTInfra.Data.PagingParams pagingParams)
+        {
+            return base.GetData(where, pagingParams);
+        }
+
+        public new int GetTotalCount(string where, BTInfra.Data.PagingParams pagingParams)
+        {
+            return base.GetTotalCount(where, pagingParams);
+        }
+
         public new IQueryable<T> GetData(object filters, string where, BTInfra.Data.PagingParams<string> pagingParams = null)
         {
             return base.GetData(filters, where, pagingParams);

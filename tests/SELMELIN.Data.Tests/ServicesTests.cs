@@ -134,5 +134,29 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(10, status(later));
             }
         }
+
+        // J48: the duplicate check finds a question by its description among the questions not deleted, and a
+        // category's children are counted under their own parent only: the where text of the call is applied.
+        [Fact]
+        public void J48_DuplicateQuestionAndChildCountReadOnlyTheRowsOfTheirCondition()
+        {
+            int company = NewCompany();
+            string text = "Is the door locked " + Guid.NewGuid() + "?";
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new NpgsqlCommand("insert into cat_question(que_description, company_id, is_deleted) values (@t, @c, false), (@t, @c, true), ('Other ' || @t, @c, false);"
+                    + "insert into mag_search_category(parent_id, company_id, is_deleted) values (@c, @c, false), (@c, @c, false), (@c + 1, @c, false);", cnn);
+                cmd.Parameters.AddWithValue("t", text);
+                cmd.Parameters.AddWithValue("c", company);
+                cmd.ExecuteNonQuery();
+            }
+
+            var duplicates = new Temp_QuestionService(Db, "Npgsql").IsExist_List(text, null);
+            int children = new SELMELIN.Data.Services.Magazine.SearchCategoryService(Db, "Npgsql").GetTotalSearchCategoryCountByParentId(company);
+
+            Assert.Equal(text, Assert.Single(duplicates).que_description);
+            Assert.Equal(2, children);
+        }
     }
 }
