@@ -6,13 +6,15 @@ namespace SynoTo.Data.Dapper
 {
     /// <summary>
     /// The context under the namespace that part of the repositories import. It converts to and
-    /// from BTInfra.Data.Dapper.DapperContext both ways, and the converted context keeps the same
-    /// connection, so repositories of either kind can share one connection and its transaction.
+    /// from BTInfra.Data.Dapper.DapperContext both ways, and the converted context is the same
+    /// context, so repositories of either kind can share one connection and its transaction.
     /// </summary>
     public class DapperContext
     {
-        public DbProviderFactory dbFact { get; private set; }
-        public IDbConnection conn { get; private set; }
+        private readonly BTInfra.Data.Dapper.DapperContext ctx;
+
+        public DbProviderFactory dbFact { get { return ctx.dbFact; } }
+        public IDbConnection conn { get { return ctx.conn; } }
 
         public DapperContext(string connstr) : this(new BTInfra.Data.Dapper.DapperContext(connstr))
         {
@@ -24,8 +26,7 @@ namespace SynoTo.Data.Dapper
 
         private DapperContext(BTInfra.Data.Dapper.DapperContext ctx)
         {
-            dbFact = ctx.dbFact;
-            conn = ctx.conn;
+            this.ctx = ctx;
         }
 
         public static implicit operator DapperContext(BTInfra.Data.Dapper.DapperContext ctx)
@@ -35,7 +36,7 @@ namespace SynoTo.Data.Dapper
 
         public static implicit operator BTInfra.Data.Dapper.DapperContext(DapperContext ctx)
         {
-            return ctx == null ? null : new BTInfra.Data.Dapper.DapperContext(ctx.dbFact, ctx.conn);
+            return ctx == null ? null : ctx.ctx;
         }
     }
 

@@ -150,6 +150,32 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
         }
 
+        // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
+        // on the service's one import repository.
+        [Fact]
+        public void J29_ApiImportStepsRunOneAfterAnotherOnOneService()
+        {
+            var service = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext());
+            Guid batch = service.TokenInitiation().token;
+            var values = new List<SELMELIN.POCOs.SPIFNew.SPIFImportStage>
+            {
+                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = "S1", entity_code = "E1", spif_value = 10 },
+                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = "S1", entity_code = "E2", spif_value = 20 }
+            };
+
+            Assert.NotEqual(Guid.Empty, batch);
+            Assert.True(service.InsertionToIntermediate(values, 0));
+            Assert.True(service.UpdateIntermediate(values, 0));
+            Assert.True(service.ImportBatch_ApiImport(values, 0));
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select count(*) from spf_spif_import_stage where batch_id = @b", cnn);
+                cmd.Parameters.AddWithValue("b", batch);
+                Assert.Equal(2L, (long)cmd.ExecuteScalar());
+            }
+        }
+
         // J29: a new-model SPIF is saved with its user and role targets and a reward, and read back
         // with them.
         [Fact]

@@ -7,13 +7,30 @@ namespace BTInfra.Data.Dapper
     /// <summary>
     /// One connection for one database, made by the ADO.NET provider named by providerName
     /// ("Npgsql" or any provider registered with DbProviderFactories, such as
-    /// "System.Data.SqlClient"). Repositories that share a context share its connection, so a
-    /// transaction begun on conn covers all of them.
+    /// "System.Data.SqlClient"). Repositories that share a context share its connection while it
+    /// is open, so a transaction begun on conn covers all of them. A closed connection may have
+    /// been disposed by its last user (using (context.conn)), so conn then gives a new one to the
+    /// same database, which its user may open and dispose in turn.
     /// </summary>
     public class DapperContext
     {
+        private readonly string connstr;
+        private IDbConnection connection;
+
         public DbProviderFactory dbFact { get; private set; }
-        public IDbConnection conn { get; private set; }
+
+        public IDbConnection conn
+        {
+            get
+            {
+                if (connection == null || connection.State == ConnectionState.Closed)
+                {
+                    connection = dbFact.CreateConnection();
+                    connection.ConnectionString = connstr;
+                }
+                return connection;
+            }
+        }
 
         public DapperContext(string connstr) : this(connstr, "System.Data.SqlClient")
         {
@@ -22,17 +39,7 @@ namespace BTInfra.Data.Dapper
         public DapperContext(string connstr, string providerName)
         {
             dbFact = providerName == "Npgsql" ? NpgsqlFactory.Instance : DbProviderFactories.GetFactory(providerName);
-            conn = dbFact.CreateConnection();
-            conn.ConnectionString = connstr;
-        }
-
-        /// <summary>
-        /// Another context on the same connection.
-        /// </summary>
-        internal DapperContext(DbProviderFactory dbFact, IDbConnection conn)
-        {
-            this.dbFact = dbFact;
-            this.conn = conn;
+            this.connstr = connstr;
         }
 
         /// <summary>
