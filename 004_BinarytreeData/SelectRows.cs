@@ -13,6 +13,11 @@ namespace Binarytree.Data
         {
         }
 
+        /// <summary>
+        /// The grid folder the rows were read for, which the caller sets (SearchSPIFunds).
+        /// </summary>
+        public int Folder { get; set; }
+
         public static implicit operator T(SelectRows<T> rows)
         {
             return rows.FirstOrDefault();

@@ -72,5 +72,34 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(second, manager.GetRalreTroSettingsByCompanyID(second).company_id);
             Assert.Equal(b.settings_id, manager.GetRalreTroSettingsByCompanyID(second).settings_id);
         }
+
+        // J10: the SPIF grid of a folder lists the company's SPIFs of that folder's statuses (approved ones with
+        // drafts and adopted templates), newest first, and tells the folder it was read for.
+        [Fact]
+        public void J10_SpifGridListsTheFoldersSpifsAndNamesTheFolder()
+        {
+            int companyID = NewId();
+            WebRequest.SignIn(NewId(), companyID);
+            using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            using (var cmd = new Npgsql.NpgsqlCommand("insert into search_spifs (code, title, status, company_id, is_deleted) values ('A', 'Approved', 70, @c, false), ('D', 'Draft', 10, @c, false), ('P', 'Published', 30, @c, false), ('O', 'Other', 70, @c + 1, false)", cnn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                cnn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("70", "folder", "equals") }, sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            dynamic grid = new SearchEngine(new ApplicationDbContext()).SearchSPIFunds(CurrentProfile.LoginUser, paging);
+
+            Assert.NotNull(grid);
+            Assert.Equal(70, (int)grid.Folder);
+            Assert.Equal(new[] { "D", "A" }, ((System.Collections.Generic.IEnumerable<SPIFundSearch>)grid).Select(s => s.code));
+        }
+
+            var manager = new MyWalletManager();
+
+            Assert.Equal(150, manager.GetMyWallet(first).money_current);
+            Assert.Equal(20, manager.GetMyWallet(second).money_current);
+        }
     }
 }
