@@ -114,8 +114,10 @@ namespace Binarytree.Data.Extenders
 
         private static string Condition(FilterNode node, IEntityMap map, dbType type, Dictionary<string, object> parameters)
         {
-            string column = Column(node.key, type);
-            PropertyMap property = map.Properties.FirstOrDefault(p => string.Equals(p.ColumnName, node.key, StringComparison.OrdinalIgnoreCase));
+            // The key name "thisUniqueID" stands for the map's key column.
+            string key = node.key == "thisUniqueID" ? map.Properties.Where(p => p.IsKey).Select(p => p.ColumnName).DefaultIfEmpty(node.key).First() : node.key;
+            string column = Column(key, type);
+            PropertyMap property = map.Properties.FirstOrDefault(p => string.Equals(p.ColumnName, key, StringComparison.OrdinalIgnoreCase));
             Type valueType = property == null ? typeof(string) : property.Property.PropertyType;
             string text = type == dbType.SQLServer ? "CAST(" + column + " AS nvarchar(max))" : "CAST(" + column + " AS text)";
             Func<object, string> add = v =>

@@ -96,6 +96,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "D", "A" }, ((System.Collections.Generic.IEnumerable<SPIFundSearch>)grid).Select(s => s.code));
         }
 
+        // J28: a person's wallet is read by the person's id (the wallet map's key), each person's own.
+        [Fact]
+        public void J28_WalletReadByThePersonsId()
+        {
+            int first = NewId(), second = NewId();
+            using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            using (var cmd = new Npgsql.NpgsqlCommand("insert into mywallet_wallet_data (person_id, company_id, money_current) values (@a, 1, 150), (@b, 1, 20)", cnn))
+            {
+                cmd.Parameters.AddWithValue("a", first);
+                cmd.Parameters.AddWithValue("b", second);
+                cnn.Open();
+                cmd.ExecuteNonQuery();
+            }
             var manager = new MyWalletManager();
 
             Assert.Equal(150, manager.GetMyWallet(first).money_current);
