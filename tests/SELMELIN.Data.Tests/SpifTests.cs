@@ -176,6 +176,29 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J29: the SPIF list of a folder holds the company's SPIFs of its status that are not deleted, newest
+        // first, and names the folder.
+        [Fact]
+        public void J29_SpifListOfAFolderHoldsTheCompanysSpifsOfItsStatus()
+        {
+            int companyID = NewId();
+            WebRequest.SignIn(NewId(), companyID);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spf_spif_header(code, title, status, company_id, is_deleted) values ('A', 'First', 10, @c, false), ('B', 'Second', 10, @c, false), ('P', 'Published', 30, @c, false), ('D', 'Deleted', 10, @c, true), ('O', 'Other', 10, @c + 1, false)", cnn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(((int)Enums.SpifStatus.Draft).ToString(), "folder", "equals") }, sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            dynamic list = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext()).SearchSPIFs(CurrentProfile.LoginUser, paging);
+
+            Assert.NotNull(list);
+            Assert.Equal((int)Enums.SpifStatus.Draft, (int)list.Folder);
+            Assert.Equal(new[] { "B", "A" }, ((IEnumerable<SELMELIN.POCOs.SpifNew.SPFHeader>)list).Select(h => h.code));
+        }
+
         // J29: a new-model SPIF is saved with its user and role targets and a reward, and read back
         // with them.
         [Fact]

@@ -139,7 +139,7 @@ namespace SELMELIN.Data.Services
                 dynamic JSONResult = new ExpandoObject();
                 using (Binarytree.Data.SQLExecute SQLExec = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    JSONResult = SQLExec.Select<SPFHeader>(ExtendedPaging.GetExtender<SPFHeader>(Binarytree.Data.Enums.dbType.SqlServer), false);
+                    JSONResult = SQLExec.Select<SPFHeader>(ExtendedPaging.GetExtender<SPFHeader>(Binarytree.Data.Enums.dbType.PostgreSQL), false);
                 }
                 JSONResult.Folder = status;
                 return JSONResult;
