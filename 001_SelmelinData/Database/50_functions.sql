@@ -1210,11 +1210,14 @@ end
 $$;
 
 -- Resolves the SPIF and person of each staged row of a batch, marks the faulty rows and books the rewards that the
--- SPIF's reward scales give for each value.
+-- SPIF's reward scales give for each value. The staging writes no company: a row takes that of the SPIF of its code.
 create function spf_calculate_api_imported_batch(p_batch_id text) returns integer language plpgsql as
 $$
 declare n integer;
 begin
+    update spf_spif_import_stage st
+       set company_id = coalesce(st.company_id, (select h.company_id from spf_spif_header h where h.code = st.spif_code and coalesce(h.is_deleted, false) = false limit 1))
+     where st.batch_id = p_batch_id::uuid;
     update spf_spif_import_stage st
        set spif_id = coalesce(st.spif_id, (select h.id from spf_spif_header h where h.code = st.spif_code and h.company_id = st.company_id and coalesce(h.is_deleted, false) = false limit 1)),
            entity_id = coalesce(st.entity_id, (select p.person_id from person p join company_people cp on cp.person_id = p.person_id
@@ -1227,7 +1230,8 @@ begin
     insert into spif_salesman_details(spif_header_id, person_id, reward_type, reward_value, spif_is_locked)
     select st.spif_id, st.entity_id, sc.reward_type_id, sc.amount, 'false'
       from spf_spif_import_stage st
-      join spf_spif_reward_system_scales sc on sc.company_id = st.company_id and coalesce(sc.is_deleted, false) = false
+      join spf_spif_reward_systems rs on rs.spif_id = st.spif_id and coalesce(rs.is_deleted, false) = false
+      join spf_spif_reward_system_scales sc on sc.spif_reward_system_id = rs.id and coalesce(sc.is_deleted, false) = false
                                             and st.spif_value >= sc.min_value and st.spif_value < sc.max_value
      where st.batch_id = p_batch_id::uuid and not st.has_error and coalesce(st.is_imported, false) = false;
     update spf_spif_import_stage set is_imported = not has_error, success = not has_error where batch_id = p_batch_id::uuid;

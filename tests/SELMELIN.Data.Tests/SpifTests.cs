@@ -151,16 +151,35 @@ namespace SELMELIN.Data.Tests
         }
 
         // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
-        // on the service's one import repository.
+        // on the service's one import repository; a value is matched to the SPIF of its code and the person of its
+        // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in; an unknown
+        // employee code is marked.
         [Fact]
         public void J29_ApiImportStepsRunOneAfterAnotherOnOneService()
         {
+            int companyID = NewId(), personID = NewLoyaltyMember("L" + NewId(), companyID);
+            string spifCode = "S" + NewId(), employeeCode = "E" + NewId();
+            var spifIDs = new List<int>();
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("update person set employee_code = @e where person_id = @p; insert into spf_spif_header(code, title, company_id, is_deleted) values (@s, 'Imported', @c, false), ('O' || @s, 'Other', @c, false) returning id", cnn);
+                cmd.Parameters.AddWithValue("e", employeeCode);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("s", spifCode);
+                cmd.Parameters.AddWithValue("c", companyID);
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        spifIDs.Add(reader.GetInt32(0));
+            }
             var service = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext());
+            foreach (int spifID in spifIDs)
+                service.AddUpdateSpifRewardScale(new SELMELIN.POCOs.SpifNew.SPFRewardScale { spif_id = spifID, reward_system_id = (int)Enums.SpifRewardSystem.Scale, reward_type_id = (int)Enums.SpifRewardType.Euros, min_value = 0, max_value = 100, amount = spifID == spifIDs[0] ? 25 : 99 }, personID, companyID);
             Guid batch = service.TokenInitiation().token;
             var values = new List<SELMELIN.POCOs.SPIFNew.SPIFImportStage>
             {
-                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = "S1", entity_code = "E1", spif_value = 10 },
-                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = "S1", entity_code = "E2", spif_value = 20 }
+                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = spifCode, entity_code = employeeCode, spif_value = 40 },
+                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = spifCode, entity_code = "nobody", spif_value = 20 }
             };
 
             Assert.NotEqual(Guid.Empty, batch);
@@ -170,9 +189,22 @@ namespace SELMELIN.Data.Tests
             using (var cnn = new Npgsql.NpgsqlConnection(Db))
             {
                 cnn.Open();
-                var cmd = new Npgsql.NpgsqlCommand("select count(*) from spf_spif_import_stage where batch_id = @b", cnn);
+                var cmd = new Npgsql.NpgsqlCommand("select entity_code, coalesce(error_description, '') from spf_spif_import_stage where batch_id = @b order by entity_code", cnn);
                 cmd.Parameters.AddWithValue("b", batch);
-                Assert.Equal(2L, (long)cmd.ExecuteScalar());
+                var staged = new List<string>();
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        staged.Add(reader.GetString(0) + ":" + reader.GetString(1));
+                Assert.Equal(new[] { employeeCode + ":", "nobody:unknown person" }, staged);
+                cmd = new Npgsql.NpgsqlCommand("select person_id, reward_value from spif_salesman_details where spif_header_id = any(@s)", cnn);
+                cmd.Parameters.AddWithValue("s", spifIDs.ToArray());
+                using (var reader = cmd.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(personID, reader.GetInt32(0));
+                    Assert.Equal(25m, reader.GetDecimal(1));
+                    Assert.False(reader.Read());
+                }
             }
         }
 
