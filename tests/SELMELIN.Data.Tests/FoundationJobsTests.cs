@@ -337,6 +337,23 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetCompanySchedule(saved.schedule_id));
         }
 
+        // J22: a schedule without a title is refused with the title's message and not stored; one with a title is stored.
+        [Fact]
+        public void J22_ScheduleWithoutTitleRefusedAndNotStored()
+        {
+            int company = NewId();
+            string description = NewName("sched");
+            var manager = new schedulerManager(new ApplicationDbContext());
+
+            Schedule untitled = manager.SaveSchedule(new Schedule { title = "", description = description, start_date = DateTime.Today }, company, 5, "", 10, "en", "");
+            manager.SaveSchedule(new Schedule { title = "Nightly", description = description, start_date = DateTime.Today }, company, 5, "", 10, "en", "");
+
+            Assert.False(untitled.IsValid);
+            Assert.Equal("title", Assert.Single(untitled.ValidationResults).Field);
+            Assert.Equal(1L, Scalar<long>("select count(*) from schedule where description = @p0", description));
+            Assert.Equal("Nightly", Scalar<string>("select title from schedule where description = @p0", description));
+        }
+
         // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
         [Fact]
         public void J38_DatasourceEntitiesAddedRenamedAndDeleted()
@@ -383,7 +400,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
-        // the end date is checked on every change.
+        // the end date (a rule of every validation) on save and on every change.
         [Fact]
         public void J65_EntityValidatedByTheRulesOfTheValidationType()
         {
@@ -396,8 +413,8 @@ namespace SELMELIN.Data.Tests
             var good = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today, hint = "call first" };
 
             Assert.False(onSave);
-            Assert.Equal("Field Hint is required.", saveResults.Single().ErrorMessage);
-            Assert.Equal("hint", saveResults.Single().Field);
+            Assert.Equal(new[] { "date_to", "hint" }, saveResults.Select(r => r.Field).OrderBy(f => f));
+            Assert.Equal("Field Hint is required.", saveResults.Single(r => r.Field == "hint").ErrorMessage);
             Assert.False(onChange);
             Assert.Equal("date_to", changeResults.Single().Field);
             Assert.Equal("Field End date Must be greater than or equal to Start date.", changeResults.Single().ErrorMessage);
@@ -406,7 +423,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J65: a scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
-        // the header carries the scorecard's messages; on change its period codes must differ.
+        // the header carries the scorecard's messages; on publish and on change its period codes must differ.
         [Fact]
         public void J65_ScorecardValidatedWithItsListsAndHeader()
         {
@@ -422,8 +439,8 @@ namespace SELMELIN.Data.Tests
             scorecard.Periods[1].code = "P2";
 
             Assert.False(onPublish);
-            Assert.Equal(new[] { "Field KPIs is required.", "Field Categories is required." }, publishMessages);
-            Assert.Equal(new[] { "Field Users Target or Stores Target is required.", "Field KPIs is required.", "Field Categories is required." }, headerMessages);
+            Assert.Equal(new[] { "Field KPIs is required.", "Field Categories is required.", "Field Code cannot be the same in more than one Periods." }, publishMessages);
+            Assert.Equal(new[] { "Field Users Target or Stores Target is required.", "Field KPIs is required.", "Field Categories is required.", "Field Code cannot be the same in more than one Periods." }, headerMessages);
             Assert.False(onChange);
             Assert.Equal("Field Code cannot be the same in more than one Periods.", scorecard.ValidationResults.Single().ErrorMessage);
             Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));

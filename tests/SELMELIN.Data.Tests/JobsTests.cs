@@ -109,6 +109,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.kpi_id, Assert.Single(manager.GetScorecardKPIs(scorecardID)).kpi_id);
         }
 
+        // J30: a scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
+        [Fact]
+        public void J30_ScorecardWithTwoKpisOfOneCodeNotSaved()
+        {
+            int companyID = NewId();
+            string title = "Dup " + NewId();
+            Func<string, ScorecardKPI> kpi = name => new ScorecardKPI { code = "K1", title = name, category_id = 1, Constraint = new ScorecardKPIConstraint(), Scales = new List<ScorecardKPIScale>() };
+            var scorecard = new ScorecardInfo { Header = new Scorecard { title = title }, Details = new List<ScorecardKPI> { kpi("Sales"), kpi("Visits") }, Categories = new List<ScorecardKPICategory>(), Periods = new List<ScorecardPeriod>() };
+
+            ScorecardInfo result = new ScorecardManager(new ApplicationDbContext()).SaveScorecard(scorecard, 0, companyID, NewId(), "en", "");
+
+            Assert.False(result.IsValid);
+            Assert.Equal("Field code cannot be the same in more than one KPIs.", Assert.Single(result.ValidationResults).ErrorMessage);
+            using (var conn = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            using (var cmd = new NpgsqlCommand("select count(*) from score_scorecard where title = @t", conn))
+            {
+                cmd.Parameters.AddWithValue("t", title);
+                conn.Open();
+                Assert.Equal(0L, (long)cmd.ExecuteScalar());
+            }
+        }
+
         // J15: a notification dispatched to a user shows in the user's list and unread count until it is read.
         [Fact]
         public void NotificationService_DispatchedNotificationIsListedAndCountedUntilRead()

@@ -67,10 +67,10 @@ namespace SELMELIN.Data.Data_Helpers
                             // every declaration is checked and each one can add its own message.
                             foreach (CustomListRequiredAttribute rqColList in propInfo.GetCustomAttributes<CustomListRequiredAttribute>().ToList())
                             {
-                                // A rule declared with ValidationType.None applies to every
-                                // validation run. Any other rule applies only when it matches the
-                                // type passed in.
-                                if (rqColList.ValidationType == ValidationType.None || rqColList.ValidationType == type)
+                                // A rule declared with ValidationType.None or Always applies to
+                                // every validation run. Any other rule applies only when it matches
+                                // the type passed in.
+                                if (rqColList.ValidationType == ValidationType.None || rqColList.ValidationType == ValidationType.Always || rqColList.ValidationType == type)
                                 {
                                     List<ValidationResult> results = new List<ValidationResult>();
                                     // Set before validating, so the context and the stored Field
@@ -123,7 +123,7 @@ namespace SELMELIN.Data.Data_Helpers
                         {
                             foreach (CustomListUniquePropertyAttribute uqList in propInfo.GetCustomAttributes<CustomListUniquePropertyAttribute>().ToList())
                             {
-                                if (uqList.ValidationType == ValidationType.None || uqList.ValidationType == type)
+                                if (uqList.ValidationType == ValidationType.None || uqList.ValidationType == ValidationType.Always || uqList.ValidationType == type)
                                 {
                                     List<ValidationResult> results = new List<ValidationResult>();
                                     validationContext.MemberName = propInfo.Name;
@@ -171,7 +171,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         CustomRequiredAttribute rqValidation = propInfo.GetCustomAttribute<CustomRequiredAttribute>();
 
-                        if (rqValidation.ValidationType == ValidationType.None || rqValidation.ValidationType == type)
+                        if (rqValidation.ValidationType == ValidationType.None || rqValidation.ValidationType == ValidationType.Always || rqValidation.ValidationType == type)
                         {
                             List<ValidationResult> results = new List<ValidationResult>();
                             validationContext.MemberName = propInfo.Name;
@@ -192,7 +192,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         CustomLookupRequiredAttribute rqLookupValidation = propInfo.GetCustomAttribute<CustomLookupRequiredAttribute>();
 
-                        if (rqLookupValidation.ValidationType == ValidationType.None || rqLookupValidation.ValidationType == type)
+                        if (rqLookupValidation.ValidationType == ValidationType.None || rqLookupValidation.ValidationType == ValidationType.Always || rqLookupValidation.ValidationType == type)
                         {
                             List<ValidationResult> results = new List<ValidationResult>();
                             validationContext.MemberName = propInfo.Name;
@@ -215,7 +215,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         foreach (CustomListRequiredAttribute rqColList in propInfo.GetCustomAttributes<CustomListRequiredAttribute>().ToList())
                         {
-                            if (rqColList.ValidationType == ValidationType.None || rqColList.ValidationType == type)
+                            if (rqColList.ValidationType == ValidationType.None || rqColList.ValidationType == ValidationType.Always || rqColList.ValidationType == type)
                             {
                                 List<ValidationResult> results = new List<ValidationResult>();
                                 validationContext.MemberName = propInfo.Name;
@@ -254,7 +254,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         CustomIntegerAttribute intValidation = propInfo.GetCustomAttribute<CustomIntegerAttribute>();
 
-                        if (intValidation.ValidationType == ValidationType.None || intValidation.ValidationType == type)
+                        if (intValidation.ValidationType == ValidationType.None || intValidation.ValidationType == ValidationType.Always || intValidation.ValidationType == type)
                         {
                             List<ValidationResult> results = new List<ValidationResult>();
                             validationContext.MemberName = propInfo.Name;
@@ -275,7 +275,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         CustomMinAttribute minValidation = propInfo.GetCustomAttribute<CustomMinAttribute>();
 
-                        if (minValidation.ValidationType == ValidationType.None || minValidation.ValidationType == type)
+                        if (minValidation.ValidationType == ValidationType.None || minValidation.ValidationType == ValidationType.Always || minValidation.ValidationType == type)
                         {
                             List<ValidationResult> results = new List<ValidationResult>();
                             validationContext.MemberName = propInfo.Name;
@@ -298,7 +298,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         CustomMaxAttribute maxValidation = propInfo.GetCustomAttribute<CustomMaxAttribute>();
 
-                        if (maxValidation.ValidationType == ValidationType.None || maxValidation.ValidationType == type)
+                        if (maxValidation.ValidationType == ValidationType.None || maxValidation.ValidationType == ValidationType.Always || maxValidation.ValidationType == type)
                         {
                             List<ValidationResult> results = new List<ValidationResult>();
                             validationContext.MemberName = propInfo.Name;
@@ -323,7 +323,7 @@ namespace SELMELIN.Data.Data_Helpers
                         // lower and an upper bound. Each one that fails adds its own message.
                         foreach (CustomCompareIntegerAttribute compareListValidation in propInfo.GetCustomAttributes<CustomCompareIntegerAttribute>().ToList())
                         {
-                            if (compareListValidation.ValidationType == ValidationType.None || compareListValidation.ValidationType == type)
+                            if (compareListValidation.ValidationType == ValidationType.None || compareListValidation.ValidationType == ValidationType.Always || compareListValidation.ValidationType == type)
                             {
                                 List<ValidationResult> results = new List<ValidationResult>();
                                 validationContext.MemberName = propInfo.Name;
@@ -386,7 +386,7 @@ namespace SELMELIN.Data.Data_Helpers
                         // comparisons above. Only the attribute type differs.
                         foreach (CustomCompareDatetimeAttribute compareListValidation in propInfo.GetCustomAttributes<CustomCompareDatetimeAttribute>().ToList())
                         {
-                            if (compareListValidation.ValidationType == ValidationType.None || compareListValidation.ValidationType == type)
+                            if (compareListValidation.ValidationType == ValidationType.None || compareListValidation.ValidationType == ValidationType.Always || compareListValidation.ValidationType == type)
                             {
                                 List<ValidationResult> results = new List<ValidationResult>();
                                 validationContext.MemberName = propInfo.Name;
@@ -440,7 +440,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         foreach (CustomRangeStepAttribute rangedIntValidation in propInfo.GetCustomAttributes<CustomRangeStepAttribute>().ToList())
                         {
-                            if (rangedIntValidation.ValidationType == ValidationType.None || rangedIntValidation.ValidationType == type)
+                            if (rangedIntValidation.ValidationType == ValidationType.None || rangedIntValidation.ValidationType == ValidationType.Always || rangedIntValidation.ValidationType == type)
                             {
                                 List<ValidationResult> results = new List<ValidationResult>();
                                 validationContext.MemberName = propInfo.Name;
@@ -548,7 +548,7 @@ namespace SELMELIN.Data.Data_Helpers
                     {
                         foreach (CustomListUniquePropertyAttribute uqList in propInfo.GetCustomAttributes<CustomListUniquePropertyAttribute>().ToList())
                         {
-                            if (uqList.ValidationType == ValidationType.None || uqList.ValidationType == type)
+                            if (uqList.ValidationType == ValidationType.None || uqList.ValidationType == ValidationType.Always || uqList.ValidationType == type)
                             {
                                 List<ValidationResult> results = new List<ValidationResult>();
                                 validationContext.MemberName = propInfo.Name;
