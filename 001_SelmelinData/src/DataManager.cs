@@ -291,7 +291,7 @@ namespace SELMELIN.Data
                 var props = Type.GetProperties();
                 foreach (var prop in props)
                 {
-                    if (((Column)Attribute.GetCustomAttribute(prop, typeof(Column))).isKey())
+                    if (IsKey<T>(prop.Name))
                     {
                         dynamic propvalue = Data.GetType().GetProperty(prop.Name).GetValue(Data, null);
                         
@@ -899,6 +899,8 @@ namespace SELMELIN.Data
             }
             public static int QueryInt(string sql)
             {
+                // An insert's "OUTPUT inserted.key VALUES (...)" is run as PostgreSQL's "VALUES (...) RETURNING key".
+                sql = System.Text.RegularExpressions.Regex.Replace(sql, @"\s+OUTPUT inserted\.(\w+)\s+(VALUES\s*\(.*\))\s*;\s*$", " $2 RETURNING $1;", System.Text.RegularExpressions.RegexOptions.Singleline);
                 using (IDbConnection conn = Connection())
                 {
                     return Convert.ToInt32(Dapper.SqlMapper.ExecuteScalar(conn, sql));

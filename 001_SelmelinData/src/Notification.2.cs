@@ -8,10 +8,7 @@ namespace SELMELIN.Data
     [TableName("Notifications", true, true, true)]
     public class Notification
     {
-        /// <summary>
-        /// The key flag is left off here, unlike in MessagesList.
-        /// </summary>
-        [Column("notification_id", false, false, false, true)]
+        [Column("notification_id", true, true, false, true)]
         public int ID { get; set; }
 
         public int person_id { get; set; }

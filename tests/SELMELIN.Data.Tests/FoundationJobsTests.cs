@@ -399,6 +399,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>("select count(*) from sys_store_info where store_info_id = @p0", store));
         }
 
+        // J65: the static data layer stores each new notification under a key of its own and changes a stored one in place.
+        [Fact]
+        public void J65_DataManagerInsertsNewRowsAndUpdatesStoredOnes()
+        {
+            int person = NewId();
+            WebRequest.SignIn(person, NewId());
+            Func<string, Notification> note = text => new Notification { person_id = person, message = text, subject = "s", source = "tests", lastdate = DateTime.Now, lasttime = DateTime.Now };
+
+            Notification first = DataManager.InsertUpdate<Notification>(note("first"));
+            Notification second = DataManager.InsertUpdate<Notification>(note("second"));
+            first.message = "first, read";
+            DataManager.InsertUpdate<Notification>(first);
+
+            Assert.True(first.ID > 0 && second.ID > first.ID);
+            Assert.Equal(2L, Scalar<long>("select count(*) from notifications where person_id = @p0", person));
+            Assert.Equal("first, read", Scalar<string>("select message from notifications where notification_id = @p0", first.ID));
+        }
+
         // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
         // the end date (a rule of every validation) on save and on every change.
         [Fact]
