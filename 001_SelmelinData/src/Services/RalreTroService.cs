@@ -134,7 +134,7 @@ namespace SELMELIN.Data.Services
 
         public int DeleteCOmpanyCompetitionBatch(System.Guid batch_id)
         {
-            return employeeWorkHourRepo.DeleteEntireBatch(batch_id);
+            return companyCompetitionRepo.DeleteEntireBatch(batch_id);
         }
 
     }
