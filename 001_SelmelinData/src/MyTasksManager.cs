@@ -96,10 +96,7 @@ namespace SELMELIN.Data
                     pageSize = 10,
                     filter = new List<FilterNode> {
                         new FilterNode {
-                            // The filter key is header_id while the entity's key field is
-                            // task_action_id; the key must match a column the Select builder knows
-                            // for TaskAction.
-                            key = "header_id",
+                            key = "task_action_id",
                             mark = "equals",
                             value = headerID.ToString()
                         }

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Web;
 using System.ComponentModel.DataAnnotations;
 using AutoMapper;
+using Binarytree.Data.Enums;
+using Binarytree.Data.Mapping;
 
 namespace SELMELIN.POCOs
 {
@@ -615,6 +617,20 @@ namespace SELMELIN.POCOs
         /// </summary>
         [AutoMapper.IgnoreMap]
         public List<string> error_messages { get; set; }
+    }
+
+    /// <summary>
+    /// Table map of the action header for SQLExecute (MyTasksManager); is_reassignment is no column.
+    /// </summary>
+    public class TaskActionMap : EntityMap<TaskAction>
+    {
+        public TaskActionMap()
+        {
+            EntityName = "task_action_header";
+            Map(f => f.task_action_id).Key().ReadOnly(dbCommandType.SpInsert);
+            Map(f => f.is_reassignment).Ignore();
+            AutoMap();
+        }
     }
 
     public class TaskActionOverviewDTO

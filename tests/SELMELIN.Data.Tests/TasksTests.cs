@@ -230,6 +230,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(approver, approvals.Single().approval_user);
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
         }
+        // J23: asking approval for one of a company's draft actions moves that action alone to pending
+        // approval; asked under another company, the action is not found and stays a draft.
+        [Fact]
+        public void J23_ApprovalRequestMovesOnlyTheNamedActionOfTheCompany()
+        {
+            int company = NewId(), planner = NewId();
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            TaskAction first = repo.Insert(new TaskAction { title = "Spring sale", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+            TaskAction second = repo.Insert(new TaskAction { title = "Summer sale", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+            var manager = new MyTasksManager();
+
+            RequestStatusChangeResult requested = manager.RequestApproval(second.task_action_id, planner, company);
+            RequestStatusChangeResult elsewhere = manager.RequestApproval(first.task_action_id, planner, company + 1);
+
+            Assert.True(requested.requestSuccess);
+            Assert.Equal((int)Enums.TaskActionStatus.PendingApproval, repo.GetData("task_action_id = " + second.task_action_id).Single().status);
+            Assert.Equal("Summer sale", repo.GetData("task_action_id = " + second.task_action_id).Single().title);
+            Assert.Null(elsewhere);
+            Assert.Equal((int)Enums.TaskActionStatus.Draft, repo.GetData("task_action_id = " + first.task_action_id).Single().status);
+        }
             // J23: an action planned with one task, one target store and one selected store is saved
         // whole as a draft, and read back whole.
         [Fact]
