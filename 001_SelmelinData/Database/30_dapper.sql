@@ -1323,7 +1323,7 @@ create table company_ticket_history_record
     store_id integer,
     start_date timestamp,
     due_date timestamp,
-    estimated_time timestamp,
+    estimated_time integer,
     response_date timestamp,
     completion_date timestamp
 );
@@ -4831,7 +4831,8 @@ create table task_template_add_library
 create table tasklist_generation_setting
 (
     question_library_code_prefix text,
-    question_library_last_seq_no integer
+    question_library_last_seq_no integer,
+    is_deleted boolean default false
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/LibraryGroup_A_Repository.cs

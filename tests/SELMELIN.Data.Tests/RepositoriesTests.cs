@@ -6,6 +6,7 @@ using SELMELIN.Data.Repositories;
 using SELMELIN.Data.Repositories.Classes;
 using SELMELIN.Data.Repositories.Classes.MyTaskList;
 using SELMELIN.Data.Services;
+using SELMELIN.Data.Services.MyTaskList;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyTaskList;
 using SELMELIN.POCOs.Tasks;
@@ -58,6 +59,22 @@ namespace SELMELIN.Data.Tests
             Assert.Single(privateTimeline);
             Assert.Equal(1, privateTimeline[0].action_type);
             Assert.Empty(publicTimeline);
+        }
+
+        // J26: a ticket's history record keeps the ticket's fields as they were, its estimated minutes included.
+        [Fact]
+        public void J26_TicketHistoryRecordKeepsTheTicketsEstimatedTime()
+        {
+            int company = NewCompany();
+            var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
+            Ticket ticket = repo.Insert(new Ticket { subject = "till", description = "stuck", category = 3, status = 1, priority = 2, estimated_time = 45, create_user = 5, last_user = 5, company_id = company, store_id = 3 });
+
+            TicketHistoryRecord record = repo.InsertHistoryRecord(ticket);
+
+            Assert.Equal(ticket.ticket_id, record.ticket_id);
+            Assert.Equal(45, record.estimated_time);
+            Assert.Equal(3, record.category);
+            Assert.Equal("till", record.subject);
         }
 
         // J17: the comparison reads the selected values of the store's previous finished answer.
@@ -116,6 +133,29 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.id, renamed.id);
             Assert.Equal("close store", listed.Single().text);
             Assert.Empty(repo.GetDifficultyLevelList(company));
+        }
+
+        // J25: a task-list library saved with its own code keeps it, one saved with a generated code takes the
+        // task-list code setting's next code and advances it; a deleted library leaves the company's list.
+        [Fact]
+        public void J25_TasklistLibrariesSavedWithOwnOrGeneratedCodeAndDeletedFromTheList()
+        {
+            int company = NewCompany();
+            var service = new MytasklistService(Db, "Npgsql");
+            var repo = new TasklistLibraryRepository(Db, "Npgsql", "id");
+            repo.ExecuteQuery("insert into tasklist_generation_setting (question_library_code_prefix, question_library_last_seq_no, is_deleted) select 'TL-', 100, false where not exists (select 1 from tasklist_generation_setting)");
+            TasklistLibrary setting = repo.QueryContext<TasklistLibrary>("select question_library_code_prefix, question_library_last_seq_no from tasklist_generation_setting").First();
+
+            TasklistLibraryDetail own = service.UpsertquestionLibrary(new TasklistLibraryDetail { title = "Opening", code = "OWN-1", auto_generate_code = "" }, 5, company);
+            TasklistLibraryDetail generated = service.UpsertquestionLibrary(new TasklistLibraryDetail { title = "Closing", code = "", auto_generate_code = "next" }, 5, company);
+            TasklistLibrary after = repo.QueryContext<TasklistLibrary>("select question_library_code_prefix, question_library_last_seq_no from tasklist_generation_setting").First();
+            service.DeletequestionLibrary(own.id);
+
+            Assert.Equal("OWN-1", own.code);
+            Assert.Equal(setting.question_library_code_prefix + setting.question_library_last_seq_no, service.TasklistLibraryDetails(company, generated.id).code);
+            Assert.Equal((int.Parse(setting.question_library_last_seq_no) + 1).ToString(), after.question_library_last_seq_no);
+            Assert.Equal(new[] { generated.id }, service.TasklistLibrary(company).Select(l => l.id));
+            Assert.Null(service.TasklistLibraryDetails(company, own.id));
         }
 
         // J24: a file uploaded before its task exists is stored with its bytes, read back, and removed

@@ -64,19 +64,19 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
                 Entity = base.Insert(Entity);
                 // The follow-up steps run only after the insert has returned an id, because that
                 // id is needed to place the code.
-                if (data.auto_generate_code!= null)
+                if (data.auto_generate_code != "")
                 {
-                    string sql_Get = $@"SELECT question_library_last_seq_no as question_last_seq_no, question_library_code_prefix as question_code_prefix  FROM cat_code_generation_setting ;";
+                    string sql_Get = $@"SELECT question_library_last_seq_no as question_last_seq_no, question_library_code_prefix as question_code_prefix  FROM tasklist_generation_setting ;";
                     List<CATQuestion> Get_Code = QueryContext<CATQuestion>(sql_Get).ToList<CATQuestion>();
                     // Builds the code from prefix plus the stored last number. For example, "QL-"
                     // and 7 give "QL-7".
                     string code = Get_Code[0].question_code_prefix + Get_Code[0].question_last_seq_no;
-                    string sqlUpdated = string.Format("UPDATE cat_question_library SET code = '" + code + "' WHERE id = '" + Entity.id + "';");
+                    string sqlUpdated = string.Format("UPDATE tasklist_library SET code = '" + code + "' WHERE id = '" + Entity.id + "';");
                     base.ExecuteQuery(sqlUpdated);
                     string updateSql = string.Empty;
                     // The stored counter is moved one past the value just used. For example, 7 is
                     // stored as 8 so that the next read differs.
-                    updateSql = string.Format("UPDATE cat_code_generation_setting SET question_library_last_seq_no = '" + Get_Code[0].question_last_seq_no + "'+1 WHERE is_deleted = false;");
+                    updateSql = string.Format("UPDATE tasklist_generation_setting SET question_library_last_seq_no = '" + Get_Code[0].question_last_seq_no + "'+1 WHERE is_deleted = false;");
                     base.ExecuteQuery(updateSql);
                 }
             }
@@ -99,7 +99,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
             string sql = string.Empty;
             if (question_group_id != 0)
             {
-                sql = string.Format("UPDATE cat_question_library SET is_deleted = true WHERE id = {0} and is_deleted = false;", question_group_id);
+                sql = string.Format("UPDATE tasklist_library SET is_deleted = true WHERE id = {0} and is_deleted = false;", question_group_id);
                 base.ExecuteQuery(sql);
 
             }
