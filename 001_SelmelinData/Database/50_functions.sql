@@ -581,7 +581,11 @@ begin
       from company_store_target_preview(p_mda, p_ac, p_sda, p_bg, p_com, p_tel, p_rest, p_temptable, p_date, p_store) p
      where p.table_id = t.table_id;
     update company_store_target s
-       set target_set_person = p_person_id, target_set_person_date = now()
+       set target_set_person = p_person_id, target_set_person_date = now(),
+           budget_value_wif = case substring(replace(s.category, ' ', '') from 1 for 2)
+                                   when '01' then p_mda when '02' then p_bg when '03' then p_sda when '04' then p_ac
+                                   when '06' then p_com when '07' then p_tel when '08' then p_rest / 3 when '09' then p_rest / 3
+                                   when '10' then p_rest / 3 else s.budget_value_wif end
      where s.store = p_store and s.trndate::date = to_date(p_date, 'YYYYMMDD');
     return query select * from company_store_target_preview(p_mda, p_ac, p_sda, p_bg, p_com, p_tel, p_rest, p_temptable, p_date, p_store);
 end

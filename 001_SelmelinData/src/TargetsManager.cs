@@ -485,7 +485,7 @@ namespace SELMELIN.Data
             CompanyStore cs = cm.GetCompanyStoreByCode(storeCode, company_id);
             CompanyStoresSettings companyStoreSettings = cm.GetCompanyStoresSettingsOrDefault(cs.store_id, company_id);
 
-            List<DbStoreOperationHours> storeWeeklyShifts = sm.GetStoreWeeklyOperatingHours(1, storeCode);
+            List<DbStoreOperationHours> storeWeeklyShifts = sm.GetStoreWeeklyOperatingHours(company_id, storeCode);
             StoreTarget storeTarget_ = new StoreTarget(targetsTemp as List<DbStoreTarget>, targetsSalesman as List<DbSalesmanTarget>, actualsSalesman as List<DbSalesmanActual>,
                                            (targHeader as List<DbStoreTargetHeader>).First(), tgtTime, companyStoreSettings, storeWeeklyShifts);
 

@@ -248,6 +248,36 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2L, Scalar<long>(Db, "select count(*) from log_person_target_visit where person_id = @p0", person));
         }
 
+        // J27: a store's target is read with the opening hours kept under the store's own company; a raised
+        // MDA target submitted before the time limit is kept, and the AC target stays as it was.
+        [Fact]
+        public void J27_StoreTargetReadAndSubmittedUnderTheStoresCompany()
+        {
+            LoginInfo user = NewUser();
+            string store = NewName("st");
+            DateTime day = new DateTime(2031, 3, 3);
+            Scalar<int>(Db, "insert into company_stores (company_id, store_code, description, active) values (@p0, @p1, 'Main street', true) returning store_id", user.company, store);
+            Scalar<int>(Db, "insert into company_store_oper_hours (company_id, store, monday_from, monday_to, tuesday_from, tuesday_to, wednesday_from, wednesday_to, thursday_from, thursday_to, friday_from, friday_to, saturday_from, saturday_to, sunday_from, sunday_to) values (@p0, @p1, 9, 21, 9, 21, 9, 21, 9, 21, 9, 21, 9, 21, 9, 21) returning table_id", user.company, store);
+            Scalar<int>(Db, "insert into company_store_target_header (store, trndate, budget_value, budget_value_wif, budget_value_adj, budget_margin, budget_margin_wif, total_workhours, create_date) values (@p0, @p1, 1500, 1500, 1500, 300, 300, 20, now()) returning table_id", store, day);
+            foreach (var category in new[] { new object[] { "01 MDA", 1000m }, new object[] { "04 AC", 500m } })
+                Scalar<int>(Db, "insert into company_store_target (store, category, trndate, budget_value, budget_value_wif, budget_value_adj, budget_margin, budget_margin_wif, budget_margin_adj, budget_margin_pct, create_date) values (@p0, @p1, @p2, @p3, @p3, @p3, @p3 / 5, @p3 / 5, @p3 / 5, 0.2, now()) returning table_id", store, category[0], day, category[1]);
+            Scalar<int>(Db, "insert into company_store_salesman_target (store, category, trndate, trntime, employee, budget_value, budget_value_wif, budget_value_weight, create_date) values (@p0, '01 MDA', @p1, '10:00', 'E1', 1000, 1000, 1, now()) returning table_id", store, day);
+            var targets = new TargetsManager(new ApplicationDbContext());
+            StoreTarget read, submitted;
+            using (new SignedIn(user))
+            {
+                read = targets.GetStoreTarget(store, day, user.person_id);
+                read.mda_sales_target = 1050m;
+                submitted = targets.SubmitTarget(read, user.person_id, user.company, day);
+            }
+
+            Assert.Equal(1000m, read.mda_sales_target_init);
+            Assert.Equal(500m, read.ac_sales_target);
+            Assert.Equal(12, read.store_oper_hours_total);
+            Assert.Equal(1050m, submitted.mda_sales_target);
+            Assert.Equal(500m, submitted.ac_sales_target);
+        }
+
         // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
         // audience is the one given.
         [Fact]
