@@ -365,6 +365,10 @@ namespace SELMELIN.Data
             {
                 List<CompanyStoreUsers> managers = new List<CompanyStoreUsers>();
                 List<int> adminUserIDs = new List<int>();
+                if (stores.Count == 0)
+                {
+                    return managers;
+                }
 
                 // Collects users whose role grants pcode 600 at exactly 2000, or pcode 9030 at
                 // 2000 or above, at any of the given stores. The second query then excludes these
@@ -433,8 +437,7 @@ namespace SELMELIN.Data
         }
         
         /// <summary>
-        /// If stores is empty, String.Join yields "IN ()", which fails in PostgreSQL. The catch
-        /// below then returns null.
+        /// An empty stores list has no managers. Returns null on failure.
         /// </summary>
         public List<CompanyStoreUsers> getAreaManagersByStoreIDs(List<int> stores, int companyID)
         {
@@ -442,6 +445,10 @@ namespace SELMELIN.Data
             {
                 List<CompanyStoreUsers> managers = new List<CompanyStoreUsers>();
                 List<int> managerUserIDs = new List<int>();
+                if (stores.Count == 0)
+                {
+                    return managers;
+                }
                 
                 // Collects users whose role grants pcode 600 at exactly 2000 at the given stores.
                 // These IDs are removed from the area-manager result below.

@@ -334,6 +334,47 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
         }
+        // J23: an action whose stores have no eligible people publishes without tasks, and the store's
+        // flight plan is empty; once tasks of the action are at the store, its flight plan and the
+        // export show the action with a row per task.
+        [Fact]
+        public void J23_PublishWithoutEligiblePeopleThenFlightPlanAndExportOfPublishedTasks()
+        {
+            int company = NewId(), store = NewId(), planner = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            TaskAction saved = service.SaveTaskAction(new TaskAction
+            {
+                title = "Winter window", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft, show_in_flight_plan = true,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget> { new TaskActionTarget { target_type_id = (int)Enums.TargetType.Store, target_id = store } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { area_id = 2, store_id = store, assignment_type = (int)Enums.TaskAssignmentType.DropBox } },
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            }, planner, company, "");
+            string from = "", to = "";
+
+            TaskAction published = service.PublishTaskAction(actions.GetDataDeep(saved.task_action_id), planner, company, "");
+            FlightPlanModel empty = service.SearchFlightPlanActions(company, store, planner, false, ref from, ref to);
+            int made = tasks.GetData("task_action_header_id = " + saved.task_action_id).Count();
+            foreach (int status in new[] { (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Resolved })
+                tasks.Insert(new Task { title = "Dress bay " + status, description = "", company_id = company, store_id = store, task_action_header_id = saved.task_action_id, status = status, priority = 20, estimated_time = 15, create_user = planner, last_user = planner, start_date = start, deadline = due, visible_from = DateTime.Today });
+            FlightPlanModel plan = service.SearchFlightPlanActions(company, store, planner, false, ref from, ref to);
+            var request = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(from, "start_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(to, "due_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(store.ToString(), "store_id", "equals", "") }, pageIndex = "1", pageSize = "10" };
+            byte[] export = service.FlightPlanExport(request, planner, company, false);
+
+            Assert.Equal((int)Enums.TaskActionStatus.Published, published.status);
+            Assert.Equal(0, made);
+            Assert.Empty(empty.GanttChart.ganntChartItems);
+            Assert.Equal(new[] { saved.task_action_id }, plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(a => a.task_action_id));
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                Assert.Equal(new[] { "Actions With Store Data", "Tasks" }, workbook.Workbook.Worksheets.Select(w => w.Name));
+                Assert.Equal(3, workbook.Workbook.Worksheets["Tasks"].Dimension.End.Row);
+            }
+        }
             // J24: a comment written on a task comes back with its text, type and writer's name, and
         // the task's timeline records it.
         [Fact]

@@ -209,7 +209,7 @@ namespace SELMELIN.Data.Services
                     // The date range is applied to the WHERE clause after the generic filters have
                     // been written into sb.
                     CustomizeWhereClause(startDateRaw, endDateRaw, ref sb);
-                    catsExp = fpExportXlsRepo.GetData(dynamicParameters, sb, pagingParams: pagingParams);
+                    catsExp = Enumerable.ToList(fpExportXlsRepo.GetData(dynamicParameters, sb, pagingParams: pagingParams));
                 }                
                 else
                 {

@@ -25,7 +25,7 @@ namespace SELMELIN.Data.Services
         /// </summary>
         public FlightPlanModel SearchFlightPlanActions(PagingQuery request, int companyID, int storeID, int personID, bool ManageAreaTasks)
         {
-            FlightPlanModel result = new FlightPlanModel();
+            FlightPlanModel result = new FlightPlanModel { GanttChart = new GanttChart() };
             int gr_by = (request.filter.FirstOrDefault(x => x.key == "group_by") != null) ? Convert.ToInt32(request.filter.FirstOrDefault(x => x.key == "group_by").value) : 2;
             int target_status = (request.filter.FirstOrDefault(x => x.key == "target_status") != null) ? Convert.ToInt32(request.filter.FirstOrDefault(x => x.key == "target_status").value) : 10;
             int filter_store_id = Convert.ToInt32(request.filter.FirstOrDefault(x => x.key == "store_id").value);
