@@ -1529,59 +1529,6 @@ create table google_reviews
     time_description text
 );
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.4.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
-create table grouped_team_tasks
-(
-    task_action_task_id integer,
-    store_id integer,
-    task_action_id integer,
-    company_id integer,
-    parent_task_id integer,
-    task_assignee_role_description text,
-    task_assignee_role_id integer,
-    task_action_title text,
-    task_action_task_title text,
-    task_action_task_description text,
-    task_id integer,
-    title text,
-    description text,
-    department integer,
-    status integer,
-    estimated_time integer,
-    completion_number integer,
-    create_date timestamp,
-    create_user integer,
-    last_update timestamp,
-    last_user integer,
-    is_new boolean,
-    start_date timestamp,
-    deadline timestamp,
-    visible_from timestamp,
-    allow_main_reassignment boolean,
-    allow_subtask_creation boolean,
-    priority integer,
-    requires_review boolean,
-    task_type integer,
-    person_description text,
-    assignee_username text,
-    assignee_person_id integer,
-    assignment_type integer,
-    completion_type integer,
-    dropbox_taken boolean,
-    is_sent_to_gatekeeper boolean,
-    required_file_type text,
-    file_uploaded boolean,
-    is_personal_task boolean,
-    base_task_template_id integer,
-    front_end_created boolean,
-    roles_description text,
-    image text,
-    is_task_grouped boolean,
-    full_name_of_create_user text,
-    reassign_user integer,
-    quick_response text
-);
-
 -- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyAttributionHistoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyTransactionRepository.cs
 create table loyalty_attributions_history
 (
@@ -4571,6 +4518,7 @@ create table sys_task_status
 (
     status_id integer
 );
+insert into sys_task_status (status_id) values (10), (35), (40), (50), (55), (60), (70), (80), (90), (100), (110), (120), (130), (140), (150);
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionHeaderPersonApprovalRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create table task_action_approval

@@ -120,3 +120,31 @@ join company_task t on t.task_action_header_id = h.task_action_id
 left join company_stores s on s.store_id = t.store_id
 left join company_task_not_doable_reason nd on nd.task_id = t.task_id
 window w as (partition by h.task_action_id, t.store_id);
+
+-- Team tasks, one row per assignee (and, while a drop-box task is not taken, per eligible person) with the person's
+-- role at the task's store; task_action_task_id is the action task a task was made from (a task not made from an
+-- action is its own).
+create view grouped_team_tasks as
+select case when coalesce(t.task_action_header_id, 0) = 0 then t.task_id else t.task_template_id end as task_action_task_id,
+       t.store_id, coalesce(t.task_action_header_id, 0) as task_action_id, t.company_id, t.parent_task_id,
+       r.description as task_assignee_role_description, r.role_id as task_assignee_role_id, h.title as task_action_title,
+       a.title as task_action_task_title, a.description as task_action_task_description, t.task_id, t.title, t.description,
+       t.department, t.status, t.estimated_time, t.completion_number, t.create_date, t.create_user, t.last_update, t.last_user,
+       t.is_new, t.start_date, t.deadline, t.visible_from, t.allow_main_reassignment, t.allow_subtask_creation, t.priority,
+       t.requires_review, t.task_type,
+       trim(coalesce(p.employee_code || ' ', '') || coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as person_description,
+       p.username as assignee_username, p.person_id as assignee_person_id, t.assignment_type, t.completion_type, t.dropbox_taken,
+       t.is_sent_to_gatekeeper, t.required_file_type, t.file_uploaded, t.is_personal_task, t.base_task_template_id,
+       coalesce(t.task_action_header_id, 0) = 0 as front_end_created, null::text as roles_description, null::text as image,
+       false as is_task_grouped, trim(coalesce(c.first_name, '') || ' ' || coalesce(c.last_name, '')) as full_name_of_create_user,
+       null::integer as reassign_user, t.quick_response
+from company_task t
+left join lateral (select x.person_id from company_task_assignee x where x.task_id = t.task_id
+                   union
+                   select e.person_id from company_task_eligible_assignee e where e.task_id = t.task_id and not coalesce(t.dropbox_taken, false)) tp on true
+left join person p on p.person_id = tp.person_id
+left join company_store_users su on su.user_id = tp.person_id and su.store_id = t.store_id
+left join company_role r on r.role_id = su.role_id
+left join task_action_header h on h.task_action_id = t.task_action_header_id
+left join task_action_task a on a.task_id = t.task_template_id
+left join person c on c.person_id = t.create_user;

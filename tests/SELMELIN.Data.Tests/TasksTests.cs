@@ -189,6 +189,43 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, log);
         }
 
+        // J24: a store manager reassigns a task made from an action and a task made at the front end to two
+        // eligible people each: both are written and the task comes back with their roles; the manager's list of
+        // the store's open team tasks holds both tasks.
+        [Fact]
+        public void J24_ReassignedTasksComeBackWithTheirRolesAndAreListedForTheStoreManager()
+        {
+            int company = NewId(), planner = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            int store = repo.QueryContext<int>("insert into company_stores (company_id, store_code, description, active) values (" + company + ", 'S1', 'Harbour', true) returning store_id").Single();
+            var people = new List<int>();
+            foreach (string role in new[] { "Manager", "Cashier", "Clerk" })
+            {
+                int roleID = repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", '" + role + "', '" + role + "', true) returning role_id").Single();
+                int person = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('" + role + "', 'Doe', '', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+                repo.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id, role_id) values (" + store + ", " + company + ", " + person + ", " + roleID + ")");
+                people.Add(person);
+            }
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Restock", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner, finalize_date = DateTime.Today.AddDays(9) });
+            var manager = new LoginInfo { person_id = people[0], company = company, store = store };
+            var tasks = new List<Task>();
+            foreach (int header in new[] { action.task_action_id, 0 })
+            {
+                Task task = repo.Insert(new Task { title = "Restock aisle " + header, description = "", company_id = company, store_id = store, task_action_header_id = header, task_template_id = header == 0 ? 0 : NewId(), status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner, visible_from = DateTime.Today.AddDays(-1), start_date = DateTime.Today, deadline = DateTime.Today.AddDays(2) });
+                new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = people[0], company_id = company, create_user = planner, last_user = planner, create_date = DateTime.Now, last_update = DateTime.Now });
+                tasks.Add(task);
+            }
+
+            var reassigned = tasks.Select(t => service.ReassignTaskToEligibleAssignees(new Task { task_id = t.task_id, chosen_assignees = new List<int> { people[1], people[2] } }, manager)).ToList();
+            var listed = service.GetAllTeamTasksByStatus(manager.person_id, company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc", new List<int> { store }, 0, "", 20, 0);
+
+            Assert.Equal(tasks.Select(t => t.task_id), reassigned.Select(r => r.task_id));
+            Assert.All(reassigned, r => Assert.Equal(new[] { "Cashier", "Clerk" }, r.roles_description.Split(new[] { ", " }, StringSplitOptions.None).OrderBy(d => d)));
+            Assert.All(tasks, t => Assert.Equal(new[] { people[1], people[2] }, new TaskEligibleAssigneewRepository(Db, "Npgsql", "record_id").GetData("task_id = " + t.task_id).Select(e => e.person_id).OrderBy(p => p)));
+            Assert.Equal(tasks.Select(t => t.task_id), listed.Select(t => t.task_id).Distinct());
+        }
+
         // J24: a task finished by its assignee waits for review when review is required, while a
         // manager finishing the same kind of task resolves it at once.
         [Fact]

@@ -52,7 +52,7 @@ namespace SELMELIN.Data.Repositories
 
             ExecuteQuery(string.Format("UPDATE company_task SET assignment_type = {0}, dropbox_taken = false, last_user = {1} WHERE task_id = {2};", 20, LoginUser.person_id, task_id));
 
-            return context.conn.Query<SELMELIN.POCOs.Tasks.TeamTaskGroupedDTO>(string.Format("SELECT * FROM grouped_team_tasks WHERE task_action_task_id = {0};", task_id)).ToList();
+            return context.conn.Query<SELMELIN.POCOs.Tasks.TeamTaskGroupedDTO>(string.Format("SELECT * FROM grouped_team_tasks WHERE task_id = {0};", task_id)).ToList();
         }
         #endregion ChangeAssignee
 
