@@ -189,6 +189,43 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, log);
         }
 
+        // J24: a store manager reassigns a task made from an action and a task made at the front end to two
+        // eligible people each: both are written and the task comes back with their roles; the manager's list of
+        // the store's open team tasks holds both tasks.
+        [Fact]
+        public void J24_ReassignedTasksComeBackWithTheirRolesAndAreListedForTheStoreManager()
+        {
+            int company = NewId(), planner = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            int store = repo.QueryContext<int>("insert into company_stores (company_id, store_code, description, active) values (" + company + ", 'S1', 'Harbour', true) returning store_id").Single();
+            var people = new List<int>();
+            foreach (string role in new[] { "Manager", "Cashier", "Clerk" })
+            {
+                int roleID = repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", '" + role + "', '" + role + "', true) returning role_id").Single();
+                int person = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('" + role + "', 'Doe', '', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+                repo.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id, role_id) values (" + store + ", " + company + ", " + person + ", " + roleID + ")");
+                people.Add(person);
+            }
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Restock", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner, finalize_date = DateTime.Today.AddDays(9) });
+            var manager = new LoginInfo { person_id = people[0], company = company, store = store };
+            var tasks = new List<Task>();
+            foreach (int header in new[] { action.task_action_id, 0 })
+            {
+                Task task = repo.Insert(new Task { title = "Restock aisle " + header, description = "", company_id = company, store_id = store, task_action_header_id = header, task_template_id = header == 0 ? 0 : NewId(), status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner, visible_from = DateTime.Today.AddDays(-1), start_date = DateTime.Today, deadline = DateTime.Today.AddDays(2) });
+                new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = people[0], company_id = company, create_user = planner, last_user = planner, create_date = DateTime.Now, last_update = DateTime.Now });
+                tasks.Add(task);
+            }
+
+            var reassigned = tasks.Select(t => service.ReassignTaskToEligibleAssignees(new Task { task_id = t.task_id, chosen_assignees = new List<int> { people[1], people[2] } }, manager)).ToList();
+            var listed = service.GetAllTeamTasksByStatus(manager.person_id, company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc", new List<int> { store }, 0, "", 20, 0);
+
+            Assert.Equal(tasks.Select(t => t.task_id), reassigned.Select(r => r.task_id));
+            Assert.All(reassigned, r => Assert.Equal(new[] { "Cashier", "Clerk" }, r.roles_description.Split(new[] { ", " }, StringSplitOptions.None).OrderBy(d => d)));
+            Assert.All(tasks, t => Assert.Equal(new[] { people[1], people[2] }, new TaskEligibleAssigneewRepository(Db, "Npgsql", "record_id").GetData("task_id = " + t.task_id).Select(e => e.person_id).OrderBy(p => p)));
+            Assert.Equal(tasks.Select(t => t.task_id), listed.Select(t => t.task_id).Distinct());
+        }
+
         // J24: a task finished by its assignee waits for review when review is required, while a
         // manager finishing the same kind of task resolves it at once.
         [Fact]
@@ -229,6 +266,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskActionStatus.Queued, repo.GetData("task_action_id = " + action.task_action_id).Single().status);
             Assert.Equal(approver, approvals.Single().approval_user);
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
+        }
+        // J23: asking approval for one of a company's draft actions moves that action alone to pending
+        // approval; asked under another company, the action is not found and stays a draft.
+        [Fact]
+        public void J23_ApprovalRequestMovesOnlyTheNamedActionOfTheCompany()
+        {
+            int company = NewId(), planner = NewId();
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            TaskAction first = repo.Insert(new TaskAction { title = "Spring sale", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+            TaskAction second = repo.Insert(new TaskAction { title = "Summer sale", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+            var manager = new MyTasksManager();
+
+            RequestStatusChangeResult requested = manager.RequestApproval(second.task_action_id, planner, company);
+            RequestStatusChangeResult elsewhere = manager.RequestApproval(first.task_action_id, planner, company + 1);
+
+            Assert.True(requested.requestSuccess);
+            Assert.Equal((int)Enums.TaskActionStatus.PendingApproval, repo.GetData("task_action_id = " + second.task_action_id).Single().status);
+            Assert.Equal("Summer sale", repo.GetData("task_action_id = " + second.task_action_id).Single().title);
+            Assert.Null(elsewhere);
+            Assert.Equal((int)Enums.TaskActionStatus.Draft, repo.GetData("task_action_id = " + first.task_action_id).Single().status);
         }
             // J23: an action planned with one task, one target store and one selected store is saved
         // whole as a draft, and read back whole.
@@ -313,6 +370,47 @@ namespace SELMELIN.Data.Tests
             var shown = plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id).ToList();
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
+        }
+        // J23: an action whose stores have no eligible people publishes without tasks, and the store's
+        // flight plan is empty; once tasks of the action are at the store, its flight plan and the
+        // export show the action with a row per task.
+        [Fact]
+        public void J23_PublishWithoutEligiblePeopleThenFlightPlanAndExportOfPublishedTasks()
+        {
+            int company = NewId(), store = NewId(), planner = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            TaskAction saved = service.SaveTaskAction(new TaskAction
+            {
+                title = "Winter window", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft, show_in_flight_plan = true,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget> { new TaskActionTarget { target_type_id = (int)Enums.TargetType.Store, target_id = store } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { area_id = 2, store_id = store, assignment_type = (int)Enums.TaskAssignmentType.DropBox } },
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            }, planner, company, "");
+            string from = "", to = "";
+
+            TaskAction published = service.PublishTaskAction(actions.GetDataDeep(saved.task_action_id), planner, company, "");
+            FlightPlanModel empty = service.SearchFlightPlanActions(company, store, planner, false, ref from, ref to);
+            int made = tasks.GetData("task_action_header_id = " + saved.task_action_id).Count();
+            foreach (int status in new[] { (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Resolved })
+                tasks.Insert(new Task { title = "Dress bay " + status, description = "", company_id = company, store_id = store, task_action_header_id = saved.task_action_id, status = status, priority = 20, estimated_time = 15, create_user = planner, last_user = planner, start_date = start, deadline = due, visible_from = DateTime.Today });
+            FlightPlanModel plan = service.SearchFlightPlanActions(company, store, planner, false, ref from, ref to);
+            var request = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(from, "start_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(to, "due_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(store.ToString(), "store_id", "equals", "") }, pageIndex = "1", pageSize = "10" };
+            byte[] export = service.FlightPlanExport(request, planner, company, false);
+
+            Assert.Equal((int)Enums.TaskActionStatus.Published, published.status);
+            Assert.Equal(0, made);
+            Assert.Empty(empty.GanttChart.ganntChartItems);
+            Assert.Equal(new[] { saved.task_action_id }, plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(a => a.task_action_id));
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                Assert.Equal(new[] { "Actions With Store Data", "Tasks" }, workbook.Workbook.Worksheets.Select(w => w.Name));
+                Assert.Equal(3, workbook.Workbook.Worksheets["Tasks"].Dimension.End.Row);
+            }
         }
             // J24: a comment written on a task comes back with its text, type and writer's name, and
         // the task's timeline records it.
