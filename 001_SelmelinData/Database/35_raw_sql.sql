@@ -674,8 +674,8 @@ create table questionnaire_answer_report_questions_info
 (
     questionnaire_answer_id integer,
     questionnaire_question_id integer,
-    user_answer_points text,
-    possible_answer_points text,
+    user_answer_points integer,
+    possible_answer_points integer,
     answer_representation text,
     critical text
 );

@@ -296,5 +296,50 @@ namespace SELMELIN.Data
                 return null;
             }
         }
+
+        /// <summary>
+        /// Scores an evaluation answer by this version's rule: each question answer gets the points of
+        /// QuestionnaireQuestionAnswer.CalculateAnswerPoints (its selected choices' scores, or its yes/no
+        /// against the correct answer, over the question's points), the answer gets their sum as
+        /// QuestionnaireAnswerInfo.CalculateScore adds them, and each question gets a report row with its
+        /// points, the points it could earn and the answer as text. Returns the points earned over the
+        /// points the scored questions (choices, yes/no) could earn, 0 when they could earn none. No
+        /// group weights or point-system rule modifiers are applied: this version has no rule for them.
+        /// </summary>
+        public decimal GetQuestionnaireAnswerEvaluationPoints(int questAnswerID)
+        {
+            QuestionnaireAnswerInfo answer = GetQuestionnaireAnswerInfo(questAnswerID);
+            List<QuestionnaireQuestion> questions = GetQuestionnaireQuestions(answer.QuestionnaireAnswer.questionnaire_id);
+            var reportRows = new List<object>();
+            decimal possiblePoints = 0;
+
+            foreach (QuestionnaireQuestionAnswer questAnswer in answer.QuestionAnswers)
+            {
+                QuestionnaireQuestion question = questions.FirstOrDefault(q => q.questionnaire_question_id == questAnswer.questionnaire_question_id);
+                questAnswer.CalculateAnswerPoints(question);
+                decimal possible = question != null && (question.question_type == 30 || question.question_type == 40 || question.question_type == 60) ? question.points : 0;
+                possiblePoints += possible;
+                reportRows.Add(new
+                {
+                    questAnswerID,
+                    questionID = questAnswer.questionnaire_question_id,
+                    questAnswer.points,
+                    possible,
+                    representation = question != null && questAnswer.Details.Count > 0 ? GetQuestionAnswerString(question, questAnswer) : string.Empty
+                });
+            }
+            answer.CalculateScore();
+
+            using (var connection = Data_Helpers.ConnectionHelpers.GetConnectionInfo().Connection)
+            {
+                connection.Execute("UPDATE questionnaire_question_answer SET points = @points WHERE questionnaire_question_answer_id = @questionnaire_question_answer_id;", answer.QuestionAnswers);
+                connection.Execute("UPDATE questionnaire_answer SET points = @points WHERE questionnaire_answer_id = @questAnswerID;", new { answer.QuestionnaireAnswer.points, questAnswerID });
+                connection.Execute("DELETE FROM questionnaire_answer_report_questions_info WHERE questionnaire_answer_id = @questAnswerID;", new { questAnswerID });
+                connection.Execute(@"INSERT INTO questionnaire_answer_report_questions_info (questionnaire_answer_id, questionnaire_question_id, user_answer_points, possible_answer_points, answer_representation)
+                                        VALUES (@questAnswerID, @questionID, @points, @possible, @representation);", reportRows);
+            }
+
+            return possiblePoints > 0 ? answer.QuestionnaireAnswer.points / possiblePoints : 0;
+        }
     }
 }

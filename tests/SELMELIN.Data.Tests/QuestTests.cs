@@ -191,5 +191,64 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(lastRecurrence.AddDays(7), header.end_date);
             Assert.Equal(DateTime.Today.AddDays(1), header.start_date);
         }
+
+        // A published evaluation of a single choice (10 points, "Yes" scores 100) and a multiple
+        // choice (10 points, its choices scoring 50, 20 and 30 in percent); returns its id.
+        static int PublishedEvaluation(QuestionnaireManager manager, int companyID, bool onDemand)
+        {
+            LinkStoreUser(companyID, companyID, companyID);
+            var info = NewQuestionnaire("Evaluation " + companyID, companyID, companyID);
+            info.Header.available_on_demand = onDemand;
+            info.Details[0].points = 10;
+            info.Details[0].Choices[0].score = 100;
+            info.Details.Add(new QuestionnaireQuestion
+            {
+                questionnaire_section_id = -1,
+                description = "What is on display?",
+                question_type = (int)QuestionType.MultipleMany,
+                order_no = 2,
+                estimated_completion_seconds = 30,
+                points = 10,
+                Choices = new List<QuestionnaireQuestionChoice>
+                {
+                    new QuestionnaireQuestionChoice { description = "Posters", order_no = 1, score = 50 },
+                    new QuestionnaireQuestionChoice { description = "Prices", order_no = 2, score = 20 },
+                    new QuestionnaireQuestionChoice { description = "Samples", order_no = 3, score = 30 }
+                }
+            });
+            var saved = manager.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest");
+            Assert.NotNull(manager.PublishQuestionnaire(saved.Header.questionnaire_id, "en", "quest"));
+            return saved.Header.questionnaire_id;
+        }
+
+        static int ChoiceID(QuestionnaireManager manager, int questionnaireID, string description)
+        {
+            return manager.GetQuestionnaireQuestions(questionnaireID).SelectMany(q => q.Choices).Single(c => c.description == description).questionnaire_question_choice_id;
+        }
+
+        // J29 evaluation on the web: each question answer earns its question's points times its
+        // selected choices' scores (in percent, added up for a multiple choice), the answer earns
+        // their sum, and the submit returns it in percent of the points the questions can earn;
+        // the report and the evaluation VM read the same points back.
+        [Fact]
+        public void J29_SubmitEvaluationAnswer_ScoresSelectedChoicesAndReportAndVMReadThem()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            int questionnaireID = PublishedEvaluation(manager, companyID, false);
+            int sheetID = Assert.Single(manager.GetQuestionnaireAnswers(companyID, companyID, companyID)).questionnaire_answer_id;
+            var chosen = new List<int> { ChoiceID(manager, questionnaireID, "Yes"), ChoiceID(manager, questionnaireID, "Posters"), ChoiceID(manager, questionnaireID, "Prices") };
+
+            var response = manager.SubmitEvaluationAnswer(new EvaluationQuestionnaireAnswer { questionnaire_answer_id = sheetID, selectedChoices = chosen, answer_comments = "Tidy" }, companyID, companyID);
+
+            Assert.True(response.success);
+            Assert.Equal(85m, response.score);
+            var report = manager.GetEvaluationQuestionnaireAnswerReport(sheetID);
+            Assert.Equal(17m, report.Header.points);
+            Assert.Equal(new[] { "10/10 Yes", "7/10 Posters,Prices" }, report.UserAnswers.Select(a => a.user_points + "/" + a.max_question_points + " " + a.answer_representation).ToArray());
+            var vm = manager.GetQuestionnaireAnswerEvaluationVM(sheetID, companyID);
+            Assert.True(vm.QuestionnaireAnswer.finished);
+            Assert.Equal(new[] { 10m, 7m }, vm.Questionnaire.Sections.Single().Questions.Select(q => q.Answer.points).ToArray());
+        }
     }
 }
