@@ -204,7 +204,7 @@ begin
 end
 $$;
 
--- Fees of the accepted offers of a company: the fee band of sys_transaction_fee that the offer amount falls in.
+-- Fees of the accepted offers of a company, as they are recorded in sys_company_transaction (folder 1 outstanding, 2 paid).
 create function search_company_transactions_table(p_company_id integer, p_folder text, p_filter text, p_search text, p_order text)
 returns table(id integer, quote_id integer, offer_id integer, quote_descr text, requestor_company_name text,
               requestor_company_id integer, offer_accepted_amount numeric, fee_percentage numeric, charge_amount numeric,
@@ -213,14 +213,9 @@ language plpgsql stable as
 $$
 begin
     return query execute
-       'select * from (select o.offer_id as id, o.quote_id, o.offer_id, q.quote_descr, c.name as requestor_company_name,
-               q.company_id as requestor_company_id, (o.price * o.qty)::numeric as offer_accepted_amount,
-               f.percentage::numeric as fee_percentage, round((o.price * o.qty * f.percentage / 100)::numeric, 2) as charge_amount,
-               o.last_date as resp_date, 1 as folder
-          from quote_offer o join quote_request q on q.quote_id = o.quote_id
-          left join company c on c.company_id = q.company_id
-          left join sys_transaction_fee f on o.price * o.qty >= f.amountfrom and o.price * o.qty < f.amountto and coalesce(f.active, 1) = 1
-         where o.company_id = $1 and o.status = 30) t where true '
+       'select * from (select id, quote_id, offer_id, quote_descr, requestor_company_name, requestor_company_id,
+               offer_accepted_amount, fee_percentage::numeric as fee_percentage, charge_amount, resp_date, folder
+          from sys_company_transaction where companyid = $1) t where true '
        || coalesce(p_folder, '') || ' ' || coalesce(p_filter, '') || ' ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '')
     using p_company_id;
 end
@@ -366,6 +361,36 @@ select an.id, an.id::text, an.title, coalesce(cn.title, an.title), cn.descriptio
          where st.notif_id = cn.id and st.company_id = p_company_id)
 from app_notification an
 left join company_notification cn on cn.notification_type = an.id and cn.company_id = p_company_id
+$$;
+
+-- ------------------------------------------------------------------ site search
+-- Products, companies and requests whose texts hold the term (SearchEngine.GlobalSearch sends it in lower case),
+-- of the categories named between commas in p_categories (SearchCategoryEnum: 200 company, 300 product, 400
+-- request): public companies, their products, and requests open to offers (status 20). The numbers of the
+-- caller's paging clause (" LIMIT 20 OFFSET 40", " LIMIT ALL OFFSET 0" or '') are read as the page's limit and offset.
+create function search_global(p_term text, p_categories text, p_limits text)
+returns table(title text, description text, link text, category integer, itemid integer)
+language sql stable as
+$$
+select * from (
+    select p.name as title, p.description, 'product/' || p.product_id as link, 300 as category, p.product_id as itemid
+    from company_product p join company c on c.company_id = p.company_id and c.is_public
+    where p_categories like '%,300,%'
+      and (lower(p.name) like '%' || p_term || '%' or lower(p.code) like '%' || p_term || '%' or lower(p.description) like '%' || p_term || '%')
+    union all
+    select c.name, c.description, 'company/' || c.company_id, 200, c.company_id
+    from company c
+    where p_categories like '%,200,%' and c.is_public
+      and (lower(c.name) like '%' || p_term || '%' or lower(c.description) like '%' || p_term || '%')
+    union all
+    select q.quote_descr, q.comments, 'request/' || q.quote_id, 400, q.quote_id
+    from quote_request q
+    where p_categories like '%,400,%' and q.status = 20
+      and (lower(q.quote_descr) like '%' || p_term || '%' or lower(q.comments) like '%' || p_term || '%')
+) r
+order by r.category, r.itemid
+limit substring(p_limits from '(?i)limit\s+(\d+)')::integer
+offset coalesce(substring(p_limits from '(?i)offset\s+(\d+)')::integer, 0)
 $$;
 
 -- ------------------------------------------------------------------ tasks
@@ -626,20 +651,27 @@ begin
 end
 $$;
 
--- Questions of a level (or of the level's library when the level uses the entire library) with their points.
+-- Questions of a level (or of the level's library when the level uses the entire library) with their points: as the
+-- answer scoring counts them, the sum of the points of the question's choices at the level (the library's default
+-- points of its choices when the level uses the entire library).
 create function cat_level_questions(p_is_entire_library boolean, p_level_id integer, p_library_id integer)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer, display_order integer)
 language sql stable as
 $$
-select lq.id, lq.cat_question_id, lq.cat_setting_level_id, q.default_point::numeric, sl.weight::numeric, false, null::integer,
+select lq.id, lq.cat_question_id, lq.cat_setting_level_id,
+       coalesce((select sum(lqc.point) from cat_level_question_choice lqc
+                 join cat_question_choice c on c.choice_id = lqc.cat_question_choice_id
+                 where lqc.cat_level_question_id = lq.id), 0)::numeric, sl.weight::numeric, false, null::integer,
        q.library_id, lq.display_order
 from cat_level_question lq
 join cat_question q on q.id = lq.cat_question_id and coalesce(q.is_active, true)
 join cat_setting_level sl on sl.id = lq.cat_setting_level_id
 where not p_is_entire_library and lq.cat_setting_level_id = p_level_id and coalesce(lq.is_deleted, false) = false
 union all
-select null::integer, al.cat_que_id, p_level_id, q.default_point::numeric, sl.weight::numeric, true, al.id, al.library_id, al.display_order
+select null::integer, al.cat_que_id, p_level_id,
+       coalesce((select sum(c.default_point) from cat_question_choice c where c.question_id = al.cat_que_id), 0)::numeric,
+       sl.weight::numeric, true, al.id, al.library_id, al.display_order
 from cat_question_add_library al
 join cat_question q on q.id = al.cat_que_id and coalesce(q.is_active, true)
 join cat_setting_level sl on sl.id = p_level_id
@@ -670,7 +702,7 @@ $$
 select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.total_point, q.weight, q.is_entire_library,
        q.cat_question_add_library_id, q.library_id
 from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
-where q.cat_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}'))
+where (q.cat_level_question_id is null or q.cat_level_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}')))
 order by random() limit 1
 $$;
 
@@ -684,7 +716,7 @@ select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.tot
 from cat_setting_level sl
 cross join lateral cat_level_questions(coalesce(sl.is_entire_library, false), sl.id, sl.library_id) q
 where sl.cat_setting_id = p_cat_setting_id and coalesce(sl.is_deleted, false) = false
-  and q.cat_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}'))
+  and (q.cat_level_question_id is null or q.cat_level_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}')))
 order by random() limit 1
 $$;
 
@@ -707,7 +739,7 @@ $$
 select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.total_point, q.weight, q.is_entire_library,
        q.cat_question_add_library_id, q.library_id
 from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
-where q.cat_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}'))
+where (q.cat_level_question_id is null or q.cat_level_question_id <> all (coalesce(string_to_array(nullif(p_answered, ''), ',')::integer[], '{}')))
 order by q.display_order nulls last, q.cat_question_id limit 1
 $$;
 
@@ -1210,11 +1242,14 @@ end
 $$;
 
 -- Resolves the SPIF and person of each staged row of a batch, marks the faulty rows and books the rewards that the
--- SPIF's reward scales give for each value.
+-- SPIF's reward scales give for each value. The staging writes no company: a row takes that of the SPIF of its code.
 create function spf_calculate_api_imported_batch(p_batch_id text) returns integer language plpgsql as
 $$
 declare n integer;
 begin
+    update spf_spif_import_stage st
+       set company_id = coalesce(st.company_id, (select h.company_id from spf_spif_header h where h.code = st.spif_code and coalesce(h.is_deleted, false) = false limit 1))
+     where st.batch_id = p_batch_id::uuid;
     update spf_spif_import_stage st
        set spif_id = coalesce(st.spif_id, (select h.id from spf_spif_header h where h.code = st.spif_code and h.company_id = st.company_id and coalesce(h.is_deleted, false) = false limit 1)),
            entity_id = coalesce(st.entity_id, (select p.person_id from person p join company_people cp on cp.person_id = p.person_id
@@ -1227,7 +1262,8 @@ begin
     insert into spif_salesman_details(spif_header_id, person_id, reward_type, reward_value, spif_is_locked)
     select st.spif_id, st.entity_id, sc.reward_type_id, sc.amount, 'false'
       from spf_spif_import_stage st
-      join spf_spif_reward_system_scales sc on sc.company_id = st.company_id and coalesce(sc.is_deleted, false) = false
+      join spf_spif_reward_systems rs on rs.spif_id = st.spif_id and coalesce(rs.is_deleted, false) = false
+      join spf_spif_reward_system_scales sc on sc.spif_reward_system_id = rs.id and coalesce(sc.is_deleted, false) = false
                                             and st.spif_value >= sc.min_value and st.spif_value < sc.max_value
      where st.batch_id = p_batch_id::uuid and not st.has_error and coalesce(st.is_imported, false) = false;
     update spf_spif_import_stage set is_imported = not has_error, success = not has_error where batch_id = p_batch_id::uuid;

@@ -19,7 +19,8 @@ namespace SELMELIN.Data
                 TableName TableSource = (TableName)Attribute.GetCustomAttribute(Type, typeof(TableName));
                 if (TableSource == null)
                 {
-                    return Type.Name.ToString();
+                    Type MapType = Type.Assembly.GetTypes().FirstOrDefault(t => typeof(Binarytree.Data.Mapping.EntityMap<T>).IsAssignableFrom(t));
+                    return MapType == null ? Type.Name.ToString() : ((Binarytree.Data.Mapping.IEntityMap)Activator.CreateInstance(MapType)).EntityName;
                 }
                 else
                 {
@@ -291,7 +292,7 @@ namespace SELMELIN.Data
                 var props = Type.GetProperties();
                 foreach (var prop in props)
                 {
-                    if (((Column)Attribute.GetCustomAttribute(prop, typeof(Column))).isKey())
+                    if (IsKey<T>(prop.Name))
                     {
                         dynamic propvalue = Data.GetType().GetProperty(prop.Name).GetValue(Data, null);
                         
@@ -899,6 +900,8 @@ namespace SELMELIN.Data
             }
             public static int QueryInt(string sql)
             {
+                // An insert's "OUTPUT inserted.key VALUES (...)" is run as PostgreSQL's "VALUES (...) RETURNING key".
+                sql = System.Text.RegularExpressions.Regex.Replace(sql, @"\s+OUTPUT inserted\.(\w+)\s+(VALUES\s*\(.*\))\s*;\s*$", " $2 RETURNING $1;", System.Text.RegularExpressions.RegexOptions.Singleline);
                 using (IDbConnection conn = Connection())
                 {
                     return Convert.ToInt32(Dapper.SqlMapper.ExecuteScalar(conn, sql));

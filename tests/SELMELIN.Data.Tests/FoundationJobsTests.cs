@@ -216,6 +216,38 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Tools", (string)categories.Single().GetType().GetProperty("label").GetValue(categories.Single()));
         }
 
+        // J13: the company product search finds the signed-in user's company's products under their categories, a page
+        // at a time; another company's product of the same name is not found.
+        [Fact]
+        public void J13_CompanyProductSearchFindsTheUsersCompanyProductsWithTheirCategory()
+        {
+            int company = NewId();
+            string username = NewName("buyer") + "@example.com";
+            using (var db = new ApplicationDbContext())
+            {
+                var buyer = db.person.Add(new person { username = username, first_name = "Ann", last_name = "Buyer", create_date = DateTime.Now, last_update = DateTime.Now, activation_date = DateTime.Now });
+                db.SaveChanges();
+                db.company_people.Add(new company_people { company_id = company, person_id = buyer.person_id, create_date = DateTime.Now });
+                db.SaveChanges();
+            }
+            var warehouse = new warehouseManager(new ApplicationDbContext());
+            var user = new LoginInfo { company = company, person_id = 5, username = username };
+            var other = new LoginInfo { company = company + 1, person_id = 6, username = "other" };
+            int tools = warehouse.AddUpdateProductCategory(new SELMELIN.POCOs.Warehouse.CompanyProductCategory { code = "T", description = "Tools", active = true }, user).category_id;
+            warehouse.AddUpdateProduct(new SELMELIN.POCOs.Warehouse.CompanyProduct { code = "W1", name = "Widget blue", product_category = tools }, user);
+            warehouse.AddUpdateProduct(new SELMELIN.POCOs.Warehouse.CompanyProduct { code = "W2", name = "Widget red", product_category = tools }, user);
+            warehouse.AddUpdateProduct(new SELMELIN.POCOs.Warehouse.CompanyProduct { code = "W3", name = "Widget other", product_category = tools }, other);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "2", pageSize = "1" };
+
+            List<GenericProduct> found = warehouse.SearchProducts(1, 0, "widget", username);
+            object page = warehouse.SearchProductsPaged(1, 0, "widget", username, paging);
+
+            Assert.Equal(new[] { "Widget blue", "Widget red" }, found.Select(p => p.product_name));
+            Assert.All(found, p => Assert.Equal("Tools", p.Category_Description));
+            Assert.Equal(2, page.GetType().GetProperty("totalPages").GetValue(page));
+            Assert.Equal("W2", Assert.Single((List<GenericProduct>)page.GetType().GetProperty("ProductList").GetValue(page)).product_code);
+        }
+
         // J41: a comment on a wall post is listed under the post, then left out once marked deleted.
         [Fact]
         public void J41_WallPostCommentListedUntilDeleted()
@@ -345,6 +377,67 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetCompanySchedule(saved.schedule_id));
         }
 
+        // J22: calendar events are stored for the signed-in user with their all-day flag.
+        [Fact]
+        public void J22_CalendarEventsStoredWithTheirAllDayFlag()
+        {
+            int person = NewId(), company = NewId();
+            string username = NewName("cal");
+            Scalar<int>("insert into person (person_id, username) values (@p0, @p1) returning person_id", person, username);
+            WebRequest.SignIn(person, company);
+            var manager = new schedulerManager(new ApplicationDbContext());
+
+            scheduleEvent holiday = manager.InsertEvent(username, new scheduleEvent { subject = "Holiday", startDate = "2026-12-24", endDate = "2026-12-26", allday_event = true });
+            scheduleEvent meeting = manager.InsertEvent(username, new scheduleEvent { subject = "Meeting", startDate = "2026-12-21", startTime = new TimeSpan(9, 0, 0), endTime = new TimeSpan(10, 0, 0) });
+
+            Assert.True(Scalar<bool>("select \"allDay\" from datetime_schedules where schedule_id = @p0 and person_id = @p1", holiday.schedule_id, person));
+            Assert.False(Scalar<bool>("select \"allDay\" from datetime_schedules where schedule_id = @p0 and person_id = @p1", meeting.schedule_id, person));
+        }
+
+        // J22: a weekly schedule's task runs on the chosen days with its random delay and repetition, and
+        // saving it again keeps one executor action beside an action added to the task.
+        [Fact]
+        public void J22_WeeklyScheduleTaskOnChosenDaysWithOneExecutorAction()
+        {
+            var manager = new schedulerManager(new ApplicationDbContext());
+            var schedule = new Schedule
+            {
+                title = NewName("weekly"), trigger_type = (int)ScheduleTriggerType.Weekly, start_date = DateTime.Today, weekly_recur_every_weeks = 1, weekly_recur_every_days_of_week = "Monday,Wednesday",
+                monthly_recur_every_months = "", monthly_recur_every_days_of_week = "", monthly_recur_every_ordinal = "", monthly_recur_every_ordinal_days_of_week = "",
+                advanced_random_delay_active = true, advanced_random_delay = 30, advanced_random_delay_type = (int)ScheduleRandomDelayType.MINS,
+                advanced_repeat_every_active = true, advanced_repeat_every = 2, advanced_repeat_every_type = (int)ScheduleRandomDelayType.HOURS, advanced_repeat_every_duration = 1, advanced_repeat_every_duration_type = (int)ScheduleDurationType.DAYS
+            };
+
+            Schedule saved = manager.SaveSchedule(schedule, NewId(), 5, "executor.exe", 100, "en", "schedules");
+            manager.AddActionToWindowsScheduledTask(saved.schedule_id, new Microsoft.Win32.TaskScheduler.ExecAction("report.exe", "daily") { Id = "report" });
+            manager.SaveSchedule(saved, saved.company_id, 5, "executor.exe", 100, "en", "schedules");
+
+            var task = new Microsoft.Win32.TaskScheduler.TaskService().RootFolder.AllTasks.Single(t => t.Name == "SELMELIN_Schedule_" + saved.schedule_id);
+            var trigger = (Microsoft.Win32.TaskScheduler.WeeklyTrigger)Assert.Single(task.Definition.Triggers);
+            Assert.Equal(Microsoft.Win32.TaskScheduler.DaysOfTheWeek.Monday | Microsoft.Win32.TaskScheduler.DaysOfTheWeek.Wednesday, trigger.DaysOfWeek);
+            Assert.Equal(TimeSpan.FromMinutes(30), trigger.RandomDelay);
+            Assert.Equal(TimeSpan.FromHours(2), trigger.Repetition.Interval);
+            Assert.Equal(TimeSpan.FromDays(1), trigger.Repetition.Duration);
+            Assert.Equal(new[] { "report.exe", "executor.exe" }, task.Definition.Actions.Cast<Microsoft.Win32.TaskScheduler.ExecAction>().Select(a => a.Path));
+        }
+
+        // J22: a schedule without a title is refused with the title's message and not stored; one with a title is stored.
+        [Fact]
+        public void J22_ScheduleWithoutTitleRefusedAndNotStored()
+        {
+            int company = NewId();
+            string description = NewName("sched");
+            var manager = new schedulerManager(new ApplicationDbContext());
+
+            Schedule untitled = manager.SaveSchedule(new Schedule { title = "", description = description, start_date = DateTime.Today }, company, 5, "", 10, "en", "");
+            manager.SaveSchedule(new Schedule { title = "Nightly", description = description, start_date = DateTime.Today }, company, 5, "", 10, "en", "");
+
+            Assert.False(untitled.IsValid);
+            Assert.Equal("title", Assert.Single(untitled.ValidationResults).Field);
+            Assert.Equal(1L, Scalar<long>("select count(*) from schedule where description = @p0", description));
+            Assert.Equal("Nightly", Scalar<string>("select title from schedule where description = @p0", description));
+        }
+
         // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
         [Fact]
         public void J38_DatasourceEntitiesAddedRenamedAndDeleted()
@@ -390,8 +483,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>("select count(*) from sys_store_info where store_info_id = @p0", store));
         }
 
+        // J65: the static data layer stores each new notification under a key of its own and changes a stored one in place.
+        [Fact]
+        public void J65_DataManagerInsertsNewRowsAndUpdatesStoredOnes()
+        {
+            int person = NewId();
+            WebRequest.SignIn(person, NewId());
+            Func<string, Notification> note = text => new Notification { person_id = person, message = text, subject = "s", source = "tests", lastdate = DateTime.Now, lasttime = DateTime.Now };
+
+            Notification first = DataManager.InsertUpdate<Notification>(note("first"));
+            Notification second = DataManager.InsertUpdate<Notification>(note("second"));
+            first.message = "first, read";
+            DataManager.InsertUpdate<Notification>(first);
+
+            Assert.True(first.ID > 0 && second.ID > first.ID);
+            Assert.Equal(2L, Scalar<long>("select count(*) from notifications where person_id = @p0", person));
+            Assert.Equal("first, read", Scalar<string>("select message from notifications where notification_id = @p0", first.ID));
+        }
+
         // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
-        // the end date is checked on every change.
+        // the end date (a rule of every validation) on save and on every change.
         [Fact]
         public void J65_EntityValidatedByTheRulesOfTheValidationType()
         {
@@ -404,8 +515,8 @@ namespace SELMELIN.Data.Tests
             var good = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today, hint = "call first" };
 
             Assert.False(onSave);
-            Assert.Equal("Field Hint is required.", saveResults.Single().ErrorMessage);
-            Assert.Equal("hint", saveResults.Single().Field);
+            Assert.Equal(new[] { "date_to", "hint" }, saveResults.Select(r => r.Field).OrderBy(f => f));
+            Assert.Equal("Field Hint is required.", saveResults.Single(r => r.Field == "hint").ErrorMessage);
             Assert.False(onChange);
             Assert.Equal("date_to", changeResults.Single().Field);
             Assert.Equal("Field End date Must be greater than or equal to Start date.", changeResults.Single().ErrorMessage);
@@ -414,7 +525,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J65: a scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
-        // the header carries the scorecard's messages; on change its period codes must differ.
+        // the header carries the scorecard's messages; on publish and on change its period codes must differ.
         [Fact]
         public void J65_ScorecardValidatedWithItsListsAndHeader()
         {
@@ -430,8 +541,8 @@ namespace SELMELIN.Data.Tests
             scorecard.Periods[1].code = "P2";
 
             Assert.False(onPublish);
-            Assert.Equal(new[] { "Field KPIs is required.", "Field Categories is required." }, publishMessages);
-            Assert.Equal(new[] { "Field Users Target or Stores Target is required.", "Field KPIs is required.", "Field Categories is required." }, headerMessages);
+            Assert.Equal(new[] { "Field KPIs is required.", "Field Categories is required.", "Field Code cannot be the same in more than one Periods." }, publishMessages);
+            Assert.Equal(new[] { "Field Users Target or Stores Target is required.", "Field KPIs is required.", "Field Categories is required.", "Field Code cannot be the same in more than one Periods." }, headerMessages);
             Assert.False(onChange);
             Assert.Equal("Field Code cannot be the same in more than one Periods.", scorecard.ValidationResults.Single().ErrorMessage);
             Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));

@@ -430,6 +430,70 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(CampaignManager.GetCampaigns((int)Enums.CampaignStatus.Closed), c => c.campaign_id == campaign.campaign_id);
         }
 
+        // J19: a POI taken out of a group is no longer listed in it; a group that has a member user is
+        // kept when deleted while one without members goes; the company's groups list holds only its own.
+        [Fact]
+        public void J19_PoiGroupsListRemovedPoisMembersAndCompany()
+        {
+            LoginInfo user = NewUser(), other = NewUser();
+            int company = user.company, person = user.person_id;
+            var service = new SELMELIN.Data.Poi.PoiService(Db, "Npgsql");
+            PoiGroup unstaffed = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Unstaffed" }, company, person);
+            service.AddUpdatePoiGroup(new PoiGroup { company_id = other.company, code = NewName("pg"), title = "Other" }, other.company, other.person_id);
+            PoiGroup staffed = service.AddUpdatePoiGroup(new PoiGroup { company_id = company, code = NewName("pg"), title = "Staffed" }, company, person);
+            PoiType type;
+            using (new SignedIn(user))
+            {
+                type = service.AddUpdatePoiType(new PoiType { type_name = "Shops", type_code = "SH", company_id = company }, person, company);
+            }
+            int shop = service.SavePoi(new SELMELIN.POCOs.Poi { type = type.id, name = "Shop", latitude = 1, longitude = 1 }, person, company).id;
+            int kiosk = service.SavePoi(new SELMELIN.POCOs.Poi { type = type.id, name = "Kiosk", latitude = 2, longitude = 2 }, person, company).id;
+            service.AddPoisInPoiGroup(new List<PoiGroupDetail> { new PoiGroupDetail { company_group_poi_id = staffed.company_group_poi_id, poi_id = shop }, new PoiGroupDetail { company_group_poi_id = staffed.company_group_poi_id, poi_id = kiosk } }, person, company);
+            service.AddUpdateUserInGroupPoi(new PoiGroupUserView { person_id = person, company_group_poi = staffed.company_group_poi_id, company_id = company }, person, company);
+            int kioskRow = Scalar<int>(Db, "select company_group_poi_detail_id from company_group_poi_detail where company_group_poi_id = @p0 and poi_id = @p1", staffed.company_group_poi_id, kiosk);
+
+            service.DeletePoiInGroupPoi(new PoiGroupDetail { company_group_poi_detail_id = kioskRow }, person);
+            List<Generic_ListItemCustom> inGroup = service.GetPoiByGroup(staffed.company_group_poi_id, company, "");
+            int staffedDeleted = service.DeletePoiGroup(staffed, company, person);
+            int unstaffedDeleted = service.DeletePoiGroup(unstaffed, company, person);
+            List<PoiGroup> groups = service.GetPoiGroups(company).OrderBy(g => g.company_group_poi_id).ToList();
+
+            Assert.Equal(new[] { shop }, inGroup.Select(i => i.idPlus));
+            Assert.Equal(0, staffedDeleted);
+            Assert.Equal(1, unstaffedDeleted);
+            Assert.Equal(new[] { unstaffed.company_group_poi_id, staffed.company_group_poi_id }, groups.Select(g => g.company_group_poi_id));
+            Assert.Equal(new[] { true, false }, groups.Select(g => g.is_deleted));
+        }
+
+        // J20: the POIs listed for a task add their loads to the task's total once each, and publishing a
+        // draft campaign publishes it while another draft stays a draft.
+        [Fact]
+        public void J20_TaskLoadSumsItsPoisAndDraftCampaignIsPublished()
+        {
+            LoginInfo user = NewUser();
+            var campaign = new SELMELIN.POCOs.Campaign.Campaign { code = NewName("c"), title = "Autumn", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) };
+            var task = new SELMELIN.POCOs.Campaign.CampaignTask { person_id = user.person_id, questionnaire_id = NewId(), start_date = DateTime.Today, end_date = DateTime.Today.AddDays(7), description = "Visit" };
+            var taskPois = new List<SELMELIN.POCOs.Campaign.CampaignTaskPoi>
+            {
+                new SELMELIN.POCOs.Campaign.CampaignTaskPoi { questionnaire_id = task.questionnaire_id, person_id = user.person_id, poi_id = NewId(), load = 2 },
+                new SELMELIN.POCOs.Campaign.CampaignTaskPoi { questionnaire_id = task.questionnaire_id, person_id = user.person_id, poi_id = NewId(), load = 3 }
+            };
+            SELMELIN.POCOs.Campaign.Campaign draft, otherDraft;
+            using (new SignedIn(user))
+            {
+                CampaignManager.CreateCampaign(campaign, new List<SELMELIN.POCOs.Campaign.CampaignTask> { task }, new List<SELMELIN.POCOs.Campaign.CampaignAssignment>(), taskPois);
+                var manager = new CampaignManager(new ApplicationDbContext());
+                draft = manager.UpdateCampaign(new SELMELIN.POCOs.Campaign.Campaign { company_id = user.company, code = NewName("d"), title = "Draft", status = (int)Enums.CampaignStatus.Draft, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) });
+                otherDraft = manager.UpdateCampaign(new SELMELIN.POCOs.Campaign.Campaign { company_id = user.company, code = NewName("d"), title = "Later", status = (int)Enums.CampaignStatus.Draft, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) });
+            }
+
+            CampaignManager.PublishCampaign(draft.campaign_id, false);
+
+            Assert.Equal(5, Scalar<int>(Db, "select total_load from campaign_task where campaign_id = @p0", campaign.campaign_id));
+            Assert.Equal((int)Enums.CampaignStatus.Published, CampaignManager.GetCampaignByCampaignId(draft.campaign_id).status);
+            Assert.Equal((int)Enums.CampaignStatus.Draft, CampaignManager.GetCampaignByCampaignId(otherDraft.campaign_id).status);
+        }
+
         // J37: connection strings are stored and tested, and running a transfer records an execution with copies of
         // the transfer and its connection strings, waiting to be picked up.
         [Fact]
@@ -519,6 +583,59 @@ namespace SELMELIN.Data.Tests
             Assert.Same(loaded, again);
         }
 
+        // J02: a user's permissions are read from person_permissions, each company's row for its company.
+        [Fact]
+        public void J02_PermissionsAreReadForTheUserInTheCompany()
+        {
+            int person = NewId(), company = NewId(), other = NewId();
+            Scalar<int>(Db, "insert into person_permissions (person_id, company_id, user_type, license_type, active) values (@p0, @p1, 2, 1, true) returning person_id", person, company);
+            Scalar<int>(Db, "insert into person_permissions (person_id, company_id, user_type, license_type, active) values (@p0, @p1, 3, 2, false) returning person_id", person, other);
+
+            SELMELIN.POCOs.Profile.PersonPermissions inCompany = ProfileRepo.Permissions(person, company);
+            SELMELIN.POCOs.Profile.PersonPermissions inOther = ProfileRepo.Permissions(person, other);
+
+            Assert.Equal(2, inCompany.user_type);
+            Assert.True(inCompany.active);
+            Assert.True(inCompany.permission_id > 0);
+            Assert.Equal(3, inOther.user_type);
+            Assert.False(inOther.active);
+        }
+
+        // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
+        // user, a failed sign-in apart.
+        [Fact]
+        public void J07_LoginsReportListsEachSignInLogged()
+        {
+            int company = NewId();
+            LoginInfo[] users = { NewUser(company), NewUser(company) };
+            foreach (LoginInfo user in users)
+            {
+                Scalar<int>(Db, "insert into person (person_id, username, first_name, last_name) values (@p0, @p1, 'Ann', 'Lee') returning person_id", user.person_id, user.username);
+                Scalar<int>(Db, "insert into company_people (person_id, company_id, create_date) values (@p0, @p1, now()) returning person_id", user.person_id, company);
+                using (new SignedIn(user))
+                {
+                    // The sign-in page's request, served by a worker request that gives the client's address.
+                    HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "", "", TextWriter.Null)) { User = HttpContext.Current.User };
+                    LoggerRepo.Login_Success(user.username, new HttpRequestWrapper(HttpContext.Current.Request));
+                    LoggerRepo.Login_Failure(user.username, new HttpRequestWrapper(HttpContext.Current.Request));
+                }
+            }
+            LoggerRepo.Logout(users[0]);
+            for (int i = 0; i < 100 && Scalar<long>(Db, "select count(*) from log_logins where person_id in (@p0, @p1)", users[0].person_id, users[1].person_id) + Scalar<long>(Db, "select count(*) from log_logouts where person_id = @p0", users[0].person_id) < 3; i++)
+                System.Threading.Thread.Sleep(100);
+
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            var book = new C1.C1Excel.C1XLBook();
+            book.Load(new MemoryStream(new AdmininistrationManager(new ApplicationDbContext()).LoginsReport(today, today)));
+            C1.C1Excel.XLSheet sheet = book.Sheets[0];
+            var names = Enumerable.Range(1, sheet.Rows.Count - 1).Select(r => Convert.ToString(sheet[r, 3].Value)).ToList();
+
+            Assert.Single(names, n => n == users[0].username);
+            Assert.Single(names, n => n == users[1].username);
+            Assert.Equal("127.0.0.1", Scalar<string>(Db, "select ip from log_logins where person_id = @p0", users[0].person_id));
+            Assert.Equal(company, Scalar<int>(Db, "select company_id from log_logouts where person_id = @p0", users[0].person_id));
+        }
+
         // J34: a user pins pages to the dashboard, renames one and unpins another; only the user's own remaining
         // pins are listed.
         [Fact]
@@ -542,6 +659,31 @@ namespace SELMELIN.Data.Tests
             var pin = Assert.Single(pins);
             Assert.Equal("My targets", pin.name);
             Assert.Equal("/targets", pin.link);
+        }
+
+        // J34: the activity chart counts the company's events of its type per day, a label a day; the view
+        // pinned to the home page is listed with its type's name.
+        [Fact]
+        public void J34_ActivityChartCountsEventsPerDayAndPinnedViewIsListed()
+        {
+            LoginInfo user = NewUser();
+            DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
+            int type = Scalar<int>(Db, "insert into analytics_activity_event_type(module_id, code, description, active) values (99, 'login', 'Logins', true) returning type_id");
+            Scalar<int>(Db, "insert into analytics_activity(company_id, user_id, event_time, type_id) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p3), (@p5, @p1, @p4, @p3)",
+                user.company, user.person_id, day, type, day.AddDays(1), user.company + 1);
+            var manager = new AnalyticsManager(new ApplicationDbContext());
+            Analytics chart;
+            List<Selmelin.Data.Services.SavedEvents> saved;
+            using (new SignedIn(user))
+            {
+                chart = manager.CalculateChart(new Analytics { type_id = type, aggreLevel = 2, start_date = day.Date, end_date = day.Date.AddDays(1) });
+                manager.PinToHomePage(user.person_id, type, name: "Logins", addAsPin: true);
+                saved = Selmelin.Data.Services.SavedEvents.GetSaved();
+            }
+
+            Assert.Equal(new[] { "10 Mar", "11 Mar" }, chart.labels);
+            Assert.Equal(new[] { 2, 1 }, chart.event_counter);
+            Assert.Equal("Logins", Assert.Single(saved).type_descr);
         }
         private static byte[] Sheet(params string[][] rows)
         {

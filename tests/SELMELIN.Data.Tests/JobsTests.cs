@@ -80,6 +80,53 @@ namespace SELMELIN.Data.Tests
             Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
         }
 
+        // J10: the site search finds public companies, their products and open requests by the term, of the categories
+        // asked, a page at a time; the tasks grid, like the search, counts a part-filled last page as a page.
+        [Fact]
+        public void J10_SearchesFindByTermAndCountThePartLastPage()
+        {
+            string term = "zq" + NewId();
+            int companyID;
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                Func<string, int> insert = sql => { using (var cmd = new NpgsqlCommand(sql, conn)) { cmd.Parameters.AddWithValue("t", term); return (int)cmd.ExecuteScalar(); } };
+                companyID = insert("insert into company (name, description, is_public) values ('Acme ' || @t, 'tools', true) returning company_id");
+                insert("insert into company (name, is_public) values ('Hidden ' || @t, false) returning company_id");
+                insert("insert into company_product (company_id, name, code, description) values (" + companyID + ", 'Drill', 'D1', 'a ' || upper(@t) || ' drill') returning product_id");
+                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Need ' || @t, 20) returning quote_id");
+                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Draft ' || @t, 10) returning quote_id");
+                foreach (var status in new[] { Enums.TaskStatus.InProgress, Enums.TaskStatus.MYINPROGRESS, Enums.TaskStatus.PROJECT })
+                    insert("insert into company_task (company_id, title, status, priority) values (" + companyID + ", @t, " + (int)status + ", 20) returning task_id");
+            }
+            var search = new SearchEngine(new ApplicationDbContext());
+            Func<string, string, PagingQuery> paging = (index, category) => new PagingQuery
+            {
+                filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "term", value = term.ToUpper() }, new Binarytree.Data.Extenders.FilterNode { key = category, value = "1" } },
+                sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = index, pageSize = "2"
+            };
+            Func<object, string, object> read = (o, name) => o.GetType().GetProperty(name).GetValue(o);
+
+            object first = search.GlobalSearch(paging("1", "none"), "tests", "127.0.0.1", 1);
+            object last = search.GlobalSearch(paging("2", "none"), "tests", "127.0.0.1", 1);
+            object requests = search.GlobalSearch(paging("1", "categoryRequests"), "tests", "127.0.0.1", 1);
+            var tasksPaging = new PagingQuery
+            {
+                filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "folder", value = ((int)Enums.TaskStatus.InProgress).ToString(), mark = "equals" }, new Binarytree.Data.Extenders.FilterNode { key = "company_id", value = companyID.ToString(), mark = "equals" } },
+                sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "2"
+            };
+            object tasks = search.SearchCompanyTasks(tasksPaging, companyID);
+
+            Assert.Equal(3, read(first, "resultCount"));
+            Assert.Equal(2, read(first, "pages"));
+            Assert.Equal(new[] { "Acme " + term, "Drill" }, ((List<SearchResult>)read(first, "SearchResults")).Select(r => r.title));
+            Assert.Equal(new[] { 400 }, ((List<SearchResult>)read(last, "SearchResults")).Select(r => r.category));
+            SearchResult request = Assert.Single((List<SearchResult>)read(requests, "SearchResults"));
+            Assert.Equal("Need " + term, request.title);
+            Assert.Equal(3, read(tasks, "totalRows"));
+            Assert.Equal(2, read(tasks, "totalPages"));
+        }
+
         // J30: a new KPI is saved with its scales, and read back with them under its new id.
         [Fact]
         public void ScorecardManager_SavesKpiWithScalesAndReadsItBack()
@@ -109,6 +156,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.kpi_id, Assert.Single(manager.GetScorecardKPIs(scorecardID)).kpi_id);
         }
 
+        // J30: a scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
+        [Fact]
+        public void J30_ScorecardWithTwoKpisOfOneCodeNotSaved()
+        {
+            int companyID = NewId();
+            string title = "Dup " + NewId();
+            Func<string, ScorecardKPI> kpi = name => new ScorecardKPI { code = "K1", title = name, category_id = 1, Constraint = new ScorecardKPIConstraint(), Scales = new List<ScorecardKPIScale>() };
+            var scorecard = new ScorecardInfo { Header = new Scorecard { title = title }, Details = new List<ScorecardKPI> { kpi("Sales"), kpi("Visits") }, Categories = new List<ScorecardKPICategory>(), Periods = new List<ScorecardPeriod>() };
+
+            ScorecardInfo result = new ScorecardManager(new ApplicationDbContext()).SaveScorecard(scorecard, 0, companyID, NewId(), "en", "");
+
+            Assert.False(result.IsValid);
+            Assert.Equal("Field code cannot be the same in more than one KPIs.", Assert.Single(result.ValidationResults).ErrorMessage);
+            using (var conn = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            using (var cmd = new NpgsqlCommand("select count(*) from score_scorecard where title = @t", conn))
+            {
+                cmd.Parameters.AddWithValue("t", title);
+                conn.Open();
+                Assert.Equal(0L, (long)cmd.ExecuteScalar());
+            }
+        }
+
         // J15: a notification dispatched to a user shows in the user's list and unread count until it is read.
         [Fact]
         public void NotificationService_DispatchedNotificationIsListedAndCountedUntilRead()
@@ -128,6 +197,70 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(service.MarkNotificationAsRead(sent.notification_id, companyID));
             Assert.Equal(0, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
+        }
+
+        // J15: a company's first save of its notification settings keeps the send channels chosen for each; a
+        // notification created as sticky is listed as sticky.
+        [Fact]
+        public void J15_NotificationSettingsKeepTheirChannelsAndNotificationsTheirSticky()
+        {
+            int companyID = NewId(), personID = NewId();
+            int done, late;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into app_notification (title) values ('Task done'), ('Task late') returning id", conn))
+            {
+                conn.Open();
+                using (var reader = cmd.ExecuteReader())
+                {
+                    reader.Read(); done = reader.GetInt32(0);
+                    reader.Read(); late = reader.GetInt32(0);
+                }
+            }
+            WebRequest.SignIn(personID, companyID);
+            var settings = new SELMELIN.Data.Services.NotificationService(ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", Db, "Npgsql", companyID);
+            var saved = settings.UpsertCompanyNotifications(personID, companyID, new List<SELMELIN.POCOs.Notifications.CompanyNotification>
+            {
+                new SELMELIN.POCOs.Notifications.CompanyNotification { id = done, app_notification_type = done, title = "Done", active = true, notif_send_type_lst = new List<int> { 1, 2 } },
+                new SELMELIN.POCOs.Notifications.CompanyNotification { id = late, app_notification_type = late, title = "Late", active = true, notif_send_type_lst = new List<int> { 2 } }
+            });
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "id", value = done + "," + late, mark = "in" } }, sortField = "id", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            object grid = settings.GetCompanyNotifications(paging, companyID);
+            var rows = ((IEnumerable<SELMELIN.POCOs.Notifications.CompanyNotification>)grid.GetType().GetProperty("data").GetValue(grid)).ToList();
+            var notifications = new notificationManager(new ApplicationDbContext());
+            Assert.True(notifications.CreateNewNotification(personID, "Request", "Approved", "Request #1", "Approval", 1, companyID));
+
+            Assert.Equal(2, saved.Count);
+            Assert.Equal(new[] { "1,2", "2" }, rows.Select(r => r.notif_send_type));
+            Assert.Equal("1", Assert.Single(notifications.GetnotificationsByPerson(new LoginInfo { person_id = personID, company = companyID, username = "tests15" }, "1")).sticky);
+        }
+
+        // J08: a user's company settings start as the defaults, stored under the user's id, and an update changes
+        // that user's settings alone.
+        [Fact]
+        public void J08_CompanySettingsAreKeptUnderTheUsersId()
+        {
+            string[] names = { "set" + NewId(), "set" + NewId() };
+            int[] ids = new int[2];
+            using (var db = new ApplicationDbContext())
+            {
+                var people = names.Select(n => db.person.Add(new person { username = n, email = n + "@example.com", first_name = "Set", last_name = "Tings" })).ToList();
+                db.SaveChanges();
+                ids = people.Select(p => p.person_id).ToArray();
+            }
+
+            var defaults = names.Select(n => new ProfileSettingsManager(new ApplicationDbContext()).getCurrentCompanySettings(n)).ToList();
+            defaults[0].currency = 200;
+            defaults[0].decimalMark = ",";
+            Assert.True(new ProfileSettingsManager(new ApplicationDbContext()).updateCurrentCompanySettings(defaults[0], new LoginInfo { person_id = ids[0] }));
+            var read = names.Select(n => new ProfileSettingsManager(new ApplicationDbContext()).getCurrentCompanySettings(n)).ToList();
+
+            Assert.Equal(ids, read.Select(r => r.person_id));
+            Assert.Equal(new[] { 200, 100 }, read.Select(r => r.currency));
+            Assert.Equal(new[] { ",", "." }, read.Select(r => r.decimalMark));
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.Equal(2, db.person_general_setting.Count(s => ids.Contains(s.person_id)));
+            }
         }
 
         // J08: a user's skills are set, then changed: a dropped skill goes, a kept one stays, a new one is added.

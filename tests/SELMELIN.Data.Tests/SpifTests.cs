@@ -150,6 +150,87 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
         }
 
+        // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
+        // on the service's one import repository; a value is matched to the SPIF of its code and the person of its
+        // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in; an unknown
+        // employee code is marked.
+        [Fact]
+        public void J29_ApiImportStepsRunOneAfterAnotherOnOneService()
+        {
+            int companyID = NewId(), personID = NewLoyaltyMember("L" + NewId(), companyID);
+            string spifCode = "S" + NewId(), employeeCode = "E" + NewId();
+            var spifIDs = new List<int>();
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("update person set employee_code = @e where person_id = @p; insert into spf_spif_header(code, title, company_id, is_deleted) values (@s, 'Imported', @c, false), ('O' || @s, 'Other', @c, false) returning id", cnn);
+                cmd.Parameters.AddWithValue("e", employeeCode);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("s", spifCode);
+                cmd.Parameters.AddWithValue("c", companyID);
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        spifIDs.Add(reader.GetInt32(0));
+            }
+            var service = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext());
+            foreach (int spifID in spifIDs)
+                service.AddUpdateSpifRewardScale(new SELMELIN.POCOs.SpifNew.SPFRewardScale { spif_id = spifID, reward_system_id = (int)Enums.SpifRewardSystem.Scale, reward_type_id = (int)Enums.SpifRewardType.Euros, min_value = 0, max_value = 100, amount = spifID == spifIDs[0] ? 25 : 99 }, personID, companyID);
+            Guid batch = service.TokenInitiation().token;
+            var values = new List<SELMELIN.POCOs.SPIFNew.SPIFImportStage>
+            {
+                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = spifCode, entity_code = employeeCode, spif_value = 40 },
+                new SELMELIN.POCOs.SPIFNew.SPIFImportStage { batch_id = batch, spif_code = spifCode, entity_code = "nobody", spif_value = 20 }
+            };
+
+            Assert.NotEqual(Guid.Empty, batch);
+            Assert.True(service.InsertionToIntermediate(values, 0));
+            Assert.True(service.UpdateIntermediate(values, 0));
+            Assert.True(service.ImportBatch_ApiImport(values, 0));
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select entity_code, coalesce(error_description, '') from spf_spif_import_stage where batch_id = @b order by entity_code", cnn);
+                cmd.Parameters.AddWithValue("b", batch);
+                var staged = new List<string>();
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        staged.Add(reader.GetString(0) + ":" + reader.GetString(1));
+                Assert.Equal(new[] { employeeCode + ":", "nobody:unknown person" }, staged);
+                cmd = new Npgsql.NpgsqlCommand("select person_id, reward_value from spif_salesman_details where spif_header_id = any(@s)", cnn);
+                cmd.Parameters.AddWithValue("s", spifIDs.ToArray());
+                using (var reader = cmd.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(personID, reader.GetInt32(0));
+                    Assert.Equal(25m, reader.GetDecimal(1));
+                    Assert.False(reader.Read());
+                }
+            }
+        }
+
+        // J29: the SPIF list of a folder holds the company's SPIFs of its status that are not deleted, newest
+        // first, and names the folder.
+        [Fact]
+        public void J29_SpifListOfAFolderHoldsTheCompanysSpifsOfItsStatus()
+        {
+            int companyID = NewId();
+            WebRequest.SignIn(NewId(), companyID);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spf_spif_header(code, title, status, company_id, is_deleted) values ('A', 'First', 10, @c, false), ('B', 'Second', 10, @c, false), ('P', 'Published', 30, @c, false), ('D', 'Deleted', 10, @c, true), ('O', 'Other', 10, @c + 1, false)", cnn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(((int)Enums.SpifStatus.Draft).ToString(), "folder", "equals") }, sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            dynamic list = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext()).SearchSPIFs(CurrentProfile.LoginUser, paging);
+
+            Assert.NotNull(list);
+            Assert.Equal((int)Enums.SpifStatus.Draft, (int)list.Folder);
+            Assert.Equal(new[] { "B", "A" }, ((IEnumerable<SELMELIN.POCOs.SpifNew.SPFHeader>)list).Select(h => h.code));
+        }
+
         // J29: a new-model SPIF is saved with its user and role targets and a reward, and read back
         // with them.
         [Fact]
@@ -505,6 +586,101 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(personID, listed.create_user);
             Assert.Null(manager.AddUpdateShip(new Ship { ship_code = code, company_id = companyID, ship_description = "Other", enabled = true }));
             Assert.Single(manager.GetCompanyShipsTypes(companyID));
+        }
+
+        // J32: a rule period is checked against the latest period of its own company: one covering
+        // today is saved though another company's period runs later, and one starting on the day
+        // the first ends is refused.
+        [Fact]
+        public void J32_RulePeriodOverlapIsCheckedWithinTheCompany()
+        {
+            int companyID = NewId(), otherID = NewId();
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            WebRequest.SignIn(NewId(), otherID);
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "Later", description = "", valid_from = DateTime.Today.AddYears(50), valid_until = DateTime.Today.AddYears(51), company_id = otherID });
+            WebRequest.SignIn(NewId(), companyID);
+
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "Now", description = "", valid_from = DateTime.Today.AddDays(-30), valid_until = DateTime.Today.AddDays(30), company_id = companyID });
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "Overlap", description = "", valid_from = DateTime.Today.AddDays(30), valid_until = DateTime.Today.AddDays(60), company_id = companyID });
+
+            Assert.Equal("Now", Assert.Single(manager.GetPeriodsByCompanyId(companyID)).code);
+        }
+
+        // J32: the fuel price report lists the company's own rule prices per day, in dollars and
+        // euros under its fuel and oiler, whatever another company archived for the same day.
+        [Fact]
+        public void J32_FuelPriceReportListsTheCompanysOwnRules()
+        {
+            int companyID = NewId(), otherID = NewId(), id = NewId();
+            DateTime day = new DateTime(2100, 1, 1).AddDays(NewId() % 200000);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            WebRequest.SignIn(NewId(), otherID);
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = otherID, bypass_restrictions = true });
+            manager.CalculateRule(new RalreTroDailyPlatts { platt_date = day, gas_oil = 500m, fixing_price = 1m, company_id = otherID },
+                new RalreTroParam { param_id = NewId(), param_code = "X" + id, param_value = 1m, fuel_id = 5, port_id = 1, oiler_id = 2, company_id = otherID },
+                new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = "X" + id } }, new List<Port> { new Port { port_id = 1, port_code = "X" + id } }, new List<Oiler> { new Oiler { oiler_id = 2, oiler_code = "X" + id } });
+            WebRequest.SignIn(NewId(), companyID);
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, results_decimal_precision = 5, bypass_restrictions = true });
+            var fuel = manager.AddUpdateFuelType(new FuelType { fuel_code = "go" + id, fuel_description = "Gas oil", company_id = companyID, enabled = true });
+            var oiler = manager.AddUpdateOiler(new Oiler { oiler_code = "oil" + id, oiler_description = "Truck", company_id = companyID, enabled = true });
+            var port = manager.AddUpdatePort(new Port { port_code = "pir" + id, port_description = "Piraeus", company_id = companyID, enabled = true });
+            var rule = new RalreTroParam { param_id = id, param_code = "R" + id, param_value = 12.5m, fuel_id = 5, port_id = port.port_id, oiler_id = oiler.oiler_id, company_id = companyID };
+            var fuels = new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = fuel.fuel_code } };
+            manager.CalculateRule(new RalreTroDailyPlatts { platt_date = day, gas_oil = 648m, fixing_price = 1.085m, company_id = companyID }, rule, fuels, new List<Port> { port }, new List<Oiler> { oiler });
+            manager.CalculateRule(new RalreTroDailyPlatts { platt_date = day.AddDays(1), gas_oil = 700m, fixing_price = 1.1m, company_id = companyID }, rule, fuels, new List<Port> { port }, new List<Oiler> { oiler });
+
+            var book = new C1.C1Excel.C1XLBook();
+            book.Load(new MemoryStream(manager.FuelPriceReport(day.ToString("dd/MM/yyyy"), day.AddDays(1).ToString("dd/MM/yyyy"))));
+
+            var sheet = book.Sheets[0];
+            Assert.Equal("pir" + id, sheet[0, 2].Value);
+            Assert.Equal("Gas oil       Truck       $/KG", sheet[1, 2].Value);
+            Assert.Equal(new object[] { day.AddDays(1).ToString("dd-MM-yyyy"), "1.10000", "0.71250", "0.64773" }, Enumerable.Range(0, 4).Select(c => sheet[2, c].Value).ToArray());
+            Assert.Equal(new object[] { day.ToString("dd-MM-yyyy"), "1.08500", "0.66050", "0.60876" }, Enumerable.Range(0, 4).Select(c => sheet[3, c].Value).ToArray());
+            Assert.Null(sheet[1, 4].Value);
+        }
+
+        // J32: the ECB's history file is read from the address set for it; each fixing's dollar
+        // rate is stored for its day and the days up to the next fixing, other currencies not.
+        [Fact]
+        public void J32_EcbFixingsAreStoredFromTheConfiguredFile()
+        {
+            DateTime day = new DateTime(100, 1, 1).AddDays(NewId() % 600000);
+            string file = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><gesmes:Envelope xmlns:gesmes=\"http://www.gesmes.org/xml/2002-08-01\" xmlns=\"http://www.ecb.int/vocabulary/2002-08-01/eurofxref\">"
+                + "<gesmes:subject>Reference rates</gesmes:subject><Cube>"
+                + "<Cube time=\"" + day.AddDays(3).ToString("yyyy-MM-dd") + "\"><Cube currency=\"USD\" rate=\"1.0426\"/><Cube currency=\"JPY\" rate=\"164.15\"/></Cube>"
+                + "<Cube time=\"" + day.ToString("yyyy-MM-dd") + "\"><Cube currency=\"JPY\" rate=\"162.39\"/><Cube currency=\"USD\" rate=\"1.0286\"/></Cube>"
+                + "</Cube></gesmes:Envelope>";
+            using (var listener = new System.Net.HttpListener())
+            {
+                string url = ConfigurationManager.AppSettings["EcbFixingsUrl"];
+                listener.Prefixes.Add(url.Substring(0, url.LastIndexOf('/') + 1));
+                listener.Start();
+                var served = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var ctx = listener.GetContext();
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes(file);
+                    ctx.Response.ContentType = "text/xml";
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                });
+
+                new RalreTroManager(new ApplicationDbContext()).initFixings();
+                served.Wait(5000);
+            }
+
+            var stored = new List<Tuple<DateTime, decimal>>();
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select reference_date, fixing_price from sys_euro_dollar_fixing where reference_date between @f and @t order by reference_date", cnn);
+                cmd.Parameters.AddWithValue("f", day.AddDays(-1));
+                cmd.Parameters.AddWithValue("t", day.AddDays(4));
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        stored.Add(Tuple.Create(reader.GetDateTime(0), reader.GetDecimal(1)));
+            }
+            Assert.Equal(new[] { Tuple.Create(day, 1.0286m), Tuple.Create(day.AddDays(1), 1.0286m), Tuple.Create(day.AddDays(2), 1.0286m), Tuple.Create(day.AddDays(3), 1.0426m) }, stored);
         }
     }
 }
