@@ -692,20 +692,6 @@ create table questionnaire_answer_report_rules_info
 );
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.31.cs
-create table questionnaire_answer_team_pvr_evals
-(
-    task_id integer,
-    store_id integer,
-    evaluator_id integer,
-    quest_answer_id integer,
-    evaluated_person_id integer,
-    evaluated_person_role_id integer,
-    create_date timestamp,
-    date_finished timestamp,
-    points numeric
-);
-
--- sql:001_SelmelinData/src/QuestionnaireManager.31.cs
 create table questionnaire_answer_team_pvr_log
 (
     task_id integer,

@@ -1830,6 +1830,21 @@ select null::integer as company_group_poi_user,
        null::boolean as is_deleted
 from person b;
 
+-- sql:001_SelmelinData/src/QuestionnaireManager.31.cs
+-- One row per evaluatee logged for an answer of a task, with the answer's dates and points.
+create view questionnaire_answer_team_pvr_evals as
+select l.task_id,
+       l.store_id,
+       l.evaluator_id,
+       l.quest_answer_id,
+       l.evaluated_person_id,
+       l.evaluated_person_role_id,
+       qa.create_date,
+       qa.date_finished,
+       qa.points
+from questionnaire_answer_team_pvr_log l
+join questionnaire_answer qa on qa.questionnaire_answer_id = l.quest_answer_id;
+
 -- map:002_SELMELINPOCOs/src/QuestionnaireAnswersToExcell.cs
 -- One row per answer detail of a question of an answer sheet, with its questionnaire, section,
 -- question, choice, store, person, role and POI.

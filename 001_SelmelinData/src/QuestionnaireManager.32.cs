@@ -40,7 +40,7 @@ namespace SELMELIN.Data
 												SELECT questionnaire_question_answer_id
 												FROM questionnaire_question_answer_value
 												WHERE  questionnaire_question_answer_id IN ( SELECT questionnaire_question_answer_id FROM questionnaire_question_answer WHERE questionnaire_answer_id = {0})
-												AND answer_selected=true OR answer_boolean <> null);",
+												AND ( answer_selected=true OR answer_boolean is not null ));",
 										data.questionnaire_answer_id, personID);
 
 
@@ -166,7 +166,7 @@ namespace SELMELIN.Data
         public int GetQuestionnaireAnswerIDFromMobileID(Guid mobile_id)
         {
             string query = string.Format(@" select questionnaire_answer_id
-											from questionnaire_question_answer
+											from questionnaire_answer
 											where mobile_id = '{0}' limit 1;", mobile_id);
 
             using (var execute = new SQLExecuteTrans(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))

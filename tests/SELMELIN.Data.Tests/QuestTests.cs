@@ -240,8 +240,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(DateTime.Today.AddDays(1), header.start_date);
         }
 
-        // A published evaluation of a single choice (10 points, "Yes" scores 100) and a multiple
-        // choice (10 points, its choices scoring 50, 20 and 30 in percent); returns its id.
+        // A published evaluation of a single choice (10 points, "Yes" scores 100), a multiple
+        // choice (10 points, its choices scoring 50, 25 and 30 in percent) and a yes/no (20
+        // points, "yes" correct); returns its id.
         static int PublishedEvaluation(QuestionnaireManager manager, int companyID, bool onDemand)
         {
             LinkStoreUser(companyID, companyID, companyID);
@@ -260,43 +261,109 @@ namespace SELMELIN.Data.Tests
                 Choices = new List<QuestionnaireQuestionChoice>
                 {
                     new QuestionnaireQuestionChoice { description = "Posters", order_no = 1, score = 50 },
-                    new QuestionnaireQuestionChoice { description = "Prices", order_no = 2, score = 20 },
+                    new QuestionnaireQuestionChoice { description = "Prices", order_no = 2, score = 25 },
                     new QuestionnaireQuestionChoice { description = "Samples", order_no = 3, score = 30 }
                 }
             });
+            info.Details.Add(new QuestionnaireQuestion { questionnaire_section_id = -1, description = "Is the floor clean?", question_type = (int)QuestionType.Boolean, order_no = 3, estimated_completion_seconds = 10, points = 20, correct_answer = true });
             var saved = manager.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest");
             Assert.NotNull(manager.PublishQuestionnaire(saved.Header.questionnaire_id, "en", "quest"));
             return saved.Header.questionnaire_id;
         }
 
-        static int ChoiceID(QuestionnaireManager manager, int questionnaireID, string description)
+        static int ChoiceID(List<QuestionnaireQuestion> questions, string description)
         {
-            return manager.GetQuestionnaireQuestions(questionnaireID).SelectMany(q => q.Choices).Single(c => c.description == description).questionnaire_question_choice_id;
+            return questions.SelectMany(q => q.Choices).Single(c => c.description == description).questionnaire_question_choice_id;
         }
 
-        // J29 evaluation on the web: each question answer earns its question's points times its
-        // selected choices' scores (in percent, added up for a multiple choice), the answer earns
-        // their sum, and the submit returns it in percent of the points the questions can earn;
-        // the report and the evaluation VM read the same points back.
+        // The app's auto-save of a yes/no answer ("yes") of an answer sheet.
+        static void AnswerYes(QuestionnaireManager manager, int questAnswerID, int personID)
+        {
+            int yesNoID = manager.GetQuestionnaireAnswerInfo(questAnswerID).QuestionAnswers.Single(a => a.answer_type_id == (int)QuestionType.Boolean).questionnaire_question_answer_id;
+            Assert.True(manager.AutoSaveEvaluationAnswer(new AutoSaveEvaluationAnswerDTO { is_bool_question = true, answer_selected = true, questionnaire_question_answer_id = yesNoID }, personID));
+        }
+
+        // J16 evaluation on the web: each question answer earns its question's points times its
+        // selected choices' scores (in percent, added up for a multiple choice) or, for a yes/no,
+        // its points when correct; the answer earns their sum, and the submit returns it in
+        // percent of the points the questions can earn; the report (whole points a question), the
+        // evaluation VM and the team's evaluation history of a task read the same points back.
         [Fact]
-        public void J29_SubmitEvaluationAnswer_ScoresSelectedChoicesAndReportAndVMReadThem()
+        public void J16_SubmitEvaluationAnswer_ScoresAnswersAndReportVMAndTeamHistoryReadThem()
         {
             int companyID = NewCompanyID();
             var manager = new QuestionnaireManager(new ApplicationDbContext());
-            int questionnaireID = PublishedEvaluation(manager, companyID, false);
+            var questions = manager.GetQuestionnaireQuestions(PublishedEvaluation(manager, companyID, false));
             int sheetID = Assert.Single(manager.GetQuestionnaireAnswers(companyID, companyID, companyID)).questionnaire_answer_id;
-            var chosen = new List<int> { ChoiceID(manager, questionnaireID, "Yes"), ChoiceID(manager, questionnaireID, "Posters"), ChoiceID(manager, questionnaireID, "Prices") };
+            AnswerYes(manager, sheetID, companyID);
+            var chosen = new List<int> { ChoiceID(questions, "Yes"), ChoiceID(questions, "Posters"), ChoiceID(questions, "Prices") };
 
             var response = manager.SubmitEvaluationAnswer(new EvaluationQuestionnaireAnswer { questionnaire_answer_id = sheetID, selectedChoices = chosen, answer_comments = "Tidy" }, companyID, companyID);
 
             Assert.True(response.success);
-            Assert.Equal(85m, response.score);
+            Assert.Equal(93.75m, response.score);
             var report = manager.GetEvaluationQuestionnaireAnswerReport(sheetID);
-            Assert.Equal(17m, report.Header.points);
-            Assert.Equal(new[] { "10/10 Yes", "7/10 Posters,Prices" }, report.UserAnswers.Select(a => a.user_points + "/" + a.max_question_points + " " + a.answer_representation).ToArray());
+            Assert.Equal(37.5m, report.Header.points);
+            Assert.Equal(new[] { "10/10 Yes", "8/10 Posters,Prices", "20/20 True" }, report.UserAnswers.Select(a => a.user_points + "/" + a.max_question_points + " " + a.answer_representation).ToArray());
             var vm = manager.GetQuestionnaireAnswerEvaluationVM(sheetID, companyID);
             Assert.True(vm.QuestionnaireAnswer.finished);
-            Assert.Equal(new[] { 10m, 7m }, vm.Questionnaire.Sections.Single().Questions.Select(q => q.Answer.points).ToArray());
+            Assert.Equal(new[] { 10m, 7.5m, 20m }, vm.Questionnaire.Sections.Single().Questions.Select(q => q.Answer.points).ToArray());
+            int taskID;
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into company_task (company_id, status) values (@c, 40) returning task_id", conn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                taskID = (int)cmd.ExecuteScalar();
+            }
+            Assert.True(manager.SetEvaluateeForQuestionnaireAnswer(taskID, sheetID, companyID + 1, companyID, companyID, companyID));
+            var evaluation = Assert.Single(manager.GetTeamEvaluationHistoryForTask(taskID, companyID));
+            Assert.Equal(new object[] { sheetID, companyID + 1, 37.5m, true }, new object[] { evaluation.quest_answer_id, evaluation.evaluated_person_id, evaluation.points, evaluation.date_finished.HasValue });
+        }
+
+        // J16 mobile evaluation: a person is offered the on-demand evaluations targeted to them,
+        // the app reads the questionnaire's data and sends two evaluations (scored on arrival),
+        // each found again by its mobile id; a yes/no left open and answered later is confirmed
+        // when that evaluation is sent again, so it ends finished.
+        [Fact]
+        public void J16_MobileEvaluation_OfferedSentFoundByMobileIDAndResentFinished()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            int questionnaireID = PublishedEvaluation(manager, companyID, true);
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into mobile_user_targeted_questionnaires (person_id, questionnaire_id) values (@p, @q)", conn);
+                cmd.Parameters.AddWithValue("p", companyID);
+                cmd.Parameters.AddWithValue("q", questionnaireID);
+                cmd.ExecuteNonQuery();
+            }
+
+            Assert.Equal(questionnaireID, Assert.Single(manager.GetAvailableQuestionnairesHeaders(companyID, companyID)).questionnaire_id);
+            var questions = manager.GetAvailableQuestionnaireMobileData(questionnaireID, companyID).Questions;
+            Func<Guid, bool?, string[], MobileEvaluationAnswerDTO> evaluation = (mobileID, yes, choices) => new MobileEvaluationAnswerDTO
+            {
+                questionnaire_id = questionnaireID,
+                team_id = companyID,
+                mobile_answer_id = mobileID,
+                answers = questions.Where(q => q.question_type != (int)QuestionType.Boolean || yes.HasValue).Select(q => new MobileEvaluationAnswersDTO
+                {
+                    questionnaire_question_id = q.questionnaire_question_id,
+                    choices = q.Choices.Where(c => choices.Contains(c.description)).Select(c => c.questionnaire_question_choice_id).ToList(),
+                    boolAnswer = yes
+                }).ToList()
+            };
+            Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+            Assert.Equal(95m, manager.CreateMobileEvaluationAnswer(evaluation(first, true, new[] { "Yes", "Posters", "Samples" }), companyID, companyID).score);
+            Assert.Equal(6.25m, manager.CreateMobileEvaluationAnswer(evaluation(second, null, new[] { "No", "Prices" }), companyID, companyID).score);
+
+            int firstID = manager.GetQuestionnaireAnswerIDFromMobileID(first), secondID = manager.GetQuestionnaireAnswerIDFromMobileID(second);
+            Assert.Equal(new[] { first, second }, new[] { firstID, secondID }.Select(id => manager.GetQuestionnaireAnswer(id).mobile_id).ToArray());
+            AnswerYes(manager, secondID, companyID);
+            var resent = manager.SubmitMobileEvaluationAnswer(new MobileEvaluationQuestionnaireAnswer { questionnaire_answer_id = secondID, selectedChoices = new List<int> { ChoiceID(questions, "Yes"), ChoiceID(questions, "Prices") } }, companyID, companyID);
+            Assert.Equal(81.25m, resent.score);
+            Assert.True(manager.GetQuestionnaireAnswer(secondID).finished);
         }
     }
 }
