@@ -676,8 +676,8 @@ create table questionnaire_answer_report_questions_info
 (
     questionnaire_answer_id integer,
     questionnaire_question_id integer,
-    user_answer_points text,
-    possible_answer_points text,
+    user_answer_points integer,
+    possible_answer_points integer,
     answer_representation text,
     critical text
 );
@@ -689,20 +689,6 @@ create table questionnaire_answer_report_rules_info
     rule_id integer,
     applied text,
     applied_modifier text
-);
-
--- sql:001_SelmelinData/src/QuestionnaireManager.31.cs
-create table questionnaire_answer_team_pvr_evals
-(
-    task_id integer,
-    store_id integer,
-    evaluator_id integer,
-    quest_answer_id integer,
-    evaluated_person_id integer,
-    evaluated_person_role_id integer,
-    create_date timestamp,
-    date_finished timestamp,
-    points numeric
 );
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.31.cs
