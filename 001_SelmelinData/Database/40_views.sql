@@ -692,14 +692,20 @@ from company_task b;
 
 -- sql:001_SelmelinData/src/CompanyManager.17.cs
 create view company_team_wall_profile_view as
-select null::text as store_code,
-       null::text as store_description,
-       null::text as total_posts,
-       null::text as quarter_posts,
-       null::text as average_total_rating,
-       null::text as average_quarter_rating,
-       null::integer as company_id
-where false;
+select b.store_code,
+       b.description as store_description,
+       count(p.post_id)::integer as total_posts,
+       count(p.post_id) filter (where p.create_date between q.datefrom and q.dateto)::integer as quarter_posts,
+       coalesce(sum(p.post_rating) * 1.0 / nullif(count(p.post_id), 0), 0) as average_total_rating,
+       coalesce(sum(p.post_rating) filter (where p.create_date between q.datefrom and q.dateto) * 1.0
+                / nullif(count(p.post_id) filter (where p.create_date between q.datefrom and q.dateto), 0), 0) as average_quarter_rating,
+       b.company_id
+from company_stores b
+left join company_store_wall_post p on p.team_id = b.store_id and p.is_deleted = false
+left join lateral (select datefrom, dateto from company_fiscal_periods f
+                   where f.company_id = b.company_id and f.datefrom <= now() and f.dateto >= now() and f.period_code like '%Q%'
+                   order by f.period_id desc limit 1) q on true
+group by b.store_id, b.store_code, b.description, b.company_id, q.datefrom, q.dateto;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/TicketAssigneeRepository.cs
 create view company_ticket_assignee_view as
@@ -871,9 +877,10 @@ from task_action_header b;
 
 -- map:002_SELMELINPOCOs/src/Tasks/TaskActionOverviewViews.cs
 create view gk_approvals_view as
-select null::integer as task_action_id,
-       null::integer as company_id
-where false;
+select b.task_action_id,
+       b.company_id
+from task_action_header b
+where b.status = 20;
 
 -- map:002_SELMELINPOCOs/src/GoogleReviewsMap.cs
 create view google_place_reviews_view as
@@ -1343,24 +1350,27 @@ from market_place_order b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
 create view marketplace_gift_view as
-select null::integer as id,
-       null::text as name,
-       null::integer as points,
-       null::integer as reward_type_id,
-       null::timestamp as create_date,
-       null::integer as create_user,
-       null::timestamp as last_update,
-       null::integer as last_user,
-       null::integer as company_id,
-       null::boolean as is_deleted,
-       null::boolean as isactive,
-       null::bytea as icon,
+select b.id,
+       b.name,
+       b.points,
+       b.reward_type_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.isactive,
+       r.icon,
        null::text as image,
-       null::integer as attachment_id,
-       null::text as rewardtypename,
-       null::bytea as file_data,
-       null::integer as count
-where false;
+       coalesce(a.id, 0) as attachment_id,
+       r.title as rewardtypename,
+       a.file_data,
+       (select count(*) from market_place_gift_order o where o.gift_id = b.id and o.is_deleted is not true)::integer as count
+from market_place_gifts b
+left join mywallet_reward_type_header r on r.id = b.reward_type_id
+left join lateral (select id, file_data from marketplace_gift_attachment
+                   where gift_id = b.id order by id desc limit 1) a on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketPlaceSubFamilyRepository.cs
 create view marketplace_item_subfamily_view as
@@ -1503,9 +1513,26 @@ from marketplace_item_master b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
 create view mobile_app_home_page_view as
-select null::boolean as is_deleted,
-       null::integer as company_id
-where false;
+select b.id,
+       b.title,
+       b.sub_title,
+       b.title_height,
+       b.image_height,
+       b.redirect_to_module,
+       b.entity_category_id,
+       b.entity_id,
+       b.serial_no,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       null::text as image,
+       a.file_data
+from mobile_app_home_page_master b
+left join lateral (select file_data from mobile_app_home_page_attachement
+                   where mobile_app_home_page_master_id = b.id order by id desc limit 1) a on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/BackgroundNotificationTargetAudienceRepository.cs
 create view mobileapp_background_notification_target_audience_view as
@@ -1862,26 +1889,9 @@ from score_scorecard_kpi_constraint b;
 
 -- map:002_SELMELINPOCOs/src/ScorecardFiscalPeriod.cs
 create view score_timedata_view as
-select null::integer as is_default,
-       null::text as my_fiscal_period_name
-where false;
-
--- map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVExclusion.cs, map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVLocks.cs
-create view scorecards_locks_be_view as
-select null::text as scorecard,
-       null::integer as scorecard_id,
-       null::text as employeecode,
-       null::text as fiscal_period,
-       null::text as storecode,
-       null::integer as employeestoreranking,
-       null::integer as totalranking,
-       null::numeric as employeehours,
-       null::boolean as isdisabled,
-       null::integer as totalpoints,
-       null::boolean as isnothere,
-       null::smallint as lockedperiod,
-       null::timestamp as lock_date
-where false;
+select case when b.datefrom <= now() and b.dateto >= now() then 1 else 0 end as is_default,
+       b.period_code as my_fiscal_period_name
+from company_fiscal_periods b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs
 create view search_company_ticket as

@@ -98,6 +98,37 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, postsView.GetTeamWallPosts(team, includeDeleted: true).Count);
         }
 
+        // J41: the team profiles report counts each team's posts, not the deleted ones, with their
+        // average rating.
+        [Fact]
+        public void J41_TeamProfilesCountEachTeamsPostsAndAverageRating()
+        {
+            int company = NewCompany();
+            var posts = new TeamWallPostRepo(Db, "Npgsql", "post_id");
+            Func<string, int> team = code =>
+            {
+                using (var conn = new Npgsql.NpgsqlConnection(Db))
+                using (var cmd = new Npgsql.NpgsqlCommand("insert into company_stores(company_id, store_code, description, active) values (@c, @s, @s, true) returning store_id", conn))
+                {
+                    cmd.Parameters.AddWithValue("c", company);
+                    cmd.Parameters.AddWithValue("s", code);
+                    conn.Open();
+                    return (int)cmd.ExecuteScalar();
+                }
+            };
+            int north = team("N1"), south = team("S1");
+            posts.Insert(new TeamWallPost { team_id = north, post_header = "a", post_rating = 4, create_user = 5, last_user = 5, company_id = company });
+            posts.Insert(new TeamWallPost { team_id = north, post_header = "b", post_rating = 5, create_user = 5, last_user = 5, company_id = company });
+            posts.DeleteTeamWallPost(posts.Insert(new TeamWallPost { team_id = north, post_header = "c", post_rating = 1, create_user = 5, last_user = 5, company_id = company }).post_id, 5);
+            posts.Insert(new TeamWallPost { team_id = south, post_header = "d", post_rating = 3, create_user = 5, last_user = 5, company_id = company });
+
+            var profiles = new CompanyManager(new SELMELIN.Data.Entity.ApplicationDbContext()).GetCompanyTeamProfiles(company).OrderBy(p => p.store_code).ToList();
+
+            Assert.Equal(new[] { "N1", "S1" }, profiles.Select(p => p.store_code));
+            Assert.Equal(new[] { 2, 1 }, profiles.Select(p => p.total_posts));
+            Assert.Equal(new[] { 4.5m, 3m }, profiles.Select(p => p.average_total_rating));
+        }
+
         // J25: a company task list is inserted, renamed through the same upsert, then soft deleted.
         [Fact]
         public void J25_CompanyTaskListUpsertedListedAndDeleted()

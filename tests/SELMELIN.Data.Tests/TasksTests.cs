@@ -219,12 +219,15 @@ namespace SELMELIN.Data.Tests
 
             RequestStatusChangeResult requested = service.RequestTaskBuildApproval(action.task_action_id, planner, company);
             int requests = repo.QueryContext<int>("select count(*)::int from task_action_request_approval where task_action_id = " + action.task_action_id + " and person_id = " + planner).Single();
+            var waiting = new MyTasksManager().GetApprovalDetails(company);
             ApprovalActionResponse approved = service.ApproveTask(action.task_action_id, "fine", approver, company);
 
             var approvals = new TaskActionHeaderPersonApprovalRepository(Db, "Npgsql", "record_id").GetData("task_action_id = " + action.task_action_id).ToList();
             Assert.True(requested.requestSuccess);
             Assert.Equal((int)Enums.TaskActionStatus.PendingApproval, requested.resultStatus);
             Assert.Equal(1, requests);
+            Assert.Equal(action.task_action_id, waiting.Single().task_action_id);
+            Assert.Empty(new MyTasksManager().GetApprovalDetails(company));
             Assert.True(approved.requestSuccess);
             Assert.Equal((int)Enums.TaskActionStatus.Queued, repo.GetData("task_action_id = " + action.task_action_id).Single().status);
             Assert.Equal(approver, approvals.Single().approval_user);

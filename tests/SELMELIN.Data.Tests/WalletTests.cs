@@ -6,6 +6,7 @@ using Npgsql;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Services.MarketPlaceItem;
 using SELMELIN.Data.Services.Marketplacenew;
+using SELMELIN.Data.Services.Marketplacenew.GiftsServ;
 using SELMELIN.Data.Services.MobileApp;
 using SELMELIN.Data.Services.MobileApp.HomePage;
 using SELMELIN.Data.Services.MobileApp.Language;
@@ -17,6 +18,7 @@ using SELMELIN.POCOs.CAT;
 using SELMELIN.POCOs.Helpers;
 using SELMELIN.POCOs.MarketPlaceItem;
 using SELMELIN.POCOs.MarketplaceNew;
+using SELMELIN.POCOs.MarketplaceNew.Giftitem;
 using SELMELIN.POCOs.MobileApp;
 using SELMELIN.POCOs.MobileApp.HomePage;
 using SELMELIN.POCOs.MobileApp.Language;
@@ -257,6 +259,34 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(new[] { "News", "Offers" }, before);
             Assert.Equal(new[] { "Offers", "News" }, after);
+        }
+
+        // J57: the home page tiles grid lists the company's tiles but not a deleted one, and the
+        // gifts grid lists its gifts with their reward type and image.
+        [Fact]
+        public void J57_TilesAndGiftsGridsListWhatWasSaved()
+        {
+            int company = NewCompany();
+            int stars = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
+            var tiles = new HomePageService(Db, "Npgsql");
+            var gifts = new GiftsServices(Db, "Npgsql");
+            Func<PagingQuery> page = () => new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "id", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+            Func<object, string, object> get = (o, name) => o.GetType().GetProperty(name).GetValue(o);
+
+            tiles.UpsertHomePageDetail(new HomePageDetail { title = "News" }, 5, company);
+            tiles.DeleteHomePageDetail(tiles.UpsertHomePageDetail(new HomePageDetail { title = "Offers" }, 5, company).id);
+            var image = gifts.UploadImageForUnsavedGift(new GiftAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, 5, company);
+            gifts.UpsertGifts(new GiftsDetail { name = "Mug", points = 30, reward_type_id = stars, isactive = true, attachment_id = image.id }, 5, company);
+            gifts.UpsertGifts(new GiftsDetail { name = "Cap", points = 20, reward_type_id = stars, isactive = true }, 5, company);
+            object tileGrid = tiles.SearcHomePageDetail(page(), company);
+            object giftGrid = gifts.SearchGifts(page(), company);
+
+            Assert.Equal("News", ((IEnumerable<SELMELIN.POCOs.MobileApp.HomePage.HomePage>)get(tileGrid, "data")).Single().title);
+            var listed = ((IEnumerable<Gifts>)get(giftGrid, "pageRows")).ToList();
+            Assert.Equal(new[] { "Mug", "Cap" }, listed.Select(g => g.name));
+            Assert.All(listed, g => Assert.Equal("Stars", g.rewardtypename));
+            Assert.Equal(new byte[] { 1, 2, 3 }, listed[0].file_data);
+            Assert.Equal(2, (int)get(giftGrid, "totalRows"));
         }
 
         // J59: a POI added in the locator becomes a member's favourite and is listed as such,
