@@ -531,43 +531,50 @@ from company_store_wall_post b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view company_task_action_store_data_view as
-select null::text as "TaskCode",
-       null::text as "TaskTitle",
-       null::integer as "Status",
-       null::text as "AssignmentType",
-       null::integer as "Priority",
-       null::text as "Department",
-       null::timestamp as "StartDate",
-       null::timestamp as "DueDate",
-       null::integer as company_id,
-       null::integer as task_action_header_id,
-       null::text as "ParentTaskCode",
-       null::integer as parent_task_id,
-       null::text as "Assignee",
-       null::integer as "CompletionNumber",
-       null::text as "EstimatedTime",
-       null::text as "CompletionType",
-       null::timestamp as "VisibleFromDate",
-       null::text as "RequiredFileTypes",
-       null::timestamp as calculated_actual_time,
-       null::text as "ActualTime",
-       null::text as "Action",
-       null::text as "Store",
-       null::integer as store_id,
-       null::text as quick_response,
-       null::text as marked_cannot_be_done_once
-where false;
+select lpad(t.task_id::text, 8, '0') as "TaskCode",
+       t.title as "TaskTitle",
+       t.status::text as "Status",
+       t.assignment_type::text as "AssignmentType",
+       t.priority::text as "Priority",
+       d.description as "Department",
+       t.start_date as "StartDate",
+       t.deadline as "DueDate",
+       t.company_id,
+       t.task_action_header_id,
+       case when coalesce(t.parent_task_id, 0) <> 0 then lpad(t.parent_task_id::text, 8, '0') end as "ParentTaskCode",
+       t.parent_task_id,
+       (select string_agg(p.first_name || ' ' || p.last_name, ', ')
+          from company_task_assignee a join person p on p.person_id = a.person_id
+         where a.task_id = t.task_id) as "Assignee",
+       t.completion_number as "CompletionNumber",
+       t.estimated_time as "EstimatedTime",
+       t.completion_type::text as "CompletionType",
+       t.visible_from as "VisibleFromDate",
+       t.required_file_type as "RequiredFileTypes",
+       t.calculated_actual_time,
+       t.user_actual_time as "ActualTime",
+       h.title as "Action",
+       s.description as "Store",
+       t.store_id,
+       t.quick_response,
+       exists (select 1 from company_task_not_doable_reason nd where nd.task_id = t.task_id) as marked_cannot_be_done_once,
+       t.last_update,
+       t.completion_date
+from company_task t
+join task_action_header h on h.task_action_id = t.task_action_header_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = t.department;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_assignee_full as
 select b.task_id,
        b.record_id,
        b.person_id,
-       null::integer as store_id,
-       null::text as first_name,
-       null::text as last_name,
-       null::text as employee_code,
-       null::bytea as image_thumbnail,
+       t.store_id,
+       p.first_name,
+       p.last_name,
+       p.employee_code,
+       i.image_thumbnail,
        b.create_date,
        b.last_update,
        b.create_user,
@@ -577,18 +584,35 @@ select b.task_id,
        null::text as code,
        null::text as description,
        null::integer as related_task_id,
-       null::text as title,
-       null::integer as assignee_id,
-       null::boolean as is_parent,
-       null::boolean as is_subtask
-from company_task_assignee b;
+       t.title,
+       b.person_id as assignee_id,
+       coalesce(t.parent_task_id, 0) = 0 as is_parent,
+       coalesce(t.parent_task_id, 0) <> 0 as is_subtask
+from company_task_assignee b
+left join company_task t on t.task_id = b.task_id
+left join person p on p.person_id = b.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_comment_full as
-select b.task_id,
-       b.record_id,
-       b.is_deleted
-from company_task_comment b;
+select c.record_id,
+       c.task_id,
+       c.person_id,
+       c.comment,
+       c.type_id,
+       c.type_name,
+       c.create_date,
+       c.create_user,
+       c.last_update,
+       c.last_user,
+       c.company_id,
+       c.is_deleted,
+       p.first_name,
+       p.last_name,
+       i.image_thumbnail
+from company_task_comment c
+left join person p on p.person_id = c.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = c.person_id order by pi.image_id desc limit 1) i on true;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_eligible_assignee_full as
@@ -599,51 +623,19 @@ from company_task_eligible_assignee b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
 create view company_task_history_full as
-select b.task_id,
-       b.action_date,
-       null::text as title,
-       null::text as description,
-       null::text as limitations,
-       null::integer as status,
-       null::integer as assignment_type,
-       null::integer as priority,
-       null::text as tags,
-       null::timestamp as start_date,
-       null::timestamp as deadline,
-       null::timestamp as release_date,
-       null::timestamp as create_date,
-       null::integer as create_user,
-       null::timestamp as last_update,
-       null::integer as last_user,
-       b.company_id,
-       null::integer as task_action_header_id,
-       null::integer as parent_task_id,
-       null::integer as completion_number,
-       null::integer as department,
-       null::integer as completion_type,
-       null::timestamp as visible_from,
-       null::text as required_file_type,
-       null::integer as store_id,
-       null::text as store_description,
-       null::integer as questionnaire_id,
-       null::boolean as allow_main_reassignment,
-       null::boolean as allow_subtask_creation,
-       null::boolean as allow_completion_steping,
-       null::boolean as dropbox_taken,
-       null::boolean as file_uploaded,
-       null::boolean as is_personal_task,
-       null::boolean as is_new,
-       null::boolean as is_pinned,
-       null::integer as estimated_time,
-       null::integer as user_actual_time,
-       null::integer as task_template_id,
-       null::boolean as requires_review,
-       null::boolean as has_different_assignee,
-       null::integer as task_type,
-       null::integer as created_by_answer_id,
-       null::integer as base_task_template_id,
-       null::text as quick_response
-from company_task_history b;
+select h.record_id,
+       h.task_id,
+       h.person_id,
+       h.action_date,
+       h.action_type,
+       h.extras,
+       h.company_id,
+       p.first_name,
+       p.last_name,
+       t.code
+from company_task_history h
+left join person p on p.person_id = h.person_id
+left join sys_mytask_action_type t on t.action_id = h.action_type;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs, validate
 create view company_task_view as
@@ -742,36 +734,44 @@ from company_ticket_conversation b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/TicketRepository.cs
 create view company_ticket_detail_view as
-select null::integer as ticket_id,
-       null::integer as company_id,
-       null::boolean as is_deleted,
-       null::text as subject,
-       null::text as description,
-       null::integer as category,
-       null::integer as status,
-       null::integer as priority,
-       null::timestamp as create_date,
-       null::integer as create_user,
-       null::timestamp as last_update,
-       null::integer as last_user,
-       null::integer as cancelled_by,
-       null::text as cancelled_by_full_name,
-       null::text as custom_status_code,
-       null::text as custom_status_description,
-       null::integer as sys_ticket_status_id,
-       null::integer as store_id,
-       null::timestamp as start_date,
-       null::timestamp as due_date,
-       null::integer as estimated_time,
-       null::text as store_description,
-       null::text as category_description,
-       null::text as create_user_full_name,
-       null::text as create_user_code,
-       null::bytea as create_user_image_thumbnail,
-       null::integer as assignee_person_id,
-       null::text as assignee_full_name,
-       null::text as assignee_employee_code
-where false;
+select t.ticket_id,
+       t.company_id,
+       coalesce(t.is_deleted, false) as is_deleted,
+       t.subject,
+       t.description,
+       t.category,
+       t.status,
+       t.priority,
+       t.create_date,
+       t.create_user,
+       t.last_update,
+       t.last_user,
+       t.cancelled_by,
+       trim(coalesce(pc.first_name, '') || ' ' || coalesce(pc.last_name, '')) as cancelled_by_full_name,
+       cs.status_code as custom_status_code,
+       cs.description as custom_status_description,
+       cs.sys_ticket_status_id,
+       t.store_id,
+       t.start_date,
+       t.due_date,
+       t.estimated_time,
+       s.description as store_description,
+       c.description as category_description,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as create_user_full_name,
+       p.employee_code as create_user_code,
+       pi.image_thumbnail as create_user_image_thumbnail,
+       a.person_id as assignee_person_id,
+       trim(coalesce(pa.first_name, '') || ' ' || coalesce(pa.last_name, '')) as assignee_full_name,
+       pa.employee_code as assignee_employee_code
+from company_ticket t
+left join person p on p.person_id = t.create_user
+left join person pc on pc.person_id = t.cancelled_by
+left join lateral (select i.image_thumbnail from person_image i where i.person_id = t.create_user order by i.image_id limit 1) pi on true
+left join company_stores s on s.store_id = t.store_id
+left join company_ticket_category c on c.category_id = t.category
+left join company_ticket_status cs on cs.custom_status_id = t.status
+left join lateral (select x.person_id from company_ticket_assignee x where x.ticket_id = t.ticket_id order by x.record_id limit 1) a on true
+left join person pa on pa.person_id = a.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs, dapper:001_SelmelinData/src/TicketParamsRepository.cs
 create view company_ticket_params_view as
@@ -919,25 +919,28 @@ create view loyalty_reward_request_view as
 select b.reward_request_id,
        b.loyalty_id,
        b.person_id,
-       null::text as username,
-       null::text as first_name,
-       null::text as last_name,
+       p.username,
+       p.first_name,
+       p.last_name,
        null::text as tin,
        null::text as company_title,
        null::text as contact_manager,
        null::text as contact_number,
-       null::text as contact_email,
+       p.email as contact_email,
        b.reward_item_id,
-       null::text as description,
-       null::numeric as points_cost,
-       null::numeric as balance,
+       i.title as description,
+       i.points_cost,
+       (select coalesce(sum(t.amount), 0) from loyalty_transaction t
+         where t.person_id = b.person_id and t.company_id = b.company_id) as balance,
        b.quantity,
        b.resolved,
        b.resolution_status,
        b.create_date,
        b.last_update,
        b.company_id
-from loyalty_reward_request b;
+from loyalty_reward_request b
+left join loyalty_reward_item i on i.reward_item_id = b.reward_item_id
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyTransactionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
 create view loyalty_transaction_view as
@@ -1930,34 +1933,39 @@ from spif_header b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
 create view store_flightplan_view as
-select null::integer as task_action_id,
-       null::text as action_code,
-       null::integer as status,
-       null::text as description,
-       null::text as action_title,
-       null::timestamp as start_date,
-       null::timestamp as due_date,
-       null::integer as department_id,
-       null::text as department_description,
-       null::integer as category_id,
-       null::text as category_description,
-       null::integer as store_id,
-       null::text as store_description,
-       null::integer as task_id,
-       null::text as task_action_description,
-       null::text as task_action_department,
-       null::integer as parent_task_id,
-       null::text as task_code,
-       null::integer as area_id,
-       null::integer as group_id,
-       null::boolean as show_in_flight_plan,
-       null::integer as base_schedule_action_id,
-       null::integer as iteration_number,
-       null::integer as total_store_tasks,
-       null::integer as completed_store_tasks,
-       null::integer as overdue_store_tasks,
-       null::integer as company_id
-where false;
+select h.task_action_id,
+       'A' || lpad(h.task_action_id::text, 7, '0') as action_code,
+       h.status,
+       h.description,
+       h.title as action_title,
+       h.start_date,
+       h.due_date,
+       h.department as department_id,
+       d.description as department_description,
+       h.category as category_id,
+       c.description as category_description,
+       t.store_id,
+       s.description as store_description,
+       t.task_id,
+       t.description as task_action_description,
+       d.description as task_action_department,
+       t.parent_task_id,
+       lpad(t.task_id::text, 8, '0') as task_code,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = t.store_id) as area_id,
+       (select min(g.store_group_id) from company_store_group_stores g where g.store_id = t.store_id) as group_id,
+       h.show_in_flight_plan,
+       h.base_schedule_action_id,
+       h.iteration_number,
+       count(*) over w as total_store_tasks,
+       count(*) filter (where t.status = 70) over w as completed_store_tasks,
+       count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70) over w as overdue_store_tasks,
+       h.company_id
+from task_action_header h
+join company_task t on t.task_action_header_id = h.task_action_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = h.department
+left join task_action_category c on c.id = h.category
+window w as (partition by h.task_action_id, t.store_id);
 
 -- map:002_SELMELINPOCOs/src/QuickResponseCodeMap.cs
 create view sys_store_info_view as
@@ -2004,37 +2012,42 @@ from task_action_reviewer b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view task_action_store_data_view as
-select null::text as category_action,
-       null::integer as task_action_id,
-       null::timestamp as start_date,
-       null::text as code,
-       null::text as title,
-       null::text as description,
-       null::text as department_action,
-       null::timestamp as due_date,
-       null::integer as status,
-       null::integer as priority,
-       null::boolean as show_in_flight_plan,
-       null::integer as base_schedule_action_id,
-       null::text as recurrence_schedule,
-       null::timestamp as last_recurrence_date,
-       null::text as date_iteration_type,
+select c.description as category_action,
+       h.task_action_id,
+       h.start_date,
+       'A' || lpad(h.task_action_id::text, 7, '0') as code,
+       h.title,
+       h.description,
+       d.description as department_action,
+       h.due_date,
+       h.status,
+       h.priority,
+       h.show_in_flight_plan,
+       h.base_schedule_action_id,
+       h.recurrence_schedule,
+       h.last_recurrence_date,
+       h.date_iteration_type,
        null::text as cron_trigger,
        null::integer as yearly_count,
-       null::text as "Department",
-       null::text as "Category",
-       null::integer as "StoreID",
-       null::integer as company_id,
-       null::text as "Store",
-       null::text as "StoreStatisticsTotalTasks",
-       null::numeric as "StoreStatisticsEstimatedWorkhoursTotal",
-       null::text as "StoreStatisticsCompletedTasks",
-       null::text as "StoreStatisticsNotDoableTasks",
-       null::text as "StoreStatisticsLateTasks",
-       null::text as "StoreStatisticsPctCompleted",
-       null::timestamp as store_last_update,
-       null::timestamp as store_start_date
-where false;
+       d.description as "Department",
+       c.description as "Category",
+       t.store_id as "StoreID",
+       h.company_id,
+       s.description as "Store",
+       count(*)::integer as "StoreStatisticsTotalTasks",
+       coalesce(sum(t.estimated_time), 0)::integer as "StoreStatisticsEstimatedWorkhoursTotal",
+       count(*) filter (where t.status = 70)::numeric as "StoreStatisticsCompletedTasks",
+       count(*) filter (where exists (select 1 from company_task_not_doable_reason nd where nd.task_id = t.task_id))::numeric as "StoreStatisticsNotDoableTasks",
+       count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70)::numeric as "StoreStatisticsLateTasks",
+       round(100.0 * count(*) filter (where t.status = 70) / count(*)) as "StoreStatisticsPctCompleted",
+       max(t.last_update)::text as store_last_update,
+       min(t.start_date)::text as store_start_date
+from task_action_header h
+join company_task t on t.task_action_header_id = h.task_action_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = h.department
+left join task_action_category c on c.id = h.category
+group by h.task_action_id, c.description, d.description, t.store_id, s.description;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, dapper:001_SelmelinData/src/Repos
 create view task_action_support_material_view as

@@ -10,48 +10,6 @@ begin
     end if;
 end $$;
 
--- TicketRepository.GetTicketDetail: a ticket with its creator, store, category, custom status
--- and (first) assignee.
-create or replace view company_ticket_detail_view as
-select t.ticket_id,
-       t.company_id,
-       coalesce(t.is_deleted, false) as is_deleted,
-       t.subject,
-       t.description,
-       t.category,
-       t.status,
-       t.priority,
-       t.create_date,
-       t.create_user,
-       t.last_update,
-       t.last_user,
-       t.cancelled_by,
-       trim(coalesce(pc.first_name, '') || ' ' || coalesce(pc.last_name, '')) as cancelled_by_full_name,
-       cs.status_code as custom_status_code,
-       cs.description as custom_status_description,
-       cs.sys_ticket_status_id,
-       t.store_id,
-       t.start_date,
-       t.due_date,
-       t.estimated_time,
-       s.description as store_description,
-       c.description as category_description,
-       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as create_user_full_name,
-       p.employee_code as create_user_code,
-       pi.image_thumbnail as create_user_image_thumbnail,
-       a.person_id as assignee_person_id,
-       trim(coalesce(pa.first_name, '') || ' ' || coalesce(pa.last_name, '')) as assignee_full_name,
-       pa.employee_code as assignee_employee_code
-from company_ticket t
-left join person p on p.person_id = t.create_user
-left join person pc on pc.person_id = t.cancelled_by
-left join lateral (select i.image_thumbnail from person_image i where i.person_id = t.create_user order by i.image_id limit 1) pi on true
-left join company_stores s on s.store_id = t.store_id
-left join company_ticket_category c on c.category_id = t.category
-left join company_ticket_status cs on cs.custom_status_id = t.status
-left join lateral (select x.person_id from company_ticket_assignee x where x.ticket_id = t.ticket_id order by x.record_id limit 1) a on true
-left join person pa on pa.person_id = a.person_id;
-
 -- CopmanyTasklistRepository inserts without is_deleted and lists rows where is_deleted = false.
 alter table company_tasklists alter column is_deleted set default false;
 

@@ -31,36 +31,6 @@ alter table company_store_targets_settings rename column comstep to "comStep";
 alter table company_store_targets_settings rename column telstep to "telStep";
 alter table company_store_targets_settings rename column reststep to "restStep";
 
--- A reward request as the approver sees it: the item's cost and title, and the member's balance (the sum of his
--- transactions in the company), which ApproveRewardRequest checks before the points are withdrawn.
-drop view if exists loyalty_reward_request_view;
-create view loyalty_reward_request_view as
-select b.reward_request_id,
-       b.loyalty_id,
-       b.person_id,
-       p.username,
-       p.first_name,
-       p.last_name,
-       null::text as tin,
-       null::text as company_title,
-       null::text as contact_manager,
-       null::text as contact_number,
-       p.email as contact_email,
-       b.reward_item_id,
-       i.title as description,
-       i.points_cost,
-       (select coalesce(sum(t.amount), 0) from loyalty_transaction t
-         where t.person_id = b.person_id and t.company_id = b.company_id) as balance,
-       b.quantity,
-       b.resolved,
-       b.resolution_status,
-       b.create_date,
-       b.last_update,
-       b.company_id
-from loyalty_reward_request b
-left join loyalty_reward_item i on i.reward_item_id = b.reward_item_id
-left join person p on p.person_id = b.person_id;
-
 -- Transactions written without an issue time (ad hoc points, redemptions) are issued when they are stored.
 alter table loyalty_transaction alter column issued_on set default now();
 
