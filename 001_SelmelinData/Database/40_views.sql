@@ -30,16 +30,17 @@ from tempuptable b;
 create view app_login_log_view as
 select b.id,
        b.ms_response,
-       null::text as email,
-       null::text as first_name,
-       null::text as last_name,
-       null::text as username,
+       p.email,
+       p.first_name,
+       p.last_name,
+       p.username,
        b.project_name,
        b.person_id,
        b.login_time,
        b.company_id,
        b.isms_login
-from app_login_log b;
+from app_login_log b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Assign_CAT_To_Entities_Repository.cs
 create view assign_cat_to_entities_view as
@@ -90,8 +91,8 @@ select b.task_id,
        b.last_update,
        b.reminder_days,
        b.is_deleted,
-       null::text as image,
-       null::text as full_name
+       (select 'data:image/png;base64,' || translate(encode(i.image_thumbnail, 'base64'), E'\n', '') from person_image i where i.person_id = b.person_id order by i.image_id desc limit 1) as image,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as full_name
 from campaign_task b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswerDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
@@ -303,7 +304,7 @@ from cat_temp_question b;
 -- map:002_SELMELINPOCOs/src/Company/CompanyNoWorkDays.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
 create view company_noworkdays_view as
 select b.date,
-       null::text as date_string,
+       to_char(b.date, 'DD/MM/YYYY') as date_string,
        b.description,
        b.company_id
 from company_noworkdays b;
@@ -324,9 +325,9 @@ from company_oil_param b;
 -- map:002_SELMELINPOCOs/src/CompanyPoiAnswerHeader.cs
 create view company_poi_answer_header_view as
 select b.questionnaire_id,
-       null::text as title,
-       null::integer as answer_id,
-       null::text as person_answered,
+       (select q.title from questionnaire q where q.questionnaire_id = b.questionnaire_id) as title,
+       b.questionnaire_answer_id as answer_id,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as person_answered,
        b.create_date,
        b.date_finished,
        b.finished,
@@ -379,8 +380,8 @@ select b.id,
        b.municipality,
        b.area,
        b.district,
-       null::text as create_user_name,
-       null::text as last_update_user_name,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_name,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_update_user_name,
        b.brand,
        b.aware,
        b.postal_code
@@ -412,7 +413,7 @@ select b.store_area_id,
        b.create_datetime,
        b.last_user,
        b.last_updatetime,
-       null::integer as company_id
+       (select a.company_id from company_store_area a where a.store_area_id = b.store_area_id) as company_id
 from company_store_area_stores b;
 
 -- map:002_SELMELINPOCOs/src/Company/StoreArea.cs
@@ -426,8 +427,8 @@ select b.store_area_id,
        b.last_user,
        b.last_updatetime,
        b.comment,
-       null::text as teams_code,
-       null::text as teams_descriptions
+       (select string_agg(s.store_code, ', ' order by s.store_code) from company_store_area_stores x join company_stores s on s.store_id = x.store_id where x.store_area_id = b.store_area_id) as teams_code,
+       (select string_agg(s.description, ', ' order by s.store_code) from company_store_area_stores x join company_stores s on s.store_id = x.store_id where x.store_area_id = b.store_area_id) as teams_descriptions
 from company_store_area b;
 
 -- map:002_SELMELINPOCOs/src/Company/CompanyStoreGroup.cs
@@ -441,14 +442,14 @@ select b.store_group_id,
        b.last_user,
        b.last_updatetime,
        b.comment,
-       null::text as teams_code,
-       null::text as teams_descriptions
+       (select string_agg(s.store_code, ', ' order by s.store_code) from company_store_group_stores x join company_stores s on s.store_id = x.store_id where x.store_group_id = b.store_group_id) as teams_code,
+       (select string_agg(s.description, ', ' order by s.store_code) from company_store_group_stores x join company_stores s on s.store_id = x.store_id where x.store_group_id = b.store_group_id) as teams_descriptions
 from company_store_group b;
 
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHours.cs
 create view company_store_operating_hours_area_view as
 select b.table_id,
-       null::integer as store_area_id,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as store_area_id,
        b.company_id,
        b.store_id,
        b.operating_date,
@@ -460,17 +461,17 @@ select b.table_id,
        b.last_user,
        b.create_date,
        b.last_update,
-       null::text as nameday
+       trim(to_char(b.operating_date, 'Day')) as nameday
 from company_store_operating_hours b;
 
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
 create view company_store_operating_hours_view as
-select null::text as store_code,
-       null::text as operating_date_string,
-       null::text as operating_hours,
+select (select s.store_code from company_stores s where s.store_id = b.store_id) as store_code,
+       to_char(b.operating_date, 'DD/MM/YYYY') as operating_date_string,
+       lpad(b.interval_start_hour::text, 2, '0') || ':' || lpad(b.interval_start_minute::text, 2, '0') || ' - ' || lpad(b.interval_end_hour::text, 2, '0') || ':' || lpad(b.interval_end_minute::text, 2, '0') as operating_hours,
        b.operating_date,
-       null::integer as area_id,
-       null::text as nameday,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as area_id,
+       trim(to_char(b.operating_date, 'Day')) as nameday,
        b.store_id,
        b.company_id
 from company_store_operating_hours b;
@@ -489,7 +490,7 @@ select b.store_id,
        b.last_time,
        b.location_id,
        b.location_descr,
-       null::integer as store_group_id,
+       (select min(g.store_group_id) from company_store_group_stores g where g.store_id = b.store_id) as store_group_id,
        b.active
 from company_stores b;
 
@@ -499,10 +500,10 @@ select b.comment_id,
        b.comment,
        b.wall_post_id,
        b.create_user,
-       null::text as create_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_description,
        b.create_date,
        b.last_user,
-       null::text as last_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_user_description,
        b.last_update,
        b.company_id,
        b.is_deleted
@@ -520,10 +521,10 @@ select b.post_id,
        b.media_post_date,
        b.post_rating,
        b.create_user,
-       null::text as create_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_description,
        b.create_date,
        b.last_user,
-       null::text as last_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_user_description,
        b.last_update,
        b.company_id,
        b.is_deleted
@@ -709,10 +710,11 @@ select b.ticket_id,
        b.create_user,
        b.last_update,
        b.last_user,
-       null::bytea as image_thumbnail,
-       null::text as employee_code,
-       null::text as full_name
-from company_ticket_assignee b;
+       (select i.image_thumbnail from person_image i where i.person_id = b.person_id order by i.image_id desc limit 1) as image_thumbnail,
+       p.employee_code,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as full_name
+from company_ticket_assignee b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/TicketConversationRepository.cs
 create view company_ticket_conversation_view as
@@ -727,10 +729,11 @@ select b.is_deleted,
        b.create_user,
        b.last_update,
        b.last_user,
-       null::bytea as image_thumbnail,
-       null::text as employee_code,
-       null::text as full_name
-from company_ticket_conversation b;
+       (select i.image_thumbnail from person_image i where i.person_id = b.person_id order by i.image_id desc limit 1) as image_thumbnail,
+       p.employee_code,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as full_name
+from company_ticket_conversation b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/TicketRepository.cs
 create view company_ticket_detail_view as
@@ -775,16 +778,16 @@ left join person pa on pa.person_id = a.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs, dapper:001_SelmelinData/src/TicketParamsRepository.cs
 create view company_ticket_params_view as
-select null::text as master_list_title_1,
-       null::text as master_list_title_2,
-       null::text as master_list_title_3,
-       null::text as master_list_title_4,
-       null::text as master_list_title_5,
-       null::text as master_list_title_6,
-       null::text as master_list_title_7,
-       null::text as master_list_title_8,
-       null::text as master_list_title_9,
-       null::text as master_list_title_10,
+select (select m.title from master_list_item m where m.id = b.master_list_parametre_1) as master_list_title_1,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_2) as master_list_title_2,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_3) as master_list_title_3,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_4) as master_list_title_4,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_5) as master_list_title_5,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_6) as master_list_title_6,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_7) as master_list_title_7,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_8) as master_list_title_8,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_9) as master_list_title_9,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_10) as master_list_title_10,
        b.ticket_id,
        b.company_id,
        b.text_parametre_1,
@@ -910,8 +913,8 @@ select b.reward_item_id,
        b.is_deleted,
        null::integer as allowed_quantity,
        null::numeric as points_needed,
-       null::text as create_user_description,
-       null::text as last_user_description
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_user_description
 from loyalty_reward_item b;
 
 -- dapper:001_SelmelinData/src/LoyaltyRewardRequestViewRepository.cs
@@ -951,7 +954,7 @@ select b.person_id,
        b.loyalty_id,
        b.amount,
        b.issued_by,
-       null::text as issued_by_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.issued_by) as issued_by_description,
        b.authorized_by,
        b.authorized_on,
        b.point_attribution_batch_id,
@@ -1644,7 +1647,7 @@ from mywallet_entries b;
 create view mywallet_pricelists_header_view as
 select b.id,
        b.pricelist_description,
-       null::text as itemname,
+       (select i.title from marketplace_item_master i where i.id = b.item_id) as itemname,
        b.title,
        b.comment,
        b.marketplace,
@@ -1752,7 +1755,7 @@ select b.id,
        b.company_id,
        null::integer as starting_action,
        b.is_deleted,
-       null::text as event_title,
+       (select e.event_title from mywallet_event_triggers e where e.id = b.event_trigger_id) as event_title,
        b.module
 from mywallet_smart_control_rule b;
 
@@ -1760,9 +1763,9 @@ from mywallet_smart_control_rule b;
 create view person_bridge_exclusion_view as
 select b.person_bridge_exclusion_id,
        b.object_id,
-       null::text as role_code,
-       null::text as username,
-       null::text as name,
+       r.code as role_code,
+       p.username,
+       case when p.person_id is null then r.description else trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) end as name,
        b.company_id,
        b.create_date,
        b.create_user,
@@ -1770,47 +1773,51 @@ select b.person_bridge_exclusion_id,
        b.last_user,
        b.exclucion_type,
        b.employee_code
-from person_bridge_exclusion b;
+from person_bridge_exclusion b
+left join person p on b.exclucion_type = 1 and p.person_id = b.object_id
+left join company_role r on b.exclucion_type = 2 and r.role_id = b.object_id;
 
 -- map:002_SELMELINPOCOs/src/Shift/PersonShiftView.cs
 create view person_shift_view as
 select b.shift_person_id,
        b.person_id,
        b.shift_id,
-       null::text as username,
-       null::text as first_name,
-       null::text as last_name,
-       null::text as email,
-       null::text as phone,
+       p.username,
+       p.first_name,
+       p.last_name,
+       p.email,
+       p.phone,
        b.company_id,
        b.is_deleted
-from person_shift b;
+from person_shift b
+left join person p on p.person_id = b.person_id;
 
 -- map:002_SELMELINPOCOs/src/PoiGroupPoiViewMap.cs
 create view poi_group_poi_view as
 select b.company_group_poi_detail_id,
        b.poi_id,
        b.company_group_poi_id,
-       null::text as address,
-       null::text as description,
-       null::text as phone,
+       (select c.address from company_poi c where c.id = b.poi_id) as address,
+       (select c.description from company_poi c where c.id = b.poi_id) as description,
+       (select c.phone from company_poi c where c.id = b.poi_id) as phone,
        b.company_id,
        b.is_deleted
 from company_group_poi_detail b;
 
 -- map:002_SELMELINPOCOs/src/PoiGroupUserViewMap.cs
 create view poi_group_user_view as
-select null::integer as company_group_poi_user,
-       null::integer as user_id,
-       null::integer as company_group_poi,
+select u.company_group_poi_user,
+       u.user_id,
+       u.company_group_poi,
        b.username,
        b.first_name,
        b.last_name,
        b.email,
        b.phone,
-       null::integer as company_id,
-       null::boolean as is_deleted
-from person b;
+       u.company_id,
+       u.is_deleted
+from company_group_poi_user u
+join person b on b.person_id = u.user_id;
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.17.cs
 create view questionnaire_pool_view as
@@ -1818,7 +1825,7 @@ select b.questionnaire_pool_id,
        b.title,
        b.description,
        b.comments,
-       null::integer as total_questions,
+       (select count(*) from questionnaire_pool_question q where q.questionnaire_pool_id = b.questionnaire_pool_id)::integer as total_questions,
        b.points,
        b.create_user,
        b.create_date,
@@ -1850,7 +1857,7 @@ select b.create_user,
        b.linear_render_order_no,
        b.random_questions_pool_id,
        b.fixed_questions,
-       null::integer as pool_total_questions,
+       (select count(*) from questionnaire_pool_question q where q.questionnaire_pool_id = b.random_questions_pool_id)::integer as pool_total_questions,
        b.points,
        b.render_type
 from questionnaire_section b;
@@ -1898,16 +1905,88 @@ from company_fiscal_periods b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs
 create view search_company_ticket as
-select null::text as code,
+select b.ticket_id,
+       lpad(b.ticket_id::text, 8, '0') as code,
+       b.subject,
        b.description,
+       b.category,
+       b.status,
+       b.priority,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id,
+       b.cancelled_by,
        b.store_id,
-       b.category
-from company_ticket b;
+       b.response_date,
+       b.completion_date,
+       pr.text_parametre_1,
+       pr.text_parametre_2,
+       pr.text_parametre_3,
+       pr.text_parametre_4,
+       pr.text_parametre_5,
+       pr.text_parametre_6,
+       pr.text_parametre_7,
+       pr.text_parametre_8,
+       pr.text_parametre_9,
+       pr.text_parametre_10,
+       pr.decimal_parametre_1,
+       pr.decimal_parametre_2,
+       pr.decimal_parametre_3,
+       pr.decimal_parametre_4,
+       pr.decimal_parametre_5,
+       pr.decimal_parametre_6,
+       pr.decimal_parametre_7,
+       pr.decimal_parametre_8,
+       pr.decimal_parametre_9,
+       pr.decimal_parametre_10,
+       pr.int_parametre_1,
+       pr.int_parametre_2,
+       pr.int_parametre_3,
+       pr.int_parametre_4,
+       pr.int_parametre_5,
+       pr.int_parametre_6,
+       pr.int_parametre_7,
+       pr.int_parametre_8,
+       pr.int_parametre_9,
+       pr.int_parametre_10,
+       pr.master_list_parametre_1,
+       pr.master_list_parametre_2,
+       pr.master_list_parametre_3,
+       pr.master_list_parametre_4,
+       pr.master_list_parametre_5,
+       pr.master_list_parametre_6,
+       pr.master_list_parametre_7,
+       pr.master_list_parametre_8,
+       pr.master_list_parametre_9,
+       pr.master_list_parametre_10,
+       pr.datetime_parametre_1,
+       pr.datetime_parametre_2,
+       pr.datetime_parametre_3,
+       pr.datetime_parametre_4,
+       pr.datetime_parametre_5,
+       pr.datetime_parametre_6,
+       pr.datetime_parametre_7,
+       pr.datetime_parametre_8,
+       pr.datetime_parametre_9,
+       pr.datetime_parametre_10,
+       cs.status_code,
+       cs.description as status_description,
+       cs.sys_ticket_status_id as sys_status,
+       a.person_id as assignee_person_id,
+       (select count(*) from company_ticket_attachment x where x.ticket_id = b.ticket_id and x.is_deleted is not true)::integer as attachment_count,
+       f.is_private as attachmentvisibility,
+       f.file_name,
+       f.file_extension,
+       (select string_agg(x.store_area_id::text, ',') from company_store_area_stores x where x.store_id = b.store_id) as area_ids,
+       b.is_deleted
+from company_ticket b
+left join company_ticket_params pr on pr.ticket_id = b.ticket_id
+left join company_ticket_status cs on cs.custom_status_id = b.status
+left join lateral (select x.person_id from company_ticket_assignee x where x.ticket_id = b.ticket_id order by x.record_id limit 1) a on true
+left join lateral (select x.is_private, x.file_name, x.file_extension from company_ticket_attachment x
+                   where x.ticket_id = b.ticket_id and x.is_deleted is not true order by x.record_id limit 1) f on true;
 
 -- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
 create view search_task_action_header as
@@ -1972,13 +2051,13 @@ create view sys_store_info_view as
 select b.store_info_id,
        b.unique_id,
        b.company_id,
-       null::text as store_code,
+       (select s.store_code from company_stores s where s.store_id = b.store_id) as store_code,
        b.create_date,
-       null::text as create_person_username,
+       (select p.username from person p where p.person_id = b.create_person_id) as create_person_username,
        b.expire_date,
        b.expire_usage_date,
        b.used_date,
-       null::text as used_person_username
+       (select p.username from person p where p.person_id = b.used_person_id) as used_person_username
 from sys_store_info b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionReAssignerRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
@@ -1986,21 +2065,23 @@ create view task_action_re_assigner_view as
 select b.record_id,
        b.task_action_id,
        b.role_id,
-       null::text as description,
+       r.description,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id,
        b.category_id,
-       null::text as category_description,
-       null::text as role_code
-from task_action_re_assigner b;
+       coalesce(c.description, '') as category_description,
+       r.code as role_code
+from task_action_re_assigner b
+left join company_role r on r.role_id = b.role_id
+left join task_action_category c on c.id = b.category_id;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionReviewerRepository.cs
 create view task_action_reviewer_view as
 select b.role_id,
-       null::text as description,
+       (select r.description from company_role r where r.role_id = b.role_id) as description,
        b.task_action_id,
        b.record_id,
        b.create_date,
@@ -2057,14 +2138,20 @@ select b.record_id,
        b.is_deleted,
        b.smart_attach_info,
        b.task_action_header_id,
-       null::boolean as smart_attach_materials
+       (select h.smart_attach_materials from task_action_header h where h.task_action_id = b.task_action_header_id) as smart_attach_materials
 from task_action_support_material b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view task_action_target_view as
 select b.target_type_id,
        b.target_id,
-       null::numeric as target,
+       case b.target_type_id
+           when 1 then (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.target_id)
+           when 2 then (select r.description from company_role r where r.role_id = b.target_id)
+           when 3 then (select s.description from company_stores s where s.store_id = b.target_id)
+           when 4 then (select a.description from company_store_area a where a.store_area_id = b.target_id)
+           when 5 then (select g.description from company_store_group g where g.store_group_id = b.target_id)
+       end as target,
        b.task_action_id
 from task_action_target b;
 
@@ -2074,25 +2161,26 @@ select b.record_id,
        b.reminder_id,
        b.task_action_task_id,
        b.task_action_id,
-       null::boolean as is_selected,
+       true as is_selected,
        b.reminder_date,
-       null::integer as hours,
-       null::integer as days,
-       null::integer as reminder_type,
-       null::text as title,
+       r.hours,
+       r.days,
+       r.type as reminder_type,
+       r.title,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id
-from task_action_task_reminder b;
+from task_action_task_reminder b
+left join company_reminder r on r.reminder_id = b.reminder_id;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionWatcherRepository.cs
 create view task_action_watcher_view as
 select b.record_id,
        b.task_action_id,
        b.person_id,
-       null::text as description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as description,
        b.create_date,
        b.create_user,
        b.last_update,
@@ -2112,7 +2200,8 @@ select b.task_action_id,
        b.category,
        b.start_date,
        b.due_date,
-       null::text as requestor,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from task_action_request_approval r join person p on p.person_id = r.person_id
+         where r.task_action_id = b.task_action_id order by r.request_approval_date desc limit 1) as requestor,
        b.company_id,
        b.description
 from task_action_header b;
