@@ -975,58 +975,6 @@ create table company_task_assigee_manager
     task_id integer
 );
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
-create table company_task_back_full
-(
-    questionnaire_id integer,
-    task_id integer,
-    title text,
-    description text,
-    priority integer,
-    status integer,
-    assignment_type integer,
-    department integer,
-    department_description text,
-    start_date timestamp,
-    deadline timestamp,
-    release_date timestamp,
-    create_date timestamp,
-    create_user integer,
-    last_update timestamp,
-    last_user integer,
-    parent_task_id integer,
-    company_id integer,
-    store_description text,
-    store_code text,
-    store_id integer,
-    dropbox_taken boolean,
-    is_new boolean,
-    completion_number integer,
-    visible_from timestamp,
-    task_action_header_id integer,
-    task_action_header_title text,
-    schedule_id integer,
-    schedule_title text,
-    employee_code text,
-    is_personal_task boolean,
-    file_uploaded boolean,
-    allow_subtask_creation boolean,
-    allow_main_reassignment boolean,
-    allow_completion_steping boolean,
-    is_sent_to_gatekeeper boolean,
-    completion_type integer,
-    required_file_type text,
-    estimated_time integer,
-    calculated_actual_time integer,
-    user_actual_time integer,
-    actual_time integer,
-    requires_review boolean,
-    review_roles text,
-    quick_response text,
-    has_subtasks boolean,
-    questionnaire_title text
-);
-
 -- dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskCommentRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
 create table company_task_comment
 (

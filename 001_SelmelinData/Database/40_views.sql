@@ -594,6 +594,62 @@ left join company_task t on t.task_id = b.task_id
 left join person p on p.person_id = b.person_id
 left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true;
 
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_back_full as
+select t.questionnaire_id,
+       t.task_id,
+       t.title,
+       t.description,
+       t.priority,
+       t.status,
+       t.assignment_type,
+       t.department,
+       d.description as department_description,
+       t.start_date,
+       t.deadline,
+       t.release_date,
+       t.create_date,
+       t.create_user,
+       t.last_update,
+       t.last_user,
+       t.parent_task_id,
+       t.company_id,
+       coalesce(s.description, t.store_description) as store_description,
+       s.store_code,
+       t.store_id,
+       t.dropbox_taken,
+       t.is_new,
+       t.completion_number,
+       t.visible_from,
+       t.task_action_header_id,
+       h.title as task_action_header_title,
+       cs.schedule_id,
+       cs.title as schedule_title,
+       null::text as employee_code,
+       t.is_personal_task,
+       t.file_uploaded,
+       t.allow_subtask_creation,
+       t.allow_main_reassignment,
+       t.allow_completion_steping,
+       t.is_sent_to_gatekeeper,
+       t.completion_type,
+       t.required_file_type,
+       t.estimated_time,
+       t.calculated_actual_time,
+       t.user_actual_time,
+       coalesce(t.user_actual_time, t.calculated_actual_time) as actual_time,
+       t.requires_review,
+       (select string_agg(r.role_id::text, ',') from task_action_reviewer r where r.task_action_id = t.task_action_header_id) as review_roles,
+       t.quick_response,
+       exists (select 1 from company_task c where c.parent_task_id = t.task_id) as has_subtasks,
+       q.title as questionnaire_title
+from company_task t
+left join company_department d on d.id = t.department
+left join company_stores s on s.store_id = t.store_id
+left join task_action_header h on h.task_action_id = t.task_action_header_id
+left join company_cron_schedule cs on cs.schedule_id = h.recurrence_schedule
+left join questionnaire q on q.questionnaire_id = t.questionnaire_id;
+
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_comment_full as
 select c.record_id,
@@ -866,17 +922,18 @@ select b.company_id,
        b.start_date,
        b.task_action_id,
        b.recurrence_schedule,
-       null::text as "Store",
-       null::text as "Category",
+       (select s.description from company_stores s where s.store_id = t.store_id) as "Store",
+       (select c.description from task_action_category c where c.id = b.category) as "Category",
        b.title,
-       null::integer as "StoreID",
+       t.store_id as "StoreID",
        b.base_schedule_action_id,
        b.due_date,
        b.last_recurrence_date,
        b.date_iteration_type,
-       null::text as cron_trigger,
-       null::integer as yearly_count
-from task_action_header b;
+       (select c.cron_trigger from company_cron_schedule c where c.schedule_id = b.recurrence_schedule) as cron_trigger,
+       (select c.yearly_count from company_cron_schedule c where c.schedule_id = b.recurrence_schedule) as yearly_count
+from task_action_header b
+left join (select distinct task_action_header_id, store_id from company_task) t on t.task_action_header_id = b.task_action_id;
 
 -- map:002_SELMELINPOCOs/src/Tasks/TaskActionOverviewViews.cs
 create view gk_approvals_view as
@@ -2108,8 +2165,8 @@ select c.description as category_action,
        h.recurrence_schedule,
        h.last_recurrence_date,
        h.date_iteration_type,
-       null::text as cron_trigger,
-       null::integer as yearly_count,
+       (select c.cron_trigger from company_cron_schedule c where c.schedule_id = h.recurrence_schedule) as cron_trigger,
+       (select c.yearly_count from company_cron_schedule c where c.schedule_id = h.recurrence_schedule) as yearly_count,
        d.description as "Department",
        c.description as "Category",
        t.store_id as "StoreID",

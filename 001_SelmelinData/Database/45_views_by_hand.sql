@@ -105,7 +105,7 @@ create view flight_plan_actions_export_view as
 select h.task_action_id, 'A' || lpad(h.task_action_id::text, 7, '0') as action_code, h.title, h.description,
        h.department as department_id, h.category as category_id, h.start_date, h.due_date, h.status, h.priority,
        h.show_in_flight_plan, h.base_schedule_action_id, h.recurrence_schedule, h.last_recurrence_date, h.date_iteration_type,
-       null::text as cron_trigger, null::integer as yearly_count, h.department::text as "Department", h.category::text as "Category",
+       c.cron_trigger, c.yearly_count, d.description as "Department", ca.description as "Category",
        t.store_id, h.company_id, s.description as "Store",
        count(*) over w as "StoreStatisticsTotalTasks",
        sum(t.estimated_time) over w as "StoreStatisticsEstimatedWorkhoursTotal",
@@ -114,9 +114,12 @@ select h.task_action_id, 'A' || lpad(h.task_action_id::text, 7, '0') as action_c
        count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70) over w as "StoreStatisticsLateTasks",
        round(100.0 * count(*) filter (where t.status = 70) over w / count(*) over w) as "StoreStatisticsPctCompleted",
        max(t.last_update) over w as store_last_update, min(t.start_date) over w as store_start_date,
-       t.task_id, t.title as task_action_title, t.description as task_action_description
+       t.task_id, lpad(t.task_id::text, 8, '0') as task_code, t.title as task_action_title, t.description as task_action_description
 from task_action_header h
 join company_task t on t.task_action_header_id = h.task_action_id
 left join company_stores s on s.store_id = t.store_id
 left join company_task_not_doable_reason nd on nd.task_id = t.task_id
+left join company_cron_schedule c on c.schedule_id = h.recurrence_schedule
+left join company_department d on d.id = h.department
+left join task_action_category ca on ca.id = h.category
 window w as (partition by h.task_action_id, t.store_id);
