@@ -1960,6 +1960,45 @@ select case when b.datefrom <= now() and b.dateto >= now() then 1 else 0 end as 
        b.period_code as my_fiscal_period_name
 from company_fiscal_periods b;
 
+-- map:002_SELMELINPOCOs/src/SearchTargetHintRule.cs
+create view search_company_store_target_hint_rules as
+select b.rule_id,
+       b.date_from,
+       b.date_to,
+       b.employee_category,
+       b.groups,
+       b.stores,
+       b.hint,
+       b.priority,
+       null::text as priority_description,
+       b.company_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user
+from company_store_target_hint_rule b;
+
+-- map:002_SELMELINPOCOs/src/Company/CompanyStore.cs
+create view search_company_stores as
+select b.store_id,
+       b.company_id,
+       b.store_code,
+       b.erp_store_code,
+       b.description,
+       b.create_user,
+       b.create_date,
+       b.create_time,
+       b.last_user,
+       b.last_update,
+       b.last_time,
+       b.location_id,
+       b.location_descr,
+       b.district_id,
+       b.active,
+       b.poi_id,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as area_id
+from company_stores b;
+
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs
 create view search_company_ticket as
 select b.ticket_id,
@@ -2049,6 +2088,21 @@ left join lateral (select x.is_private, x.file_name, x.file_extension from compa
 create view search_task_action_header as
 select b.task_action_id
 from task_action_header b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/SearchUserStoresRepository.cs
+create view search_user_stores as
+select b.store_id,
+       s.description as store_description,
+       a.store_area_id as area_id,
+       a.description as area_description,
+       b.role_id,
+       r.description as role_description,
+       b.company_id,
+       b.user_id
+from company_store_users b
+join company_stores s on s.store_id = b.store_id
+left join company_role r on r.role_id = b.role_id
+left join company_store_area a on a.store_area_id = (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id);
 
 -- sql:001_SelmelinData/src/Services/SPIFService.cs
 create view spf_spif_rewards_view as
