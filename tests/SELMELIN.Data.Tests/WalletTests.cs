@@ -77,7 +77,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J49: a CAT assigned to a store and to a role is stored with those targets, by type, and
-        // read back with their labels.
+        // read back with their labels; its title is found as taken.
         [Fact]
         public void J49_CatAssignedToAStoreAndARoleIsReadBackWithItsTargets()
         {
@@ -98,6 +98,7 @@ namespace SELMELIN.Data.Tests
             }, 5, company);
             var read = service.GetDATA(saved.id, company);
 
+            Assert.Equal(saved.id, service.IsExist_List("Safety " + company).Single().id);
             Assert.Equal("s_" + store, read.teams_target);
             Assert.Equal("r_" + role, read.users_target);
             var team = Assert.Single(read.teams_target_list);
