@@ -58,9 +58,21 @@ namespace SynoTo.Data.Dapper
             return base.GetData(filters, where, pagingParams);
         }
 
+        // Declared here as well, so that a call with a where text and no paging (GetData(where, null))
+        // keeps taking the text as the condition and is not bound to the overload above.
+        public new IQueryable<T> GetData(string where, BTInfra.Data.PagingParams pagingParams)
+        {
+            return base.GetData(where, pagingParams);
+        }
+
         public new int GetTotalCount(object filters, string where, BTInfra.Data.PagingParams<string> pagingParams = null)
         {
             return base.GetTotalCount(filters, where, pagingParams);
+        }
+
+        public new int GetTotalCount(string where, BTInfra.Data.PagingParams pagingParams)
+        {
+            return base.GetTotalCount(where, pagingParams);
         }
     }
 }
