@@ -218,36 +218,6 @@ create table cat_answer_repoer_basic_detail
     duration text
 );
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepositoryHistory.cs
-create table cat_answer_view_history
-(
-    id integer primary key,
-    cat_id integer,
-    cat_title integer,
-    start_date timestamp,
-    end_date timestamp,
-    create_date timestamp,
-    create_user integer,
-    last_update timestamp,
-    last_user integer,
-    company_id integer,
-    is_deleted boolean,
-    title text,
-    code text,
-    reference_code text,
-    description text,
-    cat_group_a integer,
-    cat_group_b integer,
-    cat_group_c integer,
-    groupname_a text,
-    groupname_b text,
-    groupname_c text,
-    total_question_answered integer,
-    que_description text,
-    choice_description text,
-    is_ticked boolean
-);
-
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Assign_CAT_To_Entities_Repository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATSettingRepository.cs
 create table cat_assign_cat_to_entities
 (

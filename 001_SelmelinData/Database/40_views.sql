@@ -99,54 +99,86 @@ from campaign_task b;
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswerDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
 create view cat_answer_details_view as
 select b.id,
-       null::integer as answer,
-       null::integer as person_id,
-       null::timestamp as start_datetime,
-       null::timestamp as end_datetime,
-       b.score,
-       null::integer as total_score_virtual,
-       null::text as person_name,
-       null::timestamp as answered_date,
-       null::text as answerd_duration,
-       null::integer as cat_setting_id,
+       b.id as answer,
+       b.person_id,
+       b.start_datetime,
+       b.end_datetime,
+       b.total_score::integer as score,
+       b.total_score_virtual::integer as total_score_virtual,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as person_name,
+       b.end_datetime as answered_date,
+       to_char(b.end_datetime - b.start_datetime, 'HH24:MI:SS') as answerd_duration,
+       b.cat_setting_id,
        b.company_id,
        b.is_deleted,
-       null::integer as total_score,
-       null::text as username,
-       null::text as person_fullname,
-       null::text as employee_code,
-       null::text as duration,
-       null::text as completion_status
-from cat_answer_details b;
+       b.total_score::integer as total_score,
+       p.username,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as person_fullname,
+       p.employee_code,
+       to_char(b.end_datetime - b.start_datetime, 'HH24:MI:SS') as duration,
+       b.completion_status
+from cat_answer b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
 create view cat_answer_view as
 select b.id,
-       null::integer as cat_id,
+       b.id as cat_id,
        null::integer as cat_title,
-       null::timestamp as start_date,
-       null::timestamp as end_date,
+       b.valid_from as start_date,
+       b.valid_to as end_date,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       null::text as title,
-       null::text as code,
-       null::text as reference_code,
-       null::text as description,
-       null::integer as cat_group_a,
-       null::integer as cat_group_b,
-       null::integer as cat_group_c,
-       null::text as groupname_a,
-       null::text as groupname_b,
-       null::text as groupname_c,
-       b.total_question_answered,
+       b.title,
+       b.code,
+       b.reference_code,
+       b.description,
+       b.cat_group_a,
+       b.cat_group_b,
+       b.cat_group_c,
+       (select x.title from cat_group_a x where x.id = b.cat_group_a) as groupname_a,
+       (select x.title from cat_group_b x where x.id = b.cat_group_b) as groupname_b,
+       (select x.title from cat_group_c x where x.id = b.cat_group_c) as groupname_c,
+       (select count(*) from cat_answer a where a.cat_setting_id = b.id)::integer as total_question_answered,
        null::text as que_description,
        null::text as choice_description,
        null::boolean as is_ticked
-from cat_answer b;
+from cat_setting b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepositoryHistory.cs
+create view cat_answer_view_history as
+select a.id,
+       a.cat_setting_id as cat_id,
+       null::integer as cat_title,
+       b.valid_from as start_date,
+       b.valid_to as end_date,
+       a.create_date,
+       a.create_user,
+       a.last_update,
+       a.last_user,
+       a.company_id,
+       a.is_deleted,
+       b.title,
+       b.code,
+       b.reference_code,
+       b.description,
+       b.cat_group_a,
+       b.cat_group_b,
+       b.cat_group_c,
+       (select x.title from cat_group_a x where x.id = b.cat_group_a) as groupname_a,
+       (select x.title from cat_group_b x where x.id = b.cat_group_b) as groupname_b,
+       (select x.title from cat_group_c x where x.id = b.cat_group_c) as groupname_c,
+       a.total_question_answered,
+       null::text as que_description,
+       null::text as choice_description,
+       null::boolean as is_ticked,
+       a.person_id
+from cat_answer a
+join cat_setting b on b.id = a.cat_setting_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/QuestionLibraryRepository.cs
 create view cat_question_library_view as
