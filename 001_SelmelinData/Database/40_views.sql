@@ -307,16 +307,16 @@ select b.id,
        b.que_group_b,
        b.que_group_c,
        b.difficulty_level,
-       null::integer as library_id,
+       (select l.library_id from cat_temp_question_add_library l where l.cat_que_id = b.id and l.is_deleted is not true order by l.id limit 1) as library_id,
        b.library,
        b.is_active,
        b.is_randomize,
-       null::text as groupname_a,
-       null::text as groupname_b,
-       null::text as groupname_c,
-       null::text as difficultylevel_name,
-       null::text as question_code_prefix,
-       null::text as question_last_seq_no,
+       (select x.title from cat_question_group_a x where x.id = b.que_group_a) as groupname_a,
+       (select x.title from cat_question_group_b x where x.id = b.que_group_b) as groupname_b,
+       (select x.title from cat_question_group_c x where x.id = b.que_group_c) as groupname_c,
+       (select x.title from cat_difficulty_level x where x.id = b.difficulty_level) as difficultylevel_name,
+       (select g.question_code_prefix from cat_code_generation_setting g order by g.id limit 1) as question_code_prefix,
+       (select g.question_last_seq_no::text from cat_code_generation_setting g order by g.id limit 1) as question_last_seq_no,
        null::text as last_seq,
        b.create_date,
        b.create_user,
@@ -2399,29 +2399,30 @@ select b.id,
        b.company_id,
        b.is_deleted,
        b.is_active_record,
-       null::text as groupname,
-       null::text as groupname_b,
-       null::text as groupname_c,
-       null::text as difficultylevel,
-       null::text as question_library_code_prefix,
-       null::text as question_library_last_seq_no,
+       (select x.title from tasklist_library_group_a x where x.id = b.library_group) as groupname,
+       (select x.title from tasklist_library_group_b x where x.id = b.library_group_b) as groupname_b,
+       (select x.title from tasklist_library_group_c x where x.id = b.library_group_c) as groupname_c,
+       (select x.title from company_tasklists x where x.id = b.difficulty_level) as difficultylevel,
+       (select g.question_library_code_prefix from tasklist_generation_setting g limit 1) as question_library_code_prefix,
+       (select g.question_library_last_seq_no::text from tasklist_generation_setting g limit 1) as question_library_last_seq_no,
        null::text as last_seq,
        null::text as auto_generate_code,
        null::text as comments,
        null::boolean as true_false,
-       null::integer as library_count,
+       (select count(*) from task_template x where x.lib_id = b.id and x.is_deleted is not true)::integer as library_count,
        null::text as label,
        null::integer as library_id
 from tasklist_library b;
 
 -- map:002_SELMELINPOCOs/src/CompanyUserLogViewMap.cs
 create view view_scn_scorecard_imported_values_preimport_stage as
-select b.create_date,
-       null::text as batch_ids,
-       null::integer as total_records,
-       null::integer as succeeded_record,
-       null::integer as failed_record
-from scn_scorecard_imported_values_preimport_stage b;
+select b.create_date::date as create_date,
+       b.batch_id::text as batch_ids,
+       count(*)::integer as total_records,
+       count(*) filter (where b.success)::integer as succeeded_record,
+       count(*) filter (where b.has_error)::integer as failed_record
+from scn_scorecard_imported_values_preimport_stage b
+group by b.create_date::date, b.batch_id;
 
 -- map:002_SELMELINPOCOs/src/CompanyUserLogDetailViewMap.cs
 create view view_scn_scorecard_imported_values_preimport_stage_detail as
@@ -2435,6 +2436,6 @@ select b.batch_id,
        b.period_id,
        b.entity_code,
        b.entity_id,
-       null::text as error_description
+       case when b.has_error then b.validation_outcome end as error_description
 from scn_scorecard_imported_values_preimport_stage b;
 
