@@ -614,9 +614,9 @@ select b.task_id,
        b.create_user,
        b.last_user,
        b.company_id,
-       null::integer as position_id,
-       null::text as code,
-       null::text as description,
+       r.role_id as position_id,
+       r.code,
+       r.description,
        null::integer as related_task_id,
        t.title,
        b.person_id as assignee_id,
@@ -625,7 +625,9 @@ select b.task_id,
 from company_task_assignee b
 left join company_task t on t.task_id = b.task_id
 left join person p on p.person_id = b.person_id
-left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true;
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true
+left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
+                   where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_back_full as
@@ -1481,8 +1483,8 @@ select b.id,
        b.company_id,
        b.is_deleted,
        b.marketplace_item_family_id,
-       null::text as familyname,
-       null::integer as value
+       (select f.title from marketplace_item_family f where f.id = b.marketplace_item_family_id) as familyname,
+       b.id as value
 from marketplace_item_subfamily b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
@@ -1711,7 +1713,7 @@ from mywallet_balance b;
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/MyWalletEntriesRepository.cs
 create view mywallet_entries_view as
 select b.id,
-       null::integer as action_id_id,
+       b.action_id as action_id_id,
        b.rewardtype_group_id,
        b.rewardtype_id,
        b.amount,
@@ -1725,13 +1727,15 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       null::text as rewardtype_name,
-       null::text as target_name,
-       null::integer as type,
-       null::integer as mywallet_entries_targets_id,
-       null::integer as order_no,
-       null::integer as count
-from mywallet_entries b;
+       (select r.title from mywallet_reward_type_header r where r.id = b.rewardtype_id) as rewardtype_name,
+       t.target_name,
+       t.type,
+       t.id as mywallet_entries_targets_id,
+       t.order_no,
+       (select count(*) from mywallet_entries_targets x where x.mywallet_entries_id = b.id and x.is_deleted is not true)::integer as count
+from mywallet_entries b
+left join lateral (select x.id, x.target_name, x.type, x.order_no from mywallet_entries_targets x
+                   where x.mywallet_entries_id = b.id and x.is_deleted is not true order by x.order_no, x.id limit 1) t on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/PriceList/PriceListHeaderRepository.cs
 create view mywallet_pricelists_header_view as
