@@ -138,6 +138,28 @@ namespace SELMELIN.Data.Tests
             });
         }
 
+        // J24: a task's detail shows the task with its action's title and whether it has subtasks.
+        [Fact]
+        public void J24_TaskDetailShowsItsActionAndSubtasks()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Autumn reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            Task parent = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 0);
+            repo.ExecuteQuery("update company_task set task_action_header_id = " + action.task_action_id + " where task_id = " + parent.task_id);
+            Task child = NewTask(repo, company, parent.task_id, (int)Enums.TaskStatus.InProgress, 0);
+
+            TaskDTO detail = service.GetTaskInfoDetails(parent.task_id);
+            TaskDTO childDetail = service.GetTaskInfoDetails(child.task_id);
+
+            Assert.Equal(parent.title, detail.title);
+            Assert.Equal("Autumn reset", detail.task_action_header_title);
+            Assert.True(detail.has_subtasks);
+            Assert.Equal(child.title, childDetail.title);
+            Assert.False(childDetail.has_subtasks);
+        }
+
         // J24: when the last open subtask is resolved, its parent becomes resolved at 100% and a
         // stop event is logged for it; while a subtask is still in progress the parent stays open.
         [Fact]
