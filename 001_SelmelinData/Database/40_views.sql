@@ -1685,7 +1685,7 @@ from mywallet_account b;
 create view mywallet_balance_view as
 select b.balance_value,
        b.id,
-       b.rewardtypename,
+       (select r.title from mywallet_reward_type_header r where r.id = b.reward_type_id) as rewardtypename,
        b.poi_id,
        b.wallet_id,
        b.company_id,
@@ -1706,8 +1706,8 @@ select b.balance_value,
        b.mywallet_reward_trans_header_id,
        b.year,
        b.month,
-       b.username,
-       b.poi_name
+       (select p.username from person p where p.person_id = b.wallet_id) as username,
+       (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name
 from mywallet_balance b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/MyWalletEntriesRepository.cs
