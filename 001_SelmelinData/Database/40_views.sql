@@ -198,15 +198,15 @@ select b.id,
        b.company_id,
        b.is_deleted,
        b.is_active_record,
-       b.groupname,
-       b.groupname_b,
-       b.groupname_c,
-       b.difficultylevel,
-       b.question_library_code_prefix,
-       b.question_library_last_seq_no,
+       (select x.title from cat_question_library_group_a x where x.id = b.library_group) as groupname,
+       (select x.title from cat_question_library_group_b x where x.id = b.library_group_b) as groupname_b,
+       (select x.title from cat_question_library_group_c x where x.id = b.library_group_c) as groupname_c,
+       (select x.title from cat_difficulty_level x where x.id = b.difficulty_level) as difficultylevel,
+       (select g.question_library_code_prefix from cat_code_generation_setting g order by g.id limit 1) as question_library_code_prefix,
+       (select g.question_library_last_seq_no::text from cat_code_generation_setting g order by g.id limit 1) as question_library_last_seq_no,
        b.last_seq,
        b.auto_generate_code,
-       b.library_count
+       (select count(*) from cat_question_add_library l where l.library_id = b.id and l.is_deleted is not true)::integer as library_count
 from cat_question_library b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATQuestionRepository.cs
@@ -1416,8 +1416,8 @@ select b.id,
        b.final_price,
        b.promo_code,
        b.poi_id,
-       b.person_name,
-       b.poi_name,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as person_name,
+       (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name,
        b.redeem_reward_id,
        b.redeem_reward_point,
        b.person_id,
@@ -1800,8 +1800,8 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.transaction_name,
-       b.poi_name
+       (select t.title from transaction_type t where t.id = b.transaction_type) as transaction_name,
+       (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name
 from mywallet_reward_trans_header b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTypeRepository.cs
