@@ -1066,7 +1066,7 @@ select b.id,
        b.title,
        b.category_id,
        (select c.description from mag_article_category c where c.id = b.category_id) as category_description,
-       b.reward_title,
+       (select r.title from mywallet_reward_type_header r where r.id = b.reward_type_id) as reward_title,
        b.description,
        b.status,
        b.published_date,
@@ -1683,8 +1683,8 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.title,
-       b.username
+       (select r.title from mywallet_reward_type_header r where r.id = b.reward_type) as title,
+       (select p.username from person p where p.person_id = b.user_id) as username
 from mywallet_account b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceCurrentRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceRepo
@@ -2364,7 +2364,7 @@ from task_action_header b;
 create view task_template_view as
 select b.id,
        b.title,
-       b.library_name,
+       (select l.title from tasklist_library l where l.id = b.lib_id) as library_name,
        b.description,
        b.assignment_type,
        b.estimated_time,
