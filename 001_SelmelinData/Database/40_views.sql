@@ -1325,7 +1325,7 @@ select b.id,
        b.entity_category_id,
        b.timezone_id,
        b.entity_id,
-       b.category_name,
+       (select c.title from mag_notification_category c where c.id = b.notification_category_id) as category_name,
        (select z.description from sys_timezones z where z.timezone_id = b.timezone_id) as timezone_name
 from mag_notification_batch b;
 
