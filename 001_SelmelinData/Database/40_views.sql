@@ -937,6 +937,25 @@ select (select m.title from master_list_item m where m.id = b.master_list_parame
        b.last_user
 from company_ticket_params b;
 
+-- map:002_SELMELINPOCOs/src/CompanyUsersMobileDevices.cs
+create view companyusersmobiledevicessearch as
+select d.table_id,
+       d.person_id,
+       d.company_id,
+       p.first_name,
+       p.last_name,
+       p.username,
+       case when p.employee_code ~ '^[0-9]+$' then p.employee_code::integer end as employee_code,
+       d.imei,
+       d.phone,
+       d.mobile,
+       d.comments,
+       d.is_active,
+       d.create_date,
+       d.last_update
+from company_user_mobile_devices d
+left join person p on p.person_id = d.person_id;
+
 -- dapper:001_SelmelinData/src/EreceiptsRepo.cs
 create view ereceipt_view as
 select null::integer as e_receipt_id,
@@ -1266,7 +1285,8 @@ from mag_search_category b;
 create view mag_member_group_view as
 select b.id,
        b.title,
-       null::text as members,
+       (select string_agg(trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), ', ' order by p.last_name, p.first_name)
+          from mag_member_group_member m join person p on p.person_id = m.person_id where m.member_group_id = b.id and m.is_deleted is not true) as members,
        b.active,
        b.create_date,
        b.create_user,
@@ -1282,7 +1302,7 @@ select b.person_id,
        b.username,
        b.first_name,
        b.last_name,
-       null::timestamp as registered_date,
+       (select p.create_date from person p where p.person_id = b.person_id) as registered_date,
        null::text as segment,
        null::text as reviews,
        b.comments,
@@ -1293,13 +1313,13 @@ from companyusersmobiledevicessearch b;
 create view mag_my_product_member_segment_member_view as
 select b.member_id,
        b.company_id,
-       null::timestamp as registered_date,
-       null::timestamp as last_comment,
-       null::timestamp as last_login,
+       (select p.create_date from person p where p.person_id = b.member_id) as registered_date,
+       (select max(c.create_date) from mag_article_comment c where c.create_user = b.member_id) as last_comment,
+       (select max(l.login_time) from app_login_log l where l.person_id = b.member_id) as last_login,
        null::timestamp as last_visit,
-       null::integer as article_total_comment,
-       null::integer as user_age,
-       null::integer as user_country,
+       (select count(*) from mag_article_comment c where c.create_user = b.member_id and c.is_deleted is not true)::integer as article_total_comment,
+       (select p.age from person p where p.person_id = b.member_id) as user_age,
+       (select p.country from person p where p.person_id = b.member_id) as user_country,
        null::integer as user_status
 from mag_my_product_member_segment_member b;
 
