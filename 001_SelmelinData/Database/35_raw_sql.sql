@@ -46,12 +46,6 @@ create table aspnet_membership
     userid varchar(128)
 );
 
--- sql:001_SelmelinData/src/PersonManager.9.cs
-create table bridge_exclusion_with_type
-(
-    employee_code text
-);
-
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATQuestionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/DifficultyLevelRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/LibraryGroup_A_Repository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/Li
 create table cat_question_library
 (

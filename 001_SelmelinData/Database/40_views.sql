@@ -74,6 +74,14 @@ select b.id,
 from cat_assign_cat_to_entities b
 left join cat_setting c on c.id = b.cat_to_assign;
 
+-- sql:001_SelmelinData/src/PersonManager.9.cs
+create view bridge_exclusion_with_type as
+select b.employee_code,
+       b.exclucion_type,
+       b.company_id
+from person_bridge_exclusion b
+where b.employee_code is not null;
+
 -- map:002_SELMELINPOCOs/src/Campaign/CampaignTaskViewMap.cs
 create view campaign_person_view as
 select b.task_id,
