@@ -32,47 +32,57 @@ from tempuptable b;
 create view app_login_log_view as
 select b.id,
        b.ms_response,
-       null::text as email,
-       null::text as first_name,
-       null::text as last_name,
-       null::text as username,
+       p.email,
+       p.first_name,
+       p.last_name,
+       p.username,
        b.project_name,
        b.person_id,
        b.login_time,
        b.company_id,
        b.isms_login
-from app_login_log b;
+from app_login_log b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Assign_CAT_To_Entities_Repository.cs
 create view assign_cat_to_entities_view as
 select b.id,
-       null::text as assignment_title,
-       null::integer as cat_to_assign,
-       null::text as teams_target,
-       null::text as notified_user,
-       null::text as users_target,
+       b.assignment_title,
+       b.cat_to_assign,
+       b.teams_target,
+       b.notified_user,
+       b.users_target,
        b.valid_from,
        b.valid_to,
-       b.title,
-       b.code,
-       b.reference_code,
-       b.description,
-       b.cat_group_a,
-       b.cat_group_b,
-       b.cat_group_c,
-       b.difficulty_level,
-       b.groupname_a,
-       b.groupname_b,
-       b.groupname_c,
-       b.difficultylevel_name,
-       null::integer as answered,
+       c.title,
+       c.code,
+       c.reference_code,
+       c.description,
+       c.cat_group_a,
+       c.cat_group_b,
+       c.cat_group_c,
+       c.difficulty_level,
+       (select x.title from cat_group_a x where x.id = c.cat_group_a) as groupname_a,
+       (select x.title from cat_group_b x where x.id = c.cat_group_b) as groupname_b,
+       (select x.title from cat_group_c x where x.id = c.cat_group_c) as groupname_c,
+       (select x.title from cat_difficulty_level x where x.id = c.difficulty_level) as difficultylevel_name,
+       (select count(*) from cat_answer a where a.cat_setting_id = b.cat_to_assign and a.is_deleted is not true)::integer as answered,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id,
        b.is_deleted
-from cat_setting b;
+from cat_assign_cat_to_entities b
+left join cat_setting c on c.id = b.cat_to_assign;
+
+-- sql:001_SelmelinData/src/PersonManager.9.cs
+create view bridge_exclusion_with_type as
+select b.employee_code,
+       b.exclucion_type,
+       b.company_id
+from person_bridge_exclusion b
+where b.employee_code is not null;
 
 -- map:002_SELMELINPOCOs/src/Campaign/CampaignTaskViewMap.cs
 create view campaign_person_view as
@@ -92,61 +102,93 @@ select b.task_id,
        b.last_update,
        b.reminder_days,
        b.is_deleted,
-       null::text as image,
-       null::text as full_name
+       (select 'data:image/png;base64,' || translate(encode(i.image_thumbnail, 'base64'), E'\n', '') from person_image i where i.person_id = b.person_id order by i.image_id desc limit 1) as image,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as full_name
 from campaign_task b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswerDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
 create view cat_answer_details_view as
 select b.id,
-       null::integer as answer,
-       null::integer as person_id,
-       null::timestamp as start_datetime,
-       null::timestamp as end_datetime,
-       b.score,
-       null::integer as total_score_virtual,
-       null::text as person_name,
-       null::timestamp as answered_date,
-       null::text as answerd_duration,
-       null::integer as cat_setting_id,
+       b.id as answer,
+       b.person_id,
+       b.start_datetime,
+       b.end_datetime,
+       b.total_score::integer as score,
+       b.total_score_virtual::integer as total_score_virtual,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as person_name,
+       b.end_datetime as answered_date,
+       to_char(b.end_datetime - b.start_datetime, 'HH24:MI:SS') as answerd_duration,
+       b.cat_setting_id,
        b.company_id,
        b.is_deleted,
-       null::integer as total_score,
-       null::text as username,
-       null::text as person_fullname,
-       null::text as employee_code,
-       null::text as duration,
-       null::text as completion_status
-from cat_answer_details b;
+       b.total_score::integer as total_score,
+       p.username,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as person_fullname,
+       p.employee_code,
+       to_char(b.end_datetime - b.start_datetime, 'HH24:MI:SS') as duration,
+       b.completion_status
+from cat_answer b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
 create view cat_answer_view as
 select b.id,
-       null::integer as cat_id,
+       b.id as cat_id,
        null::integer as cat_title,
-       null::timestamp as start_date,
-       null::timestamp as end_date,
+       b.valid_from as start_date,
+       b.valid_to as end_date,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       null::text as title,
-       null::text as code,
-       null::text as reference_code,
-       null::text as description,
-       null::integer as cat_group_a,
-       null::integer as cat_group_b,
-       null::integer as cat_group_c,
-       null::text as groupname_a,
-       null::text as groupname_b,
-       null::text as groupname_c,
-       b.total_question_answered,
+       b.title,
+       b.code,
+       b.reference_code,
+       b.description,
+       b.cat_group_a,
+       b.cat_group_b,
+       b.cat_group_c,
+       (select x.title from cat_group_a x where x.id = b.cat_group_a) as groupname_a,
+       (select x.title from cat_group_b x where x.id = b.cat_group_b) as groupname_b,
+       (select x.title from cat_group_c x where x.id = b.cat_group_c) as groupname_c,
+       (select count(*) from cat_answer a where a.cat_setting_id = b.id)::integer as total_question_answered,
        null::text as que_description,
        null::text as choice_description,
        null::boolean as is_ticked
-from cat_answer b;
+from cat_setting b;
+
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepositoryHistory.cs
+create view cat_answer_view_history as
+select a.id,
+       a.cat_setting_id as cat_id,
+       null::integer as cat_title,
+       b.valid_from as start_date,
+       b.valid_to as end_date,
+       a.create_date,
+       a.create_user,
+       a.last_update,
+       a.last_user,
+       a.company_id,
+       a.is_deleted,
+       b.title,
+       b.code,
+       b.reference_code,
+       b.description,
+       b.cat_group_a,
+       b.cat_group_b,
+       b.cat_group_c,
+       (select x.title from cat_group_a x where x.id = b.cat_group_a) as groupname_a,
+       (select x.title from cat_group_b x where x.id = b.cat_group_b) as groupname_b,
+       (select x.title from cat_group_c x where x.id = b.cat_group_c) as groupname_c,
+       a.total_question_answered,
+       null::text as que_description,
+       null::text as choice_description,
+       null::boolean as is_ticked,
+       a.person_id
+from cat_answer a
+join cat_setting b on b.id = a.cat_setting_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/QuestionLibraryRepository.cs
 create view cat_question_library_view as
@@ -166,15 +208,15 @@ select b.id,
        b.company_id,
        b.is_deleted,
        b.is_active_record,
-       b.groupname,
-       b.groupname_b,
-       b.groupname_c,
-       b.difficultylevel,
-       b.question_library_code_prefix,
-       b.question_library_last_seq_no,
+       (select x.title from cat_question_library_group_a x where x.id = b.library_group) as groupname,
+       (select x.title from cat_question_library_group_b x where x.id = b.library_group_b) as groupname_b,
+       (select x.title from cat_question_library_group_c x where x.id = b.library_group_c) as groupname_c,
+       (select x.title from cat_difficulty_level x where x.id = b.difficulty_level) as difficultylevel,
+       (select g.question_library_code_prefix from cat_code_generation_setting g order by g.id limit 1) as question_library_code_prefix,
+       (select g.question_library_last_seq_no::text from cat_code_generation_setting g order by g.id limit 1) as question_library_last_seq_no,
        b.last_seq,
        b.auto_generate_code,
-       b.library_count
+       (select count(*) from cat_question_add_library l where l.library_id = b.id and l.is_deleted is not true)::integer as library_count
 from cat_question_library b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATQuestionRepository.cs
@@ -233,10 +275,10 @@ select b.id,
        b.is_active,
        b.valid_from,
        b.valid_to,
-       b.groupname_a,
-       b.groupname_b,
-       b.groupname_c,
-       b.difficultylevel_name,
+       (select x.title from cat_group_a x where x.id = b.cat_group_a) as groupname_a,
+       (select x.title from cat_group_b x where x.id = b.cat_group_b) as groupname_b,
+       (select x.title from cat_group_c x where x.id = b.cat_group_c) as groupname_c,
+       (select x.title from cat_difficulty_level x where x.id = b.difficulty_level) as difficultylevel_name,
        b.cat_code_prefix,
        b.cat_last_seq_no,
        b.last_seq,
@@ -275,16 +317,16 @@ select b.id,
        b.que_group_b,
        b.que_group_c,
        b.difficulty_level,
-       null::integer as library_id,
+       (select l.library_id from cat_temp_question_add_library l where l.cat_que_id = b.id and l.is_deleted is not true order by l.id limit 1) as library_id,
        b.library,
        b.is_active,
        b.is_randomize,
-       null::text as groupname_a,
-       null::text as groupname_b,
-       null::text as groupname_c,
-       null::text as difficultylevel_name,
-       null::text as question_code_prefix,
-       null::text as question_last_seq_no,
+       (select x.title from cat_question_group_a x where x.id = b.que_group_a) as groupname_a,
+       (select x.title from cat_question_group_b x where x.id = b.que_group_b) as groupname_b,
+       (select x.title from cat_question_group_c x where x.id = b.que_group_c) as groupname_c,
+       (select x.title from cat_difficulty_level x where x.id = b.difficulty_level) as difficultylevel_name,
+       (select g.question_code_prefix from cat_code_generation_setting g order by g.id limit 1) as question_code_prefix,
+       (select g.question_last_seq_no::text from cat_code_generation_setting g order by g.id limit 1) as question_last_seq_no,
        null::text as last_seq,
        b.create_date,
        b.create_user,
@@ -305,7 +347,7 @@ from cat_temp_question b;
 -- map:002_SELMELINPOCOs/src/Company/CompanyNoWorkDays.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
 create view company_noworkdays_view as
 select b.date,
-       null::text as date_string,
+       to_char(b.date, 'DD/MM/YYYY') as date_string,
        b.description,
        b.company_id
 from company_noworkdays b;
@@ -313,8 +355,8 @@ from company_noworkdays b;
 -- map:002_SELMELINPOCOs/src/RalreTroParamViewMap.cs
 create view company_oil_params_view as
 select b.param_id,
-       null::text as port_description,
-       null::text as oiler_description,
+       (select x.port_description from company_ports x where x.port_id = b.port_id) as port_description,
+       (select x.oiler_description from company_oiler x where x.oiler_id = b.oiler_id) as oiler_description,
        null::text as fuel_description,
        b.param_value,
        b.param_code,
@@ -326,9 +368,9 @@ from company_oil_param b;
 -- map:002_SELMELINPOCOs/src/CompanyPoiAnswerHeader.cs
 create view company_poi_answer_header_view as
 select b.questionnaire_id,
-       null::text as title,
-       null::integer as answer_id,
-       null::text as person_answered,
+       (select q.title from questionnaire q where q.questionnaire_id = b.questionnaire_id) as title,
+       b.questionnaire_answer_id as answer_id,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as person_answered,
        b.create_date,
        b.date_finished,
        b.finished,
@@ -381,8 +423,8 @@ select b.id,
        b.municipality,
        b.area,
        b.district,
-       null::text as create_user_name,
-       null::text as last_update_user_name,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_name,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_update_user_name,
        b.brand,
        b.aware,
        b.postal_code
@@ -392,8 +434,8 @@ from company_poi b;
 create view company_ralretro_archive_view as
 select b.reference_date,
        b.rule_code,
-       null::text as port_description,
-       null::text as oiler_description,
+       (select x.port_description from company_ports x where x.port_id = b.port_id) as port_description,
+       (select x.oiler_description from company_oiler x where x.oiler_id = b.oiler_id) as oiler_description,
        null::text as fuel_description,
        b.fixing_price,
        b.gas_oil_price,
@@ -414,7 +456,7 @@ select b.store_area_id,
        b.create_datetime,
        b.last_user,
        b.last_updatetime,
-       null::integer as company_id
+       (select a.company_id from company_store_area a where a.store_area_id = b.store_area_id) as company_id
 from company_store_area_stores b;
 
 -- map:002_SELMELINPOCOs/src/Company/StoreArea.cs
@@ -428,8 +470,8 @@ select b.store_area_id,
        b.last_user,
        b.last_updatetime,
        b.comment,
-       null::text as teams_code,
-       null::text as teams_descriptions
+       (select string_agg(s.store_code, ', ' order by s.store_code) from company_store_area_stores x join company_stores s on s.store_id = x.store_id where x.store_area_id = b.store_area_id) as teams_code,
+       (select string_agg(s.description, ', ' order by s.store_code) from company_store_area_stores x join company_stores s on s.store_id = x.store_id where x.store_area_id = b.store_area_id) as teams_descriptions
 from company_store_area b;
 
 -- map:002_SELMELINPOCOs/src/Company/CompanyStoreGroup.cs
@@ -443,14 +485,14 @@ select b.store_group_id,
        b.last_user,
        b.last_updatetime,
        b.comment,
-       null::text as teams_code,
-       null::text as teams_descriptions
+       (select string_agg(s.store_code, ', ' order by s.store_code) from company_store_group_stores x join company_stores s on s.store_id = x.store_id where x.store_group_id = b.store_group_id) as teams_code,
+       (select string_agg(s.description, ', ' order by s.store_code) from company_store_group_stores x join company_stores s on s.store_id = x.store_id where x.store_group_id = b.store_group_id) as teams_descriptions
 from company_store_group b;
 
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHours.cs
 create view company_store_operating_hours_area_view as
 select b.table_id,
-       null::integer as store_area_id,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as store_area_id,
        b.company_id,
        b.store_id,
        b.operating_date,
@@ -462,17 +504,17 @@ select b.table_id,
        b.last_user,
        b.create_date,
        b.last_update,
-       null::text as nameday
+       trim(to_char(b.operating_date, 'Day')) as nameday
 from company_store_operating_hours b;
 
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
 create view company_store_operating_hours_view as
-select null::text as store_code,
-       null::text as operating_date_string,
-       null::text as operating_hours,
+select (select s.store_code from company_stores s where s.store_id = b.store_id) as store_code,
+       to_char(b.operating_date, 'DD/MM/YYYY') as operating_date_string,
+       lpad(b.interval_start_hour::text, 2, '0') || ':' || lpad(b.interval_start_minute::text, 2, '0') || ' - ' || lpad(b.interval_end_hour::text, 2, '0') || ':' || lpad(b.interval_end_minute::text, 2, '0') as operating_hours,
        b.operating_date,
-       null::integer as area_id,
-       null::text as nameday,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as area_id,
+       trim(to_char(b.operating_date, 'Day')) as nameday,
        b.store_id,
        b.company_id
 from company_store_operating_hours b;
@@ -491,7 +533,7 @@ select b.store_id,
        b.last_time,
        b.location_id,
        b.location_descr,
-       null::integer as store_group_id,
+       (select min(g.store_group_id) from company_store_group_stores g where g.store_id = b.store_id) as store_group_id,
        b.active
 from company_stores b;
 
@@ -501,10 +543,10 @@ select b.comment_id,
        b.comment,
        b.wall_post_id,
        b.create_user,
-       null::text as create_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_description,
        b.create_date,
        b.last_user,
-       null::text as last_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_user_description,
        b.last_update,
        b.company_id,
        b.is_deleted
@@ -522,10 +564,10 @@ select b.post_id,
        b.media_post_date,
        b.post_rating,
        b.create_user,
-       null::text as create_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_description,
        b.create_date,
        b.last_user,
-       null::text as last_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_user_description,
        b.last_update,
        b.company_id,
        b.is_deleted
@@ -533,64 +575,146 @@ from company_store_wall_post b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view company_task_action_store_data_view as
-select null::text as "TaskCode",
-       null::text as "TaskTitle",
-       null::integer as "Status",
-       null::text as "AssignmentType",
-       null::integer as "Priority",
-       null::text as "Department",
-       null::timestamp as "StartDate",
-       null::timestamp as "DueDate",
-       null::integer as company_id,
-       null::integer as task_action_header_id,
-       null::text as "ParentTaskCode",
-       null::integer as parent_task_id,
-       null::text as "Assignee",
-       null::integer as "CompletionNumber",
-       null::text as "EstimatedTime",
-       null::text as "CompletionType",
-       null::timestamp as "VisibleFromDate",
-       null::text as "RequiredFileTypes",
-       null::timestamp as calculated_actual_time,
-       null::text as "ActualTime",
-       null::text as "Action",
-       null::text as "Store",
-       null::integer as store_id,
-       null::text as quick_response,
-       null::text as marked_cannot_be_done_once
-where false;
+select lpad(t.task_id::text, 8, '0') as "TaskCode",
+       t.title as "TaskTitle",
+       t.status::text as "Status",
+       t.assignment_type::text as "AssignmentType",
+       t.priority::text as "Priority",
+       d.description as "Department",
+       t.start_date as "StartDate",
+       t.deadline as "DueDate",
+       t.company_id,
+       t.task_action_header_id,
+       case when coalesce(t.parent_task_id, 0) <> 0 then lpad(t.parent_task_id::text, 8, '0') end as "ParentTaskCode",
+       t.parent_task_id,
+       (select string_agg(p.first_name || ' ' || p.last_name, ', ')
+          from company_task_assignee a join person p on p.person_id = a.person_id
+         where a.task_id = t.task_id) as "Assignee",
+       t.completion_number as "CompletionNumber",
+       t.estimated_time as "EstimatedTime",
+       t.completion_type::text as "CompletionType",
+       t.visible_from as "VisibleFromDate",
+       t.required_file_type as "RequiredFileTypes",
+       t.calculated_actual_time,
+       t.user_actual_time as "ActualTime",
+       h.title as "Action",
+       s.description as "Store",
+       t.store_id,
+       t.quick_response,
+       exists (select 1 from company_task_not_doable_reason nd where nd.task_id = t.task_id) as marked_cannot_be_done_once,
+       t.last_update,
+       t.completion_date
+from company_task t
+join task_action_header h on h.task_action_id = t.task_action_header_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = t.department;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_assignee_full as
 select b.task_id,
        b.record_id,
        b.person_id,
-       null::integer as store_id,
-       null::text as first_name,
-       null::text as last_name,
-       null::text as employee_code,
-       null::bytea as image_thumbnail,
+       t.store_id,
+       p.first_name,
+       p.last_name,
+       p.employee_code,
+       i.image_thumbnail,
        b.create_date,
        b.last_update,
        b.create_user,
        b.last_user,
        b.company_id,
-       null::integer as position_id,
-       null::text as code,
-       null::text as description,
+       r.role_id as position_id,
+       r.code,
+       r.description,
        null::integer as related_task_id,
-       null::text as title,
-       null::integer as assignee_id,
-       null::boolean as is_parent,
-       null::boolean as is_subtask
-from company_task_assignee b;
+       t.title,
+       b.person_id as assignee_id,
+       coalesce(t.parent_task_id, 0) = 0 as is_parent,
+       coalesce(t.parent_task_id, 0) <> 0 as is_subtask
+from company_task_assignee b
+left join company_task t on t.task_id = b.task_id
+left join person p on p.person_id = b.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true
+left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
+                   where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+create view company_task_back_full as
+select t.questionnaire_id,
+       t.task_id,
+       t.title,
+       t.description,
+       t.priority,
+       t.status,
+       t.assignment_type,
+       t.department,
+       d.description as department_description,
+       t.start_date,
+       t.deadline,
+       t.release_date,
+       t.create_date,
+       t.create_user,
+       t.last_update,
+       t.last_user,
+       t.parent_task_id,
+       t.company_id,
+       coalesce(s.description, t.store_description) as store_description,
+       s.store_code,
+       t.store_id,
+       t.dropbox_taken,
+       t.is_new,
+       t.completion_number,
+       t.visible_from,
+       t.task_action_header_id,
+       h.title as task_action_header_title,
+       cs.schedule_id,
+       cs.title as schedule_title,
+       null::text as employee_code,
+       t.is_personal_task,
+       t.file_uploaded,
+       t.allow_subtask_creation,
+       t.allow_main_reassignment,
+       t.allow_completion_steping,
+       t.is_sent_to_gatekeeper,
+       t.completion_type,
+       t.required_file_type,
+       t.estimated_time,
+       t.calculated_actual_time,
+       t.user_actual_time,
+       coalesce(t.user_actual_time, t.calculated_actual_time) as actual_time,
+       t.requires_review,
+       (select string_agg(r.role_id::text, ',') from task_action_reviewer r where r.task_action_id = t.task_action_header_id) as review_roles,
+       t.quick_response,
+       exists (select 1 from company_task c where c.parent_task_id = t.task_id) as has_subtasks,
+       q.title as questionnaire_title
+from company_task t
+left join company_department d on d.id = t.department
+left join company_stores s on s.store_id = t.store_id
+left join task_action_header h on h.task_action_id = t.task_action_header_id
+left join company_cron_schedule cs on cs.schedule_id = h.recurrence_schedule
+left join questionnaire q on q.questionnaire_id = t.questionnaire_id;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_comment_full as
-select b.task_id,
-       b.record_id,
-       b.is_deleted
-from company_task_comment b;
+select c.record_id,
+       c.task_id,
+       c.person_id,
+       c.comment,
+       c.type_id,
+       c.type_name,
+       c.create_date,
+       c.create_user,
+       c.last_update,
+       c.last_user,
+       c.company_id,
+       c.is_deleted,
+       p.first_name,
+       p.last_name,
+       i.image_thumbnail
+from company_task_comment c
+left join person p on p.person_id = c.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = c.person_id order by pi.image_id desc limit 1) i on true;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_eligible_assignee_full as
@@ -601,51 +725,19 @@ from company_task_eligible_assignee b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
 create view company_task_history_full as
-select b.task_id,
-       b.action_date,
-       null::text as title,
-       null::text as description,
-       null::text as limitations,
-       null::integer as status,
-       null::integer as assignment_type,
-       null::integer as priority,
-       null::text as tags,
-       null::timestamp as start_date,
-       null::timestamp as deadline,
-       null::timestamp as release_date,
-       null::timestamp as create_date,
-       null::integer as create_user,
-       null::timestamp as last_update,
-       null::integer as last_user,
-       b.company_id,
-       null::integer as task_action_header_id,
-       null::integer as parent_task_id,
-       null::integer as completion_number,
-       null::integer as department,
-       null::integer as completion_type,
-       null::timestamp as visible_from,
-       null::text as required_file_type,
-       null::integer as store_id,
-       null::text as store_description,
-       null::integer as questionnaire_id,
-       null::boolean as allow_main_reassignment,
-       null::boolean as allow_subtask_creation,
-       null::boolean as allow_completion_steping,
-       null::boolean as dropbox_taken,
-       null::boolean as file_uploaded,
-       null::boolean as is_personal_task,
-       null::boolean as is_new,
-       null::boolean as is_pinned,
-       null::integer as estimated_time,
-       null::integer as user_actual_time,
-       null::integer as task_template_id,
-       null::boolean as requires_review,
-       null::boolean as has_different_assignee,
-       null::integer as task_type,
-       null::integer as created_by_answer_id,
-       null::integer as base_task_template_id,
-       null::text as quick_response
-from company_task_history b;
+select h.record_id,
+       h.task_id,
+       h.person_id,
+       h.action_date,
+       h.action_type,
+       h.extras,
+       h.company_id,
+       p.first_name,
+       p.last_name,
+       t.code
+from company_task_history h
+left join person p on p.person_id = h.person_id
+left join sys_mytask_action_type t on t.action_id = h.action_type;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs, validate
 create view company_task_view as
@@ -684,7 +776,7 @@ select b.task_action_header_id,
        b.is_sent_to_gatekeeper,
        b.dropbox_taken,
        b.task_type,
-       b.store_description,
+       (select s.description from company_stores s where s.store_id = b.store_id) as store_description,
        b.created_by_answer_id,
        b.base_task_template_id,
        b.is_pinned,
@@ -694,14 +786,20 @@ from company_task b;
 
 -- sql:001_SelmelinData/src/CompanyManager.17.cs
 create view company_team_wall_profile_view as
-select null::text as store_code,
-       null::text as store_description,
-       null::text as total_posts,
-       null::text as quarter_posts,
-       null::text as average_total_rating,
-       null::text as average_quarter_rating,
-       null::integer as company_id
-where false;
+select b.store_code,
+       b.description as store_description,
+       count(p.post_id)::integer as total_posts,
+       count(p.post_id) filter (where p.create_date between q.datefrom and q.dateto)::integer as quarter_posts,
+       coalesce(sum(p.post_rating) * 1.0 / nullif(count(p.post_id), 0), 0) as average_total_rating,
+       coalesce(sum(p.post_rating) filter (where p.create_date between q.datefrom and q.dateto) * 1.0
+                / nullif(count(p.post_id) filter (where p.create_date between q.datefrom and q.dateto), 0), 0) as average_quarter_rating,
+       b.company_id
+from company_stores b
+left join company_store_wall_post p on p.team_id = b.store_id and p.is_deleted = false
+left join lateral (select datefrom, dateto from company_fiscal_periods f
+                   where f.company_id = b.company_id and f.datefrom <= now() and f.dateto >= now() and f.period_code like '%Q%'
+                   order by f.period_id desc limit 1) q on true
+group by b.store_id, b.store_code, b.description, b.company_id, q.datefrom, q.dateto;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/TicketAssigneeRepository.cs
 create view company_ticket_assignee_view as
@@ -713,10 +811,11 @@ select b.ticket_id,
        b.create_user,
        b.last_update,
        b.last_user,
-       null::bytea as image_thumbnail,
-       null::text as employee_code,
-       null::text as full_name
-from company_ticket_assignee b;
+       (select i.image_thumbnail from person_image i where i.person_id = b.person_id order by i.image_id desc limit 1) as image_thumbnail,
+       p.employee_code,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as full_name
+from company_ticket_assignee b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/TicketConversationRepository.cs
 create view company_ticket_conversation_view as
@@ -731,56 +830,65 @@ select b.is_deleted,
        b.create_user,
        b.last_update,
        b.last_user,
-       null::bytea as image_thumbnail,
-       null::text as employee_code,
-       null::text as full_name
-from company_ticket_conversation b;
+       (select i.image_thumbnail from person_image i where i.person_id = b.person_id order by i.image_id desc limit 1) as image_thumbnail,
+       p.employee_code,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as full_name
+from company_ticket_conversation b
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/TicketRepository.cs
 create view company_ticket_detail_view as
-select null::integer as ticket_id,
-       null::integer as company_id,
-       null::boolean as is_deleted,
-       null::text as subject,
-       null::text as description,
-       null::integer as category,
-       null::integer as status,
-       null::integer as priority,
-       null::timestamp as create_date,
-       null::integer as create_user,
-       null::timestamp as last_update,
-       null::integer as last_user,
-       null::integer as cancelled_by,
-       null::text as cancelled_by_full_name,
-       null::text as custom_status_code,
-       null::text as custom_status_description,
-       null::integer as sys_ticket_status_id,
-       null::integer as store_id,
-       null::timestamp as start_date,
-       null::timestamp as due_date,
-       null::integer as estimated_time,
-       null::text as store_description,
-       null::text as category_description,
-       null::text as create_user_full_name,
-       null::text as create_user_code,
-       null::bytea as create_user_image_thumbnail,
-       null::integer as assignee_person_id,
-       null::text as assignee_full_name,
-       null::text as assignee_employee_code
-where false;
+select t.ticket_id,
+       t.company_id,
+       coalesce(t.is_deleted, false) as is_deleted,
+       t.subject,
+       t.description,
+       t.category,
+       t.status,
+       t.priority,
+       t.create_date,
+       t.create_user,
+       t.last_update,
+       t.last_user,
+       t.cancelled_by,
+       trim(coalesce(pc.first_name, '') || ' ' || coalesce(pc.last_name, '')) as cancelled_by_full_name,
+       cs.status_code as custom_status_code,
+       cs.description as custom_status_description,
+       cs.sys_ticket_status_id,
+       t.store_id,
+       t.start_date,
+       t.due_date,
+       t.estimated_time,
+       s.description as store_description,
+       c.description as category_description,
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as create_user_full_name,
+       p.employee_code as create_user_code,
+       pi.image_thumbnail as create_user_image_thumbnail,
+       a.person_id as assignee_person_id,
+       trim(coalesce(pa.first_name, '') || ' ' || coalesce(pa.last_name, '')) as assignee_full_name,
+       pa.employee_code as assignee_employee_code
+from company_ticket t
+left join person p on p.person_id = t.create_user
+left join person pc on pc.person_id = t.cancelled_by
+left join lateral (select i.image_thumbnail from person_image i where i.person_id = t.create_user order by i.image_id limit 1) pi on true
+left join company_stores s on s.store_id = t.store_id
+left join company_ticket_category c on c.category_id = t.category
+left join company_ticket_status cs on cs.custom_status_id = t.status
+left join lateral (select x.person_id from company_ticket_assignee x where x.ticket_id = t.ticket_id order by x.record_id limit 1) a on true
+left join person pa on pa.person_id = a.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs, dapper:001_SelmelinData/src/TicketParamsRepository.cs
 create view company_ticket_params_view as
-select null::text as master_list_title_1,
-       null::text as master_list_title_2,
-       null::text as master_list_title_3,
-       null::text as master_list_title_4,
-       null::text as master_list_title_5,
-       null::text as master_list_title_6,
-       null::text as master_list_title_7,
-       null::text as master_list_title_8,
-       null::text as master_list_title_9,
-       null::text as master_list_title_10,
+select (select m.title from master_list_item m where m.id = b.master_list_parametre_1) as master_list_title_1,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_2) as master_list_title_2,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_3) as master_list_title_3,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_4) as master_list_title_4,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_5) as master_list_title_5,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_6) as master_list_title_6,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_7) as master_list_title_7,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_8) as master_list_title_8,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_9) as master_list_title_9,
+       (select m.title from master_list_item m where m.id = b.master_list_parametre_10) as master_list_title_10,
        b.ticket_id,
        b.company_id,
        b.text_parametre_1,
@@ -839,6 +947,25 @@ select null::text as master_list_title_1,
        b.last_user
 from company_ticket_params b;
 
+-- map:002_SELMELINPOCOs/src/CompanyUsersMobileDevices.cs
+create view companyusersmobiledevicessearch as
+select d.table_id,
+       d.person_id,
+       d.company_id,
+       p.first_name,
+       p.last_name,
+       p.username,
+       case when p.employee_code ~ '^[0-9]+$' then p.employee_code::integer end as employee_code,
+       d.imei,
+       d.phone,
+       d.mobile,
+       d.comments,
+       d.is_active,
+       d.create_date,
+       d.last_update
+from company_user_mobile_devices d
+left join person p on p.person_id = d.person_id;
+
 -- dapper:001_SelmelinData/src/EreceiptsRepo.cs
 create view ereceipt_view as
 select r.e_receipt_id,
@@ -860,23 +987,25 @@ select b.company_id,
        b.start_date,
        b.task_action_id,
        b.recurrence_schedule,
-       null::text as "Store",
-       null::text as "Category",
+       (select s.description from company_stores s where s.store_id = t.store_id) as "Store",
+       (select c.description from task_action_category c where c.id = b.category) as "Category",
        b.title,
-       null::integer as "StoreID",
+       t.store_id as "StoreID",
        b.base_schedule_action_id,
        b.due_date,
        b.last_recurrence_date,
        b.date_iteration_type,
-       null::text as cron_trigger,
-       null::integer as yearly_count
-from task_action_header b;
+       (select c.cron_trigger from company_cron_schedule c where c.schedule_id = b.recurrence_schedule) as cron_trigger,
+       (select c.yearly_count from company_cron_schedule c where c.schedule_id = b.recurrence_schedule) as yearly_count
+from task_action_header b
+left join (select distinct task_action_header_id, store_id from company_task) t on t.task_action_header_id = b.task_action_id;
 
 -- map:002_SELMELINPOCOs/src/Tasks/TaskActionOverviewViews.cs
 create view gk_approvals_view as
-select null::integer as task_action_id,
-       null::integer as company_id
-where false;
+select b.task_action_id,
+       b.company_id
+from task_action_header b
+where b.status = 20;
 
 -- map:002_SELMELINPOCOs/src/GoogleReviewsMap.cs
 create view google_place_reviews_view as
@@ -906,8 +1035,8 @@ select b.reward_item_id,
        b.is_deleted,
        null::integer as allowed_quantity,
        null::numeric as points_needed,
-       null::text as create_user_description,
-       null::text as last_user_description
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as create_user_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_user_description
 from loyalty_reward_item b;
 
 -- dapper:001_SelmelinData/src/LoyaltyRewardRequestViewRepository.cs
@@ -915,25 +1044,28 @@ create view loyalty_reward_request_view as
 select b.reward_request_id,
        b.loyalty_id,
        b.person_id,
-       null::text as username,
-       null::text as first_name,
-       null::text as last_name,
+       p.username,
+       p.first_name,
+       p.last_name,
        null::text as tin,
        null::text as company_title,
        null::text as contact_manager,
        null::text as contact_number,
-       null::text as contact_email,
+       p.email as contact_email,
        b.reward_item_id,
-       null::text as description,
-       null::numeric as points_cost,
-       null::numeric as balance,
+       i.title as description,
+       i.points_cost,
+       (select coalesce(sum(t.amount), 0) from loyalty_transaction t
+         where t.person_id = b.person_id and t.company_id = b.company_id) as balance,
        b.quantity,
        b.resolved,
        b.resolution_status,
        b.create_date,
        b.last_update,
        b.company_id
-from loyalty_reward_request b;
+from loyalty_reward_request b
+left join loyalty_reward_item i on i.reward_item_id = b.reward_item_id
+left join person p on p.person_id = b.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyTransactionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
 create view loyalty_transaction_view as
@@ -944,7 +1076,7 @@ select b.person_id,
        b.loyalty_id,
        b.amount,
        b.issued_by,
-       null::text as issued_by_description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.issued_by) as issued_by_description,
        b.authorized_by,
        b.authorized_on,
        b.point_attribution_batch_id,
@@ -1009,8 +1141,8 @@ create view mag_article_view as
 select b.id,
        b.title,
        b.category_id,
-       null::text as category_description,
-       b.reward_title,
+       (select c.description from mag_article_category c where c.id = b.category_id) as category_description,
+       (select r.title from mywallet_reward_type_header r where r.id = b.reward_type_id) as reward_title,
        b.description,
        b.status,
        b.published_date,
@@ -1044,8 +1176,8 @@ select b.id,
        b.is_deleted,
        b.status,
        null::text as status_label,
-       null::integer as category_count,
-       null::integer as article_count,
+       (select count(*) from mag_article_category c where c.parent_id = b.id and c.is_deleted is not true)::integer as category_count,
+       (select count(*) from mag_article a where a.category_id = b.id and a.is_deleted is not true)::integer as article_count,
        b.is_auto_publish,
        b.auto_publish_date,
        b.is_auto_archive,
@@ -1076,8 +1208,8 @@ select b.id,
        b.is_deleted,
        b.status,
        null::text as status_label,
-       null::integer as category_count,
-       null::integer as event_count,
+       (select count(*) from mag_event_category c where c.parent_id = b.id and c.is_deleted is not true)::integer as category_count,
+       (select count(*) from mag_event e where e.event_category_id = b.id and e.is_deleted is not true)::integer as event_count,
        b.is_auto_publish,
        b.auto_publish_date,
        b.is_auto_archive,
@@ -1137,7 +1269,7 @@ select b.id,
        b.title,
        b.role_id,
        b.attachmentid,
-       b.category_description,
+       (select c.description from mag_event_category c where c.id = b.event_category_id) as category_description,
        b.event_date_from,
        b.event_date_to,
        b.event_req_id,
@@ -1209,7 +1341,8 @@ from marketplace_category b;
 create view mag_member_group_view as
 select b.id,
        b.title,
-       null::text as members,
+       (select string_agg(trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), ', ' order by p.last_name, p.first_name)
+          from mag_member_group_member m join person p on p.person_id = m.person_id where m.member_group_id = b.id and m.is_deleted is not true) as members,
        b.active,
        b.create_date,
        b.create_user,
@@ -1225,7 +1358,7 @@ select b.person_id,
        b.username,
        b.first_name,
        b.last_name,
-       null::timestamp as registered_date,
+       (select p.create_date from person p where p.person_id = b.person_id) as registered_date,
        null::text as segment,
        null::text as reviews,
        b.comments,
@@ -1236,13 +1369,13 @@ from companyusersmobiledevicessearch b;
 create view mag_my_product_member_segment_member_view as
 select b.member_id,
        b.company_id,
-       null::timestamp as registered_date,
-       null::timestamp as last_comment,
-       null::timestamp as last_login,
+       (select p.create_date from person p where p.person_id = b.member_id) as registered_date,
+       (select max(c.create_date) from mag_article_comment c where c.create_user = b.member_id) as last_comment,
+       (select max(l.login_time) from app_login_log l where l.person_id = b.member_id) as last_login,
        null::timestamp as last_visit,
-       null::integer as article_total_comment,
-       null::integer as user_age,
-       null::integer as user_country,
+       (select count(*) from mag_article_comment c where c.create_user = b.member_id and c.is_deleted is not true)::integer as article_total_comment,
+       (select p.age from person p where p.person_id = b.member_id) as user_age,
+       (select p.country from person p where p.person_id = b.member_id) as user_country,
        null::integer as user_status
 from mag_my_product_member_segment_member b;
 
@@ -1268,8 +1401,8 @@ select b.id,
        b.entity_category_id,
        b.timezone_id,
        b.entity_id,
-       b.category_name,
-       null::text as timezone_name
+       (select c.title from mag_notification_category c where c.id = b.notification_category_id) as category_name,
+       (select z.description from sys_timezones z where z.timezone_id = b.timezone_id) as timezone_name
 from mag_notification_batch b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationTargetAudienceRepository.cs
@@ -1299,8 +1432,8 @@ select b.id,
        b.is_deleted,
        b.status,
        null::text as status_label,
-       null::integer as category_count,
-       null::integer as product_count,
+       (select count(*) from mag_product_category c where c.parent_id = b.id and c.is_deleted is not true)::integer as category_count,
+       (select count(distinct m.product_id) from mag_product_multiple_category m where m.product_category_id = b.id and m.is_deleted is not true)::integer as product_count,
        b.is_auto_publish,
        b.auto_publish_date,
        b.is_auto_archive,
@@ -1323,7 +1456,7 @@ select b.id,
        b."order",
        b.status,
        b.status_label,
-       null::integer as category_count,
+       (select count(*) from mag_search_category c where c.parent_id = b.id and c.is_deleted is not true)::integer as category_count,
        b.is_auto_publish,
        b.auto_publish_date,
        b.is_auto_archive,
@@ -1359,8 +1492,8 @@ select b.id,
        b.final_price,
        b.promo_code,
        b.poi_id,
-       b.person_name,
-       b.poi_name,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as person_name,
+       (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name,
        b.redeem_reward_id,
        b.redeem_reward_point,
        b.person_id,
@@ -1391,24 +1524,27 @@ from market_place_order b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
 create view marketplace_gift_view as
-select null::integer as id,
-       null::text as name,
-       null::integer as points,
-       null::integer as reward_type_id,
-       null::timestamp as create_date,
-       null::integer as create_user,
-       null::timestamp as last_update,
-       null::integer as last_user,
-       null::integer as company_id,
-       null::boolean as is_deleted,
-       null::boolean as isactive,
-       null::bytea as icon,
+select b.id,
+       b.name,
+       b.points,
+       b.reward_type_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       b.isactive,
+       r.icon,
        null::text as image,
-       null::integer as attachment_id,
-       null::text as rewardtypename,
-       null::bytea as file_data,
-       null::integer as count
-where false;
+       coalesce(a.id, 0) as attachment_id,
+       r.title as rewardtypename,
+       a.file_data,
+       (select count(*) from market_place_gift_order o where o.gift_id = b.id and o.is_deleted is not true)::integer as count
+from market_place_gifts b
+left join mywallet_reward_type_header r on r.id = b.reward_type_id
+left join lateral (select id, file_data from marketplace_gift_attachment
+                   where gift_id = b.id order by id desc limit 1) a on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketPlaceSubFamilyRepository.cs
 create view marketplace_item_subfamily_view as
@@ -1423,8 +1559,8 @@ select b.id,
        b.company_id,
        b.is_deleted,
        b.marketplace_item_family_id,
-       null::text as familyname,
-       null::integer as value
+       (select f.title from marketplace_item_family f where f.id = b.marketplace_item_family_id) as familyname,
+       b.id as value
 from marketplace_item_subfamily b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
@@ -1457,11 +1593,11 @@ select b.id,
        b.attachment_mobile_id2,
        b.attachment_store_id1,
        b.attachment_store_id2,
-       b.item_group_name,
-       b.item_category_name,
-       b.item_family_name,
-       b.item_subfamily_name,
-       b.vat_name,
+       (select x.title from marketplace_item_group x where x.id = b.item_group_id) as item_group_name,
+       (select x.title from marketplace_item_category x where x.id = b.item_category_id) as item_category_name,
+       (select x.title from marketplace_item_family x where x.id = b.item_family_id) as item_family_name,
+       (select x.title from marketplace_item_subfamily x where x.id = b.item_subfamily_id) as item_subfamily_name,
+       (select x.description from marketplace_vat x where x.id = b.vat_code) as vat_name,
        b.marketplace_price_value,
        b.store_price_value,
        b.item_code,
@@ -1479,9 +1615,12 @@ select b.id,
        b.file_data,
        b.image,
        b.category_name,
-       b.initial_price,
-       b.reward_value,
-       b.price_list_value,
+       (select d.initial_price from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as initial_price,
+       (select d.reward_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as reward_value,
+       (select d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as price_list_value,
        b.serialno,
        b.count,
        null::integer as item_id,
@@ -1518,11 +1657,11 @@ select b.id,
        b.attachment_mobile_id2,
        b.attachment_store_id1,
        b.attachment_store_id2,
-       b.item_group_name,
-       b.item_category_name,
-       b.item_family_name,
-       b.item_subfamily_name,
-       b.vat_name,
+       (select x.title from marketplace_item_group x where x.id = b.item_group_id) as item_group_name,
+       (select x.title from marketplace_item_category x where x.id = b.item_category_id) as item_category_name,
+       (select x.title from marketplace_item_family x where x.id = b.item_family_id) as item_family_name,
+       (select x.title from marketplace_item_subfamily x where x.id = b.item_subfamily_id) as item_subfamily_name,
+       (select x.description from marketplace_vat x where x.id = b.vat_code) as vat_name,
        b.marketplace_price_value,
        b.store_price_value,
        b.item_code,
@@ -1540,20 +1679,40 @@ select b.id,
        b.file_data,
        b.image,
        b.category_name,
-       b.initial_price,
-       b.reward_value,
+       (select d.initial_price from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as initial_price,
+       (select d.reward_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as reward_value,
        b.serialno,
        b.count,
        null::integer as item_id,
        b.quantity,
-       b.price_list_value
+       (select d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as price_list_value
 from marketplace_item_master b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
 create view mobile_app_home_page_view as
-select null::boolean as is_deleted,
-       null::integer as company_id
-where false;
+select b.id,
+       b.title,
+       b.sub_title,
+       b.title_height,
+       b.image_height,
+       b.redirect_to_module,
+       b.entity_category_id,
+       b.entity_id,
+       b.serial_no,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       b.is_deleted,
+       null::text as image,
+       a.file_data
+from mobile_app_home_page_master b
+left join lateral (select file_data from mobile_app_home_page_attachement
+                   where mobile_app_home_page_master_id = b.id order by id desc limit 1) a on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/BackgroundNotificationTargetAudienceRepository.cs
 create view mobileapp_background_notification_target_audience_view as
@@ -1600,15 +1759,15 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.title,
-       b.username
+       (select r.title from mywallet_reward_type_header r where r.id = b.reward_type) as title,
+       (select p.username from person p where p.person_id = b.user_id) as username
 from mywallet_account b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceCurrentRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceRepo
 create view mywallet_balance_view as
 select b.balance_value,
        b.id,
-       b.rewardtypename,
+       (select r.title from mywallet_reward_type_header r where r.id = b.reward_type_id) as rewardtypename,
        b.poi_id,
        b.wallet_id,
        b.company_id,
@@ -1629,14 +1788,14 @@ select b.balance_value,
        b.mywallet_reward_trans_header_id,
        b.year,
        b.month,
-       b.username,
-       b.poi_name
+       (select p.username from person p where p.person_id = b.wallet_id) as username,
+       (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name
 from mywallet_balance b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/MyWalletEntriesRepository.cs
 create view mywallet_entries_view as
 select b.id,
-       null::integer as action_id_id,
+       b.action_id as action_id_id,
        b.rewardtype_group_id,
        b.rewardtype_id,
        b.amount,
@@ -1650,19 +1809,21 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       null::text as rewardtype_name,
-       null::text as target_name,
-       null::integer as type,
-       null::integer as mywallet_entries_targets_id,
-       null::integer as order_no,
-       null::integer as count
-from mywallet_entries b;
+       (select r.title from mywallet_reward_type_header r where r.id = b.rewardtype_id) as rewardtype_name,
+       t.target_name,
+       t.type,
+       t.id as mywallet_entries_targets_id,
+       t.order_no,
+       (select count(*) from mywallet_entries_targets x where x.mywallet_entries_id = b.id and x.is_deleted is not true)::integer as count
+from mywallet_entries b
+left join lateral (select x.id, x.target_name, x.type, x.order_no from mywallet_entries_targets x
+                   where x.mywallet_entries_id = b.id and x.is_deleted is not true order by x.order_no, x.id limit 1) t on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/PriceList/PriceListHeaderRepository.cs
 create view mywallet_pricelists_header_view as
 select b.id,
        b.pricelist_description,
-       null::text as itemname,
+       (select i.title from marketplace_item_master i where i.id = b.item_id) as itemname,
        b.title,
        b.comment,
        b.marketplace,
@@ -1690,8 +1851,8 @@ select b.id,
        b.is_deleted,
        b.status,
        b.status_label,
-       null::integer as category_count,
-       null::integer as product_count,
+       (select count(*) from mywallet_product_category c where c.parent_id = b.id and c.is_deleted is not true)::integer as category_count,
+       (select count(distinct m.product_id) from mywallet_product_multiple_category m where m.product_category_id = b.id and m.is_deleted is not true)::integer as product_count,
        b.is_auto_publish,
        b.auto_publish_date,
        b.is_auto_archive,
@@ -1715,8 +1876,8 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.transaction_name,
-       b.poi_name
+       (select t.title from transaction_type t where t.id = b.transaction_type) as transaction_name,
+       (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name
 from mywallet_reward_trans_header b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTypeRepository.cs
@@ -1770,7 +1931,7 @@ select b.id,
        b.company_id,
        null::integer as starting_action,
        b.is_deleted,
-       null::text as event_title,
+       (select e.event_title from mywallet_event_triggers e where e.id = b.event_trigger_id) as event_title,
        b.module
 from mywallet_smart_control_rule b;
 
@@ -1778,9 +1939,9 @@ from mywallet_smart_control_rule b;
 create view person_bridge_exclusion_view as
 select b.person_bridge_exclusion_id,
        b.object_id,
-       null::text as role_code,
-       null::text as username,
-       null::text as name,
+       r.code as role_code,
+       p.username,
+       case when p.person_id is null then r.description else trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) end as name,
        b.company_id,
        b.create_date,
        b.create_user,
@@ -1788,47 +1949,51 @@ select b.person_bridge_exclusion_id,
        b.last_user,
        b.exclucion_type,
        b.employee_code
-from person_bridge_exclusion b;
+from person_bridge_exclusion b
+left join person p on b.exclucion_type = 1 and p.person_id = b.object_id
+left join company_role r on b.exclucion_type = 2 and r.role_id = b.object_id;
 
 -- map:002_SELMELINPOCOs/src/Shift/PersonShiftView.cs
 create view person_shift_view as
 select b.shift_person_id,
        b.person_id,
        b.shift_id,
-       null::text as username,
-       null::text as first_name,
-       null::text as last_name,
-       null::text as email,
-       null::text as phone,
+       p.username,
+       p.first_name,
+       p.last_name,
+       p.email,
+       p.phone,
        b.company_id,
        b.is_deleted
-from person_shift b;
+from person_shift b
+left join person p on p.person_id = b.person_id;
 
 -- map:002_SELMELINPOCOs/src/PoiGroupPoiViewMap.cs
 create view poi_group_poi_view as
 select b.company_group_poi_detail_id,
        b.poi_id,
        b.company_group_poi_id,
-       null::text as address,
-       null::text as description,
-       null::text as phone,
+       (select c.address from company_poi c where c.id = b.poi_id) as address,
+       (select c.description from company_poi c where c.id = b.poi_id) as description,
+       (select c.phone from company_poi c where c.id = b.poi_id) as phone,
        b.company_id,
        b.is_deleted
 from company_group_poi_detail b;
 
 -- map:002_SELMELINPOCOs/src/PoiGroupUserViewMap.cs
 create view poi_group_user_view as
-select null::integer as company_group_poi_user,
-       null::integer as user_id,
-       null::integer as company_group_poi,
+select u.company_group_poi_user,
+       u.user_id,
+       u.company_group_poi,
        b.username,
        b.first_name,
        b.last_name,
        b.email,
        b.phone,
-       null::integer as company_id,
-       null::boolean as is_deleted
-from person b;
+       u.company_id,
+       u.is_deleted
+from company_group_poi_user u
+join person b on b.person_id = u.user_id;
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.31.cs
 -- One row per evaluatee logged for an answer of a task, with the answer's dates and points.
@@ -1917,7 +2082,7 @@ select b.questionnaire_pool_id,
        b.title,
        b.description,
        b.comments,
-       null::integer as total_questions,
+       (select count(*) from questionnaire_pool_question q where q.questionnaire_pool_id = b.questionnaire_pool_id)::integer as total_questions,
        b.points,
        b.create_user,
        b.create_date,
@@ -1949,7 +2114,7 @@ select b.create_user,
        b.linear_render_order_no,
        b.random_questions_pool_id,
        b.fixed_questions,
-       null::integer as pool_total_questions,
+       (select count(*) from questionnaire_pool_question q where q.questionnaire_pool_id = b.random_questions_pool_id)::integer as pool_total_questions,
        b.points,
        b.render_type
 from questionnaire_section b;
@@ -1991,39 +2156,133 @@ from score_scorecard_kpi_constraint b;
 
 -- map:002_SELMELINPOCOs/src/ScorecardFiscalPeriod.cs
 create view score_timedata_view as
-select null::integer as is_default,
-       null::text as my_fiscal_period_name
-where false;
+select case when b.datefrom <= now() and b.dateto >= now() then 1 else 0 end as is_default,
+       b.period_code as my_fiscal_period_name
+from company_fiscal_periods b;
 
--- map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVExclusion.cs, map:002_SELMELINPOCOs/src/Scorecards/ScorecardGVLocks.cs
-create view scorecards_locks_be_view as
-select null::text as scorecard,
-       null::integer as scorecard_id,
-       null::text as employeecode,
-       null::text as fiscal_period,
-       null::text as storecode,
-       null::integer as employeestoreranking,
-       null::integer as totalranking,
-       null::numeric as employeehours,
-       null::boolean as isdisabled,
-       null::integer as totalpoints,
-       null::boolean as isnothere,
-       null::smallint as lockedperiod,
-       null::timestamp as lock_date
-where false;
+-- map:002_SELMELINPOCOs/src/SearchTargetHintRule.cs
+create view search_company_store_target_hint_rules as
+select b.rule_id,
+       b.date_from,
+       b.date_to,
+       b.employee_category,
+       b.groups,
+       b.stores,
+       b.hint,
+       b.priority,
+       null::text as priority_description,
+       b.company_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user
+from company_store_target_hint_rule b;
+
+-- map:002_SELMELINPOCOs/src/Company/CompanyStore.cs
+create view search_company_stores as
+select b.store_id,
+       b.company_id,
+       b.store_code,
+       b.erp_store_code,
+       b.description,
+       b.create_user,
+       b.create_date,
+       b.create_time,
+       b.last_user,
+       b.last_update,
+       b.last_time,
+       b.location_id,
+       b.location_descr,
+       b.district_id,
+       b.active,
+       b.poi_id,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as area_id
+from company_stores b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs
 create view search_company_ticket as
-select null::text as code,
+select b.ticket_id,
+       lpad(b.ticket_id::text, 8, '0') as code,
+       b.subject,
        b.description,
+       b.category,
+       b.status,
+       b.priority,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id,
+       b.cancelled_by,
        b.store_id,
-       b.category
-from company_ticket b;
+       b.response_date,
+       b.completion_date,
+       pr.text_parametre_1,
+       pr.text_parametre_2,
+       pr.text_parametre_3,
+       pr.text_parametre_4,
+       pr.text_parametre_5,
+       pr.text_parametre_6,
+       pr.text_parametre_7,
+       pr.text_parametre_8,
+       pr.text_parametre_9,
+       pr.text_parametre_10,
+       pr.decimal_parametre_1,
+       pr.decimal_parametre_2,
+       pr.decimal_parametre_3,
+       pr.decimal_parametre_4,
+       pr.decimal_parametre_5,
+       pr.decimal_parametre_6,
+       pr.decimal_parametre_7,
+       pr.decimal_parametre_8,
+       pr.decimal_parametre_9,
+       pr.decimal_parametre_10,
+       pr.int_parametre_1,
+       pr.int_parametre_2,
+       pr.int_parametre_3,
+       pr.int_parametre_4,
+       pr.int_parametre_5,
+       pr.int_parametre_6,
+       pr.int_parametre_7,
+       pr.int_parametre_8,
+       pr.int_parametre_9,
+       pr.int_parametre_10,
+       pr.master_list_parametre_1,
+       pr.master_list_parametre_2,
+       pr.master_list_parametre_3,
+       pr.master_list_parametre_4,
+       pr.master_list_parametre_5,
+       pr.master_list_parametre_6,
+       pr.master_list_parametre_7,
+       pr.master_list_parametre_8,
+       pr.master_list_parametre_9,
+       pr.master_list_parametre_10,
+       pr.datetime_parametre_1,
+       pr.datetime_parametre_2,
+       pr.datetime_parametre_3,
+       pr.datetime_parametre_4,
+       pr.datetime_parametre_5,
+       pr.datetime_parametre_6,
+       pr.datetime_parametre_7,
+       pr.datetime_parametre_8,
+       pr.datetime_parametre_9,
+       pr.datetime_parametre_10,
+       cs.status_code,
+       cs.description as status_description,
+       cs.sys_ticket_status_id as sys_status,
+       a.person_id as assignee_person_id,
+       (select count(*) from company_ticket_attachment x where x.ticket_id = b.ticket_id and x.is_deleted is not true)::integer as attachment_count,
+       f.is_private as attachmentvisibility,
+       f.file_name,
+       f.file_extension,
+       (select string_agg(x.store_area_id::text, ',') from company_store_area_stores x where x.store_id = b.store_id) as area_ids,
+       b.is_deleted
+from company_ticket b
+left join company_ticket_params pr on pr.ticket_id = b.ticket_id
+left join company_ticket_status cs on cs.custom_status_id = b.status
+left join lateral (select x.person_id from company_ticket_assignee x where x.ticket_id = b.ticket_id order by x.record_id limit 1) a on true
+left join lateral (select x.is_private, x.file_name, x.file_extension from company_ticket_attachment x
+                   where x.ticket_id = b.ticket_id and x.is_deleted is not true order by x.record_id limit 1) f on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchQuestionnaireAnswerRepository.cs, map:002_SELMELINPOCOs/src/QuestionnaireAnswerSearch.cs
 -- One row per answer detail of an answer sheet (answer, and mandatory of its question), so that a
@@ -2092,6 +2351,21 @@ create view search_task_action_header as
 select b.task_action_id
 from task_action_header b;
 
+-- dapper:001_SelmelinData/src/Repositories/Classes/SearchUserStoresRepository.cs
+create view search_user_stores as
+select b.store_id,
+       s.description as store_description,
+       a.store_area_id as area_id,
+       a.description as area_description,
+       b.role_id,
+       r.description as role_description,
+       b.company_id,
+       b.user_id
+from company_store_users b
+join company_stores s on s.store_id = b.store_id
+left join company_role r on r.role_id = b.role_id
+left join company_store_area a on a.store_area_id = (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id);
+
 -- sql:001_SelmelinData/src/Services/SPIFService.cs
 create view spf_spif_rewards_view as
 select b.company_id,
@@ -2111,47 +2385,52 @@ from spif_header b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
 create view store_flightplan_view as
-select null::integer as task_action_id,
-       null::text as action_code,
-       null::integer as status,
-       null::text as description,
-       null::text as action_title,
-       null::timestamp as start_date,
-       null::timestamp as due_date,
-       null::integer as department_id,
-       null::text as department_description,
-       null::integer as category_id,
-       null::text as category_description,
-       null::integer as store_id,
-       null::text as store_description,
-       null::integer as task_id,
-       null::text as task_action_description,
-       null::text as task_action_department,
-       null::integer as parent_task_id,
-       null::text as task_code,
-       null::integer as area_id,
-       null::integer as group_id,
-       null::boolean as show_in_flight_plan,
-       null::integer as base_schedule_action_id,
-       null::integer as iteration_number,
-       null::integer as total_store_tasks,
-       null::integer as completed_store_tasks,
-       null::integer as overdue_store_tasks,
-       null::integer as company_id
-where false;
+select h.task_action_id,
+       'A' || lpad(h.task_action_id::text, 7, '0') as action_code,
+       h.status,
+       h.description,
+       h.title as action_title,
+       h.start_date,
+       h.due_date,
+       h.department as department_id,
+       d.description as department_description,
+       h.category as category_id,
+       c.description as category_description,
+       t.store_id,
+       s.description as store_description,
+       t.task_id,
+       t.description as task_action_description,
+       d.description as task_action_department,
+       t.parent_task_id,
+       lpad(t.task_id::text, 8, '0') as task_code,
+       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = t.store_id) as area_id,
+       (select min(g.store_group_id) from company_store_group_stores g where g.store_id = t.store_id) as group_id,
+       h.show_in_flight_plan,
+       h.base_schedule_action_id,
+       h.iteration_number,
+       count(*) over w as total_store_tasks,
+       count(*) filter (where t.status = 70) over w as completed_store_tasks,
+       count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70) over w as overdue_store_tasks,
+       h.company_id
+from task_action_header h
+join company_task t on t.task_action_header_id = h.task_action_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = h.department
+left join task_action_category c on c.id = h.category
+window w as (partition by h.task_action_id, t.store_id);
 
 -- map:002_SELMELINPOCOs/src/QuickResponseCodeMap.cs
 create view sys_store_info_view as
 select b.store_info_id,
        b.unique_id,
        b.company_id,
-       null::text as store_code,
+       (select s.store_code from company_stores s where s.store_id = b.store_id) as store_code,
        b.create_date,
-       null::text as create_person_username,
+       (select p.username from person p where p.person_id = b.create_person_id) as create_person_username,
        b.expire_date,
        b.expire_usage_date,
        b.used_date,
-       null::text as used_person_username
+       (select p.username from person p where p.person_id = b.used_person_id) as used_person_username
 from sys_store_info b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionReAssignerRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
@@ -2159,21 +2438,23 @@ create view task_action_re_assigner_view as
 select b.record_id,
        b.task_action_id,
        b.role_id,
-       null::text as description,
+       r.description,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id,
        b.category_id,
-       null::text as category_description,
-       null::text as role_code
-from task_action_re_assigner b;
+       coalesce(c.description, '') as category_description,
+       r.code as role_code
+from task_action_re_assigner b
+left join company_role r on r.role_id = b.role_id
+left join task_action_category c on c.id = b.category_id;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionReviewerRepository.cs
 create view task_action_reviewer_view as
 select b.role_id,
-       null::text as description,
+       (select r.description from company_role r where r.role_id = b.role_id) as description,
        b.task_action_id,
        b.record_id,
        b.create_date,
@@ -2185,37 +2466,42 @@ from task_action_reviewer b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view task_action_store_data_view as
-select null::text as category_action,
-       null::integer as task_action_id,
-       null::timestamp as start_date,
-       null::text as code,
-       null::text as title,
-       null::text as description,
-       null::text as department_action,
-       null::timestamp as due_date,
-       null::integer as status,
-       null::integer as priority,
-       null::boolean as show_in_flight_plan,
-       null::integer as base_schedule_action_id,
-       null::text as recurrence_schedule,
-       null::timestamp as last_recurrence_date,
-       null::text as date_iteration_type,
-       null::text as cron_trigger,
-       null::integer as yearly_count,
-       null::text as "Department",
-       null::text as "Category",
-       null::integer as "StoreID",
-       null::integer as company_id,
-       null::text as "Store",
-       null::text as "StoreStatisticsTotalTasks",
-       null::numeric as "StoreStatisticsEstimatedWorkhoursTotal",
-       null::text as "StoreStatisticsCompletedTasks",
-       null::text as "StoreStatisticsNotDoableTasks",
-       null::text as "StoreStatisticsLateTasks",
-       null::text as "StoreStatisticsPctCompleted",
-       null::timestamp as store_last_update,
-       null::timestamp as store_start_date
-where false;
+select c.description as category_action,
+       h.task_action_id,
+       h.start_date,
+       'A' || lpad(h.task_action_id::text, 7, '0') as code,
+       h.title,
+       h.description,
+       d.description as department_action,
+       h.due_date,
+       h.status,
+       h.priority,
+       h.show_in_flight_plan,
+       h.base_schedule_action_id,
+       h.recurrence_schedule,
+       h.last_recurrence_date,
+       h.date_iteration_type,
+       (select c.cron_trigger from company_cron_schedule c where c.schedule_id = h.recurrence_schedule) as cron_trigger,
+       (select c.yearly_count from company_cron_schedule c where c.schedule_id = h.recurrence_schedule) as yearly_count,
+       d.description as "Department",
+       c.description as "Category",
+       t.store_id as "StoreID",
+       h.company_id,
+       s.description as "Store",
+       count(*)::integer as "StoreStatisticsTotalTasks",
+       coalesce(sum(t.estimated_time), 0)::integer as "StoreStatisticsEstimatedWorkhoursTotal",
+       count(*) filter (where t.status = 70)::numeric as "StoreStatisticsCompletedTasks",
+       count(*) filter (where exists (select 1 from company_task_not_doable_reason nd where nd.task_id = t.task_id))::numeric as "StoreStatisticsNotDoableTasks",
+       count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70)::numeric as "StoreStatisticsLateTasks",
+       round(100.0 * count(*) filter (where t.status = 70) / count(*)) as "StoreStatisticsPctCompleted",
+       max(t.last_update)::text as store_last_update,
+       min(t.start_date)::text as store_start_date
+from task_action_header h
+join company_task t on t.task_action_header_id = h.task_action_id
+left join company_stores s on s.store_id = t.store_id
+left join company_department d on d.id = h.department
+left join task_action_category c on c.id = h.category
+group by h.task_action_id, c.description, d.description, t.store_id, s.description;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, dapper:001_SelmelinData/src/Repos
 create view task_action_support_material_view as
@@ -2225,14 +2511,20 @@ select b.record_id,
        b.is_deleted,
        b.smart_attach_info,
        b.task_action_header_id,
-       null::boolean as smart_attach_materials
+       (select h.smart_attach_materials from task_action_header h where h.task_action_id = b.task_action_header_id) as smart_attach_materials
 from task_action_support_material b;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view task_action_target_view as
 select b.target_type_id,
        b.target_id,
-       null::numeric as target,
+       case b.target_type_id
+           when 1 then (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.target_id)
+           when 2 then (select r.description from company_role r where r.role_id = b.target_id)
+           when 3 then (select s.description from company_stores s where s.store_id = b.target_id)
+           when 4 then (select a.description from company_store_area a where a.store_area_id = b.target_id)
+           when 5 then (select g.description from company_store_group g where g.store_group_id = b.target_id)
+       end as target,
        b.task_action_id
 from task_action_target b;
 
@@ -2242,25 +2534,26 @@ select b.record_id,
        b.reminder_id,
        b.task_action_task_id,
        b.task_action_id,
-       null::boolean as is_selected,
+       true as is_selected,
        b.reminder_date,
-       null::integer as hours,
-       null::integer as days,
-       null::integer as reminder_type,
-       null::text as title,
+       r.hours,
+       r.days,
+       r.type as reminder_type,
+       r.title,
        b.create_date,
        b.create_user,
        b.last_update,
        b.last_user,
        b.company_id
-from task_action_task_reminder b;
+from task_action_task_reminder b
+left join company_reminder r on r.reminder_id = b.reminder_id;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionWatcherRepository.cs
 create view task_action_watcher_view as
 select b.record_id,
        b.task_action_id,
        b.person_id,
-       null::text as description,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as description,
        b.create_date,
        b.create_user,
        b.last_update,
@@ -2280,7 +2573,8 @@ select b.task_action_id,
        b.category,
        b.start_date,
        b.due_date,
-       null::text as requestor,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from task_action_request_approval r join person p on p.person_id = r.person_id
+         where r.task_action_id = b.task_action_id order by r.request_approval_date desc limit 1) as requestor,
        b.company_id,
        b.description
 from task_action_header b;
@@ -2289,7 +2583,7 @@ from task_action_header b;
 create view task_template_view as
 select b.id,
        b.title,
-       b.library_name,
+       (select l.title from tasklist_library l where l.id = b.lib_id) as library_name,
        b.description,
        b.assignment_type,
        b.estimated_time,
@@ -2334,29 +2628,30 @@ select b.id,
        b.company_id,
        b.is_deleted,
        b.is_active_record,
-       null::text as groupname,
-       null::text as groupname_b,
-       null::text as groupname_c,
-       null::text as difficultylevel,
-       null::text as question_library_code_prefix,
-       null::text as question_library_last_seq_no,
+       (select x.title from tasklist_library_group_a x where x.id = b.library_group) as groupname,
+       (select x.title from tasklist_library_group_b x where x.id = b.library_group_b) as groupname_b,
+       (select x.title from tasklist_library_group_c x where x.id = b.library_group_c) as groupname_c,
+       (select x.title from company_tasklists x where x.id = b.difficulty_level) as difficultylevel,
+       (select g.question_library_code_prefix from tasklist_generation_setting g limit 1) as question_library_code_prefix,
+       (select g.question_library_last_seq_no::text from tasklist_generation_setting g limit 1) as question_library_last_seq_no,
        null::text as last_seq,
        null::text as auto_generate_code,
        null::text as comments,
        null::boolean as true_false,
-       null::integer as library_count,
+       (select count(*) from task_template x where x.lib_id = b.id and x.is_deleted is not true)::integer as library_count,
        null::text as label,
        null::integer as library_id
 from tasklist_library b;
 
 -- map:002_SELMELINPOCOs/src/CompanyUserLogViewMap.cs
 create view view_scn_scorecard_imported_values_preimport_stage as
-select b.create_date,
-       null::text as batch_ids,
-       null::integer as total_records,
-       null::integer as succeeded_record,
-       null::integer as failed_record
-from scn_scorecard_imported_values_preimport_stage b;
+select b.create_date::date as create_date,
+       b.batch_id::text as batch_ids,
+       count(*)::integer as total_records,
+       count(*) filter (where b.success)::integer as succeeded_record,
+       count(*) filter (where b.has_error)::integer as failed_record
+from scn_scorecard_imported_values_preimport_stage b
+group by b.create_date::date, b.batch_id;
 
 -- map:002_SELMELINPOCOs/src/CompanyUserLogDetailViewMap.cs
 create view view_scn_scorecard_imported_values_preimport_stage_detail as
@@ -2370,6 +2665,6 @@ select b.batch_id,
        b.period_id,
        b.entity_code,
        b.entity_id,
-       null::text as error_description
+       case when b.has_error then b.validation_outcome end as error_description
 from scn_scorecard_imported_values_preimport_stage b;
 
