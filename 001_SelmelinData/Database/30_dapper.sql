@@ -939,12 +939,6 @@ create table company_task_action_terminate_history
     company_id integer
 );
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.3.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.4.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
-create table company_task_assigee_manager
-(
-    task_id integer
-);
-
 -- dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskCommentRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
 create table company_task_comment
 (
@@ -4441,12 +4435,6 @@ create table task_action_header
     cancelled_by integer,
     is_deleted boolean,
     platformname text
-);
-
--- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
-create table task_action_pending_distribution
-(
-    task_action_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionReAssignerRepository.cs, sql:001_SelmelinData/src/listManager.13.cs

@@ -273,26 +273,6 @@ create table datasource_file
     datasource_table text
 );
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, sql:001_SelmelinData/src/PersonManager.2.cs, sql:001_SelmelinData/src/listManager.12.cs, sql:001_SelmelinData/src/listManager.13.cs
-create table eligible_mytasks_targets
-(
-    role_description text,
-    role_id integer,
-    person_id integer,
-    store_id integer,
-    company_id integer,
-    store_description text,
-    store_area_id integer,
-    store_area_code text,
-    store_area_description text,
-    store_code text,
-    person_code text,
-    person_description text,
-    attribute_ids text,
-    role_code text,
-    store_group_ids text
-);
-
 -- dapper:001_SelmelinData/src/Repositories/UsersBridgeMapRepository.cs, sql:001_SelmelinData/src/PersonManager.9.cs, sql:001_SelmelinData/src/SearchEngine.24.cs
 create table import_sync_daily_salesman_role_trans
 (
@@ -443,13 +423,6 @@ create table mobile_devices
 (
     date_modified text,
     device_id text
-);
-
--- sql:001_SelmelinData/src/QuestionnaireManager.32.cs
-create table mobile_user_targeted_questionnaires
-(
-    person_id integer,
-    questionnaire_id integer
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/PointRedemptionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/RewardTransactionDetailRepos

@@ -966,6 +966,29 @@ select d.table_id,
 from company_user_mobile_devices d
 left join person p on p.person_id = d.person_id;
 
+-- dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, sql:001_SelmelinData/src/PersonManager.2.cs, sql:001_SelmelinData/src/listManager.12.cs, sql:001_SelmelinData/src/listManager.13.cs
+create view eligible_mytasks_targets as
+select r.description as role_description,
+       su.role_id,
+       su.user_id as person_id,
+       su.store_id,
+       su.company_id,
+       s.description as store_description,
+       a.store_area_id,
+       a.area_code as store_area_code,
+       a.description as store_area_description,
+       s.store_code,
+       p.employee_code as person_code,
+       trim(coalesce(p.employee_code || ' ', '') || coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as person_description,
+       (select string_agg(x.attribute_id::text, ',' order by x.attribute_id) from person_company_attribute x where x.person_id = su.user_id) as attribute_ids,
+       r.code as role_code,
+       (select string_agg(g.store_group_id::text, ',' order by g.store_group_id) from company_store_group_stores g where g.store_id = su.store_id) as store_group_ids
+from company_store_users su
+join person p on p.person_id = su.user_id
+join company_stores s on s.store_id = su.store_id
+join company_role r on r.role_id = su.role_id
+left join company_store_area a on a.store_area_id = (select min(x.store_area_id) from company_store_area_stores x where x.store_id = su.store_id);
+
 -- dapper:001_SelmelinData/src/EreceiptsRepo.cs
 create view ereceipt_view as
 select r.e_receipt_id,
@@ -1714,6 +1737,21 @@ from mobile_app_home_page_master b
 left join lateral (select file_data from mobile_app_home_page_attachement
                    where mobile_app_home_page_master_id = b.id order by id desc limit 1) a on true;
 
+-- sql:001_SelmelinData/src/QuestionnaireManager.32.cs
+create view mobile_user_targeted_questionnaires as
+select distinct su.user_id as person_id,
+       q.questionnaire_id
+from questionnaire q
+join company_store_users su on su.company_id = q.company_id
+where (coalesce(q.target, '') <> '' or coalesce(q.target_stores, '') <> '')
+  and (coalesce(q.target, '') = ''
+       or 'u_' || su.user_id = any (string_to_array(q.target, ','))
+       or 'r_' || su.role_id = any (string_to_array(q.target, ','))
+       or exists (select 1 from person_company_attribute x where x.person_id = su.user_id and 't_' || x.attribute_id = any (string_to_array(q.target, ','))))
+  and (coalesce(q.target_stores, '') = ''
+       or 's_' || su.store_id = any (string_to_array(q.target_stores, ','))
+       or exists (select 1 from company_store_group_stores g where g.store_id = su.store_id and 'd_' || g.store_group_id = any (string_to_array(q.target_stores, ','))));
+
 -- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/BackgroundNotificationTargetAudienceRepository.cs
 create view mobileapp_background_notification_target_audience_view as
 select b.company_id,
@@ -2432,6 +2470,12 @@ select b.store_info_id,
        b.used_date,
        (select p.username from person p where p.person_id = b.used_person_id) as used_person_username
 from sys_store_info b;
+
+-- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+create view task_action_pending_distribution as
+select distinct t.task_action_header_id as task_action_id
+from company_task t
+where t.status = 100 and t.task_action_header_id > 0;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionReAssignerRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view task_action_re_assigner_view as

@@ -331,14 +331,6 @@ namespace SELMELIN.Data.Tests
             int companyID = NewCompanyID();
             var manager = new QuestionnaireManager(new ApplicationDbContext());
             int questionnaireID = PublishedEvaluation(manager, companyID, true);
-            using (var conn = new NpgsqlConnection(Db))
-            {
-                conn.Open();
-                var cmd = new NpgsqlCommand("insert into mobile_user_targeted_questionnaires (person_id, questionnaire_id) values (@p, @q)", conn);
-                cmd.Parameters.AddWithValue("p", companyID);
-                cmd.Parameters.AddWithValue("q", questionnaireID);
-                cmd.ExecuteNonQuery();
-            }
 
             Assert.Equal(questionnaireID, Assert.Single(manager.GetAvailableQuestionnairesHeaders(companyID, companyID)).questionnaire_id);
             var questions = manager.GetAvailableQuestionnaireMobileData(questionnaireID, companyID).Questions;

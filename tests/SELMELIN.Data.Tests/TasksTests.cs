@@ -248,6 +248,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), listed.Select(t => t.task_id).Distinct());
         }
 
+        // J24: a store manager takes a drop-box task as manager; the manager's list of team tasks
+        // assigned by them holds that task and not the task a planner assigned to a cashier.
+        [Fact]
+        public void J24_TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            int store = repo.QueryContext<int>("insert into company_stores (company_id, store_code, description, active) values (" + company + ", 'S1', 'Harbour', true) returning store_id").Single();
+            var people = new[] { "Manager", "Cashier", "Planner" }.Select(n => repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('" + n + "', 'Doe', '', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single()).ToList();
+            int planner = people[2];
+            var tasks = people.Take(2).Select(p => repo.Insert(new Task { title = "Tidy till " + p, description = "", company_id = company, store_id = store, status = (int)Enums.TaskStatus.Assigned, assignment_type = (int)Enums.TaskAssignmentType.DropBox, priority = 20, create_user = planner, last_user = planner, visible_from = DateTime.Today.AddDays(-1), start_date = DateTime.Today, deadline = DateTime.Today.AddDays(2) })).ToList();
+            new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = tasks[1].task_id, person_id = people[1], company_id = company, create_user = planner, last_user = planner, create_date = DateTime.Now, last_update = DateTime.Now });
+
+            Assert.True(service.TakeTask(people[0], company, tasks[0].task_id, true));
+            string where = service.ConstructWhereForTeamTaskFiltres(new TeamTasksFilters { filter_assign_by_me = 1 }, people[0]);
+            var listed = service.GetAllTeamTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc", new List<int> { store }, 0, where, 20, 0, false, true);
+
+            Assert.Equal(new[] { tasks[0].task_id }, listed.Select(t => t.task_id).Distinct());
+        }
+
         // J24: a task finished by its assignee waits for review when review is required, while a
         // manager finishing the same kind of task resolves it at once.
         [Fact]
@@ -437,6 +458,38 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(3, workbook.Workbook.Worksheets["Tasks"].Dimension.End.Row);
             }
         }
+
+        // J23: the company's targets tree holds each area with its stores, their roles and the
+        // people with that role at the store; a store's assignee list groups its people by role
+        // and leaves out the person asking.
+        [Fact]
+        public void J23_TargetsTreeAndStoreAssigneesComeFromThePeopleAndRolesOfEachStore()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            int area = repo.QueryContext<int>("insert into company_store_area (company_id, area_code, description) values (" + company + ", 'N', 'North') returning store_area_id").Single();
+            var stores = new[] { "S1", "S2" }.Select(c => repo.QueryContext<int>("insert into company_stores (company_id, store_code, description, active) values (" + company + ", '" + c + "', 'Store " + c + "', true) returning store_id").Single()).ToList();
+            stores.ForEach(s => repo.ExecuteQuery("insert into company_store_area_stores (store_area_id, store_id) values (" + area + ", " + s + ")"));
+            var roles = new[] { "Manager", "Cashier" }.Select(r => repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", '" + r + "', '" + r + "', true) returning role_id").Single()).ToList();
+            var people = new List<int>();
+            foreach (int[] at in new[] { new[] { stores[0], roles[0] }, new[] { stores[0], roles[1] }, new[] { stores[1], roles[1] } })
+            {
+                people.Add(repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('Ann', 'Lee', 'E" + people.Count + "', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single());
+                repo.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id, role_id) values (" + at[0] + ", " + company + ", " + people.Last() + ", " + at[1] + ")");
+            }
+
+            var tree = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetEligibleMyTasksTargetsTree(company);
+            var assignees = new listManager(new SELMELIN.Data.Entity.ApplicationDbContext()).AvailableAssigneesFromTeamGroupedByRole(stores[0], company, roles.Select(r => new Generic_DropdownList { value = r }).ToList(), people[0]);
+
+            var north = Assert.Single(tree.nodes);
+            Assert.Equal("North", north.title);
+            Assert.Equal(stores, north.children.Select(s => s.store_id).OrderBy(s => s));
+            Assert.Equal(new[] { "Cashier", "Manager" }, north.children.Single(s => s.store_id == stores[0]).children.Select(r => r.title).OrderBy(t => t));
+            Assert.Equal(new[] { people[2] }, north.children.Single(s => s.store_id == stores[1]).children.Single().children.Select(p => p.person_id));
+            Assert.Equal(new[] { people[1] }, assignees.option_list.Select(o => o.value_option));
+            Assert.Equal("Cashier", assignees.optgroup_list.Single().description);
+        }
+
             // J24: a comment written on a task comes back with its text, type and writer's name, and
         // the task's timeline records it.
         [Fact]
@@ -483,7 +536,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((byte)'K', workbook[1]);
         }
             // J23: moving the finalize date of a published action whose due date has passed marks it
-        // overdue, and its reclassified tasks wait for distribution again.
+        // overdue, and its reclassified tasks wait for distribution again: the action is listed
+        // for distribution.
         [Fact]
         public void J23_NewFinalizeDateMakesPastDueActionOverdueAndRequeuesReclassifiedTasks()
         {
@@ -495,6 +549,7 @@ namespace SELMELIN.Data.Tests
             Task assigned = tasks.Insert(new Task { title = "Count stand", description = "", company_id = company, store_id = 6, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2 });
             var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
             DateTime finalize = DateTime.Today.AddDays(7);
+            Assert.DoesNotContain(service.GetTaskActionsForDistribution(), a => a.task_action_id == action.task_action_id);
 
             bool changed = service.ChangeFinalizeDateMultipleTask(action.task_action_id, finalize, 2, company);
 
@@ -504,6 +559,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(finalize, read.finalize_date);
             Assert.Equal((int)Enums.TaskStatus.PendingDistribution, tasks.GetData("task_id = " + reclassified.task_id).Single().status);
             Assert.Equal((int)Enums.TaskStatus.Assigned, tasks.GetData("task_id = " + assigned.task_id).Single().status);
+            Assert.Contains(service.GetTaskActionsForDistribution(), a => a.task_action_id == action.task_action_id);
         }
             // J58: a person with no stored notification preferences is offered the defaults, all off;
         // a preference sent without id is stored, and sent again with its id it is switched off.
