@@ -781,7 +781,14 @@ select b.task_action_header_id,
        b.base_task_template_id,
        b.is_pinned,
        b.allow_completion_steping,
-       b.calculated_actual_time
+       b.calculated_actual_time,
+       b.department,
+       b.quick_response,
+       b.has_different_assignee,
+       b.platformname,
+       b.completion_date,
+       b.first_time_openned,
+       b.create_date
 from company_task b;
 
 -- sql:001_SelmelinData/src/CompanyManager.17.cs

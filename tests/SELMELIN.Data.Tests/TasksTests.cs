@@ -249,7 +249,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J24: a store manager takes a drop-box task as manager; the manager's list of team tasks
-        // assigned by them holds that task and not the task a planner assigned to a cashier.
+        // assigned by them holds that task and not the task a planner assigned to a cashier, and
+        // the store's team calendar shows both.
         [Fact]
         public void J24_TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
         {
@@ -267,6 +268,8 @@ namespace SELMELIN.Data.Tests
             var listed = service.GetAllTeamTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc", new List<int> { store }, 0, where, 20, 0, false, true);
 
             Assert.Equal(new[] { tasks[0].task_id }, listed.Select(t => t.task_id).Distinct());
+            var calendar = service.GetCalendarEventsTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, "company_task.task_id", "asc", store, false, DateTime.Today.Day, DateTime.Today.Month, DateTime.Today.Year, (int)Enums.CalendarAgendaType.Month, 0);
+            Assert.Equal(tasks.Select(t => t.task_id), calendar.Select(e => e.id).OrderBy(id => id));
         }
 
         // J24: a task finished by its assignee waits for review when review is required, while a
