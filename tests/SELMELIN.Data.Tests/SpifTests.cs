@@ -640,6 +640,33 @@ namespace SELMELIN.Data.Tests
             Assert.Null(sheet[1, 4].Value);
         }
 
+        // J32: the rules grid and the price archive grid show each rule's fuel by the description
+        // saved for its fuel type.
+        [Fact]
+        public void J32_RuleAndArchiveGridsShowTheFuelTypesDescription()
+        {
+            int companyID = NewId(), id = NewId();
+            WebRequest.SignIn(NewId(), companyID);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, bypass_restrictions = true });
+            var fuels = new[] { "Gas oil", "Fuel oil" }.Select(d => manager.AddUpdateFuelType(new FuelType { fuel_code = d.Substring(0, 1).ToLower() + id, fuel_description = d, company_id = companyID, enabled = true })).ToList();
+            var oiler = manager.AddUpdateOiler(new Oiler { oiler_code = "oil" + id, oiler_description = "Truck", company_id = companyID, enabled = true });
+            var port = manager.AddUpdatePort(new Port { port_code = "pir" + id, port_description = "Piraeus", company_id = companyID, enabled = true });
+            foreach (var fuel in fuels)
+            {
+                var rule = manager.AddUpdateRalreTroParam(new RalreTroParam { param_code = "r" + fuel.fuel_code, param_value = 1m, fuel_id = fuel.fuel_id, port_id = port.port_id, oiler_id = oiler.oiler_id, company_id = companyID });
+                manager.CalculateRule(new RalreTroDailyPlatts { platt_date = DateTime.Today, gas_oil = 500m, fixing_price = 1m, company_id = companyID }, rule, fuels, new List<Port> { port }, new List<Oiler> { oiler });
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            var search = new SearchEngine(new ApplicationDbContext());
+
+            List<RalreTroParamView> rules = search.SearchRalreTroParams(CurrentProfile.LoginUser, paging);
+            List<RalreTroArchiveView> archive = search.SearchPlattsArchive(CurrentProfile.LoginUser, paging);
+
+            Assert.Equal(new[] { "Fuel oil", "Gas oil" }, rules.Select(r => r.fuel_description).OrderBy(d => d));
+            Assert.Equal(new[] { "Fuel oil", "Gas oil" }, archive.Select(r => r.fuel_description).OrderBy(d => d));
+        }
+
         // J32: the ECB's history file is read from the address set for it; each fixing's dollar
         // rate is stored for its day and the days up to the next fixing, other currencies not.
         [Fact]
