@@ -2369,8 +2369,8 @@ left join company_store_area a on a.store_area_id = (select min(a.store_area_id)
 -- sql:001_SelmelinData/src/Services/SPIFService.cs
 create view spf_spif_rewards_view as
 select b.company_id,
-       null::integer as entity_id,
-       b.spif_id,
+       d.person_id as entity_id,
+       b.id as spif_id,
        b.title,
        b.description,
        b.code,
@@ -2378,10 +2378,11 @@ select b.company_id,
        b.start_date,
        b.end_date,
        b.finalize_date,
-       null::timestamp as frontend_visible_end_date,
-       null::numeric as value,
-       null::integer as reward_type_id
-from spif_header b;
+       b.frontend_visible_end_date,
+       d.reward_value as value,
+       d.reward_type as reward_type_id
+from spif_salesman_details d
+join spf_spif_header b on b.id = d.spif_header_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
 create view store_flightplan_view as

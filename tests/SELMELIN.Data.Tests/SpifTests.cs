@@ -152,8 +152,8 @@ namespace SELMELIN.Data.Tests
 
         // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
         // on the service's one import repository; a value is matched to the SPIF of its code and the person of its
-        // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in; an unknown
-        // employee code is marked.
+        // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in, which the
+        // person's SPIF rewards and their totals show; an unknown employee code is marked.
         [Fact]
         public void J29_ApiImportStepsRunOneAfterAnotherOnOneService()
         {
@@ -196,16 +196,10 @@ namespace SELMELIN.Data.Tests
                     while (reader.Read())
                         staged.Add(reader.GetString(0) + ":" + reader.GetString(1));
                 Assert.Equal(new[] { employeeCode + ":", "nobody:unknown person" }, staged);
-                cmd = new Npgsql.NpgsqlCommand("select person_id, reward_value from spif_salesman_details where spif_header_id = any(@s)", cnn);
-                cmd.Parameters.AddWithValue("s", spifIDs.ToArray());
-                using (var reader = cmd.ExecuteReader())
-                {
-                    Assert.True(reader.Read());
-                    Assert.Equal(personID, reader.GetInt32(0));
-                    Assert.Equal(25m, reader.GetDecimal(1));
-                    Assert.False(reader.Read());
-                }
             }
+            var reward = Assert.Single(service.getSpifViewRewards(companyID, personID));
+            Assert.Equal(new object[] { spifIDs[0], "Imported", 25m, (int)Enums.SpifRewardType.Euros }, new object[] { reward.spif_id, reward.title, reward.value, reward.reward_type_id });
+            Assert.Equal(25m, Assert.Single(service.getSpifRewardTotals(companyID, personID)).total_value);
         }
 
         // J29: the SPIF list of a folder holds the company's SPIFs of its status that are not deleted, newest
