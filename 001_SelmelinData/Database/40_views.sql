@@ -1953,6 +1953,34 @@ from person_bridge_exclusion b
 left join person p on b.exclucion_type = 1 and p.person_id = b.object_id
 left join company_role r on b.exclucion_type = 2 and r.role_id = b.object_id;
 
+-- sql:001_SelmelinData/src/CompanyManager.22.cs
+create view person_company_attribute_records as
+select b.person_id,
+       b.company_id,
+       b.person_company_attribute_id,
+       b.attribute_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user
+from person_company_attribute b;
+
+-- sql:001_SelmelinData/src/CompanyManager.22.cs
+create view person_company_store_attribute_records as
+select s.company_id,
+       b.store_id,
+       b.description,
+       b.store_code,
+       b.address,
+       b.image,
+       b.latitude,
+       b.longitude,
+       b.image_thumbnail,
+       b.email,
+       b.opening_day
+from company_store_profile b
+join company_stores s on s.store_id = b.store_id;
+
 -- map:002_SELMELINPOCOs/src/Shift/PersonShiftView.cs
 create view person_shift_view as
 select b.shift_person_id,
