@@ -357,7 +357,7 @@ create view company_oil_params_view as
 select b.param_id,
        (select x.port_description from company_ports x where x.port_id = b.port_id) as port_description,
        (select x.oiler_description from company_oiler x where x.oiler_id = b.oiler_id) as oiler_description,
-       null::text as fuel_description,
+       (select x.fuel_description from company_fuel_type x where x.fuel_id = b.fuel_id) as fuel_description,
        b.param_value,
        b.param_code,
        b.company_id,
@@ -436,7 +436,7 @@ select b.reference_date,
        b.rule_code,
        (select x.port_description from company_ports x where x.port_id = b.port_id) as port_description,
        (select x.oiler_description from company_oiler x where x.oiler_id = b.oiler_id) as oiler_description,
-       null::text as fuel_description,
+       (select x.fuel_description from company_fuel_type x where x.fuel_id = b.fuel_id) as fuel_description,
        b.fixing_price,
        b.gas_oil_price,
        b.fuel_hs_price,
@@ -1998,6 +1998,34 @@ from person_bridge_exclusion b
 left join person p on b.exclucion_type = 1 and p.person_id = b.object_id
 left join company_role r on b.exclucion_type = 2 and r.role_id = b.object_id;
 
+-- sql:001_SelmelinData/src/CompanyManager.22.cs
+create view person_company_attribute_records as
+select b.person_id,
+       b.company_id,
+       b.person_company_attribute_id,
+       b.attribute_id,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user
+from person_company_attribute b;
+
+-- sql:001_SelmelinData/src/CompanyManager.22.cs
+create view person_company_store_attribute_records as
+select s.company_id,
+       b.store_id,
+       b.description,
+       b.store_code,
+       b.address,
+       b.image,
+       b.latitude,
+       b.longitude,
+       b.image_thumbnail,
+       b.email,
+       b.opening_day
+from company_store_profile b
+join company_stores s on s.store_id = b.store_id;
+
 -- map:002_SELMELINPOCOs/src/Shift/PersonShiftView.cs
 create view person_shift_view as
 select b.shift_person_id,
@@ -2414,8 +2442,8 @@ left join company_store_area a on a.store_area_id = (select min(a.store_area_id)
 -- sql:001_SelmelinData/src/Services/SPIFService.cs
 create view spf_spif_rewards_view as
 select b.company_id,
-       null::integer as entity_id,
-       b.spif_id,
+       d.person_id as entity_id,
+       b.id as spif_id,
        b.title,
        b.description,
        b.code,
@@ -2423,10 +2451,11 @@ select b.company_id,
        b.start_date,
        b.end_date,
        b.finalize_date,
-       null::timestamp as frontend_visible_end_date,
-       null::numeric as value,
-       null::integer as reward_type_id
-from spif_header b;
+       b.frontend_visible_end_date,
+       d.reward_value as value,
+       d.reward_type as reward_type_id
+from spif_salesman_details d
+join spf_spif_header b on b.id = d.spif_header_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
 create view store_flightplan_view as

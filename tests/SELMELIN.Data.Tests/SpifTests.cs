@@ -152,8 +152,8 @@ namespace SELMELIN.Data.Tests
 
         // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
         // on the service's one import repository; a value is matched to the SPIF of its code and the person of its
-        // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in; an unknown
-        // employee code is marked.
+        // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in, which the
+        // person's SPIF rewards and their totals show; an unknown employee code is marked.
         [Fact]
         public void J29_ApiImportStepsRunOneAfterAnotherOnOneService()
         {
@@ -196,16 +196,10 @@ namespace SELMELIN.Data.Tests
                     while (reader.Read())
                         staged.Add(reader.GetString(0) + ":" + reader.GetString(1));
                 Assert.Equal(new[] { employeeCode + ":", "nobody:unknown person" }, staged);
-                cmd = new Npgsql.NpgsqlCommand("select person_id, reward_value from spif_salesman_details where spif_header_id = any(@s)", cnn);
-                cmd.Parameters.AddWithValue("s", spifIDs.ToArray());
-                using (var reader = cmd.ExecuteReader())
-                {
-                    Assert.True(reader.Read());
-                    Assert.Equal(personID, reader.GetInt32(0));
-                    Assert.Equal(25m, reader.GetDecimal(1));
-                    Assert.False(reader.Read());
-                }
             }
+            var reward = Assert.Single(service.getSpifViewRewards(companyID, personID));
+            Assert.Equal(new object[] { spifIDs[0], "Imported", 25m, (int)Enums.SpifRewardType.Euros }, new object[] { reward.spif_id, reward.title, reward.value, reward.reward_type_id });
+            Assert.Equal(25m, Assert.Single(service.getSpifRewardTotals(companyID, personID)).total_value);
         }
 
         // J29: the SPIF list of a folder holds the company's SPIFs of its status that are not deleted, newest
@@ -638,6 +632,33 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new object[] { day.AddDays(1).ToString("dd-MM-yyyy"), "1.10000", "0.71250", "0.64773" }, Enumerable.Range(0, 4).Select(c => sheet[2, c].Value).ToArray());
             Assert.Equal(new object[] { day.ToString("dd-MM-yyyy"), "1.08500", "0.66050", "0.60876" }, Enumerable.Range(0, 4).Select(c => sheet[3, c].Value).ToArray());
             Assert.Null(sheet[1, 4].Value);
+        }
+
+        // J32: the rules grid and the price archive grid show each rule's fuel by the description
+        // saved for its fuel type.
+        [Fact]
+        public void J32_RuleAndArchiveGridsShowTheFuelTypesDescription()
+        {
+            int companyID = NewId(), id = NewId();
+            WebRequest.SignIn(NewId(), companyID);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, bypass_restrictions = true });
+            var fuels = new[] { "Gas oil", "Fuel oil" }.Select(d => manager.AddUpdateFuelType(new FuelType { fuel_code = d.Substring(0, 1).ToLower() + id, fuel_description = d, company_id = companyID, enabled = true })).ToList();
+            var oiler = manager.AddUpdateOiler(new Oiler { oiler_code = "oil" + id, oiler_description = "Truck", company_id = companyID, enabled = true });
+            var port = manager.AddUpdatePort(new Port { port_code = "pir" + id, port_description = "Piraeus", company_id = companyID, enabled = true });
+            foreach (var fuel in fuels)
+            {
+                var rule = manager.AddUpdateRalreTroParam(new RalreTroParam { param_code = "r" + fuel.fuel_code, param_value = 1m, fuel_id = fuel.fuel_id, port_id = port.port_id, oiler_id = oiler.oiler_id, company_id = companyID });
+                manager.CalculateRule(new RalreTroDailyPlatts { platt_date = DateTime.Today, gas_oil = 500m, fixing_price = 1m, company_id = companyID }, rule, fuels, new List<Port> { port }, new List<Oiler> { oiler });
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            var search = new SearchEngine(new ApplicationDbContext());
+
+            List<RalreTroParamView> rules = search.SearchRalreTroParams(CurrentProfile.LoginUser, paging);
+            List<RalreTroArchiveView> archive = search.SearchPlattsArchive(CurrentProfile.LoginUser, paging);
+
+            Assert.Equal(new[] { "Fuel oil", "Gas oil" }, rules.Select(r => r.fuel_description).OrderBy(d => d));
+            Assert.Equal(new[] { "Fuel oil", "Gas oil" }, archive.Select(r => r.fuel_description).OrderBy(d => d));
         }
 
         // J32: the ECB's history file is read from the address set for it; each fixing's dollar
