@@ -631,6 +631,28 @@ namespace SELMELIN.Data.Tests
             Assert.False(inOther.active);
         }
 
+        // J02: a person with no permissions row gets one stored under a generated key of his own, read back on the
+        // next call, with no error logged.
+        [Fact]
+        public void J02_PermissionsRowIsStoredForEachNewPerson()
+        {
+            LoginInfo user = NewUser();
+            int[] people = { NewId(), NewId() };
+            long errors = Scalar<long>(Db, "select count(*) from log_error_bucket");
+            List<SELMELIN.POCOs.Profile.PersonPermissions> stored;
+            using (new SignedIn(user))
+            {
+                foreach (int person in people)
+                    ProfileRepo.Permissions(person, user.company);
+                stored = people.Select(person => ProfileRepo.Permissions(person, user.company)).ToList();
+            }
+
+            Assert.True(stored[0].permission_id > 0 && stored[1].permission_id > 0 && stored[0].permission_id != stored[1].permission_id);
+            Assert.Equal(people, stored.Select(p => p.person_id));
+            Assert.False(stored[1].active);
+            Assert.Equal(errors, Scalar<long>(Db, "select count(*) from log_error_bucket"));
+        }
+
         // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
         // user, a failed sign-in apart.
         [Fact]
