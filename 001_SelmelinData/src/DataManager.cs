@@ -888,6 +888,24 @@ namespace SELMELIN.Data
         /// </summary>
         internal static class SQLExecute
         {
+            static SQLExecute()
+            {
+                Dapper.SqlMapper.AddTypeHandler(new TimeOfDay());
+            }
+            /// <summary>
+            /// Reads a time column (a TimeSpan) into a DateTime property as that time of day; other values as they are.
+            /// </summary>
+            private class TimeOfDay : Dapper.SqlMapper.TypeHandler<DateTime>
+            {
+                public override DateTime Parse(object value)
+                {
+                    return value is TimeSpan time ? new DateTime(time.Ticks) : Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                public override void SetValue(IDbDataParameter parameter, DateTime value)
+                {
+                    parameter.Value = value;
+                }
+            }
             private static IDbConnection Connection()
             {
                 return Data_Helpers.ConnectionHelpers.GetConnectionInfo().Connection;

@@ -483,7 +483,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>("select count(*) from sys_store_info where store_info_id = @p0", store));
         }
 
-        // J65: the static data layer stores each new notification under a key of its own and changes a stored one in place.
+        // J65: the static data layer stores each new notification under a key of its own and changes a stored one in
+        // place, read back with its time of day.
         [Fact]
         public void J65_DataManagerInsertsNewRowsAndUpdatesStoredOnes()
         {
@@ -498,7 +499,9 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(first.ID > 0 && second.ID > first.ID);
             Assert.Equal(2L, Scalar<long>("select count(*) from notifications where person_id = @p0", person));
-            Assert.Equal("first, read", Scalar<string>("select message from notifications where notification_id = @p0", first.ID));
+            Notification stored = DataManager.SelectSingle<Notification>("notification_id=" + first.ID);
+            Assert.Equal("first, read", stored.message);
+            Assert.Equal(first.lasttime.ToString("HH:mm:ss"), stored.lasttime.ToString("HH:mm:ss"));
         }
 
         // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
