@@ -564,6 +564,51 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskStatus.Assigned, tasks.GetData("task_id = " + assigned.task_id).Single().status);
             Assert.Contains(service.GetTaskActionsForDistribution(), a => a.task_action_id == action.task_action_id);
         }
+
+        // J23: the mail of a published action reaches its watcher over SMTP, with the action's code
+        // and title in its body.
+        [Fact]
+        public void J23_PublishedActionMailCarriesItsCodeAndTitle()
+        {
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            int department = repo.QueryContext<int>("insert into company_department (description) values ('Visual') returning id").Single();
+            int watcher = repo.QueryContext<int>("insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', 'ann@example.com', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+            TaskAction action = repo.Insert(new TaskAction { title = "Window " + NewId(), status = (int)Enums.TaskActionStatus.Published, priority = 20, department = department, category = 1, company_id = NewId(), create_user = 3, last_user = 3, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+            // The logo the mail links in is the site's image, found in the imagePath folder.
+            string images = ConfigurationManager.AppSettings["imagePath"];
+            System.IO.Directory.CreateDirectory(images);
+            System.IO.File.WriteAllBytes(images + "selmelin.png", new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, int.Parse(ConfigurationManager.AppSettings["MailPort"]));
+            listener.Start();
+            var received = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    var reader = new System.IO.StreamReader(client.GetStream());
+                    var writer = new System.IO.StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+                    string mail = "", line;
+                    writer.WriteLine("220 localhost");
+                    while ((line = reader.ReadLine()) != null && !line.StartsWith("QUIT"))
+                    {
+                        if (line.StartsWith("DATA"))
+                        {
+                            writer.WriteLine("354 go on");
+                            while ((line = reader.ReadLine()) != null && line != ".")
+                                mail += line + "\n";
+                        }
+                        writer.WriteLine("250 ok");
+                    }
+                    writer.WriteLine("221 bye");
+                    return mail;
+                }
+            });
+
+            new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SendTaskActionCreatedEmail(action, new List<int> { watcher });
+            listener.Stop();
+
+            Assert.True(received.Wait(5000));
+            Assert.Contains(action.task_action_id.ToString("D8") + " - " + action.title, received.Result);
+        }
             // J58: a person with no stored notification preferences is offered the defaults, all off;
         // a preference sent without id is stored, and sent again with its id it is switched off.
         [Fact]
