@@ -244,6 +244,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Stars", price.title);
         }
 
+        // J56: a redemption item priced in points is found by a part of its full title, in any case.
+        [Fact]
+        public void J56_RedemptionItemFoundByPartOfItsTitle()
+        {
+            int company = NewCompany();
+            var saved = new RedemptionItemService(Db, "Npgsql").UpsertRedemptionItem(new RedemptionItemDetail { title = "Towel", item_full_title = "Beach towel", barcode = "T" + company, is_active = true }, 5, company, new LoginInfo());
+            var points = new RedemptionItemRewardPointService(Db, "Npgsql");
+            points.UpsertRedemptionItemRewardPoint(new Repositories.Classes.PoiMember.RedemptionItemRewardPointDetail { redemption_item_master_id = saved.id, reward_type_id = 1, reward_value = 40 }, 5, company);
+
+            Assert.Equal(saved.id, Assert.Single(points.GetRedemptionItemlistIds("BEACH", company)).id);
+        }
+
         // J57: home page tiles are sent to the app in the order they were added, until one is
         // moved up past its company's neighbour; another company's tiles keep their places.
         [Fact]

@@ -167,7 +167,7 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
         }
 
         /// <summary>
-        /// Returns the distinct redemption item ids whose marketplace item title or full title
+        /// Returns the distinct redemption item ids whose title or full title
         /// contains the text in item, ignoring case. A null item returns an empty list.
         /// </summary>
         public List<RedemptionItemId> GetRedemptionItemlistIds(string item, int companyID)
@@ -180,7 +180,7 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
                     // Single quotes are doubled so the search text stays inside the SQL string
                     // literal. For example, O'Neil becomes O''Neil. Both sides of the join must
                     // belong to companyID.
-                    string queryString = string.Format(@"Select distinct r.redemption_item_master_id as id from marketplace_item_master mim JOIN redemption_item_reward_point r ON mim.id = r.item_id where mim.company_id={1} and  r.company_id ={1} and (lower(mim.title)like lower('%{0}%') or lower(mim.item_full_title)like lower('%{0}%')) ;", item.Replace("'", "''"), companyID);
+                    string queryString = string.Format(@"Select distinct r.redemption_item_master_id as id from redemption_item_master mim JOIN redemption_item_reward_point r ON mim.id = r.redemption_item_master_id where mim.company_id={1} and  r.company_id ={1} and (lower(mim.title)like lower('%{0}%') or lower(mim.item_full_title)like lower('%{0}%')) ;", item.Replace("'", "''"), companyID);
                     list_redemptionItemIDs = QueryContext<RedemptionItemId>(queryString).ToList();
 
                 }
