@@ -257,22 +257,25 @@ namespace SELMELIN.Data.Tests
         }
 
         // J57: home page tiles are sent to the app in the order they were added, until one is
-        // moved up past its company's neighbour; another company's tiles keep their places.
+        // moved up past its company's neighbour (their numbers run on after other companies'
+        // tiles); another company's tiles keep their places.
         [Fact]
         public void J57_HomePageTilesSentToTheAppInTheirOrder()
         {
             int company = NewCompany();
             var service = new HomePageService(Db, "Npgsql");
 
-            service.UpsertHomePageDetail(new HomePageDetail { title = "News" }, 5, company);
             var elsewhere = service.UpsertHomePageDetail(new HomePageDetail { title = "Elsewhere" }, 5, company + 1);
-            var offers = service.UpsertHomePageDetail(new HomePageDetail { title = "Offers" }, 5, company);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Elsewhere" }, 5, company + 2);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "News" }, 5, company);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Offers" }, 5, company);
+            var events = service.UpsertHomePageDetail(new HomePageDetail { title = "Events" }, 5, company);
             var before = service.GetAllHomepagedataList(company, false).Select(t => t.title).ToArray();
-            service.UpdateOrder(offers.id, "UP");
+            service.UpdateOrder(events.id, "UP");
             var after = service.GetAllHomepagedataList(company, false).Select(t => t.title).ToArray();
 
-            Assert.Equal(new[] { "News", "Offers" }, before);
-            Assert.Equal(new[] { "Offers", "News" }, after);
+            Assert.Equal(new[] { "News", "Offers", "Events" }, before);
+            Assert.Equal(new[] { "News", "Events", "Offers" }, after);
             Assert.Equal(elsewhere.serial_no, Assert.Single(service.GetAllHomepagedataList(company + 1, false)).serial_no);
         }
 

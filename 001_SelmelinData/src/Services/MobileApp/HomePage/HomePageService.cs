@@ -261,8 +261,8 @@ namespace SELMELIN.Data.Services.MobileApp.HomePage
         #endregion
         #region
         /// <summary>
-        /// Swaps an entry with its neighbour in serial_no order. Both entries are then renumbered
-        /// to their 1-based list positions.
+        /// Swaps an entry with its neighbour in serial_no order: each of the two takes the other's
+        /// serial_no.
         /// </summary>
         public bool UpdateOrder(int id, string movement)
         {
@@ -290,8 +290,8 @@ namespace SELMELIN.Data.Services.MobileApp.HomePage
                     newListItemIndex = currentPos + 1;
                 }
                 // Two separate updates are made. If the second one fails, the first stays written.
-                homepageRepo.UpdateOrder(detail1.id, newListItemIndex + 1);
-                homepageRepo.UpdateOrder(detail2.id, currentPos + 1);
+                homepageRepo.UpdateOrder(detail1.id, detail2.serial_no);
+                homepageRepo.UpdateOrder(detail2.id, detail1.serial_no);
                 return true;
             }
             catch (Exception ex)
