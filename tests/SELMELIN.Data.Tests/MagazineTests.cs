@@ -5,8 +5,10 @@ using Npgsql;
 using SELMELIN.Data.Services.Magazine;
 using SELMELIN.Data.Services.Magazine.Event;
 using SELMELIN.Data.Services.Magazine.Products;
+using SELMELIN.Data.Services.Magazine.ReadArticle;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Magazine;
+using SELMELIN.POCOs.Magazine.ArticleReadmodel;
 using SELMELIN.POCOs.Magazine.Events;
 using SELMELIN.POCOs.Magazine.Products;
 using Xunit;
@@ -97,6 +99,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Hair " + company, favourite.category_description);
             Assert.Empty(articles.GetFavouriteArticle(other, company));
             Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
+        }
+
+        // J60: a member reading an article again, with the id the first read gave back, is
+        // counted once.
+        [Fact]
+        public void J60_ArticleReadAgainByTheSameMemberIsCountedOnce()
+        {
+            int company = NewId(), person = NewId(), article = NewId();
+            var reads = new ReadArticleServices(Db, "Npgsql");
+
+            ReadArticleDto first = reads.UpsertArticleread(new ReadArticleDto { article_id = article }, person, company);
+            reads.UpsertArticleread(first, person, company);
+            reads.UpsertArticleread(new ReadArticleDto { article_id = article }, NewId(), company);
+
+            Assert.Equal(2, reads.Readcount(article));
         }
 
         // J61: a member confirms a published event; the event is listed in its category with the

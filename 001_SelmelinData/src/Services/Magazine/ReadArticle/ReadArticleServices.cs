@@ -46,6 +46,7 @@ namespace SELMELIN.Data.Services.Magazine.ReadArticle
             try
             {
                 var insertarticlecomment = new ArticleReadDetail();
+                insertarticlecomment.id = artCmt.id;
                 insertarticlecomment.is_deleted = false;
                 insertarticlecomment.is_read = true;
                 insertarticlecomment.last_update = DateTime.Now;
