@@ -244,23 +244,38 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Stars", price.title);
         }
 
+        // J56: a redemption item priced in points is found by a part of its full title, in any case.
+        [Fact]
+        public void J56_RedemptionItemFoundByPartOfItsTitle()
+        {
+            int company = NewCompany();
+            var saved = new RedemptionItemService(Db, "Npgsql").UpsertRedemptionItem(new RedemptionItemDetail { title = "Towel", item_full_title = "Beach towel", barcode = "T" + company, is_active = true }, 5, company, new LoginInfo());
+            var points = new RedemptionItemRewardPointService(Db, "Npgsql");
+            points.UpsertRedemptionItemRewardPoint(new Repositories.Classes.PoiMember.RedemptionItemRewardPointDetail { redemption_item_master_id = saved.id, reward_type_id = 1, reward_value = 40 }, 5, company);
+
+            Assert.Equal(saved.id, Assert.Single(points.GetRedemptionItemlistIds("BEACH", company)).id);
+        }
+
         // J57: home page tiles are sent to the app in the order they were added, until one is
-        // moved up past its company's neighbour; another company's tiles keep their places.
+        // moved up past its company's neighbour (their numbers run on after other companies'
+        // tiles); another company's tiles keep their places.
         [Fact]
         public void J57_HomePageTilesSentToTheAppInTheirOrder()
         {
             int company = NewCompany();
             var service = new HomePageService(Db, "Npgsql");
 
-            service.UpsertHomePageDetail(new HomePageDetail { title = "News" }, 5, company);
             var elsewhere = service.UpsertHomePageDetail(new HomePageDetail { title = "Elsewhere" }, 5, company + 1);
-            var offers = service.UpsertHomePageDetail(new HomePageDetail { title = "Offers" }, 5, company);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Elsewhere" }, 5, company + 2);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "News" }, 5, company);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Offers" }, 5, company);
+            var events = service.UpsertHomePageDetail(new HomePageDetail { title = "Events" }, 5, company);
             var before = service.GetAllHomepagedataList(company, false).Select(t => t.title).ToArray();
-            service.UpdateOrder(offers.id, "UP");
+            service.UpdateOrder(events.id, "UP");
             var after = service.GetAllHomepagedataList(company, false).Select(t => t.title).ToArray();
 
-            Assert.Equal(new[] { "News", "Offers" }, before);
-            Assert.Equal(new[] { "Offers", "News" }, after);
+            Assert.Equal(new[] { "News", "Offers", "Events" }, before);
+            Assert.Equal(new[] { "News", "Events", "Offers" }, after);
             Assert.Equal(elsewhere.serial_no, Assert.Single(service.GetAllHomepagedataList(company + 1, false)).serial_no);
         }
 
