@@ -10,6 +10,7 @@ using Npgsql;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
 using SELMELIN.Data.Management;
+using SELMELIN.Data.Mobile.Authorization;
 using SELMELIN.Data.Services;
 using SELMELIN.Data.Services.Magazine;
 using SELMELIN.POCOs;
@@ -629,6 +630,23 @@ namespace SELMELIN.Data.Tests
             Assert.True(inCompany.permission_id > 0);
             Assert.Equal(3, inOther.user_type);
             Assert.False(inOther.active);
+        }
+
+        // J02: in the site's host, each user's app authorization token gives back its name and person id and is
+        // valid; a tampered token is not.
+        [Fact]
+        public void J02_AuthorizationTokensCarryTheirUserAndAreChecked()
+        {
+            int first = NewId(), second = NewId();
+            string seen = HostedSite.Run(people => string.Join("|", people.Select(person =>
+            {
+                string token = AuthorizationTokenManager.GenerateAuthorizationToken(new AuthorizationToken("user" + person, "pw", (int)person));
+                AuthorizationToken back = AuthorizationTokenManager.DecryptAuthorizationToken(token);
+                string tampered = token.Substring(0, token.Length - 1) + (token.EndsWith("0") ? "1" : "0");
+                return back.Username + "/" + back.PersonID + "/" + AuthorizationTokenManager.AuthorizationTokenIsValid(token) + "/" + AuthorizationTokenManager.AuthorizationTokenIsValid(tampered);
+            })), first, second);
+
+            Assert.Equal($"user{first}/{first}/True/False|user{second}/{second}/True/False", seen);
         }
 
         // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
