@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
+using System.Text;
+using System.Web;
 using System.Web.Hosting;
 using System.Xml.Linq;
 
@@ -39,6 +42,35 @@ namespace SELMELIN.Data.Tests
                 site = (HostedSite)ApplicationHost.CreateApplicationHost(typeof(HostedSite), "/", dir);
             }
             return (T)site.Call(call, values);
+        }
+
+        /// <summary>
+        /// Inside the site: a request that posts the file as the form's file field (multipart/form-data) becomes
+        /// HttpContext.Current, as while the site serves an upload.
+        /// </summary>
+        internal static void Post(string field, string fileName, byte[] file)
+        {
+            string boundary = Guid.NewGuid().ToString("N");
+            byte[] body = Encoding.ASCII.GetBytes($"--{boundary}\r\nContent-Disposition: form-data; name=\"{field}\"; filename=\"{fileName}\"\r\nContent-Type: application/octet-stream\r\n\r\n")
+                .Concat(file).Concat(Encoding.ASCII.GetBytes($"\r\n--{boundary}--\r\n")).ToArray();
+            HttpContext.Current = new HttpContext(new Upload(body, "multipart/form-data; boundary=" + boundary));
+        }
+
+        private sealed class Upload : SimpleWorkerRequest
+        {
+            private readonly byte[] body;
+            private readonly string type;
+
+            public Upload(byte[] body, string type) : base("upload", "", TextWriter.Null)
+            {
+                this.body = body;
+                this.type = type;
+            }
+
+            public override string GetHttpVerbName() { return "POST"; }
+            public override string GetKnownRequestHeader(int index) { return index == HeaderContentType ? type : index == HeaderContentLength ? body.Length.ToString() : base.GetKnownRequestHeader(index); }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
         }
 
         private static string Key(int bytes)

@@ -786,6 +786,45 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2L, Scalar<long>(Db, "select count(*) from import_master_list_items where batch_id = @p0 and company_id = @p1", request.batchGuid, user.company));
         }
 
+        // J36: the site's upload handler, in the site's host, imports a posted sheet: two new items and a known one
+        // are stored, the batch's header is marked succeeded and the backup file kept; a sheet with a row that fails
+        // validation is cancelled with its messages.
+        [Fact]
+        public void J36_UploadHandlerImportsPostedSheetOrCancelsIt()
+        {
+            LoginInfo user = NewUser();
+            var lists = new MasterListManager();
+            int listID;
+            using (new SignedIn(user))
+            {
+                listID = lists.SaveMasterItem(new MasterList { code = NewName("ml"), title = "Brands" }).id;
+                lists.SaveMasterListItem(new MasterListItem { master_list_id = listID, code = "A", title = "Old A" });
+            }
+            byte[] good = Sheet(new[] { "code", "title" }, new[] { "A", "Alpha" }, new[] { "B", "Beta" }, new[] { "C", "Gamma" });
+            byte[] bad = Sheet(new[] { "code", "title" }, new[] { "D", "Delta" }, new[] { "E", "" });
+
+            object[][] seen = HostedSite.Run(v => new[] { Upload(v, (byte[])v[3]), Upload(v, (byte[])v[4]) }, listID, user.person_id, user.company, good, bad);
+
+            Assert.True((bool)seen[0][0], (string)seen[0][1]);
+            Assert.Equal(new object[] { 2, 1, true }, seen[0].Skip(3));
+            Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, MasterListManager.GetMasterListItemsByMasterListID(listID).OrderBy(i => i.code).Select(i => i.title));
+            Assert.Equal(1, Scalar<int>(Db, "select result_status from import_header_master_list where batch_id = @p0 and filename = 'brands.xlsx'", seen[0][2]));
+            Assert.False((bool)seen[1][0]);
+            Assert.Contains("Error at Row:2, Title field not valid!", (string)seen[1][1]);
+            Assert.EndsWith("Import cancelled.Please review the import log!", (string)seen[1][1]);
+            Assert.Equal(0L, Scalar<long>(Db, "select count(*) from import_header_master_list where batch_id = @p0", seen[1][2]));
+        }
+
+        // Inside the site: the posted sheet goes through the upload handler, as the site's page runs it.
+        private static object[] Upload(object[] v, byte[] file)
+        {
+            HostedSite.Post("excelFile", "brands.xlsx", file);
+            var request = new SELMELIN.Data.DataImport.DataImportRequest((int)v[0], (int)Enums.SysEntityType.MasterListItem, HttpContext.Current.Request.Files["excelFile"]);
+            var service = new SELMELIN.Data.DataImport.ExcelImportService(request, (int)v[1], (int)v[2], "brands.xlsx", Db, "Npgsql", "@", new ApplicationDbContext());
+            SELMELIN.Data.DataImport.DataImportResponse response = service.HandleDataImport(false);
+            return new object[] { response.importSuccess, string.Join("\n", response.messages), request.batchGuid, response.insertedCount, response.updatedCount, File.Exists(HttpContext.Current.Request.MapPath("/Files/UserUploadedFiles/ExcelUploads/" + request.fileName)) };
+        }
+
         // J36: a row with a code but no title fails the master list's validation.
         [Fact]
         public void ExcelImportService_RefusesRowWithoutTitle()
