@@ -116,6 +116,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Yes, always", "No", "Sometimes" }, service.Get_CAT_QuestionChoice(question).OrderBy(c => c.choice_id).Select(c => c.description).ToArray());
         }
 
+        // J48: the choice search lists the company's choices, marked as used once a level asks their question.
+        [Fact]
+        public void J48_ChoiceSearchListsTheCompanysChoicesMarkedAsUsed()
+        {
+            int company = NewCompany();
+            int question = NewCompany();
+            var service = new QuestionChoiceService(Db, "Npgsql");
+            service.Upsertquestion(new CATQuestionChoiceDetail { description = "Yes", question_id = question }, 5, company);
+            service.Upsertquestion(new CATQuestionChoiceDetail { description = "No", question_id = question }, 5, company + 1);
+            new CATLevelQuestionRepository(Db, "Npgsql", "id").Insert(new CATLevelQuestion { cat_question_id = question, company_id = company, is_deleted = false });
+
+            object found = service.Searchquestion(new PagingQuery { filter = new List<FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "choice_id", sortOrder = "ASC" }, company);
+            var yes = Assert.Single((IEnumerable<CATQuestionChoice>)found.GetType().GetProperty("items").GetValue(found));
+
+            Assert.Equal("Yes", yes.description);
+            Assert.True(yes.is_used_question);
+        }
+
         // J50: a CAT's highest score adds up all its questions, each worth the points of its
         // choices at the level times the level's weight; "next question" asks each question once.
         [Fact]

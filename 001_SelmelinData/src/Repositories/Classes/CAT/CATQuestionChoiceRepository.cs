@@ -27,9 +27,10 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         /// The left join adds is_used_question, which is true when any level question references
         /// this choice's question. One choice can match several level rows, hence distinct.
         /// Distinct only merges rows that agree in every column.
+        /// The join sits in a derived table named as the choice table, so {where} reads the choice's columns.
         /// </summary>
-        public override string selectSql { get { return @"SELECT distinct cat_question_choice.*, case when cat_level_question.id > 0 then true else false end as is_used_question from cat_question_choice 
-                         left join cat_level_question on cat_level_question.cat_question_id = cat_question_choice.question_id {where} {orderby} {page_offset} {page_limit};"; } }
+        public override string selectSql { get { return @"SELECT * from (SELECT distinct cat_question_choice.*, case when cat_level_question.id > 0 then true else false end as is_used_question from cat_question_choice 
+                         left join cat_level_question on cat_level_question.cat_question_id = cat_question_choice.question_id) cat_question_choice {where} {orderby} {page_offset} {page_limit};"; } }
 
         /// <summary>
         /// Counts over the choice table alone, without the join that selectSql uses.
