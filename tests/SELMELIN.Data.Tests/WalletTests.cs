@@ -109,6 +109,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select users_target_type from cat_assign_entities_users_target where assign_cat_to_entities_id = @p0", saved.id));
         }
 
+        // J49: a copied CAT's level question gives its choices the points they have on the original.
+        [Fact]
+        public void J49_CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
+        {
+            int company = NewCompany(), question = NewCompany();
+            WebRequest.SignIn(5, company);
+            Scalar<int>("insert into cat_code_generation_setting(cat_prefix, cat_last_seq_no, cat_manual_input, is_deleted) select 'CAT', 0, false, false where not exists (select 1 from cat_code_generation_setting) returning id");
+            int setting = Scalar<int>("insert into cat_setting(title, company_id, is_active) values ('Safety', @p0, true) returning id", company);
+            int difficulty = Scalar<int>("insert into cat_difficulty_level(title, company_id, is_deleted) values ('Easy', @p0, false) returning id", company);
+            int level = Scalar<int>("insert into cat_setting_level(cat_setting_id, title, difficulty_level, weight, active, company_id, is_deleted) values (@p0, 'Easy', @p1, 1, true, @p2, false) returning id", setting, difficulty, company);
+            int asked = Scalar<int>("insert into cat_level_question(cat_question_id, cat_setting_level_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning id", question, level, company);
+            Scalar<int>("insert into cat_question_choice(description, question_id, company_id, is_deleted) values ('Yes', @p0, @p1, false), ('No', @p0, @p1, false);"
+                + "insert into cat_level_question_choice(cat_question_choice_id, cat_level_question_id, point, company_id, is_deleted) select choice_id, @p2, case description when 'Yes' then 4 else 1 end, @p1, false from cat_question_choice where question_id = @p0 returning id", question, company, asked);
+
+            var copy = new CATSettingService(Db, "Npgsql").CopyCAT(setting, company);
+
+            Assert.Equal("4,1", Scalar<string>("select string_agg(c.point::text, ',' order by c.cat_question_choice_id) from cat_level_question_choice c join cat_level_question q on q.id = c.cat_level_question_id join cat_setting_level s on s.id = q.cat_setting_level_id where s.cat_setting_id = @p0", copy.id));
+        }
+
         // J51: a smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]

@@ -383,10 +383,10 @@ namespace SELMELIN.Data.Services.CAT
                                 id = cATLevelQuestionRepository.UpsertCATLevelQuestion(details1, CurrentProfile.LoginUser.person_id, CurrentProfile.LoginUser.company);
                                 #region CATLevelQuestionChoice
                                 List<CATLevelQuestionChoiceDTO> details_default = new List<CATLevelQuestionChoiceDTO>();
-                                // Reads the choice points for the question, keyed by the new
-                                // level-question id. Each point is then written again against that
-                                // id.
-                                details_default = cATLevelQuestionChoiceRepository.GetCATLevelQuestionChoices(CATQuestionDtolist[j].cat_question_id, id.id, "choice_id", "ASC", CurrentProfile.LoginUser.person_id, CurrentProfile.LoginUser.company);
+                                // Reads the choice points for the question, keyed by the source
+                                // level-question id. Each point is then written again against the new
+                                // level-question id.
+                                details_default = cATLevelQuestionChoiceRepository.GetCATLevelQuestionChoices(CATQuestionDtolist[j].cat_question_id, CATQuestionDtolist[j].cat_level_question_id, "choice_id", "ASC", CurrentProfile.LoginUser.person_id, CurrentProfile.LoginUser.company);
                                 #endregion
                                 if (details_default.Count > 0)
                                 {
