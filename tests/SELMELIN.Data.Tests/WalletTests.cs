@@ -577,6 +577,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("6:5,4:10", Scalar<string>("select string_agg(action_id || ':' || amount, ',' order by id) from mywallet_entries where company_id = @p0", company));
         }
 
+        // J51: a wallet entry is read back with its action, so an edit that loads and saves it keeps the action.
+        [Fact]
+        public void J51_AWalletEntryLoadedAndSavedKeepsItsAction()
+        {
+            int company = NewCompany();
+            var service = new MyWalletEntriesService(Db, "Npgsql");
+            var saved = service.UpsertMywalletEntries(new MyWalletEntriesDetail { action_id_id = 3, rewardtype_id = 7, amount = 5, reward_valid_from = DateTime.Today, reward_valid_to = DateTime.Today.AddDays(9) }, 5, company);
+
+            var loaded = service.GetEntries(saved.id, company);
+            loaded.amount = 8;
+            service.UpsertMywalletEntries(loaded, 5, company);
+
+            Assert.Equal("3:8", Scalar<string>("select action_id || ':' || amount from mywallet_entries where id = @p0", saved.id));
+        }
+
         // J51: reward types saved on the rewards screen are listed by its search, for their
         // company only, and a title already taken is found whatever its case.
         [Fact]

@@ -183,7 +183,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                 {
                     // This reads the table directly, not the view, and does not filter on
                     // is_deleted or companyID.
-                    string Query = $@"SELECT c.* FROM mywallet_entries c WHERE id = " + id;
+                    string Query = $@"SELECT c.*, c.action_id AS action_id_id FROM mywallet_entries c WHERE id = " + id;
                     // FirstOrDefault gives null when no row has that id.
                     list = this.QueryContext<MyWalletEntriesDetail>(Query).FirstOrDefault();
                 }
