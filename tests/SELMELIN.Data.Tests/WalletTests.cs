@@ -561,6 +561,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Soap:5,Towel:8", Scalar<string>("select string_agg(title || ':' || price_list_value, ',' order by id) from poi_pricelist where company_id = @p0", company));
         }
 
+        // J56: a POI price list title already saved is found as taken.
+        [Fact]
+        public void J56_ATakenPoiPriceListTitleIsFound()
+        {
+            int company = NewCompany();
+            WebRequest.SignIn(5, company);
+            var service = new PoiPricelistService(Db, "Npgsql");
+            string title = "Soap " + Guid.NewGuid();
+            var soap = service.UpsertPoiPriceListDetails(new PoiPricelist_Detail { Item_ID = 1, title = title, price_value = 3, price_list_value = 4, date_from = DateTime.Today, date_to = DateTime.Today.AddDays(7) }, 5, company);
+
+            Assert.Equal(soap.id, Assert.Single(service.IsExist_List(title)).id);
+        }
+
         // J51: wallet entries are stored with the action they reward, and an edit changes it.
         [Fact]
         public void J51_WalletEntriesKeepTheActionTheyReward()

@@ -75,7 +75,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return PricelistdetailRepo.GetData("pricelist_description = '" + safeTitle + "' and is_deleted = false ", null).ToList();
+                return PricelistdetailRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
 
             }
             catch (Exception ex)
