@@ -109,6 +109,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select users_target_type from cat_assign_entities_users_target where assign_cat_to_entities_id = @p0", saved.id));
         }
 
+        // J49: a copied CAT's level question gives its choices the points they have on the original.
+        [Fact]
+        public void J49_CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
+        {
+            int company = NewCompany(), question = NewCompany();
+            WebRequest.SignIn(5, company);
+            Scalar<int>("insert into cat_code_generation_setting(cat_prefix, cat_last_seq_no, cat_manual_input, is_deleted) select 'CAT', 0, false, false where not exists (select 1 from cat_code_generation_setting) returning id");
+            int setting = Scalar<int>("insert into cat_setting(title, company_id, is_active) values ('Safety', @p0, true) returning id", company);
+            int difficulty = Scalar<int>("insert into cat_difficulty_level(title, company_id, is_deleted) values ('Easy', @p0, false) returning id", company);
+            int level = Scalar<int>("insert into cat_setting_level(cat_setting_id, title, difficulty_level, weight, active, company_id, is_deleted) values (@p0, 'Easy', @p1, 1, true, @p2, false) returning id", setting, difficulty, company);
+            int asked = Scalar<int>("insert into cat_level_question(cat_question_id, cat_setting_level_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning id", question, level, company);
+            Scalar<int>("insert into cat_question_choice(description, question_id, company_id, is_deleted) values ('Yes', @p0, @p1, false), ('No', @p0, @p1, false);"
+                + "insert into cat_level_question_choice(cat_question_choice_id, cat_level_question_id, point, company_id, is_deleted) select choice_id, @p2, case description when 'Yes' then 4 else 1 end, @p1, false from cat_question_choice where question_id = @p0 returning id", question, company, asked);
+
+            var copy = new CATSettingService(Db, "Npgsql").CopyCAT(setting, company);
+
+            Assert.Equal("4,1", Scalar<string>("select string_agg(c.point::text, ',' order by c.cat_question_choice_id) from cat_level_question_choice c join cat_level_question q on q.id = c.cat_level_question_id join cat_setting_level s on s.id = q.cat_setting_level_id where s.cat_setting_id = @p0", copy.id));
+        }
+
         // J51: a smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]
@@ -557,6 +576,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Soap:5,Towel:8", Scalar<string>("select string_agg(title || ':' || price_list_value, ',' order by id) from poi_pricelist where company_id = @p0", company));
         }
 
+        // J56: a POI price list title already saved is found as taken.
+        [Fact]
+        public void J56_ATakenPoiPriceListTitleIsFound()
+        {
+            int company = NewCompany();
+            WebRequest.SignIn(5, company);
+            var service = new PoiPricelistService(Db, "Npgsql");
+            string title = "Soap " + Guid.NewGuid();
+            var soap = service.UpsertPoiPriceListDetails(new PoiPricelist_Detail { Item_ID = 1, title = title, price_value = 3, price_list_value = 4, date_from = DateTime.Today, date_to = DateTime.Today.AddDays(7) }, 5, company);
+
+            Assert.Equal(soap.id, Assert.Single(service.IsExist_List(title)).id);
+        }
+
         // J51: wallet entries are stored with the action they reward, and an edit changes it.
         [Fact]
         public void J51_WalletEntriesKeepTheActionTheyReward()
@@ -571,6 +603,21 @@ namespace SELMELIN.Data.Tests
             service.UpsertMywalletEntries(share, 5, company);
 
             Assert.Equal("6:5,4:10", Scalar<string>("select string_agg(action_id || ':' || amount, ',' order by id) from mywallet_entries where company_id = @p0", company));
+        }
+
+        // J51: a wallet entry is read back with its action, so an edit that loads and saves it keeps the action.
+        [Fact]
+        public void J51_AWalletEntryLoadedAndSavedKeepsItsAction()
+        {
+            int company = NewCompany();
+            var service = new MyWalletEntriesService(Db, "Npgsql");
+            var saved = service.UpsertMywalletEntries(new MyWalletEntriesDetail { action_id_id = 3, rewardtype_id = 7, amount = 5, reward_valid_from = DateTime.Today, reward_valid_to = DateTime.Today.AddDays(9) }, 5, company);
+
+            var loaded = service.GetEntries(saved.id, company);
+            loaded.amount = 8;
+            service.UpsertMywalletEntries(loaded, 5, company);
+
+            Assert.Equal("3:8", Scalar<string>("select action_id || ':' || amount from mywallet_entries where id = @p0", saved.id));
         }
 
         // J51: reward types saved on the rewards screen are listed by its search, for their
