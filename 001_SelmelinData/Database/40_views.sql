@@ -2419,6 +2419,22 @@ left join company_stores s on s.store_id = qa.store_id
 left join person p on p.person_id = qa.person_id
 left join company_poi poi on poi.id = qa.poi_id;
 
+-- map:002_SELMELINPOCOs/src/SPIFundSearchMap.cs
+create view search_spifs as
+select b.spif_id,
+       b.code,
+       b.title,
+       b.description,
+       b.start_date,
+       b.end_date,
+       b.finalize_date,
+       b.status,
+       b.company_id,
+       b.recalculate,
+       b.is_deleted,
+       b.country
+from spif_header b;
+
 -- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
 create view search_task_action_header as
 select b.task_action_id

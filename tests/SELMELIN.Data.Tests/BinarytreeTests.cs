@@ -119,27 +119,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { from.ToString("yyyy-MM-dd") + " 0.6605 0.60876", from.AddDays(6).ToString("yyyy-MM-dd") + " 0.7125 0.64773" }, prices);
         }
 
-        // J10: the SPIF grid of a folder lists the company's SPIFs of that folder's statuses (approved ones with
-        // drafts and adopted templates), newest first, and tells the folder it was read for.
+        // J10: the SPIF grid of a folder lists the company's SPIF headers (saved by SaveSPIFHeader) of that folder's
+        // statuses (approved ones with drafts and adopted templates), newest first, and tells the folder it was read for.
         [Fact]
         public void J10_SpifGridListsTheFoldersSpifsAndNamesTheFolder()
         {
             int companyID = NewId();
             WebRequest.SignIn(NewId(), companyID);
-            using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
-            using (var cmd = new Npgsql.NpgsqlCommand("insert into search_spifs (code, title, status, company_id, is_deleted) values ('A', 'Approved', 70, @c, false), ('D', 'Draft', 10, @c, false), ('P', 'Published', 30, @c, false), ('O', 'Other', 70, @c + 1, false)", cnn))
-            {
-                cmd.Parameters.AddWithValue("c", companyID);
-                cnn.Open();
-                cmd.ExecuteNonQuery();
-            }
+            var spifs = new SPIFundsManager(new ApplicationDbContext());
+            foreach (var h in new[] { Tuple.Create("A", 70, companyID), Tuple.Create("D", 10, companyID), Tuple.Create("P", 30, companyID), Tuple.Create("O", 70, companyID + 1) })
+                spifs.SaveSPIFHeader(new SPIFHeader { title = h.Item1, status = h.Item2 }, 1, h.Item3);
             var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("70", "folder", "equals") }, sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
 
             dynamic grid = new SearchEngine(new ApplicationDbContext()).SearchSPIFunds(CurrentProfile.LoginUser, paging);
 
             Assert.NotNull(grid);
             Assert.Equal(70, (int)grid.Folder);
-            Assert.Equal(new[] { "D", "A" }, ((System.Collections.Generic.IEnumerable<SPIFundSearch>)grid).Select(s => s.code));
+            Assert.Equal(new[] { "D", "A" }, ((System.Collections.Generic.IEnumerable<SPIFundSearch>)grid).Select(s => s.title));
         }
 
         // J28: a person's wallet is read by the person's id (the wallet map's key), each person's own.
