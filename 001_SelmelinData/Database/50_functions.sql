@@ -199,7 +199,7 @@ create function open_requests(p_company_id integer, p_person_id integer, p_na te
 returns setof quote_request language plpgsql stable as
 $$
 begin
-    return query execute 'select * from quote_request where company_id <> $1 and status = 20 '
+    return query execute 'select * from quote_request where company_id <> $1 and status = 10 '
         || coalesce(p_filter, '') || ' ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') using p_company_id;
 end
 $$;
@@ -366,7 +366,7 @@ $$;
 -- ------------------------------------------------------------------ site search
 -- Products, companies and requests whose texts hold the term (SearchEngine.GlobalSearch sends it in lower case),
 -- of the categories named between commas in p_categories (SearchCategoryEnum: 200 company, 300 product, 400
--- request): public companies, their products, and requests open to offers (status 20). The numbers of the
+-- request): public companies, their products, and requests open to offers (status 10). The numbers of the
 -- caller's paging clause (" LIMIT 20 OFFSET 40", " LIMIT ALL OFFSET 0" or '') are read as the page's limit and offset.
 create function search_global(p_term text, p_categories text, p_limits text)
 returns table(title text, description text, link text, category integer, itemid integer)
@@ -385,7 +385,7 @@ select * from (
     union all
     select q.quote_descr, q.comments, 'request/' || q.quote_id, 400, q.quote_id
     from quote_request q
-    where p_categories like '%,400,%' and q.status = 20
+    where p_categories like '%,400,%' and q.status = 10
       and (lower(q.quote_descr) like '%' || p_term || '%' or lower(q.comments) like '%' || p_term || '%')
 ) r
 order by r.category, r.itemid

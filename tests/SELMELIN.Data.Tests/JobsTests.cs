@@ -94,8 +94,8 @@ namespace SELMELIN.Data.Tests
                 companyID = insert("insert into company (name, description, is_public) values ('Acme ' || @t, 'tools', true) returning company_id");
                 insert("insert into company (name, is_public) values ('Hidden ' || @t, false) returning company_id");
                 insert("insert into company_product (company_id, name, code, description) values (" + companyID + ", 'Drill', 'D1', 'a ' || upper(@t) || ' drill') returning product_id");
-                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Need ' || @t, 20) returning quote_id");
-                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Draft ' || @t, 10) returning quote_id");
+                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Need ' || @t, 10) returning quote_id");
+                insert("insert into quote_request (company_id, quote_descr, status) values (" + companyID + ", 'Ended ' || @t, 20) returning quote_id");
                 foreach (var status in new[] { Enums.TaskStatus.InProgress, Enums.TaskStatus.MYINPROGRESS, Enums.TaskStatus.PROJECT })
                     insert("insert into company_task (company_id, title, status, priority) values (" + companyID + ", @t, " + (int)status + ", 20) returning task_id");
             }
