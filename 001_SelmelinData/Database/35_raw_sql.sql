@@ -840,6 +840,10 @@ create table sys_questionnaire_question_type
     "order" integer,
     allow_for_questions boolean
 );
+-- The question types (QuestionType) with the codes their readers compare.
+insert into sys_questionnaire_question_type (type_id, type_code) values (10, 'presentation'), (20, 'text'), (30, 'multiplemany'),
+    (40, 'multiplesingle'), (50, 'date'), (60, 'boolean'), (70, 'slider'), (80, 'daterange'), (90, 'rangeslider'),
+    (100, 'multiplevalue'), (110, 'singlepoi'), (120, 'singleuser'), (130, 'multipleuser'), (140, 'multiplematrix');
 
 -- sql:001_SelmelinData/src/SearchEngine.11.cs, sql:001_SelmelinData/src/listManager.18.cs, sql:001_SelmelinData/src/listManager.19.cs
 create table sys_questionnaire_question_type_translation

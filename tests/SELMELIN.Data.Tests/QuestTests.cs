@@ -158,7 +158,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J16 export: the answers export of a questionnaire lists each answer detail of the
-        // finished sheets, of every person who answered, and nothing of a sheet left unanswered.
+        // finished sheets, of every person who answered, with its question type and whether the
+        // choice was selected, and nothing of a sheet left unanswered.
         [Fact]
         public void J16_AnswersExportListsDetailsOfEachFinishedSheet()
         {
@@ -201,6 +202,7 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(4, rows.Count);
                 Assert.Equal(new[] { "Ann P" + persons[0], "Ann P" + persons[0], "Ann P" + persons[1], "Ann P" + persons[1] }, rows.Select(r => sheet.Cells[r, columns["Full Name"]].Text).OrderBy(n => n).ToArray());
                 Assert.Equal(new[] { "No", "No", "Yes", "Yes" }, rows.Select(r => sheet.Cells[r, columns["Choice Description"]].Text).OrderBy(n => n).ToArray());
+                Assert.Equal(new[] { "multiplesingle No 0", "multiplesingle No 0", "multiplesingle Yes 1", "multiplesingle Yes 1" }, rows.Select(r => sheet.Cells[r, columns["Question Type"]].Text + " " + sheet.Cells[r, columns["Choice Description"]].Text + " " + sheet.Cells[r, columns["Was choice from Multiple Choice selected?"]].Text).OrderBy(n => n).ToArray());
                 Assert.All(rows, r => Assert.Equal("Is the shelf full?", sheet.Cells[r, columns["Question"]].Text));
             }
         }
