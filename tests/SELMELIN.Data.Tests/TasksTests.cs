@@ -421,8 +421,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
         }
         // J23: an action whose stores have no eligible people publishes without tasks, and the store's
-        // flight plan is empty; once tasks of the action are at the store, its flight plan and the
-        // export show the action with a row per task.
+        // flight plan and export are empty; once tasks of the action are at the store, its flight plan
+        // and the export show the action with a row per task.
         [Fact]
         public void J23_PublishWithoutEligiblePeopleThenFlightPlanAndExportOfPublishedTasks()
         {
@@ -444,16 +444,19 @@ namespace SELMELIN.Data.Tests
 
             TaskAction published = service.PublishTaskAction(actions.GetDataDeep(saved.task_action_id), planner, company, "");
             FlightPlanModel empty = service.SearchFlightPlanActions(company, store, planner, false, ref from, ref to);
+            Func<PagingQuery> request = () => new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(from, "start_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(to, "due_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(store.ToString(), "store_id", "equals", "") }, pageIndex = "1", pageSize = "10" };
+            byte[] none = service.FlightPlanExport(request(), planner, company, false);
             int made = tasks.GetData("task_action_header_id = " + saved.task_action_id).Count();
             foreach (int status in new[] { (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Resolved })
                 tasks.Insert(new Task { title = "Dress bay " + status, description = "", company_id = company, store_id = store, task_action_header_id = saved.task_action_id, status = status, priority = 20, estimated_time = 15, create_user = planner, last_user = planner, start_date = start, deadline = due, visible_from = DateTime.Today });
             FlightPlanModel plan = service.SearchFlightPlanActions(company, store, planner, false, ref from, ref to);
-            var request = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(from, "start_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(to, "due_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(store.ToString(), "store_id", "equals", "") }, pageIndex = "1", pageSize = "10" };
-            byte[] export = service.FlightPlanExport(request, planner, company, false);
+            byte[] export = service.FlightPlanExport(request(), planner, company, false);
 
             Assert.Equal((int)Enums.TaskActionStatus.Published, published.status);
             Assert.Equal(0, made);
             Assert.Empty(empty.GanttChart.ganntChartItems);
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(none)))
+                Assert.Equal(new[] { "Actions With Store Data", "Tasks" }, workbook.Workbook.Worksheets.Select(w => w.Name));
             Assert.Equal(new[] { saved.task_action_id }, plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(a => a.task_action_id));
             using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
             {

@@ -1214,6 +1214,8 @@ namespace SELMELIN.Data.Repositories
         {
             // Build LookUp
             List<ActionStoreExcel> ActionStoreData = ActionStores;
+            if (ActionStoreData.Count == 0)
+                return new List<POCOs.Tasks.TaskStoreActionExcel>();
             string whereClause = "WHERE header.task_action_header_id IN ( " + string.Join(", ", ActionStoreData.Select(x => x.task_action_id.ToString()).ToArray()) + " )";
             if (storeID > 0)
                 whereClause += " AND store_id=" + storeID;
@@ -1232,6 +1234,8 @@ namespace SELMELIN.Data.Repositories
         {
             // Build LookUp
             List<ActionStoreExcel> ActionStoreData = ActionStores;
+            if (ActionStoreData.Count == 0)
+                return new List<POCOs.Tasks.TaskStoreActionExcel>();
             string whereClause = "WHERE header.task_action_header_id IN ( " + string.Join(", ", ActionStoreData.Select(x => x.task_action_id.ToString()).ToArray()) + " )";
 
             whereClause += " AND store_id in(" + string.Join(",", storeIDs) + ")";
