@@ -202,7 +202,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J25: a task-list library saved with its own code keeps it, one saved with a generated code takes the
-        // task-list code setting's next code and advances it; a deleted library leaves the company's list.
+        // task-list code setting's next code, comes back with it, and advances it; a deleted library leaves
+        // the company's list.
         [Fact]
         public void J25_TasklistLibrariesSavedWithOwnOrGeneratedCodeAndDeletedFromTheList()
         {
@@ -219,6 +220,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("OWN-1", own.code);
             Assert.Equal(setting.question_library_code_prefix + setting.question_library_last_seq_no, service.TasklistLibraryDetails(company, generated.id).code);
+            Assert.Equal(setting.question_library_code_prefix + setting.question_library_last_seq_no, generated.code);
             Assert.Equal((int.Parse(setting.question_library_last_seq_no) + 1).ToString(), after.question_library_last_seq_no);
             Assert.Equal(new[] { generated.id }, service.TasklistLibrary(company).Select(l => l.id));
             Assert.Null(service.TasklistLibraryDetails(company, own.id));

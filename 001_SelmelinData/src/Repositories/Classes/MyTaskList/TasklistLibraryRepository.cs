@@ -73,6 +73,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
                     string code = Get_Code[0].question_code_prefix + Get_Code[0].question_last_seq_no;
                     string sqlUpdated = string.Format("UPDATE tasklist_library SET code = '" + code + "' WHERE id = '" + Entity.id + "';");
                     base.ExecuteQuery(sqlUpdated);
+                    Entity.code = code;
                     string updateSql = string.Empty;
                     // The stored counter is moved one past the value just used. For example, 7 is
                     // stored as 8 so that the next read differs.
