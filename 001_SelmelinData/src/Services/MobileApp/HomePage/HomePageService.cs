@@ -275,19 +275,16 @@ namespace SELMELIN.Data.Services.MobileApp.HomePage
                 detail1 = list.Where(x => x.id == id).FirstOrDefault();
                 list = list.Where(x => x.company_id == detail1.company_id).ToList();
                 int currentPos = list.IndexOf(detail1);
-                int newListItemIndex = 0;
                 // Moving the first entry UP or the last entry DOWN indexes out of range, and an
                 // unknown id has no entry. That is caught, logged and returned as false. Any movement other
                 // than UP or DOWN leaves detail2 empty.
                 if (movement == "UP")
                 {
                     detail2 = list[currentPos - 1];
-                    newListItemIndex = currentPos - 1;
                 }
                 else if (movement == "DOWN")
                 {
                     detail2 = list[currentPos + 1];
-                    newListItemIndex = currentPos + 1;
                 }
                 // Two separate updates are made. If the second one fails, the first stays written.
                 homepageRepo.UpdateOrder(detail1.id, detail2.serial_no);
