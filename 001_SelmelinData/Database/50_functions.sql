@@ -152,9 +152,14 @@ $$;
 create function delete_requestitem(p_quote_id integer) returns integer language sql as
 $$ with d as (delete from quote_request_item where quote_id = p_quote_id returning 1) select count(*)::integer from d $$;
 
-create function delete_request(p_quote_id integer, p_company_id integer) returns integer language plpgsql as
+-- QuoteRequestManager.deleteRequest passes the request's id as the text of SearchRequest.quote_id.
+create function delete_request(p_quote text, p_company_id integer) returns integer language plpgsql as
 $$
+declare p_quote_id integer := p_quote::integer;
 begin
+    if not exists (select 1 from quote_request where quote_id = p_quote_id and company_id = p_company_id) then
+        return 0;
+    end if;
     perform delete_approvals(p_quote_id, p_company_id);
     perform delete_requestitem(p_quote_id);
     delete from quote_offer where quote_id = p_quote_id;

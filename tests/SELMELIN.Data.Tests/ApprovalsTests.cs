@@ -306,6 +306,35 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4.50", line.maxCpUOM);
         }
 
+        // J12: deleting a request takes it with its offers only when the deleting company owns it.
+        [Fact]
+        public void J12_RequestDeletedOnlyByItsOwnCompany()
+        {
+            int buyer = NewCompany("Buyer Ltd"), other = NewCompany("Other Ltd");
+            var buyerLogin = Login(buyer, NewPerson("Buyer"));
+            int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Desks"), buyerLogin);
+            using (var db = new ApplicationDbContext())
+            {
+                db.quote_offer.Add(new quote_offer { quote_id = quoteID, company_id = other, status = (int)eOfferStatus.Submitted });
+                db.SaveChanges();
+            }
+            var request = new SearchRequest { quote_id = quoteID.ToString() };
+
+            new QuoteRequestManager(new ApplicationDbContext()).deleteRequest(request, Login(other, NewPerson("Other")));
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.True(db.quote_request.Any(q => q.quote_id == quoteID));
+                Assert.True(db.quote_offer.Any(o => o.quote_id == quoteID));
+            }
+
+            Assert.Equal(1, new QuoteRequestManager(new ApplicationDbContext()).deleteRequest(request, buyerLogin));
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.False(db.quote_request.Any(q => q.quote_id == quoteID));
+                Assert.False(db.quote_offer.Any(o => o.quote_id == quoteID));
+            }
+        }
+
         // J12 rule: a request submitted in a company with a titles chart waits on the superior's
         // title; the superior's rejection cancels it, and only the waiting title may answer.
         [Fact]
