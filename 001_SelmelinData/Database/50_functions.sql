@@ -226,13 +226,17 @@ begin
 end
 $$;
 
+-- The totals of the fees: their fee percentage is the charges' share of the accepted amounts; with none, zero sums
+-- and the empty date (DateTime's default, as ApprovalsManager stores a charge without a response).
 create function search_company_transactions_totals_table(p_company_id integer, p_folder text, p_filter text, p_search text, p_order text)
 returns table(id integer, quote_id integer, offer_id integer, quote_descr text, requestor_company_name text,
               requestor_company_id integer, offer_accepted_amount numeric, fee_percentage numeric, charge_amount numeric,
               resp_date timestamp)
 language sql stable as
 $$
-select 0, 0, 0, null::text, null::text, p_company_id, sum(t.offer_accepted_amount), null::numeric, sum(t.charge_amount), max(t.resp_date)
+select 0, 0, 0, null::text, null::text, p_company_id, coalesce(sum(t.offer_accepted_amount), 0),
+       coalesce(sum(t.charge_amount) * 100 / nullif(sum(t.offer_accepted_amount), 0), 0), coalesce(sum(t.charge_amount), 0),
+       coalesce(max(t.resp_date), '0001-01-01')
 from search_company_transactions_table(p_company_id, p_folder, p_filter, p_search, '') t
 $$;
 

@@ -93,7 +93,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J03: paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
-        // none left, and a charge already paid or of another company is not paid.
+        // none left, and a charge already paid or of another company is not paid; the outstanding balance sums the
+        // unpaid charges before, and is zero after.
         [Fact]
         public void J03_OutstandingFeesArePaidOnce()
         {
@@ -107,6 +108,11 @@ namespace SELMELIN.Data.Tests
                 db.SaveChanges();
             }
 
+            WebRequest.SignIn(7, company);
+            var owed = new TransactionFeesManager(new ApplicationDbContext()).getOutstandingBalance(company);
+            Assert.Equal(new[] { 1500m, 42.5m }, new[] { owed.offer_accepted_amount, owed.charge_amount });
+            Assert.Equal(2.8333m, Math.Round(owed.fee_percentage, 4));
+
             Assert.True(new TransactionFeesManager(new ApplicationDbContext()).payOutstandingFees(company, 7));
             Assert.True(new TransactionFeesManager(new ApplicationDbContext()).payOutstandingFees(company, 7));
 
@@ -116,6 +122,8 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(new[] { 1, 2 }, db.sys_transaction_payment_detail.Where(d => d.company_id == company).Select(d => d.offer_id).OrderBy(o => o).ToArray());
             }
             Assert.Equal(0L, Count("select count(*) from sys_company_transaction where companyid = @p0 and folder = 1", company));
+            var none = new TransactionFeesManager(new ApplicationDbContext()).getOutstandingBalance(company);
+            Assert.Equal(new[] { 0m, 0m, 0m }, new[] { none.offer_accepted_amount, none.fee_percentage, none.charge_amount });
         }
 
         // J03: registering again under the same e-mail before activating drops the earlier pending registration
