@@ -189,25 +189,92 @@ end
 $$;
 
 -- ------------------------------------------------------------------ quote requests and transaction fees
-create function running_requests(p_company_id integer, p_person_id integer, p_na text, p_filter text, p_search text,
+-- The request grids (RunningReqDbProcMapClass): SearchRequests lists the company's own requests (open_requests),
+-- SearchRunningRequests the other companies' running and ended ones (running_requests); each caller passes (person,
+-- company, ' LIMIT n OFFSET m' or '', its filter on quote_request, its " Where 1=1 and ..." filter on the row or '',
+-- ORDER BY, language) and adds its own company condition. A row carries the viewing company's offer, or on its own
+-- request the last submitted one (status > 1, as QuoteRequestManager counts them), and the person's view states.
+create type quote_request_grid_row as (
+    quote_id integer, company_id integer, status integer, status_descr text, currency_id integer, datefrom timestamp,
+    dateto timestamp, timefrom time, timeto time, create_date timestamp, create_time time, last_update timestamp,
+    last_user text, delivery_date timestamp, delivery_id integer, deliverycostin integer, comments text, ui_source text,
+    extra_rules text, quote_description text, folder integer, setting_id integer, allowovarqty integer,
+    allowmessaging integer, visiblebestoffer integer, visiblemaxcost integer, group_id integer, type_id integer,
+    notification_id integer, notification_type integer, notification_group integer, onclose integer,
+    onchangeoffer integer, onoffer integer, onopen integer, address_description text, address text, postcode text,
+    city_id integer, city_description text, state_description text, country_description text, person_id integer,
+    first_name text, last_name text, company_name text, company_description text, uid text, offer_id integer,
+    last_date timestamp, enable_upgrade_offer integer, offers_count integer, total_offers_count integer,
+    total_request_cost numeric, view_status integer, unread_messages_flag_entries_count integer,
+    unread_messages_flag_my_entries_count integer, unread_messages_flag integer, unread_offers_count integer);
+
+create function running_requests(p_person_id integer, p_company_id integer, p_limit text, p_filter text, p_search text,
                                  p_order text, p_language text)
-returns setof quote_request language plpgsql stable as
+returns setof quote_request_grid_row language plpgsql stable as
 $$
 begin
-    return query execute 'select * from quote_request where company_id = $1 and coalesce(status, 0) not in (40, 50) '
-        || coalesce(p_filter, '') || ' ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') using p_company_id;
+    return query execute
+       $q$select * from (select quote_request.quote_id, quote_request.company_id, coalesce(quote_request.status, 0) as status,
+               case o.status when 1 then 'Saved' when 2 then 'Submitted' when 3 then 'Accepted' when 4 then 'Rejected'
+                    else 'Not Submitted' end as status_descr, coalesce(quote_request.currency_id, 0) as currency_id,
+               coalesce(quote_request.datefrom, '0001-01-01') as datefrom, coalesce(quote_request.dateto, '0001-01-01') as dateto,
+               coalesce(quote_request.timefrom, '00:00') as timefrom, coalesce(quote_request.timeto, '00:00') as timeto,
+               coalesce(quote_request.create_date, '0001-01-01') as create_date, coalesce(quote_request.create_time, '00:00') as create_time,
+               coalesce(quote_request.last_update, quote_request.create_date, '0001-01-01') as last_update, quote_request.last_user,
+               coalesce(quote_request.delivery_date, '0001-01-01') as delivery_date, coalesce(quote_request.delivery_id, 0) as delivery_id,
+               coalesce(quote_request.deliverycostin, 0) as deliverycostin, quote_request.comments, quote_request.ui_source,
+               quote_request.extra_rules, quote_request.quote_descr as quote_description, quote_request.folder,
+               coalesce(s.setting_id, 0) as setting_id, coalesce(s.allowovarqty, 0) as allowovarqty,
+               coalesce(s.allowmessaging, 0) as allowmessaging, coalesce(s.visiblebestoffer, 0) as visiblebestoffer,
+               coalesce(s.visiblemaxcost, 0) as visiblemaxcost, coalesce(t.group_id, 0) as group_id, coalesce(t.target_id, 0) as type_id,
+               coalesce(n.notification_id, 0) as notification_id, coalesce(n.notification_type, 0) as notification_type,
+               coalesce(n.notifcation_group, 0) as notification_group, coalesce(n.onclose, 0) as onclose,
+               coalesce(n.onchangeoffer, 0) as onchangeoffer, coalesce(n.onoffer, 0) as onoffer, coalesce(n.onopen, 0) as onopen,
+               a.description as address_description, a.address, a.postcode, coalesce(a.city_id, 0) as city_id, ci.city_description,
+               st.state_description, co.country_description, coalesce(p.person_id, 0) as person_id, p.first_name, p.last_name,
+               c.name as company_name, c.description as company_description, c.uid, coalesce(o.offer_id, 0) as offer_id,
+               coalesce(o.last_date, '0001-01-01') as last_date, coalesce(o.enable_upgrade_offer, 0) as enable_upgrade_offer,
+               oc.offers_count, oc.offers_count as total_offers_count, coalesce(quote_request.target_cost_total, 0) as total_request_cost,
+               coalesce(case when quote_request.company_id = $2
+                   then (select v.view_status from quote_request_folder_view_status v where v.quote_id = quote_request.quote_id and v.person_id = $1)
+                   else (select v.view_status from quote_request_running_view_status v where v.quote_id = quote_request.quote_id and v.person_id = $1)
+                   end, 0) as view_status,
+               m.entries as unread_messages_flag_entries_count, m.mine as unread_messages_flag_my_entries_count,
+               case when m.unread > 0 or (m.entries > 0 and m.mine = 0) then 1 else 0 end as unread_messages_flag,
+               oc.unread_offers_count
+          from quote_request
+          left join quote_request_setting s on s.quote_id = quote_request.quote_id
+          left join quote_request_notification n on n.quote_id = quote_request.quote_id
+          left join quote_request_target t on t.quote_id = quote_request.quote_id
+          left join person p on p.username = quote_request.create_user
+          left join company c on c.company_id = quote_request.company_id
+          left join company_addresses a on a.address_id = quote_request.delivery_id
+          left join sys_city ci on ci.city_id = a.city_id
+          left join sys_state st on st.state_id = a.state_id
+          left join sys_country co on co.country_id = a.country_id
+          left join lateral (select x.offer_id, x.last_date, x.enable_upgrade_offer, x.status from quote_offer x
+                              where x.quote_id = quote_request.quote_id
+                                and (x.company_id = $2 or (quote_request.company_id = $2 and x.status > 1))
+                              order by x.offer_id desc limit 1) o on true
+          cross join lateral (select count(*)::integer as offers_count,
+                                     count(*) filter (where not exists (select 1 from quote_offer_view_status v
+                                         where v.offer_id = x.offer_id and v.person_id = $1 and v.view_status = 1))::integer as unread_offers_count
+                                from quote_offer x where x.quote_id = quote_request.quote_id and x.status > 1) oc
+          cross join lateral (select count(*)::integer as entries, count(*) filter (where v.person_id = $1)::integer as mine,
+                                     count(*) filter (where v.person_id = $1 and v.view_status = 0) as unread
+                                from quote_message_view_status v
+                               where v.request_id = quote_request.quote_id
+                                 and (v.offerer_company_id = $2 or quote_request.company_id = $2)) m
+         where (quote_request.company_id = $2 or quote_request.status in (10, 20)) $q$
+       || coalesce(p_filter, '') || ') r ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') || ' ' || coalesce(p_limit, '')
+    using p_person_id, p_company_id;
 end
 $$;
 
-create function open_requests(p_company_id integer, p_person_id integer, p_na text, p_filter text, p_search text,
+create function open_requests(p_person_id integer, p_company_id integer, p_limit text, p_filter text, p_search text,
                               p_order text, p_language text)
-returns setof quote_request language plpgsql stable as
-$$
-begin
-    return query execute 'select * from quote_request where company_id <> $1 and status = 10 '
-        || coalesce(p_filter, '') || ' ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') using p_company_id;
-end
-$$;
+returns setof quote_request_grid_row language sql stable as
+$$ select * from running_requests(p_person_id, p_company_id, p_limit, p_filter, p_search, p_order, p_language) $$;
 
 -- Fees of the accepted offers of a company, as they are recorded in sys_company_transaction (folder 1 outstanding, 2 paid).
 create function search_company_transactions_table(p_company_id integer, p_folder text, p_filter text, p_search text, p_order text)

@@ -306,6 +306,41 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4.50", line.maxCpUOM);
         }
 
+        // J12: the request grids: a company's requests of a folder are listed with their requestor and offer count,
+        // another company's not; the running requests grid lists another company's running request, not the company's own.
+        [Fact]
+        public void J12_RequestGridsListTheirCompanysRequests()
+        {
+            int buyer = NewCompany("Buyer Ltd"), other = NewCompany("Other Ltd");
+            var buyerLogin = Login(buyer, NewPerson("Buyer"));
+            var otherLogin = Login(other, NewPerson("Other"));
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            int pens, ink, lamps;
+            using (var db = new ApplicationDbContext())
+            {
+                buyerLogin.username = db.person.Find(buyerLogin.person_id).username;
+                otherLogin.username = db.person.Find(otherLogin.person_id).username;
+                pens = new QuoteRequestManager(db).SaveQuoteRequest(NewRequest(tag + " pens"), buyerLogin);
+                ink = new QuoteRequestManager(db).SaveQuoteRequest(NewRequest(tag + " ink"), buyerLogin);
+                lamps = new QuoteRequestManager(db).SaveQuoteRequest(NewRequest(tag + " lamps"), otherLogin);
+                db.quote_request.Find(ink).status = 10;
+                db.quote_request.Find(lamps).status = 10;
+                db.quote_offer.Add(new quote_offer { quote_id = pens, company_id = other, status = (int)eOfferStatus.Submitted });
+                db.SaveChanges();
+            }
+            WebRequest.SignIn(buyerLogin.person_id, buyer);
+            Func<string, string, PagingQuery> paging = (key, value) => new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(value, key, key == "folder" ? "equals" : "like") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object mine = new SearchEngine(new ApplicationDbContext()).SearchRequests(buyerLogin, paging("folder", "1"));
+            object running = new SearchEngine(new ApplicationDbContext()).SearchRunningRequests(buyerLogin, paging("quote_descr", tag));
+
+            var rows = ((List<SearchRequest>)mine.GetType().GetProperty("data").GetValue(mine)).OrderBy(r => int.Parse(r.quote_id));
+            Assert.Equal(new[] { pens + " Buyer Tester 1", ink + " Buyer Tester 0" }, rows.Select(r => r.quote_id + " " + r.requestor + " " + r.offers_count));
+            Assert.Equal(2, (int)mine.GetType().GetProperty("count").GetValue(mine));
+            var seen = Assert.Single((List<SearchRequest>)running.GetType().GetProperty("content").GetValue(running));
+            Assert.Equal(lamps + " Other Tester", seen.quote_id + " " + seen.requestor);
+        }
+
         // J12: deleting a request takes it with its offers only when the deleting company owns it.
         [Fact]
         public void J12_RequestDeletedOnlyByItsOwnCompany()
