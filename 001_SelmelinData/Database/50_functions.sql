@@ -331,37 +331,59 @@ end
 $$;
 
 -- ------------------------------------------------------------------ users, stores, profiles
+-- The users of a company (CompanyUser, CompanyUserSearch): the callers' filters name the person row as prsn (with its
+-- first store's code, description, role as role_id_store and area) and the login's lockout as am, as
+-- PersonManager.getPersonVMByUserID reads it; user and licence type from person_permissions, the role of the company.
+create type company_user_row as (
+    store_code text, store_description text, email text, username text, name text, surname text, title integer,
+    preferred_lang text, timezone_id integer, default_pharmacy_id integer, default_mobile_language_id integer,
+    min_favorite_pharmacy integer, birthdate text, google_account text, msn_account text, facebook_account text,
+    gender integer, mobile text, phone text, person_id integer, personal_description text, company_id integer,
+    employee_code text, user_type integer, license_type integer, user_type_description text,
+    license_type_description text, active boolean, role_description text, role_id integer, role_id_store integer,
+    area_id integer, address text, city text, country integer, age integer, favorite integer, skin_type integer,
+    preferences text, poi_member_access text, interestedin integer, user_lockedout integer);
+
 create function search_company_users(p_company_id integer, p_filter text, p_limit text, p_language text)
-returns table(store_code text, email text, username text, name text, surname text, title integer, birthdate text,
-              google_account text, msn_account text, facebook_account text, gender integer, mobile text, phone text,
-              person_id integer, personal_description text, company_id integer, employee_code text, user_type integer,
-              license_type integer, user_type_description text, license_type_description text, active boolean,
-              user_lockedout integer, role_description text, role_id integer)
-language plpgsql stable as
+returns setof company_user_row language plpgsql stable as
 $$
 begin
     return query execute
-       'select * from (select distinct on (p.person_id) null::text as store_code, p.email, p.username, p.first_name as name,
-               p.last_name as surname, p.title, p.birthdate, p.google_account, p.msn_account, p.facebook_account, p.gender,
-               p.mobile, p.phone, p.person_id, p.personal_description, cp.company_id, p.employee_code, null::integer as user_type,
-               null::integer as license_type, null::text as user_type_description, null::text as license_type_description,
-               coalesce(p.activated, 1) = 1 as active, 0 as user_lockedout, r.description as role_description, r.role_id
+       $q$select prsn.*, am.islockedout as user_lockedout from (select st.store_code, st.store_description, p.email, p.username,
+               p.first_name as name, p.last_name as surname, coalesce(p.title, 0) as title, p.preferred_lang,
+               coalesce(p.timezone_id, 0) as timezone_id, coalesce(p.default_pharmacy_id, 0) as default_pharmacy_id,
+               coalesce(p.default_mobile_language_id, 0) as default_mobile_language_id,
+               coalesce(p.min_favorite_pharmacy, 0) as min_favorite_pharmacy, p.birthdate, p.google_account, p.msn_account,
+               p.facebook_account, coalesce(p.gender, 0) as gender, p.mobile, p.phone, p.person_id, p.personal_description,
+               cp.company_id, p.employee_code, coalesce(pp.user_type, 0) as user_type, coalesce(pp.license_type, 0) as license_type,
+               ut.type_description as user_type_description, lt.type_description as license_type_description,
+               coalesce(p.activated, 1) = 1 as active, r.description as role_description, coalesce(r.role_id, 0) as role_id,
+               coalesce(st.role_id, 0) as role_id_store, st.area_id, p.address, p.city, coalesce(p.country, 0) as country,
+               coalesce(p.age, 0) as age, coalesce(p.favorite, 0) as favorite, coalesce(p.skin_type, 0) as skin_type,
+               p.preferences, null::text as poi_member_access, coalesce(p.interestedin, 0) as interestedin
           from company_people cp join person p on p.person_id = cp.person_id
-          left join person_company_role pcr on pcr.person_id = p.person_id and pcr.company_id = cp.company_id
-          left join company_role r on r.role_id = pcr.role_id
-         where cp.company_id = $1 order by p.person_id) u where true '
+          left join lateral (select x.user_type, x.license_type from person_permissions x
+                              where x.person_id = p.person_id and x.company_id = cp.company_id order by x.permission_id desc limit 1) pp on true
+          left join sys_user_type ut on ut.type_id = pp.user_type
+          left join sys_user_licensetype lt on lt.type_id = pp.license_type
+          left join lateral (select y.role_id, y.description from person_company_role x
+                               join company_role y on y.role_id = x.role_id and y.company_id = x.company_id
+                              where x.person_id = p.person_id and x.company_id = cp.company_id order by x.person_company_role_id desc limit 1) r on true
+          left join lateral (select s.store_code, s.description as store_description, u.role_id,
+                                    (select min(a.store_area_id) from company_store_area_stores a where a.store_id = s.store_id) as area_id
+                               from company_store_users u join company_stores s on s.store_id = u.store_id
+                              where u.user_id = p.person_id and u.company_id = cp.company_id order by u.store_id limit 1) st on true
+         where cp.company_id = $1) prsn
+         cross join lateral (select coalesce(max(case when u."LockoutEndDateUtc" > now() then 1 else 0 end), 0) as islockedout
+                               from "AspNetUsers" u where u."UserName" = prsn.username) am
+         where true $q$
        || coalesce(p_filter, '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end
 $$;
 
 create function company_users(p_company_id integer, p_order text, p_limit text, p_language text)
-returns table(store_code text, email text, username text, name text, surname text, title integer, birthdate text,
-              google_account text, msn_account text, facebook_account text, gender integer, mobile text, phone text,
-              person_id integer, personal_description text, company_id integer, employee_code text, user_type integer,
-              license_type integer, user_type_description text, license_type_description text, active boolean,
-              user_lockedout integer, role_description text, role_id integer)
-language sql stable as
+returns setof company_user_row language sql stable as
 $$ select * from search_company_users(p_company_id, p_order, p_limit, p_language) $$;
 
 create function fg_get_company_store_dev(p_company_id integer, p_person_id integer, p_access_level integer, p_attribute_type integer)

@@ -141,5 +141,35 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(9, manager.GetPersonCompanyRoleID(personID, companyID));
             Assert.Single(new ApplicationDbContext().person_company_role.Where(r => r.person_id == personID && r.company_id == companyID).ToList());
         }
+
+        // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
+        // of that company and the user type of its permissions; a user of another company or of another name is not listed.
+        [Fact]
+        public void J05_UsersGridListsTheCompanysUsersByUsernameWithRoleAndUserType()
+        {
+            int companyID = NewCompanyID();
+            string tag = "u" + companyID;
+            using (var db = new ApplicationDbContext())
+            {
+                db.Database.ExecuteSqlCommand("insert into company_role (role_id, company_id, description) values (@p0, @p0, 'Buyer'), (@p0, @p1, 'Seller')", companyID, companyID + 1);
+                foreach (var u in new[] { Tuple.Create(tag + "a", companyID), Tuple.Create(tag + "b", companyID), Tuple.Create("other" + companyID, companyID), Tuple.Create(tag + "c", companyID + 1) })
+                {
+                    var p = new person { first_name = "F", last_name = "L", username = u.Item1 };
+                    db.person.Add(p);
+                    db.SaveChanges();
+                    db.Database.ExecuteSqlCommand("insert into company_people (company_id, person_id) values (@p0, @p1)", u.Item2, p.person_id);
+                    db.person_permissions.Add(new person_permissions { person_id = p.person_id, company_id = u.Item2, user_type = 2, license_type = 1, active = true, last_update = DateTime.Now });
+                    db.SaveChanges();
+                    Assert.True(new PersonManager(new ApplicationDbContext()).AddUpdatePersonCompanyRole(p.person_id, u.Item2, companyID, Login(u.Item2)));
+                }
+            }
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(tag, "username", "like") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).Users(Login(companyID), paging);
+
+            var users = (System.Collections.Generic.List<CompanyUser>)grid.GetType().GetProperty("data").GetValue(grid);
+            Assert.Equal(new[] { tag + "a Buyer 2", tag + "b Buyer 2" }, users.Select(u => u.username + " " + u.role_description + " " + u.user_type));
+            Assert.Equal(2, (int)grid.GetType().GetProperty("count").GetValue(grid));
+        }
     }
 }
