@@ -414,13 +414,15 @@ returns table(conversation_id integer, subject text, last_activity_date timestam
               unread_msg_count integer, new_conversation integer, msg text)
 language sql stable as
 $$
-select c.conv_id, c.title, coalesce(m.send_date, c.last_date, c.create_date), coalesce(m.send_time, c.last_time, c.create_time),
-       to_char(coalesce(m.send_date, c.last_date, c.create_date), 'DD/MM/YYYY'), coalesce(m.msg_id, 0), m.sender_id,
-       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), 0, case when m.msg_id is null then 1 else 0 end, m.message
+select c.conv_id, c.title, date_trunc('day', coalesce(m.send_date, c.last_date, c.create_date)), coalesce(m.send_time, c.last_time, c.create_time),
+       to_char(coalesce(m.send_date, c.last_date, c.create_date), 'DD/MM/YYYY'), coalesce(m.msg_id, 0), coalesce(m.sender_id, 0),
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), coalesce(v.unread_message_count, 0),
+       case when m.msg_id is null then 1 else 0 end, m.message
 from conv_participant cp
 join conv_conversation c on c.conv_id = cp.conv_id
 left join lateral (select * from conv_message x where x.conv_id = c.conv_id order by x.msg_id desc limit 1) m on true
 left join person p on p.person_id = m.sender_id
+left join conv_viewstate v on v.conv_id = c.conv_id and v.person_id = p_person_id
 where cp.person_id = p_person_id
 order by 3 desc, 4 desc
 $$;

@@ -138,6 +138,38 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, chat.Mobile_GetAllUnreadMessagesCount(bob.person_id, companyID, seen));
         }
 
+        // J14: a participant's conversations list shows a conversation without messages too, and one with messages with
+        // the unread count of his view state and its last activity at the last message's time.
+        [Fact]
+        public void J14_ConversationsListedWithUnreadCountAndLastActivity()
+        {
+            int companyID = NewId();
+            person ann = NewPerson("Ann", "List");
+            person bob = NewPerson("Bob", "List");
+            int talk, quiet;
+            using (var db = new ApplicationDbContext())
+            {
+                var a = db.conv_conversation.Add(new conv_conversation { company_id = companyID, title = "Talk", description = "", create_date = DateTime.Now, create_time = DateTime.Now.TimeOfDay, last_date = DateTime.Now, last_time = DateTime.Now.TimeOfDay });
+                var b = db.conv_conversation.Add(new conv_conversation { company_id = companyID, title = "Quiet", description = "", create_date = DateTime.Now, create_time = DateTime.Now.TimeOfDay, last_date = DateTime.Now, last_time = DateTime.Now.TimeOfDay });
+                db.SaveChanges();
+                talk = a.conv_id;
+                quiet = b.conv_id;
+            }
+            var manager = new messagingManager(new ApplicationDbContext());
+            manager.AddParticipants(talk, new List<ConvParticipant> { new ConvParticipant { person_id = bob.person_id } });
+            manager.AddParticipants(quiet, new List<ConvParticipant> { new ConvParticipant { person_id = bob.person_id } });
+            manager.GetOrCreateConvPersonViewState(talk, bob.person_id);
+            DateTime before = DateTime.Now.AddSeconds(-1);
+            manager.AddNewConvMessage("Hello", talk, ann.person_id, companyID);
+            manager.AddNewConvMessage("Anyone?", talk, ann.person_id, companyID);
+
+            object list = new SearchEngine(new ApplicationDbContext()).search_conversations(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" }, bob.person_id);
+
+            var rows = (List<ConvConversation>)list.GetType().GetProperty("data").GetValue(list);
+            Assert.Equal(new[] { quiet + " 0 0", talk + " " + ann.person_id + " 2" }, rows.Select(c => c.conversation_id + " " + c.last_activity_person + " " + c.unread_msg_count));
+            Assert.InRange(rows[1].last_activity_date, before, DateTime.Now);
+        }
+
         // J09: the Excel templates offered for a scorecard data import are numbered by the data type they load.
         [Fact]
         public void ListManager_NumbersImportTemplatesByDataType()
