@@ -1,8 +1,8 @@
 -- Misc part: what the messaging, registration and schedule files need beyond the files before this one.
 
--- The messages grid (SearchEngine.SearchMessages): the rows of one folder of the person, as recipient or as sender,
--- with the sender and the recipient of each row. p_filter is a condition on messaging_message, sender and
--- receipient (the names the grid's filters use); p_limit is the page.
+-- The messages grid (SearchEngine.SearchMessages): the messages of one folder of the person, as recipient or as sender,
+-- one row a message with its sender and (of the sent folder's row for each recipient) its first recipient. p_filter is
+-- a condition on messaging_message, sender and receipient (the names the grid's filters use); p_limit is the page.
 create or replace function search_messages(p_person_id text, p_folder_id text, p_filter text, p_limit text)
 returns table(message_id integer, subject text, messagecontent text, sender text, recipient text, messagedate timestamp,
               messagetime time, read integer, sendername text, recipientname text, folder_id text, allrecipientsname text,
@@ -11,7 +11,7 @@ language plpgsql stable as
 $$
 begin
     return query execute
-       'select messaging_message.message_id, messaging_message.subject, messaging_message.message, sender.username, receipient.username,
+       'select distinct on (messaging_message.message_id) messaging_message.message_id, messaging_message.subject, messaging_message.message, sender.username, receipient.username,
                messaging_message.create_date, messaging_message.create_time, r.read,
                trim(coalesce(sender.first_name, '''') || '' '' || coalesce(sender.last_name, '''')),
                trim(coalesce(receipient.first_name, '''') || '' '' || coalesce(receipient.last_name, '''')),
@@ -24,7 +24,7 @@ begin
           left join person sender on sender.person_id = messaging_message.person_id
           left join person receipient on receipient.person_id = r.person_id
          where r.folder_id = $1 and (r.person_id = $2 or messaging_message.person_id = $2) and ('
-       || coalesce(nullif(p_filter, ''), 'true') || ') order by messaging_message.message_id desc ' || coalesce(p_limit, '')
+       || coalesce(nullif(p_filter, ''), 'true') || ') order by messaging_message.message_id desc, r.recipient_order ' || coalesce(p_limit, '')
     using p_folder_id::integer, p_person_id::integer;
 end
 $$;

@@ -68,6 +68,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(sender.username, details.sender_username);
         }
 
+        // J14: the sender's sent folder grid lists a message sent to two people once, and counts it once.
+        [Fact]
+        public void J14_SentFolderGridListsAMessageOnceForAllItsRecipients()
+        {
+            person sender = NewPerson("Ann", "Grid");
+            var recipients = new[] { NewPerson("Bob", "Grid"), NewPerson("Cid", "Grid") }.Select(p => new ProfileEmails { person_id = p.person_id.ToString(), email = p.username, name = p.first_name }).ToList();
+            message sent = new messagingManager(new ApplicationDbContext()).SendMessage(new message { message_id = "0", subject = "Shelves", messagecontent = "Count them." }, recipients, sender.username);
+            var login = new LoginInfo { person_id = sender.person_id, username = sender.username, language = "en" };
+            WebRequest.SignIn(sender.person_id, 0);
+
+            object grid = new SearchEngine(new ApplicationDbContext()).SearchMessages(login, new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("3", "folder_id") }, pageIndex = "1", pageSize = "10" });
+
+            var rows = (List<message_vm>)grid.GetType().GetProperty("data").GetValue(grid);
+            Assert.Equal(sent.message_id, Assert.Single(rows).message_id.ToString());
+            Assert.Equal(1, (int)grid.GetType().GetProperty("rowCount").GetValue(grid));
+        }
+
         // J14: in a conversation a participant's unread messages are the others' ones after the last he has seen.
         [Fact]
         public void MessagingManager_ConversationUnreadMessagesAreOthersAfterTheLastSeen()
