@@ -152,9 +152,14 @@ $$;
 create function delete_requestitem(p_quote_id integer) returns integer language sql as
 $$ with d as (delete from quote_request_item where quote_id = p_quote_id returning 1) select count(*)::integer from d $$;
 
-create function delete_request(p_quote_id integer, p_company_id integer) returns integer language plpgsql as
+-- QuoteRequestManager.deleteRequest passes the request's id as the text of SearchRequest.quote_id.
+create function delete_request(p_quote text, p_company_id integer) returns integer language plpgsql as
 $$
+declare p_quote_id integer := p_quote::integer;
 begin
+    if not exists (select 1 from quote_request where quote_id = p_quote_id and company_id = p_company_id) then
+        return 0;
+    end if;
     perform delete_approvals(p_quote_id, p_company_id);
     perform delete_requestitem(p_quote_id);
     delete from quote_offer where quote_id = p_quote_id;
@@ -184,25 +189,92 @@ end
 $$;
 
 -- ------------------------------------------------------------------ quote requests and transaction fees
-create function running_requests(p_company_id integer, p_person_id integer, p_na text, p_filter text, p_search text,
+-- The request grids (RunningReqDbProcMapClass): SearchRequests lists the company's own requests (open_requests),
+-- SearchRunningRequests the other companies' running and ended ones (running_requests); each caller passes (person,
+-- company, ' LIMIT n OFFSET m' or '', its filter on quote_request, its " Where 1=1 and ..." filter on the row or '',
+-- ORDER BY, language) and adds its own company condition. A row carries the viewing company's offer, or on its own
+-- request the last submitted one (status > 1, as QuoteRequestManager counts them), and the person's view states.
+create type quote_request_grid_row as (
+    quote_id integer, company_id integer, status integer, status_descr text, currency_id integer, datefrom timestamp,
+    dateto timestamp, timefrom time, timeto time, create_date timestamp, create_time time, last_update timestamp,
+    last_user text, delivery_date timestamp, delivery_id integer, deliverycostin integer, comments text, ui_source text,
+    extra_rules text, quote_description text, folder integer, setting_id integer, allowovarqty integer,
+    allowmessaging integer, visiblebestoffer integer, visiblemaxcost integer, group_id integer, type_id integer,
+    notification_id integer, notification_type integer, notification_group integer, onclose integer,
+    onchangeoffer integer, onoffer integer, onopen integer, address_description text, address text, postcode text,
+    city_id integer, city_description text, state_description text, country_description text, person_id integer,
+    first_name text, last_name text, company_name text, company_description text, uid text, offer_id integer,
+    last_date timestamp, enable_upgrade_offer integer, offers_count integer, total_offers_count integer,
+    total_request_cost numeric, view_status integer, unread_messages_flag_entries_count integer,
+    unread_messages_flag_my_entries_count integer, unread_messages_flag integer, unread_offers_count integer);
+
+create function running_requests(p_person_id integer, p_company_id integer, p_limit text, p_filter text, p_search text,
                                  p_order text, p_language text)
-returns setof quote_request language plpgsql stable as
+returns setof quote_request_grid_row language plpgsql stable as
 $$
 begin
-    return query execute 'select * from quote_request where company_id = $1 and coalesce(status, 0) not in (40, 50) '
-        || coalesce(p_filter, '') || ' ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') using p_company_id;
+    return query execute
+       $q$select * from (select quote_request.quote_id, quote_request.company_id, coalesce(quote_request.status, 0) as status,
+               case o.status when 1 then 'Saved' when 2 then 'Submitted' when 3 then 'Accepted' when 4 then 'Rejected'
+                    else 'Not Submitted' end as status_descr, coalesce(quote_request.currency_id, 0) as currency_id,
+               coalesce(quote_request.datefrom, '0001-01-01') as datefrom, coalesce(quote_request.dateto, '0001-01-01') as dateto,
+               coalesce(quote_request.timefrom, '00:00') as timefrom, coalesce(quote_request.timeto, '00:00') as timeto,
+               coalesce(quote_request.create_date, '0001-01-01') as create_date, coalesce(quote_request.create_time, '00:00') as create_time,
+               coalesce(quote_request.last_update, quote_request.create_date, '0001-01-01') as last_update, quote_request.last_user,
+               coalesce(quote_request.delivery_date, '0001-01-01') as delivery_date, coalesce(quote_request.delivery_id, 0) as delivery_id,
+               coalesce(quote_request.deliverycostin, 0) as deliverycostin, quote_request.comments, quote_request.ui_source,
+               quote_request.extra_rules, quote_request.quote_descr as quote_description, quote_request.folder,
+               coalesce(s.setting_id, 0) as setting_id, coalesce(s.allowovarqty, 0) as allowovarqty,
+               coalesce(s.allowmessaging, 0) as allowmessaging, coalesce(s.visiblebestoffer, 0) as visiblebestoffer,
+               coalesce(s.visiblemaxcost, 0) as visiblemaxcost, coalesce(t.group_id, 0) as group_id, coalesce(t.target_id, 0) as type_id,
+               coalesce(n.notification_id, 0) as notification_id, coalesce(n.notification_type, 0) as notification_type,
+               coalesce(n.notifcation_group, 0) as notification_group, coalesce(n.onclose, 0) as onclose,
+               coalesce(n.onchangeoffer, 0) as onchangeoffer, coalesce(n.onoffer, 0) as onoffer, coalesce(n.onopen, 0) as onopen,
+               a.description as address_description, a.address, a.postcode, coalesce(a.city_id, 0) as city_id, ci.city_description,
+               st.state_description, co.country_description, coalesce(p.person_id, 0) as person_id, p.first_name, p.last_name,
+               c.name as company_name, c.description as company_description, c.uid, coalesce(o.offer_id, 0) as offer_id,
+               coalesce(o.last_date, '0001-01-01') as last_date, coalesce(o.enable_upgrade_offer, 0) as enable_upgrade_offer,
+               oc.offers_count, oc.offers_count as total_offers_count, coalesce(quote_request.target_cost_total, 0) as total_request_cost,
+               coalesce(case when quote_request.company_id = $2
+                   then (select v.view_status from quote_request_folder_view_status v where v.quote_id = quote_request.quote_id and v.person_id = $1)
+                   else (select v.view_status from quote_request_running_view_status v where v.quote_id = quote_request.quote_id and v.person_id = $1)
+                   end, 0) as view_status,
+               m.entries as unread_messages_flag_entries_count, m.mine as unread_messages_flag_my_entries_count,
+               case when m.unread > 0 or (m.entries > 0 and m.mine = 0) then 1 else 0 end as unread_messages_flag,
+               oc.unread_offers_count
+          from quote_request
+          left join quote_request_setting s on s.quote_id = quote_request.quote_id
+          left join quote_request_notification n on n.quote_id = quote_request.quote_id
+          left join quote_request_target t on t.quote_id = quote_request.quote_id
+          left join person p on p.username = quote_request.create_user
+          left join company c on c.company_id = quote_request.company_id
+          left join company_addresses a on a.address_id = quote_request.delivery_id
+          left join sys_city ci on ci.city_id = a.city_id
+          left join sys_state st on st.state_id = a.state_id
+          left join sys_country co on co.country_id = a.country_id
+          left join lateral (select x.offer_id, x.last_date, x.enable_upgrade_offer, x.status from quote_offer x
+                              where x.quote_id = quote_request.quote_id
+                                and (x.company_id = $2 or (quote_request.company_id = $2 and x.status > 1))
+                              order by x.offer_id desc limit 1) o on true
+          cross join lateral (select count(*)::integer as offers_count,
+                                     count(*) filter (where not exists (select 1 from quote_offer_view_status v
+                                         where v.offer_id = x.offer_id and v.person_id = $1 and v.view_status = 1))::integer as unread_offers_count
+                                from quote_offer x where x.quote_id = quote_request.quote_id and x.status > 1) oc
+          cross join lateral (select count(*)::integer as entries, count(*) filter (where v.person_id = $1)::integer as mine,
+                                     count(*) filter (where v.person_id = $1 and v.view_status = 0) as unread
+                                from quote_message_view_status v
+                               where v.request_id = quote_request.quote_id
+                                 and (v.offerer_company_id = $2 or quote_request.company_id = $2)) m
+         where (quote_request.company_id = $2 or quote_request.status in (10, 20)) $q$
+       || coalesce(p_filter, '') || ') r ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') || ' ' || coalesce(p_limit, '')
+    using p_person_id, p_company_id;
 end
 $$;
 
-create function open_requests(p_company_id integer, p_person_id integer, p_na text, p_filter text, p_search text,
+create function open_requests(p_person_id integer, p_company_id integer, p_limit text, p_filter text, p_search text,
                               p_order text, p_language text)
-returns setof quote_request language plpgsql stable as
-$$
-begin
-    return query execute 'select * from quote_request where company_id <> $1 and status = 10 '
-        || coalesce(p_filter, '') || ' ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') using p_company_id;
-end
-$$;
+returns setof quote_request_grid_row language sql stable as
+$$ select * from running_requests(p_person_id, p_company_id, p_limit, p_filter, p_search, p_order, p_language) $$;
 
 -- Fees of the accepted offers of a company, as they are recorded in sys_company_transaction (folder 1 outstanding, 2 paid).
 create function search_company_transactions_table(p_company_id integer, p_folder text, p_filter text, p_search text, p_order text)
@@ -221,13 +293,17 @@ begin
 end
 $$;
 
+-- The totals of the fees: their fee percentage is the charges' share of the accepted amounts; with none, zero sums
+-- and the empty date (DateTime's default, as ApprovalsManager stores a charge without a response).
 create function search_company_transactions_totals_table(p_company_id integer, p_folder text, p_filter text, p_search text, p_order text)
 returns table(id integer, quote_id integer, offer_id integer, quote_descr text, requestor_company_name text,
               requestor_company_id integer, offer_accepted_amount numeric, fee_percentage numeric, charge_amount numeric,
               resp_date timestamp)
 language sql stable as
 $$
-select 0, 0, 0, null::text, null::text, p_company_id, sum(t.offer_accepted_amount), null::numeric, sum(t.charge_amount), max(t.resp_date)
+select 0, 0, 0, null::text, null::text, p_company_id, coalesce(sum(t.offer_accepted_amount), 0),
+       coalesce(sum(t.charge_amount) * 100 / nullif(sum(t.offer_accepted_amount), 0), 0), coalesce(sum(t.charge_amount), 0),
+       coalesce(max(t.resp_date), '0001-01-01')
 from search_company_transactions_table(p_company_id, p_folder, p_filter, p_search, '') t
 $$;
 
@@ -255,37 +331,59 @@ end
 $$;
 
 -- ------------------------------------------------------------------ users, stores, profiles
+-- The users of a company (CompanyUser, CompanyUserSearch): the callers' filters name the person row as prsn (with its
+-- first store's code, description, role as role_id_store and area) and the login's lockout as am, as
+-- PersonManager.getPersonVMByUserID reads it; user and licence type from person_permissions, the role of the company.
+create type company_user_row as (
+    store_code text, store_description text, email text, username text, name text, surname text, title integer,
+    preferred_lang text, timezone_id integer, default_pharmacy_id integer, default_mobile_language_id integer,
+    min_favorite_pharmacy integer, birthdate text, google_account text, msn_account text, facebook_account text,
+    gender integer, mobile text, phone text, person_id integer, personal_description text, company_id integer,
+    employee_code text, user_type integer, license_type integer, user_type_description text,
+    license_type_description text, active boolean, role_description text, role_id integer, role_id_store integer,
+    area_id integer, address text, city text, country integer, age integer, favorite integer, skin_type integer,
+    preferences text, poi_member_access text, interestedin integer, user_lockedout integer);
+
 create function search_company_users(p_company_id integer, p_filter text, p_limit text, p_language text)
-returns table(store_code text, email text, username text, name text, surname text, title integer, birthdate text,
-              google_account text, msn_account text, facebook_account text, gender integer, mobile text, phone text,
-              person_id integer, personal_description text, company_id integer, employee_code text, user_type integer,
-              license_type integer, user_type_description text, license_type_description text, active boolean,
-              user_lockedout integer, role_description text, role_id integer)
-language plpgsql stable as
+returns setof company_user_row language plpgsql stable as
 $$
 begin
     return query execute
-       'select * from (select distinct on (p.person_id) null::text as store_code, p.email, p.username, p.first_name as name,
-               p.last_name as surname, p.title, p.birthdate, p.google_account, p.msn_account, p.facebook_account, p.gender,
-               p.mobile, p.phone, p.person_id, p.personal_description, cp.company_id, p.employee_code, null::integer as user_type,
-               null::integer as license_type, null::text as user_type_description, null::text as license_type_description,
-               coalesce(p.activated, 1) = 1 as active, 0 as user_lockedout, r.description as role_description, r.role_id
+       $q$select prsn.*, am.islockedout as user_lockedout from (select st.store_code, st.store_description, p.email, p.username,
+               p.first_name as name, p.last_name as surname, coalesce(p.title, 0) as title, p.preferred_lang,
+               coalesce(p.timezone_id, 0) as timezone_id, coalesce(p.default_pharmacy_id, 0) as default_pharmacy_id,
+               coalesce(p.default_mobile_language_id, 0) as default_mobile_language_id,
+               coalesce(p.min_favorite_pharmacy, 0) as min_favorite_pharmacy, p.birthdate, p.google_account, p.msn_account,
+               p.facebook_account, coalesce(p.gender, 0) as gender, p.mobile, p.phone, p.person_id, p.personal_description,
+               cp.company_id, p.employee_code, coalesce(pp.user_type, 0) as user_type, coalesce(pp.license_type, 0) as license_type,
+               ut.type_description as user_type_description, lt.type_description as license_type_description,
+               coalesce(p.activated, 1) = 1 as active, r.description as role_description, coalesce(r.role_id, 0) as role_id,
+               coalesce(st.role_id, 0) as role_id_store, st.area_id, p.address, p.city, coalesce(p.country, 0) as country,
+               coalesce(p.age, 0) as age, coalesce(p.favorite, 0) as favorite, coalesce(p.skin_type, 0) as skin_type,
+               p.preferences, null::text as poi_member_access, coalesce(p.interestedin, 0) as interestedin
           from company_people cp join person p on p.person_id = cp.person_id
-          left join person_company_role pcr on pcr.person_id = p.person_id and pcr.company_id = cp.company_id
-          left join company_role r on r.role_id = pcr.role_id
-         where cp.company_id = $1 order by p.person_id) u where true '
+          left join lateral (select x.user_type, x.license_type from person_permissions x
+                              where x.person_id = p.person_id and x.company_id = cp.company_id order by x.permission_id desc limit 1) pp on true
+          left join sys_user_type ut on ut.type_id = pp.user_type
+          left join sys_user_licensetype lt on lt.type_id = pp.license_type
+          left join lateral (select y.role_id, y.description from person_company_role x
+                               join company_role y on y.role_id = x.role_id and y.company_id = x.company_id
+                              where x.person_id = p.person_id and x.company_id = cp.company_id order by x.person_company_role_id desc limit 1) r on true
+          left join lateral (select s.store_code, s.description as store_description, u.role_id,
+                                    (select min(a.store_area_id) from company_store_area_stores a where a.store_id = s.store_id) as area_id
+                               from company_store_users u join company_stores s on s.store_id = u.store_id
+                              where u.user_id = p.person_id and u.company_id = cp.company_id order by u.store_id limit 1) st on true
+         where cp.company_id = $1) prsn
+         cross join lateral (select coalesce(max(case when u."LockoutEndDateUtc" > now() then 1 else 0 end), 0) as islockedout
+                               from "AspNetUsers" u where u."UserName" = prsn.username) am
+         where true $q$
        || coalesce(p_filter, '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end
 $$;
 
 create function company_users(p_company_id integer, p_order text, p_limit text, p_language text)
-returns table(store_code text, email text, username text, name text, surname text, title integer, birthdate text,
-              google_account text, msn_account text, facebook_account text, gender integer, mobile text, phone text,
-              person_id integer, personal_description text, company_id integer, employee_code text, user_type integer,
-              license_type integer, user_type_description text, license_type_description text, active boolean,
-              user_lockedout integer, role_description text, role_id integer)
-language sql stable as
+returns setof company_user_row language sql stable as
 $$ select * from search_company_users(p_company_id, p_order, p_limit, p_language) $$;
 
 create function fg_get_company_store_dev(p_company_id integer, p_person_id integer, p_access_level integer, p_attribute_type integer)
@@ -316,13 +414,15 @@ returns table(conversation_id integer, subject text, last_activity_date timestam
               unread_msg_count integer, new_conversation integer, msg text)
 language sql stable as
 $$
-select c.conv_id, c.title, coalesce(m.send_date, c.last_date, c.create_date), coalesce(m.send_time, c.last_time, c.create_time),
-       to_char(coalesce(m.send_date, c.last_date, c.create_date), 'DD/MM/YYYY'), coalesce(m.msg_id, 0), m.sender_id,
-       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), 0, case when m.msg_id is null then 1 else 0 end, m.message
+select c.conv_id, c.title, date_trunc('day', coalesce(m.send_date, c.last_date, c.create_date)), coalesce(m.send_time, c.last_time, c.create_time),
+       to_char(coalesce(m.send_date, c.last_date, c.create_date), 'DD/MM/YYYY'), coalesce(m.msg_id, 0), coalesce(m.sender_id, 0),
+       trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), coalesce(v.unread_message_count, 0),
+       case when m.msg_id is null then 1 else 0 end, m.message
 from conv_participant cp
 join conv_conversation c on c.conv_id = cp.conv_id
 left join lateral (select * from conv_message x where x.conv_id = c.conv_id order by x.msg_id desc limit 1) m on true
 left join person p on p.person_id = m.sender_id
+left join conv_viewstate v on v.conv_id = c.conv_id and v.person_id = p_person_id
 where cp.person_id = p_person_id
 order by 3 desc, 4 desc
 $$;
