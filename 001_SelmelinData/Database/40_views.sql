@@ -2212,7 +2212,7 @@ select b.company_id,
        b.last_user,
        b.create_date,
        b.last_update
-from scn_kpi_scale_item b;
+from scn_scorecard_kpi_scale_item b;
 
 -- map:002_SELMELINPOCOs/src/KpiConstraint.cs
 create view score_scale_constraints_view as

@@ -296,6 +296,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
         }
 
+        // J31: the scorecard preview shows a scale KPI with the scale items saved for it.
+        [Fact]
+        public void J31_ScorecardPreviewReadsTheScaleItemsOfItsKpi()
+        {
+            int companyID = NewId(), personID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            Func<string, decimal, ScorecardKpiScaleItem> item = (title, from) => new ScorecardKpiScaleItem { title = title, description = "", from_value = from, to_value = from + 50, points = from / 10 };
+            var saved = service.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
+                Kpis = new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Visits", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Scale, incremental_type = (int)Enums.IncrementalType.Fixed, ScaleItems = new List<ScorecardKpiScaleItem> { item("high", 50), item("low", 0) } } },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+
+            var preview = service.GetScorecardPreview(saved.BasicInfo.id, personID, 0, companyID);
+
+            Assert.Equal(new[] { "low", "high" }, Assert.Single(preview.Kpis).ScaleItems.Select(i => i.title).ToArray());
+        }
+
         /// <summary>
         /// A loyalty member of the company, as the registration leaves him: his person, his
         /// loyalty code and his place in the company.
