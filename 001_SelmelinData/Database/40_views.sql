@@ -2744,7 +2744,7 @@ create view view_scn_scorecard_imported_values_preimport_stage as
 select b.create_date::date as create_date,
        b.batch_id::text as batch_ids,
        count(*)::integer as total_records,
-       count(*) filter (where b.success)::integer as succeeded_record,
+       count(*) filter (where not b.has_error)::integer as succeeded_record,
        count(*) filter (where b.has_error)::integer as failed_record
 from scn_scorecard_imported_values_preimport_stage b
 group by b.create_date::date, b.batch_id;

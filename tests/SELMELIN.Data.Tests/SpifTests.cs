@@ -516,6 +516,23 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J31: the import log grid counts a staged batch's rows without an error as succeeded, the one with an
+        // error as failed.
+        [Fact]
+        public void J31_ImportLogCountsTheBatchsRowsWithoutAnErrorAsSucceeded()
+        {
+            int companyID = NewId(), personID = NewId();
+            Guid batch = Guid.NewGuid();
+            var stage = new SELMELIN.Data.Repositories.ScorecardImportedValuesPreImportStageRepository(Db, "Npgsql", "id");
+            stage.InsertScorecardImportedValuesPreStage(new[] { false, true, false }.Select(e => new ScorecardImportedValuesPreImportStage { mtoken = batch, has_error = e, scorecard_code = "SC", kpi_code = "K1", period_code = "M1", entity_code = "E1" }).ToList(), companyID, (int)Enums.ScorecardDataImportOrigin.Api, personID);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode { key = "batch_ids", mark = "=", value = batch.ToString() } }, sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            dynamic grid = new SearchEngine(new ApplicationDbContext()).CompanyUserLog(new LoginInfo { company = companyID, person_id = personID }, paging);
+
+            CompanyUserLogView log = Assert.Single((IEnumerable<CompanyUserLogView>)grid);
+            Assert.Equal(new[] { 3, 2, 1 }, new[] { log.total_records, log.succeeded_record, log.failed_record });
+        }
+
         // J31: a KPI scale template of the signed-in user's company is saved, read back by id and
         // then kept only as deleted.
         [Fact]
