@@ -1,12 +1,13 @@
 -- Views written by hand: the code shows what they hold (or reads them through functions of 50_functions.sql).
 
 -- Scorecard values (legacy score_ model) with their scorecard, KPI, category, period and entity, one view per
--- entity type and one per preview table.
+-- entity type and one per preview table; kpi_bucket_id (the KPI of the value) is the scores grid's default sort
+-- (SearchEngine.ScorecardValue). A group's values are those of a store group (company_store_group).
 create view score_scorecards_person_view as
 select sc.title, v.scorecard_id, k.category_id, v.kpi_id, c.title as categorytitle, k.title as kpititle,
        v.person_id as table_id, p.employee_code as table_code, trim(coalesce(p.last_name, '') || ' ' || coalesce(p.first_name, '')) as table_description,
        v.value, v.value_id, v.target, v.percentage, v.points, ct.maxpoints as targetpoints, k.valuetype, k.code as kpi_code,
-       vt.type_description as valuetypedescr, sc.company_id, v.last_update, sp.code as period_code, v.period_id
+       vt.type_description as valuetypedescr, sc.company_id, v.last_update, sp.code as period_code, v.period_id, v.kpi_id as kpi_bucket_id
 from score_scorecard_values_person v
 join score_scorecard sc on sc.scorecard_id = v.scorecard_id
 join score_scorecard_kpi k on k.kpi_id = v.kpi_id
@@ -34,7 +35,7 @@ create view score_scorecards_store_view as
 select sc.title, v.scorecard_id, k.category_id, v.kpi_id, c.title as categorytitle, k.title as kpititle,
        v.store_id as table_id, s.store_code as table_code, s.description as table_description,
        v.value, v.value_id, v.target, v.percentage, v.points, ct.maxpoints as targetpoints, k.valuetype, k.code as kpi_code,
-       vt.type_description as valuetypedescr, sc.company_id, v.last_update, sp.code as period_code, v.period_id
+       vt.type_description as valuetypedescr, sc.company_id, v.last_update, sp.code as period_code, v.period_id, v.kpi_id as kpi_bucket_id
 from score_scorecard_values_store v
 join score_scorecard sc on sc.scorecard_id = v.scorecard_id
 join score_scorecard_kpi k on k.kpi_id = v.kpi_id
@@ -60,9 +61,9 @@ left join company_stores s on s.store_id = v.store_id;
 
 create view score_scorecards_group_view as
 select sc.title, v.scorecard_id, k.category_id, v.kpi_id, c.title as categorytitle, k.title as kpititle,
-       v.group_id as table_id, g.code as table_code, g.description as table_description,
+       v.group_id as table_id, g.group_code as table_code, g.description as table_description,
        v.value, v.value_id, v.target, v.percentage, v.points, ct.maxpoints as targetpoints, k.valuetype, k.code as kpi_code,
-       vt.type_description as valuetypedescr, sc.company_id, v.last_update, sp.code as period_code, v.period_id
+       vt.type_description as valuetypedescr, sc.company_id, v.last_update, sp.code as period_code, v.period_id, v.kpi_id as kpi_bucket_id
 from score_scorecard_values_group v
 join score_scorecard sc on sc.scorecard_id = v.scorecard_id
 join score_scorecard_kpi k on k.kpi_id = v.kpi_id
@@ -70,11 +71,11 @@ left join score_scorecard_kpi_categories c on c.category_id = k.category_id
 left join score_scorecard_kpi_constraint ct on ct.kpi_id = v.kpi_id and ct.scorecard_id = v.scorecard_id
 left join score_scorecard_value_types vt on vt.type_id = k.valuetype
 left join score_scorecard_period sp on sp.period_id = v.period_id
-left join company_groups g on g.group_id = v.group_id and g.company_id = sc.company_id;
+left join company_store_group g on g.store_group_id = v.group_id and g.company_id = sc.company_id;
 
 create view score_scorecards_group_preview_view as
 select sc.title, v.scorecard_id, k.category_id, v.kpi_id, c.title as categorytitle, k.title as kpititle,
-       v.group_id as table_id, g.code as table_code, g.description as table_description,
+       v.group_id as table_id, g.group_code as table_code, g.description as table_description,
        v.value, v.value_id, v.target, v.percentage, v.points, ct.maxpoints as targetpoints, k.valuetype, k.code as kpi_code,
        vt.type_description as valuetypedescr, sc.company_id, v.last_update, sp.code as period_code, v.period_id
 from score_scorecard_values_group_preview v
@@ -84,7 +85,7 @@ left join score_scorecard_kpi_categories c on c.category_id = k.category_id
 left join score_scorecard_kpi_constraint ct on ct.kpi_id = v.kpi_id and ct.scorecard_id = v.scorecard_id
 left join score_scorecard_value_types vt on vt.type_id = k.valuetype
 left join score_scorecard_period sp on sp.period_id = v.period_id
-left join company_groups g on g.group_id = v.group_id and g.company_id = sc.company_id;
+left join company_store_group g on g.store_group_id = v.group_id and g.company_id = sc.company_id;
 
 -- Article invitations with the invited person's name.
 create view mag_send_invitation_view as

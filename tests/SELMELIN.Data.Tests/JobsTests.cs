@@ -178,6 +178,37 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J30: the scores grid of an active scorecard, given no sort (its default order is by KPI bucket), lists
+        // each person's value with the person's code, and a store group's value with the group's code and name.
+        [Fact]
+        public void J30_ScoresGridListsEachPersonsAndGroupsValueWithNoSortGiven()
+        {
+            int companyID = NewId(), personID = NewId(), scorecardID;
+            string code = "E" + NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("with sc as (insert into score_scorecard (company_id, title, status, target_type, target) values (@c, 'Scores', 20, 1, '') returning scorecard_id), "
+                + "k as (insert into score_scorecard_kpi (scorecard_id, code, title, company_id) select scorecard_id, 'K1', 'Sales', @c from sc returning scorecard_id, kpi_id), "
+                + "p as (insert into person (first_name, last_name, employee_code) values ('Ann', 'A', @e || 'a'), ('Bob', 'B', @e || 'b') returning person_id, employee_code), "
+                + "v as (insert into score_scorecard_values_person (scorecard_id, kpi_id, person_id, value, target) select k.scorecard_id, k.kpi_id, p.person_id, 5, 10 from k, p), "
+                + "g as (insert into company_store_group (company_id, group_code, description) values (@c, @e || 'g', 'North') returning store_group_id), "
+                + "gv as (insert into score_scorecard_values_group (scorecard_id, kpi_id, group_id, value, target) select k.scorecard_id, k.kpi_id, g.store_group_id, 7, 10 from k, g) select scorecard_id from sc", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("e", code);
+                conn.Open();
+                scorecardID = (int)cmd.ExecuteScalar();
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            var search = new SearchEngine(new ApplicationDbContext());
+            dynamic people = search.ScorecardValue(new LoginInfo { company = companyID, person_id = personID }, paging, "", scorecardID, 1);
+            dynamic groups = search.ScorecardValue(new LoginInfo { company = companyID, person_id = personID }, paging, "", scorecardID, 3);
+
+            Assert.Equal(new[] { code + "a", code + "b" }, ((IEnumerable<PersonScore>)people).Select(s => s.table_code).OrderBy(c => c));
+            GroupScore group = Assert.Single((IEnumerable<GroupScore>)groups);
+            Assert.Equal(new[] { code + "g", "North" }, new[] { group.table_code, group.table_description });
+        }
+
         // J15: a notification dispatched to a user shows in the user's list and unread count until it is read.
         [Fact]
         public void NotificationService_DispatchedNotificationIsListedAndCountedUntilRead()
