@@ -2218,14 +2218,15 @@ from scn_scorecard_kpi_scale_item b;
 create view score_scale_constraints_view as
 select b.maxpoints,
        b.minpoints,
-       null::text as line_description,
-       null::numeric as achievement_pct,
+       s.description as line_description,
+       s.achievement_pct,
        b.kpi_id,
-       null::integer as line_id,
+       s.scale_id as line_id,
        b.scorecard_id,
        b.category_id,
        b.company_id
-from score_scorecard_kpi_constraint b;
+from score_scorecard_kpi_constraint b
+left join score_scorecard_kpi_scales s on s.kpi_id = b.kpi_id;
 
 -- map:002_SELMELINPOCOs/src/ScorecardFiscalPeriod.cs
 create view score_timedata_view as

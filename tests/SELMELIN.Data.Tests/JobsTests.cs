@@ -127,7 +127,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, read(tasks, "totalPages"));
         }
 
-        // J30: a new KPI is saved with its scales, and read back with them under its new id.
+        // J30: a new KPI is saved with its scales, and read back with them under its new id; the scorecard's
+        // constraints give one line for each scale, with its id, description and achievement.
         [Fact]
         public void ScorecardManager_SavesKpiWithScalesAndReadsItBack()
         {
@@ -154,6 +155,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "low", "high" }, read.Scales.OrderBy(x => x.order_number).Select(x => x.description));
             Assert.All(read.Scales, x => Assert.Equal(saved.kpi_id, x.kpi_id));
             Assert.Equal(saved.kpi_id, Assert.Single(manager.GetScorecardKPIs(scorecardID)).kpi_id);
+            var lines = manager.GetKPIConstraintsByScorecardID(scorecardID, companyID, "line_id");
+            Assert.Equal(read.Scales.OrderBy(x => x.scale_id).Select(x => x.scale_id + " " + x.description + " " + x.achievement_pct), lines.Select(l => l.line_id + " " + l.line_description + " " + l.achievement_pct));
         }
 
         // J30: a scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
