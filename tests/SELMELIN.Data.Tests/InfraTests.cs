@@ -279,6 +279,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(500m, submitted.ac_sales_target);
         }
 
+        // J27: the target hint rules grid lists the company's rules, each with its priority's name.
+        [Fact]
+        public void J27_TargetHintRulesGridNamesEachRulesPriority()
+        {
+            LoginInfo user = NewUser();
+            var targets = new TargetsManager(new ApplicationDbContext());
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "priority", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            dynamic grid;
+            using (new SignedIn(user))
+            {
+                foreach (var priority in new[] { TargetHintPriority.Highest, TargetHintPriority.Normal })
+                    targets.SaveTargetHintRule(new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today, hint = "call first", employee_category = 1, groups = "", stores = "", priority = (int)priority }, user.company, user.person_id, "en", "");
+                grid = new SearchEngine(new ApplicationDbContext()).SearchTargetHintRules(user, paging);
+            }
+
+            Assert.Equal(new[] { "Normal", "Highest" }, ((IEnumerable<SearchTargetHintRule>)grid).Select(r => r.priority_description));
+        }
+
         // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
         // audience is the one given.
         [Fact]
