@@ -2212,20 +2212,21 @@ select b.company_id,
        b.last_user,
        b.create_date,
        b.last_update
-from scn_kpi_scale_item b;
+from scn_scorecard_kpi_scale_item b;
 
 -- map:002_SELMELINPOCOs/src/KpiConstraint.cs
 create view score_scale_constraints_view as
 select b.maxpoints,
        b.minpoints,
-       null::text as line_description,
-       null::numeric as achievement_pct,
+       s.description as line_description,
+       s.achievement_pct,
        b.kpi_id,
-       null::integer as line_id,
+       s.scale_id as line_id,
        b.scorecard_id,
        b.category_id,
        b.company_id
-from score_scorecard_kpi_constraint b;
+from score_scorecard_kpi_constraint b
+left join score_scorecard_kpi_scales s on s.kpi_id = b.kpi_id;
 
 -- map:002_SELMELINPOCOs/src/ScorecardFiscalPeriod.cs
 create view score_timedata_view as
@@ -2243,7 +2244,7 @@ select b.rule_id,
        b.stores,
        b.hint,
        b.priority,
-       null::text as priority_description,
+       case b.priority when 1000 then 'Normal' when 2000 then 'High' when 3000 then 'Highest' end as priority_description,
        b.company_id,
        b.create_date,
        b.create_user,
@@ -2744,7 +2745,7 @@ create view view_scn_scorecard_imported_values_preimport_stage as
 select b.create_date::date as create_date,
        b.batch_id::text as batch_ids,
        count(*)::integer as total_records,
-       count(*) filter (where b.success)::integer as succeeded_record,
+       count(*) filter (where not b.has_error)::integer as succeeded_record,
        count(*) filter (where b.has_error)::integer as failed_record
 from scn_scorecard_imported_values_preimport_stage b
 group by b.create_date::date, b.batch_id;
