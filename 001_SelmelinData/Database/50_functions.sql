@@ -644,13 +644,18 @@ language plpgsql stable as
 $$
 begin
     return query execute
-       'select * from (select q.id, q.id as cat_question_id, lq.id is not null as is_selected, q.que_description,
-               q.library as library_names, q.que_type, lq.scoring_type, q.groupname_a as que_group_a_name,
-               q.groupname_b as que_group_b_name, q.groupname_c as que_group_c_name, lq.display_order
-          from cat_question q
-          left join cat_level_question lq on lq.cat_question_id = q.id and lq.cat_setting_level_id = $2 and coalesce(lq.is_deleted, false) = false
-         where q.company_id = $1 and coalesce(q.is_deleted, false) = false) x where true '
-       || coalesce(p_filter, '') || ' ' || coalesce(p_order, '')
+       'select cq.id, cq.id as cat_question_id, csq.id is not null as is_selected, cq.que_description,
+               (select string_agg(l.title, '', '' order by l.title) from cat_question_add_library al
+                  join cat_question_library l on l.id = al.library_id
+                 where al.cat_que_id = cq.id and coalesce(al.is_deleted, false) = false) as library_names,
+               cq.que_type, csq.scoring_type, (select g.title from cat_question_group_a g where g.id = cq.que_group_a) as que_group_a_name,
+               (select g.title from cat_question_group_b g where g.id = cq.que_group_b) as que_group_b_name,
+               (select g.title from cat_question_group_c g where g.id = cq.que_group_c) as que_group_c_name, csq.display_order
+          from cat_question cq
+          left join cat_level_question csq on csq.cat_question_id = cq.id and csq.cat_setting_level_id = $2 and coalesce(csq.is_deleted, false) = false
+          left join cat_question_add_library cqad on cqad.cat_que_id = cq.id and coalesce(cqad.is_deleted, false) = false
+         where cq.company_id = $1 and coalesce(cq.is_deleted, false) = false '
+       || coalesce(p_filter, '') || ' group by cq.id, csq.id ' || coalesce(p_order, '')
     using p_company_id, p_level_id;
 end
 $$;

@@ -128,6 +128,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4,1", Scalar<string>("select string_agg(c.point::text, ',' order by c.cat_question_choice_id) from cat_level_question_choice c join cat_level_question q on q.id = c.cat_level_question_id join cat_setting_level s on s.id = q.cat_setting_level_id where s.cat_setting_id = @p0", copy.id));
         }
 
+        // J49: a level's question search lists the company's questions that match the text, once
+        // each with the names of their libraries, the one on the level marked selected.
+        [Fact]
+        public void J49_LevelQuestionSearchMarksTheQuestionsOnTheLevel()
+        {
+            int company = NewCompany(), level = NewCompany();
+            Func<string, int> question = text => Scalar<int>("with q as (insert into cat_question(que_description, que_type, is_active, is_deleted, company_id) values (@p0, 1, true, false, @p1) returning id),"
+                + " c as (insert into cat_question_choice(description, question_id, company_id, is_deleted) select 'Yes', id, @p1, false from q) select id from q", text, company);
+            int exits = question("Fire exits"), drill = question("Fire drill");
+            question("Hygiene");
+            Scalar<int>("insert into cat_level_question(cat_question_id, cat_setting_level_id, scoring_type, display_order, company_id, is_deleted) values (@p0, @p1, 1, 1, @p2, false) returning id", exits, level, company);
+            Scalar<int>("with l as (insert into cat_question_library(title, company_id, is_deleted) values ('Safety', @p1, false), ('Basics', @p1, false) returning id)"
+                + " insert into cat_question_add_library(cat_que_id, library_id, company_id, is_deleted) select @p0, id, @p1, false from l returning id", exits, company);
+
+            object found = new CATLevelQuestionService(Db, "Npgsql").SearchCATLevelQuestion(new CATLevelQuestionSearch { cat_setting_level_id = level, question_description = "FIRE", code = "", reference_code = "", sort_by = "que_description", order = "asc" }, company);
+            var rows = ((IEnumerable<DTOLevlQuestionDTO>)found.GetType().GetProperty("aaData").GetValue(found)).ToList();
+
+            Assert.Equal(new[] { drill, exits }, rows.Select(r => r.cat_question_id).ToArray());
+            Assert.Equal(new[] { false, true }, rows.Select(r => r.is_selected).ToArray());
+            Assert.Equal("Basics, Safety", rows[1].library_names);
+        }
+
         // J51: a smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]
