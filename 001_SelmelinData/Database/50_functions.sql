@@ -662,7 +662,8 @@ $$;
 
 -- Questions of a level (or of the level's library when the level uses the entire library) with their points: as the
 -- answer scoring counts them, the sum of the points of the question's choices at the level (the library's default
--- points of its choices when the level uses the entire library).
+-- points of its choices when the level uses the entire library). A library row carries its cat_question_add_library id
+-- as cat_level_question_id too, the id by which the simulation's answered list leaves it out.
 create function cat_level_questions(p_is_entire_library boolean, p_level_id integer, p_library_id integer)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer, display_order integer)
@@ -678,7 +679,7 @@ join cat_question q on q.id = lq.cat_question_id and coalesce(q.is_active, true)
 join cat_setting_level sl on sl.id = lq.cat_setting_level_id
 where not p_is_entire_library and lq.cat_setting_level_id = p_level_id and coalesce(lq.is_deleted, false) = false
 union all
-select null::integer, al.cat_que_id, p_level_id,
+select al.id, al.cat_que_id, p_level_id,
        coalesce((select sum(c.default_point) from cat_question_choice c where c.question_id = al.cat_que_id), 0)::numeric,
        sl.weight::numeric, true, al.id, al.library_id, al.display_order
 from cat_question_add_library al
@@ -701,7 +702,12 @@ create function cat_sim_get_first_question_first_of_level(p_is_entire_library bo
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer)
 language sql stable as
-$$ select * from cat_sim_get_first_question(p_is_entire_library, p_level_id, p_library_id) $$;
+$$
+select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.total_point, q.weight, q.is_entire_library,
+       q.cat_question_add_library_id, q.library_id
+from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
+order by q.display_order nulls last, q.cat_question_id limit 1
+$$;
 
 create function cat_sim_get_random_question_from_a_level(p_is_entire_library boolean, p_level_id integer, p_library_id integer, p_answered text)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,

@@ -163,6 +163,31 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(17, max);
         }
+
+        // J50: a simulation over a level that takes its entire library starts with the library's
+        // first question by display order each time and asks each of its questions once.
+        [Fact]
+        public void J50_LibraryLevelSimulationAsksEachQuestionOnceFromTheFirst()
+        {
+            int company = NewCompany(), library = NewCompany();
+            var questions = new CATQuestionRepository(Db, "Npgsql", "id");
+            var choices = new CATQuestionChoiceRepository(Db, "Npgsql", "choice_id");
+            var ids = new List<CATQuestionLibraryVisibleTo>();
+            foreach (int point in new[] { 2, 5 })
+            {
+                int id = questions.Insert(new CATQuestion { que_description = "Q" + point, is_active = true, company_id = company }).id;
+                choices.Insert(new CATQuestionChoice { description = "Yes", default_point = point, question_id = id, company_id = company });
+                ids.Add(new CATQuestionLibraryVisibleTo { id = id });
+            }
+            questions.AddAssignedLibraryToQuestion(ids, library, company, 5);
+            var setting = new CATSettingRepository(Db, "Npgsql", "id").Insert(new CATSetting { title = "Safety", company_id = company, is_active = true, valid_from = DateTime.Today, valid_to = DateTime.Today, starting_action = (int)POCOs.Enums.CAT_Setting_Starting_Action.NEXTQUESTION });
+            int level = new CATSettingLevelRepository(Db, "Npgsql", "id").Insert(new CATSettingLevel { cat_setting_id = setting.id, title = "All", weight = 1, active = true, company_id = company, is_entire_library = true, library_id = library }).id;
+            var module = new CATMaxScoreModule(Db, "Npgsql");
+            Func<int, decimal> max = count => module.CalculateMaxScore(new CATSettingDetail { id = setting.id, no_of_questions = count, starting_level = level, starting_action = setting.starting_action });
+
+            Assert.All(Enumerable.Range(0, 6).Select(i => max(1)), first => Assert.Equal(2, first));
+            Assert.Equal(7, max(3));
+        }
     
         // J47: the nightly sync publishes a product whose publish date has passed, archives one
         // whose archive date has passed, and leaves a product scheduled for later as a draft.
