@@ -761,13 +761,19 @@ $$;
 -- ------------------------------------------------------------------ magazine members, segments, products
 create function mag_search_member(p_company_id integer, p_filter text, p_having_order text, p_limit text)
 returns table(id integer, person_id integer, username text, first_name text, last_name text, email text, mobile text,
-              create_date timestamp, activated integer, default_pharmacy_id integer, comments_count integer)
+              create_date timestamp, activated integer, default_pharmacy_id integer, comments_count integer,
+              registered_date timestamp, segment text, reviews text, comments text, company_id integer)
 language plpgsql stable as
 $$
 begin
     return query execute
        'select p.person_id as id, p.person_id, p.username, p.first_name, p.last_name, p.email, p.mobile, p.create_date,
-               p.activated, p.default_pharmacy_id, count(distinct ac.id)::integer as comments_count
+               p.activated, p.default_pharmacy_id, count(distinct ac.id)::integer as comments_count, p.create_date as registered_date,
+               (select string_agg(distinct s.name, '', '') from mag_my_product_member_segment_member sm
+                  join mag_my_product_member_segment s on s.id = sm.member_segment_id and coalesce(s.is_deleted, false) = false
+                 where sm.member_id = p.person_id) as segment,
+               (select count(*) from marketplace_item_reviews r where r.create_user = p.person_id and coalesce(r.is_deleted, false) = false)::text as reviews,
+               count(distinct ac.id)::text as comments, $1 as company_id
           from person p
           join company_people cp on cp.person_id = p.person_id and cp.company_id = $1
           left join mag_member_custom_field mcf on mcf.person_id = p.person_id and coalesce(mcf.is_deleted, false) = false

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using Binarytree.Data.Extenders;
 using Npgsql;
+using SELMELIN.Data.Entity;
 using SELMELIN.Data.Services.Magazine;
 using SELMELIN.Data.Services.Magazine.Event;
 using SELMELIN.Data.Services.Magazine.Products;
@@ -48,6 +51,23 @@ namespace SELMELIN.Data.Tests
                     cmd.ExecuteNonQuery();
                 }
                 return role;
+            }
+        }
+
+        // A person among the company's people, registered now, with the given number of article comments.
+        private static int NewMember(int company, string username, int comments)
+        {
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand("with p as (insert into person(first_name, last_name, username, create_date) values ('Ann', 'Lee', @u, now()) returning person_id),"
+                    + " cp as (insert into company_people(person_id, company_id, create_date) select person_id, @c, now() from p),"
+                    + " ac as (insert into mag_article_comment(description, create_user, company_id, is_deleted) select 'Nice', person_id, @c, false from p, generate_series(1, @n))"
+                    + " select person_id from p", cn);
+                cmd.Parameters.AddWithValue("u", username);
+                cmd.Parameters.AddWithValue("c", company);
+                cmd.Parameters.AddWithValue("n", comments);
+                return (int)cmd.ExecuteScalar();
             }
         }
 
@@ -347,6 +367,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(segmentIds[0], Assert.Single(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company)).member_segment_id);
             Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
             Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
+        }
+        // J63: the members grid lists the company's members whose username matches, with their
+        // registration date and comment count, and leaves out a member of another company.
+        [Fact]
+        public void J63_MembersGridListsTheMatchingMembersWithTheirComments()
+        {
+            int company = NewId();
+            string name = "m" + company;
+            int first = NewMember(company, name + "a", 2), second = NewMember(company, name + "b", 0);
+            NewMember(company, "other" + company, 1);
+            NewMember(company + 1, name + "c", 1);
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode(name, "username", "like") }, sortField = "username", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MagazineUsers(paging, company);
+            var rows = ((IEnumerable<MemberDTO>)Field(grid, "data")).ToList();
+
+            Assert.Equal(new[] { first, second }, rows.Select(r => r.person_id));
+            Assert.Equal(new[] { "2", "0" }, rows.Select(r => r.comments));
+            Assert.All(rows, r => Assert.Equal(company, r.company_id));
+            Assert.NotNull(rows[0].registered_date);
+            Assert.Equal(2, Field(grid, "total_entries"));
         }
         // J62: product categories saved under a parent form the company's category tree.
         [Fact]
