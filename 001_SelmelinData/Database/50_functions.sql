@@ -810,10 +810,12 @@ language plpgsql stable as
 $$
 begin
     return query execute
-       'select ms.id, ms.title, ms.member_count, ms.create_date, ms.auto_active_date, ms.auto_archive_date, ms.status
+       'select distinct ms.id, ms.title, ms.member_count, ms.create_date, coalesce(ms.auto_active_date, ''0001-01-01'') as start_run_date,
+               coalesce(ms.auto_archive_date, ''0001-01-01'') as end_run_date, ms.status
           from (select s.*, s.name as title,
                        (select count(*) from mag_my_product_member_segment_member m where m.member_segment_id = s.id)::integer as member_count
                   from mag_my_product_member_segment s where s.company_id = $1 and coalesce(s.is_deleted, false) = false) ms
+          left join mag_my_product_member_segment_member msm on msm.member_segment_id = ms.id
          where true ' || coalesce(p_filter_order, '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end

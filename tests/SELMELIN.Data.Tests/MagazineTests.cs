@@ -389,6 +389,32 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(rows[0].registered_date);
             Assert.Equal(2, Field(grid, "total_entries"));
         }
+        // J63: the segments grid, filtered by a member, lists the segments that hold that member
+        // (not one that holds only another member), sorted by their start date.
+        [Fact]
+        public void J63_SegmentsGridListsTheSegmentsOfAMemberByStartDate()
+        {
+            int company = NewId(), admin = NewId(), member = NewId(), other = NewId();
+            var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
+            Func<string, int, int> segment = (name, days) => segments.UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = name, status = (int)Enums.MagMyProductMemberSegmentStatus.Active, auto_active_date = DateTime.Today.AddDays(days) }, admin, company).id;
+            int later = segment("Later", 5), sooner = segment("Sooner", 1), others = segment("Others", 0);
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@l, @c, @m), (@s, @c, @m), (@s, @c, @o), (@x, @c, @o)", cn);
+                foreach (var v in new[] { Tuple.Create("l", later), Tuple.Create("s", sooner), Tuple.Create("x", others), Tuple.Create("c", company), Tuple.Create("m", member), Tuple.Create("o", other) })
+                    cmd.Parameters.AddWithValue(v.Item1, v.Item2);
+                cmd.ExecuteNonQuery();
+            }
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode(member.ToString(), "member", "equals") }, sortField = "start_run_date", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MagazineMemberSegment(paging, company);
+
+            var rows = ((IEnumerable<MyProductMemberSegmentDTO>)Field(grid, "rows")).ToList();
+            Assert.Equal(new[] { sooner, later }, rows.Select(r => r.id));
+            Assert.Equal(new[] { 2, 1 }, rows.Select(r => r.member_count));
+            Assert.Equal(DateTime.Today.AddDays(1), rows[0].start_run_date);
+        }
         // J62: product categories saved under a parent form the company's category tree.
         [Fact]
         public void J62_CategoriesFormTheCompanysTree()
