@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using Binarytree.Data.Extenders;
 using Npgsql;
+using SELMELIN.Data.Entity;
 using SELMELIN.Data.Services.CAT;
 using SELMELIN.Data.Services.MarketPlaceItem;
 using SELMELIN.Data.Services.Marketplacenew;
@@ -220,6 +222,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Colour", field.label);
             Assert.Equal("Red", field.value);
             Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
+        }
+
+        // J53: the products grid lists the company's products of a category whose name matches, by
+        // name, with their weight.
+        [Fact]
+        public void J53_ProductsGridListsTheMatchingProductsOfACategoryByName()
+        {
+            int company = NewCompany(), person = NewPerson(company), category = NewCompany();
+            var service = new MyWalletProductService(Db, "Npgsql");
+            Func<string, int> product = name => service.UpsertProduct(new MyWalletProductDetail { name = name, code = name + company, weight = 2.5f }, person, company, new LoginInfo()).id;
+            int big = product("Mug big"), small = product("Mug small"), plate = product("Plate");
+            product("Mug other");
+            Scalar<int>("insert into mywallet_product_multiple_category(product_id, product_category_id, company_id, is_deleted) select unnest(@p0), @p1, @p2, false returning id", new[] { big, small, plate }, category, company);
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode("mug", "name", "like"), new FilterNode(category.ToString(), "category_id", "equals") }, sortField = "name", sortOrder = "DESC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MYwalletProducts(paging, company, new LoginInfo { timezonecode = "UTC" });
+
+            var rows = ((IEnumerable<POCOs.Magazine.Products.ProductDetail>)grid.GetType().GetProperty("items").GetValue(grid)).ToList();
+            Assert.Equal(new[] { small, big }, rows.Select(r => r.id));
+            Assert.Equal(2.5m, rows[1].weight);
         }
 
         // J54: an item saved in the marketplace catalogue is found by its barcode.
