@@ -744,20 +744,26 @@ language plpgsql stable as
 $$
 begin
     return query execute
-       'select * from (select q.id, q.id as cat_question_id, lq.id is not null as is_selected, q.que_description,
-               q.library as library_names, q.que_type, lq.scoring_type, q.groupname_a as que_group_a_name,
-               q.groupname_b as que_group_b_name, q.groupname_c as que_group_c_name, lq.display_order
-          from cat_question q
-          left join cat_level_question lq on lq.cat_question_id = q.id and lq.cat_setting_level_id = $2 and coalesce(lq.is_deleted, false) = false
-         where q.company_id = $1 and coalesce(q.is_deleted, false) = false) x where true '
-       || coalesce(p_filter, '') || ' ' || coalesce(p_order, '')
+       'select cq.id, cq.id as cat_question_id, csq.id is not null as is_selected, cq.que_description,
+               (select string_agg(l.title, '', '' order by l.title) from cat_question_add_library al
+                  join cat_question_library l on l.id = al.library_id
+                 where al.cat_que_id = cq.id and coalesce(al.is_deleted, false) = false) as library_names,
+               cq.que_type, csq.scoring_type, (select g.title from cat_question_group_a g where g.id = cq.que_group_a) as que_group_a_name,
+               (select g.title from cat_question_group_b g where g.id = cq.que_group_b) as que_group_b_name,
+               (select g.title from cat_question_group_c g where g.id = cq.que_group_c) as que_group_c_name, csq.display_order
+          from cat_question cq
+          left join cat_level_question csq on csq.cat_question_id = cq.id and csq.cat_setting_level_id = $2 and coalesce(csq.is_deleted, false) = false
+          left join cat_question_add_library cqad on cqad.cat_que_id = cq.id and coalesce(cqad.is_deleted, false) = false
+         where cq.company_id = $1 and coalesce(cq.is_deleted, false) = false '
+       || coalesce(p_filter, '') || ' group by cq.id, csq.id ' || coalesce(p_order, '')
     using p_company_id, p_level_id;
 end
 $$;
 
 -- Questions of a level (or of the level's library when the level uses the entire library) with their points: as the
 -- answer scoring counts them, the sum of the points of the question's choices at the level (the library's default
--- points of its choices when the level uses the entire library).
+-- points of its choices when the level uses the entire library). A library row carries its cat_question_add_library id
+-- as cat_level_question_id too, the id by which the simulation's answered list leaves it out.
 create function cat_level_questions(p_is_entire_library boolean, p_level_id integer, p_library_id integer)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer, display_order integer)
@@ -773,7 +779,7 @@ join cat_question q on q.id = lq.cat_question_id and coalesce(q.is_active, true)
 join cat_setting_level sl on sl.id = lq.cat_setting_level_id
 where not p_is_entire_library and lq.cat_setting_level_id = p_level_id and coalesce(lq.is_deleted, false) = false
 union all
-select null::integer, al.cat_que_id, p_level_id,
+select al.id, al.cat_que_id, p_level_id,
        coalesce((select sum(c.default_point) from cat_question_choice c where c.question_id = al.cat_que_id), 0)::numeric,
        sl.weight::numeric, true, al.id, al.library_id, al.display_order
 from cat_question_add_library al
@@ -796,7 +802,12 @@ create function cat_sim_get_first_question_first_of_level(p_is_entire_library bo
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer)
 language sql stable as
-$$ select * from cat_sim_get_first_question(p_is_entire_library, p_level_id, p_library_id) $$;
+$$
+select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.total_point, q.weight, q.is_entire_library,
+       q.cat_question_add_library_id, q.library_id
+from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
+order by q.display_order nulls last, q.cat_question_id limit 1
+$$;
 
 create function cat_sim_get_random_question_from_a_level(p_is_entire_library boolean, p_level_id integer, p_library_id integer, p_answered text)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
@@ -850,13 +861,19 @@ $$;
 -- ------------------------------------------------------------------ magazine members, segments, products
 create function mag_search_member(p_company_id integer, p_filter text, p_having_order text, p_limit text)
 returns table(id integer, person_id integer, username text, first_name text, last_name text, email text, mobile text,
-              create_date timestamp, activated integer, default_pharmacy_id integer, comments_count integer)
+              create_date timestamp, activated integer, default_pharmacy_id integer, comments_count integer,
+              registered_date timestamp, segment text, reviews text, comments text, company_id integer)
 language plpgsql stable as
 $$
 begin
     return query execute
        'select p.person_id as id, p.person_id, p.username, p.first_name, p.last_name, p.email, p.mobile, p.create_date,
-               p.activated, p.default_pharmacy_id, count(distinct ac.id)::integer as comments_count
+               p.activated, p.default_pharmacy_id, count(distinct ac.id)::integer as comments_count, p.create_date as registered_date,
+               (select string_agg(distinct s.name, '', '') from mag_my_product_member_segment_member sm
+                  join mag_my_product_member_segment s on s.id = sm.member_segment_id and coalesce(s.is_deleted, false) = false
+                 where sm.member_id = p.person_id) as segment,
+               (select count(*) from marketplace_item_reviews r where r.create_user = p.person_id and coalesce(r.is_deleted, false) = false)::text as reviews,
+               count(distinct ac.id)::text as comments, $1 as company_id
           from person p
           join company_people cp on cp.person_id = p.person_id and cp.company_id = $1
           left join mag_member_custom_field mcf on mcf.person_id = p.person_id and coalesce(mcf.is_deleted, false) = false
@@ -893,10 +910,12 @@ language plpgsql stable as
 $$
 begin
     return query execute
-       'select ms.id, ms.title, ms.member_count, ms.create_date, ms.auto_active_date, ms.auto_archive_date, ms.status
+       'select distinct ms.id, ms.title, ms.member_count, ms.create_date, coalesce(ms.auto_active_date, ''0001-01-01'') as start_run_date,
+               coalesce(ms.auto_archive_date, ''0001-01-01'') as end_run_date, ms.status
           from (select s.*, s.name as title,
                        (select count(*) from mag_my_product_member_segment_member m where m.member_segment_id = s.id)::integer as member_count
                   from mag_my_product_member_segment s where s.company_id = $1 and coalesce(s.is_deleted, false) = false) ms
+          left join mag_my_product_member_segment_member msm on msm.member_segment_id = ms.id
          where true ' || coalesce(p_filter_order, '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end
@@ -914,15 +933,30 @@ begin
 end
 $$;
 
+-- The columns of SearchEngine.MYwalletProducts' ProductDetail in the types it takes (weight numeric; total_favorites and
+-- is_favorite, which a product's save does not write, 0 and false until they are).
 create function mywallet_search_product(p_company_id integer, p_filter_order text, p_limit text)
-returns setof mywallet_product language plpgsql stable as
+returns table(id integer, name text, is_auto_publish boolean, auto_publish_date timestamp, is_auto_archive boolean,
+              auto_archive_date timestamp, status integer, status_label text, rendering_layout_template_id integer,
+              rendering_layout_template_name text, description text, weight numeric, price_initial real, price_wholesale real,
+              price_net real, price_final real, character_ingredients text, character_formula text, character_fact_yes text,
+              character_fact_no text, character_information text, character_how_to_use text, character_weight_detail text,
+              create_date timestamp, create_user integer, last_update timestamp, last_user integer, company_id integer,
+              is_deleted boolean, active boolean, min_favorite integer, total_favorites integer, is_favorite boolean)
+language plpgsql stable as
 $$
 begin
     return query execute
-       'select * from (select distinct p.* from mywallet_product p
+       'select p.id, p.name, p.is_auto_publish, p.auto_publish_date, p.is_auto_archive, p.auto_archive_date, p.status,
+               p.status_label, p.rendering_layout_template_id, p.rendering_layout_template_name, p.description,
+               p.weight::numeric as weight, p.price_initial, p.price_wholesale, p.price_net, p.price_final, p.character_ingredients,
+               p.character_formula, p.character_fact_yes, p.character_fact_no, p.character_information, p.character_how_to_use,
+               p.character_weight_detail, p.create_date, p.create_user, p.last_update, p.last_user, p.company_id, p.is_deleted,
+               p.active, p.min_favorite, coalesce(p.total_favorites, 0) as total_favorites, coalesce(p.is_favorite, false) as is_favorite
+          from (select distinct p.* from mywallet_product p
           left join mywallet_product_multiple_category mpc on mpc.product_id = p.id and coalesce(mpc.is_deleted, false) = false
          where p.company_id = $1 and coalesce(p.is_deleted, false) = false ' ||
-       coalesce(substring(p_filter_order from '^(.*?)\s*order\s+by'), p_filter_order, '') || ') p ' ||
+       coalesce(substring(p_filter_order from '(?i)^(.*?)\s*order\s+by'), p_filter_order, '') || ') p ' ||
        coalesce(substring(p_filter_order from '(?i)(order\s+by.*)$'), '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using Binarytree.Data.Extenders;
 using Npgsql;
+using SELMELIN.Data.Entity;
 using SELMELIN.Data.Services.Magazine;
 using SELMELIN.Data.Services.Magazine.Event;
 using SELMELIN.Data.Services.Magazine.Products;
@@ -48,6 +51,23 @@ namespace SELMELIN.Data.Tests
                     cmd.ExecuteNonQuery();
                 }
                 return role;
+            }
+        }
+
+        // A person among the company's people, registered now, with the given number of article comments.
+        private static int NewMember(int company, string username, int comments)
+        {
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand("with p as (insert into person(first_name, last_name, username, create_date) values ('Ann', 'Lee', @u, now()) returning person_id),"
+                    + " cp as (insert into company_people(person_id, company_id, create_date) select person_id, @c, now() from p),"
+                    + " ac as (insert into mag_article_comment(description, create_user, company_id, is_deleted) select 'Nice', person_id, @c, false from p, generate_series(1, @n))"
+                    + " select person_id from p", cn);
+                cmd.Parameters.AddWithValue("u", username);
+                cmd.Parameters.AddWithValue("c", company);
+                cmd.Parameters.AddWithValue("n", comments);
+                return (int)cmd.ExecuteScalar();
             }
         }
 
@@ -347,6 +367,53 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(segmentIds[0], Assert.Single(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company)).member_segment_id);
             Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
             Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
+        }
+        // J63: the members grid lists the company's members whose username matches, with their
+        // registration date and comment count, and leaves out a member of another company.
+        [Fact]
+        public void J63_MembersGridListsTheMatchingMembersWithTheirComments()
+        {
+            int company = NewId();
+            string name = "m" + company;
+            int first = NewMember(company, name + "a", 2), second = NewMember(company, name + "b", 0);
+            NewMember(company, "other" + company, 1);
+            NewMember(company + 1, name + "c", 1);
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode(name, "username", "like") }, sortField = "username", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MagazineUsers(paging, company);
+            var rows = ((IEnumerable<MemberDTO>)Field(grid, "data")).ToList();
+
+            Assert.Equal(new[] { first, second }, rows.Select(r => r.person_id));
+            Assert.Equal(new[] { "2", "0" }, rows.Select(r => r.comments));
+            Assert.All(rows, r => Assert.Equal(company, r.company_id));
+            Assert.NotNull(rows[0].registered_date);
+            Assert.Equal(2, Field(grid, "total_entries"));
+        }
+        // J63: the segments grid, filtered by a member, lists the segments that hold that member
+        // (not one that holds only another member), sorted by their start date.
+        [Fact]
+        public void J63_SegmentsGridListsTheSegmentsOfAMemberByStartDate()
+        {
+            int company = NewId(), admin = NewId(), member = NewId(), other = NewId();
+            var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
+            Func<string, int, int> segment = (name, days) => segments.UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = name, status = (int)Enums.MagMyProductMemberSegmentStatus.Active, auto_active_date = DateTime.Today.AddDays(days) }, admin, company).id;
+            int later = segment("Later", 5), sooner = segment("Sooner", 1), others = segment("Others", 0);
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@l, @c, @m), (@s, @c, @m), (@s, @c, @o), (@x, @c, @o)", cn);
+                foreach (var v in new[] { Tuple.Create("l", later), Tuple.Create("s", sooner), Tuple.Create("x", others), Tuple.Create("c", company), Tuple.Create("m", member), Tuple.Create("o", other) })
+                    cmd.Parameters.AddWithValue(v.Item1, v.Item2);
+                cmd.ExecuteNonQuery();
+            }
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode(member.ToString(), "member", "equals") }, sortField = "start_run_date", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MagazineMemberSegment(paging, company);
+
+            var rows = ((IEnumerable<MyProductMemberSegmentDTO>)Field(grid, "rows")).ToList();
+            Assert.Equal(new[] { sooner, later }, rows.Select(r => r.id));
+            Assert.Equal(new[] { 2, 1 }, rows.Select(r => r.member_count));
+            Assert.Equal(DateTime.Today.AddDays(1), rows[0].start_run_date);
         }
         // J62: product categories saved under a parent form the company's category tree.
         [Fact]
