@@ -7,8 +7,8 @@ create view activity_log_logins_view as
 select b.last_name,
        b.first_name,
        b.employee_code,
-       null::text as store_code,
-       null::text as description,
+       s.store_code,
+       s.description,
        l.log_id,
        b.username,
        b.person_id,
@@ -17,7 +17,9 @@ select b.last_name,
        p.company_id
 from log_logins l
 join person b on lower(b.username) = lower(l.username)
-join company_people p on p.person_id = b.person_id;
+join company_people p on p.person_id = b.person_id
+left join lateral (select cs.store_code, cs.description from company_store_users u join company_stores cs on cs.store_id = u.store_id
+                   where u.user_id = b.person_id and u.company_id = p.company_id order by cs.store_code limit 1) s on true;
 
 -- map:002_SELMELINPOCOs/src/TargetSubmitAdminViewMap.cs
 create view activity_log_target_submits_view as

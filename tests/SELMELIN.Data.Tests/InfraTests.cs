@@ -672,7 +672,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
-        // user, a failed sign-in apart.
+        // user, a failed sign-in apart, with the user's store.
         [Fact]
         public void J07_LoginsReportListsEachSignInLogged()
         {
@@ -691,6 +691,9 @@ namespace SELMELIN.Data.Tests
                 }
             }
             LoggerRepo.Logout(users[0]);
+            string store = NewName("st");
+            int storeID = Scalar<int>(Db, "insert into company_stores (company_id, store_code, description, active) values (@p0, @p1, 'Main street', true) returning store_id", company, store);
+            Scalar<int>(Db, "insert into company_store_users (store_id, company_id, user_id) values (@p0, @p1, @p2) returning store_id", storeID, company, users[1].person_id);
             for (int i = 0; i < 100 && Scalar<long>(Db, "select count(*) from log_logins where person_id in (@p0, @p1)", users[0].person_id, users[1].person_id) + Scalar<long>(Db, "select count(*) from log_logouts where person_id = @p0", users[0].person_id) < 3; i++)
                 System.Threading.Thread.Sleep(100);
 
@@ -701,6 +704,8 @@ namespace SELMELIN.Data.Tests
             var names = Enumerable.Range(1, sheet.Rows.Count - 1).Select(r => Convert.ToString(sheet[r, 3].Value)).ToList();
 
             Assert.Single(names, n => n == users[0].username);
+            int row = names.IndexOf(users[1].username) + 1;
+            Assert.Equal(store + "/Main street", sheet[row, 4].Value + "/" + sheet[row, 5].Value);
             Assert.Single(names, n => n == users[1].username);
             Assert.Equal("127.0.0.1", Scalar<string>(Db, "select ip from log_logins where person_id = @p0", users[0].person_id));
             Assert.Equal(company, Scalar<int>(Db, "select company_id from log_logouts where person_id = @p0", users[0].person_id));
