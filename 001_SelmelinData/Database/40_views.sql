@@ -23,12 +23,18 @@ left join lateral (select cs.store_code, cs.description from company_store_users
 
 -- map:002_SELMELINPOCOs/src/TargetSubmitAdminViewMap.cs
 create view activity_log_target_submits_view as
-select b.last_name,
+select distinct on (s.store, s.trndate::date)
+       b.last_name,
        b.first_name,
        b.employee_code,
-       b.store_code,
-       null::timestamp as submit_time
-from tempuptable b;
+       s.store as store_code,
+       s.target_set_person_date as submit_time
+from (select h.store, h.trndate, h.target_set_person, h.target_set_person_date from company_store_target_header h
+      union
+      select t.store, t.trndate, t.target_set_person, t.target_set_person_date from company_store_target t) s
+left join person b on b.person_id = s.target_set_person
+where s.target_set_person_date is not null
+order by s.store, s.trndate::date, s.target_set_person_date desc;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/LoginLogRepository.cs
 create view app_login_log_view as

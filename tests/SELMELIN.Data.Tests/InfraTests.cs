@@ -279,6 +279,33 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(500m, submitted.ac_sales_target);
         }
 
+        // J27: the target submissions grid lists the stores' targets submitted in a time range, each with its store
+        // and the person who submitted it, and not a store whose target was not submitted.
+        [Fact]
+        public void J27_TargetSubmitsGridListsEachSubmissionWithItsStoreAndPerson()
+        {
+            LoginInfo user = NewUser();
+            DateTime day = new DateTime(2031, 3, 3);
+            Scalar<int>(Db, "insert into person (person_id, username, first_name, last_name, employee_code) values (@p0, @p1, 'Ann', 'Lee', @p1) returning person_id", user.person_id, user.username);
+            string[] stores = { NewName("st"), NewName("st"), NewName("st") };
+            var targets = new TargetsManager(new ApplicationDbContext());
+            foreach (string store in stores)
+            {
+                Scalar<int>(Db, "insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", user.company, store);
+                Scalar<int>(Db, "insert into company_store_oper_hours (company_id, store, monday_from, monday_to) values (@p0, @p1, 9, 21) returning table_id", user.company, store);
+                Scalar<int>(Db, "insert into company_store_target_header (store, trndate, budget_value, create_date) values (@p0, @p1, 1000, now()) returning table_id", store, day);
+                Scalar<int>(Db, "insert into company_store_target (store, category, trndate, budget_value, budget_value_wif, create_date) values (@p0, '01 MDA', @p1, 1000, 1000, now()) returning table_id", store, day);
+                using (new SignedIn(user))
+                    if (store != stores[2])
+                        targets.SubmitTarget(targets.GetStoreTarget(store, day, user.person_id), user.person_id, user.company, day);
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(string.Join(",", stores), "store_code", "in"), new Binarytree.Data.Extenders.FilterNode(DateTime.Today.ToString("yyyy-MM-dd"), "submit_time", ">="), new Binarytree.Data.Extenders.FilterNode(DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), "submit_time", "<") }, sortField = "store_code", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            var rows = (List<TargetSubmitAdminView>)new SearchEngine(new ApplicationDbContext()).TargetSubmits(user, paging);
+
+            Assert.Equal(stores.Take(2).OrderBy(s => s, StringComparer.Ordinal), rows.Select(r => r.store_code));
+            Assert.All(rows, r => Assert.Equal("Lee/" + user.username, r.last_name + "/" + r.employee_code));
+        }
+
         // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
         // audience is the one given.
         [Fact]
