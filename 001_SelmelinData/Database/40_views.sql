@@ -90,7 +90,15 @@ select b.employee_code,
        b.exclucion_type,
        b.company_id
 from person_bridge_exclusion b
-where b.employee_code is not null;
+where b.employee_code is not null and b.exclucion_type is distinct from 2
+union all
+select p.employee_code,
+       b.exclucion_type,
+       b.company_id
+from person_bridge_exclusion b
+join person_company_role r on r.role_id = b.object_id and r.company_id = b.company_id
+join person p on p.person_id = r.person_id
+where b.exclucion_type = 2 and p.employee_code is not null;
 
 -- map:002_SELMELINPOCOs/src/Campaign/CampaignTaskViewMap.cs
 create view campaign_person_view as

@@ -141,5 +141,32 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(9, manager.GetPersonCompanyRoleID(personID, companyID));
             Assert.Single(new ApplicationDbContext().person_company_role.Where(r => r.person_id == personID && r.company_id == companyID).ToList());
         }
+
+        // J05: a role excluded from the bridge holds back the queued user imports of the people who hold that role in
+        // the company, and not those of another role's holder.
+        [Fact]
+        public void J05_RoleExclusionHoldsBackTheQueuedImportsOfTheRolesHolders()
+        {
+            int companyID = NewCompanyID(), roleID = companyID % 100000000;
+            var manager = new PersonManager(new ApplicationDbContext());
+            string[] codes = { "E" + companyID, "F" + companyID, "G" + companyID };
+            var people = codes.Select(c => new person { first_name = c, last_name = "Tester", username = c.ToLower(), employee_code = c }).ToList();
+            using (var db = new ApplicationDbContext())
+            {
+                db.person.AddRange(people);
+                db.SaveChanges();
+            }
+            for (int i = 0; i < 3; i++)
+                manager.AddUpdatePersonCompanyRole(people[i].person_id, companyID, i < 2 ? roleID : roleID + 1, Login(companyID));
+            new AdmininistrationManager(new ApplicationDbContext()).AddUpdateUserBridgeExlusion(new SELMELIN.POCOs.Profile.PersonBridgeExclusion { object_id = roleID, exclucion_type = 2 }, 1, companyID);
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                foreach (string code in codes)
+                    exe.Insert(new SELMELIN.POCOs.Profile.ImportUsersEntry { employee_code = code, company_id = companyID, status = 100, create_date = DateTime.Now });
+
+            manager.Sync_DailySalesman_ImportUsers();
+
+            var statuses = new ApplicationDbContext().Database.SqlQuery<int>("select status from import_company_users where company_id = @p0 order by employee_code", companyID).ToList();
+            Assert.Equal(new[] { 250, 250, 100 }, statuses);
+        }
     }
 }
