@@ -508,7 +508,8 @@ from company_store_group b;
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHours.cs
 create view company_store_operating_hours_area_view as
 select b.table_id,
-       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as store_area_id,
+       a.store_area_id,
+       a.store_area_id as area_id,
        b.company_id,
        b.store_id,
        b.operating_date,
@@ -521,7 +522,8 @@ select b.table_id,
        b.create_date,
        b.last_update,
        trim(to_char(b.operating_date, 'Day')) as nameday
-from company_store_operating_hours b;
+from company_store_operating_hours b
+left join company_store_area_stores a on a.store_id = b.store_id;
 
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
 create view company_store_operating_hours_view as
@@ -529,11 +531,12 @@ select (select s.store_code from company_stores s where s.store_id = b.store_id)
        to_char(b.operating_date, 'DD/MM/YYYY') as operating_date_string,
        lpad(b.interval_start_hour::text, 2, '0') || ':' || lpad(b.interval_start_minute::text, 2, '0') || ' - ' || lpad(b.interval_end_hour::text, 2, '0') || ':' || lpad(b.interval_end_minute::text, 2, '0') as operating_hours,
        b.operating_date,
-       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as area_id,
+       a.store_area_id as area_id,
        trim(to_char(b.operating_date, 'Day')) as nameday,
        b.store_id,
        b.company_id
-from company_store_operating_hours b;
+from company_store_operating_hours b
+left join company_store_area_stores a on a.store_id = b.store_id;
 
 -- map:002_SELMELINPOCOs/src/CompanyPOCOs.cs
 create view company_store_view as
@@ -549,9 +552,10 @@ select b.store_id,
        b.last_time,
        b.location_id,
        b.location_descr,
-       (select min(g.store_group_id) from company_store_group_stores g where g.store_id = b.store_id) as store_group_id,
+       g.store_group_id,
        b.active
-from company_stores b;
+from company_stores b
+left join company_store_group_stores g on g.store_id = b.store_id;
 
 -- dapper:001_SelmelinData/src/TeamWallPostCommentViewRepo.cs
 create view company_store_wall_post_comment_view as

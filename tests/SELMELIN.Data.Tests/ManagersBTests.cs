@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using SELMELIN.Data.Entity;
 using SELMELIN.Data.EntityModels;
@@ -124,6 +125,39 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("group", item.code);
             Assert.Equal("d_" + group.store_group_id, item.customid);
             Assert.Equal("Coast and islands", item.description);
+        }
+
+        // J04: a store in two groups is found by each group, and a store in two areas has its hours listed by the hours
+        // grid and its export under each area, through the one area filter the two share.
+        [Fact]
+        public void J04_StoreInTwoGroupsOrAreasIsFoundByEach()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID);
+            var manager = new CompanyManager(new ApplicationDbContext());
+            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
+            int both = newStore("B" + companyID), one = newStore("O" + companyID);
+            int[] groups = new[] { "G1", "G2" }.Select(g => manager.AddUpdateCompanyStoreGroup(new CompanyStoreGroup { group_code = g + companyID, description = g }, login).store_group_id).ToArray();
+            manager.AddUpdateCompanyStoreGroupStore(groups[0], new CompanyStore { store_id = both }, login);
+            manager.AddUpdateCompanyStoreGroupStore(groups[1], new CompanyStore { store_id = both }, login);
+            manager.AddUpdateCompanyStoreGroupStore(groups[0], new CompanyStore { store_id = one }, login);
+            int[] areas = new[] { "A1", "A2" }.Select(a => manager.AddUpdateCompanyStoreArea(new CompanyStoreArea { area_code = a + companyID, description = a }, login).store_area_id).ToArray();
+            new ApplicationDbContext().Database.ExecuteSqlCommand("insert into company_store_area_stores (store_area_id, store_id) values (@p0, @p2), (@p1, @p2)", areas[0], areas[1], both);
+            manager.AddUpdateCompanyStoreOperatingHours(new SELMELIN.POCOs.DbStoreOperatingHours { store_id = both, operating_date = new DateTime(2031, 3, 3), interval_start_hour = 9, interval_end_hour = 17 }, login);
+
+            Assert.Equal(new[] { both, one }, manager.GetStoresByGroup(companyID, groups[0]).OrderBy(id => id != both));
+            Assert.Equal(new[] { both }, manager.GetStoresByGroup(companyID, groups[1]));
+            foreach (int area in areas)
+            {
+                Func<List<Binarytree.Data.Extenders.FilterNode>> filter = () => new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(area.ToString(), "area_id", "equals") };
+                var grid = (List<SELMELIN.POCOs.DbStoreOperatingHoursSearch>)new SearchEngine(new ApplicationDbContext()).SearchCompanyStoreOperatingHours(login, new PagingQuery { filter = filter(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" });
+                Assert.Equal(both, Assert.Single(grid).store_id);
+                var book = new C1.C1Excel.C1XLBook();
+                using (new InfraTests.SignedIn(login))
+                    book.Load(new System.IO.MemoryStream(manager.ExportCompanyStoreOperatingHours(login, filter())));
+                Assert.Equal("B" + companyID, book.Sheets[0][1, 0].Value);
+                Assert.Equal(2, book.Sheets[0].Rows.Count);
+            }
         }
 
         // J05: a person's role in a company is set through the EF path and read back through SQL.
