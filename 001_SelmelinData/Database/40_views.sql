@@ -391,6 +391,7 @@ select b.questionnaire_id,
        b.date_finished,
        b.finished,
        b.poi_id,
+       b.poi_id as company_poi_id,
        b.is_deleted
 from questionnaire_answer b;
 
@@ -408,7 +409,7 @@ select b.id,
        b.phone,
        b.afm,
        b.doy,
-       b.type_name,
+       (select t.type_name from company_poi_type t where t.id = b.type) as type_name,
        b.last_date,
        b.last_user,
        b.create_date,

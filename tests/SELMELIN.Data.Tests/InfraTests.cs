@@ -427,7 +427,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Night team", new AdmininistrationManager(new ApplicationDbContext()).getUserGroupByID(group.group_id).description);
         }
 
-        // J19: POIs are saved and grouped; the group lists them and a POI added twice stays once.
+        // J19: POIs are saved and grouped; the group lists them and a POI added twice stays once; a POI's detail names its type.
         [Fact]
         public void PoiService_GroupsPoisAndListsThem()
         {
@@ -452,6 +452,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { kiosk.id, shop.id }.OrderBy(i => i), inGroup.Select(i => i.idPlus).OrderBy(i => i));
             Assert.All(inGroup, i => Assert.Equal(type.id, i.id));
             Assert.Equal(2L, Scalar<long>(Db, "select count(*) from company_group_poi_detail where company_group_poi_id = @p0", group.company_group_poi_id));
+            Assert.Equal("Shops", service.GetPoiDetailByID(shop.id).type_name);
+        }
+
+        // J19: a POI's answer sheets grid lists the sheets answered at the POI, not a deleted one nor another POI's.
+        [Fact]
+        public void J19_PoiAnswerSheetsGridListsThePoisSheets()
+        {
+            LoginInfo user = NewUser();
+            int poi = NewId() / 2, first = NewId() / 2;
+            foreach (var row in new[] { new object[] { poi, false }, new object[] { poi, false }, new object[] { poi, true }, new object[] { poi + 1, false } })
+                Scalar<int>(Db, "insert into questionnaire_answer (questionnaire_answer_id, company_id, person_id, poi_id, is_deleted, finished, create_date) values (@p0, @p1, @p2, @p3, @p4, true, now()) returning questionnaire_answer_id", first++, user.company, user.person_id, row[0], row[1]);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "answer_id", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            var rows = (List<CompanyPoiAnswerHeader>)new SearchEngine(new ApplicationDbContext()).SearchCompanyPoiAnwerHeader(user, paging, "en", poi);
+
+            Assert.Equal(new[] { first - 4, first - 3 }, rows.Select(r => r.answer_id));
+            Assert.All(rows, r => Assert.Equal(poi, r.company_poi_id));
         }
 
         // J20: a campaign is created with a task on a POI group; each POI of the group gets an equal share of the
