@@ -56,7 +56,7 @@ namespace SELMELIN.Data
                 dynamic questionnairePoolQuestionChoices = new ExpandoObject();
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnaireQuestionTemplate>(pagingObj.GetExtender<QuestionnaireQuestionTemplate>(dbType.SQLServer));
+                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnaireQuestionTemplate>(pagingObj.GetExtender<QuestionnaireQuestionTemplate>(dbType.PGSQL));
                 }
                 return questionnairePoolQuestionChoices;
             }
@@ -107,7 +107,7 @@ namespace SELMELIN.Data
                 dynamic questionnairePoolQuestionChoices = new ExpandoObject();
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnaireQuestionTemplateCategory>(pagingObj.GetExtender<QuestionnaireQuestionTemplateCategory>(dbType.SQLServer));
+                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnaireQuestionTemplateCategory>(pagingObj.GetExtender<QuestionnaireQuestionTemplateCategory>(dbType.PGSQL));
                 }
                 return questionnairePoolQuestionChoices;
             }
@@ -158,7 +158,7 @@ namespace SELMELIN.Data
                 dynamic questionnairePoolQuestionChoices = new ExpandoObject();
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnairePool>(pagingObj.GetExtender<QuestionnairePool>(dbType.SQLServer));
+                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnairePool>(pagingObj.GetExtender<QuestionnairePool>(dbType.PGSQL));
                 }
                 return questionnairePoolQuestionChoices;
             }
@@ -216,7 +216,7 @@ namespace SELMELIN.Data
                 dynamic questionnairePoolQuestionChoices = new ExpandoObject();
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnairePoolQuestionChoice>(pagingObj.GetExtender<QuestionnairePoolQuestionChoice>(dbType.SQLServer));
+                    questionnairePoolQuestionChoices = sqlExecute.Select<QuestionnairePoolQuestionChoice>(pagingObj.GetExtender<QuestionnairePoolQuestionChoice>(dbType.PGSQL));
                 }
                 return questionnairePoolQuestionChoices;
             }
@@ -274,7 +274,7 @@ namespace SELMELIN.Data
                 dynamic questionnaireQuestions = new ExpandoObject();
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    questionnaireQuestions = sqlExecute.Select<QuestionnaireQuestion>(pagingObj.GetExtender<QuestionnaireQuestion>(dbType.SQLServer));
+                    questionnaireQuestions = sqlExecute.Select<QuestionnaireQuestion>(pagingObj.GetExtender<QuestionnaireQuestion>(dbType.PGSQL));
                 }
                 return questionnaireQuestions;
             }
@@ -334,7 +334,7 @@ namespace SELMELIN.Data
                 dynamic questionnaireCategory = new ExpandoObject();
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    questionnaireCategory = sqlExecute.Select<QuestionnaireCategory>(pagingObj.GetExtender<QuestionnaireCategory>(dbType.SQLServer));
+                    questionnaireCategory = sqlExecute.Select<QuestionnaireCategory>(pagingObj.GetExtender<QuestionnaireCategory>(dbType.PGSQL));
                 }
                 return questionnaireCategory;
             }
@@ -487,7 +487,7 @@ namespace SELMELIN.Data
                 dynamic companyUsersMobileDevicesSearch = new ExpandoObject();
                 using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    companyUsersMobileDevicesSearch = sqlExecute.Select<CompanyUsersMobileDevicesSearch>(pagingObj.GetExtender<CompanyUsersMobileDevicesSearch>(dbType.SQLServer));
+                    companyUsersMobileDevicesSearch = sqlExecute.Select<CompanyUsersMobileDevicesSearch>(pagingObj.GetExtender<CompanyUsersMobileDevicesSearch>(dbType.PGSQL));
                 }
                 return companyUsersMobileDevicesSearch;
             }

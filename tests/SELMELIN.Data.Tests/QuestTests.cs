@@ -114,6 +114,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.QuestionnaireStatusDescr.Closed, header.status);
             Assert.Equal("season over", header.reason_finished);
         }
+
+        // J16 pools: the questionnaire pool grid, on its PostgreSQL connection, lists the company's pools whose title
+        // matches the filter, not another title nor another company's pool.
+        [Fact]
+        public void J16_QuestionnairePoolGridFilteredByTitleListsTheMatchingPool()
+        {
+            int companyID = NewCompanyID();
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into questionnaire_pool (company_id, title, create_date) values (@c, 'Shelf audit', now()), (@c, 'Cash audit', now()), (@c + 1, 'Shelf audit', now())", conn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+            }
+            WebRequest.SignIn(companyID, companyID);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("Shelf", "title", "like") }, sortField = "title", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            var pools = (List<QuestionnairePool>)new SearchEngine(new ApplicationDbContext()).SearchQuestionnairePools(new LoginInfo { person_id = companyID, company = companyID }, paging);
+
+            var pool = Assert.Single(pools);
+            Assert.Equal("Shelf audit/" + companyID, pool.title + "/" + pool.company_id);
+        }
     
         // J16 answering: a sheet whose questions are all confirmed is finished on save, and the
         // company task it answers goes to review (60) when the task requires review.
