@@ -7,8 +7,8 @@ create view activity_log_logins_view as
 select b.last_name,
        b.first_name,
        b.employee_code,
-       null::text as store_code,
-       null::text as description,
+       s.store_code,
+       s.description,
        l.log_id,
        b.username,
        b.person_id,
@@ -17,16 +17,24 @@ select b.last_name,
        p.company_id
 from log_logins l
 join person b on lower(b.username) = lower(l.username)
-join company_people p on p.person_id = b.person_id;
+join company_people p on p.person_id = b.person_id
+left join lateral (select cs.store_code, cs.description from company_store_users u join company_stores cs on cs.store_id = u.store_id
+                   where u.user_id = b.person_id and u.company_id = p.company_id order by cs.store_code limit 1) s on true;
 
 -- map:002_SELMELINPOCOs/src/TargetSubmitAdminViewMap.cs
 create view activity_log_target_submits_view as
-select b.last_name,
+select distinct on (s.store, s.trndate::date)
+       b.last_name,
        b.first_name,
        b.employee_code,
-       b.store_code,
-       null::timestamp as submit_time
-from tempuptable b;
+       s.store as store_code,
+       s.target_set_person_date as submit_time
+from (select h.store, h.trndate, h.target_set_person, h.target_set_person_date from company_store_target_header h
+      union
+      select t.store, t.trndate, t.target_set_person, t.target_set_person_date from company_store_target t) s
+left join person b on b.person_id = s.target_set_person
+where s.target_set_person_date is not null
+order by s.store, s.trndate::date, s.target_set_person_date desc;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/LoginLogRepository.cs
 create view app_login_log_view as
@@ -82,7 +90,15 @@ select b.employee_code,
        b.exclucion_type,
        b.company_id
 from person_bridge_exclusion b
-where b.employee_code is not null;
+where b.employee_code is not null and b.exclucion_type is distinct from 2
+union all
+select p.employee_code,
+       b.exclucion_type,
+       b.company_id
+from person_bridge_exclusion b
+join person_company_role r on r.role_id = b.object_id and r.company_id = b.company_id
+join person p on p.person_id = r.person_id
+where b.exclucion_type = 2 and p.employee_code is not null;
 
 -- map:002_SELMELINPOCOs/src/Campaign/CampaignTaskViewMap.cs
 create view campaign_person_view as
@@ -375,6 +391,7 @@ select b.questionnaire_id,
        b.date_finished,
        b.finished,
        b.poi_id,
+       b.poi_id as company_poi_id,
        b.is_deleted
 from questionnaire_answer b;
 
@@ -392,7 +409,7 @@ select b.id,
        b.phone,
        b.afm,
        b.doy,
-       b.type_name,
+       (select t.type_name from company_poi_type t where t.id = b.type) as type_name,
        b.last_date,
        b.last_user,
        b.create_date,
@@ -492,7 +509,8 @@ from company_store_group b;
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHours.cs
 create view company_store_operating_hours_area_view as
 select b.table_id,
-       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as store_area_id,
+       a.store_area_id,
+       a.store_area_id as area_id,
        b.company_id,
        b.store_id,
        b.operating_date,
@@ -505,7 +523,8 @@ select b.table_id,
        b.create_date,
        b.last_update,
        trim(to_char(b.operating_date, 'Day')) as nameday
-from company_store_operating_hours b;
+from company_store_operating_hours b
+left join company_store_area_stores a on a.store_id = b.store_id;
 
 -- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
 create view company_store_operating_hours_view as
@@ -513,11 +532,12 @@ select (select s.store_code from company_stores s where s.store_id = b.store_id)
        to_char(b.operating_date, 'DD/MM/YYYY') as operating_date_string,
        lpad(b.interval_start_hour::text, 2, '0') || ':' || lpad(b.interval_start_minute::text, 2, '0') || ' - ' || lpad(b.interval_end_hour::text, 2, '0') || ':' || lpad(b.interval_end_minute::text, 2, '0') as operating_hours,
        b.operating_date,
-       (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as area_id,
+       a.store_area_id as area_id,
        trim(to_char(b.operating_date, 'Day')) as nameday,
        b.store_id,
        b.company_id
-from company_store_operating_hours b;
+from company_store_operating_hours b
+left join company_store_area_stores a on a.store_id = b.store_id;
 
 -- map:002_SELMELINPOCOs/src/CompanyPOCOs.cs
 create view company_store_view as
@@ -533,9 +553,10 @@ select b.store_id,
        b.last_time,
        b.location_id,
        b.location_descr,
-       (select min(g.store_group_id) from company_store_group_stores g where g.store_id = b.store_id) as store_group_id,
+       g.store_group_id,
        b.active
-from company_stores b;
+from company_stores b
+left join company_store_group_stores g on g.store_id = b.store_id;
 
 -- dapper:001_SelmelinData/src/TeamWallPostCommentViewRepo.cs
 create view company_store_wall_post_comment_view as

@@ -470,7 +470,7 @@ namespace SELMELIN.Data
                     QueryExtender extender = f.GetExtender<POCOs.CompanyStoreVM>(Binarytree.Data.Enums.dbType.PGSQL);
                     res = sql.Select<POCOs.CompanyStoreVM>(extender, false);
                 }
-                return (res as List<POCOs.CompanyStoreVM>).Select(r => r.store_id).ToList();
+                return (res as List<POCOs.CompanyStoreVM>).Select(r => r.store_id).Distinct().ToList();
             }
             catch (Exception err)
             {

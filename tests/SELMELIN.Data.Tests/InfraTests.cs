@@ -297,6 +297,33 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Normal", "Highest" }, ((IEnumerable<SearchTargetHintRule>)grid).Select(r => r.priority_description));
         }
 
+        // J27: the target submissions grid lists the stores' targets submitted in a time range, each with its store
+        // and the person who submitted it, and not a store whose target was not submitted.
+        [Fact]
+        public void J27_TargetSubmitsGridListsEachSubmissionWithItsStoreAndPerson()
+        {
+            LoginInfo user = NewUser();
+            DateTime day = new DateTime(2031, 3, 3);
+            Scalar<int>(Db, "insert into person (person_id, username, first_name, last_name, employee_code) values (@p0, @p1, 'Ann', 'Lee', @p1) returning person_id", user.person_id, user.username);
+            string[] stores = { NewName("st"), NewName("st"), NewName("st") };
+            var targets = new TargetsManager(new ApplicationDbContext());
+            foreach (string store in stores)
+            {
+                Scalar<int>(Db, "insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", user.company, store);
+                Scalar<int>(Db, "insert into company_store_oper_hours (company_id, store, monday_from, monday_to) values (@p0, @p1, 9, 21) returning table_id", user.company, store);
+                Scalar<int>(Db, "insert into company_store_target_header (store, trndate, budget_value, create_date) values (@p0, @p1, 1000, now()) returning table_id", store, day);
+                Scalar<int>(Db, "insert into company_store_target (store, category, trndate, budget_value, budget_value_wif, create_date) values (@p0, '01 MDA', @p1, 1000, 1000, now()) returning table_id", store, day);
+                using (new SignedIn(user))
+                    if (store != stores[2])
+                        targets.SubmitTarget(targets.GetStoreTarget(store, day, user.person_id), user.person_id, user.company, day);
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(string.Join(",", stores), "store_code", "in"), new Binarytree.Data.Extenders.FilterNode(DateTime.Today.ToString("yyyy-MM-dd"), "submit_time", ">="), new Binarytree.Data.Extenders.FilterNode(DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), "submit_time", "<") }, sortField = "store_code", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            var rows = (List<TargetSubmitAdminView>)new SearchEngine(new ApplicationDbContext()).TargetSubmits(user, paging);
+
+            Assert.Equal(stores.Take(2).OrderBy(s => s, StringComparer.Ordinal), rows.Select(r => r.store_code));
+            Assert.All(rows, r => Assert.Equal("Lee/" + user.username, r.last_name + "/" + r.employee_code));
+        }
+
         // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
         // audience is the one given.
         [Fact]
@@ -418,7 +445,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Night team", new AdmininistrationManager(new ApplicationDbContext()).getUserGroupByID(group.group_id).description);
         }
 
-        // J19: POIs are saved and grouped; the group lists them and a POI added twice stays once.
+        // J19: POIs are saved and grouped; the group lists them and a POI added twice stays once; a POI's detail names its type.
         [Fact]
         public void PoiService_GroupsPoisAndListsThem()
         {
@@ -443,6 +470,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { kiosk.id, shop.id }.OrderBy(i => i), inGroup.Select(i => i.idPlus).OrderBy(i => i));
             Assert.All(inGroup, i => Assert.Equal(type.id, i.id));
             Assert.Equal(2L, Scalar<long>(Db, "select count(*) from company_group_poi_detail where company_group_poi_id = @p0", group.company_group_poi_id));
+            Assert.Equal("Shops", service.GetPoiDetailByID(shop.id).type_name);
+        }
+
+        // J19: a POI's answer sheets grid lists the sheets answered at the POI, not a deleted one nor another POI's.
+        [Fact]
+        public void J19_PoiAnswerSheetsGridListsThePoisSheets()
+        {
+            LoginInfo user = NewUser();
+            int poi = NewId() / 2, first = NewId() / 2;
+            foreach (var row in new[] { new object[] { poi, false }, new object[] { poi, false }, new object[] { poi, true }, new object[] { poi + 1, false } })
+                Scalar<int>(Db, "insert into questionnaire_answer (questionnaire_answer_id, company_id, person_id, poi_id, is_deleted, finished, create_date) values (@p0, @p1, @p2, @p3, @p4, true, now()) returning questionnaire_answer_id", first++, user.company, user.person_id, row[0], row[1]);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "answer_id", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            var rows = (List<CompanyPoiAnswerHeader>)new SearchEngine(new ApplicationDbContext()).SearchCompanyPoiAnwerHeader(user, paging, "en", poi);
+
+            Assert.Equal(new[] { first - 4, first - 3 }, rows.Select(r => r.answer_id));
+            Assert.All(rows, r => Assert.Equal(poi, r.company_poi_id));
         }
 
         // J20: a campaign is created with a task on a POI group; each POI of the group gets an equal share of the
@@ -690,7 +734,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
-        // user, a failed sign-in apart.
+        // user, a failed sign-in apart, with the user's store.
         [Fact]
         public void J07_LoginsReportListsEachSignInLogged()
         {
@@ -709,6 +753,9 @@ namespace SELMELIN.Data.Tests
                 }
             }
             LoggerRepo.Logout(users[0]);
+            string store = NewName("st");
+            int storeID = Scalar<int>(Db, "insert into company_stores (company_id, store_code, description, active) values (@p0, @p1, 'Main street', true) returning store_id", company, store);
+            Scalar<int>(Db, "insert into company_store_users (store_id, company_id, user_id) values (@p0, @p1, @p2) returning store_id", storeID, company, users[1].person_id);
             for (int i = 0; i < 100 && Scalar<long>(Db, "select count(*) from log_logins where person_id in (@p0, @p1)", users[0].person_id, users[1].person_id) + Scalar<long>(Db, "select count(*) from log_logouts where person_id = @p0", users[0].person_id) < 3; i++)
                 System.Threading.Thread.Sleep(100);
 
@@ -719,6 +766,8 @@ namespace SELMELIN.Data.Tests
             var names = Enumerable.Range(1, sheet.Rows.Count - 1).Select(r => Convert.ToString(sheet[r, 3].Value)).ToList();
 
             Assert.Single(names, n => n == users[0].username);
+            int row = names.IndexOf(users[1].username) + 1;
+            Assert.Equal(store + "/Main street", sheet[row, 4].Value + "/" + sheet[row, 5].Value);
             Assert.Single(names, n => n == users[1].username);
             Assert.Equal("127.0.0.1", Scalar<string>(Db, "select ip from log_logins where person_id = @p0", users[0].person_id));
             Assert.Equal(company, Scalar<int>(Db, "select company_id from log_logouts where person_id = @p0", users[0].person_id));
