@@ -395,7 +395,7 @@ $$;
 
 -- ------------------------------------------------------------------ tasks
 create function tasks_comp_task_hist_max_start(p_task_id integer) returns integer language sql stable as
-$$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type = 1 $$;
+$$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type = 10 $$;
 
 -- Comments of the task comments that the person has read, for the given tasks.
 create function task_comment_user_read_result(p_person_id integer, p_task_ids text) returns setof record language sql stable as

@@ -185,8 +185,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StopTask }, stops);
         }
             // J24: an assignee starts a task, which goes in progress, then stops it, which puts it back
-        // to open; the task's timeline holds the start and the stop, and the start/stop log pairs
-        // them.
+        // to open, and starts and stops it again; the task's timeline holds the starts and the stops,
+        // and each stop in the start/stop log points at its own start.
         [Fact]
         public void J24_AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
         {
@@ -200,15 +200,20 @@ namespace SELMELIN.Data.Tests
             Task running = repo.GetData("task_id = " + task.task_id).Single();
             bool stopped = service.StopTask(person, company, task.task_id);
             Task paused = repo.GetData("task_id = " + task.task_id).Single();
+            bool restarted = service.StartTask(person, company, task.task_id) && service.StopTask(person, company, task.task_id);
 
             var timeline = service.LoadTaskHistory(task.task_id).Select(h => h.action_type).OrderBy(a => a);
             var log = repo.QueryContext<int>("select event_id from company_task_start_stop_history where task_id = " + task.task_id + " order by event_id").ToList();
+            var starts = repo.QueryContext<int>("select record_id from company_task_history where action_type = 10 and task_id = " + task.task_id + " order by record_id").ToList();
+            var stopLinks = repo.QueryContext<int>("select coalesce(start_record_id, 0) from company_task_start_stop_history where event_id = 11 and task_id = " + task.task_id + " order by start_record_id").ToList();
             Assert.True(started);
             Assert.True(stopped);
+            Assert.True(restarted);
             Assert.Equal((int)Enums.TaskStatus.InProgress, running.status);
             Assert.Equal((int)Enums.TaskStatus.Assigned, paused.status);
-            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, timeline);
-            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, log);
+            Assert.Equal(new[] { 10, 10, 11, 11 }, timeline);
+            Assert.Equal(new[] { 10, 10, 11, 11 }, log);
+            Assert.Equal(starts, stopLinks);
         }
 
         // J24: a store manager reassigns a task made from an action and a task made at the front end to two
