@@ -397,7 +397,7 @@ $$;
 create function tasks_comp_task_hist_max_start(p_task_id integer) returns integer language sql stable as
 $$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type = 10 $$;
 
--- Comments of the task comments that the person has read, for the given tasks.
+-- The "cannot be done" comments (type 10) of the given tasks, with the person's read of each.
 create function task_comment_user_read_result(p_person_id integer, p_task_ids text) returns setof record language sql stable as
 $$
 select c.task_id, t.status, c.record_id, r.comment_id
@@ -405,6 +405,7 @@ from company_task_comment c
 join company_task t on t.task_id = c.task_id
 left join company_task_comment_user_read r on r.comment_id = c.record_id and r.person_id = p_person_id
 where c.task_id = any (string_to_array(nullif(p_task_ids, ''), ',')::integer[]) and coalesce(c.is_deleted, false) = false
+  and c.type_id = 10
 $$;
 
 create function company_task_visit_log(p_person_id integer, p_start text, p_end text, p_company_id integer)

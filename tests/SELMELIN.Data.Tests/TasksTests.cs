@@ -519,6 +519,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Nina", comment.first_name);
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.CommentedTask }, service.LoadTaskHistory(task.task_id).Select(h => h.action_type));
         }
+
+        // J24: a manager makes a not-doable task doable again: only its "cannot be done" comment is
+        // read and marked as read for the manager, not the task's ordinary comment.
+        [Fact]
+        public void J24_TaskMadeDoableAgainMarksOnlyItsCannotBeDoneCommentRead()
+        {
+            int company = NewId(), manager = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.NotDoable, 20);
+            TaskCommentDTO reason = repo.InsertCommentToTask((int)Enums.TaskCommentType.CanNotBeDone, task.task_id, "No ladder", company, 8);
+            repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, task.task_id, "Shelf 3 is empty", company, 8);
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            var detail = (TaskNotDoAbleUserDetail)service.CanBeDoneMultipleTaskWithComment(manager, company, new List<int> { task.task_id }, "Ladder sent");
+
+            Assert.Equal(new[] { reason.record_id }, detail.TaskNotDoAbleUserRead.Select(r => r.comment_id));
+            Assert.Equal(1, detail.total_marked_as_read);
+        }
             // J23: the action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
