@@ -408,18 +408,36 @@ where c.task_id = any (string_to_array(nullif(p_task_ids, ''), ',')::integer[]) 
   and c.type_id = 10
 $$;
 
+-- The person's visits of the month (p_end is the month's last day, taken whole): one row per visit-log task (type 3)
+-- with its first and last history action as check-in and check-out. The schema holds no store visit target: the target
+-- is the person's visit-log tasks of the store visited or set to start in the range, the actual target the visits made
+-- and the time target the hours spent in the store's visits.
 create function company_task_visit_log(p_person_id integer, p_start text, p_end text, p_company_id integer)
-returns table(task_id integer, title text, store_id integer, store_description text, person_id integer,
-              action_date timestamp, action_type text, status integer)
+returns table(task_id integer, store_id integer, store_description text, location_descr text, person_name text,
+              visit_target numeric, actual_visit_target numeric, actual_time_target numeric, start timestamp, "end" timestamp,
+              quick_response text)
 language sql stable as
 $$
-select t.task_id, t.title, t.store_id, s.description, h.person_id, h.action_date, h.action_type, t.status
-from company_task_history h
-join company_task t on t.task_id = h.task_id
-left join company_stores s on s.store_id = t.store_id
-where h.person_id = p_person_id and t.company_id = p_company_id
-  and h.action_date between p_start::timestamp and p_end::timestamp
-order by h.action_date
+with visits as (
+    select t.task_id, t.store_id, t.quick_response, min(h.action_date) as first_action, max(h.action_date) as last_action
+    from company_task_history h
+    join company_task t on t.task_id = h.task_id
+    where h.person_id = p_person_id and t.company_id = p_company_id and t.task_type = 3
+      and h.action_date >= p_start::timestamp and h.action_date < p_end::date + 1
+    group by t.task_id, t.store_id, t.quick_response)
+select v.task_id, v.store_id, s.description, s.location_descr, trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')),
+       (select count(*) from company_task x
+         where x.company_id = p_company_id and x.task_type = 3 and x.store_id = v.store_id
+           and (x.task_id in (select task_id from visits)
+                or x.start_date >= p_start::timestamp and x.start_date < p_end::date + 1
+                   and exists (select 1 from company_task_assignee a where a.task_id = x.task_id and a.person_id = p_person_id)))::numeric,
+       (count(*) over (partition by v.store_id))::numeric,
+       round((sum(extract(epoch from v.last_action - v.first_action)) over (partition by v.store_id))::numeric / 3600, 2),
+       v.first_action, v.last_action, v.quick_response
+from visits v
+left join company_stores s on s.store_id = v.store_id
+left join person p on p.person_id = p_person_id
+order by v.first_action
 $$;
 
 create function tasks_cannot_be_done(p_person_id integer)
