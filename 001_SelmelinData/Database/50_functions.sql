@@ -471,7 +471,7 @@ select t.task_id, t.title, i.image_thumbnail, null::text, c.person_id, p.employe
        exists (select 1 from company_task_comment_user_read u where u.comment_id = c.record_id and u.person_id = p_person_id),
        c.record_id, c.create_date
 from company_task t
-join company_task_comment c on c.task_id = t.task_id and coalesce(c.is_deleted, false) = false
+join company_task_comment c on c.task_id = t.task_id and coalesce(c.is_deleted, false) = false and c.type_id in (20, 30)
 left join person p on p.person_id = c.person_id
 left join person_image i on i.person_id = c.person_id
 where t.task_action_header_id = p_task_action_id and (coalesce(p_store_id, 0) = 0 or t.store_id = p_store_id)
@@ -487,6 +487,7 @@ $$
 select c.* from tasks_action_overview_comments(p_task_action_id, 0, p_person_id) c
 join company_task t on t.task_id = c.task_id
 where t.store_id = any (p_store_ids)
+order by c.comment_id desc
 $$;
 
 create function tasks_action_flightplan_overview(p_task_action_id integer, p_store_id integer)
@@ -500,12 +501,12 @@ $$
 select h.task_action_id, h.title, h.description, h.status, h.start_date, h.due_date, h.department, h.category,
        t.store_id, s.description, min(t.task_id), null::integer, coalesce(avg(t.completion_number), 0)::integer,
        coalesce(sum(t.estimated_time), 0)::numeric, count(t.task_id)::integer,
-       count(t.task_id) filter (where t.status = 5)::integer,
+       count(t.task_id) filter (where t.status = 70)::integer,
        (select count(*) from company_task_comment c join company_task x on x.task_id = c.task_id
-         where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id)::integer,
-       (select count(*) from company_task_not_doable_reason n join company_task x on x.task_id = n.task_id
-         where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id)::integer,
-       count(t.task_id) filter (where t.deadline < now() and coalesce(t.status, 0) <> 5)::integer,
+         where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id
+           and c.type_id in (20, 30) and coalesce(c.is_deleted, false) = false)::integer,
+       count(t.task_id) filter (where t.status = 55)::integer,
+       count(t.task_id) filter (where t.deadline < now() and t.status not in (50, 55, 70))::integer,
        h.base_schedule_action_id, h.iteration_number
 from task_action_header h
 left join company_task t on t.task_action_header_id = h.task_action_id

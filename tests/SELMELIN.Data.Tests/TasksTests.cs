@@ -470,6 +470,36 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
+        // status and its live ordinary comments (types 20, 30), and lists those comments newest first.
+        [Fact]
+        public void J23_ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
+        {
+            int company = NewId(), store = NewId(), other = NewId(), manager = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Aisle reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            var made = new List<Task>();
+            foreach (var (at, status) in new[] { (store, 70), (store, 55), (store, 40), (other, 40) })
+            {
+                made.Add(repo.Insert(new Task { title = "Reset " + status, description = "", company_id = company, store_id = at, task_action_header_id = action.task_action_id, status = status, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(at == store ? -1 : 1) }));
+            }
+            repo.InsertCommentToTask((int)Enums.TaskCommentType.CanNotBeDone, made[1].task_id, "No ladder", company, 8);
+            int rejected = repo.InsertCommentToTask((int)Enums.TaskCommentType.Rejected, made[2].task_id, "Redo", company, 8).record_id;
+            int note = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[2].task_id, "Half done", company, 8).record_id;
+            int removed = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[2].task_id, "Typo", company, 8).record_id;
+            repo.ExecuteQuery("update company_task_comment set is_deleted = true where record_id = " + removed);
+            int elsewhere = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[3].task_id, "Started", company, 8).record_id;
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            FlightPlanViewModel one = service.GetFlightPlanActionDetails(action.task_action_id, 3, company, manager, store);
+            FlightPlanViewModel area = service.GetAreaFlightPlanActionDetails(action.task_action_id, new List<int> { store, other }, manager);
+
+            Assert.Equal(new[] { 3, 1, 1, 1, 2 }, new[] { one.total_tasks, one.completed_tasks, one.not_doable_tasks, one.total_tasks_late, one.total_tasks_comments_count });
+            Assert.Equal(new[] { 4, 1, 1, 1, 3 }, new[] { area.total_tasks, area.completed_tasks, area.not_doable_tasks, area.total_tasks_late, area.total_tasks_comments_count });
+            Assert.Equal(new[] { note, rejected }, one.ActionStoreCommentsList.Select(c => c.comment_id));
+            Assert.Equal(new[] { elsewhere, note, rejected }, area.ActionStoreCommentsList.Select(c => c.comment_id));
+        }
+
         // J23: the company's targets tree holds each area with its stores, their roles and the
         // people with that role at the store; a store's assignee list groups its people by role
         // and leaves out the person asking.
