@@ -539,24 +539,48 @@ returns table(record_id integer, ticket_id integer, code text, person_id integer
               is_deleted_comment boolean, is_deleted_attachment boolean)
 language sql stable as
 $$
-select (row_number() over (order by h.action_date))::integer, h.ticket_id, lpad(h.ticket_id::text, 8, '0'), h.person_id,
+select h.record_id, h.ticket_id, lpad(h.ticket_id::text, 8, '0'), h.person_id,
        p.employee_code, trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), h.action_date,
        h.action_type, coalesce(h.is_private, false),
-       coalesce(tr.type_description, ht.type_description), h.extras, h.company_id, h.target_id, null::text, null::text, null::text, false, false
+       coalesce(tr.type_description, ht.type_description), h.extras, h.company_id, h.target_id, c.message, a.file_extension, a.file_name,
+       coalesce(c.is_deleted, false), coalesce(a.is_deleted, false)
 from company_ticket_history h
 left join person p on p.person_id = h.person_id
 left join company_ticket_history_types ht on ht.type_id = h.action_type
 left join company_ticket_history_type_translation tr on tr.type_id = h.action_type and tr.language = lower(p_language)
+left join company_ticket_conversation c on c.record_id = h.target_id and c.ticket_id = h.ticket_id and h.action_type between 100 and 149
+left join company_ticket_attachment a on a.record_id = h.target_id and a.ticket_id = h.ticket_id and h.action_type between 200 and 249
 $$;
 
+-- The columns that a history snapshot (the target of a create, edit or status entry: 1, 5, 50) changed against the
+-- ticket's previous snapshot; p_target_id and p_action_type 0 take every entry of the ticket.
 create function ticket_history_record_detail(p_ticket_id integer, p_target_id integer, p_action_type integer, p_company_id integer)
 returns table(ticket_id integer, change_id integer, column_name text, action_type integer, column_type text,
               previus_value text, current_value text)
 language sql stable as
 $$
-select r.ticket_id, r.ticket_id, 'status'::text, p_action_type, 'integer'::text, null::text, r.status::text
+select r.ticket_id, r.record_id, d.column_name, h.action_type, d.column_type, d.previus_value, d.current_value
 from company_ticket_history_record r
-where r.ticket_id = p_ticket_id and r.company_id = p_company_id
+join company_ticket_history h on h.ticket_id = r.ticket_id and h.target_id = r.record_id and h.action_type in (1, 5, 50)
+cross join lateral (select * from company_ticket_history_record x
+                     where x.ticket_id = r.ticket_id and x.record_id < r.record_id order by x.record_id desc limit 1) b
+cross join lateral (values ('Subject', 'text', b.subject, r.subject),
+                           ('Description', 'text', b.description, r.description),
+                           ('Category', 'integer', b.category, r.category),
+                           ('Status', 'integer', b.status::text, r.status::text),
+                           ('Priority', 'integer', b.priority::text, r.priority::text),
+                           ('Store', 'integer', b.store_id::text, r.store_id::text),
+                           ('Cancelled By', 'integer', b.cancelled_by, r.cancelled_by),
+                           ('Start Date', 'datetime', b.start_date::text, r.start_date::text),
+                           ('Due Date', 'datetime', b.due_date::text, r.due_date::text),
+                           ('Estimated Time', 'integer', b.estimated_time::text, r.estimated_time::text),
+                           ('Response Date', 'datetime', b.response_date::text, r.response_date::text),
+                           ('Completion Date', 'datetime', b.completion_date::text, r.completion_date::text))
+                    d(column_name, column_type, previus_value, current_value)
+where r.ticket_id = p_ticket_id and r.company_id = p_company_id and d.previus_value is distinct from d.current_value
+  and (coalesce(p_target_id, 0) = 0 or r.record_id = p_target_id)
+  and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
+order by r.record_id
 $$;
 
 -- ------------------------------------------------------------------ questionnaires

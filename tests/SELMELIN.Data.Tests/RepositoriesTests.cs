@@ -78,6 +78,34 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("till", record.subject);
         }
 
+        // J26: a ticket changed twice (status, then priority) shows on its timeline each change with its old and new
+        // value, newest first, as does the one entry read alone; a comment entry shows the comment's message.
+        [Fact]
+        public void J26_TicketTimelineShowsEachChangeWithItsOldAndNewValueAndTheCommentsMessage()
+        {
+            int company = NewCompany();
+            var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
+            Ticket ticket = repo.Insert(new Ticket { subject = "till", description = "stuck", category = 3, status = 10, priority = 1, create_user = 5, last_user = 5, company_id = company, store_id = 3 });
+            foreach (int action in new[] { 1, 50, 5 })
+            {
+                ticket.status = action == 50 ? 20 : ticket.status;
+                ticket.priority = action == 5 ? 2 : ticket.priority;
+                repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = action, company_id = company, target_id = repo.InsertHistoryRecord(ticket).record_id });
+            }
+            int comment = repo.QueryContext<int>("insert into company_ticket_conversation(ticket_id, message, person_id, company_id, is_private, is_deleted) values (" + ticket.ticket_id + ", 'Drawer fixed', 5, " + company + ", false, false) returning record_id").Single();
+            repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 100, company_id = company, target_id = comment });
+
+            var timeline = repo.GetHistoryTimeline(ticket.ticket_id, company, "en", true);
+            TicketHistoryDTO status = repo.GetHistoryTimelineRecord(ticket.ticket_id, timeline[2].target_id, 50, company, "en");
+
+            Assert.Equal(new[] { 100, 5, 50, 1 }, timeline.Select(h => h.action_type));
+            Assert.Equal("Drawer fixed", timeline[0].message);
+            Assert.Equal(new[] { "Priority 1 2" }, timeline[1].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Equal(new[] { "Status 10 20" }, timeline[2].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Equal(new[] { "Status 10 20" }, status.ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Empty(timeline[3].ListDetail);
+        }
+
         // J17: the comparison reads the selected values of the store's previous finished answer.
         [Fact]
         public void J17_AnswerValuesComparedWithTheStoresPreviousAnswer()
