@@ -250,7 +250,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J27: a store's target is read with the opening hours kept under the store's own company; a raised
-        // MDA target submitted before the time limit is kept, and the AC target stays as it was.
+        // MDA target submitted before the time limit is kept, and the AC target stays as it was; each salesman's
+        // row takes its category's target (by the category's prefix) times its weight.
         [Fact]
         public void J27_StoreTargetReadAndSubmittedUnderTheStoresCompany()
         {
@@ -262,7 +263,8 @@ namespace SELMELIN.Data.Tests
             Scalar<int>(Db, "insert into company_store_target_header (store, trndate, budget_value, budget_value_wif, budget_value_adj, budget_margin, budget_margin_wif, total_workhours, create_date) values (@p0, @p1, 1500, 1500, 1500, 300, 300, 20, now()) returning table_id", store, day);
             foreach (var category in new[] { new object[] { "01 MDA", 1000m }, new object[] { "04 AC", 500m } })
                 Scalar<int>(Db, "insert into company_store_target (store, category, trndate, budget_value, budget_value_wif, budget_value_adj, budget_margin, budget_margin_wif, budget_margin_adj, budget_margin_pct, create_date) values (@p0, @p1, @p2, @p3, @p3, @p3, @p3 / 5, @p3 / 5, @p3 / 5, 0.2, now()) returning table_id", store, category[0], day, category[1]);
-            Scalar<int>(Db, "insert into company_store_salesman_target (store, category, trndate, trntime, employee, budget_value, budget_value_wif, budget_value_weight, create_date) values (@p0, '01 MDA', @p1, '10:00', 'E1', 1000, 1000, 1, now()) returning table_id", store, day);
+            foreach (var row in new[] { new object[] { "01 MDA", "E1", 0.5m }, new object[] { "04 AC", "E2", 0.4m } })
+                Scalar<int>(Db, "insert into company_store_salesman_target (store, category, trndate, trntime, employee, budget_value, budget_value_wif, budget_value_weight, create_date) values (@p0, @p1, @p2, '10:00', @p3, 100, 100, @p4, now()) returning table_id", store, row[0], day, row[1], row[2]);
             var targets = new TargetsManager(new ApplicationDbContext());
             StoreTarget read, submitted;
             using (new SignedIn(user))
@@ -277,6 +279,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(12, read.store_oper_hours_total);
             Assert.Equal(1050m, submitted.mda_sales_target);
             Assert.Equal(500m, submitted.ac_sales_target);
+            Assert.Equal(525m, Scalar<decimal>(Db, "select budget_value_wif from company_store_salesman_target where store = @p0 and employee = 'E1'", store));
+            Assert.Equal(200m, Scalar<decimal>(Db, "select budget_value_wif from company_store_salesman_target where store = @p0 and employee = 'E2'", store));
         }
 
         // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
