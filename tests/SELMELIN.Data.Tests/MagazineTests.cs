@@ -101,8 +101,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
         }
 
-        // J60: a member reading an article again, with the id the first read gave back, is
-        // counted once.
+        // J60: a member reading an article again, with the id the first read gave back, gets that
+        // id back and is counted once.
         [Fact]
         public void J60_ArticleReadAgainByTheSameMemberIsCountedOnce()
         {
@@ -110,9 +110,11 @@ namespace SELMELIN.Data.Tests
             var reads = new ReadArticleServices(Db, "Npgsql");
 
             ReadArticleDto first = reads.UpsertArticleread(new ReadArticleDto { article_id = article }, person, company);
-            reads.UpsertArticleread(first, person, company);
+            ReadArticleDto again = reads.UpsertArticleread(new ReadArticleDto { id = first.id, article_id = article }, person, company);
             reads.UpsertArticleread(new ReadArticleDto { article_id = article }, NewId(), company);
 
+            Assert.NotNull(again);
+            Assert.Equal(first.id, again.id);
             Assert.Equal(2, reads.Readcount(article));
         }
 

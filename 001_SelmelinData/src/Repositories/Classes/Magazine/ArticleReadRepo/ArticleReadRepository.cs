@@ -34,11 +34,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.ArticleReadRepo
                 return "UPDATE mag_artilce_read " +
                             "SET "+
                                 "article_id=:article_id," +
-                                "status=:status," +
-                                "is_sent=:is_sent," +
-                                "is_received=:is_received," +
                                 "is_read=:is_read," +
-                                "error_message=:error_message," +
                                 "last_update=:last_update," +
                                 "last_user=:last_user," +
                                 "is_deleted=:is_deleted " +
