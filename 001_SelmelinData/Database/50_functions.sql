@@ -466,7 +466,10 @@ returns table(task_id integer, task_title text, image_thumbnail bytea, profile_p
               time_delay text, overdue integer, is_read boolean, comment_id integer, comment_create_date timestamp)
 language sql stable as
 $$
-select t.task_id, t.title, i.image_thumbnail, null::text, c.person_id, p.employee_code, p.first_name, p.last_name, null::text,
+select t.task_id, t.title, i.image_thumbnail, null::text, c.person_id, p.employee_code, p.first_name, p.last_name,
+       (select string_agg(cr.description, ' - ') from person_company_role pcr
+          join company_role cr on cr.role_id = pcr.role_id and cr.company_id = pcr.company_id
+         where pcr.person_id = c.person_id and pcr.company_id = c.company_id),
        t.task_id, c.comment, t.deadline, null::text, case when t.deadline < now() then 1 else 0 end,
        exists (select 1 from company_task_comment_user_read u where u.comment_id = c.record_id and u.person_id = p_person_id),
        c.record_id, c.create_date

@@ -471,13 +471,14 @@ namespace SELMELIN.Data.Tests
         }
 
         // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
-        // status and its live ordinary comments (types 20, 30), and lists those comments newest first.
+        // status and its live ordinary comments (types 20, 30), and lists those comments newest first with their writer's role.
         [Fact]
         public void J23_ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
         {
             int company = NewId(), store = NewId(), other = NewId(), manager = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
             TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Aisle reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            repo.ExecuteQuery("with r as (insert into company_role (company_id, code, description, active) values (" + company + ", 'P', 'Picker', true) returning role_id) insert into person_company_role (person_id, company_id, role_id) select " + manager + ", " + company + ", role_id from r");
             var made = new List<Task>();
             foreach (var (at, status) in new[] { (store, 70), (store, 55), (store, 40), (other, 40) })
             {
@@ -488,7 +489,7 @@ namespace SELMELIN.Data.Tests
             int note = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[2].task_id, "Half done", company, 8).record_id;
             int removed = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[2].task_id, "Typo", company, 8).record_id;
             repo.ExecuteQuery("update company_task_comment set is_deleted = true where record_id = " + removed);
-            int elsewhere = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[3].task_id, "Started", company, 8).record_id;
+            int elsewhere = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[3].task_id, "Started", company, manager).record_id;
             var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
 
             FlightPlanViewModel one = service.GetFlightPlanActionDetails(action.task_action_id, 3, company, manager, store);
@@ -498,6 +499,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 4, 1, 1, 1, 3 }, new[] { area.total_tasks, area.completed_tasks, area.not_doable_tasks, area.total_tasks_late, area.total_tasks_comments_count });
             Assert.Equal(new[] { note, rejected }, one.ActionStoreCommentsList.Select(c => c.comment_id));
             Assert.Equal(new[] { elsewhere, note, rejected }, area.ActionStoreCommentsList.Select(c => c.comment_id));
+            Assert.Equal("Picker", area.ActionStoreCommentsList[0].role_descr);
         }
 
         // J23: the company's targets tree holds each area with its stores, their roles and the
