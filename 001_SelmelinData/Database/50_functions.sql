@@ -615,7 +615,8 @@ $$ insert into offline_answer_questions_rules_applied(answer_id, rule_id, applie
    values (p_answer_id, p_rule_id, p_applied, p_modifier) returning 1 $$;
 
 -- ------------------------------------------------------------------ store targets
--- Salesman targets of a store and day with the category targets spread by each row's weight.
+-- Salesman targets of a store and day with the category targets spread by each row's weight into budget_value_wif;
+-- the category is told by its two-digit prefix (01 MDA, 02 BG, 03 SDA, 04 AC, 06 COM, 07 TEL, 08-10 a third of the rest).
 create function company_store_target_preview(p_mda numeric, p_ac numeric, p_sda numeric, p_bg numeric, p_com numeric,
                                              p_tel numeric, p_rest numeric, p_temptable text, p_date text, p_store text)
 returns table(table_id integer, store text, category text, trndate timestamp, employee text, budget_value numeric,
@@ -625,10 +626,12 @@ returns table(table_id integer, store text, category text, trndate timestamp, em
               last_time time, company_id integer, trntime time)
 language sql stable as
 $$
-select t.table_id, t.store, t.category, t.trndate, t.employee,
-       coalesce(case upper(t.category) when 'MDA' then p_mda when 'AC' then p_ac when 'SDA' then p_sda when 'BG' then p_bg
-                                       when 'COM' then p_com when 'TEL' then p_tel else p_rest end * t.budget_value_weight, t.budget_value),
-       t.budget_value_wif, t.budget_value_weight, t.budget_margin, t.budget_margin_wif, t.busget_margin_weight, t.balance_id,
+select t.table_id, t.store, t.category, t.trndate, t.employee, t.budget_value,
+       coalesce(case substring(replace(t.category, ' ', '') from 1 for 2)
+                     when '01' then p_mda when '02' then p_bg when '03' then p_sda when '04' then p_ac when '06' then p_com
+                     when '07' then p_tel when '08' then p_rest / 3 when '09' then p_rest / 3 when '10' then p_rest / 3 end
+                * t.budget_value_weight, t.budget_value_wif),
+       t.budget_value_weight, t.budget_margin, t.budget_margin_wif, t.busget_margin_weight, t.balance_id,
        t.create_date, t.create_user, t.last_update, t.last_user, t.actual_value, t.actual_margin, t.create_time, t.last_time,
        t.company_id, t.trntime
 from company_store_salesman_target t
@@ -648,7 +651,7 @@ language plpgsql as
 $$
 begin
     update company_store_salesman_target t
-       set budget_value = case when p_is_reset then t.budget_value_wif else p.budget_value end,
+       set budget_value_wif = case when p_is_reset then t.budget_value else p.budget_value_wif end,
            last_update = now(), last_time = localtime, last_user = p_person_id
       from company_store_target_preview(p_mda, p_ac, p_sda, p_bg, p_com, p_tel, p_rest, p_temptable, p_date, p_store) p
      where p.table_id = t.table_id;
@@ -861,30 +864,15 @@ begin
 end
 $$;
 
--- The columns of SearchEngine.MYwalletProducts' ProductDetail in the types it takes (weight numeric; total_favorites and
--- is_favorite, which a product's save does not write, 0 and false until they are).
 create function mywallet_search_product(p_company_id integer, p_filter_order text, p_limit text)
-returns table(id integer, name text, is_auto_publish boolean, auto_publish_date timestamp, is_auto_archive boolean,
-              auto_archive_date timestamp, status integer, status_label text, rendering_layout_template_id integer,
-              rendering_layout_template_name text, description text, weight numeric, price_initial real, price_wholesale real,
-              price_net real, price_final real, character_ingredients text, character_formula text, character_fact_yes text,
-              character_fact_no text, character_information text, character_how_to_use text, character_weight_detail text,
-              create_date timestamp, create_user integer, last_update timestamp, last_user integer, company_id integer,
-              is_deleted boolean, active boolean, min_favorite integer, total_favorites integer, is_favorite boolean)
-language plpgsql stable as
+returns setof mywallet_product language plpgsql stable as
 $$
 begin
     return query execute
-       'select p.id, p.name, p.is_auto_publish, p.auto_publish_date, p.is_auto_archive, p.auto_archive_date, p.status,
-               p.status_label, p.rendering_layout_template_id, p.rendering_layout_template_name, p.description,
-               p.weight::numeric as weight, p.price_initial, p.price_wholesale, p.price_net, p.price_final, p.character_ingredients,
-               p.character_formula, p.character_fact_yes, p.character_fact_no, p.character_information, p.character_how_to_use,
-               p.character_weight_detail, p.create_date, p.create_user, p.last_update, p.last_user, p.company_id, p.is_deleted,
-               p.active, p.min_favorite, coalesce(p.total_favorites, 0) as total_favorites, coalesce(p.is_favorite, false) as is_favorite
-          from (select distinct p.* from mywallet_product p
+       'select * from (select distinct p.* from mywallet_product p
           left join mywallet_product_multiple_category mpc on mpc.product_id = p.id and coalesce(mpc.is_deleted, false) = false
          where p.company_id = $1 and coalesce(p.is_deleted, false) = false ' ||
-       coalesce(substring(p_filter_order from '(?i)^(.*?)\s*order\s+by'), p_filter_order, '') || ') p ' ||
+       coalesce(substring(p_filter_order from '^(.*?)\s*order\s+by'), p_filter_order, '') || ') p ' ||
        coalesce(substring(p_filter_order from '(?i)(order\s+by.*)$'), '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end
