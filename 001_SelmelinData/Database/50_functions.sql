@@ -495,9 +495,9 @@ $$;
 
 -- ------------------------------------------------------------------ tasks
 create function tasks_comp_task_hist_max_start(p_task_id integer) returns integer language sql stable as
-$$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type = 1 $$;
+$$ select max(h.record_id) from company_task_history h where h.task_id = p_task_id and h.action_type = 10 $$;
 
--- Comments of the task comments that the person has read, for the given tasks.
+-- The "cannot be done" comments (type 10) of the given tasks, with the person's read of each.
 create function task_comment_user_read_result(p_person_id integer, p_task_ids text) returns setof record language sql stable as
 $$
 select c.task_id, t.status, c.record_id, r.comment_id
@@ -505,20 +505,39 @@ from company_task_comment c
 join company_task t on t.task_id = c.task_id
 left join company_task_comment_user_read r on r.comment_id = c.record_id and r.person_id = p_person_id
 where c.task_id = any (string_to_array(nullif(p_task_ids, ''), ',')::integer[]) and coalesce(c.is_deleted, false) = false
+  and c.type_id = 10
 $$;
 
+-- The person's visits of the month (p_end is the month's last day, taken whole): one row per visit-log task (type 3)
+-- with its first and last history action as check-in and check-out. The schema holds no store visit target: the target
+-- is the person's visit-log tasks of the store visited or set to start in the range, the actual target the visits made
+-- and the time target the hours spent in the store's visits.
 create function company_task_visit_log(p_person_id integer, p_start text, p_end text, p_company_id integer)
-returns table(task_id integer, title text, store_id integer, store_description text, person_id integer,
-              action_date timestamp, action_type text, status integer)
+returns table(task_id integer, store_id integer, store_description text, location_descr text, person_name text,
+              visit_target numeric, actual_visit_target numeric, actual_time_target numeric, start timestamp, "end" timestamp,
+              quick_response text)
 language sql stable as
 $$
-select t.task_id, t.title, t.store_id, s.description, h.person_id, h.action_date, h.action_type, t.status
-from company_task_history h
-join company_task t on t.task_id = h.task_id
-left join company_stores s on s.store_id = t.store_id
-where h.person_id = p_person_id and t.company_id = p_company_id
-  and h.action_date between p_start::timestamp and p_end::timestamp
-order by h.action_date
+with visits as (
+    select t.task_id, t.store_id, t.quick_response, min(h.action_date) as first_action, max(h.action_date) as last_action
+    from company_task_history h
+    join company_task t on t.task_id = h.task_id
+    where h.person_id = p_person_id and t.company_id = p_company_id and t.task_type = 3
+      and h.action_date >= p_start::timestamp and h.action_date < p_end::date + 1
+    group by t.task_id, t.store_id, t.quick_response)
+select v.task_id, v.store_id, s.description, s.location_descr, trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')),
+       (select count(*) from company_task x
+         where x.company_id = p_company_id and x.task_type = 3 and x.store_id = v.store_id
+           and (x.task_id in (select task_id from visits)
+                or x.start_date >= p_start::timestamp and x.start_date < p_end::date + 1
+                   and exists (select 1 from company_task_assignee a where a.task_id = x.task_id and a.person_id = p_person_id)))::numeric,
+       (count(*) over (partition by v.store_id))::numeric,
+       round((sum(extract(epoch from v.last_action - v.first_action)) over (partition by v.store_id))::numeric / 3600, 2),
+       v.first_action, v.last_action, v.quick_response
+from visits v
+left join company_stores s on s.store_id = v.store_id
+left join person p on p.person_id = p_person_id
+order by v.first_action
 $$;
 
 create function tasks_cannot_be_done(p_person_id integer)
@@ -547,12 +566,15 @@ returns table(task_id integer, task_title text, image_thumbnail bytea, profile_p
               time_delay text, overdue integer, is_read boolean, comment_id integer, comment_create_date timestamp)
 language sql stable as
 $$
-select t.task_id, t.title, i.image_thumbnail, null::text, c.person_id, p.employee_code, p.first_name, p.last_name, null::text,
+select t.task_id, t.title, i.image_thumbnail, null::text, c.person_id, p.employee_code, p.first_name, p.last_name,
+       (select string_agg(cr.description, ' - ') from person_company_role pcr
+          join company_role cr on cr.role_id = pcr.role_id and cr.company_id = pcr.company_id
+         where pcr.person_id = c.person_id and pcr.company_id = c.company_id),
        t.task_id, c.comment, t.deadline, null::text, case when t.deadline < now() then 1 else 0 end,
        exists (select 1 from company_task_comment_user_read u where u.comment_id = c.record_id and u.person_id = p_person_id),
        c.record_id, c.create_date
 from company_task t
-join company_task_comment c on c.task_id = t.task_id and coalesce(c.is_deleted, false) = false
+join company_task_comment c on c.task_id = t.task_id and coalesce(c.is_deleted, false) = false and c.type_id in (20, 30)
 left join person p on p.person_id = c.person_id
 left join person_image i on i.person_id = c.person_id
 where t.task_action_header_id = p_task_action_id and (coalesce(p_store_id, 0) = 0 or t.store_id = p_store_id)
@@ -568,6 +590,7 @@ $$
 select c.* from tasks_action_overview_comments(p_task_action_id, 0, p_person_id) c
 join company_task t on t.task_id = c.task_id
 where t.store_id = any (p_store_ids)
+order by c.comment_id desc
 $$;
 
 create function tasks_action_flightplan_overview(p_task_action_id integer, p_store_id integer)
@@ -581,12 +604,12 @@ $$
 select h.task_action_id, h.title, h.description, h.status, h.start_date, h.due_date, h.department, h.category,
        t.store_id, s.description, min(t.task_id), null::integer, coalesce(avg(t.completion_number), 0)::integer,
        coalesce(sum(t.estimated_time), 0)::numeric, count(t.task_id)::integer,
-       count(t.task_id) filter (where t.status = 5)::integer,
+       count(t.task_id) filter (where t.status = 70)::integer,
        (select count(*) from company_task_comment c join company_task x on x.task_id = c.task_id
-         where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id)::integer,
-       (select count(*) from company_task_not_doable_reason n join company_task x on x.task_id = n.task_id
-         where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id)::integer,
-       count(t.task_id) filter (where t.deadline < now() and coalesce(t.status, 0) <> 5)::integer,
+         where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id
+           and c.type_id in (20, 30) and coalesce(c.is_deleted, false) = false)::integer,
+       count(t.task_id) filter (where t.status = 55)::integer,
+       count(t.task_id) filter (where t.deadline < now() and t.status not in (50, 55, 70))::integer,
        h.base_schedule_action_id, h.iteration_number
 from task_action_header h
 left join company_task t on t.task_action_header_id = h.task_action_id
@@ -619,24 +642,48 @@ returns table(record_id integer, ticket_id integer, code text, person_id integer
               is_deleted_comment boolean, is_deleted_attachment boolean)
 language sql stable as
 $$
-select (row_number() over (order by h.action_date))::integer, h.ticket_id, lpad(h.ticket_id::text, 8, '0'), h.person_id,
+select h.record_id, h.ticket_id, lpad(h.ticket_id::text, 8, '0'), h.person_id,
        p.employee_code, trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), h.action_date,
        h.action_type, coalesce(h.is_private, false),
-       coalesce(tr.type_description, ht.type_description), h.extras, h.company_id, h.target_id, null::text, null::text, null::text, false, false
+       coalesce(tr.type_description, ht.type_description), h.extras, h.company_id, h.target_id, c.message, a.file_extension, a.file_name,
+       coalesce(c.is_deleted, false), coalesce(a.is_deleted, false)
 from company_ticket_history h
 left join person p on p.person_id = h.person_id
 left join company_ticket_history_types ht on ht.type_id = h.action_type
 left join company_ticket_history_type_translation tr on tr.type_id = h.action_type and tr.language = lower(p_language)
+left join company_ticket_conversation c on c.record_id = h.target_id and c.ticket_id = h.ticket_id and h.action_type between 100 and 149
+left join company_ticket_attachment a on a.record_id = h.target_id and a.ticket_id = h.ticket_id and h.action_type between 200 and 249
 $$;
 
+-- The columns that a history snapshot (the target of a create, edit or status entry: 1, 5, 50) changed against the
+-- ticket's previous snapshot; p_target_id and p_action_type 0 take every entry of the ticket.
 create function ticket_history_record_detail(p_ticket_id integer, p_target_id integer, p_action_type integer, p_company_id integer)
 returns table(ticket_id integer, change_id integer, column_name text, action_type integer, column_type text,
               previus_value text, current_value text)
 language sql stable as
 $$
-select r.ticket_id, r.ticket_id, 'status'::text, p_action_type, 'integer'::text, null::text, r.status::text
+select r.ticket_id, r.record_id, d.column_name, h.action_type, d.column_type, d.previus_value, d.current_value
 from company_ticket_history_record r
-where r.ticket_id = p_ticket_id and r.company_id = p_company_id
+join company_ticket_history h on h.ticket_id = r.ticket_id and h.target_id = r.record_id and h.action_type in (1, 5, 50)
+cross join lateral (select * from company_ticket_history_record x
+                     where x.ticket_id = r.ticket_id and x.record_id < r.record_id order by x.record_id desc limit 1) b
+cross join lateral (values ('Subject', 'text', b.subject, r.subject),
+                           ('Description', 'text', b.description, r.description),
+                           ('Category', 'integer', b.category, r.category),
+                           ('Status', 'integer', b.status::text, r.status::text),
+                           ('Priority', 'integer', b.priority::text, r.priority::text),
+                           ('Store', 'integer', b.store_id::text, r.store_id::text),
+                           ('Cancelled By', 'integer', b.cancelled_by, r.cancelled_by),
+                           ('Start Date', 'datetime', b.start_date::text, r.start_date::text),
+                           ('Due Date', 'datetime', b.due_date::text, r.due_date::text),
+                           ('Estimated Time', 'integer', b.estimated_time::text, r.estimated_time::text),
+                           ('Response Date', 'datetime', b.response_date::text, r.response_date::text),
+                           ('Completion Date', 'datetime', b.completion_date::text, r.completion_date::text))
+                    d(column_name, column_type, previus_value, current_value)
+where r.ticket_id = p_ticket_id and r.company_id = p_company_id and d.previus_value is distinct from d.current_value
+  and (coalesce(p_target_id, 0) = 0 or r.record_id = p_target_id)
+  and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
+order by r.record_id
 $$;
 
 -- ------------------------------------------------------------------ questionnaires
@@ -668,7 +715,8 @@ $$ insert into offline_answer_questions_rules_applied(answer_id, rule_id, applie
    values (p_answer_id, p_rule_id, p_applied, p_modifier) returning 1 $$;
 
 -- ------------------------------------------------------------------ store targets
--- Salesman targets of a store and day with the category targets spread by each row's weight.
+-- Salesman targets of a store and day with the category targets spread by each row's weight into budget_value_wif;
+-- the category is told by its two-digit prefix (01 MDA, 02 BG, 03 SDA, 04 AC, 06 COM, 07 TEL, 08-10 a third of the rest).
 create function company_store_target_preview(p_mda numeric, p_ac numeric, p_sda numeric, p_bg numeric, p_com numeric,
                                              p_tel numeric, p_rest numeric, p_temptable text, p_date text, p_store text)
 returns table(table_id integer, store text, category text, trndate timestamp, employee text, budget_value numeric,
@@ -678,10 +726,12 @@ returns table(table_id integer, store text, category text, trndate timestamp, em
               last_time time, company_id integer, trntime time)
 language sql stable as
 $$
-select t.table_id, t.store, t.category, t.trndate, t.employee,
-       coalesce(case upper(t.category) when 'MDA' then p_mda when 'AC' then p_ac when 'SDA' then p_sda when 'BG' then p_bg
-                                       when 'COM' then p_com when 'TEL' then p_tel else p_rest end * t.budget_value_weight, t.budget_value),
-       t.budget_value_wif, t.budget_value_weight, t.budget_margin, t.budget_margin_wif, t.busget_margin_weight, t.balance_id,
+select t.table_id, t.store, t.category, t.trndate, t.employee, t.budget_value,
+       coalesce(case substring(replace(t.category, ' ', '') from 1 for 2)
+                     when '01' then p_mda when '02' then p_bg when '03' then p_sda when '04' then p_ac when '06' then p_com
+                     when '07' then p_tel when '08' then p_rest / 3 when '09' then p_rest / 3 when '10' then p_rest / 3 end
+                * t.budget_value_weight, t.budget_value_wif),
+       t.budget_value_weight, t.budget_margin, t.budget_margin_wif, t.busget_margin_weight, t.balance_id,
        t.create_date, t.create_user, t.last_update, t.last_user, t.actual_value, t.actual_margin, t.create_time, t.last_time,
        t.company_id, t.trntime
 from company_store_salesman_target t
@@ -701,7 +751,7 @@ language plpgsql as
 $$
 begin
     update company_store_salesman_target t
-       set budget_value = case when p_is_reset then t.budget_value_wif else p.budget_value end,
+       set budget_value_wif = case when p_is_reset then t.budget_value else p.budget_value_wif end,
            last_update = now(), last_time = localtime, last_user = p_person_id
       from company_store_target_preview(p_mda, p_ac, p_sda, p_bg, p_com, p_tel, p_rest, p_temptable, p_date, p_store) p
      where p.table_id = t.table_id;

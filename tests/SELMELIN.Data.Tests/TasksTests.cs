@@ -185,8 +185,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StopTask }, stops);
         }
             // J24: an assignee starts a task, which goes in progress, then stops it, which puts it back
-        // to open; the task's timeline holds the start and the stop, and the start/stop log pairs
-        // them.
+        // to open, and starts and stops it again; the task's timeline holds the starts and the stops,
+        // and each stop in the start/stop log points at its own start.
         [Fact]
         public void J24_AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
         {
@@ -200,15 +200,20 @@ namespace SELMELIN.Data.Tests
             Task running = repo.GetData("task_id = " + task.task_id).Single();
             bool stopped = service.StopTask(person, company, task.task_id);
             Task paused = repo.GetData("task_id = " + task.task_id).Single();
+            bool restarted = service.StartTask(person, company, task.task_id) && service.StopTask(person, company, task.task_id);
 
             var timeline = service.LoadTaskHistory(task.task_id).Select(h => h.action_type).OrderBy(a => a);
             var log = repo.QueryContext<int>("select event_id from company_task_start_stop_history where task_id = " + task.task_id + " order by event_id").ToList();
+            var starts = repo.QueryContext<int>("select record_id from company_task_history where action_type = 10 and task_id = " + task.task_id + " order by record_id").ToList();
+            var stopLinks = repo.QueryContext<int>("select coalesce(start_record_id, 0) from company_task_start_stop_history where event_id = 11 and task_id = " + task.task_id + " order by start_record_id").ToList();
             Assert.True(started);
             Assert.True(stopped);
+            Assert.True(restarted);
             Assert.Equal((int)Enums.TaskStatus.InProgress, running.status);
             Assert.Equal((int)Enums.TaskStatus.Assigned, paused.status);
-            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, timeline);
-            Assert.Equal(new[] { (int)Enums.MyTasksEvent.StartTask, (int)Enums.MyTasksEvent.StopTask }, log);
+            Assert.Equal(new[] { 10, 10, 11, 11 }, timeline);
+            Assert.Equal(new[] { 10, 10, 11, 11 }, log);
+            Assert.Equal(starts, stopLinks);
         }
 
         // J24: a store manager reassigns a task made from an action and a task made at the front end to two
@@ -465,6 +470,38 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
+        // status and its live ordinary comments (types 20, 30), and lists those comments newest first with their writer's role.
+        [Fact]
+        public void J23_ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
+        {
+            int company = NewId(), store = NewId(), other = NewId(), manager = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Aisle reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            repo.ExecuteQuery("with r as (insert into company_role (company_id, code, description, active) values (" + company + ", 'P', 'Picker', true) returning role_id) insert into person_company_role (person_id, company_id, role_id) select " + manager + ", " + company + ", role_id from r");
+            var made = new List<Task>();
+            foreach (var (at, status) in new[] { (store, 70), (store, 55), (store, 40), (other, 40) })
+            {
+                made.Add(repo.Insert(new Task { title = "Reset " + status, description = "", company_id = company, store_id = at, task_action_header_id = action.task_action_id, status = status, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(at == store ? -1 : 1) }));
+            }
+            repo.InsertCommentToTask((int)Enums.TaskCommentType.CanNotBeDone, made[1].task_id, "No ladder", company, 8);
+            int rejected = repo.InsertCommentToTask((int)Enums.TaskCommentType.Rejected, made[2].task_id, "Redo", company, 8).record_id;
+            int note = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[2].task_id, "Half done", company, 8).record_id;
+            int removed = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[2].task_id, "Typo", company, 8).record_id;
+            repo.ExecuteQuery("update company_task_comment set is_deleted = true where record_id = " + removed);
+            int elsewhere = repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, made[3].task_id, "Started", company, manager).record_id;
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            FlightPlanViewModel one = service.GetFlightPlanActionDetails(action.task_action_id, 3, company, manager, store);
+            FlightPlanViewModel area = service.GetAreaFlightPlanActionDetails(action.task_action_id, new List<int> { store, other }, manager);
+
+            Assert.Equal(new[] { 3, 1, 1, 1, 2 }, new[] { one.total_tasks, one.completed_tasks, one.not_doable_tasks, one.total_tasks_late, one.total_tasks_comments_count });
+            Assert.Equal(new[] { 4, 1, 1, 1, 3 }, new[] { area.total_tasks, area.completed_tasks, area.not_doable_tasks, area.total_tasks_late, area.total_tasks_comments_count });
+            Assert.Equal(new[] { note, rejected }, one.ActionStoreCommentsList.Select(c => c.comment_id));
+            Assert.Equal(new[] { elsewhere, note, rejected }, area.ActionStoreCommentsList.Select(c => c.comment_id));
+            Assert.Equal("Picker", area.ActionStoreCommentsList[0].role_descr);
+        }
+
         // J23: the company's targets tree holds each area with its stores, their roles and the
         // people with that role at the store; a store's assignee list groups its people by role
         // and leaves out the person asking.
@@ -514,6 +551,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Nina", comment.first_name);
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.CommentedTask }, service.LoadTaskHistory(task.task_id).Select(h => h.action_type));
         }
+
+        // J24: a manager makes a not-doable task doable again: only its "cannot be done" comment is
+        // read and marked as read for the manager, not the task's ordinary comment.
+        [Fact]
+        public void J24_TaskMadeDoableAgainMarksOnlyItsCannotBeDoneCommentRead()
+        {
+            int company = NewId(), manager = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.NotDoable, 20);
+            TaskCommentDTO reason = repo.InsertCommentToTask((int)Enums.TaskCommentType.CanNotBeDone, task.task_id, "No ladder", company, 8);
+            repo.InsertCommentToTask((int)Enums.TaskCommentType.AddCommentToTask, task.task_id, "Shelf 3 is empty", company, 8);
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            var detail = (TaskNotDoAbleUserDetail)service.CanBeDoneMultipleTaskWithComment(manager, company, new List<int> { task.task_id }, "Ladder sent");
+
+            Assert.Equal(new[] { reason.record_id }, detail.TaskNotDoAbleUserRead.Select(r => r.comment_id));
+            Assert.Equal(1, detail.total_marked_as_read);
+        }
             // J23: the action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
@@ -540,6 +595,38 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Reset bay 40", "Reset bay 70" }, data.TaskStoreActionData.Select(t => t.TaskTitle).OrderBy(t => t));
             Assert.Equal((byte)'P', workbook[0]);
             Assert.Equal((byte)'K', workbook[1]);
+        }
+
+        // J23/J24: the visit log export of a person's month has a row per visit (visit-log task), the one on the
+        // month's last day too, with its store and its check-in and check-out times; a visit of the next month is not in it.
+        [Fact]
+        public void J24_VisitLogExportHasARowPerVisitOfThePersonsMonthWithItsStoreAndTimes()
+        {
+            int company = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            var history = new TaskHistoryRepository(Db, "Npgsql", "record_id");
+            int person = repo.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Lena', 'Moss', '') returning person_id").Single();
+            foreach (var (name, at) in new[] { ("Harbour", new DateTime(2025, 11, 10, 9, 15, 0)), ("Hill", new DateTime(2025, 11, 30, 16, 20, 0)), ("Quay", new DateTime(2025, 12, 1, 8, 0, 0)) })
+            {
+                int store = repo.QueryContext<int>("insert into company_stores (company_id, store_code, description, location_descr, active) values (" + company + ", 'S1', '" + name + "', 'North', true) returning store_id").Single();
+                Task visit = repo.Insert(new Task { title = "Visit " + name, description = "", company_id = company, store_id = store, task_type = 3, status = (int)Enums.TaskStatus.Resolved, quick_response = "Shelves full", priority = 20, create_user = 8, last_user = 8, visible_from = at, start_date = at, deadline = at });
+                history.Insert(new TaskHistory { task_id = visit.task_id, person_id = person, company_id = company, action_date = at, action_type = (int)Enums.MyTasksEvent.StartTask });
+                history.Insert(new TaskHistory { task_id = visit.task_id, person_id = person, company_id = company, action_date = at.AddMinutes(50), action_type = (int)Enums.MyTasksEvent.ResolvedTask });
+            }
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            byte[] export = service.ExportVisitLogXlsReport(new VisitLogModel { person_id = person, year = 2025, month = 11 }, company, "");
+
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                var sheet = workbook.Workbook.Worksheets.Single();
+                var cells = sheet.Cells.Select(c => c.Text).ToList();
+                Assert.StartsWith("ΕΠΙΣΚΕΨΕΙΣ", sheet.Name);
+                Assert.Equal(new[] { "Harbour", "Hill" }, new[] { sheet.Cells[1, 2].Text, sheet.Cells[2, 2].Text });
+                Assert.Equal(new[] { "North", "Lena Moss" }, new[] { sheet.Cells[2, 3].Text, sheet.Cells[2, 4].Text });
+                Assert.Subset(new HashSet<string>(cells), new HashSet<string> { "9:15", "10:05", "16:20", "17:10" });
+                Assert.DoesNotContain("Quay", cells);
+            }
         }
             // J23: moving the finalize date of a published action whose due date has passed marks it
         // overdue, and its reclassified tasks wait for distribution again: the action is listed
