@@ -668,6 +668,7 @@ select t.questionnaire_id,
        t.visible_from,
        t.task_action_header_id,
        h.title as task_action_header_title,
+       h.finalize_date,
        cs.schedule_id,
        cs.title as schedule_title,
        null::text as employee_code,
@@ -708,7 +709,7 @@ select c.record_id,
        c.last_update,
        c.last_user,
        c.company_id,
-       c.is_deleted,
+       coalesce(c.is_deleted, false) as is_deleted,
        p.first_name,
        p.last_name,
        i.image_thumbnail
@@ -718,10 +719,28 @@ left join lateral (select pi.image_thumbnail from person_image pi where pi.perso
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_eligible_assignee_full as
-select b.task_id,
+select b.record_id,
+       b.task_id,
        b.person_id,
-       b.company_id
-from company_task_eligible_assignee b;
+       p.first_name,
+       p.last_name,
+       p.employee_code,
+       i.image_thumbnail,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       r.role_id as position_id,
+       r.code,
+       r.description,
+       t.store_id
+from company_task_eligible_assignee b
+left join company_task t on t.task_id = b.task_id
+left join person p on p.person_id = b.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true
+left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
+                   where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
 create view company_task_history_full as

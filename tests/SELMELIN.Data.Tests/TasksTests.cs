@@ -138,24 +138,38 @@ namespace SELMELIN.Data.Tests
             });
         }
 
-        // J24: a task's detail shows the task with its action's title and whether it has subtasks.
+        // J24: a task's detail, read by the front end while its action is not finalized, shows the task with its
+        // action's title, whether it has subtasks, its two comments and its two eligible assignees with their names
+        // and roles at the task's store.
         [Fact]
-        public void J24_TaskDetailShowsItsActionAndSubtasks()
+        public void J24_TaskDetailShowsItsActionSubtasksCommentsAndEligibleAssignees()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
             var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
-            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Autumn reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Autumn reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8, finalize_date = DateTime.Today.AddDays(5) });
             Task parent = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 0);
             repo.ExecuteQuery("update company_task set task_action_header_id = " + action.task_action_id + " where task_id = " + parent.task_id);
             Task child = NewTask(repo, company, parent.task_id, (int)Enums.TaskStatus.InProgress, 0);
+            var people = new[] { "Cashier", "Clerk" }.Select(r =>
+            {
+                int role = repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", '" + r + "', '" + r + "', true) returning role_id").Single();
+                int person = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('" + r + "', 'Doe', '', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+                repo.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id, role_id) values (4, " + company + ", " + person + ", " + role + ")");
+                return person;
+            }).ToList();
+            repo.GetTaskEligibleAssigneeDTOByPersonAndTaskID(string.Join(",", people), parent.task_id, company);
+            service.InsertCommentToTask(parent.task_id, "Shelf 3 is empty", people[0], company);
+            service.InsertCommentToTask(parent.task_id, "Refilled", people[1], company);
 
-            TaskDTO detail = service.GetTaskInfoDetails(parent.task_id);
+            TaskDTO detail = service.GetTaskInfoDetails(parent.task_id, true);
             TaskDTO childDetail = service.GetTaskInfoDetails(child.task_id);
 
             Assert.Equal(parent.title, detail.title);
             Assert.Equal("Autumn reset", detail.task_action_header_title);
             Assert.True(detail.has_subtasks);
+            Assert.Equal(new[] { "Refilled", "Shelf 3 is empty" }, detail.Comments.Select(c => c.comment).OrderBy(c => c));
+            Assert.Equal(new[] { "Cashier Doe Cashier", "Clerk Doe Clerk" }, detail.ElligibleAssignees.Select(e => e.first_name + " " + e.last_name + " " + e.description).OrderBy(e => e));
             Assert.Equal(child.title, childDetail.title);
             Assert.False(childDetail.has_subtasks);
         }
