@@ -262,6 +262,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), listed.Select(t => t.task_id).Distinct());
         }
 
+        // J24: the search for a user to assign a task finds the task assignees whose first or last name holds
+        // the text, and not an assignee whose names do not.
+        [Fact]
+        public void J24_AssigneeSearchFindsAssigneesByPartOfTheirName()
+        {
+            int company = NewId();
+            string token = "Q" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.Assigned, 0);
+            var people = new[] { new[] { "Ann" + token + "a", "Lee" }, new[] { "Bob", "Ray" + token }, new[] { "Cid", "Fox" } }.Select(n =>
+            {
+                int person = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code) values ('" + n[0] + "', '" + n[1] + "', '') returning person_id").Single();
+                new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = 8, last_user = 8, create_date = DateTime.Now, last_update = DateTime.Now });
+                return person;
+            }).ToList();
+
+            var found = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetTaskAssignees(token);
+
+            Assert.Equal(people.Take(2), found.Select(a => a.person_id).OrderBy(p => p));
+        }
+
         // J24: a store manager takes a drop-box task as manager; the manager's list of team tasks
         // assigned by them holds that task and not the task a planner assigned to a cashier, and
         // the store's team calendar shows both.

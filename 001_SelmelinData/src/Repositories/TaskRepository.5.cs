@@ -317,7 +317,7 @@ namespace SELMELIN.Data.Repositories
         public List<TaskAssigneeDTO> GetAssigneesForTask(string param)
         {
             var Result = new List<TaskAssigneeDTO>();
-            Result = context.conn.Query<TaskAssigneeDTO>("SELECT * FROM company_task_assignee_full WHERE person_id = :person_id OR first_name like %:first_name% OR last_name like %:last_name% ", new { person_id = param, first_name = param, last_name = param }).ToList();
+            Result = context.conn.Query<TaskAssigneeDTO>("SELECT * FROM company_task_assignee_full WHERE person_id::text = :person_id OR first_name like '%' || :first_name || '%' OR last_name like '%' || :last_name || '%' ", new { person_id = param, first_name = param, last_name = param }).ToList();
             return Result;
         }
         public List<TaskHistoryDTO> LoadTaskHistory(int task_id)
