@@ -140,7 +140,7 @@ select case when coalesce(t.task_action_header_id, 0) = 0 then t.task_id else t.
        t.is_sent_to_gatekeeper, t.required_file_type, t.file_uploaded, t.is_personal_task, t.base_task_template_id,
        coalesce(t.task_action_header_id, 0) = 0 as front_end_created, null::text as roles_description, null::text as image,
        false as is_task_grouped, trim(coalesce(c.first_name, '') || ' ' || coalesce(c.last_name, '')) as full_name_of_create_user,
-       null::integer as reassign_user, t.quick_response
+       null::integer as reassign_user, t.quick_response, h.category
 from company_task t
 left join lateral (select x.person_id from company_task_assignee x where x.task_id = t.task_id
                    union

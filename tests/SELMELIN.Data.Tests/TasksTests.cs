@@ -307,6 +307,31 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), calendar.Select(e => e.id).OrderBy(id => id));
         }
 
+        // J24: the store's team tasks grouped by role, filtered by an action category, list the tasks of the two
+        // actions of that category and not the task of an action of another category.
+        [Fact]
+        public void J24_GroupedTeamTasksFilteredByTheirActionsCategory()
+        {
+            int company = NewId(), store = NewId(), category = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            int role = repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", 'Cashier', 'Cashier', true) returning role_id").Single();
+            int cashier = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('Ann', 'Doe', '', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+            repo.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id, role_id) values (" + store + ", " + company + ", " + cashier + ", " + role + ")");
+            var actions = new[] { category, category, category + 1 }.Select(c =>
+            {
+                TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Promo", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = c, company_id = company, create_user = 8, last_user = 8 });
+                Task task = repo.Insert(new Task { title = "Set up promo", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, task_template_id = NewId(), status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today.AddDays(-1), start_date = DateTime.Today, deadline = DateTime.Today.AddDays(2) });
+                new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = cashier, company_id = company, create_user = 8, last_user = 8, create_date = DateTime.Now, last_update = DateTime.Now });
+                return action.task_action_id;
+            }).ToList();
+
+            string where = service.ConstructWhereForGroupedTeamTaskFiltres(new TeamTasksFilters { filter_category = category.ToString() }, 8);
+            var listed = service.GetAllGroupedByRoleTeamTasksByStatus(8, company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "task_id", "asc", new List<int> { store }, where, 20, 0);
+
+            Assert.Equal(actions.Take(2), listed.Select(t => t.task_action_id).Distinct().OrderBy(a => a));
+        }
+
         // J24: a task finished by its assignee waits for review when review is required, while a
         // manager finishing the same kind of task resolves it at once.
         [Fact]
