@@ -2456,8 +2456,34 @@ from spif_header b;
 
 -- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
 create view search_task_action_header as
-select b.task_action_id
-from task_action_header b;
+select b.task_action_id,
+       b.title,
+       b.priority,
+       b.status,
+       b.company_id,
+       'A' || lpad(b.task_action_id::text, 7, '0') as code,
+       b.start_date,
+       b.due_date,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as user_fullname,
+       (select max(r.request_approval_date) from task_action_request_approval r where r.task_action_id = b.task_action_id) as request_approval_date,
+       coalesce(round(100.0 * t.total_completed_tasks / nullif(t.total_tasks, 0)), 0)::integer as completion_percentage,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.cancelled_by) as cancelled_by,
+       t.not_doable_tasks,
+       t.overdue_tasks,
+       b.planned_publish_date,
+       b.base_schedule_action_id,
+       t.total_tasks,
+       t.total_completed_tasks,
+       b.is_deleted,
+       b.department,
+       b.category,
+       b.platformname
+from task_action_header b
+cross join lateral (select count(*)::integer as total_tasks,
+                           (count(*) filter (where x.status = 70))::integer as total_completed_tasks,
+                           (count(*) filter (where exists (select 1 from company_task_not_doable_reason nd where nd.task_id = x.task_id)))::integer as not_doable_tasks,
+                           (count(*) filter (where x.deadline < now() and coalesce(x.status, 0) <> 70))::integer as overdue_tasks
+                    from company_task x where x.task_action_header_id = b.task_action_id) t;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchUserStoresRepository.cs
 create view search_user_stores as

@@ -128,6 +128,30 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == queued.task_action_id);
         }
 
+        // J23: the search of a company's action headers lists its two actions and not another company's, each
+        // with its creator's name and task counts, and counts them.
+        [Fact]
+        public void J23_ActionHeaderSearchListsTheCompanysActionsWithCreatorAndTaskCounts()
+        {
+            int company = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            int creator = actions.QueryContext<int>("insert into person (first_name, last_name, employee_code) values ('Ann', 'Lee', '') returning person_id").Single();
+            var ids = new[] { company, company, company + 1 }.Select(c => actions.Insert(new TaskAction { title = "Sale", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = c, create_user = creator, last_user = creator }).task_action_id).ToList();
+            foreach (int status in new[] { (int)Enums.TaskStatus.Resolved, (int)Enums.TaskStatus.Assigned })
+                tasks.Insert(new Task { title = "Tag shelf", description = "", company_id = company, store_id = 4, task_action_header_id = ids[0], status = status, priority = 20, create_user = creator, last_user = creator, deadline = DateTime.Today.AddDays(2) });
+            var repo = new SearchTaskActionHeaderRepository(Db, "Npgsql", "task_action_id");
+
+            var found = repo.GetData("company_id = " + company, new BTInfra.Data.PagingParams<string> { pageIndex = 1, pageSize = 20, orderByColumns = new List<string> { "task_action_id" } }).ToList();
+
+            Assert.Equal(ids.Take(2), found.Select(a => a.task_action_id));
+            Assert.Equal(2, repo.GetTotalCount("company_id = " + company));
+            Assert.All(found, a => Assert.Equal("Ann Lee", a.user_fullname));
+            Assert.Equal(new[] { 2, 0 }, found.Select(a => a.total_tasks));
+            Assert.Equal(new[] { 1, 0 }, found.Select(a => a.total_completed_tasks));
+            Assert.Equal(new[] { 50, 0 }, found.Select(a => a.completion_percentage));
+        }
+
         private static Task NewTask(TaskRepository repo, int company, int parent, int status, int completion)
         {
             return repo.Insert(new Task
