@@ -2710,15 +2710,16 @@ select b.task_action_id,
        b.title,
        b.priority,
        b.status,
-       b.department,
-       b.category,
+       (select d.description from company_department d where d.id = b.department) as department,
+       (select c.description from task_action_category c where c.id = b.category) as category,
        b.start_date,
        b.due_date,
        (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from task_action_request_approval r join person p on p.person_id = r.person_id
          where r.task_action_id = b.task_action_id order by r.request_approval_date desc limit 1) as requestor,
        b.company_id,
        b.description
-from task_action_header b;
+from task_action_header b
+where b.is_deleted is not true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/TasklistTemplateRepository.cs
 create view task_template_view as

@@ -400,6 +400,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(approver, approvals.Single().approval_user);
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
         }
+        // J23: the company's approval headers list its two actions with their department and category names, and
+        // not its deleted action.
+        [Fact]
+        public void J23_ApprovalHeadersListTheCompanysLiveActionsWithDepartmentAndCategoryNames()
+        {
+            int company = NewId();
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            int department = repo.QueryContext<int>("insert into company_department (description) values ('Visual') returning id").Single();
+            int category = repo.QueryContext<int>("insert into task_action_category (description) values ('Promotion') returning id").Single();
+            var ids = new[] { "Spring", "Summer", "Autumn" }.Select(t => repo.Insert(new TaskAction { title = t, status = (int)Enums.TaskActionStatus.PendingApproval, priority = 20, department = department, category = category, company_id = company, create_user = 3, last_user = 3, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) }).task_action_id).ToList();
+            repo.DeleteTaskAction(ids[2], 3, company);
+
+            var headers = new MyTasksManager().GetTaskApprovalHeaders(company);
+
+            Assert.Equal(ids.Take(2), headers.Select(h => h.task_action_id));
+            Assert.All(headers, h => Assert.Equal("Visual Promotion", h.department + " " + h.category));
+        }
         // J23: asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
         [Fact]
