@@ -226,6 +226,26 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.TasklistLibraryDetails(company, own.id));
         }
 
+        // J25: the company's task-list libraries come with the count of the templates linked to each and the name
+        // of the difficulty level chosen from the library form's list.
+        [Fact]
+        public void J25_TasklistLibrariesCountTheirLinkedTemplatesAndNameTheirDifficulty()
+        {
+            int company = NewCompany();
+            var service = new MytasklistService(Db, "Npgsql");
+            var templates = new TasklistTemplateService(Db, "Npgsql");
+            int hard = new TasklistLibraryRepository(Db, "Npgsql", "id").QueryContext<int>("insert into cat_difficulty_level (title, company_id, is_deleted) values ('Hard', " + company + ", false) returning id").Single();
+            var libraries = new[] { "Opening", "Closing" }.Select(t => service.UpsertquestionLibrary(new TasklistLibraryDetail { title = t, code = t, auto_generate_code = "", difficulty_level = hard }, 5, company)).ToList();
+            foreach (var library in new[] { libraries[0], libraries[0], libraries[1] })
+                templates.Upserttemplate(new TaskTemplateDetail { title = "Count till", description = "", LibraryVisibleToUser = new List<TasklistLibraryDetail> { new TasklistLibraryDetail { library_id = library.id } } }, 5, company);
+
+            var listed = service.TasklistLibrary(company).OrderBy(l => l.id).ToList();
+
+            Assert.Equal(libraries.Select(l => l.id), listed.Select(l => l.id));
+            Assert.Equal(new[] { 2, 1 }, listed.Select(l => l.library_count));
+            Assert.All(listed, l => Assert.Equal("Hard", l.difficultylevel));
+        }
+
         // J24: a file uploaded before its task exists is stored with its bytes, read back, and removed
         // through the comma list, where blanks and non-numbers are dropped.
         [Fact]
