@@ -96,6 +96,29 @@ namespace SELMELIN.Data.Tests
             Assert.DoesNotContain("1=1", where);
         }
     
+        // J48: the question search lists the company's two questions with the names of their group and
+        // difficulty level and the library they were saved into, and not another company's question.
+        [Fact]
+        public void J48_QuestionSearchNamesTheGroupDifficultyAndLibraryOfEachQuestion()
+        {
+            int company = NewCompany(), library = NewCompany();
+            var service = new Temp_QuestionService(Db, "Npgsql");
+            int group, hard;
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                group = (int)new NpgsqlCommand("insert into cat_question_group_a (title, company_id, is_deleted) values ('Safety', " + company + ", false) returning id", cnn).ExecuteScalar();
+                hard = (int)new NpgsqlCommand("insert into cat_difficulty_level (title, company_id, is_deleted) values ('Hard', " + company + ", false) returning id", cnn).ExecuteScalar();
+            }
+            var saved = new[] { company, company, company + 1 }.Select(c => service.Upsertquestion(new CATQuestionDetail { que_description = "Door locked " + Guid.NewGuid(), code = "Q", auto_generate_code = "", que_group_a = group, difficulty_level = hard, choices_flag = "", LibraryVisibleToUser = new List<CATQuestionLibraryVisibleTo> { new CATQuestionLibraryVisibleTo { library_id = library } } }, 5, c)).ToList();
+
+            object found = service.Searchquestion(new PagingQuery { filter = new List<FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "id", sortOrder = "ASC" }, company);
+            var questions = ((IEnumerable<CATQuestion>)found.GetType().GetProperty("data").GetValue(found)).ToList();
+
+            Assert.Equal(saved.Take(2).Select(q => q.id), questions.Select(q => q.id));
+            Assert.All(questions, q => Assert.Equal("Safety Hard " + library, q.groupname_a + " " + q.difficultylevel_name + " " + q.library_id));
+        }
+
         // J48: a question's choices are saved new (no choice id yet), edited and added, and the
         // question lists them as saved.
         [Fact]
