@@ -153,7 +153,7 @@ select b.id,
        (select x.title from cat_group_a x where x.id = b.cat_group_a) as groupname_a,
        (select x.title from cat_group_b x where x.id = b.cat_group_b) as groupname_b,
        (select x.title from cat_group_c x where x.id = b.cat_group_c) as groupname_c,
-       (select count(*) from cat_answer a where a.cat_setting_id = b.id)::integer as total_question_answered,
+       (select count(*) from cat_answer a where a.cat_setting_id = b.id and a.is_deleted is not true)::integer as total_question_answered,
        null::text as que_description,
        null::text as choice_description,
        null::boolean as is_ticked

@@ -157,6 +157,29 @@ namespace SELMELIN.Data.Tests
             Assert.True(yes.is_used_question);
         }
 
+        // J50: the answers search lists the company's CATs, each with the count of its answers that are not deleted.
+        [Fact]
+        public void J50_AnswersSearchCountsOnlyTheLiveAnswersOfEachCat()
+        {
+            int company = NewCompany();
+            var cats = new List<int>();
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                foreach (string answers in new[] { "(false), (false), (true)", "(false)" })
+                {
+                    cats.Add((int)new NpgsqlCommand("insert into cat_setting (title, company_id, is_deleted) values ('Safety', " + company + ", false) returning id", cnn).ExecuteScalar());
+                    new NpgsqlCommand("insert into cat_answer (cat_setting_id, company_id, is_deleted) select " + cats.Last() + ", " + company + ", d from (values " + answers + ") v(d)", cnn).ExecuteNonQuery();
+                }
+            }
+
+            var found = (Tuple<int, int, object>)new CATAnswersService(Db, "Npgsql").SearchAnswers(new PagingQuery { filter = new List<FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "id", sortOrder = "ASC" }, company);
+
+            var listed = ((IEnumerable<CATAnswers>)found.Item3).ToList();
+            Assert.Equal(cats, listed.Select(c => c.id));
+            Assert.Equal(new[] { 2, 1 }, listed.Select(c => c.total_question_answered));
+        }
+
         // J50: a CAT's highest score adds up all its questions, each worth the points of its
         // choices at the level times the level's weight; "next question" asks each question once.
         [Fact]
