@@ -2534,8 +2534,9 @@ select h.task_action_id,
        t.store_id,
        s.description as store_description,
        t.task_id,
+       t.title as task_action_title,
        t.description as task_action_description,
-       d.description as task_action_department,
+       t.department as task_action_department,
        t.parent_task_id,
        lpad(t.task_id::text, 8, '0') as task_code,
        (select min(a.store_area_id) from company_store_area_stores a where a.store_id = t.store_id) as area_id,
@@ -2607,13 +2608,13 @@ from task_action_reviewer b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view task_action_store_data_view as
-select c.description as category_action,
+select h.category as category_action,
        h.task_action_id,
        h.start_date,
        'A' || lpad(h.task_action_id::text, 7, '0') as code,
        h.title,
        h.description,
-       d.description as department_action,
+       h.department as department_action,
        h.due_date,
        h.status,
        h.priority,
@@ -2643,6 +2644,14 @@ left join company_stores s on s.store_id = t.store_id
 left join company_department d on d.id = h.department
 left join task_action_category c on c.id = h.category
 group by h.task_action_id, c.description, d.description, t.store_id, s.description;
+
+-- The per-month filter reads header.task_action_title and header.task_action_description, while LoadActionsForExcel
+-- groups by the view's own columns: they are given in attribute notation, the titles and descriptions of the
+-- action's tasks at the store, so the filter keeps a row where one of its tasks matches.
+create function task_action_title(task_action_store_data_view) returns text language sql stable as
+$$ select string_agg(t.title, E'\n') from company_task t where t.task_action_header_id = $1.task_action_id and t.store_id = $1."StoreID" $$;
+create function task_action_description(task_action_store_data_view) returns text language sql stable as
+$$ select string_agg(t.description, E'\n') from company_task t where t.task_action_header_id = $1.task_action_id and t.store_id = $1."StoreID" $$;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, dapper:001_SelmelinData/src/Repos
 create view task_action_support_material_view as

@@ -110,7 +110,7 @@ select h.task_action_id, 'A' || lpad(h.task_action_id::text, 7, '0') as action_c
        count(*) over w as "StoreStatisticsTotalTasks",
        sum(t.estimated_time) over w as "StoreStatisticsEstimatedWorkhoursTotal",
        count(*) filter (where t.status = 70) over w as "StoreStatisticsCompletedTasks",
-       count(nd.task_id) over w as "StoreStatisticsNotDoableTasks",
+       count(*) filter (where exists (select 1 from company_task_not_doable_reason nd where nd.task_id = t.task_id)) over w as "StoreStatisticsNotDoableTasks",
        count(*) filter (where t.deadline < now() and coalesce(t.status, 0) <> 70) over w as "StoreStatisticsLateTasks",
        round(100.0 * count(*) filter (where t.status = 70) over w / count(*) over w) as "StoreStatisticsPctCompleted",
        max(t.last_update) over w as store_last_update, min(t.start_date) over w as store_start_date,
@@ -118,11 +118,15 @@ select h.task_action_id, 'A' || lpad(h.task_action_id::text, 7, '0') as action_c
 from task_action_header h
 join company_task t on t.task_action_header_id = h.task_action_id
 left join company_stores s on s.store_id = t.store_id
-left join company_task_not_doable_reason nd on nd.task_id = t.task_id
 left join company_cron_schedule c on c.schedule_id = h.recurrence_schedule
 left join company_department d on d.id = h.department
 left join task_action_category ca on ca.id = h.category
 window w as (partition by h.task_action_id, t.store_id);
+
+-- The export's filter reads header.department_action and header.category_action (the action's ids), while its
+-- GROUP BY lists the view's own columns: they are given in attribute notation, outside header.*.
+create function department_action(flight_plan_actions_export_view) returns integer language sql stable as $$ select $1.department_id $$;
+create function category_action(flight_plan_actions_export_view) returns integer language sql stable as $$ select $1.category_id $$;
 
 -- Team tasks, one row per assignee (and, while a drop-box task is not taken, per eligible person) with the person's
 -- role at the task's store; task_action_task_id is the action task a task was made from (a task not made from an

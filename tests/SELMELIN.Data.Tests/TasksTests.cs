@@ -521,6 +521,39 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
         }
+        // J23: a store's flight plan filtered by task department and text lists the two actions with such a task,
+        // each once; the per-month records filtered by action department and task title list the action with that
+        // task; the flight plan export filtered by action department counts an action's two tasks and their
+        // work once, though one of them was marked not doable for two reasons.
+        [Fact]
+        public void J23_FlightPlanFilteredByDepartmentListsEachActionOnceAndExportCountsItsTasksOnce()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var departments = new[] { "Visual", "Stock" }.Select(d => actions.QueryContext<int>("insert into company_department (description) values ('" + d + "') returning id").Single()).ToList();
+            int x = departments[0], y = departments[1];
+            var ids = new List<int>();
+            foreach (var plan in new[] { new[] { x, x, y }, new[] { x, x }, new[] { y, y } })
+            {
+                ids.Add(actions.Insert(new TaskAction { title = "Flight", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = plan[0], category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) }).task_action_id);
+                foreach (int department in plan.Skip(1))
+                    tasks.Insert(new Task { title = department == x ? "Stock shelf" : "Count till", description = "", department = department, company_id = company, store_id = store, task_action_header_id = ids.Last(), status = (int)Enums.TaskStatus.Assigned, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3) });
+            }
+            int notDoable = tasks.GetData("task_action_header_id = " + ids[0] + " and department = " + x).Single().task_id;
+            tasks.ExecuteQuery("insert into company_task_not_doable_reason (task_id, reason) values (" + notDoable + ", 'No stock'), (" + notDoable + ", 'No time')");
+
+            var planned = service.GetStoreFlightPlanActions(new FlightPlanViewModel { filter_store_id = store, filter_task_department_id = x, filter_task_description = "shelf" }, company);
+            var perMonth = new TaskActionFlightplanRepository(Db, "Npgsql", "task_action_id").GetPerMonthReportFlightPlanV1Records(service.ConstructWhereForFlightPlanFilters(new FlightPlanViewModel { filter_store_id = store, filter_action_department_id = x, filter_task_title = "count" }, 2, company, Enums.TargetType.Store, false, ""));
+            List<ActionStoreExcel> exported = actions.LoadFlightPlanActionsForExcelBackEnd(service.ConstructWhereForFlightPlanFiltersBackEnd(new FlightPlanViewModel { filter_store_id = store, filter_action_department_id = x }, 2, company, Enums.TargetType.Store, false, ""));
+
+            Assert.Equal(ids.Take(2), planned.Select(a => a.task_action_id).OrderBy(a => a));
+            Assert.Equal(new[] { ids[0] }, perMonth.Select(a => a.task_action_id));
+            Assert.Equal(ids.Take(2), exported.Select(a => a.task_action_id).OrderBy(a => a));
+            ActionStoreExcel first = exported.Single(a => a.task_action_id == ids[0]);
+            Assert.Equal(new[] { 2, 30, 1 }, new[] { first.StoreStatisticsTotalTasks, first.StoreStatisticsEstimatedWorkhoursTotal, (int)first.StoreStatisticsNotDoableTasks });
+        }
         // J23: an action whose stores have no eligible people publishes without tasks, and the store's
         // flight plan and export are empty; once tasks of the action are at the store, its flight plan
         // and the export show the action with a row per task.
