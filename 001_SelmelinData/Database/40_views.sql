@@ -169,7 +169,7 @@ select b.id,
        (select x.title from cat_group_a x where x.id = b.cat_group_a) as groupname_a,
        (select x.title from cat_group_b x where x.id = b.cat_group_b) as groupname_b,
        (select x.title from cat_group_c x where x.id = b.cat_group_c) as groupname_c,
-       (select count(*) from cat_answer a where a.cat_setting_id = b.id)::integer as total_question_answered,
+       (select count(*) from cat_answer a where a.cat_setting_id = b.id and a.is_deleted is not true)::integer as total_question_answered,
        null::text as que_description,
        null::text as choice_description,
        null::boolean as is_ticked
@@ -248,15 +248,15 @@ select b.id,
        b.que_group_b,
        b.que_group_c,
        b.difficulty_level,
-       b.library_id,
+       (select l.library_id from cat_question_add_library l where l.cat_que_id = b.id and l.is_deleted is not true order by l.id limit 1) as library_id,
        b.library,
        b.is_active,
        b.is_randomize,
        b.combination_score,
-       b.groupname_a,
-       b.groupname_b,
-       b.groupname_c,
-       b.difficultylevel_name,
+       (select x.title from cat_question_group_a x where x.id = b.que_group_a) as groupname_a,
+       (select x.title from cat_question_group_b x where x.id = b.que_group_b) as groupname_b,
+       (select x.title from cat_question_group_c x where x.id = b.que_group_c) as groupname_c,
+       (select x.title from cat_difficulty_level x where x.id = b.difficulty_level) as difficultylevel_name,
        b.question_code_prefix,
        b.question_last_seq_no,
        b.last_seq,
@@ -689,6 +689,7 @@ select t.questionnaire_id,
        t.visible_from,
        t.task_action_header_id,
        h.title as task_action_header_title,
+       h.finalize_date,
        cs.schedule_id,
        cs.title as schedule_title,
        null::text as employee_code,
@@ -729,7 +730,7 @@ select c.record_id,
        c.last_update,
        c.last_user,
        c.company_id,
-       c.is_deleted,
+       coalesce(c.is_deleted, false) as is_deleted,
        p.first_name,
        p.last_name,
        i.image_thumbnail
@@ -739,10 +740,28 @@ left join lateral (select pi.image_thumbnail from person_image pi where pi.perso
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
 create view company_task_eligible_assignee_full as
-select b.task_id,
+select b.record_id,
+       b.task_id,
        b.person_id,
-       b.company_id
-from company_task_eligible_assignee b;
+       p.first_name,
+       p.last_name,
+       p.employee_code,
+       i.image_thumbnail,
+       b.create_date,
+       b.create_user,
+       b.last_update,
+       b.last_user,
+       b.company_id,
+       r.role_id as position_id,
+       r.code,
+       r.description,
+       t.store_id
+from company_task_eligible_assignee b
+left join company_task t on t.task_id = b.task_id
+left join person p on p.person_id = b.person_id
+left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = b.person_id order by pi.image_id desc limit 1) i on true
+left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
+                   where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
 create view company_task_history_full as
@@ -2459,8 +2478,34 @@ from spif_header b;
 
 -- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
 create view search_task_action_header as
-select b.task_action_id
-from task_action_header b;
+select b.task_action_id,
+       b.title,
+       b.priority,
+       b.status,
+       b.company_id,
+       'A' || lpad(b.task_action_id::text, 7, '0') as code,
+       b.start_date,
+       b.due_date,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.create_user) as user_fullname,
+       (select max(r.request_approval_date) from task_action_request_approval r where r.task_action_id = b.task_action_id) as request_approval_date,
+       coalesce(round(100.0 * t.total_completed_tasks / nullif(t.total_tasks, 0)), 0)::integer as completion_percentage,
+       (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.cancelled_by) as cancelled_by,
+       t.not_doable_tasks,
+       t.overdue_tasks,
+       b.planned_publish_date,
+       b.base_schedule_action_id,
+       t.total_tasks,
+       t.total_completed_tasks,
+       b.is_deleted,
+       b.department,
+       b.category,
+       b.platformname
+from task_action_header b
+cross join lateral (select count(*)::integer as total_tasks,
+                           (count(*) filter (where x.status = 70))::integer as total_completed_tasks,
+                           (count(*) filter (where exists (select 1 from company_task_not_doable_reason nd where nd.task_id = x.task_id)))::integer as not_doable_tasks,
+                           (count(*) filter (where x.deadline < now() and coalesce(x.status, 0) <> 70))::integer as overdue_tasks
+                    from company_task x where x.task_action_header_id = b.task_action_id) t;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/SearchUserStoresRepository.cs
 create view search_user_stores as
@@ -2511,8 +2556,9 @@ select h.task_action_id,
        t.store_id,
        s.description as store_description,
        t.task_id,
+       t.title as task_action_title,
        t.description as task_action_description,
-       d.description as task_action_department,
+       t.department as task_action_department,
        t.parent_task_id,
        lpad(t.task_id::text, 8, '0') as task_code,
        (select min(a.store_area_id) from company_store_area_stores a where a.store_id = t.store_id) as area_id,
@@ -2584,13 +2630,13 @@ from task_action_reviewer b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
 create view task_action_store_data_view as
-select c.description as category_action,
+select h.category as category_action,
        h.task_action_id,
        h.start_date,
        'A' || lpad(h.task_action_id::text, 7, '0') as code,
        h.title,
        h.description,
-       d.description as department_action,
+       h.department as department_action,
        h.due_date,
        h.status,
        h.priority,
@@ -2620,6 +2666,14 @@ left join company_stores s on s.store_id = t.store_id
 left join company_department d on d.id = h.department
 left join task_action_category c on c.id = h.category
 group by h.task_action_id, c.description, d.description, t.store_id, s.description;
+
+-- The per-month filter reads header.task_action_title and header.task_action_description, while LoadActionsForExcel
+-- groups by the view's own columns: they are given in attribute notation, the titles and descriptions of the
+-- action's tasks at the store, so the filter keeps a row where one of its tasks matches.
+create function task_action_title(task_action_store_data_view) returns text language sql stable as
+$$ select string_agg(t.title, E'\n') from company_task t where t.task_action_header_id = $1.task_action_id and t.store_id = $1."StoreID" $$;
+create function task_action_description(task_action_store_data_view) returns text language sql stable as
+$$ select string_agg(t.description, E'\n') from company_task t where t.task_action_header_id = $1.task_action_id and t.store_id = $1."StoreID" $$;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, dapper:001_SelmelinData/src/Repos
 create view task_action_support_material_view as
@@ -2687,15 +2741,16 @@ select b.task_action_id,
        b.title,
        b.priority,
        b.status,
-       b.department,
-       b.category,
+       (select d.description from company_department d where d.id = b.department) as department,
+       (select c.description from task_action_category c where c.id = b.category) as category,
        b.start_date,
        b.due_date,
        (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from task_action_request_approval r join person p on p.person_id = r.person_id
          where r.task_action_id = b.task_action_id order by r.request_approval_date desc limit 1) as requestor,
        b.company_id,
        b.description
-from task_action_header b;
+from task_action_header b
+where b.is_deleted is not true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/TasklistTemplateRepository.cs
 create view task_template_view as
@@ -2749,14 +2804,14 @@ select b.id,
        (select x.title from tasklist_library_group_a x where x.id = b.library_group) as groupname,
        (select x.title from tasklist_library_group_b x where x.id = b.library_group_b) as groupname_b,
        (select x.title from tasklist_library_group_c x where x.id = b.library_group_c) as groupname_c,
-       (select x.title from company_tasklists x where x.id = b.difficulty_level) as difficultylevel,
+       (select x.title from cat_difficulty_level x where x.id = b.difficulty_level) as difficultylevel,
        (select g.question_library_code_prefix from tasklist_generation_setting g limit 1) as question_library_code_prefix,
        (select g.question_library_last_seq_no::text from tasklist_generation_setting g limit 1) as question_library_last_seq_no,
        null::text as last_seq,
        null::text as auto_generate_code,
        null::text as comments,
        null::boolean as true_false,
-       (select count(*) from task_template x where x.lib_id = b.id and x.is_deleted is not true)::integer as library_count,
+       (select count(*) from task_template_add_library x where x.library_id = b.id and x.is_deleted = false)::integer as library_count,
        null::text as label,
        null::integer as library_id
 from tasklist_library b;

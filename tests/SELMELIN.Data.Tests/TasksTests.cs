@@ -128,6 +128,30 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == queued.task_action_id);
         }
 
+        // J23: the search of a company's action headers lists its two actions and not another company's, each
+        // with its creator's name and task counts, and counts them.
+        [Fact]
+        public void J23_ActionHeaderSearchListsTheCompanysActionsWithCreatorAndTaskCounts()
+        {
+            int company = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            int creator = actions.QueryContext<int>("insert into person (first_name, last_name, employee_code) values ('Ann', 'Lee', '') returning person_id").Single();
+            var ids = new[] { company, company, company + 1 }.Select(c => actions.Insert(new TaskAction { title = "Sale", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = c, create_user = creator, last_user = creator }).task_action_id).ToList();
+            foreach (int status in new[] { (int)Enums.TaskStatus.Resolved, (int)Enums.TaskStatus.Assigned })
+                tasks.Insert(new Task { title = "Tag shelf", description = "", company_id = company, store_id = 4, task_action_header_id = ids[0], status = status, priority = 20, create_user = creator, last_user = creator, deadline = DateTime.Today.AddDays(2) });
+            var repo = new SearchTaskActionHeaderRepository(Db, "Npgsql", "task_action_id");
+
+            var found = repo.GetData("company_id = " + company, new BTInfra.Data.PagingParams<string> { pageIndex = 1, pageSize = 20, orderByColumns = new List<string> { "task_action_id" } }).ToList();
+
+            Assert.Equal(ids.Take(2), found.Select(a => a.task_action_id));
+            Assert.Equal(2, repo.GetTotalCount("company_id = " + company));
+            Assert.All(found, a => Assert.Equal("Ann Lee", a.user_fullname));
+            Assert.Equal(new[] { 2, 0 }, found.Select(a => a.total_tasks));
+            Assert.Equal(new[] { 1, 0 }, found.Select(a => a.total_completed_tasks));
+            Assert.Equal(new[] { 50, 0 }, found.Select(a => a.completion_percentage));
+        }
+
         private static Task NewTask(TaskRepository repo, int company, int parent, int status, int completion)
         {
             return repo.Insert(new Task
@@ -138,24 +162,38 @@ namespace SELMELIN.Data.Tests
             });
         }
 
-        // J24: a task's detail shows the task with its action's title and whether it has subtasks.
+        // J24: a task's detail, read by the front end while its action is not finalized, shows the task with its
+        // action's title, whether it has subtasks, its two comments and its two eligible assignees with their names
+        // and roles at the task's store.
         [Fact]
-        public void J24_TaskDetailShowsItsActionAndSubtasks()
+        public void J24_TaskDetailShowsItsActionSubtasksCommentsAndEligibleAssignees()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
             var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
-            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Autumn reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Autumn reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8, finalize_date = DateTime.Today.AddDays(5) });
             Task parent = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 0);
             repo.ExecuteQuery("update company_task set task_action_header_id = " + action.task_action_id + " where task_id = " + parent.task_id);
             Task child = NewTask(repo, company, parent.task_id, (int)Enums.TaskStatus.InProgress, 0);
+            var people = new[] { "Cashier", "Clerk" }.Select(r =>
+            {
+                int role = repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", '" + r + "', '" + r + "', true) returning role_id").Single();
+                int person = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('" + r + "', 'Doe', '', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+                repo.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id, role_id) values (4, " + company + ", " + person + ", " + role + ")");
+                return person;
+            }).ToList();
+            repo.GetTaskEligibleAssigneeDTOByPersonAndTaskID(string.Join(",", people), parent.task_id, company);
+            service.InsertCommentToTask(parent.task_id, "Shelf 3 is empty", people[0], company);
+            service.InsertCommentToTask(parent.task_id, "Refilled", people[1], company);
 
-            TaskDTO detail = service.GetTaskInfoDetails(parent.task_id);
+            TaskDTO detail = service.GetTaskInfoDetails(parent.task_id, true);
             TaskDTO childDetail = service.GetTaskInfoDetails(child.task_id);
 
             Assert.Equal(parent.title, detail.title);
             Assert.Equal("Autumn reset", detail.task_action_header_title);
             Assert.True(detail.has_subtasks);
+            Assert.Equal(new[] { "Refilled", "Shelf 3 is empty" }, detail.Comments.Select(c => c.comment).OrderBy(c => c));
+            Assert.Equal(new[] { "Cashier Doe Cashier", "Clerk Doe Clerk" }, detail.ElligibleAssignees.Select(e => e.first_name + " " + e.last_name + " " + e.description).OrderBy(e => e));
             Assert.Equal(child.title, childDetail.title);
             Assert.False(childDetail.has_subtasks);
         }
@@ -253,6 +291,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), listed.Select(t => t.task_id).Distinct());
         }
 
+        // J24: the search for a user to assign a task finds the task assignees whose first or last name holds
+        // the text, and not an assignee whose names do not.
+        [Fact]
+        public void J24_AssigneeSearchFindsAssigneesByPartOfTheirName()
+        {
+            int company = NewId();
+            string token = "Q" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.Assigned, 0);
+            var people = new[] { new[] { "Ann" + token + "a", "Lee" }, new[] { "Bob", "Ray" + token }, new[] { "Cid", "Fox" } }.Select(n =>
+            {
+                int person = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code) values ('" + n[0] + "', '" + n[1] + "', '') returning person_id").Single();
+                new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = 8, last_user = 8, create_date = DateTime.Now, last_update = DateTime.Now });
+                return person;
+            }).ToList();
+
+            var found = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetTaskAssignees(token);
+
+            Assert.Equal(people.Take(2), found.Select(a => a.person_id).OrderBy(p => p));
+        }
+
         // J24: a store manager takes a drop-box task as manager; the manager's list of team tasks
         // assigned by them holds that task and not the task a planner assigned to a cashier, and
         // the store's team calendar shows both.
@@ -275,6 +334,31 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { tasks[0].task_id }, listed.Select(t => t.task_id).Distinct());
             var calendar = service.GetCalendarEventsTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, "company_task.task_id", "asc", store, false, DateTime.Today.Day, DateTime.Today.Month, DateTime.Today.Year, (int)Enums.CalendarAgendaType.Month, 0);
             Assert.Equal(tasks.Select(t => t.task_id), calendar.Select(e => e.id).OrderBy(id => id));
+        }
+
+        // J24: the store's team tasks grouped by role, filtered by an action category, list the tasks of the two
+        // actions of that category and not the task of an action of another category.
+        [Fact]
+        public void J24_GroupedTeamTasksFilteredByTheirActionsCategory()
+        {
+            int company = NewId(), store = NewId(), category = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            int role = repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", 'Cashier', 'Cashier', true) returning role_id").Single();
+            int cashier = repo.QueryContext<int>("insert into person (first_name, last_name, employee_code, username) values ('Ann', 'Doe', '', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+            repo.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id, role_id) values (" + store + ", " + company + ", " + cashier + ", " + role + ")");
+            var actions = new[] { category, category, category + 1 }.Select(c =>
+            {
+                TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Promo", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = c, company_id = company, create_user = 8, last_user = 8 });
+                Task task = repo.Insert(new Task { title = "Set up promo", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, task_template_id = NewId(), status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today.AddDays(-1), start_date = DateTime.Today, deadline = DateTime.Today.AddDays(2) });
+                new TaskAssigneeRepository(Db, "Npgsql", "record_id").Insert(new TaskAssignee { task_id = task.task_id, person_id = cashier, company_id = company, create_user = 8, last_user = 8, create_date = DateTime.Now, last_update = DateTime.Now });
+                return action.task_action_id;
+            }).ToList();
+
+            string where = service.ConstructWhereForGroupedTeamTaskFiltres(new TeamTasksFilters { filter_category = category.ToString() }, 8);
+            var listed = service.GetAllGroupedByRoleTeamTasksByStatus(8, company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "task_id", "asc", new List<int> { store }, where, 20, 0);
+
+            Assert.Equal(actions.Take(2), listed.Select(t => t.task_action_id).Distinct().OrderBy(a => a));
         }
 
         // J24: a task finished by its assignee waits for review when review is required, while a
@@ -320,6 +404,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskActionStatus.Queued, repo.GetData("task_action_id = " + action.task_action_id).Single().status);
             Assert.Equal(approver, approvals.Single().approval_user);
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
+        }
+        // J23: the company's approval headers list its two actions with their department and category names, and
+        // not its deleted action.
+        [Fact]
+        public void J23_ApprovalHeadersListTheCompanysLiveActionsWithDepartmentAndCategoryNames()
+        {
+            int company = NewId();
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            int department = repo.QueryContext<int>("insert into company_department (description) values ('Visual') returning id").Single();
+            int category = repo.QueryContext<int>("insert into task_action_category (description) values ('Promotion') returning id").Single();
+            var ids = new[] { "Spring", "Summer", "Autumn" }.Select(t => repo.Insert(new TaskAction { title = t, status = (int)Enums.TaskActionStatus.PendingApproval, priority = 20, department = department, category = category, company_id = company, create_user = 3, last_user = 3, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) }).task_action_id).ToList();
+            repo.DeleteTaskAction(ids[2], 3, company);
+
+            var headers = new MyTasksManager().GetTaskApprovalHeaders(company);
+
+            Assert.Equal(ids.Take(2), headers.Select(h => h.task_action_id));
+            Assert.All(headers, h => Assert.Equal("Visual Promotion", h.department + " " + h.category));
         }
         // J23: asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
@@ -424,6 +525,39 @@ namespace SELMELIN.Data.Tests
             var shown = plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id).ToList();
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
+        }
+        // J23: a store's flight plan filtered by task department and text lists the two actions with such a task,
+        // each once; the per-month records filtered by action department and task title list the action with that
+        // task; the flight plan export filtered by action department counts an action's two tasks and their
+        // work once, though one of them was marked not doable for two reasons.
+        [Fact]
+        public void J23_FlightPlanFilteredByDepartmentListsEachActionOnceAndExportCountsItsTasksOnce()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var departments = new[] { "Visual", "Stock" }.Select(d => actions.QueryContext<int>("insert into company_department (description) values ('" + d + "') returning id").Single()).ToList();
+            int x = departments[0], y = departments[1];
+            var ids = new List<int>();
+            foreach (var plan in new[] { new[] { x, x, y }, new[] { x, x }, new[] { y, y } })
+            {
+                ids.Add(actions.Insert(new TaskAction { title = "Flight", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = plan[0], category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) }).task_action_id);
+                foreach (int department in plan.Skip(1))
+                    tasks.Insert(new Task { title = department == x ? "Stock shelf" : "Count till", description = "", department = department, company_id = company, store_id = store, task_action_header_id = ids.Last(), status = (int)Enums.TaskStatus.Assigned, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3) });
+            }
+            int notDoable = tasks.GetData("task_action_header_id = " + ids[0] + " and department = " + x).Single().task_id;
+            tasks.ExecuteQuery("insert into company_task_not_doable_reason (task_id, reason) values (" + notDoable + ", 'No stock'), (" + notDoable + ", 'No time')");
+
+            var planned = service.GetStoreFlightPlanActions(new FlightPlanViewModel { filter_store_id = store, filter_task_department_id = x, filter_task_description = "shelf" }, company);
+            var perMonth = new TaskActionFlightplanRepository(Db, "Npgsql", "task_action_id").GetPerMonthReportFlightPlanV1Records(service.ConstructWhereForFlightPlanFilters(new FlightPlanViewModel { filter_store_id = store, filter_action_department_id = x, filter_task_title = "count" }, 2, company, Enums.TargetType.Store, false, ""));
+            List<ActionStoreExcel> exported = actions.LoadFlightPlanActionsForExcelBackEnd(service.ConstructWhereForFlightPlanFiltersBackEnd(new FlightPlanViewModel { filter_store_id = store, filter_action_department_id = x }, 2, company, Enums.TargetType.Store, false, ""));
+
+            Assert.Equal(ids.Take(2), planned.Select(a => a.task_action_id).OrderBy(a => a));
+            Assert.Equal(new[] { ids[0] }, perMonth.Select(a => a.task_action_id));
+            Assert.Equal(ids.Take(2), exported.Select(a => a.task_action_id).OrderBy(a => a));
+            ActionStoreExcel first = exported.Single(a => a.task_action_id == ids[0]);
+            Assert.Equal(new[] { 2, 30, 1 }, new[] { first.StoreStatisticsTotalTasks, first.StoreStatisticsEstimatedWorkhoursTotal, (int)first.StoreStatisticsNotDoableTasks });
         }
         // J23: an action whose stores have no eligible people publishes without tasks, and the store's
         // flight plan and export are empty; once tasks of the action are at the store, its flight plan
