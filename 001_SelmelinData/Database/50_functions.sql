@@ -1177,7 +1177,7 @@ returns table(condition_id integer, is_included boolean, count integer) language
 $$
 select i.spif_condition_id, coalesce(i.is_excluded, 0) = 0, count(*)::integer
 from spif_condition_item i join spif_header h on h.spif_id = i.spif_id
-where coalesce(h.is_deleted, false) = false and h.status = 2 and now() between coalesce(h.start_date, now()) and coalesce(h.end_date, now())
+where coalesce(h.is_deleted, false) = false and h.status = 30 and now() between coalesce(h.start_date, now()) and coalesce(h.end_date, now())
 group by i.spif_condition_id, coalesce(i.is_excluded, 0) = 0
 $$;
 
@@ -1209,7 +1209,7 @@ begin
                             status, approval_phase, is_funded, funded_by_vendor, create_date, create_user, last_update, last_user,
                             company_id, is_approved, recalculate, is_deleted, country)
     select title, description, scope, spif_type, transaction_type, start_date, end_date, user_targets, store_targets,
-           0, 0, is_funded, funded_by_vendor, now(), p_person_id, now(), p_person_id, company_id, false, false, false, country
+           10, 0, is_funded, funded_by_vendor, now(), p_person_id, now(), p_person_id, company_id, false, false, false, country
       from spif_header where spif_id = p_spif_id
     returning spif_id into new_id;
     for c in select * from spif_condition where spif_id = p_spif_id loop
@@ -1230,16 +1230,17 @@ begin
 end
 $$;
 
--- Approved SPIFs whose release date has come are published; published ones past their end date are finished.
+-- Approved SPIFs whose release date has come are published; published ones past their end date are pending
+-- finalization, or closed once their finalize date has passed too (the rules of SPIFundsManager.UpdateSPIFHeader).
 create function spif_publish_spifs() returns integer language plpgsql as
 $$
 declare n integer; k integer;
 begin
-    update spif_header set status = 2, last_update = now()
-     where status = 1 and coalesce(is_approved, false) and coalesce(release_date, start_date) <= now() and coalesce(is_deleted, false) = false;
+    update spif_header set status = 30, last_update = now()
+     where status = 70 and coalesce(is_approved, false) and coalesce(release_date, start_date) <= now() and coalesce(is_deleted, false) = false;
     get diagnostics n = row_count;
-    update spif_header set status = 3, finalize_date = now(), last_update = now()
-     where status = 2 and end_date < now() and coalesce(is_deleted, false) = false;
+    update spif_header set status = case when finalize_date < now() then 50 else 60 end, last_update = now()
+     where status = 30 and end_date < now() and coalesce(is_deleted, false) = false;
     get diagnostics k = row_count;
     return n + k;
 end

@@ -150,6 +150,39 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
         }
 
+        // J29: the publish procedure publishes an approved SPIF past its start (whose items the active item lookup
+        // then finds) and moves a published one past its end to pending finalization, or to closed once its
+        // finalize date has passed; a copy of a SPIF is listed among the drafts.
+        [Fact]
+        public void J29_PublishProcedureMovesSpifsOnAndACopyIsADraft()
+        {
+            int companyID = NewId(), personID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var ids = new List<int>();
+            foreach (var h in new[] { Tuple.Create(70, -1, 5, 10), Tuple.Create(30, -9, -1, 5), Tuple.Create(30, -9, -2, -1) })
+                ids.Add(manager.SaveSPIFHeader(new SPIFHeader { title = "S" + h.Item1, status = h.Item1, is_approved = true, start_date = DateTime.Now.AddDays(h.Item2), end_date = DateTime.Now.AddDays(h.Item3), finalize_date = DateTime.Now.AddDays(h.Item4) }, personID, companyID).spif_id);
+            int conditionID = NewId();
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spif_condition_item(spif_id, spif_condition_id, item_code, is_excluded) values (@s, @c, 'I1', 0)", cnn);
+                cmd.Parameters.AddWithValue("s", ids[0]);
+                cmd.Parameters.AddWithValue("c", conditionID);
+                cmd.ExecuteNonQuery();
+            }
+
+            Assert.True(manager.ExecutePublishProcedure());
+
+            Assert.Equal(new[] { 30, 60, 50 }, ids.Select(id => manager.GetSPIFHeader(id, companyID).status));
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                Assert.Contains(((List<SPIFRelatedItemsCount>)exe.Select<SPIFRelatedItemsCount>()), c => c.condition_id == conditionID && c.is_included && c.count == 1);
+            int copyID = manager.CopySpif(ids[0], companyID, personID).Header.spif_id;
+            WebRequest.SignIn(personID, companyID);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("70", "folder", "equals") }, sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            dynamic drafts = new SearchEngine(new ApplicationDbContext()).SearchSPIFunds(CurrentProfile.LoginUser, paging);
+            Assert.Equal(new[] { copyID }, ((IEnumerable<SPIFundSearch>)drafts).Select(s => s.spif_id));
+        }
+
         // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
         // on the service's one import repository; a value is matched to the SPIF of its code and the person of its
         // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in, which the
