@@ -279,10 +279,15 @@ namespace Binarytree.Data
                 }
                 IEntityMap map = MapCache.Get(typeof(T));
                 PropertyMap[] setters = Setters(typeof(T), reader, map);
+                // A column that no property takes goes to a public field of that name.
+                FieldInfo[] fields = Enumerable.Range(0, reader.FieldCount).Select(i => setters[i] == null ? typeof(T).GetField(reader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) : null).ToArray();
                 while (reader.Read())
                 {
                     T row = Activator.CreateInstance<T>();
                     Fill(row, reader, setters, null);
+                    for (int i = 0; i < fields.Length; i++)
+                        if (fields[i] != null && !reader.IsDBNull(i))
+                            fields[i].SetValue(row, Values.ToType(reader.GetValue(i), fields[i].FieldType));
                     rows.Add(row);
                 }
             }

@@ -755,7 +755,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 2, 1 }, chart.event_counter);
             Assert.Equal("Logins", Assert.Single(saved).type_descr);
         }
-        private static byte[] Sheet(params string[][] rows)
+        internal static byte[] Sheet(params string[][] rows)
         {
             var book = new C1.C1Excel.C1XLBook();
             C1.C1Excel.XLSheet sheet = book.Sheets[0];

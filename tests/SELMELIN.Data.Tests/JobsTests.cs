@@ -178,6 +178,43 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J30: a store scorecard's values imported from a sheet (ImportExcelValues, in the site's host): a sheet with an
+        // unknown store is refused with that row's message.
+        [Fact]
+        public void J30_StoreValuesImportFromSheet()
+        {
+            int companyID = NewId(), personID = NewId(), statusID = NewId(), scorecardID;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand(@"insert into sys_scorecard_status(status_id) values (@s); insert into sys_scorecard_status_translation(status_id, language, status_name) values (@s, 'en', 'Active');
+                insert into company_stores(company_id, store_code) values (@c, 'S1'), (@c, 'S2');
+                insert into score_scorecard(company_id, title, status, target, target_stores, target_type) values (@c, 'Stores', @s, '', '', 2) returning scorecard_id", conn))
+            {
+                cmd.Parameters.AddWithValue("s", statusID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                scorecardID = (int)cmd.ExecuteScalar();
+                cmd.CommandText = "insert into score_scorecard_period(scorecard_id, code) values (@i, 'P1'); insert into score_scorecard_kpi(scorecard_id, code) values (@i, 'K1')";
+                cmd.Parameters.AddWithValue("i", scorecardID);
+                cmd.ExecuteNonQuery();
+            }
+            byte[] unknown = InfraTests.Sheet(new[] { "store", "period", "kpi", "value" }, new[] { "S1", "P1", "K1", "150" }, new[] { "X9", "P1", "K1", "40" });
+
+            string[][] seen = HostedSite.Run(v => new[] { ImportStoreValues(v, (byte[])v[3]) }, scorecardID, personID, companyID, unknown);
+
+            Assert.Equal(new[] { "validation_error", "Validation error in row [X9 - P1 - K1 - 0].  unknown store" }, seen[0]);
+        }
+
+        // Inside the site: the signed-in user posts the sheet and the scorecard's values import takes it.
+        private static string[] ImportStoreValues(object[] v, byte[] file)
+        {
+            HostedSite.Post("file", "values.xlsx", file);
+            string username = "user" + v[1];
+            HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(username), new string[0]);
+            CurrentProfile.usersCache[username] = new LoginInfo { person_id = (int)v[1], username = username, company = (int)v[2], language = "en" };
+            ScorecardExcelImportResult result = new ScorecardManager(new ApplicationDbContext()).ImportExcelValues((int)v[0], HttpContext.Current.Request.Files["file"]);
+            return new[] { result.response }.Concat(result.row_messages ?? new List<string>()).ToArray();
+        }
+
         // J15: a notification dispatched to a user shows in the user's list and unread count until it is read.
         [Fact]
         public void NotificationService_DispatchedNotificationIsListedAndCountedUntilRead()
