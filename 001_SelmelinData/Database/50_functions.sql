@@ -829,23 +829,28 @@ end
 $$;
 
 -- ------------------------------------------------------------------ scorecards (scn_ model)
--- Targets of the scorecards that a person follows, with the name of each target entity.
+-- Targets of the scorecards that a person follows, with the name of each target entity: as the owner and manager
+-- lists (ScorecardManagementRepository.GetScorecardListOwnerWatcher), published (status 100) scorecards whose first
+-- period has begun, each target by its bare id, with the watcher type it was listed for.
 create function scn_scorecard_list(p_company_id integer, p_watcher_type integer, p_entity_type text, p_entity_ids integer[],
                                    p_target_type integer)
 returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
               target_watcher_type integer, scorecard_template_id integer)
 language sql stable as
 $$
-select distinct tg.entity_type || '_' || tg.entity_id,
+select distinct tg.entity_id::text,
        case tg.entity_type
-            when 'u' then (select trim(coalesce(p.employee_code || ' - ', '') || coalesce(p.last_name, '') || ' ' || coalesce(p.first_name, '')) from person p where p.person_id = tg.entity_id)
+            when 'u' then (select p.first_name || ' ' || p.last_name from person p where p.person_id = tg.entity_id)
             when 's' then (select st.description from company_stores st where st.store_id = tg.entity_id)
             when 'a' then (select a.description from company_store_area a where a.store_area_id = tg.entity_id)
             when 'r' then (select r.description from company_role r where r.role_id = tg.entity_id)
             else null end,
-       s.id, s.title, s.target_type_id, tg.target_watcher_type, s.scorecard_template_id
+       s.id, s.title, s.target_type_id, w.target_watcher_type, s.scorecard_template_id
 from scn_scorecard_targets w
-join scn_scorecard s on s.id = w.scorecard_id and coalesce(s.is_deleted, false) = false
+join scn_scorecard s on s.id = w.scorecard_id and coalesce(s.is_deleted, false) = false and s.status = 100
+                    and (select min(pi.date_from) from scn_scorecard_periods_quartals pq
+                           join scn_scorecard_period_item pi on pi.scorecard_id = s.id and pi.periods_quartals_id = pq.id
+                          where pq.scorecard_id = s.id and pq.company_id = s.company_id and pq.is_deleted = false) <= now()
 join scn_scorecard_targets tg on tg.scorecard_id = s.id and tg.target_watcher_type = 0 and coalesce(tg.is_deleted, false) = false
 where w.company_id = p_company_id and coalesce(w.is_deleted, false) = false
   and w.target_watcher_type = p_watcher_type and w.entity_type = p_entity_type and w.entity_id = any (p_entity_ids)
@@ -904,12 +909,12 @@ returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_
               target_watcher_type integer, scorecard_template_id integer)
 language sql stable as
 $$
-select l.* from scn_scorecard_targets t
+select distinct l.* from scn_scorecard_targets t
 cross join lateral scn_scorecard_list(p_company_id, 0, 'u', array[t.entity_id], 0) l
 where t.company_id = p_company_id and t.entity_type = 'u' and t.target_watcher_type = 0 and coalesce(t.is_deleted, false) = false
   and t.entity_id <> p_person_id
   and t.entity_id in (select u.user_id from company_store_users u where u.store_id = any (person_store_ids(p_company_id, p_person_id)))
-  and l.entity_id = 'u_' || t.entity_id
+  and l.entity_id = t.entity_id::text
 $$;
 
 create function scn_set_scorecard_staging_status(p_scorecard_id integer) returns integer language sql as

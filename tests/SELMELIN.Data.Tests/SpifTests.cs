@@ -329,6 +329,41 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
         }
 
+        // J31: as the owner and manager lists, a watcher's list and a store manager's list hold the published scorecards
+        // whose first period has begun (not a draft, not one starting later), each target by its bare id with the watcher
+        // type listed for, and the manager's list each scorecard of a person of his store once.
+        [Fact]
+        public void J31_WatcherAndManagerListsHoldPublishedScorecardsOnce()
+        {
+            int companyID = NewId(), managerID = NewId(), userID = NewId(), storeID = NewId();
+            WebRequest.SignIn(managerID, companyID);
+            var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            Func<string, int, int, int> save = (title, status, startDays) => service.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = title, description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, status = status, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "M1", description = "", comment = "", date_from = DateTime.Today.AddDays(startDays), date_to = DateTime.Today.AddDays(startDays + 30) } } } },
+                Kpis = new List<ScorecardKpi>(), HyperAchRules = new List<ScorecardRules>(), IncrementalRules = new List<ScorecardRules>(),
+                TargetUsersRolesSelected = new[] { "u_" + userID }, WatcherUsersRolesSelected = new[] { "u_" + managerID }
+            }, managerID, companyID).BasicInfo.id;
+            int first = save("First", (int)Enums.ScorecardStatus.Staging, -5), second = save("Second", (int)Enums.ScorecardStatus.Staging, -1);
+            save("Draft", (int)Enums.ScorecardStatus.Draft, -5);
+            save("Later", (int)Enums.ScorecardStatus.Staging, 5);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into person(person_id, first_name, last_name) values (@u, 'Ann', 'Lee'); insert into company_store_users(user_id, store_id, company_id) values (@u, @s, @c), (@m, @s, @c)", cnn);
+                cmd.Parameters.AddWithValue("u", userID);
+                cmd.Parameters.AddWithValue("m", managerID);
+                cmd.Parameters.AddWithValue("s", storeID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+            }
+            Func<List<ScorecardListDTO>, string[]> rows = list => list.OrderBy(x => x.scorecard_id).Select(x => x.entity_id + " " + x.entity_name + " " + x.scorecard_title + " " + x.target_watcher_type).ToArray();
+
+            Assert.Equal(new[] { userID + " Ann Lee First 1", userID + " Ann Lee Second 1" }, rows(service.GetScorecardListForPersonalWatchers(companyID, managerID)));
+            Assert.Equal(new[] { userID + " Ann Lee First 0", userID + " Ann Lee Second 0" }, rows(service.GetScorecardListForManagers(companyID, managerID)));
+        }
+
         /// <summary>
         /// A loyalty member of the company, as the registration leaves him: his person, his
         /// loyalty code and his place in the company.
