@@ -1149,14 +1149,51 @@ $$;
 create function score_values_table(p_type integer, p_preview boolean) returns text language sql immutable as
 $$ select 'score_scorecard_values_' || case p_type when 1 then 'person' when 2 then 'store' else 'group' end || case when p_preview then '_preview' else '' end $$;
 
+-- Takes the staged rows of an import batch into the values of the type (or their preview): period code to period and
+-- KPI code to KPI of the scorecard, store, employee or group code to its id within the company; the value from the
+-- value import, the target from the target import, each row marked for recalculation. No batch takes nothing.
+create function score_take_import_batch(p_type integer, p_preview boolean, p_batch text) returns boolean language plpgsql as
+$$
+declare
+    kind text := case p_type when 1 then 'person' when 2 then 'store' else 'group' end;
+    ent text := case p_type when 1 then 'person_id' when 2 then 'store_id' else 'group_id' end;
+    entity_of text := case p_type
+        when 1 then '(select p.person_id from person p join company_people cp on cp.person_id = p.person_id where p.employee_code = i.employee_code and cp.company_id = i.company_id limit 1)'
+        when 2 then '(select s.store_id from company_stores s where s.store_code = i.store_code and s.company_id = i.company_id limit 1)'
+        else '(select g.group_id from company_groups g where g.code = i.group_code and g.company_id = i.company_id limit 1)' end;
+    col text;
+    src text;
+begin
+    if coalesce(p_batch, '') = '' then
+        return true;
+    end if;
+    foreach col in array array['value', 'target'] loop
+        src := format('(select i.scorecard_id, k.kpi_id, %s as entity_id, pe.period_id, i.%s as v, i.create_user
+                          from score_scorecard_values_%s_import_%s i
+                          join score_scorecard_period pe on pe.scorecard_id = i.scorecard_id and pe.code = i.period_code
+                          join score_scorecard_kpi k on k.scorecard_id = i.scorecard_id and k.code = i.kpi_code
+                         where i.batch_code = $1::uuid) r', entity_of, col, kind, col);
+        execute format('update %I t set %s = r.v, recalculate_percentage = true, recalculate_points = true, last_user = r.create_user, last_update = now()
+                          from %s where t.scorecard_id = r.scorecard_id and t.kpi_id = r.kpi_id and t.%s = r.entity_id and t.period_id = r.period_id',
+                       score_values_table(p_type, p_preview), col, src, ent) using p_batch;
+        execute format('insert into %I(scorecard_id, kpi_id, %s, period_id, %s, recalculate_percentage, recalculate_points, create_user, create_date, last_user, last_update)
+                        select r.scorecard_id, r.kpi_id, r.entity_id, r.period_id, r.v, true, true, r.create_user, now(), r.create_user, now()
+                          from %s where r.entity_id is not null
+                           and not exists (select 1 from %I t where t.scorecard_id = r.scorecard_id and t.kpi_id = r.kpi_id and t.%s = r.entity_id and t.period_id = r.period_id)',
+                       score_values_table(p_type, p_preview), ent, col, src, score_values_table(p_type, p_preview), ent) using p_batch;
+    end loop;
+    return true;
+end
+$$;
+
 create function score_calculate_percentage(p_mode integer, p_type integer, p_batch text) returns boolean language sql as
-$$ select score_calculate_percentage_in(score_values_table(p_type, false)) $$;
+$$ select score_take_import_batch(p_type, false, p_batch) and score_calculate_percentage_in(score_values_table(p_type, false)) $$;
 
 create function score_calculate_points(p_mode integer, p_type integer, p_batch text) returns boolean language sql as
 $$ select score_calculate_points_in(score_values_table(p_type, false)) $$;
 
 create function score_calculate_percentage_preview(p_mode integer, p_type integer, p_batch text default null) returns boolean language sql as
-$$ select score_calculate_percentage_in(score_values_table(p_type, true)) $$;
+$$ select score_take_import_batch(p_type, true, p_batch) and score_calculate_percentage_in(score_values_table(p_type, true)) $$;
 
 create function score_calculate_points_preview(p_mode integer, p_type integer, p_batch text default null) returns boolean language sql as
 $$ select score_calculate_points_in(score_values_table(p_type, true)) $$;

@@ -179,7 +179,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J30: a store scorecard's values imported from a sheet (ImportExcelValues, in the site's host): a sheet with an
-        // unknown store is refused with that row's message.
+        // unknown store is refused with that row's message; a sheet of two stores' values sets them and their
+        // percentages of the stores' targets.
         [Fact]
         public void J30_StoreValuesImportFromSheet()
         {
@@ -193,15 +194,31 @@ namespace SELMELIN.Data.Tests
                 cmd.Parameters.AddWithValue("c", companyID);
                 conn.Open();
                 scorecardID = (int)cmd.ExecuteScalar();
-                cmd.CommandText = "insert into score_scorecard_period(scorecard_id, code) values (@i, 'P1'); insert into score_scorecard_kpi(scorecard_id, code) values (@i, 'K1')";
+                cmd.CommandText = @"insert into score_scorecard_period(scorecard_id, code) values (@i, 'P1'); insert into score_scorecard_kpi(scorecard_id, code) values (@i, 'K1');
+                    insert into score_scorecard_values_store(scorecard_id, kpi_id, store_id, period_id, value, target)
+                    select @i, k.kpi_id, s.store_id, p.period_id, 0, case s.store_code when 'S1' then 200 else 50 end
+                      from score_scorecard_kpi k, score_scorecard_period p, company_stores s where k.scorecard_id = @i and p.scorecard_id = @i and s.company_id = @c";
                 cmd.Parameters.AddWithValue("i", scorecardID);
                 cmd.ExecuteNonQuery();
             }
             byte[] unknown = InfraTests.Sheet(new[] { "store", "period", "kpi", "value" }, new[] { "S1", "P1", "K1", "150" }, new[] { "X9", "P1", "K1", "40" });
+            byte[] good = InfraTests.Sheet(new[] { "store", "period", "kpi", "value" }, new[] { "S1", "P1", "K1", "150" }, new[] { "S2", "P1", "K1", "40" });
 
-            string[][] seen = HostedSite.Run(v => new[] { ImportStoreValues(v, (byte[])v[3]) }, scorecardID, personID, companyID, unknown);
+            string[][] seen = HostedSite.Run(v => new[] { ImportStoreValues(v, (byte[])v[3]), ImportStoreValues(v, (byte[])v[4]) }, scorecardID, personID, companyID, unknown, good);
 
             Assert.Equal(new[] { "validation_error", "Validation error in row [X9 - P1 - K1 - 0].  unknown store" }, seen[0]);
+            Assert.Equal(new[] { "success" }, seen[1]);
+            var values = new List<string>();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("select s.store_code, v.value, v.percentage from score_scorecard_values_store v join company_stores s on s.store_id = v.store_id where v.scorecard_id = @i order by s.store_code", conn))
+            {
+                cmd.Parameters.AddWithValue("i", scorecardID);
+                conn.Open();
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        values.Add(reader.GetString(0) + " " + reader.GetDecimal(1) + " " + reader.GetDecimal(2));
+            }
+            Assert.Equal(new[] { "S1 150 75.00", "S2 40 80.00" }, values);
         }
 
         // Inside the site: the signed-in user posts the sheet and the scorecard's values import takes it.
