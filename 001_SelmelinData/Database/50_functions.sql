@@ -923,11 +923,49 @@ $$ update scn_scorecard set status = 100, is_stage = true, last_update = utcnow(
 create function scn_set_scorecard_draft_status(p_scorecard_id integer) returns integer language sql as
 $$ update scn_scorecard set status = 0, is_stage = false, last_update = utcnow() where id = p_scorecard_id returning id $$;
 
--- Points of one KPI of a scorecard for a period: value against target, through the KPI's scale items.
+-- Imported values (data type 0) and targets (1) that are not deleted become scorecard data, one row per scorecard, KPI,
+-- period and entity, the latest import of each kind winning; rankings (3 and up) are not data. Takes those of a batch,
+-- or of a scorecard's period (and KPI, unless 0) in a company.
+create function scn_take_imported_values(p_batch_id uuid, p_scorecard_id integer, p_period_id integer, p_kpi_id integer,
+                                         p_company_id integer) returns integer language plpgsql as
+$$
+declare r record; n integer := 0;
+begin
+    for r in select iv.scorecard_id, iv.kpi_id, iv.period_id, iv.entity_id, iv.company_id, max(iv.last_user) as last_user,
+                    (array_agg(iv.entity_value order by iv.last_update desc, iv.id desc) filter (where iv.data_type_id = 0))[1] as value,
+                    bool_or(iv.data_type_id = 0) as has_value,
+                    (array_agg(iv.entity_value order by iv.last_update desc, iv.id desc) filter (where iv.data_type_id = 1))[1] as target,
+                    bool_or(iv.data_type_id = 1) as has_target
+               from scn_scorecard_imported_values iv
+              where coalesce(iv.is_deleted, false) = false and iv.data_type_id in (0, 1)
+                and (p_batch_id is null or iv.batch_id = p_batch_id)
+                and (p_scorecard_id is null or (iv.scorecard_id = p_scorecard_id and iv.period_id = p_period_id and iv.company_id = p_company_id
+                                                and (coalesce(p_kpi_id, 0) = 0 or iv.kpi_id = p_kpi_id)))
+              group by iv.scorecard_id, iv.kpi_id, iv.period_id, iv.entity_id, iv.company_id loop
+        update scn_scorecard_data d
+           set value = case when r.has_value then r.value else d.value end, target = case when r.has_target then r.target else d.target end,
+               last_user = r.last_user, last_update = utcnow()
+         where d.scorecard_id = r.scorecard_id and d.kpi_id = r.kpi_id and d.period_id = r.period_id and d.entity_id = r.entity_id
+           and d.company_id = r.company_id and coalesce(d.is_deleted, false) = false;
+        if not found then
+            insert into scn_scorecard_data(scorecard_id, kpi_id, period_id, entity_id, value, target, create_user, last_user, create_date,
+                                           last_update, company_id, is_deleted)
+            values (r.scorecard_id, r.kpi_id, r.period_id, r.entity_id, r.value, r.target, r.last_user, r.last_user, utcnow(), utcnow(),
+                    r.company_id, false);
+        end if;
+        n := n + 1;
+    end loop;
+    return n;
+end
+$$;
+
+-- Points of one KPI of a scorecard for a period (all KPIs for 0): the imported values and targets are taken in, then
+-- value against target, through the KPI's scale items.
 create function scn_scorecard_calculate_data(p_scorecard_id integer, p_period_id integer, p_kpi_id integer, p_company_id integer,
                                              p_person_id integer) returns boolean language plpgsql as
 $$
 begin
+    perform scn_take_imported_values(null, p_scorecard_id, p_period_id, p_kpi_id, p_company_id);
     update scn_scorecard_data d
        set coverage = case when coalesce(d.target, k.target, 0) = 0 then null else round(100 * d.value / coalesce(d.target, k.target), 2) end,
            points = coalesce((select si.points from scn_scorecard_kpi_scale_item si
@@ -961,43 +999,38 @@ begin
 end
 $$;
 
+-- The calculated rankings of a scorecard's period: under each ranking parameter of the scorecard whose calculation is
+-- Excluded (1) or General (2) (ScorecardRankingCalculationMethodsEnum), each entity's total points and rank, as the
+-- preview reads them (GetScorecardPreviewRankings). Excluded entities are not ranked, and the rows that
+-- UpdateExcludedRankings writes for them stay.
 create function scn_scorecard_calculate_ranking(p_scorecard_id integer, p_period_id integer, p_company_id integer,
                                                 p_person_id integer) returns boolean language plpgsql as
 $$
 begin
-    delete from scn_scorecard_data_ranking where scorecard_id = p_scorecard_id and period_id = p_period_id and company_id = p_company_id;
+    with ranked as (
+    select tp.scorecard_id, tp.period_id, tp.entity_id, tp.total_points_with_incremental_factor as ranking_value, rp.id as ranking_parameter_id,
+           (rank() over (partition by rp.id order by tp.total_points_with_incremental_factor desc nulls last))::integer as total_ranking_no
+      from scn_scorecard_total_points tp
+      join scn_scorecard_ranking r on r.scorecard_id = tp.scorecard_id and r.company_id = tp.company_id and coalesce(r.is_deleted, false) = false
+      join scn_ranking_parameters_management rp on rp.id = r.ranking_parameter_id and rp.company_id = r.company_id and rp.calculation_id in (1, 2)
+     where tp.scorecard_id = p_scorecard_id and tp.period_id = p_period_id and tp.company_id = p_company_id and coalesce(tp.is_deleted, false) = false
+       and not exists (select 1 from scn_scorecard_data_exclusion e where e.scorecard_id = tp.scorecard_id and e.period_id = tp.period_id
+                          and e.entity_id = tp.entity_id and e.excluded and coalesce(e.is_deleted, false) = false)),
+    cleared as (delete from scn_scorecard_data_ranking d using ranked k
+                 where d.scorecard_id = k.scorecard_id and d.period_id = k.period_id and d.entity_id = k.entity_id
+                   and d.ranking_parameter_id = k.ranking_parameter_id and d.company_id = p_company_id)
     insert into scn_scorecard_data_ranking(scorecard_id, period_id, entity_id, ranking_value, ranking_parameter_id, total_ranking_no,
                                            create_user, last_user, create_date, last_update, company_id, is_deleted)
-    select scorecard_id, period_id, entity_id, total_points_with_incremental_factor, 0,
-           (rank() over (order by total_points_with_incremental_factor desc nulls last))::integer,
+    select scorecard_id, period_id, entity_id, ranking_value, ranking_parameter_id, total_ranking_no,
            p_person_id, p_person_id, utcnow(), utcnow(), p_company_id, false
-      from scn_scorecard_total_points
-     where scorecard_id = p_scorecard_id and period_id = p_period_id and company_id = p_company_id and coalesce(is_deleted, false) = false;
+      from ranked;
     return true;
 end
 $$;
 
--- Imported values of a batch become scorecard data (one row per scorecard, KPI, period and entity).
-create function scn_set_imported_records_for_calculation(p_batch_id text) returns integer language plpgsql as
-$$
-declare n integer;
-begin
-    update scn_scorecard_data d set value = iv.entity_value, last_update = utcnow()
-      from scn_scorecard_imported_values iv
-     where iv.batch_id = p_batch_id::uuid and d.scorecard_id = iv.scorecard_id and d.kpi_id = iv.kpi_id
-       and d.period_id = iv.period_id and d.entity_id = iv.entity_id and coalesce(d.is_deleted, false) = false;
-    insert into scn_scorecard_data(scorecard_id, kpi_id, period_id, entity_id, value, create_user, last_user, create_date,
-                                   last_update, company_id, is_deleted)
-    select iv.scorecard_id, iv.kpi_id, iv.period_id, iv.entity_id, iv.entity_value, iv.create_user, iv.create_user, utcnow(), utcnow(),
-           iv.company_id, false
-      from scn_scorecard_imported_values iv
-     where iv.batch_id = p_batch_id::uuid and coalesce(iv.is_deleted, false) = false
-       and not exists (select 1 from scn_scorecard_data d where d.scorecard_id = iv.scorecard_id and d.kpi_id = iv.kpi_id
-                          and d.period_id = iv.period_id and d.entity_id = iv.entity_id and coalesce(d.is_deleted, false) = false);
-    get diagnostics n = row_count;
-    return n;
-end
-$$;
+-- Imported values and targets of a batch become scorecard data (one row per scorecard, KPI, period and entity).
+create function scn_set_imported_records_for_calculation(p_batch_id text) returns integer language sql as
+$$ select scn_take_imported_values(p_batch_id::uuid, null, null, null, null) $$;
 
 create function scn_calculate_batch(p_batch_id text, p_company_id integer, p_person_id integer) returns boolean language plpgsql as
 $$

@@ -562,6 +562,60 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J31: a values and targets sheet for two people, imported in the site's host (ImportScorecardValues), gives each
+        // in the scorecard's preview their value, target, the points of the KPI's scale and their rank; recalculating the
+        // ranking keeps the rows that an exclusion (UpdateExcludedRankings) writes.
+        [Fact]
+        public void J31_ImportedValuesAndTargetsAreCalculatedAndRanked()
+        {
+            int companyID = NewId(), personID = NewId(), first = NewId(), second = NewId(), parameterID;
+            WebRequest.SignIn(personID, companyID);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into scn_ranking_parameters_management(id, title, mapping_name, calculation_id, company_id, is_deleted) values (@i, 'General', 'General', 2, @c, false) returning id", cnn);
+                cmd.Parameters.AddWithValue("i", NewId());
+                cmd.Parameters.AddWithValue("c", companyID);
+                parameterID = (int)cmd.ExecuteScalar();
+            }
+            var scorecards = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            var saved = scorecards.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, ranking_calculation = true, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement> { new RankingParametersManagement { id = parameterID, is_selected = true } } },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
+                Kpis = new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Scale, incremental_type = (int)Enums.IncrementalType.Fixed, ScaleItems = new List<ScorecardKpiScaleItem>
+                {
+                    new ScorecardKpiScaleItem { title = "Low", description = "", points = 10, from_value = 0, to_value = 99.99m },
+                    new ScorecardKpiScaleItem { title = "High", description = "", points = 30, from_value = 100, to_value = 1000 }
+                } } },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+            int scorecardID = saved.BasicInfo.id, kpiID = saved.Kpis[0].id, periodID = saved.Periods[0].PeriodItems[0].id;
+            byte[] sheet = InfraTests.Sheet(new[] { "Id", "Value", "Target" }, new[] { first.ToString(), "150", "120" }, new[] { second.ToString(), "40", "80" });
+
+            string response = HostedSite.Run(v =>
+            {
+                HostedSite.Post("file", "values.xlsx", (byte[])v[5]);
+                var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+                return service.ImportScorecardValues((int)v[0], (int)v[1], (int)v[2], (int)Enums.ScorecardDataTypeForImport.TemplateValueTarget, (int)v[3], (int)v[4], HttpContext.Current.Request.Files["file"]).response;
+            }, scorecardID, kpiID, periodID, companyID, personID, sheet);
+
+            Assert.Equal("Success", response);
+            Func<int, string> preview = entity =>
+            {
+                var read = scorecards.GetScorecardPreview(scorecardID, entity, periodID, companyID);
+                var kpi = Assert.Single(read.Kpis);
+                return kpi.points + " " + kpi.target + " " + kpi.calculated_points + " " + Assert.Single(read.Rankings).total_ranking_no;
+            };
+            Assert.Equal("150 120 30 1", preview(first));
+            Assert.Equal("40 80 10 2", preview(second));
+            Assert.True(scorecards.UpdateExcludedRankings(scorecardID, periodID, second, companyID));
+            Assert.True(scorecards.RacalculateRankingDataForScorecard(scorecardID, periodID, companyID, personID));
+            var rankings = new SELMELIN.Data.Repositories.ScorecardDataRankingRepository(Db, "Npgsql", "id").GetAllScorecardDataRanking(companyID, scorecardID, 0);
+            Assert.Equal(new[] { 1m, 2m, parameterID }, rankings.Where(r => r.entity_id == second).Select(r => r.ranking_parameter_id).OrderBy(r => r));
+        }
+
         // J31: a KPI scale template of the signed-in user's company is saved, read back by id and
         // then kept only as deleted.
         [Fact]
