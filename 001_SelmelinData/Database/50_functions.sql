@@ -1136,7 +1136,7 @@ begin
        case p_kind when 'store' then 'store_code' when 'person' then 'employee_code' else 'group_code' end, p_kind,
        case p_kind when 'store' then 'select 1 from company_stores s where s.store_code = i.store_code and s.company_id = i.company_id'
                    when 'person' then 'select 1 from person p where p.employee_code = i.employee_code'
-                   else 'select 1 from company_groups g where g.code = i.group_code and g.company_id = i.company_id' end)
+                   else 'select 1 from company_store_group g where g.group_code = i.group_code and g.company_id = i.company_id' end)
     using p_batch;
 end
 $$;
@@ -1183,7 +1183,8 @@ create function score_values_table(p_type integer, p_preview boolean) returns te
 $$ select 'score_scorecard_values_' || case p_type when 1 then 'person' when 2 then 'store' else 'group' end || case when p_preview then '_preview' else '' end $$;
 
 -- Takes the staged rows of an import batch into the values of the type (or their preview): period code to period and
--- KPI code to KPI of the scorecard, store, employee or group code to its id within the company; the value from the
+-- KPI code to KPI of the scorecard, store, employee or store group code (a group scorecard's values are those of a
+-- store group, as ScorecardManager.GetStoreScorecard reads them) to its id within the company; the value from the
 -- value import, the target from the target import, each row marked for recalculation. No batch takes nothing.
 create function score_take_import_batch(p_type integer, p_preview boolean, p_batch text) returns boolean language plpgsql as
 $$
@@ -1193,7 +1194,7 @@ declare
     entity_of text := case p_type
         when 1 then '(select p.person_id from person p join company_people cp on cp.person_id = p.person_id where p.employee_code = i.employee_code and cp.company_id = i.company_id limit 1)'
         when 2 then '(select s.store_id from company_stores s where s.store_code = i.store_code and s.company_id = i.company_id limit 1)'
-        else '(select g.group_id from company_groups g where g.code = i.group_code and g.company_id = i.company_id limit 1)' end;
+        else '(select g.store_group_id from company_store_group g where g.group_code = i.group_code and g.company_id = i.company_id limit 1)' end;
     col text;
     src text;
 begin
