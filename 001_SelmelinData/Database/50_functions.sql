@@ -1013,23 +1013,28 @@ end
 $$;
 
 -- ------------------------------------------------------------------ scorecards (scn_ model)
--- Targets of the scorecards that a person follows, with the name of each target entity.
+-- Targets of the scorecards that a person follows, with the name of each target entity: as the owner and manager
+-- lists (ScorecardManagementRepository.GetScorecardListOwnerWatcher), published (status 100) scorecards whose first
+-- period has begun, each target by its bare id, with the watcher type it was listed for.
 create function scn_scorecard_list(p_company_id integer, p_watcher_type integer, p_entity_type text, p_entity_ids integer[],
                                    p_target_type integer)
 returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_title text, target_type_id integer,
               target_watcher_type integer, scorecard_template_id integer)
 language sql stable as
 $$
-select distinct tg.entity_type || '_' || tg.entity_id,
+select distinct tg.entity_id::text,
        case tg.entity_type
-            when 'u' then (select trim(coalesce(p.employee_code || ' - ', '') || coalesce(p.last_name, '') || ' ' || coalesce(p.first_name, '')) from person p where p.person_id = tg.entity_id)
+            when 'u' then (select p.first_name || ' ' || p.last_name from person p where p.person_id = tg.entity_id)
             when 's' then (select st.description from company_stores st where st.store_id = tg.entity_id)
             when 'a' then (select a.description from company_store_area a where a.store_area_id = tg.entity_id)
             when 'r' then (select r.description from company_role r where r.role_id = tg.entity_id)
             else null end,
-       s.id, s.title, s.target_type_id, tg.target_watcher_type, s.scorecard_template_id
+       s.id, s.title, s.target_type_id, w.target_watcher_type, s.scorecard_template_id
 from scn_scorecard_targets w
-join scn_scorecard s on s.id = w.scorecard_id and coalesce(s.is_deleted, false) = false
+join scn_scorecard s on s.id = w.scorecard_id and coalesce(s.is_deleted, false) = false and s.status = 100
+                    and (select min(pi.date_from) from scn_scorecard_periods_quartals pq
+                           join scn_scorecard_period_item pi on pi.scorecard_id = s.id and pi.periods_quartals_id = pq.id
+                          where pq.scorecard_id = s.id and pq.company_id = s.company_id and pq.is_deleted = false) <= now()
 join scn_scorecard_targets tg on tg.scorecard_id = s.id and tg.target_watcher_type = 0 and coalesce(tg.is_deleted, false) = false
 where w.company_id = p_company_id and coalesce(w.is_deleted, false) = false
   and w.target_watcher_type = p_watcher_type and w.entity_type = p_entity_type and w.entity_id = any (p_entity_ids)
@@ -1088,12 +1093,12 @@ returns table(entity_id text, entity_name text, scorecard_id integer, scorecard_
               target_watcher_type integer, scorecard_template_id integer)
 language sql stable as
 $$
-select l.* from scn_scorecard_targets t
+select distinct l.* from scn_scorecard_targets t
 cross join lateral scn_scorecard_list(p_company_id, 0, 'u', array[t.entity_id], 0) l
 where t.company_id = p_company_id and t.entity_type = 'u' and t.target_watcher_type = 0 and coalesce(t.is_deleted, false) = false
   and t.entity_id <> p_person_id
   and t.entity_id in (select u.user_id from company_store_users u where u.store_id = any (person_store_ids(p_company_id, p_person_id)))
-  and l.entity_id = 'u_' || t.entity_id
+  and l.entity_id = t.entity_id::text
 $$;
 
 create function scn_set_scorecard_staging_status(p_scorecard_id integer) returns integer language sql as
@@ -1102,11 +1107,49 @@ $$ update scn_scorecard set status = 100, is_stage = true, last_update = utcnow(
 create function scn_set_scorecard_draft_status(p_scorecard_id integer) returns integer language sql as
 $$ update scn_scorecard set status = 0, is_stage = false, last_update = utcnow() where id = p_scorecard_id returning id $$;
 
--- Points of one KPI of a scorecard for a period: value against target, through the KPI's scale items.
+-- Imported values (data type 0) and targets (1) that are not deleted become scorecard data, one row per scorecard, KPI,
+-- period and entity, the latest import of each kind winning; rankings (3 and up) are not data. Takes those of a batch,
+-- or of a scorecard's period (and KPI, unless 0) in a company.
+create function scn_take_imported_values(p_batch_id uuid, p_scorecard_id integer, p_period_id integer, p_kpi_id integer,
+                                         p_company_id integer) returns integer language plpgsql as
+$$
+declare r record; n integer := 0;
+begin
+    for r in select iv.scorecard_id, iv.kpi_id, iv.period_id, iv.entity_id, iv.company_id, max(iv.last_user) as last_user,
+                    (array_agg(iv.entity_value order by iv.last_update desc, iv.id desc) filter (where iv.data_type_id = 0))[1] as value,
+                    bool_or(iv.data_type_id = 0) as has_value,
+                    (array_agg(iv.entity_value order by iv.last_update desc, iv.id desc) filter (where iv.data_type_id = 1))[1] as target,
+                    bool_or(iv.data_type_id = 1) as has_target
+               from scn_scorecard_imported_values iv
+              where coalesce(iv.is_deleted, false) = false and iv.data_type_id in (0, 1)
+                and (p_batch_id is null or iv.batch_id = p_batch_id)
+                and (p_scorecard_id is null or (iv.scorecard_id = p_scorecard_id and iv.period_id = p_period_id and iv.company_id = p_company_id
+                                                and (coalesce(p_kpi_id, 0) = 0 or iv.kpi_id = p_kpi_id)))
+              group by iv.scorecard_id, iv.kpi_id, iv.period_id, iv.entity_id, iv.company_id loop
+        update scn_scorecard_data d
+           set value = case when r.has_value then r.value else d.value end, target = case when r.has_target then r.target else d.target end,
+               last_user = r.last_user, last_update = utcnow()
+         where d.scorecard_id = r.scorecard_id and d.kpi_id = r.kpi_id and d.period_id = r.period_id and d.entity_id = r.entity_id
+           and d.company_id = r.company_id and coalesce(d.is_deleted, false) = false;
+        if not found then
+            insert into scn_scorecard_data(scorecard_id, kpi_id, period_id, entity_id, value, target, create_user, last_user, create_date,
+                                           last_update, company_id, is_deleted)
+            values (r.scorecard_id, r.kpi_id, r.period_id, r.entity_id, r.value, r.target, r.last_user, r.last_user, utcnow(), utcnow(),
+                    r.company_id, false);
+        end if;
+        n := n + 1;
+    end loop;
+    return n;
+end
+$$;
+
+-- Points of one KPI of a scorecard for a period (all KPIs for 0): the imported values and targets are taken in, then
+-- value against target, through the KPI's scale items.
 create function scn_scorecard_calculate_data(p_scorecard_id integer, p_period_id integer, p_kpi_id integer, p_company_id integer,
                                              p_person_id integer) returns boolean language plpgsql as
 $$
 begin
+    perform scn_take_imported_values(null, p_scorecard_id, p_period_id, p_kpi_id, p_company_id);
     update scn_scorecard_data d
        set coverage = case when coalesce(d.target, k.target, 0) = 0 then null else round(100 * d.value / coalesce(d.target, k.target), 2) end,
            points = coalesce((select si.points from scn_scorecard_kpi_scale_item si
@@ -1140,43 +1183,38 @@ begin
 end
 $$;
 
+-- The calculated rankings of a scorecard's period: under each ranking parameter of the scorecard whose calculation is
+-- Excluded (1) or General (2) (ScorecardRankingCalculationMethodsEnum), each entity's total points and rank, as the
+-- preview reads them (GetScorecardPreviewRankings). Excluded entities are not ranked, and the rows that
+-- UpdateExcludedRankings writes for them stay.
 create function scn_scorecard_calculate_ranking(p_scorecard_id integer, p_period_id integer, p_company_id integer,
                                                 p_person_id integer) returns boolean language plpgsql as
 $$
 begin
-    delete from scn_scorecard_data_ranking where scorecard_id = p_scorecard_id and period_id = p_period_id and company_id = p_company_id;
+    with ranked as (
+    select tp.scorecard_id, tp.period_id, tp.entity_id, tp.total_points_with_incremental_factor as ranking_value, rp.id as ranking_parameter_id,
+           (rank() over (partition by rp.id order by tp.total_points_with_incremental_factor desc nulls last))::integer as total_ranking_no
+      from scn_scorecard_total_points tp
+      join scn_scorecard_ranking r on r.scorecard_id = tp.scorecard_id and r.company_id = tp.company_id and coalesce(r.is_deleted, false) = false
+      join scn_ranking_parameters_management rp on rp.id = r.ranking_parameter_id and rp.company_id = r.company_id and rp.calculation_id in (1, 2)
+     where tp.scorecard_id = p_scorecard_id and tp.period_id = p_period_id and tp.company_id = p_company_id and coalesce(tp.is_deleted, false) = false
+       and not exists (select 1 from scn_scorecard_data_exclusion e where e.scorecard_id = tp.scorecard_id and e.period_id = tp.period_id
+                          and e.entity_id = tp.entity_id and e.excluded and coalesce(e.is_deleted, false) = false)),
+    cleared as (delete from scn_scorecard_data_ranking d using ranked k
+                 where d.scorecard_id = k.scorecard_id and d.period_id = k.period_id and d.entity_id = k.entity_id
+                   and d.ranking_parameter_id = k.ranking_parameter_id and d.company_id = p_company_id)
     insert into scn_scorecard_data_ranking(scorecard_id, period_id, entity_id, ranking_value, ranking_parameter_id, total_ranking_no,
                                            create_user, last_user, create_date, last_update, company_id, is_deleted)
-    select scorecard_id, period_id, entity_id, total_points_with_incremental_factor, 0,
-           (rank() over (order by total_points_with_incremental_factor desc nulls last))::integer,
+    select scorecard_id, period_id, entity_id, ranking_value, ranking_parameter_id, total_ranking_no,
            p_person_id, p_person_id, utcnow(), utcnow(), p_company_id, false
-      from scn_scorecard_total_points
-     where scorecard_id = p_scorecard_id and period_id = p_period_id and company_id = p_company_id and coalesce(is_deleted, false) = false;
+      from ranked;
     return true;
 end
 $$;
 
--- Imported values of a batch become scorecard data (one row per scorecard, KPI, period and entity).
-create function scn_set_imported_records_for_calculation(p_batch_id text) returns integer language plpgsql as
-$$
-declare n integer;
-begin
-    update scn_scorecard_data d set value = iv.entity_value, last_update = utcnow()
-      from scn_scorecard_imported_values iv
-     where iv.batch_id = p_batch_id::uuid and d.scorecard_id = iv.scorecard_id and d.kpi_id = iv.kpi_id
-       and d.period_id = iv.period_id and d.entity_id = iv.entity_id and coalesce(d.is_deleted, false) = false;
-    insert into scn_scorecard_data(scorecard_id, kpi_id, period_id, entity_id, value, create_user, last_user, create_date,
-                                   last_update, company_id, is_deleted)
-    select iv.scorecard_id, iv.kpi_id, iv.period_id, iv.entity_id, iv.entity_value, iv.create_user, iv.create_user, utcnow(), utcnow(),
-           iv.company_id, false
-      from scn_scorecard_imported_values iv
-     where iv.batch_id = p_batch_id::uuid and coalesce(iv.is_deleted, false) = false
-       and not exists (select 1 from scn_scorecard_data d where d.scorecard_id = iv.scorecard_id and d.kpi_id = iv.kpi_id
-                          and d.period_id = iv.period_id and d.entity_id = iv.entity_id and coalesce(d.is_deleted, false) = false);
-    get diagnostics n = row_count;
-    return n;
-end
-$$;
+-- Imported values and targets of a batch become scorecard data (one row per scorecard, KPI, period and entity).
+create function scn_set_imported_records_for_calculation(p_batch_id text) returns integer language sql as
+$$ select scn_take_imported_values(p_batch_id::uuid, null, null, null, null) $$;
 
 create function scn_calculate_batch(p_batch_id text, p_company_id integer, p_person_id integer) returns boolean language plpgsql as
 $$
@@ -1282,7 +1320,7 @@ begin
        case p_kind when 'store' then 'store_code' when 'person' then 'employee_code' else 'group_code' end, p_kind,
        case p_kind when 'store' then 'select 1 from company_stores s where s.store_code = i.store_code and s.company_id = i.company_id'
                    when 'person' then 'select 1 from person p where p.employee_code = i.employee_code'
-                   else 'select 1 from company_groups g where g.code = i.group_code and g.company_id = i.company_id' end)
+                   else 'select 1 from company_store_group g where g.group_code = i.group_code and g.company_id = i.company_id' end)
     using p_batch;
 end
 $$;
@@ -1328,14 +1366,52 @@ $$;
 create function score_values_table(p_type integer, p_preview boolean) returns text language sql immutable as
 $$ select 'score_scorecard_values_' || case p_type when 1 then 'person' when 2 then 'store' else 'group' end || case when p_preview then '_preview' else '' end $$;
 
+-- Takes the staged rows of an import batch into the values of the type (or their preview): period code to period and
+-- KPI code to KPI of the scorecard, store, employee or store group code (a group scorecard's values are those of a
+-- store group, as ScorecardManager.GetStoreScorecard reads them) to its id within the company; the value from the
+-- value import, the target from the target import, each row marked for recalculation. No batch takes nothing.
+create function score_take_import_batch(p_type integer, p_preview boolean, p_batch text) returns boolean language plpgsql as
+$$
+declare
+    kind text := case p_type when 1 then 'person' when 2 then 'store' else 'group' end;
+    ent text := case p_type when 1 then 'person_id' when 2 then 'store_id' else 'group_id' end;
+    entity_of text := case p_type
+        when 1 then '(select p.person_id from person p join company_people cp on cp.person_id = p.person_id where p.employee_code = i.employee_code and cp.company_id = i.company_id limit 1)'
+        when 2 then '(select s.store_id from company_stores s where s.store_code = i.store_code and s.company_id = i.company_id limit 1)'
+        else '(select g.store_group_id from company_store_group g where g.group_code = i.group_code and g.company_id = i.company_id limit 1)' end;
+    col text;
+    src text;
+begin
+    if coalesce(p_batch, '') = '' then
+        return true;
+    end if;
+    foreach col in array array['value', 'target'] loop
+        src := format('(select i.scorecard_id, k.kpi_id, %s as entity_id, pe.period_id, i.%s as v, i.create_user
+                          from score_scorecard_values_%s_import_%s i
+                          join score_scorecard_period pe on pe.scorecard_id = i.scorecard_id and pe.code = i.period_code
+                          join score_scorecard_kpi k on k.scorecard_id = i.scorecard_id and k.code = i.kpi_code
+                         where i.batch_code = $1::uuid) r', entity_of, col, kind, col);
+        execute format('update %I t set %s = r.v, recalculate_percentage = true, recalculate_points = true, last_user = r.create_user, last_update = now()
+                          from %s where t.scorecard_id = r.scorecard_id and t.kpi_id = r.kpi_id and t.%s = r.entity_id and t.period_id = r.period_id',
+                       score_values_table(p_type, p_preview), col, src, ent) using p_batch;
+        execute format('insert into %I(scorecard_id, kpi_id, %s, period_id, %s, recalculate_percentage, recalculate_points, create_user, create_date, last_user, last_update)
+                        select r.scorecard_id, r.kpi_id, r.entity_id, r.period_id, r.v, true, true, r.create_user, now(), r.create_user, now()
+                          from %s where r.entity_id is not null
+                           and not exists (select 1 from %I t where t.scorecard_id = r.scorecard_id and t.kpi_id = r.kpi_id and t.%s = r.entity_id and t.period_id = r.period_id)',
+                       score_values_table(p_type, p_preview), ent, col, src, score_values_table(p_type, p_preview), ent) using p_batch;
+    end loop;
+    return true;
+end
+$$;
+
 create function score_calculate_percentage(p_mode integer, p_type integer, p_batch text) returns boolean language sql as
-$$ select score_calculate_percentage_in(score_values_table(p_type, false)) $$;
+$$ select score_take_import_batch(p_type, false, p_batch) and score_calculate_percentage_in(score_values_table(p_type, false)) $$;
 
 create function score_calculate_points(p_mode integer, p_type integer, p_batch text) returns boolean language sql as
 $$ select score_calculate_points_in(score_values_table(p_type, false)) $$;
 
 create function score_calculate_percentage_preview(p_mode integer, p_type integer, p_batch text default null) returns boolean language sql as
-$$ select score_calculate_percentage_in(score_values_table(p_type, true)) $$;
+$$ select score_take_import_batch(p_type, true, p_batch) and score_calculate_percentage_in(score_values_table(p_type, true)) $$;
 
 create function score_calculate_points_preview(p_mode integer, p_type integer, p_batch text default null) returns boolean language sql as
 $$ select score_calculate_points_in(score_values_table(p_type, true)) $$;
@@ -1361,7 +1437,7 @@ returns table(condition_id integer, is_included boolean, count integer) language
 $$
 select i.spif_condition_id, coalesce(i.is_excluded, 0) = 0, count(*)::integer
 from spif_condition_item i join spif_header h on h.spif_id = i.spif_id
-where coalesce(h.is_deleted, false) = false and h.status = 2 and now() between coalesce(h.start_date, now()) and coalesce(h.end_date, now())
+where coalesce(h.is_deleted, false) = false and h.status = 30 and now() between coalesce(h.start_date, now()) and coalesce(h.end_date, now())
 group by i.spif_condition_id, coalesce(i.is_excluded, 0) = 0
 $$;
 
@@ -1393,7 +1469,7 @@ begin
                             status, approval_phase, is_funded, funded_by_vendor, create_date, create_user, last_update, last_user,
                             company_id, is_approved, recalculate, is_deleted, country)
     select title, description, scope, spif_type, transaction_type, start_date, end_date, user_targets, store_targets,
-           0, 0, is_funded, funded_by_vendor, now(), p_person_id, now(), p_person_id, company_id, false, false, false, country
+           10, 0, is_funded, funded_by_vendor, now(), p_person_id, now(), p_person_id, company_id, false, false, false, country
       from spif_header where spif_id = p_spif_id
     returning spif_id into new_id;
     for c in select * from spif_condition where spif_id = p_spif_id loop
@@ -1414,16 +1490,17 @@ begin
 end
 $$;
 
--- Approved SPIFs whose release date has come are published; published ones past their end date are finished.
+-- Approved SPIFs whose release date has come are published; published ones past their end date are pending
+-- finalization, or closed once their finalize date has passed too (the rules of SPIFundsManager.UpdateSPIFHeader).
 create function spif_publish_spifs() returns integer language plpgsql as
 $$
 declare n integer; k integer;
 begin
-    update spif_header set status = 2, last_update = now()
-     where status = 1 and coalesce(is_approved, false) and coalesce(release_date, start_date) <= now() and coalesce(is_deleted, false) = false;
+    update spif_header set status = 30, last_update = now()
+     where status = 70 and coalesce(is_approved, false) and coalesce(release_date, start_date) <= now() and coalesce(is_deleted, false) = false;
     get diagnostics n = row_count;
-    update spif_header set status = 3, finalize_date = now(), last_update = now()
-     where status = 2 and end_date < now() and coalesce(is_deleted, false) = false;
+    update spif_header set status = case when finalize_date < now() then 50 else 60 end, last_update = now()
+     where status = 30 and end_date < now() and coalesce(is_deleted, false) = false;
     get diagnostics k = row_count;
     return n + k;
 end

@@ -150,6 +150,39 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
         }
 
+        // J29: the publish procedure publishes an approved SPIF past its start (whose items the active item lookup
+        // then finds) and moves a published one past its end to pending finalization, or to closed once its
+        // finalize date has passed; a copy of a SPIF is listed among the drafts.
+        [Fact]
+        public void J29_PublishProcedureMovesSpifsOnAndACopyIsADraft()
+        {
+            int companyID = NewId(), personID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var ids = new List<int>();
+            foreach (var h in new[] { Tuple.Create(70, -1, 5, 10), Tuple.Create(30, -9, -1, 5), Tuple.Create(30, -9, -2, -1) })
+                ids.Add(manager.SaveSPIFHeader(new SPIFHeader { title = "S" + h.Item1, status = h.Item1, is_approved = true, start_date = DateTime.Now.AddDays(h.Item2), end_date = DateTime.Now.AddDays(h.Item3), finalize_date = DateTime.Now.AddDays(h.Item4) }, personID, companyID).spif_id);
+            int conditionID = NewId();
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spif_condition_item(spif_id, spif_condition_id, item_code, is_excluded) values (@s, @c, 'I1', 0)", cnn);
+                cmd.Parameters.AddWithValue("s", ids[0]);
+                cmd.Parameters.AddWithValue("c", conditionID);
+                cmd.ExecuteNonQuery();
+            }
+
+            Assert.True(manager.ExecutePublishProcedure());
+
+            Assert.Equal(new[] { 30, 60, 50 }, ids.Select(id => manager.GetSPIFHeader(id, companyID).status));
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                Assert.Contains(((List<SPIFRelatedItemsCount>)exe.Select<SPIFRelatedItemsCount>()), c => c.condition_id == conditionID && c.is_included && c.count == 1);
+            int copyID = manager.CopySpif(ids[0], companyID, personID).Header.spif_id;
+            WebRequest.SignIn(personID, companyID);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("70", "folder", "equals") }, sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            dynamic drafts = new SearchEngine(new ApplicationDbContext()).SearchSPIFunds(CurrentProfile.LoginUser, paging);
+            Assert.Equal(new[] { copyID }, ((IEnumerable<SPIFundSearch>)drafts).Select(s => s.spif_id));
+        }
+
         // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
         // on the service's one import repository; a value is matched to the SPIF of its code and the person of its
         // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in, which the
@@ -316,6 +349,41 @@ namespace SELMELIN.Data.Tests
             var preview = service.GetScorecardPreview(saved.BasicInfo.id, personID, 0, companyID);
 
             Assert.Equal(new[] { "low", "high" }, Assert.Single(preview.Kpis).ScaleItems.Select(i => i.title).ToArray());
+        }
+
+        // J31: as the owner and manager lists, a watcher's list and a store manager's list hold the published scorecards
+        // whose first period has begun (not a draft, not one starting later), each target by its bare id with the watcher
+        // type listed for, and the manager's list each scorecard of a person of his store once.
+        [Fact]
+        public void J31_WatcherAndManagerListsHoldPublishedScorecardsOnce()
+        {
+            int companyID = NewId(), managerID = NewId(), userID = NewId(), storeID = NewId();
+            WebRequest.SignIn(managerID, companyID);
+            var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            Func<string, int, int, int> save = (title, status, startDays) => service.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = title, description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, status = status, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "M1", description = "", comment = "", date_from = DateTime.Today.AddDays(startDays), date_to = DateTime.Today.AddDays(startDays + 30) } } } },
+                Kpis = new List<ScorecardKpi>(), HyperAchRules = new List<ScorecardRules>(), IncrementalRules = new List<ScorecardRules>(),
+                TargetUsersRolesSelected = new[] { "u_" + userID }, WatcherUsersRolesSelected = new[] { "u_" + managerID }
+            }, managerID, companyID).BasicInfo.id;
+            int first = save("First", (int)Enums.ScorecardStatus.Staging, -5), second = save("Second", (int)Enums.ScorecardStatus.Staging, -1);
+            save("Draft", (int)Enums.ScorecardStatus.Draft, -5);
+            save("Later", (int)Enums.ScorecardStatus.Staging, 5);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into person(person_id, first_name, last_name) values (@u, 'Ann', 'Lee'); insert into company_store_users(user_id, store_id, company_id) values (@u, @s, @c), (@m, @s, @c)", cnn);
+                cmd.Parameters.AddWithValue("u", userID);
+                cmd.Parameters.AddWithValue("m", managerID);
+                cmd.Parameters.AddWithValue("s", storeID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.ExecuteNonQuery();
+            }
+            Func<List<ScorecardListDTO>, string[]> rows = list => list.OrderBy(x => x.scorecard_id).Select(x => x.entity_id + " " + x.entity_name + " " + x.scorecard_title + " " + x.target_watcher_type).ToArray();
+
+            Assert.Equal(new[] { userID + " Ann Lee First 1", userID + " Ann Lee Second 1" }, rows(service.GetScorecardListForPersonalWatchers(companyID, managerID)));
+            Assert.Equal(new[] { userID + " Ann Lee First 0", userID + " Ann Lee Second 0" }, rows(service.GetScorecardListForManagers(companyID, managerID)));
         }
 
         /// <summary>
@@ -531,6 +599,60 @@ namespace SELMELIN.Data.Tests
 
             CompanyUserLogView log = Assert.Single((IEnumerable<CompanyUserLogView>)grid);
             Assert.Equal(new[] { 3, 2, 1 }, new[] { log.total_records, log.succeeded_record, log.failed_record });
+        }
+
+        // J31: a values and targets sheet for two people, imported in the site's host (ImportScorecardValues), gives each
+        // in the scorecard's preview their value, target, the points of the KPI's scale and their rank; recalculating the
+        // ranking keeps the rows that an exclusion (UpdateExcludedRankings) writes.
+        [Fact]
+        public void J31_ImportedValuesAndTargetsAreCalculatedAndRanked()
+        {
+            int companyID = NewId(), personID = NewId(), first = NewId(), second = NewId(), parameterID;
+            WebRequest.SignIn(personID, companyID);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into scn_ranking_parameters_management(id, title, mapping_name, calculation_id, company_id, is_deleted) values (@i, 'General', 'General', 2, @c, false) returning id", cnn);
+                cmd.Parameters.AddWithValue("i", NewId());
+                cmd.Parameters.AddWithValue("c", companyID);
+                parameterID = (int)cmd.ExecuteScalar();
+            }
+            var scorecards = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            var saved = scorecards.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, ranking_calculation = true, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement> { new RankingParametersManagement { id = parameterID, is_selected = true } } },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
+                Kpis = new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Scale, incremental_type = (int)Enums.IncrementalType.Fixed, ScaleItems = new List<ScorecardKpiScaleItem>
+                {
+                    new ScorecardKpiScaleItem { title = "Low", description = "", points = 10, from_value = 0, to_value = 99.99m },
+                    new ScorecardKpiScaleItem { title = "High", description = "", points = 30, from_value = 100, to_value = 1000 }
+                } } },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+            int scorecardID = saved.BasicInfo.id, kpiID = saved.Kpis[0].id, periodID = saved.Periods[0].PeriodItems[0].id;
+            byte[] sheet = InfraTests.Sheet(new[] { "Id", "Value", "Target" }, new[] { first.ToString(), "150", "120" }, new[] { second.ToString(), "40", "80" });
+
+            string response = HostedSite.Run(v =>
+            {
+                HostedSite.Post("file", "values.xlsx", (byte[])v[5]);
+                var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+                return service.ImportScorecardValues((int)v[0], (int)v[1], (int)v[2], (int)Enums.ScorecardDataTypeForImport.TemplateValueTarget, (int)v[3], (int)v[4], HttpContext.Current.Request.Files["file"]).response;
+            }, scorecardID, kpiID, periodID, companyID, personID, sheet);
+
+            Assert.Equal("Success", response);
+            Func<int, string> preview = entity =>
+            {
+                var read = scorecards.GetScorecardPreview(scorecardID, entity, periodID, companyID);
+                var kpi = Assert.Single(read.Kpis);
+                return kpi.points + " " + kpi.target + " " + kpi.calculated_points + " " + Assert.Single(read.Rankings).total_ranking_no;
+            };
+            Assert.Equal("150 120 30 1", preview(first));
+            Assert.Equal("40 80 10 2", preview(second));
+            Assert.True(scorecards.UpdateExcludedRankings(scorecardID, periodID, second, companyID));
+            Assert.True(scorecards.RacalculateRankingDataForScorecard(scorecardID, periodID, companyID, personID));
+            var rankings = new SELMELIN.Data.Repositories.ScorecardDataRankingRepository(Db, "Npgsql", "id").GetAllScorecardDataRanking(companyID, scorecardID, 0);
+            Assert.Equal(new[] { 1m, 2m, parameterID }, rankings.Where(r => r.entity_id == second).Select(r => r.ranking_parameter_id).OrderBy(r => r));
         }
 
         // J31: a KPI scale template of the signed-in user's company is saved, read back by id and
