@@ -348,13 +348,15 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
             Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
         }
-        // J62: product categories saved under a parent form the company's category tree.
+        // J62: product categories saved under a parent form the company's category tree, the
+        // parent with the image saved for it.
         [Fact]
         public void J62_CategoriesFormTheCompanysTree()
         {
             int company = NewId(), person = NewId();
             var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
             ProductCategoryDetail hair = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Hair", active = true, status = (int)Enums.ProductCategoryStatus.Published }, person, company);
+            categories.UpdateProductCategoryIdInProductCategoryAttachment(hair.id, categories.InsertPendingProductCategoryAttachment(new ProductCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
             categories.UpsertProductCategory(new ProductCategoryDetail { description = "Shampoo", parent_id = hair.id, active = true, status = (int)Enums.ProductCategoryStatus.Draft }, person, company);
             categories.UpsertProductCategory(new ProductCategoryDetail { description = "Elsewhere", active = true }, person, company + 1);
 
@@ -362,10 +364,31 @@ namespace SELMELIN.Data.Tests
 
             var root = Assert.Single(tree.nodes);
             Assert.Equal("Hair", root.description);
+            Assert.Equal("data:image/png;base64,AQID", root.image);
             Assert.True(root.folder);
             var child = Assert.Single(root.children);
             Assert.Equal("Shampoo", child.description);
             Assert.Equal("Draft", child.status_label);
+        }
+        // J60: an image saved for an article, event or search category comes back with the
+        // category in the company's tree.
+        [Fact]
+        public void J60_CategoryImagesComeBackInTheirTrees()
+        {
+            int company = NewId(), person = NewId();
+            var articles = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            var events = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            var searches = new SearchCategoryService(Db, "Npgsql");
+            int article = articles.UpsertCategory(new ArticleCategoryDetail { description = "Hair", active = true }, person, company, Login(person, company)).id;
+            int evt = events.UpsertEventCategory(new EventCategoryDetail { description = "Workshops", active = true }, person, company, Login(person, company)).id;
+            int search = searches.UpsertSearchCategory(new SearchCategoryDetail { description = "Hair", active = true }, person, company).id;
+            articles.UpdateCategoryIdInCategoryAttachment(article, articles.InsertPendingCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
+            events.UpdateEventCategoryIdInEventCategoryAttachment(evt, events.InsertPendingEventCategoryAttachment(new EventCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
+            searches.UpdateSearchCategoryIdInSearchCategoryAttachment(search, searches.InsertPendingSearchCategoryAttachment(new SearchCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
+
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetArticleCategoryTree(company, Login(person, company)).nodes).image);
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(events.GetEventCategoryTree(company, Login(person, company)).nodes).image);
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(searches.GetSearchCategoryTree(company).nodes).image);
         }
     }
 }

@@ -666,7 +666,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J54: the category tree shows the item categories saved, each under its parent in
-        // order.
+        // order, with its counts of child categories and items, and a category shows its image.
         [Fact]
         public void J54_CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
         {
@@ -676,13 +676,31 @@ namespace SELMELIN.Data.Tests
                 service.UpsertItemCategory(new ItemCategoryDetail { description = name, parent_id = parent, order = order, active = true }, 5, company);
             var soaps = add("Soaps", 0, 0);
             add("Rose", soaps.id, 1);
-            add("Olive", soaps.id, 0);
+            var olive = add("Olive", soaps.id, 0);
+            service.UpdateItemCategoryIdInProductCategoryAttachment(soaps.id, service.InsertPendingItemCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, 5, company).id);
+            Scalar<int>("insert into marketplace_item_multiple_category(item_id, item_category_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning id", NewCompany(), olive.id, company);
 
             var tree = service.GetItemCategoryTree(company);
 
             var root = Assert.Single(tree.nodes);
             Assert.Equal("Soaps", root.description);
-            Assert.Equal(new[] { "Olive", "Rose" }, root.children.Select(c => c.description).ToArray());
+            Assert.Equal(2, root.category_count);
+            Assert.Equal(new[] { "Olive:1", "Rose:0" }, root.children.Select(c => c.description + ":" + c.product_count).ToArray());
+            Assert.Equal("data:image/png;base64,AQID", service.GetItemCategoryView(company, soaps.id).image);
+        }
+
+        // J53: the image saved for a wallet product category comes back with it in the category
+        // tree of both product services.
+        [Fact]
+        public void J53_WalletProductCategoryTreesShowTheCategorysImage()
+        {
+            int company = NewCompany();
+            var service = new MyWalletProductCategoryService(Db, "Npgsql");
+            var category = service.UpsertProductCategory(new MyWalletProductCategoryDetail { description = "Soaps", active = true }, 5, company);
+            service.UpdateProductCategoryIdInProductCategoryAttachment(category.id, service.InsertPendingProductCategoryAttachment(new MyWalletProductCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, 5, company).id);
+
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(service.GetProductCategoryTree(company).nodes).image);
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(new SELMELIN.Data.Services.MyWallet.Product.ProductVersion.MyWalletProductCategoryService(Db, "Npgsql").GetProductCategoryTree(company).nodes).image);
         }
 
         // J55: the cart lists every item put in it, with or without an image, under the cart
