@@ -1388,12 +1388,14 @@ select b.person_id,
        b.username,
        b.first_name,
        b.last_name,
-       (select p.create_date from person p where p.person_id = b.person_id) as registered_date,
-       null::text as segment,
-       null::text as reviews,
-       b.comments,
-       b.company_id
-from companyusersmobiledevicessearch b;
+       b.create_date as registered_date,
+       (select string_agg(s.name, ', ' order by s.name) from mag_my_product_member_segment_member m join mag_my_product_member_segment s on s.id = m.member_segment_id
+         where m.member_id = b.person_id and s.company_id = cp.company_id and s.is_deleted is not true) as segment,
+       (select count(*) from marketplace_item_reviews r where r.create_user = b.person_id and r.company_id = cp.company_id and r.is_deleted is not true)::text as reviews,
+       (select count(*) from mag_article_comment c where c.create_user = b.person_id and c.company_id = cp.company_id and c.is_deleted is not true)::text as comments,
+       cp.company_id
+from company_people cp
+join person b on b.person_id = cp.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MyProductMemberSegmentRepository.cs
 create view mag_my_product_member_segment_member_view as

@@ -51,6 +51,26 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // A row put straight into a base table; the first column it returns.
+        private static int Row(string sql, params object[] values)
+        {
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand(sql, cn);
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("p" + i, values[i]);
+                return (int)cmd.ExecuteScalar();
+            }
+        }
+
+        // A person of the company, registered at the date given.
+        private static int NewMember(int company, DateTime registered)
+        {
+            int person = Row("insert into person(first_name, last_name, username, create_date) values ('Ann', 'Lee', @p0, @p1) returning person_id", "m" + Guid.NewGuid().ToString("N"), registered);
+            return Row("insert into company_people(company_id, person_id) values (@p0, @p1) returning person_id", company, person);
+        }
+
         // J60: a published article saved into a new category is listed under that category and
         // reads back with its category's description.
         [Fact]
@@ -347,6 +367,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(segmentIds[0], Assert.Single(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company)).member_segment_id);
             Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
             Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
+        }
+        // J63: the members grid lists each person of the company once, device or not, with the
+        // segments the member is in and the count of the member's reviews.
+        [Fact]
+        public void J63_MembersGridListsEachMemberOfTheCompanyOnce()
+        {
+            int company = NewId(), admin = NewId();
+            int ann = NewMember(company, DateTime.UtcNow), bo = NewMember(company, DateTime.UtcNow);
+            NewMember(company + 1, DateTime.UtcNow);
+            Row("insert into company_user_mobile_devices(person_id, company_id, imei) values (@p0, @p1, 'a'), (@p0, @p1, 'b') returning person_id", ann, company);
+            var segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Young adults", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
+            Row("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@p0, @p1, @p2) returning member_id", segment.id, company, ann);
+            Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) values (1, 'Good', @p0, @p1, false) returning id", ann, company);
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), sortField = "person_id", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).MagazineUsers1(paging, company);
+
+            var members = ((System.Collections.Generic.IEnumerable<MemberDTO>)Field(grid, "data")).ToList();
+            Assert.Equal(new[] { ann, bo }, members.Select(m => m.person_id));
+            Assert.Equal("Young adults", members[0].segment);
+            Assert.Equal("1", members[0].reviews);
+            Assert.Equal(2, Field(grid, "total_entries"));
         }
         // J62: product categories saved under a parent form the company's category tree, the
         // parent with the image saved for it.
