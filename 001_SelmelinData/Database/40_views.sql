@@ -1399,17 +1399,18 @@ join person b on b.person_id = cp.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MyProductMemberSegmentRepository.cs
 create view mag_my_product_member_segment_member_view as
-select b.member_id,
-       b.company_id,
-       (select p.create_date from person p where p.person_id = b.member_id) as registered_date,
-       (select max(c.create_date) from mag_article_comment c where c.create_user = b.member_id) as last_comment,
-       (select max(l.login_time) from app_login_log l where l.person_id = b.member_id) as last_login,
+select b.person_id as member_id,
+       cp.company_id,
+       b.create_date as registered_date,
+       (select max(c.create_date) from mag_article_comment c where c.create_user = b.person_id) as last_comment,
+       (select max(l.login_time) from app_login_log l where l.person_id = b.person_id) as last_login,
        null::timestamp as last_visit,
-       (select count(*) from mag_article_comment c where c.create_user = b.member_id and c.is_deleted is not true)::integer as article_total_comment,
-       (select p.age from person p where p.person_id = b.member_id) as user_age,
-       (select p.country from person p where p.person_id = b.member_id) as user_country,
-       null::integer as user_status
-from mag_my_product_member_segment_member b;
+       (select count(*) from mag_article_comment c where c.create_user = b.person_id and c.is_deleted is not true)::integer as article_total_comment,
+       b.age as user_age,
+       b.country as user_country,
+       b.activated as user_status
+from company_people cp
+join person b on b.person_id = cp.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationBatchRepository.cs
 create view mag_notification_batch_view as

@@ -341,6 +341,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Closed", closed.status_label);
             Assert.Equal(0, closed.current_member_count);
         }
+        // J63: generating a segment by registration date adds the company's members with its
+        // attribute registered since the rule's date, and not one registered before it.
+        [Fact]
+        public void J63_SegmentGeneratedByRegistrationDateTakesTheMembersRegisteredSince()
+        {
+            int company = NewId(), admin = NewId(), hairColour = NewId();
+            var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");
+            var members = new[] { NewMember(company, DateTime.UtcNow.AddDays(-1)), NewMember(company, DateTime.UtcNow.AddDays(-2)), NewMember(company, DateTime.UtcNow.AddDays(-30)) };
+            foreach (int member in members)
+                memberFields.UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = member, custom_field_setting_id = hairColour, value = 1 }, admin, company);
+            MyProductMemberSegmentDetail segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "New", status = (int)Enums.MagMyProductMemberSegmentStatus.Active, user_registered_from = DateTime.UtcNow.AddDays(-7) }, admin, company);
+            new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegmentCustomAttribute(new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeVM> { new MyProductMemberSegmentCustomAttributeVM { param_id = hairColour, items = new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeListValue> { new MyProductMemberSegmentCustomAttributeListValue { attribute_id = 1 } } } }, segment.id, admin, company);
+
+            var generated = new MyProductMemberSegmentMemberService(Db, "Npgsql").GenerateMemberListByMemberSegmentId(segment.id, admin, company);
+
+            Assert.Equal(members.Take(2).OrderBy(p => p), generated.Select(m => m.member_id).OrderBy(p => p));
+        }
         // J63: a member is put only in the active segments whose attribute one of the
         // member's own custom fields holds, and a member group lists the people in it.
         [Fact]
