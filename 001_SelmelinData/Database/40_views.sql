@@ -1446,7 +1446,9 @@ select b.company_id,
        b.id,
        b.audience_type,
        b.item_id,
-       b.label,
+       case b.audience_type when 10 then (select g.title from mag_member_group g where g.id = b.item_id)
+                            when 20 then (select m.name from mag_my_product_member_segment m where m.id = b.item_id)
+                            when 30 then (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.item_id) end as label,
        b.create_date,
        b.create_user,
        b.last_update,
@@ -1770,7 +1772,9 @@ select b.company_id,
        b.id,
        b.audience_type,
        b.item_id,
-       b.label,
+       case b.audience_type when 10 then (select g.title from mag_member_group g where g.id = b.item_id)
+                            when 20 then (select m.name from mag_my_product_member_segment m where m.id = b.item_id)
+                            when 30 then (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.item_id) end as label,
        b.create_date,
        b.create_user,
        b.last_update,

@@ -306,6 +306,30 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(9, member.item_id);
             Assert.Single(audience);
         }
+        // J58: the audience of a notification batch and of a background notification reads back
+        // with each entry's name by its type: the member group's title, the segment's name, the
+        // person's name.
+        [Fact]
+        public void J58_NotificationAudiencesAreLabelledWithTheirNames()
+        {
+            LoginInfo user = NewUser();
+            int group = Scalar<int>(Db, "insert into mag_member_group(title, company_id, is_deleted) values ('VIP clients', @p0, false) returning id", user.company);
+            int segment = Scalar<int>(Db, "insert into mag_my_product_member_segment(name, company_id, is_deleted) values ('Young adults', @p0, false) returning id", user.company);
+            int person = Scalar<int>(Db, "insert into person(first_name, last_name, username) values ('Ann', 'Lee', @p0) returning person_id", NewName("u"));
+            Func<int, int> batch = table => Scalar<int>(Db, table == 0 ? "insert into mag_notification_batch(title, company_id) values ('Sale', @p0) returning id" : "insert into mobileapp_background_notification(title, company_id) values ('Sale', @p0) returning id", user.company);
+            Func<int, int, NotificationTargetAudienceDetail> entry = (type, item) => new NotificationTargetAudienceDetail { audience_type = type, item_id = item };
+
+            List<NotificationTargetAudienceDetail> audience;
+            List<SELMELIN.POCOs.MobileApp.BackgroundNotificationTargetAudienceDetail> background;
+            using (new SignedIn(user))
+            {
+                audience = new NotificationTargetAudienceService(Db, "Npgsql").UpsertNotificationBatch(new List<NotificationTargetAudienceDetail> { entry(10, group), entry(20, segment), entry(30, person) }, batch(0), user.person_id, user.company);
+                background = new SELMELIN.Data.Services.MobileApp.BackgroundNotificationTargetAudienceService(Db, "Npgsql").UpsertBackgroundNotificationTargetAudience(new List<SELMELIN.POCOs.MobileApp.BackgroundNotificationTargetAudienceDetail> { new SELMELIN.POCOs.MobileApp.BackgroundNotificationTargetAudienceDetail { audience_type = 30, item_id = person } }, batch(1), user.person_id, user.company);
+            }
+
+            Assert.Equal(new[] { "VIP clients", "Young adults", "Ann Lee" }, audience.OrderBy(a => a.audience_type).Select(a => a.label));
+            Assert.Equal("Ann Lee", Assert.Single(background).label);
+        }
         // J06: a role is saved with its module permissions and a related role; another company cannot delete it.
         [Fact]
         public void AdministrationService_SavesRoleWithPermissionsAndRelatedRole()
