@@ -1512,8 +1512,9 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.entity_category_name,
-       b.entity_name
+       case b.entity_type_id when 1 then 'Article' end as entity_type,
+       case b.entity_type_id when 1 then (select c.description from mag_article_category c where c.id = b.entity_category_id) end as entity_category_name,
+       case b.entity_type_id when 1 then (select a.title from mag_article a where a.id = b.entity_id) end as entity_name
 from mag_search_item b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/MarketplaceOrderRepository.cs

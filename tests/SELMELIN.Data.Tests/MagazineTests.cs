@@ -121,6 +121,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
         }
 
+        // J60: an article put in a search category is listed there by its title, as an article.
+        [Fact]
+        public void J60_SearchCategoryListsItsArticleByTitleAndType()
+        {
+            int company = NewId(), person = NewId();
+            ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Hair", active = true }, person, company, Login(person, company));
+            ArticleDetail article = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql").UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            SearchCategoryDetail searchCategory = new SearchCategoryService(Db, "Npgsql").UpsertSearchCategory(new SearchCategoryDetail { description = "Styling", active = true }, person, company);
+            var items = new SearchItemService(Db, "Npgsql");
+            items.UpsertSearchItem(new SearchItemDetail { search_category_id = searchCategory.id, entity_type_id = (int)Enums.MagSearchEntityType.Article, entity_category_id = category.id, entity_id = article.id }, person, company);
+
+            var listed = Assert.Single(items.GetSearchItems(searchCategory.id));
+            Assert.Equal("Curls", listed.entity_name);
+            Assert.Equal("Article", listed.entity_type);
+        }
+
         // J60: a member reading an article again, with the id the first read gave back, is
         // counted once.
         [Fact]
