@@ -1319,7 +1319,7 @@ select f.person_id,
        a.category_id,
        a.reward_type_id,
        a.reward_for_shearing,
-       a.reward_title,
+       (select r.title from mywallet_reward_type_header r where r.id = a.reward_type_id) as reward_title,
        ac.description as category_description,
        im.file_data as image,
        a.description,
@@ -1344,7 +1344,8 @@ select f.person_id,
 from mag_article_person_favorite f
 join mag_article a on a.id = f.article_id
 left join mag_article_category ac on ac.id = a.category_id
-left join lateral (select m.file_data from mag_article_attachment m where m.article_id = a.id and m.flag = 10 order by m.id limit 1) im on true;
+left join lateral (select m.file_data from mag_article_attachment m where m.article_id = a.id and m.flag = 10 order by m.id limit 1) im on true
+where a.is_deleted is not true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/ItemCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketplaceCategoryRepository.cs
 create view mag_item_category_view as

@@ -91,7 +91,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Skin care " + company, read.category_description);
         }
         // J60: comments on an article come back with their replies and the article's title, a
-        // member's favourite article is listed for that member, and a search category is renamed.
+        // member's favourite article is listed for that member with its reward's title (a deleted
+        // one is not), and a search category is renamed.
         [Fact]
         public void J60_CommentsAndFavouritesReadBackAndSearchCategoryRenamed()
         {
@@ -99,11 +100,16 @@ namespace SELMELIN.Data.Tests
             var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
             var comments = new ArticleCommentService(Db, "Npgsql", FilesDb, "Npgsql");
             ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Hair " + company, status = (int)Enums.ArticleCategoryStatus.Published, active = true }, person, company, Login(person, company));
-            ArticleDetail article = articles.UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            int stars = Row("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
+            ArticleDetail article = articles.UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true, Reward_type_id = stars, reward_for_shearing = 5 }, person, company, Login(person, company));
+            ArticleDetail gone = articles.UpsertArticle(new ArticleDetail { title = "Gone", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
 
             ArticleCommentDetail first = comments.UpsertArticleComment(new ArticleCommentDetail { article_id = article.id, description = "Lovely", display_name = "Ann", rating = 4 }, person, company);
             comments.UpsertArticleComment(new ArticleCommentDetail { article_id = article.id, description = "Thanks", display_name = "Editor", parent_id = first.id, rating = 4 }, other, company);
             new ArticlePersonFavoriteService(Db, "Npgsql").UpsertArticlePersonFavorite(new ArticlePersonFavoriteDetail { person_id = person, article_id = article.id }, person, company);
+            new ArticlePersonFavoriteService(Db, "Npgsql").UpsertArticlePersonFavorite(new ArticlePersonFavoriteDetail { person_id = person, article_id = gone.id }, person, company);
+            gone.is_deleted = true;
+            articles.UpsertArticle(gone, person, company, Login(person, company));
             var searchCategories = new SearchCategoryService(Db, "Npgsql");
             SearchCategoryDetail searchCategory = searchCategories.UpsertSearchCategory(new SearchCategoryDetail { description = "Hair", active = true }, person, company);
             searchCategory.description = "Hair care";
@@ -117,6 +123,7 @@ namespace SELMELIN.Data.Tests
             Assert.Single(node.children);
             ArticleDetail favourite = Assert.Single(articles.GetFavouriteArticle(person, company));
             Assert.Equal("Hair " + company, favourite.category_description);
+            Assert.Equal("Stars", favourite.reward_title);
             Assert.Empty(articles.GetFavouriteArticle(other, company));
             Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
         }

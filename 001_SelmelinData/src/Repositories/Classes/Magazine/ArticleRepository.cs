@@ -49,11 +49,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         {
             get
             {
-                // Parameters bind by name, so the order of the VALUES list does not pair values
-                // with columns by name. Reward_type_id and reward_for_shearing sit in swapped
-                // positions between the column list and the VALUES list.
                 return @"INSERT INTO mag_article(title,category_id,description,status,published_date,retracted_date,create_date,create_user,last_update,last_user,company_id,is_deleted,active,is_auto_publish,auto_publish_date,is_auto_archive,auto_archive_date,rendering_layout_template_id,min_heart,min_view,article_full_name,embed_url,reward_for_shearing,Reward_type_id)
-						VALUES (:title,:category_id,:description,:status,:published_date,:retracted_date,:create_date,:create_user,:last_update,:last_user,:company_id,:is_deleted,:active,:is_auto_publish,:auto_publish_date,:is_auto_archive,:auto_archive_date,:rendering_layout_template_id,:min_heart,:min_view,:article_full_name,:embed_url,:Reward_type_id,:reward_for_shearing)
+						VALUES (:title,:category_id,:description,:status,:published_date,:retracted_date,:create_date,:create_user,:last_update,:last_user,:company_id,:is_deleted,:active,:is_auto_publish,:auto_publish_date,:is_auto_archive,:auto_archive_date,:rendering_layout_template_id,:min_heart,:min_view,:article_full_name,:embed_url,:reward_for_shearing,:Reward_type_id)
                         RETURNING *;";
             }
         }
