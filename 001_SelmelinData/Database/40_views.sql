@@ -1551,10 +1551,10 @@ select b.id,
        b.barcode_content,
        b.total_reward_point,
        b.barcode_image,
-       b.reward_title,
-       b.order_status_label,
-       b.delivery_option_label,
-       b.payment_status_label,
+       (select r.title from mywallet_reward_type_header r where r.id = b.redeem_reward_id) as reward_title,
+       case b.order_status when 10 then 'Pending' when 20 then 'Processing' when 30 then 'Delivered' end as order_status_label,
+       case b.deliver_option_id when 10 then 'Pick From Pharmacy' when 20 then 'Home Delivery' end as delivery_option_label,
+       case b.payment_status when 10 then 'Not Paid' when 20 then 'Paid Online' when 30 then 'Paid At Store' end as payment_status_label,
        b.barcode_image_view,
        b.item_id
 from market_place_order b;
@@ -1624,12 +1624,12 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.attachment_marketplace_id1,
-       b.attachment_marketplace_id2,
-       b.attachment_mobile_id1,
-       b.attachment_mobile_id2,
-       b.attachment_store_id1,
-       b.attachment_store_id2,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 10 and m.is_deleted = false), 0) as attachment_marketplace_id1,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 20 and m.is_deleted = false), 0) as attachment_marketplace_id2,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 30 and m.is_deleted = false), 0) as attachment_mobile_id1,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 40 and m.is_deleted = false), 0) as attachment_mobile_id2,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 50 and m.is_deleted = false), 0) as attachment_store_id1,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 60 and m.is_deleted = false), 0) as attachment_store_id2,
        (select x.title from marketplace_item_group x where x.id = b.item_group_id) as item_group_name,
        (select x.title from marketplace_item_category x where x.id = b.item_category_id) as item_category_name,
        (select x.title from marketplace_item_family x where x.id = b.item_family_id) as item_family_name,
@@ -1652,17 +1652,16 @@ select b.id,
        b.file_data,
        b.image,
        b.category_name,
-       (select d.initial_price from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
-          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as initial_price,
-       (select d.reward_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
-          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as reward_value,
-       (select d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
-          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as price_list_value,
+       coalesce(pl.initial_price, 0) as initial_price,
+       coalesce(pl.reward_value, 0)::numeric as reward_value,
+       coalesce(pl.price_list_value, 0) as price_list_value,
        b.serialno,
-       b.count,
-       null::integer as item_id,
-       b.quantity
-from marketplace_item_master b;
+       coalesce(b.count, 0) as count,
+       b.id as item_id,
+       coalesce(b.quantity, 0) as quantity
+from marketplace_item_master b
+left join lateral (select d.initial_price, d.reward_value, d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+                      and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) pl on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
 create view marketplace_new_item_view as

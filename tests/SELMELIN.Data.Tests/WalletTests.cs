@@ -217,8 +217,8 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.GetItemByBarcode(barcode, company + 1));
         }
 
-        // J55: an order placed from the app is priced from today's price list, plus shipping, and
-        // shows in the buyer's order history as pending.
+        // J55: an order placed from the app is priced from today's price list, plus shipping,
+        // shows in the buyer's order history as pending, and opens with its status labels.
         [Fact]
         public void J55_AppOrderPricedFromThePriceListShowsInOrderHistory()
         {
@@ -242,6 +242,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(orderId, order.id);
             Assert.Equal(28m, order.final_price);
             Assert.Equal((int)POCOs.Enums.OrderStatus.Pending, order.order_status);
+            service.UpdatePoiOrderStatus(new MarketplaceOrder_Detail { id = orderId, order_status = (int)POCOs.Enums.OrderStatus.Processing, payment_status = (int)POCOs.Enums.MarketPlaceOrderPaymentStatus.PAID_ONLINE }, person);
+            var opened = service.GetOrders(orderId, company, new LoginInfo());
+            Assert.Equal("Processing / Paid Online", opened.order_status_label + " / " + opened.payment_status_label);
+        }
+
+        // J55: the marketplace items grid lists the company's items, one without a price, with
+        // their price list values.
+        [Fact]
+        public void J55_ItemsGridListsItemsWithAndWithoutAPrice()
+        {
+            int company = NewCompany();
+            var service = new MarketPlaceItemServices(Db, "Npgsql");
+            var soap = service.UpsertItem(new MarketPlaceItemDetail { title = "Soap", item_full_title = "Olive soap", item_code = "S1", active = true, visible = true }, 5, company, new LoginInfo());
+            service.UpsertItem(new MarketPlaceItemDetail { title = "Towel", item_full_title = "Beach towel", item_code = "T1", active = true, visible = true }, 5, company, new LoginInfo());
+            PriceItem(company, soap.id, 12.5m, 4);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "title", sortOrder = "asc", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SELMELIN.Data.SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearcMarketPlaceItem(paging, company);
+
+            Assert.NotNull(grid);
+            var items = (List<MarketPlaceItem>)grid.GetType().GetProperty("items").GetValue(grid);
+            Assert.Equal(new[] { "Soap:12.5:4", "Towel:0:0" }, items.Select(i => i.title + ":" + i.price_list_value + ":" + i.reward_value).ToArray());
         }
 
         // J56: a redemption item is saved, priced in points of a reward type, and read back
