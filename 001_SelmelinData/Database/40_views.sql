@@ -1949,16 +1949,18 @@ select b.id,
        b.value,
        b.redumion_price,
        b.comment,
-       b.from_date,
-       b.to_date,
+       d.from_date,
+       d.to_date,
        b.visible_in_rules,
-       b.weight_vs_money,
-       null::boolean as mandatory_equiv,
-       null::integer as attachmentid,
-       null::integer as detail_id,
+       d.weight_vs_money,
+       d.mandatory_equiv,
+       (select max(a.id) from mywallet_reward_type_attachment a where a.mywallet_reward_type_header_id = b.id and a.is_deleted is not true) as attachmentid,
+       d.id as detail_id,
        b.icon,
        null::text as image
-from mywallet_reward_type_header b;
+from mywallet_reward_type_header b
+left join lateral (select x.id, x.from_date, x.to_date, x.weight_vs_money, x.mandatory_equiv from mywallet_reward_type_detail x
+                   where x.mywallet_reward_type_header_id = b.id and x.is_deleted is not true order by x.id desc limit 1) d on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/SmartControlruleViewRepository.cs
 create view mywallet_smart_control_rule_view as

@@ -643,21 +643,26 @@ namespace SELMELIN.Data.Tests
         }
 
         // J51: reward types saved on the rewards screen are listed by its search, for their
-        // company only, and a title already taken is found whatever its case.
+        // company only, with the dates, weight and image of what was saved, and a title already
+        // taken is found whatever its case.
         [Fact]
         public void J51_SavedRewardTypesAreListedAndATakenTitleIsFound()
         {
             int company = NewCompany();
             var service = new RewardTypeService(Db, "Npgsql");
             Action<string, int> save = (title, owner) => service.UpsertRewardType(new RewardTypeDetail { title = title + " " + company, Detail = new List<RewardTypeDet>() }, 5, owner);
-            save("Stars", company);
+            int icon = service.InsertPendingAttachment(new POCOs.MyWallet.RewardTypeAttachment { file_data = new byte[] { 1 }, company_id = company }, 5, company).id;
+            service.UpsertRewardType(new RewardTypeDetail { title = "Stars " + company, attachmentId = icon, Detail = new List<RewardTypeDet> { new RewardTypeDet { from_date = new DateTime(2030, 1, 1), to_date = new DateTime(2030, 12, 31), weight_vs_money = 2.5m, mandatory_equiv = true } } }, 5, company);
             save("Miles", company);
             save("Coins", company + 1);
 
             object found = service.SearchRewardType(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "title", sortOrder = "ASC" }, company);
-            var listed = ((IEnumerable<RewardType>)found.GetType().GetProperty("Data").GetValue(found)).Select(r => r.title).ToArray();
+            var listed = ((IEnumerable<RewardType>)found.GetType().GetProperty("Data").GetValue(found)).ToArray();
 
-            Assert.Equal(new[] { "Miles " + company, "Stars " + company }, listed);
+            Assert.Equal(new[] { "Miles " + company, "Stars " + company }, listed.Select(r => r.title));
+            var stars = listed[1];
+            Assert.Equal("2030-01-01 2030-12-31 2.5 True " + icon, stars.from_date.ToString("yyyy-MM-dd") + " " + stars.to_date.ToString("yyyy-MM-dd") + " " + stars.weight_vs_money + " " + stars.mandatory_equiv + " " + stars.attachmentId);
+            Assert.True(stars.detail_id > 0);
             Assert.Single(service.IsExist_List("STARS " + company, DateTime.Today, DateTime.Today));
         }
 
