@@ -1077,10 +1077,10 @@ select b.reward_request_id,
        p.username,
        p.first_name,
        p.last_name,
-       null::text as tin,
-       null::text as company_title,
-       null::text as contact_manager,
-       null::text as contact_number,
+       f.tin,
+       f.company_title,
+       f.contact_manager,
+       f.contact_number,
        p.email as contact_email,
        b.reward_item_id,
        i.title as description,
@@ -1095,7 +1095,8 @@ select b.reward_request_id,
        b.company_id
 from loyalty_reward_request b
 left join loyalty_reward_item i on i.reward_item_id = b.reward_item_id
-left join person p on p.person_id = b.person_id;
+left join person p on p.person_id = b.person_id
+left join lateral (select e.* from loyalty_user_entry_form e where e.loyalty_id = b.loyalty_id and e.company_id = b.company_id order by e.form_id desc limit 1) f on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyTransactionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
 create view loyalty_transaction_view as
