@@ -92,13 +92,11 @@ select i.*, p.first_name, p.last_name, p.email
 from mag_article_send_invitation i
 left join person p on p.person_id = i.person_id;
 
--- Static texts of the mobile app with the company's translation of each, per language.
+-- Static texts of the mobile app, one row per text of its company.
 create view mobile_app_language_translation_view as
-select t.id, t.code, t.name, kv.value, coalesce(kv.language_id, t.language_id) as language_id, t.language_code, t.language_title,
-       coalesce(kv.company_id, t.company_id) as company_id, t.is_active, coalesce(kv.is_deleted, t.is_deleted) as is_deleted,
-       kv.id as key_value_id, t.create_date, t.create_user, t.last_update, t.last_user
-from mobile_app_language_static_text t
-left join mobile_app_language_key_value kv on kv.mobile_app_language_static_text_id = t.id;
+select t.id, t.code, t.name, t.language_id, t.language_code, t.language_title,
+       t.company_id, t.is_active, t.is_deleted, t.create_date, t.create_user, t.last_update, t.last_user
+from mobile_app_language_static_text t;
 
 -- One row per task of a flight-plan action: the action, its store and the store's task statistics.
 create view flight_plan_actions_export_view as

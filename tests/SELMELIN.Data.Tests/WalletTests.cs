@@ -539,6 +539,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Buy", untranslated.language_detail.Single(x => x.key == key).value);
         }
 
+        // J57: the static texts grid lists each text of the company once, whatever its
+        // translations, and not a deleted text.
+        [Fact]
+        public void J57_StaticTextsGridListsEachTextOnceButNotDeletedOnes()
+        {
+            int company = NewCompany();
+            var languages = new MobileLanguageService(Db, "Npgsql");
+            var texts = new LanguageStaticTextService(Db, "Npgsql");
+            var ok = texts.UpsertLanguageStaticText(new LanguageStaticTextDetail { code = "BTN_OK", name = "OK" }, 5, company);
+            ok.LanguageDetail = new[] { "el", "de" }.Select(code => new LanguageKeyValueDetail { language_id = languages.UpsertMobileLanguage(new MobileLanguageDetail { language_code = code + company, language_title = code, is_active = true }).language_id, value = "Ok " + code }).ToList();
+            texts.UpsertLanguageStaticTextWithKeyValue(ok, 5, company);
+            var gone = texts.UpsertLanguageStaticText(new LanguageStaticTextDetail { code = "BTN_GONE", name = "Gone" }, 5, company);
+            gone.LanguageDetail = new List<LanguageKeyValueDetail> { new LanguageKeyValueDetail { language_id = ok.LanguageDetail[0].language_id, value = "Gone el" } };
+            texts.UpsertLanguageStaticTextWithKeyValue(gone, 5, company);
+            Scalar<int>("update mobile_app_language_static_text set is_deleted = true where id = @p0 returning id", gone.id);
+
+            object grid = texts.SearchMobileTranslation(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "code", sortOrder = "ASC" }, company);
+
+            Assert.Equal(new[] { "BTN_OK" }, ((IEnumerable<LanguageStaticText>)grid.GetType().GetProperty("Data").GetValue(grid)).Select(t => t.code));
+            Assert.Equal(1, grid.GetType().GetProperty("TotalRecords").GetValue(grid));
+        }
+
         // J59: the locator lists a company's POIs nearest first, with their distance in km from
         // the caller.
         [Fact]
