@@ -86,9 +86,10 @@ left join score_scorecard_value_types vt on vt.type_id = k.valuetype
 left join score_scorecard_period sp on sp.period_id = v.period_id
 left join company_groups g on g.group_id = v.group_id and g.company_id = sc.company_id;
 
--- Article invitations with the invited person's name.
+-- Article invitations with the invited person's name, username and role in the company.
 create view mag_send_invitation_view as
-select i.*, p.first_name, p.last_name, p.email
+select i.*, p.first_name, p.last_name, p.email, p.username as uname,
+       (select r.role_id from person_company_role r where r.person_id = i.person_id and r.company_id = i.company_id order by r.role_id limit 1) as role_id
 from mag_article_send_invitation i
 left join person p on p.person_id = i.person_id;
 

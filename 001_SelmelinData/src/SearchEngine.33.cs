@@ -58,8 +58,8 @@ namespace SELMELIN.Data
                 // values. Both are passed to the data and count calls, so the two calls see the
                 // same filter.
                 CATFilterAndWhere.FiltersAndWhere(ref Exdo, ref Sql, Paging);
-                Records = repo.GetData(Sql, Exdo, pagingParams: pagingParams);
-                totalrecords = repo.GetTotalCount(Sql, Exdo, pagingParams: pagingParams);
+                Records = repo.GetData(Exdo, Sql, pagingParams: pagingParams);
+                totalrecords = repo.GetTotalCount(Exdo, Sql, pagingParams: pagingParams);
 
             }
             else

@@ -364,6 +364,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Closed", closed.status_label);
             Assert.Equal(0, closed.current_member_count);
         }
+        // J63: the invitations grid lists the company's invitations with the invited person's
+        // username.
+        [Fact]
+        public void J63_InvitationsGridShowsTheInvitedUsername()
+        {
+            int company = NewId(), admin = NewId();
+            int ann = NewMember(company, DateTime.UtcNow);
+            new ArticleSendInvitationService(Db, "Npgsql").UpsertInvitation(new ArticleSendInvitationDetail { person_id = ann, description = "Write for us" }, admin, company);
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearchRewardTypeGroup(paging, company);
+
+            var listed = Assert.Single((System.Collections.Generic.IEnumerable<ArticleSendInvitation>)Field(grid, "Records"));
+            Assert.NotNull(listed.uname);
+            Assert.Equal(ann, Row("select person_id from person where username = @p0", listed.uname));
+        }
+
         // J63: generating a segment by registration date adds the company's members with its
         // attribute registered since the rule's date, and not one registered before it.
         [Fact]
