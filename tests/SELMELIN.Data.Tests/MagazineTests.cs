@@ -29,6 +29,26 @@ namespace SELMELIN.Data.Tests
 
         private static object Field(object anonymous, string name) { return anonymous.GetType().GetProperty(name).GetValue(anonymous); }
 
+        // A row put straight into a base table; the first column it returns.
+        private static int Row(string sql, params object[] values)
+        {
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand(sql, cn);
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("p" + i, values[i]);
+                return (int)cmd.ExecuteScalar();
+            }
+        }
+
+        // A person of the company, registered at the date given.
+        private static int RegisteredMember(int company, DateTime registered)
+        {
+            int person = Row("insert into person(first_name, last_name, username, create_date) values ('Ann', 'Lee', @p0, @p1) returning person_id", "m" + Guid.NewGuid().ToString("N"), registered);
+            return Row("insert into company_people(company_id, person_id) values (@p0, @p1) returning person_id", company, person);
+        }
+
         // A company role with the person in it, as the role administration stores them.
         private static int NewRole(int company, int person, string code)
         {
@@ -49,26 +69,6 @@ namespace SELMELIN.Data.Tests
                 }
                 return role;
             }
-        }
-
-        // A row put straight into a base table; the first column it returns.
-        private static int Row(string sql, params object[] values)
-        {
-            using (var cn = new NpgsqlConnection(Db))
-            {
-                cn.Open();
-                var cmd = new NpgsqlCommand(sql, cn);
-                for (int i = 0; i < values.Length; i++)
-                    cmd.Parameters.AddWithValue("p" + i, values[i]);
-                return (int)cmd.ExecuteScalar();
-            }
-        }
-
-        // A person of the company, registered at the date given.
-        private static int NewMember(int company, DateTime registered)
-        {
-            int person = Row("insert into person(first_name, last_name, username, create_date) values ('Ann', 'Lee', @p0, @p1) returning person_id", "m" + Guid.NewGuid().ToString("N"), registered);
-            return Row("insert into company_people(company_id, person_id) values (@p0, @p1) returning person_id", company, person);
         }
 
         // J60: a published article saved into a new category is listed under that category and
@@ -128,6 +128,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
         }
 
+        // J60: a member reading an article again, with the id the first read gave back, is
+        // counted once.
+        [Fact]
+        public void J60_ArticleReadAgainByTheSameMemberIsCountedOnce()
+        {
+            int company = NewId(), person = NewId(), article = NewId();
+            var reads = new ReadArticleServices(Db, "Npgsql");
+
+            ReadArticleDto first = reads.UpsertArticleread(new ReadArticleDto { article_id = article }, person, company);
+            reads.UpsertArticleread(first, person, company);
+            reads.UpsertArticleread(new ReadArticleDto { article_id = article }, NewId(), company);
+
+            Assert.Equal(2, reads.Readcount(article));
+        }
+
         // J60: an article put in a search category is listed there by its title, as an article.
         [Fact]
         public void J60_SearchCategoryListsItsArticleByTitleAndType()
@@ -142,21 +157,6 @@ namespace SELMELIN.Data.Tests
             var listed = Assert.Single(items.GetSearchItems(searchCategory.id));
             Assert.Equal("Curls", listed.entity_name);
             Assert.Equal("Article", listed.entity_type);
-        }
-
-        // J60: a member reading an article again, with the id the first read gave back, is
-        // counted once.
-        [Fact]
-        public void J60_ArticleReadAgainByTheSameMemberIsCountedOnce()
-        {
-            int company = NewId(), person = NewId(), article = NewId();
-            var reads = new ReadArticleServices(Db, "Npgsql");
-
-            ReadArticleDto first = reads.UpsertArticleread(new ReadArticleDto { article_id = article }, person, company);
-            reads.UpsertArticleread(first, person, company);
-            reads.UpsertArticleread(new ReadArticleDto { article_id = article }, NewId(), company);
-
-            Assert.Equal(2, reads.Readcount(article));
         }
 
         // J61: a member confirms a published event; the event is listed in its category with the
@@ -242,6 +242,28 @@ namespace SELMELIN.Data.Tests
             MyProductMemberSegmentDetail read = segments.GetMyProductMemberSegment(segment.id, company);
             Assert.Equal("Young adults", read.name);
             Assert.Equal("Active", read.status_label);
+        }
+        // J63: the members grid lists each person of the company once, device or not, with the
+        // segments the member is in and the count of the member's reviews.
+        [Fact]
+        public void J63_MembersGridListsEachMemberOfTheCompanyOnce()
+        {
+            int company = NewId(), admin = NewId();
+            int ann = RegisteredMember(company, DateTime.UtcNow), bo = RegisteredMember(company, DateTime.UtcNow);
+            RegisteredMember(company + 1, DateTime.UtcNow);
+            Row("insert into company_user_mobile_devices(person_id, company_id, imei) values (@p0, @p1, 'a'), (@p0, @p1, 'b') returning person_id", ann, company);
+            var segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Young adults", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
+            Row("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@p0, @p1, @p2) returning member_id", segment.id, company, ann);
+            Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) values (1, 'Good', @p0, @p1, false) returning id", ann, company);
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), sortField = "person_id", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).MagazineUsers1(paging, company);
+
+            var members = ((System.Collections.Generic.IEnumerable<MemberDTO>)Field(grid, "data")).ToList();
+            Assert.Equal(new[] { ann, bo }, members.Select(m => m.person_id));
+            Assert.Equal("Young adults", members[0].segment);
+            Assert.Equal("1", members[0].reviews);
+            Assert.Equal(2, Field(grid, "total_entries"));
         }
         // J60: the scheduled run publishes a draft whose publish date has passed, and the article
         // then appears in its category.
@@ -370,7 +392,7 @@ namespace SELMELIN.Data.Tests
         public void J63_InvitationsGridShowsTheInvitedUsername()
         {
             int company = NewId(), admin = NewId();
-            int ann = NewMember(company, DateTime.UtcNow);
+            int ann = RegisteredMember(company, DateTime.UtcNow);
             new ArticleSendInvitationService(Db, "Npgsql").UpsertInvitation(new ArticleSendInvitationDetail { person_id = ann, description = "Write for us" }, admin, company);
             var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" };
 
@@ -388,7 +410,7 @@ namespace SELMELIN.Data.Tests
         {
             int company = NewId(), admin = NewId(), hairColour = NewId();
             var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");
-            var members = new[] { NewMember(company, DateTime.UtcNow.AddDays(-1)), NewMember(company, DateTime.UtcNow.AddDays(-2)), NewMember(company, DateTime.UtcNow.AddDays(-30)) };
+            var members = new[] { RegisteredMember(company, DateTime.UtcNow.AddDays(-1)), RegisteredMember(company, DateTime.UtcNow.AddDays(-2)), RegisteredMember(company, DateTime.UtcNow.AddDays(-30)) };
             foreach (int member in members)
                 memberFields.UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = member, custom_field_setting_id = hairColour, value = 1 }, admin, company);
             MyProductMemberSegmentDetail segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "New", status = (int)Enums.MagMyProductMemberSegmentStatus.Active, user_registered_from = DateTime.UtcNow.AddDays(-7) }, admin, company);
@@ -425,30 +447,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
             Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
         }
-        // J63: the members grid lists each person of the company once, device or not, with the
-        // segments the member is in and the count of the member's reviews.
-        [Fact]
-        public void J63_MembersGridListsEachMemberOfTheCompanyOnce()
-        {
-            int company = NewId(), admin = NewId();
-            int ann = NewMember(company, DateTime.UtcNow), bo = NewMember(company, DateTime.UtcNow);
-            NewMember(company + 1, DateTime.UtcNow);
-            Row("insert into company_user_mobile_devices(person_id, company_id, imei) values (@p0, @p1, 'a'), (@p0, @p1, 'b') returning person_id", ann, company);
-            var segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Young adults", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
-            Row("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@p0, @p1, @p2) returning member_id", segment.id, company, ann);
-            Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) values (1, 'Good', @p0, @p1, false) returning id", ann, company);
-            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), sortField = "person_id", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
-
-            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).MagazineUsers1(paging, company);
-
-            var members = ((System.Collections.Generic.IEnumerable<MemberDTO>)Field(grid, "data")).ToList();
-            Assert.Equal(new[] { ann, bo }, members.Select(m => m.person_id));
-            Assert.Equal("Young adults", members[0].segment);
-            Assert.Equal("1", members[0].reviews);
-            Assert.Equal(2, Field(grid, "total_entries"));
-        }
-        // J62: product categories saved under a parent form the company's category tree, the
-        // parent with the image saved for it.
+        // J62: product categories saved under a parent form the company's category tree.
         [Fact]
         public void J62_CategoriesFormTheCompanysTree()
         {
