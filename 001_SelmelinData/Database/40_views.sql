@@ -1117,10 +1117,10 @@ select b.reward_request_id,
        p.username,
        p.first_name,
        p.last_name,
-       null::text as tin,
-       null::text as company_title,
-       null::text as contact_manager,
-       null::text as contact_number,
+       f.tin,
+       f.company_title,
+       f.contact_manager,
+       f.contact_number,
        p.email as contact_email,
        b.reward_item_id,
        i.title as description,
@@ -1135,7 +1135,8 @@ select b.reward_request_id,
        b.company_id
 from loyalty_reward_request b
 left join loyalty_reward_item i on i.reward_item_id = b.reward_item_id
-left join person p on p.person_id = b.person_id;
+left join person p on p.person_id = b.person_id
+left join lateral (select e.* from loyalty_user_entry_form e where e.loyalty_id = b.loyalty_id and e.company_id = b.company_id order by e.form_id desc limit 1) f on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyTransactionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
 create view loyalty_transaction_view as
@@ -1242,7 +1243,7 @@ select b.id,
        b."order",
        b.active,
        b.company_id,
-       null::text as image,
+       (select a.file_data from mag_category_attachment a where a.category_id = b.id and a.is_deleted is not true order by a.id desc limit 1) as image,
        b.is_deleted,
        b.status,
        null::text as status_label,
@@ -1274,7 +1275,7 @@ select b.id,
        b."order",
        b.active,
        b.company_id,
-       null::text as image,
+       (select a.file_data from mag_event_category_attachment a where a.event_category_id = b.id and a.is_deleted is not true order by a.id desc limit 1) as image,
        b.is_deleted,
        b.status,
        null::text as status_label,
@@ -1359,7 +1360,7 @@ select f.person_id,
        a.category_id,
        a.reward_type_id,
        a.reward_for_shearing,
-       a.reward_title,
+       (select r.title from mywallet_reward_type_header r where r.id = a.reward_type_id) as reward_title,
        ac.description as category_description,
        im.file_data as image,
        a.description,
@@ -1384,7 +1385,8 @@ select f.person_id,
 from mag_article_person_favorite f
 join mag_article a on a.id = f.article_id
 left join mag_article_category ac on ac.id = a.category_id
-left join lateral (select m.file_data from mag_article_attachment m where m.article_id = a.id and m.flag = 10 order by m.id limit 1) im on true;
+left join lateral (select m.file_data from mag_article_attachment m where m.article_id = a.id and m.flag = 10 order by m.id limit 1) im on true
+where a.is_deleted is not true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/ItemCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketplaceCategoryRepository.cs
 create view mag_item_category_view as
@@ -1394,12 +1396,12 @@ select b.id,
        b."order",
        b.active,
        b.company_id,
-       b.image,
+       (select a.file_data from marketplace_category_attachment a where a.cat_id = b.id and a.is_deleted is not true order by a.id desc limit 1) as image,
        b.is_deleted,
        b.status,
        null::text as status_label,
-       null::integer as category_count,
-       null::integer as product_count,
+       (select count(*) from marketplace_category c where c.parent_id = b.id and c.is_deleted is not true)::integer as category_count,
+       (select count(distinct m.item_id) from marketplace_item_multiple_category m where m.item_category_id = b.id and m.is_deleted is not true)::integer as product_count,
        b.is_auto_publish,
        b.auto_publish_date,
        b.is_auto_archive,
@@ -1428,26 +1430,29 @@ select b.person_id,
        b.username,
        b.first_name,
        b.last_name,
-       (select p.create_date from person p where p.person_id = b.person_id) as registered_date,
-       null::text as segment,
-       null::text as reviews,
-       b.comments,
-       b.company_id
-from companyusersmobiledevicessearch b;
+       b.create_date as registered_date,
+       (select string_agg(s.name, ', ' order by s.name) from mag_my_product_member_segment_member m join mag_my_product_member_segment s on s.id = m.member_segment_id
+         where m.member_id = b.person_id and s.company_id = cp.company_id and s.is_deleted is not true) as segment,
+       (select count(*) from marketplace_item_reviews r where r.create_user = b.person_id and r.company_id = cp.company_id and r.is_deleted is not true)::text as reviews,
+       (select count(*) from mag_article_comment c where c.create_user = b.person_id and c.company_id = cp.company_id and c.is_deleted is not true)::text as comments,
+       cp.company_id
+from company_people cp
+join person b on b.person_id = cp.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MyProductMemberSegmentRepository.cs
 create view mag_my_product_member_segment_member_view as
-select b.member_id,
-       b.company_id,
-       (select p.create_date from person p where p.person_id = b.member_id) as registered_date,
-       (select max(c.create_date) from mag_article_comment c where c.create_user = b.member_id) as last_comment,
-       (select max(l.login_time) from app_login_log l where l.person_id = b.member_id) as last_login,
+select b.person_id as member_id,
+       cp.company_id,
+       b.create_date as registered_date,
+       (select max(c.create_date) from mag_article_comment c where c.create_user = b.person_id) as last_comment,
+       (select max(l.login_time) from app_login_log l where l.person_id = b.person_id) as last_login,
        null::timestamp as last_visit,
-       (select count(*) from mag_article_comment c where c.create_user = b.member_id and c.is_deleted is not true)::integer as article_total_comment,
-       (select p.age from person p where p.person_id = b.member_id) as user_age,
-       (select p.country from person p where p.person_id = b.member_id) as user_country,
-       null::integer as user_status
-from mag_my_product_member_segment_member b;
+       (select count(*) from mag_article_comment c where c.create_user = b.person_id and c.is_deleted is not true)::integer as article_total_comment,
+       b.age as user_age,
+       b.country as user_country,
+       b.activated as user_status
+from company_people cp
+join person b on b.person_id = cp.person_id;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationBatchRepository.cs
 create view mag_notification_batch_view as
@@ -1483,7 +1488,9 @@ select b.company_id,
        b.id,
        b.audience_type,
        b.item_id,
-       b.label,
+       case b.audience_type when 10 then (select g.title from mag_member_group g where g.id = b.item_id)
+                            when 20 then (select m.name from mag_my_product_member_segment m where m.id = b.item_id)
+                            when 30 then (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.item_id) end as label,
        b.create_date,
        b.create_user,
        b.last_update,
@@ -1498,7 +1505,7 @@ select b.id,
        b."order",
        b.active,
        b.company_id,
-       null::text as image,
+       (select a.file_data from mag_product_category_attachment a where a.product_category_id = b.id and a.is_deleted is not true order by a.id desc limit 1) as image,
        b.is_deleted,
        b.status,
        null::text as status_label,
@@ -1521,7 +1528,7 @@ select b.id,
        b.comment,
        b.active,
        b.company_id,
-       b.image,
+       (select a.file_data from mag_search_category_attachment a where a.search_category_id = b.id and a.is_deleted is not true order by a.id desc limit 1) as image,
        b.is_deleted,
        b."order",
        b.status,
@@ -1547,8 +1554,9 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.entity_category_name,
-       b.entity_name
+       case b.entity_type_id when 1 then 'Article' end as entity_type,
+       case b.entity_type_id when 1 then (select c.description from mag_article_category c where c.id = b.entity_category_id) end as entity_category_name,
+       case b.entity_type_id when 1 then (select a.title from mag_article a where a.id = b.entity_id) end as entity_name
 from mag_search_item b;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/MarketplaceOrderRepository.cs
@@ -1584,10 +1592,10 @@ select b.id,
        b.barcode_content,
        b.total_reward_point,
        b.barcode_image,
-       b.reward_title,
-       b.order_status_label,
-       b.delivery_option_label,
-       b.payment_status_label,
+       (select r.title from mywallet_reward_type_header r where r.id = b.redeem_reward_id) as reward_title,
+       case b.order_status when 10 then 'Pending' when 20 then 'Processing' when 30 then 'Delivered' end as order_status_label,
+       case b.deliver_option_id when 10 then 'Pick From Pharmacy' when 20 then 'Home Delivery' end as delivery_option_label,
+       case b.payment_status when 10 then 'Not Paid' when 20 then 'Paid Online' when 30 then 'Paid At Store' end as payment_status_label,
        b.barcode_image_view,
        b.item_id
 from market_place_order b;
@@ -1657,12 +1665,12 @@ select b.id,
        b.last_user,
        b.company_id,
        b.is_deleted,
-       b.attachment_marketplace_id1,
-       b.attachment_marketplace_id2,
-       b.attachment_mobile_id1,
-       b.attachment_mobile_id2,
-       b.attachment_store_id1,
-       b.attachment_store_id2,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 10 and m.is_deleted = false), 0) as attachment_marketplace_id1,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 20 and m.is_deleted = false), 0) as attachment_marketplace_id2,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 30 and m.is_deleted = false), 0) as attachment_mobile_id1,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 40 and m.is_deleted = false), 0) as attachment_mobile_id2,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 50 and m.is_deleted = false), 0) as attachment_store_id1,
+       coalesce((select max(m.id) from marketplace_item_attachment m where m.market_place_item_master_id = b.id and m.company_id = b.company_id and m.flag = 60 and m.is_deleted = false), 0) as attachment_store_id2,
        (select x.title from marketplace_item_group x where x.id = b.item_group_id) as item_group_name,
        (select x.title from marketplace_item_category x where x.id = b.item_category_id) as item_category_name,
        (select x.title from marketplace_item_family x where x.id = b.item_family_id) as item_family_name,
@@ -1685,17 +1693,16 @@ select b.id,
        b.file_data,
        b.image,
        b.category_name,
-       (select d.initial_price from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
-          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as initial_price,
-       (select d.reward_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
-          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as reward_value,
-       (select d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
-          and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as price_list_value,
+       coalesce(pl.initial_price, 0) as initial_price,
+       coalesce(pl.reward_value, 0)::numeric as reward_value,
+       coalesce(pl.price_list_value, 0) as price_list_value,
        b.serialno,
-       b.count,
-       null::integer as item_id,
-       b.quantity
-from marketplace_item_master b;
+       coalesce(b.count, 0) as count,
+       b.id as item_id,
+       coalesce(b.quantity, 0) as quantity
+from marketplace_item_master b
+left join lateral (select d.initial_price, d.reward_value, d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
+                      and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) pl on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
 create view marketplace_new_item_view as
@@ -1807,7 +1814,9 @@ select b.company_id,
        b.id,
        b.audience_type,
        b.item_id,
-       b.label,
+       case b.audience_type when 10 then (select g.title from mag_member_group g where g.id = b.item_id)
+                            when 20 then (select m.name from mag_my_product_member_segment m where m.id = b.item_id)
+                            when 30 then (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.item_id) end as label,
        b.create_date,
        b.create_user,
        b.last_update,
@@ -1932,7 +1941,7 @@ select b.id,
        b."order",
        b.active,
        b.company_id,
-       b.image,
+       (select a.file_data from mywallet_product_category_attachment a where a.product_category_id = b.id and a.is_deleted is not true order by a.id desc limit 1) as image,
        b.is_deleted,
        b.status,
        b.status_label,
@@ -1981,16 +1990,18 @@ select b.id,
        b.value,
        b.redumion_price,
        b.comment,
-       b.from_date,
-       b.to_date,
+       d.from_date,
+       d.to_date,
        b.visible_in_rules,
-       b.weight_vs_money,
-       null::boolean as mandatory_equiv,
-       null::integer as attachmentid,
-       null::integer as detail_id,
+       d.weight_vs_money,
+       d.mandatory_equiv,
+       (select max(a.id) from mywallet_reward_type_attachment a where a.mywallet_reward_type_header_id = b.id and a.is_deleted is not true) as attachmentid,
+       d.id as detail_id,
        b.icon,
        null::text as image
-from mywallet_reward_type_header b;
+from mywallet_reward_type_header b
+left join lateral (select x.id, x.from_date, x.to_date, x.weight_vs_money, x.mandatory_equiv from mywallet_reward_type_detail x
+                   where x.mywallet_reward_type_header_id = b.id and x.is_deleted is not true order by x.id desc limit 1) d on true;
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/SmartControlruleViewRepository.cs
 create view mywallet_smart_control_rule_view as

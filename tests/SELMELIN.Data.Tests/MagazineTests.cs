@@ -32,6 +32,26 @@ namespace SELMELIN.Data.Tests
 
         private static object Field(object anonymous, string name) { return anonymous.GetType().GetProperty(name).GetValue(anonymous); }
 
+        // A row put straight into a base table; the first column it returns.
+        private static int Row(string sql, params object[] values)
+        {
+            using (var cn = new NpgsqlConnection(Db))
+            {
+                cn.Open();
+                var cmd = new NpgsqlCommand(sql, cn);
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("p" + i, values[i]);
+                return (int)cmd.ExecuteScalar();
+            }
+        }
+
+        // A person of the company, registered at the date given.
+        private static int RegisteredMember(int company, DateTime registered)
+        {
+            int person = Row("insert into person(first_name, last_name, username, create_date) values ('Ann', 'Lee', @p0, @p1) returning person_id", "m" + Guid.NewGuid().ToString("N"), registered);
+            return Row("insert into company_people(company_id, person_id) values (@p0, @p1) returning person_id", company, person);
+        }
+
         // A company role with the person in it, as the role administration stores them.
         private static int NewRole(int company, int person, string code)
         {
@@ -91,7 +111,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Skin care " + company, read.category_description);
         }
         // J60: comments on an article come back with their replies and the article's title, a
-        // member's favourite article is listed for that member, and a search category is renamed.
+        // member's favourite article is listed for that member with its reward's title (a deleted
+        // one is not), and a search category is renamed.
         [Fact]
         public void J60_CommentsAndFavouritesReadBackAndSearchCategoryRenamed()
         {
@@ -99,11 +120,16 @@ namespace SELMELIN.Data.Tests
             var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
             var comments = new ArticleCommentService(Db, "Npgsql", FilesDb, "Npgsql");
             ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Hair " + company, status = (int)Enums.ArticleCategoryStatus.Published, active = true }, person, company, Login(person, company));
-            ArticleDetail article = articles.UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            int stars = Row("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
+            ArticleDetail article = articles.UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true, Reward_type_id = stars, reward_for_shearing = 5 }, person, company, Login(person, company));
+            ArticleDetail gone = articles.UpsertArticle(new ArticleDetail { title = "Gone", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
 
             ArticleCommentDetail first = comments.UpsertArticleComment(new ArticleCommentDetail { article_id = article.id, description = "Lovely", display_name = "Ann", rating = 4 }, person, company);
             comments.UpsertArticleComment(new ArticleCommentDetail { article_id = article.id, description = "Thanks", display_name = "Editor", parent_id = first.id, rating = 4 }, other, company);
             new ArticlePersonFavoriteService(Db, "Npgsql").UpsertArticlePersonFavorite(new ArticlePersonFavoriteDetail { person_id = person, article_id = article.id }, person, company);
+            new ArticlePersonFavoriteService(Db, "Npgsql").UpsertArticlePersonFavorite(new ArticlePersonFavoriteDetail { person_id = person, article_id = gone.id }, person, company);
+            gone.is_deleted = true;
+            articles.UpsertArticle(gone, person, company, Login(person, company));
             var searchCategories = new SearchCategoryService(Db, "Npgsql");
             SearchCategoryDetail searchCategory = searchCategories.UpsertSearchCategory(new SearchCategoryDetail { description = "Hair", active = true }, person, company);
             searchCategory.description = "Hair care";
@@ -117,6 +143,7 @@ namespace SELMELIN.Data.Tests
             Assert.Single(node.children);
             ArticleDetail favourite = Assert.Single(articles.GetFavouriteArticle(person, company));
             Assert.Equal("Hair " + company, favourite.category_description);
+            Assert.Equal("Stars", favourite.reward_title);
             Assert.Empty(articles.GetFavouriteArticle(other, company));
             Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
         }
@@ -136,6 +163,22 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(again);
             Assert.Equal(first.id, again.id);
             Assert.Equal(2, reads.Readcount(article));
+        }
+
+        // J60: an article put in a search category is listed there by its title, as an article.
+        [Fact]
+        public void J60_SearchCategoryListsItsArticleByTitleAndType()
+        {
+            int company = NewId(), person = NewId();
+            ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Hair", active = true }, person, company, Login(person, company));
+            ArticleDetail article = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql").UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            SearchCategoryDetail searchCategory = new SearchCategoryService(Db, "Npgsql").UpsertSearchCategory(new SearchCategoryDetail { description = "Styling", active = true }, person, company);
+            var items = new SearchItemService(Db, "Npgsql");
+            items.UpsertSearchItem(new SearchItemDetail { search_category_id = searchCategory.id, entity_type_id = (int)Enums.MagSearchEntityType.Article, entity_category_id = category.id, entity_id = article.id }, person, company);
+
+            var listed = Assert.Single(items.GetSearchItems(searchCategory.id));
+            Assert.Equal("Curls", listed.entity_name);
+            Assert.Equal("Article", listed.entity_type);
         }
 
         // J61: a member confirms a published event; the event is listed in its category with the
@@ -221,6 +264,28 @@ namespace SELMELIN.Data.Tests
             MyProductMemberSegmentDetail read = segments.GetMyProductMemberSegment(segment.id, company);
             Assert.Equal("Young adults", read.name);
             Assert.Equal("Active", read.status_label);
+        }
+        // J63: the members grid lists each person of the company once, device or not, with the
+        // segments the member is in and the count of the member's reviews.
+        [Fact]
+        public void J63_MembersGridListsEachMemberOfTheCompanyOnce()
+        {
+            int company = NewId(), admin = NewId();
+            int ann = RegisteredMember(company, DateTime.UtcNow), bo = RegisteredMember(company, DateTime.UtcNow);
+            RegisteredMember(company + 1, DateTime.UtcNow);
+            Row("insert into company_user_mobile_devices(person_id, company_id, imei) values (@p0, @p1, 'a'), (@p0, @p1, 'b') returning person_id", ann, company);
+            var segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Young adults", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
+            Row("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@p0, @p1, @p2) returning member_id", segment.id, company, ann);
+            Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) values (1, 'Good', @p0, @p1, false) returning id", ann, company);
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), sortField = "person_id", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).MagazineUsers1(paging, company);
+
+            var members = ((System.Collections.Generic.IEnumerable<MemberDTO>)Field(grid, "data")).ToList();
+            Assert.Equal(new[] { ann, bo }, members.Select(m => m.person_id));
+            Assert.Equal("Young adults", members[0].segment);
+            Assert.Equal("1", members[0].reviews);
+            Assert.Equal(2, Field(grid, "total_entries"));
         }
         // J60: the scheduled run publishes a draft whose publish date has passed, and the article
         // then appears in its category.
@@ -343,6 +408,40 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Closed", closed.status_label);
             Assert.Equal(0, closed.current_member_count);
         }
+        // J63: the invitations grid lists the company's invitations with the invited person's
+        // username.
+        [Fact]
+        public void J63_InvitationsGridShowsTheInvitedUsername()
+        {
+            int company = NewId(), admin = NewId();
+            int ann = RegisteredMember(company, DateTime.UtcNow);
+            new ArticleSendInvitationService(Db, "Npgsql").UpsertInvitation(new ArticleSendInvitationDetail { person_id = ann, description = "Write for us" }, admin, company);
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearchRewardTypeGroup(paging, company);
+
+            var listed = Assert.Single((System.Collections.Generic.IEnumerable<ArticleSendInvitation>)Field(grid, "Records"));
+            Assert.NotNull(listed.uname);
+            Assert.Equal(ann, Row("select person_id from person where username = @p0", listed.uname));
+        }
+
+        // J63: generating a segment by registration date adds the company's members with its
+        // attribute registered since the rule's date, and not one registered before it.
+        [Fact]
+        public void J63_SegmentGeneratedByRegistrationDateTakesTheMembersRegisteredSince()
+        {
+            int company = NewId(), admin = NewId(), hairColour = NewId();
+            var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");
+            var members = new[] { RegisteredMember(company, DateTime.UtcNow.AddDays(-1)), RegisteredMember(company, DateTime.UtcNow.AddDays(-2)), RegisteredMember(company, DateTime.UtcNow.AddDays(-30)) };
+            foreach (int member in members)
+                memberFields.UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = member, custom_field_setting_id = hairColour, value = 1 }, admin, company);
+            MyProductMemberSegmentDetail segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "New", status = (int)Enums.MagMyProductMemberSegmentStatus.Active, user_registered_from = DateTime.UtcNow.AddDays(-7) }, admin, company);
+            new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegmentCustomAttribute(new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeVM> { new MyProductMemberSegmentCustomAttributeVM { param_id = hairColour, items = new System.Collections.Generic.List<MyProductMemberSegmentCustomAttributeListValue> { new MyProductMemberSegmentCustomAttributeListValue { attribute_id = 1 } } } }, segment.id, admin, company);
+
+            var generated = new MyProductMemberSegmentMemberService(Db, "Npgsql").GenerateMemberListByMemberSegmentId(segment.id, admin, company);
+
+            Assert.Equal(members.Take(2).OrderBy(p => p), generated.Select(m => m.member_id).OrderBy(p => p));
+        }
         // J63: a member is put only in the active segments whose attribute one of the
         // member's own custom fields holds, and a member group lists the people in it.
         [Fact]
@@ -424,6 +523,7 @@ namespace SELMELIN.Data.Tests
             int company = NewId(), person = NewId();
             var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
             ProductCategoryDetail hair = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Hair", active = true, status = (int)Enums.ProductCategoryStatus.Published }, person, company);
+            categories.UpdateProductCategoryIdInProductCategoryAttachment(hair.id, categories.InsertPendingProductCategoryAttachment(new ProductCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
             categories.UpsertProductCategory(new ProductCategoryDetail { description = "Shampoo", parent_id = hair.id, active = true, status = (int)Enums.ProductCategoryStatus.Draft }, person, company);
             categories.UpsertProductCategory(new ProductCategoryDetail { description = "Elsewhere", active = true }, person, company + 1);
 
@@ -431,10 +531,31 @@ namespace SELMELIN.Data.Tests
 
             var root = Assert.Single(tree.nodes);
             Assert.Equal("Hair", root.description);
+            Assert.Equal("data:image/png;base64,AQID", root.image);
             Assert.True(root.folder);
             var child = Assert.Single(root.children);
             Assert.Equal("Shampoo", child.description);
             Assert.Equal("Draft", child.status_label);
+        }
+        // J60: an image saved for an article, event or search category comes back with the
+        // category in the company's tree.
+        [Fact]
+        public void J60_CategoryImagesComeBackInTheirTrees()
+        {
+            int company = NewId(), person = NewId();
+            var articles = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            var events = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            var searches = new SearchCategoryService(Db, "Npgsql");
+            int article = articles.UpsertCategory(new ArticleCategoryDetail { description = "Hair", active = true }, person, company, Login(person, company)).id;
+            int evt = events.UpsertEventCategory(new EventCategoryDetail { description = "Workshops", active = true }, person, company, Login(person, company)).id;
+            int search = searches.UpsertSearchCategory(new SearchCategoryDetail { description = "Hair", active = true }, person, company).id;
+            articles.UpdateCategoryIdInCategoryAttachment(article, articles.InsertPendingCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
+            events.UpdateEventCategoryIdInEventCategoryAttachment(evt, events.InsertPendingEventCategoryAttachment(new EventCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
+            searches.UpdateSearchCategoryIdInSearchCategoryAttachment(search, searches.InsertPendingSearchCategoryAttachment(new SearchCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id);
+
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetArticleCategoryTree(company, Login(person, company)).nodes).image);
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(events.GetEventCategoryTree(company, Login(person, company)).nodes).image);
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(searches.GetSearchCategoryTree(company).nodes).image);
         }
     }
 }

@@ -261,8 +261,8 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.GetItemByBarcode(barcode, company + 1));
         }
 
-        // J55: an order placed from the app is priced from today's price list, plus shipping, and
-        // shows in the buyer's order history as pending.
+        // J55: an order placed from the app is priced from today's price list, plus shipping,
+        // shows in the buyer's order history as pending, and opens with its status labels.
         [Fact]
         public void J55_AppOrderPricedFromThePriceListShowsInOrderHistory()
         {
@@ -286,6 +286,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(orderId, order.id);
             Assert.Equal(28m, order.final_price);
             Assert.Equal((int)POCOs.Enums.OrderStatus.Pending, order.order_status);
+            service.UpdatePoiOrderStatus(new MarketplaceOrder_Detail { id = orderId, order_status = (int)POCOs.Enums.OrderStatus.Processing, payment_status = (int)POCOs.Enums.MarketPlaceOrderPaymentStatus.PAID_ONLINE }, person);
+            var opened = service.GetOrders(orderId, company, new LoginInfo());
+            Assert.Equal("Processing / Paid Online", opened.order_status_label + " / " + opened.payment_status_label);
+        }
+
+        // J55: the marketplace items grid lists the company's items, one without a price, with
+        // their price list values.
+        [Fact]
+        public void J55_ItemsGridListsItemsWithAndWithoutAPrice()
+        {
+            int company = NewCompany();
+            var service = new MarketPlaceItemServices(Db, "Npgsql");
+            var soap = service.UpsertItem(new MarketPlaceItemDetail { title = "Soap", item_full_title = "Olive soap", item_code = "S1", active = true, visible = true }, 5, company, new LoginInfo());
+            service.UpsertItem(new MarketPlaceItemDetail { title = "Towel", item_full_title = "Beach towel", item_code = "T1", active = true, visible = true }, 5, company, new LoginInfo());
+            PriceItem(company, soap.id, 12.5m, 4);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "title", sortOrder = "asc", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SELMELIN.Data.SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearcMarketPlaceItem(paging, company);
+
+            Assert.NotNull(grid);
+            var items = (List<MarketPlaceItem>)grid.GetType().GetProperty("items").GetValue(grid);
+            Assert.Equal(new[] { "Soap:12.5:4", "Towel:0:0" }, items.Select(i => i.title + ":" + i.price_list_value + ":" + i.reward_value).ToArray());
         }
 
         // J56: a redemption item is saved, priced in points of a reward type, and read back
@@ -561,6 +583,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Buy", untranslated.language_detail.Single(x => x.key == key).value);
         }
 
+        // J57: the static texts grid lists each text of the company once, whatever its
+        // translations, and not a deleted text.
+        [Fact]
+        public void J57_StaticTextsGridListsEachTextOnceButNotDeletedOnes()
+        {
+            int company = NewCompany();
+            var languages = new MobileLanguageService(Db, "Npgsql");
+            var texts = new LanguageStaticTextService(Db, "Npgsql");
+            var ok = texts.UpsertLanguageStaticText(new LanguageStaticTextDetail { code = "BTN_OK", name = "OK" }, 5, company);
+            ok.LanguageDetail = new[] { "el", "de" }.Select(code => new LanguageKeyValueDetail { language_id = languages.UpsertMobileLanguage(new MobileLanguageDetail { language_code = code + company, language_title = code, is_active = true }).language_id, value = "Ok " + code }).ToList();
+            texts.UpsertLanguageStaticTextWithKeyValue(ok, 5, company);
+            var gone = texts.UpsertLanguageStaticText(new LanguageStaticTextDetail { code = "BTN_GONE", name = "Gone" }, 5, company);
+            gone.LanguageDetail = new List<LanguageKeyValueDetail> { new LanguageKeyValueDetail { language_id = ok.LanguageDetail[0].language_id, value = "Gone el" } };
+            texts.UpsertLanguageStaticTextWithKeyValue(gone, 5, company);
+            Scalar<int>("update mobile_app_language_static_text set is_deleted = true where id = @p0 returning id", gone.id);
+
+            object grid = texts.SearchMobileTranslation(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "code", sortOrder = "ASC" }, company);
+
+            Assert.Equal(new[] { "BTN_OK" }, ((IEnumerable<LanguageStaticText>)grid.GetType().GetProperty("Data").GetValue(grid)).Select(t => t.code));
+            Assert.Equal(1, grid.GetType().GetProperty("TotalRecords").GetValue(grid));
+        }
+
         // J59: the locator lists a company's POIs nearest first, with their distance in km from
         // the caller.
         [Fact]
@@ -665,21 +709,26 @@ namespace SELMELIN.Data.Tests
         }
 
         // J51: reward types saved on the rewards screen are listed by its search, for their
-        // company only, and a title already taken is found whatever its case.
+        // company only, with the dates, weight and image of what was saved, and a title already
+        // taken is found whatever its case.
         [Fact]
         public void J51_SavedRewardTypesAreListedAndATakenTitleIsFound()
         {
             int company = NewCompany();
             var service = new RewardTypeService(Db, "Npgsql");
             Action<string, int> save = (title, owner) => service.UpsertRewardType(new RewardTypeDetail { title = title + " " + company, Detail = new List<RewardTypeDet>() }, 5, owner);
-            save("Stars", company);
+            int icon = service.InsertPendingAttachment(new POCOs.MyWallet.RewardTypeAttachment { file_data = new byte[] { 1 }, company_id = company }, 5, company).id;
+            service.UpsertRewardType(new RewardTypeDetail { title = "Stars " + company, attachmentId = icon, Detail = new List<RewardTypeDet> { new RewardTypeDet { from_date = new DateTime(2030, 1, 1), to_date = new DateTime(2030, 12, 31), weight_vs_money = 2.5m, mandatory_equiv = true } } }, 5, company);
             save("Miles", company);
             save("Coins", company + 1);
 
             object found = service.SearchRewardType(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "title", sortOrder = "ASC" }, company);
-            var listed = ((IEnumerable<RewardType>)found.GetType().GetProperty("Data").GetValue(found)).Select(r => r.title).ToArray();
+            var listed = ((IEnumerable<RewardType>)found.GetType().GetProperty("Data").GetValue(found)).ToArray();
 
-            Assert.Equal(new[] { "Miles " + company, "Stars " + company }, listed);
+            Assert.Equal(new[] { "Miles " + company, "Stars " + company }, listed.Select(r => r.title));
+            var stars = listed[1];
+            Assert.Equal("2030-01-01 2030-12-31 2.5 True " + icon, stars.from_date.ToString("yyyy-MM-dd") + " " + stars.to_date.ToString("yyyy-MM-dd") + " " + stars.weight_vs_money + " " + stars.mandatory_equiv + " " + stars.attachmentId);
+            Assert.True(stars.detail_id > 0);
             Assert.Single(service.IsExist_List("STARS " + company, DateTime.Today, DateTime.Today));
         }
 
@@ -710,7 +759,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // J54: the category tree shows the item categories saved, each under its parent in
-        // order.
+        // order, with its counts of child categories and items, and a category shows its image.
         [Fact]
         public void J54_CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
         {
@@ -720,13 +769,31 @@ namespace SELMELIN.Data.Tests
                 service.UpsertItemCategory(new ItemCategoryDetail { description = name, parent_id = parent, order = order, active = true }, 5, company);
             var soaps = add("Soaps", 0, 0);
             add("Rose", soaps.id, 1);
-            add("Olive", soaps.id, 0);
+            var olive = add("Olive", soaps.id, 0);
+            service.UpdateItemCategoryIdInProductCategoryAttachment(soaps.id, service.InsertPendingItemCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, 5, company).id);
+            Scalar<int>("insert into marketplace_item_multiple_category(item_id, item_category_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning id", NewCompany(), olive.id, company);
 
             var tree = service.GetItemCategoryTree(company);
 
             var root = Assert.Single(tree.nodes);
             Assert.Equal("Soaps", root.description);
-            Assert.Equal(new[] { "Olive", "Rose" }, root.children.Select(c => c.description).ToArray());
+            Assert.Equal(2, root.category_count);
+            Assert.Equal(new[] { "Olive:1", "Rose:0" }, root.children.Select(c => c.description + ":" + c.product_count).ToArray());
+            Assert.Equal("data:image/png;base64,AQID", service.GetItemCategoryView(company, soaps.id).image);
+        }
+
+        // J53: the image saved for a wallet product category comes back with it in the category
+        // tree of both product services.
+        [Fact]
+        public void J53_WalletProductCategoryTreesShowTheCategorysImage()
+        {
+            int company = NewCompany();
+            var service = new MyWalletProductCategoryService(Db, "Npgsql");
+            var category = service.UpsertProductCategory(new MyWalletProductCategoryDetail { description = "Soaps", active = true }, 5, company);
+            service.UpdateProductCategoryIdInProductCategoryAttachment(category.id, service.InsertPendingProductCategoryAttachment(new MyWalletProductCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, 5, company).id);
+
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(service.GetProductCategoryTree(company).nodes).image);
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(new SELMELIN.Data.Services.MyWallet.Product.ProductVersion.MyWalletProductCategoryService(Db, "Npgsql").GetProductCategoryTree(company).nodes).image);
         }
 
         // J55: the cart lists every item put in it, with or without an image, under the cart
