@@ -290,11 +290,12 @@ namespace SELMELIN.Data.Tests
             LoginInfo user = NewUser();
             var targets = new TargetsManager(new ApplicationDbContext());
             var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "priority", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+            DateTime day = new DateTime(2040, 1, 1).AddDays(user.company % 20000); // a similar rule of any company blocks a save
             dynamic grid;
             using (new SignedIn(user))
             {
                 foreach (var priority in new[] { TargetHintPriority.Highest, TargetHintPriority.Normal })
-                    targets.SaveTargetHintRule(new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today, hint = "call first", employee_category = 1, groups = "", stores = "", priority = (int)priority }, user.company, user.person_id, "en", "");
+                    targets.SaveTargetHintRule(new TargetHintRule { date_from = day, date_to = day, hint = "call first", employee_category = 1, groups = "", stores = "", priority = (int)priority }, user.company, user.person_id, "en", "");
                 grid = new SearchEngine(new ApplicationDbContext()).SearchTargetHintRules(user, paging);
             }
 

@@ -276,7 +276,7 @@ namespace SELMELIN.Data.Tests
             Row("insert into company_user_mobile_devices(person_id, company_id, imei) values (@p0, @p1, 'a'), (@p0, @p1, 'b') returning person_id", ann, company);
             var segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Young adults", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
             Row("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@p0, @p1, @p2) returning member_id", segment.id, company, ann);
-            Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) values (1, 'Good', @p0, @p1, false) returning id", ann, company);
+            Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) values (-1, 'Good', @p0, @p1, false) returning id", ann, company);
             var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), sortField = "person_id", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
 
             object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).MagazineUsers1(paging, company);
