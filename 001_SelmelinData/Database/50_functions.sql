@@ -525,7 +525,7 @@ with visits as (
     where h.person_id = p_person_id and t.company_id = p_company_id and t.task_type = 3
       and h.action_date >= p_start::timestamp and h.action_date < p_end::date + 1
     group by t.task_id, t.store_id, t.quick_response)
-select v.task_id, v.store_id, s.description, s.location_descr, trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')),
+select v.task_id, v.store_id, coalesce(s.description, ''), coalesce(s.location_descr, ''), trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')),
        (select count(*) from company_task x
          where x.company_id = p_company_id and x.task_type = 3 and x.store_id = v.store_id
            and (x.task_id in (select task_id from visits)
@@ -812,8 +812,9 @@ $$;
 
 -- Questions of a level (or of the level's library when the level uses the entire library) with their points: as the
 -- answer scoring counts them, the sum of the points of the question's choices at the level (the library's default
--- points of its choices when the level uses the entire library). A library row carries its cat_question_add_library id
--- as cat_level_question_id too, the id by which the simulation's answered list leaves it out.
+-- points of its choices when the level uses the entire library). A library row carries its cat_question_add_library id,
+-- negated so as not to meet a level question's id, as cat_level_question_id: the id by which the simulation's answered
+-- list leaves it out.
 create function cat_level_questions(p_is_entire_library boolean, p_level_id integer, p_library_id integer)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer, display_order integer)
@@ -829,7 +830,7 @@ join cat_question q on q.id = lq.cat_question_id and coalesce(q.is_active, true)
 join cat_setting_level sl on sl.id = lq.cat_setting_level_id
 where not p_is_entire_library and lq.cat_setting_level_id = p_level_id and coalesce(lq.is_deleted, false) = false
 union all
-select al.id, al.cat_que_id, p_level_id,
+select -al.id, al.cat_que_id, p_level_id,
        coalesce((select sum(c.default_point) from cat_question_choice c where c.question_id = al.cat_que_id), 0)::numeric,
        sl.weight::numeric, true, al.id, al.library_id, al.display_order
 from cat_question_add_library al

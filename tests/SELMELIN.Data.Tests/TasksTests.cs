@@ -742,7 +742,7 @@ namespace SELMELIN.Data.Tests
             int person = repo.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Lena', 'Moss', '') returning person_id").Single();
             foreach (var (name, at) in new[] { ("Harbour", new DateTime(2025, 11, 10, 9, 15, 0)), ("Hill", new DateTime(2025, 11, 30, 16, 20, 0)), ("Quay", new DateTime(2025, 12, 1, 8, 0, 0)) })
             {
-                int store = repo.QueryContext<int>("insert into company_stores (company_id, store_code, description, location_descr, active) values (" + company + ", 'S1', '" + name + "', 'North', true) returning store_id").Single();
+                int store = repo.QueryContext<int>("insert into company_stores (company_id, store_code, description, location_descr, active) values (" + company + ", 'S1', '" + name + "', " + (name == "Hill" ? "null" : "'North'") + ", true) returning store_id").Single();
                 Task visit = repo.Insert(new Task { title = "Visit " + name, description = "", company_id = company, store_id = store, task_type = 3, status = (int)Enums.TaskStatus.Resolved, quick_response = "Shelves full", priority = 20, create_user = 8, last_user = 8, visible_from = at, start_date = at, deadline = at });
                 history.Insert(new TaskHistory { task_id = visit.task_id, person_id = person, company_id = company, action_date = at, action_type = (int)Enums.MyTasksEvent.StartTask });
                 history.Insert(new TaskHistory { task_id = visit.task_id, person_id = person, company_id = company, action_date = at.AddMinutes(50), action_type = (int)Enums.MyTasksEvent.ResolvedTask });
@@ -757,12 +757,13 @@ namespace SELMELIN.Data.Tests
                 var cells = sheet.Cells.Select(c => c.Text).ToList();
                 Assert.StartsWith("ΕΠΙΣΚΕΨΕΙΣ", sheet.Name);
                 Assert.Equal(new[] { "Harbour", "Hill" }, new[] { sheet.Cells[1, 2].Text, sheet.Cells[2, 2].Text });
-                Assert.Equal(new[] { "North", "Lena Moss" }, new[] { sheet.Cells[2, 3].Text, sheet.Cells[2, 4].Text });
+                Assert.Equal(new[] { "North", "", "Lena Moss" }, new[] { sheet.Cells[1, 3].Text, sheet.Cells[2, 3].Text, sheet.Cells[2, 4].Text });
                 Assert.Subset(new HashSet<string>(cells), new HashSet<string> { "9:15", "10:05", "16:20", "17:10" });
                 Assert.DoesNotContain("Quay", cells);
             }
         }
-            // J23: moving the finalize date of a published action whose due date has passed marks it
+
+        // J23: moving the finalize date of a published action whose due date has passed marks it
         // overdue, and its reclassified tasks wait for distribution again: the action is listed
         // for distribution.
         [Fact]
