@@ -384,7 +384,8 @@ namespace SELMELIN.Data.Tests
         [Fact]
         public void J63_ScheduledRunsFillAndEmptyADueSegment()
         {
-            int company = NewId(), admin = NewId(), blonde = NewId(), dark = NewId(), hairColour = NewId();
+            int company = NewId(), admin = NewId(), dark = NewId(), hairColour = NewId();
+            int blonde = RegisteredMember(company, DateTime.UtcNow); // with no age, country or status
             var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
             var attributes = new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql");
             var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -447,7 +448,8 @@ namespace SELMELIN.Data.Tests
         [Fact]
         public void J63_MemberJoinsTheSegmentsOfItsOwnFieldsAndGroupsListTheirMembers()
         {
-            int company = NewId(), admin = NewId(), blonde = NewId(), dark = NewId(), hairColour = NewId();
+            int company = NewId(), admin = NewId(), dark = NewId(), hairColour = NewId();
+            int blonde = RegisteredMember(company, DateTime.UtcNow); // with no age, country or status
             var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
             var attributes = new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql");
             var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");

@@ -358,9 +358,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                     // max 5 admits totals of 2 to 5.
                     sql += " AND (pms.user_article_total_comment_min IS NULL OR pms.user_article_total_comment_min <= " + detail.article_total_comment + ")";
                     sql += " AND (pms.user_article_total_comment_max IS NULL OR pms.user_article_total_comment_max >= " + detail.article_total_comment + ")";
-                    sql += " AND (pms.user_status IS NULL OR pms.user_status = " + detail.user_status + ")";
-                    sql += " AND (pms.user_age IS NULL OR pms.user_age = " + detail.user_age + ")";
-                    sql += " AND (pms.user_country IS NULL OR pms.user_country = " + detail.user_country + ")";
+                    // A member's missing status, age or country meets no bound that a segment sets.
+                    sql += " AND (pms.user_status IS NULL OR pms.user_status = " + (detail.user_status.HasValue ? detail.user_status.ToString() : "NULL") + ")";
+                    sql += " AND (pms.user_age IS NULL OR pms.user_age = " + (detail.user_age.HasValue ? detail.user_age.ToString() : "NULL") + ")";
+                    sql += " AND (pms.user_country IS NULL OR pms.user_country = " + (detail.user_country.HasValue ? detail.user_country.ToString() : "NULL") + ")";
                 }
 
 
