@@ -1704,6 +1704,22 @@ from marketplace_item_master b
 left join lateral (select d.initial_price, d.reward_value, d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
                       and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) pl on true;
 
+-- sql:001_SelmelinData/src/SearchEngine.35.cs (the items grid filtered by category): an item once for each category
+-- it is in (marketplace_item_multiple_category), under that category.
+create view marketplace_item_multiple_category_view as
+select v.id, v.title, v.barcode, v.item_full_title, v.description, v.item_group_id, v.item_family_id, v.item_subfamily_id,
+       c.item_category_id, v.item_manufacturer, v.active, v.market_place_item, v.store_item, v.mobile_item, v.comment1,
+       v.comment2, v.create_date, v.create_user, v.last_update, v.last_user, v.company_id, v.is_deleted,
+       v.attachment_marketplace_id1, v.attachment_marketplace_id2, v.attachment_mobile_id1, v.attachment_mobile_id2,
+       v.attachment_store_id1, v.attachment_store_id2, v.item_group_name,
+       (select x.title from marketplace_item_category x where x.id = c.item_category_id) as item_category_name,
+       v.item_family_name, v.item_subfamily_name, v.vat_name, v.marketplace_price_value, v.store_price_value, v.item_code,
+       v.alt_item_code, v.salaable, v.tab_1_name, v.tab_2_name, v.tab_1_details, v.tab_2_details, v.relateditems,
+       v.minimum_stock, v.vat_code, v.out_of_stock, v.visible, v.file_data, v.image, v.category_name, v.initial_price,
+       v.reward_value, v.price_list_value, v.serialno, v.count, v.item_id, v.quantity
+from marketplace_item_view v
+join marketplace_item_multiple_category c on c.item_id = v.id and c.company_id = v.company_id and coalesce(c.is_deleted, false) = false;
+
 -- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
 create view marketplace_new_item_view as
 select b.id,

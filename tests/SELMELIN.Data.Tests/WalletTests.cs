@@ -292,9 +292,9 @@ namespace SELMELIN.Data.Tests
         }
 
         // J55: the marketplace items grid lists the company's items, one without a price, with
-        // their price list values.
+        // their price list values, and filtered by a category the items of that category.
         [Fact]
-        public void J55_ItemsGridListsItemsWithAndWithoutAPrice()
+        public void J55_ItemsGridListsItemsWithAndWithoutAPriceAndByCategory()
         {
             int company = NewCompany();
             var service = new MarketPlaceItemServices(Db, "Npgsql");
@@ -308,6 +308,11 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(grid);
             var items = (List<MarketPlaceItem>)grid.GetType().GetProperty("items").GetValue(grid);
             Assert.Equal(new[] { "Soap:12.5:4", "Towel:0:0" }, items.Select(i => i.title + ":" + i.price_list_value + ":" + i.reward_value).ToArray());
+
+            int category = Scalar<int>("insert into marketplace_item_multiple_category(item_id, item_category_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning item_category_id", soap.id, company % 1000000, company);
+            paging.filter.Add(new Binarytree.Data.Extenders.FilterNode(category.ToString(), "item_category_id", "equals"));
+            grid = new SELMELIN.Data.SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearcMarketPlaceItem(paging, company);
+            Assert.Equal("Soap", Assert.Single((List<MarketPlaceItem>)grid.GetType().GetProperty("items").GetValue(grid)).title);
         }
 
         // J56: a redemption item is saved, priced in points of a reward type, and read back
