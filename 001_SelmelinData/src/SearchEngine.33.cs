@@ -99,8 +99,8 @@ namespace SELMELIN.Data
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref Exdo, ref Sql, Paging);
-                Records = repo.GetData(Sql, Exdo, pagingParams: pagingParams);
-                totalrecords = repo.GetTotalCount(Sql, Exdo, pagingParams: pagingParams);
+                Records = repo.GetData(Exdo, Sql, pagingParams: pagingParams);
+                totalrecords = repo.GetTotalCount(Exdo, Sql, pagingParams: pagingParams);
 
             }
             else

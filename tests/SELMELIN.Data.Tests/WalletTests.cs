@@ -244,7 +244,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2.5m, rows[1].weight);
         }
 
-        // J54: an item saved in the marketplace catalogue is found by its barcode.
+        // J54: an item saved in the marketplace catalogue is found by its barcode, and listed by the
+        // catalogue's item search of its company.
         [Fact]
         public void J54_ItemSavedInTheCatalogueIsFoundByItsBarcode()
         {
@@ -259,6 +260,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.id, found.id);
             Assert.Equal("Olive soap", found.item_full_title);
             Assert.Null(service.GetItemByBarcode(barcode, company + 1));
+            object grid = new SELMELIN.Data.SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearchMarketPlaceItem(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" }, company);
+            Assert.Equal(saved.id, ((IEnumerable<MarketPlaceItem>)grid.GetType().GetProperty("Records").GetValue(grid)).Single().id);
         }
 
         // J55: an order placed from the app is priced from today's price list, plus shipping,
