@@ -1217,12 +1217,12 @@ $$;
 create function scn_set_imported_records_for_calculation(p_batch_id text) returns integer language sql as
 $$ select scn_take_imported_values(p_batch_id::uuid, null, null, null, null) $$;
 
+-- Calculates each scorecard period a batch holds; scn_scorecard_calculate_data takes the period's imported values in first.
 create function scn_calculate_batch(p_batch_id text, p_company_id integer, p_person_id integer) returns boolean language plpgsql as
 $$
 declare r record;
 begin
     update scn_scorecard_imported_values_batch_info_log set calculation_start_datetime = utcnow() where batch_id = p_batch_id::uuid;
-    perform scn_set_imported_records_for_calculation(p_batch_id);
     for r in select distinct scorecard_id, period_id from scn_scorecard_imported_values where batch_id = p_batch_id::uuid loop
         perform scn_scorecard_calculate_data(r.scorecard_id, r.period_id, 0, p_company_id, p_person_id);
         perform scn_scorecard_calculate_total_points(r.scorecard_id, r.period_id, p_company_id, p_person_id);
