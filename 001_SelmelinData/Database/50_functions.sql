@@ -927,11 +927,12 @@ begin
                count(distinct ac.id)::text as comments, $1 as company_id
           from person p
           join company_people cp on cp.person_id = p.person_id and cp.company_id = $1
+          left join mag_article_comment ac on ac.create_user = p.person_id and coalesce(ac.is_deleted, false) = false
+         where p.person_id in (select p.person_id from person p
           left join mag_member_custom_field mcf on mcf.person_id = p.person_id and coalesce(mcf.is_deleted, false) = false
           left join mag_member_group_member mgm on mgm.person_id = p.person_id and coalesce(mgm.is_deleted, false) = false
           left join mag_my_product_member_segment_member mpms on mpms.member_id = p.person_id
-          left join mag_article_comment ac on ac.create_user = p.person_id and coalesce(ac.is_deleted, false) = false
-         where true ' || coalesce(p_filter, '') ||
+         where true ' || coalesce(p_filter, '') || ')' ||
        ' group by p.person_id ' || coalesce(p_having_order, '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end

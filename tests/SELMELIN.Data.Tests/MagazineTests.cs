@@ -492,6 +492,27 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(rows[0].registered_date);
             Assert.Equal(2, Field(grid, "total_entries"));
         }
+        // J63: the members grid filtered by a group and to at most two comments lists a member with
+        // two comments, two groups, two custom fields and two segments: each comment counts once.
+        [Fact]
+        public void J63_MembersGridCountsEachCommentOnceForTheCommentFilter()
+        {
+            int company = NewId(), group = NewId();
+            int member = NewMember(company, "m" + company, 2);
+            foreach (int g in new[] { group, NewId() })
+            {
+                Row("insert into mag_member_group_member(person_id, member_group_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning id", member, g, company);
+                Row("insert into mag_member_custom_field(person_id, custom_field_setting_id, value, company_id, is_deleted) values (@p0, @p1, 1, @p2, false) returning id", member, NewId(), company);
+                Row("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@p0, @p1, @p2) returning member_id", NewId(), company, member);
+            }
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode(group.ToString(), "group", "equals"), new FilterNode("2", "comments_count_end", "<=") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MagazineUsers(paging, company);
+
+            MemberDTO row = Assert.Single((IEnumerable<MemberDTO>)Field(grid, "data"));
+            Assert.Equal(member, row.person_id);
+            Assert.Equal("2", row.comments);
+        }
         // J63: the segments grid, filtered by a member, lists the segments that hold that member
         // (not one that holds only another member), sorted by their start date.
         [Fact]
