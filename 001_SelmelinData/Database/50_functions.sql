@@ -1187,12 +1187,20 @@ $$;
 
 -- The calculated rankings of a scorecard's period: under each ranking parameter of the scorecard whose calculation is
 -- Excluded (1) or General (2) (ScorecardRankingCalculationMethodsEnum), each entity's total points and rank, as the
--- preview reads them (GetScorecardPreviewRankings). Excluded entities are not ranked, and the rows that
+-- preview reads them (GetScorecardPreviewRankings). Excluded entities are not ranked: their rows under these
+-- parameters get value 0 and rank 0 (kept, so the preview shows them excluded), and the rows that
 -- UpdateExcludedRankings writes for them stay.
 create function scn_scorecard_calculate_ranking(p_scorecard_id integer, p_period_id integer, p_company_id integer,
                                                 p_person_id integer) returns boolean language plpgsql as
 $$
 begin
+    update scn_scorecard_data_ranking d set ranking_value = 0, total_ranking_no = 0, last_user = p_person_id, last_update = utcnow()
+     where d.scorecard_id = p_scorecard_id and d.period_id = p_period_id and d.company_id = p_company_id
+       and d.ranking_parameter_id in (select rp.id from scn_scorecard_ranking r
+                                        join scn_ranking_parameters_management rp on rp.id = r.ranking_parameter_id and rp.company_id = r.company_id and rp.calculation_id in (1, 2)
+                                       where r.scorecard_id = p_scorecard_id and r.company_id = p_company_id and coalesce(r.is_deleted, false) = false)
+       and exists (select 1 from scn_scorecard_data_exclusion e where e.scorecard_id = d.scorecard_id and e.period_id = d.period_id
+                      and e.entity_id = d.entity_id and e.excluded and coalesce(e.is_deleted, false) = false);
     with ranked as (
     select tp.scorecard_id, tp.period_id, tp.entity_id, tp.total_points_with_incremental_factor as ranking_value, rp.id as ranking_parameter_id,
            (rank() over (partition by rp.id order by tp.total_points_with_incremental_factor desc nulls last))::integer as total_ranking_no

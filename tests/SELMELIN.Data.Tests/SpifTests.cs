@@ -660,6 +660,46 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 1m, 2m, parameterID }, rankings.Where(r => r.entity_id == second).Select(r => r.ranking_parameter_id).OrderBy(r => r));
         }
 
+        // J31: a ranked person then excluded from the ranking (SaveRankingExclusion) is shown in the preview, once the
+        // ranking is calculated again, as excluded at rank 0, and the other person at rank 1.
+        [Fact]
+        public void J31_PersonExcludedAfterRankingIsRankedZeroOnRecalculation()
+        {
+            int companyID = NewId(), personID = NewId(), first = NewId(), second = NewId(), parameterID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            string files = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
+            var scorecards = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", files, "Npgsql", new ApplicationDbContext());
+            Action<string> sql = text =>
+            {
+                using (var cnn = new Npgsql.NpgsqlConnection(Db))
+                {
+                    cnn.Open();
+                    new Npgsql.NpgsqlCommand(text, cnn).ExecuteNonQuery();
+                }
+            };
+            sql($"insert into scn_ranking_parameters_management(id, title, mapping_name, calculation_id, company_id, is_deleted) values ({parameterID}, 'General', 'General', 2, {companyID}, false)");
+            var saved = scorecards.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, ranking_calculation = true, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement> { new RankingParametersManagement { id = parameterID, is_selected = true } } },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
+                Kpis = new List<ScorecardKpi>(), HyperAchRules = new List<ScorecardRules>(), IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+            int scorecardID = saved.BasicInfo.id, periodID = saved.Periods[0].PeriodItems[0].id;
+            sql($"insert into scn_scorecard_total_points(scorecard_id, period_id, entity_id, total_points_with_incremental_factor, company_id, is_deleted) values ({scorecardID}, {periodID}, {first}, 50, {companyID}, false), ({scorecardID}, {periodID}, {second}, 30, {companyID}, false)");
+            Assert.True(scorecards.RacalculateRankingDataForScorecard(scorecardID, periodID, companyID, personID));
+
+            Assert.True(new SELMELIN.Data.Services.RankingExclusionsManagementService(Db, "Npgsql", files, "Npgsql").SaveRankingExclusion(new ScorecardRankingExclusionDTO { scorecard_id = scorecardID, period_id = periodID, entity_id = first, excluded = true }, companyID, personID));
+            Assert.True(scorecards.RacalculateRankingDataForScorecard(scorecardID, periodID, companyID, personID));
+
+            Func<int, string> rank = entity =>
+            {
+                var ranking = Assert.Single(scorecards.GetScorecardPreview(scorecardID, entity, periodID, companyID).Rankings);
+                return ranking.total_ranking_no + " " + ranking.ranking_value + " " + ranking.excluded;
+            };
+            Assert.Equal("0 0 True", rank(first));
+            Assert.Equal("1 30 False", rank(second));
+        }
+
         // J31: a KPI scale template of the signed-in user's company is saved, read back by id and
         // then kept only as deleted.
         [Fact]
