@@ -1500,14 +1500,15 @@ begin
 end
 $$;
 
--- Approved SPIFs whose release date has come are published; published ones past their end date are pending
--- finalization, or closed once their finalize date has passed too (the rules of SPIFundsManager.UpdateSPIFHeader).
+-- Approved SPIFs (of status Approved, or still Pending as their approval leaves them) whose start date has come are
+-- published; published ones past their end date are pending finalization, or closed once their finalize date has
+-- passed too (the rules of SPIFundsManager.UpdateSPIFHeader).
 create function spif_publish_spifs() returns integer language plpgsql as
 $$
 declare n integer; k integer;
 begin
     update spif_header set status = 30, last_update = now()
-     where status = 70 and coalesce(is_approved, false) and coalesce(release_date, start_date) <= now() and coalesce(is_deleted, false) = false;
+     where status in (20, 70) and coalesce(is_approved, false) and start_date <= now() and coalesce(is_deleted, false) = false;
     get diagnostics n = row_count;
     update spif_header set status = case when finalize_date < now() then 50 else 60 end, last_update = now()
      where status = 30 and end_date < now() and coalesce(is_deleted, false) = false;

@@ -150,16 +150,17 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
         }
 
-        // J29: the publish procedure publishes an approved SPIF past its start (whose items the active item lookup
-        // then finds) and moves a published one past its end to pending finalization, or to closed once its
-        // finalize date has passed; a copy of a SPIF is listed among the drafts.
+        // J29: the publish procedure publishes an approved SPIF past its start, of status Approved or still Pending
+        // as its approval leaves it (whose items the active item lookup then finds), not one starting later, and
+        // moves a published one past its end to pending finalization, or to closed once its finalize date has
+        // passed; a copy of a SPIF is listed among the drafts.
         [Fact]
         public void J29_PublishProcedureMovesSpifsOnAndACopyIsADraft()
         {
             int companyID = NewId(), personID = NewId();
             var manager = new SPIFundsManager(new ApplicationDbContext());
             var ids = new List<int>();
-            foreach (var h in new[] { Tuple.Create(70, -1, 5, 10), Tuple.Create(30, -9, -1, 5), Tuple.Create(30, -9, -2, -1) })
+            foreach (var h in new[] { Tuple.Create(70, -1, 5, 10), Tuple.Create(30, -9, -1, 5), Tuple.Create(30, -9, -2, -1), Tuple.Create(20, -1, 5, 10), Tuple.Create(20, 3, 10, 20) })
                 ids.Add(manager.SaveSPIFHeader(new SPIFHeader { title = "S" + h.Item1, status = h.Item1, is_approved = true, start_date = DateTime.Now.AddDays(h.Item2), end_date = DateTime.Now.AddDays(h.Item3), finalize_date = DateTime.Now.AddDays(h.Item4) }, personID, companyID).spif_id);
             int conditionID = NewId();
             using (var cnn = new Npgsql.NpgsqlConnection(Db))
@@ -173,7 +174,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(manager.ExecutePublishProcedure());
 
-            Assert.Equal(new[] { 30, 60, 50 }, ids.Select(id => manager.GetSPIFHeader(id, companyID).status));
+            Assert.Equal(new[] { 30, 60, 50, 30, 20 }, ids.Select(id => manager.GetSPIFHeader(id, companyID).status));
             using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 Assert.Contains(((List<SPIFRelatedItemsCount>)exe.Select<SPIFRelatedItemsCount>()), c => c.condition_id == conditionID && c.is_included && c.count == 1);
             int copyID = manager.CopySpif(ids[0], companyID, personID).Header.spif_id;
