@@ -927,11 +927,12 @@ begin
                count(distinct ac.id)::text as comments, $1 as company_id
           from person p
           join company_people cp on cp.person_id = p.person_id and cp.company_id = $1
+          left join mag_article_comment ac on ac.create_user = p.person_id and coalesce(ac.is_deleted, false) = false
+         where p.person_id in (select p.person_id from person p
           left join mag_member_custom_field mcf on mcf.person_id = p.person_id and coalesce(mcf.is_deleted, false) = false
           left join mag_member_group_member mgm on mgm.person_id = p.person_id and coalesce(mgm.is_deleted, false) = false
           left join mag_my_product_member_segment_member mpms on mpms.member_id = p.person_id
-          left join mag_article_comment ac on ac.create_user = p.person_id and coalesce(ac.is_deleted, false) = false
-         where true ' || coalesce(p_filter, '') ||
+         where true ' || coalesce(p_filter, '') || ')' ||
        ' group by p.person_id ' || coalesce(p_having_order, '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end
@@ -1186,12 +1187,20 @@ $$;
 
 -- The calculated rankings of a scorecard's period: under each ranking parameter of the scorecard whose calculation is
 -- Excluded (1) or General (2) (ScorecardRankingCalculationMethodsEnum), each entity's total points and rank, as the
--- preview reads them (GetScorecardPreviewRankings). Excluded entities are not ranked, and the rows that
+-- preview reads them (GetScorecardPreviewRankings). Excluded entities are not ranked: their rows under these
+-- parameters get value 0 and rank 0 (kept, so the preview shows them excluded), and the rows that
 -- UpdateExcludedRankings writes for them stay.
 create function scn_scorecard_calculate_ranking(p_scorecard_id integer, p_period_id integer, p_company_id integer,
                                                 p_person_id integer) returns boolean language plpgsql as
 $$
 begin
+    update scn_scorecard_data_ranking d set ranking_value = 0, total_ranking_no = 0, last_user = p_person_id, last_update = utcnow()
+     where d.scorecard_id = p_scorecard_id and d.period_id = p_period_id and d.company_id = p_company_id
+       and d.ranking_parameter_id in (select rp.id from scn_scorecard_ranking r
+                                        join scn_ranking_parameters_management rp on rp.id = r.ranking_parameter_id and rp.company_id = r.company_id and rp.calculation_id in (1, 2)
+                                       where r.scorecard_id = p_scorecard_id and r.company_id = p_company_id and coalesce(r.is_deleted, false) = false)
+       and exists (select 1 from scn_scorecard_data_exclusion e where e.scorecard_id = d.scorecard_id and e.period_id = d.period_id
+                      and e.entity_id = d.entity_id and e.excluded and coalesce(e.is_deleted, false) = false);
     with ranked as (
     select tp.scorecard_id, tp.period_id, tp.entity_id, tp.total_points_with_incremental_factor as ranking_value, rp.id as ranking_parameter_id,
            (rank() over (partition by rp.id order by tp.total_points_with_incremental_factor desc nulls last))::integer as total_ranking_no
@@ -1491,14 +1500,15 @@ begin
 end
 $$;
 
--- Approved SPIFs whose release date has come are published; published ones past their end date are pending
--- finalization, or closed once their finalize date has passed too (the rules of SPIFundsManager.UpdateSPIFHeader).
+-- Approved SPIFs (of status Approved, or still Pending as their approval leaves them) whose start date has come are
+-- published; published ones past their end date are pending finalization, or closed once their finalize date has
+-- passed too (the rules of SPIFundsManager.UpdateSPIFHeader).
 create function spif_publish_spifs() returns integer language plpgsql as
 $$
 declare n integer; k integer;
 begin
     update spif_header set status = 30, last_update = now()
-     where status = 70 and coalesce(is_approved, false) and coalesce(release_date, start_date) <= now() and coalesce(is_deleted, false) = false;
+     where status in (20, 70) and coalesce(is_approved, false) and start_date <= now() and coalesce(is_deleted, false) = false;
     get diagnostics n = row_count;
     update spif_header set status = case when finalize_date < now() then 50 else 60 end, last_update = now()
      where status = 30 and end_date < now() and coalesce(is_deleted, false) = false;

@@ -150,16 +150,17 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
         }
 
-        // J29: the publish procedure publishes an approved SPIF past its start (whose items the active item lookup
-        // then finds) and moves a published one past its end to pending finalization, or to closed once its
-        // finalize date has passed; a copy of a SPIF is listed among the drafts.
+        // J29: the publish procedure publishes an approved SPIF past its start, of status Approved or still Pending
+        // as its approval leaves it (whose items the active item lookup then finds), not one starting later, and
+        // moves a published one past its end to pending finalization, or to closed once its finalize date has
+        // passed; a copy of a SPIF is listed among the drafts.
         [Fact]
         public void J29_PublishProcedureMovesSpifsOnAndACopyIsADraft()
         {
             int companyID = NewId(), personID = NewId();
             var manager = new SPIFundsManager(new ApplicationDbContext());
             var ids = new List<int>();
-            foreach (var h in new[] { Tuple.Create(70, -1, 5, 10), Tuple.Create(30, -9, -1, 5), Tuple.Create(30, -9, -2, -1) })
+            foreach (var h in new[] { Tuple.Create(70, -1, 5, 10), Tuple.Create(30, -9, -1, 5), Tuple.Create(30, -9, -2, -1), Tuple.Create(20, -1, 5, 10), Tuple.Create(20, 3, 10, 20) })
                 ids.Add(manager.SaveSPIFHeader(new SPIFHeader { title = "S" + h.Item1, status = h.Item1, is_approved = true, start_date = DateTime.Now.AddDays(h.Item2), end_date = DateTime.Now.AddDays(h.Item3), finalize_date = DateTime.Now.AddDays(h.Item4) }, personID, companyID).spif_id);
             int conditionID = NewId();
             using (var cnn = new Npgsql.NpgsqlConnection(Db))
@@ -173,7 +174,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(manager.ExecutePublishProcedure());
 
-            Assert.Equal(new[] { 30, 60, 50 }, ids.Select(id => manager.GetSPIFHeader(id, companyID).status));
+            Assert.Equal(new[] { 30, 60, 50, 30, 20 }, ids.Select(id => manager.GetSPIFHeader(id, companyID).status));
             using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 Assert.Contains(((List<SPIFRelatedItemsCount>)exe.Select<SPIFRelatedItemsCount>()), c => c.condition_id == conditionID && c.is_included && c.count == 1);
             int copyID = manager.CopySpif(ids[0], companyID, personID).Header.spif_id;
@@ -658,6 +659,46 @@ namespace SELMELIN.Data.Tests
             Assert.True(scorecards.RacalculateRankingDataForScorecard(scorecardID, periodID, companyID, personID));
             var rankings = new SELMELIN.Data.Repositories.ScorecardDataRankingRepository(Db, "Npgsql", "id").GetAllScorecardDataRanking(companyID, scorecardID, 0);
             Assert.Equal(new[] { 1m, 2m, parameterID }, rankings.Where(r => r.entity_id == second).Select(r => r.ranking_parameter_id).OrderBy(r => r));
+        }
+
+        // J31: a ranked person then excluded from the ranking (SaveRankingExclusion) is shown in the preview, once the
+        // ranking is calculated again, as excluded at rank 0, and the other person at rank 1.
+        [Fact]
+        public void J31_PersonExcludedAfterRankingIsRankedZeroOnRecalculation()
+        {
+            int companyID = NewId(), personID = NewId(), first = NewId(), second = NewId(), parameterID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            string files = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
+            var scorecards = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", files, "Npgsql", new ApplicationDbContext());
+            Action<string> sql = text =>
+            {
+                using (var cnn = new Npgsql.NpgsqlConnection(Db))
+                {
+                    cnn.Open();
+                    new Npgsql.NpgsqlCommand(text, cnn).ExecuteNonQuery();
+                }
+            };
+            sql($"insert into scn_ranking_parameters_management(id, title, mapping_name, calculation_id, company_id, is_deleted) values ({parameterID}, 'General', 'General', 2, {companyID}, false)");
+            var saved = scorecards.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, ranking_calculation = true, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement> { new RankingParametersManagement { id = parameterID, is_selected = true } } },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
+                Kpis = new List<ScorecardKpi>(), HyperAchRules = new List<ScorecardRules>(), IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+            int scorecardID = saved.BasicInfo.id, periodID = saved.Periods[0].PeriodItems[0].id;
+            sql($"insert into scn_scorecard_total_points(scorecard_id, period_id, entity_id, total_points_with_incremental_factor, company_id, is_deleted) values ({scorecardID}, {periodID}, {first}, 50, {companyID}, false), ({scorecardID}, {periodID}, {second}, 30, {companyID}, false)");
+            Assert.True(scorecards.RacalculateRankingDataForScorecard(scorecardID, periodID, companyID, personID));
+
+            Assert.True(new SELMELIN.Data.Services.RankingExclusionsManagementService(Db, "Npgsql", files, "Npgsql").SaveRankingExclusion(new ScorecardRankingExclusionDTO { scorecard_id = scorecardID, period_id = periodID, entity_id = first, excluded = true }, companyID, personID));
+            Assert.True(scorecards.RacalculateRankingDataForScorecard(scorecardID, periodID, companyID, personID));
+
+            Func<int, string> rank = entity =>
+            {
+                var ranking = Assert.Single(scorecards.GetScorecardPreview(scorecardID, entity, periodID, companyID).Rankings);
+                return ranking.total_ranking_no + " " + ranking.ranking_value + " " + ranking.excluded;
+            };
+            Assert.Equal("0 0 True", rank(first));
+            Assert.Equal("1 30 False", rank(second));
         }
 
         // J31: a KPI scale template of the signed-in user's company is saved, read back by id and
