@@ -193,7 +193,8 @@ $$;
 -- SearchRunningRequests the other companies' running and ended ones (running_requests); each caller passes (person,
 -- company, ' LIMIT n OFFSET m' or '', its filter on quote_request, its " Where 1=1 and ..." filter on the row or '',
 -- ORDER BY, language) and adds its own company condition. A row carries the viewing company's offer, or on its own
--- request the last submitted one (status > 1, as QuoteRequestManager counts them), and the person's view states.
+-- request the last submitted one (status > 1, as QuoteRequestManager counts them), and the person's view states; the
+-- delivery's city, state and country are named in the caller's language, else English, else as stored.
 create type quote_request_grid_row as (
     quote_id integer, company_id integer, status integer, status_descr text, currency_id integer, datefrom timestamp,
     dateto timestamp, timefrom time, timeto time, create_date timestamp, create_time time, last_update timestamp,
@@ -230,8 +231,14 @@ begin
                coalesce(n.notification_id, 0) as notification_id, coalesce(n.notification_type, 0) as notification_type,
                coalesce(n.notifcation_group, 0) as notification_group, coalesce(n.onclose, 0) as onclose,
                coalesce(n.onchangeoffer, 0) as onchangeoffer, coalesce(n.onoffer, 0) as onoffer, coalesce(n.onopen, 0) as onopen,
-               a.description as address_description, a.address, a.postcode, coalesce(a.city_id, 0) as city_id, ci.city_description,
-               st.state_description, co.country_description, coalesce(p.person_id, 0) as person_id, p.first_name, p.last_name,
+               a.description as address_description, a.address, a.postcode, coalesce(a.city_id, 0) as city_id,
+               coalesce((select t.city_name from sys_city_translation t where t.city_id = ci.city_id and lower(t.language) in (lower($3), 'en')
+                          order by lower(t.language) <> lower($3) limit 1), ci.city_description) as city_description,
+               coalesce((select t.state_name from sys_state_translation t where t.state_id = st.state_id and lower(t.language) in (lower($3), 'en')
+                          order by lower(t.language) <> lower($3) limit 1), st.state_description) as state_description,
+               coalesce((select t.country_name from sys_country_translation t where t.country_id = co.country_id and lower(t.language) in (lower($3), 'en')
+                          order by lower(t.language) <> lower($3) limit 1), co.country_description) as country_description,
+               coalesce(p.person_id, 0) as person_id, p.first_name, p.last_name,
                c.name as company_name, c.description as company_description, c.uid, coalesce(o.offer_id, 0) as offer_id,
                coalesce(o.last_date, '0001-01-01') as last_date, coalesce(o.enable_upgrade_offer, 0) as enable_upgrade_offer,
                oc.offers_count, oc.offers_count as total_offers_count, coalesce(quote_request.target_cost_total, 0) as total_request_cost,
@@ -267,7 +274,7 @@ begin
                                  and (v.offerer_company_id = $2 or quote_request.company_id = $2)) m
          where (quote_request.company_id = $2 or quote_request.status in (10, 20)) $q$
        || coalesce(p_filter, '') || ') r ' || coalesce(p_search, '') || ' ' || coalesce(p_order, '') || ' ' || coalesce(p_limit, '')
-    using p_person_id, p_company_id;
+    using p_person_id, p_company_id, p_language;
 end
 $$;
 
@@ -333,7 +340,9 @@ $$;
 -- ------------------------------------------------------------------ users, stores, profiles
 -- The users of a company (CompanyUser, CompanyUserSearch): the callers' filters name the person row as prsn (with its
 -- first store's code, description, role as role_id_store and area) and the login's lockout as am, as
--- PersonManager.getPersonVMByUserID reads it; user and licence type from person_permissions, the role of the company.
+-- PersonManager.getPersonVMByUserID reads it; user and licence type and activity from the company's person_permissions
+-- (none: inactive), the types described in the caller's language, else English, else as stored (listManager.UserTypes);
+-- the role of the company.
 create type company_user_row as (
     store_code text, store_description text, email text, username text, name text, surname text, title integer,
     preferred_lang text, timezone_id integer, default_pharmacy_id integer, default_mobile_language_id integer,
@@ -356,13 +365,16 @@ begin
                coalesce(p.min_favorite_pharmacy, 0) as min_favorite_pharmacy, p.birthdate, p.google_account, p.msn_account,
                p.facebook_account, coalesce(p.gender, 0) as gender, p.mobile, p.phone, p.person_id, p.personal_description,
                cp.company_id, p.employee_code, coalesce(pp.user_type, 0) as user_type, coalesce(pp.license_type, 0) as license_type,
-               ut.type_description as user_type_description, lt.type_description as license_type_description,
-               coalesce(p.activated, 1) = 1 as active, r.description as role_description, coalesce(r.role_id, 0) as role_id,
+               coalesce((select t.type_description from sys_user_type_translation t where t.type_id = ut.type_id and lower(t.language) in (lower($2), 'en')
+                          order by lower(t.language) <> lower($2) limit 1), ut.type_description) as user_type_description,
+               coalesce((select t.type_description from sys_user_licensetype_translation t where t.type_id = lt.type_id and lower(t.language) in (lower($2), 'en')
+                          order by lower(t.language) <> lower($2) limit 1), lt.type_description) as license_type_description,
+               coalesce(pp.active, false) as active, r.description as role_description, coalesce(r.role_id, 0) as role_id,
                coalesce(st.role_id, 0) as role_id_store, st.area_id, p.address, p.city, coalesce(p.country, 0) as country,
                coalesce(p.age, 0) as age, coalesce(p.favorite, 0) as favorite, coalesce(p.skin_type, 0) as skin_type,
                p.preferences, null::text as poi_member_access, coalesce(p.interestedin, 0) as interestedin
           from company_people cp join person p on p.person_id = cp.person_id
-          left join lateral (select x.user_type, x.license_type from person_permissions x
+          left join lateral (select x.user_type, x.license_type, x.active from person_permissions x
                               where x.person_id = p.person_id and x.company_id = cp.company_id order by x.permission_id desc limit 1) pp on true
           left join sys_user_type ut on ut.type_id = pp.user_type
           left join sys_user_licensetype lt on lt.type_id = pp.license_type
@@ -378,7 +390,7 @@ begin
                                from "AspNetUsers" u where u."UserName" = prsn.username) am
          where true $q$
        || coalesce(p_filter, '') || ' ' || coalesce(p_limit, '')
-    using p_company_id;
+    using p_company_id, p_language;
 end
 $$;
 

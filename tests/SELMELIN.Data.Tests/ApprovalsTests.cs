@@ -306,8 +306,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4.50", line.maxCpUOM);
         }
 
-        // J12: the request grids: a company's requests of a folder are listed with their requestor and offer count,
-        // another company's not; the running requests grid lists another company's running request, not the company's own.
+        // J12: the request grids: a company's requests of a folder are listed with their requestor and offer count, and
+        // their delivery's city, state and country in the caller's language, else English, else as stored; another
+        // company's not; the running requests grid lists another company's running request, not the company's own.
         [Fact]
         public void J12_RequestGridsListTheirCompanysRequests()
         {
@@ -326,9 +327,13 @@ namespace SELMELIN.Data.Tests
                 db.quote_request.Find(ink).status = 10;
                 db.quote_request.Find(lamps).status = 10;
                 db.quote_offer.Add(new quote_offer { quote_id = pens, company_id = other, status = (int)eOfferStatus.Submitted });
+                int[] place = new[] { "sys_city (city_description) values ('Athens') returning city_id", "sys_state (state_description) values ('Attica') returning state_id", "sys_country (country_description) values ('Greece') returning country_id" }.Select(row => db.Database.SqlQuery<int>("insert into " + row).Single()).ToArray();
+                db.Database.ExecuteSqlCommand("insert into sys_city_translation values (@p0, 'el', 'Αθήνα'), (@p0, 'en', 'Athens (en)'); insert into sys_state_translation values (@p1, 'en', 'Attica (en)')", place[0], place[1]);
+                db.quote_request.Find(pens).delivery_id = db.Database.SqlQuery<int>("insert into company_addresses (company_id, address, postcode, city_id, state_id, country_id) values (@p0, 'Odos 1', '10431', @p1, @p2, @p3) returning address_id", buyer, place[0], place[1], place[2]).Single();
                 db.SaveChanges();
             }
             WebRequest.SignIn(buyerLogin.person_id, buyer);
+            buyerLogin.language = "el";
             Func<string, string, PagingQuery> paging = (key, value) => new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(value, key, key == "folder" ? "equals" : "like") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
 
             object mine = new SearchEngine(new ApplicationDbContext()).SearchRequests(buyerLogin, paging("folder", "1"));
@@ -336,6 +341,7 @@ namespace SELMELIN.Data.Tests
 
             var rows = ((List<SearchRequest>)mine.GetType().GetProperty("data").GetValue(mine)).OrderBy(r => int.Parse(r.quote_id));
             Assert.Equal(new[] { pens + " Buyer Tester 1", ink + " Buyer Tester 0" }, rows.Select(r => r.quote_id + " " + r.requestor + " " + r.offers_count));
+            Assert.Equal("[ Buyer Ltd ]   Odos 1, 10431, Αθήνα, Attica (en), Greece", rows.First().deliverydescr);
             Assert.Equal(2, (int)mine.GetType().GetProperty("count").GetValue(mine));
             var seen = Assert.Single((List<SearchRequest>)running.GetType().GetProperty("content").GetValue(running));
             Assert.Equal(lamps + " Other Tester", seen.quote_id + " " + seen.requestor);

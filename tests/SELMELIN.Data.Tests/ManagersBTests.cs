@@ -207,6 +207,65 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, (int)grid.GetType().GetProperty("count").GetValue(grid));
         }
 
+        // J05: a user deactivated in the company (PersonManager.UpdatePerson writes it to his permissions there) is listed
+        // as inactive, and the grid's activity filter tells him from an active one.
+        [Fact]
+        public void J05_UsersGridListsAUserDeactivatedInTheCompanyAsInactive()
+        {
+            int companyID = NewCompanyID();
+            string tag = "d" + companyID;
+            NewCompanyUser(companyID, tag + "a", 2, 1);
+            int idle = NewCompanyUser(companyID, tag + "b", 2, 1);
+            var profile = new CompanyUser { person_id = idle, username = tag + "b", email = "", name = "F", surname = "L", employee_code = "", active = false, user_type = 2 };
+            Assert.NotNull(new PersonManager(new ApplicationDbContext()).UpdatePerson(profile, "en", companyID));
+            Func<string, List<CompanyUser>> grid = active =>
+            {
+                var filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(tag, "username", "like"), new Binarytree.Data.Extenders.FilterNode(active, "active", "equals") };
+                object found = new SearchEngine(new ApplicationDbContext()).Users(Login(companyID), new PagingQuery { filter = filter, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" });
+                return (List<CompanyUser>)found.GetType().GetProperty("data").GetValue(found);
+            };
+
+            Assert.Equal(new[] { tag + "b False" }, grid("0").Select(u => u.username + " " + u.active));
+            Assert.Equal(new[] { tag + "a True" }, grid("1").Select(u => u.username + " " + u.active));
+        }
+
+        // J05: the users grid describes a user's type and licence type in the caller's language, else in English.
+        [Fact]
+        public void J05_UsersGridDescribesTheTypesInTheCallersLanguage()
+        {
+            int companyID = NewCompanyID();
+            int userType, licenseType;
+            using (var db = new ApplicationDbContext())
+            {
+                userType = db.Database.SqlQuery<int>("insert into sys_user_type (type_description, active) values ('Manager', 1) returning type_id").Single();
+                licenseType = db.Database.SqlQuery<int>("insert into sys_user_licensetype (type_description, active) values ('Full', 1) returning type_id").Single();
+                db.Database.ExecuteSqlCommand("insert into sys_user_type_translation (type_id, language, type_description) values (@p0, 'en', 'Manager (en)'), (@p0, 'el', 'Διευθυντής')", userType);
+                db.Database.ExecuteSqlCommand("insert into sys_user_licensetype_translation (type_id, language, type_description) values (@p0, 'en', 'Full licence')", licenseType);
+            }
+            NewCompanyUser(companyID, "t" + companyID, userType, licenseType);
+            var login = Login(companyID);
+            login.language = "el";
+
+            object grid = new SearchEngine(new ApplicationDbContext()).Users(login, new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" });
+
+            var user = Assert.Single((List<CompanyUser>)grid.GetType().GetProperty("data").GetValue(grid));
+            Assert.Equal("Διευθυντής Full licence", user.user_type_description + " " + user.license_type_description);
+        }
+
+        static int NewCompanyUser(int companyID, string username, int userType, int licenseType)
+        {
+            using (var db = new ApplicationDbContext())
+            {
+                var p = new person { first_name = "F", last_name = "L", username = username };
+                db.person.Add(p);
+                db.SaveChanges();
+                db.Database.ExecuteSqlCommand("insert into company_people (company_id, person_id, create_date, create_time, employee_category) values (@p0, @p1, now(), localtime, 0)", companyID, p.person_id);
+                db.person_permissions.Add(new person_permissions { person_id = p.person_id, company_id = companyID, user_type = userType, license_type = licenseType, active = true, last_update = DateTime.Now });
+                db.SaveChanges();
+                return p.person_id;
+            }
+        }
+
         // J05: a role excluded from the bridge holds back the queued user imports of the people who hold that role in
         // the company, and not those of another role's holder.
         [Fact]
