@@ -420,6 +420,7 @@ create function gettargitusername(p_username text) returns text language sql sta
 $$ select coalesce(nullif(p.employee_code, ''), p.username) from person p where lower(p.username) = lower(p_username) limit 1 $$;
 
 -- ------------------------------------------------------------------ messaging
+-- The conversations of a person, once each, whether he takes part himself or through a messaging role he holds.
 create function search_conversations(p_person_id integer)
 returns table(conversation_id integer, subject text, last_activity_date timestamp, last_activity_time time,
               last_activity_date_descr text, last_msg_id integer, last_activity_person integer, last_activity_person_descr text,
@@ -430,12 +431,12 @@ select c.conv_id, c.title, date_trunc('day', coalesce(m.send_date, c.last_date, 
        to_char(coalesce(m.send_date, c.last_date, c.create_date), 'DD/MM/YYYY'), coalesce(m.msg_id, 0), coalesce(m.sender_id, 0),
        trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')), coalesce(v.unread_message_count, 0),
        case when m.msg_id is null then 1 else 0 end, m.message
-from conv_participant cp
-join conv_conversation c on c.conv_id = cp.conv_id
+from conv_conversation c
 left join lateral (select * from conv_message x where x.conv_id = c.conv_id order by x.msg_id desc limit 1) m on true
 left join person p on p.person_id = m.sender_id
 left join conv_viewstate v on v.conv_id = c.conv_id and v.person_id = p_person_id
-where cp.person_id = p_person_id
+where exists (select 1 from conv_participant cp where cp.conv_id = c.conv_id
+                and (cp.person_id = p_person_id or cp.role_id in (select rp.role_id from messaging_roles_people rp where rp.person_id = p_person_id)))
 order by 3 desc, 4 desc
 $$;
 

@@ -187,6 +187,39 @@ namespace SELMELIN.Data.Tests
             Assert.InRange(rows[1].last_activity_date, before, DateTime.Now);
         }
 
+        // J14: a person's conversations list shows, once each, those he takes part in himself or through a messaging role
+        // he holds, and not one of another role.
+        [Fact]
+        public void J14_ConversationsListedOnceForAParticipantHimselfOrThroughHisRole()
+        {
+            int companyID = NewId();
+            person ann = NewPerson("Ann", "Member");
+            person bob = NewPerson("Bob", "Member");
+            var login = new LoginInfo { company = companyID, person_id = ann.person_id, username = ann.username, language = "en" };
+            var manager = new messagingManager(new ApplicationDbContext());
+            messaging_roles sellers = manager.AddUpdateMessagesRole(new messaging_roles { code = "SELL", description = "Sellers", active = true }, login);
+            messaging_roles buyers = manager.AddUpdateMessagesRole(new messaging_roles { code = "BUY", description = "Buyers", active = true }, login);
+            Assert.True(manager.AddUpdateMessagesRolePerson(sellers.role_id, bob, login));
+            var conversations = new List<conv_conversation>();
+            using (var db = new ApplicationDbContext())
+            {
+                foreach (string title in new[] { "Direct", "Role", "Both", "Buyers" })
+                    conversations.Add(db.conv_conversation.Add(new conv_conversation { company_id = companyID, title = title, description = "", create_date = DateTime.Now, create_time = DateTime.Now.TimeOfDay, last_date = DateTime.Now, last_time = DateTime.Now.TimeOfDay }));
+                db.SaveChanges();
+            }
+            var himself = new ConvParticipant { person_id = bob.person_id };
+            manager.AddParticipants(conversations[0].conv_id, new List<ConvParticipant> { himself });
+            manager.AddParticipants(conversations[1].conv_id, new List<ConvParticipant> { new ConvParticipant { role_id = sellers.role_id } });
+            manager.AddParticipants(conversations[2].conv_id, new List<ConvParticipant> { himself, new ConvParticipant { role_id = sellers.role_id } });
+            manager.AddParticipants(conversations[3].conv_id, new List<ConvParticipant> { new ConvParticipant { person_id = ann.person_id }, new ConvParticipant { role_id = buyers.role_id } });
+
+            object list = new SearchEngine(new ApplicationDbContext()).search_conversations(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" }, bob.person_id);
+
+            var rows = (List<ConvConversation>)list.GetType().GetProperty("data").GetValue(list);
+            Assert.Equal(new[] { "Direct", "Role", "Both" }, rows.OrderBy(c => c.conversation_id).Select(c => c.subject));
+            Assert.Equal(3, (int)list.GetType().GetProperty("rowCount").GetValue(list));
+        }
+
         // J09: the Excel templates offered for a scorecard data import are numbered by the data type they load.
         [Fact]
         public void ListManager_NumbersImportTemplatesByDataType()
