@@ -1,6 +1,7 @@
 -- Misc part: what the messaging, registration and schedule files need beyond the files before this one.
 
--- The messages grid (SearchEngine.SearchMessages): the messages of one folder of the person, as recipient or as sender,
+-- The messages grid (SearchEngine.SearchMessages): the messages of one folder of the person, as recipient in the inbox
+-- and archive (1, 2), as sender in the sent and drafts folders (3, 4), as messagingManager's GetInbox and GetSent do,
 -- one row a message with its sender and (of the sent folder's row for each recipient) its first recipient. p_filter is
 -- a condition on messaging_message, sender and receipient (the names the grid's filters use); p_limit is the page.
 create or replace function search_messages(p_person_id text, p_folder_id text, p_filter text, p_limit text)
@@ -23,7 +24,7 @@ begin
           join messaging_message on messaging_message.message_id = r.message_id
           left join person sender on sender.person_id = messaging_message.person_id
           left join person receipient on receipient.person_id = r.person_id
-         where r.folder_id = $1 and (r.person_id = $2 or messaging_message.person_id = $2) and ('
+         where r.folder_id = $1 and (case when $1 in (3, 4) then messaging_message.person_id else r.person_id end) = $2 and ('
        || coalesce(nullif(p_filter, ''), 'true') || ') order by messaging_message.message_id desc, r.recipient_order ' || coalesce(p_limit, '')
     using p_folder_id::integer, p_person_id::integer;
 end

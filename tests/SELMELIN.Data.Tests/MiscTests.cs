@@ -85,6 +85,31 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, (int)grid.GetType().GetProperty("rowCount").GetValue(grid));
         }
 
+        // J14: the messages grid shows the inbox and archive (1, 2) by recipient, the sent and drafts folders (3, 4) by
+        // sender: a recipient does not see the sender's draft to him, nor the sender the message its recipient archived.
+        [Fact]
+        public void J14_MessageFoldersGridShowsInboxAndArchiveByRecipientSentAndDraftsBySender()
+        {
+            person ann = NewPerson("Ann", "Folders");
+            person bob = NewPerson("Bob", "Folders");
+            var toBob = new List<ProfileEmails> { new ProfileEmails { person_id = bob.person_id.ToString(), email = bob.username, name = "Bob" } };
+            var mail = new messagingManager(new ApplicationDbContext());
+            message sent = mail.SendMessage(new message { message_id = "0", subject = "Prices", messagecontent = "New ones." }, toBob, ann.username);
+            message draft = mail.saveDraft(new message { message_id = "0", subject = "Stock", messagecontent = "Not yet." }, toBob, ann.username);
+            Assert.True(mail.FlagArchive(int.Parse(sent.message_id), bob.username));
+            Func<person, string, IEnumerable<string>> folder = (p, folderID) =>
+            {
+                WebRequest.SignIn(p.person_id, 0);
+                object grid = new SearchEngine(new ApplicationDbContext()).SearchMessages(new LoginInfo { person_id = p.person_id, username = p.username, language = "en" }, new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(folderID, "folder_id") }, pageIndex = "1", pageSize = "10" });
+                return ((List<message_vm>)grid.GetType().GetProperty("data").GetValue(grid)).Select(m => m.message_id.ToString()).ToList();
+            };
+
+            Assert.Equal(new[] { sent.message_id }, folder(bob, "2"));
+            Assert.Empty(folder(ann, "2"));
+            Assert.Equal(new[] { draft.message_id }, folder(ann, "4"));
+            Assert.Empty(folder(bob, "4"));
+        }
+
         // J14: in a conversation a participant's unread messages are the others' ones after the last he has seen.
         [Fact]
         public void MessagingManager_ConversationUnreadMessagesAreOthersAfterTheLastSeen()
