@@ -85,6 +85,31 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, (int)grid.GetType().GetProperty("rowCount").GetValue(grid));
         }
 
+        // J14: the messages grid shows the inbox and archive (1, 2) by recipient, the sent and drafts folders (3, 4) by
+        // sender: a recipient does not see the sender's draft to him, nor the sender the message its recipient archived.
+        [Fact]
+        public void J14_MessageFoldersGridShowsInboxAndArchiveByRecipientSentAndDraftsBySender()
+        {
+            person ann = NewPerson("Ann", "Folders");
+            person bob = NewPerson("Bob", "Folders");
+            var toBob = new List<ProfileEmails> { new ProfileEmails { person_id = bob.person_id.ToString(), email = bob.username, name = "Bob" } };
+            var mail = new messagingManager(new ApplicationDbContext());
+            message sent = mail.SendMessage(new message { message_id = "0", subject = "Prices", messagecontent = "New ones." }, toBob, ann.username);
+            message draft = mail.saveDraft(new message { message_id = "0", subject = "Stock", messagecontent = "Not yet." }, toBob, ann.username);
+            Assert.True(mail.FlagArchive(int.Parse(sent.message_id), bob.username));
+            Func<person, string, IEnumerable<string>> folder = (p, folderID) =>
+            {
+                WebRequest.SignIn(p.person_id, 0);
+                object grid = new SearchEngine(new ApplicationDbContext()).SearchMessages(new LoginInfo { person_id = p.person_id, username = p.username, language = "en" }, new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(folderID, "folder_id") }, pageIndex = "1", pageSize = "10" });
+                return ((List<message_vm>)grid.GetType().GetProperty("data").GetValue(grid)).Select(m => m.message_id.ToString()).ToList();
+            };
+
+            Assert.Equal(new[] { sent.message_id }, folder(bob, "2"));
+            Assert.Empty(folder(ann, "2"));
+            Assert.Equal(new[] { draft.message_id }, folder(ann, "4"));
+            Assert.Empty(folder(bob, "4"));
+        }
+
         // J14: in a conversation a participant's unread messages are the others' ones after the last he has seen.
         [Fact]
         public void MessagingManager_ConversationUnreadMessagesAreOthersAfterTheLastSeen()
@@ -185,6 +210,39 @@ namespace SELMELIN.Data.Tests
             var rows = (List<ConvConversation>)list.GetType().GetProperty("data").GetValue(list);
             Assert.Equal(new[] { quiet + " 0 0", talk + " " + ann.person_id + " 2" }, rows.Select(c => c.conversation_id + " " + c.last_activity_person + " " + c.unread_msg_count));
             Assert.InRange(rows[1].last_activity_date, before, DateTime.Now);
+        }
+
+        // J14: a person's conversations list shows, once each, those he takes part in himself or through a messaging role
+        // he holds, and not one of another role.
+        [Fact]
+        public void J14_ConversationsListedOnceForAParticipantHimselfOrThroughHisRole()
+        {
+            int companyID = NewId();
+            person ann = NewPerson("Ann", "Member");
+            person bob = NewPerson("Bob", "Member");
+            var login = new LoginInfo { company = companyID, person_id = ann.person_id, username = ann.username, language = "en" };
+            var manager = new messagingManager(new ApplicationDbContext());
+            messaging_roles sellers = manager.AddUpdateMessagesRole(new messaging_roles { code = "SELL", description = "Sellers", active = true }, login);
+            messaging_roles buyers = manager.AddUpdateMessagesRole(new messaging_roles { code = "BUY", description = "Buyers", active = true }, login);
+            Assert.True(manager.AddUpdateMessagesRolePerson(sellers.role_id, bob, login));
+            var conversations = new List<conv_conversation>();
+            using (var db = new ApplicationDbContext())
+            {
+                foreach (string title in new[] { "Direct", "Role", "Both", "Buyers" })
+                    conversations.Add(db.conv_conversation.Add(new conv_conversation { company_id = companyID, title = title, description = "", create_date = DateTime.Now, create_time = DateTime.Now.TimeOfDay, last_date = DateTime.Now, last_time = DateTime.Now.TimeOfDay }));
+                db.SaveChanges();
+            }
+            var himself = new ConvParticipant { person_id = bob.person_id };
+            manager.AddParticipants(conversations[0].conv_id, new List<ConvParticipant> { himself });
+            manager.AddParticipants(conversations[1].conv_id, new List<ConvParticipant> { new ConvParticipant { role_id = sellers.role_id } });
+            manager.AddParticipants(conversations[2].conv_id, new List<ConvParticipant> { himself, new ConvParticipant { role_id = sellers.role_id } });
+            manager.AddParticipants(conversations[3].conv_id, new List<ConvParticipant> { new ConvParticipant { person_id = ann.person_id }, new ConvParticipant { role_id = buyers.role_id } });
+
+            object list = new SearchEngine(new ApplicationDbContext()).search_conversations(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" }, bob.person_id);
+
+            var rows = (List<ConvConversation>)list.GetType().GetProperty("data").GetValue(list);
+            Assert.Equal(new[] { "Direct", "Role", "Both" }, rows.OrderBy(c => c.conversation_id).Select(c => c.subject));
+            Assert.Equal(3, (int)list.GetType().GetProperty("rowCount").GetValue(list));
         }
 
         // J09: the Excel templates offered for a scorecard data import are numbered by the data type they load.
