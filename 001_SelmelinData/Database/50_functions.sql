@@ -715,8 +715,9 @@ $$ insert into offline_answer_questions_rules_applied(answer_id, rule_id, applie
    values (p_answer_id, p_rule_id, p_applied, p_modifier) returning 1 $$;
 
 -- ------------------------------------------------------------------ store targets
--- Salesman targets of a store and day with the category targets spread by each row's weight into budget_value_wif;
--- the category is told by its two-digit prefix (01 MDA, 02 BG, 03 SDA, 04 AC, 06 COM, 07 TEL, 08-10 a third of the rest).
+-- Salesman targets of a store and day with budget_value_wif set as TargetsManager.SetSalesmanTargets sets it: the row's
+-- employee category's target (HOME mda+ac+sda, TECH bg+com, TELECOMS tel, GENERIC rest) split equally over that
+-- category's rows of the store and day; a row of another category keeps its stored value.
 create function company_store_target_preview(p_mda numeric, p_ac numeric, p_sda numeric, p_bg numeric, p_com numeric,
                                              p_tel numeric, p_rest numeric, p_temptable text, p_date text, p_store text)
 returns table(table_id integer, store text, category text, trndate timestamp, employee text, budget_value numeric,
@@ -727,10 +728,9 @@ returns table(table_id integer, store text, category text, trndate timestamp, em
 language sql stable as
 $$
 select t.table_id, t.store, t.category, t.trndate, t.employee, t.budget_value,
-       coalesce(case substring(replace(t.category, ' ', '') from 1 for 2)
-                     when '01' then p_mda when '02' then p_bg when '03' then p_sda when '04' then p_ac when '06' then p_com
-                     when '07' then p_tel when '08' then p_rest / 3 when '09' then p_rest / 3 when '10' then p_rest / 3 end
-                * t.budget_value_weight, t.budget_value_wif),
+       coalesce(case t.category when 'HOME' then p_mda + p_ac + p_sda when 'TECH' then p_bg + p_com
+                                when 'TELECOMS' then p_tel when 'GENERIC' then p_rest end
+                / count(*) over (partition by t.category), t.budget_value_wif),
        t.budget_value_weight, t.budget_margin, t.budget_margin_wif, t.busget_margin_weight, t.balance_id,
        t.create_date, t.create_user, t.last_update, t.last_user, t.actual_value, t.actual_margin, t.create_time, t.last_time,
        t.company_id, t.trntime

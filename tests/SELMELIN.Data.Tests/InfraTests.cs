@@ -251,7 +251,8 @@ namespace SELMELIN.Data.Tests
 
         // J27: a store's target is read with the opening hours kept under the store's own company; a raised
         // MDA target submitted before the time limit is kept, and the AC target stays as it was; each salesman's
-        // row takes its category's target (by the category's prefix) times its weight.
+        // row takes its employee category's share (HOME: MDA+AC+SDA, TECH: BG+COM, TELECOMS: TEL) split over
+        // that category's rows of the store and day, as GetSalesmenTargetInfo reads it back per salesman.
         [Fact]
         public void J27_StoreTargetReadAndSubmittedUnderTheStoresCompany()
         {
@@ -261,17 +262,23 @@ namespace SELMELIN.Data.Tests
             Scalar<int>(Db, "insert into company_stores (company_id, store_code, description, active) values (@p0, @p1, 'Main street', true) returning store_id", user.company, store);
             Scalar<int>(Db, "insert into company_store_oper_hours (company_id, store, monday_from, monday_to, tuesday_from, tuesday_to, wednesday_from, wednesday_to, thursday_from, thursday_to, friday_from, friday_to, saturday_from, saturday_to, sunday_from, sunday_to) values (@p0, @p1, 9, 21, 9, 21, 9, 21, 9, 21, 9, 21, 9, 21, 9, 21) returning table_id", user.company, store);
             Scalar<int>(Db, "insert into company_store_target_header (store, trndate, budget_value, budget_value_wif, budget_value_adj, budget_margin, budget_margin_wif, total_workhours, create_date) values (@p0, @p1, 1500, 1500, 1500, 300, 300, 20, now()) returning table_id", store, day);
-            foreach (var category in new[] { new object[] { "01 MDA", 1000m }, new object[] { "04 AC", 500m } })
+            foreach (var category in new[] { new object[] { "01 MDA", 1000m }, new object[] { "04 AC", 500m }, new object[] { "02 BG", 300m }, new object[] { "07 TEL", 200m } })
                 Scalar<int>(Db, "insert into company_store_target (store, category, trndate, budget_value, budget_value_wif, budget_value_adj, budget_margin, budget_margin_wif, budget_margin_adj, budget_margin_pct, create_date) values (@p0, @p1, @p2, @p3, @p3, @p3, @p3 / 5, @p3 / 5, @p3 / 5, 0.2, now()) returning table_id", store, category[0], day, category[1]);
-            foreach (var row in new[] { new object[] { "01 MDA", "E1", 0.5m }, new object[] { "04 AC", "E2", 0.4m } })
-                Scalar<int>(Db, "insert into company_store_salesman_target (store, category, trndate, trntime, employee, budget_value, budget_value_wif, budget_value_weight, create_date) values (@p0, @p1, @p2, '10:00', @p3, 100, 100, @p4, now()) returning table_id", store, row[0], day, row[1], row[2]);
+            string[] employees = { NewName("e"), NewName("e"), NewName("e"), NewName("e") };
+            foreach (string employee in employees)
+                Scalar<int>(Db, "insert into person (username, first_name, last_name, employee_code) values (@p0, 'Sam', 'Lee', @p0) returning person_id", employee);
+            foreach (var row in new[] { new[] { "HOME", employees[0], "10:00" }, new[] { "HOME", employees[1], "10:00" }, new[] { "TECH", employees[2], "10:00" }, new[] { "TECH", employees[2], "11:00" }, new[] { "TELECOMS", employees[3], "10:00" } })
+                Scalar<int>(Db, "insert into company_store_salesman_target (store, category, trndate, trntime, employee, budget_value, budget_value_wif, budget_margin_wif, create_date) values (@p0, @p1, @p2, @p3::time, @p4, 100, 100, 20, now()) returning table_id", store, row[0], day, row[2], row[1]);
             var targets = new TargetsManager(new ApplicationDbContext());
             StoreTarget read, submitted;
+            var salesmen = new List<SalesmanTargetInfo>();
             using (new SignedIn(user))
             {
                 read = targets.GetStoreTarget(store, day, user.person_id);
                 read.mda_sales_target = 1050m;
                 submitted = targets.SubmitTarget(read, user.person_id, user.company, day);
+                foreach (string category in new[] { "HOME", "TECH", "TELECOMS" })
+                    salesmen.AddRange(targets.GetSalesmenTargetInfo(submitted, store, day, user.company, user.person_id, category));
             }
 
             Assert.Equal(1000m, read.mda_sales_target_init);
@@ -279,8 +286,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(12, read.store_oper_hours_total);
             Assert.Equal(1050m, submitted.mda_sales_target);
             Assert.Equal(500m, submitted.ac_sales_target);
-            Assert.Equal(525m, Scalar<decimal>(Db, "select budget_value_wif from company_store_salesman_target where store = @p0 and employee = 'E1'", store));
-            Assert.Equal(200m, Scalar<decimal>(Db, "select budget_value_wif from company_store_salesman_target where store = @p0 and employee = 'E2'", store));
+            Assert.Equal(new[] { 775m, 775m, 300m, 200m }, employees.Select(e => salesmen.Single(s => s.employee_code == e).total_sales_target));
+            Assert.Equal("HOME 775, HOME 775, TECH 150, TECH 150, TELECOMS 200", Scalar<string>(Db, "select string_agg(category || ' ' || round(budget_value_wif), ', ' order by category, trntime) from company_store_salesman_target where store = @p0", store));
         }
 
         // J27: the target hint rules grid lists the company's rules, each with its priority's name.
