@@ -656,7 +656,9 @@ left join company_ticket_attachment a on a.record_id = h.target_id and a.ticket_
 $$;
 
 -- The columns that a history snapshot (the target of a create, edit or status entry: 1, 5, 50) changed against the
--- ticket's previous snapshot; p_target_id and p_action_type 0 take every entry of the ticket.
+-- ticket's previous snapshot; an assignee entry's (150, 155, 160: company_ticket_history_assignee) previous and current
+-- person; the custom fields that a parameter snapshot (250) changed against the ticket's previous parameter snapshot,
+-- named by their setting's title; p_target_id and p_action_type 0 take every entry of the ticket.
 create function ticket_history_record_detail(p_ticket_id integer, p_target_id integer, p_action_type integer, p_company_id integer)
 returns table(ticket_id integer, change_id integer, column_name text, action_type integer, column_type text,
               previus_value text, current_value text)
@@ -683,7 +685,33 @@ cross join lateral (values ('Subject', 'text', b.subject, r.subject),
 where r.ticket_id = p_ticket_id and r.company_id = p_company_id and d.previus_value is distinct from d.current_value
   and (coalesce(p_target_id, 0) = 0 or r.record_id = p_target_id)
   and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
-order by r.record_id
+union all
+select a.ticket_id, a.record_id, 'Assignee', h.action_type, 'text',
+       trim(coalesce(pp.first_name, '') || ' ' || coalesce(pp.last_name, '')),
+       trim(coalesce(pc.first_name, '') || ' ' || coalesce(pc.last_name, ''))
+from company_ticket_history_assignee a
+join company_ticket_history h on h.ticket_id = a.ticket_id and h.target_id = a.record_id and h.action_type in (150, 155, 160)
+left join person pp on pp.person_id = a.previus_person_id
+left join person pc on pc.person_id = a.current_person_id
+where a.ticket_id = p_ticket_id and a.company_id = p_company_id
+  and (coalesce(p_target_id, 0) = 0 or a.record_id = p_target_id)
+  and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
+union all
+select r.ticket_id, r.record_id, coalesce(s.title, c.key), h.action_type,
+       case split_part(c.key, '_parametre_', 1) when 'text' then 'text' when 'decimal' then 'decimal'
+                                                 when 'datetime' then 'datetime' else 'integer' end,
+       b.snapshot ->> c.key, c.value
+from company_ticket_params_history_record r
+join company_ticket_history h on h.ticket_id = r.ticket_id and h.target_id = r.record_id and h.action_type = 250
+cross join lateral (select to_json(x) from company_ticket_params_history_record x
+                     where x.ticket_id = r.ticket_id and x.record_id < r.record_id order by x.record_id desc limit 1) b(snapshot)
+cross join lateral json_each_text(to_json(r)) c(key, value)
+left join company_ticket_param_settings s on s.company_id = r.company_id and s.param_column = c.key
+where r.ticket_id = p_ticket_id and r.company_id = p_company_id and c.key ~ '_parametre_'
+  and (b.snapshot ->> c.key) is distinct from c.value
+  and (coalesce(p_target_id, 0) = 0 or r.record_id = p_target_id)
+  and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
+order by record_id
 $$;
 
 -- ------------------------------------------------------------------ questionnaires

@@ -79,7 +79,9 @@ namespace SELMELIN.Data.Tests
         }
 
         // J26: a ticket changed twice (status, then priority) shows on its timeline each change with its old and new
-        // value, newest first, as does the one entry read alone; a comment entry shows the comment's message.
+        // value, newest first, as does the one entry read alone; a comment entry shows the comment's message; an
+        // assignee change shows the previous and the new assignee's name, and a custom-field change each changed
+        // field (by its setting's title) against the ticket's previous field snapshot.
         [Fact]
         public void J26_TicketTimelineShowsEachChangeWithItsOldAndNewValueAndTheCommentsMessage()
         {
@@ -94,16 +96,27 @@ namespace SELMELIN.Data.Tests
             }
             int comment = repo.QueryContext<int>("insert into company_ticket_conversation(ticket_id, message, person_id, company_id, is_private, is_deleted) values (" + ticket.ticket_id + ", 'Drawer fixed', 5, " + company + ", false, false) returning record_id").Single();
             repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 100, company_id = company, target_id = comment });
+            int[] people = new[] { "Ann", "Bob" }.Select(n => repo.QueryContext<int>("insert into person (first_name, last_name) values ('" + n + "', 'Lee') returning person_id").Single()).ToArray();
+            int assigned = new TicketAssigneeRepository(Db, "Npgsql", "record_id").InsertHistoryAssignee(people[0], people[1], 5, ticket.ticket_id, company);
+            repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 155, company_id = company, target_id = assigned });
+            repo.ExecuteQuery("insert into company_ticket_param_settings (company_id, param_id, param_column, title, active) values (" + company + ", 1, 'text_parametre_1', 'Colour', true)");
+            TicketParams fields = repo.ticketParamsRepo.Insert(new TicketParams { ticket_id = ticket.ticket_id, text_parametre_1 = "red", create_user = 5, last_user = 5, company_id = company });
+            repo.ticketParamsRepo.InsertHistoryParamsRecord(fields);
+            fields.text_parametre_1 = "blue";
+            fields.decimal_parametre_2 = 2.5m;
+            repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 250, company_id = company, target_id = repo.ticketParamsRepo.InsertHistoryParamsRecord(fields).record_id });
 
             var timeline = repo.GetHistoryTimeline(ticket.ticket_id, company, "en", true);
-            TicketHistoryDTO status = repo.GetHistoryTimelineRecord(ticket.ticket_id, timeline[2].target_id, 50, company, "en");
+            TicketHistoryDTO status = repo.GetHistoryTimelineRecord(ticket.ticket_id, timeline[4].target_id, 50, company, "en");
 
-            Assert.Equal(new[] { 100, 5, 50, 1 }, timeline.Select(h => h.action_type));
-            Assert.Equal("Drawer fixed", timeline[0].message);
-            Assert.Equal(new[] { "Priority 1 2" }, timeline[1].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
-            Assert.Equal(new[] { "Status 10 20" }, timeline[2].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Equal(new[] { 250, 155, 100, 5, 50, 1 }, timeline.Select(h => h.action_type));
+            Assert.Equal(new[] { "Colour red blue", "decimal_parametre_2 0 2.5" }, timeline[0].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value).OrderBy(d => d));
+            Assert.Equal(new[] { "Assignee Ann Lee Bob Lee" }, timeline[1].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Equal("Drawer fixed", timeline[2].message);
+            Assert.Equal(new[] { "Priority 1 2" }, timeline[3].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Equal(new[] { "Status 10 20" }, timeline[4].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
             Assert.Equal(new[] { "Status 10 20" }, status.ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
-            Assert.Empty(timeline[3].ListDetail);
+            Assert.Empty(timeline[5].ListDetail);
         }
 
         // J17: the comparison reads the selected values of the store's previous finished answer.
