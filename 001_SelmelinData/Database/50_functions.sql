@@ -593,6 +593,9 @@ where t.store_id = any (p_store_ids)
 order by c.comment_id desc
 $$;
 
+-- A task that is another task's parent is not counted in the task counts, the completion and the late count, as
+-- TaskActionDetailsRepository.LoadTaskActionOverview leaves out its notCountables; late as there: deadline past and a
+-- status above 30 other than 50, 70 and 80.
 create function tasks_action_flightplan_overview(p_task_action_id integer, p_store_id integer)
 returns table(task_action_id integer, action_title text, action_description text, status integer, start_date timestamp,
               due_date timestamp, department_id integer, category_id integer, store_id integer, store_description text,
@@ -602,22 +605,25 @@ returns table(task_action_id integer, action_title text, action_description text
 language sql stable as
 $$
 select h.task_action_id, h.title, h.description, h.status, h.start_date, h.due_date, h.department, h.category,
-       t.store_id, s.description, min(t.task_id), null::integer, coalesce(avg(t.completion_number), 0)::integer,
-       coalesce(sum(t.estimated_time), 0)::numeric, count(t.task_id)::integer,
-       count(t.task_id) filter (where t.status = 70)::integer,
+       t.store_id, s.description, min(t.task_id), null::integer,
+       coalesce(avg(t.completion_number) filter (where k.counted), 0)::integer,
+       coalesce(sum(t.estimated_time), 0)::numeric, count(t.task_id) filter (where k.counted)::integer,
+       count(t.task_id) filter (where k.counted and t.status = 70)::integer,
        (select count(*) from company_task_comment c join company_task x on x.task_id = c.task_id
          where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id
            and c.type_id in (20, 30) and coalesce(c.is_deleted, false) = false)::integer,
        count(t.task_id) filter (where t.status = 55)::integer,
-       count(t.task_id) filter (where t.deadline < now() and t.status not in (50, 55, 70))::integer,
+       count(t.task_id) filter (where k.counted and t.deadline < now() and t.status > 30 and t.status not in (50, 70, 80))::integer,
        h.base_schedule_action_id, h.iteration_number
 from task_action_header h
 left join company_task t on t.task_action_header_id = h.task_action_id
+left join lateral (select not exists (select 1 from company_task x where x.parent_task_id = t.task_id) as counted) k on true
 left join company_stores s on s.store_id = t.store_id
 where h.task_action_id = p_task_action_id and (coalesce(p_store_id, 0) = 0 or t.store_id = p_store_id)
 group by h.task_action_id, t.store_id, s.description
 $$;
 
+-- The area's completion is taken over the area's counted tasks themselves, not as the mean of its stores' completions.
 create function tasks_action_area_flightplan_overview(p_task_action_id integer, p_store_ids integer[])
 returns table(task_action_id integer, action_title text, action_description text, status integer, start_date timestamp,
               due_date timestamp, department_id integer, category_id integer, total_completion_number integer,
@@ -626,7 +632,10 @@ returns table(task_action_id integer, action_title text, action_description text
 language sql stable as
 $$
 select f.task_action_id, f.action_title, f.action_description, f.status, f.start_date, f.due_date, f.department_id, f.category_id,
-       coalesce(avg(f.total_completion_number), 0)::integer, sum(f.total_estimated_time), sum(f.total_tasks)::integer,
+       coalesce((select avg(t.completion_number) from company_task t
+                  where t.task_action_header_id = p_task_action_id and t.store_id = any (p_store_ids)
+                    and not exists (select 1 from company_task x where x.parent_task_id = t.task_id)), 0)::integer,
+       sum(f.total_estimated_time), sum(f.total_tasks)::integer,
        sum(f.completed_tasks)::integer, sum(f.total_tasks_comments_count)::integer, sum(f.not_doable_tasks)::integer,
        sum(f.total_tasks_late)::integer
 from tasks_action_flightplan_overview(p_task_action_id, 0) f

@@ -605,7 +605,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
-        // status and its live ordinary comments (types 20, 30), and lists those comments newest first with their writer's role.
+        // status (a not-doable task past its deadline is late too, as in the action overview) and its live ordinary
+        // comments (types 20, 30), and lists those comments newest first with their writer's role.
         [Fact]
         public void J23_ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
         {
@@ -629,11 +630,36 @@ namespace SELMELIN.Data.Tests
             FlightPlanViewModel one = service.GetFlightPlanActionDetails(action.task_action_id, 3, company, manager, store);
             FlightPlanViewModel area = service.GetAreaFlightPlanActionDetails(action.task_action_id, new List<int> { store, other }, manager);
 
-            Assert.Equal(new[] { 3, 1, 1, 1, 2 }, new[] { one.total_tasks, one.completed_tasks, one.not_doable_tasks, one.total_tasks_late, one.total_tasks_comments_count });
-            Assert.Equal(new[] { 4, 1, 1, 1, 3 }, new[] { area.total_tasks, area.completed_tasks, area.not_doable_tasks, area.total_tasks_late, area.total_tasks_comments_count });
+            Assert.Equal(new[] { 3, 1, 1, 2, 2 }, new[] { one.total_tasks, one.completed_tasks, one.not_doable_tasks, one.total_tasks_late, one.total_tasks_comments_count });
+            Assert.Equal(new[] { 4, 1, 1, 2, 3 }, new[] { area.total_tasks, area.completed_tasks, area.not_doable_tasks, area.total_tasks_late, area.total_tasks_comments_count });
             Assert.Equal(new[] { note, rejected }, one.ActionStoreCommentsList.Select(c => c.comment_id));
             Assert.Equal(new[] { elsewhere, note, rejected }, area.ActionStoreCommentsList.Select(c => c.comment_id));
             Assert.Equal("Picker", area.ActionStoreCommentsList[0].role_descr);
+        }
+
+        // J23: an area's overview leaves out a parent task, as the action overview does: it counts the parent's
+        // children and the other store's task, of which the parent's unresolved child past its deadline is late,
+        // and takes the completion over those three tasks, not as the mean of the two stores' completions.
+        [Fact]
+        public void J23_AreaOverviewLeavesOutParentTasksAndTakesCompletionOverItsTasks()
+        {
+            int company = NewId(), store = NewId(), other = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Aisle reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            Func<int, int, int, int, int, Task> add = (at, parent, status, completion, days) =>
+            {
+                Task task = repo.Insert(new Task { title = "Reset", description = "", company_id = company, store_id = at, parent_task_id = parent, task_action_header_id = action.task_action_id, status = status, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(days) });
+                repo.ExecuteQuery("update company_task set completion_number = " + completion + " where task_id = " + task.task_id);
+                return task;
+            };
+            Task parent = add(store, 0, 40, 50, -1);
+            add(store, parent.task_id, 70, 100, -1);
+            add(store, parent.task_id, 40, 0, -1);
+            add(other, 0, 70, 100, 1);
+
+            FlightPlanViewModel area = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetAreaFlightPlanActionDetails(action.task_action_id, new List<int> { store, other }, 8);
+
+            Assert.Equal(new[] { 3, 2, 1, 67 }, new[] { area.total_tasks, area.completed_tasks, area.total_tasks_late, area.total_completion_number });
         }
 
         // J23: the company's targets tree holds each area with its stores, their roles and the
