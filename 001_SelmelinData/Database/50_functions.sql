@@ -606,6 +606,9 @@ where t.store_id = any (p_store_ids)
 order by c.comment_id desc
 $$;
 
+-- A task that is another task's parent is not counted in the task counts, the completion and the late count, as
+-- TaskActionDetailsRepository.LoadTaskActionOverview leaves out its notCountables; late as there: deadline past and a
+-- status above 30 other than 50, 70 and 80.
 create function tasks_action_flightplan_overview(p_task_action_id integer, p_store_id integer)
 returns table(task_action_id integer, action_title text, action_description text, status integer, start_date timestamp,
               due_date timestamp, department_id integer, category_id integer, store_id integer, store_description text,
@@ -615,22 +618,25 @@ returns table(task_action_id integer, action_title text, action_description text
 language sql stable as
 $$
 select h.task_action_id, h.title, h.description, h.status, h.start_date, h.due_date, h.department, h.category,
-       t.store_id, s.description, min(t.task_id), null::integer, coalesce(avg(t.completion_number), 0)::integer,
-       coalesce(sum(t.estimated_time), 0)::numeric, count(t.task_id)::integer,
-       count(t.task_id) filter (where t.status = 70)::integer,
+       t.store_id, s.description, min(t.task_id), null::integer,
+       coalesce(avg(t.completion_number) filter (where k.counted), 0)::integer,
+       coalesce(sum(t.estimated_time), 0)::numeric, count(t.task_id) filter (where k.counted)::integer,
+       count(t.task_id) filter (where k.counted and t.status = 70)::integer,
        (select count(*) from company_task_comment c join company_task x on x.task_id = c.task_id
          where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id
            and c.type_id in (20, 30) and coalesce(c.is_deleted, false) = false)::integer,
        count(t.task_id) filter (where t.status = 55)::integer,
-       count(t.task_id) filter (where t.deadline < now() and t.status not in (50, 55, 70))::integer,
+       count(t.task_id) filter (where k.counted and t.deadline < now() and t.status > 30 and t.status not in (50, 70, 80))::integer,
        h.base_schedule_action_id, h.iteration_number
 from task_action_header h
 left join company_task t on t.task_action_header_id = h.task_action_id
+left join lateral (select not exists (select 1 from company_task x where x.parent_task_id = t.task_id) as counted) k on true
 left join company_stores s on s.store_id = t.store_id
 where h.task_action_id = p_task_action_id and (coalesce(p_store_id, 0) = 0 or t.store_id = p_store_id)
 group by h.task_action_id, t.store_id, s.description
 $$;
 
+-- The area's completion is taken over the area's counted tasks themselves, not as the mean of its stores' completions.
 create function tasks_action_area_flightplan_overview(p_task_action_id integer, p_store_ids integer[])
 returns table(task_action_id integer, action_title text, action_description text, status integer, start_date timestamp,
               due_date timestamp, department_id integer, category_id integer, total_completion_number integer,
@@ -639,7 +645,10 @@ returns table(task_action_id integer, action_title text, action_description text
 language sql stable as
 $$
 select f.task_action_id, f.action_title, f.action_description, f.status, f.start_date, f.due_date, f.department_id, f.category_id,
-       coalesce(avg(f.total_completion_number), 0)::integer, sum(f.total_estimated_time), sum(f.total_tasks)::integer,
+       coalesce((select avg(t.completion_number) from company_task t
+                  where t.task_action_header_id = p_task_action_id and t.store_id = any (p_store_ids)
+                    and not exists (select 1 from company_task x where x.parent_task_id = t.task_id)), 0)::integer,
+       sum(f.total_estimated_time), sum(f.total_tasks)::integer,
        sum(f.completed_tasks)::integer, sum(f.total_tasks_comments_count)::integer, sum(f.not_doable_tasks)::integer,
        sum(f.total_tasks_late)::integer
 from tasks_action_flightplan_overview(p_task_action_id, 0) f
@@ -669,7 +678,9 @@ left join company_ticket_attachment a on a.record_id = h.target_id and a.ticket_
 $$;
 
 -- The columns that a history snapshot (the target of a create, edit or status entry: 1, 5, 50) changed against the
--- ticket's previous snapshot; p_target_id and p_action_type 0 take every entry of the ticket.
+-- ticket's previous snapshot; an assignee entry's (150, 155, 160: company_ticket_history_assignee) previous and current
+-- person; the custom fields that a parameter snapshot (250) changed against the ticket's previous parameter snapshot,
+-- named by their setting's title; p_target_id and p_action_type 0 take every entry of the ticket.
 create function ticket_history_record_detail(p_ticket_id integer, p_target_id integer, p_action_type integer, p_company_id integer)
 returns table(ticket_id integer, change_id integer, column_name text, action_type integer, column_type text,
               previus_value text, current_value text)
@@ -696,7 +707,33 @@ cross join lateral (values ('Subject', 'text', b.subject, r.subject),
 where r.ticket_id = p_ticket_id and r.company_id = p_company_id and d.previus_value is distinct from d.current_value
   and (coalesce(p_target_id, 0) = 0 or r.record_id = p_target_id)
   and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
-order by r.record_id
+union all
+select a.ticket_id, a.record_id, 'Assignee', h.action_type, 'text',
+       trim(coalesce(pp.first_name, '') || ' ' || coalesce(pp.last_name, '')),
+       trim(coalesce(pc.first_name, '') || ' ' || coalesce(pc.last_name, ''))
+from company_ticket_history_assignee a
+join company_ticket_history h on h.ticket_id = a.ticket_id and h.target_id = a.record_id and h.action_type in (150, 155, 160)
+left join person pp on pp.person_id = a.previus_person_id
+left join person pc on pc.person_id = a.current_person_id
+where a.ticket_id = p_ticket_id and a.company_id = p_company_id
+  and (coalesce(p_target_id, 0) = 0 or a.record_id = p_target_id)
+  and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
+union all
+select r.ticket_id, r.record_id, coalesce(s.title, c.key), h.action_type,
+       case split_part(c.key, '_parametre_', 1) when 'text' then 'text' when 'decimal' then 'decimal'
+                                                 when 'datetime' then 'datetime' else 'integer' end,
+       b.snapshot ->> c.key, c.value
+from company_ticket_params_history_record r
+join company_ticket_history h on h.ticket_id = r.ticket_id and h.target_id = r.record_id and h.action_type = 250
+cross join lateral (select to_json(x) from company_ticket_params_history_record x
+                     where x.ticket_id = r.ticket_id and x.record_id < r.record_id order by x.record_id desc limit 1) b(snapshot)
+cross join lateral json_each_text(to_json(r)) c(key, value)
+left join company_ticket_param_settings s on s.company_id = r.company_id and s.param_column = c.key
+where r.ticket_id = p_ticket_id and r.company_id = p_company_id and c.key ~ '_parametre_'
+  and (b.snapshot ->> c.key) is distinct from c.value
+  and (coalesce(p_target_id, 0) = 0 or r.record_id = p_target_id)
+  and (coalesce(p_action_type, 0) = 0 or h.action_type = p_action_type)
+order by record_id
 $$;
 
 -- ------------------------------------------------------------------ questionnaires
@@ -728,8 +765,9 @@ $$ insert into offline_answer_questions_rules_applied(answer_id, rule_id, applie
    values (p_answer_id, p_rule_id, p_applied, p_modifier) returning 1 $$;
 
 -- ------------------------------------------------------------------ store targets
--- Salesman targets of a store and day with the category targets spread by each row's weight into budget_value_wif;
--- the category is told by its two-digit prefix (01 MDA, 02 BG, 03 SDA, 04 AC, 06 COM, 07 TEL, 08-10 a third of the rest).
+-- Salesman targets of a store and day with budget_value_wif set as TargetsManager.SetSalesmanTargets sets it: the row's
+-- employee category's target (HOME mda+ac+sda, TECH bg+com, TELECOMS tel, GENERIC rest) split equally over that
+-- category's rows of the store and day; a row of another category keeps its stored value.
 create function company_store_target_preview(p_mda numeric, p_ac numeric, p_sda numeric, p_bg numeric, p_com numeric,
                                              p_tel numeric, p_rest numeric, p_temptable text, p_date text, p_store text)
 returns table(table_id integer, store text, category text, trndate timestamp, employee text, budget_value numeric,
@@ -740,10 +778,9 @@ returns table(table_id integer, store text, category text, trndate timestamp, em
 language sql stable as
 $$
 select t.table_id, t.store, t.category, t.trndate, t.employee, t.budget_value,
-       coalesce(case substring(replace(t.category, ' ', '') from 1 for 2)
-                     when '01' then p_mda when '02' then p_bg when '03' then p_sda when '04' then p_ac when '06' then p_com
-                     when '07' then p_tel when '08' then p_rest / 3 when '09' then p_rest / 3 when '10' then p_rest / 3 end
-                * t.budget_value_weight, t.budget_value_wif),
+       coalesce(case t.category when 'HOME' then p_mda + p_ac + p_sda when 'TECH' then p_bg + p_com
+                                when 'TELECOMS' then p_tel when 'GENERIC' then p_rest end
+                / count(*) over (partition by t.category), t.budget_value_wif),
        t.budget_value_weight, t.budget_margin, t.budget_margin_wif, t.busget_margin_weight, t.balance_id,
        t.create_date, t.create_user, t.last_update, t.last_user, t.actual_value, t.actual_margin, t.create_time, t.last_time,
        t.company_id, t.trntime
