@@ -1121,7 +1121,7 @@ select b.reward_request_id,
        f.company_title,
        f.contact_manager,
        f.contact_number,
-       p.email as contact_email,
+       f.contact_email,
        b.reward_item_id,
        i.title as description,
        i.points_cost,
@@ -1433,8 +1433,8 @@ select b.person_id,
        b.create_date as registered_date,
        (select string_agg(s.name, ', ' order by s.name) from mag_my_product_member_segment_member m join mag_my_product_member_segment s on s.id = m.member_segment_id
          where m.member_id = b.person_id and s.company_id = cp.company_id and s.is_deleted is not true) as segment,
-       (select count(*) from marketplace_item_reviews r where r.create_user = b.person_id and r.company_id = cp.company_id and r.is_deleted is not true)::text as reviews,
-       (select count(*) from mag_article_comment c where c.create_user = b.person_id and c.company_id = cp.company_id and c.is_deleted is not true)::text as comments,
+       (select count(*) from marketplace_item_reviews r where r.create_user = b.person_id and r.company_id = cp.company_id and r.is_deleted is not true)::integer as reviews,
+       (select count(*) from mag_article_comment c where c.create_user = b.person_id and c.company_id = cp.company_id and c.is_deleted is not true)::integer as comments,
        cp.company_id
 from company_people cp
 join person b on b.person_id = cp.person_id;
@@ -1712,7 +1712,7 @@ select v.id, v.title, v.barcode, v.item_full_title, v.description, v.item_group_
        v.comment2, v.create_date, v.create_user, v.last_update, v.last_user, v.company_id, v.is_deleted,
        v.attachment_marketplace_id1, v.attachment_marketplace_id2, v.attachment_mobile_id1, v.attachment_mobile_id2,
        v.attachment_store_id1, v.attachment_store_id2, v.item_group_name,
-       (select x.title from marketplace_item_category x where x.id = c.item_category_id) as item_category_name,
+       (select x.description from marketplace_category x where x.id = c.item_category_id) as item_category_name,
        v.item_family_name, v.item_subfamily_name, v.vat_name, v.marketplace_price_value, v.store_price_value, v.item_code,
        v.alt_item_code, v.salaable, v.tab_1_name, v.tab_2_name, v.tab_1_details, v.tab_2_details, v.relateditems,
        v.minimum_stock, v.vat_code, v.out_of_stock, v.visible, v.file_data, v.image, v.category_name, v.initial_price,
@@ -2701,6 +2701,10 @@ create function task_action_title(task_action_store_data_view) returns text lang
 $$ select string_agg(t.title, E'\n') from company_task t where t.task_action_header_id = $1.task_action_id and t.store_id = $1."StoreID" $$;
 create function task_action_description(task_action_store_data_view) returns text language sql stable as
 $$ select string_agg(t.description, E'\n') from company_task t where t.task_action_header_id = $1.task_action_id and t.store_id = $1."StoreID" $$;
+-- The action list export's filter (ConstructWhereForExcelFilters) reads header.category and header.department: the
+-- action's category and department, given the same way.
+create function category(task_action_store_data_view) returns integer language sql stable as $$ select $1.category_action $$;
+create function department(task_action_store_data_view) returns integer language sql stable as $$ select $1.department_action $$;
 
 -- dapper:001_SelmelinData/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, dapper:001_SelmelinData/src/Repos
 create view task_action_support_material_view as

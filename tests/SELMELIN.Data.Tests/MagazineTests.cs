@@ -266,7 +266,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Active", read.status_label);
         }
         // J63: the members grid lists each person of the company once, device or not, with the
-        // segments the member is in and the count of the member's reviews.
+        // segments the member is in and the count of the member's reviews, sorted by that count as a number.
         [Fact]
         public void J63_MembersGridListsEachMemberOfTheCompanyOnce()
         {
@@ -276,16 +276,18 @@ namespace SELMELIN.Data.Tests
             Row("insert into company_user_mobile_devices(person_id, company_id, imei) values (@p0, @p1, 'a'), (@p0, @p1, 'b') returning person_id", ann, company);
             var segment = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Young adults", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
             Row("insert into mag_my_product_member_segment_member(member_segment_id, company_id, member_id) values (@p0, @p1, @p2) returning member_id", segment.id, company, ann);
-            Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) values (-1, 'Good', @p0, @p1, false) returning id", ann, company);
-            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), sortField = "person_id", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+            foreach (var reviews in new[] { Tuple.Create(ann, 10), Tuple.Create(bo, 2) })
+                Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) select -1, 'Good', @p0, @p1, false from generate_series(1, @p2) returning id", reviews.Item1, company, reviews.Item2);
+            Func<string, object> sortedBy = field => new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).MagazineUsers1(new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), sortField = field, sortOrder = "ASC", pageIndex = "1", pageSize = "10" }, company);
 
-            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).MagazineUsers1(paging, company);
+            object grid = sortedBy("person_id");
 
             var members = ((System.Collections.Generic.IEnumerable<MemberDTO>)Field(grid, "data")).ToList();
             Assert.Equal(new[] { ann, bo }, members.Select(m => m.person_id));
             Assert.Equal("Young adults", members[0].segment);
-            Assert.Equal("1", members[0].reviews);
+            Assert.Equal(new[] { "10", "2" }, members.Select(m => m.reviews));
             Assert.Equal(2, Field(grid, "total_entries"));
+            Assert.Equal(new[] { bo, ann }, ((System.Collections.Generic.IEnumerable<MemberDTO>)Field(sortedBy("reviews"), "data")).Select(m => m.person_id));
         }
         // J60: the scheduled run publishes a draft whose publish date has passed, and the article
         // then appears in its category.

@@ -421,11 +421,11 @@ namespace SELMELIN.Data.Tests
             Assert.True(service.RegisterAdhocTransaction(new SELMELIN.POCOs.Loyalty.LoyaltyAdhocTransactionRequest { loyalty_id = loyaltyID, actionType = (int)Enums.LoyaltyTransactionType.GiftPoints, points = 300, actionReason = "Welcome" }, adminID, companyID));
             var item = service.AddUpdateRewardItem(new SELMELIN.POCOs.Loyalty.LoyaltyRewardItem { code = "R" + NewId(), title = "Mug", description = "", points_cost = 100m, stock_ammount = 10 }, adminID, companyID);
             Assert.Contains(service.GetAvailableRewardItemsForRedemption(companyID), i => i.reward_item_id == item.reward_item_id);
-            service.SubmitEntryFormByUser(new SELMELIN.POCOs.Loyalty.LoyaltyUserEntryForm { loyalty_id = loyaltyID, company_id = companyID, tin = "123456789", company_title = "Corner Shop", contact_manager = "Ann", contact_number = "555" });
+            service.SubmitEntryFormByUser(new SELMELIN.POCOs.Loyalty.LoyaltyUserEntryForm { loyalty_id = loyaltyID, company_id = companyID, tin = "123456789", company_title = "Corner Shop", contact_manager = "Ann", contact_number = "555", contact_email = "shop@example.com" });
             int requestID = service.SubmitRewardRequest(item.reward_item_id, 2, loyaltyID, companyID);
             object pending = service.SearchLoyaltyPendingRewardRequests(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("0", "folder", "equals") }, pageIndex = "1", pageSize = "10" }, companyID);
             var listed = Assert.Single((IEnumerable<LoyaltyRewardRequestView>)pending.GetType().GetProperty("results").GetValue(pending));
-            Assert.Equal("123456789 Corner Shop Ann 555", listed.tin + " " + listed.company_title + " " + listed.contact_manager + " " + listed.contact_number);
+            Assert.Equal("123456789 Corner Shop Ann 555 shop@example.com", listed.tin + " " + listed.company_title + " " + listed.contact_manager + " " + listed.contact_number + " " + listed.contact_email);
 
             Assert.Equal(0, service.ApproveRewardRequest(requestID, adminID, companyID));
 

@@ -731,6 +731,30 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((byte)'K', workbook[1]);
         }
 
+        // J23: the action list export filtered by a category and a department lists only the action of both.
+        [Fact]
+        public void J23_ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            foreach (var kind in new[] { new[] { 1, 1 }, new[] { 2, 1 }, new[] { 2, 2 } })
+            {
+                TaskAction action = actions.Insert(new TaskAction { title = "Reset " + kind[0] + kind[1], status = (int)Enums.TaskActionStatus.Published, priority = 20, category = kind[0], department = kind[1], company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+                tasks.Insert(new Task { title = "Reset bay", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3) });
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("2", "category", "equals", ""), new Binarytree.Data.Extenders.FilterNode("2", "department", "equals", "") }, sortField = "", sortOrder = "asc", totalPages = "1", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            byte[] export = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).exportXls(new LoginInfo { company = company }, paging);
+
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                var sheet = workbook.Workbook.Worksheets["Actions With Store Data"];
+                Assert.Equal(2, sheet.Dimension.End.Row);
+                Assert.Contains("Reset 22", sheet.Cells[2, 1, 2, sheet.Dimension.End.Column].Select(c => c.Text));
+            }
+        }
+
         // J23/J24: the visit log export of a person's month has a row per visit (visit-log task), the one on the
         // month's last day too, with its store and its check-in and check-out times; a visit of the next month is not in it.
         [Fact]

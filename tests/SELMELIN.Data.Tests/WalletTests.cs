@@ -294,8 +294,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Processing / Paid Online", opened.order_status_label + " / " + opened.payment_status_label);
         }
 
-        // J55: the marketplace items grid lists the company's items, one without a price, with
-        // their price list values, and filtered by a category the items of that category.
+        // J55/J54: the marketplace items grid lists the company's items, one without a price, with
+        // their price list values, and filtered by a category the items of that category, under its name.
         [Fact]
         public void J55_ItemsGridListsItemsWithAndWithoutAPriceAndByCategory()
         {
@@ -312,10 +312,12 @@ namespace SELMELIN.Data.Tests
             var items = (List<MarketPlaceItem>)grid.GetType().GetProperty("items").GetValue(grid);
             Assert.Equal(new[] { "Soap:12.5:4", "Towel:0:0" }, items.Select(i => i.title + ":" + i.price_list_value + ":" + i.reward_value).ToArray());
 
-            int category = Scalar<int>("insert into marketplace_item_multiple_category(item_id, item_category_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning item_category_id", soap.id, company % 1000000, company);
+            int category = new ItemCategoryServices(Db, "Npgsql").UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company).id;
+            Scalar<int>("insert into marketplace_item_multiple_category(item_id, item_category_id, company_id, is_deleted) values (@p0, @p1, @p2, false) returning id", soap.id, category, company);
             paging.filter.Add(new Binarytree.Data.Extenders.FilterNode(category.ToString(), "item_category_id", "equals"));
             grid = new SELMELIN.Data.SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearcMarketPlaceItem(paging, company);
-            Assert.Equal("Soap", Assert.Single((List<MarketPlaceItem>)grid.GetType().GetProperty("items").GetValue(grid)).title);
+            MarketPlaceItem listed = Assert.Single((List<MarketPlaceItem>)grid.GetType().GetProperty("items").GetValue(grid));
+            Assert.Equal("Soap Soaps", listed.title + " " + listed.item_category_name);
         }
 
         // J56: a redemption item is saved, priced in points of a reward type, and read back
