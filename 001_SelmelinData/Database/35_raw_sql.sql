@@ -583,8 +583,8 @@ create table questionnaire
     related_entities text,
     allow_revision boolean,
     relations_question_title text,
-    used_for text,
-    questionnaire_type text
+    used_for integer,
+    questionnaire_type integer
 );
 
 -- sql:001_SelmelinData/src/QuestionnaireManager.29.cs, sql:001_SelmelinData/src/QuestionnaireManager.32.cs

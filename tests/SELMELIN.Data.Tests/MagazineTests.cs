@@ -110,6 +110,22 @@ namespace SELMELIN.Data.Tests
             ArticleDetail read = articles.GetArticle(saved.id, company, Login(person, company));
             Assert.Equal("Skin care " + company, read.category_description);
         }
+        // J60: an article's list image comes back as a data URI in its category's list and among the
+        // member's favourite articles.
+        [Fact]
+        public void J60_ArticleListImageComesBackInItsCategoryAndAmongFavourites()
+        {
+            int company = NewId(), person = NewId();
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+            ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Nails " + company, status = (int)Enums.ArticleCategoryStatus.Published, active = true }, person, company, Login(person, company));
+            ArticleDetail article = articles.UpsertArticle(new ArticleDetail { title = "Gloss", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            ArticleAttachment image = articles.InsertPendingArticleAttachment(new ArticleAttachment { file_data = new byte[] { 1, 2, 3 }, file_name = "gloss.png", file_extension = "png", company_id = company, flag = (int)Enums.ArticleImageType.List }, person, company);
+            articles.UpdateArticleIdInArticleAttachment(article.id, image.id, (int)Enums.ArticleImageType.List);
+            new ArticlePersonFavoriteService(Db, "Npgsql").UpsertArticlePersonFavorite(new ArticlePersonFavoriteDetail { person_id = person, article_id = article.id }, person, company);
+
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetArticlesByCategory(company, category.id, true)).image);
+            Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetFavouriteArticle(person, company)).image);
+        }
         // J60: comments on an article come back with their replies and the article's title, a
         // member's favourite article is listed for that member with its reward's title (a deleted
         // one is not), and a search category is renamed.

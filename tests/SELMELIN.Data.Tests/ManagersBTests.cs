@@ -177,6 +177,28 @@ namespace SELMELIN.Data.Tests
             Assert.Single(new ApplicationDbContext().person_company_role.Where(r => r.person_id == personID && r.company_id == companyID).ToList());
         }
 
+        // J05: a team's background saved is read back with its bytes (the thumbnail, outside the store site); once it
+        // is deleted, the background saved in the company's settings is read in its place.
+        [Fact]
+        public void J05_TeamBackgroundSavedIsReadBackAndOnceDeletedTheCompanysTakesItsPlace()
+        {
+            int companyID = NewCompanyID(), storeID = companyID % 100000000;
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("insert into company_store_profile (store_id, company_id) values (@p0, @p1); insert into company_general_settings (company_id) values (@p1)", storeID, companyID);
+            byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+            var manager = new PersonManager(new ApplicationDbContext());
+            WebRequest.SignIn(storeID, companyID);
+
+            byte[] team = manager.SaveStoreBackgroundImage(storeID.ToString(), new System.IO.MemoryStream(png))[1];
+            byte[] teamRead = Assert.IsType<System.IO.MemoryStream>(manager.GetTeamBackground(storeID.ToString())).ToArray();
+            Assert.True(manager.DeleteTeamBackground(storeID.ToString()));
+            byte[] company = new CompanyManager(new ApplicationDbContext()).SaveBackgroundImage(companyID, new System.IO.MemoryStream(png))[1];
+            byte[] companyRead = Assert.IsType<System.IO.MemoryStream>(manager.GetTeamBackground(storeID.ToString())).ToArray();
+
+            Assert.Equal(team, teamRead);
+            Assert.Equal(company, companyRead);
+        }
+
         // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
         // of that company and the user type of its permissions; a user of another company or of another name is not listed.
         [Fact]

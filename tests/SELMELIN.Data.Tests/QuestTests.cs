@@ -115,6 +115,30 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("season over", header.reason_finished);
         }
 
+        // J16: the questionnaires overview of a person in a store lists the company's two questionnaires
+        // published to him there.
+        [Fact]
+        public void J16_QuestionnairesOverviewListsTheTwoQuestionnairesPublishedToThePerson()
+        {
+            int companyID = NewCompanyID(), storeID;
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("insert into company_stores (company_id, store_code, description) values (@c, 'S1', 'Main') returning store_id", conn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                storeID = (int)cmd.ExecuteScalar();
+            }
+            LinkStoreUser(companyID, storeID, companyID);
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            var titles = new[] { "Shelf " + companyID, "Till " + companyID };
+            foreach (string title in titles)
+                Assert.NotNull(manager.PublishQuestionnaire(manager.SaveQuestionnaire(NewQuestionnaire(title, companyID, storeID), (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest").Header.questionnaire_id, "en", "quest"));
+
+            var overview = manager.GetQuestionnaireOverviewInitialData(companyID, companyID, storeID, 10, 0);
+
+            Assert.Equal(titles, overview.Select(o => o.questionnaire_title).OrderBy(t => t));
+        }
+
         // J16 pools: the questionnaire pool grid, on its PostgreSQL connection, lists the company's pools whose title
         // matches the filter, not another title nor another company's pool.
         [Fact]

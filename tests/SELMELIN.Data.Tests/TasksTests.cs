@@ -703,6 +703,31 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { reason.record_id }, detail.TaskNotDoAbleUserRead.Select(r => r.comment_id));
             Assert.Equal(1, detail.total_marked_as_read);
         }
+
+        // J24: a file uploaded from an action's overview to one of its tasks is stored with the task and
+        // read back with its bytes.
+        [Fact]
+        public void J24_MaterialUploadedFromTheActionOverviewIsReadBackWithItsBytes()
+        {
+            int company = NewId();
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            int planner = tasks.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Ann', 'Lee', 'P" + company + "') returning person_id").Single();
+            Task task = tasks.Insert(new Task { title = "Relabel", description = "", company_id = company, store_id = 4, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner });
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+
+            bool uploaded = HostedSite.Run(v =>
+            {
+                HostedSite.Post("file", "labels.pdf", (byte[])v[3]);
+                var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+                return service.UploadMaterialForSelectedTasksInActionOverview(v[0].ToString(), System.Web.HttpContext.Current.Request.Files["file"], new LoginInfo { person_id = (int)v[1], company = (int)v[2] });
+            }, task.task_id, planner, company, bytes);
+            int material = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetSupportiveMaterialByTaskID(task.task_id, company).Single().material_id;
+            TaskActionSupportMaterial read = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetSupportiveMaterial(material, company);
+
+            Assert.True(uploaded);
+            Assert.Equal(bytes, read.file_data);
+            Assert.Equal("labels.pdf", read.file_name);
+        }
             // J23: the action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
