@@ -729,6 +729,31 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { reason.record_id }, detail.TaskNotDoAbleUserRead.Select(r => r.comment_id));
             Assert.Equal(1, detail.total_marked_as_read);
         }
+
+        // J24: a file uploaded from an action's overview to one of its tasks is stored with the task and
+        // read back with its bytes.
+        [Fact]
+        public void J24_MaterialUploadedFromTheActionOverviewIsReadBackWithItsBytes()
+        {
+            int company = NewId();
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            int planner = tasks.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Ann', 'Lee', 'P" + company + "') returning person_id").Single();
+            Task task = tasks.Insert(new Task { title = "Relabel", description = "", company_id = company, store_id = 4, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner });
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+
+            bool uploaded = HostedSite.Run(v =>
+            {
+                HostedSite.Post("file", "labels.pdf", (byte[])v[3]);
+                var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+                return service.UploadMaterialForSelectedTasksInActionOverview(v[0].ToString(), System.Web.HttpContext.Current.Request.Files["file"], new LoginInfo { person_id = (int)v[1], company = (int)v[2] });
+            }, task.task_id, planner, company, bytes);
+            int material = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetSupportiveMaterialByTaskID(task.task_id, company).Single().material_id;
+            TaskActionSupportMaterial read = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetSupportiveMaterial(material, company);
+
+            Assert.True(uploaded);
+            Assert.Equal(bytes, read.file_data);
+            Assert.Equal("labels.pdf", read.file_name);
+        }
             // J23: the action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
@@ -755,6 +780,30 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Reset bay 40", "Reset bay 70" }, data.TaskStoreActionData.Select(t => t.TaskTitle).OrderBy(t => t));
             Assert.Equal((byte)'P', workbook[0]);
             Assert.Equal((byte)'K', workbook[1]);
+        }
+
+        // J23: the action list export filtered by a category and a department lists only the action of both.
+        [Fact]
+        public void J23_ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            foreach (var kind in new[] { new[] { 1, 1 }, new[] { 2, 1 }, new[] { 2, 2 } })
+            {
+                TaskAction action = actions.Insert(new TaskAction { title = "Reset " + kind[0] + kind[1], status = (int)Enums.TaskActionStatus.Published, priority = 20, category = kind[0], department = kind[1], company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+                tasks.Insert(new Task { title = "Reset bay", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3) });
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("2", "category", "equals", ""), new Binarytree.Data.Extenders.FilterNode("2", "department", "equals", "") }, sortField = "", sortOrder = "asc", totalPages = "1", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            byte[] export = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).exportXls(new LoginInfo { company = company }, paging);
+
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                var sheet = workbook.Workbook.Worksheets["Actions With Store Data"];
+                Assert.Equal(2, sheet.Dimension.End.Row);
+                Assert.Contains("Reset 22", sheet.Cells[2, 1, 2, sheet.Dimension.End.Column].Select(c => c.Text));
+            }
         }
 
         // J23/J24: the visit log export of a person's month has a row per visit (visit-log task), the one on the
