@@ -171,9 +171,8 @@ namespace SELMELIN.Data.Repositories.Classes
             List<TicketHistoryRecordDTO> RecordListDetails = this.QueryContext<TicketHistoryRecordDTO>(string.Format("SELECT * FROM ticket_history_record_detail({0},0,0,{1})",ticket_id,companyID)).ToList();
             dto.ForEach(x =>
             {
-                // Details are matched to an entry by change_id equal to the entry's target_id and by its action type,
-                // since the snapshot, assignee and parameter records number their ids apart.
-                x.ListDetail = RecordListDetails.Where(y => y.change_id == x.target_id && y.action_type == x.action_type).ToList();
+                // Details are matched to an entry by change_id equal to the entry's target_id.
+                x.ListDetail = RecordListDetails.Where(y => y.change_id == x.target_id).ToList();
                 if(x.ListDetail.Count > 0 && translateColumnsPerHistoryAction.Any(y => y == x.action_type) && language != "en")
                     x.ListDetail.ForEach(y => y.column_name = Translator.Translate(y.column_name.Replace(" ", ""), y.column_name + "_"));
             });
