@@ -978,6 +978,53 @@ create table sys_task_folder_translation
     language text
 );
 
+-- sql:001_SelmelinData/src/listManager.15.cs
+-- The questionnaire grid's folders: the questionnaire statuses (Enums.QuestionnaireStatusDescr) it lists by.
+create table sys_questionnaire_folder
+(
+    folder_id integer,
+    folder_code text,
+    description text,
+    "order" integer
+);
+insert into sys_questionnaire_folder (folder_id, folder_code, description, "order") values (1, 'TEMPLATE', 'Template', 1),
+    (10, 'DRAFT', 'Draft', 2), (15, 'QUEUED', 'Queued', 3), (20, 'PENDING', 'Pending', 4), (30, 'CLOSED', 'Closed', 5),
+    (40, 'PUBLISHED', 'Published', 6);
+
+-- sql:001_SelmelinData/src/listManager.15.cs
+create table sys_questionnaire_folder_translation
+(
+    folder_name text,
+    folder_id integer,
+    language text
+);
+insert into sys_questionnaire_folder_translation (folder_name, folder_id, language)
+select description, folder_id, 'en' from sys_questionnaire_folder;
+
+-- sql:001_SelmelinData/src/listManager.21.cs
+-- The scorecard grid's folders: the scorecard statuses (Enums.ScorecardStatus) that
+-- ScorecardManagementService.SearchScorecardManagementByStatus takes as its folder.
+create table sys_scorecard_folder
+(
+    folder_id integer,
+    folder_code text,
+    description text,
+    "order" integer
+);
+insert into sys_scorecard_folder (folder_id, folder_code, description, "order") values (0, 'DRAFT', 'Draft', 1),
+    (1, 'PENDING', 'Pending', 2), (2, 'PUBLISHED', 'Published', 3), (3, 'FINISHED', 'Finished', 4), (4, 'STOPPED', 'Stopped', 5),
+    (100, 'STAGING', 'Staging', 6);
+
+-- sql:001_SelmelinData/src/listManager.21.cs
+create table sys_scorecard_folder_translation
+(
+    folder_name text,
+    folder_id integer,
+    language text
+);
+insert into sys_scorecard_folder_translation (folder_name, folder_id, language)
+select description, folder_id, 'en' from sys_scorecard_folder;
+
 -- sql:001_SelmelinData/src/ListManager.30.cs
 create table sys_ticket_folder
 (

@@ -105,6 +105,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Awards", "Bonus" }, list.Select(c => c.text));
         }
 
+        // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
+        // named in English, and in English too for a language that has no names of its own.
+        [Fact]
+        public void J09_QuestionnaireAndScorecardFoldersFallBackToEnglish()
+        {
+            var lists = new listManager(new ApplicationDbContext());
+            foreach (string language in new[] { "en", "xx" })
+            {
+                Assert.Equal(new[] { "1 Template", "10 Draft", "15 Queued", "20 Pending", "30 Closed", "40 Published" }, lists.QuestionnaireFolders(language).Select(f => f.id + " " + f.description));
+                Assert.Equal(new[] { "0 Draft", "1 Pending", "2 Published", "3 Finished", "4 Stopped", "100 Staging" }, lists.ScorecardFolders(language).Select(f => f.id + " " + f.description));
+            }
+        }
+
         // J04 + J09: a store group renamed through CompanyManager shows under its new name, as a
         // group ("d_" id), in the company's store pick-list; another company's login cannot rename it.
         [Fact]
