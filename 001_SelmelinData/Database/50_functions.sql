@@ -984,6 +984,34 @@ begin
 end
 $$;
 
+-- The magazine products grid (SearchEngine.MagazineProducts): the company's products as its ProductDetail, each once,
+-- filtered by the caller's where (on p and its categories mpc) and put in its order (on the columns below) and limit.
+-- The labels are the service's to set (null here); total_favorites 0 and is_favorite false until they are written.
+create function mag_search_product(p_company_id integer, p_filter_order text, p_limit text)
+returns table(id integer, name text, is_auto_publish boolean, auto_publish_date timestamp, is_auto_archive boolean,
+              auto_archive_date timestamp, status integer, status_label text, rendering_layout_template_id integer,
+              rendering_layout_template_name text, description text, weight numeric, price_initial real, price_wholesale real,
+              price_net real, price_final real, character_ingredients text, character_formula text, character_fact_yes text,
+              character_fact_no text, character_information text, character_how_to_use text, character_weight_detail text,
+              create_date timestamp, create_user integer, last_update timestamp, last_user integer, company_id integer,
+              is_deleted boolean, active boolean, min_favorite integer, total_favorites integer, is_favorite boolean)
+language plpgsql stable as
+$$
+begin
+    return query execute
+       'select distinct p.id, p.name, p.is_auto_publish, p.auto_publish_date, p.is_auto_archive, p.auto_archive_date, p.status,
+               null::text as status_label, p.rendering_layout_template_id, null::text as rendering_layout_template_name,
+               p.description, p.weight, p.price_initial, p.price_wholesale, p.price_net, p.price_final, p.character_ingredients,
+               p.character_formula, p.character_fact_yes, p.character_fact_no, p.character_information, p.character_how_to_use,
+               p.character_weight_detail, p.create_date, p.create_user, p.last_update, p.last_user, p.company_id, p.is_deleted,
+               p.active, p.min_favorite, coalesce(p.total_favorites, 0) as total_favorites, false as is_favorite
+          from mag_product p
+          left join mag_product_multiple_category mpc on mpc.product_id = p.id and coalesce(mpc.is_deleted, false) = false
+         where p.company_id = $1 and coalesce(p.is_deleted, false) = false ' || coalesce(p_filter_order, '') || ' ' || coalesce(p_limit, '')
+    using p_company_id;
+end
+$$;
+
 -- The columns of SearchEngine.MYwalletProducts' ProductDetail in the types it takes (weight numeric; total_favorites and
 -- is_favorite, which a product's save does not write, 0 and false until they are).
 create function mywallet_search_product(p_company_id integer, p_filter_order text, p_limit text)

@@ -247,6 +247,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Red", property.value);
         }
 
+        // J62: the products grid filtered by name lists the company's matching products, not another company's.
+        [Fact]
+        public void J62_ProductsGridFilteredByNameListsTheCompanysMatches()
+        {
+            int company = NewId(), person = NewId();
+            var products = new ProductService(Db, "Npgsql", FilesDb, "Npgsql");
+            Func<int, string, int> save = (owner, name) => products.UpsertProduct(new ProductDetail { name = name, status = (int)Enums.ProductStatus.Published, active = true, ProductParametres = new ProductParamsDetail() }, person, owner, Login(person, owner)).id;
+            int red = save(company, "Red Lipstick"), pink = save(company, "Pink lipstick");
+            save(company, "Serum");
+            save(company + 1, "Red Lipstick");
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode("LIPSTICK", "name", "like") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MagazineProducts(paging, company, Login(person, company));
+
+            Assert.Equal(new[] { red, pink }, ((System.Collections.Generic.IEnumerable<ProductDetail>)Field(grid, "List")).Select(p => p.id));
+            Assert.Equal(2, Field(grid, "TotalRows"));
+        }
+
         // J63: a member group and a member segment saved for a company are offered in the
         // company's drop-downs, and the segment reads back with its status.
         [Fact]
