@@ -157,6 +157,37 @@ namespace SELMELIN.Data.Tests
             Assert.True(yes.is_used_question);
         }
 
+        // J48: deleting a question group (A, B or C) that a live test still uses is refused and the group stays
+        // offered; an unused group is deleted and no longer offered.
+        [Fact]
+        public void J48_GroupOfALiveTestIsRefusedAndAnUnusedOneDeleted()
+        {
+            int company = NewCompany();
+            var a = new CATGroup_A_Service(Db, "Npgsql");
+            var b = new CATGroup_B_Service(Db, "Npgsql");
+            var c = new CATGroup_C_Service(Db, "Npgsql");
+            var kinds = new[]
+            {
+                Tuple.Create("a", "cat_group_a", (Func<int, int>)a.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)a.GetCATGroupList),
+                Tuple.Create("b", "cat_group_b", (Func<int, int>)b.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)b.GetCATGroupList),
+                Tuple.Create("c", "cat_group__c", (Func<int, int>)c.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)c.GetCATGroupList)
+            };
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                foreach (var kind in kinds)
+                {
+                    Func<string, int> group = title => (int)new NpgsqlCommand("insert into cat_group_" + kind.Item1 + " (title, company_id, is_deleted) values ('" + title + "', " + company + ", false) returning id", cnn).ExecuteScalar();
+                    int used = group("Used"), unused = group("Unused");
+                    new NpgsqlCommand("insert into cat (" + kind.Item2 + ", is_deleted) values (" + used + ", false)", cnn).ExecuteNonQuery();
+
+                    Assert.Equal(0, kind.Item3(used));
+                    Assert.Equal(1, kind.Item3(unused));
+                    Assert.Equal(new[] { used }, kind.Item4(company).Select(g => g.value));
+                }
+            }
+        }
+
         // J50: the answers search lists the company's CATs, each with the count of its answers that are not deleted.
         [Fact]
         public void J50_AnswersSearchCountsOnlyTheLiveAnswersOfEachCat()
