@@ -211,6 +211,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 2, 1 }, listed.Select(c => c.total_question_answered));
         }
 
+        // J50: a test's answer details give its group titles and the number of its attempts.
+        [Fact]
+        public void J50_AnswerDetailsGiveTheGroupTitlesAndTheAttempts()
+        {
+            int company = NewCompany(), cat;
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                Func<string, int> group = kind => (int)new NpgsqlCommand("insert into cat_group_" + kind + " (title, company_id, is_deleted) values ('Group " + kind + "', " + company + ", false) returning id", cnn).ExecuteScalar();
+                cat = (int)new NpgsqlCommand("insert into cat_setting (title, company_id, is_deleted, cat_group_a, cat_group_b, cat_group_c) values ('Safety', " + company + ", false, " + group("a") + ", " + group("b") + ", " + group("c") + ") returning id", cnn).ExecuteScalar();
+                new NpgsqlCommand("insert into cat_answer (cat_setting_id, company_id, is_deleted) values (" + cat + ", " + company + ", false), (" + cat + ", " + company + ", false)", cnn).ExecuteNonQuery();
+            }
+
+            CATAnswers details = Assert.Single(new CATAnswersService(Db, "Npgsql").GetAnswerDetails(cat));
+
+            Assert.Equal("Group a Group b Group c", details.groupname_a + " " + details.groupname_b + " " + details.groupname_c);
+            Assert.Equal(2, details.total_question_answered);
+        }
+
         // J50: a CAT's highest score adds up all its questions, each worth the points of its
         // choices at the level times the level's weight; "next question" asks each question once.
         [Fact]
