@@ -81,7 +81,8 @@ namespace SELMELIN.Data.Tests
         // J26: a ticket changed twice (status, then priority) shows on its timeline each change with its old and new
         // value, newest first, as does the one entry read alone; a comment entry shows the comment's message; an
         // assignee change shows the previous and the new assignee's name, and a custom-field change each changed
-        // field (by its setting's title) against the ticket's previous field snapshot.
+        // field (by its setting's title) against the ticket's previous field snapshot; a comment and an attachment
+        // numbered from the last snapshot on show none of its changes (the timeline matches details by number alone).
         [Fact]
         public void J26_TicketTimelineShowsEachChangeWithItsOldAndNewValueAndTheCommentsMessage()
         {
@@ -94,8 +95,11 @@ namespace SELMELIN.Data.Tests
                 ticket.priority = action == 5 ? 2 : ticket.priority;
                 repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = action, company_id = company, target_id = repo.InsertHistoryRecord(ticket).record_id });
             }
-            int comment = repo.QueryContext<int>("insert into company_ticket_conversation(ticket_id, message, person_id, company_id, is_private, is_deleted) values (" + ticket.ticket_id + ", 'Drawer fixed', 5, " + company + ", false, false) returning record_id").Single();
+            int last = repo.QueryContext<int>("select max(record_id) from company_ticket_history_record where ticket_id = " + ticket.ticket_id).Single();
+            int comment = IdNotBelow(repo, last, "insert into company_ticket_conversation(ticket_id, message, person_id, company_id, is_private, is_deleted) values (" + ticket.ticket_id + ", 'Drawer fixed', 5, " + company + ", false, false) returning record_id");
             repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 100, company_id = company, target_id = comment });
+            int file = IdNotBelow(repo, last, "insert into company_ticket_attachment(ticket_id, file_name, company_id, is_private, is_deleted) values (" + ticket.ticket_id + ", 'till.jpg', " + company + ", false, false) returning record_id");
+            repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 200, company_id = company, target_id = file });
             int[] people = new[] { "Ann", "Bob" }.Select(n => repo.QueryContext<int>("insert into person (first_name, last_name) values ('" + n + "', 'Lee') returning person_id").Single()).ToArray();
             int assigned = new TicketAssigneeRepository(Db, "Npgsql", "record_id").InsertHistoryAssignee(people[0], people[1], 5, ticket.ticket_id, company);
             repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 155, company_id = company, target_id = assigned });
@@ -107,16 +111,26 @@ namespace SELMELIN.Data.Tests
             repo.InsertHistory(new TicketHistory { ticket_id = ticket.ticket_id, person_id = 5, action_type = 250, company_id = company, target_id = repo.ticketParamsRepo.InsertHistoryParamsRecord(fields).record_id });
 
             var timeline = repo.GetHistoryTimeline(ticket.ticket_id, company, "en", true);
-            TicketHistoryDTO status = repo.GetHistoryTimelineRecord(ticket.ticket_id, timeline[4].target_id, 50, company, "en");
+            TicketHistoryDTO status = repo.GetHistoryTimelineRecord(ticket.ticket_id, timeline[5].target_id, 50, company, "en");
 
-            Assert.Equal(new[] { 250, 155, 100, 5, 50, 1 }, timeline.Select(h => h.action_type));
+            Assert.Equal(new[] { 250, 155, 200, 100, 5, 50, 1 }, timeline.Select(h => h.action_type));
             Assert.Equal(new[] { "Colour red blue", "decimal_parametre_2 0 2.5" }, timeline[0].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value).OrderBy(d => d));
             Assert.Equal(new[] { "Assignee Ann Lee Bob Lee" }, timeline[1].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
-            Assert.Equal("Drawer fixed", timeline[2].message);
-            Assert.Equal(new[] { "Priority 1 2" }, timeline[3].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
-            Assert.Equal(new[] { "Status 10 20" }, timeline[4].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Empty(timeline[2].ListDetail);
+            Assert.Equal("Drawer fixed", timeline[3].message);
+            Assert.Empty(timeline[3].ListDetail);
+            Assert.Equal(new[] { "Priority 1 2" }, timeline[4].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
+            Assert.Equal(new[] { "Status 10 20" }, timeline[5].ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
             Assert.Equal(new[] { "Status 10 20" }, status.ListDetail.Select(d => d.column_name + " " + d.previus_value + " " + d.current_value));
-            Assert.Empty(timeline[5].ListDetail);
+            Assert.Empty(timeline[6].ListDetail);
+        }
+
+        // Inserts rows by the given SQL until one is numbered at or above floor, and gives its number.
+        private static int IdNotBelow(TicketRepository repo, int floor, string insert)
+        {
+            int id;
+            do id = repo.QueryContext<int>(insert).Single(); while (id < floor);
+            return id;
         }
 
         // J17: the comparison reads the selected values of the store's previous finished answer.
