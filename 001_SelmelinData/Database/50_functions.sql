@@ -960,6 +960,8 @@ order by q.display_order nulls last, q.cat_question_id limit 1
 $$;
 
 -- ------------------------------------------------------------------ magazine members, segments, products
+-- The members grid (SearchEngine.MagazineUsers). reviews and comments are given as text (MemberDTO's) under other
+-- names in the query, so the grid's ORDER BY reviews or comments takes the counts of r and c, as numbers.
 create function mag_search_member(p_company_id integer, p_filter text, p_having_order text, p_limit text)
 returns table(id integer, person_id integer, username text, first_name text, last_name text, email text, mobile text,
               create_date timestamp, activated integer, default_pharmacy_id integer, comments_count integer,
@@ -973,17 +975,18 @@ begin
                (select string_agg(distinct s.name, '', '') from mag_my_product_member_segment_member sm
                   join mag_my_product_member_segment s on s.id = sm.member_segment_id and coalesce(s.is_deleted, false) = false
                  where sm.member_id = p.person_id) as segment,
-               (select count(*) from marketplace_item_reviews r where r.create_user = p.person_id and coalesce(r.is_deleted, false) = false)::text as reviews,
-               count(distinct ac.id)::text as comments, $1 as company_id
+               r.reviews::text as reviews_text, c.comments::text as comments_text, $1 as company_id
           from person p
           join company_people cp on cp.person_id = p.person_id and cp.company_id = $1
           left join mag_article_comment ac on ac.create_user = p.person_id and coalesce(ac.is_deleted, false) = false
+          cross join lateral (select count(*) as reviews from marketplace_item_reviews r where r.create_user = p.person_id and coalesce(r.is_deleted, false) = false) r
+          cross join lateral (select count(*) as comments from mag_article_comment c where c.create_user = p.person_id and coalesce(c.is_deleted, false) = false) c
          where p.person_id in (select p.person_id from person p
           left join mag_member_custom_field mcf on mcf.person_id = p.person_id and coalesce(mcf.is_deleted, false) = false
           left join mag_member_group_member mgm on mgm.person_id = p.person_id and coalesce(mgm.is_deleted, false) = false
           left join mag_my_product_member_segment_member mpms on mpms.member_id = p.person_id
          where true ' || coalesce(p_filter, '') || ')' ||
-       ' group by p.person_id ' || coalesce(p_having_order, '') || ' ' || coalesce(p_limit, '')
+       ' group by p.person_id, r.reviews, c.comments ' || coalesce(p_having_order, '') || ' ' || coalesce(p_limit, '')
     using p_company_id;
 end
 $$;

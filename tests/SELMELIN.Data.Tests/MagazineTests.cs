@@ -549,6 +549,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(member, row.person_id);
             Assert.Equal("2", row.comments);
         }
+        // J63: the members grid sorted by comments or by reviews, descending, puts 12 before 3 before 2 (as numbers).
+        [Fact]
+        public void J63_MembersGridSortsByCommentsAndReviewsAsNumbers()
+        {
+            int company = NewId();
+            int[] members = { NewMember(company, "m" + company + "a", 12), NewMember(company, "m" + company + "b", 3), NewMember(company, "m" + company + "c", 2) };
+            for (int i = 0; i < 3; i++)
+                Row("insert into marketplace_item_reviews(item_id, description, create_user, company_id, is_deleted) select -1, 'Good', @p0, @p1, false from generate_series(1, @p2) returning id", members[i], company, new[] { 12, 3, 2 }[i]);
+            Func<string, IEnumerable<int>> sortedBy = field => ((IEnumerable<MemberDTO>)Field(new SearchEngine(new ApplicationDbContext()).MagazineUsers(new PagingQuery { filter = new List<FilterNode>(), sortField = field, sortOrder = "DESC", pageIndex = "1", pageSize = "10" }, company), "data")).Select(m => m.person_id);
+
+            Assert.Equal(members, sortedBy("comments"));
+            Assert.Equal(members, sortedBy("reviews"));
+        }
         // J63: the segments grid, filtered by a member, lists the segments that hold that member
         // (not one that holds only another member), sorted by their start date.
         [Fact]
