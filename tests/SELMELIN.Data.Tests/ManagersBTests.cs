@@ -222,16 +222,11 @@ namespace SELMELIN.Data.Tests
             using (var db = new ApplicationDbContext())
             {
                 db.Database.ExecuteSqlCommand("insert into company_role (role_id, company_id, description) values (@p0, @p0, 'Buyer'), (@p0, @p1, 'Seller')", companyID, companyID + 1);
-                foreach (var u in new[] { Tuple.Create(tag + "a", companyID), Tuple.Create(tag + "b", companyID), Tuple.Create("other" + companyID, companyID), Tuple.Create(tag + "c", companyID + 1) })
-                {
-                    var p = new person { first_name = "F", last_name = "L", username = u.Item1 };
-                    db.person.Add(p);
-                    db.SaveChanges();
-                    db.Database.ExecuteSqlCommand("insert into company_people (company_id, person_id) values (@p0, @p1)", u.Item2, p.person_id);
-                    db.person_permissions.Add(new person_permissions { person_id = p.person_id, company_id = u.Item2, user_type = 2, license_type = 1, active = true, last_update = DateTime.Now });
-                    db.SaveChanges();
-                    Assert.True(new PersonManager(new ApplicationDbContext()).AddUpdatePersonCompanyRole(p.person_id, u.Item2, companyID, Login(u.Item2)));
-                }
+            }
+            foreach (var u in new[] { Tuple.Create(tag + "a", companyID), Tuple.Create(tag + "b", companyID), Tuple.Create("other" + companyID, companyID), Tuple.Create(tag + "c", companyID + 1) })
+            {
+                int personID = NewCompanyUser(u.Item2, u.Item1, 2, 1);
+                Assert.True(new PersonManager(new ApplicationDbContext()).AddUpdatePersonCompanyRole(personID, u.Item2, companyID, Login(u.Item2)));
             }
             var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(tag, "username", "like") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
 
