@@ -608,7 +608,8 @@ $$;
 
 -- A task that is another task's parent is not counted in the task counts, the completion and the late count, as
 -- TaskActionDetailsRepository.LoadTaskActionOverview leaves out its notCountables; late as there: deadline past and a
--- status above 30 other than 50, 70 and 80.
+-- status above 30 other than 50, 70 and 80. The estimated time sums the top-level tasks, as its estimated_workhours_total
+-- does, so a parent's children are not counted twice.
 create function tasks_action_flightplan_overview(p_task_action_id integer, p_store_id integer)
 returns table(task_action_id integer, action_title text, action_description text, status integer, start_date timestamp,
               due_date timestamp, department_id integer, category_id integer, store_id integer, store_description text,
@@ -620,7 +621,7 @@ $$
 select h.task_action_id, h.title, h.description, h.status, h.start_date, h.due_date, h.department, h.category,
        t.store_id, s.description, min(t.task_id), null::integer,
        coalesce(avg(t.completion_number) filter (where k.counted), 0)::integer,
-       coalesce(sum(t.estimated_time), 0)::numeric, count(t.task_id) filter (where k.counted)::integer,
+       coalesce(sum(t.estimated_time) filter (where coalesce(t.parent_task_id, 0) = 0), 0)::numeric, count(t.task_id) filter (where k.counted)::integer,
        count(t.task_id) filter (where k.counted and t.status = 70)::integer,
        (select count(*) from company_task_comment c join company_task x on x.task_id = c.task_id
          where x.task_action_header_id = h.task_action_id and x.store_id = t.store_id

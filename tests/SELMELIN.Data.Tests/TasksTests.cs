@@ -639,7 +639,8 @@ namespace SELMELIN.Data.Tests
 
         // J23: an area's overview leaves out a parent task, as the action overview does: it counts the parent's
         // children and the other store's task, of which the parent's unresolved child past its deadline is late,
-        // and takes the completion over those three tasks, not as the mean of the two stores' completions.
+        // and takes the completion over those three tasks, not as the mean of the two stores' completions; the
+        // estimated time of the store's and of the area's overview sums the top-level tasks, not the parent's children.
         [Fact]
         public void J23_AreaOverviewLeavesOutParentTasksAndTakesCompletionOverItsTasks()
         {
@@ -648,7 +649,7 @@ namespace SELMELIN.Data.Tests
             TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Aisle reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
             Func<int, int, int, int, int, Task> add = (at, parent, status, completion, days) =>
             {
-                Task task = repo.Insert(new Task { title = "Reset", description = "", company_id = company, store_id = at, parent_task_id = parent, task_action_header_id = action.task_action_id, status = status, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(days) });
+                Task task = repo.Insert(new Task { title = "Reset", description = "", company_id = company, store_id = at, parent_task_id = parent, estimated_time = parent == 0 ? 4 : 2, task_action_header_id = action.task_action_id, status = status, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(days) });
                 repo.ExecuteQuery("update company_task set completion_number = " + completion + " where task_id = " + task.task_id);
                 return task;
             };
@@ -657,9 +658,11 @@ namespace SELMELIN.Data.Tests
             add(store, parent.task_id, 40, 0, -1);
             add(other, 0, 70, 100, 1);
 
-            FlightPlanViewModel area = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetAreaFlightPlanActionDetails(action.task_action_id, new List<int> { store, other }, 8);
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            FlightPlanViewModel area = service.GetAreaFlightPlanActionDetails(action.task_action_id, new List<int> { store, other }, 8);
 
             Assert.Equal(new[] { 3, 2, 1, 67 }, new[] { area.total_tasks, area.completed_tasks, area.total_tasks_late, area.total_completion_number });
+            Assert.Equal(new[] { 4m, 8m }, new[] { service.GetFlightPlanActionDetails(action.task_action_id, 3, company, 8, store).total_estimated_time, area.total_estimated_time });
         }
 
         // J23: the company's targets tree holds each area with its stores, their roles and the
