@@ -122,6 +122,17 @@ select b.task_id,
        (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as full_name
 from campaign_task b;
 
+-- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATGroup_A_Repository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATGroup_B_Repository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATGroup_C_Repository.cs
+-- The CAT tests (cat_setting, where CATSettingRepository.UpsertCAT saves them) with the question groups they use, so
+-- deleting a group that a test not deleted uses is refused; the C group repository reads its column as cat_group__c.
+create view cat as
+select b.id,
+       b.cat_group_a,
+       b.is_deleted,
+       b.cat_group_b,
+       b.cat_group_c as cat_group__c
+from cat_setting b;
+
 -- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswerDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
 create view cat_answer_details_view as
 select b.id,

@@ -157,8 +157,8 @@ namespace SELMELIN.Data.Tests
             Assert.True(yes.is_used_question);
         }
 
-        // J48: deleting a question group (A, B or C) that a live test still uses is refused and the group stays
-        // offered; an unused group is deleted and no longer offered.
+        // J48: deleting a question group (A, B or C) that a live test saved by the CAT setting service still uses
+        // is refused and the group stays offered; an unused group is deleted and no longer offered.
         [Fact]
         public void J48_GroupOfALiveTestIsRefusedAndAnUnusedOneDeleted()
         {
@@ -168,23 +168,24 @@ namespace SELMELIN.Data.Tests
             var c = new CATGroup_C_Service(Db, "Npgsql");
             var kinds = new[]
             {
-                Tuple.Create("a", "cat_group_a", (Func<int, int>)a.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)a.GetCATGroupList),
-                Tuple.Create("b", "cat_group_b", (Func<int, int>)b.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)b.GetCATGroupList),
-                Tuple.Create("c", "cat_group__c", (Func<int, int>)c.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)c.GetCATGroupList)
+                Tuple.Create((Func<string, int>)(t => a.UpsertquestionGroup(new CATGroup_ADetail { title = t }, 5, company).id), (Func<int, int>)a.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)a.GetCATGroupList),
+                Tuple.Create((Func<string, int>)(t => b.UpsertquestionGroup(new CATGroup_BDetail { title = t }, 5, company).id), (Func<int, int>)b.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)b.GetCATGroupList),
+                Tuple.Create((Func<string, int>)(t => c.UpsertquestionGroup(new CATGroup_CDetail { title = t }, 5, company).id), (Func<int, int>)c.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)c.GetCATGroupList)
             };
+            var used = kinds.Select(k => k.Item1("Used")).ToList();
+            var unused = kinds.Select(k => k.Item1("Unused")).ToList();
             using (var cnn = new NpgsqlConnection(Db))
             {
                 cnn.Open();
-                foreach (var kind in kinds)
-                {
-                    Func<string, int> group = title => (int)new NpgsqlCommand("insert into cat_group_" + kind.Item1 + " (title, company_id, is_deleted) values ('" + title + "', " + company + ", false) returning id", cnn).ExecuteScalar();
-                    int used = group("Used"), unused = group("Unused");
-                    new NpgsqlCommand("insert into cat (" + kind.Item2 + ", is_deleted) values (" + used + ", false)", cnn).ExecuteNonQuery();
+                new NpgsqlCommand("insert into cat_code_generation_setting(cat_prefix, cat_last_seq_no, cat_manual_input, is_deleted) select 'CAT', 0, false, false where not exists (select 1 from cat_code_generation_setting)", cnn).ExecuteNonQuery();
+            }
+            Assert.NotNull(new CATSettingService(Db, "Npgsql").UpsertCAT(new CATSettingDetail { title = "Safety", code = "S1", cat_group_a = used[0], cat_group_b = used[1], cat_group_c = used[2], is_active = true }, 5, company));
 
-                    Assert.Equal(0, kind.Item3(used));
-                    Assert.Equal(1, kind.Item3(unused));
-                    Assert.Equal(new[] { used }, kind.Item4(company).Select(g => g.value));
-                }
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                Assert.Equal(0, kinds[i].Item2(used[i]));
+                Assert.Equal(1, kinds[i].Item2(unused[i]));
+                Assert.Equal(new[] { used[i] }, kinds[i].Item3(company).Select(g => g.value));
             }
         }
 
