@@ -973,14 +973,14 @@ begin
        'select p.person_id as id, p.person_id, p.username, p.first_name, p.last_name, p.email, p.mobile, p.create_date,
                p.activated, p.default_pharmacy_id, count(distinct ac.id)::integer as comments_count, p.create_date as registered_date,
                (select string_agg(distinct s.name, '', '') from mag_my_product_member_segment_member sm
-                  join mag_my_product_member_segment s on s.id = sm.member_segment_id and coalesce(s.is_deleted, false) = false
+                  join mag_my_product_member_segment s on s.id = sm.member_segment_id and s.company_id = $1 and coalesce(s.is_deleted, false) = false
                  where sm.member_id = p.person_id) as segment,
                r.reviews::text as reviews_text, c.comments::text as comments_text, $1 as company_id
           from person p
           join company_people cp on cp.person_id = p.person_id and cp.company_id = $1
-          left join mag_article_comment ac on ac.create_user = p.person_id and coalesce(ac.is_deleted, false) = false
-          cross join lateral (select count(*) as reviews from marketplace_item_reviews r where r.create_user = p.person_id and coalesce(r.is_deleted, false) = false) r
-          cross join lateral (select count(*) as comments from mag_article_comment c where c.create_user = p.person_id and coalesce(c.is_deleted, false) = false) c
+          left join mag_article_comment ac on ac.create_user = p.person_id and ac.company_id = $1 and coalesce(ac.is_deleted, false) = false
+          cross join lateral (select count(*) as reviews from marketplace_item_reviews r where r.create_user = p.person_id and r.company_id = $1 and coalesce(r.is_deleted, false) = false) r
+          cross join lateral (select count(*) as comments from mag_article_comment c where c.create_user = p.person_id and c.company_id = $1 and coalesce(c.is_deleted, false) = false) c
          where p.person_id in (select p.person_id from person p
           left join mag_member_custom_field mcf on mcf.person_id = p.person_id and coalesce(mcf.is_deleted, false) = false
           left join mag_member_group_member mgm on mgm.person_id = p.person_id and coalesce(mgm.is_deleted, false) = false

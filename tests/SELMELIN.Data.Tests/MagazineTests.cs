@@ -562,6 +562,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(members, sortedBy("comments"));
             Assert.Equal(members, sortedBy("reviews"));
         }
+        // J63: a member of two companies shows in each company's members grid only that company's comments, reviews and segments.
+        [Fact]
+        public void J63_MembersGridCountsOnlyTheCompanysCommentsReviewsAndSegments()
+        {
+            int company = NewId(), other = company + 1, admin = NewId();
+            int member = RegisteredMember(company, DateTime.UtcNow);
+            Row("insert into company_people(company_id, person_id) values (@p0, @p1) returning person_id", other, member);
+            foreach (var c in new[] { Tuple.Create(company, 2, "Young"), Tuple.Create(other, 1, "Old") })
+            {
+                for (int i = 0; i < 3; i++)
+                    if (i < c.Item2) new ArticleCommentService(Db, "Npgsql").UpsertArticleComment(new ArticleCommentDetail { description = "Nice" }, member, c.Item1);
+                    else new SELMELIN.Data.Services.Marketplacenew.ItemReviewServices(Db, "Npgsql").UpsertItemReview(new SELMELIN.POCOs.MarketplaceNew.ItemReviews_Detail { description = "Good" }, member, c.Item1);
+                int segment = new MyProductMemberSegmentService(Db, "Npgsql").UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = c.Item3, status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, c.Item1).id;
+                new MyProductMemberSegmentMemberService(Db, "Npgsql").UpsertMemberSegmentMember(new MyProductMemberSegmentMemberDetail { member_id = member, member_segment_id = segment }, admin, c.Item1);
+            }
+            Func<int, MemberDTO> row = c => Assert.Single((IEnumerable<MemberDTO>)Field(new SearchEngine(new ApplicationDbContext()).MagazineUsers(new PagingQuery { filter = new List<FilterNode>(), sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" }, c), "data"));
+
+            MemberDTO first = row(company), second = row(other);
+            Assert.Equal(new[] { "2", "1", "Young" }, new[] { first.comments, first.reviews, first.segment });
+            Assert.Equal(new[] { "1", "2", "Old" }, new[] { second.comments, second.reviews, second.segment });
+        }
         // J63: the segments grid, filtered by a member, lists the segments that hold that member
         // (not one that holds only another member), sorted by their start date.
         [Fact]
