@@ -146,7 +146,7 @@ namespace SELMELIN.Data
                 string orderby = " ORDER BY id ";
                 if (Paging.sortField.ToString().Trim().Length > 0 && Regex.IsMatch(Paging.sortField.ToString().Trim(), @"^[A-Za-z0-9_\.]+$"))
                 {
-                    orderby = "ORDER BY " + Paging.sortField.ToString().Trim() + " " + (string.Equals(Paging.sortOrder, "DESC", StringComparison.OrdinalIgnoreCase) ? "DESC" : "ASC") + ", id  ";
+                    orderby = " ORDER BY " + Paging.sortField.ToString().Trim() + " " + (string.Equals(Paging.sortOrder, "DESC", StringComparison.OrdinalIgnoreCase) ? "DESC" : "ASC") + ", id  ";
                 }
                 string whereClause = where + orderby;
                 string limitClause = " LIMIT " + Convert.ToInt32(Paging.pageSize) + " OFFSET " + (Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1));

@@ -298,7 +298,7 @@ namespace SELMELIN.Data
                 string orderby = " ";
                 if (Paging.sortField.ToString().Trim().Length > 0 && IsSafeSortColumn(Paging.sortField.ToString().Trim()))
                 {
-                    orderby = "ORDER BY " + Paging.sortField.ToString().Trim() + " " + SafeSortDirection(Paging.sortOrder) + ", id  ";
+                    orderby = " ORDER BY " + Paging.sortField.ToString().Trim() + " " + SafeSortDirection(Paging.sortOrder) + ", id  ";
                 }
                 string strsearch = "";
                 strsearch += companyID.ToString();
@@ -307,7 +307,7 @@ namespace SELMELIN.Data
 
                 string strsearchAll = "";
                 strsearchAll += companyID.ToString();
-                strsearchAll += whereClause + orderby;
+                strsearchAll += whereClause;
 
                 List<SELMELIN.POCOs.Magazine.MyProductMemberSegmentMemberDetail> getresult = db.Database.SqlQuery<SELMELIN.POCOs.Magazine.MyProductMemberSegmentMemberDetail>
                     ("SELECT st.title_description AS title , p.first_name, p.last_name, pmsm.member_id, p.email , p.username " +

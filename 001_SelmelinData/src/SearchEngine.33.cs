@@ -130,7 +130,7 @@ namespace SELMELIN.Data
                     // The trailing ", id" breaks ties between rows with equal sort values, so rows
                     // do not shift between pages. An unrecognised sortOrder becomes "", and
                     // PostgreSQL then sorts ascending.
-                    orderby = "ORDER BY " + SafeSortColumn(Paging.sortField.ToString().Trim()) + " " + SafeSortOrder(Paging.sortOrder) + ", id  ";
+                    orderby = " ORDER BY " + SafeSortColumn(Paging.sortField.ToString().Trim()) + " " + SafeSortOrder(Paging.sortOrder) + ", id  ";
                 }
 
                 string sql_data = "";
@@ -146,7 +146,7 @@ namespace SELMELIN.Data
                 sql_total = sql_total + filter;
 
                 // sql_data begins with the company id because this query text ends at
-                // "det.company_id = ". The ORDER BY and LIMIT/OFFSET follow that id directly.
+                // "det.company_id = ". The ORDER BY and LIMIT/OFFSET follow that id, each after a space.
                 List<RewardTransactionDetailDetail> dataModel = db.Database.SqlQuery<RewardTransactionDetailDetail>("select det.id id,det.mywallet_reward_trans_header_id, det.wallet_id, det.reward_type_id, p.username as user, reward.title as rewardtype, det.reward_value, det.transaction_status_id, det.approval_status_id, det.comment from mywallet_reward_trans_detail_temp det inner join person p on p.person_id = det.wallet_id inner join mywallet_reward_type_header reward on reward.id = det.reward_type_id WHERE det.is_deleted = false and det.company_id = " + sql_data + " ").ToList();
                 // count(*) always returns exactly one row, so totaldataModel[0] exists even when
                 // nothing matches. In that case it is 0, and pageCount is 0.
@@ -185,7 +185,7 @@ namespace SELMELIN.Data
                 string orderby = " ";
                 if (Paging.sortField.ToString().Trim().Length > 0)
                 {
-                    orderby = "ORDER BY " + SafeSortColumn(Paging.sortField.ToString().Trim()) + " " + SafeSortOrder(Paging.sortOrder) + ", id  ";
+                    orderby = " ORDER BY " + SafeSortColumn(Paging.sortField.ToString().Trim()) + " " + SafeSortOrder(Paging.sortOrder) + ", id  ";
                 }
 
                 string sql_data = "";

@@ -858,6 +858,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 2, 1 }, chart.event_counter);
             Assert.Equal("Logins", Assert.Single(saved).type_descr);
         }
+
+        // J34: the activity chart of one source counts that source's events only.
+        [Fact]
+        public void J34_ActivityChartOfASourceCountsThatSourcesEvents()
+        {
+            LoginInfo user = NewUser();
+            DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
+            int type = Scalar<int>(Db, "insert into analytics_activity_event_type(module_id, code, description, active) values (99, 'login', 'Logins', true) returning type_id");
+            Scalar<int>(Db, "insert into analytics_activity(company_id, user_id, event_time, type_id, source_id) values (@p0, @p1, @p2, @p3, 1), (@p0, @p1, @p2, @p3, 2), (@p0, @p1, @p2, @p3, 2)", user.company, user.person_id, day, type);
+            Analytics chart;
+            using (new SignedIn(user))
+                chart = new AnalyticsManager(new ApplicationDbContext()).CalculateChart(new Analytics { type_id = type, aggreLevel = 2, start_date = day.Date, end_date = day.Date }, source_id: 2);
+
+            Assert.Equal(new[] { 2 }, chart.event_counter);
+        }
         internal static byte[] Sheet(params string[][] rows)
         {
             var book = new C1.C1Excel.C1XLBook();

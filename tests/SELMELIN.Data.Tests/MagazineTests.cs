@@ -280,6 +280,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { red, pink }, ((System.Collections.Generic.IEnumerable<ProductDetail>)Field(grid, "List")).Select(p => p.id));
             Assert.Equal(2, Field(grid, "TotalRows"));
         }
+        // J62: the products grid filtered by status and sorted by name lists the company's products of that status in that order.
+        [Fact]
+        public void J62_ProductsGridFilteredByStatusIsSortedByName()
+        {
+            int company = NewId(), person = NewId();
+            var products = new ProductService(Db, "Npgsql", FilesDb, "Npgsql");
+            Func<string, Enums.ProductStatus, int> save = (name, status) => products.UpsertProduct(new ProductDetail { name = name, status = (int)status, active = true, ProductParametres = new ProductParamsDetail() }, person, company, Login(person, company)).id;
+            int mask = save("Mask", Enums.ProductStatus.Published), cream = save("Cream", Enums.ProductStatus.Published), serum = save("Serum", Enums.ProductStatus.Published);
+            save("Balm", Enums.ProductStatus.Draft);
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode(((int)Enums.ProductStatus.Published).ToString(), "status", "equals") }, sortField = "name", sortOrder = "DESC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).MagazineProducts(paging, company, Login(person, company));
+
+            Assert.Equal(new[] { serum, mask, cream }, ((IEnumerable<ProductDetail>)Field(grid, "List")).Select(p => p.id));
+            Assert.Equal(3, Field(grid, "TotalRows"));
+        }
 
         // J63: a member group and a member segment saved for a company are offered in the
         // company's drop-downs, and the segment reads back with its status.
@@ -587,6 +603,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { sooner, later }, rows.Select(r => r.id));
             Assert.Equal(new[] { 2, 1 }, rows.Select(r => r.member_count));
             Assert.Equal(DateTime.Today.AddDays(1), rows[0].start_run_date);
+        }
+        // J63: the segment members grid, sorted by username with no segment filter, lists the company's segment members in
+        // that order, with their count.
+        [Fact]
+        public void J63_SegmentMembersGridSortedByUsernameListsThemInOrder()
+        {
+            int company = NewId(), admin = NewId(), segment = NewId();
+            int title = Row("insert into sys_title(title_description, active) values ('Ms', 1) returning title_id");
+            var segmentMembers = new MyProductMemberSegmentMemberService(Db, "Npgsql");
+            Func<string, int> member = name => segmentMembers.UpsertMemberSegmentMember(new MyProductMemberSegmentMemberDetail { member_segment_id = segment, member_id = Row("insert into person(first_name, last_name, username, title) values ('Ann', 'Lee', @p0, @p1) returning person_id", name + company, title) }, admin, company).member_id;
+            int b = member("b"), c = member("c"), a = member("a");
+            var paging = new PagingQuery { filter = new List<FilterNode>(), sortField = "username", sortOrder = "ASC", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).GetMemberSegmentList(paging, company);
+
+            Assert.Equal(new[] { a, b, c }, ((IEnumerable<MyProductMemberSegmentMemberDetail>)Field(grid, "items")).Select(m => m.member_id));
+            Assert.Equal(3, Field(grid, "totalRows"));
         }
         // J62: product categories saved under a parent form the company's category tree.
         [Fact]

@@ -454,6 +454,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
+        // J52: both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
+        [Fact]
+        public void J52_RewardTransactionGridsSortedByPointsListTheLinesInOrder()
+        {
+            int company = NewCompany();
+            int stars = new RewardTypeService(Db, "Npgsql").UpsertRewardType(new RewardTypeDetail { title = "Stars", Detail = new List<RewardTypeDet>() }, 5, company).id;
+            var lines = new RewardTransactionDetai_Temp_Service(Db, "Npgsql");
+            foreach (int points in new[] { 5, 20, 10 })
+                lines.UpsertRewardTransactionDetail_Temp(new RewardTransactionDetail_TempDetail { wallet_id = NewPerson(company), reward_type_id = stars, reward_value = points }, 5, company);
+            var paging = new PagingQuery { filter = new List<FilterNode>(), sortField = "reward_value", sortOrder = "DESC", pageIndex = "1", pageSize = "10" };
+            var engine = new SearchEngine(new ApplicationDbContext());
+
+            foreach (object grid in new[] { engine.GetTempRewardTransactionList(paging, company), engine.GetRewardTransactionList(paging, company) })
+            {
+                Assert.Equal(new[] { 20m, 10m, 5m }, ((IEnumerable<RewardTransactionDetailDetail>)grid.GetType().GetProperty("Records").GetValue(grid)).Select(r => r.reward_value));
+                Assert.Equal(3, grid.GetType().GetProperty("count").GetValue(grid));
+            }
+        }
+
         // J55: reviewing an item earns the reviewer the comment reward (10 points) and counts in
         // the item's rating.
         [Fact]

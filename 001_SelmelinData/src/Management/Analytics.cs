@@ -163,9 +163,7 @@ namespace SELMELIN.Data.Management
 
                     if (source_id > 0)
                     {
-                        // There is no space before "and" here, so this text is glued straight onto
-                        // the company id.
-                        ExecSQLCondition += "and source_id=" + source_id;
+                        ExecSQLCondition += " and source_id=" + source_id;
                     }
 
                     // spifID and chosenQuestionnaireID take over reference_id only when the caller
