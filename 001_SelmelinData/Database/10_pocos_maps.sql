@@ -450,8 +450,8 @@ create table company_general_settings
     create_date timestamp,
     last_user integer,
     last_update timestamp,
-    image_background bytea,
-    image_thumbnail bytea
+    image_background bytea default '',
+    image_thumbnail bytea default ''
 );
 
 -- dapper:001_SelmelinData/src/Repositories/Classes/CompanyPoiGroupRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/SearchPoiRepository.cs, map:002_SELMELINPOCOs/src/PoiGroup.cs, sql:001_SelmelinData/src/SearchEngine.23.cs
@@ -1201,7 +1201,7 @@ create table company_store_profile
     email text,
     opening_day timestamp,
     image_thumbnail bytea,
-    image_background bytea,
+    image_background bytea default '',
     company_id integer,
     person_company_attribute_id integer,
     person_id integer,
@@ -1210,7 +1210,7 @@ create table company_store_profile
     create_user integer,
     last_update timestamp,
     last_user integer,
-    image_thumbnail_background bytea
+    image_thumbnail_background bytea default ''
 );
 
 -- dapper:001_SelmelinData/src/HQDashboardTopTenSalesmenRepository.cs, map:002_SELMELINPOCOs/src/DbSalesmanActualMap.cs

@@ -226,6 +226,18 @@ drop trigger if exists company_people_company on company_people;
 create trigger company_people_company before insert or update on company_people
     for each row execute function company_people_company();
 
+-- company_store_profile: the code makes a store's profile (CompanyManager.CompanyStoreProfileSearch, addCompanyStore)
+-- without its company; the row takes its store's, by which PersonManager.DeleteTeamBackground clears it.
+create or replace function company_store_profile_company() returns trigger language plpgsql as $$
+begin
+    new.company_id := coalesce(new.company_id, (select s.company_id from company_stores s where s.store_id = new.store_id));
+    return new;
+end $$;
+
+drop trigger if exists company_store_profile_company on company_store_profile;
+create trigger company_store_profile_company before insert on company_store_profile
+    for each row execute function company_store_profile_company();
+
 -- Excel import of master list items (ExcelImportService with DataTransferManager's MasterListItem template): the
 -- import header, the staged rows, and the procedure that moves a batch into its master list. Items are matched by
 -- code: a known item takes the new texts (an item in use only when update_used), the others are added; with

@@ -190,26 +190,35 @@ namespace SELMELIN.Data.Tests
             Assert.Single(new ApplicationDbContext().person_company_role.Where(r => r.person_id == personID && r.company_id == companyID).ToList());
         }
 
-        // J05: a team's background saved is read back with its bytes (the thumbnail, outside the store site); once it
-        // is deleted, the background saved in the company's settings is read in its place.
+        // J05: a store whose profile the code made and which never uploaded a background reads its company's, a company
+        // that never set one reads the default file; a team's background saved is read back with its bytes (the
+        // thumbnail, outside the store site), and once deleted the company's takes its place again.
         [Fact]
         public void J05_TeamBackgroundSavedIsReadBackAndOnceDeletedTheCompanysTakesItsPlace()
         {
-            int companyID = NewCompanyID(), storeID = companyID % 100000000;
-            using (var db = new ApplicationDbContext())
-                db.Database.ExecuteSqlCommand("insert into company_store_profile (store_id, company_id) values (@p0, @p1); insert into company_general_settings (company_id) values (@p1)", storeID, companyID);
+            int companyID = NewCompanyID();
+            int storeID = new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, "S" + companyID).Single();
+            var companies = new CompanyManager(new ApplicationDbContext());
+            Assert.Equal("added", companies.CompanyStoreProfileSearch(storeID.ToString()));
+            Assert.NotNull(companies.GetGeneralSettings(companyID, Login(companyID)));
             byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+            System.IO.Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "/Images");
+            System.IO.File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + "/Images/airplaneThumbnail.jpg", png);
             var manager = new PersonManager(new ApplicationDbContext());
             WebRequest.SignIn(storeID, companyID);
+            Func<System.IO.Stream, byte[]> read = s => { using (s) { var m = new System.IO.MemoryStream(); s.CopyTo(m); return m.ToArray(); } };
 
+            byte[] defaultRead = read(companies.GetImageBackground(companyID));
+            byte[] company = companies.SaveBackgroundImage(companyID, new System.IO.MemoryStream(png))[1];
+            byte[] companyRead = read(manager.GetTeamBackground(storeID.ToString()));
             byte[] team = manager.SaveStoreBackgroundImage(storeID.ToString(), new System.IO.MemoryStream(png))[1];
-            byte[] teamRead = Assert.IsType<System.IO.MemoryStream>(manager.GetTeamBackground(storeID.ToString())).ToArray();
+            byte[] teamRead = read(manager.GetTeamBackground(storeID.ToString()));
             Assert.True(manager.DeleteTeamBackground(storeID.ToString()));
-            byte[] company = new CompanyManager(new ApplicationDbContext()).SaveBackgroundImage(companyID, new System.IO.MemoryStream(png))[1];
-            byte[] companyRead = Assert.IsType<System.IO.MemoryStream>(manager.GetTeamBackground(storeID.ToString())).ToArray();
 
-            Assert.Equal(team, teamRead);
+            Assert.Equal(png, defaultRead);
             Assert.Equal(company, companyRead);
+            Assert.Equal(team, teamRead);
+            Assert.Equal(company, read(manager.GetTeamBackground(storeID.ToString())));
         }
 
         // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
