@@ -407,6 +407,7 @@ namespace SELMELIN.Data {
       }
       catch (Exception ex) {
         ErrorHandler.ErrorLog(ex.Message, "Data:AdmininistrationManager:updateNodes", ParentNode.id.ToString());
+        throw;
       }
 
     }
@@ -446,11 +447,15 @@ namespace SELMELIN.Data {
 
     public bool UpdateChartTitles(ChartTitlesNode node, LoginInfo LoginUser) {
       try {
-        var titlesToDelete = from x in db.company_titles_chart where x.company_id == LoginUser.company select x;
-        db.company_titles_chart.RemoveRange(titlesToDelete);
-        db.SaveChanges();
+        using (var tx = db.Database.BeginTransaction()) {
+          var titlesToDelete = from x in db.company_titles_chart where x.company_id == LoginUser.company select x;
+          db.company_titles_chart.RemoveRange(titlesToDelete);
+          db.SaveChanges();
 
-        updateNodes(node, LoginUser);
+          updateNodes(node, LoginUser);
+
+          tx.Commit();
+        }
 
         return true;
       }
