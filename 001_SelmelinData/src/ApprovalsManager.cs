@@ -154,8 +154,8 @@ namespace SELMELIN.Data
                         person_vals.current_year = DateTime.Now.Year;
                         person_vals.last_update = DateTime.Now.ToShortDateString();
                         person_vals.last_user = LoginUser.username;
-                        person_vals.month_sum = targetCost;
-                        person_vals.year_sum = targetCost;
+                        person_vals.month_sum = 0;
+                        person_vals.year_sum = 0;
 
                         db.person_request_values.Add(person_vals);
                         db.SaveChanges();
