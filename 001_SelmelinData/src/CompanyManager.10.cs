@@ -552,6 +552,10 @@ namespace SELMELIN.Data
                     // 10 rows.
                     var result = ((List<CompanyStoreUsers>)db.Select<CompanyStoreUsers>(pg.GetExtender<CompanyStoreUsers>(dbType.Normal), false)).Count;
                     store_ID = AddNewCompanyStoreUser(person, store_ID, Loggeduser);
+                    if (store_ID < 0)
+                    {
+                        return false;
+                    }
                 }
                 return true;
             }
@@ -628,7 +632,10 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute db = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    AddNewCompanyStoreUser(person_ID, store_ID, Loggeduser);
+                    if (AddNewCompanyStoreUser(person_ID, store_ID, Loggeduser) < 0)
+                    {
+                        return false;
+                    }
                 }
                 return true;
             }
