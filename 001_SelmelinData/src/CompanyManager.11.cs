@@ -63,7 +63,10 @@ namespace SELMELIN.Data
                                 m.create_user = item.create_user;
                                 m.create_date = item.create_date;
                                 m.create_time = item.create_time;
-                                db.Update(m);
+                                item.last_user = LoggedUser.username;
+                                item.last_update = DateTime.Now.Date;
+                                item.last_time = DateTime.Now.TimeOfDay;
+                                db.Update(item);
                                 myStores.Remove(item);
                                 break;
                             }
