@@ -314,7 +314,7 @@ namespace SELMELIN.Data
                 {
                     store_ID = AddUpdateCompanyStoreAreaStore(store_ID, store, Loggeduser);
 
-                    if (store_ID == 0)
+                    if (store_ID == 0 || store_ID == -1)
                         return false;
                 }
 
