@@ -411,8 +411,12 @@ namespace SELMELIN.Data
                     }
                   
                 };
-                // When the intersection is empty no store_id filter is added, so the query returns
-                // every store of the company rather than none.
+                // When the intersection is empty the person may see none of the group's stores,
+                // so an empty list is returned.
+                if (Pstores.Count == 0)
+                {
+                    return new List<CompanyStore>();
+                }
                 if (Pstores.Count > 0)
                 {
                     f.filter.Add( new FilterNode("", "", "", "")
