@@ -175,6 +175,7 @@ namespace SELMELIN.Data
                     PeriodTemplatePeriods.last_updatetime = DateTime.Now;
                     sql.Insert(PeriodTemplatePeriods);
                     period_info.template_id = PeriodTemplatePeriods.template_id;
+                    period_info.period_id = PeriodTemplatePeriods.period_id;
                 }
                 return period_info;
             }
@@ -401,7 +402,7 @@ namespace SELMELIN.Data
                     StoreProfile.image = store_info.image;
                     StoreProfile.opening_day = store_info.opening_day;
                     sql.Insert(StoreProfile);
-                    CompanyStore store = new CompanyStore();
+                    var store = getCompanyStoreByID(store_id);
                     store.store_id = store_id;
                     store.company_id = LoginUser.company;
                     store.store_code = store_info.store_code;
