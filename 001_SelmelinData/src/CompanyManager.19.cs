@@ -29,7 +29,7 @@ namespace SELMELIN.Data
             {
                 string query = String.Format("SELECT csp.store_id FROM company_store_profile csp " +
                     "INNER JOIN company_stores cs  ON csp.store_id = cs.store_id " +
-                    "INNER JOIN company_store_salesman_target csst ON csst.trndate = now() " +
+                    "INNER JOIN company_store_salesman_target csst ON csst.trndate = current_date AND csst.store = cs.store_code " +
                     "INNER JOIN person p ON csst.employee = p.employee_code AND p.username = '{0}'", (uname ?? "").Replace("'", "''"));
                 int store_id = 0;
                 using (SQLExecute instance = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
@@ -57,7 +57,7 @@ namespace SELMELIN.Data
             {
                 string query = String.Format("SELECT email FROM company_store_profile csp " +
                     "INNER JOIN company_stores cs  ON csp.store_id = cs.store_id " +
-                    "INNER JOIN company_store_salesman_target csst ON csst.trndate = now() AND csst.employee = '{0}'", (employee_code ?? "").Replace("'", "''"));
+                    "INNER JOIN company_store_salesman_target csst ON csst.trndate = current_date AND csst.store = cs.store_code AND csst.employee = '{0}'", (employee_code ?? "").Replace("'", "''"));
                 dynamic data = new ExpandoObject();
                 using (SQLExecute instance = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
@@ -361,13 +361,13 @@ namespace SELMELIN.Data
 
                 int h = 0; int w = 0; decimal factor = 0M;
 
-                // The factor is the short side over the long side, so it is at most 1 and the
-                // clamp always sets it to 1; both dimensions then come out as 180. For example, a
-                // 1200x800 image gives factor 0.667, clamped to 1, and a 180x180 thumbnail.
+                // The factor is the short side over the long side, so it is at most 1; the long
+                // side becomes 180 and the short side is scaled by the factor. For example, a
+                // 1200x800 image gives factor 0.667 and a 180x120 thumbnail.
                 if (img.Height > img.Width)
                 {
                     factor = Convert.ToDecimal((decimal)(img.Width) / (decimal)(img.Height));
-                    if (factor < 1)
+                    if (factor > 1)
                     {
                         factor = 1;
                     }
@@ -377,7 +377,7 @@ namespace SELMELIN.Data
                 else
                 {
                     factor = Convert.ToDecimal((decimal)(img.Height) / (decimal)(img.Width));
-                    if (factor < 1)
+                    if (factor > 1)
                     {
                         factor = 1;
                     }
