@@ -55,11 +55,9 @@ namespace SELMELIN.Data
                     // The predefined certification id goes into custom_certification_id, so
                     // callers cannot tell these items from real custom ones by id alone.
                     item.custom_certification_id = cert.id;
-                    // Matches on lower-cased stored language against lang as passed, so lang
-                    // should already be lower case; the query filter lower-cases both sides, so a
-                    // mixed-case lang can pass the filter yet find no title here and fall through
-                    // to English.
-                    item.title = cert.trans.Where(o => o.language.ToLower() == lang).Select(o => o.title).FirstOrDefault();
+                    // Matches on lower-cased stored language against lower-cased lang, as the
+                    // query filter does.
+                    item.title = cert.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.title).FirstOrDefault();
                     if (item.title == null)
                     {
                         item.title = cert.trans.Where(o => o.language.ToLower() == "en").Select(o => o.title).FirstOrDefault();
@@ -68,7 +66,7 @@ namespace SELMELIN.Data
                     {
                         item.title = cert.origtitle;
                     }
-                    item.description = cert.trans.Where(o => o.language.ToLower() == lang).Select(o => o.description).FirstOrDefault();
+                    item.description = cert.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.description).FirstOrDefault();
                     if (item.description == null)
                     {
                         item.description = cert.trans.Where(o => o.language.ToLower() == "en").Select(o => o.description).FirstOrDefault();
@@ -132,9 +130,9 @@ namespace SELMELIN.Data
                 {
                     var item = new company_custom_certification();
                     item.custom_certification_id = cert.id;
-                    // Same lookup as in the non-selected list: lang is compared as given against
-                    // the lower-cased stored language.
-                    item.title = cert.trans.Where(o => o.language.ToLower() == lang).Select(o => o.title).FirstOrDefault();
+                    // Same lookup as in the non-selected list: lang is lower-cased and compared
+                    // against the lower-cased stored language.
+                    item.title = cert.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.title).FirstOrDefault();
                     if (item.title == null)
                     {
                         item.title = cert.trans.Where(o => o.language.ToLower() == "en").Select(o => o.title).FirstOrDefault();
@@ -143,7 +141,7 @@ namespace SELMELIN.Data
                     {
                         item.title = cert.origtitle;
                     }
-                    item.description = cert.trans.Where(o => o.language.ToLower() == lang).Select(o => o.description).FirstOrDefault();
+                    item.description = cert.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.description).FirstOrDefault();
                     if (item.description == null)
                     {
                         item.description = cert.trans.Where(o => o.language.ToLower() == "en").Select(o => o.description).FirstOrDefault();
