@@ -40,7 +40,7 @@ namespace SELMELIN.Data
                 using (SQLExecute pgExec = new SQLExecute(connectionInfo: ConnectionHelpers.GetConnectionInfo()))
                 {
                     List<CompanyDepartments> cd = pgExec.Select<CompanyDepartments>(queryExtender: pagingExtender.GetExtender<CompanyDepartments>(type: Binarytree.Data.Enums.dbType.PostgreSQL), false);
-                    if (cd.Count == 0 || (cd.Count == 1 && cdep.id == cd[0].id))
+                    if ((cd.Count == 0 && cdep.id <= 0) || (cd.Count == 1 && cdep.id == cd[0].id))
                     {
                         cdep.last_update = System.DateTime.Now;
                         cdep.last_user = CurrentProfile.LoginUser.person_id;
@@ -222,10 +222,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                data.ForEach(x =>
-                {
-                    x = UpsertPYABatchImport(x, personID, companyID);
-                });
+                data = data.Select(x => UpsertPYABatchImport(x, personID, companyID)).ToList();
                 return data;
             }
             catch (Exception ex)
@@ -269,7 +266,7 @@ namespace SELMELIN.Data
                 {
                     try
                     {
-                        excelBook.Load(stream, C1.C1Excel.FileFormat.OpenXml);
+                        excelBook.Load(stream, file.FileName.EndsWith(".xls") ? C1.C1Excel.FileFormat.Biff8 : C1.C1Excel.FileFormat.OpenXml);
                     }
                     catch(Exception e)
                     {
@@ -338,7 +335,7 @@ namespace SELMELIN.Data
                 {
                     sqlConnection.Open();
                     using (System.Data.SqlClient.SqlCommand dlrpya_command = new System.Data.SqlClient.SqlCommand("INSERT INTO [pya_batch_import_customer] (batch_id,description,customer_id,create_date,last_update,create_user,last_user,company_id) " +
-                        " VALUES (@batch_id,@description,@customer_id,getdate(),getdate(),@create_user,@last_user,3)", sqlConnection))
+                        " VALUES (@batch_id,@description,@customer_id,getdate(),getdate(),@create_user,@last_user,@company_id)", sqlConnection))
                     {
                         foreach (PYABatchImportCustomer data in importCustomer)
                         {
@@ -348,6 +345,7 @@ namespace SELMELIN.Data
                             dlrpya_command.Parameters.Add("@description", SqlDbType.VarChar).Value = pyaBatchImport.description;
                             dlrpya_command.Parameters.Add("@create_user", SqlDbType.Int).Value = data.create_user;
                             dlrpya_command.Parameters.Add("@last_user", SqlDbType.Int).Value = data.last_user;
+                            dlrpya_command.Parameters.Add("@company_id", SqlDbType.Int).Value = data.company_id;
                             dlrpya_command.ExecuteNonQuery();
                         }
                     }
@@ -388,9 +386,11 @@ namespace SELMELIN.Data
 
         public void AsyncRunPYABatchImportCustomer(int batch_id, int personID, int companyID)
         {
+            PYABatchImport pyaBatchImport = null;
             try
             {
-                UpsertPYABatchImport(new PYABatchImport { batch_id = batch_id, status = 20 }, personID, companyID);
+                pyaBatchImport = GetPYABatchImportByID(batch_id, companyID);
+                UpsertPYABatchImport(new PYABatchImport { batch_id = batch_id, status = 20, description = pyaBatchImport != null ? pyaBatchImport.description : null }, personID, companyID);
                 string query = @"DECLARE	@return_value int
                                                    EXEC	@return_value = [dbo].[Loans_Scoring]
                                                    		@batch_id = @batch_id_value
@@ -409,11 +409,15 @@ namespace SELMELIN.Data
                     sqlConnection.Close();
                 }
 
-                UpsertPYABatchImport(new PYABatchImport { batch_id = batch_id, status = 10 }, personID, companyID);
+                UpsertPYABatchImport(new PYABatchImport { batch_id = batch_id, status = 10, description = pyaBatchImport != null ? pyaBatchImport.description : null }, personID, companyID);
             }
             catch (Exception ex)
             {
                 ErrorHandler.ErrorLog(ex.Message, "Data:CompanyManager:AsyncRunPYABatchImportCustomer", "");
+                if (pyaBatchImport != null)
+                {
+                    UpsertPYABatchImport(new PYABatchImport { batch_id = batch_id, status = 10, description = pyaBatchImport.description }, personID, companyID);
+                }
 
             }
         }

@@ -12,12 +12,14 @@ using OfficeOpenXml;
 namespace C1.C1Excel
 {
     /// <summary>
-    /// The file formats a book reads and writes: both names stand for an Open XML (.xlsx) workbook.
+    /// The file formats a book reads and writes: OpenXml and Xlsx stand for an Open XML (.xlsx) workbook, Biff8 for an
+    /// Excel 97-2003 (.xls) one. A book is read as what its first bytes show, whatever format is named.
     /// </summary>
     public enum FileFormat
     {
         OpenXml = 0,
-        Xlsx = 0
+        Xlsx = 0,
+        Biff8 = 1
     }
 
     public class C1XLBook : IDisposable
