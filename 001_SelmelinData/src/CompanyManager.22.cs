@@ -583,7 +583,7 @@ namespace SELMELIN.Data
                             dyParams.Add("store_id", store_id);
                             dyParams.Add("person_id", person_id);
 
-                            retval = (CompanyStore)profileDyconn.QuerySingleOrDefault(@"SELECT * FROM fnGetCompanyStoreProfile(@company_id,@store_id,@person_id);", dyParams);
+                            retval = profileDyconn.QuerySingleOrDefault<CompanyStore>(@"SELECT * FROM fnGetCompanyStoreProfile(@company_id,@store_id,@person_id);", dyParams);
                         }
                     }
                 }
@@ -661,7 +661,7 @@ namespace SELMELIN.Data
                             DynamicParameters dyParams = new DynamicParameters();
                             dyParams.Add("company_id", company_id);
 
-                            val = profileDyconn.Query(@"SELECT * FROM fnGetPersonCompanyStoreAttributeRecords(@company_id);", dyParams);
+                            val = profileDyconn.Query<CompanyStoreProfile>(@"SELECT * FROM fnGetPersonCompanyStoreAttributeRecords(@company_id);", dyParams).ToList();
                         }
                     }
                 }
@@ -947,6 +947,7 @@ namespace SELMELIN.Data
             using (SQLExecute conn = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
             {
                 conn.UpSert(person_id, company_id, settings);
+                retval = true;
             }
 
             return retval == true ? settings : null;
