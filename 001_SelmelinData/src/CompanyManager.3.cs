@@ -62,9 +62,9 @@ namespace SELMELIN.Data
                     CompanyBusinessType item = new CompanyBusinessType();
 
                     item.business_type_id = business.id;
-                    // Unlike the query filter, lang is compared here without being lowered, so a
-                    // lang of "DE" passes the filter but finds no match and falls back to English.
-                    item.code = business.trans.Where(o => o.language.ToLower() == lang).Select(o => o.code).FirstOrDefault();
+                    // As in the query filter, lang is compared here in lower case, so a lang of
+                    // "DE" matches a "de" translation.
+                    item.code = business.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.code).FirstOrDefault();
                     if (item.code == null)
                     {
                         // Code and description fall back separately, so a translation row with a
@@ -72,7 +72,7 @@ namespace SELMELIN.Data
                         // description.
                         item.code = business.trans.Where(o => o.language.ToLower() == "en").Select(o => o.code).FirstOrDefault();
                     }
-                    item.description = business.trans.Where(o => o.language.ToLower() == lang).Select(o => o.description).FirstOrDefault();
+                    item.description = business.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.description).FirstOrDefault();
                     if (item.description == null)
                     {
                         item.description = business.trans.Where(o => o.language.ToLower() == "en").Select(o => o.description).FirstOrDefault();
@@ -138,12 +138,12 @@ namespace SELMELIN.Data
                     CompanyBusinessType item = new CompanyBusinessType();
 
                     item.business_type_id = business.id;
-                    item.code = business.trans.Where(o => o.language.ToLower() == lang).Select(o => o.code).FirstOrDefault();
+                    item.code = business.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.code).FirstOrDefault();
                     if (item.code == null)
                     {
                         item.code = business.trans.Where(o => o.language.ToLower() == "en").Select(o => o.code).FirstOrDefault();
                     }
-                    item.description = business.trans.Where(o => o.language.ToLower() == lang).Select(o => o.description).FirstOrDefault();
+                    item.description = business.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.description).FirstOrDefault();
                     if (item.description == null)
                     {
                         item.description = business.trans.Where(o => o.language.ToLower() == "en").Select(o => o.description).FirstOrDefault();
