@@ -53,10 +53,9 @@ namespace SELMELIN.Data
                     options.business_type_id = businesstype.id;
 
 
-                    // Compares the lowered stored language with lang as given, so a mixed-case
-                    // lang matches in the filter above but finds no code here and falls through to
-                    // English.
-                    options.code = businesstype.trans.Where(o => o.language.ToLower() == lang).Select(o => o.code).FirstOrDefault();
+                    // As in the filter above, lang is compared in lower case, so a mixed-case lang
+                    // matches its translation.
+                    options.code = businesstype.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.code).FirstOrDefault();
 
                     if (options.code == null)
                     {
@@ -66,7 +65,7 @@ namespace SELMELIN.Data
                         options.code = businesstype.trans.Where(o => o.language.ToLower() == "en").Select(o => o.code).FirstOrDefault(); ;
                     }
 
-                    options.description = businesstype.trans.Where(o => o.language.ToLower() == lang).Select(o => o.description).FirstOrDefault();
+                    options.description = businesstype.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.description).FirstOrDefault();
 
 
 
@@ -204,6 +203,7 @@ namespace SELMELIN.Data
             catch (Exception ex)
             {
                 ErrorHandler.ErrorLog(ex.Message + "", "Data:CompanyManager:addSupplierGroup", LoginUser.username);
+                db.company_supplier_group.Remove(Supgroup);
                 return null;
             }
         }
@@ -246,7 +246,7 @@ namespace SELMELIN.Data
         }
 
         /// <summary>
-        /// Returns false only when the existence check throws.
+        /// Returns false when the existence check throws or the insert fails.
         /// </summary>
         public bool AddUpdateGroupSupplier(int ID, company company, LoginInfo Loggeduser)
         {
@@ -258,7 +258,10 @@ namespace SELMELIN.Data
                     if (supplierExists == 0)
                     {
                         // add new supplier
-                        ID = AddNewGroupSupplier(company, ID, Loggeduser);
+                        if (AddNewGroupSupplier(company, ID, Loggeduser) == -1)
+                        {
+                            return false;
+                        }
                     }
                 return true;
 
@@ -295,10 +298,10 @@ namespace SELMELIN.Data
 
         public int AddNewGroupSupplier(company company, int group_id, LoginInfo Loggeduser)
         {
+            var sup = new company_supplier();
             try
             {
                 
-                var sup = new company_supplier();
                 sup.company_id = Loggeduser.company;
                 sup.group_id = group_id;
                 sup.supplier_id = company.company_id;
@@ -312,6 +315,7 @@ namespace SELMELIN.Data
             catch (Exception ex)
             {
                 ErrorHandler.ErrorLog(ex.Message + "", "Data:CompanyManager:addNewGroupSupplier", Loggeduser.username);
+                db.company_supplier.Remove(sup);
                 return -1;
             }
         }
