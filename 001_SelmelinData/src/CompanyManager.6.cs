@@ -47,10 +47,9 @@ namespace SELMELIN.Data
             //here we update the previous one
             prev_file.last_user = loginUser.username;
             prev_file.filename = System.IO.Path.GetFileName(filename);
-            // GetExtension returns the extension with its leading dot, e.g. ".pdf"; Substring(1,
-            // len - 1) strips the dot to give "pdf". A filename with no extension yields an empty
-            // string, and Substring(1, -1) then throws ArgumentOutOfRangeException.
-            prev_file.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            // GetExtension returns the extension with its leading dot, e.g. ".pdf"; TrimStart
+            // strips the dot to give "pdf". A filename with no extension yields an empty string.
+            prev_file.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             // Each new version gets a fresh urlcode, so links built from the old urlcode stop
             // resolving the current file; the old code stays only in the history row.
             prev_file.urlcode = GenerateUrlFriendlyGuid();
@@ -72,7 +71,7 @@ namespace SELMELIN.Data
 
         /// <summary>
         /// Creates version 1 of a certification file; the same extension rule applies, so a
-        /// filename without an extension throws.
+        /// filename without an extension gets an empty extension.
         /// </summary>
         public company_certification_file addCertificationFile(MemoryStream memstr, string filename, LoginInfo loginUser)
         {
@@ -81,7 +80,7 @@ namespace SELMELIN.Data
             theFile.create_user = loginUser.username;
             theFile.last_user = loginUser.username;
             theFile.filename = System.IO.Path.GetFileName(filename);
-            theFile.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            theFile.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             theFile.urlcode = GenerateUrlFriendlyGuid();
             theFile.version = 1;
             theFile.filedata = memstr.ToArray();
@@ -279,7 +278,7 @@ namespace SELMELIN.Data
             //here we update the previous one
             prev_file.last_user = loginUser.username;
             prev_file.filename = System.IO.Path.GetFileName(filename);
-            prev_file.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            prev_file.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             prev_file.urlcode = GenerateUrlFriendlyGuid();
             prev_file.version = prev_file.version + 1;
             prev_file.filedata = memstr.ToArray();
@@ -300,7 +299,7 @@ namespace SELMELIN.Data
             theFile.create_user = loginUser.username;
             theFile.last_user = loginUser.username;
             theFile.filename = System.IO.Path.GetFileName(filename);
-            theFile.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            theFile.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             theFile.urlcode = GenerateUrlFriendlyGuid();
             theFile.version = 1;
             theFile.filedata = memstr.ToArray();
