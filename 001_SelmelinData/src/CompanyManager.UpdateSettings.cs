@@ -114,7 +114,7 @@ namespace SELMELIN.Data
                 var dbCertifications = from pc in db.company_certification where pc.company_id == companyID select pc;
                 // Certifications are matched on custom_certification_id from the posted list
                 // against certification_id in the database.
-                foreach (var cert in dbCertifications)
+                foreach (var cert in dbCertifications.ToList())
                 {
                     // Attachments are removed before the certification row.
                     // deleteCertificationAttachment calls SaveChanges itself, which also flushes
@@ -185,7 +185,7 @@ namespace SELMELIN.Data
 
                 // Business types follow the same rule: remove any missing from the posted list,
                 // add any not yet stored. Duplicates in the posted list would each be added.
-                foreach (var cert in dbBusinesstypes)
+                foreach (var cert in dbBusinesstypes.ToList())
                 {
                     if (!compSettings.company_business_types.Select(bt=>bt.business_type_id).Contains(cert.business_type_id))
                     {
@@ -314,20 +314,19 @@ namespace SELMELIN.Data
                 if ((fullImage.Height * 3) > fullImage.Width)
                 {//10 x 30
 
-                    // Integer division happens before the decimal conversion, so the factor is
-                    // truncated. For example, a 250 px tall image gives 2, not 2.5, so its icon is
-                    // 125 px tall while rowH is still 100. Images smaller than the target are
-                    // never enlarged in width because the divider is at least 1.
-                    divider = fullImage.Height / 100;
+                    // The factor is computed in decimal and applied to both sides, so the aspect
+                    // ratio is kept. Images smaller than the target are never enlarged because
+                    // the divider is at least 1.
+                    divider = fullImage.Height / 100m;
 
                     if (divider < 1) { divider = 1; }
 
-                    rowH = 100;
+                    rowH = Convert.ToInt32(fullImage.Height / divider);
                     rowW = Convert.ToInt32(fullImage.Width / divider);
 
-                    divider = fullImage.Height / 30;
+                    divider = fullImage.Height / 30m;
                     if (divider < 1) { divider = 1; }
-                    thumbH = 30;
+                    thumbH = Convert.ToInt32(fullImage.Height / divider);
                     thumbW = Convert.ToInt32(fullImage.Width / divider);
 
 
@@ -335,18 +334,18 @@ namespace SELMELIN.Data
                 else
                 {//30 x 10
 
-                    divider = fullImage.Width / 300;
+                    divider = fullImage.Width / 300m;
 
                     if (divider < 1) { divider = 1; }
 
                     rowH = Convert.ToInt32(fullImage.Height / divider);
-                    rowW = 300;
+                    rowW = Convert.ToInt32(fullImage.Width / divider);
 
-                    divider = fullImage.Width / 90;
+                    divider = fullImage.Width / 90m;
                     if (divider < 1) { divider = 1; }
 
                     thumbH = Convert.ToInt32(fullImage.Height / divider);
-                    thumbW = 90;
+                    thumbW = Convert.ToInt32(fullImage.Width / divider);
 
                 }
 
