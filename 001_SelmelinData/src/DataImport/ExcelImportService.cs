@@ -233,7 +233,7 @@ namespace SELMELIN.Data.DataImport
             }
             catch (Exception e)
             {
-                ErrorHandler.ErrorLog(e.Message, $"DataImport:ExcelImportService:LoadExcel", $"FileData Size: {fileData.Length}");
+                ErrorHandler.ErrorLog(e.Message, $"DataImport:ExcelImportService:LoadExcel", $"FileData Size: {fileData?.Length ?? 0}");
                 return false;
             }
         }
