@@ -1179,7 +1179,7 @@ namespace SELMELIN.Data
                     mlImportMappingcompanyStore.Add(0, new Tuple<string, DbType>("store_code", DbType.String));
                     mlImportMappingcompanyStore.Add(1, new Tuple<string, DbType>("description", DbType.String));
                     mlImportMappingcompanyStore.Add(2, new Tuple<string, DbType>("active", DbType.Boolean));
-                    mlImportMappingcompanyStore.Add(3, new Tuple<string, DbType>("erp_store_code", DbType.Boolean));
+                    mlImportMappingcompanyStore.Add(3, new Tuple<string, DbType>("erp_store_code", DbType.String));
 
                     returnTemplate = new DataImport.ExcelImportTemplate("import_header_company_store", "import_company_store", "import_company_store_function", mlImportMappingcompanyStore, ValidateTeamsExcel);
                     break;
