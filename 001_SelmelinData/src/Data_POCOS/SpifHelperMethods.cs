@@ -193,7 +193,7 @@ namespace SELMELIN.Data.Data_POCOS
         }
         /// <summary>
         /// Works like ChangeLockedRewards but on the trend totals. Reward type 20 is added to
-        /// total_trend_money, not to a ticket total.
+        /// total_trend_tickets.
         /// </summary>
         public static List<SPIFTotal> ChangeTrendRewards(List<SPIFTotal> wallet_total, SPIFFavourite spif_details, bool is_favourite)
         {
@@ -216,11 +216,11 @@ namespace SELMELIN.Data.Data_POCOS
                     {
                         if (is_favourite)
                         {
-                            item.total_trend_money = item.total_trend_money + Convert.ToInt32(spif_details.reward_value);
+                            item.total_trend_tickets = item.total_trend_tickets + Convert.ToInt32(spif_details.reward_value);
                         }
                         else if (!is_favourite)
                         {
-                            item.total_trend_money = item.total_trend_money - Convert.ToInt32(spif_details.reward_value);
+                            item.total_trend_tickets = item.total_trend_tickets - Convert.ToInt32(spif_details.reward_value);
                         }
                     }
                     if (spif_details.reward_type == 30 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
