@@ -107,6 +107,8 @@ namespace SELMELIN.Data
                 foreach (DatasourceEntity temp in items)
                 {
                     DatasourceEntity dbItem = GetDatasourceEntity(temp.entity_id, LoginUser);
+                    if (dbItem != null && dbItem.company_id != LoginUser.company)
+                        dbItem = null;
                     if (dbItem == null)
                     {
                         dbItem = new DatasourceEntity();
