@@ -193,7 +193,8 @@ namespace SELMELIN.Data
                         }
                         else
                         {
-                            DeleteDatasource(datasourceInfo.Header);
+                            if (dbDatasourceInfo.Header == null)
+                                DeleteDatasource(datasourceInfo.Header);
                             return null;
                         }
                     }
@@ -257,7 +258,8 @@ namespace SELMELIN.Data
                 {
                     if (string.IsNullOrEmpty(datasourceInfo.Header.table_name))
                     {
-                        CreateDatasourceTable(datasourceInfo, new_table_name);
+                        if (!CreateDatasourceTable(datasourceInfo, new_table_name))
+                            return false;
                     }
                     else
                     {
@@ -268,7 +270,8 @@ namespace SELMELIN.Data
                         else
                         {
                             DeleteDatasourceTable(datasourceInfo.Header);
-                            CreateDatasourceTable(datasourceInfo, datasourceInfo.Header.table_name);
+                            if (!CreateDatasourceTable(datasourceInfo, datasourceInfo.Header.table_name))
+                                return false;
                         }
                     }
 
@@ -299,7 +302,7 @@ namespace SELMELIN.Data
 
                     foreach (var item in datasourceInfo.Details)
                     {
-                        create_table_query += string.Format(@" {0} {1} {2} {3},", item.field_name, GetFieldTypeByID(item.fieldtype_id, item.maxlength), GetFieldNullType(item.nullable), GetDefaultVaueByFieldTypeID(item.fieldtype_id, item.default_value));
+                        create_table_query += string.Format(@" {0} {1} {2} {3},", QuoteIdentifier(item.field_name), GetFieldTypeByID(item.fieldtype_id, item.maxlength), GetFieldNullType(item.nullable), GetDefaultVaueByFieldTypeID(item.fieldtype_id, item.default_value));
                     }
 
                     create_table_query += string.Format(@"CONSTRAINT {0}_pkey PRIMARY KEY ({1})", datasourceInfo.Header.table_name, tableIDKeyField);
@@ -337,60 +340,60 @@ namespace SELMELIN.Data
 
                                 if(!string.IsNullOrEmpty(prevItem.default_value) && string.IsNullOrEmpty(new_item.default_value))
                                 {
-                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} DROP DEFAULT;", datasourceInfo.Header.table_name, new_item.field_name);
+                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} DROP DEFAULT;", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name));
                                     exec.Query<string>(alter_query);
                                 }
                                 else if(!string.IsNullOrEmpty(new_item.default_value))
                                 {
-                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} SET DEFAULT '{2}';", datasourceInfo.Header.table_name, new_item.field_name, EscapeLiteral(new_item.default_value));
+                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} SET DEFAULT '{2}';", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name), EscapeLiteral(new_item.default_value));
                                     exec.Query<string>(alter_query);
                                 }
 
                                 if(prevItem.nullable && !new_item.nullable)
                                 {
-                                    string alter_query = string.Format(@"SELECT COUNT(*) FROM {0} WHERE {1} IS NULL;", datasourceInfo.Header.table_name, new_item.field_name);
+                                    string alter_query = string.Format(@"SELECT COUNT(*) FROM {0} WHERE {1} IS NULL;", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name));
                                     int count = exec.Query<int>(alter_query).FirstOrDefault();
 
                                     if(count > 0)
                                     {
-                                        string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, new_item.field_name);
+                                        string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name));
                                         exec.Query<string>(drop_query);
 
-                                        string alter_new_field = string.Format(@" {0} {1} {2} {3}", prevItem.field_name, GetFieldTypeByID(prevItem.fieldtype_id, prevItem.maxlength), GetFieldNullType(prevItem.nullable), GetDefaultVaueByFieldTypeID(prevItem.fieldtype_id, prevItem.default_value));
+                                        string alter_new_field = string.Format(@" {0} {1} {2} {3}", QuoteIdentifier(prevItem.field_name), GetFieldTypeByID(prevItem.fieldtype_id, prevItem.maxlength), GetFieldNullType(prevItem.nullable), GetDefaultVaueByFieldTypeID(prevItem.fieldtype_id, prevItem.default_value));
                                         string add_query = string.Format(@"ALTER TABLE {0} ADD COLUMN {1};", datasourceInfo.Header.table_name, alter_new_field);
                                         exec.Query<string>(add_query);
                                     }
                                     else
                                     {
-                                        string drop_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} SET NOT NULL;", datasourceInfo.Header.table_name, new_item.field_name);
+                                        string drop_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} SET NOT NULL;", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name));
                                         exec.Query<string>(drop_query);
                                     }
                                 }
                                 else if (!prevItem.nullable && new_item.nullable)
                                 {
-                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} DROP NOT NULL;", datasourceInfo.Header.table_name, new_item.field_name);
+                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} DROP NOT NULL;", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name));
                                     exec.Query<string>(alter_query);
                                 }
 
                                 if(prevItem.field_name != new_item.field_name)
                                 {
-                                    string alter_query = string.Format(@"ALTER TABLE {0} RENAME COLUMN {1} TO {2};", datasourceInfo.Header.table_name, prevItem.field_name, new_item.field_name);
+                                    string alter_query = string.Format(@"ALTER TABLE {0} RENAME COLUMN {1} TO {2};", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name), QuoteIdentifier(new_item.field_name));
                                     exec.Query<string>(alter_query);
                                 }
 
                                 if(prevItem.fieldtype_id != new_item.fieldtype_id)
                                 {
-                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} TYPE {2} USING {1}::{2};", datasourceInfo.Header.table_name, new_item.field_name, GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength));
+                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} TYPE {2} USING {1}::{2};", datasourceInfo.Header.table_name, QuoteIdentifier(new_item.field_name), GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength));
                                     try
                                     {
                                         exec.Query<string>(alter_query);
                                     }
                                     catch(Exception ex)
                                     {
-                                        string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, new_item.field_name);
+                                        string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, QuoteIdentifier(new_item.field_name));
                                         exec.Query<string>(drop_query);
 
-                                        string alter_new_field = string.Format(@" {0} {1} {2} {3}", new_item.field_name, GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength), GetFieldNullType(new_item.nullable), GetDefaultVaueByFieldTypeID(new_item.fieldtype_id, new_item.default_value));
+                                        string alter_new_field = string.Format(@" {0} {1} {2} {3}", QuoteIdentifier(new_item.field_name), GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength), GetFieldNullType(new_item.nullable), GetDefaultVaueByFieldTypeID(new_item.fieldtype_id, new_item.default_value));
                                         string add_query = string.Format(@"ALTER TABLE {0} ADD COLUMN {1};", datasourceInfo.Header.table_name, alter_new_field);
                                         exec.Query<string>(add_query);
                                     }
@@ -398,17 +401,17 @@ namespace SELMELIN.Data
 
                                 if (prevItem.maxlength != new_item.maxlength)
                                 {
-                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} TYPE {2} USING {1}::{2};", datasourceInfo.Header.table_name, new_item.field_name, GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength));
+                                    string alter_query = string.Format(@"ALTER TABLE {0} ALTER COLUMN {1} TYPE {2} USING {1}::{2};", datasourceInfo.Header.table_name, QuoteIdentifier(new_item.field_name), GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength));
                                     try
                                     {
                                         exec.Query<string>(alter_query);
                                     }
                                     catch (Exception ex)
                                     {
-                                        string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, new_item.field_name);
+                                        string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, QuoteIdentifier(new_item.field_name));
                                         exec.Query<string>(drop_query);
 
-                                        string alter_new_field = string.Format(@" {0} {1} {2} {3}", new_item.field_name, GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength), GetFieldNullType(new_item.nullable), GetDefaultVaueByFieldTypeID(new_item.fieldtype_id, new_item.default_value));
+                                        string alter_new_field = string.Format(@" {0} {1} {2} {3}", QuoteIdentifier(new_item.field_name), GetFieldTypeByID(new_item.fieldtype_id, new_item.maxlength), GetFieldNullType(new_item.nullable), GetDefaultVaueByFieldTypeID(new_item.fieldtype_id, new_item.default_value));
                                         string add_query = string.Format(@"ALTER TABLE {0} ADD COLUMN {1};", datasourceInfo.Header.table_name, alter_new_field);
                                         exec.Query<string>(add_query);
                                     }
@@ -420,7 +423,7 @@ namespace SELMELIN.Data
 
                         if(!datasourceInfo.Details.Select(d => d.detail_id).Contains(prevItem.detail_id))
                         {
-                            string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, prevItem.field_name);
+                            string drop_query = string.Format(@"ALTER TABLE {0} DROP COLUMN {1};", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name));
                             exec.Query<string>(drop_query);
                         }
                     }
@@ -431,14 +434,15 @@ namespace SELMELIN.Data
                         {
                             if (item.nullable)
                             {
-                                string alter_new_field = string.Format(@" {0} {1} {2} {3}", item.field_name, GetFieldTypeByID(item.fieldtype_id, item.maxlength), GetFieldNullType(item.nullable), GetDefaultVaueByFieldTypeID(item.fieldtype_id, item.default_value));
+                                string alter_new_field = string.Format(@" {0} {1} {2} {3}", QuoteIdentifier(item.field_name), GetFieldTypeByID(item.fieldtype_id, item.maxlength), GetFieldNullType(item.nullable), GetDefaultVaueByFieldTypeID(item.fieldtype_id, item.default_value));
                                 string add_query = string.Format(@"ALTER TABLE {0} ADD COLUMN {1};", datasourceInfo.Header.table_name, alter_new_field);
                                 exec.Query<string>(add_query);
                             }
                             else
                             {
                                 DeleteDatasourceTable(datasourceInfo.Header);
-                                CreateDatasourceTable(datasourceInfo, datasourceInfo.Header.table_name);
+                                if (!CreateDatasourceTable(datasourceInfo, datasourceInfo.Header.table_name))
+                                    return false;
                                 break;
                             }
                         }
@@ -651,7 +655,7 @@ namespace SELMELIN.Data
                             {
                                 if (prevItem.nullable && !new_item.nullable)
                                 {
-                                    string alter_query = string.Format(@"SELECT COUNT(*) FROM {0} WHERE {1} IS NULL;", datasourceInfo.Header.table_name, new_item.field_name);
+                                    string alter_query = string.Format(@"SELECT COUNT(*) FROM {0} WHERE {1} IS NULL;", datasourceInfo.Header.table_name, QuoteIdentifier(prevItem.field_name));
                                     int count = exec.Query<int>(alter_query).FirstOrDefault();
 
                                     if (count > 0)
@@ -698,7 +702,7 @@ namespace SELMELIN.Data
                                     }
                                     else if (new_item.fieldtype_id == (int)DatasourceFieldType.Varchar)
                                     {
-                                        if (int.Parse(new_item.maxlength) < int.Parse(prevItem.maxlength))
+                                        if (!(string.IsNullOrEmpty(new_item.maxlength) || new_item.maxlength == "0") && (string.IsNullOrEmpty(prevItem.maxlength) || prevItem.maxlength == "0" || int.Parse(new_item.maxlength) < int.Parse(prevItem.maxlength)))
                                         {
                                             show_confirm_message = true;
                                         }
@@ -769,7 +773,7 @@ namespace SELMELIN.Data
                             if (detail.fieldtype_id == (int)DatasourceFieldType.Blob)
                             {
                                 int blob_file_id = 0;
-                                int.TryParse(item[detail.field_name].ToString(), out blob_file_id);
+                                int.TryParse(Convert.ToString(item[detail.field_name]), out blob_file_id);
 
                                 if(blob_file_id > 0)
                                     DeleteDatasourceFile(blob_file_id);
@@ -886,7 +890,7 @@ namespace SELMELIN.Data
                                     )
                                 )
                             {
-                                update_query += string.Format(@"{0} = {1},", detail.field_name, GetValue(_item, detail));
+                                update_query += string.Format(@"{0} = {1},", QuoteIdentifier(detail.field_name), GetValue(_item, detail));
                                 diffValueAvailable = true;
                             }
                         }
@@ -934,9 +938,9 @@ namespace SELMELIN.Data
                         foreach (DatasourceDetails detail in dsDetails)
                         {
 
-                            if (!string.IsNullOrEmpty(_item[detail.field_name].ToString()))
+                            if (!string.IsNullOrEmpty(Convert.ToString(_item[detail.field_name])))
                             {
-                                insert_query += string.Format(@"{0},", detail.field_name);
+                                insert_query += string.Format(@"{0},", QuoteIdentifier(detail.field_name));
                                 values_list += string.Format(@"{0},", GetValue(_item, detail));
                             }
                         }
@@ -1004,7 +1008,7 @@ namespace SELMELIN.Data
         private string GetValue(Dictionary<string, object> item, DatasourceDetails detail)
         {
             string val = string.Empty;
-            val = item[detail.field_name].ToString();
+            val = Convert.ToString(item[detail.field_name]);
 
             switch (detail.fieldtype_id)
             {
