@@ -130,9 +130,9 @@ namespace SELMELIN.Data.Entity
             builder.Entity<messaging_folder_translation>().HasKey(t => new { t.folder_id, t.language });
             builder.Entity<messaging_message>().HasKey(t => t.message_id);
             builder.Entity<messaging_message_type>().HasKey(t => t.type_id);
-            // Keyed on type_id only, unlike the other translation tables that also key on
-            // language. Only one translation row per message type can be tracked.
-            builder.Entity<messaging_message_type_translation>().HasKey(t => t.type_id);
+            // Keyed on type_id and language, like the other translation tables. One translation
+            // row per message type and language can be tracked.
+            builder.Entity<messaging_message_type_translation>().HasKey(t => new { t.type_id, t.language });
             // All four members form the key, so one person can hold several rows for the same
             // message as long as placement or folder differs.
             builder.Entity<messaging_recipient>().HasKey(t => new { t.message_id, t.person_id, t.placement, t.folder_id });
@@ -255,9 +255,9 @@ namespace SELMELIN.Data.Entity
             builder.Entity<sys_global_product_types_translation>().HasKey(t => new { t.type_id, t.language });
             builder.Entity<sys_global_products>().HasKey(t => t.product_id);
             builder.Entity<sys_industry>().HasKey(t => t.industry_id);
-            // Keyed on industry_id alone, so only one translation per industry can be held,
-            // whatever the language.
-            builder.Entity<sys_industry_translation>().HasKey(t => t.industry_id);
+            // Keyed on industry_id and language, so one translation per industry and language
+            // can be held.
+            builder.Entity<sys_industry_translation>().HasKey(t => new { t.industry_id, t.language });
             builder.Entity<sys_language>().HasKey(t => t.language_id);
             builder.Entity<sys_language_translation>().HasKey(t => new { t.language, t.language_id });
             builder.Entity<sys_module_permissions>().HasKey(t => t.node_id);
