@@ -24,7 +24,7 @@ namespace SELMELIN.Data.Entity
 
                 if (string.Equals(providedPassword, SELMELIN.Utilities.EncFunctions.decrypt(salt, pocoPassword.ToLower())))
                 {
-                    return PasswordVerificationResult.Success;
+                    return PasswordVerificationResult.SuccessRehashNeeded;
                 }
                 return PasswordVerificationResult.Failed;
             }
