@@ -50,10 +50,6 @@ namespace SELMELIN.Data
 
             try
             {
-                ErrorText = ErrorText.Replace("'", "''");
-                ErrorProvider = ErrorProvider.Replace("'", "''");
-                ErrorExtras = ErrorExtras.Replace("'", "''");
-
                 if (ErrorProvider != "Data:Translator:New" && ErrorProvider != "SELMELIN.Data:Translator:Translate" && ErrorText.IndexOf("Thread was being aborted.") < 0)
                 {
                     using (NpgsqlConnection cnn = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ToString()))
@@ -62,7 +58,10 @@ namespace SELMELIN.Data
                         try
                         {
                             oCommand.CommandType = CommandType.Text;
-                            oCommand.CommandText = "select * from log_error_bucket('" + ErrorText + "','" + ErrorProvider + "','" + ErrorExtras + "')";
+                            oCommand.CommandText = "select * from log_error_bucket(@ErrorText,@ErrorProvider,@ErrorExtras)";
+                            oCommand.Parameters.AddWithValue("@ErrorText", ErrorText);
+                            oCommand.Parameters.AddWithValue("@ErrorProvider", ErrorProvider);
+                            oCommand.Parameters.AddWithValue("@ErrorExtras", ErrorExtras);
                             oCommand.Connection = cnn;
                             cnn.Open();
                             oCommand.ExecuteNonQuery();
