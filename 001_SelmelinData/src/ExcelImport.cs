@@ -148,7 +148,7 @@ namespace SELMELIN.Data
 
                     for (int i=thisTemplate.startingRow;i<currentSheet.Rows.Count;i++)
                     {
-                        if (currentSheet[i, stopIfNullColumn].Value != null)
+                        if (stopIfNullColumn == -1 || currentSheet[i, stopIfNullColumn].Value != null)
                         {
                             thisBatchCode = currentSheet[i, thisTemplate.excelBatchCode].Value.ToString();
                             if (currentSheet[i + 1, thisTemplate.excelBatchCode].Value == null)
@@ -169,7 +169,7 @@ namespace SELMELIN.Data
                         }    
                         else
                         {
-                            return true;
+                            break;
                         }
                     }
                 }
@@ -210,7 +210,7 @@ namespace SELMELIN.Data
             {
                 for (int i = 0; i < file.Sheets.Count; i++)
                 {
-                    if (!excludedSheets.Any(x=>x.Contains(i.ToString())) && !excludedSheets.Any(x=>x.Contains(file.Sheets[i].Name)))
+                    if (!excludedSheets.Any(x=>x == i.ToString()) && !excludedSheets.Any(x=>x == file.Sheets[i].Name))
                     {
                         _result.Add(i.ToString());
                     }
@@ -221,7 +221,7 @@ namespace SELMELIN.Data
             {
                 for (int i = 0; i < included.Length; i++)
                 {
-                    if (!excludedSheets.Any(xS => xS.Contains(included[i])))
+                    if (!excludedSheets.Any(xS => xS == included[i]))
                     {
                         _result.Add(included[i]);
                     }
@@ -423,8 +423,8 @@ namespace SELMELIN.Data
 
                         if (row[dTable.Columns[i].ColumnName].GetType() == typeof(DBNull))
                         {
-                            object defaultValue = Convert.ChangeType(columnSettings[colNum].defaultValue, thisColType);
-                            paramValue = defaultValue ?? String.Empty;
+                            object defaultValue = columnSettings[colNum].defaultValue == null ? null : Convert.ChangeType(columnSettings[colNum].defaultValue, thisColType);
+                            paramValue = defaultValue ?? DBNull.Value;
                         }
                         else if (thisColType == typeof(string))
                         {
@@ -502,6 +502,7 @@ namespace SELMELIN.Data
                                 sqlTran.Rollback();
                                 resMessage = sqlEx.Message;
                                 done = false;
+                                return false;
 
                             }
                         }
