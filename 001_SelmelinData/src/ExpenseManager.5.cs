@@ -89,7 +89,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_item_group_a expItemGroupDB = db.expense_item_group_a.Where(o => o.group_id == expItemGroup.group_id).FirstOrDefault();
+                expense_item_group_a expItemGroupDB = db.expense_item_group_a.Where(o => o.group_id == expItemGroup.group_id && o.company_id == LoginUser.company).FirstOrDefault();
 
                 expItemGroupDB.code = expItemGroup.code;
                 expItemGroupDB.description = expItemGroup.description;
@@ -117,7 +117,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_item_group_b expItemGroupDB = db.expense_item_group_b.Where(o => o.group_id == expItemGroup.group_id).FirstOrDefault();
+                expense_item_group_b expItemGroupDB = db.expense_item_group_b.Where(o => o.group_id == expItemGroup.group_id && o.company_id == LoginUser.company).FirstOrDefault();
 
                 expItemGroupDB.code = expItemGroup.code;
                 expItemGroupDB.description = expItemGroup.description;
@@ -145,7 +145,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_item_group_c expItemGroupDB = db.expense_item_group_c.Where(o => o.group_id == expItemGroup.group_id).FirstOrDefault();
+                expense_item_group_c expItemGroupDB = db.expense_item_group_c.Where(o => o.group_id == expItemGroup.group_id && o.company_id == LoginUser.company).FirstOrDefault();
 
                 expItemGroupDB.code = expItemGroup.code;
                 expItemGroupDB.description = expItemGroup.description;
@@ -482,7 +482,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_category expCategoryDB = db.expense_category.Where(o => o.category_id == expCategory.category_id).FirstOrDefault();
+                expense_category expCategoryDB = db.expense_category.Where(o => o.category_id == expCategory.category_id && o.company_id == LoginUser.company).FirstOrDefault();
 
                 expCategoryDB.code = expCategory.code;
                 expCategoryDB.description = expCategory.description;
@@ -679,7 +679,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_roles expRoleDB = db.expense_roles.Where(o => o.role_id == expRole.role_id).FirstOrDefault();
+                expense_roles expRoleDB = db.expense_roles.Where(o => o.role_id == expRole.role_id && o.company_id == LoginUser.company).FirstOrDefault();
 
                 expRoleDB.code = expRole.code;
                 expRoleDB.description = expRole.description;
