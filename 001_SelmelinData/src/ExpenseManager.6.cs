@@ -33,7 +33,7 @@ namespace SELMELIN.Data
             {
                 try
                 {
-                    expense_roles itemToDelete = db.expense_roles.Where(o => o.role_id == expRole.role_id).FirstOrDefault();
+                    expense_roles itemToDelete = db.expense_roles.Where(o => o.role_id == expRole.role_id && o.company_id == loginUser.company).FirstOrDefault();
                     expense_roles_chart hasChart = null;
                     if (itemToDelete != null)
                         hasChart = db.expense_roles_chart.Where(c => c.role_id == itemToDelete.role_id).FirstOrDefault();
