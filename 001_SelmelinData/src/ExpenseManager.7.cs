@@ -121,7 +121,8 @@ namespace SELMELIN.Data
                     // runs when updateNodes is called without that delete.
                     if (rcrow == null)
                     {
-                        AddChartRole(child, LoginUser);
+                        if (!AddChartRole(child, LoginUser))
+                            throw new InvalidOperationException("Chart role " + child.id.ToString() + " was not saved.");
                     }
                     else
                     {
@@ -144,8 +145,8 @@ namespace SELMELIN.Data
                         rcrow.chart_id = 0;
                     }
 
-                    // Saving after each child means an exception later in the walk leaves earlier
-                    // rows committed.
+                    // Saving after each child writes each row at once; under UpdateChartRoles'
+                    // transaction a later exception rolls them all back.
                     db.SaveChanges();
                     //Move down the tree
                     if (child.children.Count() > 0)
@@ -156,7 +157,7 @@ namespace SELMELIN.Data
 
             }
             catch (Exception ex)
-            { ErrorHandler.ErrorLog(ex.Message, "Data:ExpenseManager:updateNodes", ParentNode.id.ToString()); }
+            { ErrorHandler.ErrorLog(ex.Message, "Data:ExpenseManager:updateNodes", ParentNode.id.ToString()); throw; }
         }
 
         //Make a new Chart Role Record One By One
@@ -198,17 +199,21 @@ namespace SELMELIN.Data
         {
             try
             {
-                //Remove the current roles, loops each of them and adds new one!
-                var rows = db.expense_roles_chart.Where(x => x.company_id == LoginUser.company);
-                // Deleting every chart row for the company first makes this a full replacement:
-                // roles missing from the new tree stay removed. The delete is saved before any
-                // insert, so if updateNodes fails partway the company keeps only the part of the
-                // tree written so far.
-                db.expense_roles_chart.RemoveRange(rows);
-                db.SaveChanges();
-                // updateNodes logs its own failures and does not rethrow, so this method still
-                // returns true when some nodes were not saved.
-                updateNodes(node, LoginUser);
+                using (var transaction = db.Database.BeginTransaction())
+                {
+                    //Remove the current roles, loops each of them and adds new one!
+                    var rows = db.expense_roles_chart.Where(x => x.company_id == LoginUser.company);
+                    // Deleting every chart row for the company first makes this a full replacement:
+                    // roles missing from the new tree stay removed. The delete and the inserts share
+                    // one transaction, so if updateNodes fails partway nothing is committed and the
+                    // old chart stays.
+                    db.expense_roles_chart.RemoveRange(rows);
+                    db.SaveChanges();
+                    // updateNodes logs its own failures and rethrows, so this method returns false
+                    // when some nodes were not saved.
+                    updateNodes(node, LoginUser);
+                    transaction.Commit();
+                }
                 return true;
             }
             catch (Exception ex)
