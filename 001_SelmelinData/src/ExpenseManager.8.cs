@@ -156,9 +156,8 @@ namespace SELMELIN.Data
                     decimal expTotal = expense.total_approved_value;
 
 
-                    // On a person's first expense the totals row is seeded with this expense's
-                    // value, so month_sum and year_sum already include it when the limit checks
-                    // run later.
+                    // On a person's first expense the totals row is seeded with zero sums, so the
+                    // limit checks later add this expense's value only once.
                     if (person_expense_sums == null)
                     {
                         person_expense_sums = new person_expense_values();
@@ -168,8 +167,8 @@ namespace SELMELIN.Data
                         person_expense_sums.current_year = DateTime.Now.Year;
                         person_expense_sums.last_update = DateTime.Now.ToShortDateString();
                         person_expense_sums.last_user = username;
-                        person_expense_sums.month_sum = expTotal;
-                        person_expense_sums.year_sum = expTotal;
+                        person_expense_sums.month_sum = 0;
+                        person_expense_sums.year_sum = 0;
 
                         db.person_expense_values.Add(person_expense_sums);
 
@@ -179,8 +178,8 @@ namespace SELMELIN.Data
 
 
 
-                    // Totals are recalculated on the database side before they are read for the
-                    // checks.
+                    // Totals are recalculated on the database side, this expense included. The
+                    // checks keep the sums read before, which this expense's value is added to.
                     db.Database.ExecuteSqlCommand(" SELECT update_person_expense_values({0} , {1} , {2}  ); ", username, person_id, company_id);
 
 
