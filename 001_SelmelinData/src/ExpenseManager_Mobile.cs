@@ -160,8 +160,8 @@ namespace SELMELIN.Data
                     status = expense.expense_details.status,
                     status_descr = expense.expense_details.statusStr,
                     title = expense.expense_details.title,
-                    total_approved_value = expense.expense_details.total_expense_value,
-                    total_expense_value = expense.expense_details.total_approved_value
+                    total_approved_value = expense.expense_details.total_approved_value,
+                    total_expense_value = expense.expense_details.total_expense_value
                 };
                 List<ExpenseItem> itemList;
 
