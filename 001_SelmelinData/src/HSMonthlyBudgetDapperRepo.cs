@@ -86,7 +86,7 @@ namespace SELMELIN.Data
 													 LEFT JOIN(
 																SELECT DISTINCT platt_date::date
 																FROM company_daily_platts
-																WHERE platt_date::date > (now() - interval '365 days')::date
+																WHERE platt_date::date >= (now() - interval '365 days')::date
 															 ) y ON x.relative_date = y.platt_date
 															 WHERE platt_date IS NULL AND relative_date < now()::date
 															 ORDER BY relative_date asc;");
