@@ -26,13 +26,13 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute sqlExec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    // The English join is inner, so a status with no English translation row is
-                    // left out entirely. The fallback to description only applies when that
+                    // The English join is left, so a status with no English translation row is
+                    // still listed. The fallback to description applies when that
                     // English name is null or empty.
                     string query = string.Format(@"select status.status_id, status.status_code, status.description, translation_lang.status_name, translation_eng.status_name as status_name_eng from sys_questionnaire_status as status
                                                    left join sys_questionnaire_status_translation as translation_lang
                                                    on status.status_id = translation_lang.status_id and translation_lang.language = '{0}'
-                                                   inner join sys_questionnaire_status_translation as translation_eng
+                                                   left join sys_questionnaire_status_translation as translation_eng
                                                    on status.status_id = translation_eng.status_id and translation_eng.language = 'en'", (language ?? string.Empty).Replace("'", "''"));
 
                     // ToList runs the query before sqlExec is disposed.
