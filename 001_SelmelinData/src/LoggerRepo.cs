@@ -18,12 +18,13 @@ namespace SELMELIN.Data
             {
                 // SessionInfo.person_id is read on the request thread and passed in as state,
                 // because the session is not available on the worker thread.
+                string ip = req.UserHostAddress.ToString().Replace("'", "''");
                 ThreadPool.QueueUserWorkItem((person_id) =>
                 {
                     try
                     {
-                        // This runs after the request may have ended, so the closure still reads
-                        // req at that later point.
+                        // This runs after the request may have ended, so the client address was
+                        // read on the request thread beforehand.
                         DataManager.SQLExecute.NonQuery(@" Insert into log_logins
                               ( username
                                 , person_id
@@ -33,7 +34,7 @@ namespace SELMELIN.Data
                                 (
                                  '" + username.Replace("'", "''") + @"'
                                  ,'" + person_id + @"'
-                                 ,'" + req.UserHostAddress.ToString().Replace("'", "''") + @"' )");
+                                 ,'" + ip + @"' )");
                     }
                     catch (Exception ex)
                     {
@@ -50,6 +51,7 @@ namespace SELMELIN.Data
         {
             try
             {
+                string ip = req.UserHostAddress.ToString().Replace("'", "''");
                 ThreadPool.QueueUserWorkItem((log) =>
                 {
                     try
@@ -61,7 +63,7 @@ namespace SELMELIN.Data
                                 Values
                                 (
                                  '" + username.Replace("'", "''") + @"'
-                                 ,'" + req.UserHostAddress.ToString().Replace("'", "''") + @"' )");
+                                 ,'" + ip + @"' )");
                     }
                     catch (Exception ex)
                     {
