@@ -54,6 +54,7 @@ lang = "en",    int perm =    0,    string companydescription =    "",    int cm
             this.storecode          = storeCode;
             this.language           = lang;
             this.permission         = perm;
+            this.companydescription = companydescription;
             this.companycount       = cmpCount;
             this.Region             = rgn;
 
