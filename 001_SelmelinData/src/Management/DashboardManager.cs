@@ -22,13 +22,14 @@ namespace SELMELIN.Data.Management
             }
             string counts = "";
             DateTime date = DateTime.Now;
-            date = date.AddDays(-7);
+            date = date.AddDays(-7 - ((int)date.DayOfWeek + 6) % 7);
             DateTime day = date.Date;
             if (data != null && data.Count > 0)
             {
-                foreach (POCOs.Questionnaire item in data)
+                for (int i = 0; i < 7; i++)
                 {
-                    if (data.Where(x => x.start_date.Date == day).FirstOrDefault() != null)
+                    POCOs.Questionnaire item = data.Where(x => x.start_date.Date == day).FirstOrDefault();
+                    if (item != null)
                     {
                         counts += item.requested_answers_count + ",";
                     }
