@@ -272,8 +272,16 @@ namespace SELMELIN.Data
             if (approvalEntry.record_id > 0)
             {
                 RequestStatusChangeResult requestStatus = ChangeTaskBuildStatus(taskActionID, companyID, TaskActionStatus.Published, personID);
-                // requestStatus is null when ChangeTaskBuildStatus failed, so this access throws
-                // in that case.
+                // requestStatus is null when ChangeTaskBuildStatus failed; that is reported as a
+                // failed approval.
+                if (requestStatus == null)
+                {
+                    return new ApprovalActionResponse
+                    {
+                        requestSuccess = false,
+                        messages = new List<string> { "Status not Changed" }
+                    };
+                }
                 if (requestStatus.requestSuccess)
                 {
                     return new ApprovalActionResponse
