@@ -50,8 +50,8 @@ namespace SELMELIN.Data
                     currentProfile.preferences = persondata.preferences == null ? person.preferences : persondata.preferences;
                     currentProfile.person_id = persondata.person_id;
                     currentProfile.default_pharmacy_id = persondata.default_pharmacy_id == 0 ? person.default_pharmacy_id : persondata.default_pharmacy_id;
-                    currentProfile.default_mobile_language_id = persondata.default_mobile_language_id;
-                    currentProfile.gender = persondata.gender;
+                    currentProfile.default_mobile_language_id = persondata.default_mobile_language_id == 0 ? person.default_mobile_language_id : persondata.default_mobile_language_id;
+                    currentProfile.gender = persondata.gender == 0 ? person.gender : persondata.gender;
                     sqlExec.Update(currentProfile);
 
                     if (persondata.image != "" && persondata.image != null)
