@@ -105,11 +105,15 @@ namespace SELMELIN.Data
                     pageSize = 10,
                     filter = new List<Binarytree.Data.Extenders.FilterNode>{
                         new Binarytree.Data.Extenders.FilterNode("", "", "", ""){
-                            // Rows are filtered on person_id alone. company_id is not part of this
-                            // filter.
+                            // Rows are filtered on person_id and company_id.
                             key = "person_id",
                             mark = "equals",
                             value = person_id.ToString()
+                        },
+                        new Binarytree.Data.Extenders.FilterNode("", "", "", ""){
+                            key = "company_id",
+                            mark = "equals",
+                            value = company_id.ToString()
                         }
                     },
                     sort = new List<Binarytree.Data.Extenders.SortNode>(),
@@ -132,6 +136,7 @@ namespace SELMELIN.Data
                     {
                         active = false,
                         person_id = person_id,
+                        company_id = company_id,
                     };
 
                     if (ConfigurationManager.AppSettings["OnPremiseInstallation"] != null && ConfigurationManager.AppSettings["OnPremiseInstallation"].ToString() == "1")
@@ -323,13 +328,14 @@ namespace SELMELIN.Data
                     }
                     else
                     {
-                        roleTagsQuery = " AND ( ";
+                        roleTagsQuery = " AND ( FALSE ";
                         role_tags.ForEach(tag =>
                         {
-                            roleTagsQuery = " OR ( ";
+                            roleTagsQuery += " OR ( ";
                             roleTagsQuery += string.Format(" emt.role_id={0} AND person_tags.tag_id={1} ", tag.Item1, tag.Item2);
                             roleTagsQuery += " ) ";
                         });
+                        roleTagsQuery += " ) ";
                     }
 
 
