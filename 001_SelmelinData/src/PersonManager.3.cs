@@ -54,10 +54,10 @@ namespace SELMELIN.Data
                     roles[0].person_id = personID;
                     roles[0].company_id = companyID;
                     roles[0].role_id = 0;
-                    roles[0].create_user = loginUser.person_id;
+                    roles[0].create_user = user_id;
                     roles[0].create_date = DateTime.Now;
                     roles[0].create_time = DateTime.Now.TimeOfDay;
-                    roles[0].last_user = loginUser.person_id;
+                    roles[0].last_user = user_id;
                     roles[0].last_update = DateTime.Now;
                     roles[0].last_time = DateTime.Now.TimeOfDay;
 
@@ -356,6 +356,7 @@ namespace SELMELIN.Data
 
                 if (person != null)
                 {
+                    companyPeople = db.company_people.Where(cp => cp.person_id == person.person_id && cp.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                     person_permissions pPermits = null;
                     // The log is prefilled with neutral values. It is stored only when active or
                     // user type actually change.
