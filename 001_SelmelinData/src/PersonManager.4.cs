@@ -26,27 +26,27 @@ namespace SELMELIN.Data
                 if (fullsize.Height > fullsize.Width) // if the height is greater than the width, the the image is taller, so change the array numbers by the ratio to change the
                 //size variable
                 {
-                    multiplier = fullsize.Width / fullsize.Height;
-                    if (multiplier < 1)
+                    multiplier = (decimal)fullsize.Width / fullsize.Height;
+                    if (multiplier > 1)
                     {
                         multiplier = 1;
                     }
                     thumbheight = 150;
-                    thumbwidth = Convert.ToInt32(150 * multiplier);
+                    thumbwidth = Math.Max(1, Convert.ToInt32(150 * multiplier));
                     iconheight = 30;
-                    iconwidth = Convert.ToInt32(30 * multiplier);
+                    iconwidth = Math.Max(1, Convert.ToInt32(30 * multiplier));
                 }
                 else
                 {
-                    multiplier = fullsize.Height / fullsize.Width;
+                    multiplier = (decimal)fullsize.Height / fullsize.Width;
                     // if the width is bigger than the height, the image is wider than taller so we need to change width by the multiplier (the width will be new width and height will be a divided number based on the the ratio)
-                    if (multiplier < 1)
+                    if (multiplier > 1)
                     {
                         multiplier = 1;
                     }
                     thumbwidth = 150;
-                    thumbheight = Convert.ToInt32(150 * multiplier);
-                    iconheight = Convert.ToInt32(30 * multiplier);
+                    thumbheight = Math.Max(1, Convert.ToInt32(150 * multiplier));
+                    iconheight = Math.Max(1, Convert.ToInt32(30 * multiplier));
                     iconwidth = 30;
                 }
                 Image thumbnail = fullsize.GetThumbnailImage(thumbwidth, thumbheight, null, IntPtr.Zero);
@@ -103,24 +103,24 @@ namespace SELMELIN.Data
                 if (fullsize.Height > fullsize.Width) // if the height is greater than the width, the the image is taller, so change the array numbers by the ratio to change the
                 //size variable
                 {
-                    multiplier = fullsize.Width / fullsize.Height;
-                    if (multiplier < 1)
+                    multiplier = (decimal)fullsize.Width / fullsize.Height;
+                    if (multiplier > 1)
                     {
                         multiplier = 1;
                     }
                     thumbheight = 150;
-                    thumbwidth = Convert.ToInt32(150 * multiplier);
+                    thumbwidth = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
                 else
                 {
-                    multiplier = fullsize.Height / fullsize.Width;
+                    multiplier = (decimal)fullsize.Height / fullsize.Width;
                     // if the width is bigger than the height, the image is wider than taller so we need to change width by the multiplier (the width will be new width and height will be a divided number based on the the ratio)
-                    if (multiplier < 1)
+                    if (multiplier > 1)
                     {
                         multiplier = 1;
                     }
                     thumbwidth = 150;
-                    thumbheight = Convert.ToInt32(150 * multiplier);
+                    thumbheight = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
                 Image thumbnail = fullsize.GetThumbnailImage(thumbwidth, thumbheight, null, IntPtr.Zero);
                 MemoryStream thumbnailbyte = new MemoryStream();
@@ -166,24 +166,24 @@ namespace SELMELIN.Data
                 if (fullsize.Height > fullsize.Width) // if the height is greater than the width, the the image is taller, so change the array numbers by the ratio to change the
                 //size variable
                 {
-                    multiplier = fullsize.Width / fullsize.Height;
-                    if (multiplier < 1)
+                    multiplier = (decimal)fullsize.Width / fullsize.Height;
+                    if (multiplier > 1)
                     {
                         multiplier = 1;
                     }
                     thumbheight = 150;
-                    thumbwidth = Convert.ToInt32(150 * multiplier);
+                    thumbwidth = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
                 else
                 {
-                    multiplier = fullsize.Height / fullsize.Width;
+                    multiplier = (decimal)fullsize.Height / fullsize.Width;
                     // if the width is bigger than the height, the image is wider than taller so we need to change width by the multiplier (the width will be new width and height will be a divided number based on the the ratio)
-                    if (multiplier < 1)
+                    if (multiplier > 1)
                     {
                         multiplier = 1;
                     }
                     thumbwidth = 150;
-                    thumbheight = Convert.ToInt32(150 * multiplier);
+                    thumbheight = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
                 Image thumbnail = fullsize.GetThumbnailImage(thumbwidth, thumbheight, null, IntPtr.Zero);
                 MemoryStream thumbnailbyte = new MemoryStream();
