@@ -35,7 +35,7 @@ namespace SELMELIN.Data
                 }
                 // Only the full-size column's length picks this level; the thumbnail is then taken
                 // from the same row.
-                if (settingResponse[0].image_background.Length != 0)
+                if (settingResponse.Count > 0 && settingResponse[0].image_background != null && settingResponse[0].image_background.Length != 0)
                 {
                     var stream = new MemoryStream();
                     // A base directory path containing "Store" (case-sensitive) marks the store
