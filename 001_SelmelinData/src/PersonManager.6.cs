@@ -31,7 +31,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute useExec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    var sqlquery = string.Format("UPDATE company_store_profile SET (image_background, image_thumbnail_background) = (decode('{0}','base64'),decode('{1}','base64')) where company_id = '{2}'", Convert.ToBase64String(surrey), Convert.ToBase64String(surrey), company);
+                    var sqlquery = string.Format("UPDATE company_store_profile SET (image_background, image_thumbnail_background) = (decode('{0}','base64'),decode('{1}','base64')) where company_id = '{2}' and store_id = '{3}'", Convert.ToBase64String(surrey), Convert.ToBase64String(surrey), company, (store_id ?? string.Empty).Replace("'", "''"));
                     useExec.NonQuery(sqlquery);
                     return true;
                 }
@@ -299,7 +299,8 @@ namespace SELMELIN.Data
 
                     using (SQLExecute useExec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
-                        useExec.NonQuery(Query);
+                        if (useExec.NonQuery(Query) == 0)
+                            return "fail";
                     }
                     return results;
                 }
