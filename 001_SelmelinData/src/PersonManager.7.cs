@@ -107,6 +107,11 @@ namespace SELMELIN.Data
                         itemsFiltered = items.Where(x => x.username.Contains(searchUserName)).ToList();
                         itemsPaged = items.Where(x => x.username.Contains(searchUserName)).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
                     }
+					else if (!searchNameExists && searchUserNameExists && searchEmailExists)
+					{
+						itemsFiltered = items.Where(x => (x.username.Contains(searchUserName) && x.email.Contains(searchEmail))).ToList();
+						itemsPaged = items.Where(x => (x.username.Contains(searchUserName) && x.email.Contains(searchEmail))).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
+					}
 					else if (!searchNameExists && !searchUserNameExists && searchEmailExists)
 					{
 						itemsFiltered = items.Where(x => x.email.Contains(searchEmail)).ToList();
