@@ -75,6 +75,7 @@ namespace SELMELIN.Data
                         }
                     }
 
+                    ApplicationUser createdUser = null;
                     try
                     {
                         //get registration date
@@ -161,6 +162,7 @@ namespace SELMELIN.Data
                                 tran.Rollback();
                                 return;
                             }
+                            createdUser = userDB;
 
                             //assign user to a company
                             if (userEntry.company_id != 0)
@@ -351,6 +353,8 @@ namespace SELMELIN.Data
                                 tran.Rollback();
                                 message += ",Person was not assigned to Company";
                                 succeeded = false;
+                                manager.Delete(userDB);
+                                return;
                             }
                         }
                         else
@@ -365,6 +369,8 @@ namespace SELMELIN.Data
                     {
                         // Any failure after the username check undoes all person, link and
                         // permission rows saved on entities. The message gets the exception text.
+                        if (createdUser != null)
+                            new ApplicationUserManager(new UserStore<ApplicationUser>(db)).Delete(createdUser);
                         tran.Rollback();
                         logger.LogMessage(POCOs.Enums.LogType.Error, POCOs.Enums.LogModule.System, "Data:PersonManager:processCreateActionBypass", ex.Message);
                         message += ",Exception:" + ex.Message;

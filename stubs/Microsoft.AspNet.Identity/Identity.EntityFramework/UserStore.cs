@@ -56,6 +56,12 @@ namespace Microsoft.AspNet.Identity.EntityFramework
             Context.SaveChanges();
         }
 
+        public void Delete(TUser user)
+        {
+            Context.Set<TUser>().Remove(user);
+            Context.SaveChanges();
+        }
+
         public IList<UserLoginInfo> GetLogins(TUser user)
         {
             string userId = user.Id;

@@ -31,6 +31,8 @@ namespace Microsoft.AspNet.Identity
 
         void Update(TUser user);
 
+        void Delete(TUser user);
+
         IList<UserLoginInfo> GetLogins(TUser user);
     }
 
@@ -119,6 +121,12 @@ namespace Microsoft.AspNet.Identity
                 user.LockoutEnabled = true;
             }
             Store.Create(user);
+            return IdentityResult.Success;
+        }
+
+        public IdentityResult Delete(TUser user)
+        {
+            Store.Delete(user);
             return IdentityResult.Success;
         }
 
