@@ -519,7 +519,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                string query = $"SELECT role_id from person_company_role  WHERE person_id = {person_id}";
+                string query = $"SELECT role_id from person_company_role  WHERE person_id = {person_id} ORDER BY (role_id = 238) DESC NULLS LAST";
                 PersonCompanyRole pcr = new PersonCompanyRole();
                 using (SQLExecute se = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
