@@ -463,7 +463,7 @@ namespace SELMELIN.Data.Poi
                     poiMapData.PageIndex = pageIndex;
                     poiMapData.PageSize = pageSize;
 
-                    poiMapData.TotalPoisNumber = 22000;
+                    poiMapData.TotalPoisNumber = PoiRepo.GetTotalCount(" company_id = " + Company_ID + " and deleted = false");
                     poiMapData.TotalPoisInMapNumber = numberOfPois;
                     poiMapData.TotalPages = (poiMapData.TotalPoisInMapNumber / poiMapData.PageSize) + 1;
 
@@ -805,7 +805,7 @@ namespace SELMELIN.Data.Poi
                 zoneIdInUrl = zoneIdInUrl.Replace("\'", "");
             }
 
-            if (filter.SegmentsShowUnrelatedPois)
+            if (!filter.SegmentsShowUnrelatedPois && !string.IsNullOrWhiteSpace(zoneIdInUrl))
             {
                 where += @" and company_poi.parametre_12 in (" + zoneIdInUrl + ") ";
             }
