@@ -211,7 +211,7 @@ namespace SELMELIN.Data
                                     .Append("create_date, ")
                                     .Append("last_user, ")
                                     .Append("last_update, ")
-                                    .Append("questionnaire_answer_id, ")
+                                    .Append(newAnswer.QuestionnaireAnswer.questionnaire_answer_id).Append(", ")
                                     .Append("thumb_data, ")
                                     .Append("data_image FROM ")
                                     .Append("questionnaire_question_answer_attachment ")
@@ -370,9 +370,9 @@ namespace SELMELIN.Data
                             a.Attachments.ForEach(x =>
                                 {
                                     // The loaded attachment objects are reassigned in place to the
-                                    // new answer row, so their own ids and questionnaire_answer_id
-                                    // are not changed here.
+                                    // new answer row and answer; their own ids are not changed here.
                                     x.questionnaire_question_answer_id = a.questionnaire_question_answer_id;
+                                    x.questionnaire_answer_id = newAnswer.QuestionnaireAnswer.questionnaire_answer_id;
                                 });
                         }
                     });
