@@ -455,10 +455,10 @@ namespace SELMELIN.Data
             string sql = "";
             if (isPublishedOnly)
             {
-                // This query returns no parent_id or "order" columns and no is_deleted filter.
-                // Those properties therefore keep their defaults when they are read below.
-                sql = String.Format(@"SELECT questionnaire_category_id,description
-							FROM questionnaire_category WHERE company_id={0} ", companyID);
+                // This query returns the parent_id and "order" columns and skips deleted rows,
+                // so the hierarchy below can be built from it.
+                sql = String.Format(@"SELECT questionnaire_category_id,parent_id,description,"+'"'+"order"+'"'+@",company_id
+							FROM questionnaire_category WHERE company_id={0} AND is_deleted=false", companyID);
             }
             else
             {
