@@ -418,9 +418,8 @@ namespace SELMELIN.Data
                     if (questionnaireQuestion.Choices != null)
                         foreach (var q in questionnaireQuestion.Choices)
                         {
-                            // Both parent keys are copied from the incoming question, so they must
-                            // already be set on it. The id returned by the upsert in `question` is
-                            // not used.
+                            // Both parent keys are copied from the incoming question; the upsert
+                            // fills a new question's key into that same object.
                             q.questionnaire_pool_id = questionnaireQuestion.questionnaire_pool_id;
                             q.questionnaire_pool_question_id = questionnaireQuestion.questionnaire_pool_question_id;
                             // A failed choice save returns null to the caller. Choices saved
@@ -429,7 +428,8 @@ namespace SELMELIN.Data
                                 return null;
 
                             //Set if otherchoice ...
-                            UpdateQuestionnairePoolQuestionOtherChoice(q, question, company_id);
+                            if (q.is_choice_other || !questionnaireQuestion.Choices.Any(c => c.is_choice_other))
+                                UpdateQuestionnairePoolQuestionOtherChoice(q, question, company_id);
                         }
 
                     // The choices listed for removal are deleted only after the choices to keep
