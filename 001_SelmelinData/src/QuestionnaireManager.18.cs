@@ -197,7 +197,9 @@ namespace SELMELIN.Data
                 {
                     item = sql.UpSert<QuestionnaireQuestionTemplateChoice>(item);
                 }
-                UpdateQuestionnaireQuestionTemplateOtherChoice(item, item.questionnaire_question_template_id, companyId);
+                var template = GetQuestionnaireQuestionTemplateByID(item.questionnaire_question_template_id, companyId);
+                if (item.is_choice_other == true || (template != null && template.other_choice_id == item.questionnaire_question_template_choice_id))
+                    UpdateQuestionnaireQuestionTemplateOtherChoice(item, item.questionnaire_question_template_id, companyId);
                 return item;
             }
             catch (Exception e)
