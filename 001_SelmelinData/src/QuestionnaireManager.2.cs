@@ -401,9 +401,10 @@ namespace SELMELIN.Data
 					#endregion
 
 					#region IN CASE OF UPDATE DELETE REMOVED ELEMENTS
-					if (tmpQuestionnaireId == 0 && !valid_q)
+					if (!valid_q)
                     {
-                        DeleteQuestionnaire(dbQuestionnaire);
+                        if (tmpQuestionnaireId == 0)
+                            DeleteQuestionnaire(dbQuestionnaire);
 					    return null;
                     }
 
