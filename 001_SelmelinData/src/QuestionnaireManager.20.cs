@@ -794,7 +794,7 @@ namespace SELMELIN.Data {
                 var qSQL = $"select count(*) from questionnaire_answer where questionnaire_answer_id = {questAnswerID.ToString()}";
 
                 using (var sql = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
-                    return sql.Query<int>(qSQL).Count > 0;
+                    return sql.Query<int>(qSQL).FirstOrDefault() > 0;
             } catch (Exception e) {
                 Data.ErrorHandler.ErrorLog(e.Message, "Data:QuestionnaireManager:GetQuestionnaireIDByQuestAnswID", $"Questionnaire Answer ID :{questAnswerID.ToString()}");
                 return false;
@@ -963,14 +963,16 @@ namespace SELMELIN.Data {
                 CompanyManager cManager = new CompanyManager(db);
                 // The candidates are other exposed questionnaires of the same company, excluding
                 // the one being checked, whose status is '20' or '40'. They match when their start
-                // date falls inside the new date range, or when they start on or before it and end
-                // inside it. {0} and {1} are the new start and end dates, {2} is the company, and
+                // date falls inside the new date range, when they start on or before it and end
+                // inside it, or when they span all of it. {0} and {1} are the new start and end
+                // dates, {2} is the company, and
                 // {3} is the questionnaire being checked.
                 string qSQL = @"select *
                                     from questionnaire
                                     where expose_via_url = true AND company_id = {2} AND questionnaire_id <> {3} AND (status = '40' OR status = '20')
                                     AND (( start_date >= '{0}' and start_date  <= '{1}' )
-                                    OR ( start_date <= '{0}' and ( end_date >= '{0}' and end_date <= '{1}' )));";
+                                    OR ( start_date <= '{0}' and ( end_date >= '{0}' and end_date <= '{1}' ))
+                                    OR ( start_date <= '{0}' and end_date >= '{1}' ));";
 
                 // Dates are passed as yyyy-MM-dd, so only the day part is compared. For example, a
                 // new range of 2 to 10 March matches an existing entry that starts on 5 March, or
