@@ -132,11 +132,12 @@ namespace SELMELIN.Data
 
                             if (question.master_list_id > 0)
                             {
-                                // An empty or null list gives "List not found", but a list without
-                                // this id makes First throw.
+                                // An empty or null list, or one without this id, gives
+                                // "List not found".
                                 if (listsList != null && listsList.Count > 0)
                                 {
-                                    question.master_list_description = listsList.First(l => l.id == question.master_list_id).description;
+                                    var masterList = listsList.FirstOrDefault(l => l.id == question.master_list_id);
+                                    question.master_list_description = masterList != null ? masterList.description : "List not found";
                                 }
                                 else question.master_list_description = "List not found";
                             }
@@ -148,8 +149,7 @@ namespace SELMELIN.Data
         }
 
         /// <summary>
-        /// Same master list description rule as for questions: a non-empty list must contain every
-        /// referenced id.
+        /// Same master list description rule as for questions.
         /// </summary>
         public void SetRelationProperties(List<POCOs.QuestionnaireRelation> relations, List<Generic_ListItem> questionTypes, int companyID)
         {
@@ -163,7 +163,8 @@ namespace SELMELIN.Data
                 {
                     if (listsList != null && listsList.Count > 0)
                     {
-                        relation.master_list_description = listsList.First(l => l.id == relation.master_list_id).description;
+                        var masterList = listsList.FirstOrDefault(l => l.id == relation.master_list_id);
+                        relation.master_list_description = masterList != null ? masterList.description : "List not found";
                     }
                     else relation.master_list_description = "List not found";
                 }
@@ -362,9 +363,8 @@ namespace SELMELIN.Data
                     // with ". ".
                     answer.Details.Where(x => x.answer_integer.HasValue).ToList<POCOs.QuestionnaireQuestionAnswerValue>().ForEach(d =>
                         {
-                            // First throws when the id is missing, so the null check below never
-                            // handles a missing item.
-                            var q = tempList.First(i => i.id == d.base_value_id);
+                            // A detail whose id has no matching item is skipped.
+                            var q = tempList.FirstOrDefault(i => i.id == d.base_value_id);
                             if (q != null)
                             {
                                 ret += q.code + "-" + q.description + " : " + d.answer_integer.ToString() + ". ";
