@@ -331,9 +331,8 @@ namespace SELMELIN.Data
                     {
                         question.Choices.ForEach(c =>
                         {
-                            // Each choice needs a detail with its id, or Find returns null and
-                            // reading answer_integer throws.
-                            var input = answer.Details.Find(d => d.base_value_id == c.questionnaire_question_choice_id).answer_integer;
+                            // A choice with no detail for its id is shown as "No answer given".
+                            var input = answer.Details.Find(d => d.base_value_id == c.questionnaire_question_choice_id)?.answer_integer;
                             if (!input.HasValue)
                             {
                                 ret += " " + c.description + " : No answer given";

@@ -171,10 +171,9 @@ namespace SELMELIN.Data {
                 if (count > 0) {
                     if (relation.Choices != null) {
                         relation.Choices.ForEach(c => {
-                            // Every choice needs a detail with its id; Find returns null for a
-                            // choice with no detail and reading answer_integer then throws. Each
+                            // A choice with no detail for its id is shown as "No answer given". Each
                             // entry starts with a space, so the result has a leading space.
-                            int? value = answer.Details.Find(d => d.base_value_id == c.questionnaire_relationship_choice_id).answer_integer;
+                            int? value = answer.Details.Find(d => d.base_value_id == c.questionnaire_relationship_choice_id)?.answer_integer;
                             if (value.HasValue) {
                                 ret += " " + c.description + " : " + value.Value.ToString();
                             }
