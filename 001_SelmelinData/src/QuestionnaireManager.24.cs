@@ -139,7 +139,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                // The answer id is filtered against the questionnaire_id key, and there is no
+                // The answer id is filtered against the questionnaire_answer_id key, and there is no
                 // finished filter, so unfinished answers are included.
                 PagingExtender ext = new PagingExtender()
                 {
@@ -149,7 +149,7 @@ namespace SELMELIN.Data
                     pageSize = 10,
                     filter = new List<FilterNode>()
                     {
-                        new FilterNode() { key = "questionnaire_id", mark = "equals", value = answID },
+                        new FilterNode() { key = "questionnaire_answer_id", mark = "equals", value = answID },
                         new FilterNode() { key = "company_id", mark = "equals", value = CurrentProfile.LoginUser.company.ToString() }
                     },
                     sort = new List<SortNode>(),
