@@ -309,7 +309,13 @@ namespace SELMELIN.Data
 
 				using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
 				{
-					return  db.Insert(data);
+					if (data.resource_id == 0)
+						return  db.Insert(data);
+					// An existing row is updated and keeps its stored creation fields.
+					QuestionnaireResource stored = db.Select<QuestionnaireResource>(new Binarytree.Data.Extenders.PagingExtender { filter = { new Binarytree.Data.Extenders.FilterNode(data.resource_id.ToString(), "resource_id", "equals") } }, true);
+					data.create_user = stored.create_user;
+					data.create_date = stored.create_date;
+					return db.Update(data);
 				}
 			}
 			catch (Exception e)
