@@ -46,8 +46,9 @@ namespace SELMELIN.Data
                 {
                     Relations.ForEach(r =>
                     {
-                        r.Answer = RelationsAnswers.First(a => a.questionnaire_relation_id == r.questionnaire_relationship_id);
-                        r.Answer.AnswerValues = RelationsAnswerValues.FindAll(av => av.questionnaire_relation_answer_id == r.Answer.questionnaire_relation_answer_id);
+                        r.Answer = RelationsAnswers.FirstOrDefault(a => a.questionnaire_relation_id == r.questionnaire_relationship_id);
+                        if (r.Answer != null)
+                            r.Answer.AnswerValues = RelationsAnswerValues.FindAll(av => av.questionnaire_relation_answer_id == r.Answer.questionnaire_relation_answer_id);
                     });
                 }
                 _quest.Relations = Relations.OrderBy(r => r.order_no).ToList();
@@ -62,7 +63,7 @@ namespace SELMELIN.Data
                         RelationsAnswerValues.FindAll(rav => userRelationAnswers.Contains(rav.questionnaire_relation_answer_id)).ForEach(rrav =>
                         {
                             Generic_DropdownList chosenUser = DataContext.Query<Generic_DropdownList>(string.Format(@" select p.person_id as value, p.employee_code ||' - '|| p.last_name ||' '|| p.first_name as text from person p
-												where p.person_id = ( select base_value_id from questionnaire_related_question_answer_value where questionnaire_relation_answer_id = {0});", rrav.questionnaire_relation_answer_id)).First();
+												where p.person_id = {0};", rrav.base_value_id)).First();
                             vmHelper.relationHelper.Add(new RelationSelectedChoicesDescription() { questionnaire_relationship_answer_id = rrav.questionnaire_relation_answer_id, user_selections = new List<Generic_DropdownList> { chosenUser } });
                         });
                     }
