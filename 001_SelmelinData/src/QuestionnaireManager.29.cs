@@ -75,7 +75,10 @@ namespace SELMELIN.Data
                 using (SQLExecute execute = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     execute.NonQuery(execStringSetAllDefault);
-                    execute.NonQuery(execStringSetAllSelected);
+                    if (!string.IsNullOrEmpty(choicesStr))
+                    {
+                        execute.NonQuery(execStringSetAllSelected);
+                    }
                     execute.NonQuery(execStringConfirmQuestions);
                     execute.NonQuery(execStringUpdateData);
                     execute.NonQuery(execUpdatePDFFlag);
