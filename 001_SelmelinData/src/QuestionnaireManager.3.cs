@@ -204,12 +204,12 @@ namespace SELMELIN.Data
                             questionnaire.status = 30;
                         }
                     }
-                    else
+                    else if (questionnaire.status == 30)
                     {
-                        // Any limit that is equal or longer sets the status to Published (40),
-                        // even if the questionnaire was never closed or the new expiry has already
-                        // passed.
-                        questionnaire.status = 40;
+                        // An equal or longer limit reopens a closed questionnaire as Published (40)
+                        // only when the new expiry has not passed.
+                        if (expireDate >= DateTime.Now.Date)
+                            questionnaire.status = 40;
                     }
                     #endregion
 
@@ -454,11 +454,11 @@ namespace SELMELIN.Data
                 // set target persons and targetstores from objects
                 this.GetTargetPersonsAndStores(questionnaireInfo.Header.targetList, questionnaireInfo.Header.target_storesList, questionnaireInfo.Header.company_id, out targetP, out targetS);
 
-                // tempList is replaced on every pass, so only the last target person decides the
-                // result. With no target persons the result is false.
+                // The loop stops at the first target person with a matching store. With no target
+                // persons the result is false.
                 foreach (int person in targetP)
                 {
-                    tempList.Clear();
+                    if (tempList.Count > 0) break;
 
                     // if no stores take all the user's stores
                     if (targetS.Count == 0)
