@@ -26,6 +26,7 @@ namespace SELMELIN.Data
 
             int finalRuleModifier = 0;
             bool rulesApplied = false;
+            bool completeRuleFailed = false;
 
             List<QuestionnaireQuestionChoice> Choices;
             List<QuestionnaireQuestion> Questions;
@@ -56,7 +57,7 @@ namespace SELMELIN.Data
             }
 
             // Will assume that all answers for one Questionnaire are from the same company so...
-            var Company_id = Choices.First().company_id;
+            var Company_id = Choices.FirstOrDefault()?.company_id;
 
             
             // Load Questions list
@@ -124,9 +125,9 @@ namespace SELMELIN.Data
             // If there exist ungrouped group then create a group with id -1 to supress that this questions are not included in some group but ensure to not include it in score
             if (Questions.Any(q => q.questionGroupIds.Count == 0))
             {
-                // The -1 group is appended after the weight list is formed, but before
-                // distributedWeight is computed, so it counts as one more scoring group. Example:
-                // 3 real groups plus -1 gives a weight of 1/4 = 0.25.
+                // The -1 group is appended after the weight list is formed and is left out when
+                // distributedWeight is computed, so it does not count as a scoring group. Example:
+                // 3 real groups plus -1 gives a weight of 1/3.
                 questionGroups.Add(new QuestionnaireQuestionGroup { question_group_id = -1, used_only_for_rule_condition = false });
             }
 
@@ -163,7 +164,7 @@ namespace SELMELIN.Data
                 decimal? currentBoolAnswerValue = null;
 
                 // (qc) Get the weight of a grup, if all groups have equal weights, it will be 1 over the number of qroups that have the option 'used_only_for_rule_condition' unchecked
-                distributedWeight = decimal.Divide(decimal.One, questionGroups.Count(qg => !qg.used_only_for_rule_condition));
+                distributedWeight = decimal.Divide(decimal.One, Math.Max(1, questionGroups.Count(qg => !qg.used_only_for_rule_condition && qg.question_group_id != -1)));
 
                 questionGroups.ForEach(qg =>
                 {
@@ -286,9 +287,8 @@ namespace SELMELIN.Data
                                         // Calculate points for each group
                                         if (groupsScores.Exists(gs => gs.group_id == currentCriteriaGroupId))
                                         {
-                                            // Only the points grow for choice answers. The group
-                                            // max is not raised, so choice points count toward the
-                                            // score without a matching maximum.
+                                            // Only the points grow here. The group max is raised
+                                            // once per question after all answer values are added.
                                             groupsScores.Find(gs => gs.group_id == currentCriteriaGroupId).points += ansVal.Item2;
                                         }
 
@@ -315,6 +315,11 @@ namespace SELMELIN.Data
                                             }
                                         }
                                     });
+
+                                    if (groupsScores.Exists(gs => gs.group_id == currentCriteriaGroupId))
+                                    {
+                                        groupsScores.Find(gs => gs.group_id == currentCriteriaGroupId).max += valChoices.Max(vc => vc.points.Value);
+                                    }
 
                                     // Check if the criterion group of this question is in the 
                                     // count table. If it is the case, add this question's points to the total 
@@ -609,16 +614,16 @@ namespace SELMELIN.Data
                 {
                     // Example: a group at 0.7 with a weight of 0.25 adds 0.175 to the overall
                     // score.
-                    GroupsContributions.Add(groupPoint.Key, decimal.Multiply(groupPoint.Value, distributedWeight));
+                    GroupsContributions.Add(groupPoint.Key, groupsNotInScoring.Contains(groupPoint.Key) ? decimal.Zero : decimal.Multiply(groupPoint.Value, distributedWeight));
                 }
 
-                if (Company_id == (int)Companies.FentaNia)
+                if ((Company_id ?? QuestAnswers.FirstOrDefault()?.company_id) == (int)Companies.FentaNia)
                 {
-                    // Rule-only groups are left out of the earned points but stay in the maximum,
-                    // so their points can never raise this score. Example: 30 of 40 scoring points
-                    // plus a rule-only group with max 10 gives 30/50 = 0.6.
+                    // Rule-only groups are left out of both the earned points and the maximum,
+                    // so they never change this score. Example: 30 of 40 scoring points
+                    // plus a rule-only group with max 10 gives 30/40 = 0.75.
                     int groupsEarnedPoints = groupsScores.Where(gs => !groupsNotInScoring.Contains(gs.group_id)).Sum(gs => gs.points);
-                    int maximumPoints = groupsScores.Sum(gs => gs.max);
+                    int maximumPoints = groupsScores.Where(gs => !groupsNotInScoring.Contains(gs.group_id)).Sum(gs => gs.max);
 
                     if (maximumPoints == 0)
                     {
@@ -689,11 +694,8 @@ namespace SELMELIN.Data
                             // Group is full
                             if (group != null)
                             {
-                                // A symmetric rule only adds to finalRuleModifier here. A
-                                // non-symmetric rule adds points/100 to the score now and adds to
-                                // the modifier as well, so it is counted twice once the modifier
-                                // is applied below. Example: 5 points give +0.05 and then +0.05
-                                // more.
+                                // Both symmetric and non-symmetric rules add to finalRuleModifier
+                                // here, which is applied once below. Example: 5 points give +0.05.
                                 if (group.points == group.max)
                                 {
                                     if (rule.is_symmetric.HasValue)
@@ -704,18 +706,18 @@ namespace SELMELIN.Data
                                         }
                                         else
                                         {
-                                            overallScore += decimal.Divide(rule.points, 100);
                                             finalRuleModifier += (int)rule.points;
                                         }
                                     }
                                 }
 
                                 // Group has less than intended score
-                                if (group.points < group.max && !rule.is_symmetric.Value)
+                                if (group.points < group.max && rule.is_symmetric == false)
                                 {
-                                    // Any later IS_COMPLETE modifier is still added to this 0
-                                    // below, so the final score can end up above 0.
+                                    // The modifier below is not added once this rule has failed,
+                                    // so the final score stays 0.
                                     overallScore = 0;
+                                    completeRuleFailed = true;
                                 }
                             }
 
@@ -735,7 +737,7 @@ namespace SELMELIN.Data
                 {
                     rulesApplied = true;
                     // Example: a modifier of 10 adds 0.10, so 0.85 becomes 0.95.
-                    overallScore = overallScore + (decimal.Divide((finalRuleModifier), 100));
+                    overallScore = completeRuleFailed ? 0 : overallScore + (decimal.Divide((finalRuleModifier), 100));
                 }
 
                 // (qc) End If statement about checking empty groups
