@@ -192,14 +192,15 @@ namespace SELMELIN.Data {
             // The current member ids go into the NOT IN list as comma-separated numbers. For
             // example, [4, 9] becomes "4,9".
             string currentTeamMembersCSV = string.Join(",", currentTeamMemberIDs);
+            string notInCurrentTeamClause = currentTeamMemberIDs.Count > 0 ? string.Format(" AND evaluated_person_id NOT IN ({0})", currentTeamMembersCSV) : "";
 
             string query = string.Format(@" SELECT p.person_id, p.employee_code, p.first_name, p.last_name
 											FROM person p
 											WHERE p.person_id in (
 												SELECT distinct evaluated_person_id
 												FROM questionnaire_answer_team_pvr_log
-												WHERE task_id = {0} AND store_id = {1} AND evaluated_person_id NOT IN ({2})
-											);", taskID, teamID, currentTeamMembersCSV);
+												WHERE task_id = {0} AND store_id = {1}{2}
+											);", taskID, teamID, notInCurrentTeamClause);
 
             using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo())) {
                 return db.Query<TeamMember>(query).ToList();
