@@ -15,6 +15,8 @@ namespace SELMELIN.Data
 			try
 			{
 				string selectedChoices = string.Join<int>(",", data.selectedChoices);
+				if (string.IsNullOrEmpty(selectedChoices))
+					selectedChoices = "NULL";
 
 				string query_deselect_questions = string.Format(@"
 										UPDATE questionnaire_question_answer_value
