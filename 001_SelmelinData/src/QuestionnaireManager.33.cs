@@ -78,8 +78,7 @@ namespace SELMELIN.Data
                 // 4) save group scores and rules applied
                 foreach (ReportAnswerGroupInfo g in groupsScores)
                 {            
-                    // Only the groups left after rule zeroing in ProcessScoreReport are written
-                    // here.
+                    // Every group is written here, after rule zeroing in ProcessScoreReport.
                     context.Database.ExecuteSqlCommand("SELECT off_AnswerReport_InsertGroupScores(@p0, @p1, @p2, @p3)", answer_at_id, g.group_id, g.points, g.applied_rule_modifiers);
                 }
 
@@ -432,12 +431,12 @@ namespace SELMELIN.Data
                 }
             }
 
-            // After the loop, groupsScores keeps only the groups collected in groups_to_zero_out,
-            // and only those groups are saved by the caller.
-            var toRemove = groupsScores.Where(gs => !groups_to_zero_out.Contains(gs.group_id));
+            // After the loop, the groups collected in groups_to_zero_out have zero points, and
+            // all groups are saved by the caller.
+            var toRemove = groupsScores.Where(gs => groups_to_zero_out.Contains(gs.group_id));
             foreach (ReportAnswerGroupInfo gs in toRemove.ToList())
             {
-                groupsScores.Remove(gs);
+                gs.points = 0;
             }
             //-------------------------------------------
 
