@@ -388,7 +388,7 @@ namespace SELMELIN.Data
 						join questionnaire_question qq on qq.questionnaire_question_id = qqaa.questionnaire_question_id 
 						join questionnaire q on qq.questionnaire_id = q.questionnaire_id 
 						join company_stores cs ON cs.store_id = qqa.store_id 
-						WHERE qqaa.questionnaire_id = {questionnaire_answer_id}
+						WHERE qqa.questionnaire_answer_id = {questionnaire_answer_id}
 						order by qqaa.questionnaire_question_id;";
 
                 // The "as" cast below gives null if Query does not return a List, so callers must
