@@ -148,7 +148,7 @@ namespace SELMELIN.Data
 							                           END
                                                     ORDER BY 1 DESC
                                                     OFFSET {5}
-                                                    LIMIT {4};", person_id, company_id, CompletionStatus, store_id, AmountofQuestionnaires, Offset, Title == null ? null : Title.Replace("'", "''"));
+                                                    LIMIT {4};", person_id, company_id, CompletionStatus, store_id, AmountofQuestionnaires, Offset, Title == null ? null : Title.Replace("'", "''").ToLower());
                 object result = new ExpandoObject();
 
                 using (SQLExecute sqlDB = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
@@ -384,7 +384,7 @@ namespace SELMELIN.Data
  	                                                				when qu.target_stores != '' then  's_{3}' in (select regexp_split_to_table(target_stores,E',')) OR {3} in (select distinct(store_id) from company_store_group_stores where 'd_'||store_group_id in (select regexp_split_to_table(target_stores,E',')))
   	                                                			end
 	                                                end
-                                                ORDER BY 1 DESC OFFSET {6} LIMIT {5}", person_id, roleID, storeGroups, store_id, company_id, amount, offset, title == null ? null : title.Replace("'", "''"));
+                                                ORDER BY 1 DESC OFFSET {6} LIMIT {5}", person_id, roleID, storeGroups, store_id, company_id, amount, offset, title == null ? null : title.Replace("'", "''").ToLower());
                 using (SQLExecute sqlDB = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     return sqlDB.Query<OpenQuestionnaireOverview>(query);
