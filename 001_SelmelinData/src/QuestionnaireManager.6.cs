@@ -83,6 +83,8 @@ namespace SELMELIN.Data
                     eventinfomation.last_user = LoginUser.person_id;
                     eventinfomation.last_update = DateTime.Now;
                     eventinfomation.last_time = DateTime.Now.TimeOfDay;
+                    eventinfomation.company_id = LoginUser.company;
+                    eventinfomation.store_id = LoginUser.store;
                     q.Update<CompanyStoreEvents>(eventinfomation);
                     if (eventinfo.title == "Meeting")
                     {
@@ -105,6 +107,7 @@ namespace SELMELIN.Data
                             attendance1.last_time = DateTime.Now.TimeOfDay;
                             attendance1.store_id = LoginUser.store;
                             q.Insert<CompanyStoreEventsUsers>(attendance1);
+                            eventinfo.pce_id = attendance1.person_calendar_event_id;
                             string query1 = string.Format("SELECT first_name, last_name FROM person WHERE person_id={0} ", personid1);
                             
                             var result = new List<Person>();
@@ -135,6 +138,7 @@ namespace SELMELIN.Data
                         attendance.last_time = DateTime.Now.TimeOfDay;
                         attendance.store_id = LoginUser.store;
                         q.Insert<CompanyStoreEventsUsers>(attendance);
+                        eventinfo.pce_id = attendance.person_calendar_event_id;
                     }
                     if (eventinfo.title == "Customer Appointment")
                     {
@@ -178,7 +182,7 @@ namespace SELMELIN.Data
                     eventinfomation.title = eventinfo.title;
                     eventinfomation.description = eventinfo.description;
                     eventinfomation.start = eventinfo.start;
-                    eventinfomation.end = eventinfo.start;
+                    eventinfomation.end = eventinfo.end;
                     eventinfomation.start_time = eventinfo.start_time;
                     eventinfomation.end_time = eventinfo.end_time;
                     eventinfomation.create_user = LoginUser.person_id;
