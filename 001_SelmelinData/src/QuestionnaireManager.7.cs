@@ -24,6 +24,10 @@ namespace SELMELIN.Data
         {
             try
             {
+                if (questionnaire_questions_ids.Count == 0)
+                {
+                    return new List<QuestionnaireQuestion>();
+                }
                   // Builds a comma-separated id list, for example 4, 9, 12 becomes "4,9,12".
                   string ids = string.Empty;
                 foreach (int id in questionnaire_questions_ids)
