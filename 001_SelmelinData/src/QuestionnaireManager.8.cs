@@ -395,9 +395,8 @@ namespace SELMELIN.Data
         /// </summary>
         public void AddNewQuestionnaireQuestionChoices(QuestionnaireQuestionChoice parameter)
         {
-            // This single object is reused for every insert. Each pass overwrites its fields, and
-            // UpSert's result is assigned back to it, so any key UpSert fills in is carried into
-            // the next pass's upsert.
+            // A fresh object is created for every insert, so no key that UpSert fills in is
+            // carried into the next pass's upsert.
             QuestionnaireQuestionAnswerValue _QuestionnaireQuestionAnswerValue = new QuestionnaireQuestionAnswerValue();
             QuestionnaireQuestion _QuestionnaireQuestion = GetQuestionnaireQuestion(Convert.ToInt32(parameter.questionnaire_question_id));
             List<QuestionnaireQuestionAnswer> _QuestionnaireQuestionAnswers =
@@ -405,22 +404,21 @@ namespace SELMELIN.Data
             bool isExist = false;
             foreach (QuestionnaireQuestionAnswer _QuestionnaireQuestionAnswer in _QuestionnaireQuestionAnswers)
             {
+                isExist = false;
                 foreach (QuestionnaireQuestionAnswer _QuestionnaireQuestionAnswerInfo in GetQuestionnaireQuestionAnswerInfo(_QuestionnaireQuestionAnswer.questionnaire_answer_id))
                 {
                     foreach (QuestionnaireQuestionAnswerValue answerValue in _QuestionnaireQuestionAnswerInfo.Details)
                     {
-                        // The match compares questionnaire_question_answer_id with the choice id,
-                        // while the row inserted below keys the choice through base_value_id, so
-                        // an answer set is recognised as already holding the choice only when
-                        // those two ids happen to be equal.
-                        if (answerValue.questionnaire_question_answer_id == parameter.questionnaire_question_choice_id)
+                        // The match compares base_value_id with the choice id, the same field the
+                        // row inserted below uses to key the choice.
+                        if (answerValue.base_value_id == parameter.questionnaire_question_choice_id)
                             isExist = true;
                     }
                 }
-                // isExist is reset only after an insert, so once any answer set matches, the flag
-                // stays true and every later answer set in the loop is skipped as well.
+                // isExist is reset at the start of each answer set, so a match skips only that set.
                 if (!isExist)
                 {
+                    _QuestionnaireQuestionAnswerValue = new QuestionnaireQuestionAnswerValue();
                     _QuestionnaireQuestionAnswerValue.base_value_id = parameter.questionnaire_question_choice_id;
                     _QuestionnaireQuestionAnswerValue.answer_selected = false;
                     _QuestionnaireQuestionAnswerValue.create_date = DateTime.Now;
