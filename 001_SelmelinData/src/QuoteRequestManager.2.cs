@@ -72,9 +72,9 @@ namespace SELMELIN.Data
                 quote.Header.quote_id = 0;  //make it new
                 quote.Header.status = 0; //make it DRAFT
                 int new_Quote_Request_ID = SaveQuoteRequest(quote, LoginUser);
-                setRequestStatus(Quote_ID, 0, 500, LoginUser);
 
                 if (new_Quote_Request_ID == 0) return 0;
+                setRequestStatus(new_Quote_Request_ID, 0, 500, LoginUser);
 
                 return new_Quote_Request_ID;
             }
@@ -194,7 +194,6 @@ namespace SELMELIN.Data
                     //
 
                     Request.company_id = LoginUser.company;
-                    Request.create_date = DateTime.Now;
                     Request.last_time = DateTime.Now.TimeOfDay;
                     Request.last_update = DateTime.Now;
                     Request.last_user = LoginUser.username;
@@ -620,9 +619,7 @@ namespace SELMELIN.Data
                     request_item.qty = item.qty;
                     request_item.quote_id = item.quote_id;
                     request_item.target_cost = languagefunctions.parseDecimal(item.target_cost, decSep);
-                    request_item.create_date = DateTime.Now;
-                    request_item.create_time = DateTime.Now.TimeOfDay;
-                    request_item.create_user = LoginUser.username;
+                    request_item.comments = item.comments;
                     request_item.last_date = DateTime.Now;
                     request_item.last_time = DateTime.Now.TimeOfDay;
                     request_item.last_user = LoginUser.username;
