@@ -499,7 +499,8 @@ namespace SELMELIN.Data
                                         newOfferItem.last_date = DateTime.Now;
                                         newOfferItem.last_time = DateTime.Now.TimeOfDay;
                                     }
-                                    itemsMain.Add(newOfferItem);
+                                    if (newOfferItem != null)
+                                        itemsMain.Add(newOfferItem);
                                 }
                             }
                         }
