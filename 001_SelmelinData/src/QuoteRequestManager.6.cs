@@ -243,7 +243,7 @@ namespace SELMELIN.Data {
 
 			queryquote.last_user = loginUser.username;
 			queryquote.filename = Path.GetFileName(filename);
-			queryquote.extension = Path.GetExtension(filename).Substring(1, Path.GetExtension(filename).Length - 1);
+			queryquote.extension = Path.GetExtension(filename).TrimStart('.');
 			queryquote.urlcode = GenerateUrlFriendlyGuid();
 			queryquote.version = (queryquote.version + 1);
 			queryquote.filedata = memstr.ToArray();
@@ -261,7 +261,7 @@ namespace SELMELIN.Data {
 			query.create_user = loginUser.username;
 			query.last_user = loginUser.username;
 			query.filename = Path.GetFileName(filename);
-			query.extension = Path.GetExtension(filename).Substring(1, Path.GetExtension(filename).Length - 1);
+			query.extension = Path.GetExtension(filename).TrimStart('.');
 			query.urlcode = GenerateUrlFriendlyGuid();
 			query.version = 1;
 			query.filedata = memstr.ToArray();
