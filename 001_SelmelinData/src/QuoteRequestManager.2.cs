@@ -106,7 +106,7 @@ namespace SELMELIN.Data
 
                 for (int i = 0; i <= Request.Items.Count - 1; i++)
                 {
-                    totaltarget = totaltarget + (languagefunctions.parseDecimal(Request.Items[i].target_cost, decSep) * Convert.ToInt32(Request.Items[i].qty));
+                    totaltarget = totaltarget + (languagefunctions.parseDecimal(Request.Items[i].target_cost, decSep) * Request.Items[i].qty);
                 }
                 Request.Header.target_cost_total = languagefunctions.renderDecimal(totaltarget, decSep);
 

@@ -42,7 +42,10 @@ namespace SELMELIN.Data
                    // header save fails it returns 0, and the item save then finds no request with
                    // id 0 for the company and writes nothing.
                    int id = SaveRequestHeader(Request.Header);
-                      SaveRequestDetails(Request.Items, id);
+                      if (!SaveRequestDetails(Request.Items, id))
+                      {
+                          return 0;
+                      }
                 return id;
 
             }
@@ -192,10 +195,9 @@ namespace SELMELIN.Data
                     quote_request_item.category_id = Convert.ToInt32(o.category_id);
                     quote_request_item.category_descr = o.category_descr;
                     quote_request_item.uom_id = Convert.ToInt32(o.uom_id);
-                    // The quantity is converted to an int before it is stored. A fractional
-                    // quantity is rounded here, while the header total above used the unrounded
-                    // value.
-                    quote_request_item.qty = (decimal)Convert.ToInt32(o.qty);
+                    // The quantity is stored as a decimal, matching the value the header total
+                    // above used.
+                    quote_request_item.qty = Convert.ToDecimal(o.qty);
                     quote_request_item.quote_id = Quote_id;
                     // Target costs are parsed with "." as the decimal mark. The same mark is used
                     // when they are rendered in GetRequestDetails.
