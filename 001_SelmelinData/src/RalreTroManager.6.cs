@@ -252,7 +252,7 @@ namespace SELMELIN.Data
                                         {
                                             cmd.Parameters.Add("@vessel", SqlDbType.NVarChar).Value = _sheet[3, i].Value;
                                         }
-                                        cmd.Parameters.Add("@description", SqlDbType.NVarChar).Value = _sheet[j, 2].Value.ToString();
+                                        cmd.Parameters.Add("@description", SqlDbType.NVarChar).Value = _sheet[j, 2].Value == null ? "" : _sheet[j, 2].Value.ToString();
                                         // A blank or non-numeric cell is stored as 0 rather than
                                         // skipping the row. TryParse uses the current culture.
                                         if (_sheet[j, i].Value != null
