@@ -46,8 +46,7 @@ namespace SELMELIN.Data.Repositories.Classes.AppConfiguration
         {
             get
             {
-                // RETURNING omits the branding and tab columns, so the detail returned from an
-                // update carries only the base columns, and the rest keep their defaults.
+                // RETURNING lists every column, so the detail returned from an update is complete.
                 return @"UPDATE app_configuration_settings 
                             SET 
                                 colour=:colour,
@@ -64,7 +63,7 @@ namespace SELMELIN.Data.Repositories.Classes.AppConfiguration
                                 active=:active,
                                 min_favorite_pharmacy=:min_favorite_pharmacy
                          WHERE id=:id
-                            RETURNING id,colour,font,logo,create_date,create_user,last_update,last_user,company_id,is_deleted;";
+                            RETURNING id,colour,font,logo,create_date,create_user,last_update,last_user,company_id,is_deleted,app_display_name,bottom_tab_icon,bottom_tab_names,server_key,sender_id,app_icon,active,min_favorite_pharmacy;";
             }
         }
 
