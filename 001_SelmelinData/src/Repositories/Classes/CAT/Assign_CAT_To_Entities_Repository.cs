@@ -345,7 +345,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 {
                     var sqlQueryQuestion = "SELECT c.* " +
                                             "FROM cat_assign_cat_to_entities c " +
-                                           "WHERE id = " + id;
+                                           "WHERE id = " + id + " AND c.company_id = " + companyID;
                     question = QueryContext<Assign_CAT_To_Entities_Detail>(sqlQueryQuestion).FirstOrDefault();
 
 
