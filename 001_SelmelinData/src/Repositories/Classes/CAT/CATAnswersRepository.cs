@@ -70,7 +70,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             // A detail points at its question either through the level question or through the
             // added library entry, and is_entire_library selects which one. Both paths are
             // outer-joined, so the description is NULL when the chosen link is missing.
-            var sql = string.Format(@"SELECT cad.id AS cat_answer_detail_id, cad.is_entire_library, CASE WHEN cad.is_entire_library THEN cql.que_description ELSE cq.que_description END FROM cat_answer_details cad
+            var sql = string.Format(@"SELECT cad.id AS cat_answer_detail_id, cad.is_entire_library, CASE WHEN cad.is_entire_library THEN cql.que_description ELSE cq.que_description END AS que_description FROM cat_answer_details cad
                                         LEFT OUTER JOIN cat_level_question clq ON clq.id = cad.cat_level_question_id
                                         LEFT OUTER JOIN cat_question cq ON cq.id = clq.cat_question_id
                                         LEFT OUTER JOIN cat_question_add_library cqal ON cqal.id = cad.cat_question_add_library_id
