@@ -103,7 +103,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
 
             // Library questions take their text from the library question, others from the level
             // question; the LEFT JOINs keep a detail even when its question link is missing.
-            var sql = string.Format(@"SELECT cad.id AS cat_answer_detail_id, cad.is_entire_library, CASE WHEN cad.is_entire_library THEN cql.que_description ELSE cq.que_description END FROM cat_answer_details cad
+            var sql = string.Format(@"SELECT cad.id AS cat_answer_detail_id, cad.is_entire_library, CASE WHEN cad.is_entire_library THEN cql.que_description ELSE cq.que_description END AS que_description FROM cat_answer_details cad
                                         LEFT OUTER JOIN cat_level_question clq ON clq.id = cad.cat_level_question_id
                                         LEFT OUTER JOIN cat_question cq ON cq.id = clq.cat_question_id
                                         LEFT OUTER JOIN cat_question_add_library cqal ON cqal.id = cad.cat_question_add_library_id
