@@ -72,7 +72,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                                 last_user=:last_user, 
                                 is_deleted=:is_deleted
                          WHERE id=:id
-                            RETURNING id,cat_flow_rule_id, parameter_id, operator_value, value, create_date, create_user, last_update, last_user, company_id, is_deleted, operator_name;";
+                            RETURNING id,cat_flow_rule_id, parameter_id, operator_value, value, create_date, create_user, last_update, last_user, company_id, is_deleted, operator_name, cat_rule_id;";
             }
         }
 
