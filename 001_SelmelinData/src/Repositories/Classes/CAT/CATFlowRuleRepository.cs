@@ -154,14 +154,15 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
                 poco = new CATFlowRule(data);
-                poco = this.Update(poco);
                 #region Save CATFlowRule as cat_rule
                 // Matches the library rule by equal level and by title with spaces removed and
-                // case ignored, so "My Rule" matches "myrule". If nothing matches, question[0]
-                // throws.
+                // case ignored, so "My Rule" matches "myrule". The lookup runs on the stored row
+                // before the update; if nothing matches, cat_rule_id is left unset.
                 string sqlCATRule1 = string.Format(@"SELECT cat_rule.id FROM cat_rule inner join cat_flow_rule on cat_rule.level=cat_flow_rule.level and lower(REPLACE(cat_rule.title, ' ', '')) = lower(REPLACE(cat_flow_rule.title, ' ', '')) where cat_rule.is_deleted = FALSE AND cat_flow_rule.ID = {0};", data.id);
                 List<CATFlowRuleDetail> question = QueryContext<CATFlowRuleDetail>(sqlCATRule1).ToList();
-                poco.cat_rule_id = question[0].id;
+                poco = this.Update(poco);
+                if (question.Count > 0)
+                    poco.cat_rule_id = question[0].id;
                 #endregion
             }
             return new CATFlowRuleDetail(poco);
