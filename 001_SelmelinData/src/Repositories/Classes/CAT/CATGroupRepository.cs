@@ -97,7 +97,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         }
 
         /// <summary>
-        /// Soft-deletes a row in cat_question_group, not cat_group, and returns the given id
+        /// Soft-deletes a row in cat_group and returns the given id
         /// unchanged. An id of 0 skips the update.
         /// </summary>
         public int DeletequestionGroup(int question_group_id)
@@ -108,7 +108,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             if (question_group_id != 0)
             {
 
-                sqlUpdate = string.Format("UPDATE cat_question_group SET is_deleted = true WHERE id = {0};", question_group_id);
+                sqlUpdate = string.Format("UPDATE cat_group SET is_deleted = true WHERE id = {0};", question_group_id);
 
                 ExecuteQuery(sqlUpdate);
 
