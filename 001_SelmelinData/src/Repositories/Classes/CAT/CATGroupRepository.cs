@@ -46,8 +46,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             }
         }
         /// <summary>
-        /// Only title and type are changed. The RETURNING list leaves out type, so the object
-        /// returned by an update has no type.
+        /// Only title and type are changed.
         /// </summary>
         public override string updateSql
         {
@@ -56,7 +55,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 return @"UPDATE cat_group 
                             SET title=:title, type=:type
                          WHERE id=:id
-                            RETURNING id,title,create_date,create_user,last_update,last_user,company_id,is_deleted;";
+                            RETURNING id,title,type,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
 
