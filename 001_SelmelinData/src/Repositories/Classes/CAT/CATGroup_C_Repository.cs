@@ -64,7 +64,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 return @"UPDATE cat_group_c 
                             SET title=:title, type=:type
                          WHERE id=:id
-                            RETURNING id,title,create_date,create_user,last_update,last_user,company_id,is_deleted;";
+                            RETURNING id,title,type,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
 
