@@ -191,7 +191,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                                 And cat_setting_level_id = {0} AND cat_level_question.id NOT IN (SELECT cat_level_question_id FROM cat_answer_details WHERE cat_answer_id = {1}) OFFSET floor(
 	                            random() * (
 		                            SELECT COUNT(*) FROM cat_level_question join cat_question ca on ca.id = cat_level_question.cat_question_id WHERE ca.is_active=true
-                                And cat_setting_level_id = {0} AND cat_level_question.id NOT IN (select id from cat_level_question where cat_question_id in (Select distinct cat_question_id from cat_level_question where id in (SELECT cat_level_question_id FROM cat_answer_details WHERE cat_answer_id = {1}))))) LIMIT 1;", cat_setting_level_id, cat_answer_id);
+                                And cat_level_question.is_deleted=false And cat_setting_level_id = {0} AND cat_level_question.id NOT IN (SELECT cat_level_question_id FROM cat_answer_details WHERE cat_answer_id = {1}))) LIMIT 1;", cat_setting_level_id, cat_answer_id);
                 // FirstOrDefault replaces the empty DTO with null when the offset finds no row.
                 returnvalue = QueryContext<CATQuestionDto>(sql).FirstOrDefault();
             }
@@ -208,7 +208,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             // A level id of 0 or below returns an empty DTO rather than null.
             if (cat_setting_level_id > 0)
             {
-                string sql = String.Format(@"SELECT cat_level_question.id as cat_level_question_id, cat_question_id, cat_setting_level_id FROM cat_level_question join cat_question ca on ca.id = cat_level_question.cat_question_id WHERE  ca.is_active=true and cat_setting_level_id = {0} OFFSET floor(random() * (SELECT COUNT(*) FROM cat_level_question WHERE cat_setting_level_id = {0})) LIMIT 1;", cat_setting_level_id);
+                string sql = String.Format(@"SELECT cat_level_question.id as cat_level_question_id, cat_question_id, cat_setting_level_id FROM cat_level_question join cat_question ca on ca.id = cat_level_question.cat_question_id WHERE  ca.is_active=true and cat_setting_level_id = {0} OFFSET floor(random() * (SELECT COUNT(*) FROM cat_level_question join cat_question ca on ca.id = cat_level_question.cat_question_id WHERE ca.is_active=true and cat_level_question.cat_setting_level_id = {0})) LIMIT 1;", cat_setting_level_id);
                 returnvalue = QueryContext<CATQuestionDto>(sql).FirstOrDefault();
             }
             return returnvalue;
@@ -374,7 +374,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             }
             else if (cat_question_add_library_question_id > 0)
             {
-                if (GetRandomizeOption(cat_level_question_id))
+                if (GetLibraryRandomizeOption(cat_question_add_library_question_id))
                 {
                     // Library choices have no level-specific points, so default_point is returned
                     // as point.
@@ -533,6 +533,15 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 is_randomize = catSettingLevel.is_randomize;
             }
             return is_randomize;
+        }
+
+        private bool GetLibraryRandomizeOption(int libraryQuestionID)
+        {
+            string sql = String.Format(@"select cq.is_randomize from cat_question cq
+                                            join cat_question_add_library cqalq ON cqalq.cat_que_id = cq.id
+                                            where cqalq.id = {0};", libraryQuestionID);
+            CATQuestionDetail detail = QueryContext<CATQuestionDetail>(sql).FirstOrDefault();
+            return detail != null && detail.is_randomize;
         }
 
 
