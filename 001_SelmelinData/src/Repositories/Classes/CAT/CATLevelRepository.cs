@@ -73,7 +73,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
 
                 // When the id has no live row, for example because it is missing or soft-deleted,
                 // a new level is inserted instead of updating.
-                string sql1 = $@"SELECT * from cat_level where is_deleted = false and id = " + data.id + "";
+                string sql1 = $@"SELECT * from cat_level where is_deleted = false and company_id = " + companyID + " and id = " + data.id + "";
                 var catLevelInsert = QueryContext<CATLevelDetail>(sql1).ToList();
                 if (catLevelInsert.Count == 0)
                     returnValue = Insert(returnValue);
