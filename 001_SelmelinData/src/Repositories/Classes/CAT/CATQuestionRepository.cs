@@ -67,7 +67,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             CATQuestion cat_question = new CATQuestion();
             if(data.id == 0)
             {
-                if (data.auto_generate_code != "")
+                if (!string.IsNullOrEmpty(data.auto_generate_code))
                 {
                     data.code = data.auto_generate_code;
                 }
@@ -119,7 +119,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 cat_question = new CATQuestion(data);
                 cat_question = this.Update(cat_question);
 
-                if (data.LibraryVisibleToUser != null && data.LibraryVisibleToUser.Count > 0)
+                if (data.LibraryVisibleToUser != null)
                 {
                     string LibrarySQL = string.Format(@"Delete From cat_question_add_library WHERE cat_que_id = {0};", data.id);
                     this.ExecuteQuery(LibrarySQL);
