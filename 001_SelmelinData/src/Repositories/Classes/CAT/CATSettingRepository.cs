@@ -341,8 +341,8 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         /// <summary>
         /// A user's tests are the union of direct targets (type 10), role targets (type 20,
         /// resolved through person_company_role) and type 30 targets, plus matches on the person's
-        /// attributes. Only assignments valid through today or later are included. The company id
-        /// is written into the SQL as 1, and storeid is not used.
+        /// attributes. Only assignments valid through today or later are included. The company ids
+        /// are taken from the person's rows in company_people, and storeid is not used.
         /// </summary>
         public List<CATSetting> Get_CAT_List_UserWise(int Id, int storeid)
         {
@@ -350,11 +350,11 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string query = String.Format(@"select distinct cat_assign_cat_to_entities.cat_to_assign as id,  cat_assign_cat_to_entities.assignment_title as title, 
                                            cat_assign_cat_to_entities.valid_from::date,  cat_assign_cat_to_entities.valid_to::date,  cat_assign_cat_to_entities.assignment_title  
                                            from cat_assign_cat_to_entities  inner join cat_setting on cat_setting.id = cat_assign_cat_to_entities.cat_to_assign
-                                           inner join (select assign_cat_to_entities_id, users_target_id from cat_assign_entities_users_target where users_target_type = 10 and company_id = 1
+                                           inner join (select assign_cat_to_entities_id, users_target_id from cat_assign_entities_users_target where users_target_type = 10 and company_id in (select company_id from company_people where person_id = {0})
                                            union
                                            select distinct assign_cat_to_entities_id, person_id as users_target_id from person_company_role
-                                           inner join cat_assign_entities_users_target on cat_assign_entities_users_target.users_target_id = person_company_role.role_id where person_company_role.company_id = 1 
-                                           and cat_assign_entities_users_target.users_target_type = 20 UNION SELECT	assign_cat_to_entities_id,users_target_id FROM cat_assign_entities_users_target WHERE users_target_type = 30 AND company_id = 1) as Users on Users.assign_cat_to_entities_id = cat_assign_cat_to_entities.id  where cat_assign_cat_to_entities.is_deleted = false and  
+                                           inner join cat_assign_entities_users_target on cat_assign_entities_users_target.users_target_id = person_company_role.role_id where person_company_role.company_id in (select company_id from company_people where person_id = {0}) 
+                                           and cat_assign_entities_users_target.users_target_type = 20 UNION SELECT	assign_cat_to_entities_id,users_target_id FROM cat_assign_entities_users_target WHERE users_target_type = 30 AND company_id in (select company_id from company_people where person_id = {0})) as Users on Users.assign_cat_to_entities_id = cat_assign_cat_to_entities.id  where cat_assign_cat_to_entities.is_deleted = false and  
                                            cat_assign_cat_to_entities.valid_to::date >= CURRENT_DATE and (Users.users_target_id = {0} OR Users.users_target_id in (SELECT DISTINCT(users_target_id) FROM cat_assign_entities_users_target WHERE	users_target_id IN (SELECT	attribute_id FROM person_company_attribute	WHERE person_id = {0})))", Id);
             return QueryContext<CATSetting>(query).ToList();
         }
