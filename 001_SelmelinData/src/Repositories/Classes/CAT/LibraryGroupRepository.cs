@@ -109,8 +109,8 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         public List<POCOs.Generic_DropdownList> GetLibraryGroupList(int company_id)
         {
             List<POCOs.Generic_DropdownList> libraryGroupDropdownLists = new List<POCOs.Generic_DropdownList>();
-            // Deleted groups are not filtered out of this list.
-            string query = string.Format("SELECT id,title FROM cat_library_group WHERE company_id = {0};", company_id);
+            // Deleted groups are filtered out of this list.
+            string query = string.Format("SELECT id,title FROM cat_library_group WHERE company_id = {0} AND is_deleted IS NOT TRUE;", company_id);
             List<POCOs.CAT.LibraryGroupDetail> lstData = QueryContext<LibraryGroupDetail>(query).ToList();
             foreach (var data in lstData)
             {
