@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Dapper;
 using System.Linq;
 using System.Data.SqlClient;
+using System.Globalization;
 
 namespace SELMELIN.Data.Repositories.Classes.CAT
 {
@@ -93,9 +94,9 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
 
         public int DeletequestionGroup(int question_group_id)
         {
-            // A non-deleted question in cat_question whose que_group_b equals this id blocks the
+            // A non-deleted question in cat_question whose que_group_c equals this id blocks the
             // soft delete.
-            string check_que = string.Format($@"select id from cat_question WHERE que_group_b = {question_group_id} and is_deleted = false;");
+            string check_que = string.Format($@"select id from cat_question WHERE que_group_c = {question_group_id} and is_deleted = false;");
             if (this.QueryContext<DifficultyLevel>(check_que).ToList().Count > 0)
             {
                 question_group_id = 0;
@@ -336,12 +337,12 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string selectQuery = string.Empty;
             if (data.id == 0)
             {
-                selectQuery = string.Format(@"INSERT INTO cat_question_add_library(cat_que_id, create_date, create_user, last_update, last_user, company_id, is_deleted, library_id) VALUES('" + @data.cat_que_id + "','" + @data.create_date + "','" + @data.create_user + "','" + @data.last_update + "','" + @data.last_user + "','" + @data.company_id + "','" + @data.is_deleted.ToString() + "','" + @data.library_id + "'); ");
+                selectQuery = string.Format(@"INSERT INTO cat_question_add_library(cat_que_id, create_date, create_user, last_update, last_user, company_id, is_deleted, library_id) VALUES('" + @data.cat_que_id + "','" + @data.create_date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "','" + @data.create_user + "','" + @data.last_update.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "','" + @data.last_user + "','" + @data.company_id + "','" + @data.is_deleted.ToString() + "','" + @data.library_id + "'); ");
                 ExecuteQuery(selectQuery);
             }
             else
             {
-                selectQuery = string.Format(@"UPDATE cat_question_add_library SET cat_que_id = '" + @data.cat_que_id + "', last_update = '" + @data.last_update + "', last_user = '" + @data.last_user + "', company_id ='" + @data.company_id + "' , is_deleted = '" + @data.is_deleted.ToString() + "', library_id = '" + @data.library_id + "' WHERE id = {0};", data.id);
+                selectQuery = string.Format(@"UPDATE cat_question_add_library SET cat_que_id = '" + @data.cat_que_id + "', last_update = '" + @data.last_update.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "', last_user = '" + @data.last_user + "', company_id ='" + @data.company_id + "' , is_deleted = '" + @data.is_deleted.ToString() + "', library_id = '" + @data.library_id + "' WHERE id = {0};", data.id);
                 ExecuteQuery(selectQuery);
             }
             return data;
