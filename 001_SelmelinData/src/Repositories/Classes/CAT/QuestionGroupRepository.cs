@@ -94,21 +94,20 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 string strqry = string.Empty;
                 if (data.titleoption == 1)
                 {
-                    // The ids are narrowed with Convert.ToInt16, so any value above 32767 throws
-                    // an OverflowException.
-                    strqry = string.Format("Insert into cat_question_group (title,type,create_date,create_user,last_update,last_user,company_id,is_deleted) values('" + EscapeSqlText(Convert.ToString(data.title)) + "','" + Convert.ToInt16(data.type) + "','" + "now()" + "','" + Convert.ToInt16(data.create_user) + "', '" + "now()" + "', '" + Convert.ToInt16(data.last_user) + "', '" + Convert.ToInt16(data.company_id) + "', '" + Convert.ToBoolean(data.is_deleted) + "')");
+                    // The ids are converted with Convert.ToInt32.
+                    strqry = string.Format("Insert into cat_question_group (title,type,create_date,create_user,last_update,last_user,company_id,is_deleted) values('" + EscapeSqlText(Convert.ToString(data.title)) + "','" + Convert.ToInt16(data.type) + "','" + "now()" + "','" + Convert.ToInt32(data.create_user) + "', '" + "now()" + "', '" + Convert.ToInt32(data.last_user) + "', '" + Convert.ToInt32(data.company_id) + "', '" + Convert.ToBoolean(data.is_deleted) + "')");
                     base.ExecuteQuery(strqry);
                 }
                 else
                 if (data.titleoption == 2)
                 {
-                    strqry = string.Format("Insert into cat_library_group (title,type,create_date,create_user,last_update,last_user,company_id,is_deleted) values('" + EscapeSqlText(Convert.ToString(data.title)) + "','" + Convert.ToInt16(data.type) + "','" + "now()" + "','" + Convert.ToInt16(data.create_user) + "', '" + "now()" + "', '" + Convert.ToInt16(data.last_user) + "', '" + Convert.ToInt16(data.company_id) + "', '" + Convert.ToBoolean(data.is_deleted) + "')");
+                    strqry = string.Format("Insert into cat_library_group (title,type,create_date,create_user,last_update,last_user,company_id,is_deleted) values('" + EscapeSqlText(Convert.ToString(data.title)) + "','" + Convert.ToInt16(data.type) + "','" + "now()" + "','" + Convert.ToInt32(data.create_user) + "', '" + "now()" + "', '" + Convert.ToInt32(data.last_user) + "', '" + Convert.ToInt32(data.company_id) + "', '" + Convert.ToBoolean(data.is_deleted) + "')");
                     base.ExecuteQuery(strqry);
                 }
                 else
                 if (data.titleoption == 3)
                 {
-                    strqry = string.Format("Insert into cat_group (title,type,create_date,create_user,last_update,last_user,company_id,is_deleted) values('" + EscapeSqlText(Convert.ToString(data.title)) + "','" + Convert.ToInt16(data.type) + "','" + "now()" + "','" + Convert.ToInt16(data.create_user) + "', '" + "now()" + "', '" + Convert.ToInt16(data.last_user) + "', '" + Convert.ToInt16(data.company_id) + "', '" + Convert.ToBoolean(data.is_deleted) + "')");
+                    strqry = string.Format("Insert into cat_group (title,type,create_date,create_user,last_update,last_user,company_id,is_deleted) values('" + EscapeSqlText(Convert.ToString(data.title)) + "','" + Convert.ToInt16(data.type) + "','" + "now()" + "','" + Convert.ToInt32(data.create_user) + "', '" + "now()" + "', '" + Convert.ToInt32(data.last_user) + "', '" + Convert.ToInt32(data.company_id) + "', '" + Convert.ToBoolean(data.is_deleted) + "')");
                     base.ExecuteQuery(strqry);
                 }
             }
@@ -174,8 +173,8 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         public List<POCOs.Generic_DropdownList> GetquestionGroupList(int company_id)
         {
             List<POCOs.Generic_DropdownList> questionGroupDropdownLists = new List<POCOs.Generic_DropdownList>();
-            // Deleted groups are not filtered out of this list.
-            string query = string.Format("SELECT id,title FROM cat_question_group WHERE company_id = {0};", company_id);
+            // Deleted groups are filtered out of this list.
+            string query = string.Format("SELECT id,title FROM cat_question_group WHERE company_id = {0} AND is_deleted IS NOT TRUE;", company_id);
             List<POCOs.CAT.QuestionGroupDetail> lstData = QueryContext<QuestionGroupDetail>(query).ToList();
             foreach (var data in lstData)
             {
