@@ -75,7 +75,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             QuestionLibrary result = new QuestionLibrary();
             // A non-empty auto_generate_code overwrites any code typed by the user; an empty
             // string keeps data.code as given.
-            if (data.auto_generate_code != "")
+            if (!string.IsNullOrEmpty(data.auto_generate_code))
             {
                 data.code = data.auto_generate_code;
             }
@@ -92,9 +92,9 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 result = new QuestionLibrary(data);
                 result = this.Insert(result);
 
-                // This check is against null, not empty, so an empty auto_generate_code still
-                // triggers code generation after the insert and replaces the code stored above.
-                if (data.auto_generate_code != null)
+                // Code generation runs only when auto_generate_code is given, and then replaces
+                // the code stored above.
+                if (!string.IsNullOrEmpty(data.auto_generate_code))
                 {
                     //generate code
                     String selectSql = String.Format("SELECT question_library_last_seq_no as question_last_seq_no, question_library_code_prefix as question_code_prefix  FROM cat_code_generation_setting ;");
