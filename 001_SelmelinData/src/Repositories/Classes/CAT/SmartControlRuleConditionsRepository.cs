@@ -126,7 +126,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
 
         /// <summary>
         /// Lists the live conditions of one rule. It returns an empty list for non-positive ids and
-        /// null on a query error. companyID does not narrow the result.
+        /// null on a query error. Only conditions of companyID are returned.
         /// </summary>
         public List<SmartControlRulesConditionsDetail> GetConditions(int id, int companyID)
         {
@@ -137,7 +137,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 List<SmartControlRulesConditionsDetail> targets = new List<SmartControlRulesConditionsDetail>();
                 if (id > 0)
                 {
-                    string query = @"SELECT c.* FROM mywallet_smart_control_rule_conditions c WHERE smart_control_rule_id = " + id + " and is_deleted = false";
+                    string query = @"SELECT c.* FROM mywallet_smart_control_rule_conditions c WHERE smart_control_rule_id = " + id + " and company_id = " + companyID + " and is_deleted = false";
                     targets = QueryContext<SmartControlRulesConditionsDetail>(query).ToList();
                 }
                 return targets;
