@@ -87,7 +87,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         {
             SmartControlRules resultModel = new SmartControlRules();
 
-            // An id of 0 selects insert. Any other id updates in place.
+            // An id of 0 selects insert. Any other id updates in place when the rule belongs to companyID.
             if (data.id == 0) // to check insert/update
             {
                 // A new rule always belongs to companyID and starts undeleted, whatever the caller
@@ -104,6 +104,11 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             }
             else
             {
+                if (GetRule(data.id, companyID) == null)
+                {
+                    return null;
+                }
+
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
 
@@ -132,8 +137,8 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
 
         /// <summary>
         /// Returns an empty detail object for a non-positive id, null if no row matches or the
-        /// query fails, and the row otherwise. Deleted rules and other companies' rules are not
-        /// filtered out.
+        /// query fails, and the row otherwise. Only rules of companyID are returned; deleted rules
+        /// are not filtered out.
         /// </summary>
         public SmartControlRulesDetail GetRule(int id, int companyID)
         {
@@ -144,7 +149,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 SmartControlRulesDetail point_rules = new SmartControlRulesDetail();
                 if (id > 0)
                 {
-                    string query = @"SELECT c.* FROM mywallet_smart_control_rule c WHERE id = " + id + "";
+                    string query = @"SELECT c.* FROM mywallet_smart_control_rule c WHERE id = " + id + " AND company_id = " + companyID + "";
                     point_rules = QueryContext<SmartControlRulesDetail>(query).FirstOrDefault();
                 }
                 return point_rules;
