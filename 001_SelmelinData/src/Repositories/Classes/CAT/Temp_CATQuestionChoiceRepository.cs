@@ -50,12 +50,12 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 return
                 @"UPDATE cat_temp_question_choice 
                             SET description=:description,comment=:comment,default_point=:default_point,correct_flag=:correct_flag
-                         WHERE id=:id
+                         WHERE choice_id=:choice_id
                             RETURNING choice_id,description,comment,default_point,correct_flag,question_id,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
 
-        public override string deleteSql { get { return @"DELETE FROM cat_temp_question_choice WHERE id=:choice_id;"; } }
+        public override string deleteSql { get { return @"DELETE FROM cat_temp_question_choice WHERE choice_id=:choice_id;"; } }
 
         #endregion MAIN
 
@@ -100,7 +100,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string query = string.Empty;
             if (question_group_id != 0)
             {
-                query = string.Format("UPDATE cat_temp_question SET is_deleted = true WHERE choice_id = {0} and is_deleted = false;", question_group_id);
+                query = string.Format("UPDATE cat_temp_question_choice SET is_deleted = true WHERE choice_id = {0} and is_deleted = false;", question_group_id);
                 this.ExecuteQuery(query);
             }
 
