@@ -285,7 +285,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string MasterSQL = string.Empty;
             if (company_id != 0 && que_id != 0)
             {
-                MasterSQL = string.Format(@"SELECT evu.id, evu.mag_event_id, evu.person_id, p.first_name || ' ' || p.last_name AS label FROM mag_event_visible_to_user evu INNER JOIN person p ON p.person_id = evu.person_id WHERE evu.company_id = {0} AND evu.mag_event_id = {1} AND evu.is_deleted = false", company_id, que_id);
+                MasterSQL = string.Format(@"SELECT evu.library_id, p.title AS label FROM cat_question_add_library evu INNER JOIN cat_question_library p ON p.id = evu.library_id WHERE evu.company_id = {0} AND evu.cat_que_id = {1} AND evu.is_deleted = false", company_id, que_id);
                 GetList = this.QueryContext<CATQuestionLibraryVisibleTo>(MasterSQL).ToList();
             }
             return GetList;

@@ -65,7 +65,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
           Temp_CATQuestion que = new Temp_CATQuestion();
             if (data.id == 0)
             {
-                if (data.auto_generate_code != "")
+                if (!string.IsNullOrEmpty(data.auto_generate_code))
                 {
                     data.code = data.auto_generate_code;
                 }
@@ -284,7 +284,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string SQL = string.Empty;
             if (company_id != 0 && que_id != 0)
             {
-                SQL = string.Format("SELECT evu.id, evu.mag_event_id, evu.person_id, p.first_name || ' ' || p.last_name AS label FROM mag_event_visible_to_user evu INNER JOIN person p ON p.person_id = evu.person_id WHERE evu.company_id = {0} AND evu.mag_event_id = {1} AND evu.is_deleted = false", company_id,que_id);
+                SQL = string.Format("SELECT evu.library_id, p.title AS label FROM cat_temp_question_add_library evu INNER JOIN cat_question_library p ON p.id = evu.library_id WHERE evu.company_id = {0} AND evu.cat_que_id = {1} AND evu.is_deleted = false", company_id,que_id);
                 exisiting_qlv = QueryContext<Temp_CATQuestionLibraryVisibleTo>(SQL).ToList();
             }
 
