@@ -30,7 +30,7 @@ namespace SELMELIN.Data.Repositories.Classes
 		{
 			get
 			{
-				return @"select id,cast(id as varchar) as app_notification_code,app_notification_title,title,description,active,app_notification_type,company_id,create_date,last_update,create_user,last_user,company_notification_id from search_company_notification({0}) {where} {orderby} {page_limit} {page_offset};".Replace("{0}", company.ToString());
+				return @"select id,notif_id,notif_send_type,company_id,create_date,last_update,create_user,last_user from (select * from company_notification_send_type where company_id={0}) t {where} {orderby} {page_limit} {page_offset};".Replace("{0}", company.ToString());
 			}
 		}
 
