@@ -68,7 +68,7 @@ namespace SELMELIN.Data.Repositories.Classes
         public bool DbInstallationPermissions(List<SysModulePermission> data)
         {
             //Order the list again, just in case the data send as parameter is sent incorrectly to this method
-            data = data.OrderBy(x => x.parent_id).ToList();
+            data = data.OrderBy(x => PcodeDepth(x, data)).ThenBy(x => x.parent_id).ToList();
             // BeginTransaction needs an open connection, so this has to come before it.
             EnsureOpenConnection();
             using (var tx = context.conn.BeginTransaction())
@@ -142,6 +142,23 @@ namespace SELMELIN.Data.Repositories.Classes
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// Number of ancestors of a node found by following parent_id to pcode, so parents sort
+        /// before their children.
+        /// </summary>
+        private static int PcodeDepth(SysModulePermission perm, List<SysModulePermission> all)
+        {
+            int depth = 0;
+            var current = perm;
+            while (current != null && current.parent_id != 0 && depth <= all.Count)
+            {
+                var parentCode = current.parent_id;
+                current = all.FirstOrDefault(x => x.pcode == parentCode);
+                depth++;
+            }
+            return depth;
         }
     }
 }
