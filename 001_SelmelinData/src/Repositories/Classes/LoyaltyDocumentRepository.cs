@@ -68,7 +68,7 @@ namespace SELMELIN.Data.Repositories.Classes
 		{
 			string query = string.Format(@"SELECT table_id
 											FROM loyalty_uploaded_document
-											WHERE loyalty_id='{0}'
+											WHERE loyalty_id='{0}' AND company_id = {1}
 												AND table_id NOT IN (SELECT uploaded_document_id FROM loyalty_invoice_attribution_documents WHERE company_id = {1})
 												AND table_id NOT IN (SELECT uploaded_document_id FROM loyalty_invoice_attribution_discarded_document WHERE company_id = {1});"
 												, loyaltyID.Replace("'", "''"), companyID);
