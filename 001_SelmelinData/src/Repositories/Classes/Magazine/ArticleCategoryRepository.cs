@@ -448,7 +448,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 		{
 			var sqlUpdate = string.Empty;
 			var sqlCategories = string.Empty;
-			sqlCategories = $@"SELECT * FROM mag_article_category WHERE parent_id = {parent_id} AND id != {category_id} AND is_deleted = false ORDER BY ""order"";";
+			sqlCategories = $@"SELECT * FROM mag_article_category WHERE parent_id = {parent_id} AND id != {category_id} AND is_deleted = false AND company_id = (SELECT company_id FROM mag_article_category WHERE id = {category_id}) ORDER BY ""order"";";
 			var categories = QueryContext<ArticleCategoryDetail>(sqlCategories).ToList();
 
 			if (categories != null && categories.Count > 0)
