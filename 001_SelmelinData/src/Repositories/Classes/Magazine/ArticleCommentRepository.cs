@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using Dapper;
@@ -148,11 +149,11 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             }
             if (search.startDate != null)
             {
-                sql = sql + " AND create_date >= '" + search.startDate.Value.ToShortDateString() + "'";
+                sql = sql + " AND create_date >= '" + search.startDate.Value.Date.ToString("yyyy'-'MM'-'dd", CultureInfo.InvariantCulture) + "'";
             }
             if (search.endDate != null)
             {
-                sql = sql + " AND create_date <= '" + search.endDate.Value.ToShortDateString() + "'";
+                sql = sql + " AND create_date < '" + search.endDate.Value.Date.AddDays(1).ToString("yyyy'-'MM'-'dd", CultureInfo.InvariantCulture) + "'";
             }
             if (!string.IsNullOrEmpty(search.comment))
             {
@@ -282,7 +283,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                     comment.image = output;
                 }
             }
-            var sql1 = string.Format("SELECT count(id),AVG(rating) FROM mag_article_comment WHERE article_id = {0};", article_id);
+            var sql1 = string.Format("SELECT count(id),AVG(rating) FROM mag_article_comment WHERE article_id = {0} AND company_id = '{1}' AND is_deleted = false;", article_id, companyID);
             var rating = QueryContext<POCOs.Magazine.ArticleRatingAvg>(sql1).FirstOrDefault();
             commentDTO.total_comment_count = rating.count;
             commentDTO.avrage_comment_rating = rating.AVG;
