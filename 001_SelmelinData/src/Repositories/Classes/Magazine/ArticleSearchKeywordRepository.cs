@@ -116,7 +116,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             {
                 // label and description both carry the keyword text, because the view model needs
                 // both fields.
-                query = $"SELECT id, description AS label, description FROM mag_search_keyword WHERE id in (SELECT search_keyword_id FROM mag_article_search_keyword WHERE company_id = {company_id} AND article_id = {article_id})";
+                query = $"SELECT id, description AS label, description FROM mag_search_keyword WHERE id in (SELECT search_keyword_id FROM mag_article_search_keyword WHERE company_id = {company_id} AND article_id = {article_id} AND is_deleted IS NOT TRUE)";
                 result = QueryContext<ArticleSearchKeywordVM>(query).ToList();
             }
 
