@@ -77,8 +77,9 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                 .Select(s => s.Trim())
                 .Where(s => int.TryParse(s, out parsedID)));
 
-            // If no entry parses, the list is empty and the statement becomes IN (), which the
-            // database rejects as a syntax error.
+            // If no entry parses, the list is empty and there is nothing to delete.
+            if (safeIDs.Length == 0)
+                return;
             ExecuteQuery(string.Format(@"DELETE 
                                 FROM 
                                 mag_category_attachment 
