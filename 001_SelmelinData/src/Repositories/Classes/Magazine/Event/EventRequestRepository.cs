@@ -156,7 +156,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             string query = string.Empty;
             if (id != 0)
             {
-                query = string.Format(@"UPDATE mag_event_request SET approval = 'Approved',status=-1,last_update=now() WHERE id = {0};",
+                query = string.Format(@"UPDATE mag_event_request SET approval = 'Rejected',status=-1,last_update=now() WHERE id = {0};",
                     id);
                 this.ExecuteQuery(query);
             }
