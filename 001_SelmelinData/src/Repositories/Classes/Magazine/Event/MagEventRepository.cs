@@ -274,7 +274,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             // Spaces are stripped before the check, so "1, 2, 3" becomes "1,2,3" and passes. The
             // list is only applied when it holds a comma and nothing but digits and commas, so a
             // single id such as "5" adds no id filter.
-            planFilter.filter_task_id_comma_sep = planFilter.filter_task_id_comma_sep.Trim().Replace(" ", "");
+            planFilter.filter_task_id_comma_sep = string.Join(",", planFilter.filter_task_id_comma_sep.Trim().Replace(" ", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             if (!string.IsNullOrEmpty(planFilter.filter_task_id_comma_sep) && planFilter.filter_task_id_comma_sep.Contains(",")
                 && planFilter.filter_task_id_comma_sep.All(c => char.IsDigit(c) || c == ','))
                 filterText = filterText + " AND id IN (" + planFilter.filter_task_id_comma_sep + ")";
@@ -347,7 +347,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
 
             // Same rule as the category filter: spaces removed, and the id list only applies when
             // it holds a comma and nothing but digits and commas.
-            filterObject.filter_task_id_comma_sep = filterObject.filter_task_id_comma_sep.Trim().Replace(" ", "");
+            filterObject.filter_task_id_comma_sep = string.Join(",", (filterObject.filter_task_id_comma_sep ?? "").Trim().Replace(" ", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             if (!string.IsNullOrEmpty(filterObject.filter_task_id_comma_sep) && filterObject.filter_task_id_comma_sep.Contains(",")
                 && filterObject.filter_task_id_comma_sep.All(c => char.IsDigit(c) || c == ','))
                 filterText = filterText + " AND id IN (" + filterObject.filter_task_id_comma_sep + ")";
@@ -502,9 +502,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             var filteredData = QueryContext<EventView>(query).ToList();
 
             var events = new List<MagEventDTO>();
-            // Only the restricted events are shifted from UTC into the viewer's time zone. The
-            // open events added below keep their stored UTC time, so the two halves can show the
-            // same instant differently.
+            // Both the restricted events and the open events added below are shifted from UTC
+            // into the viewer's time zone.
             foreach (var item in filteredData)
             {
                 var date_time_string = new TimeZoneConverter().ConvertTimeFromUtc(timezone_code, item.date_time);
@@ -528,6 +527,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
 
             foreach (var item in data)
             {
+                item.date_time = new TimeZoneConverter().ConvertTimeFromUtc(timezone_code, item.date_time).Value;
+
                 events.Add(new MagEventDTO
                 {
                     id = item.id,
