@@ -132,7 +132,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
                                       ,mep.status, mep.id , st.title_description as title from mag_event_visible_to_user mev 
                                        inner join person Ps ON Ps.person_id = mev.person_id
                                        inner join sys_title st ON st.title_id = Ps.title
-                                       inner join mag_event_participant mep On mev.person_id = mep.person_id
+                                       inner join mag_event_participant mep On mev.person_id = mep.person_id and mep.mag_event_id = mev.mag_event_id
                                        where mev.company_id={0} and mev.mag_event_id ={1} and mep.status ={2};"
                                        , company_id, mag_event_id, status);
 
@@ -142,7 +142,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
                                       ,mep.status, mep.id , st.title_description as title from mag_event_visible_to_user mev 
                                        inner join person Ps ON Ps.person_id = mev.person_id
                                        inner join sys_title st ON st.title_id = Ps.title
-                                       inner join mag_event_participant mep On mev.person_id = mep.person_id
+                                       inner join mag_event_participant mep On mev.person_id = mep.person_id and mep.mag_event_id = mev.mag_event_id
                                        where mev.company_id={0} and mev.mag_event_id ={1} and mep.status ={2};"
                                        , company_id, mag_event_id, status);
 
