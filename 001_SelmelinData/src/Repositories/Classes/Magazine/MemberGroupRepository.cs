@@ -113,7 +113,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         public List<SELMELIN.POCOs.Generic_DropdownList> GetMemberGroupList(int company_id)
         {
             List<SELMELIN.POCOs.Generic_DropdownList> obj = new List<SELMELIN.POCOs.Generic_DropdownList>();
-            string selectSQL = string.Format(@"SELECT id,title FROM mag_member_group WHERE company_id = {0} and active = true;",
+            string selectSQL = string.Format(@"SELECT id,title FROM mag_member_group WHERE company_id = {0} and active = true and is_deleted IS NOT TRUE;",
                        company_id);
             foreach (MemberGroupDetail i in this.QueryContext<MemberGroupDetail>(selectSQL).ToList())
             {
