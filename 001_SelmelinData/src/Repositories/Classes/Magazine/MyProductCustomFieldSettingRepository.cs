@@ -93,7 +93,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                             last_user={personID},
                             last_update=now(),
                             is_deleted={data.is_deleted}
-                         WHERE id={data.id}
+                         WHERE id={data.id} AND company_id={companyID}
                             RETURNING *;";
             }
             return QueryContext<MyProductCustomFieldSetting>(sql).FirstOrDefault();
