@@ -3,6 +3,7 @@ using SELMELIN.POCOs.Magazine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Web;
 
 using BTInfra.Data.Dapper;
@@ -182,9 +183,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             string sql = string.Empty;
             if (data != null)
             {
-                // next_push_date is spliced as a quoted string in the current culture's DateTime
-                // format and no time zone conversion is done, unlike the upsert.
-                sql = string.Format("UPDATE mag_notification_batch SET next_push_date = '{1}' WHERE id = {0};", data.id, data.next_push_date);
+                // next_push_date is spliced as a quoted ISO string (or NULL when unset)
+                // and no time zone conversion is done, unlike the upsert.
+                sql = string.Format("UPDATE mag_notification_batch SET next_push_date = {1} WHERE id = {0};", data.id,
+                    data.next_push_date.HasValue ? "'" + data.next_push_date.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'" : "NULL");
                 ExecuteQuery(sql);
             }
             return data;
@@ -221,7 +223,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
         public List<NotificationBatchDetail> GetAllValidNotificationBatch()
         {
-            // The date and time strings come from the application's local clock, while start_on
+            // The date and time strings come from the application's clock in UTC, while start_on
             // and end_on are checked against the database now(). Times are compared to the minute,
             // so a batch with next_push_date 09:30 qualifies from 09:30 until midnight of that
             // day. A past date does not qualify.
@@ -232,8 +234,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                                             "start_on <= now() AND " +
                                             "end_on >= now() AND " +
                                             "is_deleted = false;", 20,
-                                                                   DateTime.Now.ToString("yyyy-MM-dd"),
-                                                                   DateTime.Now.ToString("HH:mm"));
+                                                                   DateTime.UtcNow.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                                                                   DateTime.UtcNow.ToString("HH:mm", CultureInfo.InvariantCulture));
 
             List<NotificationBatchDetail> notificationBatchList = QueryContext<NotificationBatchDetail>(sql).ToList();
 
