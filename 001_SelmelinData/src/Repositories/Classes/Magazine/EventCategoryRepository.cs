@@ -403,7 +403,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         {
             string getSiblings = string.Empty;
             string updateOrder = string.Empty;
-            getSiblings = string.Format("SELECT * FROM mag_event_category WHERE parent_id = {0} AND id != {1} ORDER BY \"order\";", parent_id, category_id);
+            getSiblings = string.Format("SELECT * FROM mag_event_category WHERE parent_id = {0} AND id != {1} AND company_id = (SELECT company_id FROM mag_event_category WHERE id = {1}) ORDER BY \"order\";", parent_id, category_id);
             List<EventCategoryDetail> list = QueryContext<EventCategoryDetail>(getSiblings).ToList();
 
             if(list != null && list.Count > 0)

@@ -353,7 +353,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
             string sql1 = string.Empty;
             string sql2 = string.Empty;
 
-            sql1 = String.Format(@"SELECT * FROM mag_product_category WHERE parent_id = {0} AND id != {1} ORDER BY ""order"";", parent_id, category_id);
+            sql1 = String.Format(@"SELECT * FROM mag_product_category WHERE parent_id = {0} AND id != {1} AND is_deleted = false AND company_id = (SELECT company_id FROM mag_product_category WHERE id = {1}) ORDER BY ""order"";", parent_id, category_id);
 
             var category_detail_list = this.QueryContext<ProductCategoryDetail>(sql1).ToList();
 
