@@ -39,7 +39,7 @@ namespace SELMELIN.Data
             {
                 var add = new company_custom_certification();
                 add.custom_certification_id = cert.id;
-                add.title = cert.trans.Where(o => o.language.ToLower() == lang).Select(o => o.title).FirstOrDefault();
+                add.title = cert.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.title).FirstOrDefault();
                 if (add.title == null)
                 {
                     add.title = cert.trans.Where(o => o.language.ToLower() == "en").Select(o => o.title).FirstOrDefault();
@@ -51,7 +51,7 @@ namespace SELMELIN.Data
                     // query above.
                     add.title = cert.origtitle;
                 }
-                add.description = cert.trans.Where(o => o.language.ToLower() == lang).Select(o => o.description).FirstOrDefault();
+                add.description = cert.trans.Where(o => o.language.ToLower() == lang.ToLower()).Select(o => o.description).FirstOrDefault();
                 if (add.description == null)
                 {
                     add.description = cert.trans.Where(o => o.language.ToLower() == "en").Select(o => o.description).FirstOrDefault();
