@@ -25,7 +25,7 @@ namespace SELMELIN.Data
                                         {
                                             code = "",
                                             id = cst.id,
-                                            description = cst.trans.Where(o => o.language.ToLower() == language)
+                                            description = cst.trans.Where(o => o.language.ToLower() == language.ToLower())
                                                                    .Select(o => o.type_description)
                                                                    .FirstOrDefault()
                                                           ?? cst.trans.Where(o => o.language.ToLower() == "en")
@@ -59,7 +59,7 @@ namespace SELMELIN.Data
                                         {
                                             id = cst.id,
                                             code = "",
-                                            description = cst.trans.Where(o => o.language.ToLower() == language)
+                                            description = cst.trans.Where(o => o.language.ToLower() == language.ToLower())
                                                                    .Select(o => o.type_description)
                                                                    .FirstOrDefault()
                                                           ?? cst.trans.Where(o => o.language.ToLower() == "en")
