@@ -66,6 +66,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1990, manager.getCompanyFinancialInfoByID(companies[1].company_id).year_founded);
         }
 
+        // J04: a certification the company had is taken off its settings, and the save removes it.
+        [Fact]
+        public void J04_CompanySettingsSaveRemovesACertification()
+        {
+            var c = new company { company_id = NewCompanyID(), name = "Gamma" };
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("insert into company (company_id, name, parent_id, primeaddress, create_date, create_time, verified, verified_date, verified_time, active, country_id, create_user, industry, is_public, primary_contact, last_update, last_user) values (@p0, @p1, 0, 0, now(), localtime, 1, now(), localtime, 1, 0, 0, 0, false, 0, now(), 0)", c.company_id, c.name);
+            Func<int[], companySettings> settings = certs => new companySettings { company = c, companyAddresses = new List<company_addresses>(), company_certifications = certs.Select(id => new company_custom_certification { custom_certification_id = id }).ToList(), company_custom_certifications = new List<company_custom_certification>(), company_business_types = new List<CompanyBusinessType>(), company_financial_info = new company_financial_info { duns_number = "D-C" } };
+
+            Assert.NotNull(new CompanyManager(new ApplicationDbContext()).UpdateCompanySettings(c.company_id, settings(new[] { 7, 8 })));
+            Assert.NotNull(new CompanyManager(new ApplicationDbContext()).UpdateCompanySettings(c.company_id, settings(new[] { 8 })));
+
+            using (var db = new ApplicationDbContext())
+                Assert.Equal(new[] { 8 }, db.company_certification.Where(cc => cc.company_id == c.company_id).Select(cc => cc.certification_id).ToArray());
+        }
+
         // J09: the expense category pick-list shows the company's active categories only.
         [Fact]
         public void ListManager_ExpenseCategoriesOfTheCompanyActiveOnly()
