@@ -460,6 +460,25 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetDatasourceEntity(added[1].entity_id, user));
         }
 
+        // J38: a row with an empty field is added to a datasource's table; then a field is renamed and given a
+        // default in one save, and the datasource keeps its rows under the new name.
+        [Fact]
+        public void J38_DatasourceFieldRenamedWithDefaultKeepsItsRows()
+        {
+            var manager = new DatasourceManager();
+            var fields = new List<DatasourceDetails> { new DatasourceDetails { field_name = "city", fieldtype_id = DatasourceFieldType.Varchar, nullable = true }, new DatasourceDetails { field_name = "zip", fieldtype_id = DatasourceFieldType.Varchar, nullable = true } };
+            DatasourceInfo info = manager.SaveDatasource(new DatasourceInfo { Header = new Datasource { name = NewName("ds"), title = "Shops" }, Details = fields }, 0, NewId(), 1, "en");
+            string table = info.Header.table_name;
+            Assert.NotNull(manager.AddUpdateDatasourceData(info.Header.datasource_id, new Dictionary<string, object> { { table + "_id", 0 }, { "city", "Porto" }, { "zip", null } }));
+
+            DatasourceDetails city = info.Details.Single(d => d.field_name == "city");
+            city.field_name = "town";
+            city.default_value = "Lisbon";
+
+            Assert.NotNull(manager.SaveDatasource(info, 0, info.Header.company_id, 1, "en"));
+            Assert.Equal("Porto", Scalar<string>("select town from " + table));
+        }
+
         // J47: the SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
         // a store QR code is deleted, and an unknown one reports false.
         [Fact]
