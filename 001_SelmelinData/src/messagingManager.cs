@@ -821,10 +821,14 @@ namespace SELMELIN.Data
         {
             try
             {
-                var items = db.messaging_roles_chart.Where(x => x.company_id == LoginUser.company);
-                db.messaging_roles_chart.RemoveRange(items);
-                db.SaveChanges();
-                updateNodes(node, LoginUser);
+                using (var tx = db.Database.BeginTransaction())
+                {
+                    var items = db.messaging_roles_chart.Where(x => x.company_id == LoginUser.company);
+                    db.messaging_roles_chart.RemoveRange(items);
+                    db.SaveChanges();
+                    updateNodes(node, LoginUser);
+                    tx.Commit();
+                }
                 return true;
             }
             catch (Exception ex)
@@ -871,6 +875,7 @@ namespace SELMELIN.Data
             catch (Exception ex)
             {
                 ErrorHandler.ErrorLog(ex.Message, "Data:MessagingManager:updateNodes", ParentNode.id.ToString());
+                throw;
             }
         }
 
