@@ -195,6 +195,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(80m, Assert.Single(details.items).amount);
         }
 
+        // J11 rule: a person's first expense within the role's limits is counted once against the
+        // month limit, so it needs no approval.
+        [Fact]
+        public void ExpenseFirstWithinLimits_IsApprovedAtOnce()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID, NewPerson("Clerk"));
+            var expenses = new ExpenseManager(new ApplicationDbContext());
+            var role = expenses.AddUpdateExpenseRole(new expense_roles { code = "R", description = "Clerks", active = true }, login);
+            Assert.True(expenses.AddChartRole(new ChartTitlesNode { id = role.role_id, max_day = 100, max_month = 100, max_year = 1000 }, login));
+            expenses.AddNewExpenseRolePerson(new person { person_id = login.person_id }, role.role_id, login);
+            var type = expenses.AddUpdateExpenseItemType(new expense_item_type { code = "FUE", description = "Fuel", active = true }, login);
+
+            ExpenseInfo info = NewExpense(NewCategory(companyID), type.type_id, 80m);
+            expenses.SubmitExpense(info, login);
+
+            Assert.Equal((int)expenseStatus.Approved, new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(info.Header.expense_id).status);
+        }
+
         // J11 rule: a rejection closes the expense as cancelled, and the approver's lower approved
         // amount for a line is kept.
         [Fact]
