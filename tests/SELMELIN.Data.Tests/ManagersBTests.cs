@@ -307,6 +307,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Διευθυντής Full licence", user.user_type_description + " " + user.license_type_description);
         }
 
+        // J05: the people a task can be given to in a store, picked by role and tag pairs alone, are the store's
+        // holders of a pair; a holder of another role or of another store is not listed.
+        [Fact]
+        public void J05_StoreUsersPickedByRoleAndTagAreTheStoresHoldersOfThePair()
+        {
+            int companyID = NewCompanyID(), tagID = companyID % 100000000;
+            int ann = NewCompanyUser(companyID, "a" + companyID, 2, 1), bob = NewCompanyUser(companyID, "b" + companyID, 2, 1), cat = NewCompanyUser(companyID, "c" + companyID, 2, 1);
+            using (var db = new ApplicationDbContext())
+            {
+                int[] stores = db.Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, 'A', true), (@p0, 'B', true) returning store_id", companyID).ToArray();
+                int[] roles = db.Database.SqlQuery<int>("insert into company_role (company_id, description) values (@p0, 'Sales'), (@p0, 'Clerk') returning role_id", companyID).ToArray();
+                db.Database.ExecuteSqlCommand("insert into company_store_users (store_id, company_id, user_id, role_id) values (@p0, @p2, @p3, @p5), (@p0, @p2, @p4, @p6), (@p1, @p2, @p7, @p5)", stores[0], stores[1], companyID, ann, bob, roles[0], roles[1], cat);
+                db.Database.ExecuteSqlCommand("insert into company_tag (tag_id, title, company_id) values (@p0, 'Senior', @p1); insert into person_company_attribute (attribute_id, person_id, company_id) values (@p0, @p2, @p1), (@p0, @p3, @p1)", tagID, companyID, ann, cat);
+
+                var picked = new PersonManager(new ApplicationDbContext()).GetGroupedUsersFromCompanyRoles("", new List<Tuple<int, int>> { Tuple.Create(roles[0], tagID) }, stores[0], companyID);
+
+                Assert.Equal(new[] { ann }, picked.firstOptGroupOption.option_list.Select(o => o.value_option));
+            }
+        }
+
         static int NewCompanyUser(int companyID, string username, int userType, int licenseType)
         {
             using (var db = new ApplicationDbContext())
