@@ -327,6 +327,23 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J05: a user of the company added again as an existing person, found by email, keeps his membership and takes
+        // the new user type.
+        [Fact]
+        public void J05_CompanyUserAddedAgainByEmailTakesTheNewUserType()
+        {
+            int companyID = NewCompanyID();
+            int personID = NewCompanyUser(companyID, "e" + companyID, 2, 1);
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("update person set email = @p0 where person_id = @p1", "e" + companyID + "@example.com", personID);
+            WebRequest.SignIn(Login(companyID).person_id, companyID);
+
+            var added = new PersonManager(new ApplicationDbContext()).AddExistingPerson(new CompanyUser { email = "e" + companyID + "@example.com", username = "", active = true, user_type = 3 }, true, "en");
+
+            Assert.Equal(personID, added.person_id);
+            Assert.Equal(3, new ApplicationDbContext().person_permissions.Single(p => p.person_id == personID && p.company_id == companyID).user_type);
+        }
+
         static int NewCompanyUser(int companyID, string username, int userType, int licenseType)
         {
             using (var db = new ApplicationDbContext())
