@@ -237,6 +237,61 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(company, read(manager.GetTeamBackground(storeID.ToString())));
         }
 
+        // J05: deleting one store's background leaves the other stores of the company theirs.
+        [Fact]
+        public void J05_DeletingOneStoresBackgroundKeepsTheOtherStores()
+        {
+            int companyID = NewCompanyID();
+            var db = new ApplicationDbContext();
+            int[] stores = new[] { "A", "B" }.Select(c => db.Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, c + companyID).Single()).ToArray();
+            byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+            var manager = new PersonManager(new ApplicationDbContext());
+            foreach (int store in stores)
+            {
+                Assert.Equal("added", new CompanyManager(new ApplicationDbContext()).CompanyStoreProfileSearch(store.ToString()));
+                Assert.NotEmpty(manager.SaveStoreBackgroundImage(store.ToString(), new System.IO.MemoryStream(png)));
+            }
+            WebRequest.SignIn(stores[0], companyID);
+
+            Assert.True(manager.DeleteTeamBackground(stores[0].ToString()));
+
+            Assert.Equal(new[] { 0, png.Length }, stores.Select(s => db.Database.SqlQuery<int>("select length(image_background) from company_store_profile where store_id = @p0", s).Single()));
+        }
+
+        // J05: a PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
+        [Fact]
+        public void J05_PinChangeWithAWrongOldPinFails()
+        {
+            var person = new person { first_name = "F", last_name = "L", username = "pin" + NewCompanyID(), pin_code = "1234" };
+            using (var db = new ApplicationDbContext())
+            {
+                db.person.Add(person);
+                db.SaveChanges();
+            }
+            var manager = new PersonManager(new ApplicationDbContext());
+            var login = new LoginInfo { person_id = person.person_id, username = person.username };
+
+            Assert.Equal("fail", manager.ChangePin("9999", "5555", person.username, login));
+            Assert.Equal("1234", new ApplicationDbContext().person.Find(person.person_id).pin_code);
+            Assert.Equal("", manager.ChangePin("1234", "5555", person.username, login));
+            Assert.Equal("5555", new ApplicationDbContext().person.Find(person.person_id).pin_code);
+        }
+
+        // J05: a user import entry without a company fails, without throwing, and leaves no login account holding
+        // the username.
+        [Fact]
+        public void J05_ImportEntryWithoutCompanyFailsAndLeavesNoLoginAccount()
+        {
+            var entry = new SELMELIN.POCOs.Profile.ImportUsersEntry { first_name = "Ann", last_name = "Nocompany" + NewCompanyID(), employee_code = "E1", pwd_gen_method = "random" };
+            string message = "";
+            bool succeeded = true;
+
+            new PersonManager(new ApplicationDbContext()).processCreateActionBypass(entry, ref message, ref succeeded);
+
+            Assert.False(succeeded);
+            Assert.Null(new ApplicationUserManager(new Microsoft.AspNet.Identity.EntityFramework.UserStore<ApplicationUser>(new ApplicationDbContext())).FindByName(entry.username));
+        }
+
         // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
         // of that company and the user type of its permissions; a user of another company or of another name is not listed.
         [Fact]
