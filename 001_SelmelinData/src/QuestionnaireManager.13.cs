@@ -368,9 +368,9 @@ namespace SELMELIN.Data
                             foreach (var q in rnd_questions)
                             {
                                 QuestionnairePoolQuestion qpq = pool_questions[q];
-                                if (existent_qs.Any(x => x.question_pool_questionnaire_question_id == qpq.questionnaire_pool_question_id))
+                                if (existent_qs.Any(x => x.question_pool_questionnaire_question_id == qpq.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id))
                                 {
-                                    qq = existent_qs.Where(x => x.question_pool_questionnaire_question_id == qpq.questionnaire_pool_question_id).FirstOrDefault();
+                                    qq = existent_qs.Where(x => x.question_pool_questionnaire_question_id == qpq.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id).FirstOrDefault();
                                 }
                                 else
                                 {
