@@ -369,6 +369,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new object[] { sheetID, companyID + 1, 37.5m, true }, new object[] { evaluation.quest_answer_id, evaluation.evaluated_person_id, evaluation.points, evaluation.date_finished.HasValue });
         }
 
+        // J16 evaluation on the web: an evaluation sent with no choice selected is submitted;
+        // its yes/no answer keeps its points.
+        [Fact]
+        public void SubmitEvaluationAnswer_NoChoiceSelectedIsSubmitted()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            PublishedEvaluation(manager, companyID, false);
+            int sheetID = Assert.Single(manager.GetQuestionnaireAnswers(companyID, companyID, companyID)).questionnaire_answer_id;
+            AnswerYes(manager, sheetID, companyID);
+
+            var response = manager.SubmitEvaluationAnswer(new EvaluationQuestionnaireAnswer { questionnaire_answer_id = sheetID, selectedChoices = new List<int>() }, companyID, companyID);
+
+            Assert.True(response.success);
+            Assert.Equal(50m, response.score);
+        }
+
         // J16 mobile evaluation: a person is offered the on-demand evaluations targeted to them,
         // the app reads the questionnaire's data and sends two evaluations (scored on arrival),
         // each found again by its mobile id; a yes/no left open and answered later is confirmed
