@@ -288,6 +288,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(DateTime.Today.AddDays(1), header.start_date);
         }
 
+        // J16 schedule: a longer completion limit on a draft leaves it a draft; only a closed
+        // questionnaire is reopened.
+        [Fact]
+        public void UpdateCompletionLimitDays_LongerLimitLeavesDraftADraft()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            int questionnaireID = manager.SaveQuestionnaire(NewQuestionnaire("Draft " + companyID, companyID, companyID), (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest").Header.questionnaire_id;
+
+            var result = manager.UpdateCompletionLimitDays(new QuestionnaireUpdatableFields { questionnaire_id = questionnaireID, completion_days_limit = "10" }, companyID);
+
+            Assert.Equal((int)Enums.QuestionnaireStatusDescr.Draft, result.questionnaire_status);
+            Assert.Equal((int)Enums.QuestionnaireStatusDescr.Draft, manager.GetQuestionnaireInfo(questionnaireID, "en").Header.status);
+        }
+
         // A published evaluation of a single choice (10 points, "Yes" scores 100), a multiple
         // choice (10 points, its choices scoring 50, 25 and 30 in percent) and a yes/no (20
         // points, "yes" correct); returns its id.
