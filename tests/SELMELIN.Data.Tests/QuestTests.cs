@@ -303,6 +303,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.QuestionnaireStatusDescr.Draft, manager.GetQuestionnaireInfo(questionnaireID, "en").Header.status);
         }
 
+        // J16 targets: users targeted in a store are a valid target when one of them works
+        // there, even if the last one listed does not.
+        [Fact]
+        public void ValidateTargets_ValidWhenAnEarlierTargetedUserWorksInTheStore()
+        {
+            int companyID = NewCompanyID();
+            LinkStoreUser(companyID, companyID, companyID);
+            var info = NewQuestionnaire("Targets " + companyID, companyID, companyID);
+            info.Header.company_id = companyID;
+            info.Header.targetList = new List<string> { "u_" + companyID, "u_" + (companyID + 1) };
+            info.Header.target_storesList = new List<string> { "s_" + companyID };
+
+            Assert.True(new QuestionnaireManager(new ApplicationDbContext()).ValidateTargets(info, companyID));
+        }
+
         // A published evaluation of a single choice (10 points, "Yes" scores 100), a multiple
         // choice (10 points, its choices scoring 50, 25 and 30 in percent) and a yes/no (20
         // points, "yes" correct); returns its id.
