@@ -14,6 +14,18 @@ namespace SELMELIN.Data.Tests
     {
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
 
+        static T Scalar<T>(string sql, params object[] values)
+        {
+            using (var conn = new NpgsqlConnection(Db))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand(sql, conn);
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("p" + i, values[i]);
+                return (T)Convert.ChangeType(cmd.ExecuteScalar(), typeof(T));
+            }
+        }
+
         static int NewCompanyID()
         {
             return 800000000 + new Random(Guid.NewGuid().GetHashCode()).Next(1, 99999999);
@@ -451,6 +463,69 @@ namespace SELMELIN.Data.Tests
             var resent = manager.SubmitMobileEvaluationAnswer(new MobileEvaluationQuestionnaireAnswer { questionnaire_answer_id = secondID, selectedChoices = new List<int> { ChoiceID(questions, "Yes"), ChoiceID(questions, "Prices") } }, companyID, companyID);
             Assert.Equal(81.25m, resent.score);
             Assert.True(manager.GetQuestionnaireAnswer(secondID).finished);
+        }
+
+        // J16 mobile evaluation: an evaluation sent again with every choice cleared is saved and
+        // scored on its yes/no answer alone.
+        [Fact]
+        public void SubmitMobileEvaluationAnswer_NoChoiceSelectedScoresTheYesNoAnswer()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            PublishedEvaluation(manager, companyID, false);
+            int sheetID = Assert.Single(manager.GetQuestionnaireAnswers(companyID, companyID, companyID)).questionnaire_answer_id;
+            AnswerYes(manager, sheetID, companyID);
+
+            var response = manager.SubmitMobileEvaluationAnswer(new MobileEvaluationQuestionnaireAnswer { questionnaire_answer_id = sheetID, selectedChoices = new List<int>() }, companyID, companyID);
+
+            Assert.True(response.success);
+            Assert.Equal(50m, response.score);
+        }
+
+        // J16 calendar: a new event keeps the end date it is given.
+        [Fact]
+        public void AddUpdateEvent_NewEventKeepsItsEndDate()
+        {
+            int companyID = NewCompanyID();
+            var user = new LoginInfo { person_id = companyID, company = companyID, store = companyID };
+
+            var added = new QuestionnaireManager(new ApplicationDbContext()).AddUpdateEvent(new SELMELIN.POCOs.PersonEvents.PersonEvents { title = "Visit", start = DateTime.Today, end = DateTime.Today.AddDays(2) }, user);
+
+            Assert.Equal(DateTime.Today.AddDays(2), Scalar<DateTime>("select end_date from company_store_events where event_id = @p0", added.event_id));
+        }
+
+        // J16 calendar: a changed event keeps its company and store, and deleting it with what the
+        // change gave back removes it.
+        [Fact]
+        public void AddUpdateEvent_ChangedEventKeepsItsStoreAndIsDeleted()
+        {
+            int companyID = NewCompanyID();
+            var user = new LoginInfo { person_id = companyID, company = companyID, store = companyID };
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            var added = manager.AddUpdateEvent(new SELMELIN.POCOs.PersonEvents.PersonEvents { title = "Visit", start = DateTime.Today, end = DateTime.Today }, user);
+            added.description = "Stock count";
+
+            var changed = manager.AddUpdateEvent(added, user);
+            Assert.Equal(companyID + "/" + companyID, Scalar<string>("select company_id || '/' || store_id from company_store_events where event_id = @p0", added.event_id));
+            manager.DeleteCalendarEvent(changed, user);
+
+            Assert.Equal(0L, Scalar<long>("select count(*) from company_store_events where event_id = @p0", added.event_id));
+        }
+
+        // J16: searching a person's questionnaires by title finds them whatever the case of the
+        // words typed.
+        [Fact]
+        public void GetQuestionnaireByTitle_FindsTitleTypedWithCapitals()
+        {
+            int companyID = NewCompanyID();
+            int storeID = Scalar<int>("insert into company_stores (company_id, store_code, description) values (@p0, 'S1', 'Main') returning store_id", companyID);
+            LinkStoreUser(companyID, storeID, companyID);
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            Assert.NotNull(manager.PublishQuestionnaire(manager.SaveQuestionnaire(NewQuestionnaire("Shelf " + companyID, companyID, storeID), (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest").Header.questionnaire_id, "en", "quest"));
+
+            var found = manager.GetQuestionnaireByTitle(companyID, companyID, storeID, false, 10, 0, "Shelf");
+
+            Assert.Equal("Shelf " + companyID, Assert.Single(found).questionnaire_title);
         }
     }
 }
