@@ -2,6 +2,7 @@ using BTInfra.Data.Dapper;
 using SELMELIN.POCOs.CAT;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace SELMELIN.Data.Repositories.Classes.CAT
@@ -97,15 +98,15 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string sql = string.Empty;
             if (data.id == 0)
             {
-                // Every value is written as quoted text. DateTime is turned into a string using
-                // the current culture, so the database must be able to parse that format.
-                sql = String.Format(@"INSERT INTO cat_temp_question_add_library(cat_que_id, create_date, create_user, last_update, last_user, company_id, is_deleted, library_id) VALUES('" + data.cat_que_id + "','" + data.create_date + "','" + data.create_user + "','" + data.last_update
+                // Every value is written as quoted text. DateTime is written in an invariant
+                // format, whatever the current culture.
+                sql = String.Format(@"INSERT INTO cat_temp_question_add_library(cat_que_id, create_date, create_user, last_update, last_user, company_id, is_deleted, library_id) VALUES('" + data.cat_que_id + "','" + data.create_date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "','" + data.create_user + "','" + data.last_update.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)
                 + "','" + data.last_user + "','" + data.company_id + "','" + data.is_deleted.ToString() + "','" + data.library_id + "'); ");
                 this.ExecuteQuery(sql);
             }
             else
             {
-                sql = string.Format(@"UPDATE cat_temp_question_add_library SET cat_que_id = '" + data.cat_que_id + "', last_update = '" + data.last_update + "', last_user = '" + data.last_user
+                sql = string.Format(@"UPDATE cat_temp_question_add_library SET cat_que_id = '" + data.cat_que_id + "', last_update = '" + data.last_update.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "', last_user = '" + data.last_user
                 + "', company_id ='" + data.company_id + "' , is_deleted = '" + data.is_deleted.ToString() + "', library_id = '" + data.library_id + "' WHERE id = {0};", data.id);
                 this.ExecuteQuery(sql);
             }
