@@ -10,7 +10,7 @@ namespace SELMELIN.Data
         /// <summary>
         /// Replaces the content of an existing file while keeping its file_id. The current row is
         /// copied into history before being overwritten, and the version goes up by one. There is
-        /// no try/catch, so a missing file or a name without an extension throws to the caller.
+        /// no try/catch, so a missing file throws to the caller.
         /// </summary>
         public expense_file updateExpenseFile(MemoryStream memstr, string filename, int prevfileID, string prevUrlCode, LoginInfo loginUser)
         {
@@ -37,8 +37,8 @@ namespace SELMELIN.Data
             o_expenseFile.last_user = loginUser.username;
             o_expenseFile.filename = System.IO.Path.GetFileName(filename);
             // Drops the leading dot, e.g. "receipt.pdf" gives "pdf". With no extension
-            // GetExtension returns "" and Substring(1, -1) throws.
-            o_expenseFile.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            // GetExtension returns "" and the extension is stored empty.
+            o_expenseFile.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             // A new urlcode is issued on each version, so links built from the old code stop
             // resolving.
             o_expenseFile.urlcode = GenerateUrlFriendlyGuid();
@@ -58,8 +58,8 @@ namespace SELMELIN.Data
         }
 
         /// <summary>
-        /// Creates version 1 of a file. The same extension rule applies: the filename must contain
-        /// an extension or Substring throws.
+        /// Creates version 1 of a file. The same extension rule applies: a filename without an
+        /// extension is stored with an empty one.
         /// </summary>
         public expense_file addExpenseFile(MemoryStream memstr, string filename, LoginInfo loginUser)
         {
@@ -68,7 +68,7 @@ namespace SELMELIN.Data
             o_expenseFile.create_user = loginUser.username;
             o_expenseFile.last_user = loginUser.username;
             o_expenseFile.filename = System.IO.Path.GetFileName(filename);
-            o_expenseFile.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            o_expenseFile.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             o_expenseFile.urlcode = GenerateUrlFriendlyGuid();
             o_expenseFile.version = 1;
             o_expenseFile.filedata = memstr.ToArray();
