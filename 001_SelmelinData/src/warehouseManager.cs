@@ -2082,7 +2082,7 @@ namespace SELMELIN.Data
 
             file.last_user = loginUser.username;
             file.filename = System.IO.Path.GetFileName(filename);
-            file.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            file.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             file.urlcode = GenerateUrlFriendlyGuid();
             file.version = file.version + 1;
             file.filedata = memstr.ToArray();
@@ -2103,7 +2103,7 @@ namespace SELMELIN.Data
             requestFile.create_user = loginUser.username;
             requestFile.last_user = loginUser.username;
             requestFile.filename = System.IO.Path.GetFileName(filename);
-            requestFile.extension = System.IO.Path.GetExtension(filename).Substring(1, System.IO.Path.GetExtension(filename).Length - 1);
+            requestFile.extension = System.IO.Path.GetExtension(filename).TrimStart('.');
             requestFile.urlcode = GenerateUrlFriendlyGuid();
             requestFile.version = 1;
             requestFile.filedata = memstr.ToArray();
