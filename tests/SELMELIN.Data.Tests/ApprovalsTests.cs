@@ -366,6 +366,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(lamps + " Other Tester", seen.quote_id + " " + seen.requestor);
         }
 
+        // J12: a request made a template stays where it was; its new copy goes to the templates' folder (500).
+        [Fact]
+        public void J12_TemplateOfARequestIsANewCopyInTheTemplatesFolder()
+        {
+            var buyerLogin = Login(NewCompany("Buyer Ltd"), NewPerson("Buyer"));
+            int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Chairs"), buyerLogin);
+
+            int template = new QuoteRequestManager(new ApplicationDbContext()).templateRequest(quoteID, buyerLogin);
+
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.Equal(1, db.quote_request.Find(quoteID).folder);
+                Assert.Equal(500, db.quote_request.Find(template).folder);
+            }
+        }
+
         // J12: deleting a request takes it with its offers only when the deleting company owns it.
         [Fact]
         public void J12_RequestDeletedOnlyByItsOwnCompany()
