@@ -111,6 +111,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select users_target_type from cat_assign_entities_users_target where assign_cat_to_entities_id = @p0", saved.id));
         }
 
+        // J49: a CAT assigned to a person of the company is in that person's list of tests.
+        [Fact]
+        public void J49_CatAssignedToAPersonIsListedForThem()
+        {
+            int company = NewCompany(), person = NewPerson(company);
+            Scalar<int>("insert into company_people(companyid, person_id, company_id) values (@p0, @p1, @p0) returning person_id", company, person);
+            int setting = Scalar<int>("insert into cat_setting(title, company_id, is_active) values ('Safety', @p0, true) returning id", company);
+            new Assign_CAT_To_Entities_Service(Db, "Npgsql").UpsertEntities(new Assign_CAT_To_Entities_Detail
+            {
+                assignment_title = "Safety " + company, cat_to_assign = setting, valid_from = DateTime.Today, valid_to = DateTime.Today.AddDays(30),
+                teams_target_list = new List<Assign_CAT_To_Entities_Teams_Target>(), notified_user_list = new List<Assign_CAT_To_Entities_Notified_Users>(),
+                users_target_list = new List<Assign_CAT_To_Entities_Users_Target> { new Assign_CAT_To_Entities_Users_Target { id = person, label = "u : Ann" } }
+            }, 5, company);
+
+            Assert.Equal(setting, Assert.Single(new CATSettingService(Db, "Npgsql").Get_CAT_List_UserWise(person, 0)).id);
+        }
+
         // J49: a copied CAT's level question gives its choices the points they have on the original.
         [Fact]
         public void J49_CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
