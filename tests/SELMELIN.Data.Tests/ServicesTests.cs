@@ -189,6 +189,19 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J48: a CAT group deleted through its service is no longer listed by its search.
+        [Fact]
+        public void J48_DeletedCatGroupIsNoLongerListed()
+        {
+            int company = NewCompany();
+            var service = new CATGroupService(Db, "Npgsql");
+            int kept = service.UpsertquestionGroup(new CATGroupDetail { title = "Kept" }, 5, company).id;
+            service.DeletequestionGroup(service.UpsertquestionGroup(new CATGroupDetail { title = "Gone" }, 5, company).id);
+
+            object found = service.SearchCATGroup(new PagingQuery { filter = new List<FilterNode>(), pageIndex = "1", pageSize = "10", sortField = "title", sortOrder = "ASC" }, company);
+            Assert.Equal(new[] { kept }, ((IEnumerable<CATGroup>)found.GetType().GetProperty("resultData").GetValue(found)).Select(g => g.id));
+        }
+
         // J50: the answers search lists the company's CATs, each with the count of its answers that are not deleted.
         [Fact]
         public void J50_AnswersSearchCountsOnlyTheLiveAnswersOfEachCat()
