@@ -444,7 +444,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
             // Siblings are read in their current "order" so the renumbering below keeps their
             // relative positions; the given category is left out so its own value stays untouched.
-            query = string.Format(@"SELECT * FROM mag_search_category WHERE parent_id = {0} AND id != {1} ORDER BY ""order"";", parent_id, category_id);
+            query = string.Format(@"SELECT * FROM mag_search_category WHERE parent_id = {0} AND id != {1} AND company_id = (SELECT company_id FROM mag_search_category WHERE id = {1}) ORDER BY ""order"";", parent_id, category_id);
             var categories = QueryContext<SearchCategoryDetail>(query).ToList();
 
             if(categories != null && categories.Count > 0)
