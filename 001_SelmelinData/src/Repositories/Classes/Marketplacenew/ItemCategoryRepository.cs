@@ -497,7 +497,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
 
             //Retrieve Product Category List
 
-            strReOrderCategorySql = string.Format(@"SELECT * FROM marketplace_category WHERE parent_id = {0} AND id != {1} AND is_deleted = false ORDER BY ""order"";", parent_id, category_id);
+            strReOrderCategorySql = string.Format(@"SELECT * FROM marketplace_category WHERE parent_id = {0} AND id != {1} AND is_deleted = false AND company_id = (SELECT company_id FROM marketplace_category WHERE id = {1}) ORDER BY ""order"";", parent_id, category_id);
 
             List<ItemCategoryDetail> categories = QueryContext<ItemCategoryDetail>(strReOrderCategorySql).ToList();
 
