@@ -411,7 +411,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             // This renumbers the remaining siblings of parent_id as 0, 1, 2, … in their current
             // order and leaves out category_id. For example, orders 0, 2, 5 become 0, 1, 2. It
             // issues one UPDATE per sibling with no enclosing transaction here.
-            queryString = string.Format(@"SELECT * FROM mywallet_product_category WHERE parent_id = {0} AND id != {1} ORDER BY ""order"";", parent_id, category_id);
+            queryString = string.Format(@"SELECT * FROM mywallet_product_category WHERE parent_id = {0} AND id != {1} AND company_id = (SELECT company_id FROM mywallet_product_category WHERE id = {1}) ORDER BY ""order"";", parent_id, category_id);
 
             var categories = QueryContext<MyWalletProductCategoryDetail>(queryString).ToList();
 
