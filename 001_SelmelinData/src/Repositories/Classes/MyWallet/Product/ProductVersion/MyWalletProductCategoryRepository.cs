@@ -442,7 +442,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
             // Renumbers the siblings under parent_id to 0..n-1 in their current order, leaving out
             // category_id. For example, orders 2, 5, 9 become 0, 1, 2. The excluded category keeps
             // its old value, so the caller sets its position separately.
-            qry = $@"SELECT * FROM mywallet_product_category WHERE parent_id = {parent_id} AND id != {category_id} ORDER BY ""order"";";
+            qry = $@"SELECT * FROM mywallet_product_category WHERE parent_id = {parent_id} AND id != {category_id} AND company_id = (SELECT company_id FROM mywallet_product_category WHERE id = {category_id}) ORDER BY ""order"";";
 
             var res = base.QueryContext<MyWalletProductCategoryDetail>(qry).ToList();
 
