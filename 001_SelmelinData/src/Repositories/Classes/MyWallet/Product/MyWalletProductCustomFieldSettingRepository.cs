@@ -102,7 +102,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
                             description='{6}',
                             is_mandatory={7},
                             visible_during_create_product={8}
-                         WHERE id={5}
+                         WHERE id={5} AND company_id={9}
                             RETURNING *;",
 																			   EscapeSqlText(data.title),
 																			   data.list_id,
@@ -112,7 +112,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
 																			   data.id,
 																			   EscapeSqlText(data.description),
 																			   data.is_mandatory,
-																			   data.visible_during_create_product);
+																			   data.visible_during_create_product,
+																			   companyID);
 
 			}
 
