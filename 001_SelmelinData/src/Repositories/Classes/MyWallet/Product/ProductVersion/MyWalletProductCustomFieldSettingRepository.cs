@@ -114,8 +114,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
                             description='{6}',
                             is_mandatory={7},
                             visible_during_create_product={8}
-                         WHERE id={5}
-                            RETURNING *;", EscapeSqlText(data.title), data.list_id, data.active, personID, data.is_deleted, data.id, EscapeSqlText(data.description), data.is_mandatory, data.visible_during_create_product);
+                         WHERE id={5} AND company_id={9}
+                            RETURNING *;", EscapeSqlText(data.title), data.list_id, data.active, personID, data.is_deleted, data.id, EscapeSqlText(data.description), data.is_mandatory, data.visible_during_create_product, companyID);
             }
 
             return QueryContext<MyWalletProductCustomFieldSetting>(sqlQuery).FirstOrDefault();
