@@ -79,11 +79,13 @@ namespace SELMELIN.Data.Repositories.Classes.AppConfiguration
 
         /// <summary>
         /// Trims each token and drops the ones that do not parse as long. "12,,13" deletes 12 and
-        /// 13. An empty result yields "IN ()" and a SQL error.
+        /// 13. An empty result deletes nothing.
         /// </summary>
         public void deleteArticleAttachments(string attachmentIDs)
         {
             string safeIDs = string.Join(",", (attachmentIDs ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => { long n; return long.TryParse(s, out n); }));
+            if (safeIDs.Length == 0)
+                return;
             ExecuteQuery(string.Format(@"DELETE 
                                 FROM 
                                 app_configuration_icon 
