@@ -79,11 +79,13 @@ namespace SELMELIN.Data.Repositories.Classes.AppConfiguration
 
         /// <summary>
         /// Only tokens that parse as long survive. " 3,abc, 9" removes ids 3 and 9. Input with no
-        /// valid id produces an empty IN list and the statement fails.
+        /// valid id deletes nothing.
         /// </summary>
         public void deleteArticleAttachments(string attachmentIDs)
         {
             string safeIDs = string.Join(",", (attachmentIDs ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => { long n; return long.TryParse(s, out n); }));
+            if (safeIDs.Length == 0)
+                return;
             ExecuteQuery(string.Format(@"DELETE 
                                 FROM 
                                 app_configuration_bottomicon 
