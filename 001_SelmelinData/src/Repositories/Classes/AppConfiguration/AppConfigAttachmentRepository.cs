@@ -83,9 +83,10 @@ namespace SELMELIN.Data.Repositories.Classes.AppConfiguration
         /// </summary>
         public void deleteArticleAttachments(string attachmentIDs)
         {
-            // A null, empty or all-invalid input leaves "IN ()", which PostgreSQL rejects as a
-            // syntax error.
+            // A null, empty or all-invalid input deletes nothing.
             string safeIDs = string.Join(",", (attachmentIDs ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => { long n; return long.TryParse(s, out n); }));
+            if (safeIDs.Length == 0)
+                return;
             ExecuteQuery(string.Format(@"DELETE 
                                 FROM 
                                 app_configuration_attachment 
