@@ -88,11 +88,13 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         public void deleteProductCategoryAttachments(string attachmentIDs)
         {
             int parsedId;
-            // With a null, empty or fully invalid list this gives an empty string, and the
-            // statement becomes IN (), which PostgreSQL rejects as a syntax error.
+            // With a null, empty or fully invalid list this gives an empty string, and nothing
+            // is deleted.
             string safeIDs = string.Join(",", (attachmentIDs ?? string.Empty).Split(',')
                                 .Select(s => s.Trim())
                                 .Where(s => int.TryParse(s, out parsedId)));
+            if (safeIDs.Length == 0)
+                return;
             ExecuteQuery(string.Format(@"DELETE 
                                 FROM 
                                 mag_product_category_attachment 
