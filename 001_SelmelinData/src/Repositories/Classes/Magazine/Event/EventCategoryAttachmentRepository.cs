@@ -78,6 +78,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             string safeIDs = string.Join(",", (attachmentIDs ?? string.Empty).Split(',')
                 .Select(x => x.Trim())
                 .Where(x => { int n; return int.TryParse(x, out n); }));
+            if (safeIDs.Length == 0)
+                return;
             ExecuteQuery(@"DELETE 
                                 FROM 
                                 mag_event_category_attachment 
