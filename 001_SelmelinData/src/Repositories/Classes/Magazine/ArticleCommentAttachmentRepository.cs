@@ -70,6 +70,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             var ids = string.Join(",", (attachmentIDs ?? string.Empty).Split(',')
                 .Select(id => id.Trim())
                 .Where(id => { long value; return long.TryParse(id, out value); }));
+            if (ids.Length == 0)
+                return;
 
             var sql = string.Format(@"DELETE 
                                 FROM 
