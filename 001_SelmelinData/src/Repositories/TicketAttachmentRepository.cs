@@ -67,6 +67,8 @@ namespace SELMELIN.Data.Repositories
             var safeIDs = string.Join(",", (attachmentIDs ?? string.Empty).Split(',')
                 .Select(id => id.Trim())
                 .Where(id => { long parsed; return long.TryParse(id, out parsed); }));
+            if (safeIDs.Length == 0)
+                return;
             ExecuteQuery($@"DELETE 
                                 FROM 
                                 company_pending_ticket_attachment 
