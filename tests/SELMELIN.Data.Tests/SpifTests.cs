@@ -454,6 +454,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(150m, Assert.Single(service.LoadUserTransactionsHistory(personID, companyID, 0)).amount);
         }
 
+        // J43: an entry form registered and then edited by the member keeps its tax and contact details.
+        [Fact]
+        public void LoyaltyService_RegisteredEntryFormKeepsItsDetails()
+        {
+            int companyID = NewId(), personID = NewId();
+            var service = new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext());
+            var form = service.RegisterEntryFormByUser(new SELMELIN.POCOs.Loyalty.LoyaltyUserEntryForm { first_name = "Ann", last_name = "Lee", company_title = "Corner Shop", contact_number = "555", loyalty_id = "L" + personID, create_user = personID, company_id = companyID, tin = "123456789" });
+            form.contact_email = "shop@example.com";
+            service.RegisterEntryFormByUser(form);
+
+            var stored = service.GetEntryFormByPersonID(personID, companyID);
+            Assert.Equal("123456789 shop@example.com", stored.tin + " " + stored.contact_email);
+        }
+
         // J43: pending registrations become members (a loyalty id already in use is refused, a
         // taken username is numbered), and an invoice attributed to a member's "L..." loyalty id is
         // credited to his account by the commit run.
