@@ -663,6 +663,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Shampoo", child.description);
             Assert.Equal("Draft", child.status_label);
         }
+        // J62: moving a top-level category under another renumbers only its own company's top level.
+        [Fact]
+        public void J62_MovedCategoryLeavesOtherCompaniesOrderAlone()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            ProductCategoryDetail hair = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Hair", active = true }, person, company);
+            ProductCategoryDetail shampoo = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Shampoo", order = 1, active = true }, person, company);
+            ProductCategoryDetail other = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Elsewhere", order = 900, active = true }, person, company + 1);
+
+            shampoo.parent_id = hair.id;
+            categories.UpsertProductCategory(shampoo, person, company);
+
+            Assert.Equal(900, Row("select \"order\" from mag_product_category where id = @p0", other.id));
+        }
         // J60: an image saved for an article, event or search category comes back with the
         // category in the company's tree.
         [Fact]
