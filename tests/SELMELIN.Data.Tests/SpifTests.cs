@@ -468,6 +468,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("123456789 shop@example.com", stored.tin + " " + stored.contact_email);
         }
 
+        // J43: a document uploaded in another company under the same loyalty id is not pending here.
+        [Fact]
+        public void LoyaltyService_PendingDocumentsAreTheCompanysOwn()
+        {
+            int companyID = NewId();
+            string loyaltyID = "L" + NewId();
+            var service = new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext());
+            var own = service.InserUploadedDocument(new SELMELIN.POCOs.Loyalty.UploadedDocument { loyalty_id = loyaltyID, document_name = "a.png", document_data = new byte[] { 1 }, company_id = companyID });
+            service.InserUploadedDocument(new SELMELIN.POCOs.Loyalty.UploadedDocument { loyalty_id = loyaltyID, document_name = "b.png", document_data = new byte[] { 2 }, company_id = companyID + 1 });
+
+            Assert.Equal(new[] { own.table_id }, service.GetPendingDocumentIDsByLoyaltyID(loyaltyID, companyID));
+        }
+
         // J43: pending registrations become members (a loyalty id already in use is refused, a
         // taken username is numbered), and an invoice attributed to a member's "L..." loyalty id is
         // credited to his account by the commit run.
