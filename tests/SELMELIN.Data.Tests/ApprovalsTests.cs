@@ -447,5 +447,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, new ApprovalsManager(new ApplicationDbContext()).Mobile_GetApprovalsCount(boss, companyID, "Disapproved"));
             Assert.Equal(-1, new QuoteRequestManager(new ApplicationDbContext()).setQuoteRequestDraft(quoteID, buyerLogin));
         }
+
+        // J12 rule: a person's first request, with no stored totals yet, is counted once against the month limit:
+        // 45 under a limit of 60 needs no approval and is ready for publish.
+        [Fact]
+        public void QuoteRequestApproval_FirstRequestWithinMonthLimitNeedsNoApproval()
+        {
+            int companyID = NewCompanyID();
+            int buyer = NewPerson("Buyer");
+            var buyerLogin = Login(companyID, buyer);
+            int buyerTitle = new AdmininistrationManager(new ApplicationDbContext()).AddUpdateTitle(new company_titles { code = "P", description = "Purchaser", active = true }, buyerLogin).title_id;
+            using (var db = new ApplicationDbContext())
+            {
+                db.company_titles_chart.Add(new company_titles_chart { company_id = companyID, title_id = buyerTitle, parent_id = 0, max_day = 100, max_month = 60, max_year = 1000, last_update = "", last_user = "" });
+                db.company_titles_people.Add(new company_titles_people { company = companyID, title_id = buyerTitle, person_id = buyer });
+                db.SaveChanges();
+            }
+            int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Paper"), buyerLogin);
+
+            Assert.Equal(quoteID, new QuoteRequestManager(new ApplicationDbContext()).submitRequest(quoteID, buyerLogin));
+            Assert.Equal(4, new QuoteRequestManager(new ApplicationDbContext()).getRequest(quoteID, buyerLogin).status);
+        }
     }
 }
