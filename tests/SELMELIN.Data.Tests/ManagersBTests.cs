@@ -190,6 +190,23 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J04: a person sees a group's stores only where they are one of the person's stores; with none in common the
+        // group shows no store, not every store of the company.
+        [Fact]
+        public void J04_GroupWithNoneOfThePersonsStoresShowsNoStore()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID);
+            var manager = new CompanyManager(new ApplicationDbContext());
+            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
+            int inGroup = newStore("G" + companyID), persons = newStore("P" + companyID);
+            int group = manager.AddUpdateCompanyStoreGroup(new CompanyStoreGroup { group_code = "G" + companyID, description = "Coast" }, login).store_group_id;
+            manager.AddUpdateCompanyStoreGroupStore(group, new CompanyStore { store_id = inGroup }, login);
+            Assert.True(manager.AddUpdateCompanyStoreUser(persons, login.person_id, login));
+
+            Assert.Empty(manager.GetStoresByGroupID(group, companyID, login.person_id));
+        }
+
         // J05: a person's role in a company is set through the EF path and read back through SQL.
         [Fact]
         public void PersonManager_SetsAndReadsPersonCompanyRole()
