@@ -207,6 +207,22 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(manager.GetStoresByGroupID(group, companyID, login.person_id));
         }
 
+        // J04: adding the company's stores to a user keeps the role of a store the user already holds.
+        [Fact]
+        public void J04_AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID);
+            var manager = new CompanyManager(new ApplicationDbContext());
+            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
+            int has = newStore("H" + companyID), added = newStore("A" + companyID);
+            Assert.Equal(has, manager.AddNewCompanyStoreUser(login.person_id, has, 7, companyID, login.username));
+            WebRequest.SignIn(login.person_id, companyID);
+
+            Assert.Equal(new[] { added }, manager.AddNewCompanyStoresUser(null, login.person_id, login).Select(s => s.store_id));
+            Assert.Equal(7, manager.getCompanyStoreUsersByUserID(login.person_id).Single(u => u.store_id == has).role_id);
+        }
+
         // J05: a person's role in a company is set through the EF path and read back through SQL.
         [Fact]
         public void PersonManager_SetsAndReadsPersonCompanyRole()
