@@ -44,9 +44,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
         public TasklistLibraryDetail UpsertquestionLibrary(TasklistLibraryDetail data, int personID, int companyID)
         {
             TasklistLibrary Entity = new TasklistLibrary();
-            // An empty string keeps the caller's code. A null auto_generate_code is not equal to
-            // "", so null also overwrites code, with null.
-            if (data.auto_generate_code != "")
+            // An empty or null auto_generate_code keeps the caller's code.
+            if (!string.IsNullOrEmpty(data.auto_generate_code))
             {
                 data.code = data.auto_generate_code;
             }
@@ -64,7 +63,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
                 Entity = base.Insert(Entity);
                 // The follow-up steps run only after the insert has returned an id, because that
                 // id is needed to place the code.
-                if (data.auto_generate_code != "")
+                if (!string.IsNullOrEmpty(data.auto_generate_code))
                 {
                     string sql_Get = $@"SELECT question_library_last_seq_no as question_last_seq_no, question_library_code_prefix as question_code_prefix  FROM tasklist_generation_setting ;";
                     List<CATQuestion> Get_Code = QueryContext<CATQuestion>(sql_Get).ToList<CATQuestion>();
