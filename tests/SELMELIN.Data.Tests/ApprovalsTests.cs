@@ -195,6 +195,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(80m, Assert.Single(details.items).amount);
         }
 
+        // J11 rule: a person's first expense within the role's limits is counted once against the
+        // month limit, so it needs no approval.
+        [Fact]
+        public void ExpenseFirstWithinLimits_IsApprovedAtOnce()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID, NewPerson("Clerk"));
+            var expenses = new ExpenseManager(new ApplicationDbContext());
+            var role = expenses.AddUpdateExpenseRole(new expense_roles { code = "R", description = "Clerks", active = true }, login);
+            Assert.True(expenses.AddChartRole(new ChartTitlesNode { id = role.role_id, max_day = 100, max_month = 100, max_year = 1000 }, login));
+            expenses.AddNewExpenseRolePerson(new person { person_id = login.person_id }, role.role_id, login);
+            var type = expenses.AddUpdateExpenseItemType(new expense_item_type { code = "FUE", description = "Fuel", active = true }, login);
+
+            ExpenseInfo info = NewExpense(NewCategory(companyID), type.type_id, 80m);
+            expenses.SubmitExpense(info, login);
+
+            Assert.Equal((int)expenseStatus.Approved, new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(info.Header.expense_id).status);
+        }
+
         // J11 rule: a rejection closes the expense as cancelled, and the approver's lower approved
         // amount for a line is kept.
         [Fact]
@@ -347,6 +366,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(lamps + " Other Tester", seen.quote_id + " " + seen.requestor);
         }
 
+        // J12: a request made a template stays where it was; its new copy goes to the templates' folder (500).
+        [Fact]
+        public void J12_TemplateOfARequestIsANewCopyInTheTemplatesFolder()
+        {
+            var buyerLogin = Login(NewCompany("Buyer Ltd"), NewPerson("Buyer"));
+            int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Chairs"), buyerLogin);
+
+            int template = new QuoteRequestManager(new ApplicationDbContext()).templateRequest(quoteID, buyerLogin);
+
+            using (var db = new ApplicationDbContext())
+            {
+                Assert.Equal(1, db.quote_request.Find(quoteID).folder);
+                Assert.Equal(500, db.quote_request.Find(template).folder);
+            }
+        }
+
         // J12: deleting a request takes it with its offers only when the deleting company owns it.
         [Fact]
         public void J12_RequestDeletedOnlyByItsOwnCompany()
@@ -411,6 +446,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(50, request.folder);
             Assert.Equal(1, new ApprovalsManager(new ApplicationDbContext()).Mobile_GetApprovalsCount(boss, companyID, "Disapproved"));
             Assert.Equal(-1, new QuoteRequestManager(new ApplicationDbContext()).setQuoteRequestDraft(quoteID, buyerLogin));
+        }
+
+        // J12 rule: a person's first request, with no stored totals yet, is counted once against the month limit:
+        // 45 under a limit of 60 needs no approval and is ready for publish.
+        [Fact]
+        public void QuoteRequestApproval_FirstRequestWithinMonthLimitNeedsNoApproval()
+        {
+            int companyID = NewCompanyID();
+            int buyer = NewPerson("Buyer");
+            var buyerLogin = Login(companyID, buyer);
+            int buyerTitle = new AdmininistrationManager(new ApplicationDbContext()).AddUpdateTitle(new company_titles { code = "P", description = "Purchaser", active = true }, buyerLogin).title_id;
+            using (var db = new ApplicationDbContext())
+            {
+                db.company_titles_chart.Add(new company_titles_chart { company_id = companyID, title_id = buyerTitle, parent_id = 0, max_day = 100, max_month = 60, max_year = 1000, last_update = "", last_user = "" });
+                db.company_titles_people.Add(new company_titles_people { company = companyID, title_id = buyerTitle, person_id = buyer });
+                db.SaveChanges();
+            }
+            int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Paper"), buyerLogin);
+
+            Assert.Equal(quoteID, new QuoteRequestManager(new ApplicationDbContext()).submitRequest(quoteID, buyerLogin));
+            Assert.Equal(4, new QuoteRequestManager(new ApplicationDbContext()).getRequest(quoteID, buyerLogin).status);
         }
     }
 }

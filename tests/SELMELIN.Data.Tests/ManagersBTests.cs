@@ -66,6 +66,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1990, manager.getCompanyFinancialInfoByID(companies[1].company_id).year_founded);
         }
 
+        // J04: a certification the company had is taken off its settings, and the save removes it.
+        [Fact]
+        public void J04_CompanySettingsSaveRemovesACertification()
+        {
+            var c = new company { company_id = NewCompanyID(), name = "Gamma" };
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("insert into company (company_id, name, parent_id, primeaddress, create_date, create_time, verified, verified_date, verified_time, active, country_id, create_user, industry, is_public, primary_contact, last_update, last_user) values (@p0, @p1, 0, 0, now(), localtime, 1, now(), localtime, 1, 0, 0, 0, false, 0, now(), 0)", c.company_id, c.name);
+            Func<int[], companySettings> settings = certs => new companySettings { company = c, companyAddresses = new List<company_addresses>(), company_certifications = certs.Select(id => new company_custom_certification { custom_certification_id = id }).ToList(), company_custom_certifications = new List<company_custom_certification>(), company_business_types = new List<CompanyBusinessType>(), company_financial_info = new company_financial_info { duns_number = "D-C" } };
+
+            Assert.NotNull(new CompanyManager(new ApplicationDbContext()).UpdateCompanySettings(c.company_id, settings(new[] { 7, 8 })));
+            Assert.NotNull(new CompanyManager(new ApplicationDbContext()).UpdateCompanySettings(c.company_id, settings(new[] { 8 })));
+
+            using (var db = new ApplicationDbContext())
+                Assert.Equal(new[] { 8 }, db.company_certification.Where(cc => cc.company_id == c.company_id).Select(cc => cc.certification_id).ToArray());
+        }
+
         // J09: the expense category pick-list shows the company's active categories only.
         [Fact]
         public void ListManager_ExpenseCategoriesOfTheCompanyActiveOnly()
@@ -174,6 +190,39 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J04: a person sees a group's stores only where they are one of the person's stores; with none in common the
+        // group shows no store, not every store of the company.
+        [Fact]
+        public void J04_GroupWithNoneOfThePersonsStoresShowsNoStore()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID);
+            var manager = new CompanyManager(new ApplicationDbContext());
+            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
+            int inGroup = newStore("G" + companyID), persons = newStore("P" + companyID);
+            int group = manager.AddUpdateCompanyStoreGroup(new CompanyStoreGroup { group_code = "G" + companyID, description = "Coast" }, login).store_group_id;
+            manager.AddUpdateCompanyStoreGroupStore(group, new CompanyStore { store_id = inGroup }, login);
+            Assert.True(manager.AddUpdateCompanyStoreUser(persons, login.person_id, login));
+
+            Assert.Empty(manager.GetStoresByGroupID(group, companyID, login.person_id));
+        }
+
+        // J04: adding the company's stores to a user keeps the role of a store the user already holds.
+        [Fact]
+        public void J04_AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
+        {
+            int companyID = NewCompanyID();
+            var login = Login(companyID);
+            var manager = new CompanyManager(new ApplicationDbContext());
+            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
+            int has = newStore("H" + companyID), added = newStore("A" + companyID);
+            Assert.Equal(has, manager.AddNewCompanyStoreUser(login.person_id, has, 7, companyID, login.username));
+            WebRequest.SignIn(login.person_id, companyID);
+
+            Assert.Equal(new[] { added }, manager.AddNewCompanyStoresUser(null, login.person_id, login).Select(s => s.store_id));
+            Assert.Equal(7, manager.getCompanyStoreUsersByUserID(login.person_id).Single(u => u.store_id == has).role_id);
+        }
+
         // J05: a person's role in a company is set through the EF path and read back through SQL.
         [Fact]
         public void PersonManager_SetsAndReadsPersonCompanyRole()
@@ -219,6 +268,61 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(company, companyRead);
             Assert.Equal(team, teamRead);
             Assert.Equal(company, read(manager.GetTeamBackground(storeID.ToString())));
+        }
+
+        // J05: deleting one store's background leaves the other stores of the company theirs.
+        [Fact]
+        public void J05_DeletingOneStoresBackgroundKeepsTheOtherStores()
+        {
+            int companyID = NewCompanyID();
+            var db = new ApplicationDbContext();
+            int[] stores = new[] { "A", "B" }.Select(c => db.Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, c + companyID).Single()).ToArray();
+            byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+            var manager = new PersonManager(new ApplicationDbContext());
+            foreach (int store in stores)
+            {
+                Assert.Equal("added", new CompanyManager(new ApplicationDbContext()).CompanyStoreProfileSearch(store.ToString()));
+                Assert.NotEmpty(manager.SaveStoreBackgroundImage(store.ToString(), new System.IO.MemoryStream(png)));
+            }
+            WebRequest.SignIn(stores[0], companyID);
+
+            Assert.True(manager.DeleteTeamBackground(stores[0].ToString()));
+
+            Assert.Equal(new[] { 0, png.Length }, stores.Select(s => db.Database.SqlQuery<int>("select length(image_background) from company_store_profile where store_id = @p0", s).Single()));
+        }
+
+        // J05: a PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
+        [Fact]
+        public void J05_PinChangeWithAWrongOldPinFails()
+        {
+            var person = new person { first_name = "F", last_name = "L", username = "pin" + NewCompanyID(), pin_code = "1234" };
+            using (var db = new ApplicationDbContext())
+            {
+                db.person.Add(person);
+                db.SaveChanges();
+            }
+            var manager = new PersonManager(new ApplicationDbContext());
+            var login = new LoginInfo { person_id = person.person_id, username = person.username };
+
+            Assert.Equal("fail", manager.ChangePin("9999", "5555", person.username, login));
+            Assert.Equal("1234", new ApplicationDbContext().person.Find(person.person_id).pin_code);
+            Assert.Equal("", manager.ChangePin("1234", "5555", person.username, login));
+            Assert.Equal("5555", new ApplicationDbContext().person.Find(person.person_id).pin_code);
+        }
+
+        // J05: a user import entry without a company fails, without throwing, and leaves no login account holding
+        // the username.
+        [Fact]
+        public void J05_ImportEntryWithoutCompanyFailsAndLeavesNoLoginAccount()
+        {
+            var entry = new SELMELIN.POCOs.Profile.ImportUsersEntry { first_name = "Ann", last_name = "Nocompany" + NewCompanyID(), employee_code = "E1", pwd_gen_method = "random" };
+            string message = "";
+            bool succeeded = true;
+
+            new PersonManager(new ApplicationDbContext()).processCreateActionBypass(entry, ref message, ref succeeded);
+
+            Assert.False(succeeded);
+            Assert.Null(new ApplicationUserManager(new Microsoft.AspNet.Identity.EntityFramework.UserStore<ApplicationUser>(new ApplicationDbContext())).FindByName(entry.username));
         }
 
         // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
@@ -289,6 +393,43 @@ namespace SELMELIN.Data.Tests
 
             var user = Assert.Single((List<CompanyUser>)grid.GetType().GetProperty("data").GetValue(grid));
             Assert.Equal("Διευθυντής Full licence", user.user_type_description + " " + user.license_type_description);
+        }
+
+        // J05: the people a task can be given to in a store, picked by role and tag pairs alone, are the store's
+        // holders of a pair; a holder of another role or of another store is not listed.
+        [Fact]
+        public void J05_StoreUsersPickedByRoleAndTagAreTheStoresHoldersOfThePair()
+        {
+            int companyID = NewCompanyID(), tagID = companyID % 100000000;
+            int ann = NewCompanyUser(companyID, "a" + companyID, 2, 1), bob = NewCompanyUser(companyID, "b" + companyID, 2, 1), cat = NewCompanyUser(companyID, "c" + companyID, 2, 1);
+            using (var db = new ApplicationDbContext())
+            {
+                int[] stores = db.Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, 'A', true), (@p0, 'B', true) returning store_id", companyID).ToArray();
+                int[] roles = db.Database.SqlQuery<int>("insert into company_role (company_id, description) values (@p0, 'Sales'), (@p0, 'Clerk') returning role_id", companyID).ToArray();
+                db.Database.ExecuteSqlCommand("insert into company_store_users (store_id, company_id, user_id, role_id) values (@p0, @p2, @p3, @p5), (@p0, @p2, @p4, @p6), (@p1, @p2, @p7, @p5)", stores[0], stores[1], companyID, ann, bob, roles[0], roles[1], cat);
+                db.Database.ExecuteSqlCommand("insert into company_tag (tag_id, title, company_id) values (@p0, 'Senior', @p1); insert into person_company_attribute (attribute_id, person_id, company_id) values (@p0, @p2, @p1), (@p0, @p3, @p1)", tagID, companyID, ann, cat);
+
+                var picked = new PersonManager(new ApplicationDbContext()).GetGroupedUsersFromCompanyRoles("", new List<Tuple<int, int>> { Tuple.Create(roles[0], tagID) }, stores[0], companyID);
+
+                Assert.Equal(new[] { ann }, picked.firstOptGroupOption.option_list.Select(o => o.value_option));
+            }
+        }
+
+        // J05: a user of the company added again as an existing person, found by email, keeps his membership and takes
+        // the new user type.
+        [Fact]
+        public void J05_CompanyUserAddedAgainByEmailTakesTheNewUserType()
+        {
+            int companyID = NewCompanyID();
+            int personID = NewCompanyUser(companyID, "e" + companyID, 2, 1);
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("update person set email = @p0 where person_id = @p1", "e" + companyID + "@example.com", personID);
+            WebRequest.SignIn(Login(companyID).person_id, companyID);
+
+            var added = new PersonManager(new ApplicationDbContext()).AddExistingPerson(new CompanyUser { email = "e" + companyID + "@example.com", username = "", active = true, user_type = 3 }, true, "en");
+
+            Assert.Equal(personID, added.person_id);
+            Assert.Equal(3, new ApplicationDbContext().person_permissions.Single(p => p.person_id == personID && p.company_id == companyID).user_type);
         }
 
         static int NewCompanyUser(int companyID, string username, int userType, int licenseType)

@@ -46,8 +46,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             }
         }
         /// <summary>
-        /// Only title and type are changed. The RETURNING list leaves out type, so the object
-        /// returned by an update has no type.
+        /// Only title and type are changed.
         /// </summary>
         public override string updateSql
         {
@@ -56,7 +55,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 return @"UPDATE cat_group 
                             SET title=:title, type=:type
                          WHERE id=:id
-                            RETURNING id,title,create_date,create_user,last_update,last_user,company_id,is_deleted;";
+                            RETURNING id,title,type,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
 
@@ -97,7 +96,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         }
 
         /// <summary>
-        /// Soft-deletes a row in cat_question_group, not cat_group, and returns the given id
+        /// Soft-deletes a row in cat_group and returns the given id
         /// unchanged. An id of 0 skips the update.
         /// </summary>
         public int DeletequestionGroup(int question_group_id)
@@ -108,7 +107,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             if (question_group_id != 0)
             {
 
-                sqlUpdate = string.Format("UPDATE cat_question_group SET is_deleted = true WHERE id = {0};", question_group_id);
+                sqlUpdate = string.Format("UPDATE cat_group SET is_deleted = true WHERE id = {0};", question_group_id);
 
                 ExecuteQuery(sqlUpdate);
 

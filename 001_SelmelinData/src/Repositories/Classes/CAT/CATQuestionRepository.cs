@@ -67,7 +67,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             CATQuestion cat_question = new CATQuestion();
             if(data.id == 0)
             {
-                if (data.auto_generate_code != "")
+                if (!string.IsNullOrEmpty(data.auto_generate_code))
                 {
                     data.code = data.auto_generate_code;
                 }
@@ -119,7 +119,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 cat_question = new CATQuestion(data);
                 cat_question = this.Update(cat_question);
 
-                if (data.LibraryVisibleToUser != null && data.LibraryVisibleToUser.Count > 0)
+                if (data.LibraryVisibleToUser != null)
                 {
                     string LibrarySQL = string.Format(@"Delete From cat_question_add_library WHERE cat_que_id = {0};", data.id);
                     this.ExecuteQuery(LibrarySQL);
@@ -285,7 +285,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string MasterSQL = string.Empty;
             if (company_id != 0 && que_id != 0)
             {
-                MasterSQL = string.Format(@"SELECT evu.id, evu.mag_event_id, evu.person_id, p.first_name || ' ' || p.last_name AS label FROM mag_event_visible_to_user evu INNER JOIN person p ON p.person_id = evu.person_id WHERE evu.company_id = {0} AND evu.mag_event_id = {1} AND evu.is_deleted = false", company_id, que_id);
+                MasterSQL = string.Format(@"SELECT evu.library_id, p.title AS label FROM cat_question_add_library evu INNER JOIN cat_question_library p ON p.id = evu.library_id WHERE evu.company_id = {0} AND evu.cat_que_id = {1} AND evu.is_deleted = false", company_id, que_id);
                 GetList = this.QueryContext<CATQuestionLibraryVisibleTo>(MasterSQL).ToList();
             }
             return GetList;
