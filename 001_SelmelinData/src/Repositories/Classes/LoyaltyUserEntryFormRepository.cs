@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using BTInfra.Data.Dapper;
+using Dapper;
 using System.Data.SqlClient;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Loyalty;
@@ -56,7 +57,7 @@ namespace SELMELIN.Data.Repositories.Classes
         public LoyaltyUserEntryForm RegisterUserEntryForm(LoyaltyUserEntryForm data)
         {
             string sql = string.Format(@"INSERT INTO loyalty_user_entry_form( first_name, last_name, company_title, contact_number, loyalty_id, create_user, create_date, last_user, last_update, company_id, tin, tax_auth, profession, addr_city, addr_postal_code, addr_road_name, addr_road_number, contact_manager, contact_email)
-						VALUES ( '{0}', '{1}', '{2}', '{3}', '{4}', {5}, now(), {5}, now(), {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}, {14}, {15})
+						VALUES ( '{0}', '{1}', '{2}', '{3}', '{4}', {5}, now(), {5}, now(), {6}, :tin, :tax_auth, :profession, :addr_city, :addr_postal_code, :addr_road_name, :addr_road_number, :contact_manager, :contact_email)
 						RETURNING *;",
                 data.first_name.Replace("'", "''"),
                 data.last_name.Replace("'", "''"),
@@ -64,17 +65,8 @@ namespace SELMELIN.Data.Repositories.Classes
                 data.contact_number.Replace("'", "''"),
                 data.loyalty_id.Replace("'", "''"),
                 data.create_user,
-                data.company_id,
-                SqlValue(data.tin),
-                SqlValue(data.tax_auth),
-                SqlValue(data.profession),
-                SqlValue(data.addr_city),
-                SqlValue(data.addr_postal_code),
-                SqlValue(data.addr_road_name),
-                SqlValue(data.addr_road_number),
-                SqlValue(data.contact_manager),
-                SqlValue(data.contact_email));
-            return QueryContext<LoyaltyUserEntryForm>(sql).FirstOrDefault();
+                data.company_id);
+            return context.conn.Query<LoyaltyUserEntryForm>(sql, data).FirstOrDefault();
         }
 
         public LoyaltyUserEntryForm UpdateUserEntryForm(LoyaltyUserEntryForm data)
@@ -87,15 +79,15 @@ namespace SELMELIN.Data.Repositories.Classes
 					contact_number = '{3}',
 					last_update = now(),
 					last_user = {4},
-					tin = {6},
-					tax_auth = {7},
-					profession = {8},
-					addr_city = {9},
-					addr_postal_code = {10},
-					addr_road_name = {11},
-					addr_road_number = {12},
-					contact_manager = {13},
-					contact_email = {14}
+					tin = :tin,
+					tax_auth = :tax_auth,
+					profession = :profession,
+					addr_city = :addr_city,
+					addr_postal_code = :addr_postal_code,
+					addr_road_name = :addr_road_name,
+					addr_road_number = :addr_road_number,
+					contact_manager = :contact_manager,
+					contact_email = :contact_email
 				WHERE form_id={5}
 				RETURNING *;",
                 data.first_name.Replace("'", "''"),
@@ -103,24 +95,8 @@ namespace SELMELIN.Data.Repositories.Classes
                 data.company_title.Replace("'", "''"),
                 data.contact_number.Replace("'", "''"),
                 data.last_user,
-                data.form_id,
-                SqlValue(data.tin),
-                SqlValue(data.tax_auth),
-                SqlValue(data.profession),
-                SqlValue(data.addr_city),
-                SqlValue(data.addr_postal_code),
-                SqlValue(data.addr_road_name),
-                SqlValue(data.addr_road_number),
-                SqlValue(data.contact_manager),
-                SqlValue(data.contact_email));
-            return QueryContext<LoyaltyUserEntryForm>(sql).FirstOrDefault();
-        }
-
-        private static string SqlValue(object value)
-        {
-            if (value == null)
-                return "NULL";
-            return "'" + value.ToString().Replace("'", "''") + "'";
+                data.form_id);
+            return context.conn.Query<LoyaltyUserEntryForm>(sql, data).FirstOrDefault();
         }
 
     }
