@@ -342,9 +342,6 @@ namespace SELMELIN.Data
                 bool isNewCompUser = false;
                 person person;
 
-                //is user already in the company?
-                company_people companyPeople = db.company_people.Where(cp => cp.person_id == Profile.person_id && cp.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
-
                 // Both comparisons ignore case, so the match is case-insensitive regardless of
                 // database collation.
                 person = db.person.Where(o => o.email.ToLower() == Profile.email.ToLower()).FirstOrDefault();
@@ -356,7 +353,8 @@ namespace SELMELIN.Data
 
                 if (person != null)
                 {
-                    companyPeople = db.company_people.Where(cp => cp.person_id == person.person_id && cp.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
+                    //is user already in the company?
+                    company_people companyPeople = db.company_people.Where(cp => cp.person_id == person.person_id && cp.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                     person_permissions pPermits = null;
                     // The log is prefilled with neutral values. It is stored only when active or
                     // user type actually change.
