@@ -452,20 +452,10 @@ namespace SELMELIN.Data
         {
             List<Generic_DropdownList> result = new List<Generic_DropdownList>();
             List<QuestionnaireCategory> prodCats;
-            string sql = "";
-            if (isPublishedOnly)
-            {
-                // This query returns the parent_id and "order" columns and skips deleted rows,
-                // so the hierarchy below can be built from it.
-                sql = String.Format(@"SELECT questionnaire_category_id,parent_id,description,"+'"'+"order"+'"'+@",company_id
+            // The table has no publish status, so isPublishedOnly reads the same rows. "order" is a
+            // reserved word in SQL, so the column name is double-quoted.
+            string sql = String.Format(@"SELECT questionnaire_category_id,parent_id,description,"+'"'+"order"+'"'+@",company_id
 							FROM questionnaire_category WHERE company_id={0} AND is_deleted=false", companyID);
-            }
-            else
-            {
-                // "order" is a reserved word in SQL, so the column name is double-quoted.
-                sql = String.Format(@"SELECT questionnaire_category_id,parent_id,description,"+'"'+"order"+'"'+@",company_id
-							FROM questionnaire_category WHERE company_id={0} AND is_deleted=false", companyID);
-            }
 
 
             using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
