@@ -150,7 +150,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
             // A zero company or product id returns an empty list without a query.
             if ((!company_id.Equals(0)) && (!product_id.Equals(0)))
             {
-                query = string.Format(@"SELECT name FROM mag_product WHERE id in (SELECT product_category_id FROM mag_product_suggested WHERE company_id = {0} AND product_id = {1})", company_id, product_id);
+                query = string.Format(@"SELECT description FROM mag_product_category WHERE id in (SELECT product_category_id FROM mag_product_multiple_category WHERE company_id = {0} AND product_id = {1} AND is_deleted = false)", company_id, product_id);
                 data = this.QueryContext<string>(query).ToList();
 
             }
