@@ -143,6 +143,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         {
             string sql = string.Format(@"SELECT * FROM mag_product WHERE id = {0} AND company_id = {1};", product_id, companyID);
             var result = QueryContext<ProductDetail>(sql).FirstOrDefault();
+            if (result == null)
+                return null;
             if (!result.is_auto_publish)
                 result.auto_publish_date = null;
             if (!result.is_auto_archive)
@@ -306,6 +308,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         {
             string sql = string.Format("SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mag_product p LEFT OUTER JOIN mag_product_person_favorite pf ON (p.id = pf.mag_product_id  AND pf.person_id={0})  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
             var results = QueryContext<ProductDetail>(sql).FirstOrDefault();
+            if (results == null)
+                return null;
             if (!results.is_auto_publish)
                 results.auto_publish_date = null;
             if (!results.is_auto_archive)
