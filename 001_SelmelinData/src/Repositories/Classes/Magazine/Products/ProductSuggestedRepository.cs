@@ -101,7 +101,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
             string sql = string.Empty;
             if (company_id != 0 && product_id != 0)
             {
-                sql = string.Format(@"SELECT name FROM mag_product WHERE id in (SELECT suggested_product_id FROM mag_product_suggested WHERE company_id = {0} AND product_id = {1})", company_id, product_id);
+                sql = string.Format(@"SELECT name FROM mag_product WHERE id in (SELECT suggested_product_id FROM mag_product_suggested WHERE company_id = {0} AND product_id = {1} AND is_deleted = false)", company_id, product_id);
                 dto = QueryContext<string>(sql).ToList();
             }
             return dto;
