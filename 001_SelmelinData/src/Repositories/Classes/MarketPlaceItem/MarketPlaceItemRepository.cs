@@ -548,7 +548,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
             List<MarketPlaceItemDetail> items = new List<MarketPlaceItemDetail>();
             // Single quotes in the search text are doubled before it goes into the LIKE patterns.
             string searchText = (username ?? "").Replace("'", "''");
-            strQuery = strQuery = string.Format(@"select id,title,item_full_title from marketplace_new_item_view where is_deleted = false and lower(title)like lower('%{0}%') or lower(item_full_title)like lower('%{0}%') or lower(item_code)like lower('%{0}%') or lower(item_group_name)like lower('%{0}%') or lower(item_category_name)like lower('%{0}%') or lower(item_family_name)like lower('%{0}%') or lower(item_subfamily_name)like lower('%{0}%') order by id asc;",searchText);
+            strQuery = strQuery = string.Format(@"select id,title,item_full_title from marketplace_new_item_view where is_deleted = false and (lower(title)like lower('%{0}%') or lower(item_full_title)like lower('%{0}%') or lower(item_code)like lower('%{0}%') or lower(item_group_name)like lower('%{0}%') or lower(item_category_name)like lower('%{0}%') or lower(item_family_name)like lower('%{0}%') or lower(item_subfamily_name)like lower('%{0}%')) order by id asc;",searchText);
                    
             List<MarketPlaceItemDetail> listAllItems = QueryContext<MarketPlaceItemDetail>(strQuery).ToList();
             
@@ -647,7 +647,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
                         id = data.id,
                         title = data.title,
                         store_price_value = data.store_price_value,
-                        image = (attachment != null) ? "data:image/png;base64," + System.Convert.ToBase64String(attachment.file_data) : "",
+                        image = (attachment != null && attachment.file_data != null) ? "data:image/png;base64," + System.Convert.ToBase64String(attachment.file_data) : "",
                     });
                 }
             }
@@ -703,7 +703,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
                         title = data.title,
                         description = data.description,
                         initial_price = itrem != null ? itrem.initial_price : 0,
-                        image = (attachment != null) ? "data:image/png;base64," + System.Convert.ToBase64String(attachment.file_data) : "",
+                        image = (attachment != null && attachment.file_data != null) ? "data:image/png;base64," + System.Convert.ToBase64String(attachment.file_data) : "",
                         item_manufacturer = data.item_manufacturer,
                         item_code = data.item_code,
                         comment1 = data.comment1,
@@ -731,7 +731,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
         /// </summary>
         public List<ItemDTO> GetItemByCategory(int company_id, int category_id, bool loadImage)
         {
-            string strQuery = string.Format(@"SELECT ma.id, ma. title,ma.item_full_title FROM marketplace_item_master ma LEFT JOIN marketplace_item_multiple_category mpmc ON mpmc.Item_id = ma.id WHERE ma.company_id = {0} AND mpmc.item_category_id = {1}  order by ma.last_update desc;", company_id, category_id);
+            string strQuery = string.Format(@"SELECT ma.id, ma. title,ma.item_full_title FROM marketplace_item_master ma LEFT JOIN marketplace_item_multiple_category mpmc ON mpmc.Item_id = ma.id WHERE ma.company_id = {0} AND mpmc.item_category_id = {1} AND ma.is_deleted = false  order by ma.last_update desc;", company_id, category_id);
             List<ItemView> items = QueryContext<ItemView>(strQuery).ToList();
 
             List<ItemDTO> itemDTO = new List<ItemDTO>();
