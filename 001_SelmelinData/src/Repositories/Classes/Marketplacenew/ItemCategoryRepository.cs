@@ -345,6 +345,15 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                         parent_id = cat.parent_id,
                         expanded = false,
                         folder = IsParent(allCategories, cat.id),
+                        ProductCategorySearchKeywords = eligibleSearchKeywords != null && eligibleSearchKeywords.Count > 0 ?
+                         eligibleSearchKeywords.Where(x => x.product_category_id == cat.id).Select(s => new ItemCategorySearchKeywordVM()
+                         {
+                             id = s.id,
+                             label = s.description,
+                             description = s.description,
+                             visible = true
+
+                         }).ToList() : new List<ItemCategorySearchKeywordVM>(),
                         children = getChildren(allCategories, eligibleSearchKeywords, cat.id)
                     });
                 }
@@ -474,11 +483,10 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
         {
             string breadcrumb = "";
 
-            // Walks up from category_id to the root through parent_id, then sorts by parent_id so
-            // the path reads root first. That order holds only while each ancestor has a smaller
-            // parent_id than its child; the root has parent_id 0. For example, with 7 (parent 3),
+            // Walks up from category_id to the root through parent_id, then sorts by the number of
+            // steps taken, largest first, so the path reads root first. For example, with 7 (parent 3),
             // 3 (parent 1), 1 (parent 0) the result is "1 > 3 > 7" by description.
-            string strBreadcrumbQuery = string.Format(@"with recursive tree(id, description, parent_id) as (select n.id, n.description, n.parent_id from marketplace_category n where n.id = {0} union all select n.id, n.description, n.parent_id from marketplace_category n join tree t on(n.id = t.parent_id)) select description from tree order by parent_id;", category_id);
+            string strBreadcrumbQuery = string.Format(@"with recursive tree(id, description, parent_id, depth) as (select n.id, n.description, n.parent_id, 0 from marketplace_category n where n.id = {0} union all select n.id, n.description, n.parent_id, t.depth + 1 from marketplace_category n join tree t on(n.id = t.parent_id)) select description from tree order by depth desc;", category_id);
 
             List<string> breadcrumbList = QueryContext<string>(strBreadcrumbQuery).ToList();
 
