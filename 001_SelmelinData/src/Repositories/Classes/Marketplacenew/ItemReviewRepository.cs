@@ -40,9 +40,9 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             get
             {
 
-                return @"INSERT INTO marketplace_item_reviews(code,description,vat,create_date,create_user,last_update,last_user,company_id,is_deleted,date_from,date_to,IsActive)
-						VALUES (:code,:description,:vat,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:date_from,:date_to,:IsActive)
-                        RETURNING id,code,description,vat,create_date,create_user,last_update,last_user,company_id,is_deleted,date_from,date_to,IsActive;";
+                return @"INSERT INTO marketplace_item_reviews(item_id,description,display_name,create_date,create_user,last_update,last_user,company_id,is_deleted,status,parent_id,rating)
+						VALUES (:item_id,:description,:display_name,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:status,:parent_id,:rating)
+                        RETURNING *;";
             }
         }
         public override string updateSql
@@ -50,9 +50,9 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             get
             {
                 return @"UPDATE marketplace_item_reviews 
-                            SET code=:code,description=:description,vat=:vat,last_update=:last_update,last_user=:last_user,date_from=:date_from,date_to=:date_to,IsActive=:IsActive
+                            SET code=:code,description=:description,vat=:vat,rating=:rating,last_update=:last_update,last_user=:last_user,date_from=:date_from,date_to=:date_to,IsActive=:IsActive
                          WHERE id=:id
-                            RETURNING id,code,description,vat,create_date,create_user,last_update,last_user,company_id,is_deleted,date_from,date_to,IsActive;";
+                            RETURNING id,code,description,vat,rating,create_date,create_user,last_update,last_user,company_id,is_deleted,date_from,date_to,IsActive;";
             }
         }
         public override string deleteSql
@@ -101,8 +101,8 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                
                 if (item_id > 0)
                 {
-                    var listquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user JOIN person_image pi ON pi.person_id = c.create_user WHERE  item_id = {0} OFFSET {1} LIMIT {2};", item_id, pageIndex, pageSize);
-                    var countquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name, p.city as city, c.item_id, c.comment_time, c.description, c.rating, pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user JOIN person_image pi ON pi.person_id = c.create_user WHERE  item_id = " + item_id + " order by c.id desc ; ");
+                    var listquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user left JOIN person_image pi ON pi.person_id = c.create_user WHERE c.is_deleted = false and item_id = {0} OFFSET {1} LIMIT {2};", item_id, pageIndex, pageSize);
+                    var countquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name, p.city as city, c.item_id, c.comment_time, c.description, c.rating, pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user left JOIN person_image pi ON pi.person_id = c.create_user WHERE c.is_deleted = false and item_id = " + item_id + " order by c.id desc ; ");
                     ItemReviews_DetailNodeDTOGrid = QueryContext<ItemReviews_DetailNodeDTO>(listquery).ToList();
                     totalRecordCount = QueryContext<ItemReviews_DetailNodeDTO>(countquery).Count();
                     
@@ -159,8 +159,8 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
 
                 if (item_id > 0)
                 {
-                    var listquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user JOIN person_image pi ON pi.person_id = c.create_user WHERE c.rating !=0 and item_id = {0} OFFSET {1} LIMIT {2};", item_id, pageIndex, pageSize);
-                    var countquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user JOIN person_image pi ON pi.person_id = c.create_user WHERE c.rating !=0 and item_id = " + item_id + " order by c.id desc ;");
+                    var listquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user left JOIN person_image pi ON pi.person_id = c.create_user WHERE c.is_deleted = false and c.rating !=0 and item_id = {0} OFFSET {1} LIMIT {2};", item_id, pageIndex, pageSize);
+                    var countquery = string.Format(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user left JOIN person_image pi ON pi.person_id = c.create_user WHERE c.is_deleted = false and c.rating !=0 and item_id = " + item_id + " order by c.id desc ;");
                     ItemReviews_DetailNodeDTOGrid = QueryContext<ItemReviews_DetailNodeDTO>(listquery).ToList();
                     totalRecordCount = QueryContext<ItemReviews_DetailNodeDTO>(countquery).Count();
 
@@ -211,8 +211,8 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             int pageSize = Convert.ToInt32(Paging.pageSize);
 
             int totalRecordCount = 0;
-            var listquery = string.Concat(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user JOIN person_image pi ON pi.person_id = c.create_user WHERE  item_id = ", item_id, " order by c.id desc ;");
-            var countquery = string.Concat(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user JOIN person_image pi ON pi.person_id = c.create_user WHERE  item_id = ", item_id, " order by c.id desc ;");
+            var listquery = string.Concat(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user left JOIN person_image pi ON pi.person_id = c.create_user WHERE c.is_deleted = false and item_id = ", item_id, " order by c.id desc OFFSET ", pageIndex, " LIMIT ", pageSize, ";");
+            var countquery = string.Concat(@"SELECT  CASE WHEN c.display_name::text = ''::text THEN p.first_name ELSE c.display_name END AS display_name,p.city as city, c.item_id,c.comment_time,c.description,c.rating,pi.image, mim.title as item_name FROM marketplace_item_reviews c INNER JOIN marketplace_item_master mim ON mim.id = c.item_id JOIN person p ON p.person_id = c.create_user left JOIN person_image pi ON pi.person_id = c.create_user WHERE c.is_deleted = false and item_id = ", item_id, " order by c.id desc ;");
             if (item_id != 0)
             {
                 ItemReviews_DetailNodeDTO = QueryContext<ItemReviews_DetailNodeDTO>(listquery).ToList();
@@ -364,6 +364,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                                 description='{1}',
                                 display_name='{2}',
                                
+                                rating='{8}',
                                 status='{3}',
                                 last_update=now(),
                                 last_user='{4}',
@@ -378,13 +379,14 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                             personID,
                             data.is_deleted,
                             data.id,
-                            data.parent_id
+                            data.parent_id,
+                            data.rating
 
                             );
             }
             var company = QueryContext<ItemReviews_Detail>(strsql).FirstOrDefault();
 
-            strsql1 = string.Format(@"SELECT count(id),AVG(rating) FROM marketplace_item_reviews WHERE item_id = {0};", data.item_id);
+            strsql1 = string.Format(@"SELECT count(id),AVG(rating) FROM marketplace_item_reviews WHERE is_deleted = false and item_id = {0};", data.item_id);
             var rating = QueryContext<itemReviewDTO>(strsql1).FirstOrDefault();
             ItemReviewDTO.Count = rating.Count;
             ItemReviewDTO.AVG = rating.AVG;
