@@ -120,6 +120,11 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             }
             else
             {
+                var existing = QueryContext<MarketplaceOrderDetail_Detail>(string.Format(@"SELECT * FROM market_place_order_detail WHERE id = {0} AND company_id = {1};",
+                                        data.id,
+                                        companyID)).FirstOrDefault();
+                if (existing == null)
+                    throw new UnauthorizedAccessException();
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
                 detail = Update(new MarketplaceOrderDetail(data));
