@@ -719,7 +719,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                         points = giftOrder.points,
                         total_point = GetOrderTotalPoint(giftOrder.id, companyId),
                         reward_type_id = giftOrder.reward_type_id,
-                        person_id = giftOrder.gift_id,
+                        person_id = giftOrder.person_id,
                         address_id = giftOrder.address_id,
                         default_pharmacy_id = giftOrder.default_pharmacy_id,
                         balance_points = giftOrder.balance_points,
