@@ -112,7 +112,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
            string query = string.Empty;
            if (create_user != 0)
            {
-               query = string.Format("UPDATE marketplace_vat SET active = false WHERE create_user = {0};", create_user);
+               query = string.Format("UPDATE marketplace_vat SET IsActive = false WHERE create_user = {0};", create_user);
 
                ExecuteQuery(query);
            }
