@@ -29,7 +29,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
 			{
 				// The per-row count only includes queue entries that have been read, so it is the
 				// number of people who read the notification, not the number delivered.
-				return @"SELECT *, (SELECT COUNT(mbnq.*) FROM mobileapp_background_notification_queue mbnq WHERE mbnq.is_read = true AND mbnq.background_notification_id = id) AS total_count FROM mobileapp_background_notification {where} {orderby} {page_offset} {page_limit};";
+				return @"SELECT *, (SELECT COUNT(mbnq.*) FROM mobileapp_background_notification_queue mbnq WHERE mbnq.is_read = true AND mbnq.background_notification_id = mobileapp_background_notification.id) AS total_count FROM mobileapp_background_notification {where} {orderby} {page_offset} {page_limit};";
 			}
 		}
 		
@@ -144,9 +144,9 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
 
         public List<BackgroundNotificationDetail> GetAllValidBackgroundNotification()
         {
-            // Filters on status only: it spans every company and includes soft-deleted rows that
-            // are still marked Active.
-            string Query = string.Format(@"SELECT * FROM mobileapp_background_notification WHERE status = {0};", (int)BackgroundNotificationStatus.Active);
+            // Filters on status and the soft-delete flag: it spans every company and skips
+            // soft-deleted rows even if they are still marked Active.
+            string Query = string.Format(@"SELECT * FROM mobileapp_background_notification WHERE status = {0} AND is_deleted IS NOT TRUE;", (int)BackgroundNotificationStatus.Active);
             var resultSet = QueryContext<BackgroundNotificationDetail>(Query);
 
             return resultSet.ToList();
