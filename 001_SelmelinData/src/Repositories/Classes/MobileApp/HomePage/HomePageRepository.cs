@@ -196,6 +196,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.HomePage
             foreach (var item in list)
             {
                 modulename = ((ModuleToRedirect)item.redirect_to_module).ToString();
+                catnameDTO = new CatnameDTO();
                 if (item.entity_id == 0 && item.entity_category_id > 0)
                 {
                     if (item.redirect_to_module == 1)
