@@ -110,6 +110,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
             {
                 data.last_update = System.DateTime.Now;
                 data.last_user = personID;
+                data.person_id = personID;
                 _result = new NotificationPreferences(data);
                 _result = this.Update(_result);
             }
