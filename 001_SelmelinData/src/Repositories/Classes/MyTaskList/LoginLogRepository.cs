@@ -33,9 +33,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
 
         public override string updateSql =>
             @"UPDATE app_login_log 
-                            SET title=:title, description=:description, assignment_type=:assignment_type, priority=:priority, lib_id=:lib_id, is_active=:is_active,is_quality=:is_quality,is_time=:is_time,is_status=:is_status,is_date=:is_date,comments=:comments,true_false=:true_false,estimated_time=:estimated_time,is_comments=:is_comments
+                            SET person_id=:person_id, project_name=:project_name, login_time=:login_time, ms_response=:ms_response, isMS_Login=:isMS_Login
                          WHERE id=:id
-                            RETURNING id,description,assignment_type,estimated_time,priority,parent_task_id,title,lib_id,is_active,create_date,create_user,last_update,last_user,company_id,is_deleted,is_quality,is_time,is_status,is_date,comments,true_false,is_comments;";
+                            RETURNING id,person_id,project_name,login_time,ms_response,isMS_Login,company_id;";
 
         public override string deleteSql =>
             @"DELETE FROM app_login_log WHERE id=:id;";
