@@ -62,7 +62,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
 				// create_user, create_date, company_id, parent_task_id and is_deleted are left out
 				// of SET, so an update cannot move a template to another company or undelete it.
 				return @"UPDATE task_template 
-                            SET title=:title, description=:description, assignment_type=:assignment_type, priority=:priority, lib_id=:lib_id, is_active=:is_active,is_quality=:is_quality,is_time=:is_time,is_status=:is_status,is_date=:is_date,comments=:comments,true_false=:true_false,estimated_time=:estimated_time,is_comments=:is_comments
+                            SET title=:title, description=:description, assignment_type=:assignment_type, priority=:priority, lib_id=:lib_id, is_active=:is_active,is_quality=:is_quality,is_time=:is_time,is_status=:is_status,is_date=:is_date,comments=:comments,true_false=:true_false,estimated_time=:estimated_time,is_comments=:is_comments,last_update=now(),last_user=:last_user
                          WHERE id=:id
                             RETURNING id,description,assignment_type,estimated_time,priority,parent_task_id,title,lib_id,is_active,create_date,create_user,last_update,last_user,company_id,is_deleted,is_quality,is_time,is_status,is_date,comments,true_false,is_comments;";
 			}
@@ -212,11 +212,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
 
         /// <summary>
         /// Lib_id is a comma-separated list. Entries that do not parse as a long are dropped; for
-        /// example, "3, x,7" becomes "3,7". If nothing survives, the IN list is empty.
+        /// example, "3, x,7" becomes "3,7". If nothing survives, an empty list is returned without querying.
         /// </summary>
         public List<TaskTemplateDetail> GetTaskTemplate(int company, string Lib_id)
         {
             var idList = string.Join(",", (Lib_id ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => { long n; return long.TryParse(s, out n); }));
+            if (idList.Length == 0)
+                return new List<TaskTemplateDetail>();
             var Query = string.Format("SELECT * FROM task_template WHERE company_id = {0} and id in ({1}) and is_deleted = false ;", company, idList);
             var output = QueryContext<TaskTemplateDetail>(Query);
 
