@@ -56,7 +56,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                 // set in UpsertTarget are not what gets stored on insert.
                 return @"INSERT INTO mywallet_entries_targets(target_type,target_id,create_date,create_user,last_update,last_user,company_id,is_deleted,mywallet_entries_id,type,order_no)
 						VALUES (:target_type,:target_id,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:mywallet_entries_id,:type,:order_no)
-                        RETURNING id,target_type,target_id,create_date,create_user,last_update,last_user,company_id,is_deleted,mywallet_entries_id,order_no;";
+                        RETURNING id,target_type,target_id,create_date,create_user,last_update,last_user,company_id,is_deleted,mywallet_entries_id,type,order_no;";
             }
         }
 
@@ -70,7 +70,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                 return @"UPDATE mywallet_entries_targets 
                             SET target_type=:target_type, target_id=:target_id ,last_update =:last_update,last_user =:last_user,type=:type,order_no=:order_no
                          WHERE id=:id
-                            RETURNING id,target_type,target_id,create_date,create_user,last_update,last_user,company_id,is_deleted,mywallet_entries_id,order_no;";
+                            RETURNING id,target_type,target_id,create_date,create_user,last_update,last_user,company_id,is_deleted,mywallet_entries_id,type,order_no;";
             }
         }
 
