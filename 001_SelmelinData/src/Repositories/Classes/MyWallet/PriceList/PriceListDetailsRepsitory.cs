@@ -48,7 +48,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
                 // placed on the object before Insert are not the ones stored.
                 return @"INSERT INTO mywallet_pricelists_detail(pricelist_header_id,comment,create_date,create_user,last_update,last_user,company_id,is_deleted,Item_ID,date_from,date_to,Reward_type_id,price_list_value,initial_price,reward_value,isactive)
 				VALUES (:pricelist_header_id,:comment,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:Item_ID,:date_from,:date_to,:Reward_type_id,:price_list_value,:initial_price,:reward_value,:isactive)
-                        RETURNING id,pricelist_header_id,comment,create_date,create_user,last_update,last_user,company_id,is_deleted,Item_ID,date_from,date_to,Reward_type_id,price_list_value,:initial_price,:reward_value,isactive;";
+                        RETURNING id,pricelist_header_id,comment,create_date,create_user,last_update,last_user,company_id,is_deleted,Item_ID,date_from,date_to,Reward_type_id,price_list_value,initial_price,reward_value,isactive;";
             }
         }
         public override string updateSql
