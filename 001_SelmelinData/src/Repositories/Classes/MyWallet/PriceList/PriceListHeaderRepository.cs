@@ -112,7 +112,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
         public List<Generic_DropdownList> GetPriceListHeaderList(int company_id)
         {
             var itemlist = new List<Generic_DropdownList>();
-            var qry = string.Format("SELECT id,target_type FROM mywallet_pricelists_header WHERE company_id = {0} and is_deleted = false;", company_id);
+            var qry = string.Format("SELECT id,target_type,pricelist_description FROM mywallet_pricelists_header WHERE company_id = {0} and is_deleted = false;", company_id);
             var pricelistList = QueryContext<PriceListHeader_Detail>(qry).ToList();
             foreach (var item in pricelistList)
             {
