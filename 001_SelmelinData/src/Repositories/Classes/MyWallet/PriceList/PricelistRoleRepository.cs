@@ -53,9 +53,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
             get
             {
                 return @"UPDATE mywallet_pricelists_roles 
-                            SET pricelist_description=:pricelist_description, comment=:comment ,last_update =:last_update,last_user =:last_user,marketplace=:marketplace,store=:store,Isactive=:Isactive
+                            SET role_id=:role_id,pricelist_detail_id=:pricelist_detail_id,last_update =:last_update,last_user =:last_user,IsActive=:IsActive
                          WHERE id=:id
-                            RETURNING id,pricelist_header_id,pricelist_header_id,create_date,create_user,last_update,last_user,company_id,is_deleted,role_id;";
+                            RETURNING id,pricelist_header_id,create_date,create_user,last_update,last_user,company_id,is_deleted,role_id,IsActive,pricelist_detail_id;";
             }
         }
         public override string deleteSql
