@@ -38,7 +38,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             get
             {
                 return @"INSERT INTO marketplace_item_subfamily(title,description,active,create_date,create_user,last_update,last_user,company_id,is_deleted,marketplace_item_family_id)
-						VALUES (:title,:description,active,now(),:create_user,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:marketplace_item_family_id)
+						VALUES (:title,:description,:active,now(),:create_user,now(),:last_user,:company_id,:is_deleted,:marketplace_item_family_id)
                         RETURNING id,title,description,active,create_date,create_user,last_update,last_user,company_id,is_deleted,marketplace_item_family_id;";
             }
         }
@@ -76,9 +76,10 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
                                       active='{2}',
                                       last_update=now(),
                                       last_user='{3}',
-                                      is_deleted='{4}'
+                                      is_deleted='{4}',
+                                      marketplace_item_family_id='{6}'
                                WHERE id='{5}'
-                                  RETURNING *;", EscapeSql(data.title), EscapeSql(data.description), data.active, personID, data.is_deleted, data.id);
+                                  RETURNING *;", EscapeSql(data.title), EscapeSql(data.description), data.active, personID, data.is_deleted, data.id, data.marketplace_item_family_id);
             }
 
             return QueryContext<MarketPlaceSubFamilyDetail>(query).FirstOrDefault();
