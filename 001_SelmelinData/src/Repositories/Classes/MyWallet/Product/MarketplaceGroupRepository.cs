@@ -38,7 +38,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             get
             {
                 return @"INSERT INTO marketplace_item_group(title,description,active,create_date,create_user,last_update,last_user,company_id,is_deleted)
-						VALUES (:title,:description,active,now(),:create_user,now(),:create_user,now(),:last_user,:company_id,:is_deleted)
+						VALUES (:title,:description,:active,now(),:create_user,now(),:last_user,:company_id,:is_deleted)
                         RETURNING id,title,description,active,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
