@@ -127,7 +127,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
 
 			if (company_id != 0 && product_id != 0)
 			{
-				sql = String.Format(@"SELECT name FROM mywallet_product WHERE id in (SELECT product_category_id FROM mywallet_product_suggested WHERE company_id = {0} AND product_id = {1})",
+				sql = String.Format(@"SELECT description FROM mywallet_product_category WHERE id in (SELECT product_category_id FROM mywallet_product_multiple_category WHERE company_id = {0} AND product_id = {1} AND is_deleted = false)",
 																						   company_id, product_id);
 
 				list = QueryContext<string>(sql).ToList();
