@@ -133,7 +133,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
                 {
                     // The inner join leaves out prices whose rewardtype_id has no row in
                     // mywallet_reward_type.
-                    string psql = "SELECT c.*, mywallet_reward_type.title as rewardtype_name FROM mywallet_product_redemption_price c inner join mywallet_reward_type on mywallet_reward_type.id = c.rewardtype_id WHERE product_id = " + id + " and c.is_deleted = false";
+                    string psql = "SELECT c.*, mywallet_reward_type.title as rewardtype_name FROM mywallet_product_redemption_price c inner join mywallet_reward_type on mywallet_reward_type.id = c.rewardtype_id WHERE product_id = " + id + " and c.company_id = " + companyID + " and c.is_deleted = false";
 
                     list = QueryContext<MyWalletProductRedemptionPricingDetail>(psql).ToList();
                 }
