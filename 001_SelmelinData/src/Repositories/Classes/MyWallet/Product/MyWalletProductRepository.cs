@@ -155,6 +155,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
         {
             var strSQL = String.Format(@"SELECT * FROM mywallet_product WHERE id = {0} AND company_id = {1};", product_id, companyID);
             MyWalletProductDetail model = base.QueryContext<MyWalletProductDetail>(strSQL).FirstOrDefault();
+            if (model == null)
+                return null;
 
             if (!model.is_auto_publish)
                 model.auto_publish_date = null;
@@ -278,7 +280,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
                         favorite = favdt == null ? 0 : 1,
                         price = _sPrices != string.Empty ? _sPrices : "",
                         code = cat.code,
-                        image = imgdt != null ? "data:image/png;base64," + Convert.ToBase64String(imgdt.file_data) : ""
+                        image = imgdt != null && imgdt.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(imgdt.file_data) : ""
                     });
                 }
             }
@@ -344,7 +346,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
                         favorite = favdt == null ? 0 : 1,
                         price = _sPrices != string.Empty ? _sPrices : "",
                         code = cat.code,
-                        image = imgdt != null ? "data:image/png;base64," + Convert.ToBase64String(imgdt.file_data) : "",
+                        image = imgdt != null && imgdt.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(imgdt.file_data) : "",
                         character_information = cat.character_information,
                         character_ingredients = cat.character_ingredients
                     });
@@ -427,7 +429,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
 
         public List<MyWallwtProductDTO> GetFavoriteProducts(int company_id, int person_id)
         {
-            var strSQL = String.Format(@"SELECT ma.id,ma.total_favorites ,ma.min_favorite, ma.name as title, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final  FROM mywallet_product ma LEFT JOIN mywallet_product_person_favorite mppf ON mppf.mywallet_product_id = ma.id WHERE mppf.company_id = {0} AND mppf.person_id = {1} group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
+            var strSQL = String.Format(@"SELECT ma.id,ma.total_favorites ,ma.min_favorite, ma.name as title, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final  FROM mywallet_product ma LEFT JOIN mywallet_product_person_favorite mppf ON mppf.mywallet_product_id = ma.id WHERE mppf.company_id = {0} AND mppf.person_id = {1} AND mppf.is_deleted = false group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
             var productlist = base.QueryContext<MyWalletProductView>(strSQL).ToList();
             List<MyWallwtProductDTO> lst = new List<MyWallwtProductDTO>();
             var imgList = new List<MyWalletProductAttachment>();
@@ -484,9 +486,11 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
 
         public MyWalletProductDetail GetProductDetail(int product_id, int companyID, int personid)
         {
-            var strSQL = String.Format(@"SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mywallet_product p LEFT OUTER JOIN mywallet_product_person_favorite pf ON (p.id = pf.mywallet_product_id  AND pf.person_id={0})  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
+            var strSQL = String.Format(@"SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mywallet_product p LEFT OUTER JOIN mywallet_product_person_favorite pf ON (p.id = pf.mywallet_product_id  AND pf.person_id={0} AND pf.is_deleted = false)  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
 
             MyWalletProductDetail model = base.QueryContext<MyWalletProductDetail>(strSQL).FirstOrDefault();
+            if (model == null)
+                return null;
 
             if (!model.is_auto_publish)
                 model.auto_publish_date = null;
