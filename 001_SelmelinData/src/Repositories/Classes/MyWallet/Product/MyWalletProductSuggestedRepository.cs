@@ -68,15 +68,15 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             }
             else
             {
-                // Only the row id selects the row; company_id is not rewritten here.
+                // The row id and the caller's company select the row; company_id is not rewritten here.
                 sql = string.Format(@"UPDATE mywallet_product_suggested 
                             SET product_id='{0}',
                                 suggested_product_id='{1}',
                                 last_update=now(),
                                 last_user='{2}',
                                 is_deleted='{3}'
-                         WHERE id='{4}'
-                            RETURNING *;", data.product_id, data.suggested_product_id, personID, data.is_deleted, data.id);
+                         WHERE id='{4}' AND company_id='{5}'
+                            RETURNING *;", data.product_id, data.suggested_product_id, personID, data.is_deleted, data.id, companyID);
             }
             // Returns null when the update matches no row.
             return QueryContext<MyWalletProductSuggested>(sql).FirstOrDefault();
@@ -103,9 +103,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             string sql = String.Empty;
             if (company_id != 0 && product_id != 0)
             {
-                // Names come from mag_product, not mywallet_product, and deleted suggestion rows
-                // are not filtered out here.
-                sql = string.Format(@"SELECT name FROM mag_product WHERE id in (SELECT suggested_product_id FROM mywallet_product_suggested WHERE company_id = {0} AND product_id = {1})", company_id, product_id);
+                // Names come from mag_product, not mywallet_product; deleted suggestion rows are
+                // left out.
+                sql = string.Format(@"SELECT name FROM mag_product WHERE id in (SELECT suggested_product_id FROM mywallet_product_suggested WHERE company_id = {0} AND product_id = {1} AND is_deleted = false)", company_id, product_id);
                 productSuggestedList = QueryContext<string>(sql).ToList();
             }
             return productSuggestedList;
