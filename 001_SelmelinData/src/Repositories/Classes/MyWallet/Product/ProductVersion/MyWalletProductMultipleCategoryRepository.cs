@@ -132,8 +132,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
         }
 
         /// <summary>
-        /// Returns an empty list when either id is 0. Otherwise it returns the names picked out by
-        /// this subquery on the suggested table.
+        /// Returns an empty list when either id is 0. Otherwise it returns the titles of the
+        /// product's categories; soft-deleted links are left out.
         /// </summary>
         public List<string> GetExistingProductCategoryTitle(int company_id, int product_id)
         {
@@ -143,7 +143,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 
             if (company_id != 0 && product_id != 0)
             {
-                queryString = string.Format(@"SELECT name FROM mywallet_version_history_product WHERE id in (SELECT product_category_id FROM mywallet_version_history_product_suggested WHERE company_id = {0} AND product_id = {1})", company_id, product_id);
+                queryString = string.Format(@"SELECT description FROM mywallet_product_category WHERE id in (SELECT product_category_id FROM mywallet_version_history_product_multiple_category WHERE company_id = {0} AND product_id = {1} AND is_deleted = false)", company_id, product_id);
                 returnList = QueryContext<string>(queryString).ToList();
             }
 
