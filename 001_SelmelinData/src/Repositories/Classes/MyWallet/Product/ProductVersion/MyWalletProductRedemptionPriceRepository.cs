@@ -119,7 +119,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
                 List<MyWalletProductRedemptionPricingDetail> redemptionDetails = new List<MyWalletProductRedemptionPricingDetail>();
                 if (id > 0)
                 {
-                    var query = "SELECT c.*, mywallet_reward_type.title as rewardtype_name FROM mywallet_version_history_product_redemption_price c inner join mywallet_reward_type on mywallet_reward_type.id = c.rewardtype_id WHERE product_id = " + id + " and c.is_deleted = false";
+                    var query = "SELECT c.*, mywallet_reward_type.title as rewardtype_name FROM mywallet_version_history_product_redemption_price c inner join mywallet_reward_type on mywallet_reward_type.id = c.rewardtype_id WHERE product_id = " + id + " and c.company_id = " + companyID + " and c.is_deleted = false";
                     redemptionDetails = this.QueryContext<MyWalletProductRedemptionPricingDetail>(query).ToList();
                 }
 
