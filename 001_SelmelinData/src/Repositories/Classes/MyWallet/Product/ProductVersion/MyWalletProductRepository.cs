@@ -129,6 +129,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
         {
             string sqlstr = string.Format("SELECT * FROM mywallet_version_history_product WHERE version_id = {0} AND product_id = {1} AND company_id = {2};", versionid, product_id, companyID);
             MyWalletProductDetail masterRec = QueryContext<MyWalletProductDetail>(sqlstr).FirstOrDefault();
+            if (masterRec == null) { return null; }
             if (!masterRec.is_auto_publish) { masterRec.auto_publish_date = null; }
             if (!masterRec.is_auto_archive) { masterRec.auto_archive_date = null; }
             return masterRec;
@@ -224,7 +225,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
                         min_favorite = cat.min_favorite,
                         favorite = fav == null ? 0 : 1,
                         price = RedemptionPriceLbl != string.Empty ? RedemptionPriceLbl : "",
-                        image = media != null ? "data:image/png;base64," + Convert.ToBase64String(media.file_data) : ""
+                        image = media != null && media.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(media.file_data) : ""
 
                     });
                 }
@@ -304,7 +305,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
         public List<MyWallwtProductDTO> GetFavoriteProducts(int company_id, int person_id)
         {
             string sqlStr = string.Format("SELECT ma.id,ma.total_favorites ,ma.min_favorite, ma.name as title, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final  FROM mywallet_version_history_product ma LEFT JOIN mywallet_version_history_product_person_favorite mppf ON mppf.mywallet_product_id = ma.id " +
-                "WHERE mppf.company_id = {0} AND mppf.person_id = {1} group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
+                "WHERE mppf.company_id = {0} AND mppf.person_id = {1} AND mppf.is_deleted = false group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
 
             var Response = QueryContext<MyWalletProductView>(sqlStr).ToList();
             var rList = new List<MyWallwtProductDTO>();
@@ -365,8 +366,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 
         public MyWalletProductDetail GetProductDetail(int product_id, int companyID, int personid)
         {
-            string sqlstr = string.Format("SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mywallet_version_history_product p LEFT OUTER JOIN mywallet_version_history_product_person_favorite pf ON (p.id = pf.mywallet_product_id  AND pf.person_id={0})  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
+            string sqlstr = string.Format("SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mywallet_version_history_product p LEFT OUTER JOIN mywallet_version_history_product_person_favorite pf ON (p.id = pf.mywallet_product_id  AND pf.person_id={0} AND pf.is_deleted = false)  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
             MyWalletProductDetail masterRec = QueryContext<MyWalletProductDetail>(sqlstr).FirstOrDefault();
+            if (masterRec == null) { return null; }
             if (!masterRec.is_auto_publish) { masterRec.auto_publish_date = null; }
             if (!masterRec.is_auto_archive) { masterRec.auto_archive_date = null; }
             return masterRec;
