@@ -55,8 +55,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
                                 last_update=now(),
                                 last_user='{2}',
                                 is_deleted='{3}'
-                         WHERE id='{4}'
-                            RETURNING *;", data.product_id, data.suggested_product_id, personID, data.is_deleted, data.id);
+                         WHERE id='{4}' AND company_id='{5}'
+                            RETURNING *;", data.product_id, data.suggested_product_id, personID, data.is_deleted, data.id, companyID);
             }
 
             return QueryContext<MyWalletProductSuggested>(sqlstr).FirstOrDefault();
@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 
             if (company_id != 0 && product_id != 0)
             {
-                sqlstr = string.Format(@"SELECT name FROM mag_product WHERE id in (SELECT suggested_product_id FROM mywallet_version_history_product_suggested WHERE company_id = {0} AND product_id = {1})", company_id, product_id);
+                sqlstr = string.Format(@"SELECT name FROM mag_product WHERE id in (SELECT suggested_product_id FROM mywallet_version_history_product_suggested WHERE company_id = {0} AND product_id = {1} AND is_deleted = false)", company_id, product_id);
                 entities = QueryContext<string>(sqlstr).ToList();
             }
             return entities;
