@@ -74,6 +74,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Redemption
             }
             else
             {
+                if (GetRedemptionlistdata(data.id, companyID) == null)
+                    return null;
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
                 detail = new RedemptionHeader(data);
@@ -102,7 +104,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Redemption
                 var result = new RedemptionHeader_Detail();
                 if (id > 0)
                 {
-                    query = "SELECT c.* FROM mywallet_redemption_header c WHERE id = " + id;
+                    query = "SELECT c.* FROM mywallet_redemption_header c WHERE id = " + id + " AND c.company_id = " + companyID;
                     result = QueryContext<RedemptionHeader_Detail>(query).FirstOrDefault();
                 }
                 return result;
