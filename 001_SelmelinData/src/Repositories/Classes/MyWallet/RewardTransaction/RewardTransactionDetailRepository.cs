@@ -294,9 +294,10 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                     var sql3 = String.Format(@"select * from mywallet_balance where wallet_id = {0} and reward_type_id = {1} 
                                           and company_id = {2} and poi_id = {3}  ;", wallet_id, reward_type_id, companyID, poi_id);
 
-                    // The existence check filters by company and poi, but the UPDATEs below match
-                    // only wallet_id and reward_type_id. They therefore change every row of that
-                    // wallet and reward type, including every month and poi in mywallet_balance.
+                    // The existence check filters by company and poi. The approved UPDATEs below
+                    // match the same keys, the monthly one only for the current month. The pending
+                    // UPDATEs match only wallet_id and reward_type_id, so they change every row of
+                    // that wallet and reward type, including every month and poi in mywallet_balance.
                     if (QueryContext<WalletBalance>(sql3).FirstOrDefault() != null)
                     {
                         // Only a detail that is approved both as a transaction and by approval
@@ -304,10 +305,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                         // columns.
                         if (transaction_status_id == Convert.ToInt32(TransactionStatus.APPROVED) && approval_status_id == Convert.ToInt32(ApprovalStatus.APPROVED))
                         {
-                            strSql = string.Format("UPDATE mywallet_balance_current SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue);
-                            strSql2 = string.Format("UPDATE mywallet_balance SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue);
+                            strSql = string.Format("UPDATE mywallet_balance_current SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id);
+                            strSql2 = string.Format("UPDATE mywallet_balance SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7} and month = {8} and year = {9};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id, DateTime.Now.Month, DateTime.Now.Year);
                             ExecuteQuery(strSql);
-                            ExecuteQuery(strSql2);
+                            // The first amount of a new month opens that month's row.
+                            if (ExecuteQuery(strSql2) == 0)
+                                ExecuteQuery(string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
+                                           "SELECT max(id),0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{5},{6},{7} FROM mywallet_balance_current WHERE wallet_id = {1} and reward_type_id = {2} and company_id = {4};", value, wallet_id, reward_type_id, personID, companyID, DateTime.Now.Month, DateTime.Now.Year, poi_id));
                         }
                         else
                         {
@@ -334,8 +338,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                         else
                         {
                             // A pending first entry puts the amount in the pending columns of the
-                            // current row. The monthly insert below still writes it to the
-                            // approved columns.
+                            // current row. The monthly insert below does the same.
                             strSql = string.Format("INSERT into mywallet_balance_current (entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted,poi_id)" +
                                           "VALUES(0,{1},{2},0,0,0,{0},{0},0, now(),{3}, now(),{3},{4},false,{5}); ", value, wallet_id, reward_type_id, personID, companyID, poi_id);
                             ExecuteQuery(strSql);
@@ -343,7 +346,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                                             and company_id = {2} order by id desc limit 1;", wallet_id, reward_type_id, companyID);
                             var current_data = QueryContext<WalletBalance>(sql4).FirstOrDefault();
                             strSql2 = string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
-                                          "VALUES({5},0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{6},{7},{8}); ", value, wallet_id, reward_type_id, personID, companyID, current_data.id, DateTime.Now.Month, DateTime.Now.Year, poi_id);
+                                          "VALUES({5},0,{1},{2},0,0,0,{0},{0},0, now(),{3}, now(),{3},{4},false,{6},{7},{8}); ", value, wallet_id, reward_type_id, personID, companyID, current_data.id, DateTime.Now.Month, DateTime.Now.Year, poi_id);
                             ExecuteQuery(strSql2);
                         }
                     }
@@ -438,16 +441,17 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                         }
                         else
                         {
-                            // This fallback always inserts the amount as approved, even when the
-                            // new statuses are pending.
+                            // This fallback inserts the amount into the approved or pending
+                            // columns according to the new statuses.
+                            bool newApproved = transaction_status_id == Convert.ToInt32(TransactionStatus.APPROVED) && approval_status_id == Convert.ToInt32(ApprovalStatus.APPROVED);
                             strSql = string.Format("INSERT into mywallet_balance_current (entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted,poi_id)" +
-                                               "VALUES(0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{5}); ", value, wallet_id, reward_type_id, personID, companyID, poi_id);
+                                               "VALUES(0,{1},{2},{6},{6},0,{7},{7},0, now(),{3}, now(),{3},{4},false,{5}); ", value, wallet_id, reward_type_id, personID, companyID, poi_id, newApproved ? value : 0m, newApproved ? 0m : value);
                             ExecuteQuery(strSql);
                             var sql4 = String.Format(@"select * from mywallet_balance_current where wallet_id = {0} and reward_type_id = {1} 
                                             and company_id = {2} order by id desc limit 1;", wallet_id, reward_type_id, companyID);
                             var current_data = QueryContext<WalletBalance>(sql4).FirstOrDefault();
                             strSql2 = string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
-                                           "VALUES({5},0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{6},{7},{8}); ", value, wallet_id, reward_type_id, personID, companyID, current_data.id, DateTime.Now.Month, DateTime.Now.Year, poi_id);
+                                           "VALUES({5},0,{1},{2},{9},{9},0,{10},{10},0, now(),{3}, now(),{3},{4},false,{6},{7},{8}); ", value, wallet_id, reward_type_id, personID, companyID, current_data.id, DateTime.Now.Month, DateTime.Now.Year, poi_id, newApproved ? value : 0m, newApproved ? 0m : value);
                             ExecuteQuery(strSql2);
                         }
                     }
@@ -503,10 +507,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                     {
                         if (transaction_status_id == Convert.ToInt32(TransactionStatus.APPROVED) && approval_status_id == Convert.ToInt32(ApprovalStatus.APPROVED))
                         {
-                            strSql = string.Format("UPDATE mywallet_balance_current SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue);
-                            strSql2 = string.Format("UPDATE mywallet_balance SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue);
+                            strSql = string.Format("UPDATE mywallet_balance_current SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id);
+                            strSql2 = string.Format("UPDATE mywallet_balance SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7} and month = {8} and year = {9};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id, DateTime.Now.Month, DateTime.Now.Year);
                             ExecuteQuery(strSql);
-                            ExecuteQuery(strSql2);
+                            // The first amount of a new month opens that month's row.
+                            if (ExecuteQuery(strSql2) == 0)
+                                ExecuteQuery(string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
+                                           "SELECT max(id),0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{5},{6},{7} FROM mywallet_balance_current WHERE wallet_id = {1} and reward_type_id = {2} and company_id = {4};", value, wallet_id, reward_type_id, personID, companyID, DateTime.Now.Month, DateTime.Now.Year, poi_id));
                         }
                         else
                         {
@@ -539,7 +546,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                                             and company_id = {2} order by id desc limit 1;", wallet_id, reward_type_id, companyID);
                             var current_data = QueryContext<WalletBalance>(sql4).FirstOrDefault();
                             strSql2 = string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
-                                          "VALUES({5},0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{6},{7},{8}); ", value, wallet_id, reward_type_id, personID, companyID, current_data.id, DateTime.Now.Month, DateTime.Now.Year, poi_id);
+                                          "VALUES({5},0,{1},{2},0,0,0,{0},{0},0, now(),{3}, now(),{3},{4},false,{6},{7},{8}); ", value, wallet_id, reward_type_id, personID, companyID, current_data.id, DateTime.Now.Month, DateTime.Now.Year, poi_id);
                             ExecuteQuery(strSql2);
                         }
                     }
@@ -718,10 +725,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
 
             if (mywallet_reward_trans_header_id != 0)
             {
-                // This includes details already soft-deleted, because is_deleted is not filtered.
-                // A header whose details were partly removed earlier will have those amounts
-                // subtracted a second time.
-                var sql = String.Format(@"select reward_value, wallet_id, reward_type_id, transaction_status_id, approval_status_id from mywallet_reward_trans_detail where mywallet_reward_trans_header_id = {0};"
+                // Details already soft-deleted are skipped, because their amounts were removed
+                // when they were deleted individually.
+                var sql = String.Format(@"select reward_value, wallet_id, reward_type_id, transaction_status_id, approval_status_id from mywallet_reward_trans_detail where mywallet_reward_trans_header_id = {0} and is_deleted is not true;"
                                             , mywallet_reward_trans_header_id);
                 amount = QueryContext<RewardTransactionDetailDetail>(sql).ToList();
 
