@@ -153,14 +153,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
         {
             var user_id = Convert.ToInt32(userid);
             var Reward_Type_Id = Convert.ToInt32(reward_type_id);
-            // In SQL, AND binds tighter than OR. This condition therefore reads "wallet matches,
-            // or (reward type matches and not deleted)": rows for the wallet are returned even
-            // when they are deleted. Convert.ToInt32 throws on non-numeric input and turns null
+            // Rows must match both the wallet and the reward type, and must not be deleted.
+            // Convert.ToInt32 throws on non-numeric input and turns null
             // into 0.
             var sql = string.Format(@"select det.mywallet_reward_trans_header_id from mywallet_reward_trans_detail det
                                             inner join person p on p.person_id =  det.wallet_id
                                             inner join mywallet_reward_type_header reward on reward.id = det.reward_type_id
-                                            where det.wallet_id = {0} or det.reward_type_id ={1}  and det.is_deleted = false order by det.id asc;", user_id, Reward_Type_Id);
+                                            where det.wallet_id = {0} and det.reward_type_id ={1}  and det.is_deleted = false order by det.id asc;", user_id, Reward_Type_Id);
             return QueryContext<idDTO>(sql).ToList();
         }
 
