@@ -141,16 +141,16 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                                             where operator = 1 and wallet_id = {0} and detail.is_deleted = false and detail.transaction_status_id = {1} 
                                             and detail.approval_status_id = {2} and detail.reward_type_id = {3};"
                                                  , user_id, Convert.ToInt32(TransactionStatus.Completed), Convert.ToInt32(ApprovalStatus.Approved), reward_type_id);
-            // The sums are read as int, so a fractional reward_value total cannot be held here
-            // even though Balance_Value is a decimal.
-            int Addvalue = QueryContext<int>(sql).FirstOrDefault();
+            // The sums are read as decimal, so a fractional reward_value total is held here
+            // and carried into Balance_Value.
+            decimal Addvalue = QueryContext<decimal>(sql).FirstOrDefault();
             sql = string.Format(@"select case when sum(reward_value) != 0 then sum(reward_value) else 0 end as subtractvalue from mywallet_reward_trans_detail detail
                                             inner join mywallet_reward_trans_header header on header.id = detail.mywallet_reward_trans_header_id
                                             inner join transaction_type on transaction_type.id = header.transaction_type 
                                             where operator = 2 and wallet_id = {0} and detail.is_deleted = false and detail.transaction_status_id = {1} 
                                             and detail.approval_status_id = {2} and detail.reward_type_id = {3};"
                                             , user_id, Convert.ToInt32(TransactionStatus.Completed), Convert.ToInt32(ApprovalStatus.Approved), reward_type_id);
-            int subtractvalue = QueryContext<int>(sql).FirstOrDefault();
+            decimal subtractvalue = QueryContext<decimal>(sql).FirstOrDefault();
             Balance_Value = Addvalue - subtractvalue;
             // The same value is written to every month row of mywallet_balance for this wallet and
             // type, and also to mywallet_balance_current. gained_value is reset to 0. These
@@ -178,14 +178,14 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                                             where operator = 1 and wallet_id = {0} and detail.is_deleted = false and (detail.transaction_status_id != {1} 
                                             or detail.approval_status_id != {2}) and detail.reward_type_id = {3};"
                                                  , user_id, Convert.ToInt32(TransactionStatus.Completed), Convert.ToInt32(ApprovalStatus.Approved), reward_type_id);
-            int Addvalue = QueryContext<int>(sql).FirstOrDefault();
+            decimal Addvalue = QueryContext<decimal>(sql).FirstOrDefault();
             sql = string.Format(@"select case when sum(reward_value) != 0 then sum(reward_value) else 0 end as subtractvalue from mywallet_reward_trans_detail detail
                                             inner join mywallet_reward_trans_header header on header.id = detail.mywallet_reward_trans_header_id
                                             inner join transaction_type on transaction_type.id = header.transaction_type 
                                             where operator = 2 and wallet_id = {0} and detail.is_deleted = false and (detail.transaction_status_id != {1} 
                                             or detail.approval_status_id != {2}) and detail.reward_type_id = {3};"
                                             , user_id, Convert.ToInt32(TransactionStatus.Completed), Convert.ToInt32(ApprovalStatus.Approved), reward_type_id);
-            int subtractvalue = QueryContext<int>(sql).FirstOrDefault();
+            decimal subtractvalue = QueryContext<decimal>(sql).FirstOrDefault();
             Balance_Value = Addvalue - subtractvalue;
             // balance_pending_value is overwritten on all matching rows in both tables, and
             // gained_pending_value is reset to 0.
