@@ -60,8 +60,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
         {
             get
             {
-                // RETURNING leaves out the header id, the dates and weight_vs_money, so the object
-                // from Update lacks them and so does the result of UpsertRewardTypeDetail.
+                // RETURNING gives back every column, so the object from Update and the result of
+                // UpsertRewardTypeDetail carry the saved data.
                 return @"UPDATE mywallet_reward_type_detail 
                             SET mywallet_reward_type_header_id=:mywallet_reward_type_header_id,
                                 from_date=:from_date,
@@ -71,7 +71,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                                 last_user=:last_user,
                                 last_update=now()
                          WHERE id=:id
-                            RETURNING id,mandatory_equiv,create_date,create_user,last_update,last_user,company_id,is_deleted;";
+                            RETURNING id,mywallet_reward_type_header_id,from_date,to_date,weight_vs_money,mandatory_equiv,create_date,create_user,last_update,last_user,company_id,is_deleted;";
             }
         }
 
