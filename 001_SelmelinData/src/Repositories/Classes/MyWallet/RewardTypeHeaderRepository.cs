@@ -58,10 +58,10 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
         {
             get
             {
-                // The update changes only title, description, visible_in_rules and comment, so the
-                // audit values set in UpsertRewardTypeHeader are not written on update.
+                // The update changes title, description, visible_in_rules and comment, and writes the
+                // audit values last_update and last_user on update.
                 return @"UPDATE mywallet_reward_type_header 
-                            SET title=:title, description=:description, visible_in_rules=:visible_in_rules, comment=:comment
+                            SET title=:title, description=:description, visible_in_rules=:visible_in_rules, comment=:comment, last_update=now(), last_user=:last_user
                          WHERE id=:id
                             RETURNING id,title,description,create_date,create_user,last_update,last_user,company_id,is_deleted,visible_in_rules, comment;";
             }
