@@ -60,10 +60,10 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
         {
             get
             {
-                // The last_update and last_user values put on data in UpsertRewardType are not in
-                // this SET list, so they are never stored on update.
+                // The last_update and last_user values put on data in UpsertRewardType are in
+                // this SET list, so they are stored on update.
                 return @"UPDATE mywallet_reward_type 
-                            SET title=:title, description=:description, reward_type_group_id=:reward_type_group_id, comment=:comment, from_date=:from_date, to_date=:to_date
+                            SET title=:title, description=:description, reward_type_group_id=:reward_type_group_id, comment=:comment, from_date=:from_date, to_date=:to_date, last_update=:last_update, last_user=:last_user
                          WHERE id=:id
                             RETURNING id,title,description,create_date,create_user,last_update,last_user,company_id,is_deleted,reward_type_group_id, comment, from_date, to_date;";
             }
