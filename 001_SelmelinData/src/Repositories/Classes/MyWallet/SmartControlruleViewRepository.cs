@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SynoTo.Data.Dapper;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyWallet;
@@ -37,10 +38,10 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet {
 
         public override string updateSql {
             get {
-                // Only title, description and reward_type_group_id are written on update.
-                // Activation, dates, amount and the audit columns keep their stored values.
+                // Only title, description, reward_type_group_id, last_update and last_user are written on update.
+                // Activation, dates, amount and the creation columns keep their stored values.
                 return @"UPDATE mywallet_smart_control_rule 
-                            SET title=:title, description=:description, reward_type_group_id=:reward_type_group_id
+                            SET title=:title, description=:description, reward_type_group_id=:reward_type_group_id, last_update=:last_update, last_user=:last_user
                          WHERE id=:id
                             RETURNING id,title,description,create_date,create_user,last_update,last_user,company_id,is_deleted,reward_type_group_id;";
             }
@@ -121,14 +122,14 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet {
             {
                 if(action_id == 1)
                 {
-                    // The date goes in as text via DateTime.ToString under the current culture and
+                    // The date goes in as ISO 8601 text via the invariant culture and
                     // is cast to timestamptz. PostgreSQL must be able to parse that format.
-                    sqlCommand = string.Format("UPDATE mywallet_smart_control_rule SET rule_valid_from = cast('{1}' as timestamp with time zone) WHERE id = {0};", id, date);
+                    sqlCommand = string.Format("UPDATE mywallet_smart_control_rule SET rule_valid_from = cast('{1}' as timestamp with time zone) WHERE id = {0};", id, date.ToString("o", CultureInfo.InvariantCulture));
 
                 }
                 else if(action_id==2)
                 {
-                    sqlCommand = string.Format("UPDATE mywallet_smart_control_rule SET rule_valid_to = cast('{1}' as timestamp with time zone) WHERE id = {0};", id, date);
+                    sqlCommand = string.Format("UPDATE mywallet_smart_control_rule SET rule_valid_to = cast('{1}' as timestamp with time zone) WHERE id = {0};", id, date.ToString("o", CultureInfo.InvariantCulture));
 
                 }
                 this.ExecuteQuery(sqlCommand);
