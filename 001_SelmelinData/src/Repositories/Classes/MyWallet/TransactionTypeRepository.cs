@@ -56,7 +56,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                                 module_id=:module_id,
                                 Operator=:Operator,
                                 is_active=:is_active,
-                                comment=:comment
+                                comment=:comment,
+                                last_update=:last_update,
+                                last_user=:last_user
                          WHERE id=:id
                             RETURNING id,title,description,module_id,Operator,is_active,create_date,create_user,last_update,last_user,company_id,is_deleted,comment;";
             }
