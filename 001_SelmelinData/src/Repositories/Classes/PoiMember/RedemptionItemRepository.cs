@@ -126,6 +126,10 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
             }
             else
             {
+                if (GetRedemptionItemlistdata(data.id, companyID) == null)
+                {
+                    throw new UnauthorizedAccessException("Redemption item " + data.id + " was not found for this company.");
+                }
                 data.company_id = companyID;
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
@@ -171,9 +175,9 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
                 // null.
                 if (id > 0)
                 {
-                    // This lookup does not filter on is_deleted or companyID, so a row marked as
+                    // This lookup filters on companyID but not on is_deleted, so a row marked as
                     // deleted is still returned.
-                    string queryString = @"SELECT c.* FROM redemption_item_master c WHERE id = " + id + "";
+                    string queryString = @"SELECT c.* FROM redemption_item_master c WHERE id = " + id + " AND company_id = " + companyID + "";
                     departmentList = QueryContext<RedemptionItemDetail>(queryString).FirstOrDefault();
                 }
                 return departmentList;
