@@ -51,12 +51,12 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
         {
             get
             {
-                // The columns named in this statement are not the address columns used in the
-                // insert and in UpdateAddress.
+                // The columns named in this statement are the address columns used in the insert;
+                // last_update comes from the database clock.
                 return @"UPDATE user_addresses 
-                            SET title=:title, description=:description, assignment_type=:assignment_type, priority=:priority, lib_id=:lib_id, isactive=:isactive,is_quality=:is_quality,is_time=:is_time,is_status=:is_status,is_date=:is_date,comments=:comments,true_false=:true_false,estimated_time=:estimated_time,is_comments=:is_comments
+                            SET address=:address, surname=:surname, name=:name, mobile=:mobile, postcode=:postcode, description=:description, country=:country, city=:city, isactive=:isactive, state=:state, last_update=now(), last_user=:last_user
                          WHERE id=:id
-                            RETURNING id,description,assignment_type,estimated_time,priority,parent_task_id,title,lib_id,isactive,create_date,create_user,last_update,last_user,company_id,is_deleted,is_quality,is_time,is_status,is_date,comments,true_false,is_comments;";
+                            RETURNING id,address,surname,isactive,person_id,is_deleted,name,mobile,postcode,country;";
             }
         }
 
