@@ -41,13 +41,13 @@ namespace SELMELIN.Data.Repositories.Classes
         {
             get
             {
-                // This count joins company_poi_type with an inner join, so it counts only POIs
-                // whose type matches a company_poi_type row.
+                // This count joins company_poi_type with a left join, so it counts POIs
+                // whether or not their type matches a company_poi_type row.
                 return @"
                   SELECT 
                     count(company_poi.id) 
                   FROM company_poi
-                  JOIN company_poi_type ON company_poi.type = company_poi_type.id
+                  LEFT JOIN company_poi_type ON company_poi.type = company_poi_type.id
                   LEFT OUTER JOIN company_group_poi_detail ON company_group_poi_detail.poi_id = company_poi.id
                   {where};";
             }
