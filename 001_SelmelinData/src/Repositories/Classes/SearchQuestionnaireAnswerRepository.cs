@@ -56,7 +56,7 @@ namespace SELMELIN.Data.Repositories.Classes
                           last_user,answer.last_update,answer.last_time,answer.finished,answer.completion_time,answer.total_questions,answer.confirmed_questions,answer.store_descr,answer.person_descr,answer.points,answer.user_first_name,answer.user_last_name,answer.
                           user_employee_code,answer.date_finished,answer.questionnaire_iteration,answer.created_by_recurrence,answer.revision_number,answer.revision_for,answer.allow_revision,answer.revised_by,answer.is_deleted,answer.
                           mandatory,answer.iteration,answer.related_entity_code,answer.related_entity_title,answer.related_entity_description,answer.task_id,answer.answer,answer.poi_id,answer.poi_description,
-                          answer_points.totalpoints, (round((answer.points/q.points)*100, 2)::float)::text  as tot_points,
+                          answer_points.totalpoints, (round((answer.points/NULLIF(q.points, 0))*100, 2)::float)::text  as tot_points,
                         answer.store_code
                         FROM answer
                         JOIN answer_points ON answer_points.questionnaire_answer_id = answer.questionnaire_answer_id
