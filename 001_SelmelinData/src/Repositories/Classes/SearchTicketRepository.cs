@@ -104,7 +104,7 @@ namespace SELMELIN.Data.Repositories.Classes
 		            pv.master_list_title_9,
 		            pv.master_list_title_10,
                     (((person.employee_code::text || ' '::text) || person.first_name::text) || ' '::text) || person.last_name::text AS cancelled_by_full_name,
-                    person_id AS assignee_person_id
+                    src.assignee_person_id AS assignee_person_id
                 FROM (
 	                SELECT ticket_id,sct.code,subject,sct.description,category,status,priority,sct.create_date,sct.create_user,sct.last_update,sct.last_user,sct.company_id,cancelled_by,sct.store_id,response_date,completion_date,
                             text_parametre_1,text_parametre_2 ,text_parametre_3,text_parametre_4,text_parametre_5,
