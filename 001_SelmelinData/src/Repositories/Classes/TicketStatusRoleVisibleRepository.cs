@@ -64,7 +64,7 @@ namespace SELMELIN.Data.Repositories.Classes
             get
             {
                 return @"UPDATE company_ticket_status_role_visible 
-                            SET last_update=:last_update,
+                            SET last_update=now(),
                             last_user=:last_user,
                             allow_selection=:allow_selection
                          WHERE custom_status_id=:custom_status_id AND role_id=:role_id
