@@ -310,6 +310,7 @@ namespace SELMELIN.Data.Repositories
 				catch (Exception)
 				{
 					trx.Rollback();
+					throw;
 				}
 
 			}
