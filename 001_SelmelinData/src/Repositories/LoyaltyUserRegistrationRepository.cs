@@ -138,8 +138,7 @@ namespace SELMELIN.Data.Repositories
 										    proccess_result= '{msg.Replace("'","''")}'
 										WHERE record_id =  {recordID};";
 
-            var result = QueryContext<int>(query)
-                .FirstOrDefault();
+            var result = ExecuteQuery(query);
 
 
             return result > 0;
