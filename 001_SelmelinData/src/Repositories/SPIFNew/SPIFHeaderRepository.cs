@@ -8,16 +8,16 @@ namespace SELMELIN.Data.Repositories.SPIFNew
 {
     /// <summary>
     /// Repository for incentive headers. Saving a header also rewrites its targets and upserts its
-    /// rewards, so it owns a target and a reward repository built on the same connection settings
-    /// or context.
+    /// rewards, so it owns a target and a reward repository built on its own context, inside its
+    /// transaction.
     /// </summary>
     public class SPIFHeaderRepository : DapperRepository<SPFHeader>, ISPIFHeaderRepository
     {
         private SPIFTargetRepository spifTargetRepository { get; set; }
         private SPIFRewardRepository spifRewardRepository { get; set; }
         public SPIFHeaderRepository(string connstr, string providerName, string keyColumn) :base(connstr, providerName, keyColumn) {
-            this.spifTargetRepository = new SPIFTargetRepository(connstr, providerName,"id");
-            this.spifRewardRepository = new SPIFRewardRepository(connstr, providerName,"id");
+            this.spifTargetRepository = new SPIFTargetRepository(this.context, "id");
+            this.spifRewardRepository = new SPIFRewardRepository(this.context, "id");
         }
         /// <summary>
         /// Passing the shared context to the child repositories lets their statements run on the
