@@ -60,9 +60,10 @@ namespace SELMELIN.Data.Repositories.SPIFNew
                             :icon_small_path,
                             :icon_small_color)
                        RETURNING 
+                            id,
                             code,
 	                        description,
-	                        order,
+	                        ""order"",
 	                        show_comment,
                             icon_small_path,
                             icon_small_color";
@@ -79,17 +80,17 @@ namespace SELMELIN.Data.Repositories.SPIFNew
 							SET 
 	                            code=:code,
 	                            description=:description,
-	                            order=:order,
+	                            ""order""=:order,
 	                            show_comment=:show_comment,
-                                icon_small_path:=icon_small_path,
-                                icon_small_color:=icon_small_color
+                                icon_small_path=:icon_small_path,
+                                icon_small_color=:icon_small_color
 							WHERE 
                                 id = :id
 							    RETURNING 
                                 id,
 	                            code,
 	                            description,
-	                            order,
+	                            ""order"",
 	                            show_comment,
                             icon_small_path,
                             icon_small_color";
