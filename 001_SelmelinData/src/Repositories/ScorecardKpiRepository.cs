@@ -33,9 +33,9 @@ namespace SELMELIN.Data.Repositories
 
         public override string countSql
         {
-            // This count has no {where} placeholder, so it counts every row in the table whatever
-            // filter is passed.
-            get { return @"SELECT count(id) FROM scn_scorecard_kpi"; }
+            // This count uses the same {where} placeholder as the select, so it honours the
+            // filter that is passed.
+            get { return @"SELECT count(id) FROM scn_scorecard_kpi {where}"; }
         }
 
         public override string insertSql
@@ -125,10 +125,12 @@ namespace SELMELIN.Data.Repositories
                     var calculationTypeEnum = (CalculationType)item.calculation_type_id;
                     item.calculation_name = calculationTypeEnum.GetEnumDescription();
 
-                    // incremental_type is nullable. A null value throws here, and the catch then
-                    // turns the whole list into null.
-                    var incrementalTypeEnum = (IncrementalType)item.incremental_type.Value;
-                    item.incremental_name = incrementalTypeEnum.GetEnumDescription();
+                    // incremental_type is nullable. A null value leaves incremental_name unset.
+                    if (item.incremental_type.HasValue)
+                    {
+                        var incrementalTypeEnum = (IncrementalType)item.incremental_type.Value;
+                        item.incremental_name = incrementalTypeEnum.GetEnumDescription();
+                    }
                 }
 
                 return result;
