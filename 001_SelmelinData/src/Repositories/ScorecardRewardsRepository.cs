@@ -109,10 +109,12 @@ namespace SELMELIN.Data.Repositories
 					Enums.CalculationType CalculationType_Description = (Enums.CalculationType)scorecard_kpi.calculation_type_id;
 					scorecard_kpi.calculation_name = Enums.GetEnumDescription(CalculationType_Description);
 
-					// incremental_type.Value throws when the column is null, and that lands in the
-					// catch, so the whole method returns null.
-					Enums.IncrementalType IncrementalType_Description = (Enums.IncrementalType)scorecard_kpi.incremental_type.Value;
-					scorecard_kpi.incremental_name = Enums.GetEnumDescription(IncrementalType_Description);
+					// incremental_name is filled only when the incremental_type column is not null.
+					if (scorecard_kpi.incremental_type.HasValue)
+					{
+						Enums.IncrementalType IncrementalType_Description = (Enums.IncrementalType)scorecard_kpi.incremental_type.Value;
+						scorecard_kpi.incremental_name = Enums.GetEnumDescription(IncrementalType_Description);
+					}
 
 				}
 
