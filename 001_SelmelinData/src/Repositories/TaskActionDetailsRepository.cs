@@ -438,7 +438,7 @@ namespace SELMELIN.Data.Repositories
 										FROM company_task task
                                         LEFT JOIN company_task_eligible_assignee eassignee ON task.task_id = eassignee.task_id
 										LEFT JOIN company_task_assignee assignee on task.task_id = assignee.task_id AND task.company_id = assignee.company_id
-										LEFT JOIN person p ON p.person_id = assignee.person_id OR p.person_id = eassignee.task_id
+										LEFT JOIN person p ON p.person_id = assignee.person_id OR p.person_id = eassignee.person_id
 										LEFT JOIN person_image pi ON pi.person_id = p.person_id
 										LEFT JOIN company_store_users csu on csu.user_id = p.person_id AND task.store_id = csu.store_id
 										LEFT JOIN company_role cr on csu.role_id = cr.role_id
@@ -702,7 +702,7 @@ namespace SELMELIN.Data.Repositories
             var sql = $@"SELECT distinct
                             ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND status = 55 ) as notdoable_tasks,
                             ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND status = 70 ) as done_tasks,
-                            ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND deadline <= now() ) as overdue_tasks,
+                            ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND deadline <= now() AND status != 70 ) as overdue_tasks,
                             ( select count(*) from company_task where task_action_header_id = {task_action_header_id}) as sum_tasks
                             FROM company_task";
             return QueryContext<CompanyTasksStatistics>(sql).ToList();
@@ -715,7 +715,7 @@ namespace SELMELIN.Data.Repositories
             var sql = $@"SELECT distinct
                             ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND status = 55 AND store_id = {store_id}) as notdoable_tasks,
                             ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND status = 70 AND store_id = {store_id}) as done_tasks,
-                            ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND deadline <= now() AND store_id = {store_id}) as overdue_tasks,
+                            ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND deadline <= now() AND status != 70 AND store_id = {store_id}) as overdue_tasks,
                             ( select count(*) from company_task where task_action_header_id = {task_action_header_id} AND store_id = {store_id}) as sum_tasks
                             FROM company_task
                             ";
