@@ -121,7 +121,7 @@ namespace SELMELIN.Data.Repositories
 	                                        start_date DESC 
                                         LIMIT 1;", store_id, company_id);
 
-            return QueryContext<FlightPlanViewModel>(strSQL).First();
+            return QueryContext<FlightPlanViewModel>(strSQL).FirstOrDefault();
     }
         #endregion
 
