@@ -1416,7 +1416,8 @@ namespace SELMELIN.Data.Repositories
 											SET last_update = now(),
 												last_user = {2},
 												is_deleted=true
-											WHERE task_action_id = {0} AND company_id = {1};", actionID, companyID, personID);
+											WHERE task_action_id = {0} AND company_id = {1}
+											RETURNING task_action_id;", actionID, companyID, personID);
             int updated = QueryContext<int>(sql).FirstOrDefault();
             return updated > 0;
         }
