@@ -57,9 +57,9 @@ namespace SELMELIN.Data.Repositories
                 return @"	UPDATE task_action_task_allowed_file_type 
 							SET task_action_task_id=:task_action_task_id,
 							file_type_id=:file_type_id,
-							create_date=:create_date,
-							create_user=:create_user,
-						    last_update=:last_update,
+							create_date=create_date,
+							create_user=create_user,
+						    last_update=now(),
 							last_user=:last_user, 
 							company_id=:company_id
 							WHERE record_id=:record_id
