@@ -105,8 +105,9 @@ namespace SELMELIN.Data.Repositories
                 int id;
                 if (int.TryParse(part.Trim(), out id)) { ids.Add(id); }
             }
-            // If no id parses, the text becomes "in( )", which PostgreSQL rejects as a syntax
-            // error.
+            // If no id parses, there is nothing to insert, since "in( )" is a syntax error in
+            // PostgreSQL.
+            if (ids.Count == 0) { return; }
             string strsql = string.Format(@"INSERT INTO company_task_comment_user_read ( person_id, comment_id, company_id)
                                                 SELECT {0},record_id,{2} from company_task_comment where company_task_comment.record_id in( {1} );",personID,string.Join(",", ids),companyID);
             QueryContext<TaskCommentReadByUser>(strsql).FirstOrDefault();
