@@ -20,9 +20,9 @@ namespace SELMELIN.Data.Repositories
         {
             get
             {
-                // The select list has no record_id, yet insert returns it and update and delete
-                // match on it. Objects loaded through select therefore carry no key.
-                return @" SELECT task_id,person_id,create_date,create_user,last_update,last_user,company_id
+                // The select list includes record_id, which insert returns and update and delete
+                // match on. Objects loaded through select therefore carry their key.
+                return @" SELECT record_id,task_id,person_id,create_date,create_user,last_update,last_user,company_id
                         FROM company_task_follower {where} {orderby} ";
             }
         }
