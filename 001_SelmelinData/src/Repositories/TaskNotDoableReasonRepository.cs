@@ -58,11 +58,11 @@ namespace SELMELIN.Data.Repositories
                 return @"
                         UPDATE company_task_not_doable_reason
                         SET
-                        task_id  =: task_id ,
-                        person_id  =: person_id ,
-                        comment_id =: comment_id ,
-                        create_date  =: now() ,
-                        reason  =: reason
+                        task_id  = :task_id ,
+                        person_id  = :person_id ,
+                        comment_id = :comment_id ,
+                        create_date  = now() ,
+                        reason  = :reason
                         WHERE row_id = :row_id 
                         ";
             }
