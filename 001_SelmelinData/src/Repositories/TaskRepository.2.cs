@@ -43,7 +43,8 @@ namespace SELMELIN.Data.Repositories
             result.ListTaskViewDTO = base.context.conn.Query<TeamTaskGroupedDTO>(sql_subtask).ToList();
             var tuples = result.ListTaskViewDTO.Select(x => new Tuple<int, int>(x.task_action_task_id, x.task_action_id)).Distinct().ToList();
             result.ListTaskViewDTO = GroupTeamTasksBasedOnAssigneeRoles(result.ListTaskViewDTO, Statuses, tuples);
-            result.TaskViewDTO.Materials = base.context.conn.Query<TaskActionSupportMaterialView>(string.Format(@"SELECT record_id, task_action_header_id, 0 as task_id, file_name, file_extension, is_deleted, false AS is_action_overview, true AS is_action_material FROM task_action_support_material_view WHERE (task_action_support_material_view.smart_attach_materials = false OR ( task_action_support_material_view.smart_attach_info = 'No Smart Attach info detected!' AND task_action_support_material_view.smart_attach_materials = true)) AND task_action_header_id = {0};", action_id)).ToList();
+            if (result.TaskViewDTO != null)
+                result.TaskViewDTO.Materials = base.context.conn.Query<TaskActionSupportMaterialView>(string.Format(@"SELECT record_id, task_action_header_id, 0 as task_id, file_name, file_extension, is_deleted, false AS is_action_overview, true AS is_action_material FROM task_action_support_material_view WHERE (task_action_support_material_view.smart_attach_materials = false OR ( task_action_support_material_view.smart_attach_info = 'No Smart Attach info detected!' AND task_action_support_material_view.smart_attach_materials = true)) AND task_action_header_id = {0};", action_id)).ToList();
 
             for (int i = 0; i < result.ListTaskViewDTO.Count; i++)
             {
