@@ -17,6 +17,8 @@ namespace SELMELIN.Data.Repositories
             string sqlstr = string.Empty;
             List<Task> tasks = new List<Task>();
             string storeIDsstr = string.Join(",", storeIDs);
+            if (storeIDs.Count == 0)
+                return tasks;
             if ((status == 60 || statusSecond == 60 || statusThird == 60) || AssignedByMe)
             {
                 if (task_id == 0)
