@@ -153,6 +153,9 @@ namespace SELMELIN.Data.Repositories
 
                         var assigneeRolesDict = assigneeRoles.GroupBy(x => x.role_id).ToDictionary(g => g.Key, g => g.Select(y => y.status).ToList());
 
+                        if (groupedTask.AssigneeRoleStatistics == null)
+                            groupedTask.AssigneeRoleStatistics = new List<TaskAssigneeRoleStatistics>();
+
                         foreach (var pair in assigneeRolesDict)
                         {
                             if (pair.Key != 0)
