@@ -177,6 +177,7 @@ namespace SELMELIN.Data.Repositories
             catch (Exception e)
             {
                 string s = e.Message;
+                throw;
             }
 
             return Task;
