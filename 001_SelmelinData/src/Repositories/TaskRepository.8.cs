@@ -32,9 +32,9 @@ namespace SELMELIN.Data.Repositories
 									SET quick_response=:response,
 										last_update=utcnow(),
 										last_user=:last_user
-									WHERE task_id=:task_id;";
+									WHERE task_id=:task_id AND company_id=:company_id;";
 
-            context.conn.Execute(sql, new { response = data.response, last_user = personID, task_id = data.task_id });
+            context.conn.Execute(sql, new { response = data.response, last_user = personID, task_id = data.task_id, company_id = companyID });
             return true;
         }
 
@@ -104,7 +104,7 @@ namespace SELMELIN.Data.Repositories
                     {
                         file_name = item.file_name,
                         record_id = item.record_id,
-                        attachmentUrl = "http://roollstore.example/api/MyTasksApi/GetSupportiveMaterial?record_id=" + item.record_id + "&is_action_material=true"
+                        attachmentUrl = "http://roollstore.example/api/MyTasksApi/GetSupportiveMaterial?record_id=" + item.record_id + "&is_action_material=false"
                     });
                 }
             }
@@ -197,7 +197,7 @@ namespace SELMELIN.Data.Repositories
 
             if (dto.ListTaskViewDTO.Count > 0)
             {
-                review = dto.TaskViewDTO.requires_review || dto.ListTaskViewDTO.Any(x => x.requires_review);
+                review = (dto.TaskViewDTO != null && dto.TaskViewDTO.requires_review) || dto.ListTaskViewDTO.Any(x => x.requires_review);
                 foreach (SELMELIN.POCOs.Tasks.Task t in dto.ListTaskViewDTO)
                 {
                     if (t.completion_type == (int)CompletionType.MarkAsCompleted)
@@ -221,7 +221,7 @@ namespace SELMELIN.Data.Repositories
                 review = dto != null && dto.TaskViewDTO != null ? dto.TaskViewDTO.requires_review : false;
             }
 
-            if (review)
+            if (review && dto.TaskViewDTO != null)
             {
                 dto.review_roles = GetTaskReviewRolesFromActionID(dto.TaskViewDTO.task_action_header_id);
             }
@@ -239,9 +239,12 @@ namespace SELMELIN.Data.Repositories
             if (dto.ListTaskViewDTO != null && dto.ListTaskViewDTO.Count == 0)
             {
                 dto.is_not_subtask = true;
-                dto.ListTaskViewDTO.Add(dto.TaskViewDTO);
+                if (dto.TaskViewDTO != null)
+                {
+                    dto.ListTaskViewDTO.Add(dto.TaskViewDTO);
+                }
             }
-            else //if the task has subtasks
+            else if (dto.TaskViewDTO != null) //if the task has subtasks
             {
                 dto.TaskViewDTO.calculated_actual_time = context.conn.Query<Int32>(string.Format(@"SELECT SUM(calculated_actual_time) FROM company_task_view WHERE parent_task_id = {0};", taskID)).ToList().FirstOrDefault();
             }
