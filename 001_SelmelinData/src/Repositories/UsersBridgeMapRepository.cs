@@ -74,7 +74,7 @@ namespace SELMELIN.Data.Repositories
         public List<UsersBridgeMapRecord> GetUserBridgeMapRecordBySource(string source)
         {
             string sql = @" SELECT * FROM import_sync_daily_salesman_role_trans
-					WHERE source_category=:source_category;";
+					WHERE source_category=:source_category AND (is_deleted IS NULL OR is_deleted = false);";
             return context.conn.Query<UsersBridgeMapRecord>(sql, new { source_category = source.Trim() }).ToList();
         }
         /// <summary>
@@ -85,7 +85,7 @@ namespace SELMELIN.Data.Repositories
         public List<UsersBridgeMapRecord> GetUserBridgeMapRecordByRole(string role)
         {
             string sql = @" SELECT * FROM import_sync_daily_salesman_role_trans
-					WHERE selmelin_role=:selmelin_role;";
+					WHERE selmelin_role=:selmelin_role AND (is_deleted IS NULL OR is_deleted = false);";
 
             return context.conn.Query<UsersBridgeMapRecord>(sql, new { selmelin_role = role.Trim() }).ToList();
         }
