@@ -1949,6 +1949,15 @@ namespace SELMELIN.Data
         /// are the trimmed, lower-cased user name, and an entry stays until it is overwritten.
         /// </summary>
         public static Dictionary<string, LoginInfo> usersCache = new Dictionary<string, LoginInfo>();
+        private static readonly object usersCacheLock = new object();
+        private static LoginInfo GetCachedUser(string username)
+        {
+            lock (usersCacheLock)
+            {
+                LoginInfo data;
+                return usersCache.TryGetValue(username, out data) ? data : null;
+            }
+        }
         public static LoginInfo LoginUser
         {
             get
@@ -1968,9 +1977,10 @@ namespace SELMELIN.Data
                     string username = user.Identity.Name.Trim().ToLower();
                     // A key holding null counts as a miss, so the profile is loaded again rather
                     // than returning null.
-                    if (usersCache.ContainsKey(username) && usersCache[username] != null)
+                    LoginInfo cached = GetCachedUser(username);
+                    if (cached != null)
                     {
-                        return usersCache[username];
+                        return cached;
                     }
                     else
                     {
@@ -1981,7 +1991,10 @@ namespace SELMELIN.Data
                         // the indexer below throws KeyNotFoundException.
                         if (p.SetLoginUserData(username))
                         {
-                            return usersCache[username];
+                            lock (usersCacheLock)
+                            {
+                                return usersCache[username];
+                            }
                         }
                         // A failed load caches nothing, so the next call for this user tries the
                         // database again.
@@ -2008,7 +2021,10 @@ namespace SELMELIN.Data
                 throw new ArgumentNullException("LoginInfo data can not be null");
             }
             // Overwrites any existing entry, so this is also how a stale profile is refreshed.
-            usersCache[username.Trim().ToLower()] = data;
+            lock (usersCacheLock)
+            {
+                usersCache[username.Trim().ToLower()] = data;
+            }
             return true;
         }
     }
