@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Services
                 // Doubling each single quote keeps the code inside the SQL literal, so O'Neil is
                 // sent as 'O''Neil'; a null id becomes '' and matches only rows with an empty
                 // submenu_code.
-                string query = String.Format(@"select * from public.sys_submenu_items where parent_id = 0 and submenu_code = '" + (menu_id ?? "").Replace("'", "''") + "' and active is true order by menu_order asc");
+                string query = String.Format(@"select * from public.sys_submenu_items where parent_id = 0 and submenu_code = '{0}' and active is true order by menu_order asc", (menu_id ?? "").Replace("'", "''"));
 
                 List<tabsMenu> list = new List<tabsMenu>();
                 using (var db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
@@ -103,9 +103,9 @@ namespace SELMELIN.Data.Services
         {
             try
             {
-                // The trailing menu_id argument to String.Format has no placeholder to fill; the
-                // value reaches the query only through the quoted concatenation.
-                string query = String.Format(@"select * from public.sys_submenu_items where parent_id > 0 and active is true and submenu_code = '" + (menu_id ?? "").Replace("'", "''") + "' order by menu_order asc", menu_id);
+                // The quote-doubled menu_id fills the {0} placeholder, so braces in the value are
+                // not read as format items.
+                string query = String.Format(@"select * from public.sys_submenu_items where parent_id > 0 and active is true and submenu_code = '{0}' order by menu_order asc", (menu_id ?? "").Replace("'", "''"));
 
                 List<tabsMenu> list = new List<tabsMenu>();
                 using (var db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
