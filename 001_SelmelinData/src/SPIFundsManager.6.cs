@@ -394,6 +394,7 @@ namespace SELMELIN.Data
                     List<SELMELIN.POCOs.Company.CompanyChartNode> chart;
 
                     List<person> nodeApprovers = new List<person>();
+                    int expectedApprovals = 0;
                     PagingExtender pageExtender = new PagingExtender()
                     {
                         totalPages = 1,
@@ -434,6 +435,7 @@ namespace SELMELIN.Data
                         // approvers from one node out of the next.
                         nodeApprovers.Clear();
                         nodeApprovers.AddRange(adminMng.getPersonsByApprovalStageID(n.approval_stage_id, n.company_id));
+                        expectedApprovals += nodeApprovers.Count;
                         nodeApprovers.ForEach(x =>
                         {
                             // Each approver gets a separate pending entry with its own new GUID.
@@ -453,13 +455,11 @@ namespace SELMELIN.Data
                     });
 
                     // The phase is advanced only when the number of non-null saved entries equals
-                    // the number of non-root nodes. Example: a chart of 4 nodes with one approver
-                    // on each of the 3 non-root nodes gives 3 == 4 - 1, so the phase advances. A
-                    // node with two approvers, or a node with none, breaks the equality and leaves
-                    // approval_phase unchanged.
-                    if (savedApprovals.FindAll(x => x != null && true).Count == chart.Count - 1)
+                    // the number of approvers found across the non-root nodes, so every entry
+                    // attempted was saved.
+                    if (savedApprovals.FindAll(x => x != null && true).Count == expectedApprovals)
                     {
-                        //if the size of not null saved approvals, is equal to the number of positions (total -1)
+                        //if the size of not null saved approvals, is equal to the number of approvers found
                         spif.approval_phase = 1;
                         using (var exc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                         {
