@@ -132,7 +132,9 @@ namespace SELMELIN.Data
                 if (nodes != null)
                 {
                     nodes.ForEach(node => {
-                        relativeApprovals.AddRange( GetSiblingSPIFPersonApprovalsByChartNodeID(node.node_id) );
+                        relativeApprovals.Clear();
+                        targetPersonsWithGuid.Clear();
+                        relativeApprovals.AddRange( GetSiblingSPIFPersonApprovalsByChartNodeID(node.node_id).FindAll(a => a.node_id == node.node_id) );
 
                         //GET NEW APPROVAL PERSONS CURRENT PHASE NODES
                         relativeApprovals.ForEach(personID => {
