@@ -122,21 +122,21 @@ namespace SELMELIN.Data
                                 if (row.net_sales >= vHelper.quantity_limit_from)
                                 {
                                     luData[row.employee_code].passedCount++;
-                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code);
+                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
                                 }
                                 break;
                             case (int)POCOs.Spif.ConditionType.LessThanOrEqual:
                                 if (row.net_sales <= vHelper.quantity_limit_from)
                                 {
                                     luData[row.employee_code].passedCount++;
-                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code);
+                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
                                 }
                                 break;
                             case (int)POCOs.Spif.ConditionType.GreaterThan:
                                 if (row.net_sales > vHelper.quantity_limit_from)
                                 {
                                     luData[row.employee_code].passedCount++;
-                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code);
+                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
                                 }
                                 break;
                             case (int)POCOs.Spif.ConditionType.GreaterThanAndLessThan:
@@ -146,7 +146,7 @@ namespace SELMELIN.Data
                                     if (row.net_sales >= vHelper.quantity_limit_from && row.net_sales <= vHelper.quantity_limit_to)
                                     {
                                         luData[row.employee_code].passedCount++;
-                                        rewardedDocNums.Add(row.doc_num + "@" + row.item_code);
+                                        rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
                                     }
                                 }
                                 break;
@@ -155,10 +155,9 @@ namespace SELMELIN.Data
 
                     exportData.ForEach(d =>
                     {
-                        // Rows are matched by document number plus item code, so two lines with
-                        // the same document and item are both rewarded if either one passed. A
-                        // List lookup makes this pass quadratic.
-                        if (rewardedDocNums.Contains(d.doc_num + "@" + d.item_code))
+                        // Rows are matched by document number, item code and line number, so only
+                        // the lines that passed are rewarded. A List lookup makes this pass quadratic.
+                        if (rewardedDocNums.Contains(d.doc_num + "@" + d.item_code + "@" + d.line_number))
                         {
                             // Each passing row gets an equal share of the employee's total, not a
                             // share by quantity. Example: a reward of 100 with 3 passing rows
