@@ -73,7 +73,7 @@ namespace SELMELIN.Data
                         {
                             // Each approval is saved separately, so a save that throws leaves the
                             // rest of this node and all later nodes unchanged.
-                            relativeApprovals.ForEach(a =>
+                            relativeApprovals.FindAll(a => a.status == 0).ForEach(a =>
                             {
                                 a.status = 1;
                                 SaveSPIFPersonApproval(a, spif.company_id);
