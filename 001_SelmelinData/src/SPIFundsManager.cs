@@ -100,7 +100,7 @@ namespace SELMELIN.Data
                     {
                         List<SPIFReward> savedRewards = this.SaveSPIFRewards(spif.Rewards, personID, companyID);
                         
-                        if (savedRewards != null)
+                        if (savedRewards != null && !savedRewards.Contains(null))
                         {
                             return new SPIFund(savedHeader, savedConditions, savedRewards);
                         }
@@ -416,8 +416,8 @@ namespace SELMELIN.Data
                     foreach(var reward in rewards)
                     {
                         // A failed reward save adds null to the list instead of skipping it, so
-                        // the list count always matches the input. SaveSPIF only checks the list
-                        // itself, so a single failed reward does not stop the overall save.
+                        // the list count always matches the input. SaveSPIF checks for null
+                        // entries, so a single failed reward stops the overall save.
                         savedRewards.Add(this.SaveSPIFReward(reward, personID, companyID));
                     }
                 }
