@@ -41,7 +41,7 @@ namespace SELMELIN.Data
         {
             get
             {
-                return @" INSERT INTO SalesBudgetOverview (*) VALUES (
+                return @" INSERT INTO SalesBudgetOverview (PL_Group, RouteGroup, Version, Date, Vessel, VesselID, Budget_TotalQuantity, Budget_PassengersQuantity, Budget_MotoQuantity, Budget_VehicleQuantity, Budget_TrucksQuantity, Budget_ParcelQuantity, Budget_TotalValue, Budget_PassengersValue, Budget_MotoValue, Budget_VehicleValue, Budget_TrucksValue, Budget_ParcelValue, Budget_RoutesNo, Budget_Miles) VALUES (
                                                     :PL_Group,
                                                     :RouteGroup,
                                                     :Version,
@@ -61,7 +61,7 @@ namespace SELMELIN.Data
                                                     :Budget_TrucksValue,
                                                     :Budget_ParcelValue,
                                                     :Budget_RoutesNo,
-                                                    :Budget_Miles,
+                                                    :Budget_Miles
                                                         )
                                                     RETURNING * ";
             }
