@@ -329,15 +329,18 @@ namespace SELMELIN.Data
                             // for a store group. Both checks run on each token, so a token holding
                             // both prefixes is tested twice.
                             string[] targetStores = card.target_stores.Split(',');
+                            int count_before = clones.Count;
                             foreach (string store in targetStores)
                             {
+                                if (clones.Count > count_before)
+                                    break;
 
                                 if (store.Contains("s_"))
                                 {
                                     int s_id = int.Parse(store.Replace("s_", ""));
                                     // When the store matches but the person has none of the roles,
-                                    // the loop carries on to the next store token. The role break
-                                    // only leaves the role loop.
+                                    // the loop carries on to the next store token. After a role
+                                    // match, the count check at the top stops the store loop.
                                     if (store_id == s_id)
                                     {
                                         if (!string.IsNullOrEmpty(card.target))
@@ -609,8 +612,11 @@ namespace SELMELIN.Data
                     else
                     {
                         string[] targetStores = card.target_stores.Split(',');
+                        int count_before = clones.Count;
                         foreach (string store in targetStores)
                         {
+                            if (clones.Count > count_before)
+                                break;
 
                             if (store.Contains("s_"))
                             {
