@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
+using System.Globalization;
 using System.DirectoryServices.AccountManagement;
 using System.Linq;
 using System.Web;
@@ -74,8 +75,8 @@ namespace SELMELIN.Data
         }
         /// <summary>
         /// Reads targets from the sheet's first four columns: group code, period code, KPI code and
-        /// target, in that order. The cast to string throws if a code cell holds a non-text value,
-        /// and the catch then returns null for the whole sheet.
+        /// target, in that order. Code cells are read as text whatever their cell type, and rows
+        /// whose three code cells are all blank are skipped.
         /// </summary>
         private List<ScorecardExcelImportTargetsGroup> ImportGroup_Target(int scorecard_id, C1.C1Excel.XLSheet mySheet, bool firstLineIsHeader, Guid batchGuid)
         {
@@ -100,9 +101,13 @@ namespace SELMELIN.Data
                     rowMsg = "Parse Error at row: " + (rowIdx + 1);
 
                     _data.scorecard_id = scorecard_id;
-                    _data.group_code = (string)mySheet[rowIdx, 0].Value;
-                    _data.period_code = (string)mySheet[rowIdx, 1].Value;
-                    _data.kpi_code = (string)mySheet[rowIdx, 2].Value;
+                    string groupCode = Convert.ToString(mySheet[rowIdx, 0].Value, CultureInfo.InvariantCulture);
+                    string periodCode = Convert.ToString(mySheet[rowIdx, 1].Value, CultureInfo.InvariantCulture);
+                    string kpiCode = Convert.ToString(mySheet[rowIdx, 2].Value, CultureInfo.InvariantCulture);
+                    if (string.IsNullOrWhiteSpace(groupCode) && string.IsNullOrWhiteSpace(periodCode) && string.IsNullOrWhiteSpace(kpiCode)) continue;
+                    _data.group_code = groupCode;
+                    _data.period_code = periodCode;
+                    _data.kpi_code = kpiCode;
                     // Convert.ToDecimal turns a null cell into 0 and throws on text that is not
                     // numeric.
                     _data.target = Convert.ToDecimal(mySheet[rowIdx, 3].Value);
