@@ -496,9 +496,9 @@ namespace SELMELIN.Data
                             else
                             {
                                 raw_targets.Add(entry.Clone());
-                                // This break leaves the outer loop over targets, so only the first
-                                // target is kept when the scorecard names no stores and no roles.
-                                break;
+                                // This moves on to the next target, so every target is kept when
+                                // the scorecard names no stores and no roles.
+                                continue;
                             }
                         }
                         else
@@ -593,7 +593,7 @@ namespace SELMELIN.Data
                             else
                             {
                                 raw_targets.Add(entry.Clone());
-                                break;
+                                continue;
                             }
                         }
                         else
