@@ -47,8 +47,8 @@ namespace SELMELIN.Data
                 string hexColor = scRsp.sc_categories.Where(c => c.category_id == scat.category_id).FirstOrDefault().colour;
 
                 // An empty colour falls back to grey, so the hex parsing below has digits to read.
-                // A null colour is not covered by this check.
-                if (hexColor == "")
+                // A null colour falls back to grey as well.
+                if (string.IsNullOrEmpty(hexColor))
                 {
                     hexColor = "#888888";
                 }
