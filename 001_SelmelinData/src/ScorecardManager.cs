@@ -397,9 +397,11 @@ namespace SELMELIN.Data
         /// <summary>
         /// This checks a scale list that has already been sorted by limitfrom. Neighbouring ranges
         /// may touch: for example, 0-50 then 50-100 passes, but 0-60 then 50-100 fails. The list is
-        /// used up by RemoveAt, so callers pass a copy. An empty list would throw at list[0].
+        /// used up by RemoveAt, so callers pass a copy. An empty list passes.
         /// </summary>
         private bool validateScaleRange(List<ScorecardKPIScale> list, ScorecardKPI thisKpi) {
+            if (list.Count == 0)
+                return true;
             //Validate that an entry where limitfrom > limitto is not the only entry
             if (list.Count == 1) {
                 if (list[0].limitto < list[0].limitfrom) {
