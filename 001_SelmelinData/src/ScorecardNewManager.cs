@@ -291,6 +291,12 @@ namespace SELMELIN.Data
                     {
                         new FilterNode
                         {
+                            key = "company_id",
+                            mark = "equals",
+                            value = CurrentProfile.LoginUser.company.ToString(),
+                        },
+                        new FilterNode
+                        {
                             key = "id",
                             mark = "equals",
                             value = template_id.ToString(),
@@ -540,6 +546,12 @@ namespace SELMELIN.Data
                     pageSize = 10,
                     filter = new List<FilterNode>
                     {
+                        new FilterNode
+                        {
+                            key = "company_id",
+                            mark = "equals",
+                            value = CurrentProfile.LoginUser.company.ToString(),
+                        },
                         new FilterNode
                         {
                             key = "id",
