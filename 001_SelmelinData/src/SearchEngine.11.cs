@@ -29,7 +29,7 @@ namespace SELMELIN.Data
 									                            from company_stores
 								                                where active=true
 									                            AND company_id = {1}
-                                                                   AND (lower(description) like '%{0}%' or store_code like '%{0}%')
+                                                                   AND (lower(description) like '%{0}%' or lower(store_code) like '%{0}%')
 								                                UNION
 											                        select 'a_'||store_area_id as value,
 														                    area_code ||' - '|| description as text
@@ -478,7 +478,7 @@ namespace SELMELIN.Data
             try
             {
                 int role_id = System.Convert.ToInt32(query);
-                var people = db.messaging_roles_people.Where(o => o.role_id == role_id).Join(db.person, o => o.person_id, p => p.person_id, (o, p) => p);
+                var people = db.messaging_roles_people.Where(o => o.role_id == role_id && db.messaging_roles.Any(r => r.role_id == role_id && r.company_id == LoginUser.company)).Join(db.person, o => o.person_id, p => p.person_id, (o, p) => p);
                 
                 return Search<EntityModels.person>(Paging, people, "first_name");
             }
