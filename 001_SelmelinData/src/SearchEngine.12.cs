@@ -421,7 +421,7 @@ namespace SELMELIN.Data
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
                     orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "questionnaire_answer_id" : Paging.sortField },
-                    orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder == "DESC") ? 1 : 0) == 1
+                    orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder.ToUpper() == "DESC") ? 1 : 0) == 1
                 };
                 int totalRecords;
                 #region Building Dynamic Where Clause
