@@ -129,7 +129,7 @@ namespace SELMELIN.Data
                 if (_flagFilter != null)
                 {
                     _wac.Append(" AND target_email LIKE :target_email ");
-                    AddProperty(filterObj, "target_email", "%" + _flagFilter.value);
+                    AddProperty(filterObj, "target_email", "%" + _flagFilter.value + "%");
                 }
 
                 _flagFilter = Paging.filter.Where(f => f.key == "requested_sent_date").FirstOrDefault();
