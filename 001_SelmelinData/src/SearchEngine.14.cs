@@ -130,7 +130,7 @@ namespace SELMELIN.Data
                     results = repo.GetData(null, pagingparams).ToList();
                 }
 
-                totalPages = totalRecords / ((int.Parse(Paging.pageSize) > 0 ? int.Parse(Paging.pageSize) : 1));
+                totalPages = (int)Math.Ceiling((double)totalRecords / ((int.Parse(Paging.pageSize) > 0 ? int.Parse(Paging.pageSize) : 1)));
                 totalPages = totalPages > 0 ? totalPages : 1;
 
                 return new { totalPages, totalrows = totalRecords, items = results };
@@ -177,7 +177,7 @@ namespace SELMELIN.Data
                     results = repo.GetData(null, pagingparams).ToList();
                 }
 
-                totalPages = totalRecords / ((int.Parse(Paging.pageSize) > 0 ? int.Parse(Paging.pageSize) : 1));
+                totalPages = (int)Math.Ceiling((double)totalRecords / ((int.Parse(Paging.pageSize) > 0 ? int.Parse(Paging.pageSize) : 1)));
                 totalPages = totalPages > 0 ? totalPages : 1;
 
                 return new { totalPages, totalrows = totalRecords, items = results };
