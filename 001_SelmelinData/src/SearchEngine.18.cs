@@ -61,7 +61,7 @@ namespace SELMELIN.Data
                 }
                 else
                 {
-                    totalpage = (count / int.Parse(Paging.pageSize)) + 1;
+                    totalpage = (count + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
                 }
                 return new { totalpage, totalRow = count, Search = data };
             }
@@ -114,7 +114,7 @@ namespace SELMELIN.Data
                 }
                 else
                 {
-                    totalpage = (count / int.Parse(Paging.pageSize)) + 1;
+                    totalpage = (count + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
                 }
                 return new { totalpage, totalRow = count, Search = data };
             }
@@ -169,7 +169,7 @@ namespace SELMELIN.Data
                 }
                 else
                 {
-                    totalpage = (count / int.Parse(Paging.pageSize)) + 1;
+                    totalpage = (count + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
                 }
                 return new { totalpage, totalRow = count, Search = data };
             }
