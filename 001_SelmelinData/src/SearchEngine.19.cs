@@ -89,7 +89,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                var query = string.Format(@"select * from company_stores where lower(store_code) like lower('%{0}%') OR lower(description) like lower('%{0}%');", (param ?? string.Empty).Replace("'", "''"));
+                var query = string.Format(@"select * from company_stores where company_id = {1} AND ( lower(store_code) like lower('%{0}%') OR lower(description) like lower('%{0}%') );", (param ?? string.Empty).Replace("'", "''"), companyID);
                 List<POCOs.Company.CompanyStore> retVal = new List<POCOs.Company.CompanyStore>();
                 using (var exec = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
