@@ -357,7 +357,7 @@ namespace SELMELIN.Data
                     if (Paging.filter.Any(x => x.key == "type"))
                     {
                         FilterNode findfirst = Paging.filter.Where(x => x.key == "type").FirstOrDefault();
-                        if (lower_entity_type)
+                        if (lower_entity_type && (findfirst.value == "2" || findfirst.value == "3" || findfirst.value == "4"))
                         {
                             filter_find = " and LOWER(analytics_user_pinned.name) like '%" + type_findfirstword + "%'";
                         }
@@ -554,7 +554,7 @@ namespace SELMELIN.Data
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
                     orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "reminder_id" : Paging.sortField },
-                    orderByDesc = true
+                    orderByDesc = !string.Equals(Paging.sortOrder, "asc", StringComparison.OrdinalIgnoreCase)
                 };
 
                 if (Paging.filter.Count > 0)
