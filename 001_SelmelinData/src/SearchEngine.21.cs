@@ -261,7 +261,7 @@ namespace SELMELIN.Data
             }
             if (result.TrimStart().StartsWith("OR "))
             {
-                result = result.Substring(4);
+                result = result.TrimStart().Substring(3);
             }
             return result;
         }
