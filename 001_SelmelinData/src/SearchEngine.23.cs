@@ -211,7 +211,7 @@ namespace SELMELIN.Data
             {
                 var list = new List<Person>();
 
-                string sql = string.Format("SELECT DISTINCT p.person_id, username, p.first_name, p.last_name, p.phone, p.email from person p JOIN company_people ON company_id = {0} WHERE (lower(username) like '%{1}%' or lower(first_name) like '%{1}%' or lower(last_name) like '%{1}%')", LoginUser.company, param.Replace("'", "''").ToLower());
+                string sql = string.Format("SELECT DISTINCT p.person_id, username, p.first_name, p.last_name, p.phone, p.email from person p JOIN company_people ON company_id = {0} AND company_people.person_id = p.person_id WHERE (lower(username) like '%{1}%' or lower(first_name) like '%{1}%' or lower(last_name) like '%{1}%')", LoginUser.company, param.Replace("'", "''").ToLower());
 
                 List<Person> result = null;
 
@@ -247,7 +247,7 @@ namespace SELMELIN.Data
             {
                 var list = new List<Person>();
 
-                string sql = string.Format("SELECT DISTINCT p.person_id, username, p.first_name, p.last_name, p.phone, p.email from person p JOIN company_people ON company_id = {0} WHERE (lower(username) like '%{1}%' or lower(first_name) like '%{1}%' or lower(last_name) like '%{1}%') AND p.person_id NOT IN (SELECT user_id FROM company_group_poi_user where company_group_poi = {2} AND is_deleted = false)", LoginUser.company, param.Replace("'", "''").ToLower(), company_group_poi);
+                string sql = string.Format("SELECT DISTINCT p.person_id, username, p.first_name, p.last_name, p.phone, p.email from person p JOIN company_people ON company_id = {0} AND company_people.person_id = p.person_id WHERE (lower(username) like '%{1}%' or lower(first_name) like '%{1}%' or lower(last_name) like '%{1}%') AND p.person_id NOT IN (SELECT user_id FROM company_group_poi_user where company_group_poi = {2} AND is_deleted = false)", LoginUser.company, param.Replace("'", "''").ToLower(), company_group_poi);
 
                 List<Person> result = null;
 
@@ -346,7 +346,7 @@ namespace SELMELIN.Data
             {
                 var list = new List<Person>();
 
-                string sql = string.Format("SELECT DISTINCT p.person_id, username, p.first_name, p.last_name, p.phone, p.email from person p JOIN company_people cp ON cp.company_id = {0} WHERE (lower(username) like '%{1}%' or lower(first_name) like '%{1}%' or lower(last_name) like '%{1}%')  AND p.person_id NOT IN (SELECT person_id FROM person_shift where shift_id = {2} AND is_deleted = false)", LoginUser.company, param.Replace("'", "''").ToLower(), shift_id);
+                string sql = string.Format("SELECT DISTINCT p.person_id, username, p.first_name, p.last_name, p.phone, p.email from person p JOIN company_people cp ON cp.company_id = {0} AND cp.person_id = p.person_id WHERE (lower(username) like '%{1}%' or lower(first_name) like '%{1}%' or lower(last_name) like '%{1}%')  AND p.person_id NOT IN (SELECT person_id FROM person_shift where shift_id = {2} AND is_deleted = false)", LoginUser.company, param.Replace("'", "''").ToLower(), shift_id);
 
                 List<Person> result = null;
 
