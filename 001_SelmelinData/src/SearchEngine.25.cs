@@ -152,7 +152,7 @@ namespace SELMELIN.Data
                 Paging.filter.Add(new FilterNode() { key = "is_deleted", mark = "equals", value = "false" });
                 List<SortNode> sort = new List<SortNode>() { new SortNode() { key = "title", order = dbSortDirection.ASC } };
 
-                if (Paging.sortField.ToString().Trim().Length > 0)
+                if (!string.IsNullOrWhiteSpace(Paging.sortField))
                 {
                     sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "DESC" ? dbSortDirection.DESC : dbSortDirection.ASC) } };
                 }
@@ -199,7 +199,7 @@ namespace SELMELIN.Data
                 Paging.filter.Add(new FilterNode() { key = "is_deleted", mark = "equals", value = "false" });
                 List<SortNode> sort = new List<SortNode>() { new SortNode() { key = "title", order = dbSortDirection.ASC } };
 
-                if (Paging.sortField.ToString().Trim().Length > 0)
+                if (!string.IsNullOrWhiteSpace(Paging.sortField))
                 {
                     sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "DESC" ? dbSortDirection.DESC : dbSortDirection.ASC) } };
                 }
@@ -247,7 +247,7 @@ namespace SELMELIN.Data
                 Paging.filter.Add(new FilterNode() { key = "is_deleted", mark = "equals", value = "false" });
                 List<SortNode> sort = new List<SortNode>() { new SortNode() { key = "title", order = dbSortDirection.ASC } };
 
-                if (Paging.sortField.ToString().Trim().Length > 0)
+                if (!string.IsNullOrWhiteSpace(Paging.sortField))
                 {
                     sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "DESC" ? dbSortDirection.DESC : dbSortDirection.ASC) } };
                 }
@@ -294,7 +294,7 @@ namespace SELMELIN.Data
                 Paging.filter.Add(new FilterNode() { key = "is_deleted", mark = "equals", value = "false" });
                 List<SortNode> sort = new List<SortNode>() { new SortNode() { key = "title", order = dbSortDirection.ASC } };
 
-                if (Paging.sortField.ToString().Trim().Length > 0)
+                if (!string.IsNullOrWhiteSpace(Paging.sortField))
                 {
                     sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "DESC" ? dbSortDirection.DESC : dbSortDirection.ASC) } };
                 }
