@@ -255,7 +255,7 @@ namespace SELMELIN.Data
 
                 var sortfield = " ORDER BY id ";
                 var sortOrder = String.Equals(Paging.sortOrder, "DESC", StringComparison.OrdinalIgnoreCase) ? "DESC" : "ASC";
-                if (Paging.sortField.ToString().Trim().Length > 0 && Regex.IsMatch(Paging.sortField.ToString().Trim(), @"^[A-Za-z_][A-Za-z0-9_.]*$"))
+                if (!String.IsNullOrWhiteSpace(Paging.sortField) && Regex.IsMatch(Paging.sortField.ToString().Trim(), @"^[A-Za-z_][A-Za-z0-9_.]*$"))
                     sortfield = "ORDER BY " + Paging.sortField.ToString().Trim() + " " + sortOrder + ", id  ";
 
                 string query = filterationCondition + sortfield;
