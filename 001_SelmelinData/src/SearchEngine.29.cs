@@ -49,12 +49,12 @@ namespace SELMELIN.Data
 
                 if (obj.key.ToLower() == "event_date_from" && !string.IsNullOrWhiteSpace(obj.value))
                 {
-                    obj.value = timeZoneConverter.ConvertTimeToUtc(loginInfo.timezonecode, Convert.ToDateTime(obj.value)).Value.ToShortDateString();
+                    obj.value = timeZoneConverter.ConvertTimeToUtc(loginInfo.timezonecode, Convert.ToDateTime(obj.value)).Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 if (obj.key.ToLower() == "event_date_to" && !string.IsNullOrWhiteSpace(obj.value))
                 {
-                    obj.value = timeZoneConverter.ConvertTimeToUtc(loginInfo.timezonecode, Convert.ToDateTime(obj.value)).Value.ToShortDateString();
+                    obj.value = timeZoneConverter.ConvertTimeToUtc(loginInfo.timezonecode, Convert.ToDateTime(obj.value).Date.AddDays(1).AddSeconds(-1)).Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             if (Paging.filter.Count > 0)
