@@ -188,27 +188,27 @@ namespace SELMELIN.Data
                         {
                             if (Paging.filter.Count >= 2)
                             {
-                                filterString += $"p.first_name like '%{value}%' OR p.last_name like '%{value}%' AND ";
+                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"(p.first_name like '%{value}%' OR p.last_name like '%{value}%')";
                             }
                             else
                             {
-                                filterString += $"p.first_name like '%{value}%' OR p.last_name like '%{value}%'";
+                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"(p.first_name like '%{value}%' OR p.last_name like '%{value}%')";
                             }
                         }
                         if (Paging.filter[i].key.Equals("username"))
                         {
                             if (Paging.filter.Count > 2)
                             {
-                                filterString += $"p.username like '%{value}%' AND ";
+                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"p.username like '%{value}%'";
                             }
                             else
                             {
-                                filterString += $"p.username like '%{value}%'";
+                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"p.username like '%{value}%'";
                             }
                         }
                         if (Paging.filter[i].key.Equals("role_id"))
                         {
-                            filterString += $"csu.role_id={int.Parse(Paging.filter[i].value)}";
+                            filterString += (filterString == "WHERE " ? "" : " AND ") + $"csu.role_id={int.Parse(Paging.filter[i].value)}";
                         }
                     }
                     sqlPersons = sqlPersons.Replace("[FILTERS]", filterString);
@@ -263,7 +263,7 @@ namespace SELMELIN.Data
             {
                 int store_group_id = Convert.ToInt32(query);
 
-                string storeidsquery = String.Format("SELECT * FROM company_stores WHERE store_id IN (SELECT store_id FROM company_store_group_stores WHERE store_group_id = {0})", store_group_id, LoginUser.company);
+                string storeidsquery = String.Format("SELECT * FROM company_stores WHERE store_id IN (SELECT store_id FROM company_store_group_stores WHERE store_group_id = {0}) AND company_id = {1}", store_group_id, LoginUser.company);
                 dynamic csgstore_ids = new ExpandoObject();
                 using (var db = new SQLExecute(Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
