@@ -144,7 +144,7 @@ namespace SELMELIN.Data
                     }//switch 
                 }
                 string orderby = " ORDER BY id ";
-                if (Paging.sortField.ToString().Trim().Length > 0 && Regex.IsMatch(Paging.sortField.ToString().Trim(), @"^[A-Za-z0-9_\.]+$"))
+                if (!string.IsNullOrWhiteSpace(Paging.sortField) && Regex.IsMatch(Paging.sortField.ToString().Trim(), @"^[A-Za-z0-9_\.]+$"))
                 {
                     orderby = " ORDER BY " + Paging.sortField.ToString().Trim() + " " + (string.Equals(Paging.sortOrder, "DESC", StringComparison.OrdinalIgnoreCase) ? "DESC" : "ASC") + ", id  ";
                 }
