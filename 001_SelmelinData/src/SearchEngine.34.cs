@@ -81,15 +81,15 @@ namespace SELMELIN.Data
                 fet = fet + " LIMIT " + Convert.ToInt32(Paging.pageSize)
                     + " OFFSET " + (Convert.ToInt32(Paging.pageSize) * ((Convert.ToInt32(Paging.pageIndex) - 1)));
 
-                // The count query takes only the company and deletion conditions and no filter
-                // parameters.
+                // The count query takes the company and deletion conditions and the same filters,
+                // with its own copies of the filter parameters.
                 String sqlCount = "";
-                sqlCount = sqlCount + companyID.ToString();
+                sqlCount = sqlCount + companyID.ToString() + fltr;
                 // SearchEngine Advance Data get
                 List<HomePage> advanceFilterData = this.db.Database.SqlQuery<HomePage>("select * from mobile_app_home_page_view where is_deleted = false and company_id = " + fet, parameters.ToArray()).ToList();
 
                 //Count Get
-                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from mobile_app_home_page_view where is_deleted = false and company_id = " + sqlCount).ToList()[0];
+                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from mobile_app_home_page_view where is_deleted = false and company_id = " + sqlCount, parameters.Select(p => (object)new NpgsqlParameter(((NpgsqlParameter)p).ParameterName, ((NpgsqlParameter)p).Value)).ToArray()).ToList()[0];
 
                 //Pagging
 
@@ -173,12 +173,12 @@ namespace SELMELIN.Data
                             }
                             break;
                         case "reward_type_id":
-                            // This key is only applied when mark is "equal". It is still matched
-                            // with the same wrapped pattern as the text fields.
+                            // This key is only applied when mark is "equal". It is matched
+                            // exactly against the given value.
                             if (fn.mark == "equal")
                             {
-                                fltr += " and LOWER(reward_type_id) like @p" + parameters.Count;
-                                parameters.Add(new NpgsqlParameter("p" + parameters.Count, "%" + fn.value.ToLower() + "%"));
+                                fltr += " and reward_type_id::text = @p" + parameters.Count;
+                                parameters.Add(new NpgsqlParameter("p" + parameters.Count, fn.value));
                             }
                             break;
 
@@ -206,12 +206,12 @@ namespace SELMELIN.Data
                     + " OFFSET " + (Convert.ToInt32(Paging.pageSize) * ((Convert.ToInt32(Paging.pageIndex) - 1)));
 
                 String sqlCount = "";
-                sqlCount = sqlCount + companyID.ToString();
+                sqlCount = sqlCount + companyID.ToString() + fltr;
                 // SearchEngine Advance Data get
                 List<Gifts> advanceFilterData = this.db.Database.SqlQuery<Gifts>("select * from marketplace_gift_view where is_deleted = false and company_id = " + fet, parameters.ToArray()).ToList();
 
                 //Count Get
-                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from marketplace_gift_view where is_deleted = false and company_id = " + sqlCount).ToList()[0];
+                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from marketplace_gift_view where is_deleted = false and company_id = " + sqlCount, parameters.Select(p => (object)new NpgsqlParameter(((NpgsqlParameter)p).ParameterName, ((NpgsqlParameter)p).Value)).ToArray()).ToList()[0];
 
                 //Pagging
 
