@@ -22,7 +22,7 @@ namespace SELMELIN.Data
 
                 string storeIds = string.Format("SELECT * FROM company_stores " +
                     "WHERE store_id IN (SELECT store_id FROM company_store_area_stores" +
-                    " WHERE store_area_id = {0})", storeid, LoginUser.company);
+                    " WHERE store_area_id = {0}) AND company_id = {1}", storeid, LoginUser.company);
 
                 dynamic result = new ExpandoObject();
                 using (var executer = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
@@ -415,7 +415,7 @@ namespace SELMELIN.Data
                         case "store_code":
                             if (f.mark == "like")
                             {
-                                sqlFilter += " and LOWER(store_code) = E'" + EscapeFilterValue(f.value.ToString()) + "' ";
+                                sqlFilter += " and LOWER(store_code) like E'%" + EscapeFilterValue(f.value.ToLower()) + "%' ";
                             }
                             break;
                         case "store_description":
