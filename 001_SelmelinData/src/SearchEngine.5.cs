@@ -46,7 +46,7 @@ namespace SELMELIN.Data
                     {
                         case "store_code":
                             if (currentFilter.mark == "like")
-                                searchCriteria = searchCriteria + " and LOWER(store_code) = ''" + EscapeSqlValue((currentFilter.value).ToString()) + "'' ";
+                                searchCriteria = searchCriteria + " and LOWER(store_code) like ''%" + EscapeSqlValue((currentFilter.value).ToLower()) + "%'' ";
                             break;
                         case "store_description":
                             if (currentFilter.mark == "like")
