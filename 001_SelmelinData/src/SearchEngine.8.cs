@@ -130,9 +130,6 @@ namespace SELMELIN.Data
 							break;
 						case "target_cost":
 
-							// This requires a whole number even though only the decimal parse is
-							// used, so "12.5" throws and the whole search returns null.
-							int tmpTargetCost0 = Convert.ToInt32(fn.value);
 							decimal tmpTargetCost1 = languagefunctions.parseDecimal(fn.value, strDecimal);
 							if (fn.mark == "equals") { strFilter += " and " + @" (select  COUNT(quote_request_item.product_descr) from quote_request_item where quote_request_item.quote_id = quote_request.quote_id and quote_request_item.target_cost = " + tmpTargetCost1.ToString("0.#######", System.Globalization.CultureInfo.InvariantCulture) + @" ) > 0 "; }
 							if (fn.mark == "equal/greater") { strFilter += " and " + @" (select  COUNT(quote_request_item.product_descr) from quote_request_item where quote_request_item.quote_id = quote_request.quote_id and quote_request_item.target_cost >= " + tmpTargetCost1.ToString("0.#######", System.Globalization.CultureInfo.InvariantCulture) + @" ) > 0 "; }
