@@ -65,6 +65,8 @@ namespace SELMELIN.Data
                 if (!Regex.IsMatch(filter.key ?? "", @"^\w+$"))
                     continue;
                 string mark = filter.mark;
+                if (mark != "like" && mark != "equals" && mark != "in" && mark != "valInArray" && !Regex.IsMatch(mark ?? "", @"^\s*[<>=!]{1,2}\s*$"))
+                    continue;
                 int filterNameCounter = 0;
                 filterName = filter.key + filterNameCounter;
                 while (filters.ContainsKey(filterName))
@@ -173,8 +175,10 @@ namespace SELMELIN.Data
                                 }
                                 if (CurField.FieldType.Name == "DateTime")
                                 {
-                                    CustWhere += filter.key + ".StartsWith(@" + values.Count + ")";
-                                    values.Add(filter.value);
+                                    CustWhere += "(" + filter.key + " >= @" + values.Count + " and " + filter.key + " < @" + (values.Count + 1) + ")";
+                                    DateTime.TryParse(filter.value, out dateValue);
+                                    values.Add(dateValue.Date);
+                                    values.Add(dateValue.Date.AddDays(1));
                                 }
                                 if (CurField.FieldType.Name == "Boolean")
                                 {
