@@ -70,7 +70,7 @@ namespace Selmelin.Data.Services
                     }
                     else
                     {
-                        cmd.NonQuery("insert into " + table_name + " (company_id,user_id,user_code,event_time,type_id,module_id,source_id,agent_details,address_ip,reference_id,entity_type,store_id,mobile_version,os_version) values('" + (this.company_id > 0 ? this.company_id : company_id) + "','" + (this.user_id > 0 ? this.user_id : user_id) + "','','" + DateTime.Now.ToString("o") + "','" + type_id + "','" + module_id + "','" + (HttpContext.Current.Request.Browser.IsMobileDevice ? 1 : 2) + "','" + SqlText(userAgent) + "','" +
+                        cmd.NonQuery("insert into " + table_name + " (company_id,user_id,user_code,event_time,type_id,module_id,source_id,agent_details,address_ip,reference_id,entity_type,store_id,mobile_version,os_version) values('" + (this.company_id > 0 ? this.company_id : company_id) + "','" + (this.user_id > 0 ? this.user_id : user_id) + "','','" + (evnt.HasValue ? evnt.Value : DateTime.Now).ToString("o") + "','" + type_id + "','" + module_id + "','" + (HttpContext.Current.Request.Browser.IsMobileDevice ? 1 : 2) + "','" + SqlText(userAgent) + "','" +
                             SqlText(clientIpAddr) + "','" + object_id + "','" + entity_Type + "','" + (CurrentProfile.LoginUser.store > 0 ? CurrentProfile.LoginUser.store : store_id) + "'," + mobile_version + ",'" + SqlText(os_version) + "')");
                     }
                 }
@@ -87,9 +87,9 @@ namespace Selmelin.Data.Services
                 List<LogUserEvent> data = null;
                 string filter = string.Empty;
                 string monthStart = startDate.ToString("o");
-                string monthEnd = startDate.ToString("o");
+                string monthEnd = endDate.ToString("o");
                 string dayStart = startDate.Date.ToString("o");
-                string dayEnd = startDate.Date.ToString("o");
+                string dayEnd = endDate.Date.ToString("o");
 
                 using (Binarytree.Data.SQLExecute cmd = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
@@ -105,7 +105,7 @@ namespace Selmelin.Data.Services
                     data = cmd.Select<LogUserEvent>(new Binarytree.Data.Extenders.QueryExtender()
                     {
                         Where = " module_id = " + module_id + " " + filter
-                    }, true);
+                    });
                 }
                 return data;
             }
@@ -122,9 +122,9 @@ namespace Selmelin.Data.Services
                 LogUserEvent data = null;
                 string filter = string.Empty;
                 string monthStart = startDate.ToString("o");
-                string monthEnd = startDate.ToString("o");
+                string monthEnd = endDate.ToString("o");
                 string dayStart = startDate.Date.ToString("o");
-                string dayEnd = startDate.Date.ToString("o");
+                string dayEnd = endDate.Date.ToString("o");
 
                 using (Binarytree.Data.SQLExecute cmd = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
@@ -157,9 +157,9 @@ namespace Selmelin.Data.Services
                 List<LogUserEvent> data = null;
                 string filter = string.Empty;
                 string monthStart = startDate.ToString("o");
-                string monthEnd = startDate.ToString("o");
+                string monthEnd = endDate.ToString("o");
                 string dayStart = startDate.Date.ToString("o");
-                string dayEnd = startDate.Date.ToString("o");
+                string dayEnd = endDate.Date.ToString("o");
                 using (Binarytree.Data.SQLExecute cmd = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     if (typesList.Count > 0)
@@ -168,7 +168,7 @@ namespace Selmelin.Data.Services
                         {
                             if (i == 0)
                             {
-                                filter += " and (type_id = " + typesList[i];
+                                filter += " (type_id = " + typesList[i];
                             }
                             else if (i == typesList.Count - 1)
                             {
@@ -181,7 +181,7 @@ namespace Selmelin.Data.Services
 
                             if (typesList.Count == 1)
                             {
-                                filter = " and type_id = " + typesList[i];
+                                filter = " type_id = " + typesList[i];
                             }
 
                         }
@@ -197,7 +197,7 @@ namespace Selmelin.Data.Services
                         data = cmd.Select<LogUserEvent>(new Binarytree.Data.Extenders.QueryExtender()
                         {
                             Where = filter
-                        }, true);
+                        });
                     }
 
                 }
