@@ -188,6 +188,8 @@ namespace SELMELIN.Data.Services
         public RoleDTO SaveRoleWithPermissions(RoleDTO data, int personID, int companyID)
         {
             Role role = this.SaveRole(data.role, companyID, personID);
+            if (role == null)
+                return null;
             List<RolePermissionDTO> rolePermissions = this.SaveRolePermissions(role.role_id, data.permissions, companyID);
             RoleDTO updatedData = new RoleDTO()
             {
@@ -274,9 +276,12 @@ namespace SELMELIN.Data.Services
                     RoleRepo.Insert(role);
                     roleHeader.role_id = role.role_id;
 
-                    foreach (string relatedRoleId in roleHeader.relatedRoles)
+                    if (roleHeader.relatedRoles != null)
                     {
-                        InsertRoleRelatedRole(roleHeader.role_id, relatedRoleId, companyID, personID);
+                        foreach (string relatedRoleId in roleHeader.relatedRoles)
+                        {
+                            InsertRoleRelatedRole(roleHeader.role_id, relatedRoleId, companyID, personID);
+                        }
                     }
                     ticketStatusRoleVisibleRepo.InsertStatusRoleAfterCreateNewRole(roleHeader.role_id, personID, companyID);
                     ticketParamRoleVisibleRepo.InsertParamRoleAfterCreateNewRole(roleHeader.role_id, personID, companyID);
