@@ -205,14 +205,13 @@ namespace SELMELIN.Data.Services.CAT
                 List<int> scorelist = new List<int>();
                 // The {0} placeholders are filled from an int, so only digits go into the SQL
                 // text. The "- 0" terms leave the values unchanged.
-                string query = @"select (((800 - 200) * ((SELECT SUM(cad.score) AS correct_answer_score FROM cat_answer_details cad WHERE cad.cat_answer_id = {0} AND cad.point > 0) - 0)) / ((select sum(max_point * weight) from cat_answer_details WHERE cat_answer_id = {0}) -0)) +200";
+                string query = @"select COALESCE(((800 - 200) * (COALESCE((SELECT SUM(cad.score) AS correct_answer_score FROM cat_answer_details cad WHERE cad.cat_answer_id = {0} AND cad.point > 0), 0) - 0)) / NULLIF((select sum(max_point * weight) from cat_answer_details WHERE cat_answer_id = {0}) -0, 0), 0) +200";
                 query = String.Format(query, id.ToString());
 
                 using (var _sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    // If no answer has a positive point, the SUM is NULL and the whole expression
-                    // is NULL. A zero denominator raises a database error. Either way the catch
-                    // block returns 0.
+                    // If no answer has a positive point, the SUM is taken as 0, giving 200;
+                    // a zero or missing maximum gives 200 too.
                     scorelist = _sql.Query<int>(query);
                 }
 
