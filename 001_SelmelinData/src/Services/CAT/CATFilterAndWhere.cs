@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -34,6 +35,7 @@ namespace SELMELIN.Data.Services.CAT
 
             DateTime dateValue;
             bool boolValue;
+            decimal decimalValue;
             String[] stringValueArray;
             int outvar;
 
@@ -68,9 +70,9 @@ namespace SELMELIN.Data.Services.CAT
                 else if (mark == "in" || mark == "valInArray")
                 {
                     stringValueArray = filter.value.Split(',').Select(v => v.Trim()).ToArray();
-                    // The first element decides the list type; if it is numeric but a later one is
-                    // not, int.Parse throws.
-                    if (Int32.TryParse(stringValueArray[0], out outvar))
+                    // The list is numeric only when every element is an integer; otherwise it is
+                    // bound as text.
+                    if (stringValueArray.All(v => Int32.TryParse(v, out outvar)))
                     {
                         filtersDict.Add(filterKey, new List<int>(stringValueArray.Select(int.Parse)));
                     }
@@ -79,7 +81,8 @@ namespace SELMELIN.Data.Services.CAT
                         filtersDict.Add(filterKey, new List<String>(stringValueArray));
                     }
                 }
-                else if (DateTime.TryParse(filter.value, out dateValue))
+                else if (!Decimal.TryParse(filter.value, NumberStyles.Float, CultureInfo.CurrentCulture, out decimalValue)
+                    && DateTime.TryParse(filter.value, out dateValue))
                 {
                     filtersDict.Add(filterKey, dateValue);
                 }
