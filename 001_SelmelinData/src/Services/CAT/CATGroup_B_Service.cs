@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using CAT = SELMELIN.POCOs.CAT;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
 using System.Dynamic;
 using SELMELIN.POCOs;
 using SELMELIN.Data.Repositories.Classes.CAT;
@@ -113,7 +114,7 @@ namespace SELMELIN.Data.Services.CAT
                 pageSize = Int32.Parse(Paging.pageSize),
                 orderByColumns = new List<string>
                 {
-                    (String.IsNullOrEmpty(Paging.sortField)) ? "id" : Paging.sortField
+                    (String.IsNullOrEmpty(Paging.sortField) || !Regex.IsMatch(Paging.sortField, "^[A-Za-z_][A-Za-z0-9_]*$")) ? "id" : Paging.sortField
                 },
                 orderByDesc = ((String.IsNullOrEmpty(Paging.sortOrder)) ? 1 : ((Paging.sortOrder == "DESC") ? 1 : 0)) == 1 ? true : false
             };
