@@ -66,14 +66,15 @@ namespace SELMELIN.Data.Services.CAT
         public List<CATLevelQuestionDetail> UpsertCATSettingLevelQuestion(List<CATLevelQuestionDetail> list, int personID, int companyID)
         {
             List<CATLevelQuestionDetail> AllNewList = new List<CATLevelQuestionDetail>();
+            var iUnorderedOrder = list.Select(x => x.display_order).DefaultIfEmpty(0).Max() + 1;
             foreach (CATLevelQuestionDetail oCATLevelQuestionDetail in list)
             {
-                // Every unordered row gets the same value, the count of ordered rows plus one. For
-                // example, with orders 1, 2, 5 and two zeros, both zeros become 4. The renumbering
+                // Every unordered row gets the same value, the highest existing order plus one. For
+                // example, with orders 1, 2, 5 and two zeros, both zeros become 6. The renumbering
                 // below then resolves ties in list order, because OrderBy is a stable sort.
                 if (oCATLevelQuestionDetail.display_order == 0)
                 {
-                    oCATLevelQuestionDetail.display_order = list.Where(x => x.display_order > 0).Count() + 1;
+                    oCATLevelQuestionDetail.display_order = iUnorderedOrder;
                 }
             }
 
@@ -140,8 +141,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                // Stays empty, so the count call passes no filters and counts every row the
-                // function returns for the company and level.
+                // Stays empty and is not passed to either call.
                 string CountQ = "";
                 string countResultsQuery = "";
 
@@ -247,7 +247,7 @@ namespace SELMELIN.Data.Services.CAT
 
                 string IncountResultsQuery = "";
                 IncountResultsQuery = IncountResultsQuery + companyID.ToString() + "," + searchFilter.cat_setting_level_id;
-                IncountResultsQuery = IncountResultsQuery + ",'" + CountQ + "'," + "'" + orderByQ + "'";
+                IncountResultsQuery = IncountResultsQuery + ",'" + countResultsQuery + "'," + "'" + orderByQ + "'";
 
                 // The SQL text is not parameterized, so it depends on the quote doubling done
                 // above.
