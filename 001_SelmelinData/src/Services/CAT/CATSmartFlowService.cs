@@ -403,8 +403,11 @@ namespace SELMELIN.Data.Services.CAT
                             {
                                 // The level's library flag is copied onto the returned DTO so the
                                 // caller knows which source the question came from. This also runs
-                                // for the COMPLETE_ASSESSMENT result.
-                                currentCATQuestion.is_entire_library = catSettingLevel.is_entire_library;
+                                // for the COMPLETE_ASSESSMENT result when the level row exists.
+                                if (catSettingLevel != null)
+                                {
+                                    currentCATQuestion.is_entire_library = catSettingLevel.is_entire_library;
+                                }
                                 break;
                             }
                         }
