@@ -95,9 +95,13 @@ namespace SELMELIN.Data.Services.CAT
                     maxPoint += catData.max_point;
                 }
             }
-            // Decimal division by zero throws when there are no answer rows or every max_point is
+            // The score is 0 when there are no answer rows or every max_point is
             // zero; no rows leaves maxPoint at 0. Example: points 3 and 4 out of 5 and 5 gives
             // 7/10*100 = 70.00.
+            if (maxPoint == 0)
+            {
+                return 0;
+            }
             return Decimal.Round(score / maxPoint * 100, 2);
         }
         public decimal CalculateWeightedScore(int cat_answer_id)
@@ -116,7 +120,11 @@ namespace SELMELIN.Data.Services.CAT
 
             // Each row counts weight times over in both sums, so equal weights give the same
             // result as the simple method. Example: point 2 of 4 at weight 3 and point 4 of 4 at
-            // weight 1 gives 10/16*100 = 62.50. A zero weighted maximum throws here too.
+            // weight 1 gives 10/16*100 = 62.50. A zero weighted maximum gives 0 here too.
+            if (maxPoint == 0)
+            {
+                return 0;
+            }
             return Decimal.Round(score / maxPoint * 100, 2);
         }
         public decimal CalculateCustomScore(CATSetting catSetting, int cat_answer_id, decimal max_score, string flag, int totalnoofquestion)
