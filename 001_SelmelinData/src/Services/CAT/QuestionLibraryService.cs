@@ -250,7 +250,8 @@ namespace SELMELIN.Data.Services.CAT
 
                 #endregion
                 string order = "";
-                order = " ORDER BY " + SanitizeIdentifier(searchFilter.order_by) + " " + SanitizeIdentifier(searchFilter.order_dir);
+                if (!String.IsNullOrEmpty(SanitizeIdentifier(searchFilter.order_by)))
+                    order = " ORDER BY " + SanitizeIdentifier(searchFilter.order_by) + " " + SanitizeIdentifier(searchFilter.order_dir);
 
                 string library_id = EscapeSql(Convert.ToString(searchFilter.library_id));
 
