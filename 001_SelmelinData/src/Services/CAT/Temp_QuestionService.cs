@@ -205,6 +205,7 @@ namespace SELMELIN.Data.Services.CAT
                             }
                         }
                         //insert
+                        insertSuggestions = insertSuggestions.GroupBy(x => x.choice_id).Select(g => g.First()).ToList();
                         for (var i = 0; i < insertSuggestions.Count; i++)
                         {
                             var choice = new Temp_CATQuestionChoice();
@@ -642,11 +643,11 @@ namespace SELMELIN.Data.Services.CAT
                     {
                         if (!string.IsNullOrEmpty(sheet.GetCell(z, 8).Text))
                         {
-                            // Here only "1" or "2" pass. The insert step below maps only "1" and
+                            // Here only "1" or "0" pass. The insert step below maps only "1" and
                             // "0" to is_active.
                             if (sheet.GetCell(z, 8).Text.ToLower() != "1")
                             {
-                                if (sheet.GetCell(z, 8).Text.ToLower() != "2")
+                                if (sheet.GetCell(z, 8).Text.ToLower() != "0")
                                 {
                                     error++;
                                     // This message prints the cell Value, while the other checks
@@ -921,6 +922,7 @@ namespace SELMELIN.Data.Services.CAT
                                                 temp_catQuestionChoice[k].choice_id = 0;
                                                 temp_questionchoicerepo.UpsertCATQuestionChoice(temp_catQuestionChoice[k], CurrentProfile.LoginUser.person_id, CurrentProfile.LoginUser.company);
                                             }
+                                            inserted_rows++;
                                         }
                                     }
                                 }
@@ -929,7 +931,8 @@ namespace SELMELIN.Data.Services.CAT
                         }
                         catch (Exception ex)
                         {
-                            ex.ToString();
+                            error++;
+                            ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:Temp_QuestionService:ImportQuestions", "Row : " + (i + 1));
                         }
                         finally
                         {
@@ -938,9 +941,13 @@ namespace SELMELIN.Data.Services.CAT
                     }
 
                     //***************Inserting data End***************
+                    if (error > 0)
+                    {
+                        message = error + " row(s) could not be imported.";
+                    }
                 }
             }
-            return new QuestionExcelImportResult { batch_guid = batch_guid, inserted_rows = inserted_rows, updated_rows = error, response = "Success", message = message };
+            return new QuestionExcelImportResult { batch_guid = batch_guid, inserted_rows = inserted_rows, updated_rows = 0, response = "Success", message = message };
         }
 
         public dynamic SearchTempUploadedquestion(PagingQuery Paging, int companyID)
