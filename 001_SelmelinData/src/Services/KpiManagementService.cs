@@ -35,6 +35,8 @@ namespace SELMELIN.Data.Services
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
+            this.kpiManagementRepo = new KpiManagementRepository(dbconnstr, dbprovider, "id");
+            this.kpiManagementScaleItemRepository = new KpiManagementScaleItemRepository(dbconnstr, dbprovider, "id");
         }
 
         public KpiManagementService()
