@@ -575,7 +575,7 @@ namespace SELMELIN.Data.Services
                 int totalRecCount;
                 // The record count becomes the page size so that the whole set comes back as one
                 // page.
-                totalRecCount = (int)historyRepo.GetTotalCount(null, null);
+                totalRecCount = (int)userAccRepo.GetTotalCount(null, null);
 
                 /// Get total result
                 var pagingParams = new PagingParams<string>
@@ -662,7 +662,17 @@ namespace SELMELIN.Data.Services
                 int totalRecCount;
                 // The total row count is used as the page size so the export fits on one page.
                 // With 0 rows, the page size is 0.
-                totalRecCount = (int)historyRepo.GetTotalCount(null, null);
+                string whereClause = string.Empty;
+                dynamic expObj = new ExpandoObject();
+                if (Paging.filter.Count > 0)
+                {
+                    new SearchEngine(db).FiltersAndWhere(ref expObj, ref whereClause, Paging);
+                    totalRecCount = (int)historyRepo.GetTotalCount(expObj, whereClause, null);
+                }
+                else
+                {
+                    totalRecCount = (int)historyRepo.GetTotalCount(null, null);
+                }
 
                 /// Get total result
                 var pagingParams = new PagingParams<string>
@@ -672,7 +682,7 @@ namespace SELMELIN.Data.Services
                     orderByColumns = { "attribution_id" }
                 };
 
-                var rslt = historyRepo.GetData(null, pagingParams);
+                IEnumerable<dynamic> rslt = Paging.filter.Count > 0 ? historyRepo.GetData(expObj, whereClause, pagingParams) : historyRepo.GetData(null, pagingParams);
                 var rsltData = rslt.Select(h => new LoyaltyAttributionHistoryExport(h)).ToList();
 
                 /// Generate an excel report
@@ -862,13 +872,14 @@ namespace SELMELIN.Data.Services
         public LoyaltyUserEntryForm GetEntryFormByLoyaltyID(string loyaltyID, int companyID)
         {
             int loyaltyNumber;
-            // A loyalty ID that is not a whole number returns null without querying. The parsed
-            // number is then matched against create_user.
+            // A loyalty ID that is not a whole number returns null without querying. The person
+            // id found for the loyalty ID is then matched against create_user.
             if (!int.TryParse(loyaltyID, out loyaltyNumber))
             {
                 return null;
             }
-            return entryFormRepo.GetData(String.Format("create_user={0} AND company_id={1}", loyaltyNumber, companyID), null).FirstOrDefault();
+            int personID = GetPersonIDByLoyaltyID(loyaltyID, companyID);
+            return entryFormRepo.GetData(String.Format("create_user={0} AND company_id={1}", personID, companyID), null).FirstOrDefault();
         }
 
         /// <summary>
