@@ -792,7 +792,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
 
             // count and AVG always return exactly one row, so count is never null here. With no
             // reviews, the average comes back as SQL NULL.
-            strQuery = string.Format(@"SELECT count(id),AVG(rating) FROM marketplace_item_reviews WHERE item_id = {0};", item_id);
+            strQuery = string.Format(@"SELECT count(id),AVG(rating) FROM marketplace_item_reviews WHERE is_deleted = false AND item_id = {0};", item_id);
 
             itemReviewCountDTO count = QueryContext<itemReviewCountDTO>(strQuery).FirstOrDefault();
 
