@@ -370,7 +370,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         }
         public List<ProductDTO> GetRelatedProducts(int company_id, List<int> product_ids)
         {
-            string sql = string.Format(@"SELECT suggested_product_id FROM mag_product_suggested WHERE company_id = {0} AND product_id IN ({1}) AND suggested_product_id NOT IN ({1});", company_id, string.Join(",", product_ids));
+            string sql = string.Format(@"SELECT suggested_product_id FROM mag_product_suggested WHERE company_id = {0} AND product_id IN ({1}) AND suggested_product_id NOT IN ({1}) AND is_deleted = false;", company_id, string.Join(",", product_ids));
             var suggestedProduct_Ids = QueryContext<int>(sql).ToList();
             suggestedProduct_Ids = suggestedProduct_Ids.Distinct().ToList();
 
