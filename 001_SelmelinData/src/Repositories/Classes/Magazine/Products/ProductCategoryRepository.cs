@@ -337,7 +337,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         {
             string result = "";
             //Get the whole parent breadcrum
-            string sql = String.Format(@"with recursive tree(id, description, parent_id) as (select n.id, n.description, n.parent_id from mag_product_category n where n.id = {0} union all select n.id, n.description, n.parent_id from mag_product_category n join tree t on(n.id = t.parent_id)) select description from tree order by parent_id;", category_id);
+            string sql = String.Format(@"with recursive tree(id, description, parent_id, depth) as (select n.id, n.description, n.parent_id, 0 from mag_product_category n where n.id = {0} union all select n.id, n.description, n.parent_id, t.depth + 1 from mag_product_category n join tree t on(n.id = t.parent_id)) select description from tree order by depth desc;", category_id);
             var categoryBreadcrumb = this.QueryContext<string>(sql).ToList();
 
             if (categoryBreadcrumb != null && categoryBreadcrumb.Count > 0)
