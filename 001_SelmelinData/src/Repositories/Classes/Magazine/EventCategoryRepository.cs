@@ -388,7 +388,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         public string GetEventCategoryBreadcrumb(int category_id)
         {
             string path = "";
-            string query = string.Format(@"with recursive tree(id, description, parent_id) as (select n.id, n.description, n.parent_id from mag_event_category n where n.id = {0} union all select n.id, n.description, n.parent_id from mag_event_category n join tree t on(n.id = t.parent_id)) select description from tree order by parent_id;", category_id);
+            string query = string.Format(@"with recursive tree(id, description, parent_id, depth) as (select n.id, n.description, n.parent_id, 0 from mag_event_category n where n.id = {0} union all select n.id, n.description, n.parent_id, t.depth + 1 from mag_event_category n join tree t on(n.id = t.parent_id)) select description from tree order by depth desc;", category_id);
 
             List<string> data = QueryContext<string>(query).ToList();
 
