@@ -311,6 +311,17 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Processing / Paid Online", opened.order_status_label + " / " + opened.payment_status_label);
         }
 
+        // J55: a gift redemption opens with the person who redeemed it.
+        [Fact]
+        public void J55_GiftRedemptionOpensWithTheRedeemingPerson()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int redemption = Scalar<int>("insert into market_place_points_redemption(person_id, gift_id, points, company_id, is_deleted) values (@p0, @p1, 30, @p2, false) returning id", person, person + 1, company);
+
+            Assert.Equal(person, new MarketplaceOrderService(Db, "Npgsql").GetGiftOrderDetail(redemption, company).person_id);
+        }
+
         // J55/J54: the marketplace items grid lists the company's items, one without a price, with
         // their price list values, and filtered by a category the items of that category, under its name.
         [Fact]
@@ -389,6 +400,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "News", "Offers", "Events" }, before);
             Assert.Equal(new[] { "News", "Events", "Offers" }, after);
             Assert.Equal(elsewhere.serial_no, Assert.Single(service.GetAllHomepagedataList(company + 1, false)).serial_no);
+        }
+
+        // J57: a tile that links to an item is sent without the category names of the tile before it.
+        [Fact]
+        public void J57_TileAfterACategoryTileHasNoCategoryNames()
+        {
+            int company = NewCompany();
+            int category = new ItemCategoryServices(Db, "Npgsql").UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company).id;
+            var service = new HomePageService(Db, "Npgsql");
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Soaps", redirect_to_module = 1, entity_category_id = category }, 5, company);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Towel", redirect_to_module = 1, entity_id = 9 }, 5, company);
+
+            var tiles = service.GetAllHomepagedataList(company, false);
+
+            Assert.Equal(new[] { "Soaps:Soaps", "Towel:" }, tiles.Select(t => t.title + ":" + t.entity_category_name).ToArray());
         }
 
         // J57: the home page tiles grid lists the company's tiles but not a deleted one, and the
@@ -509,6 +535,36 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select sum(balance_value) from mywallet_balance_current where wallet_id = @p0 and company_id = @p1 and reward_type_id = 15", person, company));
         }
 
+        // J55: a review saved from the reviews screen is stored for its item, with its rating.
+        [Fact]
+        public void J55_SavedReviewIsStoredForItsItemWithItsRating()
+        {
+            int company = NewCompany();
+            int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
+            var service = new ItemReviewServices(Db, "Npgsql");
+
+            service.UpsertItemReview(new ItemReviews_Detail { item_id = item, description = "Good", rating = 5 }, 5, company);
+            var read = service.GetItemReviewDetails(item, company, 0, 10);
+
+            Assert.Equal(1, read.Count);
+            Assert.Equal(5, read.AVG);
+        }
+
+        // J55: a review edited with another rating counts in the item's rating with its new rating.
+        [Fact]
+        public void J55_EditedReviewCountsWithItsNewRating()
+        {
+            int company = NewCompany();
+            int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
+            var service = new ItemReviewServices(Db, "Npgsql");
+            var saved = service.UpsertItemReview(new ItemReviews_Detail { item_id = item, description = "Good", rating = 4 }, 5, company);
+
+            saved.rating = 2;
+            service.UpsertItemReview(saved, 5, company);
+
+            Assert.Equal(2, service.GetItemReviewDetails(item, company, 0, 10).AVG);
+        }
+
         // J53: saving a product's custom fields changes only the fields shown to the person's
         // role; the others keep what was stored.
         [Fact]
@@ -583,6 +639,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, moved.order);
             Assert.Equal("Beach:0,Olive:1", orders(towels.id));
             Assert.Equal("Lemon:0,Rose:1", orders(soaps.id));
+        }
+
+        // J54: a category's breadcrumb reads from the root down, also after its parent was moved
+        // under a newer category.
+        [Fact]
+        public void J54_BreadcrumbReadsFromTheRootAfterItsParentMoved()
+        {
+            int company = NewCompany();
+            var service = new ItemCategoryServices(Db, "Npgsql");
+            var soaps = service.UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company);
+            var olive = service.UpsertItemCategory(new ItemCategoryDetail { description = "Olive", parent_id = soaps.id, order = 0, active = true }, 5, company);
+            var care = service.UpsertItemCategory(new ItemCategoryDetail { description = "Care", parent_id = 0, order = 1, active = true }, 5, company);
+
+            soaps.parent_id = care.id;
+            service.UpsertItemCategory(soaps, 5, company);
+
+            Assert.Equal("Care > Soaps > Olive", service.GetItemCategoryBreadcrumb(olive.id));
         }
 
         // J51: sharing an article credits its share reward to the member's spendable balance,
