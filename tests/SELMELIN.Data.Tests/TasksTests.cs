@@ -66,6 +66,20 @@ namespace SELMELIN.Data.Tests
             });
         }
 
+        // J58: a notification deleted while still active is left out when every valid notification
+        // is queued.
+        [Fact]
+        public void J58_DeletedNotificationLeftOutWhenAllAreQueued()
+        {
+            int company = NewId();
+            var notification = NewBackgroundNotification(company, NewId());
+            new BackgroundNotificationService(Db, "Npgsql").DeleteBackgroundNotification(notification.id);
+
+            new MobileappBackgroundNotificationQueueService(Db, "Npgsql").AddNewUserNotificationQueue(5, company);
+
+            Assert.Empty(new MobileappBackgroundNotificationQueueRepository(Db, "Npgsql", "id").GetData("background_notification_id = " + notification.id));
+        }
+
         // J58: rebuilding the queue after a person left the audience drops that person's row and
         // keeps the other row as it was.
         [Fact]
