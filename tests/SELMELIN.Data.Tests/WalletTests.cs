@@ -241,6 +241,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
         }
 
+        // J53: a product the member no longer favours leaves their favourites and is not shown
+        // as a favourite.
+        [Fact]
+        public void J53_ProductNoLongerFavouredLeavesTheFavourites()
+        {
+            int company = NewCompany(), person = NewPerson(company);
+            var service = new MyWalletProductService(Db, "Npgsql");
+            int mug = service.UpsertProduct(new MyWalletProductDetail { name = "Mug", code = "M" + company }, person, company, new LoginInfo()).id;
+            int cap = service.UpsertProduct(new MyWalletProductDetail { name = "Cap", code = "C" + company }, person, company, new LoginInfo()).id;
+            Scalar<int>("insert into mywallet_product_person_favorite(person_id, mywallet_product_id, company_id, is_deleted) values (@p0, @p1, @p3, false), (@p0, @p2, @p3, true) returning id", person, mug, cap, company);
+
+            Assert.Equal("Mug", Assert.Single(service.GetFavoriteProducts(company, person)).title);
+            Assert.False(service.GetProductById(cap, person, company).is_favorite);
+        }
+
         // J53: the products grid lists the company's products of a category whose name matches, by
         // name, with their weight.
         [Fact]
@@ -259,6 +274,19 @@ namespace SELMELIN.Data.Tests
             var rows = ((IEnumerable<POCOs.Magazine.Products.ProductDetail>)grid.GetType().GetProperty("items").GetValue(grid)).ToList();
             Assert.Equal(new[] { small, big }, rows.Select(r => r.id));
             Assert.Equal(2.5m, rows[1].weight);
+        }
+
+        // J53: a sub-family moved to another family is stored under the new family.
+        [Fact]
+        public void J53_SubFamilyMovedToAnotherFamilyIsStoredUnderIt()
+        {
+            var service = new MarketplaceSubFamilyService(Db, "Npgsql");
+            var soaps = service.UpsertSubFamily(new MarketPlaceSubFamilyDetail { title = "Soaps", active = true, marketplace_item_family_id = 1 }, 5, NewCompany());
+
+            soaps.marketplace_item_family_id = 2;
+            service.UpsertSubFamily(soaps, 5, soaps.company_id);
+
+            Assert.Equal(2, Scalar<int>("select marketplace_item_family_id from marketplace_item_subfamily where id = @p0", soaps.id));
         }
 
         // J54: an item saved in the marketplace catalogue is found by its barcode, and listed by the
@@ -614,6 +642,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Version 2", second.product_version);
             Assert.Equal("Red", Assert.Single(service.GetProductById(first.id, person, company).CustomProperties).value);
             Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
+        }
+
+        // J53: a price list's target edited on the screen is stored with its new role and type.
+        [Fact]
+        public void J53_EditedPriceListTargetKeepsItsNewRoleAndType()
+        {
+            var service = new Services.MyWallet.PriceList.PriceListRolesServices(Db, "Npgsql");
+            var target = service.UpsertPriceListRole(new POCOs.MyWallet.PriceList.PriceListRoles_Detail { pricelist_header_id = 1, role_id = 3, pricelist_detail_id = 1, IsActive = true }, 5, NewCompany());
+
+            target.role_id = 4;
+            target.pricelist_detail_id = 2;
+            service.UpsertPriceListRole(target, 5, target.company_id);
+
+            Assert.Equal("4:2", Scalar<string>("select role_id || ':' || pricelist_detail_id from mywallet_pricelists_roles where id = @p0", target.id));
         }
 
         // J54: a category moved under another parent goes last there, and the siblings it leaves
