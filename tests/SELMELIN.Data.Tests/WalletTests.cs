@@ -525,6 +525,50 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
+        // J52: deleting a transaction after one of its lines was deleted on its own takes that
+        // line's points off the balance only once.
+        [Fact]
+        public void J52_DeletingATransactionAfterOneOfItsLinesTakesThatLineOffOnce()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int stars = NewCompany();
+            int header = Scalar<int>("insert into mywallet_reward_trans_header(title, company_id, is_deleted) values ('In', @p0, false) returning id", company);
+            var service = new RewardTransactionDetaiService(Db, "Npgsql");
+            int approved = (int)POCOs.Enums.ApprovalStatus.Approved, completed = (int)POCOs.Enums.TransactionStatus.Completed;
+            var lines = new[] { 50m, 20m }.Select(points =>
+            {
+                var line = service.UpsertRewardTransactionDetail(new RewardTransactionDetailDetail { mywallet_reward_trans_header_id = header, reward_value = points, wallet_id = person, reward_type_id = stars, transaction_status_id = completed, approval_status_id = approved }, 5, company);
+                service.UpdateBalance(line.id, points, person, stars, completed, approved, header, 0, company, 5);
+                return line.id;
+            }).ToList();
+
+            service.DeleteRewardTransactionDetailByID(lines[1]);
+            service.DeleteRewardTransactionDetail(header);
+
+            Assert.Equal(0, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+        }
+
+        // J52: an approved credit goes to this month's balance row; a past month's row keeps its balance.
+        [Fact]
+        public void J52_ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int stars = NewCompany();
+            DateTime last = DateTime.Now.AddMonths(-1);
+            int past = Scalar<int>("insert into mywallet_balance(wallet_id, reward_type_id, company_id, poi_id, balance_value, month, year, is_deleted) values (@p0, @p1, @p2, 0, 100, @p3, @p4, false) returning id", person, stars, company, last.Month, last.Year);
+            int header = Scalar<int>("insert into mywallet_reward_trans_header(title, company_id, is_deleted) values ('In', @p0, false) returning id", company);
+            var service = new RewardTransactionDetaiService(Db, "Npgsql");
+            int approved = (int)POCOs.Enums.ApprovalStatus.Approved, completed = (int)POCOs.Enums.TransactionStatus.Completed;
+
+            var line = service.UpsertRewardTransactionDetail(new RewardTransactionDetailDetail { mywallet_reward_trans_header_id = header, reward_value = 50, wallet_id = person, reward_type_id = stars, transaction_status_id = completed, approval_status_id = approved }, 5, company);
+            service.UpdateBalance(line.id, 50, person, stars, completed, approved, header, 0, company, 5);
+
+            Assert.Equal(100, Scalar<int>("select balance_value from mywallet_balance where id = @p0", past));
+            Assert.Equal(50, Scalar<int>("select balance_value from mywallet_balance where wallet_id = @p0 and reward_type_id = @p1 and month = @p2 and year = @p3", person, stars, DateTime.Now.Month, DateTime.Now.Year));
+        }
+
         // J52: both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
         [Fact]
         public void J52_RewardTransactionGridsSortedByPointsListTheLinesInOrder()
