@@ -850,6 +850,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Patras", addresses.Single(a => a.id == home.id).city);
         }
 
+        // J56: an address edited through its save keeps the new street and city.
+        [Fact]
+        public void J56_AnEditedAddressKeepsTheNewStreetAndCity()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            var service = new UserAddressService(Db, "Npgsql");
+            var home = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "1 High St", city = "Patras" }, person, company);
+            service.UpsertAddress(new Useraddress_Detail { id = home.id, person_id = person, address = "2 Low St", city = "Athens" }, person, company);
+
+            var address = Assert.Single(service.UserAddressList(company, person));
+            Assert.Equal("2 Low St", address.address);
+            Assert.Equal("Athens", address.city);
+        }
+
         // J56: POI price list entries keep their title and price list value when saved and
         // edited.
         [Fact]
