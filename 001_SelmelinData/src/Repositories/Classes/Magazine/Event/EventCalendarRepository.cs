@@ -89,7 +89,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
 	                                        start_date DESC 
                                         LIMIT 1;", store_id, company_id);
 
-            return QueryContext<FlightPlanViewModel>(sql).First();
+            return QueryContext<FlightPlanViewModel>(sql).FirstOrDefault();
         }
 
         public List<FlightPlanPerMonthExportV1DbRecord> GetPerMonthReportFlightPlanV1Records(string WhereClause)
