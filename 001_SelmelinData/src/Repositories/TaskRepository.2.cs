@@ -301,6 +301,8 @@ namespace SELMELIN.Data.Repositories
             PersonManager personManager = new PersonManager(this.db);
 
             string conString = string.Join(",", storeIDs);
+            if (storeIDs.Count == 0)
+                return new List<Task>();
 
             // NOT DROPBOX 
             string sql =
