@@ -23,6 +23,8 @@ namespace SELMELIN.Data.Repositories
         {
             string sqlGetTeamTasks = string.Empty;
             string storeIDsposition = string.Join(",", storeIDs);
+            if (storeIDs.Count == 0)
+                return new List<SELMELIN.POCOs.Tasks.Task>();
 
             if (status == 60 || statusSecond == 60 || statusThird == 60 || AssignedByMe)
             {
