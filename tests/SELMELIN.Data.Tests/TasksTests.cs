@@ -436,6 +436,15 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(ids.Take(2), headers.Select(h => h.task_action_id));
             Assert.All(headers, h => Assert.Equal("Visual Promotion", h.department + " " + h.category));
         }
+        // J23: deleting a company's action reports that it was deleted.
+        [Fact]
+        public void J23_DeletedActionIsReportedDeleted()
+        {
+            int company = NewId();
+            int id = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Winter", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = 3, last_user = 3 }).task_action_id;
+
+            Assert.True(new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).DeleteTaskAction(id, 3, company));
+        }
         // J23: asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
         [Fact]
@@ -649,6 +658,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { note, rejected }, one.ActionStoreCommentsList.Select(c => c.comment_id));
             Assert.Equal(new[] { elsewhere, note, rejected }, area.ActionStoreCommentsList.Select(c => c.comment_id));
             Assert.Equal("Picker", area.ActionStoreCommentsList[0].role_descr);
+        }
+        // J23: the mailed statistics of an action and of its store count a resolved task past its deadline as done,
+        // not as overdue: of a resolved and an open task, both late, half are done and half overdue.
+        [Fact]
+        public void J23_MailedStatisticsCountALateResolvedTaskAsDoneNotOverdue()
+        {
+            int company = NewId(), store = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Shelf check", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            foreach (int status in new[] { 70, 40 })
+                repo.Insert(new Task { title = "Check " + status, description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = status, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(-1) });
+            var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+
+            Assert.Equal(new double[] { 0, 50, 50 }, service.getStatsForSendingEmails(action));
+            Assert.Equal(new double[] { 0, 50, 50 }, service.getStoreStatsForSendingEmails(action, store));
         }
 
         // J23: an area's overview leaves out a parent task, as the action overview does: it counts the parent's
