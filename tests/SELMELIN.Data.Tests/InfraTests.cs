@@ -429,6 +429,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("SALES", stored.selmelin_role);
             Assert.Equal(company, stored.company_id);
         }
+        // J06: a deleted users-bridge mapping frees its source category for a new mapping.
+        [Fact]
+        public void AdministrationService_MapsDeletedBridgeCategoryAgain()
+        {
+            string source = NewName("cat");
+            int company = NewId();
+            var service = new AdministrationService(Db, "Npgsql", new ApplicationDbContext());
+            service.DeleteUsersBridgeMap(service.AddUpdateUsersBridgeMap(new SELMELIN.POCOs.Company.UsersBridgeMapRecord { source_category = source, selmelin_role = "SALES" }, 5, company));
+
+            SELMELIN.POCOs.Company.UsersBridgeMapRecord again = service.AddUpdateUsersBridgeMap(new SELMELIN.POCOs.Company.UsersBridgeMapRecord { source_category = source, selmelin_role = "HQ" }, 5, company);
+
+            Assert.NotNull(again);
+            Assert.Equal("HQ", Assert.Single(service.GetUserBridgeMapRecordBySource(source)).selmelin_role);
+        }
 
         // J07: a job title is added and changed for the signed-in company; a title placed in a chart is not deleted.
         [Fact]
