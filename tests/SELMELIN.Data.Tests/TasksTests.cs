@@ -674,6 +674,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new double[] { 0, 50, 50 }, service.getStatsForSendingEmails(action));
             Assert.Equal(new double[] { 0, 50, 50 }, service.getStoreStatsForSendingEmails(action, store));
         }
+        // J23: the list of an action's late tasks names a late task's eligible assignee.
+        [Fact]
+        public void J23_LateTasksListNamesTheirEligibleAssignee()
+        {
+            int company = NewId(), store = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Price labels", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 8, last_user = 8 });
+            Task late = repo.Insert(new Task { title = "Labels", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = 40, priority = 20, create_user = 8, last_user = 8, visible_from = DateTime.Today, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(-1) });
+            repo.ExecuteQuery("with p as (insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', 'ann@example.com', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id) insert into company_task_eligible_assignee (task_id, company_id, person_id) select " + late.task_id + ", " + company + ", person_id from p");
+
+            var overdue = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).LoadMoreOverdueLazy(action.task_action_id, 0, store);
+
+            Assert.Equal("Ann", Assert.Single(overdue).first_name);
+        }
 
         // J23: an area's overview leaves out a parent task, as the action overview does: it counts the parent's
         // children and the other store's task, of which the parent's unresolved child past its deadline is late,
