@@ -61,8 +61,8 @@ namespace SELMELIN.Data
                 {
                     add.description = cert.origdescr;
                 }
-                // Every entry built here is marked inactive.
-                add.active = false;
+                // An entry is marked active when the company has enabled that certification.
+                add.active = enabledSystemCertIds.Contains(cert.id);
                 CertsList.Add(add);
             }
             #endregion
