@@ -127,6 +127,84 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, read(tasks, "totalPages"));
         }
 
+        // J10: the certifications grid marks the system certifications the company enabled as active, the others not.
+        [Fact]
+        public void J10_CertificationsGridMarksTheCompanysEnabledOnesActive()
+        {
+            int companyID = NewId();
+            string tag = "Cert" + NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("with c as (insert into sys_company_certification (title, active) values (@t || ' on', true), (@t || ' off', true) returning certification_id, title), "
+                + "tr as (insert into sys_company_certification_translation (certification_id, language, title) select certification_id, 'en', title from c) "
+                + "insert into company_certification (certification_id, company_id) select certification_id, @c from c where title like '% on'", conn))
+            {
+                cmd.Parameters.AddWithValue("t", tag);
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(tag, "title", "like") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).Certifications(new LoginInfo { company = companyID }, paging, "en");
+
+            var certs = (List<company_custom_certification>)grid.GetType().GetProperty("certifications").GetValue(grid);
+            Assert.Equal(new[] { tag + " off False", tag + " on True" }, certs.Select(c => c.title + " " + c.active).OrderBy(t => t));
+        }
+
+        // J10: the users search by name lists the signed-in company's people only.
+        [Fact]
+        public void J10_UsersSearchByNameListsTheCompanysPeopleOnly()
+        {
+            int companyID = NewId(), personID;
+            string name = "zu" + NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("with p as (insert into person (first_name, last_name) values (@n, 'Mine'), (@n, 'Other') returning person_id, last_name) "
+                + "insert into company_people (company_id, person_id) select case last_name when 'Mine' then @c else @c + 1 end, person_id from p returning (select person_id from p where last_name = 'Mine')", conn))
+            {
+                cmd.Parameters.AddWithValue("n", name);
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                personID = (int)cmd.ExecuteScalar();
+            }
+
+            var found = (List<Person>)new SearchEngine(new ApplicationDbContext()).SearchUsersDynamic(new LoginInfo { company = companyID }, "en", name);
+
+            Assert.Equal(personID, Assert.Single(found).person_id);
+        }
+
+        // J10: the people of a messaging role are listed only to the role's own company.
+        [Fact]
+        public void J10_MessagingRolePeopleListedOnlyToTheRolesCompany()
+        {
+            int companyID = NewId(), personID, roleID;
+            using (var db = new ApplicationDbContext())
+            {
+                var ann = new person { first_name = "Ann" };
+                db.person.Add(ann);
+                db.SaveChanges();
+                personID = ann.person_id;
+            }
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("with r as (insert into messaging_roles (company_id, code) values (@c, 'R1') returning role_id) "
+                + "insert into messaging_roles_people (role_id, company_id, person_id) select role_id, @c, @p from r returning role_id", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("p", personID);
+                conn.Open();
+                roleID = (int)cmd.ExecuteScalar();
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+            Func<int, int> listed = company =>
+            {
+                WebRequest.SignIn(personID, company);
+                object grid = new SearchEngine(new ApplicationDbContext()).MessagesRolesPeople(new LoginInfo { company = company, person_id = personID }, paging, roleID.ToString());
+                return ((List<person>)grid.GetType().GetProperty("data").GetValue(grid)).Count;
+            };
+
+            Assert.Equal(1, listed(companyID));
+            Assert.Equal(0, listed(companyID + 1));
+        }
+
         // J30: a new KPI is saved with its scales, and read back with them under its new id; the scorecard's
         // constraints give one line for each scale, with its id, description and achievement.
         [Fact]
