@@ -473,6 +473,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, (int)get(giftGrid, "totalRows"));
         }
 
+        // J57: the gifts grid filtered by reward type lists and counts only that type's gifts.
+        [Fact]
+        public void J57_GiftsGridFilteredByRewardTypeListsAndCountsThatTypesGifts()
+        {
+            int company = NewCompany();
+            Scalar<int>("insert into market_place_gifts(name, reward_type_id, company_id, is_deleted, isactive, points, create_user, last_user, create_date, last_update) select n, t, @p0, false, true, 1, 5, 5, now(), now() from (values ('Mug', 7), ('Cap', 17), ('Pen', 1)) v(n, t)", company);
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode("7", "reward_type_id", "equal") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).SearchGiftDetail(paging, company);
+
+            Assert.Equal("Mug", Assert.Single((IEnumerable<Gifts>)grid.GetType().GetProperty("data").GetValue(grid)).name);
+            Assert.Equal(1, grid.GetType().GetProperty("total_records").GetValue(grid));
+        }
+
         // J59: POIs added in the locator become a member's favourites, listed in the member's
         // order until removed; the locator's search by name keeps to the company.
         [Fact]
