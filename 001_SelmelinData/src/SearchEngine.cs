@@ -80,7 +80,7 @@ namespace SELMELIN.Data
                 else if (mark == "in" || mark == "valInArray")
                 {
                     commaValues = filter.value.Split(',').Select(v => v.Trim()).ToArray();
-                    if (int.TryParse(commaValues[0], out intCheck))
+                    if (commaValues.All(v => int.TryParse(v, out intCheck)))
                     {
                         filters.Add(filterName, new List<int>(commaValues.Select(int.Parse)));
                     }
