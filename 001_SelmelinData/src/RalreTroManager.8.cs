@@ -268,10 +268,9 @@ namespace SELMELIN.Data
                 else if (value == "in" || value=="valInArray")
                 {
                     array = item.value.Split(',').Select(v => v.Trim()).ToArray();
-                    // The element type is decided by the first element alone. A list that starts
-                    // with a number but holds a non-number makes int.Parse throw here, and this
-                    // method does not catch it.
-                    if (int.TryParse(array[0], out tmpInt) == true)
+                    // The list is numeric only when every element is an integer; otherwise it is
+                    // bound as text.
+                    if (array.All(v => int.TryParse(v, out tmpInt)))
                     {
                         filtersObjectDict.Add(key, new List<int>(array.Select(int.Parse)));
                     }
