@@ -412,6 +412,16 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>(Db, "select count(*) from company_role where role_id = @p0", saved.role.role_id));
         }
 
+        // J06: a new role saved without related roles is saved.
+        [Fact]
+        public void AdministrationService_SavesNewRoleWithoutRelatedRoles()
+        {
+            int company = NewId(), person = NewId();
+            Role role = new AdministrationService(Db, "Npgsql", new ApplicationDbContext()).SaveRole(new Role { code = NewName("r"), description = "Clerk", active = true }, company, person);
+
+            Assert.Equal(1L, Scalar<long>(Db, "select count(*) from company_role where role_id = @p0 and company_id = @p1", role.role_id, company));
+        }
+
         // J06: a users-bridge category maps to one role; a second record for the same source category is refused.
         [Fact]
         public void AdministrationService_MapsBridgeCategoryOnce()
@@ -886,6 +896,20 @@ namespace SELMELIN.Data.Tests
                 chart = new AnalyticsManager(new ApplicationDbContext()).CalculateChart(new Analytics { type_id = type, aggreLevel = 2, start_date = day.Date, end_date = day.Date }, source_id: 2);
 
             Assert.Equal(new[] { 2 }, chart.event_counter);
+        }
+
+        // J34: the events of the listed types are read within the range's start and end.
+        [Fact]
+        public void J34_EventsOfTheListedTypesAreReadWithinTheRange()
+        {
+            LoginInfo user = NewUser();
+            DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
+            int type = Scalar<int>(Db, "insert into analytics_activity_event_type(module_id, code, description, active) values (99, 'login', 'Logins', true) returning type_id");
+            Scalar<int>(Db, "insert into analytics_activity(company_id, user_id, event_time, type_id) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p3)", user.company, user.person_id, day, type, day.AddDays(40));
+
+            var events = Selmelin.Data.Services.ActivityService.GetEventsActivity(new List<int> { type, type + 100000 }, day.Date, day.Date.AddDays(2), 2);
+
+            Assert.Equal(day, Assert.Single(events).event_time);
         }
         internal static byte[] Sheet(params string[][] rows)
         {
