@@ -528,6 +528,19 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J43: a registration's status update reports that it was made.
+        [Fact]
+        public void J43_RegistrationStatusUpdateReportsSuccess()
+        {
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                int record = (int)new Npgsql.NpgsqlCommand("insert into loyalty_person_registration(status, loyalty_id, username, company_id, create_date) values (100, 'L" + NewId() + "', 'member', 1, now()) returning record_id", cnn).ExecuteScalar();
+
+                Assert.True(new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext()).UpdateLoyaltyRegistrationStatus(record, SELMELIN.POCOs.Loyalty.LoyaltyPersonRegistrationStatus.Error, "Refused"));
+            }
+        }
+
         // J31: saving a KPI again makes a new current version under the same id; the history lists
         // both, the earlier one no longer current.
         [Fact]
