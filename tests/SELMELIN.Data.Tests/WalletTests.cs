@@ -169,6 +169,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Basics, Safety", rows[1].library_names);
         }
 
+        // J49: a level's question search counts only the questions that match its text.
+        [Fact]
+        public void J49_LevelQuestionSearchCountsTheMatchingQuestions()
+        {
+            int company = NewCompany();
+            foreach (string text in new[] { "Fire drill", "Hygiene" })
+                Scalar<int>("with q as (insert into cat_question(que_description, que_type, is_active, is_deleted, company_id) values (@p0, 1, true, false, @p1) returning id)"
+                    + " insert into cat_question_choice(description, question_id, company_id, is_deleted) select 'Yes', id, @p1, false from q", text, company);
+
+            object found = new CATLevelQuestionService(Db, "Npgsql").SearchCATLevelQuestion(new CATLevelQuestionSearch { cat_setting_level_id = NewCompany(), question_description = "FIRE", code = "", reference_code = "", sort_by = "que_description", order = "asc" }, company);
+
+            Assert.Equal(1, found.GetType().GetProperty("iTotalDisplayRecords").GetValue(found));
+        }
+
         // J51: a smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]
