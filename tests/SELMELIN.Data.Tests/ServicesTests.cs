@@ -95,6 +95,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(wanted.id, row.id);
             Assert.DoesNotContain("1=1", where);
         }
+
+        // J50: an "in" filter whose list starts with a number and holds codes finds the rows of its codes.
+        [Fact]
+        public void J50_InFilterOfANumberAndCodesFindsTheRowsOfItsCodes()
+        {
+            int company = NewCompany();
+            var libraries = new QuestionLibraryRepository(Db, "Npgsql", "id");
+            QuestionLibrary wanted = libraries.Insert(new QuestionLibrary { title = "Fire", code = "F1", company_id = company, is_active_record = true, create_user = 3, last_user = 3 });
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode(company.ToString(), "company_id", "equals", ""), new FilterNode("7, F1", "code", "in", "") } };
+            dynamic filters = new ExpandoObject();
+            string where = string.Empty;
+
+            CATFilterAndWhere.FiltersAndWhere(ref filters, ref where, paging);
+
+            Assert.Equal(wanted.id, Assert.Single(libraries.GetData((object)filters, where)).id);
+        }
     
         // J48: the question search lists the company's two questions with the names of their group and
         // difficulty level and the library they were saved into, and not another company's question.
@@ -242,6 +258,20 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("Group a Group b Group c", details.groupname_a + " " + details.groupname_b + " " + details.groupname_c);
             Assert.Equal(2, details.total_question_answered);
+        }
+
+        // J50: an answer without a point scores the lowest score of the range, 200.
+        [Fact]
+        public void J50_AnswerWithoutAPointScoresTheLowestScore()
+        {
+            int answer = NewCompany();
+            using (var cnn = new NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                new NpgsqlCommand("insert into cat_answer_details (cat_answer_id, weight, point, max_point, score) values (" + answer + ", 1, 0, 5, 0), (" + answer + ", 2, 0, 4, 0)", cnn).ExecuteNonQuery();
+            }
+
+            Assert.Equal(200, new CATAnswerDetailsService(Db, "Npgsql").GetRecalculatedScore(answer));
         }
 
         // J50: a CAT's highest score adds up all its questions, each worth the points of its
