@@ -35,9 +35,7 @@ namespace SELMELIN.Data.Repositories
 		{
 			get
 			{
-				// Unlike selectSql this has no {where}, so it always counts every row, deleted
-				// ones included.
-				return @"SELECT count(id) FROM scn_scorecard_rules_rewards";
+				return @"SELECT count(id) FROM scn_scorecard_rules_rewards {where}";
 			}
 		}
 
