@@ -41,12 +41,8 @@ namespace SELMELIN.Data.Repositories
 						FROM scn_periods_quartals_templates {where} {orderby}";
 
 
-        /// <summary>
-        /// Counts every row, including soft-deleted ones and all companies, because this query has
-        /// no {where} placeholder.
-        /// </summary>
         public override string countSql =>
-            @"SELECT count(id) FROM scn_periods_quartals_templates";
+            @"SELECT count(id) FROM scn_periods_quartals_templates {where}";
 
         public override string insertSql =>
             @"INSERT INTO scn_periods_quartals_templates(title, description, item_type, parent_id, comment, company_id, create_user, last_user, create_date, last_update, is_deleted)
