@@ -36,7 +36,7 @@ namespace SELMELIN.Data.Repositories
 		{
 			get
 			{
-				return @"SELECT count(id) FROM scn_period_item_templates";
+				return @"SELECT count(id) FROM scn_period_item_templates {where}";
 			}
 		}
 
