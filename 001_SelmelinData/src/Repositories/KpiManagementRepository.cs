@@ -31,7 +31,7 @@ namespace SELMELIN.Data.Repositories
         {
             get
             {
-                return @"SELECT count(id) FROM scn_kpi";
+                return @"SELECT count(id) FROM scn_kpi {where}";
             }
         }
 
