@@ -169,8 +169,11 @@ namespace SELMELIN.Data.Services
                 SELMELIN.POCOs.Enums.CalculationType enum_add = (SELMELIN.POCOs.Enums.CalculationType)kpi.calculation_type_id;
                 kpi.calculation_name = SELMELIN.POCOs.Enums.GetEnumDescription(enum_add);
 
-                SELMELIN.POCOs.Enums.IncrementalType enum_add1 = (SELMELIN.POCOs.Enums.IncrementalType)kpi.incremental_type.Value;
-                kpi.incremental_name = SELMELIN.POCOs.Enums.GetEnumDescription(enum_add1);
+                if (kpi.incremental_type.HasValue)
+                {
+                    SELMELIN.POCOs.Enums.IncrementalType enum_add1 = (SELMELIN.POCOs.Enums.IncrementalType)kpi.incremental_type.Value;
+                    kpi.incremental_name = SELMELIN.POCOs.Enums.GetEnumDescription(enum_add1);
+                }
 
                 return kpi;
             }
@@ -233,8 +236,11 @@ namespace SELMELIN.Data.Services
                 SELMELIN.POCOs.Enums.CalculationType enum_add = (SELMELIN.POCOs.Enums.CalculationType)k.calculation_type_id;
                 k.calculation_name = SELMELIN.POCOs.Enums.GetEnumDescription(enum_add);
 
-                SELMELIN.POCOs.Enums.IncrementalType enum_add1 = (SELMELIN.POCOs.Enums.IncrementalType)k.incremental_type.Value;
-                k.incremental_name = SELMELIN.POCOs.Enums.GetEnumDescription(enum_add1);
+                if (k.incremental_type.HasValue)
+                {
+                    SELMELIN.POCOs.Enums.IncrementalType enum_add1 = (SELMELIN.POCOs.Enums.IncrementalType)k.incremental_type.Value;
+                    k.incremental_name = SELMELIN.POCOs.Enums.GetEnumDescription(enum_add1);
+                }
             }
             int pageCount = 0;
             int totalCount = 0;
