@@ -2,6 +2,7 @@ namespace SELMELIN.Data
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Dynamic;
     using Binarytree.Data;
     using Binarytree.Data.Extenders;
@@ -282,12 +283,11 @@ namespace SELMELIN.Data
                     string errorMessage = "Parse Error at row: " + (r + 1).ToString();
 
                     SIV.scorecard_id = scorecard_id;
-                    // This is a direct cast, so a cell holding a number or date throws
-                    // InvalidCastException and the whole load fails. An empty cell gives null, and
-                    // the null code is passed on.
-                    SIV.employee_code = (string)mySheet[r, 0].Value;
-                    SIV.period_code = (string)mySheet[r, 1].Value;
-                    SIV.kpi_code = (string)mySheet[r, 2].Value;
+                    // Code cells are read as text whatever their cell type; a row of blank codes is skipped.
+                    SIV.employee_code = Convert.ToString(mySheet[r, 0].Value, CultureInfo.InvariantCulture);
+                    SIV.period_code = Convert.ToString(mySheet[r, 1].Value, CultureInfo.InvariantCulture);
+                    SIV.kpi_code = Convert.ToString(mySheet[r, 2].Value, CultureInfo.InvariantCulture);
+                    if (string.IsNullOrWhiteSpace(SIV.employee_code) && string.IsNullOrWhiteSpace(SIV.period_code) && string.IsNullOrWhiteSpace(SIV.kpi_code)) continue;
                     // Convert.ToDecimal turns a null cell into 0 but throws on text that is not a
                     // number.
                     SIV.value = Convert.ToDecimal(mySheet[r, 3].Value);
@@ -414,9 +414,10 @@ namespace SELMELIN.Data
                     string errorMessage = "Parse Error at row: " + (r + 1).ToString();
 
                     SIT.scorecard_id = scorecard_id;
-                    SIT.employee_code = (string)mySheet[r, 0].Value;
-                    SIT.period_code = (string)mySheet[r, 1].Value;
-                    SIT.kpi_code = (string)mySheet[r, 2].Value;
+                    SIT.employee_code = Convert.ToString(mySheet[r, 0].Value, CultureInfo.InvariantCulture);
+                    SIT.period_code = Convert.ToString(mySheet[r, 1].Value, CultureInfo.InvariantCulture);
+                    SIT.kpi_code = Convert.ToString(mySheet[r, 2].Value, CultureInfo.InvariantCulture);
+                    if (string.IsNullOrWhiteSpace(SIT.employee_code) && string.IsNullOrWhiteSpace(SIT.period_code) && string.IsNullOrWhiteSpace(SIT.kpi_code)) continue;
                     // A blank target cell becomes 0 rather than failing the row.
                     SIT.target = Convert.ToDecimal(mySheet[r, 3].Value);
                     SIT.batch_code = batchGuid;
@@ -535,10 +536,10 @@ namespace SELMELIN.Data
                     string errorMessage = "Parse Error at row: " + (r + 1).ToString();
 
                     SIV.scorecard_id = scorecard_id;
-                    // A cell that is not a string throws here and fails the whole batch.
-                    SIV.store_code = (string)mySheet[r, 0].Value;
-                    SIV.period_code = (string)mySheet[r, 1].Value;
-                    SIV.kpi_code = (string)mySheet[r, 2].Value;
+                    SIV.store_code = Convert.ToString(mySheet[r, 0].Value, CultureInfo.InvariantCulture);
+                    SIV.period_code = Convert.ToString(mySheet[r, 1].Value, CultureInfo.InvariantCulture);
+                    SIV.kpi_code = Convert.ToString(mySheet[r, 2].Value, CultureInfo.InvariantCulture);
+                    if (string.IsNullOrWhiteSpace(SIV.store_code) && string.IsNullOrWhiteSpace(SIV.period_code) && string.IsNullOrWhiteSpace(SIV.kpi_code)) continue;
                     SIV.value = Convert.ToDecimal(mySheet[r, 3].Value);
                     SIV.batch_code = batchGuid;
                     SIV.company_id = CurrentProfile.LoginUser.company;
@@ -655,9 +656,10 @@ namespace SELMELIN.Data
                     string errorMessage = "Parse Error at row: " + (r + 1).ToString();
 
                     SIT.scorecard_id = scorecard_id;
-                    SIT.store_code = (string)mySheet[r, 0].Value;
-                    SIT.period_code = (string)mySheet[r, 1].Value;
-                    SIT.kpi_code = (string)mySheet[r, 2].Value;
+                    SIT.store_code = Convert.ToString(mySheet[r, 0].Value, CultureInfo.InvariantCulture);
+                    SIT.period_code = Convert.ToString(mySheet[r, 1].Value, CultureInfo.InvariantCulture);
+                    SIT.kpi_code = Convert.ToString(mySheet[r, 2].Value, CultureInfo.InvariantCulture);
+                    if (string.IsNullOrWhiteSpace(SIT.store_code) && string.IsNullOrWhiteSpace(SIT.period_code) && string.IsNullOrWhiteSpace(SIT.kpi_code)) continue;
                     SIT.target = Convert.ToDecimal(mySheet[r, 3].Value);
                     SIT.batch_code = batchGuid;
                     SIT.company_id = CurrentProfile.LoginUser.company;
@@ -773,10 +775,10 @@ namespace SELMELIN.Data
                     string errorMessage = "Parse Error at row: " + (r + 1).ToString();
 
                     SIV.scorecard_id = scorecard_id;
-                    // A direct string cast, so a numeric group code entered in the cell throws.
-                    SIV.group_code = (string)mySheet[r, 0].Value;
-                    SIV.period_code = (string)mySheet[r, 1].Value;
-                    SIV.kpi_code = (string)mySheet[r, 2].Value;
+                    SIV.group_code = Convert.ToString(mySheet[r, 0].Value, CultureInfo.InvariantCulture);
+                    SIV.period_code = Convert.ToString(mySheet[r, 1].Value, CultureInfo.InvariantCulture);
+                    SIV.kpi_code = Convert.ToString(mySheet[r, 2].Value, CultureInfo.InvariantCulture);
+                    if (string.IsNullOrWhiteSpace(SIV.group_code) && string.IsNullOrWhiteSpace(SIV.period_code) && string.IsNullOrWhiteSpace(SIV.kpi_code)) continue;
                     SIV.value = Convert.ToDecimal(mySheet[r, 3].Value);
 
                     SIV.batch_code = batchGuid;
