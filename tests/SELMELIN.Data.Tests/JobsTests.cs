@@ -259,6 +259,64 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J30: a scorecard whose KPI has no scales is saved with that KPI.
+        [Fact]
+        public void J30_ScorecardWithAKpiWithoutScalesIsSaved()
+        {
+            int companyID = NewId(), personID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            var kpi = new ScorecardKPI { code = "K1", title = "Sales", category_id = 1, Constraint = new ScorecardKPIConstraint(), Scales = new List<ScorecardKPIScale>() };
+            var scorecard = new ScorecardInfo { Header = new Scorecard { title = "No scales" }, Details = new List<ScorecardKPI> { kpi }, Categories = new List<ScorecardKPICategory>(), Periods = new List<ScorecardPeriod>() };
+            var manager = new ScorecardManager(new ApplicationDbContext());
+
+            ScorecardInfo result = manager.SaveScorecard(scorecard, 0, companyID, personID, "en", "");
+
+            Assert.NotNull(result);
+            Assert.Equal("K1", Assert.Single(manager.GetScorecardKPIs(result.Header.scorecard_id)).code);
+        }
+
+        // J30: a store scorecard that names no stores and no roles keeps every target it is given.
+        [Fact]
+        public void J30_StoreScorecardWithNoStoresOrRolesKeepsEveryTarget()
+        {
+            int companyID = NewId(), scorecardID;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into score_scorecard(company_id, title, target, target_stores, target_type) values (@c, 'Stores', '', '', 2) returning scorecard_id", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                scorecardID = (int)cmd.ExecuteScalar();
+            }
+            var targets = new List<ScorecardTarget> { new ScorecardTarget { target_id = 1 }, new ScorecardTarget { target_id = 2 } };
+
+            var kept = new ScorecardManager(new ApplicationDbContext()).FilterScorecardTargets(targets, scorecardID, companyID, NewId(), NewId());
+
+            Assert.Equal(new[] { 1, 2 }, kept.Select(t => t.target_id));
+        }
+
+        // J30: a store card naming the person's store and a group holding it, for a role the person has there, is listed once.
+        [Fact]
+        public void J30_StoreCardNamingTheStoreAndItsGroupIsListedOnce()
+        {
+            int companyID = NewId(), personID = NewId(), groupID = NewId(), roleID = NewId(), storeID;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into company_stores(company_id, store_code) values (@c, 'S1') returning store_id", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                storeID = (int)cmd.ExecuteScalar();
+                cmd.CommandText = "insert into company_store_group_stores(store_group_id, store_id) values (@g, @s); insert into company_store_users(store_id, company_id, user_id, role_id) values (@s, @c, @p, @r)";
+                cmd.Parameters.AddWithValue("g", groupID);
+                cmd.Parameters.AddWithValue("s", storeID);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("r", roleID);
+                cmd.ExecuteNonQuery();
+            }
+            var card = new Scorecard { scorecard_id = 1, target_type = 2, target_stores = "s_" + storeID + ",g_" + groupID, target = "r_" + roleID };
+
+            Assert.Single(new ScorecardManager(new ApplicationDbContext()).FilterScorecards(new List<Scorecard> { card }, personID, companyID, storeID));
+        }
+
         // J30: the scores grid of an active scorecard, given no sort (its default order is by KPI bucket), lists
         // each person's value with the person's code, and a store group's value with the group's code and name.
         [Fact]
