@@ -330,6 +330,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
         }
 
+        // J31: a scorecard's KPI saved with no incremental type is read back with it.
+        [Fact]
+        public void J31_KpiWithNoIncrementalTypeIsReadBack()
+        {
+            int companyID = NewId(), personID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            var saved = service.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals>(),
+                Kpis = new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Visits", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, ScaleItems = new List<ScorecardKpiScaleItem>() } },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+
+            Assert.Equal("Visits", Assert.Single(service.GetScorecardById(saved.BasicInfo.id, companyID).Kpis).title);
+        }
+
         // J31: the scorecard preview shows a scale KPI with the scale items saved for it.
         [Fact]
         public void J31_ScorecardPreviewReadsTheScaleItemsOfItsKpi()
