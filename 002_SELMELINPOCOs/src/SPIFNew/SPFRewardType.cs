@@ -16,6 +16,8 @@ namespace SELMELIN.POCOs.SpifNew
 
         public int order { get; set; }
         public bool show_comment { get; set; }
+        public string icon_small_path { get; set; }
+        public string icon_small_color { get; set; }
 
         [Binarytree.Data.Mapping.Ignore]
         [AutoMapper.IgnoreMap]
