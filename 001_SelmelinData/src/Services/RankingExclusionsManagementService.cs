@@ -29,6 +29,8 @@ namespace SELMELIN.Data.Services
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
+            scorecardManagementRepo = new ScorecardManagementRepository(dbconnstr, dbprovider, "id");
+            scorecardDataExclusionRepository = new ScorecardDataExclusionRepository(dbconnstr, dbprovider, "id");
         }
 
         public RankingExclusionsManagementService()
