@@ -45,11 +45,8 @@ namespace SELMELIN.Data.Services
             scorecardRuleItemRepository = new ScorecardRuleItemRepository(dbconnstr, dbprovider, "id");
         }
         public ScorecardManagementService(string dbConnString, string dbProvider, ApplicationDbContext dbCtx)
+            : this(dbConnString, dbProvider, null, null, dbCtx)
         {
-
-            db = dbCtx;
-            this.dbconnstr = dbConnString;
-            this.dbprovider = dbProvider;
         }
         public ScorecardManagementService()
         {
