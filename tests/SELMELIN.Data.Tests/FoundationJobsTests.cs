@@ -187,6 +187,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Early", "Late" }, menus.getTabSubMenus(code).Select(m => m.name).ToArray());
         }
 
+        // J39: a menu code holding braces finds its tab and the tab's sub-menu.
+        [Fact]
+        public void J39_MenuCodeWithBracesFindsItsTabsAndSubMenus()
+        {
+            string code = NewName("menu{0}");
+            int tab = Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (0, @p0, true, 1, 'Lists') returning id", code);
+            Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (@p0, @p1, true, 1, 'Early') returning id", tab, code);
+
+            var menus = new SELMELIN.Data.Services.MenuService(Db, "Npgsql");
+
+            Assert.Equal("Lists", menus.getTabHeaders(code).Single().name);
+            Assert.Equal("Early", menus.getTabSubMenus(code).Single().name);
+        }
+
         // J13: the search box offers the company's earlier requested products first, else its catalogue.
         [Fact]
         public void J13_AutocompleteFromRequestHistoryElseCatalogue()
