@@ -115,6 +115,62 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("You have already Rejected this SPIF!", manager.HandleSPIFApprovalResponse(guid, true).messages);
         }
 
+        // J28: a phase of two sibling nodes gives each node's approver one pending approval.
+        [Fact]
+        public void SPIFundsManager_PhaseOfTwoNodesAsksEachApproverOnce()
+        {
+            int companyID = NewId(), chartID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = manager.SaveSPIF(NewSpif("SPIF " + NewId()), NewId(), companyID, publish: true).Header;
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand(@"with r as (insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (@h, 0, 1, @c) returning node_id),
+                    k as (insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) select @h, node_id, 2, @c from r, generate_series(1, 2) returning node_id)
+                    insert into spif_person_approval(spif_id, approval_chart_id, approval_guid, node_id, person_id, status, company_id) select @s, @h, md5(random()::text), node_id, node_id, 0, @c from k", cnn);
+                cmd.Parameters.AddWithValue("h", chartID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("s", spif.spif_id);
+                cmd.ExecuteNonQuery();
+            }
+            spif.approval_phase = 1;
+
+            Assert.True(manager.HandleSPIFApprovalPhase(spif, chartID, new EmailSettings()));
+
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select count(*) from spif_person_approval where spif_id = @s and status = 1", cnn);
+                cmd.Parameters.AddWithValue("s", spif.spif_id);
+                Assert.Equal(2L, (long)cmd.ExecuteScalar());
+            }
+        }
+
+        // J28: mailing a node's pending approvers leaves the approvals already answered as they are.
+        [Fact]
+        public void SPIFundsManager_ApprovalStageKeepsAnsweredApprovals()
+        {
+            int companyID = NewId(), chartID = NewId(), nodeID;
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = manager.SaveSPIF(NewSpif("SPIF " + NewId()), NewId(), companyID, publish: true).Header;
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spif_company_settings(company_id, default_approval_chart_id) values (@c, @h); insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (@h, 0, 1, @c) returning node_id", cnn);
+                cmd.Parameters.AddWithValue("h", chartID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                nodeID = (int)cmd.ExecuteScalar();
+            }
+            string pending = Guid.NewGuid().ToString(), approved = Guid.NewGuid().ToString();
+            manager.SaveSPIFPersonApproval(new SPIFPersonApproval { approval_guid = pending, spif_id = spif.spif_id, person_id = NewId(), node_id = nodeID, approval_chart_id = chartID, status = (int)Enums.SPIFPersonApprovalStatus.WaitingForPhase }, companyID);
+            manager.SaveSPIFPersonApproval(new SPIFPersonApproval { approval_guid = approved, spif_id = spif.spif_id, person_id = NewId(), node_id = nodeID, approval_chart_id = chartID, status = (int)Enums.SPIFPersonApprovalStatus.Approved }, companyID);
+
+            manager.HandleSPIFApprovalStage(spif, companyID, chartID);
+
+            Assert.Equal((int)Enums.SPIFPersonApprovalStatus.PendingAnswer, manager.GetSPIFPersonApprovalByGuid(pending).status);
+            Assert.Equal((int)Enums.SPIFPersonApprovalStatus.Approved, manager.GetSPIFPersonApprovalByGuid(approved).status);
+        }
+
         // J28: a salesman's wallet lists the running SPIF he takes part in with his reward, and
         // not once it is closed.
         [Fact]
@@ -286,6 +342,44 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(companyID, read.company_id);
             Assert.Equal(75m, Assert.Single(service.GetRewards(spifID)).reward_amount);
             Assert.Equal(new[] { "r_7", "u_" + userID }, service.GetTargetUserRoles(spifID, companyID).OrderBy(t => t).ToArray());
+        }
+
+        // J29: a new-model SPIF whose save fails after its targets (no reward list) leaves no targets.
+        [Fact]
+        public void SPIFService_FailedSaveLeavesNoTargets()
+        {
+            int companyID = NewId();
+            var service = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext());
+            var vm = new SELMELIN.Data.Data_POCOS.SpifNew.SpifVM
+            {
+                BasicInfo = new SELMELIN.POCOs.SpifNew.SPFHeader { code = "N" + NewId(), title = "Summer", description = "", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30), finalize_date = DateTime.Today.AddDays(40), frontend_visible_end_date = DateTime.Today.AddDays(45), status = (int)Enums.SpifStatus.Draft, is_active = true },
+                TargetUsersRolesSelected = new[] { "r_7" },
+                TargetStoreGroupAreaSelected = new string[0],
+                TargetAreaSelected = new string[0]
+            };
+
+            Assert.Null(service.SaveSpif(vm, NewId(), companyID));
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select count(*) from spf_spif_targets where company_id = @c", cnn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                Assert.Equal(0L, (long)cmd.ExecuteScalar());
+            }
+        }
+
+        // J29: a reward type is added with its new id and then changed.
+        [Fact]
+        public void SPIFRewardTypeRepository_AddsAndChangesARewardType()
+        {
+            var repo = new SELMELIN.Data.Repositories.SPIFNew.SPIFRewardTypeRepository(Db, "Npgsql", "id");
+
+            var type = repo.Insert(new SELMELIN.POCOs.SpifNew.SPFRewardType { code = NewId(), description = "Voucher", order = 3 });
+            Assert.True(type.id > 0);
+            type.order = 4;
+
+            Assert.Equal(4, repo.Update(type).order);
+            Assert.Equal(4, repo.Find(type.id).order);
         }
 
         // J31: a scorecard is saved with a period, a KPI, its targets and watchers, and read back
@@ -584,6 +678,16 @@ namespace SELMELIN.Data.Tests
             Assert.True(versions[0].current_version);
             Assert.False(versions[1].current_version);
             Assert.Equal("Turnover net", versions[0].title);
+        }
+
+        // J31: a service built with the main connection alone saves a KPI.
+        [Fact]
+        public void KpiManagementService_OfTheMainConnectionSavesAKpi()
+        {
+            var service = new SELMELIN.Data.Services.KpiManagementService(Db, "Npgsql");
+            var kpi = new KpiManagement { State = BTInfra.Data.State.New, code = "K" + NewId(), title = "Turnover", description = "", symbol = "EUR", color = "", comment = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed };
+
+            Assert.True(service.SaveKpiManagement(kpi, NewId(), NewId()).id > 0);
         }
 
         // J31: values imported by the scenario's SQL land on the scorecard's KPI and period for the
