@@ -115,6 +115,36 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("You have already Rejected this SPIF!", manager.HandleSPIFApprovalResponse(guid, true).messages);
         }
 
+        // J28: a chart node held by two approvers gets both placeholders and starts the first phase.
+        [Fact]
+        public void SPIFundsManager_NodeOfTwoApproversStartsTheFirstPhase()
+        {
+            int companyID = NewId(), chartID = NewId(), titleID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = manager.SaveSPIF(NewSpif("SPIF " + NewId()), NewId(), companyID, publish: true).Header;
+            using (var db = new ApplicationDbContext())
+            {
+                var approvers = new[] { new SELMELIN.Data.EntityModels.person { first_name = "Ann" }, new SELMELIN.Data.EntityModels.person { first_name = "Bob" } };
+                db.person.AddRange(approvers);
+                db.SaveChanges();
+                db.company_titles_people.AddRange(approvers.Select(a => new SELMELIN.Data.EntityModels.company_titles_people { company = companyID, title_id = titleID, person_id = a.person_id }));
+                db.SaveChanges();
+            }
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand(@"with r as (insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (@h, 0, 1, @c) returning node_id)
+                    insert into company_chart_node(chart_id, parent_node_id, approval_stage_id, node_depth, company_id) select @h, node_id, @t, 2, @c from r", cnn);
+                cmd.Parameters.AddWithValue("h", chartID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("t", titleID);
+                cmd.ExecuteNonQuery();
+            }
+
+            Assert.True(manager.InitializeApprovalPlaceholders(spif, chartID));
+            Assert.Equal(1, manager.GetSPIFHeader(spif.spif_id, companyID).approval_phase);
+        }
+
         // J28: a phase of two sibling nodes gives each node's approver one pending approval.
         [Fact]
         public void SPIFundsManager_PhaseOfTwoNodesAsksEachApproverOnce()
