@@ -386,11 +386,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             string productCategoryBreadCrumb = "";
 
             // The recursive query walks upward from the given category to the root, one row per
-            // ancestor, and joins the descriptions with " > ". Ordering by parent_id relies on
-            // each ancestor having a lower parent_id than its descendants, so the root (parent_id
-            // 0) comes first. For example, rows A(parent 0), B(parent 4), C(parent 9) give "A > B
-            // > C".
-            var query = string.Format("with recursive tree(id, description, parent_id) as (select n.id, n.description, n.parent_id from mywallet_product_category n where n.id = {0} union all select n.id, n.description, n.parent_id from mywallet_product_category n join tree t on(n.id = t.parent_id)) select description from tree order by parent_id;",
+            // ancestor, and joins the descriptions with " > ", deepest ancestor (the root) first.
+            var query = string.Format("with recursive tree(id, description, parent_id, depth) as (select n.id, n.description, n.parent_id, 0 from mywallet_product_category n where n.id = {0} union all select n.id, n.description, n.parent_id, t.depth + 1 from mywallet_product_category n join tree t on(n.id = t.parent_id)) select description from tree order by depth desc;",
                 category_id);
 
             var category = QueryContext<string>(query).ToList();
