@@ -411,16 +411,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
         {
             string breadCrumb = "";
             // The recursive CTE starts at the given category and walks up through parent_id until
-            // no parent row matches. Sorting by parent_id puts the root (parent_id 0) first. The
-            // rest come out root-to-leaf only when every ancestor has a smaller parent_id than its
-            // descendants. For example, a chain 7 (parent 0) → 12 (parent 7) → 30 (parent 12)
-            // gives "A > B > C".
-            var query = $@"with recursive tree(id, description, parent_id) as (select n.id, n.description, n.parent_id from mywallet_product_category n 
+            // no parent row matches. Sorting by depth puts the root first, then root-to-leaf.
+            var query = $@"with recursive tree(id, description, parent_id, depth) as (select n.id, n.description, n.parent_id, 0 from mywallet_product_category n 
                         where n.id = {category_id}
                         union all
-                        select n.id, n.description, n.parent_id from mywallet_product_category n
+                        select n.id, n.description, n.parent_id, t.depth + 1 from mywallet_product_category n
                           join tree t on(n.id = t.parent_id))
-                        select description from tree order by parent_id;";
+                        select description from tree order by depth desc;";
 
             var res = base.QueryContext<string>(query).ToList();
 
