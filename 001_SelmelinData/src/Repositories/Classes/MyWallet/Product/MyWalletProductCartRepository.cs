@@ -132,7 +132,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product {
                         total_qty = cat.total_qty,
                         redemption_price_value = cat.redemption_price_value,
                         rewardtype_name = cat.rewardtype_name,
-                        image = att != null ? "data:image/png;base64," + Convert.ToBase64String(att.file_data) : ""
+                        image = att != null && att.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(att.file_data) : ""
                     });
                 }
             }
