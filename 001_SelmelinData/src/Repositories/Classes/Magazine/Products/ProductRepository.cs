@@ -259,7 +259,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         }
         public List<ProductDTO> GetFavoriteProducts(int company_id, int person_id)
         {
-            string sql = string.Format("SELECT ma.id,ma.total_favorites ,ma.min_favorite, ma.name as title, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final  FROM mag_product ma LEFT JOIN mag_product_person_favorite mppf ON mppf.mag_product_id = ma.id WHERE mppf.company_id = {0} AND mppf.person_id = {1} group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
+            string sql = string.Format("SELECT ma.id,ma.total_favorites ,ma.min_favorite, ma.name as title, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final  FROM mag_product ma LEFT JOIN mag_product_person_favorite mppf ON mppf.mag_product_id = ma.id WHERE mppf.company_id = {0} AND mppf.person_id = {1} AND mppf.is_deleted = false group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
             var results = QueryContext<ProductView>(sql).ToList();
             List<ProductDTO> prdct = new List<ProductDTO>();
             List<ProductAttachment> attachment = new List<ProductAttachment>();
@@ -306,7 +306,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
 
         public ProductDetail GetProductDetail(int product_id, int companyID, int personid)
         {
-            string sql = string.Format("SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mag_product p LEFT OUTER JOIN mag_product_person_favorite pf ON (p.id = pf.mag_product_id  AND pf.person_id={0})  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
+            string sql = string.Format("SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mag_product p LEFT OUTER JOIN mag_product_person_favorite pf ON (p.id = pf.mag_product_id  AND pf.person_id={0} AND pf.is_deleted = false)  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
             var results = QueryContext<ProductDetail>(sql).FirstOrDefault();
             if (results == null)
                 return null;
