@@ -74,8 +74,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
                                 last_update=now(),
                                 last_user='{2}',
                                 is_deleted='{3}'
-                         WHERE id='{4}'
-                            RETURNING *;", data.product_id, data.suggested_product_id, personID, data.is_deleted, data.id);
+                         WHERE id='{4}' AND company_id='{5}'
+                            RETURNING *;", data.product_id, data.suggested_product_id, personID, data.is_deleted, data.id, companyID);
             }
 
             return QueryContext<ProductSuggested>(sql).FirstOrDefault();
