@@ -27,6 +27,7 @@ namespace SELMELIN.Data.Services
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
+            periodsQuartalsTemplatesRepo = new PeriodsQuartalsTemplatesRepository(dbconnstr, dbprovider, "id");
         }
 
         public PeriodsQuartalsTemplatesService()
