@@ -68,13 +68,12 @@ namespace SELMELIN.Data.Services
         }
 
         /// <summary>
-        /// This constructor and the parameterless one leave every repository null. Methods that use
-        /// repositories need the four-argument constructor.
+        /// The parameterless constructor leaves every repository null. Methods that use
+        /// repositories need one of the constructors with a connection string.
         /// </summary>
         public ScorecardDataImportService(string dbConnString, string dbProvider)
+            : this(dbConnString, dbProvider, null, null)
         {
-            dbconnstr = dbConnString;
-            dbprovider = dbProvider;
         }
 
         public ScorecardDataImportService() { }
