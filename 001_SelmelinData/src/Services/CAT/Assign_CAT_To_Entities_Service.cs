@@ -99,7 +99,7 @@ namespace SELMELIN.Data.Services.CAT
                 pageSize = Int32.Parse(Paging.pageSize),
                 orderByColumns = new List<string>
                 {
-                    (String.IsNullOrEmpty(Paging.sortField)) ? "id" : Paging.sortField
+                    (String.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_')) ? "id" : Paging.sortField
                 },
                 orderByDesc = ((String.IsNullOrEmpty(Paging.sortOrder)) ? 1 : ((Paging.sortOrder == "DESC") ? 1 : 0)) == 1 ? true : false
             };
