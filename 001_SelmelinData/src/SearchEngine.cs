@@ -59,6 +59,7 @@ namespace SELMELIN.Data
             DateTime dateCheck;
             bool boolCheck;
             int intCheck;
+            decimal decimalCheck;
 
             foreach (FilterNode filter in Paging.filter)
             {
@@ -89,7 +90,7 @@ namespace SELMELIN.Data
                         filters.Add(filterName, new List<string>(commaValues));
                     }
                 }
-                else if (DateTime.TryParse(filter.value, out dateCheck))
+                else if (!decimal.TryParse(filter.value, out decimalCheck) && DateTime.TryParse(filter.value, out dateCheck))
                 {
                     filters.Add(filterName, dateCheck);
                 }
