@@ -230,6 +230,7 @@ namespace SELMELIN.Data
             // otherwise this cast throws.
             IDictionary<string, Object> filtersObjectDict = (IDictionary<string, Object>)filtersObject;
             DateTime dt;
+            decimal decimalCheck;
             bool b;
             string[] array;
             string key = "";
@@ -281,7 +282,7 @@ namespace SELMELIN.Data
                 }
 
                 //Capture dates and times as DateTime objects
-                else if (DateTime.TryParse(item.value, out dt) == true)
+                else if (!decimal.TryParse(item.value, out decimalCheck) && DateTime.TryParse(item.value, out dt) == true)
                 {
                     filtersObjectDict.Add(key, dt);
                 }
