@@ -633,7 +633,7 @@ namespace SELMELIN.Data.Services
         								from company_stores
                                         where active=true
         									AND company_id = {companyID.ToString()}
-        									AND (lower(description) like '%{param.ToLower()}%' or store_code like '%{param.ToLower()}%')
+        									AND (lower(description) like '%{param.ToLower()}%' or lower(store_code) like '%{param.ToLower()}%')
         								UNION
         								select 'a_'||store_area_id as value,
         									    'Area: ' || area_code ||' - '|| description as text
