@@ -465,7 +465,7 @@ namespace SELMELIN.Data.Poi
 
                     poiMapData.TotalPoisNumber = PoiRepo.GetTotalCount(" company_id = " + Company_ID + " and deleted = false");
                     poiMapData.TotalPoisInMapNumber = numberOfPois;
-                    poiMapData.TotalPages = (poiMapData.TotalPoisInMapNumber / poiMapData.PageSize) + 1;
+                    poiMapData.TotalPages = (poiMapData.TotalPoisInMapNumber + poiMapData.PageSize - 1) / poiMapData.PageSize;
 
                     // šī vērtību liekšana nepieciešama, lai strādātu ar AW paginatoru (ja lapu skaits lielāks par vienu, tad ir vēl lapas, kuras ielādēt)
                     if (poiMapData.TotalPages - 1 > poiMapData.PageIndex)
