@@ -230,6 +230,7 @@ namespace SELMELIN.Data
             // otherwise this cast throws.
             IDictionary<string, Object> filtersObjectDict = (IDictionary<string, Object>)filtersObject;
             DateTime dt;
+            decimal decimalCheck;
             bool b;
             string[] array;
             string key = "";
@@ -268,10 +269,9 @@ namespace SELMELIN.Data
                 else if (value == "in" || value=="valInArray")
                 {
                     array = item.value.Split(',').Select(v => v.Trim()).ToArray();
-                    // The element type is decided by the first element alone. A list that starts
-                    // with a number but holds a non-number makes int.Parse throw here, and this
-                    // method does not catch it.
-                    if (int.TryParse(array[0], out tmpInt) == true)
+                    // The list is numeric only when every element is an integer; otherwise it is
+                    // bound as text.
+                    if (array.All(v => int.TryParse(v, out tmpInt)))
                     {
                         filtersObjectDict.Add(key, new List<int>(array.Select(int.Parse)));
                     }
@@ -282,7 +282,7 @@ namespace SELMELIN.Data
                 }
 
                 //Capture dates and times as DateTime objects
-                else if (DateTime.TryParse(item.value, out dt) == true)
+                else if (!decimal.TryParse(item.value, out decimalCheck) && DateTime.TryParse(item.value, out dt) == true)
                 {
                     filtersObjectDict.Add(key, dt);
                 }

@@ -59,12 +59,15 @@ namespace SELMELIN.Data
             DateTime dateCheck;
             bool boolCheck;
             int intCheck;
+            decimal decimalCheck;
 
             foreach (FilterNode filter in Paging.filter)
             {
                 if (!Regex.IsMatch(filter.key ?? "", @"^\w+$"))
                     continue;
                 string mark = filter.mark;
+                if (mark != "like" && mark != "equals" && mark != "in" && mark != "valInArray" && !Regex.IsMatch(mark ?? "", @"^\s*[<>=!]{1,2}\s*$"))
+                    continue;
                 int filterNameCounter = 0;
                 filterName = filter.key + filterNameCounter;
                 while (filters.ContainsKey(filterName))
@@ -78,7 +81,7 @@ namespace SELMELIN.Data
                 else if (mark == "in" || mark == "valInArray")
                 {
                     commaValues = filter.value.Split(',').Select(v => v.Trim()).ToArray();
-                    if (int.TryParse(commaValues[0], out intCheck))
+                    if (commaValues.All(v => int.TryParse(v, out intCheck)))
                     {
                         filters.Add(filterName, new List<int>(commaValues.Select(int.Parse)));
                     }
@@ -87,7 +90,7 @@ namespace SELMELIN.Data
                         filters.Add(filterName, new List<string>(commaValues));
                     }
                 }
-                else if (DateTime.TryParse(filter.value, out dateCheck))
+                else if (!decimal.TryParse(filter.value, out decimalCheck) && DateTime.TryParse(filter.value, out dateCheck))
                 {
                     filters.Add(filterName, dateCheck);
                 }
@@ -173,8 +176,10 @@ namespace SELMELIN.Data
                                 }
                                 if (CurField.FieldType.Name == "DateTime")
                                 {
-                                    CustWhere += filter.key + ".StartsWith(@" + values.Count + ")";
-                                    values.Add(filter.value);
+                                    CustWhere += "(" + filter.key + " >= @" + values.Count + " and " + filter.key + " < @" + (values.Count + 1) + ")";
+                                    DateTime.TryParse(filter.value, out dateValue);
+                                    values.Add(dateValue.Date);
+                                    values.Add(dateValue.Date.AddDays(1));
                                 }
                                 if (CurField.FieldType.Name == "Boolean")
                                 {

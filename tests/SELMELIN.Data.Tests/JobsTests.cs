@@ -127,6 +127,84 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, read(tasks, "totalPages"));
         }
 
+        // J10: the certifications grid marks the system certifications the company enabled as active, the others not.
+        [Fact]
+        public void J10_CertificationsGridMarksTheCompanysEnabledOnesActive()
+        {
+            int companyID = NewId();
+            string tag = "Cert" + NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("with c as (insert into sys_company_certification (title, active) values (@t || ' on', true), (@t || ' off', true) returning certification_id, title), "
+                + "tr as (insert into sys_company_certification_translation (certification_id, language, title) select certification_id, 'en', title from c) "
+                + "insert into company_certification (certification_id, company_id) select certification_id, @c from c where title like '% on'", conn))
+            {
+                cmd.Parameters.AddWithValue("t", tag);
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(tag, "title", "like") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).Certifications(new LoginInfo { company = companyID }, paging, "en");
+
+            var certs = (List<company_custom_certification>)grid.GetType().GetProperty("certifications").GetValue(grid);
+            Assert.Equal(new[] { tag + " off False", tag + " on True" }, certs.Select(c => c.title + " " + c.active).OrderBy(t => t));
+        }
+
+        // J10: the users search by name lists the signed-in company's people only.
+        [Fact]
+        public void J10_UsersSearchByNameListsTheCompanysPeopleOnly()
+        {
+            int companyID = NewId(), personID;
+            string name = "zu" + NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("with p as (insert into person (first_name, last_name) values (@n, 'Mine'), (@n, 'Other') returning person_id, last_name) "
+                + "insert into company_people (company_id, person_id) select case last_name when 'Mine' then @c else @c + 1 end, person_id from p returning (select person_id from p where last_name = 'Mine')", conn))
+            {
+                cmd.Parameters.AddWithValue("n", name);
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                personID = (int)cmd.ExecuteScalar();
+            }
+
+            var found = (List<Person>)new SearchEngine(new ApplicationDbContext()).SearchUsersDynamic(new LoginInfo { company = companyID }, "en", name);
+
+            Assert.Equal(personID, Assert.Single(found).person_id);
+        }
+
+        // J10: the people of a messaging role are listed only to the role's own company.
+        [Fact]
+        public void J10_MessagingRolePeopleListedOnlyToTheRolesCompany()
+        {
+            int companyID = NewId(), personID, roleID;
+            using (var db = new ApplicationDbContext())
+            {
+                var ann = new person { first_name = "Ann" };
+                db.person.Add(ann);
+                db.SaveChanges();
+                personID = ann.person_id;
+            }
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("with r as (insert into messaging_roles (company_id, code) values (@c, 'R1') returning role_id) "
+                + "insert into messaging_roles_people (role_id, company_id, person_id) select role_id, @c, @p from r returning role_id", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("p", personID);
+                conn.Open();
+                roleID = (int)cmd.ExecuteScalar();
+            }
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+            Func<int, int> listed = company =>
+            {
+                WebRequest.SignIn(personID, company);
+                object grid = new SearchEngine(new ApplicationDbContext()).MessagesRolesPeople(new LoginInfo { company = company, person_id = personID }, paging, roleID.ToString());
+                return ((List<person>)grid.GetType().GetProperty("data").GetValue(grid)).Count;
+            };
+
+            Assert.Equal(1, listed(companyID));
+            Assert.Equal(0, listed(companyID + 1));
+        }
+
         // J30: a new KPI is saved with its scales, and read back with them under its new id; the scorecard's
         // constraints give one line for each scale, with its id, description and achievement.
         [Fact]
@@ -179,6 +257,64 @@ namespace SELMELIN.Data.Tests
                 conn.Open();
                 Assert.Equal(0L, (long)cmd.ExecuteScalar());
             }
+        }
+
+        // J30: a scorecard whose KPI has no scales is saved with that KPI.
+        [Fact]
+        public void J30_ScorecardWithAKpiWithoutScalesIsSaved()
+        {
+            int companyID = NewId(), personID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            var kpi = new ScorecardKPI { code = "K1", title = "Sales", category_id = 1, Constraint = new ScorecardKPIConstraint(), Scales = new List<ScorecardKPIScale>() };
+            var scorecard = new ScorecardInfo { Header = new Scorecard { title = "No scales" }, Details = new List<ScorecardKPI> { kpi }, Categories = new List<ScorecardKPICategory>(), Periods = new List<ScorecardPeriod>() };
+            var manager = new ScorecardManager(new ApplicationDbContext());
+
+            ScorecardInfo result = manager.SaveScorecard(scorecard, 0, companyID, personID, "en", "");
+
+            Assert.NotNull(result);
+            Assert.Equal("K1", Assert.Single(manager.GetScorecardKPIs(result.Header.scorecard_id)).code);
+        }
+
+        // J30: a store scorecard that names no stores and no roles keeps every target it is given.
+        [Fact]
+        public void J30_StoreScorecardWithNoStoresOrRolesKeepsEveryTarget()
+        {
+            int companyID = NewId(), scorecardID;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into score_scorecard(company_id, title, target, target_stores, target_type) values (@c, 'Stores', '', '', 2) returning scorecard_id", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                scorecardID = (int)cmd.ExecuteScalar();
+            }
+            var targets = new List<ScorecardTarget> { new ScorecardTarget { target_id = 1 }, new ScorecardTarget { target_id = 2 } };
+
+            var kept = new ScorecardManager(new ApplicationDbContext()).FilterScorecardTargets(targets, scorecardID, companyID, NewId(), NewId());
+
+            Assert.Equal(new[] { 1, 2 }, kept.Select(t => t.target_id));
+        }
+
+        // J30: a store card naming the person's store and a group holding it, for a role the person has there, is listed once.
+        [Fact]
+        public void J30_StoreCardNamingTheStoreAndItsGroupIsListedOnce()
+        {
+            int companyID = NewId(), personID = NewId(), groupID = NewId(), roleID = NewId(), storeID;
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into company_stores(company_id, store_code) values (@c, 'S1') returning store_id", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                storeID = (int)cmd.ExecuteScalar();
+                cmd.CommandText = "insert into company_store_group_stores(store_group_id, store_id) values (@g, @s); insert into company_store_users(store_id, company_id, user_id, role_id) values (@s, @c, @p, @r)";
+                cmd.Parameters.AddWithValue("g", groupID);
+                cmd.Parameters.AddWithValue("s", storeID);
+                cmd.Parameters.AddWithValue("p", personID);
+                cmd.Parameters.AddWithValue("r", roleID);
+                cmd.ExecuteNonQuery();
+            }
+            var card = new Scorecard { scorecard_id = 1, target_type = 2, target_stores = "s_" + storeID + ",g_" + groupID, target = "r_" + roleID };
+
+            Assert.Single(new ScorecardManager(new ApplicationDbContext()).FilterScorecards(new List<Scorecard> { card }, personID, companyID, storeID));
         }
 
         // J30: the scores grid of an active scorecard, given no sort (its default order is by KPI bucket), lists

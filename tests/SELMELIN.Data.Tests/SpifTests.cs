@@ -115,6 +115,92 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("You have already Rejected this SPIF!", manager.HandleSPIFApprovalResponse(guid, true).messages);
         }
 
+        // J28: a chart node held by two approvers gets both placeholders and starts the first phase.
+        [Fact]
+        public void SPIFundsManager_NodeOfTwoApproversStartsTheFirstPhase()
+        {
+            int companyID = NewId(), chartID = NewId(), titleID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = manager.SaveSPIF(NewSpif("SPIF " + NewId()), NewId(), companyID, publish: true).Header;
+            using (var db = new ApplicationDbContext())
+            {
+                var approvers = new[] { new SELMELIN.Data.EntityModels.person { first_name = "Ann" }, new SELMELIN.Data.EntityModels.person { first_name = "Bob" } };
+                db.person.AddRange(approvers);
+                db.SaveChanges();
+                db.company_titles_people.AddRange(approvers.Select(a => new SELMELIN.Data.EntityModels.company_titles_people { company = companyID, title_id = titleID, person_id = a.person_id }));
+                db.SaveChanges();
+            }
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand(@"with r as (insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (@h, 0, 1, @c) returning node_id)
+                    insert into company_chart_node(chart_id, parent_node_id, approval_stage_id, node_depth, company_id) select @h, node_id, @t, 2, @c from r", cnn);
+                cmd.Parameters.AddWithValue("h", chartID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("t", titleID);
+                cmd.ExecuteNonQuery();
+            }
+
+            Assert.True(manager.InitializeApprovalPlaceholders(spif, chartID));
+            Assert.Equal(1, manager.GetSPIFHeader(spif.spif_id, companyID).approval_phase);
+        }
+
+        // J28: a phase of two sibling nodes gives each node's approver one pending approval.
+        [Fact]
+        public void SPIFundsManager_PhaseOfTwoNodesAsksEachApproverOnce()
+        {
+            int companyID = NewId(), chartID = NewId();
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = manager.SaveSPIF(NewSpif("SPIF " + NewId()), NewId(), companyID, publish: true).Header;
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand(@"with r as (insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (@h, 0, 1, @c) returning node_id),
+                    k as (insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) select @h, node_id, 2, @c from r, generate_series(1, 2) returning node_id)
+                    insert into spif_person_approval(spif_id, approval_chart_id, approval_guid, node_id, person_id, status, company_id) select @s, @h, md5(random()::text), node_id, node_id, 0, @c from k", cnn);
+                cmd.Parameters.AddWithValue("h", chartID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("s", spif.spif_id);
+                cmd.ExecuteNonQuery();
+            }
+            spif.approval_phase = 1;
+
+            Assert.True(manager.HandleSPIFApprovalPhase(spif, chartID, new EmailSettings()));
+
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select count(*) from spif_person_approval where spif_id = @s and status = 1", cnn);
+                cmd.Parameters.AddWithValue("s", spif.spif_id);
+                Assert.Equal(2L, (long)cmd.ExecuteScalar());
+            }
+        }
+
+        // J28: mailing a node's pending approvers leaves the approvals already answered as they are.
+        [Fact]
+        public void SPIFundsManager_ApprovalStageKeepsAnsweredApprovals()
+        {
+            int companyID = NewId(), chartID = NewId(), nodeID;
+            var manager = new SPIFundsManager(new ApplicationDbContext());
+            var spif = manager.SaveSPIF(NewSpif("SPIF " + NewId()), NewId(), companyID, publish: true).Header;
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("insert into spif_company_settings(company_id, default_approval_chart_id) values (@c, @h); insert into company_chart_node(chart_id, parent_node_id, node_depth, company_id) values (@h, 0, 1, @c) returning node_id", cnn);
+                cmd.Parameters.AddWithValue("h", chartID);
+                cmd.Parameters.AddWithValue("c", companyID);
+                nodeID = (int)cmd.ExecuteScalar();
+            }
+            string pending = Guid.NewGuid().ToString(), approved = Guid.NewGuid().ToString();
+            manager.SaveSPIFPersonApproval(new SPIFPersonApproval { approval_guid = pending, spif_id = spif.spif_id, person_id = NewId(), node_id = nodeID, approval_chart_id = chartID, status = (int)Enums.SPIFPersonApprovalStatus.WaitingForPhase }, companyID);
+            manager.SaveSPIFPersonApproval(new SPIFPersonApproval { approval_guid = approved, spif_id = spif.spif_id, person_id = NewId(), node_id = nodeID, approval_chart_id = chartID, status = (int)Enums.SPIFPersonApprovalStatus.Approved }, companyID);
+
+            manager.HandleSPIFApprovalStage(spif, companyID, chartID);
+
+            Assert.Equal((int)Enums.SPIFPersonApprovalStatus.PendingAnswer, manager.GetSPIFPersonApprovalByGuid(pending).status);
+            Assert.Equal((int)Enums.SPIFPersonApprovalStatus.Approved, manager.GetSPIFPersonApprovalByGuid(approved).status);
+        }
+
         // J28: a salesman's wallet lists the running SPIF he takes part in with his reward, and
         // not once it is closed.
         [Fact]
@@ -288,6 +374,44 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "r_7", "u_" + userID }, service.GetTargetUserRoles(spifID, companyID).OrderBy(t => t).ToArray());
         }
 
+        // J29: a new-model SPIF whose save fails after its targets (no reward list) leaves no targets.
+        [Fact]
+        public void SPIFService_FailedSaveLeavesNoTargets()
+        {
+            int companyID = NewId();
+            var service = new SELMELIN.Data.Services.SPIFService(Db, "Npgsql", new ApplicationDbContext());
+            var vm = new SELMELIN.Data.Data_POCOS.SpifNew.SpifVM
+            {
+                BasicInfo = new SELMELIN.POCOs.SpifNew.SPFHeader { code = "N" + NewId(), title = "Summer", description = "", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30), finalize_date = DateTime.Today.AddDays(40), frontend_visible_end_date = DateTime.Today.AddDays(45), status = (int)Enums.SpifStatus.Draft, is_active = true },
+                TargetUsersRolesSelected = new[] { "r_7" },
+                TargetStoreGroupAreaSelected = new string[0],
+                TargetAreaSelected = new string[0]
+            };
+
+            Assert.Null(service.SaveSpif(vm, NewId(), companyID));
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select count(*) from spf_spif_targets where company_id = @c", cnn);
+                cmd.Parameters.AddWithValue("c", companyID);
+                Assert.Equal(0L, (long)cmd.ExecuteScalar());
+            }
+        }
+
+        // J29: a reward type is added with its new id and then changed.
+        [Fact]
+        public void SPIFRewardTypeRepository_AddsAndChangesARewardType()
+        {
+            var repo = new SELMELIN.Data.Repositories.SPIFNew.SPIFRewardTypeRepository(Db, "Npgsql", "id");
+
+            var type = repo.Insert(new SELMELIN.POCOs.SpifNew.SPFRewardType { code = NewId(), description = "Voucher", order = 3 });
+            Assert.True(type.id > 0);
+            type.order = 4;
+
+            Assert.Equal(4, repo.Update(type).order);
+            Assert.Equal(4, repo.Find(type.id).order);
+        }
+
         // J31: a scorecard is saved with a period, a KPI, its targets and watchers, and read back
         // whole.
         [Fact]
@@ -328,6 +452,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1000m, kpi.target);
             Assert.Equal(userID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Target).entity_id);
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
+        }
+
+        // J31: a scorecard's KPI saved with no incremental type is read back with it.
+        [Fact]
+        public void J31_KpiWithNoIncrementalTypeIsReadBack()
+        {
+            int companyID = NewId(), personID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            var service = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            var saved = service.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
+                Periods = new List<ScorecardPeriodsQuartals>(),
+                Kpis = new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Visits", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, ScaleItems = new List<ScorecardKpiScaleItem>() } },
+                HyperAchRules = new List<ScorecardRules>(),
+                IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+
+            Assert.Equal("Visits", Assert.Single(service.GetScorecardById(saved.BasicInfo.id, companyID).Kpis).title);
         }
 
         // J31: the scorecard preview shows a scale KPI with the scale items saved for it.
@@ -528,6 +671,19 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J43: a registration's status update reports that it was made.
+        [Fact]
+        public void J43_RegistrationStatusUpdateReportsSuccess()
+        {
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                int record = (int)new Npgsql.NpgsqlCommand("insert into loyalty_person_registration(status, loyalty_id, username, company_id, create_date) values (100, 'L" + NewId() + "', 'member', 1, now()) returning record_id", cnn).ExecuteScalar();
+
+                Assert.True(new SELMELIN.Data.Services.LoyaltyService(Db, "Npgsql", new ApplicationDbContext()).UpdateLoyaltyRegistrationStatus(record, SELMELIN.POCOs.Loyalty.LoyaltyPersonRegistrationStatus.Error, "Refused"));
+            }
+        }
+
         // J31: saving a KPI again makes a new current version under the same id; the history lists
         // both, the earlier one no longer current.
         [Fact]
@@ -552,6 +708,16 @@ namespace SELMELIN.Data.Tests
             Assert.True(versions[0].current_version);
             Assert.False(versions[1].current_version);
             Assert.Equal("Turnover net", versions[0].title);
+        }
+
+        // J31: a service built with the main connection alone saves a KPI.
+        [Fact]
+        public void KpiManagementService_OfTheMainConnectionSavesAKpi()
+        {
+            var service = new SELMELIN.Data.Services.KpiManagementService(Db, "Npgsql");
+            var kpi = new KpiManagement { State = BTInfra.Data.State.New, code = "K" + NewId(), title = "Turnover", description = "", symbol = "EUR", color = "", comment = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed };
+
+            Assert.True(service.SaveKpiManagement(kpi, NewId(), NewId()).id > 0);
         }
 
         // J31: values imported by the scenario's SQL land on the scorecard's KPI and period for the

@@ -169,6 +169,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Basics, Safety", rows[1].library_names);
         }
 
+        // J49: a level's question search counts only the questions that match its text.
+        [Fact]
+        public void J49_LevelQuestionSearchCountsTheMatchingQuestions()
+        {
+            int company = NewCompany();
+            foreach (string text in new[] { "Fire drill", "Hygiene" })
+                Scalar<int>("with q as (insert into cat_question(que_description, que_type, is_active, is_deleted, company_id) values (@p0, 1, true, false, @p1) returning id)"
+                    + " insert into cat_question_choice(description, question_id, company_id, is_deleted) select 'Yes', id, @p1, false from q", text, company);
+
+            object found = new CATLevelQuestionService(Db, "Npgsql").SearchCATLevelQuestion(new CATLevelQuestionSearch { cat_setting_level_id = NewCompany(), question_description = "FIRE", code = "", reference_code = "", sort_by = "que_description", order = "asc" }, company);
+
+            Assert.Equal(1, found.GetType().GetProperty("iTotalDisplayRecords").GetValue(found));
+        }
+
         // J51: a smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]
@@ -241,6 +255,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
         }
 
+        // J53: a product the member no longer favours leaves their favourites and is not shown
+        // as a favourite.
+        [Fact]
+        public void J53_ProductNoLongerFavouredLeavesTheFavourites()
+        {
+            int company = NewCompany(), person = NewPerson(company);
+            var service = new MyWalletProductService(Db, "Npgsql");
+            int mug = service.UpsertProduct(new MyWalletProductDetail { name = "Mug", code = "M" + company }, person, company, new LoginInfo()).id;
+            int cap = service.UpsertProduct(new MyWalletProductDetail { name = "Cap", code = "C" + company }, person, company, new LoginInfo()).id;
+            Scalar<int>("insert into mywallet_product_person_favorite(person_id, mywallet_product_id, company_id, is_deleted) values (@p0, @p1, @p3, false), (@p0, @p2, @p3, true) returning id", person, mug, cap, company);
+
+            Assert.Equal("Mug", Assert.Single(service.GetFavoriteProducts(company, person)).title);
+            Assert.False(service.GetProductById(cap, person, company).is_favorite);
+        }
+
         // J53: the products grid lists the company's products of a category whose name matches, by
         // name, with their weight.
         [Fact]
@@ -259,6 +288,19 @@ namespace SELMELIN.Data.Tests
             var rows = ((IEnumerable<POCOs.Magazine.Products.ProductDetail>)grid.GetType().GetProperty("items").GetValue(grid)).ToList();
             Assert.Equal(new[] { small, big }, rows.Select(r => r.id));
             Assert.Equal(2.5m, rows[1].weight);
+        }
+
+        // J53: a sub-family moved to another family is stored under the new family.
+        [Fact]
+        public void J53_SubFamilyMovedToAnotherFamilyIsStoredUnderIt()
+        {
+            var service = new MarketplaceSubFamilyService(Db, "Npgsql");
+            var soaps = service.UpsertSubFamily(new MarketPlaceSubFamilyDetail { title = "Soaps", active = true, marketplace_item_family_id = 1 }, 5, NewCompany());
+
+            soaps.marketplace_item_family_id = 2;
+            service.UpsertSubFamily(soaps, 5, soaps.company_id);
+
+            Assert.Equal(2, Scalar<int>("select marketplace_item_family_id from marketplace_item_subfamily where id = @p0", soaps.id));
         }
 
         // J54: an item saved in the marketplace catalogue is found by its barcode, and listed by the
@@ -309,6 +351,17 @@ namespace SELMELIN.Data.Tests
             service.UpdatePoiOrderStatus(new MarketplaceOrder_Detail { id = orderId, order_status = (int)POCOs.Enums.OrderStatus.Processing, payment_status = (int)POCOs.Enums.MarketPlaceOrderPaymentStatus.PAID_ONLINE }, person);
             var opened = service.GetOrders(orderId, company, new LoginInfo());
             Assert.Equal("Processing / Paid Online", opened.order_status_label + " / " + opened.payment_status_label);
+        }
+
+        // J55: a gift redemption opens with the person who redeemed it.
+        [Fact]
+        public void J55_GiftRedemptionOpensWithTheRedeemingPerson()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int redemption = Scalar<int>("insert into market_place_points_redemption(person_id, gift_id, points, company_id, is_deleted) values (@p0, @p1, 30, @p2, false) returning id", person, person + 1, company);
+
+            Assert.Equal(person, new MarketplaceOrderService(Db, "Npgsql").GetGiftOrderDetail(redemption, company).person_id);
         }
 
         // J55/J54: the marketplace items grid lists the company's items, one without a price, with
@@ -391,6 +444,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(elsewhere.serial_no, Assert.Single(service.GetAllHomepagedataList(company + 1, false)).serial_no);
         }
 
+        // J57: a tile that links to an item is sent without the category names of the tile before it.
+        [Fact]
+        public void J57_TileAfterACategoryTileHasNoCategoryNames()
+        {
+            int company = NewCompany();
+            int category = new ItemCategoryServices(Db, "Npgsql").UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company).id;
+            var service = new HomePageService(Db, "Npgsql");
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Soaps", redirect_to_module = 1, entity_category_id = category }, 5, company);
+            service.UpsertHomePageDetail(new HomePageDetail { title = "Towel", redirect_to_module = 1, entity_id = 9 }, 5, company);
+
+            var tiles = service.GetAllHomepagedataList(company, false);
+
+            Assert.Equal(new[] { "Soaps:Soaps", "Towel:" }, tiles.Select(t => t.title + ":" + t.entity_category_name).ToArray());
+        }
+
         // J57: the home page tiles grid lists the company's tiles but not a deleted one, and the
         // gifts grid lists its gifts with their reward type and image.
         [Fact]
@@ -417,6 +485,20 @@ namespace SELMELIN.Data.Tests
             Assert.All(listed, g => Assert.Equal("Stars", g.rewardtypename));
             Assert.Equal(new byte[] { 1, 2, 3 }, listed[0].file_data);
             Assert.Equal(2, (int)get(giftGrid, "totalRows"));
+        }
+
+        // J57: the gifts grid filtered by reward type lists and counts only that type's gifts.
+        [Fact]
+        public void J57_GiftsGridFilteredByRewardTypeListsAndCountsThatTypesGifts()
+        {
+            int company = NewCompany();
+            Scalar<int>("insert into market_place_gifts(name, reward_type_id, company_id, is_deleted, isactive, points, create_user, last_user, create_date, last_update) select n, t, @p0, false, true, 1, 5, 5, now(), now() from (values ('Mug', 7), ('Cap', 17), ('Pen', 1)) v(n, t)", company);
+            var paging = new PagingQuery { filter = new List<FilterNode> { new FilterNode("7", "reward_type_id", "equal") }, sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new ApplicationDbContext()).SearchGiftDetail(paging, company);
+
+            Assert.Equal("Mug", Assert.Single((IEnumerable<Gifts>)grid.GetType().GetProperty("data").GetValue(grid)).name);
+            Assert.Equal(1, grid.GetType().GetProperty("total_records").GetValue(grid));
         }
 
         // J59: POIs added in the locator become a member's favourites, listed in the member's
@@ -471,6 +553,50 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
+        // J52: deleting a transaction after one of its lines was deleted on its own takes that
+        // line's points off the balance only once.
+        [Fact]
+        public void J52_DeletingATransactionAfterOneOfItsLinesTakesThatLineOffOnce()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int stars = NewCompany();
+            int header = Scalar<int>("insert into mywallet_reward_trans_header(title, company_id, is_deleted) values ('In', @p0, false) returning id", company);
+            var service = new RewardTransactionDetaiService(Db, "Npgsql");
+            int approved = (int)POCOs.Enums.ApprovalStatus.Approved, completed = (int)POCOs.Enums.TransactionStatus.Completed;
+            var lines = new[] { 50m, 20m }.Select(points =>
+            {
+                var line = service.UpsertRewardTransactionDetail(new RewardTransactionDetailDetail { mywallet_reward_trans_header_id = header, reward_value = points, wallet_id = person, reward_type_id = stars, transaction_status_id = completed, approval_status_id = approved }, 5, company);
+                service.UpdateBalance(line.id, points, person, stars, completed, approved, header, 0, company, 5);
+                return line.id;
+            }).ToList();
+
+            service.DeleteRewardTransactionDetailByID(lines[1]);
+            service.DeleteRewardTransactionDetail(header);
+
+            Assert.Equal(0, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+        }
+
+        // J52: an approved credit goes to this month's balance row; a past month's row keeps its balance.
+        [Fact]
+        public void J52_ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int stars = NewCompany();
+            DateTime last = DateTime.Now.AddMonths(-1);
+            int past = Scalar<int>("insert into mywallet_balance(wallet_id, reward_type_id, company_id, poi_id, balance_value, month, year, is_deleted) values (@p0, @p1, @p2, 0, 100, @p3, @p4, false) returning id", person, stars, company, last.Month, last.Year);
+            int header = Scalar<int>("insert into mywallet_reward_trans_header(title, company_id, is_deleted) values ('In', @p0, false) returning id", company);
+            var service = new RewardTransactionDetaiService(Db, "Npgsql");
+            int approved = (int)POCOs.Enums.ApprovalStatus.Approved, completed = (int)POCOs.Enums.TransactionStatus.Completed;
+
+            var line = service.UpsertRewardTransactionDetail(new RewardTransactionDetailDetail { mywallet_reward_trans_header_id = header, reward_value = 50, wallet_id = person, reward_type_id = stars, transaction_status_id = completed, approval_status_id = approved }, 5, company);
+            service.UpdateBalance(line.id, 50, person, stars, completed, approved, header, 0, company, 5);
+
+            Assert.Equal(100, Scalar<int>("select balance_value from mywallet_balance where id = @p0", past));
+            Assert.Equal(50, Scalar<int>("select balance_value from mywallet_balance where wallet_id = @p0 and reward_type_id = @p1 and month = @p2 and year = @p3", person, stars, DateTime.Now.Month, DateTime.Now.Year));
+        }
+
         // J52: both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
         [Fact]
         public void J52_RewardTransactionGridsSortedByPointsListTheLinesInOrder()
@@ -507,6 +633,36 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, second.Count);
             Assert.Equal(3, second.AVG);
             Assert.Equal(20, Scalar<int>("select sum(balance_value) from mywallet_balance_current where wallet_id = @p0 and company_id = @p1 and reward_type_id = 15", person, company));
+        }
+
+        // J55: a review saved from the reviews screen is stored for its item, with its rating.
+        [Fact]
+        public void J55_SavedReviewIsStoredForItsItemWithItsRating()
+        {
+            int company = NewCompany();
+            int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
+            var service = new ItemReviewServices(Db, "Npgsql");
+
+            service.UpsertItemReview(new ItemReviews_Detail { item_id = item, description = "Good", rating = 5 }, 5, company);
+            var read = service.GetItemReviewDetails(item, company, 0, 10);
+
+            Assert.Equal(1, read.Count);
+            Assert.Equal(5, read.AVG);
+        }
+
+        // J55: a review edited with another rating counts in the item's rating with its new rating.
+        [Fact]
+        public void J55_EditedReviewCountsWithItsNewRating()
+        {
+            int company = NewCompany();
+            int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
+            var service = new ItemReviewServices(Db, "Npgsql");
+            var saved = service.UpsertItemReview(new ItemReviews_Detail { item_id = item, description = "Good", rating = 4 }, 5, company);
+
+            saved.rating = 2;
+            service.UpsertItemReview(saved, 5, company);
+
+            Assert.Equal(2, service.GetItemReviewDetails(item, company, 0, 10).AVG);
         }
 
         // J53: saving a product's custom fields changes only the fields shown to the person's
@@ -560,6 +716,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
         }
 
+        // J53: a price list's target edited on the screen is stored with its new role and type.
+        [Fact]
+        public void J53_EditedPriceListTargetKeepsItsNewRoleAndType()
+        {
+            var service = new Services.MyWallet.PriceList.PriceListRolesServices(Db, "Npgsql");
+            var target = service.UpsertPriceListRole(new POCOs.MyWallet.PriceList.PriceListRoles_Detail { pricelist_header_id = 1, role_id = 3, pricelist_detail_id = 1, IsActive = true }, 5, NewCompany());
+
+            target.role_id = 4;
+            target.pricelist_detail_id = 2;
+            service.UpsertPriceListRole(target, 5, target.company_id);
+
+            Assert.Equal("4:2", Scalar<string>("select role_id || ':' || pricelist_detail_id from mywallet_pricelists_roles where id = @p0", target.id));
+        }
+
         // J54: a category moved under another parent goes last there, and the siblings it leaves
         // close the gap.
         [Fact]
@@ -583,6 +753,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, moved.order);
             Assert.Equal("Beach:0,Olive:1", orders(towels.id));
             Assert.Equal("Lemon:0,Rose:1", orders(soaps.id));
+        }
+
+        // J54: a category's breadcrumb reads from the root down, also after its parent was moved
+        // under a newer category.
+        [Fact]
+        public void J54_BreadcrumbReadsFromTheRootAfterItsParentMoved()
+        {
+            int company = NewCompany();
+            var service = new ItemCategoryServices(Db, "Npgsql");
+            var soaps = service.UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company);
+            var olive = service.UpsertItemCategory(new ItemCategoryDetail { description = "Olive", parent_id = soaps.id, order = 0, active = true }, 5, company);
+            var care = service.UpsertItemCategory(new ItemCategoryDetail { description = "Care", parent_id = 0, order = 1, active = true }, 5, company);
+
+            soaps.parent_id = care.id;
+            service.UpsertItemCategory(soaps, 5, company);
+
+            Assert.Equal("Care > Soaps > Olive", service.GetItemCategoryBreadcrumb(olive.id));
         }
 
         // J51: sharing an article credits its share reward to the member's spendable balance,
@@ -689,6 +876,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, addresses.Count);
             Assert.Equal(work.id, Assert.Single(addresses, a => a.default_address).id);
             Assert.Equal("Patras", addresses.Single(a => a.id == home.id).city);
+        }
+
+        // J56: an address edited through its save keeps the new street and city.
+        [Fact]
+        public void J56_AnEditedAddressKeepsTheNewStreetAndCity()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            var service = new UserAddressService(Db, "Npgsql");
+            var home = service.UpsertAddress(new Useraddress_Detail { person_id = person, address = "1 High St", city = "Patras" }, person, company);
+            service.UpsertAddress(new Useraddress_Detail { id = home.id, person_id = person, address = "2 Low St", city = "Athens" }, person, company);
+
+            var address = Assert.Single(service.UserAddressList(company, person));
+            Assert.Equal("2 Low St", address.address);
+            Assert.Equal("Athens", address.city);
         }
 
         // J56: POI price list entries keep their title and price list value when saved and

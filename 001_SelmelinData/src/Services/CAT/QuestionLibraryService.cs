@@ -166,7 +166,7 @@ namespace SELMELIN.Data.Services.CAT
             {
                 pageIndex = Int32.Parse(Paging.pageIndex),
                 pageSize = Int32.Parse(Paging.pageSize),
-                orderByColumns = new List<string>() { (string.IsNullOrEmpty(Paging.sortField) ? "id" : Paging.sortField) },
+                orderByColumns = new List<string>() { (string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField) },
                 orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder == "DESC" ? 1 : 0)) == 1
             };
 
@@ -250,7 +250,8 @@ namespace SELMELIN.Data.Services.CAT
 
                 #endregion
                 string order = "";
-                order = " ORDER BY " + SanitizeIdentifier(searchFilter.order_by) + " " + SanitizeIdentifier(searchFilter.order_dir);
+                if (!String.IsNullOrEmpty(SanitizeIdentifier(searchFilter.order_by)))
+                    order = " ORDER BY " + SanitizeIdentifier(searchFilter.order_by) + " " + SanitizeIdentifier(searchFilter.order_dir);
 
                 string library_id = EscapeSql(Convert.ToString(searchFilter.library_id));
 

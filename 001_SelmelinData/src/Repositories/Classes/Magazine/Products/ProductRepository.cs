@@ -143,6 +143,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         {
             string sql = string.Format(@"SELECT * FROM mag_product WHERE id = {0} AND company_id = {1};", product_id, companyID);
             var result = QueryContext<ProductDetail>(sql).FirstOrDefault();
+            if (result == null)
+                return null;
             if (!result.is_auto_publish)
                 result.auto_publish_date = null;
             if (!result.is_auto_archive)
@@ -257,7 +259,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         }
         public List<ProductDTO> GetFavoriteProducts(int company_id, int person_id)
         {
-            string sql = string.Format("SELECT ma.id,ma.total_favorites ,ma.min_favorite, ma.name as title, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final  FROM mag_product ma LEFT JOIN mag_product_person_favorite mppf ON mppf.mag_product_id = ma.id WHERE mppf.company_id = {0} AND mppf.person_id = {1} group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
+            string sql = string.Format("SELECT ma.id,ma.total_favorites ,ma.min_favorite, ma.name as title, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final  FROM mag_product ma LEFT JOIN mag_product_person_favorite mppf ON mppf.mag_product_id = ma.id WHERE mppf.company_id = {0} AND mppf.person_id = {1} AND mppf.is_deleted = false group by ma.id, ma.name, ma.price_initial, ma.price_wholesale, ma.price_net, ma.price_final order by ma.last_update desc;", company_id, person_id);
             var results = QueryContext<ProductView>(sql).ToList();
             List<ProductDTO> prdct = new List<ProductDTO>();
             List<ProductAttachment> attachment = new List<ProductAttachment>();
@@ -304,8 +306,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
 
         public ProductDetail GetProductDetail(int product_id, int companyID, int personid)
         {
-            string sql = string.Format("SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mag_product p LEFT OUTER JOIN mag_product_person_favorite pf ON (p.id = pf.mag_product_id  AND pf.person_id={0})  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
+            string sql = string.Format("SELECT p.*, CASE WHEN pf.id IS NULL THEN FALSE ELSE TRUE END is_favorite FROM mag_product p LEFT OUTER JOIN mag_product_person_favorite pf ON (p.id = pf.mag_product_id  AND pf.person_id={0} AND pf.is_deleted = false)  WHERE p.id = {1} AND p.company_id = {2};", personid, product_id, companyID);
             var results = QueryContext<ProductDetail>(sql).FirstOrDefault();
+            if (results == null)
+                return null;
             if (!results.is_auto_publish)
                 results.auto_publish_date = null;
             if (!results.is_auto_archive)
@@ -366,7 +370,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Products
         }
         public List<ProductDTO> GetRelatedProducts(int company_id, List<int> product_ids)
         {
-            string sql = string.Format(@"SELECT suggested_product_id FROM mag_product_suggested WHERE company_id = {0} AND product_id IN ({1}) AND suggested_product_id NOT IN ({1});", company_id, string.Join(",", product_ids));
+            string sql = string.Format(@"SELECT suggested_product_id FROM mag_product_suggested WHERE company_id = {0} AND product_id IN ({1}) AND suggested_product_id NOT IN ({1}) AND is_deleted = false;", company_id, string.Join(",", product_ids));
             var suggestedProduct_Ids = QueryContext<int>(sql).ToList();
             suggestedProduct_Ids = suggestedProduct_Ids.Distinct().ToList();
 
