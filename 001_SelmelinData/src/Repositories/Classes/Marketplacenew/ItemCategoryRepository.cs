@@ -318,46 +318,8 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             allCategories = QueryContext<itemCategoryTreeView>(strCategoryQuery).ToList();
             var eligibleSearchKeywords = QueryContext<itemCategorySearchKeywordTreeNode>(strEligibilityQuery).ToList();
 
-            List<itemCategoryTreeView> parentItemCategories = allCategories.Where(x => x.parent_id == 0).OrderBy(x => x.order).ToList();
-
-
-
-            if (parentItemCategories != null && parentItemCategories.Count > 0)
-            {
-                foreach (var cat in parentItemCategories)
-                {
-                    tree.nodes.Add(new ItemCategoryTreeNode()
-                    {
-                        id = cat.id,
-                        description = cat.description,
-                        image = cat.image != null ? "data:image/png;base64," + Convert.ToBase64String(cat.image) : "",
-                        order = cat.order,
-                        active = cat.active,
-                        status = cat.status,
-                        status_label = GetStatusLabel(cat.status),
-                        is_auto_publish = cat.is_auto_publish,
-                        auto_publish_date = cat.auto_publish_date,
-                        is_auto_archive = cat.is_auto_archive,
-                        auto_archive_date = cat.auto_archive_date,
-                        rendering_layout_template_id = cat.rendering_layout_template_id,
-                        product_count = cat.product_count,
-                        category_count = cat.category_count,
-                        parent_id = cat.parent_id,
-                        expanded = false,
-                        folder = IsParent(allCategories, cat.id),
-                        ProductCategorySearchKeywords = eligibleSearchKeywords != null && eligibleSearchKeywords.Count > 0 ?
-                         eligibleSearchKeywords.Where(x => x.product_category_id == cat.id).Select(s => new ItemCategorySearchKeywordVM()
-                         {
-                             id = s.id,
-                             label = s.description,
-                             description = s.description,
-                             visible = true
-
-                         }).ToList() : new List<ItemCategorySearchKeywordVM>(),
-                        children = getChildren(allCategories, eligibleSearchKeywords, cat.id)
-                    });
-                }
-            }
+            // Root categories have parent_id 0; each is built like any child, with its keywords.
+            tree.nodes = getChildren(allCategories, eligibleSearchKeywords, 0);
 
             return tree;
         }
