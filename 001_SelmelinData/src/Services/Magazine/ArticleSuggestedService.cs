@@ -54,7 +54,7 @@ namespace SELMELIN.Data.Services.Magazine
                 existingSuggestions = articleSuggestedRepo.GetExistingArticleSuggested(companyID, articleID);
                 if (existingSuggestions != null)
                 {
-                    List<int> spltSuggestions = suggestions.Split(',').Select(int.Parse).ToList();
+                    List<int> spltSuggestions = suggestions.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
                     List<ArticleSuggested> newSuggestions = new List<ArticleSuggested>();
                     List<ArticleSuggested> addSuggestions;
                     List<ArticleSuggested> sameSuggestions;
