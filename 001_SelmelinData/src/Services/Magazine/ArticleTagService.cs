@@ -46,7 +46,7 @@ namespace SELMELIN.Data.Services.Magazine
 
                 if(existingTags != null)
                 {
-                    var tagsIntView = tags.Split(',').Select(int.Parse).ToList();
+                    var tagsIntView = tags.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
                     var newTags = new  List<ArticleTag>();
                     foreach (var tag in tagsIntView)
                     {                     
