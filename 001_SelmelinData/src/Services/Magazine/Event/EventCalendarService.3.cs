@@ -273,8 +273,11 @@ namespace SELMELIN.Data.Services.Magazine.Event
                         endDate = lastAction.due_date;
                     }
 
+                    request.filter = new List<FilterNode>();
                     request.filter.Add(new FilterNode(startDate.ToString("yyyy-MM-dd"), "start_date", "equals", ""));
                     request.filter.Add(new FilterNode(endDate.ToString("o"), "due_date", "equals", ""));
+                    request.filter.Add(new FilterNode(ManageAreaTasks ? "-2" : storeID.ToString(), "store_id", ManageAreaTasks ? "in" : "equals", ""));
+                    request.filter.Add(new FilterNode("2", "group_by", "equals", ""));
 
                     flightPlanModel = SearchFlightPlanActions(request, companyID, storeID, personID, ManageAreaTasks);
                 }
