@@ -38,13 +38,20 @@ namespace SELMELIN.Data.Services.Magazine.Event
                     filteredDays = (filterEnd - returnObject.StartDate).Days;
                 }
 
-                // Ranges longer than 60 days use the filter dates as they are. Shorter ranges are
+                // Ranges longer than 60 days use the filter dates that are set. Shorter ranges are
                 // widened toward a 60-day window around the filter. A range of exactly 60 keeps
                 // the span of the actions.
                 if (filteredDays > 60)
                 {
-                    returnObject.StartDate = filterStart;
-                    returnObject.EndDate = filterEnd;
+                    if (filterStart > DateTime.MinValue)
+                    {
+                        returnObject.StartDate = filterStart;
+                    }
+
+                    if (filterEnd > DateTime.MinValue)
+                    {
+                        returnObject.EndDate = filterEnd;
+                    }
                 }
                 else if (filteredDays < 60)
                 {
