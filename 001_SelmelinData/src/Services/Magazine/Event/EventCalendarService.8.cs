@@ -57,7 +57,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 List<ActionStoreExcel> actions = new List<ActionStoreExcel>(actionStores);
 
                 List<FlightPlanPerMonthExportV1DbRecord> finlistActions = new List<FlightPlanPerMonthExportV1DbRecord>();
-                finlistActions.AddRange(actions.Select(x=> new FlightPlanPerMonthExportV1DbRecord() { task_action_id = x.task_action_id, recurrence_schedule = x.recurrence_schedule, Store= x.Store, Category = x.Category, title = x.title, StoreID = x.store_id, base_schedule_action_id = x.base_schedule_action_id, start_date = x.start_date, due_date = x.due_date, last_recurrence_date = x.last_recurrence_date, date_iteration_type = x.date_iteration_type, cron_trigger = x.cron_trigger, company_id = x.company_id }).ToList());
+                finlistActions.AddRange(actions.Select(x=> new FlightPlanPerMonthExportV1DbRecord() { task_action_id = x.task_action_id, recurrence_schedule = x.recurrence_schedule, Store= x.Store, Category = x.Category, title = x.title, StoreID = x.store_id, base_schedule_action_id = x.base_schedule_action_id, start_date = x.start_date, due_date = x.due_date, last_recurrence_date = x.last_recurrence_date, date_iteration_type = x.date_iteration_type, cron_trigger = x.cron_trigger, yearly_count = x.yearly_count, company_id = x.company_id }).ToList());
 
                 List<FlightPlanPerMonthExportV1DbRecord> yearlyCount = flightplanRepo.GetActions(companyID);
 
