@@ -85,10 +85,10 @@ namespace SELMELIN.Data.Services.Magazine.Event
                     // Validate registrations
                     if (model.status == 10)
                     {
-                        // The count covers every confirmed row for the event, including this
-                        // member's own. A member already confirmed who confirms again is counted
-                        // against the limit and can be moved to status 40.
-                        var totalRegistration = magEventParticipantRepo.GetTotalCount("mag_event_id = " + model.event_id + " AND status = " + 10);
+                        // The count covers every confirmed row for the event except this
+                        // member's own, so a member already confirmed who confirms again keeps
+                        // their place.
+                        var totalRegistration = magEventParticipantRepo.GetTotalCount(new { person_id = personID }, "mag_event_id = " + model.event_id + " AND status = " + 10 + " AND person_id <> @person_id");
                         // Capacity is checked only when the request is a confirmation (status 10),
                         // and counts only existing confirmations. With max_registrations 50 and 50
                         // confirmed rows, the 51st request is stored as status 40 with the fully
