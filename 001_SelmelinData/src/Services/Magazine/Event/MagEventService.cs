@@ -339,7 +339,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 if (eventID > 0)
                 {
                     objMagEvent = magEventRepository.GetMagEventDetail(eventID, companyID);
-                    objMagEvent.event_date = getFullDateFormat(objMagEvent.date_time.Value);
+                    objMagEvent.event_date = getFullDateFormat(new TimeZoneConverter().ConvertTimeFromUtc(loginInfo.timezonecode, objMagEvent.date_time).Value);
                     SELMELIN.POCOs.Enums.EventStatus enumstatus = (SELMELIN.POCOs.Enums.EventStatus)objMagEvent.status;
                     objMagEvent.status_label = enumstatus.ToString();
                     objMagEvent.category_description = eventCategoryRepo.GetEventCategoryBreadcrumb(objMagEvent.event_category_id);
