@@ -292,7 +292,7 @@ namespace SELMELIN.Data.Services.MarketPlaceItem
         }
 
         /// <summary>
-        /// Matches on item id and flag only: no company filter and no is_deleted filter. An id of 0
+        /// Matches on item id and flag among rows not deleted; there is no company filter. An id of 0
         /// or less, or no match, returns the placeholder file from the application's base folder.
         /// The caller owns the returned stream and must dispose it. On error the result is null.
         /// </summary>
@@ -300,7 +300,7 @@ namespace SELMELIN.Data.Services.MarketPlaceItem
         {
             try
             {
-                MarketPlaceItemAttachment file = itemAttachmentRepo.GetData("market_place_item_master_id=" + market_place_item_master_id + " and flag = "+ flag).FirstOrDefault();
+                MarketPlaceItemAttachment file = itemAttachmentRepo.GetData("is_deleted = false and market_place_item_master_id=" + market_place_item_master_id + " and flag = "+ flag).FirstOrDefault();
                 if (file != null && market_place_item_master_id > 0)
                 {
                     MemoryStream ms = new MemoryStream();
