@@ -215,9 +215,8 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                // Filters on product_category_id, with no company or is_deleted check; the other
-                // lookups here use cat_id.
-                var attachment = productCategoryAttachmentRepo.GetData("product_category_id=" + product_category_id).FirstOrDefault();
+                // Filters on cat_id, with no company or is_deleted check.
+                var attachment = productCategoryAttachmentRepo.GetData("cat_id=" + product_category_id).FirstOrDefault();
                 if (attachment != null)
                 {
                     // The caller owns the returned stream and must dispose it, whether it is
