@@ -233,8 +233,8 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                // The reward is written before the review is saved, with no enclosing transaction.
-                // If the review save fails, the wallet credit stays in place.
+                // The reward is written before the review is saved, inside one transaction.
+                // If the review save fails, the wallet credit is rolled back.
                 RewardTransactionDetailDetail rewardTransactionData = new RewardTransactionDetailDetail();
                 RewardTransactionHeaderDetail headerData = new RewardTransactionHeaderDetail();
                 // If the item is not found, reading comment_reward_point below throws and the
@@ -266,6 +266,8 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 headerData.transaction_type = transactionTypeData != null ? transactionTypeData.id : 0;
                 headerData.poi_id = 0;
 
+                using (var scope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }))
+                {
                 // The header must be saved first because its generated id links the detail row
                 // below.
                 var walletBalanceHeaderData = walletBalanceRepo.UpsertWalletBalancHeadereByApi(headerData, personID, companyID);
@@ -291,7 +293,10 @@ namespace SELMELIN.Data.Services.Marketplacenew
 
                 // The review is saved only after the reward and balance steps succeed. Its result
                 // is what the caller receives.
-                return itemreviewRepo.UpsertItemCommentAndRating(itemReviewsDetail, personID, companyID);
+                var result = itemreviewRepo.UpsertItemCommentAndRating(itemReviewsDetail, personID, companyID);
+                scope.Complete();
+                return result;
+                }
             }
             catch (Exception ex)
             {
