@@ -63,14 +63,11 @@ namespace SELMELIN.Data.Services.MobileApp {
                 List<BackgroundNotificationTargetAudienceDetail> existingTags = new List<BackgroundNotificationTargetAudienceDetail>();
 
                 existingTags = backgroundNotificationTargetAudienceRepo.GetBackgroundNotificationTargetAudienceList(backgroundNotificationID, companyID);
-                // A null existing list skips the diff, so the given tags are never inserted in
-                // that case.
-                if (existingTags != null)
+                if (tags != null)
                 {
                     // Create lists of new tags - make sure there are no row numbers or edited dates
 
                     List<BackgroundNotificationTargetAudienceDetail> newTags = new List<BackgroundNotificationTargetAudienceDetail>();
-                    // A null tags list throws here and the method returns null after logging.
                     foreach (var a in tags)
                     {
                         // Copies only the two key fields so ids, row numbers and dates from the
