@@ -88,6 +88,7 @@ namespace SELMELIN.Data.Services
                                   last_recurrence_date = x.last_recurrence_date,
                                   date_iteration_type = x.date_iteration_type,
                                   cron_trigger = x.cron_trigger,
+                                  yearly_count = x.yearly_count,
                                   company_id = x.company_id
                               }
                               ).ToList());
