@@ -68,7 +68,7 @@ namespace SELMELIN.Data.Services
                 }
                 else
                 {
-                    var taskDataQuery = this.taskBuildRepo.LoadTaskActionsForExcel(DataQuery, LoginUser.store);
+                    var taskDataQuery = this.taskBuildRepo.LoadTaskActionsForExcel(DataQuery, storeID > 0 ? storeID : LoginUser.store);
 
                     var items = new Dictionary<string, Tuple<Object, List<string>, Type>>();
                     items.Add("Actions With Store Data", new Tuple<Object, List<string>, Type>(DataQuery, new List<string>(), typeof(SELMELIN.POCOs.ActionStoreExcel)));
