@@ -129,9 +129,8 @@ namespace SELMELIN.Data.Services
                     }
                 }
 
-                // When there is no data the sum, the dates and the footer are all skipped, which
-                // avoids a division by zero in ComputeSumVisitLogData. The export is then built
-                // from an empty list.
+                // When there is no data the sum, the dates and the footer are all skipped. The
+                // export is then built from an empty list.
                 if (VisitLogData.Count > 0)
                 {
                     VisitLogSumData = ComputeSumVisitLogData(VisitLogData);
@@ -269,8 +268,8 @@ namespace SELMELIN.Data.Services
             result.sum_actual_visit_target = (decimal)VisitLogData.DistinctBy(s => s.store_id).Select(x => x.actual_visit_target).Sum();
             
             // The result is rounded to 2 decimals, for example 7 / 9 * 100 gives "77.78%". A total
-            // target of zero throws DivideByZeroException.
-            result.sum_actual_visit_target_perc = Math.Round((result.sum_actual_visit_target / result.sum_visit_target * 100), 2).ToString() + "%";
+            // target of zero leaves it empty.
+            result.sum_actual_visit_target_perc = result.sum_visit_target == 0 ? "" : Math.Round((result.sum_actual_visit_target / result.sum_visit_target * 100), 2).ToString() + "%";
             return result;
         }
         public void RemoveVisitLogDynamicProperties(List<dynamic> resultData, List<DateTime> dates)
