@@ -753,7 +753,7 @@ namespace SELMELIN.Data.Services
                 newSm.task_action_header_id = taskActionID;
                 newSm.file_data = sm_data;
                 newSm.file_name = file.FileName;
-                newSm.file_extension = file.FileName.Split('.')[1];
+                newSm.file_extension = System.IO.Path.GetExtension(file.FileName).TrimStart('.');
                 newSm.company_id = companyID;
                 newSm.create_user = personID;
                 newSm.last_user = personID;
