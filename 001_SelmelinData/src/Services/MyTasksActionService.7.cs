@@ -390,7 +390,7 @@ namespace SELMELIN.Data.Services
                 {
                     personApprovalRepo.Insert(new TaskActionHeaderPersonApproval
                     {
-                        approval_result = (int)ApprovalResult.Approved,
+                        approval_result = (int)ApprovalResult.NotApproved,
                         approval_date = DateTime.Now,
                         rejection_comment = comments,
                         task_action_id = taskActionID,
