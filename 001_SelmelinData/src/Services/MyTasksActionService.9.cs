@@ -255,8 +255,10 @@ namespace SELMELIN.Data.Services
                 
                 if (filterRange > 60)
                 { 
-                    GanttChart.StartDate = filterStart;
-                    GanttChart.EndDate = filterEnd;
+                    if (filterStart > DateTime.MinValue)
+                        GanttChart.StartDate = filterStart;
+                    if (filterEnd > DateTime.MinValue)
+                        GanttChart.EndDate = filterEnd;
                 }
                 else if (filterRange < 60)
                 {
