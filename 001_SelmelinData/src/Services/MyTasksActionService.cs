@@ -505,14 +505,11 @@ namespace SELMELIN.Data.Services
                 {
                     List<SmartAttachDistributionHelper> D = distribService.MapMaterialsToTargets(data.SupportMaterial);
                     List<ReturningMaterial> returningMaterialIds = new List<ReturningMaterial>();
-                    // Only the result of the last target's copy is kept, and every iteration of
-                    // the second loop copies that same list of files.
+                    // Each target's materials are copied and then their files are copied with the
+                    // ids returned for that target.
                     D.ForEach(t =>
                     {
                         returningMaterialIds = taskMaterialRepo.CopyTaskActionMaterialToTarget(data.task_action_id, t, personID, companyID);
-                    });
-                    D.ForEach(t=>
-                    {
                         taskMaterialFileRepo.CopyTaskActionMaterialToTarget(returningMaterialIds);
                     });
                 }
@@ -551,7 +548,7 @@ namespace SELMELIN.Data.Services
 
                 // An action whose start date has already passed notifies right away. Otherwise the
                 // notifications are queued for the start date.
-                if (data.start_date.Value <= DateTime.Now)
+                if (NotifyUsersOnPublish && data.start_date.Value <= DateTime.Now)
                 {
                     this.SendTaskActionCreatedEmail(data, emailRecipients, TemplatePathForAsyncActions);
                     Users.ForEach(s =>
@@ -570,7 +567,7 @@ namespace SELMELIN.Data.Services
 
                     });
                 }
-                else
+                else if (NotifyUsersOnPublish)
                 {
                     Users.ForEach(s =>
                     {
