@@ -289,7 +289,7 @@ namespace SELMELIN.Data.Services
                                 {
                                     // Converted from the parent t with sb passed in, using the
                                     // parent's ID from the most recent main task.
-                                    temporalTask = t.ConvertToDistributedTask(taskAction, uniqueTaskID--, true, sb, temporalTask.task_id);
+                                    temporalTask = t.ConvertToDistributedTask(taskAction, uniqueTaskID--, true, sb, currentMainTaskID);
                                     template.Add(temporalTask);
                                 }
                             });
