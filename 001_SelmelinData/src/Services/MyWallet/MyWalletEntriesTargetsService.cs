@@ -167,8 +167,8 @@ namespace SELMELIN.Data.Services.MyWallet
                 // Rows are read sorted by order_no ascending. Positions in this list, plus one,
                 // become the new order numbers, so gaps in the old numbering are closed for the
                 // two rows moved.
-                var records = targetRepo.GetAll(record.id, "order_no", "ASC");
-                activeRecord = records.Where(x => x.id == mywallet_entries_id).FirstOrDefault();
+                var records = targetRepo.GetAll(record.mywallet_entries_id, "order_no", "ASC");
+                activeRecord = records.Where(x => x.id == id).FirstOrDefault();
 
                 var sourceIndex = records.IndexOf(activeRecord);
                 var targetIndex = 0;
