@@ -99,9 +99,8 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
             catch (Exception e)
             {
                 ErrorHandler.ErrorLog(e.Message, "SELMELIN.Data.Services:RewardTransactionDetai_Temp_Service:DeleteRewardTransactionDetail", "");
-                // A failure is logged yet still reported as true, so callers cannot tell it from
-                // success.
-                return true;
+                // A failure is logged and reported as false.
+                return false;
             }
 
         }
