@@ -285,7 +285,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 0).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 0)?.Text) == false)
                             {
 
                                 RewardTransactionDetail user_id = rewardTransactionHeaderRepo.GetSingleUser_ForExcelImport(sheet.GetCell(rIndex, 0).Text);
@@ -560,7 +560,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                         TransactionHeaderDetail.rule_id = 0;
                                         TransactionHeaderDetail.module_transaction_id = 0;
                                         TransactionHeaderDetail.reward_value = Convert.ToInt32(sheet.GetCell(rIndex, 3).Text);
-                                        TransactionHeaderDetail.comment = sheet.GetCell(rIndex, 6).Text;
+                                        TransactionHeaderDetail.comment = sheet.GetCell(rIndex, 6)?.Text;
                                         TransactionHeaderDetail.wallet_id = TransactionHeaderDetail_user_id_list[j].wallet_id;
                                         TransactionHeaderDetail.entity_id = TransactionHeaderDetail_user_id_list[j].entity_id;
                                         TransactionHeaderDetail.type = TransactionHeaderDetail_user_id_list[j].type;
@@ -624,6 +624,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                             catch (Exception ex)
                             {
                                 string Err = ex.ToString();
+                                throw;
                             }
 
                         }
