@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Binarytree.Data.Extenders;
 using WalletBalanceRepository = SELMELIN.Data.Repositories.Classes.MyWallet.WalletBalanceRepository;
 using WalletBalanceDetail = SELMELIN.POCOs.MyWallet.WalletBalanceDetail;
@@ -104,7 +105,7 @@ namespace SELMELIN.Data.Services.MyWallet
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "id" : Paging.sortField },
+                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Regex.IsMatch(Paging.sortField, "^[A-Za-z0-9_]+$") ? "id" : Paging.sortField },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) || Paging.sortOrder == "DESC"
             };
             if (Paging.filter.Count > 0)
@@ -128,8 +129,8 @@ namespace SELMELIN.Data.Services.MyWallet
 
         /// <summary>
         /// Credits rewards for items bought in the store: one header per order, then one saved line
-        /// per item and a balance update for each. Returns false only when an exception was caught
-        /// and logged.
+        /// per item with a reward type and a balance update for each. Returns false only when an
+        /// exception was caught and logged.
         /// </summary>
         public bool UpsertcalculateBalanceByApi(List<itemcartDTO> data, int order_id, int personID, int companyID)
         {
@@ -150,9 +151,8 @@ namespace SELMELIN.Data.Services.MyWallet
                     MarketplaceOrder_Detail orderDetail = orderDetails.Where(od => od.item_id == item.item_id).FirstOrDefault();
                     // The lookup result must not be null, since reward_type_id is read right away.
                     balanceDetail = walletBalanceRepo.CheckByItemidRewardidbyBalance(item.item_id, personID, companyID);
-                    // Items without a reward type still add an empty line, so details is never
-                    // empty while data has items; the early return below fires only for an empty
-                    // cart.
+                    // Items without a reward type add no line; the early return below fires when
+                    // no item has a reward type.
                     if (balanceDetail.reward_type_id > 0)
                     {
                         detail.rule_id = 0;
@@ -171,8 +171,8 @@ namespace SELMELIN.Data.Services.MyWallet
                         detail.last_update = DateTime.Now;
                         detail.company_id = companyID;
                         detail.poi_id = poiId;
+                        details.Add(detail);
                     }
-                    details.Add(detail);
                 }
                 if (details == null || details.Count == 0)
                 {
