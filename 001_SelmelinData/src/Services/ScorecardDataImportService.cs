@@ -381,6 +381,8 @@ namespace SELMELIN.Data.Services
                 }
                 // Create Scenario Execution
                 result = scorecardManagementRepo.CompleteBatchImport(batchGuid, (int)scenario.imported_data_type);
+                if (result != null && !string.IsNullOrEmpty(errorRows))
+                    result.response_msg += errorRows;
             }
 
 
@@ -415,8 +417,8 @@ namespace SELMELIN.Data.Services
             importRecord.scorecard_code = scorecard.BasicInfo.code;
 
             // Find returns null when no KPI has this id, and reading .code then throws. That is
-            // caught as a row failure.
-            importRecord.kpi_code = scorecard.Kpis.Find(x => x.id == kpiId).code;
+            // caught as a row failure. Rankings have no KPI, so their KPI code is left empty.
+            importRecord.kpi_code = dataTypeId == ScorecardDataTypeForImport.TemplateRankings ? "" : scorecard.Kpis.Find(x => x.id == kpiId).code;
             // The period is found by searching every period for the item with this id, and the
             // code comes from that item.
             importRecord.period_code = scorecard.Periods.FirstOrDefault(x => x.PeriodItems.Any(y => y.id == periodId)).PeriodItems.Find(z => z.id == periodId).code;
