@@ -86,7 +86,7 @@ namespace SELMELIN.Data.Services
 
 
             newRefDate = newRefDate.AddDays(1);
-            if (newRefDate < activeUntil)
+            if (newRefDate <= activeUntil)
             {
                 while (newRefDate <= activeUntil)
                 {
@@ -158,6 +158,10 @@ namespace SELMELIN.Data.Services
         {
             DailyAgendaRecord data = dailyAgendaRepo.GetData("record_id=" + recordID).FirstOrDefault();
             DailyAgendaRecord data1 = dailyAgendaRepoData.GetData("record_id=" + recordID).FirstOrDefault();
+            if (data == null || data1 == null)
+            {
+                return null;
+            }
 
             return new DailyAgendaRecord
             {
@@ -177,6 +181,10 @@ namespace SELMELIN.Data.Services
         {
             DateTime today = DateTime.Now;
             DailyAgendaRecord data = dailyAgendaRepo.GetData($"reference_date='{today.ToString("yyyy-MM-dd")}'").FirstOrDefault();
+            if (data == null)
+            {
+                return null;
+            }
             DailyAgendaRecord data1 = dailyAgendaRepoData.GetData($"record_id={data.record_id}").FirstOrDefault();
 
             return new DailyAgendaRecord
