@@ -55,7 +55,7 @@ namespace SELMELIN.Data.Shift
                     existingShifts = sql.Select<PersonShift>(new QueryExtender { Where = " company_id = " + companyID + " and person_id = " + personID + " and is_deleted = false" }, false);
                 }
 
-                if (shifts != null)
+                if (!string.IsNullOrEmpty(shifts))
                 {
                     var shiftList = shifts.Split(',').Select(int.Parse).ToList();
                     var newShifts = new List<PersonShift>();
@@ -138,7 +138,7 @@ namespace SELMELIN.Data.Shift
                 List<PersonShift> PersonShiftList = null;
                 using (var sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    PersonShiftList = sql.Select<PersonShift>(new QueryExtender { Where = " company_id = " + CurrentProfile.LoginUser.company + " and person_id = " + person_id }, false);
+                    PersonShiftList = sql.Select<PersonShift>(new QueryExtender { Where = " company_id = " + CurrentProfile.LoginUser.company + " and person_id = " + person_id + " and is_deleted = false" }, false);
                 }
 
                 return PersonShiftList;
@@ -278,6 +278,7 @@ namespace SELMELIN.Data.Shift
                     pageSize = 10,
                     filter = new List<FilterNode>
                          {
+                             new FilterNode(""){key="company_id", mark="equals", value=CurrentProfile.LoginUser.company.ToString()},
                              new FilterNode(""){key="shift_person_id", mark="equals", value=psv.shift_person_id.ToString()}
                          },
                     sort = new List<SortNode>(),
@@ -295,7 +296,7 @@ namespace SELMELIN.Data.Shift
                 using (var sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     List<PersonShift> eps = sql.Select<PersonShift>(pagingExtenderpoiCategory.GetExtender<PersonShift>(), false);
-                    if (eps.Count == 0)
+                    if (eps.Count == 0 && psv.shift_person_id <= 0)
                     {
                         ps.create_user = CurrentProfile.LoginUser.person_id;
                         ps.create_date = DateTime.Now;
