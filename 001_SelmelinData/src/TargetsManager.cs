@@ -652,9 +652,9 @@ namespace SELMELIN.Data
 
                     CompanyStoreUsers csuRow = relatedToUsers.FirstOrDefault(u => u.user_id == Convert.ToInt32(CurrentProfile.LoginUser.person_id));
 
-                    CompanyRole currentUserRole = rolesList.FirstOrDefault(r => r.role_id == csuRow.role_id);
+                    CompanyRole currentUserRole = csuRow == null ? null : rolesList.FirstOrDefault(r => r.role_id == csuRow.role_id);
 
-                    List<int> relatedRoleIDs = rolesList.Where(r => currentUserRole.relatedRoles.Contains(r.code)).Select(r => r.role_id).ToList<int>();
+                    List<int> relatedRoleIDs = currentUserRole == null ? new List<int>() : rolesList.Where(r => currentUserRole.relatedRoles.Contains(r.code)).Select(r => r.role_id).ToList<int>();
 
                     finalResultList.AddRange(list.Where(r => relatedRoleIDs.Contains(r.role_id)).ToList());
                 }
@@ -1011,7 +1011,7 @@ namespace SELMELIN.Data
                     foreach (var row in salesmanTargetList)
                     {
                         row.budget_value_wif = row.actual_value;
-                        row.budget_margin_wif = row.budget_margin_wif;
+                        row.budget_margin_wif = row.actual_margin;
 
                         sql.UpSert<DbSalesmanTarget>(personID, companyID, row);
                     }
@@ -1120,7 +1120,8 @@ namespace SELMELIN.Data
                     {
 
                         //STEP 3: If not found: Try to load general rules
-                        List<TargetHintRule> _rules_general = this.GetTargetHintRules_General(employee_category, date);
+                        List<TargetHintRule> _rules_general = this.GetTargetHintRules_General(employee_category, date)
+                                                                    .Where(r => String.IsNullOrWhiteSpace(r.groups) && String.IsNullOrWhiteSpace(r.stores)).ToList();
                         if (_rules_general.Count() > 0)
                         {
                             rules = _rules_general;
@@ -1261,7 +1262,11 @@ namespace SELMELIN.Data
 
                         rules = rules.Where(r => r.groups_list.Any(x => groups.Any(y => y.ToString() == x))).ToList();
 
-                    }                   
+                    }
+                    else
+                    {
+                        rules = new List<TargetHintRule>();
+                    }
                 }
 
                 return rules;
