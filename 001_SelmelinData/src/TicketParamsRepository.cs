@@ -226,22 +226,20 @@ namespace SELMELIN.Data
                 @"SELECT * FROM company_ticket_params_view WHERE ticket_id = {0} AND company_id = {1};",
                     ticket_id, companyID);
 
-            // data is null when no row matches. The reflection below then fails on it unless
-            // privateAccess is true.
+            // data is null when no row matches. The reflection below is skipped in that case.
             var data = QueryContext<TicketParamsDetail>(sql).FirstOrDefault();
 
             var ticketParamsSettings = this.GetActiveTicketParamSettings(personID, companyID, privateAccess);
             // Callers without private access are meant to have hidden fields cleared. The settings
             // list passed in here already has private fields removed and role visibility applied.
-            if (!privateAccess)
+            if (!privateAccess && data != null)
             {
                 PropertyInfo[] propInfos = data.GetType().GetProperties();
                 foreach (var propInfo in propInfos)
                 {
-                    // A property is cleared only when it has no active setting and is also not a
-                    // property of the object's own type. Since every propInfo comes from that same
-                    // type, the second test is always false, so nothing is ever set to null.
-                    if (!ticketParamsSettings.Any(x => x.param_column == propInfo.Name) && !data.GetType().GetProperties().Any(x => x.Name == propInfo.Name))
+                    // A property is cleared only when it is a parameter slot, or a master list slot's
+                    // title, and its slot has no active setting visible to the caller.
+                    if (!ticketParamsSettings.Any(x => x.param_column == propInfo.Name.Replace("_title_", "_parametre_")) && (propInfo.Name.Contains("_parametre_") || propInfo.Name.Contains("_title_")))
                     {
                         propInfo.SetValue(data, null);
                     }
@@ -397,10 +395,10 @@ namespace SELMELIN.Data
                             visible_during_create_ticket=:visible_during_create_ticket,
                             last_user=:person_id,
                             last_update=now()
-                         WHERE param_id=:param_id
+                         WHERE param_id=:param_id AND company_id=:company_id
                             RETURNING *;";
-                // The update matches on param_id alone; companyID is not used on this path.
-                parameters = new { data.title, data.list_id, data.description, data.active, data.is_private, data.is_mandatory, data.visible_during_create_ticket, person_id = personID, data.param_id };
+                // The update matches on param_id within the caller's company.
+                parameters = new { data.title, data.list_id, data.description, data.active, data.is_private, data.is_mandatory, data.visible_during_create_ticket, person_id = personID, data.param_id, company_id = companyID };
             }
 
             return context.conn.Query<TicketParamSettings>(sql, parameters).FirstOrDefault();
