@@ -36,7 +36,7 @@ namespace SELMELIN.Data
                     totalRows = 1,
                     pageIndex = 0,
                     pageSize = 10,
-                    filter = new List<FilterNode>(),
+                    filter = new List<FilterNode>() { new FilterNode() { key = "company_id", mark = "equals", value = Company_ID.ToString() } },
                     sort = new List<SortNode>(),
                     quickFilter = new List<FilterNode>()
                 };
