@@ -38,7 +38,7 @@ namespace SELMELIN.Data
                                                      var data = new Generic_ListItem();
                                                      data.id = (int)o.type_id;
                                                      data.code = (string)o.type_code;
-                                                     data.description = (!string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : o.description);
+                                                     data.description = (!string.IsNullOrEmpty(o.type_name) ? o.type_name : !string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : o.description);
                                                      // The relationship flag travels as custom_int_id, 1
                                                      // for true and 0 for false.
                                                      data.custom_int_id = (bool)o.allow_for_relationships ? 1 : 0;
