@@ -73,7 +73,7 @@ namespace SELMELIN.Data
                     string question = string.Format(@"SELECT questionnaire_question_template_category_id, description " +
                                                         " FROM questionnaire_question_template_category WHERE company_ID = {0}", companyId);
                     return sqle.Query<dynamic>(question)
-                        .OrderBy(x => x.order)
+                        .OrderBy(x => (string)x.description)
                         .ToList()
                         .Select(o => new Generic_ListItem
                         {
