@@ -28,7 +28,7 @@ namespace SELMELIN.Data {
                 string query = @"select subtype.subtype_id, subtype.subtype_code, subtype.description, translation_lang.subtype_name, translation_eng.subtype_name as type_name_eng, subtype.""order""
                                 from sys_questionnaire_question_sub_type as subtype
                                 left join sys_questionnaire_question_subtype_translation as translation_lang
-                                on subtype.subtype_id = translation_lang.subtype_id and translation_lang.language = 'gr'
+                                on subtype.subtype_id = translation_lang.subtype_id and translation_lang.language = '" + (language ?? string.Empty).Replace("'", "''") + @"'
                                 inner join sys_questionnaire_question_subtype_translation as translation_eng
                                 on subtype.subtype_id = translation_eng.subtype_id and translation_eng.language = 'en'";
 
@@ -46,7 +46,7 @@ namespace SELMELIN.Data {
                 .Select(o => new Generic_ListItem {
                     id = o.subtype_id,
                     code = o.subtype_code,
-                    description = string.IsNullOrEmpty(o.subtype_name_eng) ? o.description : o.subtype_name_eng
+                    description = !string.IsNullOrEmpty(o.subtype_name) ? o.subtype_name : (string.IsNullOrEmpty(o.type_name_eng) ? o.description : o.type_name_eng)
                 }).ToList();
 
             } catch (Exception ex) {
