@@ -636,7 +636,7 @@ namespace SELMELIN.Data
                 // The array type in the cast and the enum passed to GetValues must stay in step,
                 // because the cast works on the array that GetValues returns. Each item's value is
                 // then the enum's integer and its text comes from GetEnumDescription.
-                foreach (var suit in (SELMELIN.POCOs.Enums.ArticleStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.ProductStatus)))
+                foreach (var suit in (SELMELIN.POCOs.Enums.ProductStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.ProductStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
                     ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
