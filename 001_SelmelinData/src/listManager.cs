@@ -47,12 +47,9 @@ namespace SELMELIN.Data
                 l.code = "PENDING APPROVAL";
                 aList.Add(l);
 
-                // Both languages give this entry labels that differ from its code, and its English
-                // label matches the entry with id 3, so the two can only be told apart by id or
-                // code.
                 l = new Generic_ListItem();
                 l.id = 4;
-                l.description = language.ToLower() == "gr" ? "Submition" : "Approval";
+                l.description = language.ToLower() == "gr" ? "Υποβολή" : "Submission";
                 l.code = "PENDING SUBMITION";
                 aList.Add(l);
 
