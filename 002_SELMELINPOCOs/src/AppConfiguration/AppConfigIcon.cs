@@ -32,7 +32,7 @@ namespace SELMELIN.POCOs.AppConfiguration
 
 
         /// <summary>
-        /// article_comment_id is accepted but never assigned to any property.
+        /// article_comment_id is stored as appconfig_id.
         /// </summary>
         public AppConfigIcon(HttpPostedFile file, int article_comment_id, int personID, int companyID, int attachment_id)
         {
@@ -44,9 +44,7 @@ namespace SELMELIN.POCOs.AppConfiguration
                 name = file.FileName.Substring(index, file.FileName.Length - index);
 
             this.id = attachment_id;
-            // appconfig_id and flag assign the properties to themselves, so both keep their
-            // default of 0.
-            this.appconfig_id = appconfig_id;
+            this.appconfig_id = article_comment_id;
             // Extension is the text after the last dot; a name without a dot yields the whole file
             // name.
             this.file_extension = file.FileName.Split('.')[file.FileName.Split('.').Length - 1];
@@ -54,6 +52,7 @@ namespace SELMELIN.POCOs.AppConfiguration
             this.create_user = personID;
             this.last_user = personID;
             this.company_id = companyID;
+            // flag assigns the property to itself, so it keeps its default of 0.
             this.flag = flag;
 
             using (BinaryReader binaryReader = new BinaryReader(file.InputStream))
