@@ -46,8 +46,7 @@ namespace SELMELIN.POCOs.CAT
 
         public QuestionLibrary() { }
         /// <summary>
-        /// Copies every field from the detail form; a null argument throws. difficulty_level is
-        /// assigned twice with the same value, so the second assignment changes nothing.
+        /// Copies every field from the detail form; a null argument throws.
         /// </summary>
         public QuestionLibrary(QuestionLibraryDetail data)
         {
@@ -58,7 +57,7 @@ namespace SELMELIN.POCOs.CAT
             this.groupname = data.groupname;
             this.groupname_b = data.groupname_b;
             this.groupname_c = data.groupname_c;
-            this.difficulty_level = data.difficulty_level;
+            this.difficultylevel = data.difficultylevel;
             this.is_active_record = data.is_active_record;
             this.code = data.code;
             this.auto_generate_code = data.auto_generate_code;
