@@ -37,8 +37,8 @@ namespace SELMELIN.POCOs.CAT
 
         public QuestionLibraryDetail() { }
         /// <summary>
-        /// Field-by-field copy; a null argument throws. The repeated difficulty_level assignment
-        /// leaves the value unchanged.
+        /// Field-by-field copy; a null argument throws. Both the numeric difficulty_level and the
+        /// difficultylevel name are copied.
         /// </summary>
         public QuestionLibraryDetail(QuestionLibrary data)
         {
@@ -56,7 +56,7 @@ namespace SELMELIN.POCOs.CAT
             this.reference_code = data.reference_code;
             this.library_group_b = data.library_group_b;
             this.library_group_c = data.library_group_c;
-            this.difficulty_level = data.difficulty_level;
+            this.difficultylevel = data.difficultylevel;
             this.question_library_code_prefix = data.question_library_code_prefix;
             this.question_library_last_seq_no = data.question_library_last_seq_no;
             this.last_seq = data.last_seq;
