@@ -67,7 +67,7 @@ namespace SELMELIN.POCOs
                                                                                   PropertyValue = this.PrerequisitePropertyValue
                                                                               },
                                                                               validationContext);
-                if (apply_validation)
+                if (apply_validation && value != null)
                 {
                     var list = new List<Object>();
                     var flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public;
