@@ -82,10 +82,8 @@ namespace SELMELIN.POCOs
         public DataTransferExecutionKo()
         {
             ObjectName = "DataTransferExecution";
-            // Run times use hh, a twelve-hour clock with no AM/PM marker, so a morning and an
-            // evening time look the same.
-            Map(f => f.start_date).ReadOnly().Format("moment(#Data#).format('DD/MM/YYYY hh:mm:ss')");
-            Map(f => f.end_date).ReadOnly().Format("moment(#Data#).format('DD/MM/YYYY hh:mm:ss')");
+            Map(f => f.start_date).ReadOnly().Format("moment(#Data#).format('DD/MM/YYYY HH:mm:ss')");
+            Map(f => f.end_date).ReadOnly().Format("moment(#Data#).format('DD/MM/YYYY HH:mm:ss')");
             Map(f => f.create_date).ReadOnly().Format("moment(#Data#).format('DD/MM/YYYY')");
             Map(f => f.last_update).ReadOnly().Format("moment(#Data#).format('DD/MM/YYYY')");
 
