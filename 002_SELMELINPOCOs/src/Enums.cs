@@ -1454,15 +1454,11 @@ namespace SELMELIN.POCOs
             Campaign = 5
         }
 
-        /// <summary>
-        /// StartDate and EndDate share the same Description text. GetEnumDescription cannot tell
-        /// the two apart by display text.
-        /// </summary>
         public enum ReminderEvent
         {
-            [Description("Questionnaires")]
+            [Description("Start Date")]
             StartDate = 1,
-            [Description("Questionnaires")]
+            [Description("End Date")]
             EndDate = 2,
             [Description("Visible From")]
             VisibleFrom = 3,
@@ -1486,15 +1482,11 @@ namespace SELMELIN.POCOs
             MyCampaigns = 5
         }
 
-        /// <summary>
-        /// The Description of each member here is the opposite word to its member name. Display
-        /// text comes from the Description, and code comparing values uses the member.
-        /// </summary>
         public enum ReminderType
         {
-            [Description("Before")]
-            After = 1,
             [Description("After")]
+            After = 1,
+            [Description("Before")]
             Before = 2
         }
 
