@@ -133,8 +133,8 @@ namespace SELMELIN.POCOs
         public int store_filter_selection_type { get; set; }
         public int area_id { get; set; }
         public int group_id { get; set; }
-        public int area_description { get; set; }
-        public int group_description { get; set; }
+        public string area_description { get; set; }
+        public string group_description { get; set; }
         public int total_store_tasks { get; set; }
         public int completed_store_tasks { get; set; }
         public int overdue_store_tasks { get; set; }
