@@ -22,7 +22,7 @@ namespace SELMELIN.POCOs
     {
         public int group_id { get; set; }
         public string group_title { get; set; }
-        List<FlightPlanActionEvent> group_actions { get; set; }
+        public List<FlightPlanActionEvent> group_actions { get; set; }
     }
 
     /// <summary>
