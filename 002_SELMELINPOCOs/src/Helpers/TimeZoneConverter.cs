@@ -63,6 +63,10 @@ namespace SELMELIN.POCOs.Helpers
             // Whole milliseconds since 1970-01-01 in the "/Date(ms)/" JSON form. For example,
             // 1970-01-02 00:00 gives "/Date(86400000)/".
             DateTime unixEpoch = new DateTime(1970, 1, 1);
+            if (date == null)
+            {
+                return null;
+            }
             TimeSpan span = date.Value.Subtract(unixEpoch);
             long numericValue = (long)span.TotalMilliseconds;
             string dateObject = "/Date(" +  numericValue.ToString() + ")/";
