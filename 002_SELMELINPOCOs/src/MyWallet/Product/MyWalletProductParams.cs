@@ -142,6 +142,22 @@ namespace SELMELIN.POCOs.MyWallet.Product {
 			create_user = data.create_user;
 			last_user = data.last_user;
 			company_id = data.company_id;
+			master_list_title_1 = data.master_list_title_1;
+			master_list_title_2 = data.master_list_title_2;
+			master_list_title_3 = data.master_list_title_3;
+			master_list_title_4 = data.master_list_title_4;
+			master_list_title_5 = data.master_list_title_5;
+			master_list_title_6 = data.master_list_title_6;
+			master_list_title_7 = data.master_list_title_7;
+			master_list_title_8 = data.master_list_title_8;
+			master_list_title_9 = data.master_list_title_9;
+			master_list_title_10 = data.master_list_title_10;
+			master_list_title_11 = data.master_list_title_11;
+			master_list_title_12 = data.master_list_title_12;
+			master_list_title_13 = data.master_list_title_13;
+			master_list_title_14 = data.master_list_title_14;
+			master_list_title_15 = data.master_list_title_15;
+			master_list_title_16 = data.master_list_title_16;
 		}
 	}
 
@@ -261,6 +277,22 @@ namespace SELMELIN.POCOs.MyWallet.Product {
 			create_user = data.create_user;
 			last_user = data.last_user;
 			company_id = data.company_id;
+			master_list_title_1 = data.master_list_title_1;
+			master_list_title_2 = data.master_list_title_2;
+			master_list_title_3 = data.master_list_title_3;
+			master_list_title_4 = data.master_list_title_4;
+			master_list_title_5 = data.master_list_title_5;
+			master_list_title_6 = data.master_list_title_6;
+			master_list_title_7 = data.master_list_title_7;
+			master_list_title_8 = data.master_list_title_8;
+			master_list_title_9 = data.master_list_title_9;
+			master_list_title_10 = data.master_list_title_10;
+			master_list_title_11 = data.master_list_title_11;
+			master_list_title_12 = data.master_list_title_12;
+			master_list_title_13 = data.master_list_title_13;
+			master_list_title_14 = data.master_list_title_14;
+			master_list_title_15 = data.master_list_title_15;
+			master_list_title_16 = data.master_list_title_16;
 		}
 
 	}
