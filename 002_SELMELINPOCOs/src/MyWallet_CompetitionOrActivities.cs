@@ -14,6 +14,12 @@ namespace SELMELIN.POCOs
     /// </summary>
     public class MyWallet_CompetitionsOrActivities
     {
+        public int competitions_or_activities_id
+        {
+            get;
+            set;
+        }
+
         public int person_id
         {
             get;
@@ -93,7 +99,7 @@ namespace SELMELIN.POCOs
 
             #region manual setting required when your field is named differently somewhere
             //See /Data/Mapping/EntityMap.cs to prevent massive inserts and updates not explicitly marked unchanged.
-            Map(f => f.person_id).Column("competitions_or_activities_id").Key().ReadOnly(dbCommandType.None);
+            Map(f => f.competitions_or_activities_id).Column("competitions_or_activities_id").Key().ReadOnly(dbCommandType.None);
             Map(f => f.person_id).Column("person_id");
             Map(f => f.company_id).Column("company_id");
             // The entity id column is singular, competition_or_activity_id, while the key column
