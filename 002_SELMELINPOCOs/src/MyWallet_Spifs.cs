@@ -14,6 +14,12 @@ namespace SELMELIN.POCOs
     /// </summary>
     public class MyWallet_Spifs
     {
+        public int spifs_id
+        {
+            get;
+            set;
+        }
+
         public int person_id
         {
             get;
@@ -94,7 +100,7 @@ namespace SELMELIN.POCOs
 
             #region manual setting required when your field is named differently somewhere
             //See /Data/Mapping/EntityMap.cs to prevent massive inserts and updates not explicitly marked unchanged.
-            Map(f => f.person_id).Column("spifs_id").Key().ReadOnly(dbCommandType.None);
+            Map(f => f.spifs_id).Column("spifs_id").Key().ReadOnly(dbCommandType.None);
             Map(f => f.person_id).Column("person_id");
             Map(f => f.company_id).Column("company_id");
             Map(f => f.spif_id).Column("spif_id");
