@@ -212,9 +212,10 @@ namespace SELMELIN.POCOs
             }
             catch (Exception)
             {
-                // This catch adds a message but does not clear IsValid, so a caller that preset it
-                // to true still sees true.
+                // This catch adds a message and sets IsValid to false.
                 ValidationResults.Add(new CustomValidationResult() { Field = "Internal Error", ErrorMessage = "Question Validation Failed." });
+
+                this.IsValid = false;
             }
         }
 
