@@ -296,6 +296,8 @@ namespace SELMELIN.POCOs
             {
                 //Add default error message
                 ValidationResults.Add(new CustomValidationResult { Field = "Internal Error", ErrorMessage = "Question Validation Failed." });
+
+                IsValid = false;
             }
         }
     }
