@@ -143,7 +143,7 @@ namespace SELMELIN.POCOs
                         result &= Details.Where(z => z.answer_selected == true).Count() == 1;
                         break;
                     case (int)QuestionaryAnswerType.QUESTION_CHECKBOXLIST:
-                        result &= Details.Where(z => z.answer_selected == true).Count() == 1;
+                        result &= Details.Where(z => z.answer_selected == true).Count() > 0;
                         break;
                     case (int)QuestionaryAnswerType.QUESTION_SCORE_QUESTION:
                         result &= Details.Where(z => z.answer_selected == true).Count() > 0;
