@@ -173,13 +173,12 @@ namespace SELMELIN.POCOs
                     }
                 }
 
-                // IsValid is not updated when an exception occurs; it keeps its previous value and
-                // only the internal error entry is added.
                 this.IsValid = ValidationResults.Count == 0;
             }
             catch (Exception)
             {
                 this.ValidationResults.Add(new CustomValidationResult() { Field = "Internal Error", ErrorMessage = "Relation Validation Failed." });
+                this.IsValid = false;
             }
 
         }
