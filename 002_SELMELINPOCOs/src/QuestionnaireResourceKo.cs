@@ -49,7 +49,7 @@ namespace SELMELIN.POCOs {
                                 }, []);
 			                },
 			                write: function (value) {
-				                var existingUsages = self.Usages().map(function (t) {
+				                var existingUsages = self.Usages().filter(function (t) { return !t.is_deleted(); }).map(function (t) {
 					                return t.usage_id();
 				                });
 
@@ -58,6 +58,9 @@ namespace SELMELIN.POCOs {
 					                value.forEach(function (v) {
 						                //	if a value from new values is not included in existing selections push it
 						                if (existingUsages.indexOf(v) < 0) {
+							                var restored = self.Usages().filter(function (ft) { return ft.usage_id() == v; });
+							                restored.forEach(function (ft) { ft.is_deleted(false); });
+							                if (!restored.length)
 							                self.Usages.push({
 								                record_id : ko.observable(0),
                                                 usage_id : ko.observable(v),
@@ -75,7 +78,7 @@ namespace SELMELIN.POCOs {
 					                });
 
 					                if (existingUsages && existingUsages.length) {
-						                existingUsages.forEach(function (et) {
+						                existingUsages.slice().forEach(function (et) {
 							                if (value.indexOf(et) < 0) {
 								                self.Usages().filter(function (ft) { return ft.usage_id() == et }).forEach(function (ft) { ft.is_deleted(true); });
                                                 self.Usages.remove(function(usag) { return usag.is_deleted() && usag.record_id() == 0; });
