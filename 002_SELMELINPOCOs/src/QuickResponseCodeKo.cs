@@ -11,16 +11,16 @@ namespace SELMELIN.POCOs
         {
             ObjectName = "QuickResponseCode";
 
-            // The hh pattern gives a 12-hour clock without AM or PM, which the unused check below
+            // The HH pattern gives a 24-hour clock, which the unused check below
             // matches.
-            Map(f => f.create_date).Format("moment(#Data#).format('DD-MM-YYYY hh:mm:ss')");
-            Map(f => f.used_date).Format("moment(#Data#).format('DD-MM-YYYY hh:mm:ss')");
-            Map(f => f.expire_date).Format("moment(#Data#).format('DD-MM-YYYY hh:mm:ss')");
+            Map(f => f.create_date).Format("moment(#Data#).format('DD-MM-YYYY HH:mm:ss')");
+            Map(f => f.used_date).Format("moment(#Data#).format('DD-MM-YYYY HH:mm:ss')");
+            Map(f => f.expire_date).Format("moment(#Data#).format('DD-MM-YYYY HH:mm:ss')");
 
             // Runs after formatting and compares the formatted text, so changing the date pattern
             // stops the Not used labels.
             Extends = @"
-            if(self.used_date() == ""01-01-2001 12:00:00""){ self.used_date('Not used'); self.used_person_username('Not used');};
+            if(self.used_date() == ""01-01-2001 00:00:00""){ self.used_date('Not used'); self.used_person_username('Not used');};
                 ";
 
             AutoMap();
