@@ -48,7 +48,7 @@ namespace SELMELIN.POCOs
                 if (sc_score != null)
                 {
                     resp = sc_score.Sum(s => s.points);
-                    if (PercentValue > 200)
+                    if (sc_score.Sum(s => s.percentage) > 200)
                     {
                         resp = Math.Round(sc_score.Sum(s => s.points) * PercentValue);
                     }
@@ -66,7 +66,7 @@ namespace SELMELIN.POCOs
             get
             {
                 String result = "1.00";
-                if (sc_score != null && PercentValue > 200)
+                if (sc_score != null && sc_score.Sum(s => s.percentage) > 200)
                 {
                     result = Math.Round(PercentValue, 2).ToString().Replace(",", ".");
                 }
