@@ -13,9 +13,9 @@ namespace SELMELIN.POCOs.ScorecardsNew
         {
 			EntityName = "scn_kpi";
             
-			// RowsCount is marked as part of the key, so any lookup, update or delete by key must
-			// supply it together with id and version.
-			Map(f => f.RowsCount).Column("RowsCount").Key();
+			// RowsCount holds the paging count and is not part of the key, so lookups, updates and
+			// deletes by key need only id and version.
+			Map(f => f.RowsCount).Column("RowsCount");
 			// rec_no is read-only and sets the default order, so rows come back in rec_no order
 			// and the value is never written from the entity.
 			Map(f => f.rec_no).Column("rec_no").ReadOnly().OrderBy();
