@@ -9,7 +9,7 @@ namespace SELMELIN.POCOs
             ObjectName = "TargetSubmitAdmin";
             // Replaces the raw date with a Moment.js string, for example 05-03-2024 02:07:09.
             Extends = @"
-            self.submit_time = ko.observable(moment(Data.submit_time).format('DD-MM-YYYY hh:mm:ss'));
+            self.submit_time = ko.observable(moment(Data.submit_time).format('DD-MM-YYYY HH:mm:ss'));
             ";
             AutoMap();
         }
