@@ -125,7 +125,7 @@ namespace SELMELIN.POCOs
 
             switch (state)
             {
-                // In the New case ReAssigners are not visited, so their State stays as it was.
+                // In the New case every child list, ReAssigners included, is set to New.
                 case BTInfra.Data.State.New:
 
                     if (this.Targets != null && this.Targets.Count > 0)
@@ -167,6 +167,14 @@ namespace SELMELIN.POCOs
                     if (this.Reviewers != null && this.Reviewers.Count > 0)
                     {
                         this.Reviewers.ForEach(r =>
+                        {
+                            r.State = this.State;
+                        });
+                    }
+
+                    if (this.ReAssigners != null && this.ReAssigners.Count > 0)
+                    {
+                        this.ReAssigners.ForEach(r =>
                         {
                             r.State = this.State;
                         });
