@@ -38,6 +38,15 @@ namespace SELMELIN.POCOs
 
                 try
                 {
+                    JToken inner = jo["value"];
+                    if (inner is JObject)
+                    {
+                        jo = (JObject)inner;
+                    }
+                    else if (inner != null)
+                    {
+                        return inner.ToObject<TimeSpan>();
+                    }
                     // Days is never read; only hours to milliseconds are rebuilt. A missing or
                     // non-numeric field throws and yields TimeSpan.Zero.
                     return new TimeSpan(0, (int)jo["Hours"], (int)jo["Minutes"], (int)jo["Seconds"], (int)jo["Milliseconds"]);
@@ -62,7 +71,7 @@ namespace SELMELIN.POCOs
                     int Milliseconds = 0;
                     if (timeString.Length > 8)
                     {
-                        Milliseconds = Int32.Parse(timeString.Substring(9));
+                        Milliseconds = Int32.Parse(timeString.Substring(9).PadRight(3, '0').Substring(0, 3));
                     }
 
                     return new TimeSpan(0, Hours, Minutes, Seconds, Milliseconds);
