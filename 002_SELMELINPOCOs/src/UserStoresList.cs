@@ -38,7 +38,7 @@ namespace SELMELIN.POCOs
             EntityName = ""; // stored procedure name
             // Marked as not to be removed; kept before AutoMap.
             Map(f => f.id).Column("id"); // don't remove
-            Map(f => f.id).Column("description"); // don't remove
+            Map(f => f.description).Column("description"); // don't remove
             AutoMap();
         }
     }
