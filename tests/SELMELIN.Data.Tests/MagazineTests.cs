@@ -126,6 +126,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetArticlesByCategory(company, category.id, true)).image);
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetFavouriteArticle(person, company)).image);
         }
+        // J60: an article asked for by its id comes back alone, not with the company's other
+        // published articles.
+        [Fact]
+        public void J60_ArticleAskedForByItsIdComesBackAlone()
+        {
+            int company = NewId(), person = NewId(), category = NewId();
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+            ArticleDetail wanted = articles.UpsertArticle(new ArticleDetail { title = "Wanted", category_id = category, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            articles.UpsertArticle(new ArticleDetail { title = "Other", category_id = category, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+
+            Assert.Equal("Wanted", Assert.Single(articles.GetArticles(company, wanted.id)).title);
+        }
         // J60: comments on an article come back with their replies and the article's title, a
         // member's favourite article is listed for that member with its reward's title (a deleted
         // one is not), and a search category is renamed.
