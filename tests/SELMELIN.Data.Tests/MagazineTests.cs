@@ -138,6 +138,18 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("Wanted", Assert.Single(articles.GetArticles(company, wanted.id)).title);
         }
+        // J60: an article's tags saved again as an empty list are all removed.
+        [Fact]
+        public void J60_EmptyTagListRemovesAllTagsOfAnArticle()
+        {
+            int company = NewId(), person = NewId(), article = NewId();
+            int tag = Row("insert into mag_tag(description, company_id) values ('Curls', @p0) returning id", company);
+            var tags = new ArticleTagService(Db, "Npgsql", FilesDb, "Npgsql");
+            WebRequest.SignIn(person, company);
+            Assert.Equal(new[] { "Curls" }, tags.SaveArticleTags(tag.ToString(), article, person, company));
+
+            Assert.Empty(tags.SaveArticleTags("", article, person, company));
+        }
         // J60: comments on an article come back with their replies and the article's title, a
         // member's favourite article is listed for that member with its reward's title (a deleted
         // one is not), and a search category is renamed.
