@@ -150,6 +150,20 @@ namespace SELMELIN.Data.Tests
 
             Assert.Empty(tags.SaveArticleTags("", article, person, company));
         }
+        // J60: an article's suggestions saved again as an empty list are all removed.
+        [Fact]
+        public void J60_EmptySuggestionListRemovesAllSuggestionsOfAnArticle()
+        {
+            int company = NewId(), person = NewId(), category = NewId();
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+            var suggestions = new ArticleSuggestedService(Db, "Npgsql", FilesDb, "Npgsql");
+            Func<string, int> save = title => articles.UpsertArticle(new ArticleDetail { title = title, category_id = category, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company)).id;
+            int article = save("Curls"), suggested = save("Waves");
+            WebRequest.SignIn(person, company);
+            Assert.Equal(new[] { "Waves" }, suggestions.SaveArticleSuggestions(suggested.ToString(), article, person, company));
+
+            Assert.Empty(suggestions.SaveArticleSuggestions("", article, person, company));
+        }
         // J60: comments on an article come back with their replies and the article's title, a
         // member's favourite article is listed for that member with its reward's title (a deleted
         // one is not), and a search category is renamed.
