@@ -349,10 +349,11 @@ namespace SELMELIN.Data.Services
                     if (model.due_date > defaultCalEndDate)
                         defaultCalEndDate = model.due_date;
 
-                    // These filters are appended after the first ones, so the request carries both
-                    // date pairs on the second search.
+                    request.filter = new List<FilterNode>();
                     request.filter.Add(new FilterNode(defaultCalStartDate.ToString("yyyy-MM-dd"), "start_date", "equals", ""));
                     request.filter.Add(new FilterNode(defaultCalEndDate.ToString("o"), "due_date", "equals", ""));
+                    request.filter.Add(new FilterNode(ManageAreaTasks == true ? "-2" : storeID.ToString(), "store_id", ManageAreaTasks == true ? "in" : "equals", ""));
+                    request.filter.Add(new FilterNode("2", "group_by", "equals", ""));
 
                     flgPlanModel = SearchFlightPlanActions(request, companyID, storeID, personID, ManageAreaTasks);
                 }
