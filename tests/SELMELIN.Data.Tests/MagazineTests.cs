@@ -274,6 +274,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(40, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, second)).participation_status);
             Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, first)).participation_status);
         }
+        // J61: a member already confirmed for a full event who confirms again keeps their place.
+        [Fact]
+        public void J61_ConfirmedMemberConfirmingAgainAtTheLimitKeepsTheirPlace()
+        {
+            int company = NewId(), person = NewId();
+            var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
+            var participants = new MagEventParticipantService(Db, "Npgsql", FilesDb, "Npgsql");
+            MagEventDetail saved = events.UpsertMagEvent(new MagEventDetail { title = "Small tasting", event_category_id = NewId(), date_time = new DateTime(2030, 6, 1, 10, 0, 0), max_registrations = 1, status = (int)Enums.EventStatus.Published, active = true }, person, company, Login(person, company));
+
+            participants.UpsertMagEventParticipant(new MagEventParticipantDTO { event_id = saved.id, status = 10 }, person, company);
+            object again = participants.UpsertMagEventParticipant(new MagEventParticipantDTO { event_id = saved.id, status = 10 }, person, company);
+
+            Assert.Equal("Your participation is confirmed.", Field(again, "msg"));
+            Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, person)).participation_status);
+        }
 
         // J62: a product saved with its custom field values reads back with the labels and values
         // of the company's active fields.
