@@ -716,6 +716,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Shampoo", child.description);
             Assert.Equal("Draft", child.status_label);
         }
+        // J62: a category's image is read back by the category's id, and after a new upload the new one is.
+        [Fact]
+        public void J62_CategoryImageReadsBackAndANewUploadReplacesIt()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            ProductCategoryDetail hair = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Hair", active = true }, person, company);
+            Func<byte[], string> upload = data =>
+            {
+                categories.UpdateProductCategoryIdInProductCategoryAttachment(hair.id, categories.InsertPendingProductCategoryAttachment(new ProductCategoryAttachment { file_data = data, company_id = company }, person, company).id);
+                return categories.GetProductCategoryImageByProductCategoryId(hair.id);
+            };
+
+            Assert.Equal("data:image/png;base64,AQID", upload(new byte[] { 1, 2, 3 }));
+            Assert.Equal("data:image/png;base64,BAUG", upload(new byte[] { 4, 5, 6 }));
+        }
         // J62: moving a top-level category under another renumbers only its own company's top level.
         [Fact]
         public void J62_MovedCategoryLeavesOtherCompaniesOrderAlone()
