@@ -289,6 +289,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Your participation is confirmed.", Field(again, "msg"));
             Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, person)).participation_status);
         }
+        // J61: an event loaded for the chart by a member in Athens shows its date text in Athens time.
+        [Fact]
+        public void J61_EventForTheChartShowsItsDateInTheMembersTimeZone()
+        {
+            int company = NewId(), person = NewId();
+            var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
+            var athens = new LoginInfo { person_id = person, company = company, timezonecode = "Europe/Athens" };
+            EventCategoryDetail category = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertEventCategory(new EventCategoryDetail { description = "Workshops", active = true }, person, company, athens);
+            MagEventDetail saved = events.UpsertMagEvent(new MagEventDetail { title = "Make-up class", event_category_id = category.id, date_time = new DateTime(2030, 5, 14, 18, 30, 0), max_registrations = 20, status = (int)Enums.EventStatus.Published, active = true }, person, company, athens);
+
+            MagEventDetail read = events.GetEventForChart(saved.id, company, athens);
+
+            Assert.Equal(events.getFullDateFormat(new DateTime(2030, 5, 14, 18, 30, 0)), read.event_date);
+        }
 
         // J62: a product saved with its custom field values reads back with the labels and values
         // of the company's active fields.
