@@ -549,6 +549,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
         }
+        // J23: the flight plan of a person managing the tasks of two stores, with nothing in the
+        // default window, is widened to the store's latest published action and shows it.
+        [Fact]
+        public void J23_AreaFlightPlanWithNothingInTheDefaultWindowShowsTheLatestAction()
+        {
+            int company = NewId(), person = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var stores = new[] { "S1", "S2" }.Select(c => actions.QueryContext<int>("insert into company_stores (company_id, store_code, description, active) values (" + company + ", '" + c + "', 'Store " + c + "', true) returning store_id").Single()).ToList();
+            foreach (int store in stores)
+                actions.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id) values (" + store + ", " + company + ", " + person + ")");
+            DateTime start = DateTime.Today.AddDays(90);
+            TaskAction action = actions.Insert(new TaskAction { title = "Autumn", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = start, due_date = start.AddDays(3), finalize_date = start.AddDays(3), show_in_flight_plan = true });
+            new TaskRepository(Db, "Npgsql", "task_id").Insert(new Task { title = "Stock the shelf", description = "", company_id = company, store_id = stores[0], task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2, start_date = start, deadline = start.AddDays(3), visible_from = start });
+            string from = "", to = "";
+            WebRequest.SignIn(person, company);
+
+            FlightPlanModel plan = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SearchFlightPlanActions(company, stores[0], person, true, ref from, ref to);
+
+            Assert.Equal(new[] { action.task_action_id }, plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id));
+            Assert.Equal(start.ToString("yyyy-MM-dd"), from);
+        }
         // J23: a store's flight plan filtered by task department and text lists the two actions with such a task,
         // each once; the per-month records filtered by action department and task title list the action with that
         // task; the flight plan export filtered by action department counts an action's two tasks and their
