@@ -323,6 +323,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.id, ((IEnumerable<MarketPlaceItem>)grid.GetType().GetProperty("Records").GetValue(grid)).Single().id);
         }
 
+        // J54: an item's image is the one uploaded for its slot, not an older one of the same slot
+        // that was deleted.
+        [Fact]
+        public void J54_ItemImageIsTheUploadedOneNotTheDeletedOne()
+        {
+            int company = NewCompany();
+            var service = new MarketPlaceItemServices(Db, "Npgsql");
+            var soap = service.UpsertItem(new MarketPlaceItemDetail { title = "Soap", item_full_title = "Olive soap", item_code = "S1", active = true, visible = true }, 5, company, new LoginInfo());
+            Scalar<int>("insert into marketplace_item_attachment(market_place_item_master_id, file_data, flag, company_id, is_deleted) values (@p0, @p1, 40, @p2, true) returning id", soap.id, new byte[] { 9 }, company);
+            service.UploadItemImage(new MarketPlaceItemAttachment { market_place_item_master_id = soap.id, file_data = new byte[] { 1, 2 }, flag = 40, company_id = company }, 5, company, 40);
+
+            var read = new System.IO.MemoryStream();
+            service.GetItemImage(soap.id, 40).CopyTo(read);
+            Assert.Equal(new byte[] { 1, 2 }, read.ToArray());
+        }
+
         // J55: an order placed from the app is priced from today's price list, plus shipping,
         // shows in the buyer's order history as pending, and opens with its status labels.
         [Fact]
