@@ -1046,6 +1046,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", service.GetItemCategoryView(company, soaps.id).image);
         }
 
+        // J54: the image stream of an item category is the image saved for it.
+        [Fact]
+        public void J54_CategoryImageStreamIsTheSavedImage()
+        {
+            int company = NewCompany();
+            var service = new ItemCategoryServices(Db, "Npgsql");
+            var soaps = service.UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company);
+            service.UpdateItemCategoryIdInProductCategoryAttachment(soaps.id, service.InsertPendingItemCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, 5, company).id);
+
+            var read = new System.IO.MemoryStream();
+            service.GetItemCategoryImage(soaps.id).CopyTo(read);
+            Assert.Equal(new byte[] { 1, 2, 3 }, read.ToArray());
+        }
+
         // J53: the image saved for a wallet product category comes back with it in the category
         // tree of both product services.
         [Fact]
