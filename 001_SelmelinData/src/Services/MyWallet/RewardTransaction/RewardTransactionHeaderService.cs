@@ -276,10 +276,10 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
 
                         for (int c = 0; c < columns.Count(); c++)
                         {
-                            if (sheet.GetCell(0, c).Text != columns[c].ToString())
+                            if (sheet.GetCell(0, c)?.Text != columns[c].ToString())
                             {
                                 RowErrorCount++;
-                                Byte[] info = new UTF8Encoding(true).GetBytes("(" + RowErrorCount + ")" + " Error at Row(s):" + "1" + " and Column(s):" + columns[c].ToString() + " - Invalid column name" + " - (" + sheet.GetCell(0, c).Text + ")" + Environment.NewLine);
+                                Byte[] info = new UTF8Encoding(true).GetBytes("(" + RowErrorCount + ")" + " Error at Row(s):" + "1" + " and Column(s):" + columns[c].ToString() + " - Invalid column name" + " - (" + sheet.GetCell(0, c)?.Text + ")" + Environment.NewLine);
                                 fs.Write(info, 0, info.Length);
                             }
                         }
@@ -301,7 +301,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 1).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 1)?.Text) == false)
                             {
                                 RewardTransactionDetail team_id = rewardTransactionHeaderRepo.Getcompany_store_users_ForExcelImport(sheet.GetCell(rIndex, 1).Text);
 
@@ -316,7 +316,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2)?.Text) == false)
                             {
                                 RewardTransactionDetail isCompanyExist = rewardTransactionHeaderRepo.GetRewardType_ForExcelImport(sheet.GetCell(rIndex, 2).Text);
                                 if (isCompanyExist == null)
@@ -330,7 +330,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
 
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 3).Text) == true)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 3)?.Text) == true)
                             {
                                 RowErrorCount++;
                                 Byte[] info = new UTF8Encoding(true).GetBytes("(" + RowErrorCount + ")" + " Error at Row(s): " + (rIndex + 1) + " and Column(s):" + columns[3].ToString() + " - (Reward Value must be required.)" + Environment.NewLine);
@@ -354,7 +354,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
 
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4)?.Text) == false)
                             {
 
                                 if (sheet.GetCell(rIndex, 4).Text.ToLower() != TransactionStatus.Initiate.ToString().ToLower())
@@ -374,7 +374,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5)?.Text) == false)
                             {
 
                                 if (sheet.GetCell(rIndex, 5).Text.ToLower() != ApprovalStatus.Approved.ToString().ToLower())
@@ -564,7 +564,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                         TransactionHeaderDetail.wallet_id = TransactionHeaderDetail_user_id_list[j].wallet_id;
                                         TransactionHeaderDetail.entity_id = TransactionHeaderDetail_user_id_list[j].entity_id;
                                         TransactionHeaderDetail.type = TransactionHeaderDetail_user_id_list[j].type;
-                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2).Text) == false)
+                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2)?.Text) == false)
                                         {
                                             RewardTransactionDetail rewardType = rewardTransactionHeaderRepo.GetRewardType_ForExcelImport(sheet.GetCell(rIndex, 2).Text);
                                             if (rewardType != null)
@@ -573,7 +573,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                             }
                                         }
 
-                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4).Text) == false)
+                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4)?.Text) == false)
                                         {
                                             if (sheet.GetCell(rIndex, 4).Text.ToLower() == TransactionStatus.Initiate.ToString().ToLower())
                                             {
@@ -588,7 +588,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                                 TransactionHeaderDetail.transaction_status_id = Convert.ToInt32(TransactionStatus.Cancelled);
                                             }
                                         }
-                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5).Text) == false)
+                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5)?.Text) == false)
                                         {
                                             if (sheet.GetCell(rIndex, 5).Text.ToLower() == ApprovalStatus.Approved.ToString().ToLower())
                                             {
