@@ -972,6 +972,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("3:8", Scalar<string>("select action_id || ':' || amount from mywallet_entries where id = @p0", saved.id));
         }
 
+        // J51: a wallet entry's target moved up takes its neighbour's place in the entry's list.
+        [Fact]
+        public void J51_WalletEntryTargetMovedUpTakesItsNeighboursPlace()
+        {
+            int company = NewCompany();
+            var saved = new MyWalletEntriesService(Db, "Npgsql").UpsertMywalletEntries(new MyWalletEntriesDetail { action_id_id = 3, rewardtype_id = 7, amount = 5, reward_valid_from = DateTime.Today, reward_valid_to = DateTime.Today.AddDays(9) }, 5, company);
+            var service = new MyWalletEntriesTargetsService(Db, "Npgsql");
+            Func<int, int, MyWalletEntriesTargetsDetail> target = (person, order) => service.UpsertMyWalletEntriesTargets(new MyWalletEntriesTargetsDetail { mywallet_entries_id = saved.id, target_id = person, type = 10, order_no = order }, 5, company);
+            target(11, 1);
+            target(12, 2);
+            var third = target(13, 3);
+
+            Assert.True(service.UpdateOrder(third.id, "UP", saved.id));
+            Assert.Equal("11,13,12", Scalar<string>("select string_agg(target_id::text, ',' order by order_no) from mywallet_entries_targets where mywallet_entries_id = @p0", saved.id));
+        }
+
         // J51: reward types saved on the rewards screen are listed by its search, for their
         // company only, with the dates, weight and image of what was saved, and a title already
         // taken is found whatever its case.
