@@ -229,6 +229,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, Scalar<int>("select count(*) from mywallet_reward_trans_header where company_id = @p0 and title like 'Store Purchase%'", company));
         }
 
+        // J52: a store purchase with an item that earns no points saves a line only for the item
+        // that does.
+        [Fact]
+        public void J52_StorePurchaseSavesNoLineForAnItemWithoutPoints()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int item = NewCompany();
+            int rewardType = PriceItem(company, item, 10m, 5);
+            var service = new Services.MyWallet.WalletBalanceServices(Db, "Npgsql");
+
+            Assert.True(service.UpsertcalculateBalanceByApi(new List<itemcartDTO> { new itemcartDTO { item_id = item, quantity = 3 }, new itemcartDTO { item_id = item + 1, quantity = 1 } }, 0, person, company));
+
+            Assert.Equal(rewardType.ToString(), Scalar<string>("select string_agg(d.reward_type_id::text, ',') from mywallet_reward_trans_detail d join mywallet_reward_trans_header h on h.id = d.mywallet_reward_trans_header_id where h.company_id = @p0", company));
+        }
+
         // J53: a rewards product is saved with its custom fields; its marketplace view shows the
         // fields the person's role may see, by their titles, and hides the others.
         [Fact]
