@@ -783,6 +783,48 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J31: a row of a SQL import whose value is no number is named in the result's message.
+        [Fact]
+        public void J31_SqlImportRowWhoseValueIsNoNumberIsNamedInTheResult()
+        {
+            int companyID = NewId(), personID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            var saved = ScorecardForImport(companyID, personID, new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed, ScaleItems = new List<ScorecardKpiScaleItem>() } }, new List<RankingParametersManagement>());
+
+            var result = SqlImport(saved, companyID, personID, saved.Kpis[0].id, Enums.ScorecardDataTypeForImport.TemplateValue, "select 'E1' as code, '42' as \"Value\" union all select 'E2', 'many'");
+
+            Assert.Contains("Error in row(s): 3", result.response_msg);
+        }
+
+        // A scorecard of one period (Q1, M1) with the KPIs and ranking parameters given.
+        private static ScorecardDTO ScorecardForImport(int companyID, int personID, List<ScorecardKpi> kpis, List<RankingParametersManagement> rankings)
+        {
+            var scorecards = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql", new ApplicationDbContext());
+            return scorecards.SaveScorecard(new ScorecardDTO
+            {
+                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = rankings },
+                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
+                Kpis = kpis, HyperAchRules = new List<ScorecardRules>(), IncrementalRules = new List<ScorecardRules>()
+            }, personID, companyID);
+        }
+
+        // Imports the rows of the SQL given into the scorecard's first period, as the data type given.
+        private static ScorecardBatchImportResult SqlImport(ScorecardDTO scorecard, int companyID, int personID, int kpiID, Enums.ScorecardDataTypeForImport type, string sql)
+        {
+            var service = new SELMELIN.Data.Services.ScorecardDataImportService(Db, "Npgsql", ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString, "Npgsql");
+            return service.ImportBatch(new ScorecardDataImportScenario
+            {
+                import_origin = Enums.ScorecardDataImportOrigin.SqlImport,
+                selected_scorecard_id = scorecard.BasicInfo.id,
+                selected_kpi_id = kpiID,
+                selected_period_id = scorecard.Periods[0].PeriodItems[0].id,
+                imported_data_type = type,
+                sqlimport_databasetype = Enums.DatabaseTypeCode.PostgreSQL,
+                sqlimport_sqlconnectionstring = Db,
+                sqlimport_sql_expression = sql
+            }, companyID, personID);
+        }
+
         // J31: the import log grid counts a staged batch's rows without an error as succeeded, the one with an
         // error as failed.
         [Fact]
