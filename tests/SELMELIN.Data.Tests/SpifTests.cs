@@ -796,6 +796,30 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("Error in row(s): 3", result.response_msg);
         }
 
+        // J31: a rankings row of a SQL import is staged under the mapping name of its column.
+        [Fact]
+        public void J31_SqlImportedRankingIsStagedUnderItsMappingName()
+        {
+            int companyID = NewId(), personID = NewId(), parameterID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                new Npgsql.NpgsqlCommand($"insert into scn_ranking_parameters_management(id, title, mapping_name, calculation_id, company_id, is_deleted) values ({parameterID}, 'General', 'General', 3, {companyID}, false)", cnn).ExecuteNonQuery();
+            }
+            var saved = ScorecardForImport(companyID, personID, new List<ScorecardKpi>(), new List<RankingParametersManagement> { new RankingParametersManagement { id = parameterID, is_selected = true } });
+
+            var result = SqlImport(saved, companyID, personID, 0, Enums.ScorecardDataTypeForImport.TemplateRankings, "select 'E1' as code, 3 as \"General\"");
+
+            using (var cnn = new Npgsql.NpgsqlConnection(Db))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select string_agg(mapping_name || ':' || entity_value, ',') from scn_scorecard_imported_values_preimport_stage where batch_id = @b", cnn);
+                cmd.Parameters.AddWithValue("b", result.batch_guid);
+                Assert.Equal("General:3", cmd.ExecuteScalar());
+            }
+        }
+
         // A scorecard of one period (Q1, M1) with the KPIs and ranking parameters given.
         private static ScorecardDTO ScorecardForImport(int companyID, int personID, List<ScorecardKpi> kpis, List<RankingParametersManagement> rankings)
         {
