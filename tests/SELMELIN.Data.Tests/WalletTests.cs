@@ -245,6 +245,47 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(rewardType.ToString(), Scalar<string>("select string_agg(d.reward_type_id::text, ',') from mywallet_reward_trans_detail d join mywallet_reward_trans_header h on h.id = d.mywallet_reward_trans_header_id where h.company_id = @p0", company));
         }
 
+        // J52: a transactions sheet row for a team, with no user and no statuses, gives each of the
+        // team's members a line of the row's reward.
+        [Fact]
+        public void J52_TransactionsSheetRowForATeamGivesItsMembersALine()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            string team = "Team " + company;
+            int store = Scalar<int>("insert into company_stores(company_id, description, active) values (@p0, @p1, true) returning store_id", company, team);
+            Scalar<int>("insert into company_store_users(store_id, company_id, user_id) values (@p0, @p1, @p2) returning store_id", store, company, person);
+            int rewardType = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
+            var book = new C1.C1Excel.C1XLBook();
+            C1.C1Excel.XLSheet sheet = book.Sheets[0];
+            sheet.Name = "DATA";
+            string[] header = { "User Target", "Teams Target", "Reward Type", "Reward Type Value", "Transaction Status", "Approval Status" };
+            for (int c = 0; c < header.Length; c++)
+                sheet[0, c].Value = header[c];
+            sheet[1, 1].Value = team;
+            sheet[1, 2].Value = "Stars";
+            sheet[1, 3].Value = "10";
+            byte[] file;
+            using (var stream = new System.IO.MemoryStream())
+            {
+                book.Save(stream, C1.C1Excel.FileFormat.OpenXml);
+                file = stream.ToArray();
+            }
+
+            string response = HostedSite.Run(v =>
+            {
+                HostedSite.Post("file", "transactions.xlsx", (byte[])v[2]);
+                System.IO.Directory.CreateDirectory(System.Web.HttpContext.Current.Request.MapPath("/Files/ErrorListFiles"));
+                string username = "user" + v[0];
+                System.Web.HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(username), new string[0]);
+                CurrentProfile.usersCache[username] = new LoginInfo { person_id = (int)v[0], username = username, company = (int)v[1], language = "en" };
+                return new RewardTransactionHeaderService(Db, "Npgsql").ImportTransactionDetail((int)v[1], (int)v[0], System.Web.HttpContext.Current.Request.Files["file"])?.response;
+            }, person, company, file);
+
+            Assert.Equal("Success", response);
+            Assert.Equal(person + ":" + rewardType + ":10", Scalar<string>("select string_agg(wallet_id || ':' || reward_type_id || ':' || reward_value, ',') from mywallet_reward_trans_detail_temp where company_id = @p0", company));
+        }
+
         // J53: a rewards product is saved with its custom fields; its marketplace view shows the
         // fields the person's role may see, by their titles, and hides the others.
         [Fact]
