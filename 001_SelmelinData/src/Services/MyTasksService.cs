@@ -4603,7 +4603,7 @@ namespace SELMELIN.Data.Services
                 TaskPendingMaterial newMaterial = new TaskPendingMaterial
                 {
                     file_name = file_name,
-                    file_extension = file_name.Split('.')[1],
+                    file_extension = Path.GetExtension(file_name).TrimStart('.'),
                     file_data = fileData
                 };
                 newMaterial = this.taskRepo.insertPendingMaterial(newMaterial);
@@ -4639,7 +4639,7 @@ namespace SELMELIN.Data.Services
                 TaskPendingMaterial newMaterial = new TaskPendingMaterial
                 {
                     file_name = file_name,
-                    file_extension = file_name.Split('.')[1],
+                    file_extension = Path.GetExtension(file_name).TrimStart('.'),
                     file_data = fileData
                 };
                 newMaterial = this.taskRepo.insertPendingMaterial(newMaterial);
@@ -4653,8 +4653,8 @@ namespace SELMELIN.Data.Services
         }
 
         /// <summary>
-        /// Stores base64 files from the API as pending materials. Invalid base64 or a name with no
-        /// dot throws and gives null, while files already stored stay stored.
+        /// Stores base64 files from the API as pending materials. Invalid base64 throws and gives
+        /// null, while files already stored stay stored.
         /// </summary>
         public List<TaskPendingMaterial> insertNewPendingMaterialByApiss(List<FileUploadBycreatetaskDTO> files  )
         {
@@ -4670,7 +4670,7 @@ namespace SELMELIN.Data.Services
                     TaskPendingMaterial newMaterial2 = new TaskPendingMaterial
                     {
                         file_name = file.File_name,
-                        file_extension = file.File_name.Split('.')[1],
+                        file_extension = Path.GetExtension(file.File_name).TrimStart('.'),
                         file_data = fileData
                     };
                     newMaterial = this.taskRepo.insertPendingMaterial(newMaterial2);
@@ -4742,7 +4742,7 @@ namespace SELMELIN.Data.Services
                 {
                     task_id = taskID,
                     file_name = file.FileName,
-                    file_extension = file.FileName.Split('.')[1],
+                    file_extension = Path.GetExtension(file.FileName).TrimStart('.'),
                     company_id = companyID,
                     create_user = personID,
                     last_user = personID,
@@ -4815,7 +4815,7 @@ namespace SELMELIN.Data.Services
                         task_id = Convert.ToInt32(TaskID),
                         file_data = fileData,
                         file_name = file.FileName,
-                        file_extension = file.FileName.Split('.')[1],
+                        file_extension = Path.GetExtension(file.FileName).TrimStart('.'),
                         company_id = LoginUser.company,
                         create_user = LoginUser.person_id,
                         last_user = LoginUser.person_id,
@@ -5074,7 +5074,7 @@ namespace SELMELIN.Data.Services
                 {
                     task_id = task_id,
                     file_name = file.FileName,
-                    file_extension = file.FileName.Split('.')[1],
+                    file_extension = Path.GetExtension(file.FileName).TrimStart('.'),
                     company_id = companyID,
                     create_user = personID,
                     last_user = personID,
@@ -5134,7 +5134,7 @@ namespace SELMELIN.Data.Services
                 {
                     task_id = task_id,
                     file_name = file_name,
-                    file_extension = file.FileName.Split('.')[1],
+                    file_extension = Path.GetExtension(file.FileName).TrimStart('.'),
                     company_id = companyID,
                     create_user = personID,
                     last_user = personID,
@@ -5186,7 +5186,7 @@ namespace SELMELIN.Data.Services
                     {
                         task_id = task_id,
                         file_name = file.File_name,
-                        file_extension = file.File_name.Split('.')[1],
+                        file_extension = Path.GetExtension(file.File_name).TrimStart('.'),
                         company_id = companyID,
                         create_user = personID,
                         last_user = personID,
