@@ -49,9 +49,7 @@ namespace SELMELIN.Data.Services
                 {
                     data.image = imgbyte;
                     data.file_name = file.FileName;
-                    // The extension is the text between the first and second dot, so "a.b.png"
-                    // gives "b", and a name without a dot throws and returns 0.
-                    data.file_extension = file.FileName.Split('.')[1];
+                    data.file_extension = Path.GetExtension(file.FileName).TrimStart('.');
                     data.company_id = companyID;
                     data.create_user = personID;
                     data.last_user = personID;
