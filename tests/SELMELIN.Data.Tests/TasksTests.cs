@@ -101,6 +101,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(stays, queue.Single().person_id);
         }
 
+        // J58: saving a notification's audience with no tag list deletes its audience.
+        [Fact]
+        public void J58_AudienceSavedWithoutTagsIsCleared()
+        {
+            int company = NewId();
+            var notification = NewBackgroundNotification(company, NewId(), NewId());
+
+            var saved = new BackgroundNotificationTargetAudienceService(Db, "Npgsql").UpsertBackgroundNotificationTargetAudience(null, notification.id, 5, company);
+
+            Assert.Empty(saved);
+            Assert.Empty(new BackgroundNotificationTargetAudienceRepository(Db, "Npgsql", "id").GetValidTargetAudience(notification.id));
+        }
+
         // J23: the distribution of an action's selected targets gives one direct target per store
         // for the named people, and one drop-box list per store for the eligible people.
         [Fact]
