@@ -140,6 +140,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 201, 202 }, dropBox.personIDs.OrderBy(p => p));
         }
 
+        // J23: a task with no description is distributed, and its subtask keeps its own
+        // completion stepping flag.
+        [Fact]
+        public void J23_TaskWithoutDescriptionIsDistributedAndItsSubtaskKeepsItsSteppingFlag()
+        {
+            int company = NewId();
+            DateTime start = DateTime.Today, due = DateTime.Today.AddDays(3);
+            var subtask = new TaskActionTask { task_id = 2, title = "Count the stock", description = "", completion_type = (int)Enums.CompletionType.MarkAsCompleted, allow_completion_steping = true, visible_from = start, start_date = start, due_date = due, allowed_file_types = new List<TaskActionTaskAllowedFile>(), Reminders = new List<TaskActionTaskReminderDTO>() };
+            var action = new TaskAction
+            {
+                task_action_id = NewId(), company_id = company, last_user = 3, department = 1,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { task_id = 1, title = "Stock take", completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, allowed_file_types = new List<TaskActionTaskAllowedFile>(), Reminders = new List<TaskActionTaskReminderDTO>(), subtasks = new List<TaskActionTask> { subtask } } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { company_id = company, area_id = 1, store_id = 20, role_id = 2, person_id = 201, assignment_type = (int)Enums.TaskAssignmentType.DropBox } }
+            };
+
+            var tasks = new MyTasksDistributionService(new List<TaskActionEligibleTargetsTreeNode>(), action.SelectedTreeNodes, new SELMELIN.Data.Entity.ApplicationDbContext()).GenerateActionTasks(action);
+
+            Assert.Equal(new[] { "Stock take", "Count the stock" }, tasks.Select(t => t.title));
+            Assert.Null(tasks[0].description);
+            Assert.Equal(new[] { false, true }, tasks.Select(t => t.allow_completion_steping));
+        }
+
         // J23: an action header saved as published counts as published; one saved as queued is
         // listed among the queued actions and does not count as published.
         [Fact]
