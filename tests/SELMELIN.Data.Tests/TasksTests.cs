@@ -454,6 +454,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(approver, approvals.Single().approval_user);
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
         }
+
+        // J23: an action's rejection is recorded as not approved, with its comment.
+        [Fact]
+        public void J23_RejectedActionIsRecordedAsNotApproved()
+        {
+            int company = NewId(), planner = NewId(), approver = NewId();
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            TaskAction action = repo.Insert(new TaskAction { title = "Autumn campaign", status = (int)Enums.TaskActionStatus.PendingApproval, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+
+            ApprovalActionResponse rejected = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).RejectTask(action.task_action_id, "too early", approver, company);
+
+            var approval = new TaskActionHeaderPersonApprovalRepository(Db, "Npgsql", "record_id").GetData("task_action_id = " + action.task_action_id).Single();
+            Assert.True(rejected.requestSuccess);
+            Assert.Equal((int)SELMELIN.Data.Data_POCOS.MyTasks.ApprovalResult.NotApproved, approval.approval_result);
+            Assert.Equal("too early", approval.rejection_comment);
+        }
         // J23: the company's approval headers list its two actions with their department and category names, and
         // not its deleted action.
         [Fact]
