@@ -544,6 +544,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(31, read.Targets.Single().target_id);
             Assert.Equal((int)Enums.TaskAssignmentType.DropBox, read.SelectedTreeNodes.Single().assignment_type);
         }
+
+        // J23: a new action saved with a reassigning role keeps that role.
+        [Fact]
+        public void J23_NewActionIsSavedWithItsReassigningRole()
+        {
+            int company = NewId(), planner = NewId(), role = NewId();
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            var action = new TaskAction
+            {
+                title = "Spring window", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, allow_reassignment = true, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget>(), SelectedTreeNodes = new List<TaskActionSelectedTargetNode>(),
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner> { new TaskActionReAssigner { role_id = role } }
+            };
+
+            TaskAction saved = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SaveTaskAction(action, planner, company, "");
+
+            Assert.Equal(new[] { role }, new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id).ReAssigners.Select(r => r.role_id));
+        }
             // J23: an action file whose name ends in u<employee code> is smart-attached to the task of
         // the assignee with that code only, bytes and name included.
         [Fact]
