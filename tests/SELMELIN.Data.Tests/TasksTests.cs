@@ -596,6 +596,46 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("labels_u" + code + ".pdf", materials.GetData("task_id = " + taskOf[named].task_id).Single().file_name);
             Assert.Empty(materials.GetData("task_id = " + taskOf[other].task_id));
         }
+
+        // J23: publishing an action that smart-attaches two files, each named for another employee,
+        // gives each employee's task its own file.
+        [Fact]
+        public void J23_PublishedActionGivesEachNamedEmployeeTheirSmartAttachedFile()
+        {
+            int company = NewId(), planner = NewId(), store = NewId();
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var assignees = new TaskAssigneeRepository(Db, "Npgsql", "record_id");
+            TaskAction saved = service.SaveTaskAction(new TaskAction
+            {
+                title = "Price labels", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft, smart_attach_materials = true,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Relabel", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget> { new TaskActionTarget { target_type_id = (int)Enums.TargetType.Store, target_id = store } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { area_id = 2, store_id = store, assignment_type = (int)Enums.TaskAssignmentType.DropBox } },
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            }, planner, company, "");
+            var fileOf = new Dictionary<int, byte[]>();
+            var materials = new List<TaskActionSupportMaterialView>();
+            foreach (string code in new[] { NewId().ToString(), NewId().ToString() })
+            {
+                int person = actions.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Ann', 'Lee', '" + code + "') returning person_id").Single();
+                Task task = tasks.Insert(new Task { title = "Relabel", description = "", company_id = company, store_id = store, task_action_header_id = saved.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner });
+                assignees.Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = planner, last_user = planner, create_date = DateTime.Now, last_update = DateTime.Now });
+                fileOf[task.task_id] = Guid.NewGuid().ToByteArray();
+                materials.Add(new TaskActionSupportMaterialView(new TaskActionSupportMaterialRepository(Db, "Npgsql", "record_id").Insert(new TaskActionSupportMaterial { task_action_header_id = saved.task_action_id, file_name = "labels_u" + code + ".pdf", file_extension = "pdf", file_data = fileOf[task.task_id], company_id = company, create_user = planner, last_user = planner })));
+            }
+            TaskAction data = actions.GetDataDeep(saved.task_action_id);
+            data.SupportMaterial = materials;
+
+            service.PublishTaskAction(data, planner, company, "");
+
+            var files = new SELMELIN.Data.Repositories.Classes.TaskMaterialFileRepository(FilesDb, "Npgsql", "material_id");
+            foreach (var file in fileOf)
+                Assert.Equal(file.Value, files.ReturnFileData(new TaskMaterialRepository(Db, "Npgsql", "material_id").GetData("task_id = " + file.Key).Single().material_id));
+        }
             // J23: a store's flight plan shows the published action that has tasks at the store, by
         // its department, and leaves out a draft action with tasks at the same store.
         [Fact]
