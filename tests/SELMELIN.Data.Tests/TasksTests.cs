@@ -969,6 +969,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((byte)'K', workbook[1]);
         }
 
+        // J23: an action's export asked for one store by a user of no store lists only that store's
+        // tasks on its task sheet.
+        [Fact]
+        public void J23_ActionExportForAStoreListsOnlyThatStoresTasks()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Spring reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+            foreach (int at in new[] { store, store + 1 })
+                tasks.Insert(new Task { title = "Reset bay " + at, description = "", company_id = company, store_id = at, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3), visible_from = DateTime.Today });
+
+            byte[] export = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetExportFileFromSpecificActionFP(new LoginInfo { company = company, person_id = 2 }, action.task_action_id, store);
+
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                var sheet = workbook.Workbook.Worksheets["Tasks"];
+                Assert.Equal(2, sheet.Dimension.End.Row);
+                Assert.Contains("Reset bay " + store, sheet.Cells[2, 1, 2, sheet.Dimension.End.Column].Select(c => c.Text));
+            }
+        }
+
         // J23: the action list export filtered by a category and a department lists only the action of both.
         [Fact]
         public void J23_ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
