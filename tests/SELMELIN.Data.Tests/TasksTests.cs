@@ -759,6 +759,27 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J23: an action published without notifying users queues no notification of its publishing.
+        [Fact]
+        public void J23_ActionPublishedWithoutNotifyingQueuesNoNotification()
+        {
+            int company = NewId(), planner = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            TaskAction saved = service.SaveTaskAction(new TaskAction
+            {
+                title = "Summer window", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget>(), SelectedTreeNodes = new List<TaskActionSelectedTargetNode>(),
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            }, planner, company, "");
+
+            service.PublishTaskAction(new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id), planner, company, "", NotifyUsersOnPublish: false);
+
+            Assert.Empty(new SELMELIN.Data.Repositories.Classes.FutureNotificationRepository(FilesDb, "Npgsql", "record_id").GetData("company_id = " + company + " AND entity_id = " + saved.task_action_id));
+        }
+
         // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
         // status (a not-doable task past its deadline is late too, as in the action overview) and its live ordinary
         // comments (types 20, 30), and lists those comments newest first with their writer's role.
