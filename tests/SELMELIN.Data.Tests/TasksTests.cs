@@ -962,6 +962,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(bytes, read.file_data);
             Assert.Equal("labels.pdf", read.file_name);
         }
+
+        // J24: files sent from the app for a new task are stored with the extension after their
+        // last dot, or none for a name without a dot.
+        [Fact]
+        public void J24_PendingMaterialsFromTheAppAreStoredWithTheExtensionAfterTheLastDot()
+        {
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            string content = Convert.ToBase64String(new byte[] { 1, 2, 3 });
+
+            var stored = service.insertNewPendingMaterialByApiss(new List<FileUploadBycreatetaskDTO> { new FileUploadBycreatetaskDTO { File_name = "shelf.front.jpg", File_content = content }, new FileUploadBycreatetaskDTO { File_name = "notes", File_content = content } });
+
+            Assert.Equal(new[] { "jpg", "" }, stored.Select(m => m.file_extension));
+        }
             // J23: the action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
