@@ -1049,6 +1049,26 @@ namespace SELMELIN.Data.Tests
             }
         }
 
+        // J23: the per-month plan export shows a recurring action's yearly count of runs.
+        [Fact]
+        public void J23_PerMonthPlanExportShowsTheYearlyCountOfARecurringAction()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            int schedule = actions.QueryContext<int>("insert into company_cron_schedule (cron_trigger, yearly_count, company_id) values ('0 0 9 ? * MON', 52, " + company + ") returning schedule_id").Single();
+            TaskAction action = actions.Insert(new TaskAction { title = "Weekly check", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3), recurrence_schedule = schedule });
+            new TaskRepository(Db, "Npgsql", "task_id").Insert(new Task { title = "Check", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3) });
+            var request = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(DateTime.Today.ToString("yyyy-MM-dd"), "start_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(DateTime.Today.AddDays(3).ToString("o"), "due_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(store.ToString(), "store_id", "equals", "") }, pageIndex = "1", pageSize = "10" };
+
+            byte[] export = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).FlightPlanExportPerMonth(request, 2, company, false);
+
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                var sheet = workbook.Workbook.Worksheets.Single();
+                Assert.Equal("52", sheet.Cells[2, 5].Text);
+            }
+        }
+
         // J23/J24: the visit log export of a person's month has a row per visit (visit-log task), the one on the
         // month's last day too, with its store and its check-in and check-out times; a visit of the next month is not in it.
         [Fact]
