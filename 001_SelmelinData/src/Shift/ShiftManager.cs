@@ -120,7 +120,7 @@ namespace SELMELIN.Data.Shift
                 List<PersonShift> PersonShiftList = null;
                 using (var sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    PersonShiftList = sql.Select<PersonShift>(new QueryExtender { Where = " company_id = " + CurrentProfile.LoginUser.company + " and person_id = " + CurrentProfile.LoginUser.person_id }, false);
+                    PersonShiftList = sql.Select<PersonShift>(new QueryExtender { Where = " company_id = " + CurrentProfile.LoginUser.company + " and person_id = " + CurrentProfile.LoginUser.person_id + " and is_deleted = false" }, false);
                 }
 
                 return PersonShiftList;
