@@ -198,6 +198,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Night shift", Assert.Single(manager.GetShiftsByCompanyID(user)).description);
         }
 
+        // J21: an empty selection saved for a user clears the user's shifts, and the cleared shifts are not read back.
+        [Fact]
+        public void ShiftManager_EmptySelectionClearsAUsersShifts()
+        {
+            LoginInfo user = NewUser();
+            int before, after, current;
+            using (new SignedIn(user))
+            {
+                ShiftManager.SaveShiftsForUser("4,5", user.person_id, user.company);
+                before = ShiftManager.GetShiftsForUserByID(user.person_id).Count;
+                ShiftManager.SaveShiftsForUser("", user.person_id, user.company);
+                after = ShiftManager.GetShiftsForUserByID(user.person_id).Count;
+                current = ShiftManager.GetShiftsForCurrentUser().Count;
+            }
+
+            Assert.Equal(2, before);
+            Assert.Equal(0, after);
+            Assert.Equal(0, current);
+        }
+
         // J27: a daily agenda file is stored for a day and the days up to its end; each day's file comes back
         // with its bytes from the files database.
         [Fact]
