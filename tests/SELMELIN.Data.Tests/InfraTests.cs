@@ -218,6 +218,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, current);
         }
 
+        // J21: a user's place in a shift is not taken over by a save of another company that names its id.
+        [Fact]
+        public void ShiftManager_KeepsAnotherCompanysUserInShift()
+        {
+            LoginInfo owner = NewUser(), other = NewUser();
+            var manager = new ShiftManager();
+            PersonShiftView placed, taken;
+            using (new SignedIn(owner))
+                placed = manager.AddUpdateUserInShift(new PersonShiftView { person_id = NewId(), shift_id = NewId() });
+            using (new SignedIn(other))
+                taken = manager.AddUpdateUserInShift(new PersonShiftView { shift_person_id = placed.shift_person_id, person_id = NewId(), shift_id = NewId() });
+
+            Assert.Null(taken);
+            Assert.Equal(owner.company, Scalar<int>(Db, "select company_id from person_shift where shift_person_id = @p0", placed.shift_person_id));
+        }
+
         // J27: a daily agenda file is stored for a day and the days up to its end; each day's file comes back
         // with its bytes from the files database.
         [Fact]
