@@ -270,6 +270,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>(FilesDb, "select count(*) from company_store_target_daily_agenda_data d where not exists (select 1 from company_store_target_daily_agenda_data x where x.record_id = d.record_id and x.file_data is not null)"));
         }
 
+        // J27: a daily agenda file active until the next day is stored for that day too.
+        [Fact]
+        public void TargetsService_StoresDailyAgendaFileUpToTheNextDay()
+        {
+            var service = new TargetsService(Db, "Npgsql", FilesDb, "Npgsql");
+            DateTime day = new DateTime(2200, 1, 1).AddDays(NewId() % 30000);
+
+            service.InsertAgendaRecord(new DailyAgendaRecord { company_id = 1, reference_date = day, file_name = "agenda", file_extension = ".pdf", file_data = new byte[] { 1 } }, day.AddDays(1));
+
+            Assert.Equal(new[] { day, day.AddDays(1) }, service.GetDailyAgendaRecords(day, day.AddDays(1)).Select(r => r.reference_date).OrderBy(d => d));
+        }
+
         // J27: each visit of a person to the targets page is logged as a row of its own.
         [Fact]
         public void TargetsManager_LogsEachTargetVisit()
