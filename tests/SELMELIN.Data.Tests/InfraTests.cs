@@ -357,6 +357,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Normal", "Highest" }, ((IEnumerable<SearchTargetHintRule>)grid).Select(r => r.priority_description));
         }
 
+        // J27: a store with no hint rule of its own or of its groups is given the general hint, not one bound to
+        // another store.
+        [Fact]
+        public void J27_StoreWithoutItsOwnHintRuleIsGivenTheGeneralHint()
+        {
+            LoginInfo user = NewUser();
+            string store = NewName("st");
+            int category = NewId();
+            DateTime day = new DateTime(2060, 1, 1).AddDays(NewId() % 20000);
+            Scalar<int>(Db, "insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", user.company, store);
+            foreach (var rule in new[] { new object[] { "", "general", 1 }, new object[] { NewName("st"), "other store", 5 } })
+                Scalar<int>(Db, "insert into company_store_target_hint_rule (date_from, date_to, employee_category, groups, stores, hint, priority, company_id) values (@p0, @p0, @p1, '', @p2, @p3, @p4, @p5) returning rule_id", day, category, rule[0], rule[1], rule[2], user.company);
+
+            TargetHintRule hint = new TargetsManager(new ApplicationDbContext()).GetTargetHintRule(category, store, day, user.company);
+
+            Assert.Equal("general", hint.hint);
+        }
+
         // J27: the target submissions grid lists the stores' targets submitted in a time range, each with its store
         // and the person who submitted it, and not a store whose target was not submitted.
         [Fact]
