@@ -125,6 +125,31 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(timeline[6].ListDetail);
         }
 
+        // J26: a caller without private access is given a ticket's fields less the private ones, a private master
+        // list field's title included.
+        [Fact]
+        public void J26_TicketFieldsWithoutPrivateAccessLeaveOutThePrivateOnes()
+        {
+            int company = NewCompany();
+            var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
+            Ticket ticket = repo.Insert(new Ticket { subject = "till", description = "stuck", category = 3, status = 1, priority = 2, create_user = 5, last_user = 5, company_id = company, store_id = 3 });
+            int person = repo.QueryContext<int>("insert into person (first_name, last_name) values ('Ann', 'Lee') returning person_id").Single();
+            int role = repo.QueryContext<int>("insert into company_role (company_id, description) values (" + company + ", 'Clerk') returning role_id").Single();
+            int gold = repo.QueryContext<int>("insert into master_list_item (title, company_id) values ('Gold', " + company + ") returning id").Single();
+            repo.ExecuteQuery("insert into person_company_role (person_id, role_id, company_id) values (" + person + ", " + role + ", " + company + ")");
+            foreach (string field in new[] { "1, 'text_parametre_1', false", "2, 'text_parametre_2', true", "3, 'master_list_parametre_1', true" })
+                repo.ExecuteQuery("insert into company_ticket_param_settings (company_id, param_id, param_column, is_private, title, active) values (" + company + ", " + field + ", 'Field', true)");
+            repo.ExecuteQuery("insert into company_ticket_param_role_visible (param_id, role_id, company_id) select p, " + role + ", " + company + " from generate_series(1, 3) p");
+            repo.ticketParamsRepo.Insert(new TicketParams { ticket_id = ticket.ticket_id, text_parametre_1 = "red", text_parametre_2 = "angry", master_list_parametre_1 = gold, create_user = 5, last_user = 5, company_id = company });
+
+            TicketParamsDetail detail = repo.ticketParamsRepo.GetTicketParamDetail(ticket.ticket_id, person, company, false);
+
+            Assert.Equal("red", detail.text_parametre_1);
+            Assert.Null(detail.text_parametre_2);
+            Assert.Equal(0, detail.master_list_parametre_1);
+            Assert.Null(detail.master_list_title_1);
+        }
+
         // Inserts rows by the given SQL until one is numbered at or above floor, and gives its number.
         private static int IdNotBelow(TicketRepository repo, int floor, string insert)
         {
