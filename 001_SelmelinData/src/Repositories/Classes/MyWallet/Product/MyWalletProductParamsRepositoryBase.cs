@@ -106,9 +106,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             if (data != null && !privateAccess)
             {
                 var settings = GetActiveTicketParamSettings(personID, companyID);
-                foreach (var propInfo in data.GetType().GetProperties().Where(x => x.Name.Contains("_parametre_")))
+                foreach (var propInfo in data.GetType().GetProperties().Where(x => x.Name.Contains("_parametre_") || x.Name.Contains("_title_")))
                 {
-                    if (!settings.Any(x => x.param_column == propInfo.Name))
+                    if (!settings.Any(x => x.param_column == propInfo.Name.Replace("_title_", "_parametre_")))
                     {
                         propInfo.SetValue(data, null);
                     }
