@@ -20,7 +20,7 @@ namespace SELMELIN.Data
     {     
         /// <summary>
         /// Returns only question types flagged as allowed for relationships, labelled with their
-        /// English names.
+        /// names in the requested language, else English, else their description.
         /// </summary>
         public List<Generic_ListItem> QuestionnaireRelationTypes(string language)
         {
@@ -48,7 +48,7 @@ namespace SELMELIN.Data
                         {
                             id = o.type_id,
                             code = o.type_code,
-                            description = !string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : (string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : o.description),
+                            description = !string.IsNullOrEmpty(o.type_name) ? o.type_name : (!string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : o.description),
                             custom_int_id = o.allow_for_relationships ? 1 : 0,
                         })
                         .ToList();
