@@ -51,8 +51,7 @@ namespace SELMELIN.POCOs.Scorecards
         {
             ObjectName = "ScorecardGVLock";
 
-            // The hh pattern is the 12-hour clock with no AM/PM marker, so 14:05 shows as 02:05.
-            Map(f => f.lock_date).Format("moment(#Data#).format('DD/MM/YYYY hh:mm:ss')");
+            Map(f => f.lock_date).Format("moment(#Data#).format('DD/MM/YYYY HH:mm:ss')");
             AutoMap();
         }
     }
