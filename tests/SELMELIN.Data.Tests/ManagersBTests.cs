@@ -121,6 +121,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Awards", "Bonus" }, list.Select(c => c.text));
         }
 
+        // J09: the task screens' department pick-list shows the company's departments only.
+        [Fact]
+        public void J09_TaskDepartmentsOfTheCompanyOnly()
+        {
+            int companyID = NewCompanyID();
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("insert into company_department (code, description, company_id, is_deleted) values ('SAL', 'Sales', @p0, false), ('OTH', 'Other company', @p1, false)", companyID, companyID + 1);
+
+            var list = new listManager(new ApplicationDbContext()).GetTaskDepartments(companyID);
+
+            Assert.Equal(new[] { "SAL Sales" }, list.Select(d => d.code + " " + d.description));
+        }
+
         // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
         // named in English, and in English too for a language that has no names of its own.
         [Fact]
