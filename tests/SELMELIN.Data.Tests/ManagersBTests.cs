@@ -134,6 +134,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "SAL Sales" }, list.Select(d => d.code + " " + d.description));
         }
 
+        // J09: the question template category pick-list shows the company's categories by name.
+        [Fact]
+        public void J09_QuestionTemplateCategoriesOfTheCompanyByName()
+        {
+            int companyID = NewCompanyID();
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("insert into questionnaire_question_template_category (description, company_id) values ('Stock', @p0), ('Hygiene', @p0), ('Other company', @p1)", companyID, companyID + 1);
+
+            var list = new listManager(new ApplicationDbContext()).QuestionnaireQuestionTemplateCategories(companyID);
+
+            Assert.Equal(new[] { "Hygiene", "Stock" }, list.Select(c => c.description));
+        }
+
         // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
         // named in English, and in English too for a language that has no names of its own.
         [Fact]
