@@ -147,6 +147,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Hygiene", "Stock" }, list.Select(c => c.description));
         }
 
+        // J09: the question type, relation type and subtype lists name each entry in the caller's language, else in English.
+        [Fact]
+        public void J09_QuestionTypesAndSubtypesNamedInTheCallersLanguage()
+        {
+            int rated = NewCompanyID(), plain = rated + 1;
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand(@"insert into sys_questionnaire_question_type (type_id, type_code, description, allow_for_relationships, allow_for_questions, ""order"") values (@p0, 'rated', 'rated', true, true, 1), (@p1, 'plain', 'plain', true, true, 2);
+                    insert into sys_questionnaire_question_type_translation (type_id, language, type_name) values (@p0, 'en', 'Rating'), (@p0, 'el', 'Βαθμολογία'), (@p1, 'en', 'Plain');
+                    insert into sys_questionnaire_question_sub_type (subtype_id, subtype_code, description, ""order"") values (@p0, 'stars', 'stars', 1), (@p1, 'bar', 'bar', 2);
+                    insert into sys_questionnaire_question_subtype_translation (subtype_id, language, subtype_name) values (@p0, 'en', 'Stars'), (@p0, 'el', 'Αστέρια'), (@p1, 'en', 'Bar')", rated, plain);
+            var lists = new listManager(new ApplicationDbContext());
+            Func<List<SELMELIN.POCOs.Generic_ListItem>, IEnumerable<string>> names = l => l.Where(i => i.id == rated || i.id == plain).Select(i => i.description);
+
+            Assert.Equal(new[] { "Βαθμολογία", "Plain" }, names(lists.QuestionnaireQuestionTypes("el")));
+            Assert.Equal(new[] { "Βαθμολογία", "Plain" }, names(lists.QuestionnaireRelationTypes("el")));
+            Assert.Equal(new[] { "Αστέρια", "Bar" }, names(lists.QuestionnaireQuestionSubtypes("el")));
+        }
+
         // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
         // named in English, and in English too for a language that has no names of its own.
         [Fact]
