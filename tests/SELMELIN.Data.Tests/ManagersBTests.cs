@@ -251,6 +251,24 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(manager.GetStoresByGroupID(group, companyID, login.person_id));
         }
 
+        // J04: a user's stores are listed by his username, each with its id and name.
+        [Fact]
+        public void J04_StoresOfAUserListedByUsername()
+        {
+            int companyID = NewCompanyID();
+            int person = NewCompanyUser(companyID, "s" + companyID, 2, 1), store;
+            using (var db = new ApplicationDbContext())
+            {
+                store = db.Database.SqlQuery<int>("insert into company_stores (company_id, store_code, description, active) values (@p0, 'A', 'Harbour', true) returning store_id", companyID).Single();
+                db.Database.ExecuteSqlCommand("insert into company_store_users (store_id, company_id, user_id, role_id) values (@p0, @p1, @p2, 0)", store, companyID, person);
+            }
+
+            var stores = new CompanyManager(new ApplicationDbContext()).GetStoresByUsername("s" + companyID);
+
+            var item = Assert.Single(stores);
+            Assert.Equal(store + " Harbour", item.id + " " + item.description);
+        }
+
         // J04: adding the company's stores to a user keeps the role of a store the user already holds.
         [Fact]
         public void J04_AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
