@@ -537,6 +537,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(first.lasttime.ToString("HH:mm:ss"), stored.lasttime.ToString("HH:mm:ss"));
         }
 
+        // J65: an entity's times of day come back from its JSON: the converter's own, and a time string with ticks.
+        [Fact]
+        public void J65_EntityTimesOfDayComeBackFromItsJson()
+        {
+            var entity = new SelmelinBaseEntity { create_time = new TimeSpan(0, 18, 30, 15, 250) };
+
+            var copy = Newtonsoft.Json.JsonConvert.DeserializeObject<SelmelinBaseEntity>(Newtonsoft.Json.JsonConvert.SerializeObject(entity));
+            var posted = Newtonsoft.Json.JsonConvert.DeserializeObject<SelmelinBaseEntity>("{\"last_time\":\"08:30:15.5000000\"}");
+
+            Assert.Equal(entity.create_time, copy.create_time);
+            Assert.Equal(new TimeSpan(0, 8, 30, 15, 500), posted.last_time);
+        }
+
         // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
         // the end date (a rule of every validation) on save and on every change.
         [Fact]
