@@ -14,8 +14,8 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
         {
         }
         /// <summary>
-        /// Copies every stored column from the detail view, but not the sixteen master_list_title
-        /// values, so titles set on the detail are lost here. State keeps its default.
+        /// Copies every stored column from the detail view, the sixteen master_list_title values
+        /// included. State keeps its default.
         /// </summary>
         public MyWalletProductParams(MyWalletProductParamsDetail data)
         {
@@ -60,6 +60,22 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
             this.master_list_parametre_14 = data.master_list_parametre_14;
             this.master_list_parametre_15 = data.master_list_parametre_15;
             this.master_list_parametre_16 = data.master_list_parametre_16;
+            this.master_list_title_1 = data.master_list_title_1;
+            this.master_list_title_2 = data.master_list_title_2;
+            this.master_list_title_3 = data.master_list_title_3;
+            this.master_list_title_4 = data.master_list_title_4;
+            this.master_list_title_5 = data.master_list_title_5;
+            this.master_list_title_6 = data.master_list_title_6;
+            this.master_list_title_7 = data.master_list_title_7;
+            this.master_list_title_8 = data.master_list_title_8;
+            this.master_list_title_9 = data.master_list_title_9;
+            this.master_list_title_10 = data.master_list_title_10;
+            this.master_list_title_11 = data.master_list_title_11;
+            this.master_list_title_12 = data.master_list_title_12;
+            this.master_list_title_13 = data.master_list_title_13;
+            this.master_list_title_14 = data.master_list_title_14;
+            this.master_list_title_15 = data.master_list_title_15;
+            this.master_list_title_16 = data.master_list_title_16;
             // Audit fields are copied unchanged, so the caller must set last_update and last_user
             // before saving.
             this.create_date = data.create_date;
@@ -106,8 +122,8 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
         public int master_list_parametre_15 { get; set; }
         public int master_list_parametre_16 { get; set; }
         /// <summary>
-        /// The titles are carried on the entity but neither copy constructor assigns them, so they
-        /// survive only through AutoMapper or direct assignment.
+        /// The titles label the matching master_list_parametre slots; both copy constructors
+        /// assign them.
         /// </summary>
         public string master_list_title_1 { get; set; }
         public string master_list_title_2 { get; set; }
