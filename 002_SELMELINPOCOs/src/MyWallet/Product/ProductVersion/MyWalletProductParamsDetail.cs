@@ -12,8 +12,8 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
         {
         }
         /// <summary>
-        /// Mirrors the entity constructor field for field, leaving out the master_list_title
-        /// values, so a round trip through both constructors drops every title.
+        /// Mirrors the entity constructor field for field, so a round trip through both
+        /// constructors keeps every title.
         /// </summary>
         public MyWalletProductParamsDetail(MyWalletProductParams data)
         {
@@ -54,6 +54,22 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
             this.master_list_parametre_14 = data.master_list_parametre_14;
             this.master_list_parametre_15 = data.master_list_parametre_15;
             this.master_list_parametre_16 = data.master_list_parametre_16;
+            this.master_list_title_1 = data.master_list_title_1;
+            this.master_list_title_2 = data.master_list_title_2;
+            this.master_list_title_3 = data.master_list_title_3;
+            this.master_list_title_4 = data.master_list_title_4;
+            this.master_list_title_5 = data.master_list_title_5;
+            this.master_list_title_6 = data.master_list_title_6;
+            this.master_list_title_7 = data.master_list_title_7;
+            this.master_list_title_8 = data.master_list_title_8;
+            this.master_list_title_9 = data.master_list_title_9;
+            this.master_list_title_10 = data.master_list_title_10;
+            this.master_list_title_11 = data.master_list_title_11;
+            this.master_list_title_12 = data.master_list_title_12;
+            this.master_list_title_13 = data.master_list_title_13;
+            this.master_list_title_14 = data.master_list_title_14;
+            this.master_list_title_15 = data.master_list_title_15;
+            this.master_list_title_16 = data.master_list_title_16;
             // DateTime is a value type, so a detail built with the empty constructor carries
             // DateTime.MinValue here until it is set.
             this.create_date = data.create_date;
@@ -100,8 +116,8 @@ namespace SELMELIN.POCOs.MyWallet.Product.ProductVersion
         public int master_list_parametre_15 { get; set; }
         public int master_list_parametre_16 { get; set; }
         /// <summary>
-        /// Titles exist only to label the matching master_list_parametre slot, and neither
-        /// constructor fills them.
+        /// Titles exist only to label the matching master_list_parametre slot; both constructors
+        /// fill them.
         /// </summary>
         public string master_list_title_1 { get; set; }
         public string master_list_title_2 { get; set; }
