@@ -789,6 +789,44 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
         }
 
+        // J53: a product saved with a master-list field shows that field's title among its custom
+        // properties.
+        [Fact]
+        public void J53_SavedProductShowsTheTitleOfItsMasterListField()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int role = NewRole(company, person);
+            int shade = Scalar<int>("insert into mywallet_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted) values ('shade', 'master_list_parametre_1', 3, true, 'Shade', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_product_custom_field_role_visible(id, role_id, company_id) values (@p0, @p1, @p2) returning id", shade, role, company);
+            var service = new MyWalletProductService(Db, "Npgsql");
+            var product = new MyWalletProductDetail { name = "Mug", code = "M" + company };
+            product.MyWalletProductParametres.master_list_parametre_1 = 7;
+            product.MyWalletProductParametres.master_list_title_1 = "Navy";
+            int id = service.UpsertProduct(product, person, company, new LoginInfo()).id;
+
+            Assert.Equal("Navy", Assert.Single(service.GetProductById(id, person, company).CustomProperties).value);
+        }
+
+        // J53: a product version saved with a master-list field shows that field's title among its
+        // custom properties.
+        [Fact]
+        public void J53_SavedVersionShowsTheTitleOfItsMasterListField()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int role = NewRole(company, person);
+            int shade = Scalar<int>("insert into mywallet_version_history_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted) values ('shade', 'master_list_parametre_1', 3, true, 'Shade', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_version_history_product_custom_field_role_visible(id, role_id, company_id) values (@p0, @p1, @p2) returning id", shade, role, company);
+            var service = new Services.MyWallet.Product.ProductVersion.MyWalletProductService(Db, "Npgsql");
+            var detail = new POCOs.MyWallet.Product.ProductVersion.MyWalletProductDetail { id = NewCompany(), name = "Mug", code = "M" + company };
+            detail.MyWalletProductParametres.master_list_parametre_1 = 7;
+            detail.MyWalletProductParametres.master_list_title_1 = "Navy";
+            var saved = service.UpsertProduct(detail, person, company);
+
+            Assert.Equal("Navy", Assert.Single(service.GetProductById(saved.id, person, company).CustomProperties).value);
+        }
+
         // J53: a price list's target edited on the screen is stored with its new role and type.
         [Fact]
         public void J53_EditedPriceListTargetKeepsItsNewRoleAndType()
