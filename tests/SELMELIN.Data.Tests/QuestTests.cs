@@ -482,6 +482,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(50m, response.score);
         }
 
+        // J16: a mandatory relation asked as a checkbox list, answered by ticking two boxes, is
+        // valid.
+        [Fact]
+        public void J16_MandatoryCheckboxListRelationAnsweredWithTwoTicksIsValid()
+        {
+            var answer = new QuestionnaireRelationAnswer
+            {
+                answer_type_id = (int)SELMELIN.POCOs.Extenders.QuestionaryAnswerType.QUESTION_CHECKBOXLIST,
+                Details = new List<QuestionnaireRelationAnswerValue>
+                {
+                    new QuestionnaireRelationAnswerValue { base_value_id = 1, answer_selected = true },
+                    new QuestionnaireRelationAnswerValue { base_value_id = 2, answer_selected = true },
+                    new QuestionnaireRelationAnswerValue { base_value_id = 3, answer_selected = false }
+                }
+            };
+
+            Assert.True(answer.IsValid(new QuestionnaireRelation { mandatory = true }));
+        }
+
         // J16 calendar: a new event keeps the end date it is given.
         [Fact]
         public void AddUpdateEvent_NewEventKeepsItsEndDate()
