@@ -52,8 +52,8 @@ namespace SELMELIN.POCOs.MyTaskList
         public TasklistLibrary() { }
 
         /// <summary>
-        /// Copies the detail record's columns. comments, true_false and difficultylevel are not
-        /// copied, so they stay null or false.
+        /// Copies the detail record's columns. comments and true_false are not copied, so they
+        /// stay null or false.
         /// </summary>
         public TasklistLibrary(TasklistLibraryDetail data)
         {
@@ -64,7 +64,7 @@ namespace SELMELIN.POCOs.MyTaskList
             groupname = data.groupname;
             groupname_b = data.groupname_b;
             groupname_c = data.groupname_c;
-            difficulty_level = data.difficulty_level;
+            difficultylevel = data.difficultylevel;
             is_active_record = data.is_active_record;
             code = data.code;
             auto_generate_code = data.auto_generate_code;
