@@ -40,8 +40,8 @@ namespace SELMELIN.POCOs.MyTaskList
         public TasklistLibraryDetail() { }
 
         /// <summary>
-        /// Copies the entity columns. label, library_id and difficultylevel are not set and stay
-        /// null or 0 until the caller fills them.
+        /// Copies the entity columns. label and library_id are not set and stay null or 0 until
+        /// the caller fills them.
         /// </summary>
         public TasklistLibraryDetail(TasklistLibrary data)
        {
@@ -59,7 +59,7 @@ namespace SELMELIN.POCOs.MyTaskList
            reference_code = data.reference_code;
            library_group_b = data.library_group_b;
            library_group_c = data.library_group_c;
-           difficulty_level = data.difficulty_level;
+           difficultylevel = data.difficultylevel;
            question_library_code_prefix = data.question_library_code_prefix;
            question_library_last_seq_no = data.question_library_last_seq_no;
            last_seq = data.last_seq;
