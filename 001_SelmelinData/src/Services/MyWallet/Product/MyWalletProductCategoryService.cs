@@ -212,14 +212,14 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          }
 
          /// <summary>
-         /// Filters by category only, with no company or is_deleted check, and returns the first
-         /// match; the caller owns the returned stream and must dispose it.
+         /// Filters by category only, with no company check, and returns the latest upload not
+         /// deleted; the caller owns the returned stream and must dispose it.
          /// </summary>
          public System.IO.Stream GetProductCategoryImage(int product_category_id)
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("product_category_id=" + product_category_id).FirstOrDefault();
+                 var query = productCategoryAttachmentRepo.GetData("is_deleted is not true and product_category_id=" + product_category_id).OrderByDescending(a => a.id).FirstOrDefault();
 
                  if (query != null)
                  {
@@ -249,7 +249,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("product_category_id=" + product_category_id).FirstOrDefault();
+                 var query = productCategoryAttachmentRepo.GetData("is_deleted is not true and product_category_id=" + product_category_id).OrderByDescending(a => a.id).FirstOrDefault();
 
                  if (query != null)
                  {
