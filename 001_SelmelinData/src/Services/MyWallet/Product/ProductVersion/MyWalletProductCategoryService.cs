@@ -215,9 +215,8 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
             
             try
             {
-                // The filter has no company or is_deleted condition, so any matching attachment
-                // row is used, including one flagged as deleted.
-                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("product_category_id=", product_category_id)).FirstOrDefault();
+                // The filter has no company condition; the latest attachment not deleted is used.
+                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("is_deleted is not true and product_category_id=", product_category_id)).OrderByDescending(a => a.id).FirstOrDefault();
                 if (productCategoryAttachment != null)
                 {
                     MemoryStream ms = new MemoryStream();
@@ -245,7 +244,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             try
             {
-                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("product_category_id=", product_category_id)).FirstOrDefault();
+                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("is_deleted is not true and product_category_id=", product_category_id)).OrderByDescending(a => a.id).FirstOrDefault();
                 if (productCategoryAttachment != null)
                 {
                     if (productCategoryAttachment.file_data != null)
