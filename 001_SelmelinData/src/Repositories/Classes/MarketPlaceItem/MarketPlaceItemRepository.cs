@@ -627,7 +627,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
 
             // One query loads every homepage-list picture for the company. Pictures are then
             // matched to items in memory, and only the first match per item is used.
-            strQuery = string.Format(@"select market_place_item_master_id, file_data from marketplace_item_attachment where company_id = {0} and flag = {1};", CompanyID, Convert.ToInt32(ItemImageType.MarketPlaceList));
+            strQuery = string.Format(@"select market_place_item_master_id, file_data from marketplace_item_attachment where company_id = {0} and flag = {1} and is_deleted = false;", CompanyID, Convert.ToInt32(ItemImageType.MarketPlaceList));
 
             List<MarketPlaceItemAttachment> itemAttachments = QueryContext<MarketPlaceItemAttachment>(strQuery).ToList();
 
@@ -669,7 +669,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
             List<MarketPlaceItem> items = QueryContext<MarketPlaceItem>(strQuery).ToList();
 
             strQuery = string.Format(@"select market_place_item_master_id, file_data from marketplace_item_attachment where company_id = {0} and 
-                                                flag = {2} and market_place_item_master_id = {1};", CompanyID, ItemID, Convert.ToInt32(ItemImageType.MarketPlaceDetail));
+                                                flag = {2} and market_place_item_master_id = {1} and is_deleted = false;", CompanyID, ItemID, Convert.ToInt32(ItemImageType.MarketPlaceDetail));
 
             List<MarketPlaceItemAttachment> itemAttachments = QueryContext<MarketPlaceItemAttachment>(strQuery).ToList();
 
