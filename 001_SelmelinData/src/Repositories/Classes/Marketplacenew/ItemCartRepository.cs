@@ -197,7 +197,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             string TExt_todaydate = todaydate.ToString("yyyy/MM/d");
 
             List<itemcartView> itemcartViewsLst = new List<itemcartView>();
-            var sql = string.Format(@"SELECT IC.id,IC.item_id,IC.quantity,mim.marketplace_price_value,mim.item_full_title, mim.title,im.file_data,(select price_list_value from mywallet_pricelists_detail where is_deleted = false and item_id= IC.item_id and date_from <= '" + TExt_todaydate + "' and date_to >= '" + TExt_todaydate + "' limit 1) as price_list_value FROM marketplace_item_cart IC INNER JOIN marketplace_item_master mim ON mim.id = IC.item_id LEFT JOIN marketplace_item_attachment im ON im.market_place_item_master_id = Ic.item_id and im.flag =40 WHERE IC.is_deleted=false AND IC.company_id = {0} AND IC.person_id ={1};", company_id, Persion_Id);
+            var sql = string.Format(@"SELECT IC.id,IC.item_id,IC.quantity,mim.marketplace_price_value,mim.item_full_title, mim.title,im.file_data,(select price_list_value from mywallet_pricelists_detail where is_deleted = false and item_id= IC.item_id and date_from <= '" + TExt_todaydate + "' and date_to >= '" + TExt_todaydate + "' limit 1) as price_list_value FROM marketplace_item_cart IC INNER JOIN marketplace_item_master mim ON mim.id = IC.item_id LEFT JOIN marketplace_item_attachment im ON im.market_place_item_master_id = Ic.item_id and im.flag =40 and im.is_deleted = false WHERE IC.is_deleted=false AND IC.company_id = {0} AND IC.person_id ={1};", company_id, Persion_Id);
 
             List<ItemCartDetail> list = QueryContext<ItemCartDetail>(sql).ToList();
             foreach (ItemCartDetail item in list)
