@@ -553,7 +553,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "reminder_id" : Paging.sortField },
+                    orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "reminder_id" : Paging.sortField },
                     orderByDesc = !string.Equals(Paging.sortOrder, "asc", StringComparison.OrdinalIgnoreCase)
                 };
 
