@@ -179,7 +179,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "loyalty_id" : Paging.sortField },
+                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "loyalty_id" : Paging.sortField },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -267,7 +267,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "attribution_id" : Paging.sortField },
+                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "attribution_id" : Paging.sortField },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -313,7 +313,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "reward_item_id" : Paging.sortField },
+                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "reward_item_id" : Paging.sortField },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -357,7 +357,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "transaction_id" : Paging.sortField },
+                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "transaction_id" : Paging.sortField },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -437,7 +437,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "reward_request_id" : Paging.sortField },
+                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "reward_request_id" : Paging.sortField },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
