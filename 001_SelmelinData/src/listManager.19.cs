@@ -20,7 +20,7 @@ namespace SELMELIN.Data
     {     
         /// <summary>
         /// Returns only question types flagged as allowed for relationships, labelled with their
-        /// English names.
+        /// names in the requested language, else English, else their description.
         /// </summary>
         public List<Generic_ListItem> QuestionnaireRelationTypes(string language)
         {
@@ -48,7 +48,7 @@ namespace SELMELIN.Data
                         {
                             id = o.type_id,
                             code = o.type_code,
-                            description = !string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : (string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : o.description),
+                            description = !string.IsNullOrEmpty(o.type_name) ? o.type_name : (!string.IsNullOrEmpty(o.type_name_eng) ? o.type_name_eng : o.description),
                             custom_int_id = o.allow_for_relationships ? 1 : 0,
                         })
                         .ToList();
@@ -73,7 +73,7 @@ namespace SELMELIN.Data
                     string question = string.Format(@"SELECT questionnaire_question_template_category_id, description " +
                                                         " FROM questionnaire_question_template_category WHERE company_ID = {0}", companyId);
                     return sqle.Query<dynamic>(question)
-                        .OrderBy(x => x.order)
+                        .OrderBy(x => (string)x.description)
                         .ToList()
                         .Select(o => new Generic_ListItem
                         {

@@ -198,6 +198,42 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Night shift", Assert.Single(manager.GetShiftsByCompanyID(user)).description);
         }
 
+        // J21: an empty selection saved for a user clears the user's shifts, and the cleared shifts are not read back.
+        [Fact]
+        public void ShiftManager_EmptySelectionClearsAUsersShifts()
+        {
+            LoginInfo user = NewUser();
+            int before, after, current;
+            using (new SignedIn(user))
+            {
+                ShiftManager.SaveShiftsForUser("4,5", user.person_id, user.company);
+                before = ShiftManager.GetShiftsForUserByID(user.person_id).Count;
+                ShiftManager.SaveShiftsForUser("", user.person_id, user.company);
+                after = ShiftManager.GetShiftsForUserByID(user.person_id).Count;
+                current = ShiftManager.GetShiftsForCurrentUser().Count;
+            }
+
+            Assert.Equal(2, before);
+            Assert.Equal(0, after);
+            Assert.Equal(0, current);
+        }
+
+        // J21: a user's place in a shift is not taken over by a save of another company that names its id.
+        [Fact]
+        public void ShiftManager_KeepsAnotherCompanysUserInShift()
+        {
+            LoginInfo owner = NewUser(), other = NewUser();
+            var manager = new ShiftManager();
+            PersonShiftView placed, taken;
+            using (new SignedIn(owner))
+                placed = manager.AddUpdateUserInShift(new PersonShiftView { person_id = NewId(), shift_id = NewId() });
+            using (new SignedIn(other))
+                taken = manager.AddUpdateUserInShift(new PersonShiftView { shift_person_id = placed.shift_person_id, person_id = NewId(), shift_id = NewId() });
+
+            Assert.Null(taken);
+            Assert.Equal(owner.company, Scalar<int>(Db, "select company_id from person_shift where shift_person_id = @p0", placed.shift_person_id));
+        }
+
         // J27: a daily agenda file is stored for a day and the days up to its end; each day's file comes back
         // with its bytes from the files database.
         [Fact]
@@ -232,6 +268,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("new", record.file_name);
             Assert.Equal(new byte[] { 2 }, service.GetDailyAgendaFile(record.record_id).file_data);
             Assert.Equal(0L, Scalar<long>(FilesDb, "select count(*) from company_store_target_daily_agenda_data d where not exists (select 1 from company_store_target_daily_agenda_data x where x.record_id = d.record_id and x.file_data is not null)"));
+        }
+
+        // J27: a daily agenda file active until the next day is stored for that day too.
+        [Fact]
+        public void TargetsService_StoresDailyAgendaFileUpToTheNextDay()
+        {
+            var service = new TargetsService(Db, "Npgsql", FilesDb, "Npgsql");
+            DateTime day = new DateTime(2200, 1, 1).AddDays(NewId() % 30000);
+
+            service.InsertAgendaRecord(new DailyAgendaRecord { company_id = 1, reference_date = day, file_name = "agenda", file_extension = ".pdf", file_data = new byte[] { 1 } }, day.AddDays(1));
+
+            Assert.Equal(new[] { day, day.AddDays(1) }, service.GetDailyAgendaRecords(day, day.AddDays(1)).Select(r => r.reference_date).OrderBy(d => d));
         }
 
         // J27: each visit of a person to the targets page is logged as a row of its own.
@@ -307,6 +355,24 @@ namespace SELMELIN.Data.Tests
             }
 
             Assert.Equal(new[] { "Normal", "Highest" }, ((IEnumerable<SearchTargetHintRule>)grid).Select(r => r.priority_description));
+        }
+
+        // J27: a store with no hint rule of its own or of its groups is given the general hint, not one bound to
+        // another store.
+        [Fact]
+        public void J27_StoreWithoutItsOwnHintRuleIsGivenTheGeneralHint()
+        {
+            LoginInfo user = NewUser();
+            string store = NewName("st");
+            int category = NewId();
+            DateTime day = new DateTime(2060, 1, 1).AddDays(NewId() % 20000);
+            Scalar<int>(Db, "insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", user.company, store);
+            foreach (var rule in new[] { new object[] { "", "general", 1 }, new object[] { NewName("st"), "other store", 5 } })
+                Scalar<int>(Db, "insert into company_store_target_hint_rule (date_from, date_to, employee_category, groups, stores, hint, priority, company_id) values (@p0, @p0, @p1, '', @p2, @p3, @p4, @p5) returning rule_id", day, category, rule[0], rule[1], rule[2], user.company);
+
+            TargetHintRule hint = new TargetsManager(new ApplicationDbContext()).GetTargetHintRule(category, store, day, user.company);
+
+            Assert.Equal("general", hint.hint);
         }
 
         // J27: the target submissions grid lists the stores' targets submitted in a time range, each with its store

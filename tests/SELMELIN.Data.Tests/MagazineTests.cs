@@ -126,6 +126,44 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetArticlesByCategory(company, category.id, true)).image);
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetFavouriteArticle(person, company)).image);
         }
+        // J60: an article asked for by its id comes back alone, not with the company's other
+        // published articles.
+        [Fact]
+        public void J60_ArticleAskedForByItsIdComesBackAlone()
+        {
+            int company = NewId(), person = NewId(), category = NewId();
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+            ArticleDetail wanted = articles.UpsertArticle(new ArticleDetail { title = "Wanted", category_id = category, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            articles.UpsertArticle(new ArticleDetail { title = "Other", category_id = category, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+
+            Assert.Equal("Wanted", Assert.Single(articles.GetArticles(company, wanted.id)).title);
+        }
+        // J60: an article's tags saved again as an empty list are all removed.
+        [Fact]
+        public void J60_EmptyTagListRemovesAllTagsOfAnArticle()
+        {
+            int company = NewId(), person = NewId(), article = NewId();
+            int tag = Row("insert into mag_tag(description, company_id) values ('Curls', @p0) returning id", company);
+            var tags = new ArticleTagService(Db, "Npgsql", FilesDb, "Npgsql");
+            WebRequest.SignIn(person, company);
+            Assert.Equal(new[] { "Curls" }, tags.SaveArticleTags(tag.ToString(), article, person, company));
+
+            Assert.Empty(tags.SaveArticleTags("", article, person, company));
+        }
+        // J60: an article's suggestions saved again as an empty list are all removed.
+        [Fact]
+        public void J60_EmptySuggestionListRemovesAllSuggestionsOfAnArticle()
+        {
+            int company = NewId(), person = NewId(), category = NewId();
+            var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
+            var suggestions = new ArticleSuggestedService(Db, "Npgsql", FilesDb, "Npgsql");
+            Func<string, int> save = title => articles.UpsertArticle(new ArticleDetail { title = title, category_id = category, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company)).id;
+            int article = save("Curls"), suggested = save("Waves");
+            WebRequest.SignIn(person, company);
+            Assert.Equal(new[] { "Waves" }, suggestions.SaveArticleSuggestions(suggested.ToString(), article, person, company));
+
+            Assert.Empty(suggestions.SaveArticleSuggestions("", article, person, company));
+        }
         // J60: comments on an article come back with their replies and the article's title, a
         // member's favourite article is listed for that member with its reward's title (a deleted
         // one is not), and a search category is renamed.
@@ -235,6 +273,35 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Thank you for your interest. Event is fully subscribed.", Field(full, "msg"));
             Assert.Equal(40, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, second)).participation_status);
             Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, first)).participation_status);
+        }
+        // J61: a member already confirmed for a full event who confirms again keeps their place.
+        [Fact]
+        public void J61_ConfirmedMemberConfirmingAgainAtTheLimitKeepsTheirPlace()
+        {
+            int company = NewId(), person = NewId();
+            var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
+            var participants = new MagEventParticipantService(Db, "Npgsql", FilesDb, "Npgsql");
+            MagEventDetail saved = events.UpsertMagEvent(new MagEventDetail { title = "Small tasting", event_category_id = NewId(), date_time = new DateTime(2030, 6, 1, 10, 0, 0), max_registrations = 1, status = (int)Enums.EventStatus.Published, active = true }, person, company, Login(person, company));
+
+            participants.UpsertMagEventParticipant(new MagEventParticipantDTO { event_id = saved.id, status = 10 }, person, company);
+            object again = participants.UpsertMagEventParticipant(new MagEventParticipantDTO { event_id = saved.id, status = 10 }, person, company);
+
+            Assert.Equal("Your participation is confirmed.", Field(again, "msg"));
+            Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, person)).participation_status);
+        }
+        // J61: an event loaded for the chart by a member in Athens shows its date text in Athens time.
+        [Fact]
+        public void J61_EventForTheChartShowsItsDateInTheMembersTimeZone()
+        {
+            int company = NewId(), person = NewId();
+            var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
+            var athens = new LoginInfo { person_id = person, company = company, timezonecode = "Europe/Athens" };
+            EventCategoryDetail category = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertEventCategory(new EventCategoryDetail { description = "Workshops", active = true }, person, company, athens);
+            MagEventDetail saved = events.UpsertMagEvent(new MagEventDetail { title = "Make-up class", event_category_id = category.id, date_time = new DateTime(2030, 5, 14, 18, 30, 0), max_registrations = 20, status = (int)Enums.EventStatus.Published, active = true }, person, company, athens);
+
+            MagEventDetail read = events.GetEventForChart(saved.id, company, athens);
+
+            Assert.Equal(events.getFullDateFormat(new DateTime(2030, 5, 14, 18, 30, 0)), read.event_date);
         }
 
         // J62: a product saved with its custom field values reads back with the labels and values
@@ -662,6 +729,22 @@ namespace SELMELIN.Data.Tests
             var child = Assert.Single(root.children);
             Assert.Equal("Shampoo", child.description);
             Assert.Equal("Draft", child.status_label);
+        }
+        // J62: a category's image is read back by the category's id, and after a new upload the new one is.
+        [Fact]
+        public void J62_CategoryImageReadsBackAndANewUploadReplacesIt()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            ProductCategoryDetail hair = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Hair", active = true }, person, company);
+            Func<byte[], string> upload = data =>
+            {
+                categories.UpdateProductCategoryIdInProductCategoryAttachment(hair.id, categories.InsertPendingProductCategoryAttachment(new ProductCategoryAttachment { file_data = data, company_id = company }, person, company).id);
+                return categories.GetProductCategoryImageByProductCategoryId(hair.id);
+            };
+
+            Assert.Equal("data:image/png;base64,AQID", upload(new byte[] { 1, 2, 3 }));
+            Assert.Equal("data:image/png;base64,BAUG", upload(new byte[] { 4, 5, 6 }));
         }
         // J62: moving a top-level category under another renumbers only its own company's top level.
         [Fact]

@@ -121,6 +121,50 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Awards", "Bonus" }, list.Select(c => c.text));
         }
 
+        // J09: the task screens' department pick-list shows the company's departments only.
+        [Fact]
+        public void J09_TaskDepartmentsOfTheCompanyOnly()
+        {
+            int companyID = NewCompanyID();
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("insert into company_department (code, description, company_id, is_deleted) values ('SAL', 'Sales', @p0, false), ('OTH', 'Other company', @p1, false)", companyID, companyID + 1);
+
+            var list = new listManager(new ApplicationDbContext()).GetTaskDepartments(companyID);
+
+            Assert.Equal(new[] { "SAL Sales" }, list.Select(d => d.code + " " + d.description));
+        }
+
+        // J09: the question template category pick-list shows the company's categories by name.
+        [Fact]
+        public void J09_QuestionTemplateCategoriesOfTheCompanyByName()
+        {
+            int companyID = NewCompanyID();
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand("insert into questionnaire_question_template_category (description, company_id) values ('Stock', @p0), ('Hygiene', @p0), ('Other company', @p1)", companyID, companyID + 1);
+
+            var list = new listManager(new ApplicationDbContext()).QuestionnaireQuestionTemplateCategories(companyID);
+
+            Assert.Equal(new[] { "Hygiene", "Stock" }, list.Select(c => c.description));
+        }
+
+        // J09: the question type, relation type and subtype lists name each entry in the caller's language, else in English.
+        [Fact]
+        public void J09_QuestionTypesAndSubtypesNamedInTheCallersLanguage()
+        {
+            int rated = NewCompanyID(), plain = rated + 1;
+            using (var db = new ApplicationDbContext())
+                db.Database.ExecuteSqlCommand(@"insert into sys_questionnaire_question_type (type_id, type_code, description, allow_for_relationships, allow_for_questions, ""order"") values (@p0, 'rated', 'rated', true, true, 1), (@p1, 'plain', 'plain', true, true, 2);
+                    insert into sys_questionnaire_question_type_translation (type_id, language, type_name) values (@p0, 'en', 'Rating'), (@p0, 'el', 'Βαθμολογία'), (@p1, 'en', 'Plain');
+                    insert into sys_questionnaire_question_sub_type (subtype_id, subtype_code, description, ""order"") values (@p0, 'stars', 'stars', 1), (@p1, 'bar', 'bar', 2);
+                    insert into sys_questionnaire_question_subtype_translation (subtype_id, language, subtype_name) values (@p0, 'en', 'Stars'), (@p0, 'el', 'Αστέρια'), (@p1, 'en', 'Bar')", rated, plain);
+            var lists = new listManager(new ApplicationDbContext());
+            Func<List<SELMELIN.POCOs.Generic_ListItem>, IEnumerable<string>> names = l => l.Where(i => i.id == rated || i.id == plain).Select(i => i.description);
+
+            Assert.Equal(new[] { "Βαθμολογία", "Plain" }, names(lists.QuestionnaireQuestionTypes("el")));
+            Assert.Equal(new[] { "Βαθμολογία", "Plain" }, names(lists.QuestionnaireRelationTypes("el")));
+            Assert.Equal(new[] { "Αστέρια", "Bar" }, names(lists.QuestionnaireQuestionSubtypes("el")));
+        }
+
         // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
         // named in English, and in English too for a language that has no names of its own.
         [Fact]
@@ -205,6 +249,24 @@ namespace SELMELIN.Data.Tests
             Assert.True(manager.AddUpdateCompanyStoreUser(persons, login.person_id, login));
 
             Assert.Empty(manager.GetStoresByGroupID(group, companyID, login.person_id));
+        }
+
+        // J04: a user's stores are listed by his username, each with its id and name.
+        [Fact]
+        public void J04_StoresOfAUserListedByUsername()
+        {
+            int companyID = NewCompanyID();
+            int person = NewCompanyUser(companyID, "s" + companyID, 2, 1), store;
+            using (var db = new ApplicationDbContext())
+            {
+                store = db.Database.SqlQuery<int>("insert into company_stores (company_id, store_code, description, active) values (@p0, 'A', 'Harbour', true) returning store_id", companyID).Single();
+                db.Database.ExecuteSqlCommand("insert into company_store_users (store_id, company_id, user_id, role_id) values (@p0, @p1, @p2, 0)", store, companyID, person);
+            }
+
+            var stores = new CompanyManager(new ApplicationDbContext()).GetStoresByUsername("s" + companyID);
+
+            var item = Assert.Single(stores);
+            Assert.Equal(store + " Harbour", item.id + " " + item.description);
         }
 
         // J04: adding the company's stores to a user keeps the role of a store the user already holds.

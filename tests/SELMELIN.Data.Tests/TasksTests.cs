@@ -101,6 +101,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(stays, queue.Single().person_id);
         }
 
+        // J58: saving a notification's audience with no tag list deletes its audience.
+        [Fact]
+        public void J58_AudienceSavedWithoutTagsIsCleared()
+        {
+            int company = NewId();
+            var notification = NewBackgroundNotification(company, NewId(), NewId());
+
+            var saved = new BackgroundNotificationTargetAudienceService(Db, "Npgsql").UpsertBackgroundNotificationTargetAudience(null, notification.id, 5, company);
+
+            Assert.Empty(saved);
+            Assert.Empty(new BackgroundNotificationTargetAudienceRepository(Db, "Npgsql", "id").GetValidTargetAudience(notification.id));
+        }
+
         // J23: the distribution of an action's selected targets gives one direct target per store
         // for the named people, and one drop-box list per store for the eligible people.
         [Fact]
@@ -125,6 +138,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 101, 102 }, direct.personIDs.OrderBy(p => p));
             Assert.Equal(Enums.TaskAssignmentType.DropBox, dropBox.assignment_type);
             Assert.Equal(new[] { 201, 202 }, dropBox.personIDs.OrderBy(p => p));
+        }
+
+        // J23: a task with no description is distributed, and its subtask keeps its own
+        // completion stepping flag.
+        [Fact]
+        public void J23_TaskWithoutDescriptionIsDistributedAndItsSubtaskKeepsItsSteppingFlag()
+        {
+            int company = NewId();
+            DateTime start = DateTime.Today, due = DateTime.Today.AddDays(3);
+            var subtask = new TaskActionTask { task_id = 2, title = "Count the stock", description = "", completion_type = (int)Enums.CompletionType.MarkAsCompleted, allow_completion_steping = true, visible_from = start, start_date = start, due_date = due, allowed_file_types = new List<TaskActionTaskAllowedFile>(), Reminders = new List<TaskActionTaskReminderDTO>() };
+            var action = new TaskAction
+            {
+                task_action_id = NewId(), company_id = company, last_user = 3, department = 1,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { task_id = 1, title = "Stock take", completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, allowed_file_types = new List<TaskActionTaskAllowedFile>(), Reminders = new List<TaskActionTaskReminderDTO>(), subtasks = new List<TaskActionTask> { subtask } } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { company_id = company, area_id = 1, store_id = 20, role_id = 2, person_id = 201, assignment_type = (int)Enums.TaskAssignmentType.DropBox } }
+            };
+
+            var tasks = new MyTasksDistributionService(new List<TaskActionEligibleTargetsTreeNode>(), action.SelectedTreeNodes, new SELMELIN.Data.Entity.ApplicationDbContext()).GenerateActionTasks(action);
+
+            Assert.Equal(new[] { "Stock take", "Count the stock" }, tasks.Select(t => t.title));
+            Assert.Null(tasks[0].description);
+            Assert.Equal(new[] { false, true }, tasks.Select(t => t.allow_completion_steping));
         }
 
         // J23: an action header saved as published counts as published; one saved as queued is
@@ -419,6 +454,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(approver, approvals.Single().approval_user);
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
         }
+
+        // J23: an action's rejection is recorded as not approved, with its comment.
+        [Fact]
+        public void J23_RejectedActionIsRecordedAsNotApproved()
+        {
+            int company = NewId(), planner = NewId(), approver = NewId();
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            TaskAction action = repo.Insert(new TaskAction { title = "Autumn campaign", status = (int)Enums.TaskActionStatus.PendingApproval, priority = 20, department = 1, category = 1, company_id = company, create_user = planner, last_user = planner });
+
+            ApprovalActionResponse rejected = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).RejectTask(action.task_action_id, "too early", approver, company);
+
+            var approval = new TaskActionHeaderPersonApprovalRepository(Db, "Npgsql", "record_id").GetData("task_action_id = " + action.task_action_id).Single();
+            Assert.True(rejected.requestSuccess);
+            Assert.Equal((int)SELMELIN.Data.Data_POCOS.MyTasks.ApprovalResult.NotApproved, approval.approval_result);
+            Assert.Equal("too early", approval.rejection_comment);
+        }
         // J23: the company's approval headers list its two actions with their department and category names, and
         // not its deleted action.
         [Fact]
@@ -493,6 +544,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(31, read.Targets.Single().target_id);
             Assert.Equal((int)Enums.TaskAssignmentType.DropBox, read.SelectedTreeNodes.Single().assignment_type);
         }
+
+        // J23: a new action saved with a reassigning role keeps that role.
+        [Fact]
+        public void J23_NewActionIsSavedWithItsReassigningRole()
+        {
+            int company = NewId(), planner = NewId(), role = NewId();
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            var action = new TaskAction
+            {
+                title = "Spring window", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, allow_reassignment = true, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget>(), SelectedTreeNodes = new List<TaskActionSelectedTargetNode>(),
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner> { new TaskActionReAssigner { role_id = role } }
+            };
+
+            TaskAction saved = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SaveTaskAction(action, planner, company, "");
+
+            Assert.Equal(new[] { role }, new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id).ReAssigners.Select(r => r.role_id));
+        }
             // J23: an action file whose name ends in u<employee code> is smart-attached to the task of
         // the assignee with that code only, bytes and name included.
         [Fact]
@@ -525,6 +596,46 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("labels_u" + code + ".pdf", materials.GetData("task_id = " + taskOf[named].task_id).Single().file_name);
             Assert.Empty(materials.GetData("task_id = " + taskOf[other].task_id));
         }
+
+        // J23: publishing an action that smart-attaches two files, each named for another employee,
+        // gives each employee's task its own file.
+        [Fact]
+        public void J23_PublishedActionGivesEachNamedEmployeeTheirSmartAttachedFile()
+        {
+            int company = NewId(), planner = NewId(), store = NewId();
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            var assignees = new TaskAssigneeRepository(Db, "Npgsql", "record_id");
+            TaskAction saved = service.SaveTaskAction(new TaskAction
+            {
+                title = "Price labels", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft, smart_attach_materials = true,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Relabel", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget> { new TaskActionTarget { target_type_id = (int)Enums.TargetType.Store, target_id = store } },
+                SelectedTreeNodes = new List<TaskActionSelectedTargetNode> { new TaskActionSelectedTargetNode { area_id = 2, store_id = store, assignment_type = (int)Enums.TaskAssignmentType.DropBox } },
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            }, planner, company, "");
+            var fileOf = new Dictionary<int, byte[]>();
+            var materials = new List<TaskActionSupportMaterialView>();
+            foreach (string code in new[] { NewId().ToString(), NewId().ToString() })
+            {
+                int person = actions.QueryContext<int>("insert into person(first_name, last_name, employee_code) values ('Ann', 'Lee', '" + code + "') returning person_id").Single();
+                Task task = tasks.Insert(new Task { title = "Relabel", description = "", company_id = company, store_id = store, task_action_header_id = saved.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = planner, last_user = planner });
+                assignees.Insert(new TaskAssignee { task_id = task.task_id, person_id = person, company_id = company, create_user = planner, last_user = planner, create_date = DateTime.Now, last_update = DateTime.Now });
+                fileOf[task.task_id] = Guid.NewGuid().ToByteArray();
+                materials.Add(new TaskActionSupportMaterialView(new TaskActionSupportMaterialRepository(Db, "Npgsql", "record_id").Insert(new TaskActionSupportMaterial { task_action_header_id = saved.task_action_id, file_name = "labels_u" + code + ".pdf", file_extension = "pdf", file_data = fileOf[task.task_id], company_id = company, create_user = planner, last_user = planner })));
+            }
+            TaskAction data = actions.GetDataDeep(saved.task_action_id);
+            data.SupportMaterial = materials;
+
+            service.PublishTaskAction(data, planner, company, "");
+
+            var files = new SELMELIN.Data.Repositories.Classes.TaskMaterialFileRepository(FilesDb, "Npgsql", "material_id");
+            foreach (var file in fileOf)
+                Assert.Equal(file.Value, files.ReturnFileData(new TaskMaterialRepository(Db, "Npgsql", "material_id").GetData("task_id = " + file.Key).Single().material_id));
+        }
             // J23: a store's flight plan shows the published action that has tasks at the store, by
         // its department, and leaves out a draft action with tasks at the same store.
         [Fact]
@@ -548,6 +659,27 @@ namespace SELMELIN.Data.Tests
             var shown = plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id).ToList();
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
+        }
+        // J23: the flight plan of a person managing the tasks of two stores, with nothing in the
+        // default window, is widened to the store's latest published action and shows it.
+        [Fact]
+        public void J23_AreaFlightPlanWithNothingInTheDefaultWindowShowsTheLatestAction()
+        {
+            int company = NewId(), person = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var stores = new[] { "S1", "S2" }.Select(c => actions.QueryContext<int>("insert into company_stores (company_id, store_code, description, active) values (" + company + ", '" + c + "', 'Store " + c + "', true) returning store_id").Single()).ToList();
+            foreach (int store in stores)
+                actions.ExecuteQuery("insert into company_store_users (store_id, company_id, user_id) values (" + store + ", " + company + ", " + person + ")");
+            DateTime start = DateTime.Today.AddDays(90);
+            TaskAction action = actions.Insert(new TaskAction { title = "Autumn", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = start, due_date = start.AddDays(3), finalize_date = start.AddDays(3), show_in_flight_plan = true });
+            new TaskRepository(Db, "Npgsql", "task_id").Insert(new Task { title = "Stock the shelf", description = "", company_id = company, store_id = stores[0], task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2, start_date = start, deadline = start.AddDays(3), visible_from = start });
+            string from = "", to = "";
+            WebRequest.SignIn(person, company);
+
+            FlightPlanModel plan = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SearchFlightPlanActions(company, stores[0], person, true, ref from, ref to);
+
+            Assert.Equal(new[] { action.task_action_id }, plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id));
+            Assert.Equal(start.ToString("yyyy-MM-dd"), from);
         }
         // J23: a store's flight plan filtered by task department and text lists the two actions with such a task,
         // each once; the per-month records filtered by action department and task title list the action with that
@@ -625,6 +757,27 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(new[] { "Actions With Store Data", "Tasks" }, workbook.Workbook.Worksheets.Select(w => w.Name));
                 Assert.Equal(3, workbook.Workbook.Worksheets["Tasks"].Dimension.End.Row);
             }
+        }
+
+        // J23: an action published without notifying users queues no notification of its publishing.
+        [Fact]
+        public void J23_ActionPublishedWithoutNotifyingQueuesNoNotification()
+        {
+            int company = NewId(), planner = NewId();
+            var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
+            TaskAction saved = service.SaveTaskAction(new TaskAction
+            {
+                title = "Summer window", description = "", priority = 20, department = 1, category = 1, status = (int)Enums.TaskActionStatus.Draft,
+                start_date = start, due_date = due, finalize_date = due,
+                Tasks = new List<TaskActionTask> { new TaskActionTask { title = "Dress the window", description = "", estimated_time = 30, completion_type = (int)Enums.CompletionType.MarkAsCompleted, visible_from = start, start_date = start, due_date = due, subtasks = new List<TaskActionTask>() } },
+                Targets = new List<TaskActionTarget>(), SelectedTreeNodes = new List<TaskActionSelectedTargetNode>(),
+                Watchers = new List<TaskActionWatcher>(), Reviewers = new List<TaskActionReviewer>(), ReAssigners = new List<TaskActionReAssigner>()
+            }, planner, company, "");
+
+            service.PublishTaskAction(new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id), planner, company, "", NotifyUsersOnPublish: false);
+
+            Assert.Empty(new SELMELIN.Data.Repositories.Classes.FutureNotificationRepository(FilesDb, "Npgsql", "record_id").GetData("company_id = " + company + " AND entity_id = " + saved.task_action_id));
         }
 
         // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
@@ -809,6 +962,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(bytes, read.file_data);
             Assert.Equal("labels.pdf", read.file_name);
         }
+
+        // J24: files sent from the app for a new task are stored with the extension after their
+        // last dot, or none for a name without a dot.
+        [Fact]
+        public void J24_PendingMaterialsFromTheAppAreStoredWithTheExtensionAfterTheLastDot()
+        {
+            var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
+            string content = Convert.ToBase64String(new byte[] { 1, 2, 3 });
+
+            var stored = service.insertNewPendingMaterialByApiss(new List<FileUploadBycreatetaskDTO> { new FileUploadBycreatetaskDTO { File_name = "shelf.front.jpg", File_content = content }, new FileUploadBycreatetaskDTO { File_name = "notes", File_content = content } });
+
+            Assert.Equal(new[] { "jpg", "" }, stored.Select(m => m.file_extension));
+        }
             // J23: the action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
@@ -837,6 +1003,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((byte)'K', workbook[1]);
         }
 
+        // J23: an action's export asked for one store by a user of no store lists only that store's
+        // tasks on its task sheet.
+        [Fact]
+        public void J23_ActionExportForAStoreListsOnlyThatStoresTasks()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            var tasks = new TaskRepository(Db, "Npgsql", "task_id");
+            TaskAction action = actions.Insert(new TaskAction { title = "Spring reset", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+            foreach (int at in new[] { store, store + 1 })
+                tasks.Insert(new Task { title = "Reset bay " + at, description = "", company_id = company, store_id = at, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, estimated_time = 15, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3), visible_from = DateTime.Today });
+
+            byte[] export = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).GetExportFileFromSpecificActionFP(new LoginInfo { company = company, person_id = 2 }, action.task_action_id, store);
+
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                var sheet = workbook.Workbook.Worksheets["Tasks"];
+                Assert.Equal(2, sheet.Dimension.End.Row);
+                Assert.Contains("Reset bay " + store, sheet.Cells[2, 1, 2, sheet.Dimension.End.Column].Select(c => c.Text));
+            }
+        }
+
         // J23: the action list export filtered by a category and a department lists only the action of both.
         [Fact]
         public void J23_ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
@@ -858,6 +1046,26 @@ namespace SELMELIN.Data.Tests
                 var sheet = workbook.Workbook.Worksheets["Actions With Store Data"];
                 Assert.Equal(2, sheet.Dimension.End.Row);
                 Assert.Contains("Reset 22", sheet.Cells[2, 1, 2, sheet.Dimension.End.Column].Select(c => c.Text));
+            }
+        }
+
+        // J23: the per-month plan export shows a recurring action's yearly count of runs.
+        [Fact]
+        public void J23_PerMonthPlanExportShowsTheYearlyCountOfARecurringAction()
+        {
+            int company = NewId(), store = NewId();
+            var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            int schedule = actions.QueryContext<int>("insert into company_cron_schedule (cron_trigger, yearly_count, company_id) values ('0 0 9 ? * MON', 52, " + company + ") returning schedule_id").Single();
+            TaskAction action = actions.Insert(new TaskAction { title = "Weekly check", status = (int)Enums.TaskActionStatus.Published, priority = 20, department = 1, category = 1, company_id = company, create_user = 2, last_user = 2, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3), recurrence_schedule = schedule });
+            new TaskRepository(Db, "Npgsql", "task_id").Insert(new Task { title = "Check", description = "", company_id = company, store_id = store, task_action_header_id = action.task_action_id, status = (int)Enums.TaskStatus.Assigned, priority = 20, create_user = 2, last_user = 2, start_date = DateTime.Today, deadline = DateTime.Today.AddDays(3) });
+            var request = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode> { new Binarytree.Data.Extenders.FilterNode(DateTime.Today.ToString("yyyy-MM-dd"), "start_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(DateTime.Today.AddDays(3).ToString("o"), "due_date", "equals", ""), new Binarytree.Data.Extenders.FilterNode(store.ToString(), "store_id", "equals", "") }, pageIndex = "1", pageSize = "10" };
+
+            byte[] export = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).FlightPlanExportPerMonth(request, 2, company, false);
+
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(export)))
+            {
+                var sheet = workbook.Workbook.Worksheets.Single();
+                Assert.Equal("52", sheet.Cells[2, 5].Text);
             }
         }
 

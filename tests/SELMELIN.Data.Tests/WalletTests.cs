@@ -229,6 +229,63 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, Scalar<int>("select count(*) from mywallet_reward_trans_header where company_id = @p0 and title like 'Store Purchase%'", company));
         }
 
+        // J52: a store purchase with an item that earns no points saves a line only for the item
+        // that does.
+        [Fact]
+        public void J52_StorePurchaseSavesNoLineForAnItemWithoutPoints()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int item = NewCompany();
+            int rewardType = PriceItem(company, item, 10m, 5);
+            var service = new Services.MyWallet.WalletBalanceServices(Db, "Npgsql");
+
+            Assert.True(service.UpsertcalculateBalanceByApi(new List<itemcartDTO> { new itemcartDTO { item_id = item, quantity = 3 }, new itemcartDTO { item_id = item + 1, quantity = 1 } }, 0, person, company));
+
+            Assert.Equal(rewardType.ToString(), Scalar<string>("select string_agg(d.reward_type_id::text, ',') from mywallet_reward_trans_detail d join mywallet_reward_trans_header h on h.id = d.mywallet_reward_trans_header_id where h.company_id = @p0", company));
+        }
+
+        // J52: a transactions sheet row for a team, with no user and no statuses, gives each of the
+        // team's members a line of the row's reward.
+        [Fact]
+        public void J52_TransactionsSheetRowForATeamGivesItsMembersALine()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            string team = "Team " + company;
+            int store = Scalar<int>("insert into company_stores(company_id, description, active) values (@p0, @p1, true) returning store_id", company, team);
+            Scalar<int>("insert into company_store_users(store_id, company_id, user_id) values (@p0, @p1, @p2) returning store_id", store, company, person);
+            int rewardType = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
+            var book = new C1.C1Excel.C1XLBook();
+            C1.C1Excel.XLSheet sheet = book.Sheets[0];
+            sheet.Name = "DATA";
+            string[] header = { "User Target", "Teams Target", "Reward Type", "Reward Type Value", "Transaction Status", "Approval Status" };
+            for (int c = 0; c < header.Length; c++)
+                sheet[0, c].Value = header[c];
+            sheet[1, 1].Value = team;
+            sheet[1, 2].Value = "Stars";
+            sheet[1, 3].Value = "10";
+            byte[] file;
+            using (var stream = new System.IO.MemoryStream())
+            {
+                book.Save(stream, C1.C1Excel.FileFormat.OpenXml);
+                file = stream.ToArray();
+            }
+
+            string response = HostedSite.Run(v =>
+            {
+                HostedSite.Post("file", "transactions.xlsx", (byte[])v[2]);
+                System.IO.Directory.CreateDirectory(System.Web.HttpContext.Current.Request.MapPath("/Files/ErrorListFiles"));
+                string username = "user" + v[0];
+                System.Web.HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(username), new string[0]);
+                CurrentProfile.usersCache[username] = new LoginInfo { person_id = (int)v[0], username = username, company = (int)v[1], language = "en" };
+                return new RewardTransactionHeaderService(Db, "Npgsql").ImportTransactionDetail((int)v[1], (int)v[0], System.Web.HttpContext.Current.Request.Files["file"])?.response;
+            }, person, company, file);
+
+            Assert.Equal("Success", response);
+            Assert.Equal(person + ":" + rewardType + ":10", Scalar<string>("select string_agg(wallet_id || ':' || reward_type_id || ':' || reward_value, ',') from mywallet_reward_trans_detail_temp where company_id = @p0", company));
+        }
+
         // J53: a rewards product is saved with its custom fields; its marketplace view shows the
         // fields the person's role may see, by their titles, and hides the others.
         [Fact]
@@ -321,6 +378,22 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.GetItemByBarcode(barcode, company + 1));
             object grid = new SELMELIN.Data.SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearchMarketPlaceItem(new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", pageIndex = "1", pageSize = "10" }, company);
             Assert.Equal(saved.id, ((IEnumerable<MarketPlaceItem>)grid.GetType().GetProperty("Records").GetValue(grid)).Single().id);
+        }
+
+        // J54: an item's image is the one uploaded for its slot, not an older one of the same slot
+        // that was deleted.
+        [Fact]
+        public void J54_ItemImageIsTheUploadedOneNotTheDeletedOne()
+        {
+            int company = NewCompany();
+            var service = new MarketPlaceItemServices(Db, "Npgsql");
+            var soap = service.UpsertItem(new MarketPlaceItemDetail { title = "Soap", item_full_title = "Olive soap", item_code = "S1", active = true, visible = true }, 5, company, new LoginInfo());
+            Scalar<int>("insert into marketplace_item_attachment(market_place_item_master_id, file_data, flag, company_id, is_deleted) values (@p0, @p1, 40, @p2, true) returning id", soap.id, new byte[] { 9 }, company);
+            service.UploadItemImage(new MarketPlaceItemAttachment { market_place_item_master_id = soap.id, file_data = new byte[] { 1, 2 }, flag = 40, company_id = company }, 5, company, 40);
+
+            var read = new System.IO.MemoryStream();
+            service.GetItemImage(soap.id, 40).CopyTo(read);
+            Assert.Equal(new byte[] { 1, 2 }, read.ToArray());
         }
 
         // J55: an order placed from the app is priced from today's price list, plus shipping,
@@ -716,6 +789,44 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
         }
 
+        // J53: a product saved with a master-list field shows that field's title among its custom
+        // properties.
+        [Fact]
+        public void J53_SavedProductShowsTheTitleOfItsMasterListField()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int role = NewRole(company, person);
+            int shade = Scalar<int>("insert into mywallet_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted) values ('shade', 'master_list_parametre_1', 3, true, 'Shade', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_product_custom_field_role_visible(id, role_id, company_id) values (@p0, @p1, @p2) returning id", shade, role, company);
+            var service = new MyWalletProductService(Db, "Npgsql");
+            var product = new MyWalletProductDetail { name = "Mug", code = "M" + company };
+            product.MyWalletProductParametres.master_list_parametre_1 = 7;
+            product.MyWalletProductParametres.master_list_title_1 = "Navy";
+            int id = service.UpsertProduct(product, person, company, new LoginInfo()).id;
+
+            Assert.Equal("Navy", Assert.Single(service.GetProductById(id, person, company).CustomProperties).value);
+        }
+
+        // J53: a product version saved with a master-list field shows that field's title among its
+        // custom properties.
+        [Fact]
+        public void J53_SavedVersionShowsTheTitleOfItsMasterListField()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            int role = NewRole(company, person);
+            int shade = Scalar<int>("insert into mywallet_version_history_product_custom_field_setting(param_name, param_column, param_type, active, title, company_id, is_deleted) values ('shade', 'master_list_parametre_1', 3, true, 'Shade', @p0, false) returning id", company);
+            Scalar<int>("insert into mywallet_version_history_product_custom_field_role_visible(id, role_id, company_id) values (@p0, @p1, @p2) returning id", shade, role, company);
+            var service = new Services.MyWallet.Product.ProductVersion.MyWalletProductService(Db, "Npgsql");
+            var detail = new POCOs.MyWallet.Product.ProductVersion.MyWalletProductDetail { id = NewCompany(), name = "Mug", code = "M" + company };
+            detail.MyWalletProductParametres.master_list_parametre_1 = 7;
+            detail.MyWalletProductParametres.master_list_title_1 = "Navy";
+            var saved = service.UpsertProduct(detail, person, company);
+
+            Assert.Equal("Navy", Assert.Single(service.GetProductById(saved.id, person, company).CustomProperties).value);
+        }
+
         // J53: a price list's target edited on the screen is stored with its new role and type.
         [Fact]
         public void J53_EditedPriceListTargetKeepsItsNewRoleAndType()
@@ -956,6 +1067,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("3:8", Scalar<string>("select action_id || ':' || amount from mywallet_entries where id = @p0", saved.id));
         }
 
+        // J51: a wallet entry's target moved up takes its neighbour's place in the entry's list.
+        [Fact]
+        public void J51_WalletEntryTargetMovedUpTakesItsNeighboursPlace()
+        {
+            int company = NewCompany();
+            var saved = new MyWalletEntriesService(Db, "Npgsql").UpsertMywalletEntries(new MyWalletEntriesDetail { action_id_id = 3, rewardtype_id = 7, amount = 5, reward_valid_from = DateTime.Today, reward_valid_to = DateTime.Today.AddDays(9) }, 5, company);
+            var service = new MyWalletEntriesTargetsService(Db, "Npgsql");
+            Func<int, int, MyWalletEntriesTargetsDetail> target = (person, order) => service.UpsertMyWalletEntriesTargets(new MyWalletEntriesTargetsDetail { mywallet_entries_id = saved.id, target_id = person, type = 10, order_no = order }, 5, company);
+            target(11, 1);
+            target(12, 2);
+            var third = target(13, 3);
+
+            Assert.True(service.UpdateOrder(third.id, "UP", saved.id));
+            Assert.Equal("11,13,12", Scalar<string>("select string_agg(target_id::text, ',' order by order_no) from mywallet_entries_targets where mywallet_entries_id = @p0", saved.id));
+        }
+
         // J51: reward types saved on the rewards screen are listed by its search, for their
         // company only, with the dates, weight and image of what was saved, and a title already
         // taken is found whatever its case.
@@ -1028,6 +1155,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, root.category_count);
             Assert.Equal(new[] { "Olive:1", "Rose:0" }, root.children.Select(c => c.description + ":" + c.product_count).ToArray());
             Assert.Equal("data:image/png;base64,AQID", service.GetItemCategoryView(company, soaps.id).image);
+        }
+
+        // J54: the image stream of an item category is the image saved for it.
+        [Fact]
+        public void J54_CategoryImageStreamIsTheSavedImage()
+        {
+            int company = NewCompany();
+            var service = new ItemCategoryServices(Db, "Npgsql");
+            var soaps = service.UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company);
+            service.UpdateItemCategoryIdInProductCategoryAttachment(soaps.id, service.InsertPendingItemCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, 5, company).id);
+
+            var read = new System.IO.MemoryStream();
+            service.GetItemCategoryImage(soaps.id).CopyTo(read);
+            Assert.Equal(new byte[] { 1, 2, 3 }, read.ToArray());
         }
 
         // J53: the image saved for a wallet product category comes back with it in the category

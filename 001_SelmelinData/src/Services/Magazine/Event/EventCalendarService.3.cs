@@ -273,8 +273,11 @@ namespace SELMELIN.Data.Services.Magazine.Event
                         endDate = lastAction.due_date;
                     }
 
+                    request.filter = new List<FilterNode>();
                     request.filter.Add(new FilterNode(startDate.ToString("yyyy-MM-dd"), "start_date", "equals", ""));
                     request.filter.Add(new FilterNode(endDate.ToString("o"), "due_date", "equals", ""));
+                    request.filter.Add(new FilterNode(ManageAreaTasks ? "-2" : storeID.ToString(), "store_id", ManageAreaTasks ? "in" : "equals", ""));
+                    request.filter.Add(new FilterNode("2", "group_by", "equals", ""));
 
                     flightPlanModel = SearchFlightPlanActions(request, companyID, storeID, personID, ManageAreaTasks);
                 }
@@ -393,7 +396,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 {
                     pageIndex = Int32.Parse(request.pageIndex),
                     pageSize = Int32.Parse(request.pageSize),
-                    orderByColumns = new List<string> { String.IsNullOrEmpty(request.sortField) ? "task_action_id" : request.sortField },
+                    orderByColumns = new List<string> { String.IsNullOrEmpty(request.sortField) || !request.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "task_action_id" : request.sortField },
                     orderByDesc = ((String.IsNullOrEmpty(request.sortOrder)) ? 1 : ((request.sortOrder == "DESC") ? 1 : 0)) != 0,
                 };
 

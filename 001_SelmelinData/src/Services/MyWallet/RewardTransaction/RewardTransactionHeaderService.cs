@@ -162,7 +162,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
             {
                 pageIndex = Int32.Parse(Paging.pageIndex),
                 pageSize = Int32.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) ? "id" : Paging.sortField },
+                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -276,16 +276,16 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
 
                         for (int c = 0; c < columns.Count(); c++)
                         {
-                            if (sheet.GetCell(0, c).Text != columns[c].ToString())
+                            if (sheet.GetCell(0, c)?.Text != columns[c].ToString())
                             {
                                 RowErrorCount++;
-                                Byte[] info = new UTF8Encoding(true).GetBytes("(" + RowErrorCount + ")" + " Error at Row(s):" + "1" + " and Column(s):" + columns[c].ToString() + " - Invalid column name" + " - (" + sheet.GetCell(0, c).Text + ")" + Environment.NewLine);
+                                Byte[] info = new UTF8Encoding(true).GetBytes("(" + RowErrorCount + ")" + " Error at Row(s):" + "1" + " and Column(s):" + columns[c].ToString() + " - Invalid column name" + " - (" + sheet.GetCell(0, c)?.Text + ")" + Environment.NewLine);
                                 fs.Write(info, 0, info.Length);
                             }
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 0).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 0)?.Text) == false)
                             {
 
                                 RewardTransactionDetail user_id = rewardTransactionHeaderRepo.GetSingleUser_ForExcelImport(sheet.GetCell(rIndex, 0).Text);
@@ -301,7 +301,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 1).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 1)?.Text) == false)
                             {
                                 RewardTransactionDetail team_id = rewardTransactionHeaderRepo.Getcompany_store_users_ForExcelImport(sheet.GetCell(rIndex, 1).Text);
 
@@ -316,7 +316,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2)?.Text) == false)
                             {
                                 RewardTransactionDetail isCompanyExist = rewardTransactionHeaderRepo.GetRewardType_ForExcelImport(sheet.GetCell(rIndex, 2).Text);
                                 if (isCompanyExist == null)
@@ -330,7 +330,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
 
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 3).Text) == true)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 3)?.Text) == true)
                             {
                                 RowErrorCount++;
                                 Byte[] info = new UTF8Encoding(true).GetBytes("(" + RowErrorCount + ")" + " Error at Row(s): " + (rIndex + 1) + " and Column(s):" + columns[3].ToString() + " - (Reward Value must be required.)" + Environment.NewLine);
@@ -354,7 +354,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
 
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4)?.Text) == false)
                             {
 
                                 if (sheet.GetCell(rIndex, 4).Text.ToLower() != TransactionStatus.Initiate.ToString().ToLower())
@@ -374,7 +374,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                         }
                         for (int rIndex = 1; rIndex < rowCnt; rIndex++)
                         {
-                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5).Text) == false)
+                            if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5)?.Text) == false)
                             {
 
                                 if (sheet.GetCell(rIndex, 5).Text.ToLower() != ApprovalStatus.Approved.ToString().ToLower())
@@ -560,11 +560,11 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                         TransactionHeaderDetail.rule_id = 0;
                                         TransactionHeaderDetail.module_transaction_id = 0;
                                         TransactionHeaderDetail.reward_value = Convert.ToInt32(sheet.GetCell(rIndex, 3).Text);
-                                        TransactionHeaderDetail.comment = sheet.GetCell(rIndex, 6).Text;
+                                        TransactionHeaderDetail.comment = sheet.GetCell(rIndex, 6)?.Text;
                                         TransactionHeaderDetail.wallet_id = TransactionHeaderDetail_user_id_list[j].wallet_id;
                                         TransactionHeaderDetail.entity_id = TransactionHeaderDetail_user_id_list[j].entity_id;
                                         TransactionHeaderDetail.type = TransactionHeaderDetail_user_id_list[j].type;
-                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2).Text) == false)
+                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 2)?.Text) == false)
                                         {
                                             RewardTransactionDetail rewardType = rewardTransactionHeaderRepo.GetRewardType_ForExcelImport(sheet.GetCell(rIndex, 2).Text);
                                             if (rewardType != null)
@@ -573,7 +573,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                             }
                                         }
 
-                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4).Text) == false)
+                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 4)?.Text) == false)
                                         {
                                             if (sheet.GetCell(rIndex, 4).Text.ToLower() == TransactionStatus.Initiate.ToString().ToLower())
                                             {
@@ -588,7 +588,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                                                 TransactionHeaderDetail.transaction_status_id = Convert.ToInt32(TransactionStatus.Cancelled);
                                             }
                                         }
-                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5).Text) == false)
+                                        if (string.IsNullOrEmpty(sheet.GetCell(rIndex, 5)?.Text) == false)
                                         {
                                             if (sheet.GetCell(rIndex, 5).Text.ToLower() == ApprovalStatus.Approved.ToString().ToLower())
                                             {
@@ -624,6 +624,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                             catch (Exception ex)
                             {
                                 string Err = ex.ToString();
+                                throw;
                             }
 
                         }
