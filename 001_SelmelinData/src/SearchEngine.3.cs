@@ -186,25 +186,11 @@ namespace SELMELIN.Data
                         var value = Paging.filter[i].value != null ? Paging.filter[i].value.Replace("'", "''") : null;
                         if (Paging.filter[i].key.Equals("name"))
                         {
-                            if (Paging.filter.Count >= 2)
-                            {
-                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"(p.first_name like '%{value}%' OR p.last_name like '%{value}%')";
-                            }
-                            else
-                            {
-                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"(p.first_name like '%{value}%' OR p.last_name like '%{value}%')";
-                            }
+                            filterString += (filterString == "WHERE " ? "" : " AND ") + $"(p.first_name like '%{value}%' OR p.last_name like '%{value}%')";
                         }
                         if (Paging.filter[i].key.Equals("username"))
                         {
-                            if (Paging.filter.Count > 2)
-                            {
-                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"p.username like '%{value}%'";
-                            }
-                            else
-                            {
-                                filterString += (filterString == "WHERE " ? "" : " AND ") + $"p.username like '%{value}%'";
-                            }
+                            filterString += (filterString == "WHERE " ? "" : " AND ") + $"p.username like '%{value}%'";
                         }
                         if (Paging.filter[i].key.Equals("role_id"))
                         {
