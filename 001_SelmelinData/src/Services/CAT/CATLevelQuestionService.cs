@@ -141,8 +141,6 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                // Stays empty and is not passed to either call.
-                string CountQ = "";
                 string countResultsQuery = "";
 
                 if (!string.IsNullOrEmpty(searchFilter.question_description.ToLower().Trim()))
@@ -245,20 +243,13 @@ namespace SELMELIN.Data.Services.CAT
                 CountQuery = CountQuery + companyID.ToString() + "," + searchFilter.cat_setting_level_id;
                 CountQuery = CountQuery + ",'" + countResultsQuery + "','" + orderByQ + "'";
 
-                string IncountResultsQuery = "";
-                IncountResultsQuery = IncountResultsQuery + companyID.ToString() + "," + searchFilter.cat_setting_level_id;
-                IncountResultsQuery = IncountResultsQuery + ",'" + countResultsQuery + "'," + "'" + orderByQ + "'";
-
                 // The SQL text is not parameterized, so it depends on the quote doubling done
                 // above.
                 var lstCompanyRegion = catLevelQuestionRepo.QueryContext<DTOLevlQuestionDTO>("select * from cat_search_question(" + CountQuery + ")").ToList();
 
-                // count(*) always returns one row, so index 0 exists.
-                var lstCountRegions = catLevelQuestionRepo.QueryContext<int>("select count(*) from cat_search_question(" + IncountResultsQuery + ")").ToList();
-
                 return new
                 {
-                    iTotalDisplayRecords = lstCountRegions[0],
+                    iTotalDisplayRecords = lstCompanyRegion.Count,
                     aaData = lstCompanyRegion
                 };
             }
