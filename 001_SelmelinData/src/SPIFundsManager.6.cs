@@ -394,7 +394,6 @@ namespace SELMELIN.Data
                     List<SELMELIN.POCOs.Company.CompanyChartNode> chart;
 
                     List<person> nodeApprovers = new List<person>();
-                    int expectedApprovals = 0;
                     PagingExtender pageExtender = new PagingExtender()
                     {
                         totalPages = 1,
@@ -435,7 +434,6 @@ namespace SELMELIN.Data
                         // approvers from one node out of the next.
                         nodeApprovers.Clear();
                         nodeApprovers.AddRange(adminMng.getPersonsByApprovalStageID(n.approval_stage_id, n.company_id));
-                        expectedApprovals += nodeApprovers.Count;
                         nodeApprovers.ForEach(x =>
                         {
                             // Each approver gets a separate pending entry with its own new GUID.
@@ -454,12 +452,10 @@ namespace SELMELIN.Data
                         });
                     });
 
-                    // The phase is advanced only when the number of non-null saved entries equals
-                    // the number of approvers found across the non-root nodes, so every entry
-                    // attempted was saved.
-                    if (savedApprovals.FindAll(x => x != null && true).Count == expectedApprovals)
+                    // The phase is advanced only when every entry attempted was saved.
+                    if (!savedApprovals.Contains(null))
                     {
-                        //if the size of not null saved approvals, is equal to the number of approvers found
+                        //if no saved approval is null
                         spif.approval_phase = 1;
                         using (var exc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                         {
