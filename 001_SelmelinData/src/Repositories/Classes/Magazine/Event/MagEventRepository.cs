@@ -502,32 +502,15 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             var filteredData = QueryContext<EventView>(query).ToList();
 
             var events = new List<MagEventDTO>();
-            // Both the restricted events and the open events added below are shifted from UTC
-            // into the viewer's time zone.
-            foreach (var item in filteredData)
+            // Both the restricted events and then the open events are shifted from UTC into the
+            // viewer's time zone.
+            foreach (var item in filteredData.Concat(data))
             {
                 var date_time_string = new TimeZoneConverter().ConvertTimeFromUtc(timezone_code, item.date_time);
 
                 // Value is read without a check, so a converter returning null for an unknown zone
                 // code throws here.
                 item.date_time = date_time_string.Value;
-
-                events.Add(new MagEventDTO
-                {
-                    id = item.id,
-                    event_category_id = item.category_id,
-                    title = item.title,
-                    event_month = GetMonthName(item.date_time),
-                    event_day = GetDay(item.date_time),
-                    event_date = GetEventDateTime(item.date_time),
-                    event_location = item.event_location,
-                    participation_status = item.participation_status
-                });
-            }
-
-            foreach (var item in data)
-            {
-                item.date_time = new TimeZoneConverter().ConvertTimeFromUtc(timezone_code, item.date_time).Value;
 
                 events.Add(new MagEventDTO
                 {
