@@ -395,16 +395,12 @@ namespace SELMELIN.Data
         /// </summary>
         public void AddNewQuestionnaireQuestionChoices(QuestionnaireQuestionChoice parameter)
         {
-            // A fresh object is created for every insert, so no key that UpSert fills in is
-            // carried into the next pass's upsert.
-            QuestionnaireQuestionAnswerValue _QuestionnaireQuestionAnswerValue = new QuestionnaireQuestionAnswerValue();
             QuestionnaireQuestion _QuestionnaireQuestion = GetQuestionnaireQuestion(Convert.ToInt32(parameter.questionnaire_question_id));
             List<QuestionnaireQuestionAnswer> _QuestionnaireQuestionAnswers =
                 GetQuestionnaireQuestionAnswers(_QuestionnaireQuestion.questionnaire_question_id);
-            bool isExist = false;
             foreach (QuestionnaireQuestionAnswer _QuestionnaireQuestionAnswer in _QuestionnaireQuestionAnswers)
             {
-                isExist = false;
+                bool isExist = false;
                 foreach (QuestionnaireQuestionAnswer _QuestionnaireQuestionAnswerInfo in GetQuestionnaireQuestionAnswerInfo(_QuestionnaireQuestionAnswer.questionnaire_answer_id))
                 {
                     foreach (QuestionnaireQuestionAnswerValue answerValue in _QuestionnaireQuestionAnswerInfo.Details)
@@ -415,10 +411,12 @@ namespace SELMELIN.Data
                             isExist = true;
                     }
                 }
-                // isExist is reset at the start of each answer set, so a match skips only that set.
+                // isExist belongs to each answer set, so a match skips only that set.
                 if (!isExist)
                 {
-                    _QuestionnaireQuestionAnswerValue = new QuestionnaireQuestionAnswerValue();
+                    // A fresh object is created for every insert, so no key that UpSert fills in is
+                    // carried into the next pass's upsert.
+                    var _QuestionnaireQuestionAnswerValue = new QuestionnaireQuestionAnswerValue();
                     _QuestionnaireQuestionAnswerValue.base_value_id = parameter.questionnaire_question_choice_id;
                     _QuestionnaireQuestionAnswerValue.answer_selected = false;
                     _QuestionnaireQuestionAnswerValue.create_date = DateTime.Now;
@@ -435,7 +433,6 @@ namespace SELMELIN.Data
                         _QuestionnaireQuestionAnswerValue =
                           _ExecObj.UpSert<QuestionnaireQuestionAnswerValue>(_QuestionnaireQuestionAnswerValue);
                     }
-                    isExist = false;
                 }
             }
         }
