@@ -498,9 +498,8 @@ namespace SELMELIN.Data
 
                                         newOfferItem.last_date = DateTime.Now;
                                         newOfferItem.last_time = DateTime.Now.TimeOfDay;
-                                    }
-                                    if (newOfferItem != null)
                                         itemsMain.Add(newOfferItem);
+                                    }
                                 }
                             }
                         }
