@@ -197,7 +197,7 @@ namespace SELMELIN.Data
                     quote_request_item.uom_id = Convert.ToInt32(o.uom_id);
                     // The quantity is stored as a decimal, matching the value the header total
                     // above used.
-                    quote_request_item.qty = Convert.ToDecimal(o.qty);
+                    quote_request_item.qty = o.qty;
                     quote_request_item.quote_id = Quote_id;
                     // Target costs are parsed with "." as the decimal mark. The same mark is used
                     // when they are rendered in GetRequestDetails.
