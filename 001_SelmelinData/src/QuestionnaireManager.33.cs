@@ -433,8 +433,7 @@ namespace SELMELIN.Data
 
             // After the loop, the groups collected in groups_to_zero_out have zero points, and
             // all groups are saved by the caller.
-            var toRemove = groupsScores.Where(gs => groups_to_zero_out.Contains(gs.group_id));
-            foreach (ReportAnswerGroupInfo gs in toRemove.ToList())
+            foreach (ReportAnswerGroupInfo gs in groupsScores.Where(g => groups_to_zero_out.Contains(g.group_id)))
             {
                 gs.points = 0;
             }
