@@ -700,14 +700,7 @@ namespace SELMELIN.Data
                                 {
                                     if (rule.is_symmetric.HasValue)
                                     {
-                                        if (rule.is_symmetric.Value)
-                                        {
-                                            finalRuleModifier += (int)rule.points;
-                                        }
-                                        else
-                                        {
-                                            finalRuleModifier += (int)rule.points;
-                                        }
+                                        finalRuleModifier += (int)rule.points;
                                     }
                                 }
 
