@@ -367,20 +367,12 @@ namespace SELMELIN.Data
                 if (img.Height > img.Width)
                 {
                     factor = Convert.ToDecimal((decimal)(img.Width) / (decimal)(img.Height));
-                    if (factor > 1)
-                    {
-                        factor = 1;
-                    }
                     h = 180;
                     w = Convert.ToInt32((decimal)180 * factor);
                 }
                 else
                 {
                     factor = Convert.ToDecimal((decimal)(img.Height) / (decimal)(img.Width));
-                    if (factor > 1)
-                    {
-                        factor = 1;
-                    }
                     h = Convert.ToInt32((decimal)180 * factor);
                     w = 180;
                 }

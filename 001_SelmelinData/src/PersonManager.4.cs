@@ -27,10 +27,6 @@ namespace SELMELIN.Data
                 //size variable
                 {
                     multiplier = (decimal)fullsize.Width / fullsize.Height;
-                    if (multiplier > 1)
-                    {
-                        multiplier = 1;
-                    }
                     thumbheight = 150;
                     thumbwidth = Math.Max(1, Convert.ToInt32(150 * multiplier));
                     iconheight = 30;
@@ -40,10 +36,6 @@ namespace SELMELIN.Data
                 {
                     multiplier = (decimal)fullsize.Height / fullsize.Width;
                     // if the width is bigger than the height, the image is wider than taller so we need to change width by the multiplier (the width will be new width and height will be a divided number based on the the ratio)
-                    if (multiplier > 1)
-                    {
-                        multiplier = 1;
-                    }
                     thumbwidth = 150;
                     thumbheight = Math.Max(1, Convert.ToInt32(150 * multiplier));
                     iconheight = Math.Max(1, Convert.ToInt32(30 * multiplier));
@@ -104,10 +96,6 @@ namespace SELMELIN.Data
                 //size variable
                 {
                     multiplier = (decimal)fullsize.Width / fullsize.Height;
-                    if (multiplier > 1)
-                    {
-                        multiplier = 1;
-                    }
                     thumbheight = 150;
                     thumbwidth = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
@@ -115,10 +103,6 @@ namespace SELMELIN.Data
                 {
                     multiplier = (decimal)fullsize.Height / fullsize.Width;
                     // if the width is bigger than the height, the image is wider than taller so we need to change width by the multiplier (the width will be new width and height will be a divided number based on the the ratio)
-                    if (multiplier > 1)
-                    {
-                        multiplier = 1;
-                    }
                     thumbwidth = 150;
                     thumbheight = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
@@ -167,10 +151,6 @@ namespace SELMELIN.Data
                 //size variable
                 {
                     multiplier = (decimal)fullsize.Width / fullsize.Height;
-                    if (multiplier > 1)
-                    {
-                        multiplier = 1;
-                    }
                     thumbheight = 150;
                     thumbwidth = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
@@ -178,10 +158,6 @@ namespace SELMELIN.Data
                 {
                     multiplier = (decimal)fullsize.Height / fullsize.Width;
                     // if the width is bigger than the height, the image is wider than taller so we need to change width by the multiplier (the width will be new width and height will be a divided number based on the the ratio)
-                    if (multiplier > 1)
-                    {
-                        multiplier = 1;
-                    }
                     thumbwidth = 150;
                     thumbheight = Math.Max(1, Convert.ToInt32(150 * multiplier));
                 }
