@@ -417,16 +417,12 @@ namespace SELMELIN.Data
                 {
                     return new List<CompanyStore>();
                 }
-                if (Pstores.Count > 0)
+                f.filter.Add( new FilterNode("", "", "", "")
                 {
-                    f.filter.Add( new FilterNode("", "", "", "")
-                    {
-                        key = "store_id",
-                        mark = "in",
-                        value = string.Join(",", Pstores)
-                    });
-                    
-                }
+                    key = "store_id",
+                    mark = "in",
+                    value = string.Join(",", Pstores)
+                });
                 f.sort = new List<SortNode>();
                 f.quickFilter = new List<FilterNode>();
                 dynamic res = new ExpandoObject();
