@@ -943,14 +943,12 @@ namespace SELMELIN.Data
         /// </summary>
         public GeneralSettings UpdateCompanyGeneralSetting(GeneralSettings settings, int company_id, int person_id)
         {
-            bool retval = false;
             using (SQLExecute conn = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
             {
                 conn.UpSert(person_id, company_id, settings);
-                retval = true;
             }
 
-            return retval == true ? settings : null;
+            return settings;
         }
 
 
