@@ -58,11 +58,6 @@ namespace SELMELIN.Data
                             if (item.store_id == store.store_id)
                             {
                                 exists = true;
-                                m.store_id = store.store_id;
-                                m.user_id = item.user_id;
-                                m.create_user = item.create_user;
-                                m.create_date = item.create_date;
-                                m.create_time = item.create_time;
                                 item.last_user = LoggedUser.username;
                                 item.last_update = DateTime.Now.Date;
                                 item.last_time = DateTime.Now.TimeOfDay;
