@@ -32,11 +32,8 @@ namespace SELMELIN.Data.Services
         }
 
         public KpiManagementService(string dbConnString, string dbProvider)
+            : this(dbConnString, dbProvider, null, null)
         {
-            this.dbconnstr = dbConnString;
-            this.dbprovider = dbProvider;
-            this.kpiManagementRepo = new KpiManagementRepository(dbconnstr, dbprovider, "id");
-            this.kpiManagementScaleItemRepository = new KpiManagementScaleItemRepository(dbconnstr, dbprovider, "id");
         }
 
         public KpiManagementService()
