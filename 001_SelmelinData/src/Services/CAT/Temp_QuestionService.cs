@@ -13,6 +13,7 @@ using System.Text;
 using Newtonsoft.Json;
 using SELMELIN.POCOs;
 using Binarytree.Data.Extenders;
+using SELMELIN.Utilities;
 
 namespace SELMELIN.Data.Services.CAT
 {
@@ -205,7 +206,7 @@ namespace SELMELIN.Data.Services.CAT
                             }
                         }
                         //insert
-                        insertSuggestions = insertSuggestions.GroupBy(x => x.choice_id).Select(g => g.First()).ToList();
+                        insertSuggestions = insertSuggestions.DistinctBy(x => x.choice_id).ToList();
                         for (var i = 0; i < insertSuggestions.Count; i++)
                         {
                             var choice = new Temp_CATQuestionChoice();
