@@ -250,8 +250,9 @@ namespace SELMELIN.Data.Services.CAT
 
                 #endregion
                 string order = "";
-                if (!String.IsNullOrEmpty(SanitizeIdentifier(searchFilter.order_by)))
-                    order = " ORDER BY " + SanitizeIdentifier(searchFilter.order_by) + " " + SanitizeIdentifier(searchFilter.order_dir);
+                string orderBy = SanitizeIdentifier(searchFilter.order_by);
+                if (!String.IsNullOrEmpty(orderBy))
+                    order = " ORDER BY " + orderBy + " " + SanitizeIdentifier(searchFilter.order_dir);
 
                 string library_id = EscapeSql(Convert.ToString(searchFilter.library_id));
 
