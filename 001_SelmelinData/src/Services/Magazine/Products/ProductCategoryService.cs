@@ -199,7 +199,7 @@ namespace SELMELIN.Data.Services.Magazine.Products
         {
             try
             {
-                var res = productCategoryAttachmentRepo.GetData("is_deleted is not true and product_category_id=" + product_category_id, null).OrderByDescending(a => a.id).FirstOrDefault();
+                var res = productCategoryAttachmentRepo.GetData("id = (select max(id) from mag_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")", null).FirstOrDefault();
 
                 if (res != null)
                 {
@@ -230,7 +230,7 @@ namespace SELMELIN.Data.Services.Magazine.Products
         {
             try
             {
-                var res = productCategoryAttachmentRepo.GetData("is_deleted is not true and product_category_id=" + product_category_id, null).OrderByDescending(a => a.id).FirstOrDefault();
+                var res = productCategoryAttachmentRepo.GetData("id = (select max(id) from mag_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")", null).FirstOrDefault();
                 if (res != null)
                 {
                     return res.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(res.file_data) : "";

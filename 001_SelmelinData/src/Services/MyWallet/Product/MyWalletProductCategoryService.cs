@@ -219,7 +219,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("is_deleted is not true and product_category_id=" + product_category_id).OrderByDescending(a => a.id).FirstOrDefault();
+                 var query = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
 
                  if (query != null)
                  {
@@ -249,7 +249,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("is_deleted is not true and product_category_id=" + product_category_id).OrderByDescending(a => a.id).FirstOrDefault();
+                 var query = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
 
                  if (query != null)
                  {

@@ -216,7 +216,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
             try
             {
                 // The filter has no company condition; the latest attachment not deleted is used.
-                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("is_deleted is not true and product_category_id=", product_category_id)).OrderByDescending(a => a.id).FirstOrDefault();
+                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=", product_category_id, ")")).FirstOrDefault();
                 if (productCategoryAttachment != null)
                 {
                     MemoryStream ms = new MemoryStream();
@@ -244,7 +244,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             try
             {
-                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("is_deleted is not true and product_category_id=", product_category_id)).OrderByDescending(a => a.id).FirstOrDefault();
+                MyWalletProductCategoryAttachment productCategoryAttachment = productCategoryAttachmentRepo.GetData(string.Concat("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=", product_category_id, ")")).FirstOrDefault();
                 if (productCategoryAttachment != null)
                 {
                     if (productCategoryAttachment.file_data != null)
