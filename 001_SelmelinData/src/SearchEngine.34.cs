@@ -89,7 +89,7 @@ namespace SELMELIN.Data
                 List<HomePage> advanceFilterData = this.db.Database.SqlQuery<HomePage>("select * from mobile_app_home_page_view where is_deleted = false and company_id = " + fet, parameters.ToArray()).ToList();
 
                 //Count Get
-                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from mobile_app_home_page_view where is_deleted = false and company_id = " + sqlCount, parameters.Select(p => (object)new NpgsqlParameter(((NpgsqlParameter)p).ParameterName, ((NpgsqlParameter)p).Value)).ToArray()).ToList()[0];
+                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from mobile_app_home_page_view where is_deleted = false and company_id = " + sqlCount, parameters.Select(p => (object)((NpgsqlParameter)p).Clone()).ToArray()).ToList()[0];
 
                 //Pagging
 
@@ -211,7 +211,7 @@ namespace SELMELIN.Data
                 List<Gifts> advanceFilterData = this.db.Database.SqlQuery<Gifts>("select * from marketplace_gift_view where is_deleted = false and company_id = " + fet, parameters.ToArray()).ToList();
 
                 //Count Get
-                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from marketplace_gift_view where is_deleted = false and company_id = " + sqlCount, parameters.Select(p => (object)new NpgsqlParameter(((NpgsqlParameter)p).ParameterName, ((NpgsqlParameter)p).Value)).ToArray()).ToList()[0];
+                Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from marketplace_gift_view where is_deleted = false and company_id = " + sqlCount, parameters.Select(p => (object)((NpgsqlParameter)p).Clone()).ToArray()).ToList()[0];
 
                 //Pagging
 
