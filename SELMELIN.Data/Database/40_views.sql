@@ -2,7 +2,7 @@
 -- Views the code reads. Where the code does not show how a view is built, it selects the
 -- columns that its base table has and gives the others as typed nulls.
 
--- map:002_SELMELINPOCOs/src/CompanyLoginsViewMap.cs
+-- map:SELMELIN.POCOs/src/CompanyLoginsViewMap.cs
 create view activity_log_logins_view as
 select b.last_name,
        b.first_name,
@@ -21,7 +21,7 @@ join company_people p on p.person_id = b.person_id
 left join lateral (select cs.store_code, cs.description from company_store_users u join company_stores cs on cs.store_id = u.store_id
                    where u.user_id = b.person_id and u.company_id = p.company_id order by cs.store_code limit 1) s on true;
 
--- map:002_SELMELINPOCOs/src/TargetSubmitAdminViewMap.cs
+-- map:SELMELIN.POCOs/src/TargetSubmitAdminViewMap.cs
 create view activity_log_target_submits_view as
 select distinct on (s.store, s.trndate::date)
        b.last_name,
@@ -36,7 +36,7 @@ left join person b on b.person_id = s.target_set_person
 where s.target_set_person_date is not null
 order by s.store, s.trndate::date, s.target_set_person_date desc;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/LoginLogRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyTaskList/LoginLogRepository.cs
 create view app_login_log_view as
 select b.id,
        b.ms_response,
@@ -52,7 +52,7 @@ select b.id,
 from app_login_log b
 left join person p on p.person_id = b.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Assign_CAT_To_Entities_Repository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/Assign_CAT_To_Entities_Repository.cs
 create view assign_cat_to_entities_view as
 select b.id,
        b.assignment_title,
@@ -84,7 +84,7 @@ select b.id,
 from cat_assign_cat_to_entities b
 left join cat_setting c on c.id = b.cat_to_assign;
 
--- sql:001_SelmelinData/src/PersonManager.9.cs
+-- sql:SELMELIN.Data/src/PersonManager.9.cs
 create view bridge_exclusion_with_type as
 select b.employee_code,
        b.exclucion_type,
@@ -100,7 +100,7 @@ join person_company_role r on r.role_id = b.object_id and r.company_id = b.compa
 join person p on p.person_id = r.person_id
 where b.exclucion_type = 2 and p.employee_code is not null;
 
--- map:002_SELMELINPOCOs/src/Campaign/CampaignTaskViewMap.cs
+-- map:SELMELIN.POCOs/src/Campaign/CampaignTaskViewMap.cs
 create view campaign_person_view as
 select b.task_id,
        b.company_id,
@@ -122,7 +122,7 @@ select b.task_id,
        (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.person_id) as full_name
 from campaign_task b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATGroup_A_Repository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATGroup_B_Repository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATGroup_C_Repository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATGroup_A_Repository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATGroup_B_Repository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATGroup_C_Repository.cs
 -- The CAT tests (cat_setting, where CATSettingRepository.UpsertCAT saves them) with the question groups they use, so
 -- deleting a group that a test not deleted uses is refused; the C group repository reads its column as cat_group__c.
 create view cat as
@@ -133,7 +133,7 @@ select b.id,
        b.cat_group_c as cat_group__c
 from cat_setting b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswerDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATAnswerDetailsRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATAnswersRepository.cs
 create view cat_answer_details_view as
 select b.id,
        b.id as answer,
@@ -157,7 +157,7 @@ select b.id,
 from cat_answer b
 left join person p on p.person_id = b.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATAnswersRepository.cs
 create view cat_answer_view as
 select b.id,
        b.id as cat_id,
@@ -186,7 +186,7 @@ select b.id,
        null::boolean as is_ticked
 from cat_setting b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATAnswersRepositoryHistory.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATAnswersRepositoryHistory.cs
 create view cat_answer_view_history as
 select a.id,
        a.cat_setting_id as cat_id,
@@ -217,7 +217,7 @@ select a.id,
 from cat_answer a
 join cat_setting b on b.id = a.cat_setting_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/QuestionLibraryRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/QuestionLibraryRepository.cs
 create view cat_question_library_view as
 select b.id,
        b.title,
@@ -246,7 +246,7 @@ select b.id,
        (select count(*) from cat_question_add_library l where l.library_id = b.id and l.is_deleted is not true)::integer as library_count
 from cat_question_library b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATQuestionRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATQuestionRepository.cs
 create view cat_question_view as
 select b.id,
        b.que_description,
@@ -288,7 +288,7 @@ select b.id,
        b.store_item
 from cat_question b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/CATSettingRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/CATSettingRepository.cs
 create view cat_setting_view as
 select b.id,
        b.title,
@@ -332,7 +332,7 @@ select b.id,
        b.is_deleted
 from cat_setting b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CAT/Temp_CATQuestionRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CAT/Temp_CATQuestionRepository.cs
 create view cat_temp_question_view as
 select b.id,
        b.que_description,
@@ -371,7 +371,7 @@ select b.id,
        b.choices_flag
 from cat_temp_question b;
 
--- map:002_SELMELINPOCOs/src/Company/CompanyNoWorkDays.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
+-- map:SELMELIN.POCOs/src/Company/CompanyNoWorkDays.cs, sql:SELMELIN.Data/src/CompanyManager.9.cs
 create view company_noworkdays_view as
 select b.date,
        to_char(b.date, 'DD/MM/YYYY') as date_string,
@@ -379,7 +379,7 @@ select b.date,
        b.company_id
 from company_noworkdays b;
 
--- map:002_SELMELINPOCOs/src/RalreTroParamViewMap.cs
+-- map:SELMELIN.POCOs/src/RalreTroParamViewMap.cs
 create view company_oil_params_view as
 select b.param_id,
        (select x.port_description from company_ports x where x.port_id = b.port_id) as port_description,
@@ -392,7 +392,7 @@ select b.param_id,
        b.enabled
 from company_oil_param b;
 
--- map:002_SELMELINPOCOs/src/CompanyPoiAnswerHeader.cs
+-- map:SELMELIN.POCOs/src/CompanyPoiAnswerHeader.cs
 create view company_poi_answer_header_view as
 select b.questionnaire_id,
        (select q.title from questionnaire q where q.questionnaire_id = b.questionnaire_id) as title,
@@ -406,7 +406,7 @@ select b.questionnaire_id,
        b.is_deleted
 from questionnaire_answer b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/CompanyPoiRepository.cs, map:002_SELMELINPOCOs/src/PoiDetail.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/CompanyPoiRepository.cs, map:SELMELIN.POCOs/src/PoiDetail.cs
 create view company_poi_detail_view as
 select b.id,
        b.company_id,
@@ -458,7 +458,7 @@ select b.id,
        b.postal_code
 from company_poi b;
 
--- map:002_SELMELINPOCOs/src/RalreTroArchiveViewPOCO.cs, map:002_SELMELINPOCOs/src/RalreTroFuelPriceMap.cs
+-- map:SELMELIN.POCOs/src/RalreTroArchiveViewPOCO.cs, map:SELMELIN.POCOs/src/RalreTroFuelPriceMap.cs
 create view company_ralretro_archive_view as
 select b.reference_date,
        b.rule_code,
@@ -476,7 +476,7 @@ select b.reference_date,
        b.mgo_01_ld_price
 from company_ralretro_archive b;
 
--- map:002_SELMELINPOCOs/src/Company/CompanyStoreAreaStoresWithCompany.cs
+-- map:SELMELIN.POCOs/src/Company/CompanyStoreAreaStoresWithCompany.cs
 create view company_store_area_store_view as
 select b.store_area_id,
        b.store_id,
@@ -487,7 +487,7 @@ select b.store_area_id,
        (select a.company_id from company_store_area a where a.store_area_id = b.store_area_id) as company_id
 from company_store_area_stores b;
 
--- map:002_SELMELINPOCOs/src/Company/StoreArea.cs
+-- map:SELMELIN.POCOs/src/Company/StoreArea.cs
 create view company_store_area_view as
 select b.store_area_id,
        b.company_id,
@@ -502,7 +502,7 @@ select b.store_area_id,
        (select string_agg(s.description, ', ' order by s.store_code) from company_store_area_stores x join company_stores s on s.store_id = x.store_id where x.store_area_id = b.store_area_id) as teams_descriptions
 from company_store_area b;
 
--- map:002_SELMELINPOCOs/src/Company/CompanyStoreGroup.cs
+-- map:SELMELIN.POCOs/src/Company/CompanyStoreGroup.cs
 create view company_store_group_view as
 select b.store_group_id,
        b.company_id,
@@ -517,7 +517,7 @@ select b.store_group_id,
        (select string_agg(s.description, ', ' order by s.store_code) from company_store_group_stores x join company_stores s on s.store_id = x.store_id where x.store_group_id = b.store_group_id) as teams_descriptions
 from company_store_group b;
 
--- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHours.cs
+-- map:SELMELIN.POCOs/src/CompanyStoreOperatingHours.cs
 create view company_store_operating_hours_area_view as
 select b.table_id,
        a.store_area_id,
@@ -537,7 +537,7 @@ select b.table_id,
 from company_store_operating_hours b
 left join company_store_area_stores a on a.store_id = b.store_id;
 
--- map:002_SELMELINPOCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:001_SelmelinData/src/CompanyManager.9.cs
+-- map:SELMELIN.POCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:SELMELIN.Data/src/CompanyManager.9.cs
 create view company_store_operating_hours_view as
 select (select s.store_code from company_stores s where s.store_id = b.store_id) as store_code,
        to_char(b.operating_date, 'DD/MM/YYYY') as operating_date_string,
@@ -550,7 +550,7 @@ select (select s.store_code from company_stores s where s.store_id = b.store_id)
 from company_store_operating_hours b
 left join company_store_area_stores a on a.store_id = b.store_id;
 
--- map:002_SELMELINPOCOs/src/CompanyPOCOs.cs
+-- map:SELMELIN.POCOs/src/CompanyPOCOs.cs
 create view company_store_view as
 select b.store_id,
        b.company_id,
@@ -569,7 +569,7 @@ select b.store_id,
 from company_stores b
 left join company_store_group_stores g on g.store_id = b.store_id;
 
--- dapper:001_SelmelinData/src/TeamWallPostCommentViewRepo.cs
+-- dapper:SELMELIN.Data/src/TeamWallPostCommentViewRepo.cs
 create view company_store_wall_post_comment_view as
 select b.comment_id,
        b.comment,
@@ -584,7 +584,7 @@ select b.comment_id,
        b.is_deleted
 from company_store_wall_post_comment b;
 
--- dapper:001_SelmelinData/src/TeamWallPostViewRepo.cs
+-- dapper:SELMELIN.Data/src/TeamWallPostViewRepo.cs
 create view company_store_wall_post_view as
 select b.post_id,
        b.team_id,
@@ -605,7 +605,7 @@ select b.post_id,
        b.is_deleted
 from company_store_wall_post b;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs
 create view company_task_action_store_data_view as
 select lpad(t.task_id::text, 8, '0') as "TaskCode",
        t.title as "TaskTitle",
@@ -641,7 +641,7 @@ join task_action_header h on h.task_action_id = t.task_action_header_id
 left join company_stores s on s.store_id = t.store_id
 left join company_department d on d.id = t.department;
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.2.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
 create view company_task_assignee_full as
 select b.task_id,
        b.record_id,
@@ -671,7 +671,7 @@ left join lateral (select pi.image_thumbnail from person_image pi where pi.perso
 left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
                    where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
 create view company_task_back_full as
 select t.questionnaire_id,
        t.task_id,
@@ -728,7 +728,7 @@ left join task_action_header h on h.task_action_id = t.task_action_header_id
 left join company_cron_schedule cs on cs.schedule_id = h.recurrence_schedule
 left join questionnaire q on q.questionnaire_id = t.questionnaire_id;
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
 create view company_task_comment_full as
 select c.record_id,
        c.task_id,
@@ -749,7 +749,7 @@ from company_task_comment c
 left join person p on p.person_id = c.person_id
 left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = c.person_id order by pi.image_id desc limit 1) i on true;
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
 create view company_task_eligible_assignee_full as
 select b.record_id,
        b.task_id,
@@ -774,7 +774,7 @@ left join lateral (select pi.image_thumbnail from person_image pi where pi.perso
 left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
                    where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs
 create view company_task_history_full as
 select h.record_id,
        h.task_id,
@@ -790,7 +790,7 @@ from company_task_history h
 left join person p on p.person_id = h.person_id
 left join sys_mytask_action_type t on t.action_id = h.action_type;
 
--- dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.8.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.cs, validate
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.8.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.cs, validate
 create view company_task_view as
 select b.task_action_header_id,
        b.task_id,
@@ -842,7 +842,7 @@ select b.task_action_header_id,
        b.create_date
 from company_task b;
 
--- sql:001_SelmelinData/src/CompanyManager.17.cs
+-- sql:SELMELIN.Data/src/CompanyManager.17.cs
 create view company_team_wall_profile_view as
 select b.store_code,
        b.description as store_description,
@@ -859,7 +859,7 @@ left join lateral (select datefrom, dateto from company_fiscal_periods f
                    order by f.period_id desc limit 1) q on true
 group by b.store_id, b.store_code, b.description, b.company_id, q.datefrom, q.dateto;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/TicketAssigneeRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/TicketAssigneeRepository.cs
 create view company_ticket_assignee_view as
 select b.ticket_id,
        b.company_id,
@@ -875,7 +875,7 @@ select b.ticket_id,
 from company_ticket_assignee b
 left join person p on p.person_id = b.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/TicketConversationRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TicketConversationRepository.cs
 create view company_ticket_conversation_view as
 select b.is_deleted,
        b.ticket_id,
@@ -894,7 +894,7 @@ select b.is_deleted,
 from company_ticket_conversation b
 left join person p on p.person_id = b.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/TicketRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/TicketRepository.cs
 create view company_ticket_detail_view as
 select t.ticket_id,
        t.company_id,
@@ -935,7 +935,7 @@ left join company_ticket_status cs on cs.custom_status_id = t.status
 left join lateral (select x.person_id from company_ticket_assignee x where x.ticket_id = t.ticket_id order by x.record_id limit 1) a on true
 left join person pa on pa.person_id = a.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs, dapper:001_SelmelinData/src/TicketParamsRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/SearchTicketRepository.cs, dapper:SELMELIN.Data/src/TicketParamsRepository.cs
 create view company_ticket_params_view as
 select (select m.title from master_list_item m where m.id = b.master_list_parametre_1) as master_list_title_1,
        (select m.title from master_list_item m where m.id = b.master_list_parametre_2) as master_list_title_2,
@@ -1005,7 +1005,7 @@ select (select m.title from master_list_item m where m.id = b.master_list_parame
        b.last_user
 from company_ticket_params b;
 
--- map:002_SELMELINPOCOs/src/CompanyUsersMobileDevices.cs
+-- map:SELMELIN.POCOs/src/CompanyUsersMobileDevices.cs
 create view companyusersmobiledevicessearch as
 select d.table_id,
        d.person_id,
@@ -1024,7 +1024,7 @@ select d.table_id,
 from company_user_mobile_devices d
 left join person p on p.person_id = d.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, sql:001_SelmelinData/src/PersonManager.2.cs, sql:001_SelmelinData/src/listManager.12.cs, sql:001_SelmelinData/src/listManager.13.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionDetailsRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs, sql:SELMELIN.Data/src/PersonManager.2.cs, sql:SELMELIN.Data/src/listManager.12.cs, sql:SELMELIN.Data/src/listManager.13.cs
 create view eligible_mytasks_targets as
 select r.description as role_description,
        su.role_id,
@@ -1047,7 +1047,7 @@ join company_stores s on s.store_id = su.store_id
 join company_role r on r.role_id = su.role_id
 left join company_store_area a on a.store_area_id = (select min(x.store_area_id) from company_store_area_stores x where x.store_id = su.store_id);
 
--- dapper:001_SelmelinData/src/EreceiptsRepo.cs
+-- dapper:SELMELIN.Data/src/EreceiptsRepo.cs
 create view ereceipt_view as
 select r.e_receipt_id,
        r.e_receipt_doc_num::text as doc_number,
@@ -1062,7 +1062,7 @@ select r.e_receipt_id,
        r.is_deleted
 from e_receipt r;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionFlightplanRepository.cs
 create view flightplan_per_month_export_v1_view as
 select b.company_id,
        b.start_date,
@@ -1081,14 +1081,14 @@ select b.company_id,
 from task_action_header b
 left join (select distinct task_action_header_id, store_id from company_task) t on t.task_action_header_id = b.task_action_id;
 
--- map:002_SELMELINPOCOs/src/Tasks/TaskActionOverviewViews.cs
+-- map:SELMELIN.POCOs/src/Tasks/TaskActionOverviewViews.cs
 create view gk_approvals_view as
 select b.task_action_id,
        b.company_id
 from task_action_header b
 where b.status = 20;
 
--- map:002_SELMELINPOCOs/src/GoogleReviewsMap.cs
+-- map:SELMELIN.POCOs/src/GoogleReviewsMap.cs
 create view google_place_reviews_view as
 select b.image,
        b.name,
@@ -1100,7 +1100,7 @@ select b.image,
        b.placeid
 from google_reviews b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyRewardItemRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyRewardItemViewRepository.cs, sql:001_SelmelinData/src/Services/LoyaltyService.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/LoyaltyRewardItemRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/LoyaltyRewardItemViewRepository.cs, sql:SELMELIN.Data/src/Services/LoyaltyService.cs
 create view loyalty_reward_item_view as
 select b.reward_item_id,
        b.code,
@@ -1120,7 +1120,7 @@ select b.reward_item_id,
        (select trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) from person p where p.person_id = b.last_user) as last_user_description
 from loyalty_reward_item b;
 
--- dapper:001_SelmelinData/src/LoyaltyRewardRequestViewRepository.cs
+-- dapper:SELMELIN.Data/src/LoyaltyRewardRequestViewRepository.cs
 create view loyalty_reward_request_view as
 select b.reward_request_id,
        b.loyalty_id,
@@ -1149,7 +1149,7 @@ left join loyalty_reward_item i on i.reward_item_id = b.reward_item_id
 left join person p on p.person_id = b.person_id
 left join lateral (select e.* from loyalty_user_entry_form e where e.loyalty_id = b.loyalty_id and e.company_id = b.company_id order by e.form_id desc limit 1) f on true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyTransactionRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/LoyaltyTransactionRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
 create view loyalty_transaction_view as
 select b.person_id,
        b.company_id,
@@ -1165,7 +1165,7 @@ select b.person_id,
        b.transaction_type
 from loyalty_transaction b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/LoyaltyUserAccountRepository.cs
 create view loyalty_user_profile as
 select lp.loyalty_code as loyalty_id,
        p.username,
@@ -1190,7 +1190,7 @@ join person p on p.person_id = lp.person_id
 join company_people cp on cp.person_id = lp.person_id
 left join lateral (select e.* from loyalty_user_entry_form e where e.loyalty_id = lp.loyalty_code and e.company_id = cp.company_id order by e.form_id desc limit 1) f on true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleCommentRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/ArticleCommentRepository.cs
 create view mag_article_comments_view as
 select c.id,
        c.article_id,
@@ -1218,7 +1218,7 @@ left join mag_article_category ac on ac.id = a.category_id
 left join person p on p.person_id = c.create_user
 left join lateral (select i.image_thumbnail from person_image i where i.person_id = c.create_user order by i.image_id desc limit 1) pi on true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/ArticleRepository.cs
 create view mag_article_view as
 select b.id,
        b.title,
@@ -1244,7 +1244,7 @@ select b.id,
        b.reward_for_shearing
 from mag_article b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/Magazine/SearchCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/ArticleCategoryRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/SearchCategoryRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs
 create view mag_category_view as
 select b.id,
        b.parent_id,
@@ -1278,7 +1278,7 @@ select b.id,
        b.widget_id
 from mag_article_category b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/EventCategoryRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/EventCategoryRepository.cs
 create view mag_event_category_view as
 select b.id,
        b.parent_id,
@@ -1300,7 +1300,7 @@ select b.id,
        null::integer as widget_id
 from mag_event_category b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventRequestRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/Event/EventRequestRepository.cs
 create view mag_event_request_view as
 select b.id,
        b.title,
@@ -1323,7 +1323,7 @@ select b.id,
        b.minute
 from mag_event_request b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/MagEventRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/Event/MagEventRepository.cs
 create view mag_event_view as
 select b.id,
        b.event_category_id,
@@ -1359,7 +1359,7 @@ select b.id,
        null::text as activedesc
 from mag_event b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/ArticleRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/ArticleRepository.cs
 create view mag_favorite_article_view as
 select f.person_id,
        f.company_id,
@@ -1399,7 +1399,7 @@ left join mag_article_category ac on ac.id = a.category_id
 left join lateral (select m.file_data from mag_article_attachment m where m.article_id = a.id and m.flag = 10 order by m.id limit 1) im on true
 where a.is_deleted is not true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/ItemCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketplaceCategoryRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Marketplacenew/ItemCategoryRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/Product/MarketplaceCategoryRepository.cs
 create view mag_item_category_view as
 select b.id,
        b.parent_id,
@@ -1420,7 +1420,7 @@ select b.id,
        b.rendering_layout_template_id
 from marketplace_category b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MemberGroupRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/MemberGroupRepository.cs
 create view mag_member_group_view as
 select b.id,
        b.title,
@@ -1435,7 +1435,7 @@ select b.id,
        b.is_deleted
 from mag_member_group b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MemberRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/MemberRepository.cs
 create view mag_member_view as
 select b.person_id,
        b.username,
@@ -1450,7 +1450,7 @@ select b.person_id,
 from company_people cp
 join person b on b.person_id = cp.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/MyProductMemberSegmentRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/MyProductMemberSegmentRepository.cs
 create view mag_my_product_member_segment_member_view as
 select b.person_id as member_id,
        cp.company_id,
@@ -1465,7 +1465,7 @@ select b.person_id as member_id,
 from company_people cp
 join person b on b.person_id = cp.person_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationBatchRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/NotificationBatchRepository.cs
 create view mag_notification_batch_view as
 select b.id,
        b.title,
@@ -1491,7 +1491,7 @@ select b.id,
        (select z.description from sys_timezones z where z.timezone_id = b.timezone_id) as timezone_name
 from mag_notification_batch b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/NotificationTargetAudienceRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/NotificationTargetAudienceRepository.cs
 create view mag_notification_target_audience_view as
 select b.company_id,
        b.notification_id,
@@ -1508,7 +1508,7 @@ select b.company_id,
        b.last_user
 from mag_notification_target_audience b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Products/ProductCategoryRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/Products/ProductCategoryRepository.cs
 create view mag_product_category_view as
 select b.id,
        b.parent_id,
@@ -1530,7 +1530,7 @@ select b.id,
        b.widget_id
 from mag_product_category b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/SearchCategoryRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/SearchCategoryRepository.cs
 create view mag_search_category_view as
 select b.id,
        b.parent_id,
@@ -1552,7 +1552,7 @@ select b.id,
        b.rendering_layout_template_id
 from mag_search_category b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/SearchItemRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/SearchItemRepository.cs
 create view mag_search_item_view as
 select b.id,
        b.search_category_id,
@@ -1570,7 +1570,7 @@ select b.id,
        case b.entity_type_id when 1 then (select a.title from mag_article a where a.id = b.entity_id) end as entity_name
 from mag_search_item b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/MarketplaceOrderRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Marketplacenew/MarketplaceOrderRepository.cs
 create view market_place_order_view as
 select b.id,
        b.order_code,
@@ -1611,7 +1611,7 @@ select b.id,
        b.item_id
 from market_place_order b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, sql:SELMELIN.Data/src/SearchEngine.34.cs
 create view marketplace_gift_view as
 select b.id,
        b.name,
@@ -1635,7 +1635,7 @@ left join mywallet_reward_type_header r on r.id = b.reward_type_id
 left join lateral (select id, file_data from marketplace_gift_attachment
                    where gift_id = b.id order by id desc limit 1) a on true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MarketPlaceSubFamilyRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/Product/MarketPlaceSubFamilyRepository.cs
 create view marketplace_item_subfamily_view as
 select b.id,
        b.title,
@@ -1652,7 +1652,7 @@ select b.id,
        b.id as value
 from marketplace_item_subfamily b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
 create view marketplace_item_view as
 select b.id,
        b.title,
@@ -1715,7 +1715,7 @@ from marketplace_item_master b
 left join lateral (select d.initial_price, d.reward_value, d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
                       and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) pl on true;
 
--- sql:001_SelmelinData/src/SearchEngine.35.cs (the items grid filtered by category): an item once for each category
+-- sql:SELMELIN.Data/src/SearchEngine.35.cs (the items grid filtered by category): an item once for each category
 -- it is in (marketplace_item_multiple_category), under that category.
 create view marketplace_item_multiple_category_view as
 select v.id, v.title, v.barcode, v.item_full_title, v.description, v.item_group_id, v.item_family_id, v.item_subfamily_id,
@@ -1731,7 +1731,7 @@ select v.id, v.title, v.barcode, v.item_full_title, v.description, v.item_group_
 from marketplace_item_view v
 join marketplace_item_multiple_category c on c.item_id = v.id and c.company_id = v.company_id and coalesce(c.is_deleted, false) = false;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MarketPlaceItem/MarketPlaceItemRepository.cs
 create view marketplace_new_item_view as
 select b.id,
        b.company_id,
@@ -1795,7 +1795,7 @@ select b.id,
           and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as price_list_value
 from marketplace_item_master b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs, sql:001_SelmelinData/src/SearchEngine.34.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs, sql:SELMELIN.Data/src/SearchEngine.34.cs
 create view mobile_app_home_page_view as
 select b.id,
        b.title,
@@ -1818,7 +1818,7 @@ from mobile_app_home_page_master b
 left join lateral (select file_data from mobile_app_home_page_attachement
                    where mobile_app_home_page_master_id = b.id order by id desc limit 1) a on true;
 
--- sql:001_SelmelinData/src/QuestionnaireManager.32.cs
+-- sql:SELMELIN.Data/src/QuestionnaireManager.32.cs
 create view mobile_user_targeted_questionnaires as
 select distinct su.user_id as person_id,
        q.questionnaire_id
@@ -1833,7 +1833,7 @@ where (coalesce(q.target, '') <> '' or coalesce(q.target_stores, '') <> '')
        or 's_' || su.store_id = any (string_to_array(q.target_stores, ','))
        or exists (select 1 from company_store_group_stores g where g.store_id = su.store_id and 'd_' || g.store_group_id = any (string_to_array(q.target_stores, ','))));
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MobileApp/BackgroundNotificationTargetAudienceRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MobileApp/BackgroundNotificationTargetAudienceRepository.cs
 create view mobileapp_background_notification_target_audience_view as
 select b.company_id,
        b.background_notification_id,
@@ -1850,7 +1850,7 @@ select b.company_id,
        b.last_user
 from mobileapp_background_notification_target_audience b;
 
--- dapper:001_SelmelinData/src/Repositories/CompanyReminderRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/CompanyReminderRepository.cs
 create view mytasks_reminders_view as
 select b.company_id,
        b.is_deleted,
@@ -1869,7 +1869,7 @@ select b.company_id,
        b.type
 from company_reminder b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs
 create view mywallet_account_view as
 select b.id,
        b.user_id,
@@ -1884,7 +1884,7 @@ select b.id,
        (select p.username from person p where p.person_id = b.user_id) as username
 from mywallet_account b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceCurrentRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceRepo
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/Mywalletentries/AccountRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceCurrentRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/RewardTransaction/WalletBalanceRepo
 create view mywallet_balance_view as
 select b.balance_value,
        b.id,
@@ -1913,7 +1913,7 @@ select b.balance_value,
        (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name
 from mywallet_balance b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/MyWalletEntriesRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/MyWalletEntriesRepository.cs
 create view mywallet_entries_view as
 select b.id,
        b.action_id as action_id_id,
@@ -1940,7 +1940,7 @@ from mywallet_entries b
 left join lateral (select x.id, x.target_name, x.type, x.order_no from mywallet_entries_targets x
                    where x.mywallet_entries_id = b.id and x.is_deleted is not true order by x.order_no, x.id limit 1) t on true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/PriceList/PriceListHeaderRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/PriceList/PriceListHeaderRepository.cs
 create view mywallet_pricelists_header_view as
 select b.id,
        b.pricelist_description,
@@ -1960,7 +1960,7 @@ select b.id,
        b.default_price
 from mywallet_pricelists_header b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/MyWalletProductCategoryRepository.cs, dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/Product/ProductVersion/MyWalletProductCategoryRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/Product/MyWalletProductCategoryRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/Product/ProductVersion/MyWalletProductCategoryRepository.cs
 create view mywallet_product_category_view as
 select b.id,
        b.parent_id,
@@ -1982,7 +1982,7 @@ select b.id,
        b.widget_id
 from mywallet_product_category b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTransaction/RewardTransactionHeaderRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/RewardTransaction/RewardTransactionHeaderRepository.cs
 create view mywallet_reward_transaction_view as
 select b.id,
        b.poi_id,
@@ -2001,7 +2001,7 @@ select b.id,
        (select m.name from mobile_app_poi m where m.id = b.poi_id) as poi_name
 from mywallet_reward_trans_header b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/RewardTypeRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/RewardTypeRepository.cs
 create view mywallet_reward_type_view as
 select b.id,
        b.title,
@@ -2030,7 +2030,7 @@ from mywallet_reward_type_header b
 left join lateral (select x.id, x.from_date, x.to_date, x.weight_vs_money, x.mandatory_equiv from mywallet_reward_type_detail x
                    where x.mywallet_reward_type_header_id = b.id and x.is_deleted is not true order by x.id desc limit 1) d on true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyWallet/SmartControlruleViewRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyWallet/SmartControlruleViewRepository.cs
 create view mywallet_smart_control_rule_view as
 select b.id,
        b.title,
@@ -2058,7 +2058,7 @@ select b.id,
        b.module
 from mywallet_smart_control_rule b;
 
--- map:002_SELMELINPOCOs/src/Profile/PersonBridgeExclusion.cs
+-- map:SELMELIN.POCOs/src/Profile/PersonBridgeExclusion.cs
 create view person_bridge_exclusion_view as
 select b.person_bridge_exclusion_id,
        b.object_id,
@@ -2076,7 +2076,7 @@ from person_bridge_exclusion b
 left join person p on b.exclucion_type = 1 and p.person_id = b.object_id
 left join company_role r on b.exclucion_type = 2 and r.role_id = b.object_id;
 
--- sql:001_SelmelinData/src/CompanyManager.22.cs
+-- sql:SELMELIN.Data/src/CompanyManager.22.cs
 create view person_company_attribute_records as
 select b.person_id,
        b.company_id,
@@ -2088,7 +2088,7 @@ select b.person_id,
        b.last_user
 from person_company_attribute b;
 
--- sql:001_SelmelinData/src/CompanyManager.22.cs
+-- sql:SELMELIN.Data/src/CompanyManager.22.cs
 create view person_company_store_attribute_records as
 select s.company_id,
        b.store_id,
@@ -2104,7 +2104,7 @@ select s.company_id,
 from company_store_profile b
 join company_stores s on s.store_id = b.store_id;
 
--- map:002_SELMELINPOCOs/src/Shift/PersonShiftView.cs
+-- map:SELMELIN.POCOs/src/Shift/PersonShiftView.cs
 create view person_shift_view as
 select b.shift_person_id,
        b.person_id,
@@ -2119,7 +2119,7 @@ select b.shift_person_id,
 from person_shift b
 left join person p on p.person_id = b.person_id;
 
--- map:002_SELMELINPOCOs/src/PoiGroupPoiViewMap.cs
+-- map:SELMELIN.POCOs/src/PoiGroupPoiViewMap.cs
 create view poi_group_poi_view as
 select b.company_group_poi_detail_id,
        b.poi_id,
@@ -2131,7 +2131,7 @@ select b.company_group_poi_detail_id,
        b.is_deleted
 from company_group_poi_detail b;
 
--- map:002_SELMELINPOCOs/src/PoiGroupUserViewMap.cs
+-- map:SELMELIN.POCOs/src/PoiGroupUserViewMap.cs
 create view poi_group_user_view as
 select u.company_group_poi_user,
        u.user_id,
@@ -2146,7 +2146,7 @@ select u.company_group_poi_user,
 from company_group_poi_user u
 join person b on b.person_id = u.user_id;
 
--- sql:001_SelmelinData/src/QuestionnaireManager.31.cs
+-- sql:SELMELIN.Data/src/QuestionnaireManager.31.cs
 -- One row per evaluatee logged for an answer of a task, with the answer's dates and points.
 create view questionnaire_answer_team_pvr_evals as
 select l.task_id,
@@ -2161,7 +2161,7 @@ select l.task_id,
 from questionnaire_answer_team_pvr_log l
 join questionnaire_answer qa on qa.questionnaire_answer_id = l.quest_answer_id;
 
--- map:002_SELMELINPOCOs/src/QuestionnaireAnswersToExcell.cs
+-- map:SELMELIN.POCOs/src/QuestionnaireAnswersToExcell.cs
 -- One row per answer detail of a question of an answer sheet, with its questionnaire, section,
 -- question, choice, store, person, role and POI.
 create view questionnaire_answers_info as
@@ -2227,7 +2227,7 @@ left join company_store_users su on su.store_id = qa.store_id and su.company_id 
 left join company_role r on r.role_id = su.role_id and r.company_id = qa.company_id
 left join company_poi poi on poi.id = qa.poi_id;
 
--- sql:001_SelmelinData/src/QuestionnaireManager.17.cs
+-- sql:SELMELIN.Data/src/QuestionnaireManager.17.cs
 create view questionnaire_pool_view as
 select b.questionnaire_pool_id,
        b.title,
@@ -2243,7 +2243,7 @@ select b.questionnaire_pool_id,
        null::boolean as isvalid
 from questionnaire_pool b;
 
--- map:002_SELMELINPOCOs/src/QuestionnaireSectionDTO.cs
+-- map:SELMELIN.POCOs/src/QuestionnaireSectionDTO.cs
 create view questionnaire_section_view as
 select b.create_user,
        b.create_date,
@@ -2270,7 +2270,7 @@ select b.create_user,
        b.render_type
 from questionnaire_section b;
 
--- dapper:001_SelmelinData/src/Repositories/ScorecardManagementRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/ScorecardManagementRepository.cs
 create view scnf_scorecard_kpi_scale_item_view as
 select b.company_id,
        b.scorecard_kpi_id,
@@ -2292,7 +2292,7 @@ select b.company_id,
        b.last_update
 from scn_scorecard_kpi_scale_item b;
 
--- map:002_SELMELINPOCOs/src/KpiConstraint.cs
+-- map:SELMELIN.POCOs/src/KpiConstraint.cs
 create view score_scale_constraints_view as
 select b.maxpoints,
        b.minpoints,
@@ -2306,13 +2306,13 @@ select b.maxpoints,
 from score_scorecard_kpi_constraint b
 left join score_scorecard_kpi_scales s on s.kpi_id = b.kpi_id;
 
--- map:002_SELMELINPOCOs/src/ScorecardFiscalPeriod.cs
+-- map:SELMELIN.POCOs/src/ScorecardFiscalPeriod.cs
 create view score_timedata_view as
 select case when b.datefrom <= now() and b.dateto >= now() then 1 else 0 end as is_default,
        b.period_code as my_fiscal_period_name
 from company_fiscal_periods b;
 
--- map:002_SELMELINPOCOs/src/SearchTargetHintRule.cs
+-- map:SELMELIN.POCOs/src/SearchTargetHintRule.cs
 create view search_company_store_target_hint_rules as
 select b.rule_id,
        b.date_from,
@@ -2330,7 +2330,7 @@ select b.rule_id,
        b.last_user
 from company_store_target_hint_rule b;
 
--- map:002_SELMELINPOCOs/src/Company/CompanyStore.cs
+-- map:SELMELIN.POCOs/src/Company/CompanyStore.cs
 create view search_company_stores as
 select b.store_id,
        b.company_id,
@@ -2351,7 +2351,7 @@ select b.store_id,
        (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id) as area_id
 from company_stores b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/SearchTicketRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/SearchTicketRepository.cs
 create view search_company_ticket as
 select b.ticket_id,
        lpad(b.ticket_id::text, 8, '0') as code,
@@ -2436,7 +2436,7 @@ left join lateral (select x.person_id from company_ticket_assignee x where x.tic
 left join lateral (select x.is_private, x.file_name, x.file_extension from company_ticket_attachment x
                    where x.ticket_id = b.ticket_id and x.is_deleted is not true order by x.record_id limit 1) f on true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/SearchQuestionnaireAnswerRepository.cs, map:002_SELMELINPOCOs/src/QuestionnaireAnswerSearch.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/SearchQuestionnaireAnswerRepository.cs, map:SELMELIN.POCOs/src/QuestionnaireAnswerSearch.cs
 -- One row per answer detail of an answer sheet (answer, and mandatory of its question), so that a
 -- search can filter on them; the readers keep one row per sheet.
 create view search_questionnaire_answers as
@@ -2498,7 +2498,7 @@ left join company_stores s on s.store_id = qa.store_id
 left join person p on p.person_id = qa.person_id
 left join company_poi poi on poi.id = qa.poi_id;
 
--- map:002_SELMELINPOCOs/src/SPIFundSearchMap.cs
+-- map:SELMELIN.POCOs/src/SPIFundSearchMap.cs
 create view search_spifs as
 select b.spif_id,
        b.code,
@@ -2514,7 +2514,7 @@ select b.spif_id,
        b.country
 from spif_header b;
 
--- dapper:001_SelmelinData/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
+-- dapper:SELMELIN.Data/src/Repositories/SearchTaskActionHeaderRepository.cs, validate
 create view search_task_action_header as
 select b.task_action_id,
        b.title,
@@ -2545,7 +2545,7 @@ cross join lateral (select count(*)::integer as total_tasks,
                            (count(*) filter (where x.deadline < now() and coalesce(x.status, 0) <> 70))::integer as overdue_tasks
                     from company_task x where x.task_action_header_id = b.task_action_id) t;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/SearchUserStoresRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/SearchUserStoresRepository.cs
 create view search_user_stores as
 select b.store_id,
        s.description as store_description,
@@ -2560,7 +2560,7 @@ join company_stores s on s.store_id = b.store_id
 left join company_role r on r.role_id = b.role_id
 left join company_store_area a on a.store_area_id = (select min(a.store_area_id) from company_store_area_stores a where a.store_id = b.store_id);
 
--- sql:001_SelmelinData/src/Services/SPIFService.cs
+-- sql:SELMELIN.Data/src/Services/SPIFService.cs
 create view spf_spif_rewards_view as
 select b.company_id,
        d.person_id as entity_id,
@@ -2578,7 +2578,7 @@ select b.company_id,
 from spif_salesman_details d
 join spf_spif_header b on b.id = d.spif_header_id;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionDetailsRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionDetailsRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionFlightplanRepository.cs
 create view store_flightplan_view as
 select h.task_action_id,
        'A' || lpad(h.task_action_id::text, 7, '0') as action_code,
@@ -2615,7 +2615,7 @@ left join company_department d on d.id = h.department
 left join task_action_category c on c.id = h.category
 window w as (partition by h.task_action_id, t.store_id);
 
--- map:002_SELMELINPOCOs/src/QuickResponseCodeMap.cs
+-- map:SELMELIN.POCOs/src/QuickResponseCodeMap.cs
 create view sys_store_info_view as
 select b.store_info_id,
        b.unique_id,
@@ -2629,13 +2629,13 @@ select b.store_info_id,
        (select p.username from person p where p.person_id = b.used_person_id) as used_person_username
 from sys_store_info b;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs
 create view task_action_pending_distribution as
 select distinct t.task_action_header_id as task_action_id
 from company_task t
 where t.status = 100 and t.task_action_header_id > 0;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionReAssignerRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionReAssignerRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs
 create view task_action_re_assigner_view as
 select b.record_id,
        b.task_action_id,
@@ -2653,7 +2653,7 @@ from task_action_re_assigner b
 left join company_role r on r.role_id = b.role_id
 left join task_action_category c on c.id = b.category_id;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionReviewerRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionReviewerRepository.cs
 create view task_action_reviewer_view as
 select b.role_id,
        (select r.description from company_role r where r.role_id = b.role_id) as description,
@@ -2666,7 +2666,7 @@ select b.role_id,
        b.company_id
 from task_action_reviewer b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionFlightplanRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/Event/EventCalendarRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionFlightplanRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs
 create view task_action_store_data_view as
 select h.category as category_action,
        h.task_action_id,
@@ -2717,7 +2717,7 @@ $$ select string_agg(t.description, E'\n') from company_task t where t.task_acti
 create function category(task_action_store_data_view) returns integer language sql stable as $$ select $1.category_action $$;
 create function department(task_action_store_data_view) returns integer language sql stable as $$ select $1.department_action $$;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.2.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.5.cs, dapper:001_SelmelinData/src/Repositories/TaskRepository.6.cs, dapper:001_SelmelinData/src/Repos
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.2.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs, dapper:SELMELIN.Data/src/Repos
 create view task_action_support_material_view as
 select b.record_id,
        b.file_name,
@@ -2728,7 +2728,7 @@ select b.record_id,
        (select h.smart_attach_materials from task_action_header h where h.task_action_id = b.task_action_header_id) as smart_attach_materials
 from task_action_support_material b;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs
 create view task_action_target_view as
 select b.target_type_id,
        b.target_id,
@@ -2742,7 +2742,7 @@ select b.target_type_id,
        b.task_action_id
 from task_action_target b;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionTaskReminderRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionTaskReminderRepository.cs
 create view task_action_task_reminder_view as
 select b.record_id,
        b.reminder_id,
@@ -2762,7 +2762,7 @@ select b.record_id,
 from task_action_task_reminder b
 left join company_reminder r on r.reminder_id = b.reminder_id;
 
--- dapper:001_SelmelinData/src/Repositories/TaskActionWatcherRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionWatcherRepository.cs
 create view task_action_watcher_view as
 select b.record_id,
        b.task_action_id,
@@ -2777,7 +2777,7 @@ select b.record_id,
        b.email_action_midlife
 from task_action_watcher b;
 
--- map:002_SELMELINPOCOs/src/TaskActionHeaderApprovalView.cs
+-- map:SELMELIN.POCOs/src/TaskActionHeaderApprovalView.cs
 create view task_approvals_view as
 select b.task_action_id,
        b.title,
@@ -2794,7 +2794,7 @@ select b.task_action_id,
 from task_action_header b
 where b.is_deleted is not true;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/TasklistTemplateRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyTaskList/TasklistTemplateRepository.cs
 create view task_template_view as
 select b.id,
        b.title,
@@ -2825,7 +2825,7 @@ select b.id,
        null::timestamp as deadline
 from task_template b;
 
--- dapper:001_SelmelinData/src/Repositories/Classes/MyTaskList/TasklistLibraryRepository.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MyTaskList/TasklistLibraryRepository.cs
 create view tasklist_library_view as
 select b.id,
        b.title,
@@ -2858,7 +2858,7 @@ select b.id,
        null::integer as library_id
 from tasklist_library b;
 
--- map:002_SELMELINPOCOs/src/CompanyUserLogViewMap.cs
+-- map:SELMELIN.POCOs/src/CompanyUserLogViewMap.cs
 create view view_scn_scorecard_imported_values_preimport_stage as
 select b.create_date::date as create_date,
        b.batch_id::text as batch_ids,
@@ -2868,7 +2868,7 @@ select b.create_date::date as create_date,
 from scn_scorecard_imported_values_preimport_stage b
 group by b.create_date::date, b.batch_id;
 
--- map:002_SELMELINPOCOs/src/CompanyUserLogDetailViewMap.cs
+-- map:SELMELIN.POCOs/src/CompanyUserLogDetailViewMap.cs
 create view view_scn_scorecard_imported_values_preimport_stage_detail as
 select b.batch_id,
        b.create_date,

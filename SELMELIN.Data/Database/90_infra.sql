@@ -306,7 +306,7 @@ begin
                         format('%s rows imported,%s items added,%s items updated', n_imported, n_inserted, n_updated);
 end $$;
 
--- map:002_SELMELINPOCOs/src/Spif/SPIFSalesmanDetail.cs (SPIFSalesmanDetailExcelMap): the salesmen's rewards of a SPIF
+-- map:SELMELIN.POCOs/src/Spif/SPIFSalesmanDetail.cs (SPIFSalesmanDetailExcelMap): the salesmen's rewards of a SPIF
 create or replace view spif_salesman_details_excel_report as
 select d.spif_header_id as spif_id, p.employee_code, trim(coalesce(p.first_name, '') || ' ' || coalesce(p.last_name, '')) as employee_name,
        d.reward_type, d.reward_value, coalesce(d.last_date, d.create_date) as last_update

@@ -1,4 +1,4 @@
--- Column types the magazine product POCOs (002_SELMELINPOCOs/src/Magazine/Products) map to.
+-- Column types the magazine product POCOs (SELMELIN.POCOs/src/Magazine/Products) map to.
 alter table mag_product alter column price_initial type real using nullif(price_initial, '')::real;
 alter table mag_product alter column price_wholesale type real using nullif(price_wholesale, '')::real;
 alter table mag_product alter column price_net type real using nullif(price_net, '')::real;
@@ -7,7 +7,7 @@ alter table mag_product alter column character_fact_no type text;
 alter table mag_product_attachment alter column file_data type bytea using convert_to(file_data, 'UTF8');
 alter table mag_product_custom_field_setting alter column param_type type integer using param_type::integer;
 
--- Column types the magazine article POCOs (002_SELMELINPOCOs/src/Magazine/Article*.cs) map to.
+-- Column types the magazine article POCOs (SELMELIN.POCOs/src/Magazine/Article*.cs) map to.
 alter table mag_article_comment_attachment alter column file_data type bytea using convert_to(file_data, 'UTF8');
 -- Invitations are inserted without an id; the database hands it out.
 alter table mag_article_send_invitation alter column id set not null;
