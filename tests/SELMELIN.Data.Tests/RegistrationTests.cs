@@ -86,7 +86,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(personID > 0);
             Assert.Equal(1L, Count("select count(*) from company_people where company_id = @p0 and person_id = @p1", companyID, personID));
             Assert.Equal(1L, Count("select count(*) from person_company_role pcr join company_role r on r.role_id = pcr.role_id where pcr.person_id = @p0 and r.company_id = @p1 and r.code = 'Administrator'", personID, companyID));
-            Assert.Equal((long)Enum.GetValues(typeof(ModulePermissionForNewCompanies)).Length, Count("select count(*) from company_role_module_permissions m join company_role r on r.role_id = m.role_id where r.company_id = @p0 and r.code = 'Administrator'", companyID));
+            Assert.Equal(Enum.GetValues(typeof(ModulePermissionForNewCompanies)).Length, Count("select count(*) from company_role_module_permissions m join company_role r on r.role_id = m.role_id where r.company_id = @p0 and r.code = 'Administrator'", companyID));
             Assert.Equal(1L, Count("select count(*) from company_store_users u join company_stores s on s.store_id = u.store_id where s.company_id = @p0 and u.user_id = @p1", companyID, personID));
             Assert.Equal(new[] { 12L, 12L }, new[] { 0, 1 }.Select(i => Count("select count(*) from questionnaire_question where questionnaire_id = (select questionnaire_id from questionnaire where company_id = @p0 order by questionnaire_id offset @p1 limit 1)", companyID, i)));
             Assert.Equal(0L, Count("select count(*) from log_error_bucket where id > @p0", lastError));

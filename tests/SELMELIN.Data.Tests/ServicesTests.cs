@@ -184,9 +184,9 @@ namespace SELMELIN.Data.Tests
             var c = new CATGroup_C_Service(Db, "Npgsql");
             var kinds = new[]
             {
-                Tuple.Create((Func<string, int>)(t => a.UpsertquestionGroup(new CATGroup_ADetail { title = t }, 5, company).id), (Func<int, int>)a.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)a.GetCATGroupList),
-                Tuple.Create((Func<string, int>)(t => b.UpsertquestionGroup(new CATGroup_BDetail { title = t }, 5, company).id), (Func<int, int>)b.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)b.GetCATGroupList),
-                Tuple.Create((Func<string, int>)(t => c.UpsertquestionGroup(new CATGroup_CDetail { title = t }, 5, company).id), (Func<int, int>)c.DeletequestionGroup, (Func<int, List<POCOs.Generic_DropdownList>>)c.GetCATGroupList)
+                Tuple.Create((Func<string, int>)(t => a.UpsertquestionGroup(new CATGroup_ADetail { title = t }, 5, company).id), a.DeletequestionGroup, a.GetCATGroupList),
+                Tuple.Create((Func<string, int>)(t => b.UpsertquestionGroup(new CATGroup_BDetail { title = t }, 5, company).id), b.DeletequestionGroup, b.GetCATGroupList),
+                Tuple.Create((Func<string, int>)(t => c.UpsertquestionGroup(new CATGroup_CDetail { title = t }, 5, company).id), c.DeletequestionGroup, c.GetCATGroupList)
             };
             var used = kinds.Select(k => k.Item1("Used")).ToList();
             var unused = kinds.Select(k => k.Item1("Unused")).ToList();
