@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Tests
         // J11: an expense is saved on the web as a draft, read back, then edited and submitted
         // from the mobile app in a company without an approval chart, so it is approved at once.
         [Fact]
-        public void J11_ExpenseSavedOnWebSubmittedFromMobile()
+        public void ExpenseSavedOnWebSubmittedFromMobile()
         {
             int companyID = NewCompanyID();
             int personID = NewPerson("Claire");
@@ -116,7 +116,7 @@ namespace SELMELIN.Data.Tests
 
         // J11: the expense a user opens on the web shows the totals stored with it, of its accountable lines only.
         [Fact]
-        public void J11_ExpenseOpenedByTheUserShowsItsStoredTotals()
+        public void ExpenseOpenedByTheUserShowsItsStoredTotals()
         {
             int companyID = NewCompanyID();
             int personID = NewPerson("Dora");
@@ -137,7 +137,7 @@ namespace SELMELIN.Data.Tests
         // J11: through ExpenseManager, a query, an insert with a database-generated key, an
         // update and a delete round-trip through ApplicationDbContext on PostgreSQL.
         [Fact]
-        public void J11_ExpenseItemTypeInsertedQueriedUpdatedAndDeleted()
+        public void ExpenseItemTypeInsertedQueriedUpdatedAndDeleted()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID, 7);
@@ -286,7 +286,7 @@ namespace SELMELIN.Data.Tests
         // J12: a request is saved with its items and read back; a supplier company offers for it
         // and sees its offer against the request's items.
         [Fact]
-        public void J12_QuoteRequestSavedAndOfferedBySupplier()
+        public void QuoteRequestSavedAndOfferedBySupplier()
         {
             int buyer = NewCompany("Buyer Ltd"), supplier = NewCompany("Seller Ltd");
             var buyerLogin = Login(buyer, NewPerson("Buyer"));
@@ -329,7 +329,7 @@ namespace SELMELIN.Data.Tests
         // their delivery's city, state and country in the caller's language, else English, else as stored; another
         // company's not; the running requests grid lists another company's running request, not the company's own.
         [Fact]
-        public void J12_RequestGridsListTheirCompanysRequests()
+        public void RequestGridsListTheirCompanysRequests()
         {
             int buyer = NewCompany("Buyer Ltd"), other = NewCompany("Other Ltd");
             var buyerLogin = Login(buyer, NewPerson("Buyer"));
@@ -368,7 +368,7 @@ namespace SELMELIN.Data.Tests
 
         // J12: a request made a template stays where it was; its new copy goes to the templates' folder (500).
         [Fact]
-        public void J12_TemplateOfARequestIsANewCopyInTheTemplatesFolder()
+        public void TemplateOfARequestIsANewCopyInTheTemplatesFolder()
         {
             var buyerLogin = Login(NewCompany("Buyer Ltd"), NewPerson("Buyer"));
             int quoteID = new QuoteRequestManager(new ApplicationDbContext()).SaveQuoteRequest(NewRequest("Chairs"), buyerLogin);
@@ -384,7 +384,7 @@ namespace SELMELIN.Data.Tests
 
         // J12: deleting a request takes it with its offers only when the deleting company owns it.
         [Fact]
-        public void J12_RequestDeletedOnlyByItsOwnCompany()
+        public void RequestDeletedOnlyByItsOwnCompany()
         {
             int buyer = NewCompany("Buyer Ltd"), other = NewCompany("Other Ltd");
             var buyerLogin = Login(buyer, NewPerson("Buyer"));

@@ -77,7 +77,7 @@ namespace SELMELIN.Data.Tests
         // J32: the rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
         // a changed rule prices the platts of its period, and not one after it.
         [Fact]
-        public void J32_RuleChangedReadsDayFirstFilterDatesInAnyCulture()
+        public void RuleChangedReadsDayFirstFilterDatesInAnyCulture()
         {
             int companyID = NewId(), ruleID = NewId();
             DateTime from = new DateTime(2100 + NewId() % 700, 3, 14);
@@ -122,7 +122,7 @@ namespace SELMELIN.Data.Tests
         // J10: the SPIF grid of a folder lists the company's SPIF headers (saved by SaveSPIFHeader) of that folder's
         // statuses (approved ones with drafts and adopted templates), newest first, and tells the folder it was read for.
         [Fact]
-        public void J10_SpifGridListsTheFoldersSpifsAndNamesTheFolder()
+        public void SpifGridListsTheFoldersSpifsAndNamesTheFolder()
         {
             int companyID = NewId();
             WebRequest.SignIn(NewId(), companyID);
@@ -140,7 +140,7 @@ namespace SELMELIN.Data.Tests
 
         // J28: a person's wallet is read by the person's id (the wallet map's key), each person's own.
         [Fact]
-        public void J28_WalletReadByThePersonsId()
+        public void WalletReadByThePersonsId()
         {
             int first = NewId(), second = NewId();
             using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))

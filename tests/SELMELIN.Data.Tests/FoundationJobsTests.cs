@@ -52,7 +52,7 @@ namespace SELMELIN.Data.Tests
 
         // J01: an account is created, its password reset by an admin and changed by the user; a new request sees the last one.
         [Fact]
-        public void J01_AccountCreatedResetAndChangedThroughUserManager()
+        public void AccountCreatedResetAndChangedThroughUserManager()
         {
             var user = new ApplicationUser { UserName = NewName("u"), Email = NewName("m") + "@example.com" };
             IdentityResult created = NewUserManager().Create(user, "Start#123");
@@ -75,7 +75,7 @@ namespace SELMELIN.Data.Tests
         // J01: the manager's rules: a weak password and a user name with symbols are refused; an old Membership
         // password (encrypted under the lower-cased user name, "cipher|name|format") is still accepted.
         [Fact]
-        public void J01_PasswordRulesAndLegacyMembershipHash()
+        public void PasswordRulesAndLegacyMembershipHash()
         {
             ApplicationUserManager manager = NewUserManager();
             IdentityResult weak = manager.Create(new ApplicationUser { UserName = NewName("w") }, "abcdef");
@@ -103,7 +103,7 @@ namespace SELMELIN.Data.Tests
 
         // J01: an invitation is posted to the mail service's messages endpoint, to every recipient.
         [Fact]
-        public void J01_InvitationPostedToEveryRecipient()
+        public void InvitationPostedToEveryRecipient()
         {
             string posted = null, path = null, auth = null;
             using (var listener = new System.Net.HttpListener())
@@ -135,7 +135,7 @@ namespace SELMELIN.Data.Tests
         // J39: translations entered for a page come back for its code and language, whatever their case; an
         // inactive page gives none.
         [Fact]
-        public void J39_PageTranslationsReadByPageCodeAndLanguage()
+        public void PageTranslationsReadByPageCodeAndLanguage()
         {
             string code = NewName("Page");
             string inactiveCode = NewName("Page");
@@ -168,7 +168,7 @@ namespace SELMELIN.Data.Tests
 
         // J39: the active menu headers, sub-menus and a menu's tabs come back in menu order.
         [Fact]
-        public void J39_MenuHeadersSubMenusAndTabsInOrder()
+        public void MenuHeadersSubMenusAndTabsInOrder()
         {
             string code = NewName("menu'");
             int header = Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code, tabs) values (0, true, 1, @p0, @p1, true) returning id", "Orders", code);
@@ -189,7 +189,7 @@ namespace SELMELIN.Data.Tests
 
         // J39: a menu code holding braces finds its tab and the tab's sub-menu.
         [Fact]
-        public void J39_MenuCodeWithBracesFindsItsTabsAndSubMenus()
+        public void MenuCodeWithBracesFindsItsTabsAndSubMenus()
         {
             string code = NewName("menu{0}");
             int tab = Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (0, @p0, true, 1, 'Lists') returning id", code);
@@ -203,7 +203,7 @@ namespace SELMELIN.Data.Tests
 
         // J13: the search box offers the company's earlier requested products first, else its catalogue.
         [Fact]
-        public void J13_AutocompleteFromRequestHistoryElseCatalogue()
+        public void AutocompleteFromRequestHistoryElseCatalogue()
         {
             int company = NewId();
             using (var db = new ApplicationDbContext())
@@ -233,7 +233,7 @@ namespace SELMELIN.Data.Tests
         // J13: the company product search finds the signed-in user's company's products under their categories, a page
         // at a time; another company's product of the same name is not found.
         [Fact]
-        public void J13_CompanyProductSearchFindsTheUsersCompanyProductsWithTheirCategory()
+        public void CompanyProductSearchFindsTheUsersCompanyProductsWithTheirCategory()
         {
             int company = NewId();
             string username = NewName("buyer") + "@example.com";
@@ -264,7 +264,7 @@ namespace SELMELIN.Data.Tests
 
         // J41: a comment on a wall post is listed under the post, then left out once marked deleted.
         [Fact]
-        public void J41_WallPostCommentListedUntilDeleted()
+        public void WallPostCommentListedUntilDeleted()
         {
             int company = NewId();
             int post = NewId();
@@ -288,7 +288,7 @@ namespace SELMELIN.Data.Tests
         // J42: a receipt's target address is changed, the receipt queued again for sending (both are listed in the
         // receipt search, the new one as pending), and an e-mail template added, changed and read back.
         [Fact]
-        public void J42_ReceiptReaddressedQueuedAndTemplateKept()
+        public void ReceiptReaddressedQueuedAndTemplateKept()
         {
             int company = NewId();
             int receipt = Scalar<int>("insert into e_receipt (e_receipt_doc_num, e_receipt_email, e_receipt_pdf_location, e_receipt_status, e_receipt_customer_code) values (@p0, 'a@example.com', 'r.pdf', '1', 'C1') returning e_receipt_id", NewId());
@@ -325,7 +325,7 @@ namespace SELMELIN.Data.Tests
         // J45: a role's report link is built from the configuration file (a role without one gets the default
         // report), and a user's Targit name is looked up.
         [Fact]
-        public void J45_ReportLinkPerRoleAndTargitUserName()
+        public void ReportLinkPerRoleAndTargitUserName()
         {
             string conf = Path.Combine(Path.GetTempPath(), NewName("targit") + ".json");
             File.WriteAllText(conf, @"{ ""touchserver_url"": ""https://bi.example.com/"",
@@ -349,7 +349,7 @@ namespace SELMELIN.Data.Tests
         // J35: an error is logged (quotes and all) to the error bucket, a daemon message and a data-transfer run are
         // stored and an API request appended to its log.
         [Fact]
-        public void J35_ErrorsDaemonMessagesAndRequestsAreLogged()
+        public void ErrorsDaemonMessagesAndRequestsAreLogged()
         {
             string text = "can't reach " + Guid.NewGuid();
             ErrorHandler.ErrorLog(text, "Tests:Foundation:J35", "it's extra");
@@ -369,7 +369,7 @@ namespace SELMELIN.Data.Tests
 
         // J22: a company schedule is saved, listed for its company only, changed and deleted.
         [Fact]
-        public void J22_CompanyScheduleSavedListedChangedAndDeleted()
+        public void CompanyScheduleSavedListedChangedAndDeleted()
         {
             int company = NewId();
             var manager = new CompanyScheduleManager();
@@ -393,7 +393,7 @@ namespace SELMELIN.Data.Tests
 
         // J22: calendar events are stored for the signed-in user with their all-day flag.
         [Fact]
-        public void J22_CalendarEventsStoredWithTheirAllDayFlag()
+        public void CalendarEventsStoredWithTheirAllDayFlag()
         {
             int person = NewId(), company = NewId();
             string username = NewName("cal");
@@ -411,7 +411,7 @@ namespace SELMELIN.Data.Tests
         // J22: a weekly schedule's task runs on the chosen days with its random delay and repetition, and
         // saving it again keeps one executor action beside an action added to the task.
         [Fact]
-        public void J22_WeeklyScheduleTaskOnChosenDaysWithOneExecutorAction()
+        public void WeeklyScheduleTaskOnChosenDaysWithOneExecutorAction()
         {
             var manager = new schedulerManager(new ApplicationDbContext());
             var schedule = new Schedule
@@ -437,7 +437,7 @@ namespace SELMELIN.Data.Tests
 
         // J22: a schedule without a title is refused with the title's message and not stored; one with a title is stored.
         [Fact]
-        public void J22_ScheduleWithoutTitleRefusedAndNotStored()
+        public void ScheduleWithoutTitleRefusedAndNotStored()
         {
             int company = NewId();
             string description = NewName("sched");
@@ -454,7 +454,7 @@ namespace SELMELIN.Data.Tests
 
         // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
         [Fact]
-        public void J38_DatasourceEntitiesAddedRenamedAndDeleted()
+        public void DatasourceEntitiesAddedRenamedAndDeleted()
         {
             var user = new LoginInfo { company = NewId() };
             var manager = new DatasourceEntityManager();
@@ -477,7 +477,7 @@ namespace SELMELIN.Data.Tests
         // J38: a row with an empty field is added to a datasource's table; then a field is renamed and given a
         // default in one save, and the datasource keeps its rows under the new name.
         [Fact]
-        public void J38_DatasourceFieldRenamedWithDefaultKeepsItsRows()
+        public void DatasourceFieldRenamedWithDefaultKeepsItsRows()
         {
             var manager = new DatasourceManager();
             var fields = new List<DatasourceDetails> { new DatasourceDetails { field_name = "city", fieldtype_id = DatasourceFieldType.Varchar, nullable = true }, new DatasourceDetails { field_name = "zip", fieldtype_id = DatasourceFieldType.Varchar, nullable = true } };
@@ -496,7 +496,7 @@ namespace SELMELIN.Data.Tests
         // J47: the SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
         // a store QR code is deleted, and an unknown one reports false.
         [Fact]
-        public void J47_SmtpTestAndQrCodeDeletion()
+        public void SmtpTestAndQrCodeDeletion()
         {
             string folder = Path.Combine(Path.GetTempPath(), NewName("pickup"));
             Directory.CreateDirectory(folder);
@@ -519,7 +519,7 @@ namespace SELMELIN.Data.Tests
         // J65: the static data layer stores each new notification under a key of its own and changes a stored one in
         // place, read back with its time of day.
         [Fact]
-        public void J65_DataManagerInsertsNewRowsAndUpdatesStoredOnes()
+        public void DataManagerInsertsNewRowsAndUpdatesStoredOnes()
         {
             int person = NewId();
             WebRequest.SignIn(person, NewId());
@@ -539,7 +539,7 @@ namespace SELMELIN.Data.Tests
 
         // J65: an entity's times of day come back from its JSON: the converter's own, and a time string with ticks.
         [Fact]
-        public void J65_EntityTimesOfDayComeBackFromItsJson()
+        public void EntityTimesOfDayComeBackFromItsJson()
         {
             var entity = new SelmelinBaseEntity { create_time = new TimeSpan(0, 18, 30, 15, 250) };
 
@@ -553,7 +553,7 @@ namespace SELMELIN.Data.Tests
         // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
         // the end date (a rule of every validation) on save and on every change.
         [Fact]
-        public void J65_EntityValidatedByTheRulesOfTheValidationType()
+        public void EntityValidatedByTheRulesOfTheValidationType()
         {
             var rule = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today.AddDays(-1) };
 
@@ -576,7 +576,7 @@ namespace SELMELIN.Data.Tests
         // J65: a scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
         // the header carries the scorecard's messages; on publish and on change its period codes must differ.
         [Fact]
-        public void J65_ScorecardValidatedWithItsListsAndHeader()
+        public void ScorecardValidatedWithItsListsAndHeader()
         {
             Func<string, ScorecardPeriod> period = code => new ScorecardPeriod { code = code, date_from = DateTime.Today, date_to = DateTime.Today.AddDays(30) };
             var header = new Scorecard { title = "Q1", target_stores = "", targetList = new List<string>(), target_storesList = new List<string>() };

@@ -302,7 +302,7 @@ namespace SELMELIN.Data.Tests
         // row takes its employee category's share (HOME: MDA+AC+SDA, TECH: BG+COM, TELECOMS: TEL) split over
         // that category's rows of the store and day, as GetSalesmenTargetInfo reads it back per salesman.
         [Fact]
-        public void J27_StoreTargetReadAndSubmittedUnderTheStoresCompany()
+        public void StoreTargetReadAndSubmittedUnderTheStoresCompany()
         {
             LoginInfo user = NewUser();
             string store = NewName("st");
@@ -340,7 +340,7 @@ namespace SELMELIN.Data.Tests
 
         // J27: the target hint rules grid lists the company's rules, each with its priority's name.
         [Fact]
-        public void J27_TargetHintRulesGridNamesEachRulesPriority()
+        public void TargetHintRulesGridNamesEachRulesPriority()
         {
             LoginInfo user = NewUser();
             var targets = new TargetsManager(new ApplicationDbContext());
@@ -360,7 +360,7 @@ namespace SELMELIN.Data.Tests
         // J27: a store with no hint rule of its own or of its groups is given the general hint, not one bound to
         // another store.
         [Fact]
-        public void J27_StoreWithoutItsOwnHintRuleIsGivenTheGeneralHint()
+        public void StoreWithoutItsOwnHintRuleIsGivenTheGeneralHint()
         {
             LoginInfo user = NewUser();
             string store = NewName("st");
@@ -378,7 +378,7 @@ namespace SELMELIN.Data.Tests
         // J27: the target submissions grid lists the stores' targets submitted in a time range, each with its store
         // and the person who submitted it, and not a store whose target was not submitted.
         [Fact]
-        public void J27_TargetSubmitsGridListsEachSubmissionWithItsStoreAndPerson()
+        public void TargetSubmitsGridListsEachSubmissionWithItsStoreAndPerson()
         {
             LoginInfo user = NewUser();
             DateTime day = new DateTime(2031, 3, 3);
@@ -433,7 +433,7 @@ namespace SELMELIN.Data.Tests
         // with each entry's name by its type: the member group's title, the segment's name, the
         // person's name.
         [Fact]
-        public void J58_NotificationAudiencesAreLabelledWithTheirNames()
+        public void NotificationAudiencesAreLabelledWithTheirNames()
         {
             LoginInfo user = NewUser();
             int group = Scalar<int>(Db, "insert into mag_member_group(title, company_id, is_deleted) values ('VIP clients', @p0, false) returning id", user.company);
@@ -601,7 +601,7 @@ namespace SELMELIN.Data.Tests
 
         // J19: a POI's answer sheets grid lists the sheets answered at the POI, not a deleted one nor another POI's.
         [Fact]
-        public void J19_PoiAnswerSheetsGridListsThePoisSheets()
+        public void PoiAnswerSheetsGridListsThePoisSheets()
         {
             LoginInfo user = NewUser();
             int poi = NewId() / 2, first = NewId() / 2;
@@ -652,7 +652,7 @@ namespace SELMELIN.Data.Tests
         // J19: a POI taken out of a group is no longer listed in it; a group that has a member user is
         // kept when deleted while one without members goes; the company's groups list holds only its own.
         [Fact]
-        public void J19_PoiGroupsListRemovedPoisMembersAndCompany()
+        public void PoiGroupsListRemovedPoisMembersAndCompany()
         {
             LoginInfo user = NewUser(), other = NewUser();
             int company = user.company, person = user.person_id;
@@ -687,7 +687,7 @@ namespace SELMELIN.Data.Tests
         // J20: the POIs listed for a task add their loads to the task's total once each, and publishing a
         // draft campaign publishes it while another draft stays a draft.
         [Fact]
-        public void J20_TaskLoadSumsItsPoisAndDraftCampaignIsPublished()
+        public void TaskLoadSumsItsPoisAndDraftCampaignIsPublished()
         {
             LoginInfo user = NewUser();
             var campaign = new SELMELIN.POCOs.Campaign.Campaign { code = NewName("c"), title = "Autumn", start_date = DateTime.Today, end_date = DateTime.Today.AddDays(30) };
@@ -804,7 +804,7 @@ namespace SELMELIN.Data.Tests
 
         // J02: a user's permissions are read from person_permissions, each company's row for its company.
         [Fact]
-        public void J02_PermissionsAreReadForTheUserInTheCompany()
+        public void PermissionsAreReadForTheUserInTheCompany()
         {
             int person = NewId(), company = NewId(), other = NewId();
             Scalar<int>(Db, "insert into person_permissions (person_id, company_id, user_type, license_type, active) values (@p0, @p1, 2, 1, true) returning person_id", person, company);
@@ -823,7 +823,7 @@ namespace SELMELIN.Data.Tests
         // J02: a person with no permissions row gets one stored under a generated key of his own, read back on the
         // next call, with no error logged.
         [Fact]
-        public void J02_PermissionsRowIsStoredForEachNewPerson()
+        public void PermissionsRowIsStoredForEachNewPerson()
         {
             LoginInfo user = NewUser();
             int[] people = { NewId(), NewId() };
@@ -845,7 +845,7 @@ namespace SELMELIN.Data.Tests
         // J02: in the site's host, each user's app authorization token gives back its name and person id and is
         // valid; a tampered token is not.
         [Fact]
-        public void J02_AuthorizationTokensCarryTheirUserAndAreChecked()
+        public void AuthorizationTokensCarryTheirUserAndAreChecked()
         {
             int first = NewId(), second = NewId();
             string seen = HostedSite.Run(people => string.Join("|", people.Select(person =>
@@ -862,7 +862,7 @@ namespace SELMELIN.Data.Tests
         // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
         // user, a failed sign-in apart, with the user's store.
         [Fact]
-        public void J07_LoginsReportListsEachSignInLogged()
+        public void LoginsReportListsEachSignInLogged()
         {
             int company = NewId();
             LoginInfo[] users = { NewUser(company), NewUser(company) };
@@ -927,7 +927,7 @@ namespace SELMELIN.Data.Tests
         // J34: the activity chart counts the company's events of its type per day, a label a day; the view
         // pinned to the home page is listed with its type's name.
         [Fact]
-        public void J34_ActivityChartCountsEventsPerDayAndPinnedViewIsListed()
+        public void ActivityChartCountsEventsPerDayAndPinnedViewIsListed()
         {
             LoginInfo user = NewUser();
             DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
@@ -951,7 +951,7 @@ namespace SELMELIN.Data.Tests
 
         // J34: the activity chart of one source counts that source's events only.
         [Fact]
-        public void J34_ActivityChartOfASourceCountsThatSourcesEvents()
+        public void ActivityChartOfASourceCountsThatSourcesEvents()
         {
             LoginInfo user = NewUser();
             DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
@@ -966,7 +966,7 @@ namespace SELMELIN.Data.Tests
 
         // J34: the events of the listed types are read within the range's start and end.
         [Fact]
-        public void J34_EventsOfTheListedTypesAreReadWithinTheRange()
+        public void EventsOfTheListedTypesAreReadWithinTheRange()
         {
             LoginInfo user = NewUser();
             DateTime day = new DateTime(2026, 3, 10, 9, 0, 0);
@@ -1034,7 +1034,7 @@ namespace SELMELIN.Data.Tests
         // are stored, the batch's header is marked succeeded and the backup file kept; a sheet with a row that fails
         // validation is cancelled with its messages.
         [Fact]
-        public void J36_UploadHandlerImportsPostedSheetOrCancelsIt()
+        public void UploadHandlerImportsPostedSheetOrCancelsIt()
         {
             LoginInfo user = NewUser();
             var lists = new MasterListManager();

@@ -83,7 +83,7 @@ namespace SELMELIN.Data.Tests
         // J10: the site search finds public companies, their products and open requests by the term, of the categories
         // asked, a page at a time; the tasks grid, like the search, counts a part-filled last page as a page.
         [Fact]
-        public void J10_SearchesFindByTermAndCountThePartLastPage()
+        public void SearchesFindByTermAndCountThePartLastPage()
         {
             string term = "zq" + NewId();
             int companyID;
@@ -129,7 +129,7 @@ namespace SELMELIN.Data.Tests
 
         // J10: the certifications grid marks the system certifications the company enabled as active, the others not.
         [Fact]
-        public void J10_CertificationsGridMarksTheCompanysEnabledOnesActive()
+        public void CertificationsGridMarksTheCompanysEnabledOnesActive()
         {
             int companyID = NewId();
             string tag = "Cert" + NewId();
@@ -153,7 +153,7 @@ namespace SELMELIN.Data.Tests
 
         // J10: the users search by name lists the signed-in company's people only.
         [Fact]
-        public void J10_UsersSearchByNameListsTheCompanysPeopleOnly()
+        public void UsersSearchByNameListsTheCompanysPeopleOnly()
         {
             int companyID = NewId(), personID;
             string name = "zu" + NewId();
@@ -174,7 +174,7 @@ namespace SELMELIN.Data.Tests
 
         // J10: the people of a messaging role are listed only to the role's own company.
         [Fact]
-        public void J10_MessagingRolePeopleListedOnlyToTheRolesCompany()
+        public void MessagingRolePeopleListedOnlyToTheRolesCompany()
         {
             int companyID = NewId(), personID, roleID;
             using (var db = new ApplicationDbContext())
@@ -239,7 +239,7 @@ namespace SELMELIN.Data.Tests
 
         // J30: a scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
         [Fact]
-        public void J30_ScorecardWithTwoKpisOfOneCodeNotSaved()
+        public void ScorecardWithTwoKpisOfOneCodeNotSaved()
         {
             int companyID = NewId();
             string title = "Dup " + NewId();
@@ -261,7 +261,7 @@ namespace SELMELIN.Data.Tests
 
         // J30: a scorecard whose KPI has no scales is saved with that KPI.
         [Fact]
-        public void J30_ScorecardWithAKpiWithoutScalesIsSaved()
+        public void ScorecardWithAKpiWithoutScalesIsSaved()
         {
             int companyID = NewId(), personID = NewId();
             WebRequest.SignIn(personID, companyID);
@@ -277,7 +277,7 @@ namespace SELMELIN.Data.Tests
 
         // J30: a store scorecard that names no stores and no roles keeps every target it is given.
         [Fact]
-        public void J30_StoreScorecardWithNoStoresOrRolesKeepsEveryTarget()
+        public void StoreScorecardWithNoStoresOrRolesKeepsEveryTarget()
         {
             int companyID = NewId(), scorecardID;
             using (var conn = new NpgsqlConnection(Db))
@@ -296,7 +296,7 @@ namespace SELMELIN.Data.Tests
 
         // J30: a store card naming the person's store and a group holding it, for a role the person has there, is listed once.
         [Fact]
-        public void J30_StoreCardNamingTheStoreAndItsGroupIsListedOnce()
+        public void StoreCardNamingTheStoreAndItsGroupIsListedOnce()
         {
             int companyID = NewId(), personID = NewId(), groupID = NewId(), roleID = NewId(), storeID;
             using (var conn = new NpgsqlConnection(Db))
@@ -320,7 +320,7 @@ namespace SELMELIN.Data.Tests
         // J30: the scores grid of an active scorecard, given no sort (its default order is by KPI bucket), lists
         // each person's value with the person's code, and a store group's value with the group's code and name.
         [Fact]
-        public void J30_ScoresGridListsEachPersonsAndGroupsValueWithNoSortGiven()
+        public void ScoresGridListsEachPersonsAndGroupsValueWithNoSortGiven()
         {
             int companyID = NewId(), personID = NewId(), scorecardID;
             string code = "E" + NewId();
@@ -352,7 +352,7 @@ namespace SELMELIN.Data.Tests
         // unknown store is refused with that row's message; a sheet of two stores' values sets them and their
         // percentages of the stores' targets.
         [Fact]
-        public void J30_StoreValuesImportFromSheet()
+        public void StoreValuesImportFromSheet()
         {
             int companyID = NewId(), personID = NewId(), statusID = NewId(), scorecardID;
             using (var conn = new NpgsqlConnection(Db))
@@ -426,7 +426,7 @@ namespace SELMELIN.Data.Tests
         // J15: a company's first save of its notification settings keeps the send channels chosen for each; a
         // notification created as sticky is listed as sticky.
         [Fact]
-        public void J15_NotificationSettingsKeepTheirChannelsAndNotificationsTheirSticky()
+        public void NotificationSettingsKeepTheirChannelsAndNotificationsTheirSticky()
         {
             int companyID = NewId(), personID = NewId();
             int done, late;
@@ -461,7 +461,7 @@ namespace SELMELIN.Data.Tests
         // J08: a user's company settings start as the defaults, stored under the user's id, and an update changes
         // that user's settings alone.
         [Fact]
-        public void J08_CompanySettingsAreKeptUnderTheUsersId()
+        public void CompanySettingsAreKeptUnderTheUsersId()
         {
             string[] names = { "set" + NewId(), "set" + NewId() };
             int[] ids = new int[2];

@@ -94,7 +94,7 @@ namespace SELMELIN.Data.Tests
         // J60: a published article saved into a new category is listed under that category and
         // reads back with its category's description.
         [Fact]
-        public void J60_PublishedArticleIsListedUnderItsCategory()
+        public void PublishedArticleIsListedUnderItsCategory()
         {
             int company = NewId(), person = NewId();
             var categories = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -113,7 +113,7 @@ namespace SELMELIN.Data.Tests
         // J60: an article's list image comes back as a data URI in its category's list and among the
         // member's favourite articles.
         [Fact]
-        public void J60_ArticleListImageComesBackInItsCategoryAndAmongFavourites()
+        public void ArticleListImageComesBackInItsCategoryAndAmongFavourites()
         {
             int company = NewId(), person = NewId();
             var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -129,7 +129,7 @@ namespace SELMELIN.Data.Tests
         // J60: an article asked for by its id comes back alone, not with the company's other
         // published articles.
         [Fact]
-        public void J60_ArticleAskedForByItsIdComesBackAlone()
+        public void ArticleAskedForByItsIdComesBackAlone()
         {
             int company = NewId(), person = NewId(), category = NewId();
             var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -140,7 +140,7 @@ namespace SELMELIN.Data.Tests
         }
         // J60: an article's tags saved again as an empty list are all removed.
         [Fact]
-        public void J60_EmptyTagListRemovesAllTagsOfAnArticle()
+        public void EmptyTagListRemovesAllTagsOfAnArticle()
         {
             int company = NewId(), person = NewId(), article = NewId();
             int tag = Row("insert into mag_tag(description, company_id) values ('Curls', @p0) returning id", company);
@@ -152,7 +152,7 @@ namespace SELMELIN.Data.Tests
         }
         // J60: an article's suggestions saved again as an empty list are all removed.
         [Fact]
-        public void J60_EmptySuggestionListRemovesAllSuggestionsOfAnArticle()
+        public void EmptySuggestionListRemovesAllSuggestionsOfAnArticle()
         {
             int company = NewId(), person = NewId(), category = NewId();
             var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -168,7 +168,7 @@ namespace SELMELIN.Data.Tests
         // member's favourite article is listed for that member with its reward's title (a deleted
         // one is not), and a search category is renamed.
         [Fact]
-        public void J60_CommentsAndFavouritesReadBackAndSearchCategoryRenamed()
+        public void CommentsAndFavouritesReadBackAndSearchCategoryRenamed()
         {
             int company = NewId(), person = NewId(), other = NewId();
             var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -205,7 +205,7 @@ namespace SELMELIN.Data.Tests
         // J60: a member reading an article again, with the id the first read gave back, gets that
         // id back and is counted once.
         [Fact]
-        public void J60_ArticleReadAgainByTheSameMemberIsCountedOnce()
+        public void ArticleReadAgainByTheSameMemberIsCountedOnce()
         {
             int company = NewId(), person = NewId(), article = NewId();
             var reads = new ReadArticleServices(Db, "Npgsql");
@@ -221,7 +221,7 @@ namespace SELMELIN.Data.Tests
 
         // J60: an article put in a search category is listed there by its title, as an article.
         [Fact]
-        public void J60_SearchCategoryListsItsArticleByTitleAndType()
+        public void SearchCategoryListsItsArticleByTitleAndType()
         {
             int company = NewId(), person = NewId();
             ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Hair", active = true }, person, company, Login(person, company));
@@ -238,7 +238,7 @@ namespace SELMELIN.Data.Tests
         // J61: a member confirms a published event; the event is listed in its category with the
         // member's participation status.
         [Fact]
-        public void J61_ConfirmedParticipationShowsOnTheCategorysEventList()
+        public void ConfirmedParticipationShowsOnTheCategorysEventList()
         {
             int company = NewId(), person = NewId();
             var categories = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -259,7 +259,7 @@ namespace SELMELIN.Data.Tests
         // J61: once an event's places are taken, a further confirmation is stored as interest (40)
         // and the member is told the event is full.
         [Fact]
-        public void J61_ConfirmationBeyondTheLimitIsStoredAsInterest()
+        public void ConfirmationBeyondTheLimitIsStoredAsInterest()
         {
             int company = NewId(), first = NewId(), second = NewId();
             var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -276,7 +276,7 @@ namespace SELMELIN.Data.Tests
         }
         // J61: a member already confirmed for a full event who confirms again keeps their place.
         [Fact]
-        public void J61_ConfirmedMemberConfirmingAgainAtTheLimitKeepsTheirPlace()
+        public void ConfirmedMemberConfirmingAgainAtTheLimitKeepsTheirPlace()
         {
             int company = NewId(), person = NewId();
             var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -291,7 +291,7 @@ namespace SELMELIN.Data.Tests
         }
         // J61: an event loaded for the chart by a member in Athens shows its date text in Athens time.
         [Fact]
-        public void J61_EventForTheChartShowsItsDateInTheMembersTimeZone()
+        public void EventForTheChartShowsItsDateInTheMembersTimeZone()
         {
             int company = NewId(), person = NewId();
             var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -307,7 +307,7 @@ namespace SELMELIN.Data.Tests
         // J62: a product saved with its custom field values reads back with the labels and values
         // of the company's active fields.
         [Fact]
-        public void J62_ProductReadsBackWithItsActiveCustomFields()
+        public void ProductReadsBackWithItsActiveCustomFields()
         {
             int company = NewId(), person = NewId();
             NewRole(company, person, "ADMIN");
@@ -332,7 +332,7 @@ namespace SELMELIN.Data.Tests
 
         // J62: the products grid filtered by name lists the company's matching products, not another company's.
         [Fact]
-        public void J62_ProductsGridFilteredByNameListsTheCompanysMatches()
+        public void ProductsGridFilteredByNameListsTheCompanysMatches()
         {
             int company = NewId(), person = NewId();
             var products = new ProductService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -349,7 +349,7 @@ namespace SELMELIN.Data.Tests
         }
         // J62: the products grid filtered by status and sorted by name lists the company's products of that status in that order.
         [Fact]
-        public void J62_ProductsGridFilteredByStatusIsSortedByName()
+        public void ProductsGridFilteredByStatusIsSortedByName()
         {
             int company = NewId(), person = NewId();
             var products = new ProductService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -367,7 +367,7 @@ namespace SELMELIN.Data.Tests
         // J63: a member group and a member segment saved for a company are offered in the
         // company's drop-downs, and the segment reads back with its status.
         [Fact]
-        public void J63_MemberGroupAndSegmentAreOfferedToTheCompany()
+        public void MemberGroupAndSegmentAreOfferedToTheCompany()
         {
             int company = NewId(), person = NewId();
             var groups = new MemberGroupService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -385,7 +385,7 @@ namespace SELMELIN.Data.Tests
         // J63: the members grid lists each person of the company once, device or not, with the
         // segments the member is in and the count of the member's reviews, sorted by that count as a number.
         [Fact]
-        public void J63_MembersGridListsEachMemberOfTheCompanyOnce()
+        public void MembersGridListsEachMemberOfTheCompanyOnce()
         {
             int company = NewId(), admin = NewId();
             int ann = RegisteredMember(company, DateTime.UtcNow), bo = RegisteredMember(company, DateTime.UtcNow);
@@ -409,7 +409,7 @@ namespace SELMELIN.Data.Tests
         // J60: the scheduled run publishes a draft whose publish date has passed, and the article
         // then appears in its category.
         [Fact]
-        public void J60_ScheduledRunPublishesDueDrafts()
+        public void ScheduledRunPublishesDueDrafts()
         {
             int company = NewId(), person = NewId(), category = NewId();
             var articles = new ArticleService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -437,7 +437,7 @@ namespace SELMELIN.Data.Tests
         // J62: a field made visible to another role only is left out of the product for a person
         // whose role may not see it.
         [Fact]
-        public void J62_FieldHiddenFromThePersonsRoleIsLeftOut()
+        public void FieldHiddenFromThePersonsRoleIsLeftOut()
         {
             int company = NewId(), person = NewId();
             NewRole(company, person, "STORE");
@@ -456,7 +456,7 @@ namespace SELMELIN.Data.Tests
         // J62: saving a product's custom values changes the fields in use and keeps the stored
         // value of a field that is not.
         [Fact]
-        public void J62_SavingCustomValuesChangesOnlyFieldsInUse()
+        public void SavingCustomValuesChangesOnlyFieldsInUse()
         {
             int company = NewId(), person = NewId();
             NewRole(company, person, "ADMIN");
@@ -474,7 +474,7 @@ namespace SELMELIN.Data.Tests
         // J61: an approved event request pre-fills the event form with its own details until an
         // event has been made from it; from then on that event is shown instead.
         [Fact]
-        public void J61_EventRequestLeadsToTheEventMadeFromIt()
+        public void EventRequestLeadsToTheEventMadeFromIt()
         {
             int company = NewId(), admin = NewId(), member = NewId();
             var requests = new EventRequestService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -501,7 +501,7 @@ namespace SELMELIN.Data.Tests
         // J63: the scheduled run publishes a due segment and fills it with the members whose custom
         // field holds the segment's attribute; the archive run closes it and empties it again.
         [Fact]
-        public void J63_ScheduledRunsFillAndEmptyADueSegment()
+        public void ScheduledRunsFillAndEmptyADueSegment()
         {
             int company = NewId(), admin = NewId(), dark = NewId(), hairColour = NewId();
             int blonde = RegisteredMember(company, DateTime.UtcNow); // with no age, country or status
@@ -531,7 +531,7 @@ namespace SELMELIN.Data.Tests
         // J63: the invitations grid lists the company's invitations with the invited person's
         // username.
         [Fact]
-        public void J63_InvitationsGridShowsTheInvitedUsername()
+        public void InvitationsGridShowsTheInvitedUsername()
         {
             int company = NewId(), admin = NewId();
             int ann = RegisteredMember(company, DateTime.UtcNow);
@@ -548,7 +548,7 @@ namespace SELMELIN.Data.Tests
         // J63: generating a segment by registration date adds the company's members with its
         // attribute registered since the rule's date, and not one registered before it.
         [Fact]
-        public void J63_SegmentGeneratedByRegistrationDateTakesTheMembersRegisteredSince()
+        public void SegmentGeneratedByRegistrationDateTakesTheMembersRegisteredSince()
         {
             int company = NewId(), admin = NewId(), hairColour = NewId();
             var memberFields = new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -565,7 +565,7 @@ namespace SELMELIN.Data.Tests
         // J63: a member is put only in the active segments whose attribute one of the
         // member's own custom fields holds, and a member group lists the people in it.
         [Fact]
-        public void J63_MemberJoinsTheSegmentsOfItsOwnFieldsAndGroupsListTheirMembers()
+        public void MemberJoinsTheSegmentsOfItsOwnFieldsAndGroupsListTheirMembers()
         {
             int company = NewId(), admin = NewId(), dark = NewId(), hairColour = NewId();
             int blonde = RegisteredMember(company, DateTime.UtcNow); // with no age, country or status
@@ -593,7 +593,7 @@ namespace SELMELIN.Data.Tests
         // J63: the members grid lists the company's members whose username matches, with their
         // registration date and comment count, and leaves out a member of another company.
         [Fact]
-        public void J63_MembersGridListsTheMatchingMembersWithTheirComments()
+        public void MembersGridListsTheMatchingMembersWithTheirComments()
         {
             int company = NewId();
             string name = "m" + company;
@@ -614,7 +614,7 @@ namespace SELMELIN.Data.Tests
         // J63: the members grid filtered by a group and to at most two comments lists a member with
         // two comments, two groups, two custom fields and two segments: each comment counts once.
         [Fact]
-        public void J63_MembersGridCountsEachCommentOnceForTheCommentFilter()
+        public void MembersGridCountsEachCommentOnceForTheCommentFilter()
         {
             int company = NewId(), group = NewId();
             int member = NewMember(company, "m" + company, 2);
@@ -634,7 +634,7 @@ namespace SELMELIN.Data.Tests
         }
         // J63: the members grid sorted by comments or by reviews, descending, puts 12 before 3 before 2 (as numbers).
         [Fact]
-        public void J63_MembersGridSortsByCommentsAndReviewsAsNumbers()
+        public void MembersGridSortsByCommentsAndReviewsAsNumbers()
         {
             int company = NewId();
             int[] members = { NewMember(company, "m" + company + "a", 12), NewMember(company, "m" + company + "b", 3), NewMember(company, "m" + company + "c", 2) };
@@ -647,7 +647,7 @@ namespace SELMELIN.Data.Tests
         }
         // J63: a member of two companies shows in each company's members grid only that company's comments, reviews and segments.
         [Fact]
-        public void J63_MembersGridCountsOnlyTheCompanysCommentsReviewsAndSegments()
+        public void MembersGridCountsOnlyTheCompanysCommentsReviewsAndSegments()
         {
             int company = NewId(), other = company + 1, admin = NewId();
             int member = RegisteredMember(company, DateTime.UtcNow);
@@ -669,7 +669,7 @@ namespace SELMELIN.Data.Tests
         // J63: the segments grid, filtered by a member, lists the segments that hold that member
         // (not one that holds only another member), sorted by their start date.
         [Fact]
-        public void J63_SegmentsGridListsTheSegmentsOfAMemberByStartDate()
+        public void SegmentsGridListsTheSegmentsOfAMemberByStartDate()
         {
             int company = NewId(), admin = NewId(), member = NewId(), other = NewId();
             var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -695,7 +695,7 @@ namespace SELMELIN.Data.Tests
         // J63: the segment members grid, sorted by username with no segment filter, lists the company's segment members in
         // that order, with their count.
         [Fact]
-        public void J63_SegmentMembersGridSortedByUsernameListsThemInOrder()
+        public void SegmentMembersGridSortedByUsernameListsThemInOrder()
         {
             int company = NewId(), admin = NewId(), segment = NewId();
             int title = Row("insert into sys_title(title_description, active) values ('Ms', 1) returning title_id");
@@ -711,7 +711,7 @@ namespace SELMELIN.Data.Tests
         }
         // J62: product categories saved under a parent form the company's category tree.
         [Fact]
-        public void J62_CategoriesFormTheCompanysTree()
+        public void CategoriesFormTheCompanysTree()
         {
             int company = NewId(), person = NewId();
             var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -732,7 +732,7 @@ namespace SELMELIN.Data.Tests
         }
         // J62: a category's image is read back by the category's id, and after a new upload the new one is.
         [Fact]
-        public void J62_CategoryImageReadsBackAndANewUploadReplacesIt()
+        public void CategoryImageReadsBackAndANewUploadReplacesIt()
         {
             int company = NewId(), person = NewId();
             var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -748,7 +748,7 @@ namespace SELMELIN.Data.Tests
         }
         // J62: moving a top-level category under another renumbers only its own company's top level.
         [Fact]
-        public void J62_MovedCategoryLeavesOtherCompaniesOrderAlone()
+        public void MovedCategoryLeavesOtherCompaniesOrderAlone()
         {
             int company = NewId(), person = NewId();
             var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
@@ -764,7 +764,7 @@ namespace SELMELIN.Data.Tests
         // J60: an image saved for an article, event or search category comes back with the
         // category in the company's tree.
         [Fact]
-        public void J60_CategoryImagesComeBackInTheirTrees()
+        public void CategoryImagesComeBackInTheirTrees()
         {
             int company = NewId(), person = NewId();
             var articles = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql");

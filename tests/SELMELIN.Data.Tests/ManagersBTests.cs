@@ -46,7 +46,7 @@ namespace SELMELIN.Data.Tests
         // J04: each company's financial info is stored under the company's id and read back for it; a second save
         // changes the company's row in place.
         [Fact]
-        public void J04_CompanyFinancialInfoIsKeptUnderTheCompanysId()
+        public void CompanyFinancialInfoIsKeptUnderTheCompanysId()
         {
             var companies = new[] { new company { company_id = NewCompanyID(), name = "Alpha" }, new company { company_id = NewCompanyID(), name = "Beta" } };
             using (var db = new ApplicationDbContext())
@@ -68,7 +68,7 @@ namespace SELMELIN.Data.Tests
 
         // J04: a certification the company had is taken off its settings, and the save removes it.
         [Fact]
-        public void J04_CompanySettingsSaveRemovesACertification()
+        public void CompanySettingsSaveRemovesACertification()
         {
             var c = new company { company_id = NewCompanyID(), name = "Gamma" };
             using (var db = new ApplicationDbContext())
@@ -106,7 +106,7 @@ namespace SELMELIN.Data.Tests
 
         // J09: the SPIF category pick-list shows the company's categories, in code order, less the deleted ones.
         [Fact]
-        public void J09_SpifCategoriesOfTheCompanyNotDeleted()
+        public void SpifCategoriesOfTheCompanyNotDeleted()
         {
             int companyID = NewCompanyID();
             var spif = new SELMELIN.Data.Services.SPIFService(System.Configuration.ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString, "Npgsql", new ApplicationDbContext());
@@ -123,7 +123,7 @@ namespace SELMELIN.Data.Tests
 
         // J09: the task screens' department pick-list shows the company's departments only.
         [Fact]
-        public void J09_TaskDepartmentsOfTheCompanyOnly()
+        public void TaskDepartmentsOfTheCompanyOnly()
         {
             int companyID = NewCompanyID();
             using (var db = new ApplicationDbContext())
@@ -136,7 +136,7 @@ namespace SELMELIN.Data.Tests
 
         // J09: the question template category pick-list shows the company's categories by name.
         [Fact]
-        public void J09_QuestionTemplateCategoriesOfTheCompanyByName()
+        public void QuestionTemplateCategoriesOfTheCompanyByName()
         {
             int companyID = NewCompanyID();
             using (var db = new ApplicationDbContext())
@@ -149,7 +149,7 @@ namespace SELMELIN.Data.Tests
 
         // J09: the question type, relation type and subtype lists name each entry in the caller's language, else in English.
         [Fact]
-        public void J09_QuestionTypesAndSubtypesNamedInTheCallersLanguage()
+        public void QuestionTypesAndSubtypesNamedInTheCallersLanguage()
         {
             int rated = NewCompanyID(), plain = rated + 1;
             using (var db = new ApplicationDbContext())
@@ -168,7 +168,7 @@ namespace SELMELIN.Data.Tests
         // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
         // named in English, and in English too for a language that has no names of its own.
         [Fact]
-        public void J09_QuestionnaireAndScorecardFoldersFallBackToEnglish()
+        public void QuestionnaireAndScorecardFoldersFallBackToEnglish()
         {
             var lists = new listManager(new ApplicationDbContext());
             foreach (string language in new[] { "en", "xx" })
@@ -203,7 +203,7 @@ namespace SELMELIN.Data.Tests
         // J04: a store in two groups is found by each group, and a store in two areas has its hours listed by the hours
         // grid and its export under each area, through the one area filter the two share.
         [Fact]
-        public void J04_StoreInTwoGroupsOrAreasIsFoundByEach()
+        public void StoreInTwoGroupsOrAreasIsFoundByEach()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID);
@@ -237,7 +237,7 @@ namespace SELMELIN.Data.Tests
         // J04: a person sees a group's stores only where they are one of the person's stores; with none in common the
         // group shows no store, not every store of the company.
         [Fact]
-        public void J04_GroupWithNoneOfThePersonsStoresShowsNoStore()
+        public void GroupWithNoneOfThePersonsStoresShowsNoStore()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID);
@@ -253,7 +253,7 @@ namespace SELMELIN.Data.Tests
 
         // J04: a user's stores are listed by his username, each with its id and name.
         [Fact]
-        public void J04_StoresOfAUserListedByUsername()
+        public void StoresOfAUserListedByUsername()
         {
             int companyID = NewCompanyID();
             int person = NewCompanyUser(companyID, "s" + companyID, 2, 1), store;
@@ -271,7 +271,7 @@ namespace SELMELIN.Data.Tests
 
         // J04: adding the company's stores to a user keeps the role of a store the user already holds.
         [Fact]
-        public void J04_AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
+        public void AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID);
@@ -305,7 +305,7 @@ namespace SELMELIN.Data.Tests
         // that never set one reads the default file; a team's background saved is read back with its bytes (the
         // thumbnail, outside the store site), and once deleted the company's takes its place again.
         [Fact]
-        public void J05_TeamBackgroundSavedIsReadBackAndOnceDeletedTheCompanysTakesItsPlace()
+        public void TeamBackgroundSavedIsReadBackAndOnceDeletedTheCompanysTakesItsPlace()
         {
             int companyID = NewCompanyID();
             int storeID = new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, "S" + companyID).Single();
@@ -334,7 +334,7 @@ namespace SELMELIN.Data.Tests
 
         // J05: deleting one store's background leaves the other stores of the company theirs.
         [Fact]
-        public void J05_DeletingOneStoresBackgroundKeepsTheOtherStores()
+        public void DeletingOneStoresBackgroundKeepsTheOtherStores()
         {
             int companyID = NewCompanyID();
             var db = new ApplicationDbContext();
@@ -355,7 +355,7 @@ namespace SELMELIN.Data.Tests
 
         // J05: a PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
         [Fact]
-        public void J05_PinChangeWithAWrongOldPinFails()
+        public void PinChangeWithAWrongOldPinFails()
         {
             var person = new person { first_name = "F", last_name = "L", username = "pin" + NewCompanyID(), pin_code = "1234" };
             using (var db = new ApplicationDbContext())
@@ -375,7 +375,7 @@ namespace SELMELIN.Data.Tests
         // J05: a user import entry without a company fails, without throwing, and leaves no login account holding
         // the username.
         [Fact]
-        public void J05_ImportEntryWithoutCompanyFailsAndLeavesNoLoginAccount()
+        public void ImportEntryWithoutCompanyFailsAndLeavesNoLoginAccount()
         {
             var entry = new SELMELIN.POCOs.Profile.ImportUsersEntry { first_name = "Ann", last_name = "Nocompany" + NewCompanyID(), employee_code = "E1", pwd_gen_method = "random" };
             string message = "";
@@ -390,7 +390,7 @@ namespace SELMELIN.Data.Tests
         // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
         // of that company and the user type of its permissions; a user of another company or of another name is not listed.
         [Fact]
-        public void J05_UsersGridListsTheCompanysUsersByUsernameWithRoleAndUserType()
+        public void UsersGridListsTheCompanysUsersByUsernameWithRoleAndUserType()
         {
             int companyID = NewCompanyID();
             string tag = "u" + companyID;
@@ -415,7 +415,7 @@ namespace SELMELIN.Data.Tests
         // J05: a user deactivated in the company (PersonManager.UpdatePerson writes it to his permissions there) is listed
         // as inactive, and the grid's activity filter tells him from an active one.
         [Fact]
-        public void J05_UsersGridListsAUserDeactivatedInTheCompanyAsInactive()
+        public void UsersGridListsAUserDeactivatedInTheCompanyAsInactive()
         {
             int companyID = NewCompanyID();
             string tag = "d" + companyID;
@@ -436,7 +436,7 @@ namespace SELMELIN.Data.Tests
 
         // J05: the users grid describes a user's type and licence type in the caller's language, else in English.
         [Fact]
-        public void J05_UsersGridDescribesTheTypesInTheCallersLanguage()
+        public void UsersGridDescribesTheTypesInTheCallersLanguage()
         {
             int companyID = NewCompanyID();
             int userType, licenseType;
@@ -460,7 +460,7 @@ namespace SELMELIN.Data.Tests
         // J05: the people a task can be given to in a store, picked by role and tag pairs alone, are the store's
         // holders of a pair; a holder of another role or of another store is not listed.
         [Fact]
-        public void J05_StoreUsersPickedByRoleAndTagAreTheStoresHoldersOfThePair()
+        public void StoreUsersPickedByRoleAndTagAreTheStoresHoldersOfThePair()
         {
             int companyID = NewCompanyID(), tagID = companyID % 100000000;
             int ann = NewCompanyUser(companyID, "a" + companyID, 2, 1), bob = NewCompanyUser(companyID, "b" + companyID, 2, 1), cat = NewCompanyUser(companyID, "c" + companyID, 2, 1);
@@ -480,7 +480,7 @@ namespace SELMELIN.Data.Tests
         // J05: a user of the company added again as an existing person, found by email, keeps his membership and takes
         // the new user type.
         [Fact]
-        public void J05_CompanyUserAddedAgainByEmailTakesTheNewUserType()
+        public void CompanyUserAddedAgainByEmailTakesTheNewUserType()
         {
             int companyID = NewCompanyID();
             int personID = NewCompanyUser(companyID, "e" + companyID, 2, 1);
@@ -511,7 +511,7 @@ namespace SELMELIN.Data.Tests
         // J05: a role excluded from the bridge holds back the queued user imports of the people who hold that role in
         // the company, and not those of another role's holder.
         [Fact]
-        public void J05_RoleExclusionHoldsBackTheQueuedImportsOfTheRolesHolders()
+        public void RoleExclusionHoldsBackTheQueuedImportsOfTheRolesHolders()
         {
             int companyID = NewCompanyID(), roleID = companyID % 100000000;
             var manager = new PersonManager(new ApplicationDbContext());

@@ -70,7 +70,7 @@ namespace SELMELIN.Data.Tests
 
         // J14: the sender's sent folder grid lists a message sent to two people once, and counts it once.
         [Fact]
-        public void J14_SentFolderGridListsAMessageOnceForAllItsRecipients()
+        public void SentFolderGridListsAMessageOnceForAllItsRecipients()
         {
             person sender = NewPerson("Ann", "Grid");
             var recipients = new[] { NewPerson("Bob", "Grid"), NewPerson("Cid", "Grid") }.Select(p => new ProfileEmails { person_id = p.person_id.ToString(), email = p.username, name = p.first_name }).ToList();
@@ -88,7 +88,7 @@ namespace SELMELIN.Data.Tests
         // J14: the messages grid shows the inbox and archive (1, 2) by recipient, the sent and drafts folders (3, 4) by
         // sender: a recipient does not see the sender's draft to him, nor the sender the message its recipient archived.
         [Fact]
-        public void J14_MessageFoldersGridShowsInboxAndArchiveByRecipientSentAndDraftsBySender()
+        public void MessageFoldersGridShowsInboxAndArchiveByRecipientSentAndDraftsBySender()
         {
             person ann = NewPerson("Ann", "Folders");
             person bob = NewPerson("Bob", "Folders");
@@ -146,7 +146,7 @@ namespace SELMELIN.Data.Tests
         // J14: a company's messaging roles each get their own id; a conversation lists a role and a person once each,
         // and its unread flag and the unread total count each conversation's own messages after the last seen.
         [Fact]
-        public void J14_ConversationRolesAndUnreadCountedPerConversation()
+        public void ConversationRolesAndUnreadCountedPerConversation()
         {
             int companyID = NewId();
             person ann = NewPerson("Ann", "Roles");
@@ -183,7 +183,7 @@ namespace SELMELIN.Data.Tests
         // J14: a participant's conversations list shows a conversation without messages too, and one with messages with
         // the unread count of his view state and its last activity at the last message's time.
         [Fact]
-        public void J14_ConversationsListedWithUnreadCountAndLastActivity()
+        public void ConversationsListedWithUnreadCountAndLastActivity()
         {
             int companyID = NewId();
             person ann = NewPerson("Ann", "List");
@@ -215,7 +215,7 @@ namespace SELMELIN.Data.Tests
         // J14: a person's conversations list shows, once each, those he takes part in himself or through a messaging role
         // he holds, and not one of another role.
         [Fact]
-        public void J14_ConversationsListedOnceForAParticipantHimselfOrThroughHisRole()
+        public void ConversationsListedOnceForAParticipantHimselfOrThroughHisRole()
         {
             int companyID = NewId();
             person ann = NewPerson("Ann", "Member");

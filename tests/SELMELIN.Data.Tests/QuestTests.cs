@@ -130,7 +130,7 @@ namespace SELMELIN.Data.Tests
         // J16: the questionnaires overview of a person in a store lists the company's two questionnaires
         // published to him there.
         [Fact]
-        public void J16_QuestionnairesOverviewListsTheTwoQuestionnairesPublishedToThePerson()
+        public void QuestionnairesOverviewListsTheTwoQuestionnairesPublishedToThePerson()
         {
             int companyID = NewCompanyID(), storeID;
             using (var conn = new NpgsqlConnection(Db))
@@ -154,7 +154,7 @@ namespace SELMELIN.Data.Tests
         // J16 pools: the questionnaire pool grid, on its PostgreSQL connection, lists the company's pools whose title
         // matches the filter, not another title nor another company's pool.
         [Fact]
-        public void J16_QuestionnairePoolGridFilteredByTitleListsTheMatchingPool()
+        public void QuestionnairePoolGridFilteredByTitleListsTheMatchingPool()
         {
             int companyID = NewCompanyID();
             using (var conn = new NpgsqlConnection(Db))
@@ -219,7 +219,7 @@ namespace SELMELIN.Data.Tests
         // finished sheets, of every person who answered, with its question type and whether the
         // choice was selected, and nothing of a sheet left unanswered.
         [Fact]
-        public void J16_AnswersExportListsDetailsOfEachFinishedSheet()
+        public void AnswersExportListsDetailsOfEachFinishedSheet()
         {
             int companyID = NewCompanyID();
             int[] persons = { companyID, companyID + 1, companyID + 2 };
@@ -379,7 +379,7 @@ namespace SELMELIN.Data.Tests
         // percent of the points the questions can earn; the report (whole points a question), the
         // evaluation VM and the team's evaluation history of a task read the same points back.
         [Fact]
-        public void J16_SubmitEvaluationAnswer_ScoresAnswersAndReportVMAndTeamHistoryReadThem()
+        public void SubmitEvaluationAnswer_ScoresAnswersAndReportVMAndTeamHistoryReadThem()
         {
             int companyID = NewCompanyID();
             var manager = new QuestionnaireManager(new ApplicationDbContext());
@@ -433,7 +433,7 @@ namespace SELMELIN.Data.Tests
         // each found again by its mobile id; a yes/no left open and answered later is confirmed
         // when that evaluation is sent again, so it ends finished.
         [Fact]
-        public void J16_MobileEvaluation_OfferedSentFoundByMobileIDAndResentFinished()
+        public void MobileEvaluation_OfferedSentFoundByMobileIDAndResentFinished()
         {
             int companyID = NewCompanyID();
             var manager = new QuestionnaireManager(new ApplicationDbContext());
@@ -485,7 +485,7 @@ namespace SELMELIN.Data.Tests
         // J16: a mandatory relation asked as a checkbox list, answered by ticking two boxes, is
         // valid.
         [Fact]
-        public void J16_MandatoryCheckboxListRelationAnsweredWithTwoTicksIsValid()
+        public void MandatoryCheckboxListRelationAnsweredWithTwoTicksIsValid()
         {
             var answer = new QuestionnaireRelationAnswer
             {

@@ -52,7 +52,7 @@ namespace SELMELIN.Data.Tests
         // (with the registration's id) and its administrator, who holds the Administrator role with its permissions,
         // and the company's two introductory questionnaires with their questions, with no error logged.
         [Fact]
-        public void J03_RegistrationCompletedBecomesCompanyWithAdministrator()
+        public void RegistrationCompletedBecomesCompanyWithAdministrator()
         {
             string username = NewName("reg"), email = username + "@example.com", title = NewName("Company ");
             var company = new RegistrationCompany { uid = NewName("U"), comptitle = title, description = "Shops", address = "Main 1", postcode = "10000", city = "Athens", first_name = "Anna", last_name = "Admin", phone = "2101234567" };
@@ -96,7 +96,7 @@ namespace SELMELIN.Data.Tests
         // none left, and a charge already paid or of another company is not paid; the outstanding balance sums the
         // unpaid charges before, and is zero after.
         [Fact]
-        public void J03_OutstandingFeesArePaidOnce()
+        public void OutstandingFeesArePaidOnce()
         {
             int company = new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue - 1);
             using (var db = new ApplicationDbContext())
@@ -129,7 +129,7 @@ namespace SELMELIN.Data.Tests
         // J03: registering again under the same e-mail before activating drops the earlier pending registration
         // (profile and company), so only the new token stays.
         [Fact]
-        public void J03_RegisteringAgainReplacesThePendingRegistration()
+        public void RegisteringAgainReplacesThePendingRegistration()
         {
             string email = NewName("again") + "@example.com";
             var company = new RegistrationCompany { uid = NewName("U"), comptitle = NewName("Company "), first_name = "Bob", last_name = "Again" };
@@ -146,7 +146,7 @@ namespace SELMELIN.Data.Tests
         // J03: Registration refuses a username that a person already has ("1"), then an e-mail a person already
         // has ("0"), and a password short of the membership rules; none of them is stored.
         [Fact]
-        public void J03_RegistrationRefusesTakenUsernameTakenEmailAndWeakPassword()
+        public void RegistrationRefusesTakenUsernameTakenEmailAndWeakPassword()
         {
             string username = NewName("taken"), email = username + "@example.com";
             using (var db = new ApplicationDbContext())

@@ -29,7 +29,7 @@ namespace SELMELIN.Data.Tests
 
         // J40: an image stored in the files database is read back byte for byte by FilesService.
         [Fact]
-        public void J40_ImageStoredInFilesDbIsReadBackByFilesService()
+        public void ImageStoredInFilesDbIsReadBackByFilesService()
         {
             int company = NewCompany();
             var repo = new ImagesRepository(FilesDb, "Npgsql", "id");
@@ -44,7 +44,7 @@ namespace SELMELIN.Data.Tests
 
         // J26: a ticket is written, its history entry added, and both come back as detail and timeline.
         [Fact]
-        public void J26_TicketDetailAndHistoryTimelineComeBack()
+        public void TicketDetailAndHistoryTimelineComeBack()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -64,7 +64,7 @@ namespace SELMELIN.Data.Tests
 
         // J26: a ticket's history record keeps the ticket's fields as they were, its estimated minutes included.
         [Fact]
-        public void J26_TicketHistoryRecordKeepsTheTicketsEstimatedTime()
+        public void TicketHistoryRecordKeepsTheTicketsEstimatedTime()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -84,7 +84,7 @@ namespace SELMELIN.Data.Tests
         // field (by its setting's title) against the ticket's previous field snapshot; a comment and an attachment
         // numbered from the last snapshot on show none of its changes (the timeline matches details by number alone).
         [Fact]
-        public void J26_TicketTimelineShowsEachChangeWithItsOldAndNewValueAndTheCommentsMessage()
+        public void TicketTimelineShowsEachChangeWithItsOldAndNewValueAndTheCommentsMessage()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -128,7 +128,7 @@ namespace SELMELIN.Data.Tests
         // J26: a caller without private access is given a ticket's fields less the private ones, a private master
         // list field's title included.
         [Fact]
-        public void J26_TicketFieldsWithoutPrivateAccessLeaveOutThePrivateOnes()
+        public void TicketFieldsWithoutPrivateAccessLeaveOutThePrivateOnes()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -160,7 +160,7 @@ namespace SELMELIN.Data.Tests
 
         // J17: the comparison reads the selected values of the store's previous finished answer.
         [Fact]
-        public void J17_AnswerValuesComparedWithTheStoresPreviousAnswer()
+        public void AnswerValuesComparedWithTheStoresPreviousAnswer()
         {
             int company = NewCompany();
             int questionnaire = NewCompany();
@@ -180,7 +180,7 @@ namespace SELMELIN.Data.Tests
         // J17: the answer headers export of a questionnaire lists each of its answer sheets once,
         // however many questions were answered, and leaves out a deleted sheet.
         [Fact]
-        public void J17_AnswerHeadersExportListsEachSheetOnceButNotDeletedOnes()
+        public void AnswerHeadersExportListsEachSheetOnceButNotDeletedOnes()
         {
             int company = NewCompany();
             int questionnaire;
@@ -213,7 +213,7 @@ namespace SELMELIN.Data.Tests
 
         // J41: a post is put on a team's wall, listed newest first, and left out once deleted.
         [Fact]
-        public void J41_TeamWallPostListedUntilDeleted()
+        public void TeamWallPostListedUntilDeleted()
         {
             int company = NewCompany();
             int team = NewCompany();
@@ -233,7 +233,7 @@ namespace SELMELIN.Data.Tests
         // J41: the team profiles report counts each team's posts, not the deleted ones, with their
         // average rating.
         [Fact]
-        public void J41_TeamProfilesCountEachTeamsPostsAndAverageRating()
+        public void TeamProfilesCountEachTeamsPostsAndAverageRating()
         {
             int company = NewCompany();
             var posts = new TeamWallPostRepo(Db, "Npgsql", "post_id");
@@ -263,7 +263,7 @@ namespace SELMELIN.Data.Tests
 
         // J25: a company task list is inserted, renamed through the same upsert, then soft deleted.
         [Fact]
-        public void J25_CompanyTaskListUpsertedListedAndDeleted()
+        public void CompanyTaskListUpsertedListedAndDeleted()
         {
             int company = NewCompany();
             var repo = new CopmanyTasklistRepository(Db, "Npgsql", "id");
@@ -285,7 +285,7 @@ namespace SELMELIN.Data.Tests
         // task-list code setting's next code, comes back with it, and advances it; a deleted library leaves
         // the company's list.
         [Fact]
-        public void J25_TasklistLibrariesSavedWithOwnOrGeneratedCodeAndDeletedFromTheList()
+        public void TasklistLibrariesSavedWithOwnOrGeneratedCodeAndDeletedFromTheList()
         {
             int company = NewCompany();
             var service = new MytasklistService(Db, "Npgsql");
@@ -309,7 +309,7 @@ namespace SELMELIN.Data.Tests
         // J25: the company's task-list libraries come with the count of the templates linked to each and the name
         // of the difficulty level chosen from the library form's list.
         [Fact]
-        public void J25_TasklistLibrariesCountTheirLinkedTemplatesAndNameTheirDifficulty()
+        public void TasklistLibrariesCountTheirLinkedTemplatesAndNameTheirDifficulty()
         {
             int company = NewCompany();
             var service = new MytasklistService(Db, "Npgsql");
@@ -329,7 +329,7 @@ namespace SELMELIN.Data.Tests
         // J24: a file uploaded before its task exists is stored with its bytes, read back, and removed
         // through the comma list, where blanks and non-numbers are dropped.
         [Fact]
-        public void J24_PendingTaskMaterialStoredReadAndDeletedByIdList()
+        public void PendingTaskMaterialStoredReadAndDeletedByIdList()
         {
             var repo = new TaskPendingMaterialRepository(Db, "Npgsql", "record_id");
             byte[] bytes = Guid.NewGuid().ToByteArray();

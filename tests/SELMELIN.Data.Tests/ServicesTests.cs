@@ -28,7 +28,7 @@ namespace SELMELIN.Data.Tests
         // J44: a review stored for a place is listed among that place's reviews, and so is the same
         // reviewer's review of a second place.
         [Fact]
-        public void J44_StoredGoogleReviewIsListedForItsPlace()
+        public void StoredGoogleReviewIsListedForItsPlace()
         {
             var service = new GoogleReviewsService(Db, "Npgsql", FilesDb, "Npgsql");
             string place = "place-" + Guid.NewGuid();
@@ -50,7 +50,7 @@ namespace SELMELIN.Data.Tests
         // J48: the question-library drop-down lists the company's active libraries and leaves out
         // deleted and inactive ones.
         [Fact]
-        public void J48_LibraryDropDownListsOnlyActiveLibrariesOfTheCompany()
+        public void LibraryDropDownListsOnlyActiveLibrariesOfTheCompany()
         {
             int company = NewCompany();
             var libraries = new QuestionLibraryRepository(Db, "Npgsql", "id");
@@ -69,7 +69,7 @@ namespace SELMELIN.Data.Tests
         // finds the company's matching rows; a filter whose key is not a plain column name is
         // dropped rather than written into the SQL.
         [Fact]
-        public void J50_PagingFiltersBecomeAWhereClauseThatFindsTheMatchingRows()
+        public void PagingFiltersBecomeAWhereClauseThatFindsTheMatchingRows()
         {
             int company = NewCompany();
             var libraries = new QuestionLibraryRepository(Db, "Npgsql", "id");
@@ -98,7 +98,7 @@ namespace SELMELIN.Data.Tests
 
         // J50: an "in" filter whose list starts with a number and holds codes finds the rows of its codes.
         [Fact]
-        public void J50_InFilterOfANumberAndCodesFindsTheRowsOfItsCodes()
+        public void InFilterOfANumberAndCodesFindsTheRowsOfItsCodes()
         {
             int company = NewCompany();
             var libraries = new QuestionLibraryRepository(Db, "Npgsql", "id");
@@ -115,7 +115,7 @@ namespace SELMELIN.Data.Tests
         // J48: the question search lists the company's two questions with the names of their group and
         // difficulty level and the library they were saved into, and not another company's question.
         [Fact]
-        public void J48_QuestionSearchNamesTheGroupDifficultyAndLibraryOfEachQuestion()
+        public void QuestionSearchNamesTheGroupDifficultyAndLibraryOfEachQuestion()
         {
             int company = NewCompany(), library = NewCompany();
             var service = new Temp_QuestionService(Db, "Npgsql");
@@ -138,7 +138,7 @@ namespace SELMELIN.Data.Tests
         // J48: a question's choices are saved new (no choice id yet), edited and added, and the
         // question lists them as saved.
         [Fact]
-        public void J48_QuestionChoicesAreSavedEditedAndAdded()
+        public void QuestionChoicesAreSavedEditedAndAdded()
         {
             int company = NewCompany();
             int question = NewCompany();
@@ -157,7 +157,7 @@ namespace SELMELIN.Data.Tests
 
         // J48: the choice search lists the company's choices, marked as used once a level asks their question.
         [Fact]
-        public void J48_ChoiceSearchListsTheCompanysChoicesMarkedAsUsed()
+        public void ChoiceSearchListsTheCompanysChoicesMarkedAsUsed()
         {
             int company = NewCompany();
             int question = NewCompany();
@@ -176,7 +176,7 @@ namespace SELMELIN.Data.Tests
         // J48: deleting a question group (A, B or C) that a live test saved by the CAT setting service still uses
         // is refused and the group stays offered; an unused group is deleted and no longer offered.
         [Fact]
-        public void J48_GroupOfALiveTestIsRefusedAndAnUnusedOneDeleted()
+        public void GroupOfALiveTestIsRefusedAndAnUnusedOneDeleted()
         {
             int company = NewCompany();
             var a = new CATGroup_A_Service(Db, "Npgsql");
@@ -207,7 +207,7 @@ namespace SELMELIN.Data.Tests
 
         // J48: a CAT group deleted through its service is no longer listed by its search.
         [Fact]
-        public void J48_DeletedCatGroupIsNoLongerListed()
+        public void DeletedCatGroupIsNoLongerListed()
         {
             int company = NewCompany();
             var service = new CATGroupService(Db, "Npgsql");
@@ -220,7 +220,7 @@ namespace SELMELIN.Data.Tests
 
         // J50: the answers search lists the company's CATs, each with the count of its answers that are not deleted.
         [Fact]
-        public void J50_AnswersSearchCountsOnlyTheLiveAnswersOfEachCat()
+        public void AnswersSearchCountsOnlyTheLiveAnswersOfEachCat()
         {
             int company = NewCompany();
             var cats = new List<int>();
@@ -243,7 +243,7 @@ namespace SELMELIN.Data.Tests
 
         // J50: a test's answer details give its group titles and the number of its attempts.
         [Fact]
-        public void J50_AnswerDetailsGiveTheGroupTitlesAndTheAttempts()
+        public void AnswerDetailsGiveTheGroupTitlesAndTheAttempts()
         {
             int company = NewCompany(), cat;
             using (var cnn = new NpgsqlConnection(Db))
@@ -262,7 +262,7 @@ namespace SELMELIN.Data.Tests
 
         // J50: an answer without a point scores the lowest score of the range, 200.
         [Fact]
-        public void J50_AnswerWithoutAPointScoresTheLowestScore()
+        public void AnswerWithoutAPointScoresTheLowestScore()
         {
             int answer = NewCompany();
             using (var cnn = new NpgsqlConnection(Db))
@@ -277,7 +277,7 @@ namespace SELMELIN.Data.Tests
         // J50: a CAT's highest score adds up all its questions, each worth the points of its
         // choices at the level times the level's weight; "next question" asks each question once.
         [Fact]
-        public void J50_MaxScoreAddsThePointsOfEveryQuestionAsked()
+        public void MaxScoreAddsThePointsOfEveryQuestionAsked()
         {
             int company = NewCompany();
             var questions = new CATQuestionRepository(Db, "Npgsql", "id");
@@ -307,7 +307,7 @@ namespace SELMELIN.Data.Tests
         // J50: a simulation over a level that takes its entire library starts with the library's
         // first question by display order each time and asks each of its questions once.
         [Fact]
-        public void J50_LibraryLevelSimulationAsksEachQuestionOnceFromTheFirst()
+        public void LibraryLevelSimulationAsksEachQuestionOnceFromTheFirst()
         {
             int company = NewCompany(), library = NewCompany();
             var questions = new CATQuestionRepository(Db, "Npgsql", "id");
@@ -332,7 +332,7 @@ namespace SELMELIN.Data.Tests
         // J47: the nightly sync publishes a product whose publish date has passed, archives one
         // whose archive date has passed, and leaves a product scheduled for later as a draft.
         [Fact]
-        public void J47_DatabaseSyncPublishesAndArchivesScheduledProducts()
+        public void DatabaseSyncPublishesAndArchivesScheduledProducts()
         {
             int company = NewCompany();
             int due, expired, later;
@@ -375,7 +375,7 @@ namespace SELMELIN.Data.Tests
         // J48: the duplicate check finds a question by its description among the questions not deleted, and a
         // category's children are counted under their own parent only: the where text of the call is applied.
         [Fact]
-        public void J48_DuplicateQuestionAndChildCountReadOnlyTheRowsOfTheirCondition()
+        public void DuplicateQuestionAndChildCountReadOnlyTheRowsOfTheirCondition()
         {
             int company = NewCompany();
             string text = "Is the door locked " + Guid.NewGuid() + "?";

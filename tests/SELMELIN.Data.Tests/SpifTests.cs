@@ -241,7 +241,7 @@ namespace SELMELIN.Data.Tests
         // moves a published one past its end to pending finalization, or to closed once its finalize date has
         // passed; a copy of a SPIF is listed among the drafts.
         [Fact]
-        public void J29_PublishProcedureMovesSpifsOnAndACopyIsADraft()
+        public void PublishProcedureMovesSpifsOnAndACopyIsADraft()
         {
             int companyID = NewId(), personID = NewId();
             var manager = new SPIFundsManager(new ApplicationDbContext());
@@ -275,7 +275,7 @@ namespace SELMELIN.Data.Tests
         // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in, which the
         // person's SPIF rewards and their totals show; an unknown employee code is marked.
         [Fact]
-        public void J29_ApiImportStepsRunOneAfterAnotherOnOneService()
+        public void ApiImportStepsRunOneAfterAnotherOnOneService()
         {
             int companyID = NewId(), personID = NewLoyaltyMember("L" + NewId(), companyID);
             string spifCode = "S" + NewId(), employeeCode = "E" + NewId();
@@ -325,7 +325,7 @@ namespace SELMELIN.Data.Tests
         // J29: the SPIF list of a folder holds the company's SPIFs of its status that are not deleted, newest
         // first, and names the folder.
         [Fact]
-        public void J29_SpifListOfAFolderHoldsTheCompanysSpifsOfItsStatus()
+        public void SpifListOfAFolderHoldsTheCompanysSpifsOfItsStatus()
         {
             int companyID = NewId();
             WebRequest.SignIn(NewId(), companyID);
@@ -456,7 +456,7 @@ namespace SELMELIN.Data.Tests
 
         // J31: a scorecard's KPI saved with no incremental type is read back with it.
         [Fact]
-        public void J31_KpiWithNoIncrementalTypeIsReadBack()
+        public void KpiWithNoIncrementalTypeIsReadBack()
         {
             int companyID = NewId(), personID = NewId();
             WebRequest.SignIn(personID, companyID);
@@ -475,7 +475,7 @@ namespace SELMELIN.Data.Tests
 
         // J31: the scorecard preview shows a scale KPI with the scale items saved for it.
         [Fact]
-        public void J31_ScorecardPreviewReadsTheScaleItemsOfItsKpi()
+        public void ScorecardPreviewReadsTheScaleItemsOfItsKpi()
         {
             int companyID = NewId(), personID = NewId();
             WebRequest.SignIn(personID, companyID);
@@ -499,7 +499,7 @@ namespace SELMELIN.Data.Tests
         // whose first period has begun (not a draft, not one starting later), each target by its bare id with the watcher
         // type listed for, and the manager's list each scorecard of a person of his store once.
         [Fact]
-        public void J31_WatcherAndManagerListsHoldPublishedScorecardsOnce()
+        public void WatcherAndManagerListsHoldPublishedScorecardsOnce()
         {
             int companyID = NewId(), managerID = NewId(), userID = NewId(), storeID = NewId();
             WebRequest.SignIn(managerID, companyID);
@@ -628,7 +628,7 @@ namespace SELMELIN.Data.Tests
         // taken username is numbered), and an invoice attributed to a member's "L..." loyalty id is
         // credited to his account by the commit run.
         [Fact]
-        public void J43_PendingMemberRegisteredThenCreditedWithItsAttributedInvoice()
+        public void PendingMemberRegisteredThenCreditedWithItsAttributedInvoice()
         {
             int companyID = NewId(), adminID = NewId();
             string loyaltyID = "L" + NewId(), taken = "L" + NewId(), later = "L" + NewId(), username = "member" + NewId();
@@ -673,7 +673,7 @@ namespace SELMELIN.Data.Tests
 
         // J43: a registration's status update reports that it was made.
         [Fact]
-        public void J43_RegistrationStatusUpdateReportsSuccess()
+        public void RegistrationStatusUpdateReportsSuccess()
         {
             using (var cnn = new Npgsql.NpgsqlConnection(Db))
             {
@@ -785,7 +785,7 @@ namespace SELMELIN.Data.Tests
 
         // J31: a row of a SQL import whose value is no number is named in the result's message.
         [Fact]
-        public void J31_SqlImportRowWhoseValueIsNoNumberIsNamedInTheResult()
+        public void SqlImportRowWhoseValueIsNoNumberIsNamedInTheResult()
         {
             int companyID = NewId(), personID = NewId();
             WebRequest.SignIn(personID, companyID);
@@ -798,7 +798,7 @@ namespace SELMELIN.Data.Tests
 
         // J31: a rankings row of a SQL import is staged under the mapping name of its column.
         [Fact]
-        public void J31_SqlImportedRankingIsStagedUnderItsMappingName()
+        public void SqlImportedRankingIsStagedUnderItsMappingName()
         {
             int companyID = NewId(), personID = NewId(), parameterID = NewId();
             WebRequest.SignIn(personID, companyID);
@@ -852,7 +852,7 @@ namespace SELMELIN.Data.Tests
         // J31: the import log grid counts a staged batch's rows without an error as succeeded, the one with an
         // error as failed.
         [Fact]
-        public void J31_ImportLogCountsTheBatchsRowsWithoutAnErrorAsSucceeded()
+        public void ImportLogCountsTheBatchsRowsWithoutAnErrorAsSucceeded()
         {
             int companyID = NewId(), personID = NewId();
             Guid batch = Guid.NewGuid();
@@ -870,7 +870,7 @@ namespace SELMELIN.Data.Tests
         // in the scorecard's preview their value, target, the points of the KPI's scale and their rank; recalculating the
         // ranking keeps the rows that an exclusion (UpdateExcludedRankings) writes.
         [Fact]
-        public void J31_ImportedValuesAndTargetsAreCalculatedAndRanked()
+        public void ImportedValuesAndTargetsAreCalculatedAndRanked()
         {
             int companyID = NewId(), personID = NewId(), first = NewId(), second = NewId(), parameterID;
             WebRequest.SignIn(personID, companyID);
@@ -923,7 +923,7 @@ namespace SELMELIN.Data.Tests
         // J31: a ranked person then excluded from the ranking (SaveRankingExclusion) is shown in the preview, once the
         // ranking is calculated again, as excluded at rank 0, and the other person at rank 1.
         [Fact]
-        public void J31_PersonExcludedAfterRankingIsRankedZeroOnRecalculation()
+        public void PersonExcludedAfterRankingIsRankedZeroOnRecalculation()
         {
             int companyID = NewId(), personID = NewId(), first = NewId(), second = NewId(), parameterID = NewId();
             WebRequest.SignIn(personID, companyID);
@@ -1052,7 +1052,7 @@ namespace SELMELIN.Data.Tests
         // today is saved though another company's period runs later, and one starting on the day
         // the first ends is refused.
         [Fact]
-        public void J32_RulePeriodOverlapIsCheckedWithinTheCompany()
+        public void RulePeriodOverlapIsCheckedWithinTheCompany()
         {
             int companyID = NewId(), otherID = NewId();
             var manager = new RalreTroManager(new ApplicationDbContext());
@@ -1069,7 +1069,7 @@ namespace SELMELIN.Data.Tests
         // J32: the fuel price report lists the company's own rule prices per day, in dollars and
         // euros under its fuel and oiler, whatever another company archived for the same day.
         [Fact]
-        public void J32_FuelPriceReportListsTheCompanysOwnRules()
+        public void FuelPriceReportListsTheCompanysOwnRules()
         {
             int companyID = NewId(), otherID = NewId(), id = NewId();
             DateTime day = new DateTime(2100, 1, 1).AddDays(NewId() % 200000);
@@ -1103,7 +1103,7 @@ namespace SELMELIN.Data.Tests
         // J32: the rules grid and the price archive grid show each rule's fuel by the description
         // saved for its fuel type.
         [Fact]
-        public void J32_RuleAndArchiveGridsShowTheFuelTypesDescription()
+        public void RuleAndArchiveGridsShowTheFuelTypesDescription()
         {
             int companyID = NewId(), id = NewId();
             WebRequest.SignIn(NewId(), companyID);
@@ -1130,7 +1130,7 @@ namespace SELMELIN.Data.Tests
         // J32: the ECB's history file is read from the address set for it; each fixing's dollar
         // rate is stored for its day and the days up to the next fixing, other currencies not.
         [Fact]
-        public void J32_EcbFixingsAreStoredFromTheConfiguredFile()
+        public void EcbFixingsAreStoredFromTheConfiguredFile()
         {
             DateTime day = new DateTime(100, 1, 1).AddDays(NewId() % 600000);
             string file = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><gesmes:Envelope xmlns:gesmes=\"http://www.gesmes.org/xml/2002-08-01\" xmlns=\"http://www.ecb.int/vocabulary/2002-08-01/eurofxref\">"

@@ -48,7 +48,7 @@ namespace SELMELIN.Data.Tests
         // J58: a background notification aimed at two people puts one pending, unread push queue row
         // per person, carrying the notification's text and entity.
         [Fact]
-        public void J58_BackgroundNotificationQueuedForEachPersonOfItsAudience()
+        public void BackgroundNotificationQueuedForEachPersonOfItsAudience()
         {
             int company = NewId(), first = NewId(), second = NewId();
             var notification = NewBackgroundNotification(company, first, second);
@@ -69,7 +69,7 @@ namespace SELMELIN.Data.Tests
         // J58: a notification deleted while still active is left out when every valid notification
         // is queued.
         [Fact]
-        public void J58_DeletedNotificationLeftOutWhenAllAreQueued()
+        public void DeletedNotificationLeftOutWhenAllAreQueued()
         {
             int company = NewId();
             var notification = NewBackgroundNotification(company, NewId());
@@ -83,7 +83,7 @@ namespace SELMELIN.Data.Tests
         // J58: rebuilding the queue after a person left the audience drops that person's row and
         // keeps the other row as it was.
         [Fact]
-        public void J58_RebuiltQueueDropsPersonsNoLongerInTheAudience()
+        public void RebuiltQueueDropsPersonsNoLongerInTheAudience()
         {
             int company = NewId(), stays = NewId(), leaves = NewId();
             var notification = NewBackgroundNotification(company, stays, leaves);
@@ -103,7 +103,7 @@ namespace SELMELIN.Data.Tests
 
         // J58: saving a notification's audience with no tag list deletes its audience.
         [Fact]
-        public void J58_AudienceSavedWithoutTagsIsCleared()
+        public void AudienceSavedWithoutTagsIsCleared()
         {
             int company = NewId();
             var notification = NewBackgroundNotification(company, NewId(), NewId());
@@ -117,7 +117,7 @@ namespace SELMELIN.Data.Tests
         // J23: the distribution of an action's selected targets gives one direct target per store
         // for the named people, and one drop-box list per store for the eligible people.
         [Fact]
-        public void J23_DistributionGroupsSelectedPeopleByStoreAndAssignmentType()
+        public void DistributionGroupsSelectedPeopleByStoreAndAssignmentType()
         {
             int company = NewId();
             var selected = new List<TaskActionSelectedTargetNode>
@@ -143,7 +143,7 @@ namespace SELMELIN.Data.Tests
         // J23: a task with no description is distributed, and its subtask keeps its own
         // completion stepping flag.
         [Fact]
-        public void J23_TaskWithoutDescriptionIsDistributedAndItsSubtaskKeepsItsSteppingFlag()
+        public void TaskWithoutDescriptionIsDistributedAndItsSubtaskKeepsItsSteppingFlag()
         {
             int company = NewId();
             DateTime start = DateTime.Today, due = DateTime.Today.AddDays(3);
@@ -165,7 +165,7 @@ namespace SELMELIN.Data.Tests
         // J23: an action header saved as published counts as published; one saved as queued is
         // listed among the queued actions and does not count as published.
         [Fact]
-        public void J23_PublishedAndQueuedActionHeadersAreToldApart()
+        public void PublishedAndQueuedActionHeadersAreToldApart()
         {
             int company = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -180,7 +180,7 @@ namespace SELMELIN.Data.Tests
         // J23: the search of a company's action headers lists its two actions and not another company's, each
         // with its creator's name and task counts, and counts them.
         [Fact]
-        public void J23_ActionHeaderSearchListsTheCompanysActionsWithCreatorAndTaskCounts()
+        public void ActionHeaderSearchListsTheCompanysActionsWithCreatorAndTaskCounts()
         {
             int company = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -215,7 +215,7 @@ namespace SELMELIN.Data.Tests
         // action's title, whether it has subtasks, its two comments and its two eligible assignees with their names
         // and roles at the task's store.
         [Fact]
-        public void J24_TaskDetailShowsItsActionSubtasksCommentsAndEligibleAssignees()
+        public void TaskDetailShowsItsActionSubtasksCommentsAndEligibleAssignees()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -250,7 +250,7 @@ namespace SELMELIN.Data.Tests
         // J24: when the last open subtask is resolved, its parent becomes resolved at 100% and a
         // stop event is logged for it; while a subtask is still in progress the parent stays open.
         [Fact]
-        public void J24_ParentTaskResolvesOnlyWhenAllSubtasksAreResolved()
+        public void ParentTaskResolvesOnlyWhenAllSubtasksAreResolved()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -275,7 +275,7 @@ namespace SELMELIN.Data.Tests
         // to open, and starts and stops it again; the task's timeline holds the starts and the stops,
         // and each stop in the start/stop log points at its own start.
         [Fact]
-        public void J24_AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
+        public void AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
         {
             int company = NewId(), person = NewId();
             var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -307,7 +307,7 @@ namespace SELMELIN.Data.Tests
         // eligible people each: both are written and the task comes back with their roles; the manager's list of
         // the store's open team tasks holds both tasks.
         [Fact]
-        public void J24_ReassignedTasksComeBackWithTheirRolesAndAreListedForTheStoreManager()
+        public void ReassignedTasksComeBackWithTheirRolesAndAreListedForTheStoreManager()
         {
             int company = NewId(), planner = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -343,7 +343,7 @@ namespace SELMELIN.Data.Tests
         // J24: the search for a user to assign a task finds the task assignees whose first or last name holds
         // the text, and not an assignee whose names do not.
         [Fact]
-        public void J24_AssigneeSearchFindsAssigneesByPartOfTheirName()
+        public void AssigneeSearchFindsAssigneesByPartOfTheirName()
         {
             int company = NewId();
             string token = "Q" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -365,7 +365,7 @@ namespace SELMELIN.Data.Tests
         // assigned by them holds that task and not the task a planner assigned to a cashier, and
         // the store's team calendar shows both.
         [Fact]
-        public void J24_TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
+        public void TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -388,7 +388,7 @@ namespace SELMELIN.Data.Tests
         // J24: the store's team tasks grouped by role, filtered by an action category, list the tasks of the two
         // actions of that category and not the task of an action of another category.
         [Fact]
-        public void J24_GroupedTeamTasksFilteredByTheirActionsCategory()
+        public void GroupedTeamTasksFilteredByTheirActionsCategory()
         {
             int company = NewId(), store = NewId(), category = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -413,7 +413,7 @@ namespace SELMELIN.Data.Tests
         // J24: a task finished by its assignee waits for review when review is required, while a
         // manager finishing the same kind of task resolves it at once.
         [Fact]
-        public void J24_FinishedTaskWaitsForReviewUnlessAManagerFinishesIt()
+        public void FinishedTaskWaitsForReviewUnlessAManagerFinishesIt()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -431,7 +431,7 @@ namespace SELMELIN.Data.Tests
         // J23: an action asked for approval waits for it, with the request logged; once approved
         // it is queued for publishing and the approval is recorded.
         [Fact]
-        public void J23_ActionRequestedForApprovalThenApprovedIsQueued()
+        public void ActionRequestedForApprovalThenApprovedIsQueued()
         {
             int company = NewId(), planner = NewId(), approver = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -457,7 +457,7 @@ namespace SELMELIN.Data.Tests
 
         // J23: an action's rejection is recorded as not approved, with its comment.
         [Fact]
-        public void J23_RejectedActionIsRecordedAsNotApproved()
+        public void RejectedActionIsRecordedAsNotApproved()
         {
             int company = NewId(), planner = NewId(), approver = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -473,7 +473,7 @@ namespace SELMELIN.Data.Tests
         // J23: the company's approval headers list its two actions with their department and category names, and
         // not its deleted action.
         [Fact]
-        public void J23_ApprovalHeadersListTheCompanysLiveActionsWithDepartmentAndCategoryNames()
+        public void ApprovalHeadersListTheCompanysLiveActionsWithDepartmentAndCategoryNames()
         {
             int company = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -489,7 +489,7 @@ namespace SELMELIN.Data.Tests
         }
         // J23: deleting a company's action reports that it was deleted.
         [Fact]
-        public void J23_DeletedActionIsReportedDeleted()
+        public void DeletedActionIsReportedDeleted()
         {
             int company = NewId();
             int id = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Winter", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = 3, last_user = 3 }).task_action_id;
@@ -499,7 +499,7 @@ namespace SELMELIN.Data.Tests
         // J23: asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
         [Fact]
-        public void J23_ApprovalRequestMovesOnlyTheNamedActionOfTheCompany()
+        public void ApprovalRequestMovesOnlyTheNamedActionOfTheCompany()
         {
             int company = NewId(), planner = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -519,7 +519,7 @@ namespace SELMELIN.Data.Tests
             // J23: an action planned with one task, one target store and one selected store is saved
         // whole as a draft, and read back whole.
         [Fact]
-        public void J23_PlannedActionIsSavedWithItsTaskAndTargetsAndReadBack()
+        public void PlannedActionIsSavedWithItsTaskAndTargetsAndReadBack()
         {
             int company = NewId(), planner = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -547,7 +547,7 @@ namespace SELMELIN.Data.Tests
 
         // J23: a new action saved with a reassigning role keeps that role.
         [Fact]
-        public void J23_NewActionIsSavedWithItsReassigningRole()
+        public void NewActionIsSavedWithItsReassigningRole()
         {
             int company = NewId(), planner = NewId(), role = NewId();
             DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
@@ -567,7 +567,7 @@ namespace SELMELIN.Data.Tests
             // J23: an action file whose name ends in u<employee code> is smart-attached to the task of
         // the assignee with that code only, bytes and name included.
         [Fact]
-        public void J23_SmartAttachedFileGoesToTheTaskOfTheNamedEmployee()
+        public void SmartAttachedFileGoesToTheTaskOfTheNamedEmployee()
         {
             int company = NewId(), planner = NewId();
             string code = NewId().ToString();
@@ -600,7 +600,7 @@ namespace SELMELIN.Data.Tests
         // J23: publishing an action that smart-attaches two files, each named for another employee,
         // gives each employee's task its own file.
         [Fact]
-        public void J23_PublishedActionGivesEachNamedEmployeeTheirSmartAttachedFile()
+        public void PublishedActionGivesEachNamedEmployeeTheirSmartAttachedFile()
         {
             int company = NewId(), planner = NewId(), store = NewId();
             DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
@@ -639,7 +639,7 @@ namespace SELMELIN.Data.Tests
             // J23: a store's flight plan shows the published action that has tasks at the store, by
         // its department, and leaves out a draft action with tasks at the same store.
         [Fact]
-        public void J23_StoreFlightPlanShowsPublishedActionsButNotDrafts()
+        public void StoreFlightPlanShowsPublishedActionsButNotDrafts()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -663,7 +663,7 @@ namespace SELMELIN.Data.Tests
         // J23: the flight plan of a person managing the tasks of two stores, with nothing in the
         // default window, is widened to the store's latest published action and shows it.
         [Fact]
-        public void J23_AreaFlightPlanWithNothingInTheDefaultWindowShowsTheLatestAction()
+        public void AreaFlightPlanWithNothingInTheDefaultWindowShowsTheLatestAction()
         {
             int company = NewId(), person = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -686,7 +686,7 @@ namespace SELMELIN.Data.Tests
         // task; the flight plan export filtered by action department counts an action's two tasks and their
         // work once, though one of them was marked not doable for two reasons.
         [Fact]
-        public void J23_FlightPlanFilteredByDepartmentListsEachActionOnceAndExportCountsItsTasksOnce()
+        public void FlightPlanFilteredByDepartmentListsEachActionOnceAndExportCountsItsTasksOnce()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -718,7 +718,7 @@ namespace SELMELIN.Data.Tests
         // flight plan and export are empty; once tasks of the action are at the store, its flight plan
         // and the export show the action with a row per task.
         [Fact]
-        public void J23_PublishWithoutEligiblePeopleThenFlightPlanAndExportOfPublishedTasks()
+        public void PublishWithoutEligiblePeopleThenFlightPlanAndExportOfPublishedTasks()
         {
             int company = NewId(), store = NewId(), planner = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -761,7 +761,7 @@ namespace SELMELIN.Data.Tests
 
         // J23: an action published without notifying users queues no notification of its publishing.
         [Fact]
-        public void J23_ActionPublishedWithoutNotifyingQueuesNoNotification()
+        public void ActionPublishedWithoutNotifyingQueuesNoNotification()
         {
             int company = NewId(), planner = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -784,7 +784,7 @@ namespace SELMELIN.Data.Tests
         // status (a not-doable task past its deadline is late too, as in the action overview) and its live ordinary
         // comments (types 20, 30), and lists those comments newest first with their writer's role.
         [Fact]
-        public void J23_ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
+        public void ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
         {
             int company = NewId(), store = NewId(), other = NewId(), manager = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -815,7 +815,7 @@ namespace SELMELIN.Data.Tests
         // J23: the mailed statistics of an action and of its store count a resolved task past its deadline as done,
         // not as overdue: of a resolved and an open task, both late, half are done and half overdue.
         [Fact]
-        public void J23_MailedStatisticsCountALateResolvedTaskAsDoneNotOverdue()
+        public void MailedStatisticsCountALateResolvedTaskAsDoneNotOverdue()
         {
             int company = NewId(), store = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -829,7 +829,7 @@ namespace SELMELIN.Data.Tests
         }
         // J23: the list of an action's late tasks names a late task's eligible assignee.
         [Fact]
-        public void J23_LateTasksListNamesTheirEligibleAssignee()
+        public void LateTasksListNamesTheirEligibleAssignee()
         {
             int company = NewId(), store = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -847,7 +847,7 @@ namespace SELMELIN.Data.Tests
         // and takes the completion over those three tasks, not as the mean of the two stores' completions; the
         // estimated time of the store's and of the area's overview sums the top-level tasks, not the parent's children.
         [Fact]
-        public void J23_AreaOverviewLeavesOutParentTasksAndTakesCompletionOverItsTasks()
+        public void AreaOverviewLeavesOutParentTasksAndTakesCompletionOverItsTasks()
         {
             int company = NewId(), store = NewId(), other = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -874,7 +874,7 @@ namespace SELMELIN.Data.Tests
         // people with that role at the store; a store's assignee list groups its people by role
         // and leaves out the person asking.
         [Fact]
-        public void J23_TargetsTreeAndStoreAssigneesComeFromThePeopleAndRolesOfEachStore()
+        public void TargetsTreeAndStoreAssigneesComeFromThePeopleAndRolesOfEachStore()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -904,7 +904,7 @@ namespace SELMELIN.Data.Tests
             // J24: a comment written on a task comes back with its text, type and writer's name, and
         // the task's timeline records it.
         [Fact]
-        public void J24_CommentOnTaskComesBackWithItsWriter()
+        public void CommentOnTaskComesBackWithItsWriter()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -923,7 +923,7 @@ namespace SELMELIN.Data.Tests
         // J24: a manager makes a not-doable task doable again: only its "cannot be done" comment is
         // read and marked as read for the manager, not the task's ordinary comment.
         [Fact]
-        public void J24_TaskMadeDoableAgainMarksOnlyItsCannotBeDoneCommentRead()
+        public void TaskMadeDoableAgainMarksOnlyItsCannotBeDoneCommentRead()
         {
             int company = NewId(), manager = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -941,7 +941,7 @@ namespace SELMELIN.Data.Tests
         // J24: a file uploaded from an action's overview to one of its tasks is stored with the task and
         // read back with its bytes.
         [Fact]
-        public void J24_MaterialUploadedFromTheActionOverviewIsReadBackWithItsBytes()
+        public void MaterialUploadedFromTheActionOverviewIsReadBackWithItsBytes()
         {
             int company = NewId();
             var tasks = new TaskRepository(Db, "Npgsql", "task_id");
@@ -966,7 +966,7 @@ namespace SELMELIN.Data.Tests
         // J24: files sent from the app for a new task are stored with the extension after their
         // last dot, or none for a name without a dot.
         [Fact]
-        public void J24_PendingMaterialsFromTheAppAreStoredWithTheExtensionAfterTheLastDot()
+        public void PendingMaterialsFromTheAppAreStoredWithTheExtensionAfterTheLastDot()
         {
             var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
             string content = Convert.ToBase64String(new byte[] { 1, 2, 3 });
@@ -978,7 +978,7 @@ namespace SELMELIN.Data.Tests
             // J23: the action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
-        public void J23_ActionExportCountsStoreTasksAndListsEachTask()
+        public void ActionExportCountsStoreTasksAndListsEachTask()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1006,7 +1006,7 @@ namespace SELMELIN.Data.Tests
         // J23: an action's export asked for one store by a user of no store lists only that store's
         // tasks on its task sheet.
         [Fact]
-        public void J23_ActionExportForAStoreListsOnlyThatStoresTasks()
+        public void ActionExportForAStoreListsOnlyThatStoresTasks()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1027,7 +1027,7 @@ namespace SELMELIN.Data.Tests
 
         // J23: the action list export filtered by a category and a department lists only the action of both.
         [Fact]
-        public void J23_ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
+        public void ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1051,7 +1051,7 @@ namespace SELMELIN.Data.Tests
 
         // J23: the per-month plan export shows a recurring action's yearly count of runs.
         [Fact]
-        public void J23_PerMonthPlanExportShowsTheYearlyCountOfARecurringAction()
+        public void PerMonthPlanExportShowsTheYearlyCountOfARecurringAction()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1072,7 +1072,7 @@ namespace SELMELIN.Data.Tests
         // J23/J24: the visit log export of a person's month has a row per visit (visit-log task), the one on the
         // month's last day too, with its store and its check-in and check-out times; a visit of the next month is not in it.
         [Fact]
-        public void J24_VisitLogExportHasARowPerVisitOfThePersonsMonthWithItsStoreAndTimes()
+        public void VisitLogExportHasARowPerVisitOfThePersonsMonthWithItsStoreAndTimes()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -1105,7 +1105,7 @@ namespace SELMELIN.Data.Tests
         // overdue, and its reclassified tasks wait for distribution again: the action is listed
         // for distribution.
         [Fact]
-        public void J23_NewFinalizeDateMakesPastDueActionOverdueAndRequeuesReclassifiedTasks()
+        public void NewFinalizeDateMakesPastDueActionOverdueAndRequeuesReclassifiedTasks()
         {
             int company = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1131,7 +1131,7 @@ namespace SELMELIN.Data.Tests
         // J23: the mail of a published action reaches its watcher over SMTP, with the action's code
         // and title in its body.
         [Fact]
-        public void J23_PublishedActionMailCarriesItsCodeAndTitle()
+        public void PublishedActionMailCarriesItsCodeAndTitle()
         {
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
             int department = repo.QueryContext<int>("insert into company_department (description) values ('Visual') returning id").Single();
@@ -1175,7 +1175,7 @@ namespace SELMELIN.Data.Tests
             // J58: a person with no stored notification preferences is offered the defaults, all off;
         // a preference sent without id is stored, and sent again with its id it is switched off.
         [Fact]
-        public void J58_NotificationPreferenceStoredThenSwitchedOffById()
+        public void NotificationPreferenceStoredThenSwitchedOffById()
         {
             int company = NewId(), person = NewId();
             var service = new NotificationPreferencesService(Db, "Npgsql");

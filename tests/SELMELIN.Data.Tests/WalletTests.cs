@@ -81,7 +81,7 @@ namespace SELMELIN.Data.Tests
         // J49: a CAT assigned to a store and to a role is stored with those targets, by type, and
         // read back with their labels; its title is found as taken.
         [Fact]
-        public void J49_CatAssignedToAStoreAndARoleIsReadBackWithItsTargets()
+        public void CatAssignedToAStoreAndARoleIsReadBackWithItsTargets()
         {
             int company = NewCompany();
             int store = Scalar<int>("insert into company_stores(company_id, description, active) values (@p0, 'Main street', true) returning store_id", company);
@@ -113,7 +113,7 @@ namespace SELMELIN.Data.Tests
 
         // J49: a CAT assigned to a person of the company is in that person's list of tests.
         [Fact]
-        public void J49_CatAssignedToAPersonIsListedForThem()
+        public void CatAssignedToAPersonIsListedForThem()
         {
             int company = NewCompany(), person = NewPerson(company);
             Scalar<int>("insert into company_people(companyid, person_id, company_id) values (@p0, @p1, @p0) returning person_id", company, person);
@@ -130,7 +130,7 @@ namespace SELMELIN.Data.Tests
 
         // J49: a copied CAT's level question gives its choices the points they have on the original.
         [Fact]
-        public void J49_CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
+        public void CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
         {
             int company = NewCompany(), question = NewCompany();
             WebRequest.SignIn(5, company);
@@ -150,7 +150,7 @@ namespace SELMELIN.Data.Tests
         // J49: a level's question search lists the company's questions that match the text, once
         // each with the names of their libraries, the one on the level marked selected.
         [Fact]
-        public void J49_LevelQuestionSearchMarksTheQuestionsOnTheLevel()
+        public void LevelQuestionSearchMarksTheQuestionsOnTheLevel()
         {
             int company = NewCompany(), level = NewCompany();
             Func<string, int> question = text => Scalar<int>("with q as (insert into cat_question(que_description, que_type, is_active, is_deleted, company_id) values (@p0, 1, true, false, @p1) returning id),"
@@ -171,7 +171,7 @@ namespace SELMELIN.Data.Tests
 
         // J49: a level's question search counts only the questions that match its text.
         [Fact]
-        public void J49_LevelQuestionSearchCountsTheMatchingQuestions()
+        public void LevelQuestionSearchCountsTheMatchingQuestions()
         {
             int company = NewCompany();
             foreach (string text in new[] { "Fire drill", "Hygiene" })
@@ -186,7 +186,7 @@ namespace SELMELIN.Data.Tests
         // J51: a smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]
-        public void J51_ScorecardRuleListedForScorecardsOnlyUntilDeleted()
+        public void ScorecardRuleListedForScorecardsOnlyUntilDeleted()
         {
             int company = NewCompany();
             var service = new SmartControlRuleService(Db, "Npgsql");
@@ -213,7 +213,7 @@ namespace SELMELIN.Data.Tests
         // J52: a store purchase credits the buyer's wallet with the item's points times the
         // quantity, under the item's reward type, on one transaction header.
         [Fact]
-        public void J52_StorePurchaseCreditsPointsTimesQuantityToTheBuyersBalance()
+        public void StorePurchaseCreditsPointsTimesQuantityToTheBuyersBalance()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -232,7 +232,7 @@ namespace SELMELIN.Data.Tests
         // J52: a store purchase with an item that earns no points saves a line only for the item
         // that does.
         [Fact]
-        public void J52_StorePurchaseSavesNoLineForAnItemWithoutPoints()
+        public void StorePurchaseSavesNoLineForAnItemWithoutPoints()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -248,7 +248,7 @@ namespace SELMELIN.Data.Tests
         // J52: a transactions sheet row for a team, with no user and no statuses, gives each of the
         // team's members a line of the row's reward.
         [Fact]
-        public void J52_TransactionsSheetRowForATeamGivesItsMembersALine()
+        public void TransactionsSheetRowForATeamGivesItsMembersALine()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -289,7 +289,7 @@ namespace SELMELIN.Data.Tests
         // J53: a rewards product is saved with its custom fields; its marketplace view shows the
         // fields the person's role may see, by their titles, and hides the others.
         [Fact]
-        public void J53_ProductCustomFieldsShownByTitleOnlyToTheRolesAllowed()
+        public void ProductCustomFieldsShownByTitleOnlyToTheRolesAllowed()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -315,7 +315,7 @@ namespace SELMELIN.Data.Tests
         // J53: a product the member no longer favours leaves their favourites and is not shown
         // as a favourite.
         [Fact]
-        public void J53_ProductNoLongerFavouredLeavesTheFavourites()
+        public void ProductNoLongerFavouredLeavesTheFavourites()
         {
             int company = NewCompany(), person = NewPerson(company);
             var service = new MyWalletProductService(Db, "Npgsql");
@@ -330,7 +330,7 @@ namespace SELMELIN.Data.Tests
         // J53: the products grid lists the company's products of a category whose name matches, by
         // name, with their weight.
         [Fact]
-        public void J53_ProductsGridListsTheMatchingProductsOfACategoryByName()
+        public void ProductsGridListsTheMatchingProductsOfACategoryByName()
         {
             int company = NewCompany(), person = NewPerson(company), category = NewCompany();
             var service = new MyWalletProductService(Db, "Npgsql");
@@ -349,7 +349,7 @@ namespace SELMELIN.Data.Tests
 
         // J53: a sub-family moved to another family is stored under the new family.
         [Fact]
-        public void J53_SubFamilyMovedToAnotherFamilyIsStoredUnderIt()
+        public void SubFamilyMovedToAnotherFamilyIsStoredUnderIt()
         {
             var service = new MarketplaceSubFamilyService(Db, "Npgsql");
             var soaps = service.UpsertSubFamily(new MarketPlaceSubFamilyDetail { title = "Soaps", active = true, marketplace_item_family_id = 1 }, 5, NewCompany());
@@ -363,7 +363,7 @@ namespace SELMELIN.Data.Tests
         // J54: an item saved in the marketplace catalogue is found by its barcode, and listed by the
         // catalogue's item search of its company.
         [Fact]
-        public void J54_ItemSavedInTheCatalogueIsFoundByItsBarcode()
+        public void ItemSavedInTheCatalogueIsFoundByItsBarcode()
         {
             int company = NewCompany();
             var service = new MarketPlaceItemServices(Db, "Npgsql");
@@ -383,7 +383,7 @@ namespace SELMELIN.Data.Tests
         // J54: an item's image is the one uploaded for its slot, not an older one of the same slot
         // that was deleted.
         [Fact]
-        public void J54_ItemImageIsTheUploadedOneNotTheDeletedOne()
+        public void ItemImageIsTheUploadedOneNotTheDeletedOne()
         {
             int company = NewCompany();
             var service = new MarketPlaceItemServices(Db, "Npgsql");
@@ -399,7 +399,7 @@ namespace SELMELIN.Data.Tests
         // J55: an order placed from the app is priced from today's price list, plus shipping,
         // shows in the buyer's order history as pending, and opens with its status labels.
         [Fact]
-        public void J55_AppOrderPricedFromThePriceListShowsInOrderHistory()
+        public void AppOrderPricedFromThePriceListShowsInOrderHistory()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -428,7 +428,7 @@ namespace SELMELIN.Data.Tests
 
         // J55: a gift redemption opens with the person who redeemed it.
         [Fact]
-        public void J55_GiftRedemptionOpensWithTheRedeemingPerson()
+        public void GiftRedemptionOpensWithTheRedeemingPerson()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -440,7 +440,7 @@ namespace SELMELIN.Data.Tests
         // J55/J54: the marketplace items grid lists the company's items, one without a price, with
         // their price list values, and filtered by a category the items of that category, under its name.
         [Fact]
-        public void J55_ItemsGridListsItemsWithAndWithoutAPriceAndByCategory()
+        public void ItemsGridListsItemsWithAndWithoutAPriceAndByCategory()
         {
             int company = NewCompany();
             var service = new MarketPlaceItemServices(Db, "Npgsql");
@@ -466,7 +466,7 @@ namespace SELMELIN.Data.Tests
         // J56: a redemption item is saved, priced in points of a reward type, and read back
         // with its point prices.
         [Fact]
-        public void J56_RedemptionItemReadBackWithItsPointPrices()
+        public void RedemptionItemReadBackWithItsPointPrices()
         {
             int company = NewCompany();
             int stars = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
@@ -484,7 +484,7 @@ namespace SELMELIN.Data.Tests
 
         // J56: a redemption item priced in points is found by a part of its full title, in any case.
         [Fact]
-        public void J56_RedemptionItemFoundByPartOfItsTitle()
+        public void RedemptionItemFoundByPartOfItsTitle()
         {
             int company = NewCompany();
             var saved = new RedemptionItemService(Db, "Npgsql").UpsertRedemptionItem(new RedemptionItemDetail { title = "Towel", item_full_title = "Beach towel", barcode = "T" + company, is_active = true }, 5, company, new LoginInfo());
@@ -498,7 +498,7 @@ namespace SELMELIN.Data.Tests
         // moved up past its company's neighbour (their numbers run on after other companies'
         // tiles); another company's tiles keep their places.
         [Fact]
-        public void J57_HomePageTilesSentToTheAppInTheirOrder()
+        public void HomePageTilesSentToTheAppInTheirOrder()
         {
             int company = NewCompany();
             var service = new HomePageService(Db, "Npgsql");
@@ -519,7 +519,7 @@ namespace SELMELIN.Data.Tests
 
         // J57: a tile that links to an item is sent without the category names of the tile before it.
         [Fact]
-        public void J57_TileAfterACategoryTileHasNoCategoryNames()
+        public void TileAfterACategoryTileHasNoCategoryNames()
         {
             int company = NewCompany();
             int category = new ItemCategoryServices(Db, "Npgsql").UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company).id;
@@ -535,7 +535,7 @@ namespace SELMELIN.Data.Tests
         // J57: the home page tiles grid lists the company's tiles but not a deleted one, and the
         // gifts grid lists its gifts with their reward type and image.
         [Fact]
-        public void J57_TilesAndGiftsGridsListWhatWasSaved()
+        public void TilesAndGiftsGridsListWhatWasSaved()
         {
             int company = NewCompany();
             int stars = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
@@ -562,7 +562,7 @@ namespace SELMELIN.Data.Tests
 
         // J57: the gifts grid filtered by reward type lists and counts only that type's gifts.
         [Fact]
-        public void J57_GiftsGridFilteredByRewardTypeListsAndCountsThatTypesGifts()
+        public void GiftsGridFilteredByRewardTypeListsAndCountsThatTypesGifts()
         {
             int company = NewCompany();
             Scalar<int>("insert into market_place_gifts(name, reward_type_id, company_id, is_deleted, isactive, points, create_user, last_user, create_date, last_update) select n, t, @p0, false, true, 1, 5, 5, now(), now() from (values ('Mug', 7), ('Cap', 17), ('Pen', 1)) v(n, t)", company);
@@ -577,7 +577,7 @@ namespace SELMELIN.Data.Tests
         // J59: POIs added in the locator become a member's favourites, listed in the member's
         // order until removed; the locator's search by name keeps to the company.
         [Fact]
-        public void J59_PoiMarkedFavouriteIsListedUntilRemoved()
+        public void PoiMarkedFavouriteIsListedUntilRemoved()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -601,7 +601,7 @@ namespace SELMELIN.Data.Tests
         // J52: an approved debit (a transaction type whose operator is 2) lowers the spendable
         // balance, and a credit still pending approval goes to the pending balance only.
         [Fact]
-        public void J52_DebitLowersTheBalanceAndAnUnapprovedCreditOnlyPends()
+        public void DebitLowersTheBalanceAndAnUnapprovedCreditOnlyPends()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -629,7 +629,7 @@ namespace SELMELIN.Data.Tests
         // J52: deleting a transaction after one of its lines was deleted on its own takes that
         // line's points off the balance only once.
         [Fact]
-        public void J52_DeletingATransactionAfterOneOfItsLinesTakesThatLineOffOnce()
+        public void DeletingATransactionAfterOneOfItsLinesTakesThatLineOffOnce()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -652,7 +652,7 @@ namespace SELMELIN.Data.Tests
 
         // J52: an approved credit goes to this month's balance row; a past month's row keeps its balance.
         [Fact]
-        public void J52_ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
+        public void ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -672,7 +672,7 @@ namespace SELMELIN.Data.Tests
 
         // J52: both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
         [Fact]
-        public void J52_RewardTransactionGridsSortedByPointsListTheLinesInOrder()
+        public void RewardTransactionGridsSortedByPointsListTheLinesInOrder()
         {
             int company = NewCompany();
             int stars = new RewardTypeService(Db, "Npgsql").UpsertRewardType(new RewardTypeDetail { title = "Stars", Detail = new List<RewardTypeDet>() }, 5, company).id;
@@ -692,7 +692,7 @@ namespace SELMELIN.Data.Tests
         // J55: reviewing an item earns the reviewer the comment reward (10 points) and counts in
         // the item's rating.
         [Fact]
-        public void J55_ReviewEarnsTheReviewerTenPointsAndCountsInTheRating()
+        public void ReviewEarnsTheReviewerTenPointsAndCountsInTheRating()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -710,7 +710,7 @@ namespace SELMELIN.Data.Tests
 
         // J55: a review saved from the reviews screen is stored for its item, with its rating.
         [Fact]
-        public void J55_SavedReviewIsStoredForItsItemWithItsRating()
+        public void SavedReviewIsStoredForItsItemWithItsRating()
         {
             int company = NewCompany();
             int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
@@ -725,7 +725,7 @@ namespace SELMELIN.Data.Tests
 
         // J55: a review edited with another rating counts in the item's rating with its new rating.
         [Fact]
-        public void J55_EditedReviewCountsWithItsNewRating()
+        public void EditedReviewCountsWithItsNewRating()
         {
             int company = NewCompany();
             int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
@@ -741,7 +741,7 @@ namespace SELMELIN.Data.Tests
         // J53: saving a product's custom fields changes only the fields shown to the person's
         // role; the others keep what was stored.
         [Fact]
-        public void J53_SavingCustomFieldsChangesOnlyTheFieldsTheRoleSees()
+        public void SavingCustomFieldsChangesOnlyTheFieldsTheRoleSees()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -764,7 +764,7 @@ namespace SELMELIN.Data.Tests
         // J53: each save of a product makes a new version, numbered in turn, that keeps its own
         // custom fields.
         [Fact]
-        public void J53_EachSaveMakesANumberedVersionWithItsOwnCustomFields()
+        public void EachSaveMakesANumberedVersionWithItsOwnCustomFields()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -792,7 +792,7 @@ namespace SELMELIN.Data.Tests
         // J53: a product saved with a master-list field shows that field's title among its custom
         // properties.
         [Fact]
-        public void J53_SavedProductShowsTheTitleOfItsMasterListField()
+        public void SavedProductShowsTheTitleOfItsMasterListField()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -811,7 +811,7 @@ namespace SELMELIN.Data.Tests
         // J53: a product version saved with a master-list field shows that field's title among its
         // custom properties.
         [Fact]
-        public void J53_SavedVersionShowsTheTitleOfItsMasterListField()
+        public void SavedVersionShowsTheTitleOfItsMasterListField()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -829,7 +829,7 @@ namespace SELMELIN.Data.Tests
 
         // J53: a price list's target edited on the screen is stored with its new role and type.
         [Fact]
-        public void J53_EditedPriceListTargetKeepsItsNewRoleAndType()
+        public void EditedPriceListTargetKeepsItsNewRoleAndType()
         {
             var service = new Services.MyWallet.PriceList.PriceListRolesServices(Db, "Npgsql");
             var target = service.UpsertPriceListRole(new POCOs.MyWallet.PriceList.PriceListRoles_Detail { pricelist_header_id = 1, role_id = 3, pricelist_detail_id = 1, IsActive = true }, 5, NewCompany());
@@ -844,7 +844,7 @@ namespace SELMELIN.Data.Tests
         // J54: a category moved under another parent goes last there, and the siblings it leaves
         // close the gap.
         [Fact]
-        public void J54_CategoryMovedUnderAnotherParentGoesLastAndClosesTheGap()
+        public void CategoryMovedUnderAnotherParentGoesLastAndClosesTheGap()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -869,7 +869,7 @@ namespace SELMELIN.Data.Tests
         // J54: a category's breadcrumb reads from the root down, also after its parent was moved
         // under a newer category.
         [Fact]
-        public void J54_BreadcrumbReadsFromTheRootAfterItsParentMoved()
+        public void BreadcrumbReadsFromTheRootAfterItsParentMoved()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -886,7 +886,7 @@ namespace SELMELIN.Data.Tests
         // J51: sharing an article credits its share reward to the member's spendable balance,
         // under the article's reward type, on a header that names the share.
         [Fact]
-        public void J51_ArticleShareCreditsItsRewardToTheSpendableBalance()
+        public void ArticleShareCreditsItsRewardToTheSpendableBalance()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -906,7 +906,7 @@ namespace SELMELIN.Data.Tests
         // company's wording, and in its other languages with the default wording, as another
         // company gets it for every language.
         [Fact]
-        public void J57_CompanyTranslationSentForItsLanguageElseTheDefaultText()
+        public void CompanyTranslationSentForItsLanguageElseTheDefaultText()
         {
             int company = NewCompany();
             string key = "BTN_BUY_" + company;
@@ -930,7 +930,7 @@ namespace SELMELIN.Data.Tests
         // J57: the static texts grid lists each text of the company once, whatever its
         // translations, and not a deleted text.
         [Fact]
-        public void J57_StaticTextsGridListsEachTextOnceButNotDeletedOnes()
+        public void StaticTextsGridListsEachTextOnceButNotDeletedOnes()
         {
             int company = NewCompany();
             var languages = new MobileLanguageService(Db, "Npgsql");
@@ -952,7 +952,7 @@ namespace SELMELIN.Data.Tests
         // J59: the locator lists a company's POIs nearest first, with their distance in km from
         // the caller.
         [Fact]
-        public void J59_LocatorListsPoisNearestFirstWithTheirDistance()
+        public void LocatorListsPoisNearestFirstWithTheirDistance()
         {
             int company = NewCompany();
             var service = new MobileAppPOIService(Db, "Npgsql");
@@ -971,7 +971,7 @@ namespace SELMELIN.Data.Tests
         // J56: a member's delivery addresses start as not default, and the one set as default
         // last is the only default.
         [Fact]
-        public void J56_TheAddressSetAsDefaultLastIsTheOnlyDefault()
+        public void TheAddressSetAsDefaultLastIsTheOnlyDefault()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -991,7 +991,7 @@ namespace SELMELIN.Data.Tests
 
         // J56: an address edited through its save keeps the new street and city.
         [Fact]
-        public void J56_AnEditedAddressKeepsTheNewStreetAndCity()
+        public void AnEditedAddressKeepsTheNewStreetAndCity()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -1007,7 +1007,7 @@ namespace SELMELIN.Data.Tests
         // J56: POI price list entries keep their title and price list value when saved and
         // edited.
         [Fact]
-        public void J56_PoiPriceListEntriesKeepTitleAndPriceListValue()
+        public void PoiPriceListEntriesKeepTitleAndPriceListValue()
         {
             int company = NewCompany();
             WebRequest.SignIn(5, company);
@@ -1025,7 +1025,7 @@ namespace SELMELIN.Data.Tests
 
         // J56: a POI price list title already saved is found as taken.
         [Fact]
-        public void J56_ATakenPoiPriceListTitleIsFound()
+        public void ATakenPoiPriceListTitleIsFound()
         {
             int company = NewCompany();
             WebRequest.SignIn(5, company);
@@ -1038,7 +1038,7 @@ namespace SELMELIN.Data.Tests
 
         // J51: wallet entries are stored with the action they reward, and an edit changes it.
         [Fact]
-        public void J51_WalletEntriesKeepTheActionTheyReward()
+        public void WalletEntriesKeepTheActionTheyReward()
         {
             int company = NewCompany();
             var service = new MyWalletEntriesService(Db, "Npgsql");
@@ -1054,7 +1054,7 @@ namespace SELMELIN.Data.Tests
 
         // J51: a wallet entry is read back with its action, so an edit that loads and saves it keeps the action.
         [Fact]
-        public void J51_AWalletEntryLoadedAndSavedKeepsItsAction()
+        public void AWalletEntryLoadedAndSavedKeepsItsAction()
         {
             int company = NewCompany();
             var service = new MyWalletEntriesService(Db, "Npgsql");
@@ -1069,7 +1069,7 @@ namespace SELMELIN.Data.Tests
 
         // J51: a wallet entry's target moved up takes its neighbour's place in the entry's list.
         [Fact]
-        public void J51_WalletEntryTargetMovedUpTakesItsNeighboursPlace()
+        public void WalletEntryTargetMovedUpTakesItsNeighboursPlace()
         {
             int company = NewCompany();
             var saved = new MyWalletEntriesService(Db, "Npgsql").UpsertMywalletEntries(new MyWalletEntriesDetail { action_id_id = 3, rewardtype_id = 7, amount = 5, reward_valid_from = DateTime.Today, reward_valid_to = DateTime.Today.AddDays(9) }, 5, company);
@@ -1087,7 +1087,7 @@ namespace SELMELIN.Data.Tests
         // company only, with the dates, weight and image of what was saved, and a title already
         // taken is found whatever its case.
         [Fact]
-        public void J51_SavedRewardTypesAreListedAndATakenTitleIsFound()
+        public void SavedRewardTypesAreListedAndATakenTitleIsFound()
         {
             int company = NewCompany();
             var service = new RewardTypeService(Db, "Npgsql");
@@ -1110,7 +1110,7 @@ namespace SELMELIN.Data.Tests
         // J53: products put in the cart get lines of their own, and the cart totals their
         // redemption prices by reward type, for reward types saved on the rewards screen.
         [Fact]
-        public void J53_CartLinesHaveTheirOwnIdsAndTotalByRewardType()
+        public void CartLinesHaveTheirOwnIdsAndTotalByRewardType()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -1136,7 +1136,7 @@ namespace SELMELIN.Data.Tests
         // J54: the category tree shows the item categories saved, each under its parent in
         // order, with its counts of child categories and items, and a category shows its image.
         [Fact]
-        public void J54_CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
+        public void CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -1159,7 +1159,7 @@ namespace SELMELIN.Data.Tests
 
         // J54: the image stream of an item category is the image saved for it.
         [Fact]
-        public void J54_CategoryImageStreamIsTheSavedImage()
+        public void CategoryImageStreamIsTheSavedImage()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -1174,7 +1174,7 @@ namespace SELMELIN.Data.Tests
         // J53: the image saved for a wallet product category comes back with it in the category
         // tree of both product services.
         [Fact]
-        public void J53_WalletProductCategoryTreesShowTheCategorysImage()
+        public void WalletProductCategoryTreesShowTheCategorysImage()
         {
             int company = NewCompany();
             var service = new MyWalletProductCategoryService(Db, "Npgsql");
@@ -1188,7 +1188,7 @@ namespace SELMELIN.Data.Tests
         // J55: the cart lists every item put in it, with or without an image, under the cart
         // line's id, and deleting that line leaves the other.
         [Fact]
-        public void J55_CartListsEveryItemAndDeletesALineByItsId()
+        public void CartListsEveryItemAndDeletesALineByItsId()
         {
             int company = NewCompany();
             int person = NewPerson(company);
