@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SELMELIN.Data.Tests
 {
-    // Jobs J11 (expense claims) and J12 (quote requests, offers, approvals), through the managers
+    // Expense claims and quote requests (offers, approvals), through the managers
     // as the web site builds them.
     public class ApprovalsTests
     {
@@ -79,7 +79,7 @@ namespace SELMELIN.Data.Tests
             return new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseCategory(new expense_category { code = "TRV", description = "Travel", active = true }, Login(companyID, 1)).category_id;
         }
 
-        // J11: an expense is saved on the web as a draft, read back, then edited and submitted
+        // An expense is saved on the web as a draft, read back, then edited and submitted
         // from the mobile app in a company without an approval chart, so it is approved at once.
         [Fact]
         public void ExpenseSavedOnWebSubmittedFromMobile()
@@ -114,7 +114,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(130m, Assert.Single(web.Details).expense_amount);
         }
 
-        // J11: the expense a user opens on the web shows the totals stored with it, of its accountable lines only.
+        // The expense a user opens on the web shows the totals stored with it, of its accountable lines only.
         [Fact]
         public void ExpenseOpenedByTheUserShowsItsStoredTotals()
         {
@@ -134,7 +134,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(105.50m, header.total_approved_value);
         }
 
-        // J11: through ExpenseManager, a query, an insert with a database-generated key, an
+        // Through ExpenseManager, a query, an insert with a database-generated key, an
         // update and a delete round-trip through ApplicationDbContext on PostgreSQL.
         [Fact]
         public void ExpenseItemTypeInsertedQueriedUpdatedAndDeleted()
@@ -158,7 +158,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new ExpenseManager(new ApplicationDbContext()).getExpenseItemTypes(companyID));
         }
 
-        // J11 rule: with a chart, a submitted expense waits on the requester's superior; the first
+        // Rule: with a chart, a submitted expense waits on the requester's superior; the first
         // approval hands it on to the next role up, whose approval closes it as approved.
         [Fact]
         public void ExpenseApprovalChain_PassesUpTheRolesUntilApproved()
@@ -195,7 +195,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(80m, Assert.Single(details.items).amount);
         }
 
-        // J11 rule: a person's first expense within the role's limits is counted once against the
+        // Rule: a person's first expense within the role's limits is counted once against the
         // month limit, so it needs no approval.
         [Fact]
         public void ExpenseFirstWithinLimits_IsApprovedAtOnce()
@@ -214,7 +214,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)expenseStatus.Approved, new ExpenseManager(new ApplicationDbContext()).getExpenseHeader(info.Header.expense_id).status);
         }
 
-        // J11 rule: a rejection closes the expense as cancelled, and the approver's lower approved
+        // Rule: a rejection closes the expense as cancelled, and the approver's lower approved
         // amount for a line is kept.
         [Fact]
         public void ExpenseApproval_RejectionCancelsAndKeepsApprovedAmounts()
@@ -242,7 +242,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(new ExpenseManager(new ApplicationDbContext()).SubmitApproval(new ExpenseApproval { id = expenseID, response = true }, Login(companyID, manager)));
         }
 
-        // J11 rule: with the month-limit warning on, a line over its type's monthly limit stops
+        // Rule: with the month-limit warning on, a line over its type's monthly limit stops
         // the save and is reported instead.
         [Fact]
         public void ExpenseOverMonthLimit_IsReportedAndNotSaved()
@@ -283,7 +283,7 @@ namespace SELMELIN.Data.Tests
             };
         }
 
-        // J12: a request is saved with its items and read back; a supplier company offers for it
+        // A request is saved with its items and read back; a supplier company offers for it
         // and sees its offer against the request's items.
         [Fact]
         public void QuoteRequestSavedAndOfferedBySupplier()
@@ -325,7 +325,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4.50", line.maxCpUOM);
         }
 
-        // J12: the request grids: a company's requests of a folder are listed with their requestor and offer count, and
+        // The request grids: a company's requests of a folder are listed with their requestor and offer count, and
         // their delivery's city, state and country in the caller's language, else English, else as stored; another
         // company's not; the running requests grid lists another company's running request, not the company's own.
         [Fact]
@@ -366,7 +366,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(lamps + " Other Tester", seen.quote_id + " " + seen.requestor);
         }
 
-        // J12: a request made a template stays where it was; its new copy goes to the templates' folder (500).
+        // A request made a template stays where it was; its new copy goes to the templates' folder (500).
         [Fact]
         public void TemplateOfARequestIsANewCopyInTheTemplatesFolder()
         {
@@ -382,7 +382,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J12: deleting a request takes it with its offers only when the deleting company owns it.
+        // Deleting a request takes it with its offers only when the deleting company owns it.
         [Fact]
         public void RequestDeletedOnlyByItsOwnCompany()
         {
@@ -411,7 +411,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J12 rule: a request submitted in a company with a titles chart waits on the superior's
+        // Rule: a request submitted in a company with a titles chart waits on the superior's
         // title; the superior's rejection cancels it, and only the waiting title may answer.
         [Fact]
         public void QuoteRequestApproval_RejectionCancelsRequest()
@@ -448,7 +448,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(-1, new QuoteRequestManager(new ApplicationDbContext()).setQuoteRequestDraft(quoteID, buyerLogin));
         }
 
-        // J12 rule: a person's first request, with no stored totals yet, is counted once against the month limit:
+        // Rule: a person's first request, with no stored totals yet, is counted once against the month limit:
         // 45 under a limit of 60 needs no approval and is ready for publish.
         [Fact]
         public void QuoteRequestApproval_FirstRequestWithinMonthLimitNeedsNoApproval()

@@ -74,7 +74,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(b.settings_id, manager.GetRalreTroSettingsByCompanyID(second).settings_id);
         }
 
-        // J32: the rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
+        // The rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
         // a changed rule prices the platts of its period, and not one after it.
         [Fact]
         public void RuleChangedReadsDayFirstFilterDatesInAnyCulture()
@@ -119,7 +119,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { from.ToString("yyyy-MM-dd") + " 0.6605 0.60876", from.AddDays(6).ToString("yyyy-MM-dd") + " 0.7125 0.64773" }, prices);
         }
 
-        // J10: the SPIF grid of a folder lists the company's SPIF headers (saved by SaveSPIFHeader) of that folder's
+        // The SPIF grid of a folder lists the company's SPIF headers (saved by SaveSPIFHeader) of that folder's
         // statuses (approved ones with drafts and adopted templates), newest first, and tells the folder it was read for.
         [Fact]
         public void SpifGridListsTheFoldersSpifsAndNamesTheFolder()
@@ -138,7 +138,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "D", "A" }, ((System.Collections.Generic.IEnumerable<SPIFundSearch>)grid).Select(s => s.title));
         }
 
-        // J28: a person's wallet is read by the person's id (the wallet map's key), each person's own.
+        // A person's wallet is read by the person's id (the wallet map's key), each person's own.
         [Fact]
         public void WalletReadByThePersonsId()
         {

@@ -20,8 +20,8 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs whose entry classes are part A's classes (managers, helpers and repositories outside Services/ and
-    /// Repositories/), called as the web site calls them.
+    /// The managers, helpers and repositories outside Services/ and
+    /// Repositories/, called as the web site calls them.
     /// </summary>
     public class FoundationJobsTests
     {
@@ -50,7 +50,7 @@ namespace SELMELIN.Data.Tests
             return ApplicationUserManager.Create(new IdentityFactoryOptions<ApplicationUserManager>(), new OwinContext(env));
         }
 
-        // J01: an account is created, its password reset by an admin and changed by the user; a new request sees the last one.
+        // An account is created, its password reset by an admin and changed by the user; a new request sees the last one.
         [Fact]
         public void AccountCreatedResetAndChangedThroughUserManager()
         {
@@ -72,7 +72,7 @@ namespace SELMELIN.Data.Tests
             Assert.False(next.CheckPasswordAgainstUser(stored, "Reset#456"));
         }
 
-        // J01: the manager's rules: a weak password and a user name with symbols are refused; an old Membership
+        // The manager's rules: a weak password and a user name with symbols are refused; an old Membership
         // password (encrypted under the lower-cased user name, "cipher|name|format") is still accepted.
         [Fact]
         public void PasswordRulesAndLegacyMembershipHash()
@@ -101,7 +101,7 @@ namespace SELMELIN.Data.Tests
             Assert.False(PasswordHelpers.PasswordIsValid(null));
         }
 
-        // J01: an invitation is posted to the mail service's messages endpoint, to every recipient.
+        // An invitation is posted to the mail service's messages endpoint, to every recipient.
         [Fact]
         public void InvitationPostedToEveryRecipient()
         {
@@ -132,7 +132,7 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("html=<b>welcome</b>", posted);
         }
 
-        // J39: translations entered for a page come back for its code and language, whatever their case; an
+        // Translations entered for a page come back for its code and language, whatever their case; an
         // inactive page gives none.
         [Fact]
         public void PageTranslationsReadByPageCodeAndLanguage()
@@ -166,7 +166,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, manager.GetWebPageTranslationKeysCount(inactiveCode));
         }
 
-        // J39: the active menu headers, sub-menus and a menu's tabs come back in menu order.
+        // The active menu headers, sub-menus and a menu's tabs come back in menu order.
         [Fact]
         public void MenuHeadersSubMenusAndTabsInOrder()
         {
@@ -187,7 +187,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Early", "Late" }, menus.getTabSubMenus(code).Select(m => m.name).ToArray());
         }
 
-        // J39: a menu code holding braces finds its tab and the tab's sub-menu.
+        // A menu code holding braces finds its tab and the tab's sub-menu.
         [Fact]
         public void MenuCodeWithBracesFindsItsTabsAndSubMenus()
         {
@@ -201,7 +201,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Early", menus.getTabSubMenus(code).Single().name);
         }
 
-        // J13: the search box offers the company's earlier requested products first, else its catalogue.
+        // The search box offers the company's earlier requested products first, else its catalogue.
         [Fact]
         public void AutocompleteFromRequestHistoryElseCatalogue()
         {
@@ -230,7 +230,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Tools", (string)categories.Single().GetType().GetProperty("label").GetValue(categories.Single()));
         }
 
-        // J13: the company product search finds the signed-in user's company's products under their categories, a page
+        // The company product search finds the signed-in user's company's products under their categories, a page
         // at a time; another company's product of the same name is not found.
         [Fact]
         public void CompanyProductSearchFindsTheUsersCompanyProductsWithTheirCategory()
@@ -262,7 +262,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("W2", Assert.Single((List<GenericProduct>)page.GetType().GetProperty("ProductList").GetValue(page)).product_code);
         }
 
-        // J41: a comment on a wall post is listed under the post, then left out once marked deleted.
+        // A comment on a wall post is listed under the post, then left out once marked deleted.
         [Fact]
         public void WallPostCommentListedUntilDeleted()
         {
@@ -285,7 +285,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, view.GetTotalCount("wall_post_id = " + post));
         }
 
-        // J42: a receipt's target address is changed, the receipt queued again for sending (both are listed in the
+        // A receipt's target address is changed, the receipt queued again for sending (both are listed in the
         // receipt search, the new one as pending), and an e-mail template added, changed and read back.
         [Fact]
         public void ReceiptReaddressedQueuedAndTemplateKept()
@@ -322,7 +322,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J45: a role's report link is built from the configuration file (a role without one gets the default
+        // A role's report link is built from the configuration file (a role without one gets the default
         // report), and a user's Targit name is looked up.
         [Fact]
         public void ReportLinkPerRoleAndTargitUserName()
@@ -346,7 +346,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.GetTargitUsernaneBySelmelinUsername("nobody'" + plain));
         }
 
-        // J35: an error is logged (quotes and all) to the error bucket, a daemon message and a data-transfer run are
+        // An error is logged (quotes and all) to the error bucket, a daemon message and a data-transfer run are
         // stored and an API request appended to its log.
         [Fact]
         public void ErrorsDaemonMessagesAndRequestsAreLogged()
@@ -367,7 +367,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(text, requests.GetData("Id = " + request.Id).Single().Title);
         }
 
-        // J22: a company schedule is saved, listed for its company only, changed and deleted.
+        // A company schedule is saved, listed for its company only, changed and deleted.
         [Fact]
         public void CompanyScheduleSavedListedChangedAndDeleted()
         {
@@ -391,7 +391,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetCompanySchedule(saved.schedule_id));
         }
 
-        // J22: calendar events are stored for the signed-in user with their all-day flag.
+        // Calendar events are stored for the signed-in user with their all-day flag.
         [Fact]
         public void CalendarEventsStoredWithTheirAllDayFlag()
         {
@@ -408,7 +408,7 @@ namespace SELMELIN.Data.Tests
             Assert.False(Scalar<bool>("select \"allDay\" from datetime_schedules where schedule_id = @p0 and person_id = @p1", meeting.schedule_id, person));
         }
 
-        // J22: a weekly schedule's task runs on the chosen days with its random delay and repetition, and
+        // A weekly schedule's task runs on the chosen days with its random delay and repetition, and
         // saving it again keeps one executor action beside an action added to the task.
         [Fact]
         public void WeeklyScheduleTaskOnChosenDaysWithOneExecutorAction()
@@ -435,7 +435,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "report.exe", "executor.exe" }, task.Definition.Actions.Cast<Microsoft.Win32.TaskScheduler.ExecAction>().Select(a => a.Path));
         }
 
-        // J22: a schedule without a title is refused with the title's message and not stored; one with a title is stored.
+        // A schedule without a title is refused with the title's message and not stored; one with a title is stored.
         [Fact]
         public void ScheduleWithoutTitleRefusedAndNotStored()
         {
@@ -452,7 +452,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Nightly", Scalar<string>("select title from schedule where description = @p0", description));
         }
 
-        // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
+        // Datasource entities are added and renamed in one batch call, read back, and deleted.
         [Fact]
         public void DatasourceEntitiesAddedRenamedAndDeleted()
         {
@@ -474,7 +474,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetDatasourceEntity(added[1].entity_id, user));
         }
 
-        // J38: a row with an empty field is added to a datasource's table; then a field is renamed and given a
+        // A row with an empty field is added to a datasource's table; then a field is renamed and given a
         // default in one save, and the datasource keeps its rows under the new name.
         [Fact]
         public void DatasourceFieldRenamedWithDefaultKeepsItsRows()
@@ -493,7 +493,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Porto", Scalar<string>("select town from " + table));
         }
 
-        // J47: the SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
+        // The SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
         // a store QR code is deleted, and an unknown one reports false.
         [Fact]
         public void SmtpTestAndQrCodeDeletion()
@@ -516,7 +516,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>("select count(*) from sys_store_info where store_info_id = @p0", store));
         }
 
-        // J65: the static data layer stores each new notification under a key of its own and changes a stored one in
+        // The static data layer stores each new notification under a key of its own and changes a stored one in
         // place, read back with its time of day.
         [Fact]
         public void DataManagerInsertsNewRowsAndUpdatesStoredOnes()
@@ -537,7 +537,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(first.lasttime.ToString("HH:mm:ss"), stored.lasttime.ToString("HH:mm:ss"));
         }
 
-        // J65: an entity's times of day come back from its JSON: the converter's own, and a time string with ticks.
+        // An entity's times of day come back from its JSON: the converter's own, and a time string with ticks.
         [Fact]
         public void EntityTimesOfDayComeBackFromItsJson()
         {
@@ -550,7 +550,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new TimeSpan(0, 8, 30, 15, 500), posted.last_time);
         }
 
-        // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
+        // An entity is validated with the rules of the validation asked for: a hint is required on save,
         // the end date (a rule of every validation) on save and on every change.
         [Fact]
         public void EntityValidatedByTheRulesOfTheValidationType()
@@ -573,7 +573,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(good.IsValid);
         }
 
-        // J65: a scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
+        // A scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
         // the header carries the scorecard's messages; on publish and on change its period codes must differ.
         [Fact]
         public void ScorecardValidatedWithItsListsAndHeader()

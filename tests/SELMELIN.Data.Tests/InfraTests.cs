@@ -24,7 +24,7 @@ using ShiftManager = SELMELIN.Data.Shift.ShiftManager;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// The table maps' upsert, and the jobs of roles, org chart, master lists, POIs, campaigns, shifts, targets,
+    /// The table maps' upsert, and roles, org chart, master lists, POIs, campaigns, shifts, targets,
     /// imports, data transfers, Shopify intake and notification batches, called as the web site calls them.
     /// </summary>
     public class InfraTests
@@ -84,7 +84,7 @@ namespace SELMELIN.Data.Tests
             return new LoginInfo { company = company == 0 ? NewId() : company, person_id = person, username = "infra" + person, language = "en", timezone_id = 1, timezonecode = "UTC" };
         }
 
-        // J30: a map whose key the caller gives (score_scorecard_kpi_constraint) is inserted by UpSert when its
+        // A map whose key the caller gives (score_scorecard_kpi_constraint) is inserted by UpSert when its
         // row is not there yet, and updated in place when it is.
         [Fact]
         public void ScorecardManager_SavesTheKpiConstraintOfANewKpiThenUpdatesIt()
@@ -106,7 +106,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1L, Scalar<long>(Db, "select count(*) from score_scorecard_kpi_constraint where kpi_id = @p0", saved.kpi_id));
         }
 
-        // J18: a master list and its items are saved for the signed-in user's company; a deleted item leaves the list.
+        // A master list and its items are saved for the signed-in user's company; a deleted item leaves the list.
         [Fact]
         public void MasterListManager_SavesListAndItemsAndDeletesAnItem()
         {
@@ -135,7 +135,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(keep.id, items[0].id);
         }
 
-        // J18: an item in use is kept when deleted.
+        // An item in use is kept when deleted.
         [Fact]
         public void MasterListManager_KeepsAnItemInUse()
         {
@@ -154,7 +154,7 @@ namespace SELMELIN.Data.Tests
             Assert.Single(MasterListManager.GetMasterListItemsByMasterListID(listID));
         }
 
-        // J21: a shift is defined, users are put in it and a person's shifts are read back.
+        // A shift is defined, users are put in it and a person's shifts are read back.
         [Fact]
         public void ShiftManager_DefinesShiftAndAssignsUsers()
         {
@@ -178,7 +178,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { shift.shift_id }, ofWorker);
         }
 
-        // J21: a shift that starts when it ends is refused, and a second save of a known shift updates it.
+        // A shift that starts when it ends is refused, and a second save of a known shift updates it.
         [Fact]
         public void ShiftManager_RefusesEmptyShiftAndUpdatesKnownOne()
         {
@@ -198,7 +198,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Night shift", Assert.Single(manager.GetShiftsByCompanyID(user)).description);
         }
 
-        // J21: an empty selection saved for a user clears the user's shifts, and the cleared shifts are not read back.
+        // An empty selection saved for a user clears the user's shifts, and the cleared shifts are not read back.
         [Fact]
         public void ShiftManager_EmptySelectionClearsAUsersShifts()
         {
@@ -218,7 +218,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, current);
         }
 
-        // J21: a user's place in a shift is not taken over by a save of another company that names its id.
+        // A user's place in a shift is not taken over by a save of another company that names its id.
         [Fact]
         public void ShiftManager_KeepsAnotherCompanysUserInShift()
         {
@@ -234,7 +234,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(owner.company, Scalar<int>(Db, "select company_id from person_shift where shift_person_id = @p0", placed.shift_person_id));
         }
 
-        // J27: a daily agenda file is stored for a day and the days up to its end; each day's file comes back
+        // A daily agenda file is stored for a day and the days up to its end; each day's file comes back
         // with its bytes from the files database.
         [Fact]
         public void TargetsService_StoresDailyAgendaFileForEachDay()
@@ -254,7 +254,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("agenda", last.file_name);
         }
 
-        // J27: a new file for a day replaces the day's file.
+        // A new file for a day replaces the day's file.
         [Fact]
         public void TargetsService_ReplacesTheFileOfADay()
         {
@@ -270,7 +270,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>(FilesDb, "select count(*) from company_store_target_daily_agenda_data d where not exists (select 1 from company_store_target_daily_agenda_data x where x.record_id = d.record_id and x.file_data is not null)"));
         }
 
-        // J27: a daily agenda file active until the next day is stored for that day too.
+        // A daily agenda file active until the next day is stored for that day too.
         [Fact]
         public void TargetsService_StoresDailyAgendaFileUpToTheNextDay()
         {
@@ -282,7 +282,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { day, day.AddDays(1) }, service.GetDailyAgendaRecords(day, day.AddDays(1)).Select(r => r.reference_date).OrderBy(d => d));
         }
 
-        // J27: each visit of a person to the targets page is logged as a row of its own.
+        // Each visit of a person to the targets page is logged as a row of its own.
         [Fact]
         public void TargetsManager_LogsEachTargetVisit()
         {
@@ -297,7 +297,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2L, Scalar<long>(Db, "select count(*) from log_person_target_visit where person_id = @p0", person));
         }
 
-        // J27: a store's target is read with the opening hours kept under the store's own company; a raised
+        // A store's target is read with the opening hours kept under the store's own company; a raised
         // MDA target submitted before the time limit is kept, and the AC target stays as it was; each salesman's
         // row takes its employee category's share (HOME: MDA+AC+SDA, TECH: BG+COM, TELECOMS: TEL) split over
         // that category's rows of the store and day, as GetSalesmenTargetInfo reads it back per salesman.
@@ -338,7 +338,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("HOME 775, HOME 775, TECH 150, TECH 150, TELECOMS 200", Scalar<string>(Db, "select string_agg(category || ' ' || round(budget_value_wif), ', ' order by category, trntime) from company_store_salesman_target where store = @p0", store));
         }
 
-        // J27: the target hint rules grid lists the company's rules, each with its priority's name.
+        // The target hint rules grid lists the company's rules, each with its priority's name.
         [Fact]
         public void TargetHintRulesGridNamesEachRulesPriority()
         {
@@ -357,7 +357,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Normal", "Highest" }, ((IEnumerable<SearchTargetHintRule>)grid).Select(r => r.priority_description));
         }
 
-        // J27: a store with no hint rule of its own or of its groups is given the general hint, not one bound to
+        // A store with no hint rule of its own or of its groups is given the general hint, not one bound to
         // another store.
         [Fact]
         public void StoreWithoutItsOwnHintRuleIsGivenTheGeneralHint()
@@ -375,7 +375,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("general", hint.hint);
         }
 
-        // J27: the target submissions grid lists the stores' targets submitted in a time range, each with its store
+        // The target submissions grid lists the stores' targets submitted in a time range, each with its store
         // and the person who submitted it, and not a store whose target was not submitted.
         [Fact]
         public void TargetSubmitsGridListsEachSubmissionWithItsStoreAndPerson()
@@ -402,7 +402,7 @@ namespace SELMELIN.Data.Tests
             Assert.All(rows, r => Assert.Equal("Lee/" + user.username, r.last_name + "/" + r.employee_code));
         }
 
-        // J64: a batch is composed with its audience; read back, its times are in the batch's zone and its
+        // A batch is composed with its audience; read back, its times are in the batch's zone and its
         // audience is the one given.
         [Fact]
         public void NotificationBatchService_ComposesBatchWithAudience()
@@ -429,7 +429,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(9, member.item_id);
             Assert.Single(audience);
         }
-        // J58: the audience of a notification batch and of a background notification reads back
+        // The audience of a notification batch and of a background notification reads back
         // with each entry's name by its type: the member group's title, the segment's name, the
         // person's name.
         [Fact]
@@ -453,7 +453,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "VIP clients", "Young adults", "Ann Lee" }, audience.OrderBy(a => a.audience_type).Select(a => a.label));
             Assert.Equal("Ann Lee", Assert.Single(background).label);
         }
-        // J06: a role is saved with its module permissions and a related role; another company cannot delete it.
+        // A role is saved with its module permissions and a related role; another company cannot delete it.
         [Fact]
         public void AdministrationService_SavesRoleWithPermissionsAndRelatedRole()
         {
@@ -478,7 +478,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>(Db, "select count(*) from company_role where role_id = @p0", saved.role.role_id));
         }
 
-        // J06: a new role saved without related roles is saved.
+        // A new role saved without related roles is saved.
         [Fact]
         public void AdministrationService_SavesNewRoleWithoutRelatedRoles()
         {
@@ -488,7 +488,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1L, Scalar<long>(Db, "select count(*) from company_role where role_id = @p0 and company_id = @p1", role.role_id, company));
         }
 
-        // J06: a users-bridge category maps to one role; a second record for the same source category is refused.
+        // A users-bridge category maps to one role; a second record for the same source category is refused.
         [Fact]
         public void AdministrationService_MapsBridgeCategoryOnce()
         {
@@ -505,7 +505,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("SALES", stored.selmelin_role);
             Assert.Equal(company, stored.company_id);
         }
-        // J06: a deleted users-bridge mapping frees its source category for a new mapping.
+        // A deleted users-bridge mapping frees its source category for a new mapping.
         [Fact]
         public void AdministrationService_MapsDeletedBridgeCategoryAgain()
         {
@@ -520,7 +520,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("HQ", Assert.Single(service.GetUserBridgeMapRecordBySource(source)).selmelin_role);
         }
 
-        // J07: a job title is added and changed for the signed-in company; a title placed in a chart is not deleted.
+        // A job title is added and changed for the signed-in company; a title placed in a chart is not deleted.
         [Fact]
         public void AdmininistrationManager_MaintainsTitlesAndKeepsCharted()
         {
@@ -546,7 +546,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(new AdmininistrationManager(new ApplicationDbContext()).getTitleByID(added.title_id));
         }
 
-        // J07: a user group is added and its people are listed; a group of another company is not changed.
+        // A user group is added and its people are listed; a group of another company is not changed.
         [Fact]
         public void AdmininistrationManager_AddsUserGroupWithPeople()
         {
@@ -571,7 +571,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Night team", new AdmininistrationManager(new ApplicationDbContext()).getUserGroupByID(group.group_id).description);
         }
 
-        // J19: POIs are saved and grouped; the group lists them and a POI added twice stays once; a POI's detail names its type.
+        // POIs are saved and grouped; the group lists them and a POI added twice stays once; a POI's detail names its type.
         [Fact]
         public void PoiService_GroupsPoisAndListsThem()
         {
@@ -599,7 +599,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Shops", service.GetPoiDetailByID(shop.id).type_name);
         }
 
-        // J19: a POI's answer sheets grid lists the sheets answered at the POI, not a deleted one nor another POI's.
+        // A POI's answer sheets grid lists the sheets answered at the POI, not a deleted one nor another POI's.
         [Fact]
         public void PoiAnswerSheetsGridListsThePoisSheets()
         {
@@ -615,7 +615,7 @@ namespace SELMELIN.Data.Tests
             Assert.All(rows, r => Assert.Equal(poi, r.company_poi_id));
         }
 
-        // J20: a campaign is created with a task on a POI group; each POI of the group gets an equal share of the
+        // A campaign is created with a task on a POI group; each POI of the group gets an equal share of the
         // task's load, and the closed campaign is listed as closed.
         [Fact]
         public void CampaignManager_CreatesCampaignWithTaskPoisAndClosesIt()
@@ -649,7 +649,7 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(CampaignManager.GetCampaigns((int)Enums.CampaignStatus.Closed), c => c.campaign_id == campaign.campaign_id);
         }
 
-        // J19: a POI taken out of a group is no longer listed in it; a group that has a member user is
+        // A POI taken out of a group is no longer listed in it; a group that has a member user is
         // kept when deleted while one without members goes; the company's groups list holds only its own.
         [Fact]
         public void PoiGroupsListRemovedPoisMembersAndCompany()
@@ -684,7 +684,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { true, false }, groups.Select(g => g.is_deleted));
         }
 
-        // J20: the POIs listed for a task add their loads to the task's total once each, and publishing a
+        // The POIs listed for a task add their loads to the task's total once each, and publishing a
         // draft campaign publishes it while another draft stays a draft.
         [Fact]
         public void TaskLoadSumsItsPoisAndDraftCampaignIsPublished()
@@ -713,7 +713,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.CampaignStatus.Draft, CampaignManager.GetCampaignByCampaignId(otherDraft.campaign_id).status);
         }
 
-        // J37: connection strings are stored and tested, and running a transfer records an execution with copies of
+        // Connection strings are stored and tested, and running a transfer records an execution with copies of
         // the transfer and its connection strings, waiting to be picked up.
         [Fact]
         public void DataTransferManager_RecordsExecutionOfATransfer()
@@ -736,7 +736,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Nowhere", manager.GetExecutionConnectionString(execution.target_connection_string).description);
         }
 
-        // J37: a target table name with capitals or spaces is refused and nothing is stored.
+        // A target table name with capitals or spaces is refused and nothing is stored.
         [Fact]
         public void DataTransferManager_RefusesBadTargetTableName()
         {
@@ -750,7 +750,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>(Db, "select count(*) from data_transfer where company_id = @p0", company));
         }
 
-        // J46: a Shopify product payload replaces the stored products, and an API call is logged.
+        // A Shopify product payload replaces the stored products, and an API call is logged.
         [Fact]
         public void ShopifyManager_ReloadsProductsAndLogsCall()
         {
@@ -770,7 +770,7 @@ namespace SELMELIN.Data.Tests
             }
             Assert.Equal(1L, Scalar<long>(Db, "select count(*) from api_log where users = @p0 and action = 'GET'", user.username));
         }
-        // J02: a signed-in user's profile is loaded once from the database (company, permission level, roles)
+        // A signed-in user's profile is loaded once from the database (company, permission level, roles)
         // and then served from the cache, whatever the case of the name.
         [Fact]
         public void CurrentProfile_LoadsSignedInUsersProfileOnce()
@@ -802,7 +802,7 @@ namespace SELMELIN.Data.Tests
             Assert.Same(loaded, again);
         }
 
-        // J02: a user's permissions are read from person_permissions, each company's row for its company.
+        // A user's permissions are read from person_permissions, each company's row for its company.
         [Fact]
         public void PermissionsAreReadForTheUserInTheCompany()
         {
@@ -820,7 +820,7 @@ namespace SELMELIN.Data.Tests
             Assert.False(inOther.active);
         }
 
-        // J02: a person with no permissions row gets one stored under a generated key of his own, read back on the
+        // A person with no permissions row gets one stored under a generated key of his own, read back on the
         // next call, with no error logged.
         [Fact]
         public void PermissionsRowIsStoredForEachNewPerson()
@@ -842,7 +842,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(errors, Scalar<long>(Db, "select count(*) from log_error_bucket"));
         }
 
-        // J02: in the site's host, each user's app authorization token gives back its name and person id and is
+        // In the site's host, each user's app authorization token gives back its name and person id and is
         // valid; a tampered token is not.
         [Fact]
         public void AuthorizationTokensCarryTheirUserAndAreChecked()
@@ -859,7 +859,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal($"user{first}/{first}/True/False|user{second}/{second}/True/False", seen);
         }
 
-        // J07: each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
+        // Each sign-in (and a sign-out) is logged and the logins report lists the day's sign-ins, once a
         // user, a failed sign-in apart, with the user's store.
         [Fact]
         public void LoginsReportListsEachSignInLogged()
@@ -899,7 +899,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(company, Scalar<int>(Db, "select company_id from log_logouts where person_id = @p0", users[0].person_id));
         }
 
-        // J34: a user pins pages to the dashboard, renames one and unpins another; only the user's own remaining
+        // A user pins pages to the dashboard, renames one and unpins another; only the user's own remaining
         // pins are listed.
         [Fact]
         public void DashboardManager_PinsRenamesAndUnpinsItems()
@@ -924,7 +924,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("/targets", pin.link);
         }
 
-        // J34: the activity chart counts the company's events of its type per day, a label a day; the view
+        // The activity chart counts the company's events of its type per day, a label a day; the view
         // pinned to the home page is listed with its type's name.
         [Fact]
         public void ActivityChartCountsEventsPerDayAndPinnedViewIsListed()
@@ -949,7 +949,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Logins", Assert.Single(saved).type_descr);
         }
 
-        // J34: the activity chart of one source counts that source's events only.
+        // The activity chart of one source counts that source's events only.
         [Fact]
         public void ActivityChartOfASourceCountsThatSourcesEvents()
         {
@@ -964,7 +964,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 2 }, chart.event_counter);
         }
 
-        // J34: the events of the listed types are read within the range's start and end.
+        // The events of the listed types are read within the range's start and end.
         [Fact]
         public void EventsOfTheListedTypesAreReadWithinTheRange()
         {
@@ -998,7 +998,7 @@ namespace SELMELIN.Data.Tests
             return service;
         }
 
-        // J36: a master list's items are imported from a sheet: loaded, validated, staged with the batch's header
+        // A master list's items are imported from a sheet: loaded, validated, staged with the batch's header
         // and moved into the list by the import procedure; a known code takes the sheet's title, a new one is added.
         [Fact]
         public void ExcelImportService_ImportsMasterListItemsFromSheet()
@@ -1030,7 +1030,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2L, Scalar<long>(Db, "select count(*) from import_master_list_items where batch_id = @p0 and company_id = @p1", request.batchGuid, user.company));
         }
 
-        // J36: the site's upload handler, in the site's host, imports a posted sheet: two new items and a known one
+        // The site's upload handler, in the site's host, imports a posted sheet: two new items and a known one
         // are stored, the batch's header is marked succeeded and the backup file kept; a sheet with a row that fails
         // validation is cancelled with its messages.
         [Fact]
@@ -1069,7 +1069,7 @@ namespace SELMELIN.Data.Tests
             return new object[] { response.importSuccess, string.Join("\n", response.messages), request.batchGuid, response.insertedCount, response.updatedCount, File.Exists(HttpContext.Current.Request.MapPath("/Files/UserUploadedFiles/ExcelUploads/" + request.fileName)) };
         }
 
-        // J36: a row with a code but no title fails the master list's validation.
+        // A row with a code but no title fails the master list's validation.
         [Fact]
         public void ExcelImportService_RefusesRowWithoutTitle()
         {

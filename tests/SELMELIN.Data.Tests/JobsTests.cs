@@ -14,7 +14,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs whose entry classes came into the build late, called as the web site calls them.
+    /// Subscriptions, the search engine's grids, scorecards, notifications and profile settings, called as the web site calls them.
     /// </summary>
     public class JobsTests
     {
@@ -22,7 +22,7 @@ namespace SELMELIN.Data.Tests
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
         private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
-        // J03: a live plan on sale today is offered with its users per licence type; a plan not live is not.
+        // A live plan on sale today is offered with its users per licence type; a plan not live is not.
         [Fact]
         public void SubscriptionManager_OffersLivePlansWithTheirUsers()
         {
@@ -55,7 +55,7 @@ namespace SELMELIN.Data.Tests
             Assert.DoesNotContain(offered, s => s.id == hiddenID);
         }
 
-        // J10: the no-work-days grid shows its company's days only, a page at a time, in key order.
+        // The no-work-days grid shows its company's days only, a page at a time, in key order.
         [Fact]
         public void SearchEngine_PagesCompanyNoWorkDays()
         {
@@ -80,7 +80,7 @@ namespace SELMELIN.Data.Tests
             Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
         }
 
-        // J10: the site search finds public companies, their products and open requests by the term, of the categories
+        // The site search finds public companies, their products and open requests by the term, of the categories
         // asked, a page at a time; the tasks grid, like the search, counts a part-filled last page as a page.
         [Fact]
         public void SearchesFindByTermAndCountThePartLastPage()
@@ -127,7 +127,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, read(tasks, "totalPages"));
         }
 
-        // J10: the certifications grid marks the system certifications the company enabled as active, the others not.
+        // The certifications grid marks the system certifications the company enabled as active, the others not.
         [Fact]
         public void CertificationsGridMarksTheCompanysEnabledOnesActive()
         {
@@ -151,7 +151,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { tag + " off False", tag + " on True" }, certs.Select(c => c.title + " " + c.active).OrderBy(t => t));
         }
 
-        // J10: the users search by name lists the signed-in company's people only.
+        // The users search by name lists the signed-in company's people only.
         [Fact]
         public void UsersSearchByNameListsTheCompanysPeopleOnly()
         {
@@ -172,7 +172,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(personID, Assert.Single(found).person_id);
         }
 
-        // J10: the people of a messaging role are listed only to the role's own company.
+        // The people of a messaging role are listed only to the role's own company.
         [Fact]
         public void MessagingRolePeopleListedOnlyToTheRolesCompany()
         {
@@ -205,7 +205,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, listed(companyID + 1));
         }
 
-        // J30: a new KPI is saved with its scales, and read back with them under its new id; the scorecard's
+        // A new KPI is saved with its scales, and read back with them under its new id; the scorecard's
         // constraints give one line for each scale, with its id, description and achievement.
         [Fact]
         public void ScorecardManager_SavesKpiWithScalesAndReadsItBack()
@@ -237,7 +237,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(read.Scales.OrderBy(x => x.scale_id).Select(x => x.scale_id + " " + x.description + " " + x.achievement_pct), lines.Select(l => l.line_id + " " + l.line_description + " " + l.achievement_pct));
         }
 
-        // J30: a scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
+        // A scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
         [Fact]
         public void ScorecardWithTwoKpisOfOneCodeNotSaved()
         {
@@ -259,7 +259,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J30: a scorecard whose KPI has no scales is saved with that KPI.
+        // A scorecard whose KPI has no scales is saved with that KPI.
         [Fact]
         public void ScorecardWithAKpiWithoutScalesIsSaved()
         {
@@ -275,7 +275,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("K1", Assert.Single(manager.GetScorecardKPIs(result.Header.scorecard_id)).code);
         }
 
-        // J30: a store scorecard that names no stores and no roles keeps every target it is given.
+        // A store scorecard that names no stores and no roles keeps every target it is given.
         [Fact]
         public void StoreScorecardWithNoStoresOrRolesKeepsEveryTarget()
         {
@@ -294,7 +294,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 1, 2 }, kept.Select(t => t.target_id));
         }
 
-        // J30: a store card naming the person's store and a group holding it, for a role the person has there, is listed once.
+        // A store card naming the person's store and a group holding it, for a role the person has there, is listed once.
         [Fact]
         public void StoreCardNamingTheStoreAndItsGroupIsListedOnce()
         {
@@ -317,7 +317,7 @@ namespace SELMELIN.Data.Tests
             Assert.Single(new ScorecardManager(new ApplicationDbContext()).FilterScorecards(new List<Scorecard> { card }, personID, companyID, storeID));
         }
 
-        // J30: the scores grid of an active scorecard, given no sort (its default order is by KPI bucket), lists
+        // The scores grid of an active scorecard, given no sort (its default order is by KPI bucket), lists
         // each person's value with the person's code, and a store group's value with the group's code and name.
         [Fact]
         public void ScoresGridListsEachPersonsAndGroupsValueWithNoSortGiven()
@@ -348,7 +348,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { code + "g", "North" }, new[] { group.table_code, group.table_description });
         }
 
-        // J30: a store scorecard's values imported from a sheet (ImportExcelValues, in the site's host): a sheet with an
+        // A store scorecard's values imported from a sheet (ImportExcelValues, in the site's host): a sheet with an
         // unknown store is refused with that row's message; a sheet of two stores' values sets them and their
         // percentages of the stores' targets.
         [Fact]
@@ -402,7 +402,7 @@ namespace SELMELIN.Data.Tests
             return new[] { result.response }.Concat(result.row_messages ?? new List<string>()).ToArray();
         }
 
-        // J15: a notification dispatched to a user shows in the user's list and unread count until it is read.
+        // A notification dispatched to a user shows in the user's list and unread count until it is read.
         [Fact]
         public void NotificationService_DispatchedNotificationIsListedAndCountedUntilRead()
         {
@@ -423,7 +423,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, service.GetUnreadUnseenCount(targetID, companyID).total_unread);
         }
 
-        // J15: a company's first save of its notification settings keeps the send channels chosen for each; a
+        // A company's first save of its notification settings keeps the send channels chosen for each; a
         // notification created as sticky is listed as sticky.
         [Fact]
         public void NotificationSettingsKeepTheirChannelsAndNotificationsTheirSticky()
@@ -458,7 +458,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("1", Assert.Single(notifications.GetnotificationsByPerson(new LoginInfo { person_id = personID, company = companyID, username = "tests15" }, "1")).sticky);
         }
 
-        // J08: a user's company settings start as the defaults, stored under the user's id, and an update changes
+        // A user's company settings start as the defaults, stored under the user's id, and an update changes
         // that user's settings alone.
         [Fact]
         public void CompanySettingsAreKeptUnderTheUsersId()
@@ -487,7 +487,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J08: a user's skills are set, then changed: a dropped skill goes, a kept one stays, a new one is added.
+        // A user's skills are set, then changed: a dropped skill goes, a kept one stays, a new one is added.
         [Fact]
         public void ProfileManager_UpdatesPersonSkillsToTheListGiven()
         {

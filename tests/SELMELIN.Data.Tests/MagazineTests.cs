@@ -19,7 +19,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs of the magazine: articles, events, the product catalogue and member groups, through
+    /// The magazine: articles, events, the product catalogue and member groups, through
     /// the services as the web site builds them.
     /// </summary>
     public class MagazineTests
@@ -91,7 +91,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J60: a published article saved into a new category is listed under that category and
+        // A published article saved into a new category is listed under that category and
         // reads back with its category's description.
         [Fact]
         public void PublishedArticleIsListedUnderItsCategory()
@@ -110,7 +110,7 @@ namespace SELMELIN.Data.Tests
             ArticleDetail read = articles.GetArticle(saved.id, company, Login(person, company));
             Assert.Equal("Skin care " + company, read.category_description);
         }
-        // J60: an article's list image comes back as a data URI in its category's list and among the
+        // An article's list image comes back as a data URI in its category's list and among the
         // member's favourite articles.
         [Fact]
         public void ArticleListImageComesBackInItsCategoryAndAmongFavourites()
@@ -126,7 +126,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetArticlesByCategory(company, category.id, true)).image);
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(articles.GetFavouriteArticle(person, company)).image);
         }
-        // J60: an article asked for by its id comes back alone, not with the company's other
+        // An article asked for by its id comes back alone, not with the company's other
         // published articles.
         [Fact]
         public void ArticleAskedForByItsIdComesBackAlone()
@@ -138,7 +138,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("Wanted", Assert.Single(articles.GetArticles(company, wanted.id)).title);
         }
-        // J60: an article's tags saved again as an empty list are all removed.
+        // An article's tags saved again as an empty list are all removed.
         [Fact]
         public void EmptyTagListRemovesAllTagsOfAnArticle()
         {
@@ -150,7 +150,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Empty(tags.SaveArticleTags("", article, person, company));
         }
-        // J60: an article's suggestions saved again as an empty list are all removed.
+        // An article's suggestions saved again as an empty list are all removed.
         [Fact]
         public void EmptySuggestionListRemovesAllSuggestionsOfAnArticle()
         {
@@ -164,7 +164,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Empty(suggestions.SaveArticleSuggestions("", article, person, company));
         }
-        // J60: comments on an article come back with their replies and the article's title, a
+        // Comments on an article come back with their replies and the article's title, a
         // member's favourite article is listed for that member with its reward's title (a deleted
         // one is not), and a search category is renamed.
         [Fact]
@@ -202,7 +202,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Hair care", searchCategories.UpsertSearchCategory(searchCategory, person, company).description);
         }
 
-        // J60: a member reading an article again, with the id the first read gave back, gets that
+        // A member reading an article again, with the id the first read gave back, gets that
         // id back and is counted once.
         [Fact]
         public void ArticleReadAgainByTheSameMemberIsCountedOnce()
@@ -219,7 +219,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, reads.Readcount(article));
         }
 
-        // J60: an article put in a search category is listed there by its title, as an article.
+        // An article put in a search category is listed there by its title, as an article.
         [Fact]
         public void SearchCategoryListsItsArticleByTitleAndType()
         {
@@ -235,7 +235,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Article", listed.entity_type);
         }
 
-        // J61: a member confirms a published event; the event is listed in its category with the
+        // A member confirms a published event; the event is listed in its category with the
         // member's participation status.
         [Fact]
         public void ConfirmedParticipationShowsOnTheCategorysEventList()
@@ -256,7 +256,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(10, listed.participation_status);
         }
 
-        // J61: once an event's places are taken, a further confirmation is stored as interest (40)
+        // Once an event's places are taken, a further confirmation is stored as interest (40)
         // and the member is told the event is full.
         [Fact]
         public void ConfirmationBeyondTheLimitIsStoredAsInterest()
@@ -274,7 +274,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(40, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, second)).participation_status);
             Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, first)).participation_status);
         }
-        // J61: a member already confirmed for a full event who confirms again keeps their place.
+        // A member already confirmed for a full event who confirms again keeps their place.
         [Fact]
         public void ConfirmedMemberConfirmingAgainAtTheLimitKeepsTheirPlace()
         {
@@ -289,7 +289,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Your participation is confirmed.", Field(again, "msg"));
             Assert.Equal(10, Assert.Single(events.GetEventsByCategory(company, saved.event_category_id, person)).participation_status);
         }
-        // J61: an event loaded for the chart by a member in Athens shows its date text in Athens time.
+        // An event loaded for the chart by a member in Athens shows its date text in Athens time.
         [Fact]
         public void EventForTheChartShowsItsDateInTheMembersTimeZone()
         {
@@ -304,7 +304,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(events.getFullDateFormat(new DateTime(2030, 5, 14, 18, 30, 0)), read.event_date);
         }
 
-        // J62: a product saved with its custom field values reads back with the labels and values
+        // A product saved with its custom field values reads back with the labels and values
         // of the company's active fields.
         [Fact]
         public void ProductReadsBackWithItsActiveCustomFields()
@@ -330,7 +330,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Red", property.value);
         }
 
-        // J62: the products grid filtered by name lists the company's matching products, not another company's.
+        // The products grid filtered by name lists the company's matching products, not another company's.
         [Fact]
         public void ProductsGridFilteredByNameListsTheCompanysMatches()
         {
@@ -347,7 +347,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { red, pink }, ((System.Collections.Generic.IEnumerable<ProductDetail>)Field(grid, "List")).Select(p => p.id));
             Assert.Equal(2, Field(grid, "TotalRows"));
         }
-        // J62: the products grid filtered by status and sorted by name lists the company's products of that status in that order.
+        // The products grid filtered by status and sorted by name lists the company's products of that status in that order.
         [Fact]
         public void ProductsGridFilteredByStatusIsSortedByName()
         {
@@ -364,7 +364,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(3, Field(grid, "TotalRows"));
         }
 
-        // J63: a member group and a member segment saved for a company are offered in the
+        // A member group and a member segment saved for a company are offered in the
         // company's drop-downs, and the segment reads back with its status.
         [Fact]
         public void MemberGroupAndSegmentAreOfferedToTheCompany()
@@ -382,7 +382,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Young adults", read.name);
             Assert.Equal("Active", read.status_label);
         }
-        // J63: the members grid lists each person of the company once, device or not, with the
+        // The members grid lists each person of the company once, device or not, with the
         // segments the member is in and the count of the member's reviews, sorted by that count as a number.
         [Fact]
         public void MembersGridListsEachMemberOfTheCompanyOnce()
@@ -406,7 +406,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, Field(grid, "total_entries"));
             Assert.Equal(new[] { bo, ann }, ((System.Collections.Generic.IEnumerable<MemberDTO>)Field(sortedBy("reviews"), "data")).Select(m => m.person_id));
         }
-        // J60: the scheduled run publishes a draft whose publish date has passed, and the article
+        // The scheduled run publishes a draft whose publish date has passed, and the article
         // then appears in its category.
         [Fact]
         public void ScheduledRunPublishesDueDrafts()
@@ -434,7 +434,7 @@ namespace SELMELIN.Data.Tests
             return field.id;
         }
 
-        // J62: a field made visible to another role only is left out of the product for a person
+        // A field made visible to another role only is left out of the product for a person
         // whose role may not see it.
         [Fact]
         public void FieldHiddenFromThePersonsRoleIsLeftOut()
@@ -453,7 +453,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(products.GetProductById(saved.id, person, company).CustomProperties);
         }
 
-        // J62: saving a product's custom values changes the fields in use and keeps the stored
+        // Saving a product's custom values changes the fields in use and keeps the stored
         // value of a field that is not.
         [Fact]
         public void SavingCustomValuesChangesOnlyFieldsInUse()
@@ -471,7 +471,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("kept", result.ProductParams.text_parametre_2);
             Assert.Equal(person, result.ProductParams.last_user);
         }
-        // J61: an approved event request pre-fills the event form with its own details until an
+        // An approved event request pre-fills the event form with its own details until an
         // event has been made from it; from then on that event is shown instead.
         [Fact]
         public void EventRequestLeadsToTheEventMadeFromIt()
@@ -498,7 +498,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(made.id, shown.id);
             Assert.Equal("Perfume evening at Downtown", shown.title);
         }
-        // J63: the scheduled run publishes a due segment and fills it with the members whose custom
+        // The scheduled run publishes a due segment and fills it with the members whose custom
         // field holds the segment's attribute; the archive run closes it and empties it again.
         [Fact]
         public void ScheduledRunsFillAndEmptyADueSegment()
@@ -528,7 +528,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Closed", closed.status_label);
             Assert.Equal(0, closed.current_member_count);
         }
-        // J63: the invitations grid lists the company's invitations with the invited person's
+        // The invitations grid lists the company's invitations with the invited person's
         // username.
         [Fact]
         public void InvitationsGridShowsTheInvitedUsername()
@@ -545,7 +545,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(ann, Row("select person_id from person where username = @p0", listed.uname));
         }
 
-        // J63: generating a segment by registration date adds the company's members with its
+        // Generating a segment by registration date adds the company's members with its
         // attribute registered since the rule's date, and not one registered before it.
         [Fact]
         public void SegmentGeneratedByRegistrationDateTakesTheMembersRegisteredSince()
@@ -562,7 +562,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(members.Take(2).OrderBy(p => p), generated.Select(m => m.member_id).OrderBy(p => p));
         }
-        // J63: a member is put only in the active segments whose attribute one of the
+        // A member is put only in the active segments whose attribute one of the
         // member's own custom fields holds, and a member group lists the people in it.
         [Fact]
         public void MemberJoinsTheSegmentsOfItsOwnFieldsAndGroupsListTheirMembers()
@@ -590,7 +590,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
             Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
         }
-        // J63: the members grid lists the company's members whose username matches, with their
+        // The members grid lists the company's members whose username matches, with their
         // registration date and comment count, and leaves out a member of another company.
         [Fact]
         public void MembersGridListsTheMatchingMembersWithTheirComments()
@@ -611,7 +611,7 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(rows[0].registered_date);
             Assert.Equal(2, Field(grid, "total_entries"));
         }
-        // J63: the members grid filtered by a group and to at most two comments lists a member with
+        // The members grid filtered by a group and to at most two comments lists a member with
         // two comments, two groups, two custom fields and two segments: each comment counts once.
         [Fact]
         public void MembersGridCountsEachCommentOnceForTheCommentFilter()
@@ -632,7 +632,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(member, row.person_id);
             Assert.Equal("2", row.comments);
         }
-        // J63: the members grid sorted by comments or by reviews, descending, puts 12 before 3 before 2 (as numbers).
+        // The members grid sorted by comments or by reviews, descending, puts 12 before 3 before 2 (as numbers).
         [Fact]
         public void MembersGridSortsByCommentsAndReviewsAsNumbers()
         {
@@ -645,7 +645,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(members, sortedBy("comments"));
             Assert.Equal(members, sortedBy("reviews"));
         }
-        // J63: a member of two companies shows in each company's members grid only that company's comments, reviews and segments.
+        // A member of two companies shows in each company's members grid only that company's comments, reviews and segments.
         [Fact]
         public void MembersGridCountsOnlyTheCompanysCommentsReviewsAndSegments()
         {
@@ -666,7 +666,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "2", "1", "Young" }, new[] { first.comments, first.reviews, first.segment });
             Assert.Equal(new[] { "1", "2", "Old" }, new[] { second.comments, second.reviews, second.segment });
         }
-        // J63: the segments grid, filtered by a member, lists the segments that hold that member
+        // The segments grid, filtered by a member, lists the segments that hold that member
         // (not one that holds only another member), sorted by their start date.
         [Fact]
         public void SegmentsGridListsTheSegmentsOfAMemberByStartDate()
@@ -692,7 +692,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 2, 1 }, rows.Select(r => r.member_count));
             Assert.Equal(DateTime.Today.AddDays(1), rows[0].start_run_date);
         }
-        // J63: the segment members grid, sorted by username with no segment filter, lists the company's segment members in
+        // The segment members grid, sorted by username with no segment filter, lists the company's segment members in
         // that order, with their count.
         [Fact]
         public void SegmentMembersGridSortedByUsernameListsThemInOrder()
@@ -709,7 +709,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { a, b, c }, ((IEnumerable<MyProductMemberSegmentMemberDetail>)Field(grid, "items")).Select(m => m.member_id));
             Assert.Equal(3, Field(grid, "totalRows"));
         }
-        // J62: product categories saved under a parent form the company's category tree.
+        // Product categories saved under a parent form the company's category tree.
         [Fact]
         public void CategoriesFormTheCompanysTree()
         {
@@ -730,7 +730,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Shampoo", child.description);
             Assert.Equal("Draft", child.status_label);
         }
-        // J62: a category's image is read back by the category's id, and after a new upload the new one is.
+        // A category's image is read back by the category's id, and after a new upload the new one is.
         [Fact]
         public void CategoryImageReadsBackAndANewUploadReplacesIt()
         {
@@ -746,7 +746,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", upload(new byte[] { 1, 2, 3 }));
             Assert.Equal("data:image/png;base64,BAUG", upload(new byte[] { 4, 5, 6 }));
         }
-        // J62: moving a top-level category under another renumbers only its own company's top level.
+        // Moving a top-level category under another renumbers only its own company's top level.
         [Fact]
         public void MovedCategoryLeavesOtherCompaniesOrderAlone()
         {
@@ -761,7 +761,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(900, Row("select \"order\" from mag_product_category where id = @p0", other.id));
         }
-        // J60: an image saved for an article, event or search category comes back with the
+        // An image saved for an article, event or search category comes back with the
         // category in the company's tree.
         [Fact]
         public void CategoryImagesComeBackInTheirTrees()

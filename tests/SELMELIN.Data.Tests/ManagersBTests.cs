@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SELMELIN.Data.Tests
 {
-    // Jobs of part B (company, lists), through the managers as the web site builds them.
+    // The company, its stores, people and lists, through the managers as the web site builds them.
     public class ManagersBTests
     {
         static int NewCompanyID()
@@ -21,7 +21,7 @@ namespace SELMELIN.Data.Tests
             return new LoginInfo { company = companyID, person_id = companyID % 100000 + 1, username = "partb" + companyID, language = "en" };
         }
 
-        // J04: a store area is added, renamed, and read back for its company.
+        // A store area is added, renamed, and read back for its company.
         [Fact]
         public void CompanyManager_AddsUpdatesAndReadsStoreArea()
         {
@@ -43,7 +43,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(companyID, area.company_id);
         }
 
-        // J04: each company's financial info is stored under the company's id and read back for it; a second save
+        // Each company's financial info is stored under the company's id and read back for it; a second save
         // changes the company's row in place.
         [Fact]
         public void CompanyFinancialInfoIsKeptUnderTheCompanysId()
@@ -66,7 +66,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1990, manager.getCompanyFinancialInfoByID(companies[1].company_id).year_founded);
         }
 
-        // J04: a certification the company had is taken off its settings, and the save removes it.
+        // A certification the company had is taken off its settings, and the save removes it.
         [Fact]
         public void CompanySettingsSaveRemovesACertification()
         {
@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(new[] { 8 }, db.company_certification.Where(cc => cc.company_id == c.company_id).Select(cc => cc.certification_id).ToArray());
         }
 
-        // J09: the expense category pick-list shows the company's active categories only.
+        // The expense category pick-list shows the company's active categories only.
         [Fact]
         public void ListManager_ExpenseCategoriesOfTheCompanyActiveOnly()
         {
@@ -104,7 +104,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(item.id > 0);
         }
 
-        // J09: the SPIF category pick-list shows the company's categories, in code order, less the deleted ones.
+        // The SPIF category pick-list shows the company's categories, in code order, less the deleted ones.
         [Fact]
         public void SpifCategoriesOfTheCompanyNotDeleted()
         {
@@ -121,7 +121,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Awards", "Bonus" }, list.Select(c => c.text));
         }
 
-        // J09: the task screens' department pick-list shows the company's departments only.
+        // The task screens' department pick-list shows the company's departments only.
         [Fact]
         public void TaskDepartmentsOfTheCompanyOnly()
         {
@@ -134,7 +134,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "SAL Sales" }, list.Select(d => d.code + " " + d.description));
         }
 
-        // J09: the question template category pick-list shows the company's categories by name.
+        // The question template category pick-list shows the company's categories by name.
         [Fact]
         public void QuestionTemplateCategoriesOfTheCompanyByName()
         {
@@ -147,7 +147,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Hygiene", "Stock" }, list.Select(c => c.description));
         }
 
-        // J09: the question type, relation type and subtype lists name each entry in the caller's language, else in English.
+        // The question type, relation type and subtype lists name each entry in the caller's language, else in English.
         [Fact]
         public void QuestionTypesAndSubtypesNamedInTheCallersLanguage()
         {
@@ -165,7 +165,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Αστέρια", "Bar" }, names(lists.QuestionnaireQuestionSubtypes("el")));
         }
 
-        // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
+        // The questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
         // named in English, and in English too for a language that has no names of its own.
         [Fact]
         public void QuestionnaireAndScorecardFoldersFallBackToEnglish()
@@ -178,7 +178,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J04 + J09: a store group renamed through CompanyManager shows under its new name, as a
+        // A store group renamed through CompanyManager shows under its new name, as a
         // group ("d_" id), in the company's store pick-list; another company's login cannot rename it.
         [Fact]
         public void StoreGroupRenamedShowsInCompanyStoresList()
@@ -200,7 +200,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Coast and islands", item.description);
         }
 
-        // J04: a store in two groups is found by each group, and a store in two areas has its hours listed by the hours
+        // A store in two groups is found by each group, and a store in two areas has its hours listed by the hours
         // grid and its export under each area, through the one area filter the two share.
         [Fact]
         public void StoreInTwoGroupsOrAreasIsFoundByEach()
@@ -234,7 +234,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J04: a person sees a group's stores only where they are one of the person's stores; with none in common the
+        // A person sees a group's stores only where they are one of the person's stores; with none in common the
         // group shows no store, not every store of the company.
         [Fact]
         public void GroupWithNoneOfThePersonsStoresShowsNoStore()
@@ -251,7 +251,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(manager.GetStoresByGroupID(group, companyID, login.person_id));
         }
 
-        // J04: a user's stores are listed by his username, each with its id and name.
+        // A user's stores are listed by his username, each with its id and name.
         [Fact]
         public void StoresOfAUserListedByUsername()
         {
@@ -269,7 +269,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(store + " Harbour", item.id + " " + item.description);
         }
 
-        // J04: adding the company's stores to a user keeps the role of a store the user already holds.
+        // Adding the company's stores to a user keeps the role of a store the user already holds.
         [Fact]
         public void AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
         {
@@ -285,7 +285,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, manager.getCompanyStoreUsersByUserID(login.person_id).Single(u => u.store_id == has).role_id);
         }
 
-        // J05: a person's role in a company is set through the EF path and read back through SQL.
+        // A person's role in a company is set through the EF path and read back through SQL.
         [Fact]
         public void PersonManager_SetsAndReadsPersonCompanyRole()
         {
@@ -301,7 +301,7 @@ namespace SELMELIN.Data.Tests
             Assert.Single(new ApplicationDbContext().person_company_role.Where(r => r.person_id == personID && r.company_id == companyID).ToList());
         }
 
-        // J05: a store whose profile the code made and which never uploaded a background reads its company's, a company
+        // A store whose profile the code made and which never uploaded a background reads its company's, a company
         // that never set one reads the default file; a team's background saved is read back with its bytes (the
         // thumbnail, outside the store site), and once deleted the company's takes its place again.
         [Fact]
@@ -332,7 +332,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(company, read(manager.GetTeamBackground(storeID.ToString())));
         }
 
-        // J05: deleting one store's background leaves the other stores of the company theirs.
+        // Deleting one store's background leaves the other stores of the company theirs.
         [Fact]
         public void DeletingOneStoresBackgroundKeepsTheOtherStores()
         {
@@ -353,7 +353,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 0, png.Length }, stores.Select(s => db.Database.SqlQuery<int>("select length(image_background) from company_store_profile where store_id = @p0", s).Single()));
         }
 
-        // J05: a PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
+        // A PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
         [Fact]
         public void PinChangeWithAWrongOldPinFails()
         {
@@ -372,7 +372,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("5555", new ApplicationDbContext().person.Find(person.person_id).pin_code);
         }
 
-        // J05: a user import entry without a company fails, without throwing, and leaves no login account holding
+        // A user import entry without a company fails, without throwing, and leaves no login account holding
         // the username.
         [Fact]
         public void ImportEntryWithoutCompanyFailsAndLeavesNoLoginAccount()
@@ -387,7 +387,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(new ApplicationUserManager(new Microsoft.AspNet.Identity.EntityFramework.UserStore<ApplicationUser>(new ApplicationDbContext())).FindByName(entry.username));
         }
 
-        // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
+        // The users grid of a company lists its users whose username holds the filter's text, each with the role
         // of that company and the user type of its permissions; a user of another company or of another name is not listed.
         [Fact]
         public void UsersGridListsTheCompanysUsersByUsernameWithRoleAndUserType()
@@ -412,7 +412,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, (int)grid.GetType().GetProperty("count").GetValue(grid));
         }
 
-        // J05: a user deactivated in the company (PersonManager.UpdatePerson writes it to his permissions there) is listed
+        // A user deactivated in the company (PersonManager.UpdatePerson writes it to his permissions there) is listed
         // as inactive, and the grid's activity filter tells him from an active one.
         [Fact]
         public void UsersGridListsAUserDeactivatedInTheCompanyAsInactive()
@@ -434,7 +434,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { tag + "a True" }, grid("1").Select(u => u.username + " " + u.active));
         }
 
-        // J05: the users grid describes a user's type and licence type in the caller's language, else in English.
+        // The users grid describes a user's type and licence type in the caller's language, else in English.
         [Fact]
         public void UsersGridDescribesTheTypesInTheCallersLanguage()
         {
@@ -457,7 +457,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Διευθυντής Full licence", user.user_type_description + " " + user.license_type_description);
         }
 
-        // J05: the people a task can be given to in a store, picked by role and tag pairs alone, are the store's
+        // The people a task can be given to in a store, picked by role and tag pairs alone, are the store's
         // holders of a pair; a holder of another role or of another store is not listed.
         [Fact]
         public void StoreUsersPickedByRoleAndTagAreTheStoresHoldersOfThePair()
@@ -477,7 +477,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J05: a user of the company added again as an existing person, found by email, keeps his membership and takes
+        // A user of the company added again as an existing person, found by email, keeps his membership and takes
         // the new user type.
         [Fact]
         public void CompanyUserAddedAgainByEmailTakesTheNewUserType()
@@ -508,7 +508,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J05: a role excluded from the bridge holds back the queued user imports of the people who hold that role in
+        // A role excluded from the bridge holds back the queued user imports of the people who hold that role in
         // the company, and not those of another role's holder.
         [Fact]
         public void RoleExclusionHoldsBackTheQueuedImportsOfTheRolesHolders()

@@ -12,7 +12,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs of the misc part (internal messaging), called as the web site and the mobile app call them.
+    /// Internal messaging and a few others (import templates, task folders, scheduled questionnaires), called as the web site and the mobile app call them.
     /// </summary>
     public class MiscTests
     {
@@ -31,7 +31,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J14: a sent message lands unread in the recipient's inbox and in the sender's sent folder; reading it flags it.
+        // A sent message lands unread in the recipient's inbox and in the sender's sent folder; reading it flags it.
         [Fact]
         public void MessagingManager_SendsMessageToInboxAndSentFolder()
         {
@@ -68,7 +68,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(sender.username, details.sender_username);
         }
 
-        // J14: the sender's sent folder grid lists a message sent to two people once, and counts it once.
+        // The sender's sent folder grid lists a message sent to two people once, and counts it once.
         [Fact]
         public void SentFolderGridListsAMessageOnceForAllItsRecipients()
         {
@@ -85,7 +85,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, (int)grid.GetType().GetProperty("rowCount").GetValue(grid));
         }
 
-        // J14: the messages grid shows the inbox and archive (1, 2) by recipient, the sent and drafts folders (3, 4) by
+        // The messages grid shows the inbox and archive (1, 2) by recipient, the sent and drafts folders (3, 4) by
         // sender: a recipient does not see the sender's draft to him, nor the sender the message its recipient archived.
         [Fact]
         public void MessageFoldersGridShowsInboxAndArchiveByRecipientSentAndDraftsBySender()
@@ -110,7 +110,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(folder(bob, "4"));
         }
 
-        // J14: in a conversation a participant's unread messages are the others' ones after the last he has seen.
+        // In a conversation a participant's unread messages are the others' ones after the last he has seen.
         [Fact]
         public void MessagingManager_ConversationUnreadMessagesAreOthersAfterTheLastSeen()
         {
@@ -143,7 +143,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, seen.read);
         }
 
-        // J14: a company's messaging roles each get their own id; a conversation lists a role and a person once each,
+        // A company's messaging roles each get their own id; a conversation lists a role and a person once each,
         // and its unread flag and the unread total count each conversation's own messages after the last seen.
         [Fact]
         public void ConversationRolesAndUnreadCountedPerConversation()
@@ -180,7 +180,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, chat.Mobile_GetAllUnreadMessagesCount(bob.person_id, companyID, seen));
         }
 
-        // J14: a participant's conversations list shows a conversation without messages too, and one with messages with
+        // A participant's conversations list shows a conversation without messages too, and one with messages with
         // the unread count of his view state and its last activity at the last message's time.
         [Fact]
         public void ConversationsListedWithUnreadCountAndLastActivity()
@@ -212,7 +212,7 @@ namespace SELMELIN.Data.Tests
             Assert.InRange(rows[1].last_activity_date, before, DateTime.Now);
         }
 
-        // J14: a person's conversations list shows, once each, those he takes part in himself or through a messaging role
+        // A person's conversations list shows, once each, those he takes part in himself or through a messaging role
         // he holds, and not one of another role.
         [Fact]
         public void ConversationsListedOnceForAParticipantHimselfOrThroughHisRole()
@@ -245,7 +245,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(3, (int)list.GetType().GetProperty("rowCount").GetValue(list));
         }
 
-        // J09: the Excel templates offered for a scorecard data import are numbered by the data type they load.
+        // The Excel templates offered for a scorecard data import are numbered by the data type they load.
         [Fact]
         public void ListManager_NumbersImportTemplatesByDataType()
         {
@@ -274,7 +274,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J10: the tasks grid's "in progress" folder also lists the user's own in-progress tasks and the projects.
+        // The tasks grid's "in progress" folder also lists the user's own in-progress tasks and the projects.
         [Fact]
         public void SearchEngine_InProgressTaskFolderTakesMineAndProjects()
         {
@@ -307,7 +307,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "InProgress", "MYINPROGRESS", "PROJECT" }, tasks.Select(t => t.title).OrderBy(t => t, StringComparer.Ordinal));
         }
 
-        // J22: the scheduler's report of a questionnaire recurrence job is booked once for recovery and attaches the
+        // The scheduler's report of a questionnaire recurrence job is booked once for recovery and attaches the
         // schedule to the questionnaire; the job's deletion drops the booking and detaches the schedule.
         [Fact]
         public void QuartzManager_BooksScheduledQuestionnaireJobOnceAndDetachesItOnDeletion()

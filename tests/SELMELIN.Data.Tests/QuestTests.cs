@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SELMELIN.Data.Tests
 {
-    // J16 (questionnaires), through QuestionnaireManager as the web site builds it.
+    // Questionnaires, through QuestionnaireManager as the web site builds it.
     public class QuestTests
     {
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Tests
             };
         }
 
-        // J16: a questionnaire with a section and a question with choices is saved as a draft,
+        // A questionnaire with a section and a question with choices is saved as a draft,
         // read back whole, published (an answer sheet for the targeted person and store), then
         // stopped.
         [Fact]
@@ -127,7 +127,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("season over", header.reason_finished);
         }
 
-        // J16: the questionnaires overview of a person in a store lists the company's two questionnaires
+        // The questionnaires overview of a person in a store lists the company's two questionnaires
         // published to him there.
         [Fact]
         public void QuestionnairesOverviewListsTheTwoQuestionnairesPublishedToThePerson()
@@ -151,7 +151,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(titles, overview.Select(o => o.questionnaire_title).OrderBy(t => t));
         }
 
-        // J16 pools: the questionnaire pool grid, on its PostgreSQL connection, lists the company's pools whose title
+        // Pools: the questionnaire pool grid, on its PostgreSQL connection, lists the company's pools whose title
         // matches the filter, not another title nor another company's pool.
         [Fact]
         public void QuestionnairePoolGridFilteredByTitleListsTheMatchingPool()
@@ -173,7 +173,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Shelf audit/" + companyID, pool.title + "/" + pool.company_id);
         }
     
-        // J16 answering: a sheet whose questions are all confirmed is finished on save, and the
+        // Answering: a sheet whose questions are all confirmed is finished on save, and the
         // company task it answers goes to review (60) when the task requires review.
         [Fact]
         public void SaveQuestionnaireAnswer_AllConfirmedFinishesSheetAndSendsTaskToReview()
@@ -215,7 +215,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J16 export: the answers export of a questionnaire lists each answer detail of the
+        // Export: the answers export of a questionnaire lists each answer detail of the
         // finished sheets, of every person who answered, with its question type and whether the
         // choice was selected, and nothing of a sheet left unanswered.
         [Fact]
@@ -265,7 +265,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J16 schedule: publishing again a published questionnaire counts one more iteration and
+        // Schedule: publishing again a published questionnaire counts one more iteration and
         // gives the targets a new sheet for it, beside the first one.
         [Fact]
         public void PublishQuestionnaire_RepublishAddsSheetOfNextIteration()
@@ -281,7 +281,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 0, 1 }, sheets.Select(a => a.questionnaire_iteration).OrderBy(i => i).ToArray());
         }
 
-        // J16 schedule: a questionnaire republished on a schedule ends its completion limit after
+        // Schedule: a questionnaire republished on a schedule ends its completion limit after
         // the last recurrence, not after the start date.
         [Fact]
         public void SaveQuestionnaire_ScheduledRepublishEndsAfterLastRecurrence()
@@ -300,7 +300,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(DateTime.Today.AddDays(1), header.start_date);
         }
 
-        // J16 schedule: a longer completion limit on a draft leaves it a draft; only a closed
+        // Schedule: a longer completion limit on a draft leaves it a draft; only a closed
         // questionnaire is reopened.
         [Fact]
         public void UpdateCompletionLimitDays_LongerLimitLeavesDraftADraft()
@@ -315,7 +315,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.QuestionnaireStatusDescr.Draft, manager.GetQuestionnaireInfo(questionnaireID, "en").Header.status);
         }
 
-        // J16 targets: users targeted in a store are a valid target when one of them works
+        // Targets: users targeted in a store are a valid target when one of them works
         // there, even if the last one listed does not.
         [Fact]
         public void ValidateTargets_ValidWhenAnEarlierTargetedUserWorksInTheStore()
@@ -373,7 +373,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(manager.AutoSaveEvaluationAnswer(new AutoSaveEvaluationAnswerDTO { is_bool_question = true, answer_selected = true, questionnaire_question_answer_id = yesNoID }, personID));
         }
 
-        // J16 evaluation on the web: each question answer earns its question's points times its
+        // Evaluation on the web: each question answer earns its question's points times its
         // selected choices' scores (in percent, added up for a multiple choice) or, for a yes/no,
         // its points when correct; the answer earns their sum, and the submit returns it in
         // percent of the points the questions can earn; the report (whole points a question), the
@@ -411,7 +411,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new object[] { sheetID, companyID + 1, 37.5m, true }, new object[] { evaluation.quest_answer_id, evaluation.evaluated_person_id, evaluation.points, evaluation.date_finished.HasValue });
         }
 
-        // J16 evaluation on the web: an evaluation sent with no choice selected is submitted;
+        // Evaluation on the web: an evaluation sent with no choice selected is submitted;
         // its yes/no answer keeps its points.
         [Fact]
         public void SubmitEvaluationAnswer_NoChoiceSelectedIsSubmitted()
@@ -428,7 +428,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(50m, response.score);
         }
 
-        // J16 mobile evaluation: a person is offered the on-demand evaluations targeted to them,
+        // Mobile evaluation: a person is offered the on-demand evaluations targeted to them,
         // the app reads the questionnaire's data and sends two evaluations (scored on arrival),
         // each found again by its mobile id; a yes/no left open and answered later is confirmed
         // when that evaluation is sent again, so it ends finished.
@@ -465,7 +465,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(manager.GetQuestionnaireAnswer(secondID).finished);
         }
 
-        // J16 mobile evaluation: an evaluation sent again with every choice cleared is saved and
+        // Mobile evaluation: an evaluation sent again with every choice cleared is saved and
         // scored on its yes/no answer alone.
         [Fact]
         public void SubmitMobileEvaluationAnswer_NoChoiceSelectedScoresTheYesNoAnswer()
@@ -482,7 +482,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(50m, response.score);
         }
 
-        // J16: a mandatory relation asked as a checkbox list, answered by ticking two boxes, is
+        // A mandatory relation asked as a checkbox list, answered by ticking two boxes, is
         // valid.
         [Fact]
         public void MandatoryCheckboxListRelationAnsweredWithTwoTicksIsValid()
@@ -501,7 +501,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(answer.IsValid(new QuestionnaireRelation { mandatory = true }));
         }
 
-        // J16 calendar: a new event keeps the end date it is given.
+        // Calendar: a new event keeps the end date it is given.
         [Fact]
         public void AddUpdateEvent_NewEventKeepsItsEndDate()
         {
@@ -513,7 +513,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(DateTime.Today.AddDays(2), Scalar<DateTime>("select end_date from company_store_events where event_id = @p0", added.event_id));
         }
 
-        // J16 calendar: a changed event keeps its company and store, and deleting it with what the
+        // Calendar: a changed event keeps its company and store, and deleting it with what the
         // change gave back removes it.
         [Fact]
         public void AddUpdateEvent_ChangedEventKeepsItsStoreAndIsDeleted()
@@ -531,7 +531,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>("select count(*) from company_store_events where event_id = @p0", added.event_id));
         }
 
-        // J16: searching a person's questionnaires by title finds them whatever the case of the
+        // Searching a person's questionnaires by title finds them whatever the case of the
         // words typed.
         [Fact]
         public void GetQuestionnaireByTitle_FindsTitleTypedWithCapitals()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace SELMELIN.Data.Tests
 {
-    // Job J03: a company registers on the site and, once activated, becomes a company with its administrator.
+    // A company registers on the site and, once activated, becomes a company with its administrator.
     public class RegistrationTests
     {
         static string NewName(string prefix)
@@ -48,7 +48,7 @@ namespace SELMELIN.Data.Tests
             return new RegistrationProfile { username = username, email = email, keyword = "Start#123", mobile = "6900000000", phone = "2100000000", birthdate = "", termsaccept = true, cookiesaccept = true };
         }
 
-        // J03: Registration keeps a pending registration under an activation token; completing it makes the company
+        // Registration keeps a pending registration under an activation token; completing it makes the company
         // (with the registration's id) and its administrator, who holds the Administrator role with its permissions,
         // and the company's two introductory questionnaires with their questions, with no error logged.
         [Fact]
@@ -92,7 +92,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Count("select count(*) from log_error_bucket where id > @p0", lastError));
         }
 
-        // J03: paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
+        // Paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
         // none left, and a charge already paid or of another company is not paid; the outstanding balance sums the
         // unpaid charges before, and is zero after.
         [Fact]
@@ -126,7 +126,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 0m, 0m, 0m }, new[] { none.offer_accepted_amount, none.fee_percentage, none.charge_amount });
         }
 
-        // J03: registering again under the same e-mail before activating drops the earlier pending registration
+        // Registering again under the same e-mail before activating drops the earlier pending registration
         // (profile and company), so only the new token stays.
         [Fact]
         public void RegisteringAgainReplacesThePendingRegistration()
@@ -143,7 +143,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1L, Count("select count(*) from registration_company where uid = @p0", company.uid));
         }
 
-        // J03: Registration refuses a username that a person already has ("1"), then an e-mail a person already
+        // Registration refuses a username that a person already has ("1"), then an e-mail a person already
         // has ("0"), and a password short of the membership rules; none of them is stored.
         [Fact]
         public void RegistrationRefusesTakenUsernameTakenEmailAndWeakPassword()

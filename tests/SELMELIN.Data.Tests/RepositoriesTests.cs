@@ -17,7 +17,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs whose entry classes are the repositories of part E, run as their services build them.
+    /// The repositories (files, tickets, answers, team wall, task lists), run as their services build them.
     /// </summary>
     public class RepositoriesTests
     {
@@ -27,7 +27,7 @@ namespace SELMELIN.Data.Tests
         private static readonly string FilesDb = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
         private static int NewCompany() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
-        // J40: an image stored in the files database is read back byte for byte by FilesService.
+        // An image stored in the files database is read back byte for byte by FilesService.
         [Fact]
         public void ImageStoredInFilesDbIsReadBackByFilesService()
         {
@@ -42,7 +42,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(bytes, new BinaryReader(stream).ReadBytes(100));
         }
 
-        // J26: a ticket is written, its history entry added, and both come back as detail and timeline.
+        // A ticket is written, its history entry added, and both come back as detail and timeline.
         [Fact]
         public void TicketDetailAndHistoryTimelineComeBack()
         {
@@ -62,7 +62,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(publicTimeline);
         }
 
-        // J26: a ticket's history record keeps the ticket's fields as they were, its estimated minutes included.
+        // A ticket's history record keeps the ticket's fields as they were, its estimated minutes included.
         [Fact]
         public void TicketHistoryRecordKeepsTheTicketsEstimatedTime()
         {
@@ -78,7 +78,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("till", record.subject);
         }
 
-        // J26: a ticket changed twice (status, then priority) shows on its timeline each change with its old and new
+        // A ticket changed twice (status, then priority) shows on its timeline each change with its old and new
         // value, newest first, as does the one entry read alone; a comment entry shows the comment's message; an
         // assignee change shows the previous and the new assignee's name, and a custom-field change each changed
         // field (by its setting's title) against the ticket's previous field snapshot; a comment and an attachment
@@ -125,7 +125,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(timeline[6].ListDetail);
         }
 
-        // J26: a caller without private access is given a ticket's fields less the private ones, a private master
+        // A caller without private access is given a ticket's fields less the private ones, a private master
         // list field's title included.
         [Fact]
         public void TicketFieldsWithoutPrivateAccessLeaveOutThePrivateOnes()
@@ -158,7 +158,7 @@ namespace SELMELIN.Data.Tests
             return id;
         }
 
-        // J17: the comparison reads the selected values of the store's previous finished answer.
+        // The comparison reads the selected values of the store's previous finished answer.
         [Fact]
         public void AnswerValuesComparedWithTheStoresPreviousAnswer()
         {
@@ -177,7 +177,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 31 }, answers.GetAnswerValuesForComparison(later.questionnaire_answer_id));
             Assert.Empty(answers.GetAnswerValuesForComparison(earlier.questionnaire_answer_id));
         }
-        // J17: the answer headers export of a questionnaire lists each of its answer sheets once,
+        // The answer headers export of a questionnaire lists each of its answer sheets once,
         // however many questions were answered, and leaves out a deleted sheet.
         [Fact]
         public void AnswerHeadersExportListsEachSheetOnceButNotDeletedOnes()
@@ -211,7 +211,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J41: a post is put on a team's wall, listed newest first, and left out once deleted.
+        // A post is put on a team's wall, listed newest first, and left out once deleted.
         [Fact]
         public void TeamWallPostListedUntilDeleted()
         {
@@ -230,7 +230,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, postsView.GetTeamWallPosts(team, includeDeleted: true).Count);
         }
 
-        // J41: the team profiles report counts each team's posts, not the deleted ones, with their
+        // The team profiles report counts each team's posts, not the deleted ones, with their
         // average rating.
         [Fact]
         public void TeamProfilesCountEachTeamsPostsAndAverageRating()
@@ -261,7 +261,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 4.5m, 3m }, profiles.Select(p => p.average_total_rating));
         }
 
-        // J25: a company task list is inserted, renamed through the same upsert, then soft deleted.
+        // A company task list is inserted, renamed through the same upsert, then soft deleted.
         [Fact]
         public void CompanyTaskListUpsertedListedAndDeleted()
         {
@@ -281,7 +281,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(repo.GetDifficultyLevelList(company));
         }
 
-        // J25: a task-list library saved with its own code keeps it, one saved with a generated code takes the
+        // A task-list library saved with its own code keeps it, one saved with a generated code takes the
         // task-list code setting's next code, comes back with it, and advances it; a deleted library leaves
         // the company's list.
         [Fact]
@@ -306,7 +306,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.TasklistLibraryDetails(company, own.id));
         }
 
-        // J25: the company's task-list libraries come with the count of the templates linked to each and the name
+        // The company's task-list libraries come with the count of the templates linked to each and the name
         // of the difficulty level chosen from the library form's list.
         [Fact]
         public void TasklistLibrariesCountTheirLinkedTemplatesAndNameTheirDifficulty()
@@ -326,7 +326,7 @@ namespace SELMELIN.Data.Tests
             Assert.All(listed, l => Assert.Equal("Hard", l.difficultylevel));
         }
 
-        // J24: a file uploaded before its task exists is stored with its bytes, read back, and removed
+        // A file uploaded before its task exists is stored with its bytes, read back, and removed
         // through the comma list, where blanks and non-numbers are dropped.
         [Fact]
         public void PendingTaskMaterialStoredReadAndDeletedByIdList()

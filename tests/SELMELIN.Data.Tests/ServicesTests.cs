@@ -16,7 +16,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs whose entry classes are the services of part D, built as the web site builds them.
+    /// Services (Google reviews, question libraries, CAT groups and answers, database sync), built as the web site builds them.
     /// </summary>
     public class ServicesTests
     {
@@ -25,7 +25,7 @@ namespace SELMELIN.Data.Tests
         private static readonly Random rnd = new Random();
         private static int NewCompany() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
-        // J44: a review stored for a place is listed among that place's reviews, and so is the same
+        // A review stored for a place is listed among that place's reviews, and so is the same
         // reviewer's review of a second place.
         [Fact]
         public void StoredGoogleReviewIsListedForItsPlace()
@@ -47,7 +47,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("quick service", Assert.Single(service.Reviews(secondPlace)).review);
         }
     
-        // J48: the question-library drop-down lists the company's active libraries and leaves out
+        // The question-library drop-down lists the company's active libraries and leaves out
         // deleted and inactive ones.
         [Fact]
         public void LibraryDropDownListsOnlyActiveLibrariesOfTheCompany()
@@ -65,7 +65,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Safety", item.text);
         }
     
-        // J50: the search filters of a paging request become a parameterised where clause that
+        // The search filters of a paging request become a parameterised where clause that
         // finds the company's matching rows; a filter whose key is not a plain column name is
         // dropped rather than written into the SQL.
         [Fact]
@@ -96,7 +96,7 @@ namespace SELMELIN.Data.Tests
             Assert.DoesNotContain("1=1", where);
         }
 
-        // J50: an "in" filter whose list starts with a number and holds codes finds the rows of its codes.
+        // An "in" filter whose list starts with a number and holds codes finds the rows of its codes.
         [Fact]
         public void InFilterOfANumberAndCodesFindsTheRowsOfItsCodes()
         {
@@ -112,7 +112,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(wanted.id, Assert.Single(libraries.GetData((object)filters, where)).id);
         }
     
-        // J48: the question search lists the company's two questions with the names of their group and
+        // The question search lists the company's two questions with the names of their group and
         // difficulty level and the library they were saved into, and not another company's question.
         [Fact]
         public void QuestionSearchNamesTheGroupDifficultyAndLibraryOfEachQuestion()
@@ -135,7 +135,7 @@ namespace SELMELIN.Data.Tests
             Assert.All(questions, q => Assert.Equal("Safety Hard " + library, q.groupname_a + " " + q.difficultylevel_name + " " + q.library_id));
         }
 
-        // J48: a question's choices are saved new (no choice id yet), edited and added, and the
+        // A question's choices are saved new (no choice id yet), edited and added, and the
         // question lists them as saved.
         [Fact]
         public void QuestionChoicesAreSavedEditedAndAdded()
@@ -155,7 +155,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Yes, always", "No", "Sometimes" }, service.Get_CAT_QuestionChoice(question).OrderBy(c => c.choice_id).Select(c => c.description).ToArray());
         }
 
-        // J48: the choice search lists the company's choices, marked as used once a level asks their question.
+        // The choice search lists the company's choices, marked as used once a level asks their question.
         [Fact]
         public void ChoiceSearchListsTheCompanysChoicesMarkedAsUsed()
         {
@@ -173,7 +173,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(yes.is_used_question);
         }
 
-        // J48: deleting a question group (A, B or C) that a live test saved by the CAT setting service still uses
+        // Deleting a question group (A, B or C) that a live test saved by the CAT setting service still uses
         // is refused and the group stays offered; an unused group is deleted and no longer offered.
         [Fact]
         public void GroupOfALiveTestIsRefusedAndAnUnusedOneDeleted()
@@ -205,7 +205,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J48: a CAT group deleted through its service is no longer listed by its search.
+        // A CAT group deleted through its service is no longer listed by its search.
         [Fact]
         public void DeletedCatGroupIsNoLongerListed()
         {
@@ -218,7 +218,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { kept }, ((IEnumerable<CATGroup>)found.GetType().GetProperty("resultData").GetValue(found)).Select(g => g.id));
         }
 
-        // J50: the answers search lists the company's CATs, each with the count of its answers that are not deleted.
+        // The answers search lists the company's CATs, each with the count of its answers that are not deleted.
         [Fact]
         public void AnswersSearchCountsOnlyTheLiveAnswersOfEachCat()
         {
@@ -241,7 +241,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 2, 1 }, listed.Select(c => c.total_question_answered));
         }
 
-        // J50: a test's answer details give its group titles and the number of its attempts.
+        // A test's answer details give its group titles and the number of its attempts.
         [Fact]
         public void AnswerDetailsGiveTheGroupTitlesAndTheAttempts()
         {
@@ -260,7 +260,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, details.total_question_answered);
         }
 
-        // J50: an answer without a point scores the lowest score of the range, 200.
+        // An answer without a point scores the lowest score of the range, 200.
         [Fact]
         public void AnswerWithoutAPointScoresTheLowestScore()
         {
@@ -274,7 +274,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(200, new CATAnswerDetailsService(Db, "Npgsql").GetRecalculatedScore(answer));
         }
 
-        // J50: a CAT's highest score adds up all its questions, each worth the points of its
+        // A CAT's highest score adds up all its questions, each worth the points of its
         // choices at the level times the level's weight; "next question" asks each question once.
         [Fact]
         public void MaxScoreAddsThePointsOfEveryQuestionAsked()
@@ -304,7 +304,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(17, max);
         }
 
-        // J50: a simulation over a level that takes its entire library starts with the library's
+        // A simulation over a level that takes its entire library starts with the library's
         // first question by display order each time and asks each of its questions once.
         [Fact]
         public void LibraryLevelSimulationAsksEachQuestionOnceFromTheFirst()
@@ -329,7 +329,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, max(3));
         }
     
-        // J47: the nightly sync publishes a product whose publish date has passed, archives one
+        // The nightly sync publishes a product whose publish date has passed, archives one
         // whose archive date has passed, and leaves a product scheduled for later as a draft.
         [Fact]
         public void DatabaseSyncPublishesAndArchivesScheduledProducts()
@@ -372,7 +372,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J48: the duplicate check finds a question by its description among the questions not deleted, and a
+        // The duplicate check finds a question by its description among the questions not deleted, and a
         // category's children are counted under their own parent only: the where text of the call is applied.
         [Fact]
         public void DuplicateQuestionAndChildCountReadOnlyTheRowsOfTheirCondition()

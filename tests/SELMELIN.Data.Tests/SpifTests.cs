@@ -15,7 +15,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// SPIF, scorecard, RalreTro and loyalty jobs, called as the web site calls them.
+    /// SPIFs, scorecards, RalreTro and loyalty, called as the web site calls them.
     /// </summary>
     public class SpifTests
     {
@@ -37,7 +37,7 @@ namespace SELMELIN.Data.Tests
             return new SPIFund(header, new List<SPIFCondition> { condition }, new List<SPIFReward> { reward });
         }
 
-        // J28: a SPIF published with a scorecard condition and a money reward is read back whole,
+        // A SPIF published with a scorecard condition and a money reward is read back whole,
         // pending approval.
         [Fact]
         public void SPIFundsManager_PublishesSpifAndReadsItBack()
@@ -62,7 +62,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(manager.AreSpifConditionScorecard(saved.Header.spif_id, companyID));
         }
 
-        // J28: cancelling without a person keeps the last editor, stores the reason, and moves the
+        // Cancelling without a person keeps the last editor, stores the reason, and moves the
         // SPIF out of the pending folder into the cancelled one.
         [Fact]
         public void SPIFundsManager_CancelKeepsLastEditorAndStoresReason()
@@ -80,7 +80,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(cancelled.recalculate);
         }
 
-        // J28: an approver who rejects with a reason stops the SPIF's approval; answering the same
+        // An approver who rejects with a reason stops the SPIF's approval; answering the same
         // link again is told it was already rejected.
         [Fact]
         public void SPIFundsManager_RejectionWithReasonStopsApproval()
@@ -115,7 +115,7 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("You have already Rejected this SPIF!", manager.HandleSPIFApprovalResponse(guid, true).messages);
         }
 
-        // J28: a chart node held by two approvers gets both placeholders and starts the first phase.
+        // A chart node held by two approvers gets both placeholders and starts the first phase.
         [Fact]
         public void SPIFundsManager_NodeOfTwoApproversStartsTheFirstPhase()
         {
@@ -145,7 +145,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, manager.GetSPIFHeader(spif.spif_id, companyID).approval_phase);
         }
 
-        // J28: a phase of two sibling nodes gives each node's approver one pending approval.
+        // A phase of two sibling nodes gives each node's approver one pending approval.
         [Fact]
         public void SPIFundsManager_PhaseOfTwoNodesAsksEachApproverOnce()
         {
@@ -176,7 +176,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J28: mailing a node's pending approvers leaves the approvals already answered as they are.
+        // Mailing a node's pending approvers leaves the approvals already answered as they are.
         [Fact]
         public void SPIFundsManager_ApprovalStageKeepsAnsweredApprovals()
         {
@@ -201,7 +201,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.SPIFPersonApprovalStatus.Approved, manager.GetSPIFPersonApprovalByGuid(approved).status);
         }
 
-        // J28: a salesman's wallet lists the running SPIF he takes part in with his reward, and
+        // A salesman's wallet lists the running SPIF he takes part in with his reward, and
         // not once it is closed.
         [Fact]
         public void MyWalletMessages_ListsSalesmansRunningSpif()
@@ -236,7 +236,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(SELMELIN.Data.Data_POCOS.MyWalletMessages.GetMessages(now, false, true));
         }
 
-        // J29: the publish procedure publishes an approved SPIF past its start, of status Approved or still Pending
+        // The publish procedure publishes an approved SPIF past its start, of status Approved or still Pending
         // as its approval leaves it (whose items the active item lookup then finds), not one starting later, and
         // moves a published one past its end to pending finalization, or to closed once its finalize date has
         // passed; a copy of a SPIF is listed among the drafts.
@@ -270,7 +270,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { copyID }, ((IEnumerable<SPIFundSearch>)drafts).Select(s => s.spif_id));
         }
 
-        // J29: the API import books its token, stages the batch's values, stamps and completes the batch, each step
+        // The API import books its token, stages the batch's values, stamps and completes the batch, each step
         // on the service's one import repository; a value is matched to the SPIF of its code and the person of its
         // employee code in that SPIF's company, and books the reward of the SPIF's scale it falls in, which the
         // person's SPIF rewards and their totals show; an unknown employee code is marked.
@@ -322,7 +322,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(25m, Assert.Single(service.getSpifRewardTotals(companyID, personID)).total_value);
         }
 
-        // J29: the SPIF list of a folder holds the company's SPIFs of its status that are not deleted, newest
+        // The SPIF list of a folder holds the company's SPIFs of its status that are not deleted, newest
         // first, and names the folder.
         [Fact]
         public void SpifListOfAFolderHoldsTheCompanysSpifsOfItsStatus()
@@ -345,7 +345,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "B", "A" }, ((IEnumerable<SELMELIN.POCOs.SpifNew.SPFHeader>)list).Select(h => h.code));
         }
 
-        // J29: a new-model SPIF is saved with its user and role targets and a reward, and read back
+        // A new-model SPIF is saved with its user and role targets and a reward, and read back
         // with them.
         [Fact]
         public void SPIFService_SavesSpifWithTargetsAndReward()
@@ -374,7 +374,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "r_7", "u_" + userID }, service.GetTargetUserRoles(spifID, companyID).OrderBy(t => t).ToArray());
         }
 
-        // J29: a new-model SPIF whose save fails after its targets (no reward list) leaves no targets.
+        // A new-model SPIF whose save fails after its targets (no reward list) leaves no targets.
         [Fact]
         public void SPIFService_FailedSaveLeavesNoTargets()
         {
@@ -398,7 +398,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J29: a reward type is added with its new id and then changed.
+        // A reward type is added with its new id and then changed.
         [Fact]
         public void SPIFRewardTypeRepository_AddsAndChangesARewardType()
         {
@@ -412,7 +412,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(4, repo.Find(type.id).order);
         }
 
-        // J31: a scorecard is saved with a period, a KPI, its targets and watchers, and read back
+        // A scorecard is saved with a period, a KPI, its targets and watchers, and read back
         // whole.
         [Fact]
         public void ScorecardManagementService_SavesScorecardAndReadsItBack()
@@ -454,7 +454,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
         }
 
-        // J31: a scorecard's KPI saved with no incremental type is read back with it.
+        // A scorecard's KPI saved with no incremental type is read back with it.
         [Fact]
         public void KpiWithNoIncrementalTypeIsReadBack()
         {
@@ -473,7 +473,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Visits", Assert.Single(service.GetScorecardById(saved.BasicInfo.id, companyID).Kpis).title);
         }
 
-        // J31: the scorecard preview shows a scale KPI with the scale items saved for it.
+        // The scorecard preview shows a scale KPI with the scale items saved for it.
         [Fact]
         public void ScorecardPreviewReadsTheScaleItemsOfItsKpi()
         {
@@ -495,7 +495,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "low", "high" }, Assert.Single(preview.Kpis).ScaleItems.Select(i => i.title).ToArray());
         }
 
-        // J31: as the owner and manager lists, a watcher's list and a store manager's list hold the published scorecards
+        // As the owner and manager lists, a watcher's list and a store manager's list hold the published scorecards
         // whose first period has begun (not a draft, not one starting later), each target by its bare id with the watcher
         // type listed for, and the manager's list each scorecard of a person of his store once.
         [Fact]
@@ -551,7 +551,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J43: a member given points redeems a reward item; the pending request is listed with
+        // A member given points redeems a reward item; the pending request is listed with
         // the company details of his entry form, and the approved request withdraws its cost
         // from his account.
         [Fact]
@@ -580,7 +580,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(100m, history.Sum(t => t.amount));
         }
 
-        // J43: a request the member's balance cannot cover is refused and withdraws nothing.
+        // A request the member's balance cannot cover is refused and withdraws nothing.
         [Fact]
         public void LoyaltyService_RewardRequestBeyondBalanceIsRefused()
         {
@@ -597,7 +597,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(150m, Assert.Single(service.LoadUserTransactionsHistory(personID, companyID, 0)).amount);
         }
 
-        // J43: an entry form registered and then edited by the member keeps its tax and contact details.
+        // An entry form registered and then edited by the member keeps its tax and contact details.
         [Fact]
         public void LoyaltyService_RegisteredEntryFormKeepsItsDetails()
         {
@@ -611,7 +611,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("123456789 shop@example.com", stored.tin + " " + stored.contact_email);
         }
 
-        // J43: a document uploaded in another company under the same loyalty id is not pending here.
+        // A document uploaded in another company under the same loyalty id is not pending here.
         [Fact]
         public void LoyaltyService_PendingDocumentsAreTheCompanysOwn()
         {
@@ -624,7 +624,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { own.table_id }, service.GetPendingDocumentIDsByLoyaltyID(loyaltyID, companyID));
         }
 
-        // J43: pending registrations become members (a loyalty id already in use is refused, a
+        // Pending registrations become members (a loyalty id already in use is refused, a
         // taken username is numbered), and an invoice attributed to a member's "L..." loyalty id is
         // credited to his account by the commit run.
         [Fact]
@@ -671,7 +671,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J43: a registration's status update reports that it was made.
+        // A registration's status update reports that it was made.
         [Fact]
         public void RegistrationStatusUpdateReportsSuccess()
         {
@@ -684,7 +684,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J31: saving a KPI again makes a new current version under the same id; the history lists
+        // Saving a KPI again makes a new current version under the same id; the history lists
         // both, the earlier one no longer current.
         [Fact]
         public void KpiManagementService_SavingAgainMakesNewVersion()
@@ -710,7 +710,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Turnover net", versions[0].title);
         }
 
-        // J31: a service built with the main connection alone saves a KPI.
+        // A service built with the main connection alone saves a KPI.
         [Fact]
         public void KpiManagementService_OfTheMainConnectionSavesAKpi()
         {
@@ -720,7 +720,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(service.SaveKpiManagement(kpi, NewId(), NewId()).id > 0);
         }
 
-        // J31: values imported by the scenario's SQL land on the scorecard's KPI and period for the
+        // Values imported by the scenario's SQL land on the scorecard's KPI and period for the
         // employee whose code the query gives; a code nobody has makes the batch report it.
         [Fact]
         public void ScorecardDataImportService_ImportsValuesFromSql()
@@ -783,7 +783,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J31: a row of a SQL import whose value is no number is named in the result's message.
+        // A row of a SQL import whose value is no number is named in the result's message.
         [Fact]
         public void SqlImportRowWhoseValueIsNoNumberIsNamedInTheResult()
         {
@@ -796,7 +796,7 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("Error in row(s): 3", result.response_msg);
         }
 
-        // J31: a rankings row of a SQL import is staged under the mapping name of its column.
+        // A rankings row of a SQL import is staged under the mapping name of its column.
         [Fact]
         public void SqlImportedRankingIsStagedUnderItsMappingName()
         {
@@ -849,7 +849,7 @@ namespace SELMELIN.Data.Tests
             }, companyID, personID);
         }
 
-        // J31: the import log grid counts a staged batch's rows without an error as succeeded, the one with an
+        // The import log grid counts a staged batch's rows without an error as succeeded, the one with an
         // error as failed.
         [Fact]
         public void ImportLogCountsTheBatchsRowsWithoutAnErrorAsSucceeded()
@@ -866,7 +866,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 3, 2, 1 }, new[] { log.total_records, log.succeeded_record, log.failed_record });
         }
 
-        // J31: a values and targets sheet for two people, imported in the site's host (ImportScorecardValues), gives each
+        // A values and targets sheet for two people, imported in the site's host (ImportScorecardValues), gives each
         // in the scorecard's preview their value, target, the points of the KPI's scale and their rank; recalculating the
         // ranking keeps the rows that an exclusion (UpdateExcludedRankings) writes.
         [Fact]
@@ -920,7 +920,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 1m, 2m, parameterID }, rankings.Where(r => r.entity_id == second).Select(r => r.ranking_parameter_id).OrderBy(r => r));
         }
 
-        // J31: a ranked person then excluded from the ranking (SaveRankingExclusion) is shown in the preview, once the
+        // A ranked person then excluded from the ranking (SaveRankingExclusion) is shown in the preview, once the
         // ranking is calculated again, as excluded at rank 0, and the other person at rank 1.
         [Fact]
         public void PersonExcludedAfterRankingIsRankedZeroOnRecalculation()
@@ -960,7 +960,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("1 30 False", rank(second));
         }
 
-        // J31: a KPI scale template of the signed-in user's company is saved, read back by id and
+        // A KPI scale template of the signed-in user's company is saved, read back by id and
         // then kept only as deleted.
         [Fact]
         public void ScorecardNewManager_SavesKpiScaleTemplate()
@@ -981,7 +981,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(manager.getKpiScaleTemplateByID(saved.id).is_deleted);
         }
 
-        // J32: a rule's price for the day is (gas oil quote + coefficient) / 1000 in dollars, and
+        // A rule's price for the day is (gas oil quote + coefficient) / 1000 in dollars, and
         // that over the fixing in euros; calculating the same day again updates its archive row.
         [Fact]
         public void RalreTroManager_CalculateRuleArchivesDailyPriceOncePerDay()
@@ -1027,7 +1027,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J32: a ship is saved for the signed-in user's company and listed with it; a second ship
+        // A ship is saved for the signed-in user's company and listed with it; a second ship
         // with the same code is refused.
         [Fact]
         public void RalreTroManager_SavesShipAndRefusesItsCodeTwice()
@@ -1048,7 +1048,7 @@ namespace SELMELIN.Data.Tests
             Assert.Single(manager.GetCompanyShipsTypes(companyID));
         }
 
-        // J32: a rule period is checked against the latest period of its own company: one covering
+        // A rule period is checked against the latest period of its own company: one covering
         // today is saved though another company's period runs later, and one starting on the day
         // the first ends is refused.
         [Fact]
@@ -1066,7 +1066,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Now", Assert.Single(manager.GetPeriodsByCompanyId(companyID)).code);
         }
 
-        // J32: the fuel price report lists the company's own rule prices per day, in dollars and
+        // The fuel price report lists the company's own rule prices per day, in dollars and
         // euros under its fuel and oiler, whatever another company archived for the same day.
         [Fact]
         public void FuelPriceReportListsTheCompanysOwnRules()
@@ -1100,7 +1100,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(sheet[1, 4].Value);
         }
 
-        // J32: the rules grid and the price archive grid show each rule's fuel by the description
+        // The rules grid and the price archive grid show each rule's fuel by the description
         // saved for its fuel type.
         [Fact]
         public void RuleAndArchiveGridsShowTheFuelTypesDescription()
@@ -1127,7 +1127,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Fuel oil", "Gas oil" }, archive.Select(r => r.fuel_description).OrderBy(d => d));
         }
 
-        // J32: the ECB's history file is read from the address set for it; each fixing's dollar
+        // The ECB's history file is read from the address set for it; each fixing's dollar
         // rate is stored for its day and the days up to the next fixing, other currencies not.
         [Fact]
         public void EcbFixingsAreStoredFromTheConfiguredFile()

@@ -15,8 +15,8 @@ using Task = SELMELIN.POCOs.Tasks.Task;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs J23 (task actions and their distribution), J24 (task execution) and J58 (mobile
-    /// background notification queue), run as the web site builds their classes.
+    /// Task actions and their distribution, task execution and the mobile
+    /// background notification queue, run as the web site builds their classes.
     /// </summary>
     public class TasksTests
     {
@@ -45,7 +45,7 @@ namespace SELMELIN.Data.Tests
             return notification;
         }
 
-        // J58: a background notification aimed at two people puts one pending, unread push queue row
+        // A background notification aimed at two people puts one pending, unread push queue row
         // per person, carrying the notification's text and entity.
         [Fact]
         public void BackgroundNotificationQueuedForEachPersonOfItsAudience()
@@ -66,7 +66,7 @@ namespace SELMELIN.Data.Tests
             });
         }
 
-        // J58: a notification deleted while still active is left out when every valid notification
+        // A notification deleted while still active is left out when every valid notification
         // is queued.
         [Fact]
         public void DeletedNotificationLeftOutWhenAllAreQueued()
@@ -80,7 +80,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new MobileappBackgroundNotificationQueueRepository(Db, "Npgsql", "id").GetData("background_notification_id = " + notification.id));
         }
 
-        // J58: rebuilding the queue after a person left the audience drops that person's row and
+        // Rebuilding the queue after a person left the audience drops that person's row and
         // keeps the other row as it was.
         [Fact]
         public void RebuiltQueueDropsPersonsNoLongerInTheAudience()
@@ -101,7 +101,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(stays, queue.Single().person_id);
         }
 
-        // J58: saving a notification's audience with no tag list deletes its audience.
+        // Saving a notification's audience with no tag list deletes its audience.
         [Fact]
         public void AudienceSavedWithoutTagsIsCleared()
         {
@@ -114,7 +114,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new BackgroundNotificationTargetAudienceRepository(Db, "Npgsql", "id").GetValidTargetAudience(notification.id));
         }
 
-        // J23: the distribution of an action's selected targets gives one direct target per store
+        // The distribution of an action's selected targets gives one direct target per store
         // for the named people, and one drop-box list per store for the eligible people.
         [Fact]
         public void DistributionGroupsSelectedPeopleByStoreAndAssignmentType()
@@ -140,7 +140,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 201, 202 }, dropBox.personIDs.OrderBy(p => p));
         }
 
-        // J23: a task with no description is distributed, and its subtask keeps its own
+        // A task with no description is distributed, and its subtask keeps its own
         // completion stepping flag.
         [Fact]
         public void TaskWithoutDescriptionIsDistributedAndItsSubtaskKeepsItsSteppingFlag()
@@ -162,7 +162,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { false, true }, tasks.Select(t => t.allow_completion_steping));
         }
 
-        // J23: an action header saved as published counts as published; one saved as queued is
+        // An action header saved as published counts as published; one saved as queued is
         // listed among the queued actions and does not count as published.
         [Fact]
         public void PublishedAndQueuedActionHeadersAreToldApart()
@@ -177,7 +177,7 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == queued.task_action_id);
         }
 
-        // J23: the search of a company's action headers lists its two actions and not another company's, each
+        // The search of a company's action headers lists its two actions and not another company's, each
         // with its creator's name and task counts, and counts them.
         [Fact]
         public void ActionHeaderSearchListsTheCompanysActionsWithCreatorAndTaskCounts()
@@ -211,7 +211,7 @@ namespace SELMELIN.Data.Tests
             });
         }
 
-        // J24: a task's detail, read by the front end while its action is not finalized, shows the task with its
+        // A task's detail, read by the front end while its action is not finalized, shows the task with its
         // action's title, whether it has subtasks, its two comments and its two eligible assignees with their names
         // and roles at the task's store.
         [Fact]
@@ -247,7 +247,7 @@ namespace SELMELIN.Data.Tests
             Assert.False(childDetail.has_subtasks);
         }
 
-        // J24: when the last open subtask is resolved, its parent becomes resolved at 100% and a
+        // When the last open subtask is resolved, its parent becomes resolved at 100% and a
         // stop event is logged for it; while a subtask is still in progress the parent stays open.
         [Fact]
         public void ParentTaskResolvesOnlyWhenAllSubtasksAreResolved()
@@ -271,7 +271,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(100, resolved.completion_number);
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StopTask }, stops);
         }
-            // J24: an assignee starts a task, which goes in progress, then stops it, which puts it back
+            // An assignee starts a task, which goes in progress, then stops it, which puts it back
         // to open, and starts and stops it again; the task's timeline holds the starts and the stops,
         // and each stop in the start/stop log points at its own start.
         [Fact]
@@ -303,7 +303,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(starts, stopLinks);
         }
 
-        // J24: a store manager reassigns a task made from an action and a task made at the front end to two
+        // A store manager reassigns a task made from an action and a task made at the front end to two
         // eligible people each: both are written and the task comes back with their roles; the manager's list of
         // the store's open team tasks holds both tasks.
         [Fact]
@@ -340,7 +340,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), listed.Select(t => t.task_id).Distinct());
         }
 
-        // J24: the search for a user to assign a task finds the task assignees whose first or last name holds
+        // The search for a user to assign a task finds the task assignees whose first or last name holds
         // the text, and not an assignee whose names do not.
         [Fact]
         public void AssigneeSearchFindsAssigneesByPartOfTheirName()
@@ -361,7 +361,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(people.Take(2), found.Select(a => a.person_id).OrderBy(p => p));
         }
 
-        // J24: a store manager takes a drop-box task as manager; the manager's list of team tasks
+        // A store manager takes a drop-box task as manager; the manager's list of team tasks
         // assigned by them holds that task and not the task a planner assigned to a cashier, and
         // the store's team calendar shows both.
         [Fact]
@@ -385,7 +385,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), calendar.Select(e => e.id).OrderBy(id => id));
         }
 
-        // J24: the store's team tasks grouped by role, filtered by an action category, list the tasks of the two
+        // The store's team tasks grouped by role, filtered by an action category, list the tasks of the two
         // actions of that category and not the task of an action of another category.
         [Fact]
         public void GroupedTeamTasksFilteredByTheirActionsCategory()
@@ -410,7 +410,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(actions.Take(2), listed.Select(t => t.task_action_id).Distinct().OrderBy(a => a));
         }
 
-        // J24: a task finished by its assignee waits for review when review is required, while a
+        // A task finished by its assignee waits for review when review is required, while a
         // manager finishing the same kind of task resolves it at once.
         [Fact]
         public void FinishedTaskWaitsForReviewUnlessAManagerFinishesIt()
@@ -428,7 +428,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
         }
 
-        // J23: an action asked for approval waits for it, with the request logged; once approved
+        // An action asked for approval waits for it, with the request logged; once approved
         // it is queued for publishing and the approval is recorded.
         [Fact]
         public void ActionRequestedForApprovalThenApprovedIsQueued()
@@ -455,7 +455,7 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
         }
 
-        // J23: an action's rejection is recorded as not approved, with its comment.
+        // An action's rejection is recorded as not approved, with its comment.
         [Fact]
         public void RejectedActionIsRecordedAsNotApproved()
         {
@@ -470,7 +470,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)SELMELIN.Data.Data_POCOS.MyTasks.ApprovalResult.NotApproved, approval.approval_result);
             Assert.Equal("too early", approval.rejection_comment);
         }
-        // J23: the company's approval headers list its two actions with their department and category names, and
+        // The company's approval headers list its two actions with their department and category names, and
         // not its deleted action.
         [Fact]
         public void ApprovalHeadersListTheCompanysLiveActionsWithDepartmentAndCategoryNames()
@@ -487,7 +487,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(ids.Take(2), headers.Select(h => h.task_action_id));
             Assert.All(headers, h => Assert.Equal("Visual Promotion", h.department + " " + h.category));
         }
-        // J23: deleting a company's action reports that it was deleted.
+        // Deleting a company's action reports that it was deleted.
         [Fact]
         public void DeletedActionIsReportedDeleted()
         {
@@ -496,7 +496,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).DeleteTaskAction(id, 3, company));
         }
-        // J23: asking approval for one of a company's draft actions moves that action alone to pending
+        // Asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
         [Fact]
         public void ApprovalRequestMovesOnlyTheNamedActionOfTheCompany()
@@ -516,7 +516,7 @@ namespace SELMELIN.Data.Tests
             Assert.Null(elsewhere);
             Assert.Equal((int)Enums.TaskActionStatus.Draft, repo.GetData("task_action_id = " + first.task_action_id).Single().status);
         }
-            // J23: an action planned with one task, one target store and one selected store is saved
+            // An action planned with one task, one target store and one selected store is saved
         // whole as a draft, and read back whole.
         [Fact]
         public void PlannedActionIsSavedWithItsTaskAndTargetsAndReadBack()
@@ -545,7 +545,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskAssignmentType.DropBox, read.SelectedTreeNodes.Single().assignment_type);
         }
 
-        // J23: a new action saved with a reassigning role keeps that role.
+        // A new action saved with a reassigning role keeps that role.
         [Fact]
         public void NewActionIsSavedWithItsReassigningRole()
         {
@@ -564,7 +564,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(new[] { role }, new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id).ReAssigners.Select(r => r.role_id));
         }
-            // J23: an action file whose name ends in u<employee code> is smart-attached to the task of
+            // An action file whose name ends in u<employee code> is smart-attached to the task of
         // the assignee with that code only, bytes and name included.
         [Fact]
         public void SmartAttachedFileGoesToTheTaskOfTheNamedEmployee()
@@ -597,7 +597,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(materials.GetData("task_id = " + taskOf[other].task_id));
         }
 
-        // J23: publishing an action that smart-attaches two files, each named for another employee,
+        // Publishing an action that smart-attaches two files, each named for another employee,
         // gives each employee's task its own file.
         [Fact]
         public void PublishedActionGivesEachNamedEmployeeTheirSmartAttachedFile()
@@ -636,7 +636,7 @@ namespace SELMELIN.Data.Tests
             foreach (var file in fileOf)
                 Assert.Equal(file.Value, files.ReturnFileData(new TaskMaterialRepository(Db, "Npgsql", "material_id").GetData("task_id = " + file.Key).Single().material_id));
         }
-            // J23: a store's flight plan shows the published action that has tasks at the store, by
+            // A store's flight plan shows the published action that has tasks at the store, by
         // its department, and leaves out a draft action with tasks at the same store.
         [Fact]
         public void StoreFlightPlanShowsPublishedActionsButNotDrafts()
@@ -660,7 +660,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
         }
-        // J23: the flight plan of a person managing the tasks of two stores, with nothing in the
+        // The flight plan of a person managing the tasks of two stores, with nothing in the
         // default window, is widened to the store's latest published action and shows it.
         [Fact]
         public void AreaFlightPlanWithNothingInTheDefaultWindowShowsTheLatestAction()
@@ -681,7 +681,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { action.task_action_id }, plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id));
             Assert.Equal(start.ToString("yyyy-MM-dd"), from);
         }
-        // J23: a store's flight plan filtered by task department and text lists the two actions with such a task,
+        // A store's flight plan filtered by task department and text lists the two actions with such a task,
         // each once; the per-month records filtered by action department and task title list the action with that
         // task; the flight plan export filtered by action department counts an action's two tasks and their
         // work once, though one of them was marked not doable for two reasons.
@@ -714,7 +714,7 @@ namespace SELMELIN.Data.Tests
             ActionStoreExcel first = exported.Single(a => a.task_action_id == ids[0]);
             Assert.Equal(new[] { 2, 30, 1 }, new[] { first.StoreStatisticsTotalTasks, first.StoreStatisticsEstimatedWorkhoursTotal, (int)first.StoreStatisticsNotDoableTasks });
         }
-        // J23: an action whose stores have no eligible people publishes without tasks, and the store's
+        // An action whose stores have no eligible people publishes without tasks, and the store's
         // flight plan and export are empty; once tasks of the action are at the store, its flight plan
         // and the export show the action with a row per task.
         [Fact]
@@ -759,7 +759,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: an action published without notifying users queues no notification of its publishing.
+        // An action published without notifying users queues no notification of its publishing.
         [Fact]
         public void ActionPublishedWithoutNotifyingQueuesNoNotification()
         {
@@ -780,7 +780,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new SELMELIN.Data.Repositories.Classes.FutureNotificationRepository(FilesDb, "Npgsql", "record_id").GetData("company_id = " + company + " AND entity_id = " + saved.task_action_id));
         }
 
-        // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
+        // An action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
         // status (a not-doable task past its deadline is late too, as in the action overview) and its live ordinary
         // comments (types 20, 30), and lists those comments newest first with their writer's role.
         [Fact]
@@ -812,7 +812,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { elsewhere, note, rejected }, area.ActionStoreCommentsList.Select(c => c.comment_id));
             Assert.Equal("Picker", area.ActionStoreCommentsList[0].role_descr);
         }
-        // J23: the mailed statistics of an action and of its store count a resolved task past its deadline as done,
+        // The mailed statistics of an action and of its store count a resolved task past its deadline as done,
         // not as overdue: of a resolved and an open task, both late, half are done and half overdue.
         [Fact]
         public void MailedStatisticsCountALateResolvedTaskAsDoneNotOverdue()
@@ -827,7 +827,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new double[] { 0, 50, 50 }, service.getStatsForSendingEmails(action));
             Assert.Equal(new double[] { 0, 50, 50 }, service.getStoreStatsForSendingEmails(action, store));
         }
-        // J23: the list of an action's late tasks names a late task's eligible assignee.
+        // The list of an action's late tasks names a late task's eligible assignee.
         [Fact]
         public void LateTasksListNamesTheirEligibleAssignee()
         {
@@ -842,7 +842,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Ann", Assert.Single(overdue).first_name);
         }
 
-        // J23: an area's overview leaves out a parent task, as the action overview does: it counts the parent's
+        // An area's overview leaves out a parent task, as the action overview does: it counts the parent's
         // children and the other store's task, of which the parent's unresolved child past its deadline is late,
         // and takes the completion over those three tasks, not as the mean of the two stores' completions; the
         // estimated time of the store's and of the area's overview sums the top-level tasks, not the parent's children.
@@ -870,7 +870,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 4m, 8m }, new[] { service.GetFlightPlanActionDetails(action.task_action_id, 3, company, 8, store).total_estimated_time, area.total_estimated_time });
         }
 
-        // J23: the company's targets tree holds each area with its stores, their roles and the
+        // The company's targets tree holds each area with its stores, their roles and the
         // people with that role at the store; a store's assignee list groups its people by role
         // and leaves out the person asking.
         [Fact]
@@ -901,7 +901,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Cashier", assignees.optgroup_list.Single().description);
         }
 
-            // J24: a comment written on a task comes back with its text, type and writer's name, and
+            // A comment written on a task comes back with its text, type and writer's name, and
         // the task's timeline records it.
         [Fact]
         public void CommentOnTaskComesBackWithItsWriter()
@@ -920,7 +920,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.CommentedTask }, service.LoadTaskHistory(task.task_id).Select(h => h.action_type));
         }
 
-        // J24: a manager makes a not-doable task doable again: only its "cannot be done" comment is
+        // A manager makes a not-doable task doable again: only its "cannot be done" comment is
         // read and marked as read for the manager, not the task's ordinary comment.
         [Fact]
         public void TaskMadeDoableAgainMarksOnlyItsCannotBeDoneCommentRead()
@@ -938,7 +938,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, detail.total_marked_as_read);
         }
 
-        // J24: a file uploaded from an action's overview to one of its tasks is stored with the task and
+        // A file uploaded from an action's overview to one of its tasks is stored with the task and
         // read back with its bytes.
         [Fact]
         public void MaterialUploadedFromTheActionOverviewIsReadBackWithItsBytes()
@@ -963,7 +963,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("labels.pdf", read.file_name);
         }
 
-        // J24: files sent from the app for a new task are stored with the extension after their
+        // Files sent from the app for a new task are stored with the extension after their
         // last dot, or none for a name without a dot.
         [Fact]
         public void PendingMaterialsFromTheAppAreStoredWithTheExtensionAfterTheLastDot()
@@ -975,7 +975,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(new[] { "jpg", "" }, stored.Select(m => m.file_extension));
         }
-            // J23: the action export holds one row per store with its task counts and one row per
+            // The action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
         public void ActionExportCountsStoreTasksAndListsEachTask()
@@ -1003,7 +1003,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((byte)'K', workbook[1]);
         }
 
-        // J23: an action's export asked for one store by a user of no store lists only that store's
+        // An action's export asked for one store by a user of no store lists only that store's
         // tasks on its task sheet.
         [Fact]
         public void ActionExportForAStoreListsOnlyThatStoresTasks()
@@ -1025,7 +1025,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: the action list export filtered by a category and a department lists only the action of both.
+        // The action list export filtered by a category and a department lists only the action of both.
         [Fact]
         public void ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
         {
@@ -1049,7 +1049,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: the per-month plan export shows a recurring action's yearly count of runs.
+        // The per-month plan export shows a recurring action's yearly count of runs.
         [Fact]
         public void PerMonthPlanExportShowsTheYearlyCountOfARecurringAction()
         {
@@ -1069,7 +1069,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23/J24: the visit log export of a person's month has a row per visit (visit-log task), the one on the
+        // The visit log export of a person's month has a row per visit (visit-log task), the one on the
         // month's last day too, with its store and its check-in and check-out times; a visit of the next month is not in it.
         [Fact]
         public void VisitLogExportHasARowPerVisitOfThePersonsMonthWithItsStoreAndTimes()
@@ -1101,7 +1101,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: moving the finalize date of a published action whose due date has passed marks it
+        // Moving the finalize date of a published action whose due date has passed marks it
         // overdue, and its reclassified tasks wait for distribution again: the action is listed
         // for distribution.
         [Fact]
@@ -1128,7 +1128,7 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(service.GetTaskActionsForDistribution(), a => a.task_action_id == action.task_action_id);
         }
 
-        // J23: the mail of a published action reaches its watcher over SMTP, with the action's code
+        // The mail of a published action reaches its watcher over SMTP, with the action's code
         // and title in its body.
         [Fact]
         public void PublishedActionMailCarriesItsCodeAndTitle()
@@ -1172,7 +1172,7 @@ namespace SELMELIN.Data.Tests
             Assert.True(received.Wait(5000));
             Assert.Contains(action.task_action_id.ToString("D8") + " - " + action.title, received.Result);
         }
-            // J58: a person with no stored notification preferences is offered the defaults, all off;
+            // A person with no stored notification preferences is offered the defaults, all off;
         // a preference sent without id is stored, and sent again with its id it is switched off.
         [Fact]
         public void NotificationPreferenceStoredThenSwitchedOffById()

@@ -34,7 +34,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs of the wallet part (CAT assignment, rewards, wallet ledger, rewards catalogue,
+    /// The wallet (CAT assignment, rewards, wallet ledger, rewards catalogue,
     /// marketplace, POI members, mobile app), through their services as the web site builds them.
     /// </summary>
     public class WalletTests
@@ -78,7 +78,7 @@ namespace SELMELIN.Data.Tests
             return rewardType;
         }
 
-        // J49: a CAT assigned to a store and to a role is stored with those targets, by type, and
+        // A CAT assigned to a store and to a role is stored with those targets, by type, and
         // read back with their labels; its title is found as taken.
         [Fact]
         public void CatAssignedToAStoreAndARoleIsReadBackWithItsTargets()
@@ -111,7 +111,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select users_target_type from cat_assign_entities_users_target where assign_cat_to_entities_id = @p0", saved.id));
         }
 
-        // J49: a CAT assigned to a person of the company is in that person's list of tests.
+        // A CAT assigned to a person of the company is in that person's list of tests.
         [Fact]
         public void CatAssignedToAPersonIsListedForThem()
         {
@@ -128,7 +128,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(setting, Assert.Single(new CATSettingService(Db, "Npgsql").Get_CAT_List_UserWise(person, 0)).id);
         }
 
-        // J49: a copied CAT's level question gives its choices the points they have on the original.
+        // A copied CAT's level question gives its choices the points they have on the original.
         [Fact]
         public void CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
         {
@@ -147,7 +147,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4,1", Scalar<string>("select string_agg(c.point::text, ',' order by c.cat_question_choice_id) from cat_level_question_choice c join cat_level_question q on q.id = c.cat_level_question_id join cat_setting_level s on s.id = q.cat_setting_level_id where s.cat_setting_id = @p0", copy.id));
         }
 
-        // J49: a level's question search lists the company's questions that match the text, once
+        // A level's question search lists the company's questions that match the text, once
         // each with the names of their libraries, the one on the level marked selected.
         [Fact]
         public void LevelQuestionSearchMarksTheQuestionsOnTheLevel()
@@ -169,7 +169,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Basics, Safety", rows[1].library_names);
         }
 
-        // J49: a level's question search counts only the questions that match its text.
+        // A level's question search counts only the questions that match its text.
         [Fact]
         public void LevelQuestionSearchCountsTheMatchingQuestions()
         {
@@ -183,7 +183,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, found.GetType().GetProperty("iTotalDisplayRecords").GetValue(found));
         }
 
-        // J51: a smart-control rule of the scorecard module is read back and offered in the
+        // A smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]
         public void ScorecardRuleListedForScorecardsOnlyUntilDeleted()
@@ -210,7 +210,7 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(service.GetRewardListForScorecards(company));
         }
 
-        // J52: a store purchase credits the buyer's wallet with the item's points times the
+        // A store purchase credits the buyer's wallet with the item's points times the
         // quantity, under the item's reward type, on one transaction header.
         [Fact]
         public void StorePurchaseCreditsPointsTimesQuantityToTheBuyersBalance()
@@ -229,7 +229,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, Scalar<int>("select count(*) from mywallet_reward_trans_header where company_id = @p0 and title like 'Store Purchase%'", company));
         }
 
-        // J52: a store purchase with an item that earns no points saves a line only for the item
+        // A store purchase with an item that earns no points saves a line only for the item
         // that does.
         [Fact]
         public void StorePurchaseSavesNoLineForAnItemWithoutPoints()
@@ -245,7 +245,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(rewardType.ToString(), Scalar<string>("select string_agg(d.reward_type_id::text, ',') from mywallet_reward_trans_detail d join mywallet_reward_trans_header h on h.id = d.mywallet_reward_trans_header_id where h.company_id = @p0", company));
         }
 
-        // J52: a transactions sheet row for a team, with no user and no statuses, gives each of the
+        // A transactions sheet row for a team, with no user and no statuses, gives each of the
         // team's members a line of the row's reward.
         [Fact]
         public void TransactionsSheetRowForATeamGivesItsMembersALine()
@@ -286,7 +286,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(person + ":" + rewardType + ":10", Scalar<string>("select string_agg(wallet_id || ':' || reward_type_id || ':' || reward_value, ',') from mywallet_reward_trans_detail_temp where company_id = @p0", company));
         }
 
-        // J53: a rewards product is saved with its custom fields; its marketplace view shows the
+        // A rewards product is saved with its custom fields; its marketplace view shows the
         // fields the person's role may see, by their titles, and hides the others.
         [Fact]
         public void ProductCustomFieldsShownByTitleOnlyToTheRolesAllowed()
@@ -312,7 +312,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
         }
 
-        // J53: a product the member no longer favours leaves their favourites and is not shown
+        // A product the member no longer favours leaves their favourites and is not shown
         // as a favourite.
         [Fact]
         public void ProductNoLongerFavouredLeavesTheFavourites()
@@ -327,7 +327,7 @@ namespace SELMELIN.Data.Tests
             Assert.False(service.GetProductById(cap, person, company).is_favorite);
         }
 
-        // J53: the products grid lists the company's products of a category whose name matches, by
+        // The products grid lists the company's products of a category whose name matches, by
         // name, with their weight.
         [Fact]
         public void ProductsGridListsTheMatchingProductsOfACategoryByName()
@@ -347,7 +347,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2.5m, rows[1].weight);
         }
 
-        // J53: a sub-family moved to another family is stored under the new family.
+        // A sub-family moved to another family is stored under the new family.
         [Fact]
         public void SubFamilyMovedToAnotherFamilyIsStoredUnderIt()
         {
@@ -360,7 +360,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, Scalar<int>("select marketplace_item_family_id from marketplace_item_subfamily where id = @p0", soaps.id));
         }
 
-        // J54: an item saved in the marketplace catalogue is found by its barcode, and listed by the
+        // An item saved in the marketplace catalogue is found by its barcode, and listed by the
         // catalogue's item search of its company.
         [Fact]
         public void ItemSavedInTheCatalogueIsFoundByItsBarcode()
@@ -380,7 +380,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.id, ((IEnumerable<MarketPlaceItem>)grid.GetType().GetProperty("Records").GetValue(grid)).Single().id);
         }
 
-        // J54: an item's image is the one uploaded for its slot, not an older one of the same slot
+        // An item's image is the one uploaded for its slot, not an older one of the same slot
         // that was deleted.
         [Fact]
         public void ItemImageIsTheUploadedOneNotTheDeletedOne()
@@ -396,7 +396,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new byte[] { 1, 2 }, read.ToArray());
         }
 
-        // J55: an order placed from the app is priced from today's price list, plus shipping,
+        // An order placed from the app is priced from today's price list, plus shipping,
         // shows in the buyer's order history as pending, and opens with its status labels.
         [Fact]
         public void AppOrderPricedFromThePriceListShowsInOrderHistory()
@@ -426,7 +426,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Processing / Paid Online", opened.order_status_label + " / " + opened.payment_status_label);
         }
 
-        // J55: a gift redemption opens with the person who redeemed it.
+        // A gift redemption opens with the person who redeemed it.
         [Fact]
         public void GiftRedemptionOpensWithTheRedeemingPerson()
         {
@@ -437,7 +437,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(person, new MarketplaceOrderService(Db, "Npgsql").GetGiftOrderDetail(redemption, company).person_id);
         }
 
-        // J55/J54: the marketplace items grid lists the company's items, one without a price, with
+        // The marketplace items grid lists the company's items, one without a price, with
         // their price list values, and filtered by a category the items of that category, under its name.
         [Fact]
         public void ItemsGridListsItemsWithAndWithoutAPriceAndByCategory()
@@ -463,7 +463,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Soap Soaps", listed.title + " " + listed.item_category_name);
         }
 
-        // J56: a redemption item is saved, priced in points of a reward type, and read back
+        // A redemption item is saved, priced in points of a reward type, and read back
         // with its point prices.
         [Fact]
         public void RedemptionItemReadBackWithItsPointPrices()
@@ -482,7 +482,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Stars", price.title);
         }
 
-        // J56: a redemption item priced in points is found by a part of its full title, in any case.
+        // A redemption item priced in points is found by a part of its full title, in any case.
         [Fact]
         public void RedemptionItemFoundByPartOfItsTitle()
         {
@@ -494,7 +494,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.id, Assert.Single(points.GetRedemptionItemlistIds("BEACH", company)).id);
         }
 
-        // J57: home page tiles are sent to the app in the order they were added, until one is
+        // Home page tiles are sent to the app in the order they were added, until one is
         // moved up past its company's neighbour (their numbers run on after other companies'
         // tiles); another company's tiles keep their places.
         [Fact]
@@ -517,7 +517,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(elsewhere.serial_no, Assert.Single(service.GetAllHomepagedataList(company + 1, false)).serial_no);
         }
 
-        // J57: a tile that links to an item is sent without the category names of the tile before it.
+        // A tile that links to an item is sent without the category names of the tile before it.
         [Fact]
         public void TileAfterACategoryTileHasNoCategoryNames()
         {
@@ -532,7 +532,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Soaps:Soaps", "Towel:" }, tiles.Select(t => t.title + ":" + t.entity_category_name).ToArray());
         }
 
-        // J57: the home page tiles grid lists the company's tiles but not a deleted one, and the
+        // The home page tiles grid lists the company's tiles but not a deleted one, and the
         // gifts grid lists its gifts with their reward type and image.
         [Fact]
         public void TilesAndGiftsGridsListWhatWasSaved()
@@ -560,7 +560,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, (int)get(giftGrid, "totalRows"));
         }
 
-        // J57: the gifts grid filtered by reward type lists and counts only that type's gifts.
+        // The gifts grid filtered by reward type lists and counts only that type's gifts.
         [Fact]
         public void GiftsGridFilteredByRewardTypeListsAndCountsThatTypesGifts()
         {
@@ -574,7 +574,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, grid.GetType().GetProperty("total_records").GetValue(grid));
         }
 
-        // J59: POIs added in the locator become a member's favourites, listed in the member's
+        // POIs added in the locator become a member's favourites, listed in the member's
         // order until removed; the locator's search by name keeps to the company.
         [Fact]
         public void PoiMarkedFavouriteIsListedUntilRemoved()
@@ -598,7 +598,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Harbour", Assert.Single(pois.GetPOIListByLocationbypoiname("Pharmacy " + company, "", company)).location);
         }
 
-        // J52: an approved debit (a transaction type whose operator is 2) lowers the spendable
+        // An approved debit (a transaction type whose operator is 2) lowers the spendable
         // balance, and a credit still pending approval goes to the pending balance only.
         [Fact]
         public void DebitLowersTheBalanceAndAnUnapprovedCreditOnlyPends()
@@ -626,7 +626,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
-        // J52: deleting a transaction after one of its lines was deleted on its own takes that
+        // Deleting a transaction after one of its lines was deleted on its own takes that
         // line's points off the balance only once.
         [Fact]
         public void DeletingATransactionAfterOneOfItsLinesTakesThatLineOffOnce()
@@ -650,7 +650,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
-        // J52: an approved credit goes to this month's balance row; a past month's row keeps its balance.
+        // An approved credit goes to this month's balance row; a past month's row keeps its balance.
         [Fact]
         public void ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
         {
@@ -670,7 +670,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(50, Scalar<int>("select balance_value from mywallet_balance where wallet_id = @p0 and reward_type_id = @p1 and month = @p2 and year = @p3", person, stars, DateTime.Now.Month, DateTime.Now.Year));
         }
 
-        // J52: both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
+        // Both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
         [Fact]
         public void RewardTransactionGridsSortedByPointsListTheLinesInOrder()
         {
@@ -689,7 +689,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J55: reviewing an item earns the reviewer the comment reward (10 points) and counts in
+        // Reviewing an item earns the reviewer the comment reward (10 points) and counts in
         // the item's rating.
         [Fact]
         public void ReviewEarnsTheReviewerTenPointsAndCountsInTheRating()
@@ -708,7 +708,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select sum(balance_value) from mywallet_balance_current where wallet_id = @p0 and company_id = @p1 and reward_type_id = 15", person, company));
         }
 
-        // J55: a review saved from the reviews screen is stored for its item, with its rating.
+        // A review saved from the reviews screen is stored for its item, with its rating.
         [Fact]
         public void SavedReviewIsStoredForItsItemWithItsRating()
         {
@@ -723,7 +723,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(5, read.AVG);
         }
 
-        // J55: a review edited with another rating counts in the item's rating with its new rating.
+        // A review edited with another rating counts in the item's rating with its new rating.
         [Fact]
         public void EditedReviewCountsWithItsNewRating()
         {
@@ -738,7 +738,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, service.GetItemReviewDetails(item, company, 0, 10).AVG);
         }
 
-        // J53: saving a product's custom fields changes only the fields shown to the person's
+        // Saving a product's custom fields changes only the fields shown to the person's
         // role; the others keep what was stored.
         [Fact]
         public void SavingCustomFieldsChangesOnlyTheFieldsTheRoleSees()
@@ -761,7 +761,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Large", result.MyWalletProductParams.text_parametre_2);
         }
 
-        // J53: each save of a product makes a new version, numbered in turn, that keeps its own
+        // Each save of a product makes a new version, numbered in turn, that keeps its own
         // custom fields.
         [Fact]
         public void EachSaveMakesANumberedVersionWithItsOwnCustomFields()
@@ -789,7 +789,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
         }
 
-        // J53: a product saved with a master-list field shows that field's title among its custom
+        // A product saved with a master-list field shows that field's title among its custom
         // properties.
         [Fact]
         public void SavedProductShowsTheTitleOfItsMasterListField()
@@ -808,7 +808,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Navy", Assert.Single(service.GetProductById(id, person, company).CustomProperties).value);
         }
 
-        // J53: a product version saved with a master-list field shows that field's title among its
+        // A product version saved with a master-list field shows that field's title among its
         // custom properties.
         [Fact]
         public void SavedVersionShowsTheTitleOfItsMasterListField()
@@ -827,7 +827,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Navy", Assert.Single(service.GetProductById(saved.id, person, company).CustomProperties).value);
         }
 
-        // J53: a price list's target edited on the screen is stored with its new role and type.
+        // A price list's target edited on the screen is stored with its new role and type.
         [Fact]
         public void EditedPriceListTargetKeepsItsNewRoleAndType()
         {
@@ -841,7 +841,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4:2", Scalar<string>("select role_id || ':' || pricelist_detail_id from mywallet_pricelists_roles where id = @p0", target.id));
         }
 
-        // J54: a category moved under another parent goes last there, and the siblings it leaves
+        // A category moved under another parent goes last there, and the siblings it leaves
         // close the gap.
         [Fact]
         public void CategoryMovedUnderAnotherParentGoesLastAndClosesTheGap()
@@ -866,7 +866,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Lemon:0,Rose:1", orders(soaps.id));
         }
 
-        // J54: a category's breadcrumb reads from the root down, also after its parent was moved
+        // A category's breadcrumb reads from the root down, also after its parent was moved
         // under a newer category.
         [Fact]
         public void BreadcrumbReadsFromTheRootAfterItsParentMoved()
@@ -883,7 +883,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Care > Soaps > Olive", service.GetItemCategoryBreadcrumb(olive.id));
         }
 
-        // J51: sharing an article credits its share reward to the member's spendable balance,
+        // Sharing an article credits its share reward to the member's spendable balance,
         // under the article's reward type, on a header that names the share.
         [Fact]
         public void ArticleShareCreditsItsRewardToTheSpendableBalance()
@@ -902,7 +902,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Article Share - facebook - " + article, Scalar<string>("select title from mywallet_reward_trans_header where company_id = @p0", company));
         }
 
-        // J57: a static text translated by a company reaches the app in that language with the
+        // A static text translated by a company reaches the app in that language with the
         // company's wording, and in its other languages with the default wording, as another
         // company gets it for every language.
         [Fact]
@@ -927,7 +927,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Buy", untranslated.language_detail.Single(x => x.key == key).value);
         }
 
-        // J57: the static texts grid lists each text of the company once, whatever its
+        // The static texts grid lists each text of the company once, whatever its
         // translations, and not a deleted text.
         [Fact]
         public void StaticTextsGridListsEachTextOnceButNotDeletedOnes()
@@ -949,7 +949,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, grid.GetType().GetProperty("TotalRecords").GetValue(grid));
         }
 
-        // J59: the locator lists a company's POIs nearest first, with their distance in km from
+        // The locator lists a company's POIs nearest first, with their distance in km from
         // the caller.
         [Fact]
         public void LocatorListsPoisNearestFirstWithTheirDistance()
@@ -968,7 +968,7 @@ namespace SELMELIN.Data.Tests
             Assert.InRange(list[2].distance, 295, 310);
         }
 
-        // J56: a member's delivery addresses start as not default, and the one set as default
+        // A member's delivery addresses start as not default, and the one set as default
         // last is the only default.
         [Fact]
         public void TheAddressSetAsDefaultLastIsTheOnlyDefault()
@@ -989,7 +989,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Patras", addresses.Single(a => a.id == home.id).city);
         }
 
-        // J56: an address edited through its save keeps the new street and city.
+        // An address edited through its save keeps the new street and city.
         [Fact]
         public void AnEditedAddressKeepsTheNewStreetAndCity()
         {
@@ -1004,7 +1004,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Athens", address.city);
         }
 
-        // J56: POI price list entries keep their title and price list value when saved and
+        // POI price list entries keep their title and price list value when saved and
         // edited.
         [Fact]
         public void PoiPriceListEntriesKeepTitleAndPriceListValue()
@@ -1023,7 +1023,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Soap:5,Towel:8", Scalar<string>("select string_agg(title || ':' || price_list_value, ',' order by id) from poi_pricelist where company_id = @p0", company));
         }
 
-        // J56: a POI price list title already saved is found as taken.
+        // A POI price list title already saved is found as taken.
         [Fact]
         public void ATakenPoiPriceListTitleIsFound()
         {
@@ -1036,7 +1036,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(soap.id, Assert.Single(service.IsExist_List(title)).id);
         }
 
-        // J51: wallet entries are stored with the action they reward, and an edit changes it.
+        // Wallet entries are stored with the action they reward, and an edit changes it.
         [Fact]
         public void WalletEntriesKeepTheActionTheyReward()
         {
@@ -1052,7 +1052,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("6:5,4:10", Scalar<string>("select string_agg(action_id || ':' || amount, ',' order by id) from mywallet_entries where company_id = @p0", company));
         }
 
-        // J51: a wallet entry is read back with its action, so an edit that loads and saves it keeps the action.
+        // A wallet entry is read back with its action, so an edit that loads and saves it keeps the action.
         [Fact]
         public void AWalletEntryLoadedAndSavedKeepsItsAction()
         {
@@ -1067,7 +1067,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("3:8", Scalar<string>("select action_id || ':' || amount from mywallet_entries where id = @p0", saved.id));
         }
 
-        // J51: a wallet entry's target moved up takes its neighbour's place in the entry's list.
+        // A wallet entry's target moved up takes its neighbour's place in the entry's list.
         [Fact]
         public void WalletEntryTargetMovedUpTakesItsNeighboursPlace()
         {
@@ -1083,7 +1083,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("11,13,12", Scalar<string>("select string_agg(target_id::text, ',' order by order_no) from mywallet_entries_targets where mywallet_entries_id = @p0", saved.id));
         }
 
-        // J51: reward types saved on the rewards screen are listed by its search, for their
+        // Reward types saved on the rewards screen are listed by its search, for their
         // company only, with the dates, weight and image of what was saved, and a title already
         // taken is found whatever its case.
         [Fact]
@@ -1107,7 +1107,7 @@ namespace SELMELIN.Data.Tests
             Assert.Single(service.IsExist_List("STARS " + company, DateTime.Today, DateTime.Today));
         }
 
-        // J53: products put in the cart get lines of their own, and the cart totals their
+        // Products put in the cart get lines of their own, and the cart totals their
         // redemption prices by reward type, for reward types saved on the rewards screen.
         [Fact]
         public void CartLinesHaveTheirOwnIdsAndTotalByRewardType()
@@ -1133,7 +1133,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Miles:12", "Stars:30" }, totals.Select(t => t.rewardtype_name + ":" + t.total_qty).ToArray());
         }
 
-        // J54: the category tree shows the item categories saved, each under its parent in
+        // The category tree shows the item categories saved, each under its parent in
         // order, with its counts of child categories and items, and a category shows its image.
         [Fact]
         public void CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
@@ -1157,7 +1157,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", service.GetItemCategoryView(company, soaps.id).image);
         }
 
-        // J54: the image stream of an item category is the image saved for it.
+        // The image stream of an item category is the image saved for it.
         [Fact]
         public void CategoryImageStreamIsTheSavedImage()
         {
@@ -1171,7 +1171,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, read.ToArray());
         }
 
-        // J53: the image saved for a wallet product category comes back with it in the category
+        // The image saved for a wallet product category comes back with it in the category
         // tree of both product services.
         [Fact]
         public void WalletProductCategoryTreesShowTheCategorysImage()
@@ -1185,7 +1185,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(new SELMELIN.Data.Services.MyWallet.Product.ProductVersion.MyWalletProductCategoryService(Db, "Npgsql").GetProductCategoryTree(company).nodes).image);
         }
 
-        // J55: the cart lists every item put in it, with or without an image, under the cart
+        // The cart lists every item put in it, with or without an image, under the cart
         // line's id, and deleting that line leaves the other.
         [Fact]
         public void CartListsEveryItemAndDeletesALineByItsId()
