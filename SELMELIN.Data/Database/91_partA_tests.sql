@@ -1,4 +1,4 @@
--- Schema mends met by the tests of part A's jobs (tests/SELMELIN.Data.Tests/FoundationJobsTests.cs).
+-- Schema mends met by the managers' tests (tests/SELMELIN.Data.Tests/ManagersTests.cs).
 
 -- The Identity user (ApplicationUser) reads these flags and the counter as non-nullable; accounts written by other
 -- means than the user manager (migrated Membership accounts) leave them out.

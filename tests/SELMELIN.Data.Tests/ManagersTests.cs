@@ -23,7 +23,7 @@ namespace SELMELIN.Data.Tests
     /// The managers, helpers and repositories outside Services/ and
     /// Repositories/, called as the web site calls them.
     /// </summary>
-    public class FoundationJobsTests
+    public class ManagersTests
     {
         private static readonly Random rnd = new Random();
         // Read once, before the code under test runs: under Mono a later read here found only the machine-level strings.
@@ -352,14 +352,14 @@ namespace SELMELIN.Data.Tests
         public void ErrorsDaemonMessagesAndRequestsAreLogged()
         {
             string text = "can't reach " + Guid.NewGuid();
-            ErrorHandler.ErrorLog(text, "Tests:Foundation:J35", "it's extra");
+            ErrorHandler.ErrorLog(text, "Tests:Managers", "it's extra");
             var logs = new LogManager();
             LogDaemonServiceMessage daemon = logs.LogDaemonServiceMessage(new LogDaemonServiceMessage { type = 1, type_descr = "info", module = 2, module_descr = "sync", message_brief = text, message_details = "d", create_date = DateTime.Now, version = "1.0" });
             LogDataTransferExecution transfer = logs.LogDataTransferExecution(new LogDataTransferExecution { type = 2, type_descr = "run", message_brief = text, create_date = DateTime.Now, version = "1.0" });
             var requests = new LogRequestRepository(Db, "Npgsql", "Id");
             LogRequest request = requests.Insert(new LogRequest { Type = "POST", Title = text, RequestMethod = "orders", JsonObject = "{}", Extras = "", CreatedOn = DateTime.Now });
 
-            Assert.Equal("it's extra", Scalar<string>("select error_extras from log_error_bucket where error_text = @p0 and error_provider = 'Tests:Foundation:J35'", text));
+            Assert.Equal("it's extra", Scalar<string>("select error_extras from log_error_bucket where error_text = @p0 and error_provider = 'Tests:Managers'", text));
             Assert.True(daemon.log_id > 0);
             Assert.Equal(text, Scalar<string>("select message_brief from log_daemon_service where log_id = @p0", daemon.log_id));
             Assert.True(transfer.log_id > 0);
