@@ -9,7 +9,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     // The company, its stores, people and lists, through the managers as the web site builds them.
-    public class ManagersBTests
+    public class CompanyTests
     {
         static int NewCompanyID()
         {
