@@ -16,7 +16,7 @@ namespace SELMELIN.Data.Tests
     /// <summary>
     /// Subscriptions, the search engine's grids, scorecards, notifications and profile settings, called as the web site calls them.
     /// </summary>
-    public class JobsTests
+    public class ScorecardSearchAndNotificationTests
     {
         private static readonly Random rnd = new Random();
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
