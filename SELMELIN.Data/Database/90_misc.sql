@@ -1,4 +1,4 @@
--- Misc part: what the messaging, registration and schedule files need beyond the files before this one.
+-- What the messaging, registration and schedule files need beyond the files before this one.
 
 -- The messages grid (SearchEngine.SearchMessages): the messages of one folder of the person, as recipient in the inbox
 -- and archive (1, 2), as sender in the sent and drafts folders (3, 4), as messagingManager's GetInbox and GetSent do,

@@ -1,2 +1,2 @@
--- partD2: preferences hold the name of a kind of notification ("Your Order", "Rewards" ...).
+-- Notification preferences hold the name of a kind of notification ("Your Order", "Rewards" ...).
 alter table notification_preferences alter column value type text;

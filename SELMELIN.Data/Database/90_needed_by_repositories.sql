@@ -1,4 +1,4 @@
--- Part E (repositories): what the repositories read and write that the files before this one lack.
+-- What the repositories read and write that the files before this one lack.
 
 -- QuestionnaireAnswerRepo inserts without the key and reads it back through RETURNING.
 do $$

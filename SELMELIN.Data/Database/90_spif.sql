@@ -1,4 +1,4 @@
--- Schema mends met by the SPIF, scorecard, RalreTro and loyalty jobs (tests/SELMELIN.Data.Tests/SpifTests.cs).
+-- Schema mends met by the SPIF, scorecard, RalreTro and loyalty tests (tests/SELMELIN.Data.Tests/SpifTests.cs).
 
 -- RowsCount of the scn_ maps is the row count that the searches compute (count(*) over ()), not a stored key: the
 -- repositories insert a scorecard without id and a KPI without rec_no, and read the new key back.

@@ -1,4 +1,4 @@
--- Schema for the wallet part: rewards, marketplace, mobile app.
+-- Schema for the wallet: rewards, marketplace, mobile app.
 
 -- MyWallet/Product/MyWalletProductParamsRepository.cs: one row of custom field slots per product
 create table if not exists mywallet_product_params
