@@ -1,5 +1,5 @@
 -- Infra: tables and columns that the table maps and EF models in the build name and the files before this one
--- lack (maps of files that came into the build after the schema was first derived).
+-- lack.
 
 -- Data transfers (DataTransferManager): connection strings, transfers, their executions (with copies of the
 -- transfer and its connection strings as they were when run) and the errors of a run.
