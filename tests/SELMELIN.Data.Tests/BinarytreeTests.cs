@@ -74,10 +74,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(b.settings_id, manager.GetRalreTroSettingsByCompanyID(second).settings_id);
         }
 
-        // J32: the rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
+        // The rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
         // a changed rule prices the platts of its period, and not one after it.
         [Fact]
-        public void J32_RuleChangedReadsDayFirstFilterDatesInAnyCulture()
+        public void RuleChangedReadsDayFirstFilterDatesInAnyCulture()
         {
             int companyID = NewId(), ruleID = NewId();
             DateTime from = new DateTime(2100 + NewId() % 700, 3, 14);
@@ -119,10 +119,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { from.ToString("yyyy-MM-dd") + " 0.6605 0.60876", from.AddDays(6).ToString("yyyy-MM-dd") + " 0.7125 0.64773" }, prices);
         }
 
-        // J10: the SPIF grid of a folder lists the company's SPIF headers (saved by SaveSPIFHeader) of that folder's
+        // The SPIF grid of a folder lists the company's SPIF headers (saved by SaveSPIFHeader) of that folder's
         // statuses (approved ones with drafts and adopted templates), newest first, and tells the folder it was read for.
         [Fact]
-        public void J10_SpifGridListsTheFoldersSpifsAndNamesTheFolder()
+        public void SpifGridListsTheFoldersSpifsAndNamesTheFolder()
         {
             int companyID = NewId();
             WebRequest.SignIn(NewId(), companyID);
@@ -138,9 +138,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "D", "A" }, ((System.Collections.Generic.IEnumerable<SPIFundSearch>)grid).Select(s => s.title));
         }
 
-        // J28: a person's wallet is read by the person's id (the wallet map's key), each person's own.
+        // A person's wallet is read by the person's id (the wallet map's key), each person's own.
         [Fact]
-        public void J28_WalletReadByThePersonsId()
+        public void WalletReadByThePersonsId()
         {
             int first = NewId(), second = NewId();
             using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace SELMELIN.Data.Tests
 {
-    // Job J03: a company registers on the site and, once activated, becomes a company with its administrator.
+    // A company registers on the site and, once activated, becomes a company with its administrator.
     public class RegistrationTests
     {
         static string NewName(string prefix)
@@ -48,11 +48,11 @@ namespace SELMELIN.Data.Tests
             return new RegistrationProfile { username = username, email = email, keyword = "Start#123", mobile = "6900000000", phone = "2100000000", birthdate = "", termsaccept = true, cookiesaccept = true };
         }
 
-        // J03: Registration keeps a pending registration under an activation token; completing it makes the company
+        // Registration keeps a pending registration under an activation token; completing it makes the company
         // (with the registration's id) and its administrator, who holds the Administrator role with its permissions,
         // and the company's two introductory questionnaires with their questions, with no error logged.
         [Fact]
-        public void J03_RegistrationCompletedBecomesCompanyWithAdministrator()
+        public void RegistrationCompletedBecomesCompanyWithAdministrator()
         {
             string username = NewName("reg"), email = username + "@example.com", title = NewName("Company ");
             var company = new RegistrationCompany { uid = NewName("U"), comptitle = title, description = "Shops", address = "Main 1", postcode = "10000", city = "Athens", first_name = "Anna", last_name = "Admin", phone = "2101234567" };
@@ -86,17 +86,17 @@ namespace SELMELIN.Data.Tests
             Assert.True(personID > 0);
             Assert.Equal(1L, Count("select count(*) from company_people where company_id = @p0 and person_id = @p1", companyID, personID));
             Assert.Equal(1L, Count("select count(*) from person_company_role pcr join company_role r on r.role_id = pcr.role_id where pcr.person_id = @p0 and r.company_id = @p1 and r.code = 'Administrator'", personID, companyID));
-            Assert.Equal((long)Enum.GetValues(typeof(ModulePermissionForNewCompanies)).Length, Count("select count(*) from company_role_module_permissions m join company_role r on r.role_id = m.role_id where r.company_id = @p0 and r.code = 'Administrator'", companyID));
+            Assert.Equal(Enum.GetValues(typeof(ModulePermissionForNewCompanies)).Length, Count("select count(*) from company_role_module_permissions m join company_role r on r.role_id = m.role_id where r.company_id = @p0 and r.code = 'Administrator'", companyID));
             Assert.Equal(1L, Count("select count(*) from company_store_users u join company_stores s on s.store_id = u.store_id where s.company_id = @p0 and u.user_id = @p1", companyID, personID));
             Assert.Equal(new[] { 12L, 12L }, new[] { 0, 1 }.Select(i => Count("select count(*) from questionnaire_question where questionnaire_id = (select questionnaire_id from questionnaire where company_id = @p0 order by questionnaire_id offset @p1 limit 1)", companyID, i)));
             Assert.Equal(0L, Count("select count(*) from log_error_bucket where id > @p0", lastError));
         }
 
-        // J03: paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
+        // Paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
         // none left, and a charge already paid or of another company is not paid; the outstanding balance sums the
         // unpaid charges before, and is zero after.
         [Fact]
-        public void J03_OutstandingFeesArePaidOnce()
+        public void OutstandingFeesArePaidOnce()
         {
             int company = new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue - 1);
             using (var db = new ApplicationDbContext())
@@ -126,10 +126,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 0m, 0m, 0m }, new[] { none.offer_accepted_amount, none.fee_percentage, none.charge_amount });
         }
 
-        // J03: registering again under the same e-mail before activating drops the earlier pending registration
+        // Registering again under the same e-mail before activating drops the earlier pending registration
         // (profile and company), so only the new token stays.
         [Fact]
-        public void J03_RegisteringAgainReplacesThePendingRegistration()
+        public void RegisteringAgainReplacesThePendingRegistration()
         {
             string email = NewName("again") + "@example.com";
             var company = new RegistrationCompany { uid = NewName("U"), comptitle = NewName("Company "), first_name = "Bob", last_name = "Again" };
@@ -143,10 +143,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1L, Count("select count(*) from registration_company where uid = @p0", company.uid));
         }
 
-        // J03: Registration refuses a username that a person already has ("1"), then an e-mail a person already
+        // Registration refuses a username that a person already has ("1"), then an e-mail a person already
         // has ("0"), and a password short of the membership rules; none of them is stored.
         [Fact]
-        public void J03_RegistrationRefusesTakenUsernameTakenEmailAndWeakPassword()
+        public void RegistrationRefusesTakenUsernameTakenEmailAndWeakPassword()
         {
             string username = NewName("taken"), email = username + "@example.com";
             using (var db = new ApplicationDbContext())

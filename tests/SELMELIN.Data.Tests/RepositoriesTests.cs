@@ -17,7 +17,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs whose entry classes are the repositories of part E, run as their services build them.
+    /// The repositories (files, tickets, answers, team wall, task lists), run as their services build them.
     /// </summary>
     public class RepositoriesTests
     {
@@ -27,9 +27,9 @@ namespace SELMELIN.Data.Tests
         private static readonly string FilesDb = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
         private static int NewCompany() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
 
-        // J40: an image stored in the files database is read back byte for byte by FilesService.
+        // An image stored in the files database is read back byte for byte by FilesService.
         [Fact]
-        public void J40_ImageStoredInFilesDbIsReadBackByFilesService()
+        public void ImageStoredInFilesDbIsReadBackByFilesService()
         {
             int company = NewCompany();
             var repo = new ImagesRepository(FilesDb, "Npgsql", "id");
@@ -42,9 +42,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(bytes, new BinaryReader(stream).ReadBytes(100));
         }
 
-        // J26: a ticket is written, its history entry added, and both come back as detail and timeline.
+        // A ticket is written, its history entry added, and both come back as detail and timeline.
         [Fact]
-        public void J26_TicketDetailAndHistoryTimelineComeBack()
+        public void TicketDetailAndHistoryTimelineComeBack()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -62,9 +62,9 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(publicTimeline);
         }
 
-        // J26: a ticket's history record keeps the ticket's fields as they were, its estimated minutes included.
+        // A ticket's history record keeps the ticket's fields as they were, its estimated minutes included.
         [Fact]
-        public void J26_TicketHistoryRecordKeepsTheTicketsEstimatedTime()
+        public void TicketHistoryRecordKeepsTheTicketsEstimatedTime()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -78,13 +78,13 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("till", record.subject);
         }
 
-        // J26: a ticket changed twice (status, then priority) shows on its timeline each change with its old and new
+        // A ticket changed twice (status, then priority) shows on its timeline each change with its old and new
         // value, newest first, as does the one entry read alone; a comment entry shows the comment's message; an
         // assignee change shows the previous and the new assignee's name, and a custom-field change each changed
         // field (by its setting's title) against the ticket's previous field snapshot; a comment and an attachment
         // numbered from the last snapshot on show none of its changes (the timeline matches details by number alone).
         [Fact]
-        public void J26_TicketTimelineShowsEachChangeWithItsOldAndNewValueAndTheCommentsMessage()
+        public void TicketTimelineShowsEachChangeWithItsOldAndNewValueAndTheCommentsMessage()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -125,10 +125,10 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(timeline[6].ListDetail);
         }
 
-        // J26: a caller without private access is given a ticket's fields less the private ones, a private master
+        // A caller without private access is given a ticket's fields less the private ones, a private master
         // list field's title included.
         [Fact]
-        public void J26_TicketFieldsWithoutPrivateAccessLeaveOutThePrivateOnes()
+        public void TicketFieldsWithoutPrivateAccessLeaveOutThePrivateOnes()
         {
             int company = NewCompany();
             var repo = new TicketRepository(Db, "Npgsql", "ticket_id");
@@ -158,9 +158,9 @@ namespace SELMELIN.Data.Tests
             return id;
         }
 
-        // J17: the comparison reads the selected values of the store's previous finished answer.
+        // The comparison reads the selected values of the store's previous finished answer.
         [Fact]
-        public void J17_AnswerValuesComparedWithTheStoresPreviousAnswer()
+        public void AnswerValuesComparedWithTheStoresPreviousAnswer()
         {
             int company = NewCompany();
             int questionnaire = NewCompany();
@@ -177,10 +177,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 31 }, answers.GetAnswerValuesForComparison(later.questionnaire_answer_id));
             Assert.Empty(answers.GetAnswerValuesForComparison(earlier.questionnaire_answer_id));
         }
-        // J17: the answer headers export of a questionnaire lists each of its answer sheets once,
+        // The answer headers export of a questionnaire lists each of its answer sheets once,
         // however many questions were answered, and leaves out a deleted sheet.
         [Fact]
-        public void J17_AnswerHeadersExportListsEachSheetOnceButNotDeletedOnes()
+        public void AnswerHeadersExportListsEachSheetOnceButNotDeletedOnes()
         {
             int company = NewCompany();
             int questionnaire;
@@ -211,9 +211,9 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J41: a post is put on a team's wall, listed newest first, and left out once deleted.
+        // A post is put on a team's wall, listed newest first, and left out once deleted.
         [Fact]
-        public void J41_TeamWallPostListedUntilDeleted()
+        public void TeamWallPostListedUntilDeleted()
         {
             int company = NewCompany();
             int team = NewCompany();
@@ -230,10 +230,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, postsView.GetTeamWallPosts(team, includeDeleted: true).Count);
         }
 
-        // J41: the team profiles report counts each team's posts, not the deleted ones, with their
+        // The team profiles report counts each team's posts, not the deleted ones, with their
         // average rating.
         [Fact]
-        public void J41_TeamProfilesCountEachTeamsPostsAndAverageRating()
+        public void TeamProfilesCountEachTeamsPostsAndAverageRating()
         {
             int company = NewCompany();
             var posts = new TeamWallPostRepo(Db, "Npgsql", "post_id");
@@ -261,9 +261,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 4.5m, 3m }, profiles.Select(p => p.average_total_rating));
         }
 
-        // J25: a company task list is inserted, renamed through the same upsert, then soft deleted.
+        // A company task list is inserted, renamed through the same upsert, then soft deleted.
         [Fact]
-        public void J25_CompanyTaskListUpsertedListedAndDeleted()
+        public void CompanyTaskListUpsertedListedAndDeleted()
         {
             int company = NewCompany();
             var repo = new CopmanyTasklistRepository(Db, "Npgsql", "id");
@@ -281,11 +281,11 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(repo.GetDifficultyLevelList(company));
         }
 
-        // J25: a task-list library saved with its own code keeps it, one saved with a generated code takes the
+        // A task-list library saved with its own code keeps it, one saved with a generated code takes the
         // task-list code setting's next code, comes back with it, and advances it; a deleted library leaves
         // the company's list.
         [Fact]
-        public void J25_TasklistLibrariesSavedWithOwnOrGeneratedCodeAndDeletedFromTheList()
+        public void TasklistLibrariesSavedWithOwnOrGeneratedCodeAndDeletedFromTheList()
         {
             int company = NewCompany();
             var service = new MytasklistService(Db, "Npgsql");
@@ -306,10 +306,10 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.TasklistLibraryDetails(company, own.id));
         }
 
-        // J25: the company's task-list libraries come with the count of the templates linked to each and the name
+        // The company's task-list libraries come with the count of the templates linked to each and the name
         // of the difficulty level chosen from the library form's list.
         [Fact]
-        public void J25_TasklistLibrariesCountTheirLinkedTemplatesAndNameTheirDifficulty()
+        public void TasklistLibrariesCountTheirLinkedTemplatesAndNameTheirDifficulty()
         {
             int company = NewCompany();
             var service = new MytasklistService(Db, "Npgsql");
@@ -326,10 +326,10 @@ namespace SELMELIN.Data.Tests
             Assert.All(listed, l => Assert.Equal("Hard", l.difficultylevel));
         }
 
-        // J24: a file uploaded before its task exists is stored with its bytes, read back, and removed
+        // A file uploaded before its task exists is stored with its bytes, read back, and removed
         // through the comma list, where blanks and non-numbers are dropped.
         [Fact]
-        public void J24_PendingTaskMaterialStoredReadAndDeletedByIdList()
+        public void PendingTaskMaterialStoredReadAndDeletedByIdList()
         {
             var repo = new TaskPendingMaterialRepository(Db, "Npgsql", "record_id");
             byte[] bytes = Guid.NewGuid().ToByteArray();

@@ -15,8 +15,8 @@ using Task = SELMELIN.POCOs.Tasks.Task;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs J23 (task actions and their distribution), J24 (task execution) and J58 (mobile
-    /// background notification queue), run as the web site builds their classes.
+    /// Task actions and their distribution, task execution and the mobile
+    /// background notification queue, run as the web site builds their classes.
     /// </summary>
     public class TasksTests
     {
@@ -45,10 +45,10 @@ namespace SELMELIN.Data.Tests
             return notification;
         }
 
-        // J58: a background notification aimed at two people puts one pending, unread push queue row
+        // A background notification aimed at two people puts one pending, unread push queue row
         // per person, carrying the notification's text and entity.
         [Fact]
-        public void J58_BackgroundNotificationQueuedForEachPersonOfItsAudience()
+        public void BackgroundNotificationQueuedForEachPersonOfItsAudience()
         {
             int company = NewId(), first = NewId(), second = NewId();
             var notification = NewBackgroundNotification(company, first, second);
@@ -66,10 +66,10 @@ namespace SELMELIN.Data.Tests
             });
         }
 
-        // J58: a notification deleted while still active is left out when every valid notification
+        // A notification deleted while still active is left out when every valid notification
         // is queued.
         [Fact]
-        public void J58_DeletedNotificationLeftOutWhenAllAreQueued()
+        public void DeletedNotificationLeftOutWhenAllAreQueued()
         {
             int company = NewId();
             var notification = NewBackgroundNotification(company, NewId());
@@ -80,10 +80,10 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new MobileappBackgroundNotificationQueueRepository(Db, "Npgsql", "id").GetData("background_notification_id = " + notification.id));
         }
 
-        // J58: rebuilding the queue after a person left the audience drops that person's row and
+        // Rebuilding the queue after a person left the audience drops that person's row and
         // keeps the other row as it was.
         [Fact]
-        public void J58_RebuiltQueueDropsPersonsNoLongerInTheAudience()
+        public void RebuiltQueueDropsPersonsNoLongerInTheAudience()
         {
             int company = NewId(), stays = NewId(), leaves = NewId();
             var notification = NewBackgroundNotification(company, stays, leaves);
@@ -101,9 +101,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(stays, queue.Single().person_id);
         }
 
-        // J58: saving a notification's audience with no tag list deletes its audience.
+        // Saving a notification's audience with no tag list deletes its audience.
         [Fact]
-        public void J58_AudienceSavedWithoutTagsIsCleared()
+        public void AudienceSavedWithoutTagsIsCleared()
         {
             int company = NewId();
             var notification = NewBackgroundNotification(company, NewId(), NewId());
@@ -114,10 +114,10 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new BackgroundNotificationTargetAudienceRepository(Db, "Npgsql", "id").GetValidTargetAudience(notification.id));
         }
 
-        // J23: the distribution of an action's selected targets gives one direct target per store
+        // The distribution of an action's selected targets gives one direct target per store
         // for the named people, and one drop-box list per store for the eligible people.
         [Fact]
-        public void J23_DistributionGroupsSelectedPeopleByStoreAndAssignmentType()
+        public void DistributionGroupsSelectedPeopleByStoreAndAssignmentType()
         {
             int company = NewId();
             var selected = new List<TaskActionSelectedTargetNode>
@@ -140,10 +140,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 201, 202 }, dropBox.personIDs.OrderBy(p => p));
         }
 
-        // J23: a task with no description is distributed, and its subtask keeps its own
+        // A task with no description is distributed, and its subtask keeps its own
         // completion stepping flag.
         [Fact]
-        public void J23_TaskWithoutDescriptionIsDistributedAndItsSubtaskKeepsItsSteppingFlag()
+        public void TaskWithoutDescriptionIsDistributedAndItsSubtaskKeepsItsSteppingFlag()
         {
             int company = NewId();
             DateTime start = DateTime.Today, due = DateTime.Today.AddDays(3);
@@ -162,10 +162,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { false, true }, tasks.Select(t => t.allow_completion_steping));
         }
 
-        // J23: an action header saved as published counts as published; one saved as queued is
+        // An action header saved as published counts as published; one saved as queued is
         // listed among the queued actions and does not count as published.
         [Fact]
-        public void J23_PublishedAndQueuedActionHeadersAreToldApart()
+        public void PublishedAndQueuedActionHeadersAreToldApart()
         {
             int company = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -177,10 +177,10 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == queued.task_action_id);
         }
 
-        // J23: the search of a company's action headers lists its two actions and not another company's, each
+        // The search of a company's action headers lists its two actions and not another company's, each
         // with its creator's name and task counts, and counts them.
         [Fact]
-        public void J23_ActionHeaderSearchListsTheCompanysActionsWithCreatorAndTaskCounts()
+        public void ActionHeaderSearchListsTheCompanysActionsWithCreatorAndTaskCounts()
         {
             int company = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -211,11 +211,11 @@ namespace SELMELIN.Data.Tests
             });
         }
 
-        // J24: a task's detail, read by the front end while its action is not finalized, shows the task with its
+        // A task's detail, read by the front end while its action is not finalized, shows the task with its
         // action's title, whether it has subtasks, its two comments and its two eligible assignees with their names
         // and roles at the task's store.
         [Fact]
-        public void J24_TaskDetailShowsItsActionSubtasksCommentsAndEligibleAssignees()
+        public void TaskDetailShowsItsActionSubtasksCommentsAndEligibleAssignees()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -247,10 +247,10 @@ namespace SELMELIN.Data.Tests
             Assert.False(childDetail.has_subtasks);
         }
 
-        // J24: when the last open subtask is resolved, its parent becomes resolved at 100% and a
+        // When the last open subtask is resolved, its parent becomes resolved at 100% and a
         // stop event is logged for it; while a subtask is still in progress the parent stays open.
         [Fact]
-        public void J24_ParentTaskResolvesOnlyWhenAllSubtasksAreResolved()
+        public void ParentTaskResolvesOnlyWhenAllSubtasksAreResolved()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -271,11 +271,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(100, resolved.completion_number);
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.StopTask }, stops);
         }
-            // J24: an assignee starts a task, which goes in progress, then stops it, which puts it back
+            // An assignee starts a task, which goes in progress, then stops it, which puts it back
         // to open, and starts and stops it again; the task's timeline holds the starts and the stops,
         // and each stop in the start/stop log points at its own start.
         [Fact]
-        public void J24_AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
+        public void AssigneeStartsAndStopsTaskAndTimelineRecordsBoth()
         {
             int company = NewId(), person = NewId();
             var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -303,11 +303,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(starts, stopLinks);
         }
 
-        // J24: a store manager reassigns a task made from an action and a task made at the front end to two
+        // A store manager reassigns a task made from an action and a task made at the front end to two
         // eligible people each: both are written and the task comes back with their roles; the manager's list of
         // the store's open team tasks holds both tasks.
         [Fact]
-        public void J24_ReassignedTasksComeBackWithTheirRolesAndAreListedForTheStoreManager()
+        public void ReassignedTasksComeBackWithTheirRolesAndAreListedForTheStoreManager()
         {
             int company = NewId(), planner = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -340,10 +340,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), listed.Select(t => t.task_id).Distinct());
         }
 
-        // J24: the search for a user to assign a task finds the task assignees whose first or last name holds
+        // The search for a user to assign a task finds the task assignees whose first or last name holds
         // the text, and not an assignee whose names do not.
         [Fact]
-        public void J24_AssigneeSearchFindsAssigneesByPartOfTheirName()
+        public void AssigneeSearchFindsAssigneesByPartOfTheirName()
         {
             int company = NewId();
             string token = "Q" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -361,11 +361,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(people.Take(2), found.Select(a => a.person_id).OrderBy(p => p));
         }
 
-        // J24: a store manager takes a drop-box task as manager; the manager's list of team tasks
+        // A store manager takes a drop-box task as manager; the manager's list of team tasks
         // assigned by them holds that task and not the task a planner assigned to a cashier, and
         // the store's team calendar shows both.
         [Fact]
-        public void J24_TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
+        public void TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -385,10 +385,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(tasks.Select(t => t.task_id), calendar.Select(e => e.id).OrderBy(id => id));
         }
 
-        // J24: the store's team tasks grouped by role, filtered by an action category, list the tasks of the two
+        // The store's team tasks grouped by role, filtered by an action category, list the tasks of the two
         // actions of that category and not the task of an action of another category.
         [Fact]
-        public void J24_GroupedTeamTasksFilteredByTheirActionsCategory()
+        public void GroupedTeamTasksFilteredByTheirActionsCategory()
         {
             int company = NewId(), store = NewId(), category = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -410,10 +410,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(actions.Take(2), listed.Select(t => t.task_action_id).Distinct().OrderBy(a => a));
         }
 
-        // J24: a task finished by its assignee waits for review when review is required, while a
+        // A task finished by its assignee waits for review when review is required, while a
         // manager finishing the same kind of task resolves it at once.
         [Fact]
-        public void J24_FinishedTaskWaitsForReviewUnlessAManagerFinishesIt()
+        public void FinishedTaskWaitsForReviewUnlessAManagerFinishesIt()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -428,10 +428,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
         }
 
-        // J23: an action asked for approval waits for it, with the request logged; once approved
+        // An action asked for approval waits for it, with the request logged; once approved
         // it is queued for publishing and the approval is recorded.
         [Fact]
-        public void J23_ActionRequestedForApprovalThenApprovedIsQueued()
+        public void ActionRequestedForApprovalThenApprovedIsQueued()
         {
             int company = NewId(), planner = NewId(), approver = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -455,9 +455,9 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(repo.GetTaskActionsQueued(), a => a.task_action_id == action.task_action_id);
         }
 
-        // J23: an action's rejection is recorded as not approved, with its comment.
+        // An action's rejection is recorded as not approved, with its comment.
         [Fact]
-        public void J23_RejectedActionIsRecordedAsNotApproved()
+        public void RejectedActionIsRecordedAsNotApproved()
         {
             int company = NewId(), planner = NewId(), approver = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -470,10 +470,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)SELMELIN.Data.Data_POCOS.MyTasks.ApprovalResult.NotApproved, approval.approval_result);
             Assert.Equal("too early", approval.rejection_comment);
         }
-        // J23: the company's approval headers list its two actions with their department and category names, and
+        // The company's approval headers list its two actions with their department and category names, and
         // not its deleted action.
         [Fact]
-        public void J23_ApprovalHeadersListTheCompanysLiveActionsWithDepartmentAndCategoryNames()
+        public void ApprovalHeadersListTheCompanysLiveActionsWithDepartmentAndCategoryNames()
         {
             int company = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -487,19 +487,19 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(ids.Take(2), headers.Select(h => h.task_action_id));
             Assert.All(headers, h => Assert.Equal("Visual Promotion", h.department + " " + h.category));
         }
-        // J23: deleting a company's action reports that it was deleted.
+        // Deleting a company's action reports that it was deleted.
         [Fact]
-        public void J23_DeletedActionIsReportedDeleted()
+        public void DeletedActionIsReportedDeleted()
         {
             int company = NewId();
             int id = new TaskActionRepository(Db, "Npgsql", "task_action_id").Insert(new TaskAction { title = "Winter", status = (int)Enums.TaskActionStatus.Draft, priority = 20, department = 1, category = 1, company_id = company, create_user = 3, last_user = 3 }).task_action_id;
 
             Assert.True(new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).DeleteTaskAction(id, 3, company));
         }
-        // J23: asking approval for one of a company's draft actions moves that action alone to pending
+        // Asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
         [Fact]
-        public void J23_ApprovalRequestMovesOnlyTheNamedActionOfTheCompany()
+        public void ApprovalRequestMovesOnlyTheNamedActionOfTheCompany()
         {
             int company = NewId(), planner = NewId();
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -516,10 +516,10 @@ namespace SELMELIN.Data.Tests
             Assert.Null(elsewhere);
             Assert.Equal((int)Enums.TaskActionStatus.Draft, repo.GetData("task_action_id = " + first.task_action_id).Single().status);
         }
-            // J23: an action planned with one task, one target store and one selected store is saved
+            // An action planned with one task, one target store and one selected store is saved
         // whole as a draft, and read back whole.
         [Fact]
-        public void J23_PlannedActionIsSavedWithItsTaskAndTargetsAndReadBack()
+        public void PlannedActionIsSavedWithItsTaskAndTargetsAndReadBack()
         {
             int company = NewId(), planner = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -545,9 +545,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskAssignmentType.DropBox, read.SelectedTreeNodes.Single().assignment_type);
         }
 
-        // J23: a new action saved with a reassigning role keeps that role.
+        // A new action saved with a reassigning role keeps that role.
         [Fact]
-        public void J23_NewActionIsSavedWithItsReassigningRole()
+        public void NewActionIsSavedWithItsReassigningRole()
         {
             int company = NewId(), planner = NewId(), role = NewId();
             DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
@@ -564,10 +564,10 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(new[] { role }, new TaskActionRepository(Db, "Npgsql", "task_action_id").GetDataDeep(saved.task_action_id).ReAssigners.Select(r => r.role_id));
         }
-            // J23: an action file whose name ends in u<employee code> is smart-attached to the task of
+            // An action file whose name ends in u<employee code> is smart-attached to the task of
         // the assignee with that code only, bytes and name included.
         [Fact]
-        public void J23_SmartAttachedFileGoesToTheTaskOfTheNamedEmployee()
+        public void SmartAttachedFileGoesToTheTaskOfTheNamedEmployee()
         {
             int company = NewId(), planner = NewId();
             string code = NewId().ToString();
@@ -597,10 +597,10 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(materials.GetData("task_id = " + taskOf[other].task_id));
         }
 
-        // J23: publishing an action that smart-attaches two files, each named for another employee,
+        // Publishing an action that smart-attaches two files, each named for another employee,
         // gives each employee's task its own file.
         [Fact]
-        public void J23_PublishedActionGivesEachNamedEmployeeTheirSmartAttachedFile()
+        public void PublishedActionGivesEachNamedEmployeeTheirSmartAttachedFile()
         {
             int company = NewId(), planner = NewId(), store = NewId();
             DateTime start = DateTime.Today.AddDays(1), due = DateTime.Today.AddDays(5);
@@ -636,10 +636,10 @@ namespace SELMELIN.Data.Tests
             foreach (var file in fileOf)
                 Assert.Equal(file.Value, files.ReturnFileData(new TaskMaterialRepository(Db, "Npgsql", "material_id").GetData("task_id = " + file.Key).Single().material_id));
         }
-            // J23: a store's flight plan shows the published action that has tasks at the store, by
+            // A store's flight plan shows the published action that has tasks at the store, by
         // its department, and leaves out a draft action with tasks at the same store.
         [Fact]
-        public void J23_StoreFlightPlanShowsPublishedActionsButNotDrafts()
+        public void StoreFlightPlanShowsPublishedActionsButNotDrafts()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -660,10 +660,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { ids[0] }, shown);
             Assert.Equal(ids[0], plan.ActionDetail.task_action_id);
         }
-        // J23: the flight plan of a person managing the tasks of two stores, with nothing in the
+        // The flight plan of a person managing the tasks of two stores, with nothing in the
         // default window, is widened to the store's latest published action and shows it.
         [Fact]
-        public void J23_AreaFlightPlanWithNothingInTheDefaultWindowShowsTheLatestAction()
+        public void AreaFlightPlanWithNothingInTheDefaultWindowShowsTheLatestAction()
         {
             int company = NewId(), person = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -681,12 +681,12 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { action.task_action_id }, plan.GanttChart.ganntChartItems.SelectMany(i => i.series).Select(s => s.task_action_id));
             Assert.Equal(start.ToString("yyyy-MM-dd"), from);
         }
-        // J23: a store's flight plan filtered by task department and text lists the two actions with such a task,
+        // A store's flight plan filtered by task department and text lists the two actions with such a task,
         // each once; the per-month records filtered by action department and task title list the action with that
         // task; the flight plan export filtered by action department counts an action's two tasks and their
         // work once, though one of them was marked not doable for two reasons.
         [Fact]
-        public void J23_FlightPlanFilteredByDepartmentListsEachActionOnceAndExportCountsItsTasksOnce()
+        public void FlightPlanFilteredByDepartmentListsEachActionOnceAndExportCountsItsTasksOnce()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -714,11 +714,11 @@ namespace SELMELIN.Data.Tests
             ActionStoreExcel first = exported.Single(a => a.task_action_id == ids[0]);
             Assert.Equal(new[] { 2, 30, 1 }, new[] { first.StoreStatisticsTotalTasks, first.StoreStatisticsEstimatedWorkhoursTotal, (int)first.StoreStatisticsNotDoableTasks });
         }
-        // J23: an action whose stores have no eligible people publishes without tasks, and the store's
+        // An action whose stores have no eligible people publishes without tasks, and the store's
         // flight plan and export are empty; once tasks of the action are at the store, its flight plan
         // and the export show the action with a row per task.
         [Fact]
-        public void J23_PublishWithoutEligiblePeopleThenFlightPlanAndExportOfPublishedTasks()
+        public void PublishWithoutEligiblePeopleThenFlightPlanAndExportOfPublishedTasks()
         {
             int company = NewId(), store = NewId(), planner = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -759,9 +759,9 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: an action published without notifying users queues no notification of its publishing.
+        // An action published without notifying users queues no notification of its publishing.
         [Fact]
-        public void J23_ActionPublishedWithoutNotifyingQueuesNoNotification()
+        public void ActionPublishedWithoutNotifyingQueuesNoNotification()
         {
             int company = NewId(), planner = NewId();
             var service = new MyTasksActionService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
@@ -780,11 +780,11 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new SELMELIN.Data.Repositories.Classes.FutureNotificationRepository(FilesDb, "Npgsql", "record_id").GetData("company_id = " + company + " AND entity_id = " + saved.task_action_id));
         }
 
-        // J23: an action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
+        // An action's overview of a store and of an area counts its resolved, not-doable and late tasks by their
         // status (a not-doable task past its deadline is late too, as in the action overview) and its live ordinary
         // comments (types 20, 30), and lists those comments newest first with their writer's role.
         [Fact]
-        public void J23_ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
+        public void ActionOverviewCountsTasksByStatusAndListsOrdinaryCommentsNewestFirst()
         {
             int company = NewId(), store = NewId(), other = NewId(), manager = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -812,10 +812,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { elsewhere, note, rejected }, area.ActionStoreCommentsList.Select(c => c.comment_id));
             Assert.Equal("Picker", area.ActionStoreCommentsList[0].role_descr);
         }
-        // J23: the mailed statistics of an action and of its store count a resolved task past its deadline as done,
+        // The mailed statistics of an action and of its store count a resolved task past its deadline as done,
         // not as overdue: of a resolved and an open task, both late, half are done and half overdue.
         [Fact]
-        public void J23_MailedStatisticsCountALateResolvedTaskAsDoneNotOverdue()
+        public void MailedStatisticsCountALateResolvedTaskAsDoneNotOverdue()
         {
             int company = NewId(), store = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -827,9 +827,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new double[] { 0, 50, 50 }, service.getStatsForSendingEmails(action));
             Assert.Equal(new double[] { 0, 50, 50 }, service.getStoreStatsForSendingEmails(action, store));
         }
-        // J23: the list of an action's late tasks names a late task's eligible assignee.
+        // The list of an action's late tasks names a late task's eligible assignee.
         [Fact]
-        public void J23_LateTasksListNamesTheirEligibleAssignee()
+        public void LateTasksListNamesTheirEligibleAssignee()
         {
             int company = NewId(), store = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -842,12 +842,12 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Ann", Assert.Single(overdue).first_name);
         }
 
-        // J23: an area's overview leaves out a parent task, as the action overview does: it counts the parent's
+        // An area's overview leaves out a parent task, as the action overview does: it counts the parent's
         // children and the other store's task, of which the parent's unresolved child past its deadline is late,
         // and takes the completion over those three tasks, not as the mean of the two stores' completions; the
         // estimated time of the store's and of the area's overview sums the top-level tasks, not the parent's children.
         [Fact]
-        public void J23_AreaOverviewLeavesOutParentTasksAndTakesCompletionOverItsTasks()
+        public void AreaOverviewLeavesOutParentTasksAndTakesCompletionOverItsTasks()
         {
             int company = NewId(), store = NewId(), other = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -870,11 +870,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 4m, 8m }, new[] { service.GetFlightPlanActionDetails(action.task_action_id, 3, company, 8, store).total_estimated_time, area.total_estimated_time });
         }
 
-        // J23: the company's targets tree holds each area with its stores, their roles and the
+        // The company's targets tree holds each area with its stores, their roles and the
         // people with that role at the store; a store's assignee list groups its people by role
         // and leaves out the person asking.
         [Fact]
-        public void J23_TargetsTreeAndStoreAssigneesComeFromThePeopleAndRolesOfEachStore()
+        public void TargetsTreeAndStoreAssigneesComeFromThePeopleAndRolesOfEachStore()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -901,10 +901,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Cashier", assignees.optgroup_list.Single().description);
         }
 
-            // J24: a comment written on a task comes back with its text, type and writer's name, and
+            // A comment written on a task comes back with its text, type and writer's name, and
         // the task's timeline records it.
         [Fact]
-        public void J24_CommentOnTaskComesBackWithItsWriter()
+        public void CommentOnTaskComesBackWithItsWriter()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -920,10 +920,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { (int)Enums.MyTasksEvent.CommentedTask }, service.LoadTaskHistory(task.task_id).Select(h => h.action_type));
         }
 
-        // J24: a manager makes a not-doable task doable again: only its "cannot be done" comment is
+        // A manager makes a not-doable task doable again: only its "cannot be done" comment is
         // read and marked as read for the manager, not the task's ordinary comment.
         [Fact]
-        public void J24_TaskMadeDoableAgainMarksOnlyItsCannotBeDoneCommentRead()
+        public void TaskMadeDoableAgainMarksOnlyItsCannotBeDoneCommentRead()
         {
             int company = NewId(), manager = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -938,10 +938,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, detail.total_marked_as_read);
         }
 
-        // J24: a file uploaded from an action's overview to one of its tasks is stored with the task and
+        // A file uploaded from an action's overview to one of its tasks is stored with the task and
         // read back with its bytes.
         [Fact]
-        public void J24_MaterialUploadedFromTheActionOverviewIsReadBackWithItsBytes()
+        public void MaterialUploadedFromTheActionOverviewIsReadBackWithItsBytes()
         {
             int company = NewId();
             var tasks = new TaskRepository(Db, "Npgsql", "task_id");
@@ -963,10 +963,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("labels.pdf", read.file_name);
         }
 
-        // J24: files sent from the app for a new task are stored with the extension after their
+        // Files sent from the app for a new task are stored with the extension after their
         // last dot, or none for a name without a dot.
         [Fact]
-        public void J24_PendingMaterialsFromTheAppAreStoredWithTheExtensionAfterTheLastDot()
+        public void PendingMaterialsFromTheAppAreStoredWithTheExtensionAfterTheLastDot()
         {
             var service = new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext());
             string content = Convert.ToBase64String(new byte[] { 1, 2, 3 });
@@ -975,10 +975,10 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal(new[] { "jpg", "" }, stored.Select(m => m.file_extension));
         }
-            // J23: the action export holds one row per store with its task counts and one row per
+            // The action export holds one row per store with its task counts and one row per
         // task, and is written out as an Excel workbook.
         [Fact]
-        public void J23_ActionExportCountsStoreTasksAndListsEachTask()
+        public void ActionExportCountsStoreTasksAndListsEachTask()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1003,10 +1003,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((byte)'K', workbook[1]);
         }
 
-        // J23: an action's export asked for one store by a user of no store lists only that store's
+        // An action's export asked for one store by a user of no store lists only that store's
         // tasks on its task sheet.
         [Fact]
-        public void J23_ActionExportForAStoreListsOnlyThatStoresTasks()
+        public void ActionExportForAStoreListsOnlyThatStoresTasks()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1025,9 +1025,9 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: the action list export filtered by a category and a department lists only the action of both.
+        // The action list export filtered by a category and a department lists only the action of both.
         [Fact]
-        public void J23_ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
+        public void ActionListExportFilteredByCategoryAndDepartmentListsOnlyTheirAction()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1049,9 +1049,9 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: the per-month plan export shows a recurring action's yearly count of runs.
+        // The per-month plan export shows a recurring action's yearly count of runs.
         [Fact]
-        public void J23_PerMonthPlanExportShowsTheYearlyCountOfARecurringAction()
+        public void PerMonthPlanExportShowsTheYearlyCountOfARecurringAction()
         {
             int company = NewId(), store = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1069,10 +1069,10 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23/J24: the visit log export of a person's month has a row per visit (visit-log task), the one on the
+        // The visit log export of a person's month has a row per visit (visit-log task), the one on the
         // month's last day too, with its store and its check-in and check-out times; a visit of the next month is not in it.
         [Fact]
-        public void J24_VisitLogExportHasARowPerVisitOfThePersonsMonthWithItsStoreAndTimes()
+        public void VisitLogExportHasARowPerVisitOfThePersonsMonthWithItsStoreAndTimes()
         {
             int company = NewId();
             var repo = new TaskRepository(Db, "Npgsql", "task_id");
@@ -1101,11 +1101,11 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J23: moving the finalize date of a published action whose due date has passed marks it
+        // Moving the finalize date of a published action whose due date has passed marks it
         // overdue, and its reclassified tasks wait for distribution again: the action is listed
         // for distribution.
         [Fact]
-        public void J23_NewFinalizeDateMakesPastDueActionOverdueAndRequeuesReclassifiedTasks()
+        public void NewFinalizeDateMakesPastDueActionOverdueAndRequeuesReclassifiedTasks()
         {
             int company = NewId();
             var actions = new TaskActionRepository(Db, "Npgsql", "task_action_id");
@@ -1128,10 +1128,10 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(service.GetTaskActionsForDistribution(), a => a.task_action_id == action.task_action_id);
         }
 
-        // J23: the mail of a published action reaches its watcher over SMTP, with the action's code
+        // The mail of a published action reaches its watcher over SMTP, with the action's code
         // and title in its body.
         [Fact]
-        public void J23_PublishedActionMailCarriesItsCodeAndTitle()
+        public void PublishedActionMailCarriesItsCodeAndTitle()
         {
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
             int department = repo.QueryContext<int>("insert into company_department (description) values ('Visual') returning id").Single();
@@ -1172,10 +1172,10 @@ namespace SELMELIN.Data.Tests
             Assert.True(received.Wait(5000));
             Assert.Contains(action.task_action_id.ToString("D8") + " - " + action.title, received.Result);
         }
-            // J58: a person with no stored notification preferences is offered the defaults, all off;
+            // A person with no stored notification preferences is offered the defaults, all off;
         // a preference sent without id is stored, and sent again with its id it is switched off.
         [Fact]
-        public void J58_NotificationPreferenceStoredThenSwitchedOffById()
+        public void NotificationPreferenceStoredThenSwitchedOffById()
         {
             int company = NewId(), person = NewId();
             var service = new NotificationPreferencesService(Db, "Npgsql");

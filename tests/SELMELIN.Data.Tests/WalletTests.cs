@@ -34,7 +34,7 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs of the wallet part (CAT assignment, rewards, wallet ledger, rewards catalogue,
+    /// The wallet (CAT assignment, rewards, wallet ledger, rewards catalogue,
     /// marketplace, POI members, mobile app), through their services as the web site builds them.
     /// </summary>
     public class WalletTests
@@ -78,10 +78,10 @@ namespace SELMELIN.Data.Tests
             return rewardType;
         }
 
-        // J49: a CAT assigned to a store and to a role is stored with those targets, by type, and
+        // A CAT assigned to a store and to a role is stored with those targets, by type, and
         // read back with their labels; its title is found as taken.
         [Fact]
-        public void J49_CatAssignedToAStoreAndARoleIsReadBackWithItsTargets()
+        public void CatAssignedToAStoreAndARoleIsReadBackWithItsTargets()
         {
             int company = NewCompany();
             int store = Scalar<int>("insert into company_stores(company_id, description, active) values (@p0, 'Main street', true) returning store_id", company);
@@ -111,9 +111,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select users_target_type from cat_assign_entities_users_target where assign_cat_to_entities_id = @p0", saved.id));
         }
 
-        // J49: a CAT assigned to a person of the company is in that person's list of tests.
+        // A CAT assigned to a person of the company is in that person's list of tests.
         [Fact]
-        public void J49_CatAssignedToAPersonIsListedForThem()
+        public void CatAssignedToAPersonIsListedForThem()
         {
             int company = NewCompany(), person = NewPerson(company);
             Scalar<int>("insert into company_people(companyid, person_id, company_id) values (@p0, @p1, @p0) returning person_id", company, person);
@@ -128,9 +128,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(setting, Assert.Single(new CATSettingService(Db, "Npgsql").Get_CAT_List_UserWise(person, 0)).id);
         }
 
-        // J49: a copied CAT's level question gives its choices the points they have on the original.
+        // A copied CAT's level question gives its choices the points they have on the original.
         [Fact]
-        public void J49_CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
+        public void CopiedCatKeepsTheChoicePointsOfItsLevelQuestions()
         {
             int company = NewCompany(), question = NewCompany();
             WebRequest.SignIn(5, company);
@@ -147,10 +147,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4,1", Scalar<string>("select string_agg(c.point::text, ',' order by c.cat_question_choice_id) from cat_level_question_choice c join cat_level_question q on q.id = c.cat_level_question_id join cat_setting_level s on s.id = q.cat_setting_level_id where s.cat_setting_id = @p0", copy.id));
         }
 
-        // J49: a level's question search lists the company's questions that match the text, once
+        // A level's question search lists the company's questions that match the text, once
         // each with the names of their libraries, the one on the level marked selected.
         [Fact]
-        public void J49_LevelQuestionSearchMarksTheQuestionsOnTheLevel()
+        public void LevelQuestionSearchMarksTheQuestionsOnTheLevel()
         {
             int company = NewCompany(), level = NewCompany();
             Func<string, int> question = text => Scalar<int>("with q as (insert into cat_question(que_description, que_type, is_active, is_deleted, company_id) values (@p0, 1, true, false, @p1) returning id),"
@@ -169,9 +169,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Basics, Safety", rows[1].library_names);
         }
 
-        // J49: a level's question search counts only the questions that match its text.
+        // A level's question search counts only the questions that match its text.
         [Fact]
-        public void J49_LevelQuestionSearchCountsTheMatchingQuestions()
+        public void LevelQuestionSearchCountsTheMatchingQuestions()
         {
             int company = NewCompany();
             foreach (string text in new[] { "Fire drill", "Hygiene" })
@@ -183,10 +183,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, found.GetType().GetProperty("iTotalDisplayRecords").GetValue(found));
         }
 
-        // J51: a smart-control rule of the scorecard module is read back and offered in the
+        // A smart-control rule of the scorecard module is read back and offered in the
         // scorecards' reward list only, until it is deleted.
         [Fact]
-        public void J51_ScorecardRuleListedForScorecardsOnlyUntilDeleted()
+        public void ScorecardRuleListedForScorecardsOnlyUntilDeleted()
         {
             int company = NewCompany();
             var service = new SmartControlRuleService(Db, "Npgsql");
@@ -210,10 +210,10 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(service.GetRewardListForScorecards(company));
         }
 
-        // J52: a store purchase credits the buyer's wallet with the item's points times the
+        // A store purchase credits the buyer's wallet with the item's points times the
         // quantity, under the item's reward type, on one transaction header.
         [Fact]
-        public void J52_StorePurchaseCreditsPointsTimesQuantityToTheBuyersBalance()
+        public void StorePurchaseCreditsPointsTimesQuantityToTheBuyersBalance()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -229,10 +229,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, Scalar<int>("select count(*) from mywallet_reward_trans_header where company_id = @p0 and title like 'Store Purchase%'", company));
         }
 
-        // J52: a store purchase with an item that earns no points saves a line only for the item
+        // A store purchase with an item that earns no points saves a line only for the item
         // that does.
         [Fact]
-        public void J52_StorePurchaseSavesNoLineForAnItemWithoutPoints()
+        public void StorePurchaseSavesNoLineForAnItemWithoutPoints()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -245,10 +245,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(rewardType.ToString(), Scalar<string>("select string_agg(d.reward_type_id::text, ',') from mywallet_reward_trans_detail d join mywallet_reward_trans_header h on h.id = d.mywallet_reward_trans_header_id where h.company_id = @p0", company));
         }
 
-        // J52: a transactions sheet row for a team, with no user and no statuses, gives each of the
+        // A transactions sheet row for a team, with no user and no statuses, gives each of the
         // team's members a line of the row's reward.
         [Fact]
-        public void J52_TransactionsSheetRowForATeamGivesItsMembersALine()
+        public void TransactionsSheetRowForATeamGivesItsMembersALine()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -286,10 +286,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(person + ":" + rewardType + ":10", Scalar<string>("select string_agg(wallet_id || ':' || reward_type_id || ':' || reward_value, ',') from mywallet_reward_trans_detail_temp where company_id = @p0", company));
         }
 
-        // J53: a rewards product is saved with its custom fields; its marketplace view shows the
+        // A rewards product is saved with its custom fields; its marketplace view shows the
         // fields the person's role may see, by their titles, and hides the others.
         [Fact]
-        public void J53_ProductCustomFieldsShownByTitleOnlyToTheRolesAllowed()
+        public void ProductCustomFieldsShownByTitleOnlyToTheRolesAllowed()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -312,10 +312,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
         }
 
-        // J53: a product the member no longer favours leaves their favourites and is not shown
+        // A product the member no longer favours leaves their favourites and is not shown
         // as a favourite.
         [Fact]
-        public void J53_ProductNoLongerFavouredLeavesTheFavourites()
+        public void ProductNoLongerFavouredLeavesTheFavourites()
         {
             int company = NewCompany(), person = NewPerson(company);
             var service = new MyWalletProductService(Db, "Npgsql");
@@ -327,10 +327,10 @@ namespace SELMELIN.Data.Tests
             Assert.False(service.GetProductById(cap, person, company).is_favorite);
         }
 
-        // J53: the products grid lists the company's products of a category whose name matches, by
+        // The products grid lists the company's products of a category whose name matches, by
         // name, with their weight.
         [Fact]
-        public void J53_ProductsGridListsTheMatchingProductsOfACategoryByName()
+        public void ProductsGridListsTheMatchingProductsOfACategoryByName()
         {
             int company = NewCompany(), person = NewPerson(company), category = NewCompany();
             var service = new MyWalletProductService(Db, "Npgsql");
@@ -347,9 +347,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2.5m, rows[1].weight);
         }
 
-        // J53: a sub-family moved to another family is stored under the new family.
+        // A sub-family moved to another family is stored under the new family.
         [Fact]
-        public void J53_SubFamilyMovedToAnotherFamilyIsStoredUnderIt()
+        public void SubFamilyMovedToAnotherFamilyIsStoredUnderIt()
         {
             var service = new MarketplaceSubFamilyService(Db, "Npgsql");
             var soaps = service.UpsertSubFamily(new MarketPlaceSubFamilyDetail { title = "Soaps", active = true, marketplace_item_family_id = 1 }, 5, NewCompany());
@@ -360,10 +360,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, Scalar<int>("select marketplace_item_family_id from marketplace_item_subfamily where id = @p0", soaps.id));
         }
 
-        // J54: an item saved in the marketplace catalogue is found by its barcode, and listed by the
+        // An item saved in the marketplace catalogue is found by its barcode, and listed by the
         // catalogue's item search of its company.
         [Fact]
-        public void J54_ItemSavedInTheCatalogueIsFoundByItsBarcode()
+        public void ItemSavedInTheCatalogueIsFoundByItsBarcode()
         {
             int company = NewCompany();
             var service = new MarketPlaceItemServices(Db, "Npgsql");
@@ -380,10 +380,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.id, ((IEnumerable<MarketPlaceItem>)grid.GetType().GetProperty("Records").GetValue(grid)).Single().id);
         }
 
-        // J54: an item's image is the one uploaded for its slot, not an older one of the same slot
+        // An item's image is the one uploaded for its slot, not an older one of the same slot
         // that was deleted.
         [Fact]
-        public void J54_ItemImageIsTheUploadedOneNotTheDeletedOne()
+        public void ItemImageIsTheUploadedOneNotTheDeletedOne()
         {
             int company = NewCompany();
             var service = new MarketPlaceItemServices(Db, "Npgsql");
@@ -396,10 +396,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new byte[] { 1, 2 }, read.ToArray());
         }
 
-        // J55: an order placed from the app is priced from today's price list, plus shipping,
+        // An order placed from the app is priced from today's price list, plus shipping,
         // shows in the buyer's order history as pending, and opens with its status labels.
         [Fact]
-        public void J55_AppOrderPricedFromThePriceListShowsInOrderHistory()
+        public void AppOrderPricedFromThePriceListShowsInOrderHistory()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -426,9 +426,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Processing / Paid Online", opened.order_status_label + " / " + opened.payment_status_label);
         }
 
-        // J55: a gift redemption opens with the person who redeemed it.
+        // A gift redemption opens with the person who redeemed it.
         [Fact]
-        public void J55_GiftRedemptionOpensWithTheRedeemingPerson()
+        public void GiftRedemptionOpensWithTheRedeemingPerson()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -437,10 +437,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(person, new MarketplaceOrderService(Db, "Npgsql").GetGiftOrderDetail(redemption, company).person_id);
         }
 
-        // J55/J54: the marketplace items grid lists the company's items, one without a price, with
+        // The marketplace items grid lists the company's items, one without a price, with
         // their price list values, and filtered by a category the items of that category, under its name.
         [Fact]
-        public void J55_ItemsGridListsItemsWithAndWithoutAPriceAndByCategory()
+        public void ItemsGridListsItemsWithAndWithoutAPriceAndByCategory()
         {
             int company = NewCompany();
             var service = new MarketPlaceItemServices(Db, "Npgsql");
@@ -463,10 +463,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Soap Soaps", listed.title + " " + listed.item_category_name);
         }
 
-        // J56: a redemption item is saved, priced in points of a reward type, and read back
+        // A redemption item is saved, priced in points of a reward type, and read back
         // with its point prices.
         [Fact]
-        public void J56_RedemptionItemReadBackWithItsPointPrices()
+        public void RedemptionItemReadBackWithItsPointPrices()
         {
             int company = NewCompany();
             int stars = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
@@ -482,9 +482,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Stars", price.title);
         }
 
-        // J56: a redemption item priced in points is found by a part of its full title, in any case.
+        // A redemption item priced in points is found by a part of its full title, in any case.
         [Fact]
-        public void J56_RedemptionItemFoundByPartOfItsTitle()
+        public void RedemptionItemFoundByPartOfItsTitle()
         {
             int company = NewCompany();
             var saved = new RedemptionItemService(Db, "Npgsql").UpsertRedemptionItem(new RedemptionItemDetail { title = "Towel", item_full_title = "Beach towel", barcode = "T" + company, is_active = true }, 5, company, new LoginInfo());
@@ -494,11 +494,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.id, Assert.Single(points.GetRedemptionItemlistIds("BEACH", company)).id);
         }
 
-        // J57: home page tiles are sent to the app in the order they were added, until one is
+        // Home page tiles are sent to the app in the order they were added, until one is
         // moved up past its company's neighbour (their numbers run on after other companies'
         // tiles); another company's tiles keep their places.
         [Fact]
-        public void J57_HomePageTilesSentToTheAppInTheirOrder()
+        public void HomePageTilesSentToTheAppInTheirOrder()
         {
             int company = NewCompany();
             var service = new HomePageService(Db, "Npgsql");
@@ -517,9 +517,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(elsewhere.serial_no, Assert.Single(service.GetAllHomepagedataList(company + 1, false)).serial_no);
         }
 
-        // J57: a tile that links to an item is sent without the category names of the tile before it.
+        // A tile that links to an item is sent without the category names of the tile before it.
         [Fact]
-        public void J57_TileAfterACategoryTileHasNoCategoryNames()
+        public void TileAfterACategoryTileHasNoCategoryNames()
         {
             int company = NewCompany();
             int category = new ItemCategoryServices(Db, "Npgsql").UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company).id;
@@ -532,10 +532,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Soaps:Soaps", "Towel:" }, tiles.Select(t => t.title + ":" + t.entity_category_name).ToArray());
         }
 
-        // J57: the home page tiles grid lists the company's tiles but not a deleted one, and the
+        // The home page tiles grid lists the company's tiles but not a deleted one, and the
         // gifts grid lists its gifts with their reward type and image.
         [Fact]
-        public void J57_TilesAndGiftsGridsListWhatWasSaved()
+        public void TilesAndGiftsGridsListWhatWasSaved()
         {
             int company = NewCompany();
             int stars = Scalar<int>("insert into mywallet_reward_type_header(title, company_id, is_deleted) values ('Stars', @p0, false) returning id", company);
@@ -560,9 +560,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, (int)get(giftGrid, "totalRows"));
         }
 
-        // J57: the gifts grid filtered by reward type lists and counts only that type's gifts.
+        // The gifts grid filtered by reward type lists and counts only that type's gifts.
         [Fact]
-        public void J57_GiftsGridFilteredByRewardTypeListsAndCountsThatTypesGifts()
+        public void GiftsGridFilteredByRewardTypeListsAndCountsThatTypesGifts()
         {
             int company = NewCompany();
             Scalar<int>("insert into market_place_gifts(name, reward_type_id, company_id, is_deleted, isactive, points, create_user, last_user, create_date, last_update) select n, t, @p0, false, true, 1, 5, 5, now(), now() from (values ('Mug', 7), ('Cap', 17), ('Pen', 1)) v(n, t)", company);
@@ -574,10 +574,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, grid.GetType().GetProperty("total_records").GetValue(grid));
         }
 
-        // J59: POIs added in the locator become a member's favourites, listed in the member's
+        // POIs added in the locator become a member's favourites, listed in the member's
         // order until removed; the locator's search by name keeps to the company.
         [Fact]
-        public void J59_PoiMarkedFavouriteIsListedUntilRemoved()
+        public void PoiMarkedFavouriteIsListedUntilRemoved()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -598,10 +598,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Harbour", Assert.Single(pois.GetPOIListByLocationbypoiname("Pharmacy " + company, "", company)).location);
         }
 
-        // J52: an approved debit (a transaction type whose operator is 2) lowers the spendable
+        // An approved debit (a transaction type whose operator is 2) lowers the spendable
         // balance, and a credit still pending approval goes to the pending balance only.
         [Fact]
-        public void J52_DebitLowersTheBalanceAndAnUnapprovedCreditOnlyPends()
+        public void DebitLowersTheBalanceAndAnUnapprovedCreditOnlyPends()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -626,10 +626,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
-        // J52: deleting a transaction after one of its lines was deleted on its own takes that
+        // Deleting a transaction after one of its lines was deleted on its own takes that
         // line's points off the balance only once.
         [Fact]
-        public void J52_DeletingATransactionAfterOneOfItsLinesTakesThatLineOffOnce()
+        public void DeletingATransactionAfterOneOfItsLinesTakesThatLineOffOnce()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -650,9 +650,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
-        // J52: an approved credit goes to this month's balance row; a past month's row keeps its balance.
+        // An approved credit goes to this month's balance row; a past month's row keeps its balance.
         [Fact]
-        public void J52_ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
+        public void ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -670,9 +670,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(50, Scalar<int>("select balance_value from mywallet_balance where wallet_id = @p0 and reward_type_id = @p1 and month = @p2 and year = @p3", person, stars, DateTime.Now.Month, DateTime.Now.Year));
         }
 
-        // J52: both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
+        // Both reward transaction grids, sorted by points descending, list the company's lines in that order, with their count.
         [Fact]
-        public void J52_RewardTransactionGridsSortedByPointsListTheLinesInOrder()
+        public void RewardTransactionGridsSortedByPointsListTheLinesInOrder()
         {
             int company = NewCompany();
             int stars = new RewardTypeService(Db, "Npgsql").UpsertRewardType(new RewardTypeDetail { title = "Stars", Detail = new List<RewardTypeDet>() }, 5, company).id;
@@ -689,10 +689,10 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J55: reviewing an item earns the reviewer the comment reward (10 points) and counts in
+        // Reviewing an item earns the reviewer the comment reward (10 points) and counts in
         // the item's rating.
         [Fact]
-        public void J55_ReviewEarnsTheReviewerTenPointsAndCountsInTheRating()
+        public void ReviewEarnsTheReviewerTenPointsAndCountsInTheRating()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -708,9 +708,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(20, Scalar<int>("select sum(balance_value) from mywallet_balance_current where wallet_id = @p0 and company_id = @p1 and reward_type_id = 15", person, company));
         }
 
-        // J55: a review saved from the reviews screen is stored for its item, with its rating.
+        // A review saved from the reviews screen is stored for its item, with its rating.
         [Fact]
-        public void J55_SavedReviewIsStoredForItsItemWithItsRating()
+        public void SavedReviewIsStoredForItsItemWithItsRating()
         {
             int company = NewCompany();
             int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
@@ -723,9 +723,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(5, read.AVG);
         }
 
-        // J55: a review edited with another rating counts in the item's rating with its new rating.
+        // A review edited with another rating counts in the item's rating with its new rating.
         [Fact]
-        public void J55_EditedReviewCountsWithItsNewRating()
+        public void EditedReviewCountsWithItsNewRating()
         {
             int company = NewCompany();
             int item = Scalar<int>("insert into marketplace_item_master(title, item_full_title, company_id, is_deleted, active, visible) values ('Soap', 'Olive soap', @p0, false, true, true) returning id", company);
@@ -738,10 +738,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, service.GetItemReviewDetails(item, company, 0, 10).AVG);
         }
 
-        // J53: saving a product's custom fields changes only the fields shown to the person's
+        // Saving a product's custom fields changes only the fields shown to the person's
         // role; the others keep what was stored.
         [Fact]
-        public void J53_SavingCustomFieldsChangesOnlyTheFieldsTheRoleSees()
+        public void SavingCustomFieldsChangesOnlyTheFieldsTheRoleSees()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -761,10 +761,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Large", result.MyWalletProductParams.text_parametre_2);
         }
 
-        // J53: each save of a product makes a new version, numbered in turn, that keeps its own
+        // Each save of a product makes a new version, numbered in turn, that keeps its own
         // custom fields.
         [Fact]
-        public void J53_EachSaveMakesANumberedVersionWithItsOwnCustomFields()
+        public void EachSaveMakesANumberedVersionWithItsOwnCustomFields()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -789,10 +789,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Blue", Assert.Single(service.GetProductById(second.id, person, company).CustomProperties).value);
         }
 
-        // J53: a product saved with a master-list field shows that field's title among its custom
+        // A product saved with a master-list field shows that field's title among its custom
         // properties.
         [Fact]
-        public void J53_SavedProductShowsTheTitleOfItsMasterListField()
+        public void SavedProductShowsTheTitleOfItsMasterListField()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -808,10 +808,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Navy", Assert.Single(service.GetProductById(id, person, company).CustomProperties).value);
         }
 
-        // J53: a product version saved with a master-list field shows that field's title among its
+        // A product version saved with a master-list field shows that field's title among its
         // custom properties.
         [Fact]
-        public void J53_SavedVersionShowsTheTitleOfItsMasterListField()
+        public void SavedVersionShowsTheTitleOfItsMasterListField()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -827,9 +827,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Navy", Assert.Single(service.GetProductById(saved.id, person, company).CustomProperties).value);
         }
 
-        // J53: a price list's target edited on the screen is stored with its new role and type.
+        // A price list's target edited on the screen is stored with its new role and type.
         [Fact]
-        public void J53_EditedPriceListTargetKeepsItsNewRoleAndType()
+        public void EditedPriceListTargetKeepsItsNewRoleAndType()
         {
             var service = new Services.MyWallet.PriceList.PriceListRolesServices(Db, "Npgsql");
             var target = service.UpsertPriceListRole(new POCOs.MyWallet.PriceList.PriceListRoles_Detail { pricelist_header_id = 1, role_id = 3, pricelist_detail_id = 1, IsActive = true }, 5, NewCompany());
@@ -841,10 +841,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4:2", Scalar<string>("select role_id || ':' || pricelist_detail_id from mywallet_pricelists_roles where id = @p0", target.id));
         }
 
-        // J54: a category moved under another parent goes last there, and the siblings it leaves
+        // A category moved under another parent goes last there, and the siblings it leaves
         // close the gap.
         [Fact]
-        public void J54_CategoryMovedUnderAnotherParentGoesLastAndClosesTheGap()
+        public void CategoryMovedUnderAnotherParentGoesLastAndClosesTheGap()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -866,10 +866,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Lemon:0,Rose:1", orders(soaps.id));
         }
 
-        // J54: a category's breadcrumb reads from the root down, also after its parent was moved
+        // A category's breadcrumb reads from the root down, also after its parent was moved
         // under a newer category.
         [Fact]
-        public void J54_BreadcrumbReadsFromTheRootAfterItsParentMoved()
+        public void BreadcrumbReadsFromTheRootAfterItsParentMoved()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -883,10 +883,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Care > Soaps > Olive", service.GetItemCategoryBreadcrumb(olive.id));
         }
 
-        // J51: sharing an article credits its share reward to the member's spendable balance,
+        // Sharing an article credits its share reward to the member's spendable balance,
         // under the article's reward type, on a header that names the share.
         [Fact]
-        public void J51_ArticleShareCreditsItsRewardToTheSpendableBalance()
+        public void ArticleShareCreditsItsRewardToTheSpendableBalance()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -902,11 +902,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Article Share - facebook - " + article, Scalar<string>("select title from mywallet_reward_trans_header where company_id = @p0", company));
         }
 
-        // J57: a static text translated by a company reaches the app in that language with the
+        // A static text translated by a company reaches the app in that language with the
         // company's wording, and in its other languages with the default wording, as another
         // company gets it for every language.
         [Fact]
-        public void J57_CompanyTranslationSentForItsLanguageElseTheDefaultText()
+        public void CompanyTranslationSentForItsLanguageElseTheDefaultText()
         {
             int company = NewCompany();
             string key = "BTN_BUY_" + company;
@@ -927,10 +927,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Buy", untranslated.language_detail.Single(x => x.key == key).value);
         }
 
-        // J57: the static texts grid lists each text of the company once, whatever its
+        // The static texts grid lists each text of the company once, whatever its
         // translations, and not a deleted text.
         [Fact]
-        public void J57_StaticTextsGridListsEachTextOnceButNotDeletedOnes()
+        public void StaticTextsGridListsEachTextOnceButNotDeletedOnes()
         {
             int company = NewCompany();
             var languages = new MobileLanguageService(Db, "Npgsql");
@@ -949,10 +949,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, grid.GetType().GetProperty("TotalRecords").GetValue(grid));
         }
 
-        // J59: the locator lists a company's POIs nearest first, with their distance in km from
+        // The locator lists a company's POIs nearest first, with their distance in km from
         // the caller.
         [Fact]
-        public void J59_LocatorListsPoisNearestFirstWithTheirDistance()
+        public void LocatorListsPoisNearestFirstWithTheirDistance()
         {
             int company = NewCompany();
             var service = new MobileAppPOIService(Db, "Npgsql");
@@ -968,10 +968,10 @@ namespace SELMELIN.Data.Tests
             Assert.InRange(list[2].distance, 295, 310);
         }
 
-        // J56: a member's delivery addresses start as not default, and the one set as default
+        // A member's delivery addresses start as not default, and the one set as default
         // last is the only default.
         [Fact]
-        public void J56_TheAddressSetAsDefaultLastIsTheOnlyDefault()
+        public void TheAddressSetAsDefaultLastIsTheOnlyDefault()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -989,9 +989,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Patras", addresses.Single(a => a.id == home.id).city);
         }
 
-        // J56: an address edited through its save keeps the new street and city.
+        // An address edited through its save keeps the new street and city.
         [Fact]
-        public void J56_AnEditedAddressKeepsTheNewStreetAndCity()
+        public void AnEditedAddressKeepsTheNewStreetAndCity()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -1004,10 +1004,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Athens", address.city);
         }
 
-        // J56: POI price list entries keep their title and price list value when saved and
+        // POI price list entries keep their title and price list value when saved and
         // edited.
         [Fact]
-        public void J56_PoiPriceListEntriesKeepTitleAndPriceListValue()
+        public void PoiPriceListEntriesKeepTitleAndPriceListValue()
         {
             int company = NewCompany();
             WebRequest.SignIn(5, company);
@@ -1023,9 +1023,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Soap:5,Towel:8", Scalar<string>("select string_agg(title || ':' || price_list_value, ',' order by id) from poi_pricelist where company_id = @p0", company));
         }
 
-        // J56: a POI price list title already saved is found as taken.
+        // A POI price list title already saved is found as taken.
         [Fact]
-        public void J56_ATakenPoiPriceListTitleIsFound()
+        public void ATakenPoiPriceListTitleIsFound()
         {
             int company = NewCompany();
             WebRequest.SignIn(5, company);
@@ -1036,9 +1036,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(soap.id, Assert.Single(service.IsExist_List(title)).id);
         }
 
-        // J51: wallet entries are stored with the action they reward, and an edit changes it.
+        // Wallet entries are stored with the action they reward, and an edit changes it.
         [Fact]
-        public void J51_WalletEntriesKeepTheActionTheyReward()
+        public void WalletEntriesKeepTheActionTheyReward()
         {
             int company = NewCompany();
             var service = new MyWalletEntriesService(Db, "Npgsql");
@@ -1052,9 +1052,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("6:5,4:10", Scalar<string>("select string_agg(action_id || ':' || amount, ',' order by id) from mywallet_entries where company_id = @p0", company));
         }
 
-        // J51: a wallet entry is read back with its action, so an edit that loads and saves it keeps the action.
+        // A wallet entry is read back with its action, so an edit that loads and saves it keeps the action.
         [Fact]
-        public void J51_AWalletEntryLoadedAndSavedKeepsItsAction()
+        public void AWalletEntryLoadedAndSavedKeepsItsAction()
         {
             int company = NewCompany();
             var service = new MyWalletEntriesService(Db, "Npgsql");
@@ -1067,9 +1067,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("3:8", Scalar<string>("select action_id || ':' || amount from mywallet_entries where id = @p0", saved.id));
         }
 
-        // J51: a wallet entry's target moved up takes its neighbour's place in the entry's list.
+        // A wallet entry's target moved up takes its neighbour's place in the entry's list.
         [Fact]
-        public void J51_WalletEntryTargetMovedUpTakesItsNeighboursPlace()
+        public void WalletEntryTargetMovedUpTakesItsNeighboursPlace()
         {
             int company = NewCompany();
             var saved = new MyWalletEntriesService(Db, "Npgsql").UpsertMywalletEntries(new MyWalletEntriesDetail { action_id_id = 3, rewardtype_id = 7, amount = 5, reward_valid_from = DateTime.Today, reward_valid_to = DateTime.Today.AddDays(9) }, 5, company);
@@ -1083,11 +1083,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("11,13,12", Scalar<string>("select string_agg(target_id::text, ',' order by order_no) from mywallet_entries_targets where mywallet_entries_id = @p0", saved.id));
         }
 
-        // J51: reward types saved on the rewards screen are listed by its search, for their
+        // Reward types saved on the rewards screen are listed by its search, for their
         // company only, with the dates, weight and image of what was saved, and a title already
         // taken is found whatever its case.
         [Fact]
-        public void J51_SavedRewardTypesAreListedAndATakenTitleIsFound()
+        public void SavedRewardTypesAreListedAndATakenTitleIsFound()
         {
             int company = NewCompany();
             var service = new RewardTypeService(Db, "Npgsql");
@@ -1107,10 +1107,10 @@ namespace SELMELIN.Data.Tests
             Assert.Single(service.IsExist_List("STARS " + company, DateTime.Today, DateTime.Today));
         }
 
-        // J53: products put in the cart get lines of their own, and the cart totals their
+        // Products put in the cart get lines of their own, and the cart totals their
         // redemption prices by reward type, for reward types saved on the rewards screen.
         [Fact]
-        public void J53_CartLinesHaveTheirOwnIdsAndTotalByRewardType()
+        public void CartLinesHaveTheirOwnIdsAndTotalByRewardType()
         {
             int company = NewCompany();
             int person = NewPerson(company);
@@ -1133,10 +1133,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Miles:12", "Stars:30" }, totals.Select(t => t.rewardtype_name + ":" + t.total_qty).ToArray());
         }
 
-        // J54: the category tree shows the item categories saved, each under its parent in
+        // The category tree shows the item categories saved, each under its parent in
         // order, with its counts of child categories and items, and a category shows its image.
         [Fact]
-        public void J54_CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
+        public void CategoryTreeShowsTheSavedCategoriesUnderTheirParents()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -1157,9 +1157,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", service.GetItemCategoryView(company, soaps.id).image);
         }
 
-        // J54: the image stream of an item category is the image saved for it.
+        // The image stream of an item category is the image saved for it.
         [Fact]
-        public void J54_CategoryImageStreamIsTheSavedImage()
+        public void CategoryImageStreamIsTheSavedImage()
         {
             int company = NewCompany();
             var service = new ItemCategoryServices(Db, "Npgsql");
@@ -1171,10 +1171,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, read.ToArray());
         }
 
-        // J53: the image saved for a wallet product category comes back with it in the category
+        // The image saved for a wallet product category comes back with it in the category
         // tree of both product services.
         [Fact]
-        public void J53_WalletProductCategoryTreesShowTheCategorysImage()
+        public void WalletProductCategoryTreesShowTheCategorysImage()
         {
             int company = NewCompany();
             var service = new MyWalletProductCategoryService(Db, "Npgsql");
@@ -1185,10 +1185,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(new SELMELIN.Data.Services.MyWallet.Product.ProductVersion.MyWalletProductCategoryService(Db, "Npgsql").GetProductCategoryTree(company).nodes).image);
         }
 
-        // J55: the cart lists every item put in it, with or without an image, under the cart
+        // The cart lists every item put in it, with or without an image, under the cart
         // line's id, and deleting that line leaves the other.
         [Fact]
-        public void J55_CartListsEveryItemAndDeletesALineByItsId()
+        public void CartListsEveryItemAndDeletesALineByItsId()
         {
             int company = NewCompany();
             int person = NewPerson(company);

@@ -8,8 +8,8 @@ using Xunit;
 
 namespace SELMELIN.Data.Tests
 {
-    // Jobs of part B (company, lists), through the managers as the web site builds them.
-    public class ManagersBTests
+    // The company, its stores, people and lists, through the managers as the web site builds them.
+    public class CompanyTests
     {
         static int NewCompanyID()
         {
@@ -21,7 +21,7 @@ namespace SELMELIN.Data.Tests
             return new LoginInfo { company = companyID, person_id = companyID % 100000 + 1, username = "partb" + companyID, language = "en" };
         }
 
-        // J04: a store area is added, renamed, and read back for its company.
+        // A store area is added, renamed, and read back for its company.
         [Fact]
         public void CompanyManager_AddsUpdatesAndReadsStoreArea()
         {
@@ -43,10 +43,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(companyID, area.company_id);
         }
 
-        // J04: each company's financial info is stored under the company's id and read back for it; a second save
+        // Each company's financial info is stored under the company's id and read back for it; a second save
         // changes the company's row in place.
         [Fact]
-        public void J04_CompanyFinancialInfoIsKeptUnderTheCompanysId()
+        public void CompanyFinancialInfoIsKeptUnderTheCompanysId()
         {
             var companies = new[] { new company { company_id = NewCompanyID(), name = "Alpha" }, new company { company_id = NewCompanyID(), name = "Beta" } };
             using (var db = new ApplicationDbContext())
@@ -66,9 +66,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1990, manager.getCompanyFinancialInfoByID(companies[1].company_id).year_founded);
         }
 
-        // J04: a certification the company had is taken off its settings, and the save removes it.
+        // A certification the company had is taken off its settings, and the save removes it.
         [Fact]
-        public void J04_CompanySettingsSaveRemovesACertification()
+        public void CompanySettingsSaveRemovesACertification()
         {
             var c = new company { company_id = NewCompanyID(), name = "Gamma" };
             using (var db = new ApplicationDbContext())
@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(new[] { 8 }, db.company_certification.Where(cc => cc.company_id == c.company_id).Select(cc => cc.certification_id).ToArray());
         }
 
-        // J09: the expense category pick-list shows the company's active categories only.
+        // The expense category pick-list shows the company's active categories only.
         [Fact]
         public void ListManager_ExpenseCategoriesOfTheCompanyActiveOnly()
         {
@@ -104,9 +104,9 @@ namespace SELMELIN.Data.Tests
             Assert.True(item.id > 0);
         }
 
-        // J09: the SPIF category pick-list shows the company's categories, in code order, less the deleted ones.
+        // The SPIF category pick-list shows the company's categories, in code order, less the deleted ones.
         [Fact]
-        public void J09_SpifCategoriesOfTheCompanyNotDeleted()
+        public void SpifCategoriesOfTheCompanyNotDeleted()
         {
             int companyID = NewCompanyID();
             var spif = new SELMELIN.Data.Services.SPIFService(System.Configuration.ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString, "Npgsql", new ApplicationDbContext());
@@ -121,9 +121,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Awards", "Bonus" }, list.Select(c => c.text));
         }
 
-        // J09: the task screens' department pick-list shows the company's departments only.
+        // The task screens' department pick-list shows the company's departments only.
         [Fact]
-        public void J09_TaskDepartmentsOfTheCompanyOnly()
+        public void TaskDepartmentsOfTheCompanyOnly()
         {
             int companyID = NewCompanyID();
             using (var db = new ApplicationDbContext())
@@ -134,9 +134,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "SAL Sales" }, list.Select(d => d.code + " " + d.description));
         }
 
-        // J09: the question template category pick-list shows the company's categories by name.
+        // The question template category pick-list shows the company's categories by name.
         [Fact]
-        public void J09_QuestionTemplateCategoriesOfTheCompanyByName()
+        public void QuestionTemplateCategoriesOfTheCompanyByName()
         {
             int companyID = NewCompanyID();
             using (var db = new ApplicationDbContext())
@@ -147,9 +147,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Hygiene", "Stock" }, list.Select(c => c.description));
         }
 
-        // J09: the question type, relation type and subtype lists name each entry in the caller's language, else in English.
+        // The question type, relation type and subtype lists name each entry in the caller's language, else in English.
         [Fact]
-        public void J09_QuestionTypesAndSubtypesNamedInTheCallersLanguage()
+        public void QuestionTypesAndSubtypesNamedInTheCallersLanguage()
         {
             int rated = NewCompanyID(), plain = rated + 1;
             using (var db = new ApplicationDbContext())
@@ -165,10 +165,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Αστέρια", "Bar" }, names(lists.QuestionnaireQuestionSubtypes("el")));
         }
 
-        // J09: the questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
+        // The questionnaire and scorecard folder lists give the folders their grids filter by, in their order,
         // named in English, and in English too for a language that has no names of its own.
         [Fact]
-        public void J09_QuestionnaireAndScorecardFoldersFallBackToEnglish()
+        public void QuestionnaireAndScorecardFoldersFallBackToEnglish()
         {
             var lists = new listManager(new ApplicationDbContext());
             foreach (string language in new[] { "en", "xx" })
@@ -178,7 +178,7 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J04 + J09: a store group renamed through CompanyManager shows under its new name, as a
+        // A store group renamed through CompanyManager shows under its new name, as a
         // group ("d_" id), in the company's store pick-list; another company's login cannot rename it.
         [Fact]
         public void StoreGroupRenamedShowsInCompanyStoresList()
@@ -200,10 +200,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Coast and islands", item.description);
         }
 
-        // J04: a store in two groups is found by each group, and a store in two areas has its hours listed by the hours
+        // A store in two groups is found by each group, and a store in two areas has its hours listed by the hours
         // grid and its export under each area, through the one area filter the two share.
         [Fact]
-        public void J04_StoreInTwoGroupsOrAreasIsFoundByEach()
+        public void StoreInTwoGroupsOrAreasIsFoundByEach()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID);
@@ -234,10 +234,10 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J04: a person sees a group's stores only where they are one of the person's stores; with none in common the
+        // A person sees a group's stores only where they are one of the person's stores; with none in common the
         // group shows no store, not every store of the company.
         [Fact]
-        public void J04_GroupWithNoneOfThePersonsStoresShowsNoStore()
+        public void GroupWithNoneOfThePersonsStoresShowsNoStore()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID);
@@ -251,9 +251,9 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(manager.GetStoresByGroupID(group, companyID, login.person_id));
         }
 
-        // J04: a user's stores are listed by his username, each with its id and name.
+        // A user's stores are listed by his username, each with its id and name.
         [Fact]
-        public void J04_StoresOfAUserListedByUsername()
+        public void StoresOfAUserListedByUsername()
         {
             int companyID = NewCompanyID();
             int person = NewCompanyUser(companyID, "s" + companyID, 2, 1), store;
@@ -269,9 +269,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(store + " Harbour", item.id + " " + item.description);
         }
 
-        // J04: adding the company's stores to a user keeps the role of a store the user already holds.
+        // Adding the company's stores to a user keeps the role of a store the user already holds.
         [Fact]
-        public void J04_AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
+        public void AddingStoresToAUserKeepsTheRoleOfAStoreAlreadyHeld()
         {
             int companyID = NewCompanyID();
             var login = Login(companyID);
@@ -285,7 +285,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, manager.getCompanyStoreUsersByUserID(login.person_id).Single(u => u.store_id == has).role_id);
         }
 
-        // J05: a person's role in a company is set through the EF path and read back through SQL.
+        // A person's role in a company is set through the EF path and read back through SQL.
         [Fact]
         public void PersonManager_SetsAndReadsPersonCompanyRole()
         {
@@ -301,11 +301,11 @@ namespace SELMELIN.Data.Tests
             Assert.Single(new ApplicationDbContext().person_company_role.Where(r => r.person_id == personID && r.company_id == companyID).ToList());
         }
 
-        // J05: a store whose profile the code made and which never uploaded a background reads its company's, a company
+        // A store whose profile the code made and which never uploaded a background reads its company's, a company
         // that never set one reads the default file; a team's background saved is read back with its bytes (the
         // thumbnail, outside the store site), and once deleted the company's takes its place again.
         [Fact]
-        public void J05_TeamBackgroundSavedIsReadBackAndOnceDeletedTheCompanysTakesItsPlace()
+        public void TeamBackgroundSavedIsReadBackAndOnceDeletedTheCompanysTakesItsPlace()
         {
             int companyID = NewCompanyID();
             int storeID = new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, "S" + companyID).Single();
@@ -332,9 +332,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(company, read(manager.GetTeamBackground(storeID.ToString())));
         }
 
-        // J05: deleting one store's background leaves the other stores of the company theirs.
+        // Deleting one store's background leaves the other stores of the company theirs.
         [Fact]
-        public void J05_DeletingOneStoresBackgroundKeepsTheOtherStores()
+        public void DeletingOneStoresBackgroundKeepsTheOtherStores()
         {
             int companyID = NewCompanyID();
             var db = new ApplicationDbContext();
@@ -353,9 +353,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 0, png.Length }, stores.Select(s => db.Database.SqlQuery<int>("select length(image_background) from company_store_profile where store_id = @p0", s).Single()));
         }
 
-        // J05: a PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
+        // A PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
         [Fact]
-        public void J05_PinChangeWithAWrongOldPinFails()
+        public void PinChangeWithAWrongOldPinFails()
         {
             var person = new person { first_name = "F", last_name = "L", username = "pin" + NewCompanyID(), pin_code = "1234" };
             using (var db = new ApplicationDbContext())
@@ -372,10 +372,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("5555", new ApplicationDbContext().person.Find(person.person_id).pin_code);
         }
 
-        // J05: a user import entry without a company fails, without throwing, and leaves no login account holding
+        // A user import entry without a company fails, without throwing, and leaves no login account holding
         // the username.
         [Fact]
-        public void J05_ImportEntryWithoutCompanyFailsAndLeavesNoLoginAccount()
+        public void ImportEntryWithoutCompanyFailsAndLeavesNoLoginAccount()
         {
             var entry = new SELMELIN.POCOs.Profile.ImportUsersEntry { first_name = "Ann", last_name = "Nocompany" + NewCompanyID(), employee_code = "E1", pwd_gen_method = "random" };
             string message = "";
@@ -387,10 +387,10 @@ namespace SELMELIN.Data.Tests
             Assert.Null(new ApplicationUserManager(new Microsoft.AspNet.Identity.EntityFramework.UserStore<ApplicationUser>(new ApplicationDbContext())).FindByName(entry.username));
         }
 
-        // J05: the users grid of a company lists its users whose username holds the filter's text, each with the role
+        // The users grid of a company lists its users whose username holds the filter's text, each with the role
         // of that company and the user type of its permissions; a user of another company or of another name is not listed.
         [Fact]
-        public void J05_UsersGridListsTheCompanysUsersByUsernameWithRoleAndUserType()
+        public void UsersGridListsTheCompanysUsersByUsernameWithRoleAndUserType()
         {
             int companyID = NewCompanyID();
             string tag = "u" + companyID;
@@ -412,10 +412,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(2, (int)grid.GetType().GetProperty("count").GetValue(grid));
         }
 
-        // J05: a user deactivated in the company (PersonManager.UpdatePerson writes it to his permissions there) is listed
+        // A user deactivated in the company (PersonManager.UpdatePerson writes it to his permissions there) is listed
         // as inactive, and the grid's activity filter tells him from an active one.
         [Fact]
-        public void J05_UsersGridListsAUserDeactivatedInTheCompanyAsInactive()
+        public void UsersGridListsAUserDeactivatedInTheCompanyAsInactive()
         {
             int companyID = NewCompanyID();
             string tag = "d" + companyID;
@@ -434,9 +434,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { tag + "a True" }, grid("1").Select(u => u.username + " " + u.active));
         }
 
-        // J05: the users grid describes a user's type and licence type in the caller's language, else in English.
+        // The users grid describes a user's type and licence type in the caller's language, else in English.
         [Fact]
-        public void J05_UsersGridDescribesTheTypesInTheCallersLanguage()
+        public void UsersGridDescribesTheTypesInTheCallersLanguage()
         {
             int companyID = NewCompanyID();
             int userType, licenseType;
@@ -457,10 +457,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Διευθυντής Full licence", user.user_type_description + " " + user.license_type_description);
         }
 
-        // J05: the people a task can be given to in a store, picked by role and tag pairs alone, are the store's
+        // The people a task can be given to in a store, picked by role and tag pairs alone, are the store's
         // holders of a pair; a holder of another role or of another store is not listed.
         [Fact]
-        public void J05_StoreUsersPickedByRoleAndTagAreTheStoresHoldersOfThePair()
+        public void StoreUsersPickedByRoleAndTagAreTheStoresHoldersOfThePair()
         {
             int companyID = NewCompanyID(), tagID = companyID % 100000000;
             int ann = NewCompanyUser(companyID, "a" + companyID, 2, 1), bob = NewCompanyUser(companyID, "b" + companyID, 2, 1), cat = NewCompanyUser(companyID, "c" + companyID, 2, 1);
@@ -477,10 +477,10 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J05: a user of the company added again as an existing person, found by email, keeps his membership and takes
+        // A user of the company added again as an existing person, found by email, keeps his membership and takes
         // the new user type.
         [Fact]
-        public void J05_CompanyUserAddedAgainByEmailTakesTheNewUserType()
+        public void CompanyUserAddedAgainByEmailTakesTheNewUserType()
         {
             int companyID = NewCompanyID();
             int personID = NewCompanyUser(companyID, "e" + companyID, 2, 1);
@@ -508,10 +508,10 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J05: a role excluded from the bridge holds back the queued user imports of the people who hold that role in
+        // A role excluded from the bridge holds back the queued user imports of the people who hold that role in
         // the company, and not those of another role's holder.
         [Fact]
-        public void J05_RoleExclusionHoldsBackTheQueuedImportsOfTheRolesHolders()
+        public void RoleExclusionHoldsBackTheQueuedImportsOfTheRolesHolders()
         {
             int companyID = NewCompanyID(), roleID = companyID % 100000000;
             var manager = new PersonManager(new ApplicationDbContext());

@@ -20,10 +20,10 @@ using Xunit;
 namespace SELMELIN.Data.Tests
 {
     /// <summary>
-    /// Jobs whose entry classes are part A's classes (managers, helpers and repositories outside Services/ and
-    /// Repositories/), called as the web site calls them.
+    /// The managers, helpers and repositories outside Services/ and
+    /// Repositories/, called as the web site calls them.
     /// </summary>
-    public class FoundationJobsTests
+    public class ManagersTests
     {
         private static readonly Random rnd = new Random();
         // Read once, before the code under test runs: under Mono a later read here found only the machine-level strings.
@@ -50,9 +50,9 @@ namespace SELMELIN.Data.Tests
             return ApplicationUserManager.Create(new IdentityFactoryOptions<ApplicationUserManager>(), new OwinContext(env));
         }
 
-        // J01: an account is created, its password reset by an admin and changed by the user; a new request sees the last one.
+        // An account is created, its password reset by an admin and changed by the user; a new request sees the last one.
         [Fact]
-        public void J01_AccountCreatedResetAndChangedThroughUserManager()
+        public void AccountCreatedResetAndChangedThroughUserManager()
         {
             var user = new ApplicationUser { UserName = NewName("u"), Email = NewName("m") + "@example.com" };
             IdentityResult created = NewUserManager().Create(user, "Start#123");
@@ -72,10 +72,10 @@ namespace SELMELIN.Data.Tests
             Assert.False(next.CheckPasswordAgainstUser(stored, "Reset#456"));
         }
 
-        // J01: the manager's rules: a weak password and a user name with symbols are refused; an old Membership
+        // The manager's rules: a weak password and a user name with symbols are refused; an old Membership
         // password (encrypted under the lower-cased user name, "cipher|name|format") is still accepted.
         [Fact]
-        public void J01_PasswordRulesAndLegacyMembershipHash()
+        public void PasswordRulesAndLegacyMembershipHash()
         {
             ApplicationUserManager manager = NewUserManager();
             IdentityResult weak = manager.Create(new ApplicationUser { UserName = NewName("w") }, "abcdef");
@@ -101,9 +101,9 @@ namespace SELMELIN.Data.Tests
             Assert.False(PasswordHelpers.PasswordIsValid(null));
         }
 
-        // J01: an invitation is posted to the mail service's messages endpoint, to every recipient.
+        // An invitation is posted to the mail service's messages endpoint, to every recipient.
         [Fact]
-        public void J01_InvitationPostedToEveryRecipient()
+        public void InvitationPostedToEveryRecipient()
         {
             string posted = null, path = null, auth = null;
             using (var listener = new System.Net.HttpListener())
@@ -132,10 +132,10 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("html=<b>welcome</b>", posted);
         }
 
-        // J39: translations entered for a page come back for its code and language, whatever their case; an
+        // Translations entered for a page come back for its code and language, whatever their case; an
         // inactive page gives none.
         [Fact]
-        public void J39_PageTranslationsReadByPageCodeAndLanguage()
+        public void PageTranslationsReadByPageCodeAndLanguage()
         {
             string code = NewName("Page");
             string inactiveCode = NewName("Page");
@@ -166,9 +166,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, manager.GetWebPageTranslationKeysCount(inactiveCode));
         }
 
-        // J39: the active menu headers, sub-menus and a menu's tabs come back in menu order.
+        // The active menu headers, sub-menus and a menu's tabs come back in menu order.
         [Fact]
-        public void J39_MenuHeadersSubMenusAndTabsInOrder()
+        public void MenuHeadersSubMenusAndTabsInOrder()
         {
             string code = NewName("menu'");
             int header = Scalar<int>("insert into sys_menu_items (parent_id, active, menu_order, name, submenu_code, tabs) values (0, true, 1, @p0, @p1, true) returning id", "Orders", code);
@@ -187,9 +187,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Early", "Late" }, menus.getTabSubMenus(code).Select(m => m.name).ToArray());
         }
 
-        // J39: a menu code holding braces finds its tab and the tab's sub-menu.
+        // A menu code holding braces finds its tab and the tab's sub-menu.
         [Fact]
-        public void J39_MenuCodeWithBracesFindsItsTabsAndSubMenus()
+        public void MenuCodeWithBracesFindsItsTabsAndSubMenus()
         {
             string code = NewName("menu{0}");
             int tab = Scalar<int>("insert into sys_submenu_items (parent_id, submenu_code, active, menu_order, name) values (0, @p0, true, 1, 'Lists') returning id", code);
@@ -201,9 +201,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Early", menus.getTabSubMenus(code).Single().name);
         }
 
-        // J13: the search box offers the company's earlier requested products first, else its catalogue.
+        // The search box offers the company's earlier requested products first, else its catalogue.
         [Fact]
-        public void J13_AutocompleteFromRequestHistoryElseCatalogue()
+        public void AutocompleteFromRequestHistoryElseCatalogue()
         {
             int company = NewId();
             using (var db = new ApplicationDbContext())
@@ -230,10 +230,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Tools", (string)categories.Single().GetType().GetProperty("label").GetValue(categories.Single()));
         }
 
-        // J13: the company product search finds the signed-in user's company's products under their categories, a page
+        // The company product search finds the signed-in user's company's products under their categories, a page
         // at a time; another company's product of the same name is not found.
         [Fact]
-        public void J13_CompanyProductSearchFindsTheUsersCompanyProductsWithTheirCategory()
+        public void CompanyProductSearchFindsTheUsersCompanyProductsWithTheirCategory()
         {
             int company = NewId();
             string username = NewName("buyer") + "@example.com";
@@ -262,9 +262,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("W2", Assert.Single((List<GenericProduct>)page.GetType().GetProperty("ProductList").GetValue(page)).product_code);
         }
 
-        // J41: a comment on a wall post is listed under the post, then left out once marked deleted.
+        // A comment on a wall post is listed under the post, then left out once marked deleted.
         [Fact]
-        public void J41_WallPostCommentListedUntilDeleted()
+        public void WallPostCommentListedUntilDeleted()
         {
             int company = NewId();
             int post = NewId();
@@ -285,10 +285,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, view.GetTotalCount("wall_post_id = " + post));
         }
 
-        // J42: a receipt's target address is changed, the receipt queued again for sending (both are listed in the
+        // A receipt's target address is changed, the receipt queued again for sending (both are listed in the
         // receipt search, the new one as pending), and an e-mail template added, changed and read back.
         [Fact]
-        public void J42_ReceiptReaddressedQueuedAndTemplateKept()
+        public void ReceiptReaddressedQueuedAndTemplateKept()
         {
             int company = NewId();
             int receipt = Scalar<int>("insert into e_receipt (e_receipt_doc_num, e_receipt_email, e_receipt_pdf_location, e_receipt_status, e_receipt_customer_code) values (@p0, 'a@example.com', 'r.pdf', '1', 'C1') returning e_receipt_id", NewId());
@@ -322,10 +322,10 @@ namespace SELMELIN.Data.Tests
             }
         }
 
-        // J45: a role's report link is built from the configuration file (a role without one gets the default
+        // A role's report link is built from the configuration file (a role without one gets the default
         // report), and a user's Targit name is looked up.
         [Fact]
-        public void J45_ReportLinkPerRoleAndTargitUserName()
+        public void ReportLinkPerRoleAndTargitUserName()
         {
             string conf = Path.Combine(Path.GetTempPath(), NewName("targit") + ".json");
             File.WriteAllText(conf, @"{ ""touchserver_url"": ""https://bi.example.com/"",
@@ -346,20 +346,20 @@ namespace SELMELIN.Data.Tests
             Assert.Null(service.GetTargitUsernaneBySelmelinUsername("nobody'" + plain));
         }
 
-        // J35: an error is logged (quotes and all) to the error bucket, a daemon message and a data-transfer run are
+        // An error is logged (quotes and all) to the error bucket, a daemon message and a data-transfer run are
         // stored and an API request appended to its log.
         [Fact]
-        public void J35_ErrorsDaemonMessagesAndRequestsAreLogged()
+        public void ErrorsDaemonMessagesAndRequestsAreLogged()
         {
             string text = "can't reach " + Guid.NewGuid();
-            ErrorHandler.ErrorLog(text, "Tests:Foundation:J35", "it's extra");
+            ErrorHandler.ErrorLog(text, "Tests:Managers", "it's extra");
             var logs = new LogManager();
             LogDaemonServiceMessage daemon = logs.LogDaemonServiceMessage(new LogDaemonServiceMessage { type = 1, type_descr = "info", module = 2, module_descr = "sync", message_brief = text, message_details = "d", create_date = DateTime.Now, version = "1.0" });
             LogDataTransferExecution transfer = logs.LogDataTransferExecution(new LogDataTransferExecution { type = 2, type_descr = "run", message_brief = text, create_date = DateTime.Now, version = "1.0" });
             var requests = new LogRequestRepository(Db, "Npgsql", "Id");
             LogRequest request = requests.Insert(new LogRequest { Type = "POST", Title = text, RequestMethod = "orders", JsonObject = "{}", Extras = "", CreatedOn = DateTime.Now });
 
-            Assert.Equal("it's extra", Scalar<string>("select error_extras from log_error_bucket where error_text = @p0 and error_provider = 'Tests:Foundation:J35'", text));
+            Assert.Equal("it's extra", Scalar<string>("select error_extras from log_error_bucket where error_text = @p0 and error_provider = 'Tests:Managers'", text));
             Assert.True(daemon.log_id > 0);
             Assert.Equal(text, Scalar<string>("select message_brief from log_daemon_service where log_id = @p0", daemon.log_id));
             Assert.True(transfer.log_id > 0);
@@ -367,9 +367,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(text, requests.GetData("Id = " + request.Id).Single().Title);
         }
 
-        // J22: a company schedule is saved, listed for its company only, changed and deleted.
+        // A company schedule is saved, listed for its company only, changed and deleted.
         [Fact]
-        public void J22_CompanyScheduleSavedListedChangedAndDeleted()
+        public void CompanyScheduleSavedListedChangedAndDeleted()
         {
             int company = NewId();
             var manager = new CompanyScheduleManager();
@@ -391,9 +391,9 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetCompanySchedule(saved.schedule_id));
         }
 
-        // J22: calendar events are stored for the signed-in user with their all-day flag.
+        // Calendar events are stored for the signed-in user with their all-day flag.
         [Fact]
-        public void J22_CalendarEventsStoredWithTheirAllDayFlag()
+        public void CalendarEventsStoredWithTheirAllDayFlag()
         {
             int person = NewId(), company = NewId();
             string username = NewName("cal");
@@ -408,10 +408,10 @@ namespace SELMELIN.Data.Tests
             Assert.False(Scalar<bool>("select \"allDay\" from datetime_schedules where schedule_id = @p0 and person_id = @p1", meeting.schedule_id, person));
         }
 
-        // J22: a weekly schedule's task runs on the chosen days with its random delay and repetition, and
+        // A weekly schedule's task runs on the chosen days with its random delay and repetition, and
         // saving it again keeps one executor action beside an action added to the task.
         [Fact]
-        public void J22_WeeklyScheduleTaskOnChosenDaysWithOneExecutorAction()
+        public void WeeklyScheduleTaskOnChosenDaysWithOneExecutorAction()
         {
             var manager = new schedulerManager(new ApplicationDbContext());
             var schedule = new Schedule
@@ -435,9 +435,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "report.exe", "executor.exe" }, task.Definition.Actions.Cast<Microsoft.Win32.TaskScheduler.ExecAction>().Select(a => a.Path));
         }
 
-        // J22: a schedule without a title is refused with the title's message and not stored; one with a title is stored.
+        // A schedule without a title is refused with the title's message and not stored; one with a title is stored.
         [Fact]
-        public void J22_ScheduleWithoutTitleRefusedAndNotStored()
+        public void ScheduleWithoutTitleRefusedAndNotStored()
         {
             int company = NewId();
             string description = NewName("sched");
@@ -452,9 +452,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Nightly", Scalar<string>("select title from schedule where description = @p0", description));
         }
 
-        // J38: datasource entities are added and renamed in one batch call, read back, and deleted.
+        // Datasource entities are added and renamed in one batch call, read back, and deleted.
         [Fact]
-        public void J38_DatasourceEntitiesAddedRenamedAndDeleted()
+        public void DatasourceEntitiesAddedRenamedAndDeleted()
         {
             var user = new LoginInfo { company = NewId() };
             var manager = new DatasourceEntityManager();
@@ -474,10 +474,10 @@ namespace SELMELIN.Data.Tests
             Assert.Null(manager.GetDatasourceEntity(added[1].entity_id, user));
         }
 
-        // J38: a row with an empty field is added to a datasource's table; then a field is renamed and given a
+        // A row with an empty field is added to a datasource's table; then a field is renamed and given a
         // default in one save, and the datasource keeps its rows under the new name.
         [Fact]
-        public void J38_DatasourceFieldRenamedWithDefaultKeepsItsRows()
+        public void DatasourceFieldRenamedWithDefaultKeepsItsRows()
         {
             var manager = new DatasourceManager();
             var fields = new List<DatasourceDetails> { new DatasourceDetails { field_name = "city", fieldtype_id = DatasourceFieldType.Varchar, nullable = true }, new DatasourceDetails { field_name = "zip", fieldtype_id = DatasourceFieldType.Varchar, nullable = true } };
@@ -493,10 +493,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Porto", Scalar<string>("select town from " + table));
         }
 
-        // J47: the SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
+        // The SMTP test drops the test mail into a pickup folder and reports a bad address as a message;
         // a store QR code is deleted, and an unknown one reports false.
         [Fact]
-        public void J47_SmtpTestAndQrCodeDeletion()
+        public void SmtpTestAndQrCodeDeletion()
         {
             string folder = Path.Combine(Path.GetTempPath(), NewName("pickup"));
             Directory.CreateDirectory(folder);
@@ -516,10 +516,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0L, Scalar<long>("select count(*) from sys_store_info where store_info_id = @p0", store));
         }
 
-        // J65: the static data layer stores each new notification under a key of its own and changes a stored one in
+        // The static data layer stores each new notification under a key of its own and changes a stored one in
         // place, read back with its time of day.
         [Fact]
-        public void J65_DataManagerInsertsNewRowsAndUpdatesStoredOnes()
+        public void DataManagerInsertsNewRowsAndUpdatesStoredOnes()
         {
             int person = NewId();
             WebRequest.SignIn(person, NewId());
@@ -537,9 +537,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(first.lasttime.ToString("HH:mm:ss"), stored.lasttime.ToString("HH:mm:ss"));
         }
 
-        // J65: an entity's times of day come back from its JSON: the converter's own, and a time string with ticks.
+        // An entity's times of day come back from its JSON: the converter's own, and a time string with ticks.
         [Fact]
-        public void J65_EntityTimesOfDayComeBackFromItsJson()
+        public void EntityTimesOfDayComeBackFromItsJson()
         {
             var entity = new SelmelinBaseEntity { create_time = new TimeSpan(0, 18, 30, 15, 250) };
 
@@ -550,10 +550,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new TimeSpan(0, 8, 30, 15, 500), posted.last_time);
         }
 
-        // J65: an entity is validated with the rules of the validation asked for: a hint is required on save,
+        // An entity is validated with the rules of the validation asked for: a hint is required on save,
         // the end date (a rule of every validation) on save and on every change.
         [Fact]
-        public void J65_EntityValidatedByTheRulesOfTheValidationType()
+        public void EntityValidatedByTheRulesOfTheValidationType()
         {
             var rule = new TargetHintRule { date_from = DateTime.Today, date_to = DateTime.Today.AddDays(-1) };
 
@@ -573,10 +573,10 @@ namespace SELMELIN.Data.Tests
             Assert.True(good.IsValid);
         }
 
-        // J65: a scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
+        // A scorecard is checked as a whole: on publish it needs user or store targets, KPIs and categories, and
         // the header carries the scorecard's messages; on publish and on change its period codes must differ.
         [Fact]
-        public void J65_ScorecardValidatedWithItsListsAndHeader()
+        public void ScorecardValidatedWithItsListsAndHeader()
         {
             Func<string, ScorecardPeriod> period = code => new ScorecardPeriod { code = code, date_from = DateTime.Today, date_to = DateTime.Today.AddDays(30) };
             var header = new Scorecard { title = "Q1", target_stores = "", targetList = new List<string>(), target_storesList = new List<string>() };
