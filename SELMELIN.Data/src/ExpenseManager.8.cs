@@ -223,7 +223,7 @@ namespace SELMELIN.Data
                         // The expense moves to Requested and its folder follows the status before
                         // the limit checks, so an expense that needs approval stays Requested.
                         DB_Expense.status = (int)ExpenseEnums.States.Requested;
-                        DB_Expense.folder = (int)this.getExpenseFolderFromStatus(DB_Expense.status);
+                        DB_Expense.folder = this.getExpenseFolderFromStatus(DB_Expense.status);
                         db.SaveChanges();
 
 
@@ -259,7 +259,7 @@ namespace SELMELIN.Data
                             // its matching folder, and the records are written with reason
                             // "notrequired" so the header shows no approval is needed.
                             DB_Expense.status = (int)ExpenseEnums.States.Not_Approved;
-                            DB_Expense.folder = (int)this.getExpenseFolderFromStatus(DB_Expense.status);
+                            DB_Expense.folder = this.getExpenseFolderFromStatus(DB_Expense.status);
                             db.SaveChanges();
 
 
@@ -401,7 +401,7 @@ namespace SELMELIN.Data
                 {
                     approval.status = Response.response ? (int)ExpenseEnums.ApprovalStatuses.Approved : (int)ExpenseEnums.ApprovalStatuses.Rejected;
                     DB_Expense.status = Response.response ? (int)expenseStatus.Approved : (int)expenseStatus.Cancelled;
-                    DB_Expense.folder = (int)this.getExpenseFolderFromStatus(DB_Expense.status);
+                    DB_Expense.folder = this.getExpenseFolderFromStatus(DB_Expense.status);
                 }
                 db.SaveChanges();
 
