@@ -38,7 +38,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute s = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    List<Oiler> exist = s.Select<Oiler>(extender.GetExtender<Oiler>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
+                    List<Oiler> exist = s.Select<Oiler>(extender.GetExtender<Oiler>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
                     if (exist.Count == 0 ||  (exist.Count == 1 && OilerEntry.oiler_id == exist[0].oiler_id))
                     {
                         OilerEntry.last_time = DateTime.Now.TimeOfDay;
@@ -102,7 +102,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute s = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    RalreTroRuleArchive exist = s.Select<RalreTroRuleArchive>(extender.GetExtender<RalreTroRuleArchive>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
+                    RalreTroRuleArchive exist = s.Select<RalreTroRuleArchive>(extender.GetExtender<RalreTroRuleArchive>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
 
                     if (exist != null)
                         return false;
@@ -165,11 +165,11 @@ namespace SELMELIN.Data
 
                 using (SQLExecute s = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    List<RalreTroParam> exist = s.Select<RalreTroParam>(extender1.GetExtender<RalreTroParam>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
+                    List<RalreTroParam> exist = s.Select<RalreTroParam>(extender1.GetExtender<RalreTroParam>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
 
                     if (exist.Count == 0 || (exist.Count == 1 && ParamEntry.param_id == exist[0].param_id))
                     {
-                        List<RalreTroParam> ruleExist = s.Select<RalreTroParam>(extender2.GetExtender<RalreTroParam>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
+                        List<RalreTroParam> ruleExist = s.Select<RalreTroParam>(extender2.GetExtender<RalreTroParam>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
 
                         if (ruleExist.Count == 0 || (ruleExist.Count > 0 && ruleExist[0].param_id == ParamEntry.param_id))
                         {
@@ -215,7 +215,7 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute s = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    List<RalreTroRuleArchive> exist = s.Select<RalreTroRuleArchive>(extender.GetExtender<RalreTroRuleArchive>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
+                    List<RalreTroRuleArchive> exist = s.Select<RalreTroRuleArchive>(extender.GetExtender<RalreTroRuleArchive>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), false);
                     if (exist == null || exist.Count == 0)
                     {
                         extender.filter = new List<FilterNode> {
@@ -223,7 +223,7 @@ namespace SELMELIN.Data
 							new FilterNode {key = "company_id", mark = "equals", value = CurrentProfile.LoginUser.company.ToString()}
 						};
 
-						RalreTroParam selectedParam = s.Select<RalreTroParam>(extender.GetExtender<RalreTroParam>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
+						RalreTroParam selectedParam = s.Select<RalreTroParam>(extender.GetExtender<RalreTroParam>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
                         s.Insert<RalreTroParam_Hist>(new RalreTroParam_Hist
 						{
 							action_type = "delete",
@@ -286,7 +286,7 @@ namespace SELMELIN.Data
                 {
                     using (SQLExecute s = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
-                        return s.Select<RalreTroParam>(extender.GetExtender<RalreTroParam>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
+                        return s.Select<RalreTroParam>(extender.GetExtender<RalreTroParam>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
                     }
                 }
                 else
@@ -342,7 +342,7 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute s = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    RalreTroDailyPlatts plattExist = s.Select<RalreTroDailyPlatts>(extender.GetExtender<RalreTroDailyPlatts>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
+                    RalreTroDailyPlatts plattExist = s.Select<RalreTroDailyPlatts>(extender.GetExtender<RalreTroDailyPlatts>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
                     if (plattExist != null && plattExist.platts_id != plattValues.platts_id)
                     {
                         return false; // nothing added;
@@ -366,7 +366,7 @@ namespace SELMELIN.Data
                             new FilterNode {key = "reference_date", mark = "equals", value = plattValues.platt_date.ToString()}
                         };
                        
-                        FixingRate fixingRate =  s.Select<FixingRate>(extender.GetExtender<FixingRate>((Binarytree.Data.Enums.dbType)SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
+                        FixingRate fixingRate =  s.Select<FixingRate>(extender.GetExtender<FixingRate>(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().DatabaseType), true);
                         plattExist = new RalreTroDailyPlatts();
                         plattExist.company_id = CurrentProfile.LoginUser.company;
                         plattExist.create_date = DateTime.Now;
