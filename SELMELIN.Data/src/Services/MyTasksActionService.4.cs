@@ -264,8 +264,8 @@ namespace SELMELIN.Data.Services
             var result = new POCOs.Tasks.VisitLogSum();
             // The targets are counted once per store, using the first row for each store_id,
             // because every visit row carries the store's target.
-            result.sum_visit_target = (decimal)VisitLogData.DistinctBy(s => s.store_id).Select(x => x.visit_target).Sum();
-            result.sum_actual_visit_target = (decimal)VisitLogData.DistinctBy(s => s.store_id).Select(x => x.actual_visit_target).Sum();
+            result.sum_visit_target = VisitLogData.DistinctBy(s => s.store_id).Select(x => x.visit_target).Sum();
+            result.sum_actual_visit_target = VisitLogData.DistinctBy(s => s.store_id).Select(x => x.actual_visit_target).Sum();
             
             // The result is rounded to 2 decimals, for example 7 / 9 * 100 gives "77.78%". A total
             // target of zero leaves it empty.

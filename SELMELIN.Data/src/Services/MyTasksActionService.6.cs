@@ -35,19 +35,19 @@ namespace SELMELIN.Data.Services
             {
                 if (action.start_date.Year != action.due_date.Year)
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString() + "-" + (string)action.due_date.Day.ToString() + "/" + (string)action.due_date.Month.ToString() + "/" + (string)action.due_date.Year.ToString();
+                    result = result + "," + action.start_date.Day.ToString() + "-" + action.due_date.Day.ToString() + "/" + action.due_date.Month.ToString() + "/" + action.due_date.Year.ToString();
                 }
                 else if (action.start_date.Month != action.due_date.Month)
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString() + "-" + (string)action.due_date.Day.ToString() + "/" + (string)action.due_date.Month.ToString();
+                    result = result + "," + action.start_date.Day.ToString() + "-" + action.due_date.Day.ToString() + "/" + action.due_date.Month.ToString();
                 }
                 else if (action.start_date.Day != action.due_date.Day)
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString() + "-" + (string)action.due_date.Day.ToString();
+                    result = result + "," + action.start_date.Day.ToString() + "-" + action.due_date.Day.ToString();
                 }
                 else
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString();
+                    result = result + "," + action.start_date.Day.ToString();
                 }
             }
 

@@ -855,9 +855,9 @@ namespace SELMELIN.Data.Services
 
             try
             {
-                real_stats.Add(Math.Round(((double)stats[0].notdoable_tasks/ (double)stats[0].sum_tasks), 2) * 100);
-                real_stats.Add(Math.Round(((double)stats[0].done_tasks / (double)stats[0].sum_tasks), 2) * 100);
-                real_stats.Add(Math.Round(((double)stats[0].overdue_tasks / (double)stats[0].sum_tasks), 2) * 100);
+                real_stats.Add(Math.Round(((double)stats[0].notdoable_tasks/ stats[0].sum_tasks), 2) * 100);
+                real_stats.Add(Math.Round(((double)stats[0].done_tasks / stats[0].sum_tasks), 2) * 100);
+                real_stats.Add(Math.Round(((double)stats[0].overdue_tasks / stats[0].sum_tasks), 2) * 100);
             }
             catch (DivideByZeroException ex)
             {

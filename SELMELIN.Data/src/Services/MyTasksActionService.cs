@@ -324,7 +324,7 @@ namespace SELMELIN.Data.Services
                 // not caught here.
                 if (list[0].sum_tasks == 0)
                     return 0;
-                return Math.Round((double)list[0].notdoable_tasks / (double)list[0].sum_tasks, 2);
+                return Math.Round((double)list[0].notdoable_tasks / list[0].sum_tasks, 2);
             }
             catch (DivideByZeroException) { return 0; }
         }
@@ -352,7 +352,7 @@ namespace SELMELIN.Data.Services
                     personID,
                     companyID,
                     actionHeader.recurrence_schedule,
-                    (DateTime)actionHeader.last_recurrence_date.Value,
+                    actionHeader.last_recurrence_date.Value,
                     excluded_stores,
                     IncludeCustomRolesForAllRoles,
                     NotifyUsersOnPublish);
