@@ -113,9 +113,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                List<expense_mileage> tblList = new List<expense_mileage>();
-                tblList = db.expense_mileage.Where(m => m.company_id == LoginUser.company && m.expense_id == expenseID).OrderBy(m => m.mileage_date).ToList(); //Gets all the data of table
-                return tblList;
+                return db.expense_mileage.Where(m => m.company_id == LoginUser.company && m.expense_id == expenseID).OrderBy(m => m.mileage_date).ToList(); //Gets all the data of table
 
             }
             catch (Exception ex)
@@ -134,8 +132,7 @@ namespace SELMELIN.Data
                 int vid = v != null? v.vehicle_id: 0;
                 
                 languagefunctions.convertDateFormat_ClnToSrv("dd/MM/yyyy");
-                List<expense_mileage> expMileages = new List<expense_mileage>();
-                expMileages = db.expense_mileage.Where(m => m.company_id == company_id & m.expense_id == expHeader.expense_id).ToList();
+                List<expense_mileage> expMileages = db.expense_mileage.Where(m => m.company_id == company_id & m.expense_id == expHeader.expense_id).ToList();
                 int count = 0;
                 if (expHeader.startdate.Date <= expHeader.enddate.Date)
                     while (expHeader.startdate.AddDays(count) <= expHeader.enddate)
@@ -181,8 +178,7 @@ namespace SELMELIN.Data
             {
                 foreach (var it in data)
                 {
-                    expense_mileage m = new expense_mileage();
-                    m = db.expense_mileage.Where(em => em.company_id == loginUser.company & em.expense_id == expenseID & em.entry_id == it.entry_id).FirstOrDefault<expense_mileage>();
+                    expense_mileage m = db.expense_mileage.Where(em => em.company_id == loginUser.company & em.expense_id == expenseID & em.entry_id == it.entry_id).FirstOrDefault<expense_mileage>();
                     if (m != null)
                     {
                         m.start_mileage = it.start_mileage;

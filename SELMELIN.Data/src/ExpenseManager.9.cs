@@ -59,8 +59,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                var count = db.expense.Count(c => c.person_id == person_id && c.company_id == company_id && c.folder == folder);
-                return count;
+                return db.expense.Count(c => c.person_id == person_id && c.company_id == company_id && c.folder == folder);
             }
             catch (Exception ex)
             {

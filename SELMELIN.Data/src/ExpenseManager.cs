@@ -36,8 +36,7 @@ namespace SELMELIN.Data
                 var currExpMil = db.expense_mileage.Where(o => o.expense_id == exp.expense_id & o.company_id == compID).ToList();
 
                 // Expense Mileage > Get Vehicles involved
-                var compVehicles = new List<int>();
-                compVehicles = currExpMil.Select(o => o.vehicle_id).Distinct().ToList();
+                var compVehicles = currExpMil.Select(o => o.vehicle_id).Distinct().ToList();
 
                 // Company Vehicle
                 var currCompVehicles = db.company_vehicle.Where(o => compVehicles.Contains(o.vehicle_id) & o.company_id == compID).ToList();
@@ -159,8 +158,7 @@ namespace SELMELIN.Data
             {
                 var itemType = compItemTypes.Where(f => f.type_id == it.type_id).FirstOrDefault();
 
-                DateTime convDate_expenseDate = new DateTime();
-                convDate_expenseDate = languagefunctions.parseDate(it.expense_date, serverDateFormat);
+                DateTime convDate_expenseDate = languagefunctions.parseDate(it.expense_date, serverDateFormat);
 
                 foreach (var total in overLimitTotals)
                 {
@@ -304,9 +302,7 @@ namespace SELMELIN.Data
                 {
                     // Expense Id Passed
                     // Edit operation, so get expense from server
-                    var receivedExpenseItemsIDs = new List<int>();
-
-                    receivedExpenseItemsIDs = expenseInfo.Details.Select(o => o.expense_item_id).ToList();
+                    var receivedExpenseItemsIDs = expenseInfo.Details.Select(o => o.expense_item_id).ToList();
                     if (expenseInfo.DetailIdsToDelete == null)
                         expenseInfo.DetailIdsToDelete = new List<int>();
 
@@ -431,11 +427,9 @@ namespace SELMELIN.Data
                 expense.company_id = company_id;
                 expense.description = expenseHeader.description;
 
-                DateTime convDate_startDate = new DateTime();
-                convDate_startDate = languagefunctions.parseDate(expenseHeader.startdate, serverDateFormat);
+                DateTime convDate_startDate = languagefunctions.parseDate(expenseHeader.startdate, serverDateFormat);
 
-                DateTime convDate_endDate = new DateTime();
-                convDate_endDate = languagefunctions.parseDate(expenseHeader.enddate, serverDateFormat);
+                DateTime convDate_endDate = languagefunctions.parseDate(expenseHeader.enddate, serverDateFormat);
 
                 expense.startdate = convDate_startDate;
                 expense.enddate = convDate_endDate;
@@ -538,8 +532,7 @@ namespace SELMELIN.Data
                 expenseEntry.expense_amount = expenseItem.expense_amount;
                 expenseEntry.expense_amount_approved = expenseItem.expense_amount_approved;
 
-                DateTime convDate_startDate = new DateTime();
-                convDate_startDate = languagefunctions.parseDate(expenseItem.expense_date, serverDateFormat);
+                DateTime convDate_startDate = languagefunctions.parseDate(expenseItem.expense_date, serverDateFormat);
 
                 expenseEntry.expense_date = convDate_startDate;
                 expenseEntry.expense_id = expenseItem.expense_id;
