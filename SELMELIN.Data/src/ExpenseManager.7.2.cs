@@ -18,7 +18,7 @@ namespace SELMELIN.Data
             {
                 // Result order is all group A rows, then all of group B, then all of group C.
                 List<CustomGroupItem> list = new List<CustomGroupItem>();
-                List<CustomGroupItem> obj = db.expense_item_group_a
+                List<CustomGroupItem> groupAItems = db.expense_item_group_a
                         .Where(c => c.company_id == company_id && c.active == true)
                         .Select(c => new CustomGroupItem
                         {
@@ -33,7 +33,7 @@ namespace SELMELIN.Data
                             groupStr = "groupa"
                         }).ToList();
 
-                List<CustomGroupItem> obj2 = db.expense_item_group_b
+                List<CustomGroupItem> groupBItems = db.expense_item_group_b
                         .Where(c => c.company_id == company_id && c.active == true)
                         .Select(c => new CustomGroupItem
                         {
@@ -48,7 +48,7 @@ namespace SELMELIN.Data
                             groupStr = "groupb"
                         }).ToList();
 
-                List<CustomGroupItem> obj3 = db.expense_item_group_c
+                List<CustomGroupItem> groupCItems = db.expense_item_group_c
                         .Where(c => c.company_id == company_id && c.active == true)
                         .Select(c => new CustomGroupItem
                         {
@@ -65,9 +65,9 @@ namespace SELMELIN.Data
                 
                 // Each ToList has already run its own query. If any one of them fails, the whole
                 // method returns null instead of a partial list.
-                list.AddRange(obj);
-                list.AddRange(obj2);
-                list.AddRange(obj3);
+                list.AddRange(groupAItems);
+                list.AddRange(groupBItems);
+                list.AddRange(groupCItems);
 
                 return list;
             }

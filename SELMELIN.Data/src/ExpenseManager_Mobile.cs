@@ -306,14 +306,14 @@ namespace SELMELIN.Data
                     Details = itemList
                 };
 
-                ExpenseInfo info2 = SaveExpense(info, expense.company_id, person_id, expense.language, license, false);
-                if (info2 != null)
+                ExpenseInfo savedInfo = SaveExpense(info, expense.company_id, person_id, expense.language, license, false);
+                if (savedInfo != null)
                 {
-                    if (Mobile_SaveMileage(person_id, info2.Header.expense_id, expense.expense_mileage))
+                    if (Mobile_SaveMileage(person_id, savedInfo.Header.expense_id, expense.expense_mileage))
                     {
-                        if (Mobile_SaveExpenseItemAttachments(person_id, info2.Header.expense_id, expense.expense_attachments))
+                        if (Mobile_SaveExpenseItemAttachments(person_id, savedInfo.Header.expense_id, expense.expense_attachments))
                         {
-                            return Mobile_GetExpenseDetail(info2.Header.expense_id, person_id);
+                            return Mobile_GetExpenseDetail(savedInfo.Header.expense_id, person_id);
                         }
                         else
                         {
