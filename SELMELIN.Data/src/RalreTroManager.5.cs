@@ -81,9 +81,9 @@ namespace SELMELIN.Data
                 // This keeps one archive row per rule code, and portCol then counts those rules
                 // per port. A rule code that appears under two ports is counted only for the port
                 // of its first row.
-                var result2 = sourceList.GroupBy(r => r.rule_code).Select(group => group.First()).ToList();
+                var distinctRules = sourceList.GroupBy(r => r.rule_code).Select(group => group.First()).ToList();
 
-                foreach (var rule in result2)
+                foreach (var rule in distinctRules)
                 {
                     if (portCol.ContainsKey(rule.port_id)) portCol[rule.port_id]++;
                     else portCol.Add(rule.port_id, 1);
@@ -125,7 +125,7 @@ namespace SELMELIN.Data
                 }
 
                 i = 2;
-                var p3 = 0;
+                var portIndex = 0;
 
                 foreach (var port in portCol.OrderByDescending(p => p.Value))
                 {
@@ -147,7 +147,7 @@ namespace SELMELIN.Data
                     rulestyle.AlignVert = XLAlignVertEnum.Center;
                     // Port bands alternate between two colours according to their position in the
                     // order by rule count.
-                    rulestyle.BackColor = ((p3 % 2) == 0) ? Color.LightSteelBlue : Color.AliceBlue;
+                    rulestyle.BackColor = ((portIndex % 2) == 0) ? Color.LightSteelBlue : Color.AliceBlue;
 
                     rulestyle.SetBorderStyle(XLLineStyleEnum.Thin);
 
@@ -158,7 +158,7 @@ namespace SELMELIN.Data
                     }
 
                     i = i + (port.Value * 2);
-                    p3++;
+                    portIndex++;
                 }
 
                 i = 2;
@@ -168,7 +168,7 @@ namespace SELMELIN.Data
                 // which both loops advance by two per rule.
                 foreach (var port in portCol.OrderByDescending(p => p.Value))
                 {
-                    var rules = result2.FindAll(r => r.port_id == port.Key).ToList();
+                    var rules = distinctRules.FindAll(r => r.port_id == port.Key).ToList();
                     rules.Sort(delegate (RalreTroRuleArchive x, RalreTroRuleArchive y)
                     {
                         return y.rule_id.CompareTo(x.rule_id);
@@ -204,19 +204,19 @@ namespace SELMELIN.Data
                     tmpPorts.Add(port.Key, tmpRules);
                 }
 
-                int k2;
-                int k1;
-                k2 = 0;
-                k1 = 0;
+                int ruleRow;
+                int ruleColumn;
+                ruleRow = 0;
+                ruleColumn = 0;
                 foreach (var rule in sourceList)
                 {
                     // Every archive row's date was registered as a row index when the date column
                     // was filled, so this lookup only fails if sourceList changed after that loop.
-                    k2 = tmpReference[rule.reference_date];
+                    ruleRow = tmpReference[rule.reference_date];
                     // The column is found by rule code, so each rule code must map to exactly one
                     // column pair. If the code is absent, FirstOrDefault returns the default key
                     // 0.
-                    k1 = tmpPorts[rule.port_id].FirstOrDefault(x => x.Value == rule.rule_code).Key;
+                    ruleColumn = tmpPorts[rule.port_id].FirstOrDefault(x => x.Value == rule.rule_code).Key;
 
 
                     XLStyle rulestyle;
@@ -226,13 +226,13 @@ namespace SELMELIN.Data
                     rulestyle.AlignVert = XLAlignVertEnum.Center;
                     rulestyle.WordWrap = true;
                     rulestyle.SetBorderStyle(XLLineStyleEnum.Thin);
-                    rulestyle.BackColor = tmpColor[k1];
+                    rulestyle.BackColor = tmpColor[ruleColumn];
 
-                    ws[k2, k1].Style = rulestyle;
-                    ws[k2, k1 + 1].Style = rulestyle;
+                    ws[ruleRow, ruleColumn].Style = rulestyle;
+                    ws[ruleRow, ruleColumn + 1].Style = rulestyle;
 
-                    ws[k2, k1].Value = Math.Round(rule.rule_result_dollar, ralreTroSettings.results_decimal_precision, MidpointRounding.AwayFromZero).ToString("F" + ralreTroSettings.results_decimal_precision);
-                    ws[k2, k1 + 1].Value = Math.Round(rule.rule_result_euro, ralreTroSettings.results_decimal_precision, MidpointRounding.AwayFromZero).ToString("F" + ralreTroSettings.results_decimal_precision);
+                    ws[ruleRow, ruleColumn].Value = Math.Round(rule.rule_result_dollar, ralreTroSettings.results_decimal_precision, MidpointRounding.AwayFromZero).ToString("F" + ralreTroSettings.results_decimal_precision);
+                    ws[ruleRow, ruleColumn + 1].Value = Math.Round(rule.rule_result_euro, ralreTroSettings.results_decimal_precision, MidpointRounding.AwayFromZero).ToString("F" + ralreTroSettings.results_decimal_precision);
                 }
 
                 // Sizing starts at column 2, which leaves the date and fixing price columns at
