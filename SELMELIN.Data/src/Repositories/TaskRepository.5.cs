@@ -180,10 +180,10 @@ namespace SELMELIN.Data.Repositories
                     assignee.company_id = company_id;
                     elassigneed.Insert(assignee);
                 }
-                var al = context.conn.Query<TaskEligibleAssigneeDTO>("SELECT DISTINCT ON(person_id) * FROM company_task_eligible_assignee_full WHERE task_id = " + task_id + " AND person_id in(" + pids + ") AND company_id = " + company_id).ToList();
-                if (al != null && al.Count > 0)
-                    al.ForEach(x => x.profile_picture_path = AssigneeThumbnailURL(x.image_thumbnail, IsFront));
-                return al;
+                var eligibleAssignees = context.conn.Query<TaskEligibleAssigneeDTO>("SELECT DISTINCT ON(person_id) * FROM company_task_eligible_assignee_full WHERE task_id = " + task_id + " AND person_id in(" + pids + ") AND company_id = " + company_id).ToList();
+                if (eligibleAssignees != null && eligibleAssignees.Count > 0)
+                    eligibleAssignees.ForEach(x => x.profile_picture_path = AssigneeThumbnailURL(x.image_thumbnail, IsFront));
+                return eligibleAssignees;
             }
             else
             {
@@ -207,12 +207,12 @@ namespace SELMELIN.Data.Repositories
 
 
 
-                var la = context.conn.Query<TaskEligibleAssigneeDTO>(sql).ToList();
+                var eligibleAssignees = context.conn.Query<TaskEligibleAssigneeDTO>(sql).ToList();
 
-                if (la != null && la.Count > 0)
-                    la.ForEach(x => x.profile_picture_path = AssigneeThumbnailURL(x.image_thumbnail, IsFront));
+                if (eligibleAssignees != null && eligibleAssignees.Count > 0)
+                    eligibleAssignees.ForEach(x => x.profile_picture_path = AssigneeThumbnailURL(x.image_thumbnail, IsFront));
 
-                return la;
+                return eligibleAssignees;
             }
         }
 
@@ -280,9 +280,7 @@ namespace SELMELIN.Data.Repositories
 
         public List<Task> GetTaskByUser(int person_id, int questionnaire_id)
         {
-            var Result = new List<Task>();
-            Result = context.conn.Query<Task>(" SELECT distinct on(company_task.task_id) company_task.* FROM company_task join company_task_assignee on company_task_assignee.task_id = company_task.task_id WHERE person_id = :person_id and questionnaire_id = :questionnaire_id ", new { person_id, questionnaire_id }).ToList();
-            return Result;
+            return context.conn.Query<Task>(" SELECT distinct on(company_task.task_id) company_task.* FROM company_task join company_task_assignee on company_task_assignee.task_id = company_task.task_id WHERE person_id = :person_id and questionnaire_id = :questionnaire_id ", new { person_id, questionnaire_id }).ToList();
         }
 
         public List<int> GetTasksStoresByTaskAction(int task_action_id, int companyID)
@@ -318,16 +316,11 @@ namespace SELMELIN.Data.Repositories
         }
         public List<TaskAssigneeDTO> GetAssigneesForTask(string param)
         {
-            var Result = new List<TaskAssigneeDTO>();
-            Result = context.conn.Query<TaskAssigneeDTO>("SELECT * FROM company_task_assignee_full WHERE person_id::text = :person_id OR first_name like '%' || :first_name || '%' OR last_name like '%' || :last_name || '%' ", new { person_id = param, first_name = param, last_name = param }).ToList();
-            return Result;
+            return context.conn.Query<TaskAssigneeDTO>("SELECT * FROM company_task_assignee_full WHERE person_id::text = :person_id OR first_name like '%' || :first_name || '%' OR last_name like '%' || :last_name || '%' ", new { person_id = param, first_name = param, last_name = param }).ToList();
         }
         public List<TaskHistoryDTO> LoadTaskHistory(int task_id)
         {
-            var Result = new List<TaskHistoryDTO>();
-
-            Result = context.conn.Query<TaskHistoryDTO>(string.Format("SELECT * FROM company_task_history_full WHERE task_id = {0} ORDER BY action_date DESC;", task_id)).ToList();
-            return Result;
+            return context.conn.Query<TaskHistoryDTO>(string.Format("SELECT * FROM company_task_history_full WHERE task_id = {0} ORDER BY action_date DESC;", task_id)).ToList();
         }
         public List<Task> GetUnresolvedTasksByTaskActionIDs(int task_action_id)
         {
@@ -341,17 +334,12 @@ namespace SELMELIN.Data.Repositories
 
         public List<Task> GetTasksByTaskActionID(int task_action_id)
         {
-            var Result = new List<Task>();
-
-            Result = context.conn.Query<Task>(string.Format("SELECT * FROM company_task WHERE task_action_header_id = {0};", task_action_id)).ToList();
-
-            return Result;
+            return context.conn.Query<Task>(string.Format("SELECT * FROM company_task WHERE task_action_header_id = {0};", task_action_id)).ToList();
         }
 
         public string getTitleFromTaskID(int task_id)
         {
-            var Title = context.conn.Query<string>(string.Format("SELECT title FROM company_task WHERE task_id = {0};", task_id)).ToList().FirstOrDefault();
-            return Title;
+            return context.conn.Query<string>(string.Format("SELECT title FROM company_task WHERE task_id = {0};", task_id)).ToList().FirstOrDefault();
         }
     }
 }
