@@ -276,10 +276,9 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
                 string whereClause = GetWhereClauseForFPActions(filterObject, anyMultiStores, companyID, filteredStores);
 
-                List<FlightPlanViewModel> retVal = flightplanRepo.GetActionsByFilters(whereClause).ToList();
+                return flightplanRepo.GetActionsByFilters(whereClause).ToList();
 
            
-                return retVal;
             }
             catch (Exception ex)
             {
