@@ -144,8 +144,7 @@ namespace SELMELIN.Data.Services
         {
             List<ScorecardImportedValuesPreImportStage> scorecardValues = new List<ScorecardImportedValuesPreImportStage>();
             // Only the token header is updated; the list above is never used.
-            var result = scorecardImportedValuesPreImportStageRepository.UpdateRequestTokenHeader(importedData, company_id);
-            return result;
+            return scorecardImportedValuesPreImportStageRepository.UpdateRequestTokenHeader(importedData, company_id);
 
         }
         #endregion
