@@ -35,9 +35,7 @@ namespace SELMELIN.Data.Services
             if (personID > 0 && store_id == -2)
             {
                 PersonManager pc = new PersonManager(db);
-                List<CompanyStore> storesDDL = new List<CompanyStore>();
-
-                storesDDL = pc.getWholeStores(personID, companyID);
+                List<CompanyStore> storesDDL = pc.getWholeStores(personID, companyID);
 
                 if (storesDDL.Count > 0)
                 {

@@ -238,15 +238,15 @@ namespace SELMELIN.Data.Services
                     resultsExp = taskBuildRepo.LoadTaskActionsForExcel(catsExp);
                 }                                
 
-                Dictionary<string, Tuple<object, List<string>, Type>> test = new Dictionary<string, Tuple<object, List<string>, Type>>();
+                Dictionary<string, Tuple<object, List<string>, Type>> sheets = new Dictionary<string, Tuple<object, List<string>, Type>>();
                 
 
                 // Each dictionary key names a sheet, and the types give the column layout. Actions
                 // go on the first sheet and their store tasks on the second.
-                test.Add("Actions With Store Data", new Tuple<object, List<string>, Type>(catsExp, new List<string>(), typeof(ActionStoreExcel))); // send dynamic list on new tuple sheet1
-                test.Add("Tasks", new Tuple<object, List<string>, Type>(resultsExp, new List<string>(), typeof(TaskStoreActionExcel))); // send dynamic list on new tuple sheet2
+                sheets.Add("Actions With Store Data", new Tuple<object, List<string>, Type>(catsExp, new List<string>(), typeof(ActionStoreExcel))); // send dynamic list on new tuple sheet1
+                sheets.Add("Tasks", new Tuple<object, List<string>, Type>(resultsExp, new List<string>(), typeof(TaskStoreActionExcel))); // send dynamic list on new tuple sheet2
 
-                return new ExcelReport<ActionFullExcel>().ExportExcelWithMultipleSheets(test, true);
+                return new ExcelReport<ActionFullExcel>().ExportExcelWithMultipleSheets(sheets, true);
             }
             catch (Exception ex)
             {

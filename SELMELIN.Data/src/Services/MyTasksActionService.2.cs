@@ -25,8 +25,7 @@ namespace SELMELIN.Data.Services
 
         public List<int> getStoreManagersOfCompanyTasks(int task_action_id, int companyID)
         {
-            List<int> task_stores_ids = new List<int>();
-            task_stores_ids = taskRepo.GetTasksStoresByTaskAction(task_action_id, companyID);
+            List<int> task_stores_ids = taskRepo.GetTasksStoresByTaskAction(task_action_id, companyID);
 
             CompanyManager companyMng = new CompanyManager(db);
             return companyMng.getStoreManagersByStoreIDs(task_stores_ids, companyID).Select(x => x.user_id).ToList();
@@ -36,8 +35,7 @@ namespace SELMELIN.Data.Services
         {
             Dictionary<int,List<int>> managers = new Dictionary<int,List<int>>();
 
-            List<int> task_stores_ids = new List<int>();
-            task_stores_ids = taskRepo.GetTasksStoresByTaskAction(task_action_id, companyID);
+            List<int> task_stores_ids = taskRepo.GetTasksStoresByTaskAction(task_action_id, companyID);
 
             CompanyManager companyMng = new CompanyManager(db);
             List<CompanyStoreUsers> people = companyMng.getStoreManagersByStoreIDs(task_stores_ids, companyID);
@@ -56,8 +54,7 @@ namespace SELMELIN.Data.Services
         {
             Dictionary<int,List<int>> managers =new Dictionary<int,List<int>>();
 
-            List<int> task_stores_ids = new List<int>();
-            task_stores_ids = taskRepo.GetTasksStoresByTaskAction(task_action_id, companyID);
+            List<int> task_stores_ids = taskRepo.GetTasksStoresByTaskAction(task_action_id, companyID);
 
             CompanyManager companyMng = new CompanyManager(db);
             List<CompanyStoreUsers> people = companyMng.getAreaManagersByStoreIDs(task_stores_ids, companyID);
@@ -445,9 +442,8 @@ namespace SELMELIN.Data.Services
                     { "Tasks", new System.Tuple<object, List<string>, Type>(data.TaskStoreActionData,new List<string>(),typeof(TaskStoreActionExcel))}
                     
                 };
-                var multipleWorksheetWithHeader = new ExcelReport<ActionFullExcel>().ExportExcelWithMultipleSheets(kv_PairSheetData, true);
+                return new ExcelReport<ActionFullExcel>().ExportExcelWithMultipleSheets(kv_PairSheetData, true);
 
-                return multipleWorksheetWithHeader;
             }
             catch(Exception e)
             {

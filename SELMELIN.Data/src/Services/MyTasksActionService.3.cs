@@ -103,9 +103,8 @@ namespace SELMELIN.Data.Services
                 var items = new Dictionary<string, Tuple<Object, List<string>, Type>>();
                 items.Add("Actions With Store Data", new Tuple<Object, List<string>, Type>(DataQuery, new List<string>(), typeof(SELMELIN.POCOs.ActionStoreExcel)));
                 items.Add("Tasks", new Tuple<Object, List<string>, Type>(taskDataQuery, new List<string>(), typeof(SELMELIN.POCOs.Tasks.TaskStoreActionExcel)));
-                var FilesQuery = (new ExcelReport<ActionFullExcel>()).ExportExcelWithMultipleSheets(items, true);
+                return (new ExcelReport<ActionFullExcel>()).ExportExcelWithMultipleSheets(items, true);
                 
-                return FilesQuery;
             }
             catch (Exception ex)
             {
@@ -171,8 +170,7 @@ namespace SELMELIN.Data.Services
                 var items = new Dictionary<string, Tuple<Object, List<string>, Type>>();
                 items.Add("Actions With Store Data", new Tuple<Object, List<string>, Type>(DataQuery, new List<string>(), typeof(SELMELIN.POCOs.ActionStoreExcel)));
                 items.Add("Tasks", new Tuple<Object, List<string>, Type>(taskDataQuery, new List<string>(), typeof(SELMELIN.POCOs.Tasks.TaskStoreActionExcel)));
-                var FilesQuery = (new ExcelReport<ActionFullExcel>()).ExportExcelWithMultipleSheets(items, true);
-                return FilesQuery;
+                return (new ExcelReport<ActionFullExcel>()).ExportExcelWithMultipleSheets(items, true);
             }
             catch (Exception ex)
             {

@@ -155,8 +155,8 @@ namespace SELMELIN.Data.Services
                         }
                     }
                 }
-                var ttt = tasksService.CheckIfParentTaskAssigned(keyid);
-                isMineParentTask = ttt == userData.person_id;
+                var parentAssigneeId = tasksService.CheckIfParentTaskAssigned(keyid);
+                isMineParentTask = parentAssigneeId == userData.person_id;
             }
             else
             {
@@ -848,8 +848,7 @@ namespace SELMELIN.Data.Services
         }
         public List<double> getStatsForSendingEmails(TaskAction task)
         {
-            var stats = new List<CompanyTasksStatistics>();
-            stats = this.GetStats(task.task_action_id);
+            var stats = this.GetStats(task.task_action_id);
 
             var real_stats = new List<double>();
 

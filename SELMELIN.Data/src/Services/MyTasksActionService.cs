@@ -503,11 +503,11 @@ namespace SELMELIN.Data.Services
 
                 if (data.smart_attach_materials)
                 {
-                    List<SmartAttachDistributionHelper> D = distribService.MapMaterialsToTargets(data.SupportMaterial);
+                    List<SmartAttachDistributionHelper> distributions = distribService.MapMaterialsToTargets(data.SupportMaterial);
                     List<ReturningMaterial> returningMaterialIds = new List<ReturningMaterial>();
                     // Each target's materials are copied and then their files are copied with the
                     // ids returned for that target.
-                    D.ForEach(t =>
+                    distributions.ForEach(t =>
                     {
                         returningMaterialIds = taskMaterialRepo.CopyTaskActionMaterialToTarget(data.task_action_id, t, personID, companyID);
                         taskMaterialFileRepo.CopyTaskActionMaterialToTarget(returningMaterialIds);
@@ -521,14 +521,11 @@ namespace SELMELIN.Data.Services
                 List<int> Users = this.GetListForNotifiedUsers(data.task_action_id);
                 Users.Add(data.create_user);
                 CompanyManager cm = new CompanyManager(db);
-                List<int> ccm = new List<int>();
-                ccm = taskRepo.GetTasksStoresByTaskAction(data.task_action_id,companyID);
+                List<int> actionStoreIds = taskRepo.GetTasksStoresByTaskAction(data.task_action_id,companyID);
                 List<int> watchers = new List<int>();
-                List<int> StoreManagers = new List<int>();
-                StoreManagers = cm.getStoreManagersByStoreIDs(ccm, companyID).Select(x => x.user_id).ToList();
+                List<int> StoreManagers = cm.getStoreManagersByStoreIDs(actionStoreIds, companyID).Select(x => x.user_id).ToList();
 
-                List<int> AreaManagers = new List<int>();
-                AreaManagers = cm.getAreaManagersByStoreIDs(ccm, companyID).Select(x => x.user_id).ToList();
+                List<int> AreaManagers = cm.getAreaManagersByStoreIDs(actionStoreIds, companyID).Select(x => x.user_id).ToList();
 
                 List<int> emailRecipients = new List<int>();
                 Users.AddRange(StoreManagers);
