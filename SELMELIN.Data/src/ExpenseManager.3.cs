@@ -482,7 +482,7 @@ namespace SELMELIN.Data
                                     // With status 10, the claimed expense_amount is summed. Any
                                     // other status sums expense_amount_approved. The same rule is
                                     // used in every amount cell below.
-                                    if (expense.Header.status == 10)
+                                    if (expense.Header.status == (int)expenseStatus.Incomplete)
                                     { // Check if expense is submitted. If it is, pick submitted amount.
                                         // item has specific type and payment type
 
@@ -505,7 +505,7 @@ namespace SELMELIN.Data
                                     DateTime row_date = (languagefunctions.parseDate(sheet[row_index + 2 + i, 1].Value.ToString(), compDateFormat));
 
                                     decimal amount_for_day = 0;
-                                    if (expense.Header.status == 10)
+                                    if (expense.Header.status == (int)expenseStatus.Incomplete)
                                     {
                                         amount_for_day = expense.Details.Select(item =>
                                                     new
@@ -558,7 +558,7 @@ namespace SELMELIN.Data
                                 // Non-fuel types get a single column that sums all payment types
                                 // together.
                                 decimal total = 0;
-                                if (expense.Header.status == 10)
+                                if (expense.Header.status == (int)expenseStatus.Incomplete)
                                 { // Check if expense is submitted. If it is, pick submitted amount.
                                 // item has specific type
                                     total = expense.Details.Where(item => item.type_id == category.type_id
@@ -576,7 +576,7 @@ namespace SELMELIN.Data
                                 DateTime row_date = (languagefunctions.parseDate(sheet[row_index + 2 + i, 1].Value.ToString(), compDateFormat));
 
                                 decimal amount_for_day = 0;
-                                if (expense.Header.status == 10)
+                                if (expense.Header.status == (int)expenseStatus.Incomplete)
                                 { // Check if expense is submitted. If it is, pick submitted amount.
                                     amount_for_day = expense.Details.Select(item =>
                                             new
@@ -626,7 +626,7 @@ namespace SELMELIN.Data
                     if (i == dates.Count) // total
                     {
                         decimal total = 0;
-                        if (expense.Header.status == 10)
+                        if (expense.Header.status == (int)expenseStatus.Incomplete)
                         { // Check if expense is submitted. If it is, pick submitted amount.
                             // The grand total uses the same status rule as the columns, so it
                             // matches the sum of the per-type totals.
@@ -643,7 +643,7 @@ namespace SELMELIN.Data
                         DateTime row_date = (languagefunctions.parseDate(sheet[row_index + 2 + i, 1].Value.ToString(), compDateFormat));
 
                         decimal amount_for_day = 0;
-                        if (expense.Header.status == 10)
+                        if (expense.Header.status == (int)expenseStatus.Incomplete)
                         { // Check if expense is submitted. If it is, pick submitted amount.
                             amount_for_day = expense.Details.Select(item =>
                                     new

@@ -348,7 +348,7 @@ namespace SELMELIN.Data
                 else
                 {
                     SaveExpense(expenseInfo, company_id, person_id, language, license, false);
-                    expenseInfo.Header.status = 30;    // Approved
+                    expenseInfo.Header.status = (int)expenseStatus.Approved;
                     var saveTopic = SaveExpense(expenseInfo, company_id, person_id, language, license, false);
                     sucesss = true;
                     if (saveTopic == null)
@@ -459,7 +459,7 @@ namespace SELMELIN.Data
                 {
                     // expense_draft = 10
                     if (!asTemplate)
-                        expense.status = expenseHeader.status = 10;  // As a Draft
+                        expense.status = expenseHeader.status = (int)expenseStatus.Incomplete;  // As a Draft
 
                     // identify person into person
                     expense.person_id = person_id;
