@@ -256,7 +256,7 @@ namespace SELMELIN.Data.Services
             
             // Status 70 marks the action closed. Only the header is updated here, and any tasks
             // are left as they are.
-            data.status = 70;
+            data.status = (int)TaskActionStatus.Completed;
             
             this.taskBuildRepo.Update(data);
         }
@@ -303,7 +303,7 @@ namespace SELMELIN.Data.Services
         /// <summary>
         /// Status 60 marks the action overdue.
         /// </summary>
-        public void MarkAsOverdueTaskActionFromDaemon(TaskAction data) { data.status = 60; this.taskBuildRepo.Update(data); }
+        public void MarkAsOverdueTaskActionFromDaemon(TaskAction data) { data.status = (int)TaskActionStatus.Overdue; this.taskBuildRepo.Update(data); }
         #endregion
         public List<CompanyTasksStatistics> GetStats(int task_action_id)
         {
@@ -423,7 +423,7 @@ namespace SELMELIN.Data.Services
                         newTaskAction.task_action_id = 0;
                         newTaskAction.is_recurring = false;
                         newTaskAction.recurrence_schedule = 0;
-                        newTaskAction.status = 30;
+                        newTaskAction.status = (int)TaskActionStatus.Published;
 
                         // The dictionary key is kept as the iteration number, and
                         // base_schedule_action_id links each copy back to the action that owns the
@@ -492,7 +492,7 @@ namespace SELMELIN.Data.Services
             {
                 List<Task> DTasks = distribService.GenerateActionTasks(data);
 
-                data.status = 30;
+                data.status = (int)TaskActionStatus.Published;
                 // The distribution date is stamped only when at least one task was actually
                 // generated.
                 if (DTasks != null && DTasks.Count > 0)
