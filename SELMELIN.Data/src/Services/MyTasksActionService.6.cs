@@ -188,13 +188,13 @@ namespace SELMELIN.Data.Services
             }
 
             // Value 3 and any value other than 1 or 2 leave show_in_flight_plan unfiltered.
-            if (filterObject.filter_appear_in_flight_plan != 3)
+            if (filterObject.filter_appear_in_flight_plan != (int)AppearInFlightPlan.AllFlightPlanActions)
             {
-                if (filterObject.filter_appear_in_flight_plan == 1)
+                if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.FlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = true";
                 }
-                else if (filterObject.filter_appear_in_flight_plan == 2)
+                else if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.NonFlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = false";
                 }
@@ -277,13 +277,13 @@ namespace SELMELIN.Data.Services
                 result = result + String.Format(" AND ( lower(header.task_action_description) like '%{0}%' )", EscapeSqlLiteral(filterObject.filter_task_description.ToLower().ToString()));
             }
 
-            if (filterObject.filter_appear_in_flight_plan != 3)
+            if (filterObject.filter_appear_in_flight_plan != (int)AppearInFlightPlan.AllFlightPlanActions)
             {
-                if (filterObject.filter_appear_in_flight_plan == 1)
+                if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.FlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = true";
                 }
-                else if (filterObject.filter_appear_in_flight_plan == 2)
+                else if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.NonFlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = false";
                 }

@@ -372,13 +372,13 @@ namespace SELMELIN.Data.Services
                 result += " AND task_action_department = " + filterObject.filter_task_department_id.ToString();
             }
 
-            if (filterObject.filter_appear_in_flight_plan != 3)
+            if (filterObject.filter_appear_in_flight_plan != (int)AppearInFlightPlan.AllFlightPlanActions)
             {
-                if (filterObject.filter_appear_in_flight_plan == 1)
+                if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.FlightPlanActions)
                 {
                     result += " AND show_in_flight_plan = true";
                 }
-                else if (filterObject.filter_appear_in_flight_plan == 2)
+                else if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.NonFlightPlanActions)
                 {
                     result += " AND show_in_flight_plan = false";
                 }
