@@ -167,14 +167,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
             }
             #endregion
 
-            if (filterObject.filter_appear_in_flight_plan != 3)
+            if (filterObject.filter_appear_in_flight_plan != (int)AppearInFlightPlan.AllFlightPlanActions)
             {
-                if (filterObject.filter_appear_in_flight_plan == 1)
+                if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.FlightPlanActions)
                 {
                     whereClause = whereClause + " AND header.show_in_flight_plan = true";
 
                 }
-                else if (filterObject.filter_appear_in_flight_plan == 2)
+                else if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.NonFlightPlanActions)
                 {
                     whereClause = whereClause + " AND header.show_in_flight_plan = false";
                 }

@@ -173,14 +173,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
             // 3 means All, so no condition is added. 1 and 2 filter on the flag. Any other value
             // also adds nothing.
-            if (filterObject.filter_appear_in_flight_plan != 3)
+            if (filterObject.filter_appear_in_flight_plan != (int)Enums.AppearInFlightPlan.AllFlightPlanActions)
             {
                 // All/Yes/No
-                if (filterObject.filter_appear_in_flight_plan == 1)
+                if (filterObject.filter_appear_in_flight_plan == (int)Enums.AppearInFlightPlan.FlightPlanActions)
                 {
                     wherePart += " AND show_in_flight_plan = true";
                 }
-                else if (filterObject.filter_appear_in_flight_plan == 2)
+                else if (filterObject.filter_appear_in_flight_plan == (int)Enums.AppearInFlightPlan.NonFlightPlanActions)
                 {
                     wherePart += " AND show_in_flight_plan = false";
                 }
