@@ -31,7 +31,7 @@ namespace SELMELIN.Data.Repositories
                     if (groupedTask == null)
                         continue;
 
-                    if (groupedTask.assignment_type == 10)
+                    if (groupedTask.assignment_type == (int)POCOs.Enums.TaskAssignmentType.Direct)
                     {
                         if (groupedTask.base_task_template_id == 0)
                         {
@@ -104,7 +104,7 @@ namespace SELMELIN.Data.Repositories
                             returningList.Add(groupedTask);
                         }
                     }
-                    else if (groupedTask.assignment_type == 20)
+                    else if (groupedTask.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DropBox)
                     {
                         var distinctRoleFullInfo = teamTasks.Where(y => y.task_action_id == taskActionRelation.Item2 && y.task_action_task_id == taskActionRelation.Item1)
                             .Select(x => new Tuple<int, string>(x.task_assignee_role_id, x.task_assignee_role_description)).Distinct().ToList();
@@ -125,7 +125,7 @@ namespace SELMELIN.Data.Repositories
                     if (groupedTask == null)
                         continue;
 
-                    if (groupedTask.assignment_type == 20)
+                    if (groupedTask.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DropBox)
                     {
                         var distinctRoleFullInfo = teamTasks.Where(y => y.task_action_id == taskActionRelation.Item2 && y.task_action_task_id == taskActionRelation.Item1)
                             .Select(x => new Tuple<int, string>(x.task_assignee_role_id, x.task_assignee_role_description)).Distinct().ToList();

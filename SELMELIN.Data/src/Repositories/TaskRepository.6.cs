@@ -210,7 +210,7 @@ namespace SELMELIN.Data.Repositories
             // other type, or AssignmentFlag false, copies neither.
             if (taskTemplate.AssignmentFlag == true)
             {
-                if (Task.assignment_type == 10) // Single Assignee
+                if (Task.assignment_type == (int)POCOs.Enums.TaskAssignmentType.Direct) // Single Assignee
                 {
                     Task.Assignees = context.conn.Query<POCOs.Tasks.TaskAssigneeDTO>("SELECT * FROM company_task_assignee_full WHERE task_id = " + taskTemplate.TaskID + " LIMIT 1;").ToList();
                     Task.Assignees.ForEach(x =>
@@ -222,7 +222,7 @@ namespace SELMELIN.Data.Repositories
                         x.profile_picture_path = AssigneeThumbnailURL(x.image_thumbnail);
                     });
                 }
-                else if (Task.assignment_type == 20) // Multiple Assignee
+                else if (Task.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DropBox) // Multiple Assignee
                 {
                     Task.ElligibleAssignees = context.conn.Query<POCOs.Tasks.TaskEligibleAssigneeDTO>("SELECT DISTINCT * FROM company_task_eligible_assignee_full WHERE task_id = " + taskTemplate.TaskID + "; ").ToList();
                     Task.ElligibleAssignees.ForEach(x =>
@@ -326,14 +326,14 @@ namespace SELMELIN.Data.Repositories
             {
                 if (store_id != taskToUpdate.store_id) //changing store id ... delete existing assignees or elegible assignee
                 {
-                    if (taskToUpdate.assignment_type == 10)
+                    if (taskToUpdate.assignment_type == (int)POCOs.Enums.TaskAssignmentType.Direct)
                     {
                         if (taskToUpdate.Assignees.Count > 0)
                         {
                             RemoveAllTaskAssignees(task_id);
                         }
                     }
-                    else if (taskToUpdate.assignment_type == 20)
+                    else if (taskToUpdate.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DropBox)
                     {
                         if (taskToUpdate.ElligibleAssignees.Count > 0)
                         {
@@ -345,7 +345,7 @@ namespace SELMELIN.Data.Repositories
                 {
                     // Any new type other than 10 is treated as the switch to multiple, so single
                     // assignees are removed.
-                    if (assignment_type == 10) // from multiple to single 
+                    if (assignment_type == (int)POCOs.Enums.TaskAssignmentType.Direct) // from multiple to single 
                     {
                         if (taskToUpdate.ElligibleAssignees.Count > 0)
                         {
@@ -370,14 +370,14 @@ namespace SELMELIN.Data.Repositories
         /// </summary>
         private void CheckForStoreAndAssignmentTypeUnsavedTask(ref POCOs.Tasks.TaskDTO taskDTO)
         {
-            if (taskDTO.assignment_type == 10)
+            if (taskDTO.assignment_type == (int)POCOs.Enums.TaskAssignmentType.Direct)
             {
                 if (taskDTO.ElligibleAssignees.Count > 0)
                 {
                     taskDTO.ElligibleAssignees.Clear();
                 }
             }
-            else if (taskDTO.assignment_type == 20)
+            else if (taskDTO.assignment_type == (int)POCOs.Enums.TaskAssignmentType.DropBox)
             {
                 if (taskDTO.Assignees.Count > 0)
                 {
