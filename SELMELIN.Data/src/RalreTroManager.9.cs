@@ -1,6 +1,0 @@
-namespace SELMELIN.Data
-{
-    public partial class RalreTroManager
-    {
-    }
-}
