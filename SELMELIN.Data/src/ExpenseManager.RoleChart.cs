@@ -248,7 +248,7 @@ namespace SELMELIN.Data
                     // method returns null.
                     totalPage = result.Count() / Convert.ToInt32(Paging.pageSize);
                     int rem;
-                    int cop = Math.DivRem(result.Count(), Convert.ToInt32(Paging.pageSize), out rem);
+                    Math.DivRem(result.Count(), Convert.ToInt32(Paging.pageSize), out rem);
                     if (rem > 0)
                         totalPage++;
 
