@@ -269,19 +269,19 @@ namespace SELMELIN.Data
             {
                 var ws = wb.Sheets[0];
 
-                var style8 = new XLStyle(wb);
-                style8.AlignHorz = XLAlignHorzEnum.Center;
-                style8.AlignVert = XLAlignVertEnum.Center;
-                style8.Font = new Font("Times New Roman", 12, FontStyle.Bold);
-                style8.WordWrap = true;
+                var periodStyle = new XLStyle(wb);
+                periodStyle.AlignHorz = XLAlignHorzEnum.Center;
+                periodStyle.AlignVert = XLAlignVertEnum.Center;
+                periodStyle.Font = new Font("Times New Roman", 12, FontStyle.Bold);
+                periodStyle.WordWrap = true;
 
-                var hsOilstyle = new XLStyle(wb) { AlignHorz = XLAlignHorzEnum.Center, AlignVert = XLAlignVertEnum.Center, Font = new Font("Times New Roman", 12, FontStyle.Bold) };
-                ws.Rows[0].Style = hsOilstyle;
+                var headerStyle = new XLStyle(wb) { AlignHorz = XLAlignHorzEnum.Center, AlignVert = XLAlignVertEnum.Center, Font = new Font("Times New Roman", 12, FontStyle.Bold) };
+                ws.Rows[0].Style = headerStyle;
 
-                var style1 = new XLStyle(wb);
-                style1.AlignHorz = XLAlignHorzEnum.Center;
-                style1.AlignVert = XLAlignVertEnum.Center;
-                style1.Font = new Font("Times New Roman", 11, FontStyle.Regular);
+                var ruleCellStyle = new XLStyle(wb);
+                ruleCellStyle.AlignHorz = XLAlignHorzEnum.Center;
+                ruleCellStyle.AlignVert = XLAlignVertEnum.Center;
+                ruleCellStyle.Font = new Font("Times New Roman", 11, FontStyle.Regular);
 
                 List<RalreTroRulePeriod> periodsList;
 				List<RalreTroParam> outerList;
@@ -316,7 +316,7 @@ namespace SELMELIN.Data
                 cnt = 1;
                 cnt2 = 0;
 
-                ws.Columns[0].Style = style8;
+                ws.Columns[0].Style = periodStyle;
 
                 foreach (var period in periodsList)
                 {
@@ -343,11 +343,11 @@ namespace SELMELIN.Data
 
                         if (currentRule != null)
                         {
-                            ws[i + cnt2 + 1, 1].Style = style1;
-                            ws[i + cnt2 + 1, 2].Style = style1;
-                            ws[i + cnt2 + 1, 3].Style = style1;
-                            ws[i + cnt2 + 1, 4].Style = style1;
-                            ws[i + cnt2 + 1, 5].Style = style1;
+                            ws[i + cnt2 + 1, 1].Style = ruleCellStyle;
+                            ws[i + cnt2 + 1, 2].Style = ruleCellStyle;
+                            ws[i + cnt2 + 1, 3].Style = ruleCellStyle;
+                            ws[i + cnt2 + 1, 4].Style = ruleCellStyle;
+                            ws[i + cnt2 + 1, 5].Style = ruleCellStyle;
 
                             ws[i + cnt2 + 1, 1].Value = currentRule.param_code;
                             ws[i + cnt2 + 1, 2].Value = currentRule.port_description;
