@@ -200,7 +200,7 @@ namespace SELMELIN.Data.Services
                 }
             }
             // Statuses 10 and 50 are always excluded, whatever the other filters say.
-            result = result + String.Format(" AND header.status not in ({0},{1})", 10, 50);
+            result = result + String.Format(" AND header.status not in ({0},{1})", (int)TaskActionStatus.Draft, (int)TaskActionStatus.Cancelled);
 
             return result;
         }
@@ -288,7 +288,7 @@ namespace SELMELIN.Data.Services
                     result = result + " AND header.show_in_flight_plan = false";
                 }
             }
-            result = result + String.Format(" AND header.status not in ({0},{1})", 10, 50);
+            result = result + String.Format(" AND header.status not in ({0},{1})", (int)TaskActionStatus.Draft, (int)TaskActionStatus.Cancelled);
 
             return result;
         }
