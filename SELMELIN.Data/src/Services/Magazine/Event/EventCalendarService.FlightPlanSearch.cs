@@ -180,7 +180,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 }
             }
 
-            whereClause = whereClause + string.Format(" AND header.status not in ({0},{1})", 10, 50);
+            whereClause = whereClause + string.Format(" AND header.status not in ({0},{1})", (int)TaskActionStatus.Draft, (int)TaskActionStatus.Cancelled);
             return whereClause;
 
 
