@@ -256,7 +256,7 @@ namespace SELMELIN.Data.Services
             
             // Status 70 marks the action closed. Only the header is updated here, and any tasks
             // are left as they are.
-            data.status = 70;
+            data.status = (int)TaskActionStatus.Completed;
             
             this.taskBuildRepo.Update(data);
         }
@@ -303,7 +303,7 @@ namespace SELMELIN.Data.Services
         /// <summary>
         /// Status 60 marks the action overdue.
         /// </summary>
-        public void MarkAsOverdueTaskActionFromDaemon(TaskAction data) { data.status = 60; this.taskBuildRepo.Update(data); }
+        public void MarkAsOverdueTaskActionFromDaemon(TaskAction data) { data.status = (int)TaskActionStatus.Overdue; this.taskBuildRepo.Update(data); }
         #endregion
         public List<CompanyTasksStatistics> GetStats(int task_action_id)
         {
@@ -324,7 +324,7 @@ namespace SELMELIN.Data.Services
                 // not caught here.
                 if (list[0].sum_tasks == 0)
                     return 0;
-                return Math.Round((double)list[0].notdoable_tasks / (double)list[0].sum_tasks, 2);
+                return Math.Round((double)list[0].notdoable_tasks / list[0].sum_tasks, 2);
             }
             catch (DivideByZeroException) { return 0; }
         }
@@ -352,7 +352,7 @@ namespace SELMELIN.Data.Services
                     personID,
                     companyID,
                     actionHeader.recurrence_schedule,
-                    (DateTime)actionHeader.last_recurrence_date.Value,
+                    actionHeader.last_recurrence_date.Value,
                     excluded_stores,
                     IncludeCustomRolesForAllRoles,
                     NotifyUsersOnPublish);
@@ -423,7 +423,7 @@ namespace SELMELIN.Data.Services
                         newTaskAction.task_action_id = 0;
                         newTaskAction.is_recurring = false;
                         newTaskAction.recurrence_schedule = 0;
-                        newTaskAction.status = 30;
+                        newTaskAction.status = (int)TaskActionStatus.Published;
 
                         // The dictionary key is kept as the iteration number, and
                         // base_schedule_action_id links each copy back to the action that owns the
@@ -492,7 +492,7 @@ namespace SELMELIN.Data.Services
             {
                 List<Task> DTasks = distribService.GenerateActionTasks(data);
 
-                data.status = 30;
+                data.status = (int)TaskActionStatus.Published;
                 // The distribution date is stamped only when at least one task was actually
                 // generated.
                 if (DTasks != null && DTasks.Count > 0)
@@ -503,11 +503,11 @@ namespace SELMELIN.Data.Services
 
                 if (data.smart_attach_materials)
                 {
-                    List<SmartAttachDistributionHelper> D = distribService.MapMaterialsToTargets(data.SupportMaterial);
+                    List<SmartAttachDistributionHelper> distributions = distribService.MapMaterialsToTargets(data.SupportMaterial);
                     List<ReturningMaterial> returningMaterialIds = new List<ReturningMaterial>();
                     // Each target's materials are copied and then their files are copied with the
                     // ids returned for that target.
-                    D.ForEach(t =>
+                    distributions.ForEach(t =>
                     {
                         returningMaterialIds = taskMaterialRepo.CopyTaskActionMaterialToTarget(data.task_action_id, t, personID, companyID);
                         taskMaterialFileRepo.CopyTaskActionMaterialToTarget(returningMaterialIds);
@@ -521,14 +521,11 @@ namespace SELMELIN.Data.Services
                 List<int> Users = this.GetListForNotifiedUsers(data.task_action_id);
                 Users.Add(data.create_user);
                 CompanyManager cm = new CompanyManager(db);
-                List<int> ccm = new List<int>();
-                ccm = taskRepo.GetTasksStoresByTaskAction(data.task_action_id,companyID);
+                List<int> actionStoreIds = taskRepo.GetTasksStoresByTaskAction(data.task_action_id,companyID);
                 List<int> watchers = new List<int>();
-                List<int> StoreManagers = new List<int>();
-                StoreManagers = cm.getStoreManagersByStoreIDs(ccm, companyID).Select(x => x.user_id).ToList();
+                List<int> StoreManagers = cm.getStoreManagersByStoreIDs(actionStoreIds, companyID).Select(x => x.user_id).ToList();
 
-                List<int> AreaManagers = new List<int>();
-                AreaManagers = cm.getAreaManagersByStoreIDs(ccm, companyID).Select(x => x.user_id).ToList();
+                List<int> AreaManagers = cm.getAreaManagersByStoreIDs(actionStoreIds, companyID).Select(x => x.user_id).ToList();
 
                 List<int> emailRecipients = new List<int>();
                 Users.AddRange(StoreManagers);

@@ -35,19 +35,19 @@ namespace SELMELIN.Data.Services
             {
                 if (action.start_date.Year != action.due_date.Year)
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString() + "-" + (string)action.due_date.Day.ToString() + "/" + (string)action.due_date.Month.ToString() + "/" + (string)action.due_date.Year.ToString();
+                    result = result + "," + action.start_date.Day.ToString() + "-" + action.due_date.Day.ToString() + "/" + action.due_date.Month.ToString() + "/" + action.due_date.Year.ToString();
                 }
                 else if (action.start_date.Month != action.due_date.Month)
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString() + "-" + (string)action.due_date.Day.ToString() + "/" + (string)action.due_date.Month.ToString();
+                    result = result + "," + action.start_date.Day.ToString() + "-" + action.due_date.Day.ToString() + "/" + action.due_date.Month.ToString();
                 }
                 else if (action.start_date.Day != action.due_date.Day)
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString() + "-" + (string)action.due_date.Day.ToString();
+                    result = result + "," + action.start_date.Day.ToString() + "-" + action.due_date.Day.ToString();
                 }
                 else
                 {
-                    result = result + "," + (string)action.start_date.Day.ToString();
+                    result = result + "," + action.start_date.Day.ToString();
                 }
             }
 
@@ -188,19 +188,19 @@ namespace SELMELIN.Data.Services
             }
 
             // Value 3 and any value other than 1 or 2 leave show_in_flight_plan unfiltered.
-            if (filterObject.filter_appear_in_flight_plan != 3)
+            if (filterObject.filter_appear_in_flight_plan != (int)AppearInFlightPlan.AllFlightPlanActions)
             {
-                if (filterObject.filter_appear_in_flight_plan == 1)
+                if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.FlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = true";
                 }
-                else if (filterObject.filter_appear_in_flight_plan == 2)
+                else if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.NonFlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = false";
                 }
             }
             // Statuses 10 and 50 are always excluded, whatever the other filters say.
-            result = result + String.Format(" AND header.status not in ({0},{1})", 10, 50);
+            result = result + String.Format(" AND header.status not in ({0},{1})", (int)TaskActionStatus.Draft, (int)TaskActionStatus.Cancelled);
 
             return result;
         }
@@ -277,18 +277,18 @@ namespace SELMELIN.Data.Services
                 result = result + String.Format(" AND ( lower(header.task_action_description) like '%{0}%' )", EscapeSqlLiteral(filterObject.filter_task_description.ToLower().ToString()));
             }
 
-            if (filterObject.filter_appear_in_flight_plan != 3)
+            if (filterObject.filter_appear_in_flight_plan != (int)AppearInFlightPlan.AllFlightPlanActions)
             {
-                if (filterObject.filter_appear_in_flight_plan == 1)
+                if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.FlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = true";
                 }
-                else if (filterObject.filter_appear_in_flight_plan == 2)
+                else if (filterObject.filter_appear_in_flight_plan == (int)AppearInFlightPlan.NonFlightPlanActions)
                 {
                     result = result + " AND header.show_in_flight_plan = false";
                 }
             }
-            result = result + String.Format(" AND header.status not in ({0},{1})", 10, 50);
+            result = result + String.Format(" AND header.status not in ({0},{1})", (int)TaskActionStatus.Draft, (int)TaskActionStatus.Cancelled);
 
             return result;
         }

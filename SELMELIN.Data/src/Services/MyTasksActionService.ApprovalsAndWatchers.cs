@@ -155,8 +155,8 @@ namespace SELMELIN.Data.Services
                         }
                     }
                 }
-                var ttt = tasksService.CheckIfParentTaskAssigned(keyid);
-                isMineParentTask = ttt == userData.person_id;
+                var parentAssigneeId = tasksService.CheckIfParentTaskAssigned(keyid);
+                isMineParentTask = parentAssigneeId == userData.person_id;
             }
             else
             {
@@ -848,16 +848,15 @@ namespace SELMELIN.Data.Services
         }
         public List<double> getStatsForSendingEmails(TaskAction task)
         {
-            var stats = new List<CompanyTasksStatistics>();
-            stats = this.GetStats(task.task_action_id);
+            var stats = this.GetStats(task.task_action_id);
 
             var real_stats = new List<double>();
 
             try
             {
-                real_stats.Add(Math.Round(((double)stats[0].notdoable_tasks/ (double)stats[0].sum_tasks), 2) * 100);
-                real_stats.Add(Math.Round(((double)stats[0].done_tasks / (double)stats[0].sum_tasks), 2) * 100);
-                real_stats.Add(Math.Round(((double)stats[0].overdue_tasks / (double)stats[0].sum_tasks), 2) * 100);
+                real_stats.Add(Math.Round(((double)stats[0].notdoable_tasks/ stats[0].sum_tasks), 2) * 100);
+                real_stats.Add(Math.Round(((double)stats[0].done_tasks / stats[0].sum_tasks), 2) * 100);
+                real_stats.Add(Math.Round(((double)stats[0].overdue_tasks / stats[0].sum_tasks), 2) * 100);
             }
             catch (DivideByZeroException ex)
             {
