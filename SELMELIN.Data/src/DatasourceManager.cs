@@ -486,25 +486,25 @@ namespace SELMELIN.Data
 
             switch (fieldtype_id)
             {
-                case (int)DatasourceFieldType.Integer:
+                case DatasourceFieldType.Integer:
                     field_type = "integer";
                     break;
-                case (int)DatasourceFieldType.Numeric:
+                case DatasourceFieldType.Numeric:
                     field_type = string.Format("numeric({0})", max_length);
                     break;
-                case (int)DatasourceFieldType.Varchar:
+                case DatasourceFieldType.Varchar:
                     if (string.IsNullOrEmpty(max_length) || max_length == "0")
                         field_type = string.Format("character varying", max_length);
                     else
                         field_type = string.Format("character varying({0})", max_length);
                     break;
-                case (int)DatasourceFieldType.Blob:
+                case DatasourceFieldType.Blob:
                     field_type = "integer";
                     break;
-                case (int)DatasourceFieldType.Boolean:
+                case DatasourceFieldType.Boolean:
                     field_type = "boolean";
                     break;
-                case (int)DatasourceFieldType.Date:
+                case DatasourceFieldType.Date:
                     field_type = "date";
                     break;
             }
@@ -528,7 +528,7 @@ namespace SELMELIN.Data
 
             switch (fieldtype_id)
             {
-                case (int)DatasourceFieldType.Integer:
+                case DatasourceFieldType.Integer:
                     if (!string.IsNullOrEmpty(default_value))
                     {
                         int deft_integer = 0;
@@ -537,7 +537,7 @@ namespace SELMELIN.Data
                         default_value_text = string.Format(@" DEFAULT {0} ", deft_integer);
                     }
                     break;
-                case (int)DatasourceFieldType.Numeric:
+                case DatasourceFieldType.Numeric:
                     if (!string.IsNullOrEmpty(default_value))
                     {
                         decimal deft_numeric = default(decimal);
@@ -546,22 +546,22 @@ namespace SELMELIN.Data
                         default_value_text = string.Format(@" DEFAULT {0} ", deft_numeric).Replace(",", ".");
                     }
                     break;
-                case (int)DatasourceFieldType.Varchar:
+                case DatasourceFieldType.Varchar:
                     if (!string.IsNullOrEmpty(default_value))
                     {
                         default_value_text = string.Format(@" DEFAULT '{0}'::character varying ", EscapeLiteral(default_value));
                     }
                     break;
-                case (int)DatasourceFieldType.Blob:
+                case DatasourceFieldType.Blob:
                     default_value_text = string.Format(@" DEFAULT {0} ", 0);
                     break;
-                case (int)DatasourceFieldType.Boolean:
+                case DatasourceFieldType.Boolean:
                     if (!string.IsNullOrEmpty(default_value))
                     {
                         default_value_text = string.Format(@" DEFAULT '{0}'", EscapeLiteral(default_value));
                     }
                     break;
-                case (int)DatasourceFieldType.Date:
+                case DatasourceFieldType.Date:
                     if (!string.IsNullOrEmpty(default_value))
                     {
                         DateTime date = DateTime.ParseExact(default_value, "dd/MM/yyyy", CultureInfo.InvariantCulture);
@@ -671,7 +671,7 @@ namespace SELMELIN.Data
 
                                 if (prevItem.maxlength != new_item.maxlength)
                                 {
-                                    if (new_item.fieldtype_id == (int)DatasourceFieldType.Numeric)
+                                    if (new_item.fieldtype_id == DatasourceFieldType.Numeric)
                                     {
                                         string max_integer = prevItem.maxlength;
                                         string max_decimal = "0";
@@ -700,7 +700,7 @@ namespace SELMELIN.Data
                                             show_confirm_message = true;
                                         }
                                     }
-                                    else if (new_item.fieldtype_id == (int)DatasourceFieldType.Varchar)
+                                    else if (new_item.fieldtype_id == DatasourceFieldType.Varchar)
                                     {
                                         if (!(string.IsNullOrEmpty(new_item.maxlength) || new_item.maxlength == "0") && (string.IsNullOrEmpty(prevItem.maxlength) || prevItem.maxlength == "0" || int.Parse(new_item.maxlength) < int.Parse(prevItem.maxlength)))
                                         {
@@ -770,7 +770,7 @@ namespace SELMELIN.Data
                     {
                         foreach (DatasourceDetails detail in dsDetails)
                         {
-                            if (detail.fieldtype_id == (int)DatasourceFieldType.Blob)
+                            if (detail.fieldtype_id == DatasourceFieldType.Blob)
                             {
                                 int blob_file_id = 0;
                                 int.TryParse(Convert.ToString(item[detail.field_name]), out blob_file_id);
@@ -824,7 +824,7 @@ namespace SELMELIN.Data
 
                             foreach (DatasourceDetails detail in dsDetails)
                             {
-                                if (detail.fieldtype_id == (int)DatasourceFieldType.Date)
+                                if (detail.fieldtype_id == DatasourceFieldType.Date)
                                 {
                                     if((updateddata as IDictionary<string, object>)[detail.field_name] != null )
                                     {
@@ -908,7 +908,7 @@ namespace SELMELIN.Data
 
                                 foreach (DatasourceDetails detail in dsDetails)
                                 {
-                                    if (detail.fieldtype_id == (int)DatasourceFieldType.Date)
+                                    if (detail.fieldtype_id == DatasourceFieldType.Date)
                                     {
                                         if ((updateddata as IDictionary<string, object>)[detail.field_name] != null)
                                         {
@@ -957,7 +957,7 @@ namespace SELMELIN.Data
 
                             foreach (DatasourceDetails detail in dsDetails)
                             {
-                                if (detail.fieldtype_id == (int)DatasourceFieldType.Date)
+                                if (detail.fieldtype_id == DatasourceFieldType.Date)
                                 {
                                     if ((updateddata as IDictionary<string, object>)[detail.field_name] != null)
                                     {
@@ -1012,7 +1012,7 @@ namespace SELMELIN.Data
 
             switch (detail.fieldtype_id)
             {
-                case (int)DatasourceFieldType.Integer:
+                case DatasourceFieldType.Integer:
                     if (item[detail.field_name] != null && !string.IsNullOrEmpty(item[detail.field_name].ToString()))
                     {
                         val = ToIntegerLiteral(item[detail.field_name]);
@@ -1020,7 +1020,7 @@ namespace SELMELIN.Data
                     else
                         val = "NULL";
                     break;
-                case (int)DatasourceFieldType.Numeric:
+                case DatasourceFieldType.Numeric:
                     if (item[detail.field_name] != null && !string.IsNullOrEmpty(item[detail.field_name].ToString()))
                     {
                         val = decimal.Parse(item[detail.field_name].ToString().Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
@@ -1028,7 +1028,7 @@ namespace SELMELIN.Data
                     else
                         val = "NULL";
                     break;
-                case (int)DatasourceFieldType.Varchar:
+                case DatasourceFieldType.Varchar:
                     if (item[detail.field_name] != null && !string.IsNullOrEmpty(item[detail.field_name].ToString()))
                     {
                         val = string.Format("'{0}'", EscapeLiteral(item[detail.field_name].ToString()));
@@ -1036,7 +1036,7 @@ namespace SELMELIN.Data
                     else
                         val = "NULL";
                     break;
-                case (int)DatasourceFieldType.Blob:
+                case DatasourceFieldType.Blob:
                     if (item[detail.field_name] != null && !string.IsNullOrEmpty(item[detail.field_name].ToString()))
                     {
                         val = string.Format("'{0}'", EscapeLiteral(item[detail.field_name].ToString()));
@@ -1044,7 +1044,7 @@ namespace SELMELIN.Data
                     else
                         val = "NULL";
                     break;
-                case (int)DatasourceFieldType.Boolean:
+                case DatasourceFieldType.Boolean:
                     if (item[detail.field_name] != null && !string.IsNullOrEmpty(item[detail.field_name].ToString()))
                     {
                         val = string.Format("'{0}'", EscapeLiteral(item[detail.field_name].ToString()));
@@ -1052,7 +1052,7 @@ namespace SELMELIN.Data
                     else
                         val = "NULL";
                     break;
-                case (int)DatasourceFieldType.Date:
+                case DatasourceFieldType.Date:
                     if (item[detail.field_name] != null && !string.IsNullOrEmpty(item[detail.field_name].ToString()))
                     {
                         DateTime date = DateTime.ParseExact(item[detail.field_name].ToString(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
