@@ -276,7 +276,7 @@ namespace SELMELIN.Data
             int p_id = this.ProfileManager.GetIDfromUsername(username);
             // A status of 0 means "not chosen" and is stored as 1. The same status_id1 is used for
             // the color lookup, so color and status agree.
-            int status_id1 = dataString.status_id == 0 ? (int)1 : dataString.status_id;
+            int status_id1 = dataString.status_id == 0 ? 1 : dataString.status_id;
 
             try
             {
@@ -383,7 +383,7 @@ namespace SELMELIN.Data
                     d.start_date = dataString.startDate == null ? DateTime.Today : Convert.ToDateTime(dataString.startDate);
                     d.start_time = dataString.startTime;
                     // A status of 0 is stored as 1, as on insert.
-                    d.status_id = Convert.ToInt16(dataString.status_id == 0 ? (int)1 : dataString.status_id);
+                    d.status_id = Convert.ToInt16(dataString.status_id == 0 ? 1 : dataString.status_id);
 
                     // All fields are overwritten from dataString, so a caller sending a partial
                     // object clears the fields it leaves out.
@@ -548,7 +548,7 @@ namespace SELMELIN.Data
                 {
                     // UpSert inserts or updates on behalf of person_id and company_id. It runs
                     // before the Windows task is touched, so the task always reflects a saved row.
-                    sched = (dynamic)SelmelinBaseEntity.UpSert<Schedule>(sqlExec, person_id, company_id, schedule, null);
+                    sched = SelmelinBaseEntity.UpSert<Schedule>(sqlExec, person_id, company_id, schedule, null);
                 }
 
                 // The Windows task is registered only for a row that has a key. Without one, sched
@@ -762,7 +762,7 @@ namespace SELMELIN.Data
                     {
                         // The trigger is created with no day and a one-week interval, which
                         // WeeksInterval then overrides with weekly_recur_every_weeks.
-                        var dt = new WeeklyTrigger((DaysOfTheWeek)0, 1) { StartBoundary = schedule.start_date, Enabled = true, WeeksInterval = (short)schedule.weekly_recur_every_weeks };
+                        var dt = new WeeklyTrigger(0, 1) { StartBoundary = schedule.start_date, Enabled = true, WeeksInterval = (short)schedule.weekly_recur_every_weeks };
 
                         // Days are matched by substring against English day names, so the stored
                         // list must use these exact spellings.
@@ -819,7 +819,7 @@ namespace SELMELIN.Data
                         if (schedule.monthly_recur_every_type == (int)ScheduleMonthlyType.Recurring)
                         {
                             // The trigger is created with no month.
-                            var dt = new MonthlyTrigger(1, (MonthsOfTheYear)0) { StartBoundary = schedule.start_date, Enabled = true };
+                            var dt = new MonthlyTrigger(1, 0) { StartBoundary = schedule.start_date, Enabled = true };
                             
                             // Months are matched by substring against English month names.
                             if (schedule.monthly_recur_every_months.Contains("January"))
@@ -919,7 +919,7 @@ namespace SELMELIN.Data
                         else if (schedule.monthly_recur_every_type == (int)ScheduleMonthlyType.OnOrdinal)
                         {
                             // The trigger is created with no day, month or week.
-                            var dt = new MonthlyDOWTrigger((DaysOfTheWeek)0, (MonthsOfTheYear)0, (WhichWeek)0) { StartBoundary = schedule.start_date, Enabled = true };
+                            var dt = new MonthlyDOWTrigger(0, 0, 0) { StartBoundary = schedule.start_date, Enabled = true };
 
                             if (schedule.monthly_recur_every_months.Contains("January"))
                             {
@@ -1188,7 +1188,7 @@ namespace SELMELIN.Data
 
         private DaysOfTheWeek AddDay(DaysOfTheWeek existing, DaysOfTheWeek new_day)
         {
-            if (existing == (DaysOfTheWeek)0)
+            if (existing == 0)
             {
                 existing = new_day;
             }
@@ -1201,7 +1201,7 @@ namespace SELMELIN.Data
 
         private WhichWeek AddWeek(WhichWeek existing, WhichWeek new_week)
         {
-            if (existing == (WhichWeek)0)
+            if (existing == 0)
             {
                 existing = new_week;
             }
@@ -1214,7 +1214,7 @@ namespace SELMELIN.Data
 
         private MonthsOfTheYear AddMonth(MonthsOfTheYear existing, MonthsOfTheYear new_month)
         {
-            if (existing == (MonthsOfTheYear)0)
+            if (existing == 0)
             {
                 existing = new_month;
             }
