@@ -192,7 +192,7 @@ namespace SELMELIN.Data
 
                 // The previous status is captured before the assignment so the result can report
                 // whether the save left it unchanged or moved it elsewhere.
-                int previousStatus = (int)header.status;
+                int previousStatus = header.status;
                 header.status = (int)targetStatus;
 
                 header = SaveTaskAction(header, personID, companyID);

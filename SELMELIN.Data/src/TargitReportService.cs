@@ -27,7 +27,7 @@ namespace SELMELIN.Data
             // A missing or bad file throws here, so the service cannot be built without valid
             // configuration.
             string json = File.ReadAllText(confFilePath);
-            conf = (TargitReportConfiguration) JsonConvert.DeserializeObject<TargitReportConfiguration>(json);
+            conf = JsonConvert.DeserializeObject<TargitReportConfiguration>(json);
         }
 
         /// <summary>
