@@ -169,8 +169,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                int notifications_count = db.notifications.Where(c => c.person_id == person_id && c.company_id == company_id).Where(p => p.read == 0).Count();
-                return notifications_count;
+                return db.notifications.Where(c => c.person_id == person_id && c.company_id == company_id).Where(p => p.read == 0).Count();
             }
             catch (Exception e)
             {
@@ -186,8 +185,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                int notifications_count = db.notifications.Where(c => c.person_id == person_id && c.company_id == company_id).Where(p => p.folder_id == 1).Count();
-                return notifications_count;
+                return db.notifications.Where(c => c.person_id == person_id && c.company_id == company_id).Where(p => p.folder_id == 1).Count();
             }
             catch (Exception e)
             {
@@ -204,8 +202,7 @@ namespace SELMELIN.Data
             try
             {
 
-                int notifications_count = db.notifications.Where(c => c.person_id == person_id && c.company_id == company_id).Where(p => p.folder_id == 2).Count();
-                return notifications_count;
+                return db.notifications.Where(c => c.person_id == person_id && c.company_id == company_id).Where(p => p.folder_id == 2).Count();
             }
             catch (Exception e)
             {
