@@ -32,8 +32,7 @@ namespace SELMELIN.Data
                                                    inner join web_page_translation as translation_page
                                                    on translation_key.id  = translation_page.key_id and lower(translation_page.language_code) = '{0}' where lower(page.page_code) = '{1}' and page.active = 1", EscapeSqlLiteral(language.ToLower()), EscapeSqlLiteral(pageCode.ToLower()));
 
-                    List<WebPageTranslation> webPageTranslations = sqlCommand.Query<WebPageTranslation>(webPagetranslationQuery).ToList();
-                    return webPageTranslations;
+                    return sqlCommand.Query<WebPageTranslation>(webPagetranslationQuery).ToList();
                 }
             }
             catch (Exception ex)
@@ -61,8 +60,7 @@ namespace SELMELIN.Data
 
                     // A count query always returns one row; FirstOrDefault only guards the empty
                     // case with 0.
-                    int count = sqlCommand.Query<int>(webPageTranslationKeyQuery).FirstOrDefault();
-					return count;
+                    return sqlCommand.Query<int>(webPageTranslationKeyQuery).FirstOrDefault();
 				}
 			}
 			catch (Exception ex)
@@ -90,8 +88,7 @@ namespace SELMELIN.Data
                                                    inner join web_page_translation as translation_page
                                                    on translation_key.id  = translation_page.key_id and lower(translation_page.language_code) = '{0}' where lower(page.page_code) = '{1}' and page.active = 1", EscapeSqlLiteral(language.ToLower()), EscapeSqlLiteral(pageCode.ToLower()));
 
-                    int count = sqlCommand.Query<int>(webPageTranslationQuery).FirstOrDefault();
-					return count;
+                    return sqlCommand.Query<int>(webPageTranslationQuery).FirstOrDefault();
 				}
 			}
 			catch (Exception ex)
