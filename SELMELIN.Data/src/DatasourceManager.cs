@@ -925,8 +925,7 @@ namespace SELMELIN.Data
                         }
                         else
                         {
-                            var updateddata = dbitem.FirstOrDefault();
-                            return updateddata;
+                            return dbitem.FirstOrDefault();
                         }
 
                     }

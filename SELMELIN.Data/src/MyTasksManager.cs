@@ -244,9 +244,7 @@ namespace SELMELIN.Data
         /// </summary>
         public RequestStatusChangeResult RequestApproval(int headerID, int personID, int companyID)
         {
-            RequestStatusChangeResult requestStatus = null;
-            requestStatus = ChangeTaskBuildStatus(headerID, companyID, TaskActionStatus.PendingApproval, personID);
-            return requestStatus;
+            return ChangeTaskBuildStatus(headerID, companyID, TaskActionStatus.PendingApproval, personID);
         }
 
         /// <summary>

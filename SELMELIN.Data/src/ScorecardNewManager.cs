@@ -140,8 +140,7 @@ namespace SELMELIN.Data
                                   + " AND is_deleted = 'false' "
                                   + "ORDER BY order_no";
 
-                    var rs = dbe.Query<CategoryManagement>(query);
-                    return rs;
+                    return dbe.Query<CategoryManagement>(query);
                 }
             }
             catch (Exception ex)

@@ -501,8 +501,7 @@ namespace SELMELIN.Data
                 using (var sql = new SQLExecute(GetConnectionInfo()))
                 {
                     LogPersonTargetVisit log_person = new LogPersonTargetVisit(person_id);
-                    dynamic l = sql.UpSert<LogPersonTargetVisit>(log_person);
-                    return l;
+                    return sql.UpSert<LogPersonTargetVisit>(log_person);
                 }
             }
             catch (Exception ex)

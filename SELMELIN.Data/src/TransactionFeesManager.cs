@@ -128,11 +128,10 @@ namespace SELMELIN.Data
             {
                 var Folder = "' and folder = 1 '";
                 var orderby = "' ORDER BY resp_date DESC '";
-                var totals = db.Database.SqlQuery<TransactionCharge>
+                return db.Database.SqlQuery<TransactionCharge>
                     ("select * from search_company_transactions_totals_table(" + SessionInfo.company_id + "," + Folder + ",'',''," + orderby + ")")
                     .ToList()
                     .FirstOrDefault();
-                return totals;
             }
 
             catch (Exception ex)

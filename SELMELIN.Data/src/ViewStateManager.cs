@@ -57,9 +57,8 @@ namespace SELMELIN.Data
             try
             {
                 var personID = LoginUser.person_id;
-                var ViewState = db.person_last_viewstate.Where(o => o.person_id == personID && o.attr_code == key && o.groupcode == groupcode && o.company_id == LoginUser.company)
+                return db.person_last_viewstate.Where(o => o.person_id == personID && o.attr_code == key && o.groupcode == groupcode && o.company_id == LoginUser.company)
                     .Select(o => o.attr_value).FirstOrDefault();
-                return ViewState;
             }
 
 
