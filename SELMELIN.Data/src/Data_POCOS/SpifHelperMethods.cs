@@ -100,11 +100,11 @@ namespace SELMELIN.Data.Data_POCOS
             // A value with no enum member turns into its digits as a string, which contains
             // neither name, so it yields false.
             POCOs.Enums.SpifTotalTypes SpifTotalType = (POCOs.Enums.SpifTotalTypes)spif_total_type;
-            if (spif_type == 10)
+            if (spif_type == (int)POCOs.Enums.SpifType.simple)
             {
                 return SpifTotalType.ToString().Contains("FAVOURITE_SPIFS");
             }
-            else if (spif_type == 20)
+            else if (spif_type == (int)POCOs.Enums.SpifType.competition)
             {
                 return SpifTotalType.ToString().Contains("FAVOURITE_COMPETITIONS");
             }
@@ -117,7 +117,7 @@ namespace SELMELIN.Data.Data_POCOS
         /// </summary>
         public static bool WalletItemShouldBeChanged(SPIFFavourite spif_details, SPIFTotal item)
         {
-            return ((item.spif_total_type != 90) && (spif_details.is_active == CheckIfSpifTotalTypeIsActive(item.spif_total_type)));
+            return ((item.spif_total_type != (int)POCOs.Enums.SpifTotalTypes.ALL_ALL_SPIFS_ALL_COMPETITIONS) && (spif_details.is_active == CheckIfSpifTotalTypeIsActive(item.spif_total_type)));
         }
 
         public static bool CheckIfSpifTotalTypeIsActive(int spif_total_type)
@@ -138,7 +138,7 @@ namespace SELMELIN.Data.Data_POCOS
             {
                 if (WalletItemShouldBeChanged(spif_details, item))
                 {
-                    if (spif_details.reward_type == 10 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.money && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
@@ -152,7 +152,7 @@ namespace SELMELIN.Data.Data_POCOS
                             item.total_locked_money = item.total_locked_money - spif_details.reward_value;
                         }
                     }
-                    if (spif_details.reward_type == 20 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.tickets && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
@@ -165,7 +165,7 @@ namespace SELMELIN.Data.Data_POCOS
                             item.total_locked_tickets = item.total_locked_tickets - Convert.ToInt32(spif_details.reward_value);
                         }
                     }
-                    if (spif_details.reward_type == 30 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.points && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
@@ -176,7 +176,7 @@ namespace SELMELIN.Data.Data_POCOS
                             item.total_locked_points = item.total_locked_points - Convert.ToInt32(spif_details.reward_value);
                         }
                     }
-                    if (spif_details.reward_type == 40 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.awards && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
@@ -201,7 +201,7 @@ namespace SELMELIN.Data.Data_POCOS
             {
                 if (WalletItemShouldBeChanged(spif_details, item))
                 {
-                    if (spif_details.reward_type == 10 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.money && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
@@ -212,7 +212,7 @@ namespace SELMELIN.Data.Data_POCOS
                             item.total_trend_money = item.total_trend_money - spif_details.reward_value;
                         }
                     }
-                    if (spif_details.reward_type == 20 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.tickets && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
@@ -223,7 +223,7 @@ namespace SELMELIN.Data.Data_POCOS
                             item.total_trend_tickets = item.total_trend_tickets - Convert.ToInt32(spif_details.reward_value);
                         }
                     }
-                    if (spif_details.reward_type == 30 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.points && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
@@ -234,7 +234,7 @@ namespace SELMELIN.Data.Data_POCOS
                             item.total_trend_points = item.total_trend_points - Convert.ToInt32(spif_details.reward_value);
                         }
                     }
-                    if (spif_details.reward_type == 40 && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
+                    if (spif_details.reward_type == (int)POCOs.Enums.SPIFRewardType.awards && WalletItemShouldBeAdded(item.spif_total_type, spif_details.spif_type))
                     {
                         if (is_favourite)
                         {
