@@ -107,17 +107,17 @@ namespace SELMELIN.Data.Management
                     // which gives 8 daily buckets.
                     if (model.takeRangeDates)
                     {
-                        if (model.rangeTypeDate == 1)
+                        if (model.rangeTypeDate == (int)RangeTypeDate.last_week)
                         {
                             model.start_date = DateTime.Now.Date.AddDays(-7);
                             model.end_date = DateTime.Now.Date;
                         }
-                        else if (model.rangeTypeDate == 2)
+                        else if (model.rangeTypeDate == (int)RangeTypeDate.last_two_weeks)
                         {
                             model.start_date = DateTime.Now.Date.AddDays(-14);
                             model.end_date = DateTime.Now.Date;
                         }
-                        else if (model.rangeTypeDate == 3)
+                        else if (model.rangeTypeDate == (int)RangeTypeDate.last_month)
                         {
                             model.start_date = DateTime.Now.Date.AddDays(-30);
                             model.end_date = DateTime.Now.Date;
@@ -174,12 +174,12 @@ namespace SELMELIN.Data.Management
                         if (model.spifID > 0)
                         {
                             reference_id = model.spifID;
-                            entity_type = 2; // SPIF type id
+                            entity_type = (int)EntityTypes.spifs; // SPIF type id
                         }
                         if (model.chosenQuestionnaireID > 0)
                         {
                             reference_id = model.chosenQuestionnaireID;
-                            entity_type = 1; // Questionnaire type id
+                            entity_type = (int)EntityTypes.questionnaires; // Questionnaire type id
                         }
                     }
 
