@@ -1324,15 +1324,15 @@ namespace SELMELIN.Data {
             pet.last_update = DateTime.Now;
             pet.last_user = personID;
 
-            if (exclusion.exclucion_type == 1) {
+            if (exclusion.exclucion_type == (int)Enums.SysExclutionType.Person) {
               Person p = pm.GetPersonByID(exclusion.object_id);
               pet.employee_code = p.employee_code;
               pet.object_id = p.person_id;
-              pet.exclucion_type = 1;
+              pet.exclucion_type = (int)Enums.SysExclutionType.Person;
             }
-            else if (exclusion.exclucion_type == 2) {
+            else if (exclusion.exclucion_type == (int)Enums.SysExclutionType.Role) {
               pet.object_id = exclusion.object_id;
-              pet.exclucion_type = 2;
+              pet.exclucion_type = (int)Enums.SysExclutionType.Role;
             }
             pet = qx.UpSert<PersonBridgeExclusionTable>(pet);
           }
@@ -1343,15 +1343,15 @@ namespace SELMELIN.Data {
             pet.last_update = DateTime.Now;
             pet.last_user = personID;
 
-            if (exclusion.exclucion_type == 1) {
+            if (exclusion.exclucion_type == (int)Enums.SysExclutionType.Person) {
               Person p = pm.GetPersonByID(exclusion.object_id);
               pet.employee_code = p.employee_code;
               pet.object_id = p.person_id;
-              pet.exclucion_type = 1;
+              pet.exclucion_type = (int)Enums.SysExclutionType.Person;
             }
-            else if (exclusion.exclucion_type == 2) {
+            else if (exclusion.exclucion_type == (int)Enums.SysExclutionType.Role) {
               pet.object_id = exclusion.object_id;
-              pet.exclucion_type = 2;
+              pet.exclucion_type = (int)Enums.SysExclutionType.Role;
             }
             pet = qx.UpSert<PersonBridgeExclusionTable>(pet);
           }
