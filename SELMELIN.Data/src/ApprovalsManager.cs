@@ -566,7 +566,7 @@ namespace SELMELIN.Data
                         var offer = db.quote_offer.Where(f => f.quote_id == t.quote_id).FirstOrDefault();
                         if(offer != null)
                         { 
-                            var item_accepts = db.quote_offer_item.Where(f => f.offer_id == offer.offer_id && f.status == 3).ToList();
+                            var item_accepts = db.quote_offer_item.Where(f => f.offer_id == offer.offer_id && f.status == (int)eOfferStatus.Accepted).ToList();
 
                             t.offer_id = offer.offer_id;
                             t.companyid = offer.company_id;

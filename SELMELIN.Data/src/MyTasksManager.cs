@@ -255,7 +255,7 @@ namespace SELMELIN.Data
         {
             TaskActionHeaderPersonApproval approvalEntry = new TaskActionHeaderPersonApproval()
             {
-                approval_result = 1,
+                approval_result = (int)Data_POCOS.MyTasks.ApprovalResult.Approved,
                 approval_date = DateTime.Now,
                 rejection_comment = "",
                 task_action_id = taskActionID,
