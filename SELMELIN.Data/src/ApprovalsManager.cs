@@ -83,7 +83,7 @@ namespace SELMELIN.Data
                         apprdetail.approval_date = DateTime.Now;
                         apprdetail.approval_time = DateTime.Now.TimeOfDay;
                         apprdetail.approval_link_code = Guid.NewGuid().ToString();
-                        apprdetail.approved = 0; //not yet
+                        apprdetail.approved = (int)DTO.Helpers.ApprovalResults.Pending; //not yet
                         apprdetail.canoveride = item.canoveride;
                         apprdetail.cantransactover = item.cantransactover;
                         apprdetail.comments = "";
@@ -253,7 +253,7 @@ namespace SELMELIN.Data
 
                 quote_request rq = db.quote_request.Where(q => q.quote_id == Response.id & q.company_id == company).FirstOrDefault();
                 quote_request_approval approval = db.quote_request_approval.Where(a => a.quote_id == Response.id && a.company_id == company).FirstOrDefault();
-                quote_request_approval_details step = db.quote_request_approval_details.Where(d => d.quote_id == Response.id && d.title_id == title_id && d.approved == 1).FirstOrDefault();
+                quote_request_approval_details step = db.quote_request_approval_details.Where(d => d.quote_id == Response.id && d.title_id == title_id && d.approved == (int)DTO.Helpers.ApprovalResults.Awaiting).FirstOrDefault();
 
                 if (rq == null || approval == null || step == null || rq.status != 3)
                 {
@@ -269,7 +269,7 @@ namespace SELMELIN.Data
                 resp.approval_date = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString();
                 db.quote_request_approval_responses.Add(resp);
 
-                step.approved = Response.response ? 2 : 3; //answered: approved or rejected
+                step.approved = Response.response ? (int)DTO.Helpers.ApprovalResults.Approved : (int)DTO.Helpers.ApprovalResults.Rejected; //answered: approved or rejected
                 step.comments = resp.comments;
                 step.approval_date = DateTime.Now;
                 step.approval_time = DateTime.Now.TimeOfDay;
@@ -278,7 +278,7 @@ namespace SELMELIN.Data
                 approval.last_update = resp.approval_date;
                 approval.last_user = username;
 
-                quote_request_approval_details nextStep = db.quote_request_approval_details.Where(d => d.quote_id == rq.quote_id && d.approved == 0).OrderBy(d => d.lineOrder).FirstOrDefault();
+                quote_request_approval_details nextStep = db.quote_request_approval_details.Where(d => d.quote_id == rq.quote_id && d.approved == (int)DTO.Helpers.ApprovalResults.Pending).OrderBy(d => d.lineOrder).FirstOrDefault();
 
                 bool closed = !Response.response || nextStep == null || step.canoveride;
                 if (closed)
@@ -330,7 +330,7 @@ namespace SELMELIN.Data
         //marks a step of the chain as waiting (approved = 1) and tells the people holding its title. returns the text sent.
         private string NotifyApprovalStep(quote_request_approval approval, quote_request_approval_details step)
         {
-            step.approved = 1;
+            step.approved = (int)DTO.Helpers.ApprovalResults.Awaiting;
             step.notified = true;
             db.SaveChanges();
 
