@@ -274,9 +274,9 @@ namespace SELMELIN.Data
         {
             int CompanyID = CurrentProfile.LoginUser.company;
             int p_id = this.ProfileManager.GetIDfromUsername(username);
-            // A status of 0 means "not chosen" and is stored as 1. The same status_id1 is used for
+            // A status of 0 means "not chosen" and is stored as 1. The same stored_status_id is used for
             // the color lookup, so color and status agree.
-            int status_id1 = dataString.status_id == 0 ? 1 : dataString.status_id;
+            int stored_status_id = dataString.status_id == 0 ? 1 : dataString.status_id;
 
             try
             {
@@ -298,7 +298,7 @@ namespace SELMELIN.Data
                 d.send_message = Convert.ToInt16(dataString.sendmsg);
                 d.send_notify = Convert.ToInt16(dataString.sendnotify);
                 d.allDay = dataString.allday_event;
-                d.status_id = Convert.ToInt16(status_id1);
+                d.status_id = Convert.ToInt16(stored_status_id);
                 d.subject = dataString.subject;
                 db.datetime_schedules.Add(d);
                 // The row is saved before the reply is built, so schedule_id below holds the key
@@ -306,7 +306,7 @@ namespace SELMELIN.Data
                 db.SaveChanges();
 
                 //Get status color
-                string color = db.datetime_schedule_status.Where(o => o.status_id == status_id1).Select(o => o.status_color).FirstOrDefault();
+                string color = db.datetime_schedule_status.Where(o => o.status_id == stored_status_id).Select(o => o.status_color).FirstOrDefault();
 
                 scheduleEvent e = new scheduleEvent();
                 e.allday_event = d.allDay;
