@@ -169,8 +169,8 @@ namespace SELMELIN.Data
                         if (person_vals.current_year != DateTime.Now.Year) { person_vals.year_sum = 0; person_vals.current_year = DateTime.Now.Year;  }
                         //save the bastards .
                       
-                            decimal P = person_vals.month_sum;
-                            decimal Z = person_vals.year_sum;
+                            decimal monthSum = person_vals.month_sum;
+                            decimal yearSum = person_vals.year_sum;
                             
                         
                                db.SaveChanges();
@@ -188,11 +188,11 @@ namespace SELMELIN.Data
                             {
                                 return GenerateApprovalRequirements(request, PersonChart, true, LoginUser, "overmaxtransaction", CT);
                             }
-                            else if (targetCost + P > CT.max_month)
+                            else if (targetCost + monthSum > CT.max_month)
                             {
                                 return GenerateApprovalRequirements(request, PersonChart, true, LoginUser, "overmaxmonth", CT);
                             }
-                            else if (targetCost + Z > CT.max_year)
+                            else if (targetCost + yearSum > CT.max_year)
                             {
                                 return GenerateApprovalRequirements(request, PersonChart, true, LoginUser, "overmaxyear", CT);
                             }
