@@ -39,29 +39,21 @@ namespace SELMELIN.Data.Mobile.Authorization
     {
         public static string GenerateAuthorizationToken(AuthorizationToken token)
         {
-            string result = string.Empty;
-
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             string data = serializer.Serialize(token);
 
             FormsAuthenticationTicket authTicket = new FormsAuthenticationTicket(1, token.Username, DateTime.Now, DateTime.Now.AddDays(365), true, data);
 
             // Now encrypt the ticket
-            string encryptedTicket = FormsAuthentication.Encrypt(authTicket);
-            result = encryptedTicket;
-
-            return result;
+            return FormsAuthentication.Encrypt(authTicket);
         }
 
         public static AuthorizationToken DecryptAuthorizationToken(string token)
         {
-            AuthorizationToken result = null;
             FormsAuthenticationTicket authTicket = FormsAuthentication.Decrypt(token);
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            result = serializer.Deserialize<AuthorizationToken>(authTicket.UserData);
-
-            return result;
+            return serializer.Deserialize<AuthorizationToken>(authTicket.UserData);
         }
 
         public static bool AuthorizationTokenIsValid(string token)
