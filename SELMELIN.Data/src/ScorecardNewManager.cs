@@ -691,8 +691,6 @@ namespace SELMELIN.Data
         {
             try
             {
-                dynamic rs = new ExpandoObject();
-
                 int companyId;
                 if (!int.TryParse(company_id, out companyId))
                 {
@@ -707,8 +705,7 @@ namespace SELMELIN.Data
                                 + "company_id = " + companyId + " AND "
                                 + "is_deleted = 'false'";
 
-                    rs = dbe.Query<KpiScaleItemTemplates>(query);
-                    return rs;
+                    return dbe.Query<KpiScaleItemTemplates>(query);
                 }
             }
             catch (Exception ex)

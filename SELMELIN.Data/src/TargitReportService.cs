@@ -36,7 +36,6 @@ namespace SELMELIN.Data
         /// </summary>
         public string GetReportUrlByRole(string roleCode, string targitAuthKey)
         {
-            string reportUrl = "";
             string report_code = "default";
             var roleMatch = conf.report_per_role.Where(r => r.role_code == roleCode).FirstOrDefault();
             if (roleMatch != null)
@@ -46,9 +45,7 @@ namespace SELMELIN.Data
 
             var reportData = conf.targit_reports.Where(r => r.report_code == report_code).FirstOrDefault();
 
-            reportUrl = reportUrl + conf.touchserver_url + "embed.aspx?uid=" + targitAuthKey + "#vfs://" + reportData.report_url + "?" + reportData.criteria;
-
-            return reportUrl;
+            return conf.touchserver_url + "embed.aspx?uid=" + targitAuthKey + "#vfs://" + reportData.report_url + "?" + reportData.criteria;
         }
 
         public string GetTargitUsernaneBySelmelinUsername(string username)
