@@ -192,7 +192,7 @@ namespace SELMELIN.Data
 
                 // The previous status is captured before the assignment so the result can report
                 // whether the save left it unchanged or moved it elsewhere.
-                int previousStatus = (int)header.status;
+                int previousStatus = header.status;
                 header.status = (int)targetStatus;
 
                 header = SaveTaskAction(header, personID, companyID);
@@ -244,9 +244,7 @@ namespace SELMELIN.Data
         /// </summary>
         public RequestStatusChangeResult RequestApproval(int headerID, int personID, int companyID)
         {
-            RequestStatusChangeResult requestStatus = null;
-            requestStatus = ChangeTaskBuildStatus(headerID, companyID, TaskActionStatus.PendingApproval, personID);
-            return requestStatus;
+            return ChangeTaskBuildStatus(headerID, companyID, TaskActionStatus.PendingApproval, personID);
         }
 
         /// <summary>
@@ -257,7 +255,7 @@ namespace SELMELIN.Data
         {
             TaskActionHeaderPersonApproval approvalEntry = new TaskActionHeaderPersonApproval()
             {
-                approval_result = 1,
+                approval_result = (int)Data_POCOS.MyTasks.ApprovalResult.Approved,
                 approval_date = DateTime.Now,
                 rejection_comment = "",
                 task_action_id = taskActionID,

@@ -140,8 +140,7 @@ namespace SELMELIN.Data
                                   + " AND is_deleted = 'false' "
                                   + "ORDER BY order_no";
 
-                    var rs = dbe.Query<CategoryManagement>(query);
-                    return rs;
+                    return dbe.Query<CategoryManagement>(query);
                 }
             }
             catch (Exception ex)
@@ -692,8 +691,6 @@ namespace SELMELIN.Data
         {
             try
             {
-                dynamic rs = new ExpandoObject();
-
                 int companyId;
                 if (!int.TryParse(company_id, out companyId))
                 {
@@ -708,8 +705,7 @@ namespace SELMELIN.Data
                                 + "company_id = " + companyId + " AND "
                                 + "is_deleted = 'false'";
 
-                    rs = dbe.Query<KpiScaleItemTemplates>(query);
-                    return rs;
+                    return dbe.Query<KpiScaleItemTemplates>(query);
                 }
             }
             catch (Exception ex)
