@@ -49,7 +49,7 @@ namespace SELMELIN.POCOs
 			{
 				// Rounded percentage of hours passed, e.g. 3 of 8 hours gives 38; 0 total hours
 				// gives 0 instead of dividing by zero.
-				return store_oper_hours_total != 0 ? (int)Math.Round(((decimal)store_oper_hours_passed / (decimal)store_oper_hours_total) * 100) : 0;
+				return store_oper_hours_total != 0 ? (int)Math.Round(((decimal)store_oper_hours_passed / store_oper_hours_total) * 100) : 0;
 			}
 		}
 		public int workhours_total { get; set; }
@@ -68,9 +68,9 @@ namespace SELMELIN.POCOs
 			total_sales_target = salesmanTgtList.Sum(st => st.budget_value_wif);
 			total_sales_target_init = salesmanTgtList.Sum(st => st.budget_value_adj);
 			total_sales_actual = salesmanActList.Sum(st => st.actual_value);
-			sales_perhour_target = workhours_total == 0 ? 0 : (total_sales_target / (decimal)workhours_total);
-			sales_perhour_target_init = workhours_total == 0 ? 0 : (total_sales_target_init / (decimal)workhours_total);
-			sales_perhour_actual = workhours_total == 0 ? 0 : (total_sales_actual / (decimal)workhours_total);
+			sales_perhour_target = workhours_total == 0 ? 0 : (total_sales_target / workhours_total);
+			sales_perhour_target_init = workhours_total == 0 ? 0 : (total_sales_target_init / workhours_total);
+			sales_perhour_actual = workhours_total == 0 ? 0 : (total_sales_actual / workhours_total);
 
 			total_margin_target = salesmanTgtList.Sum(st => st.budget_margin_wif);
 			total_margin_target_init = salesmanTgtList.Sum(st => st.budget_margin_adj);

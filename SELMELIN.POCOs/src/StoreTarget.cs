@@ -276,7 +276,7 @@ namespace SELMELIN.POCOs
                 {
                     // The percentage is truncated by the int cast after rounding. For example, 3
                     // of 8 hours is 37.5, which becomes 37.
-                    return (int)Math.Round((decimal)this.store_oper_hours_passed / (decimal)store_oper_hours_total * 100.00m, 3);
+                    return (int)Math.Round((decimal)this.store_oper_hours_passed / store_oper_hours_total * 100.00m, 3);
                 }
                 return 0;
             }
@@ -511,15 +511,15 @@ namespace SELMELIN.POCOs
             this.workhours_passed = salesmanTgtList
                     .Where(st => st.trntime <= previewTargetTime)
                     .Count();
-            this.workhours_passed_pct = this.workhours_total == 0 ? 0 : Math.Round((decimal)this.workhours_passed / (decimal)this.workhours_total * 100, 1);
+            this.workhours_passed_pct = this.workhours_total == 0 ? 0 : Math.Round((decimal)this.workhours_passed / this.workhours_total * 100, 1);
             #endregion
 
             #region --store operation cost/sales--
             // Cost per hour spreads all planned work hours over all operation hours. Sales per
             // hour below divides by elapsed hours only, so early in the day the two use different
             // bases.
-            this.store_oper_cost_perhour = this.store_oper_hours_total == 0 ? 0 : (decimal)this.workhours_total * this.workhour_cost / (decimal)this.store_oper_hours_total;
-            this.store_sales_perhour = this.store_oper_hours_passed == 0 ? 0 : this.total_sales_actual / (decimal)this.store_oper_hours_passed;
+            this.store_oper_cost_perhour = this.store_oper_hours_total == 0 ? 0 : this.workhours_total * this.workhour_cost / this.store_oper_hours_total;
+            this.store_sales_perhour = this.store_oper_hours_passed == 0 ? 0 : this.total_sales_actual / this.store_oper_hours_passed;
             this.store_oper_cost_sales_indic = 0;//equals
             // -1 means cost per hour is above sales per hour, and 1 means below.
             if (this.store_oper_cost_perhour > this.store_sales_perhour) { this.store_oper_cost_sales_indic = -1; }//less
@@ -527,8 +527,8 @@ namespace SELMELIN.POCOs
             #endregion
 
             #region --sales per workhour--
-            this.sales_per_workhour_target = Math.Round(this.workhours_total == 0 ? 0 : this.total_sales_target / (decimal)this.workhours_total, 2);
-            this.sales_per_workhour_actual = Math.Round(this.workhours_passed == 0 ? 0 : this.total_sales_actual / (decimal)this.workhours_passed, 2);
+            this.sales_per_workhour_target = Math.Round(this.workhours_total == 0 ? 0 : this.total_sales_target / this.workhours_total, 2);
+            this.sales_per_workhour_actual = Math.Round(this.workhours_passed == 0 ? 0 : this.total_sales_actual / this.workhours_passed, 2);
 
             this.sales_per_workhour_indic = 0;//equals
             if (this.sales_per_workhour_actual < this.sales_per_workhour_target) { this.sales_per_workhour_indic = -1; }//less
@@ -536,7 +536,7 @@ namespace SELMELIN.POCOs
             #endregion
 
             #region -- productivity factor
-            this.store_oper_cost_actual = (decimal)this.workhours_passed * workhour_cost;
+            this.store_oper_cost_actual = this.workhours_passed * workhour_cost;
             // The factor is operating cost as a percentage of actual sales, capped at 100. With
             // zero sales it is 100. For example, 20 work hours at 7 give 140 cost, and sales of
             // 1400 give 10.
@@ -760,7 +760,7 @@ namespace SELMELIN.POCOs
 
 
             //Sales/Workhour Target
-            this.sales_per_workhour_target = Math.Round(this.workhours_total == 0 ? 0 : this.total_sales_target / (decimal)this.workhours_total, 5);
+            this.sales_per_workhour_target = Math.Round(this.workhours_total == 0 ? 0 : this.total_sales_target / this.workhours_total, 5);
             #endregion
 
             // This runs last so that the recomputed category sum can be snapped to the adjusted
@@ -828,21 +828,21 @@ namespace SELMELIN.POCOs
             this.submit_until = storeSettings.submitTimeLimit;
             SetSeedTime(DateTime.Now);
 
-            this.incr_limit_pct_mda = (decimal)storeSettings.mdaThreshold;
-            this.incr_limit_pct_ac = (decimal)storeSettings.acThreshold;
-            this.incr_limit_pct_sda = (decimal)storeSettings.sdaThreshold;
-            this.incr_limit_pct_bg = (decimal)storeSettings.bgThreshold;
-            this.incr_limit_pct_com = (decimal)storeSettings.comThreshold;
-            this.incr_limit_pct_tel = (decimal)storeSettings.telThreshold;
-            this.incr_limit_pct_rest = (decimal)storeSettings.restThreshold;
+            this.incr_limit_pct_mda = storeSettings.mdaThreshold;
+            this.incr_limit_pct_ac = storeSettings.acThreshold;
+            this.incr_limit_pct_sda = storeSettings.sdaThreshold;
+            this.incr_limit_pct_bg = storeSettings.bgThreshold;
+            this.incr_limit_pct_com = storeSettings.comThreshold;
+            this.incr_limit_pct_tel = storeSettings.telThreshold;
+            this.incr_limit_pct_rest = storeSettings.restThreshold;
 
-            this.incr_step_mda = (decimal)storeSettings.mdaStep;
-            this.incr_step_ac = (decimal)storeSettings.acStep;
-            this.incr_step_sda = (decimal)storeSettings.sdaStep;
-            this.incr_step_bg = (decimal)storeSettings.bgStep;
-            this.incr_step_com = (decimal)storeSettings.comStep;
-            this.incr_step_tel = (decimal)storeSettings.telStep;
-            this.incr_step_rest = (decimal)storeSettings.restStep;
+            this.incr_step_mda = storeSettings.mdaStep;
+            this.incr_step_ac = storeSettings.acStep;
+            this.incr_step_sda = storeSettings.sdaStep;
+            this.incr_step_bg = storeSettings.bgStep;
+            this.incr_step_com = storeSettings.comStep;
+            this.incr_step_tel = storeSettings.telStep;
+            this.incr_step_rest = storeSettings.restStep;
         }
     }
 }
