@@ -326,7 +326,7 @@ namespace SELMELIN.POCOs
                             {
                                 create_user = taskAction.last_user,
                                 last_user = taskAction.last_user,
-                                company_id = (int)taskAction.company_id,
+                                company_id = taskAction.company_id,
                                 file_type = (int)allowedFileType
                             });
                         }
@@ -339,7 +339,7 @@ namespace SELMELIN.POCOs
                     {
                         create_user = taskAction.last_user,
                         last_user = taskAction.last_user,
-                        company_id = (int)taskAction.company_id,
+                        company_id = taskAction.company_id,
                         file_type = ft.file_type_id
                     }));
                 }                
@@ -358,7 +358,7 @@ namespace SELMELIN.POCOs
                     create_user = taskAction.last_user,
                     last_update = DateTime.Now,
                     last_user = taskAction.last_user,
-                    company_id = (int)taskAction.company_id,
+                    company_id = taskAction.company_id,
                     limitations = string.Empty,
                     tags = string.Empty,
                     title = this.title,
@@ -384,7 +384,7 @@ namespace SELMELIN.POCOs
                     {
                         create_user = taskAction.last_user,
                         last_user = taskAction.last_user,
-                        company_id = (int)taskAction.company_id,
+                        company_id = taskAction.company_id,
                         reminder_date = ft.reminder_date,
                         reminder_id = ft.reminder_id,
                         is_reminder_sent = false
@@ -411,7 +411,7 @@ namespace SELMELIN.POCOs
                             {
                                 create_user = taskAction.last_user,
                                 last_user = taskAction.last_user,
-                                company_id = (int)taskAction.company_id,
+                                company_id = taskAction.company_id,
                                 file_type = (int)allowedFileType
                             });
                         }
@@ -424,7 +424,7 @@ namespace SELMELIN.POCOs
                     {
                         create_user = taskAction.last_user,
                         last_user = taskAction.last_user,
-                        company_id = (int)taskAction.company_id,
+                        company_id = taskAction.company_id,
                         file_type = ft.file_type_id
                     }));
                 }                
@@ -443,7 +443,7 @@ namespace SELMELIN.POCOs
                     estimated_time = subtask.estimated_time,
                     last_update = DateTime.Now,
                     last_user = taskAction.last_user,
-                    company_id = (int)taskAction.company_id, 
+                    company_id = taskAction.company_id, 
                     limitations = string.Empty,
                     tags = string.Empty,
                     title = subtask.title,
@@ -466,7 +466,7 @@ namespace SELMELIN.POCOs
                     {
                         create_user = taskAction.last_user,
                         last_user = taskAction.last_user,
-                        company_id = (int)taskAction.company_id,
+                        company_id = taskAction.company_id,
                         reminder_date = ft.reminder_date,
                         reminder_id = ft.reminder_id,
                         is_reminder_sent = false

@@ -65,7 +65,7 @@ namespace SELMELIN.POCOs.MyWallet
             // read again afterwards.
             using (System.IO.BinaryReader reader = new System.IO.BinaryReader(file.InputStream))
             {
-                this.file_data = reader.ReadBytes((int)file.ContentLength);
+                this.file_data = reader.ReadBytes(file.ContentLength);
             }
         }
     }
