@@ -154,19 +154,19 @@ namespace Npgsql
         private static int? FacetInt(TypeUsage type, string facetName)
         {
             var facet = Find(type, facetName);
-            return facet == null ? (int?)null : Convert.ToInt32(facet.Value);
+            return facet == null ? null : Convert.ToInt32(facet.Value);
         }
 
         private static byte? FacetByte(TypeUsage type, string facetName)
         {
             var facet = Find(type, facetName);
-            return facet == null ? (byte?)null : Convert.ToByte(facet.Value);
+            return facet == null ? null : Convert.ToByte(facet.Value);
         }
 
         private static bool? FacetBool(TypeUsage type, string facetName)
         {
             var facet = Find(type, facetName);
-            return facet == null ? (bool?)null : (bool)facet.Value;
+            return facet == null ? null : (bool)facet.Value;
         }
     }
 }
