@@ -605,9 +605,7 @@ namespace SELMELIN.POCOs
 
             decimal C = total == 0 ? 0 : cMargin / total;
 
-            decimal res = A * aPct + B * bPct + C * cPct;
-
-            return res;
+            return A * aPct + B * bPct + C * cPct;
         }
         public void normalizeBudgetWifAndAdjusted()
         {

@@ -69,8 +69,7 @@ namespace SELMELIN.POCOs.Helpers
             }
             TimeSpan span = date.Value.Subtract(unixEpoch);
             long numericValue = (long)span.TotalMilliseconds;
-            string dateObject = "/Date(" +  numericValue.ToString() + ")/";
-            return dateObject;
+            return "/Date(" +  numericValue.ToString() + ")/";
         }
     }
 }

@@ -142,8 +142,7 @@ namespace SELMELIN.POCOs.Mobile.Questionnaires {
                     var q = execute.Query<QuestionnaireQuestion>("SELECT * FROM questionnaire_question WHERE questionnaire_question_id = " + question_id);
                     if (q == null || q.Count != 1)
                         throw new Exception("Δεν βρέθηκε η ερώτηση με κωδικό " + question_id + " για την απάντηση με κωδικό " + header_id);
-                    var x = q[0];
-                    use_master_list = x.master_list_id != 0;
+                    use_master_list = q[0].master_list_id != 0;
                 }
                 
                 if (use_master_list) {
