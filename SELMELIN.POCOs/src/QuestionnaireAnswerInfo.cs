@@ -39,7 +39,7 @@ namespace SELMELIN.POCOs
             }
             try
             {
-                bool tmp = true;
+                bool valid = true;
                 // Answers to optional questions are skipped. For a mandatory question, every
                 // detail row must hold a value of the kind its answer type stores; a question with
                 // no detail rows passes every check except single and multiple choice.
@@ -53,51 +53,51 @@ namespace SELMELIN.POCOs
                             case QuestionnaireEnums.TYPE_LABEL:
                                 break;
                             case QuestionnaireEnums.TYPE_TEXT:
-                                x.Details.ForEach(z => tmp &= !string.IsNullOrEmpty(z.answer_text));
+                                x.Details.ForEach(z => valid &= !string.IsNullOrEmpty(z.answer_text));
                                 break;
                             case QuestionnaireEnums.TYPE_BOOLEAN:
-                                x.Details.ForEach(z => tmp &= z.answer_boolean.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_boolean.HasValue);
                                 break;
                             case QuestionnaireEnums.TYPE_DATE:
-                                x.Details.ForEach(z => tmp &= z.answer_date.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_date.HasValue);
                                 break;
                             case QuestionnaireEnums.TYPE_INTEGER:
-                                x.Details.ForEach(z => tmp &= z.answer_integer.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_integer.HasValue);
                                 break;
                             case QuestionnaireEnums.TYPE_MULTIPLE_CHOICE:
                                 // Exactly one choice must be selected: none or two both fail.
-                                tmp &= x.Details.Where(z => z.answer_selected).Count() == 1;
+                                valid &= x.Details.Where(z => z.answer_selected).Count() == 1;
                                 break;
                             case QuestionnaireEnums.TYPE_MULTIPLE_OPTION:
                                 // At least one option must be selected.
-                                tmp &= x.Details.Where(z => z.answer_selected).Count() > 0;
+                                valid &= x.Details.Where(z => z.answer_selected).Count() > 0;
                                 break;
                             case QuestionnaireEnums.TYPE_RANGE:
-                                tmp &= x.Details.Where(z => !z.answer_integer.HasValue).Count() == 0;
+                                valid &= x.Details.Where(z => !z.answer_integer.HasValue).Count() == 0;
                                 break;
                             case QuestionnaireEnums.TYPE_DATERANGE:
-                                x.Details.ForEach(z => tmp &= z.answer_date.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_date.HasValue);
                                 break;
                             case QuestionnaireEnums.TYPE_TIME:
-                                x.Details.ForEach(z => tmp &= z.answer_integer.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_integer.HasValue);
                                 break;
                             case QuestionnaireEnums.TYPE_LIKERT:
-                                x.Details.ForEach(z => tmp &= z.answer_integer.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_integer.HasValue);
                                 break;
                             case QuestionnaireEnums.TYPE_STARRATE:
-                                x.Details.ForEach(z => tmp &= z.answer_integer.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_integer.HasValue);
                                 break;
                             case QuestionnaireEnums.TYPE_NUMBER:
-                                x.Details.ForEach(z => tmp &= z.answer_integer.HasValue);
+                                x.Details.ForEach(z => valid &= z.answer_integer.HasValue);
                                 break;
                             default:
                                 // Any answer type not listed makes the whole submission invalid.
-                                tmp = false;
+                                valid = false;
                                 break;
                         }
                     }
                 });
-                return tmp;
+                return valid;
             }
             catch {
                 // Any exception, such as a null Details list, counts as invalid and is not

@@ -176,9 +176,9 @@ namespace SELMELIN.POCOs
 								if (userAnswerLinesArray.Count > 2)
 								{
 									userAnswerLinesArray = userAnswerLinesArray.OrderBy(s => s).ToList();
-									var tmpVal = userAnswerLinesArray.Last();
+									var lastLine = userAnswerLinesArray.Last();
 									userAnswerLinesArray.RemoveAt(userAnswerLinesArray.Count-1);
-									userAnswerLinesArray.Insert(0, tmpVal);
+									userAnswerLinesArray.Insert(0, lastLine);
 								}
 
 								userAnswerLinesArray.ForEach(l =>

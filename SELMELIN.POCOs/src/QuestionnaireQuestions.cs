@@ -408,12 +408,12 @@ namespace SELMELIN.POCOs
             // TryParse leaves 0 when parsing fails, so null, "", "1.5", "abc" or "3000000000",
             // which overflows int, all become 0, while "10" becomes 10. A 0 here cannot be told
             // apart from a real 0.
-            int a = 0;
-            int.TryParse(data.range_from,out a);
-            int b = 0;
-            int.TryParse(data.range_to, out b);
-            int d = 0;
-            int.TryParse(data.range_step, out d);
+            int rangeFrom = 0;
+            int.TryParse(data.range_from,out rangeFrom);
+            int rangeTo = 0;
+            int.TryParse(data.range_to, out rangeTo);
+            int rangeStep = 0;
+            int.TryParse(data.range_step, out rangeStep);
             questionnaire_question_id = data.questionnaire_question_id;
             questionnaire_id = data.questionnaire_id;
             description = data.description;
@@ -425,9 +425,9 @@ namespace SELMELIN.POCOs
             questionnaire_section_id = data.questionnaire_section_id;
             points = data.points;
             hint = data.hint;
-            range_from = a;
-            range_to = b;
-            range_step = d;
+            range_from = rangeFrom;
+            range_to = rangeTo;
+            range_step = rangeStep;
             // The mobile name question_code is taken from the entity's questionCode, which the map
             // ignores, so it holds whatever the caller set before building the DTO.
             question_code = data.questionCode;

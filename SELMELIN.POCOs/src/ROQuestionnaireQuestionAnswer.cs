@@ -168,8 +168,8 @@ namespace SELMELIN.POCOs
 
 							foreach (var choice_id in choices)
 							{
-								var q = question.Choices.FirstOrDefault(c => c.questionnaire_question_choice_id == choice_id);
-								if (q != null) score_accumulated += q.score;
+								var choice = question.Choices.FirstOrDefault(c => c.questionnaire_question_choice_id == choice_id);
+								if (choice != null) score_accumulated += choice.score;
 							}
 
 							// The sum is capped at 100 percent; for example scores 60 and 70 give

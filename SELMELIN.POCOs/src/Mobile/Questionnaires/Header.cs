@@ -316,10 +316,10 @@ namespace SELMELIN.POCOs.Mobile.Questionnaires {
         }
 
         public void AfterSaveCheck(SQLExecuteTrans data) {
-            var q = data.Query<int>("SELECT status FROM questionnaire WHERE questionnaire_id = " + questionnaire_id);
+            var statuses = data.Query<int>("SELECT status FROM questionnaire WHERE questionnaire_id = " + questionnaire_id);
             var questionnaire_status = 0;
-            if (q != null && q.Count == 1)
-                questionnaire_status = q[0];
+            if (statuses != null && statuses.Count == 1)
+                questionnaire_status = statuses[0];
 
             if (questionnaire_status == 0) {
                 mobile_status = 2;

@@ -30,17 +30,17 @@ namespace SELMELIN.POCOs.Mobile.Tickets {
         private const string RANGE_SEPARATOR = "|";
 
         public static string GetRangeValue(bool first, string val) {
-            var a = val.IndexOf(RANGE_SEPARATOR);
-            if (a == -1 && !first)
+            var separatorIndex = val.IndexOf(RANGE_SEPARATOR);
+            if (separatorIndex == -1 && !first)
                 return val;
 
-            if (a == -1)
+            if (separatorIndex == -1)
                 return string.Empty;
 
             if (!first)
-                return val.Substring(a + 1);
+                return val.Substring(separatorIndex + 1);
 
-            return val.Substring(0, a);
+            return val.Substring(0, separatorIndex);
         }
 
         public enum TicketPriority {
