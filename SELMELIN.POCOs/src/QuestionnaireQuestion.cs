@@ -254,7 +254,7 @@ namespace SELMELIN.POCOs
                     }
 
                     //Multiple Choice Single Choice validations
-                    if (question_type == 30)
+                    if (question_type == (int)QuestionType.MultipleMany)
                     {
                         //Validate Min required selections
                         if (mandatory && min_required_selections == 0)

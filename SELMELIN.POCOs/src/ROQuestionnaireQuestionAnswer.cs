@@ -158,7 +158,7 @@ namespace SELMELIN.POCOs
 			{
 				switch (question.question_type)
 				{
-					case 30:	//MULTIPLE CHOICE
+					case (int)QuestionType.MultipleMany:	//MULTIPLE CHOICE
 						if (question.Choices != null && question.Choices.Count > 0 && Details != null)
 						{
 							// Choice scores are percents of question.points; selected ids with no
@@ -178,7 +178,7 @@ namespace SELMELIN.POCOs
 							points = question.points * score_accumulated / 100;
 						}
 						break;
-					case 40:	//SINGLE CHOICE
+					case (int)QuestionType.MultipleSingle:	//SINGLE CHOICE
 						if (Details != null && Details.Count > 0 && Details.Count(d => d.answer_selected) > 0 && question.Choices != null && question.Choices.Count > 0)
 						{
 							// Only the first selected row counts; an id of 0 or less scores
@@ -192,7 +192,7 @@ namespace SELMELIN.POCOs
 							}
 						}
 						break;
-					case 60:	//BOOLEAN
+					case (int)QuestionType.Boolean:	//BOOLEAN
 						if (Details != null && Details.Count(d => d.answer_boolean.HasValue) > 0)
 						{
 							// Only the first row with a value is compared; a match earns the full

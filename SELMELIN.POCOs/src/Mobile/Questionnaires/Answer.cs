@@ -138,7 +138,7 @@ namespace SELMELIN.POCOs.Mobile.Questionnaires {
 
         public Tuple<int, string> save(SQLExecuteTrans execute) {
             try {
-                if (answer_type_id == 30 || answer_type_id == 40 || answer_type_id == 100) {
+                if (answer_type_id == (int)QuestionType.MultipleMany || answer_type_id == (int)QuestionType.MultipleSingle || answer_type_id == (int)QuestionType.MultipleValue) {
                     var q = execute.Query<QuestionnaireQuestion>("SELECT * FROM questionnaire_question WHERE questionnaire_question_id = " + question_id);
                     if (q == null || q.Count != 1)
                         throw new Exception("Δεν βρέθηκε η ερώτηση με κωδικό " + question_id + " για την απάντηση με κωδικό " + header_id);

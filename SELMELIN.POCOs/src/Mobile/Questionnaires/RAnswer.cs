@@ -88,7 +88,7 @@ namespace SELMELIN.POCOs.Mobile.Questionnaires
             {
                 // Only answer types 30, 40 and 100 can use a master list; any other type forces
                 // use_master_list to false.
-                if (answer_type_id == 30 || answer_type_id == 40 || answer_type_id == 100)
+                if (answer_type_id == (int)QuestionType.MultipleMany || answer_type_id == (int)QuestionType.MultipleSingle || answer_type_id == (int)QuestionType.MultipleValue)
                 {
                     List<QuestionnaireRelation> questions = execute.Query<QuestionnaireRelation>("SELECT * FROM questionnaire_related_question WHERE questionnaire_relationship_id = " + question_id.ToString());
                     // Zero or several matching questions both count as an error, since the master
