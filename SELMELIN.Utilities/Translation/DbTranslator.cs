@@ -99,7 +99,7 @@ namespace SELMELIN.Utilities.Translation
                     }
                     using (NpgsqlCommand update = new NpgsqlCommand("update web_page_translation set text = @text where key_id = @key_id and lower(language_code) = @language_code", connection, transaction))
                     {
-                        update.Parameters.AddWithValue("text", (object)entry.Value ?? string.Empty);
+                        update.Parameters.AddWithValue("text", entry.Value ?? string.Empty);
                         update.Parameters.AddWithValue("key_id", keyID);
                         update.Parameters.AddWithValue("language_code", language);
                         if (update.ExecuteNonQuery() == 0)
@@ -108,7 +108,7 @@ namespace SELMELIN.Utilities.Translation
                             {
                                 insert.Parameters.AddWithValue("key_id", keyID);
                                 insert.Parameters.AddWithValue("language_code", language);
-                                insert.Parameters.AddWithValue("text", (object)entry.Value ?? string.Empty);
+                                insert.Parameters.AddWithValue("text", entry.Value ?? string.Empty);
                                 insert.ExecuteNonQuery();
                             }
                         }
