@@ -139,10 +139,10 @@ namespace SELMELIN.POCOs.Mobile.Questionnaires {
         public Tuple<int, string> save(SQLExecuteTrans execute) {
             try {
                 if (answer_type_id == (int)QuestionType.MultipleMany || answer_type_id == (int)QuestionType.MultipleSingle || answer_type_id == (int)QuestionType.MultipleValue) {
-                    var q = execute.Query<QuestionnaireQuestion>("SELECT * FROM questionnaire_question WHERE questionnaire_question_id = " + question_id);
-                    if (q == null || q.Count != 1)
+                    var questions = execute.Query<QuestionnaireQuestion>("SELECT * FROM questionnaire_question WHERE questionnaire_question_id = " + question_id);
+                    if (questions == null || questions.Count != 1)
                         throw new Exception("Δεν βρέθηκε η ερώτηση με κωδικό " + question_id + " για την απάντηση με κωδικό " + header_id);
-                    use_master_list = q[0].master_list_id != 0;
+                    use_master_list = questions[0].master_list_id != 0;
                 }
                 
                 if (use_master_list) {

@@ -78,10 +78,10 @@ namespace SELMELIN.POCOs.Mobile.Questionnaires {
                     var folder = Path.GetFullPath(HostingEnvironment.MapPath("~\\attachments\\"));
                     if (!folder.EndsWith(Path.DirectorySeparatorChar.ToString()))
                         folder += Path.DirectorySeparatorChar;
-                    var f = new FileInfo(Path.Combine(folder, file_name));
-                    if (!f.FullName.StartsWith(folder, StringComparison.OrdinalIgnoreCase) || !f.Exists)
+                    var file = new FileInfo(Path.Combine(folder, file_name));
+                    if (!file.FullName.StartsWith(folder, StringComparison.OrdinalIgnoreCase) || !file.Exists)
                         throw new Exception("Δεν μπόρεσε να ανοίξει το αρχείο προσάρτησης " + file_name);
-                    using (var fs = new FileStream(f.FullName, FileMode.Open, FileAccess.Read)) {
+                    using (var fs = new FileStream(file.FullName, FileMode.Open, FileAccess.Read)) {
                         var buffer = new byte[BUFFER_SIZE];
                         var read = 0;
                         var data = new byte[0];
