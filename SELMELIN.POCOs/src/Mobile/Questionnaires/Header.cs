@@ -326,7 +326,7 @@ namespace SELMELIN.POCOs.Mobile.Questionnaires {
                 mobile_error_message += "Could not retrieve questionnaire status";
                 return;
             }
-            if (questionnaire_status == 30 && !finished) {
+            if (questionnaire_status == (int)Enums.QuestionnaireStatusDescr.Closed && !finished) {
                 mobile_status = 2;
                 mobile_error_message += "Saving over a closed questionnaire";
                 finished = true;
