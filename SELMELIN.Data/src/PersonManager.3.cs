@@ -373,7 +373,7 @@ namespace SELMELIN.Data
                     log.update_id = 0;
 
                     //Get current company user
-                    pPermits = (person_permissions)this.getPersonPermits(person.person_id, CurrentProfile.LoginUser.company);
+                    pPermits = this.getPersonPermits(person.person_id, CurrentProfile.LoginUser.company);
 
                     //the person is currenlty in the company  so permission change
                     if (pPermits.active != Profile.active || pPermits.user_type != Profile.user_type)
@@ -489,7 +489,7 @@ namespace SELMELIN.Data
 
                 // Permissions are looked up for companyID, which defaults to 0 when the caller
                 // omits it.
-                person_permissions permits = (person_permissions)this.getPersonPermits(Person.person_id, companyID);
+                person_permissions permits = this.getPersonPermits(Person.person_id, companyID);
                 permits.active = Profile.active;
                 permits.user_type = Profile.user_type;
                 // The entity is marked Modified explicitly so that the whole row is written on

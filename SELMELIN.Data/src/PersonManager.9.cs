@@ -224,7 +224,7 @@ namespace SELMELIN.Data
                                         company_store_users  c_store_u = new company_store_users
                                         {
                                             company_id = myLink.company_id,
-                                            store_id = cmpManager.GetCompanyStoreByCode(userEntry.store_code, (int)userEntry.company_id).store_id,
+                                            store_id = cmpManager.GetCompanyStoreByCode(userEntry.store_code, userEntry.company_id).store_id,
                                             user_id = res.person_id,
                                             create_user = "service",
                                             create_date = now.Date,
@@ -315,7 +315,7 @@ namespace SELMELIN.Data
                                         // becomes "o''neil". The lookup has no company filter, so
                                         // a tag with that code from any company matches.
                                         SELMELIN.POCOs.Profile.CompanyTag Foundtag = exe.Query<SELMELIN.POCOs.Profile.CompanyTag>(string.Format("SELECT * FROM company_tag WHERE LOWER(code) = '{0}';", userEntry.employee_category_code.ToLower().Replace("'", "''"))).ToList().FirstOrDefault();
-                                        var store_id = cmpManager.GetCompanyStoreByCode(userEntry.store_code, (int)userEntry.company_id).store_id;
+                                        var store_id = cmpManager.GetCompanyStoreByCode(userEntry.store_code, userEntry.company_id).store_id;
                                         if (Foundtag == null)
                                         {
                                             // A missing tag is created under the entry's company,
@@ -326,7 +326,7 @@ namespace SELMELIN.Data
                                                 title = userEntry.employee_category_code,
                                                 description = userEntry.employee_category_code,
                                                 type = 5,
-                                                company_id = (int)userEntry.company_id,
+                                                company_id = userEntry.company_id,
                                                 code = userEntry.employee_category_code,
                                                 comments = string.Empty
                                             };
@@ -338,7 +338,7 @@ namespace SELMELIN.Data
                                         SELMELIN.POCOs.Profile.PersonCompanyAttribute PCA = new SELMELIN.POCOs.Profile.PersonCompanyAttribute()
                                         {
                                             person_id = res.person_id,
-                                            company_id = (int)userEntry.company_id,
+                                            company_id = userEntry.company_id,
                                             attribute_id = Foundtag.tag_id,
                                             create_user = 0,
                                             last_user = 0
