@@ -69,7 +69,7 @@ namespace SELMELIN.Data
             {
                 using (var sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    return (dynamic)sql.UpSert<QuestionnaireCategory>(person_id, company_id, category, null);
+                    return sql.UpSert<QuestionnaireCategory>(person_id, company_id, category, null);
                 }
             }
             catch (Exception e)
@@ -110,7 +110,7 @@ namespace SELMELIN.Data
                     // Passing true asks Select for a single object rather than a list, which is
                     // why the result is cast straight to QuestionnaireAnswer. It is null when no
                     // row matches.
-                    questionnaireAnswer = (dynamic)sql.Select<QuestionnaireAnswer>(pe.GetExtender<QuestionnaireAnswer>(), true);
+                    questionnaireAnswer = sql.Select<QuestionnaireAnswer>(pe.GetExtender<QuestionnaireAnswer>(), true);
                     if (questionnaireAnswer != null)
                     {
                         questionnaireAnswer.finished = true;
@@ -120,7 +120,7 @@ namespace SELMELIN.Data
                         questionnaireAnswer.last_time = DateTime.Now.TimeOfDay;
                         // The variable is replaced by what Update returns, and that value decides
                         // the result below.
-                        questionnaireAnswer = (dynamic)sql.Update(questionnaireAnswer);
+                        questionnaireAnswer = sql.Update(questionnaireAnswer);
                     }
                 }
 
@@ -403,7 +403,7 @@ namespace SELMELIN.Data
                 {
                     // The relation answer is read as a single object, and its value rows are then
                     // loaded with a direct query on the same connection and attached as Details.
-                    questionnaireRelationAnswer = (dynamic)sql.Select<QuestionnaireRelationAnswer>(pe.GetExtender<QuestionnaireRelationAnswer>(), true);
+                    questionnaireRelationAnswer = sql.Select<QuestionnaireRelationAnswer>(pe.GetExtender<QuestionnaireRelationAnswer>(), true);
                     // Details is always a new list here, so it holds only the rows from this
                     // query.
                     questionnaireRelationAnswer.Details = new List<QuestionnaireRelationAnswerValue>();

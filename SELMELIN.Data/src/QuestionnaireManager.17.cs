@@ -149,7 +149,7 @@ namespace SELMELIN.Data
                 //Execute the query
                 using (var db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    return (QuestionnairePoolQuestionChoice)db.UpSert<QuestionnairePoolQuestionChoice>(person_id, company_id, questionnaireQuestionChoice);
+                    return db.UpSert<QuestionnairePoolQuestionChoice>(person_id, company_id, questionnaireQuestionChoice);
                 }
             }
             catch (Exception ex)
@@ -361,7 +361,7 @@ namespace SELMELIN.Data
                     var qpoolID = questionnaireInfo.Header.questionnaire_pool_id;
 
                     //Add the header ...
-                    var qpool = (QuestionnairePool)db.UpSert<QuestionnairePool>(questionnaireInfo.Header);
+                    var qpool = db.UpSert<QuestionnairePool>(questionnaireInfo.Header);
 
                     if (qpool == null)
                         return null;
@@ -410,7 +410,7 @@ namespace SELMELIN.Data
                 using (var db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // A null from UpSert aborts the save before any choice is touched.
-                    var question = (QuestionnairePoolQuestion)db.UpSert<QuestionnairePoolQuestion>(person_id, company_id, questionnaireQuestion);
+                    var question = db.UpSert<QuestionnairePoolQuestion>(person_id, company_id, questionnaireQuestion);
 
                     if (question == null)
                         return null;

@@ -49,7 +49,7 @@ namespace SELMELIN.Data
                     {
                         if (target_status == (int)QuestionnaireStatusDescr.Template)
                         {
-                            questionnaireInfo.Header.status = (int)target_status;
+                            questionnaireInfo.Header.status = target_status;
                             questionnaireInfo.Header.questionnaire_id = 0;
                             foreach (var item in questionnaireInfo.Details)
                             {
@@ -76,7 +76,7 @@ namespace SELMELIN.Data
                                 questionnaireInfo.Header.release_date = DateTime.Now; 
 
                             }
-                            questionnaireInfo.Header.status = (int)target_status;
+                            questionnaireInfo.Header.status = target_status;
                         }
                     }
 

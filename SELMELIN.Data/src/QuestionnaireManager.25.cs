@@ -224,7 +224,7 @@ namespace SELMELIN.Data
                     if (details != null)
                     {
                         var quartzTask = dc.Insert(new POCOs.QuartzTaskOperation(
-                            "createJob", (int)CronTemp.job_id, scheduleID,
+                            "createJob", CronTemp.job_id, scheduleID,
                                 QuestLastUser, string.Empty,
                                 companyID, "Initial Quest Recurrence"));
 

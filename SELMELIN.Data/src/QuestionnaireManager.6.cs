@@ -290,7 +290,7 @@ namespace SELMELIN.Data
                 {
                     q.Query<CompanyStoreEventsUsers>(deleteCalendarEvents);
                     q.Query<EventCustomer>(deleteCustomerEvent);
-                    var temp = q.Query<CompanyStoreEventsUsers>(checkCalendarEvents) as List<CompanyStoreEventsUsers>;
+                    var temp = q.Query<CompanyStoreEventsUsers>(checkCalendarEvents);
                     if (temp.Count == 0)
                     {
                         q.Query<CompanyStoreEvents>(deleteCalendarEvent);

@@ -56,7 +56,7 @@ namespace SELMELIN.Data
                     quickFilter = new List<Extenders.FilterNode>()
                 };
 
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
 
                     lstQ = _execObj.Select<QuestionnaireSectionDTO>(_pagingExtender.GetExtender<QuestionnaireSectionDTO>(), false);
 
@@ -89,7 +89,7 @@ namespace SELMELIN.Data
                     quickFilter = new List<Extenders.FilterNode>()
                 };
 
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
 
                     lstQ = _execObj.Select<QuestionnaireSection>(_pagingExtender.GetExtender<QuestionnaireSection>(), false);
 
@@ -122,7 +122,7 @@ namespace SELMELIN.Data
                 // the typed list, and it gives null if the result is not that list type.
                 dynamic _data = new ExpandoObject();
 
-                using (var _execObj = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var _execObj = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     _data = _execObj.Select<QuestionnaireQuestionGroup>(_pagingExtender.GetExtender<QuestionnaireQuestionGroup>(), false);
                 }
@@ -158,7 +158,7 @@ namespace SELMELIN.Data
                 List<PointSystemRuleCondition> details = null;
                 List<PointSystemRuleQuestionsZeroSections> ruleAndQuestionZeroOutRelations = null;
 
-                using (var _execObj = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var _execObj = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     rules = _execObj.Select<PointSystemRule>(_pagingExtender.GetExtender<PointSystemRule>(), false);
                     // Conditions are loaded with the same questionnaire and is_deleted filter as
@@ -210,7 +210,7 @@ namespace SELMELIN.Data
                 };
 
                 dynamic _data = new ExpandoObject();
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     _data = _execObj.Select<QuestionnaireSection>(_pagingExtender.GetExtender<QuestionnaireSection>(), false);
                 }
@@ -243,7 +243,7 @@ namespace SELMELIN.Data
                 };
                 dynamic _data = new ExpandoObject();
 
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     _data = _execObj.Select<QuestionnaireQuestionChoice>(_pagingExtender.GetExtender<QuestionnaireQuestionChoice>(), false);
                 }
@@ -272,7 +272,7 @@ namespace SELMELIN.Data
                 };
 
                 dynamic _data = new ExpandoObject();
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     _data = _execObj.Select<QuestionnaireQuestionSubquestion>(_pagingExtender.GetExtender<QuestionnaireQuestionSubquestion>(), false);
                 }
@@ -300,7 +300,7 @@ namespace SELMELIN.Data
                     quickFilter = new List<Extenders.FilterNode>()
                 };
                 List<QuestionnaireQuestionChoice> choices = new List<QuestionnaireQuestionChoice>();
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                      choices = _execObj.Select<QuestionnaireQuestionChoice>(_pagingExtender.GetExtender<QuestionnaireQuestionChoice>(), false);
                 }
@@ -331,7 +331,7 @@ namespace SELMELIN.Data
 
                 // Returning from inside the using still disposes the SQLExecute before control
                 // leaves the method.
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     return _execObj.Select<QuestionnaireQuestionSubquestion>(_pagingExtender.GetExtender<QuestionnaireQuestionSubquestion>(), false);
             }
             catch (Exception e)
@@ -365,7 +365,7 @@ namespace SELMELIN.Data
                 string query = $"SELECT * FROM questionnaire_question_choice WHERE questionnaire_question_id IN ({joinedIds})";
                 dynamic _data = new ExpandoObject();
 
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     _data = _execObj.Query<QuestionnaireQuestionChoice>(query);
                 }
@@ -428,7 +428,7 @@ namespace SELMELIN.Data
                     // is the only field that differs from one insert to the next.
                     _QuestionnaireQuestionAnswerValue.questionnaire_question_answer_id =
                         _QuestionnaireQuestionAnswer.questionnaire_question_answer_id;
-                    using (SQLExecute _ExecObj = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                    using (SQLExecute _ExecObj = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                     {
                         _QuestionnaireQuestionAnswerValue =
                           _ExecObj.UpSert<QuestionnaireQuestionAnswerValue>(_QuestionnaireQuestionAnswerValue);
@@ -448,11 +448,11 @@ namespace SELMELIN.Data
 
             var choices = new List<QuestionnaireQuestionAnswerValue>();
 
-            using (SQLExecute _ExecObj = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+            using (SQLExecute _ExecObj = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 choices = _ExecObj.Query<QuestionnaireQuestionAnswerValue>(sql);
 
 
-            using (SQLExecute _ExecObj = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+            using (SQLExecute _ExecObj = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
             {
                 // An empty result means no upserts. Each row is written back whole with only
                 // is_disabled changed.
@@ -482,7 +482,7 @@ namespace SELMELIN.Data
                 string sql = $@"select * from questionnaire_related_question_choice where questionnaire_relationship_id in ({string.Join(",", questionnaire_relations_ids)});";
 
 
-                using (SQLExecute _execObj = new SQLExecute((IConnectionInfo)ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute _execObj = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
 
                     return _execObj.Query<QuestionnaireRelationChoice>(sql);
             }
