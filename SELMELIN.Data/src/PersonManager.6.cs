@@ -401,9 +401,7 @@ namespace SELMELIN.Data
             try
             {
 
-                var person_id = db.person.Where(p => p.email == email).Select(p => p.person_id).FirstOrDefault();
-
-                return person_id;
+                return db.person.Where(p => p.email == email).Select(p => p.person_id).FirstOrDefault();
 
             }
             catch (Exception ex)
@@ -418,9 +416,7 @@ namespace SELMELIN.Data
             try
             {
 
-                var doc = db.registration_profiles.Where(p => p.send_email_to == email).Select(p => p.send_email_to).FirstOrDefault();
-
-                return doc;
+                return db.registration_profiles.Where(p => p.send_email_to == email).Select(p => p.send_email_to).FirstOrDefault();
 
             }
             catch (Exception ex)
@@ -435,9 +431,7 @@ namespace SELMELIN.Data
             try
             {
 
-                var person_id = db.person.Where(p => p.username == username).Select(p => p.person_id).FirstOrDefault();
-
-                return person_id;
+                return db.person.Where(p => p.username == username).Select(p => p.person_id).FirstOrDefault();
 
             }
             catch (Exception ex)
