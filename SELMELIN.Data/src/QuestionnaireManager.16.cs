@@ -212,9 +212,7 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    dynamic qh = execute.UpSert<QuestionnaireAnswerReminder>(reminder, null);
-
-                    return qh;
+                    return execute.UpSert<QuestionnaireAnswerReminder>(reminder, null);
                 }
             }
             catch (Exception ex)
