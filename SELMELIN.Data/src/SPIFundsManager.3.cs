@@ -166,10 +166,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                SPIFund finishedSPIF = SaveSPIF(spif, personID, companyID, true);
-
-
-                return finishedSPIF;
+                return SaveSPIF(spif, personID, companyID, true);
 
             }
             catch (Exception ex2)
