@@ -578,7 +578,7 @@ namespace SELMELIN.Data
                         // modifier, and never change the score.
                         ruleTypes.FindAll(r => r.type == (int)PointSystemRuleType.NUMERIC_COMBINATION).ForEach(rule =>
                         {
-                            // [#308] Rules asking for range are deprecated, so they are never applied
+                            // Rules asking for range are deprecated, so they are never applied
                             RuleResultsInfo.Add(new RulesInfo()
                             {
                                 questionnaire_answer_id = QuestAnswers.First().questionnaire_answer_id,
