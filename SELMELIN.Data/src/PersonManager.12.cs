@@ -169,8 +169,8 @@ namespace SELMELIN.Data
             try
             {
                 int POCO = 0;
-                var POCO2 = "";
-                var POCO3 = "";
+                var balanceSum = "";
+                var giftPointsSum = "";
                 if (person_id != 0)
                 {
                     using (SQLExecute query = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
@@ -178,22 +178,22 @@ namespace SELMELIN.Data
                         string strQuery = @"Select sum(balance_value)  as id from mywallet_balance where  wallet_id = " + person_id;
                         // Both sums are read as strings because SUM over no rows yields null.
                         // Convert.ToInt32 turns a null string into 0.
-                        POCO2 = query.Query<string>(strQuery).FirstOrDefault();
+                        balanceSum = query.Query<string>(strQuery).FirstOrDefault();
 
                         string strQueryuser = @"Select sum(points)  as id from market_place_gift_order where create_user = " + person_id;
-                        POCO3 = query.Query<string>(strQueryuser).FirstOrDefault();
+                        giftPointsSum = query.Query<string>(strQueryuser).FirstOrDefault();
                     
                     }
                     // With a balance of 500 and gifts of 120 the result is 380. When no gift
                     // orders exist the balance alone is returned.
-                    if(POCO2 != null && POCO3 != null)
+                    if(balanceSum != null && giftPointsSum != null)
                     {
                         // The result can be negative when redeemed points exceed the balance.
-                        POCO = Convert.ToInt32(POCO2) - Convert.ToInt32(POCO3);
+                        POCO = Convert.ToInt32(balanceSum) - Convert.ToInt32(giftPointsSum);
                     }
                     else
                     {
-                        POCO = Convert.ToInt32(POCO2);
+                        POCO = Convert.ToInt32(balanceSum);
                     }
                     
                 }

@@ -124,7 +124,7 @@ namespace SELMELIN.Data
 
                 List<person_asset> pa = db.person_asset.Where(o => o.person_id == userID && o.company_id == companyID).ToList();
 
-                List<personAsset> paa = new List<personAsset>();
+                List<personAsset> assets = new List<personAsset>();
                 foreach (person_asset p in pa)
                 {
                     personAsset newItem = new personAsset();
@@ -136,11 +136,11 @@ namespace SELMELIN.Data
                     newItem.end_date = p.end_date != null ? languagefunctions.formatDate((DateTime)p.end_date, cltformat) : "";
 
 
-                    paa.Add(newItem);
+                    assets.Add(newItem);
 
                 }
 
-                return paa.ToList();
+                return assets.ToList();
             }
             catch (Exception ex)
             {
@@ -160,7 +160,7 @@ namespace SELMELIN.Data
                               select a;
 
 
-                List<Generic_ListItem> paa = new List<Generic_ListItem>();
+                List<Generic_ListItem> companies = new List<Generic_ListItem>();
                 foreach (company_internal_supplier p in results.ToList())
                 {
                     Generic_ListItem newItem = new Generic_ListItem();
@@ -169,11 +169,11 @@ namespace SELMELIN.Data
                     newItem.description = p.description;
 
 
-                    paa.Add(newItem);
+                    companies.Add(newItem);
 
                 }
 
-                return paa.ToList();
+                return companies.ToList();
             }
             catch (Exception ex)
             {
