@@ -139,9 +139,8 @@ namespace SELMELIN.Data
                     {
                         // When no cron job exists yet for this questionnaire, the job, its details
                         // and the first createJob are all built from scratch.
-                        bool trejob = CreateQuestRecurrenceJob(questionnaireID,
+                        return CreateQuestRecurrenceJob(questionnaireID,
                             scheduleID, CurrentProfile.LoginUser.company, data.last_recurrence_at, CurrentProfile.LoginUser.company);
-                        return trejob;
                     }
                 }
             }
@@ -417,37 +416,37 @@ namespace SELMELIN.Data
         {
             using (SQLExecute dc = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
             {
-                foreach (POCOs.QuestionnaireQuestion qtsq in info.Details)
+                foreach (POCOs.QuestionnaireQuestion question in info.Details)
                 {
-                    if (qtsq.question_type == (int)POCOs.Questionnaire.Type.Radio ||
-                        qtsq.question_type == (int)POCOs.Questionnaire.Type.CheckBox ||
-                        qtsq.question_type == (int)POCOs.Questionnaire.Type.Dropdown)
+                    if (question.question_type == (int)POCOs.Questionnaire.Type.Radio ||
+                        question.question_type == (int)POCOs.Questionnaire.Type.CheckBox ||
+                        question.question_type == (int)POCOs.Questionnaire.Type.Dropdown)
                     {
                         //Validation of radio, checkbox and dropdown questions: choices cannot be less than 2
                         List<POCOs.QuestionnaireQuestionChoice> choices = dc.Select<SELMELIN.POCOs.QuestionnaireQuestionChoice>(
-                            new QueryExtender() { Where = " questionnaire_question_id = " + qtsq.questionnaire_question_id }, false);
+                            new QueryExtender() { Where = " questionnaire_question_id = " + question.questionnaire_question_id }, false);
                         // A null choice list always fails. Fewer than 2 choices are only allowed
                         // when the question uses a master list (master_list_id is not 0).
-                        if (choices == null || (choices != null && choices.Count < 2 && qtsq.master_list_id==0))
+                        if (choices == null || (choices != null && choices.Count < 2 && question.master_list_id==0))
                         {
-                            throw new Exception("Questionnaire:" + info.Header.title + " ! Question: " + qtsq.description + " Has less than 2 choices!");
+                            throw new Exception("Questionnaire:" + info.Header.title + " ! Question: " + question.description + " Has less than 2 choices!");
                         }
                     }
-                    else if (qtsq.question_type == (int)POCOs.Questionnaire.Type.Range ||
-                        qtsq.question_type == (int)POCOs.Questionnaire.Type.RangeEmoji)
+                    else if (question.question_type == (int)POCOs.Questionnaire.Type.Range ||
+                        question.question_type == (int)POCOs.Questionnaire.Type.RangeEmoji)
                     {
                         //Validation of range questions (Range must have a range step and have from smaller than to)
-                        if (qtsq.range_from == "" || qtsq.range_to == "" || qtsq.range_step == "" ||
-                            Convert.ToInt32(qtsq.range_from) < 0 || Convert.ToInt32(qtsq.range_to) <= 0 ||
-                            Convert.ToInt32(qtsq.range_step) <= 0)
+                        if (question.range_from == "" || question.range_to == "" || question.range_step == "" ||
+                            Convert.ToInt32(question.range_from) < 0 || Convert.ToInt32(question.range_to) <= 0 ||
+                            Convert.ToInt32(question.range_step) <= 0)
                         {
-                            throw new Exception("Questionnaire:" + info.Header.title + "  ! Question: " + qtsq.description + " Ranges have not been defined!");
+                            throw new Exception("Questionnaire:" + info.Header.title + "  ! Question: " + question.description + " Ranges have not been defined!");
                         }
                         // Equal bounds are rejected as well. For example, from 5 to 5 fails, while
                         // from 0 to 10 with step 1 passes.
-                        if (Convert.ToInt32(qtsq.range_from) >= Convert.ToInt32(qtsq.range_to))
+                        if (Convert.ToInt32(question.range_from) >= Convert.ToInt32(question.range_to))
                         {
-                            throw new Exception("Questionnaire:" + info.Header.title + "  ! Question: " + qtsq.description + " Range from should be smaller than range to!");
+                            throw new Exception("Questionnaire:" + info.Header.title + "  ! Question: " + question.description + " Range from should be smaller than range to!");
                         }
                     }
                 }
