@@ -488,7 +488,7 @@ namespace SELMELIN.Data
 
                     // Only question types 30 and 40 may carry an "other" choice. Every other type
                     // has other_choice_id forced to 0.
-                    if (Question.question_type == 30 || Question.question_type == 40)
+                    if (Question.question_type == (int)QuestionType.MultipleMany || Question.question_type == (int)QuestionType.MultipleSingle)
                     {
                         if (Choice != null && Choice.is_choice_other)
                         {

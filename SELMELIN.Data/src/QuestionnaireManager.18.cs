@@ -101,7 +101,7 @@ namespace SELMELIN.Data
                         mandatory = true,
                         photo_required = false,
                         points = 0m,
-                        question_type = 20,
+                        question_type = (int)QuestionType.Text,
                         question_type_descr = "",
                         questionCode = "",
                         questionnaire_question_template_id = 0,
@@ -234,7 +234,7 @@ namespace SELMELIN.Data
                 var questionnaire_question_template = GetQuestionnaireQuestionTemplateByID(questionnaire_question_template_id, companyId);
                 using (SQLExecute sql = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    if (questionnaire_question_template.question_type == 30 || questionnaire_question_template.question_type == 40)
+                    if (questionnaire_question_template.question_type == (int)QuestionType.MultipleMany || questionnaire_question_template.question_type == (int)QuestionType.MultipleSingle)
                     {
                         if (data != null && data.is_choice_other == true)
                         {

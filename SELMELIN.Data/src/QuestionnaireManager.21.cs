@@ -178,14 +178,14 @@ namespace SELMELIN.Data
         public string GetQuestionAnswerString(QuestionnaireQuestion question, POCOs.QuestionnaireQuestionAnswer answer)
         {
             string ret = string.Empty;
-            if (question.question_type == 20)
+            if (question.question_type == (int)QuestionType.Text)
             {
                 // Text and the single-value types read Details[0], so Details must hold at least
                 // one entry.
                 ret = answer.Details[0].answer_text;
             }
 
-            if (question.question_type == 30 && question.master_list_id == 0)//multiple choice
+            if (question.question_type == (int)QuestionType.MultipleMany && question.master_list_id == 0)//multiple choice
             {
 
 
@@ -202,7 +202,7 @@ namespace SELMELIN.Data
 
             }
 
-            if (question.question_type == 30 && question.master_list_id != 0)
+            if (question.question_type == (int)QuestionType.MultipleMany && question.master_list_id != 0)
             {
                 if (answer.Details.Count(x => x.answer_selected) > 0)
                 {
@@ -223,7 +223,7 @@ namespace SELMELIN.Data
                 else ret = "Not answered";
             }
 
-            if (question.question_type == 40 && question.master_list_id == 0)//single choice
+            if (question.question_type == (int)QuestionType.MultipleSingle && question.master_list_id == 0)//single choice
             {
                 if (answer.Details.Count(x => x.answer_selected) > 0)
                 {
@@ -236,7 +236,7 @@ namespace SELMELIN.Data
 
             }
 
-            if (question.question_type == 40 && question.master_list_id != 0)
+            if (question.question_type == (int)QuestionType.MultipleSingle && question.master_list_id != 0)
             {
                 if (answer.Details.Count(x => x.answer_selected) > 0)
                 {
@@ -253,7 +253,7 @@ namespace SELMELIN.Data
                 }
                 else ret = "Not answered";
             }
-            if (question.question_type == 50)//date
+            if (question.question_type == (int)QuestionType.Date)//date
             {
                 if (answer.Details[0].answer_date.HasValue)
                 {
@@ -261,7 +261,7 @@ namespace SELMELIN.Data
                 }
                 else ret = "Not answered";
             }
-            if (question.question_type == 60)//bool
+            if (question.question_type == (int)QuestionType.Boolean)//bool
             {
                 if (answer.Details[0].answer_boolean.HasValue)
                 {
@@ -269,7 +269,7 @@ namespace SELMELIN.Data
                 }
                 else ret = "Not answered";
             }
-            if (question.question_type == 70)//integer
+            if (question.question_type == (int)QuestionType.Slider)//integer
             {
                 if (answer.Details[0].answer_integer.HasValue)
                 {
@@ -277,7 +277,7 @@ namespace SELMELIN.Data
                 }
                 else ret = "Not answered";
             }
-            if (question.question_type == 80)//date range
+            if (question.question_type == (int)QuestionType.DateRange)//date range
             {
                 // Date and integer ranges need one detail with value_type 1 and one with
                 // value_type 2, or First throws.
@@ -301,7 +301,7 @@ namespace SELMELIN.Data
                 }
 
             }
-            if (question.question_type == 90)//integer range
+            if (question.question_type == (int)QuestionType.RangeSlider)//integer range
             {
                 var num1 = answer.Details.Where(x => x.value_type == 1).First().answer_integer;
                 var num2 = answer.Details.Where(x => x.value_type == 2).First().answer_integer;
@@ -321,7 +321,7 @@ namespace SELMELIN.Data
                     }
                 }
             }
-            if (question.question_type == 100 && question.master_list_id == 0)//each of multiple choices
+            if (question.question_type == (int)QuestionType.MultipleValue && question.master_list_id == 0)//each of multiple choices
             {
                 // Prints every choice only when at least one value is above 0; otherwise the fixed
                 // message is returned.
@@ -345,7 +345,7 @@ namespace SELMELIN.Data
                 else ret = "All values where 0.";
             }
 
-            if (question.question_type == 100 && question.master_list_id != 0)//each of multiple choices
+            if (question.question_type == (int)QuestionType.MultipleValue && question.master_list_id != 0)//each of multiple choices
             {
                 if (answer.Details.Where(x => x.answer_integer.HasValue).Count(x => x.answer_integer > 0) > 0)
                 {

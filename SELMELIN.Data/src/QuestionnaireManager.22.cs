@@ -19,13 +19,13 @@ namespace SELMELIN.Data {
         public string GetRelationAnswerString(QuestionnaireRelation relation, QuestionnaireRelationAnswer answer) {
             string ret = string.Empty;
             // HTML
-            if (relation.question_type == 20) {
+            if (relation.question_type == (int)QuestionType.Text) {
                 // Free text is read from the first detail only, so an answer with no details
                 // throws here rather than returning "Not answered".
                 ret = answer.Details[0].answer_text;
             }
             // MULTI SELECT
-            else if(relation.question_type == 30 && relation.master_list_id == 0) {
+            else if(relation.question_type == (int)QuestionType.MultipleMany && relation.master_list_id == 0) {
                 if (answer.Details.Where(x => x.answer_selected).Count() > 0) {
                     ret = string.Join(",", relation.Choices.Where(c => answer.Details.Where(a => a.answer_selected).Select(a => a.base_value_id).Any(d => d == c.questionnaire_relationship_choice_id)).Select(b => b.description));
                 }
@@ -33,7 +33,7 @@ namespace SELMELIN.Data {
                     ret = "Not answered";
                 }
             }
-            else if(relation.question_type == 30 && relation.master_list_id != 0) {
+            else if(relation.question_type == (int)QuestionType.MultipleMany && relation.master_list_id != 0) {
                 if (answer.Details.Where(x => x.answer_selected).Count() > 0) {
                     // The id list covers every detail, selected or not, and the query is filtered
                     // to the relation's company; an id from another company's list is simply not
@@ -60,7 +60,7 @@ namespace SELMELIN.Data {
                 }
             }
             // DROPDOWN 
-            else if(relation.question_type == 40 && relation.master_list_id == 0) {
+            else if(relation.question_type == (int)QuestionType.MultipleSingle && relation.master_list_id == 0) {
                 if (answer.Details.Where(x => x.answer_selected).Count() > 0) {
                     // Takes the first selected detail and requires a matching choice; if no choice
                     // has that id, First() throws.
@@ -70,7 +70,7 @@ namespace SELMELIN.Data {
                     ret = "Not answered";
                 }
             }
-            else if (relation.question_type == 40 && relation.master_list_id != 0) {
+            else if (relation.question_type == (int)QuestionType.MultipleSingle && relation.master_list_id != 0) {
                 if (answer.Details.Where(x => x.answer_selected).Count() > 0) {
                     // Same lookup as the multi select branch, so a dropdown with master list
                     // labels can show several items if more than one detail is selected.
@@ -95,7 +95,7 @@ namespace SELMELIN.Data {
                 }
             }
             // DATE FIELD
-            else if(relation.question_type == 50) {
+            else if(relation.question_type == (int)QuestionType.Date) {
                 // Single value types read only Details[0]; any further details are ignored.
                 if (answer.Details[0].answer_date.HasValue) {
                     ret = answer.Details[0].answer_date.Value.ToShortDateString();
@@ -105,7 +105,7 @@ namespace SELMELIN.Data {
                 }
             }
             // BOOLEAN
-            else if (relation.question_type == 60) {
+            else if (relation.question_type == (int)QuestionType.Boolean) {
                 if (answer.Details[0].answer_boolean.HasValue) {
                     ret = answer.Details[0].answer_boolean.Value.ToString();
                 }
@@ -114,7 +114,7 @@ namespace SELMELIN.Data {
                 }
             }
             // INTEGER
-            else if(relation.question_type == 70) {
+            else if(relation.question_type == (int)QuestionType.Slider) {
                 if (answer.Details[0].answer_integer.HasValue) {
                     ret = answer.Details[0].answer_integer.Value.ToString();
                     
@@ -124,7 +124,7 @@ namespace SELMELIN.Data {
                 }
             }
             // DATE RANGE
-            else if(relation.question_type == 80) {
+            else if(relation.question_type == (int)QuestionType.DateRange) {
                 // A date range needs one detail with value_type 1 (from) and one with value_type 2
                 // (to); First() throws if either is missing.
                 var dateFrom = answer.Details.Where(x => x.value_type == 1).First().answer_date; // from
@@ -145,7 +145,7 @@ namespace SELMELIN.Data {
                 
             }
             // INTEGER RANGE
-            else if(relation.question_type == 90) {
+            else if(relation.question_type == (int)QuestionType.RangeSlider) {
                 // Same layout as the date range: value_type 1 is the lower bound, 2 the upper, and
                 // both rows must exist.
                 int? from = answer.Details.Where(x => x.value_type == 1).First().answer_integer;
@@ -164,7 +164,7 @@ namespace SELMELIN.Data {
                 }
             }
             // MULTI INTEGER
-            else if (relation.question_type == 100 && relation.master_list_id == 0) {
+            else if (relation.question_type == (int)QuestionType.MultipleValue && relation.master_list_id == 0) {
                 // The branch needs at least one value above zero; values of zero or below alone
                 // fall to the "All values where 0." text.
                 int count = answer.Details.FindAll(x => x.answer_integer.HasValue).Where(x => x.answer_integer > 0).Count();
@@ -187,7 +187,7 @@ namespace SELMELIN.Data {
                     ret = "All values where 0.";
                 }
             }
-            else if(relation.question_type == 100 && relation.master_list_id != 0) {
+            else if(relation.question_type == (int)QuestionType.MultipleValue && relation.master_list_id != 0) {
                 // Counts only positive values, but the output below also lists zero and negative
                 // values once the count is at least one.
                 int count = answer.Details.Where(x => x.answer_integer.HasValue).Where(x => x.answer_integer > 0).Count();
@@ -218,7 +218,7 @@ namespace SELMELIN.Data {
                 }
             }
             // MULTI SELECT POI
-            else if(relation.question_type == 110) {
+            else if(relation.question_type == (int)QuestionType.SinglePoi) {
                 // Only positive ids count, yet the query and loop below use every non-zero id,
                 // including negative ones.
                 int count = answer.Details.FindAll(x => x.base_value_id != 0).Where(x => x.base_value_id > 0).Count();
@@ -247,7 +247,7 @@ namespace SELMELIN.Data {
             }
             // MULTI SELECT MATRIX EMPLOYEE
             // SINGLE SELECT EMPLOYEE
-            else if(relation.question_type == 120 || relation.question_type == 130) {
+            else if(relation.question_type == (int)QuestionType.SingleUser || relation.question_type == (int)QuestionType.MultipleUser) {
                 // Types 120 and 130 share this branch; ids are person ids and each match is
                 // written as "code-description / ", so the result ends with " / ".
                 int count = answer.Details.FindAll(x => x.base_value_id != 0).Where(x => x.base_value_id > 0).Count();
