@@ -33,7 +33,7 @@ namespace SELMELIN.Data
                 questionnaires.ForEach(q =>
                 {
                     q.end_date = finalize_date;
-                    q.status = 40;
+                    q.status = (int)Enums.QuestionnaireStatusDescr.Published;
                 });
 
                 using (var sql = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))

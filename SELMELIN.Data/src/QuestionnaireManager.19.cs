@@ -63,7 +63,7 @@ namespace SELMELIN.Data
                     last_user = createUser,
                     create_user = createUser,
                     create_time = DateTime.Now.TimeOfDay,
-                    status = 10,       
+                    status = (int)Enums.QuestionnaireStatusDescr.Draft,       
                     categories = string.Empty,
                     categories_list = new List<string>(),
                     target = String.Join(",", userTargets.ToArray()),

@@ -452,7 +452,7 @@ namespace SELMELIN.Data
                     // value treated as published, and the forExposedQuest flag does not change the
                     // check.
                     int status = ex.Query<int>("select status from questionnaire where questionnaire_id=" + questionnaireID + ";")[0];
-                    return status == 40;
+                    return status == (int)Enums.QuestionnaireStatusDescr.Published;
                 }
             }
             catch (Exception ex) {

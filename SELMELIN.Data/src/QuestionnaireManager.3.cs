@@ -139,7 +139,7 @@ namespace SELMELIN.Data
                             return data;
                         }
                     }
-                    else if (QuestionnaireObj.status == 30)
+                    else if (QuestionnaireObj.status == (int)Enums.QuestionnaireStatusDescr.Closed)
                     {
                         if (expireDate >= DateTime.Now.Date)
                         {
@@ -201,15 +201,15 @@ namespace SELMELIN.Data
                     {
                         if (expireDate < DateTime.Now.Date)
                         {
-                            questionnaire.status = 30;
+                            questionnaire.status = (int)Enums.QuestionnaireStatusDescr.Closed;
                         }
                     }
-                    else if (questionnaire.status == 30)
+                    else if (questionnaire.status == (int)Enums.QuestionnaireStatusDescr.Closed)
                     {
                         // An equal or longer limit reopens a closed questionnaire as Published (40)
                         // only when the new expiry has not passed.
                         if (expireDate >= DateTime.Now.Date)
-                            questionnaire.status = 40;
+                            questionnaire.status = (int)Enums.QuestionnaireStatusDescr.Published;
                     }
                     #endregion
 
@@ -241,13 +241,13 @@ namespace SELMELIN.Data
                     // end_date.
                     if (questionnaire != null)
                     {
-                        if (questionnaire.status == 40)
+                        if (questionnaire.status == (int)Enums.QuestionnaireStatusDescr.Published)
                         {
                             ExtendQuestionnaireAnswersByQuestionnaireID(questionnaire.questionnaire_id, questionnaire.end_date);
                         }
                         else
                         {
-                            if (questionnaire.status == 30)
+                            if (questionnaire.status == (int)Enums.QuestionnaireStatusDescr.Closed)
                             {
                                 CloseQuestionnaireAnswersByQuestionnaireID(questionnaire.questionnaire_id, questionnaire.end_date);
                             }

@@ -269,7 +269,7 @@ namespace SELMELIN.Data
                     // Status 30 is the closed state used by both CloseQuestionnaire overloads;
                     // scheduled_republish and schedule_attached are cleared so the forced close
                     // also stops repeats.
-                    questionnaire.status = 30;
+                    questionnaire.status = (int)Enums.QuestionnaireStatusDescr.Closed;
                     questionnaire.date_finished = DateTime.Now;
                     questionnaire.reason_finished = "Forced Close";
                     questionnaire.user_finished = person_id;
@@ -339,7 +339,7 @@ namespace SELMELIN.Data
                     var questionnaire = GetQuestionnaireHeader(answer.QuestionnaireAnswer.questionnaire_id, "en");
                     if (close_questionnaire)
                     {
-                        questionnaire.status = 30;
+                        questionnaire.status = (int)Enums.QuestionnaireStatusDescr.Closed;
                         questionnaire.date_finished = DateTime.Now;
                         questionnaire.reason_finished = "All Answers Completed";
                         questionnaire.user_finished = person_id;
