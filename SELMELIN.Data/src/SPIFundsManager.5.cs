@@ -226,7 +226,7 @@ namespace SELMELIN.Data
             {
                 // The caller's object is changed before the save. If the save fails, it still
                 // holds status 50 and the new time.
-                spif.status = 50;
+                spif.status = (int)Enums.SPIFStatusDescr.Closed;
                 // Local server time, not UTC.
                 spif.last_update = DateTime.Now;
 

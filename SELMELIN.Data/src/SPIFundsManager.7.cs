@@ -239,7 +239,7 @@ namespace SELMELIN.Data
                     return response;
                 }
 
-                else if(relativeApproval.Any(a => a.approval_guid != currentApproval.approval_guid && a.status == 3))
+                else if(relativeApproval.Any(a => a.approval_guid != currentApproval.approval_guid && a.status == (int)SELMELIN.POCOs.Enums.SPIFPersonApprovalStatus.Rejected))
                 {
                     response.messages.Add("This SPIF has already been Rejected.<br>You can find more information from SPIF Administration Panel.");
                     return response;

@@ -59,7 +59,7 @@ namespace SELMELIN.Data
                     // Only approvals with status 0 get a mail, and each person is paired with the
                     // guid of their own approval.
                     targetPersonsWithGuid.AddRange(
-                        relativeApprovals.FindAll(a => a.status == 0)    
+                        relativeApprovals.FindAll(a => a.status == (int)SPIFPersonApprovalStatus.WaitingForPhase)    
                         .Select(a =>
                         new Tuple<int, string>(a.person_id, a.approval_guid))
                         .ToList());
@@ -73,9 +73,9 @@ namespace SELMELIN.Data
                         {
                             // Each approval is saved separately, so a save that throws leaves the
                             // rest of this node and all later nodes unchanged.
-                            relativeApprovals.FindAll(a => a.status == 0).ForEach(a =>
+                            relativeApprovals.FindAll(a => a.status == (int)SPIFPersonApprovalStatus.WaitingForPhase).ForEach(a =>
                             {
-                                a.status = 1;
+                                a.status = (int)SPIFPersonApprovalStatus.PendingAnswer;
                                 SaveSPIFPersonApproval(a, spif.company_id);
                             });
                         }
