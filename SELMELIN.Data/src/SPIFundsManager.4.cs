@@ -110,7 +110,7 @@ namespace SELMELIN.Data
                 dynamic conditionItem;
                 using (Binarytree.Data.SQLExecute db = new Binarytree.Data.SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    if (item.type == 0)
+                    if (item.type == (int)Enums.ConditionItemType.Item)
                     {
                         conditionItem = new POCOs.Spif.SPIFConditionItem(item, personID, spifID, item.is_excluded);
 
@@ -123,7 +123,7 @@ namespace SELMELIN.Data
                             return 1;
                         }
                     }
-                    else if (item.type == 2)
+                    else if (item.type == (int)Enums.ConditionItemType.BundleItem)
                     {
                         conditionItem = new POCOs.Spif.SPIFConditionItemBundle(item, personID, spifID, item.is_excluded);
 
@@ -136,7 +136,7 @@ namespace SELMELIN.Data
                             return 1;
                         }
                     }
-                    else if (item.type == 1)
+                    else if (item.type == (int)Enums.ConditionItemType.ExcludeItem)
                     {
                         conditionItem = new POCOs.Spif.SPIFConditionItemExclude(item, personID, spifID, item.is_excluded);
 
@@ -172,15 +172,15 @@ namespace SELMELIN.Data
                 var itemCode = item.code.Replace("'", "''");
                 using (Binarytree.Data.SQLExecute db = new Binarytree.Data.SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    if (item.type == 0)
+                    if (item.type == (int)Enums.ConditionItemType.Item)
                     {
                         return (db.Query<int>(string.Format(strSQL, "spif_condition_item", spifID, item.condition_id, itemCode)) != null);
                     }
-                    else if (item.type == 2)
+                    else if (item.type == (int)Enums.ConditionItemType.BundleItem)
                     {
                         return (db.Query<int>(string.Format(strSQL, "spif_condition_item_bundle", spifID, item.condition_id, itemCode)) != null);
                     }
-                    else if (item.type == 1)
+                    else if (item.type == (int)Enums.ConditionItemType.ExcludeItem)
                     {
                         return (db.Query<int>(string.Format(strSQL, "spif_condition_item_exclude", spifID, item.condition_id, itemCode)) != null);
                     }
