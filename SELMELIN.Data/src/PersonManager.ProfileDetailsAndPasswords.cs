@@ -124,7 +124,7 @@ namespace SELMELIN.Data
 
                 List<person_asset> pa = db.person_asset.Where(o => o.person_id == userID && o.company_id == companyID).ToList();
 
-                List<personAsset> paa = new List<personAsset>();
+                List<personAsset> assets = new List<personAsset>();
                 foreach (person_asset p in pa)
                 {
                     personAsset newItem = new personAsset();
@@ -136,11 +136,11 @@ namespace SELMELIN.Data
                     newItem.end_date = p.end_date != null ? languagefunctions.formatDate((DateTime)p.end_date, cltformat) : "";
 
 
-                    paa.Add(newItem);
+                    assets.Add(newItem);
 
                 }
 
-                return paa.ToList();
+                return assets.ToList();
             }
             catch (Exception ex)
             {
@@ -160,7 +160,7 @@ namespace SELMELIN.Data
                               select a;
 
 
-                List<Generic_ListItem> paa = new List<Generic_ListItem>();
+                List<Generic_ListItem> companies = new List<Generic_ListItem>();
                 foreach (company_internal_supplier p in results.ToList())
                 {
                     Generic_ListItem newItem = new Generic_ListItem();
@@ -169,11 +169,11 @@ namespace SELMELIN.Data
                     newItem.description = p.description;
 
 
-                    paa.Add(newItem);
+                    companies.Add(newItem);
 
                 }
 
-                return paa.ToList();
+                return companies.ToList();
             }
             catch (Exception ex)
             {
@@ -401,9 +401,7 @@ namespace SELMELIN.Data
             try
             {
 
-                var person_id = db.person.Where(p => p.email == email).Select(p => p.person_id).FirstOrDefault();
-
-                return person_id;
+                return db.person.Where(p => p.email == email).Select(p => p.person_id).FirstOrDefault();
 
             }
             catch (Exception ex)
@@ -418,9 +416,7 @@ namespace SELMELIN.Data
             try
             {
 
-                var doc = db.registration_profiles.Where(p => p.send_email_to == email).Select(p => p.send_email_to).FirstOrDefault();
-
-                return doc;
+                return db.registration_profiles.Where(p => p.send_email_to == email).Select(p => p.send_email_to).FirstOrDefault();
 
             }
             catch (Exception ex)
@@ -435,9 +431,7 @@ namespace SELMELIN.Data
             try
             {
 
-                var person_id = db.person.Where(p => p.username == username).Select(p => p.person_id).FirstOrDefault();
-
-                return person_id;
+                return db.person.Where(p => p.username == username).Select(p => p.person_id).FirstOrDefault();
 
             }
             catch (Exception ex)
