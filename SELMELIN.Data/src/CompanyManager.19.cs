@@ -366,14 +366,14 @@ namespace SELMELIN.Data
                 // 1200x800 image gives factor 0.667 and a 180x120 thumbnail.
                 if (img.Height > img.Width)
                 {
-                    factor = Convert.ToDecimal((decimal)(img.Width) / (decimal)(img.Height));
+                    factor = (decimal)img.Width / img.Height;
                     h = 180;
-                    w = Convert.ToInt32((decimal)180 * factor);
+                    w = Convert.ToInt32(180 * factor);
                 }
                 else
                 {
-                    factor = Convert.ToDecimal((decimal)(img.Height) / (decimal)(img.Width));
-                    h = Convert.ToInt32((decimal)180 * factor);
+                    factor = (decimal)img.Height / img.Width;
+                    h = Convert.ToInt32(180 * factor);
                     w = 180;
                 }
 

@@ -357,7 +357,7 @@ namespace SELMELIN.Data
                 string statement = String.Format(@"select role_id as id, description from company_role where company_id = {0} ", companyID);
 
                 List<Generic_ListItemCustom> sloaList = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     sloaList = db.Query<Generic_ListItemCustom>(statement);
                 }
@@ -390,7 +390,7 @@ namespace SELMELIN.Data
                 string statement = String.Format(@"select store_group_id as id, description from company_store_group where company_id = {0} ", companyID);
 
                 List<Generic_ListItemCustom> sloaList = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     sloaList = db.Query<Generic_ListItemCustom>(statement);
                 }
@@ -421,7 +421,7 @@ namespace SELMELIN.Data
                 string statement = String.Format(@"select store_id as id, description from company_stores where company_id = {0} ", companyID);
 
                 List<Generic_ListItemCustom> sloaList = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     sloaList = db.Query<Generic_ListItemCustom>(statement);
                 }
@@ -483,7 +483,7 @@ namespace SELMELIN.Data
                 };
                 List<SELMELIN.POCOs.Company.CompanyRole> theList = new List<SELMELIN.POCOs.Company.CompanyRole>();
                 List<SELMELIN.POCOs.Company.CompanyRoleRelatedRole> relatedRoles = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // The paging extender sets pageSize 10 and pageIndex 0; whether the generated
                     // select applies that limit depends on GetExtender. Rows are sorted by power
@@ -516,7 +516,7 @@ namespace SELMELIN.Data
             try
             {
                 List<SELMELIN.POCOs.Company.CompanyRole> theList = new List<SELMELIN.POCOs.Company.CompanyRole>();
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // Joins on related_role_code, so the result is the roles whose code is listed
                     // as related to any of the given role ids. Duplicates are possible when
@@ -593,7 +593,7 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode> { }
                 };
 
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // Sorted by power descending, then code ascending; the dropdown text is still
                     // the description.

@@ -462,7 +462,7 @@ namespace SELMELIN.Data {
 					// store_id throws here, which is logged and returns null.
 					if (storeSettings.store_id > 0 && string.IsNullOrWhiteSpace(storeSettings.store_code))
 						storeSettings.store_code = this.getCompanyStoreByID(storeSettings.store_id).store_code;
-					((SelmelinBaseEntity)storeSettings).company_id = CurrentProfile.LoginUser.company;
+					storeSettings.company_id = CurrentProfile.LoginUser.company;
 					return SelmelinBaseEntity.UpSert<CompanyStoresSettings>(sqlExecute, CurrentProfile.LoginUser.person_id, CurrentProfile.LoginUser.company, storeSettings, null);
 				}
 			}

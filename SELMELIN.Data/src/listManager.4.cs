@@ -58,7 +58,7 @@ namespace SELMELIN.Data
                 List<SELMELIN.POCOs.Company.CompanyStoreGroup> g = null;
                 // Both lists are read on the same connection, which is disposed before the
                 // combined list is returned.
-                using (SQLExecute d = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute d = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     List<SELMELIN.POCOs.Company.CompanyStore> s = d.Select<SELMELIN.POCOs.Company.CompanyStore>(e.GetExtender<SELMELIN.POCOs.Company.CompanyStore>(dbType.PostgreSQL), false);
                     g = d.Select<SELMELIN.POCOs.Company.CompanyStoreGroup>(e.GetExtender<SELMELIN.POCOs.Company.CompanyStoreGroup>(dbType.PostgreSQL), false);
@@ -128,7 +128,7 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>()
                 };
                 // create the default db connection
-                using (SQLExecute d = new SQLExecute((IConnectionInfo)Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute d = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     List<SELMELIN.POCOs.Company.CompanyStoreGroup> groups = d.Select<SELMELIN.POCOs.Company.CompanyStoreGroup>(e.GetExtender<SELMELIN.POCOs.Company.CompanyStoreGroup>(dbType.PostgreSQL), false);
                     foreach (SELMELIN.POCOs.Company.CompanyStoreGroup r in groups)
