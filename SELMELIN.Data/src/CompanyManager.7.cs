@@ -271,8 +271,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                company_internal_supplier supplierObj = db.company_internal_supplier.Where(o => o.company_internal_supplier_id == internal_supplier_id).FirstOrDefault();
-                return supplierObj;
+                return db.company_internal_supplier.Where(o => o.company_internal_supplier_id == internal_supplier_id).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -541,8 +540,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                company_vehicle vObj = db.company_vehicle.Where(o => o.vehicle_id == vehicle_id).FirstOrDefault();
-                return vObj;
+                return db.company_vehicle.Where(o => o.vehicle_id == vehicle_id).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -682,8 +680,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                company_location lObj = db.company_location.Where(o => o.location_id == location_id).FirstOrDefault();
-                return lObj;
+                return db.company_location.Where(o => o.location_id == location_id).FirstOrDefault();
             }
             catch (Exception ex)
             {
