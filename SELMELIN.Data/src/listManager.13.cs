@@ -427,8 +427,8 @@ namespace SELMELIN.Data
                 List<Binarytree.Data.Extenders.FilterNode> filter = new List<Binarytree.Data.Extenders.FilterNode>()
                 {
                     new Binarytree.Data.Extenders.FilterNode() { key = "company_id", value = Company_ID.ToString(), mark = "equals" },
-                    new Binarytree.Data.Extenders.FilterNode() { key = "used_for", value = 1.ToString(), mark = "equals" },
-                    new Binarytree.Data.Extenders.FilterNode() { key = "status", value = 15.ToString(), mark = "equals" }
+                    new Binarytree.Data.Extenders.FilterNode() { key = "used_for", value = ((int)SELMELIN.POCOs.Enums.QuestionnaireUsedFor.Campaigns).ToString(), mark = "equals" },
+                    new Binarytree.Data.Extenders.FilterNode() { key = "status", value = ((int)SELMELIN.POCOs.Enums.QuestionnaireStatusDescr.Queued).ToString(), mark = "equals" }
                 };
 
                 // By default, questionnaires already used in a campaign are dropped. Passing
