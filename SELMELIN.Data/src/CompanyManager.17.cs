@@ -36,13 +36,13 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>() //end quick
                 };
 
-                dynamic t_ = new ExpandoObject();
+                dynamic result = new ExpandoObject();
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    t_ = db.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRESQL_DB), false);
+                    result = db.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRESQL_DB), false);
                 }
 
-                return (t_ as List<CompanyStore>).FirstOrDefault();
+                return (result as List<CompanyStore>).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -73,13 +73,13 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>() //end quick
                 };
 
-                dynamic t_ = new ExpandoObject();
+                dynamic result = new ExpandoObject();
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    t_ = db.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRESQL_DB), false);
+                    result = db.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRESQL_DB), false);
                 }
 
-                return (t_ as List<CompanyStore>).FirstOrDefault();
+                return (result as List<CompanyStore>).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -105,15 +105,15 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>() //end quick
                 };
 
-                dynamic t_ = new ExpandoObject();
+                dynamic result = new ExpandoObject();
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    t_ = db.Select<CompanyStoreProfile>(pe.GetExtender<CompanyStoreProfile>(dbType.POSTGRESQL_DB), false);
+                    result = db.Select<CompanyStoreProfile>(pe.GetExtender<CompanyStoreProfile>(dbType.POSTGRESQL_DB), false);
                 }
                 // A missing profile is created on first read, copying the id, code and description
                 // from the store row. If the store itself does not exist, store is null, and the
                 // exception is caught and logged, giving null.
-                if (t_.Count == 0)
+                if (result.Count == 0)
                 {
                     CompanyStore store = this.GetCompanyStore(store_id);
                     CompanyStoreProfile newProfile = new CompanyStoreProfile();
@@ -130,7 +130,7 @@ namespace SELMELIN.Data
                 }
                 else
                 {
-                    return (t_ as List<CompanyStoreProfile>).FirstOrDefault();
+                    return (result as List<CompanyStoreProfile>).FirstOrDefault();
                 }
             }
             catch (Exception ex)
@@ -170,8 +170,7 @@ namespace SELMELIN.Data
 											END AS average_quarter_rating", teamID, companyID);
             using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
             {
-                CompanyTeamWallProfile result = db.Query<CompanyTeamWallProfile>(query).FirstOrDefault();
-                return result;
+                return db.Query<CompanyTeamWallProfile>(query).FirstOrDefault();
             }
         }
 
@@ -183,8 +182,7 @@ namespace SELMELIN.Data
             string query = string.Format(@"Select store_code, store_description, total_posts, quarter_posts, average_total_rating, average_quarter_rating from company_team_wall_profile_view where company_id={0}", companyID);
             using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
             {
-                List<CompanyTeamWallProfileView> result = db.Query<CompanyTeamWallProfileView>(query).ToList();
-                return result;
+                return db.Query<CompanyTeamWallProfileView>(query).ToList();
             }
         }
 
@@ -213,14 +211,14 @@ namespace SELMELIN.Data
                     pe.filter.Add(new FilterNode() { key = "company_id", mark = "equals", value = company_id.ToString() });
                 }
 
-                dynamic t_ = new ExpandoObject();
+                dynamic result = new ExpandoObject();
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    t_ = db.Select<PersonCompanyRole>(pe.GetExtender<PersonCompanyRole>(dbType.POSTGRESQL_DB), false);
+                    result = db.Select<PersonCompanyRole>(pe.GetExtender<PersonCompanyRole>(dbType.POSTGRESQL_DB), false);
                 }
 
                 // Only the first page of 10 rows is returned, because pageSize is fixed at 10.
-                return (t_ as List<PersonCompanyRole>).ToList();
+                return (result as List<PersonCompanyRole>).ToList();
             }
             catch (Exception ex)
             {
@@ -254,13 +252,13 @@ namespace SELMELIN.Data
                     pe.filter.Add(new FilterNode() { key = "company_id", mark = "equals", value = company_id.ToString() });
                 }
 
-                dynamic t_ = new ExpandoObject();
+                dynamic result = new ExpandoObject();
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    t_ = db.Select<PersonCompanyRole>(pe.GetExtender<PersonCompanyRole>(dbType.POSTGRESQL_DB), false);
+                    result = db.Select<PersonCompanyRole>(pe.GetExtender<PersonCompanyRole>(dbType.POSTGRESQL_DB), false);
                 }
 
-                return (t_ as List<PersonCompanyRole>).ToList();
+                return (result as List<PersonCompanyRole>).ToList();
             }
             catch (Exception ex)
             {
@@ -300,14 +298,14 @@ namespace SELMELIN.Data
                     pe.filter.Add(new FilterNode() { key="store_id",mark="equals",value=store_id.ToString() });
                 }
 
-                List<CompanyStoreUsers> t_ = null;
+                List<CompanyStoreUsers> result = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     dynamic query = db.Select<CompanyStoreUsers>(pe.GetExtender<CompanyStoreUsers>(dbType.POSTGRESQL_DB), false);
-                    t_ = query;
+                    result = query;
                 }
 
-                return t_;
+                return result;
             }
             catch (Exception ex)
             {
@@ -339,14 +337,14 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>() //end quick
                 };
 
-                List<CompanyStoreUsers> t_ = null;
+                List<CompanyStoreUsers> result = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     dynamic query = db.Select<CompanyStoreUsers>(pe.GetExtender<CompanyStoreUsers>(dbType.POSTGRESQL_DB), false);
-                    t_ = query;
+                    result = query;
                 }
 
-                return t_;
+                return result;
             }
             catch (Exception ex)
             {
