@@ -198,13 +198,13 @@ namespace SELMELIN.Data
                     using (SqlConnection sqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["MSSQLServices_SRV_BI"].ToString()))
                     {
                         sqlConnection.Open();
-                        using (System.Data.SqlClient.SqlCommand dlrpya_command = new System.Data.SqlClient.SqlCommand("UPDATE [pya_batch_import_customer] SET description=@description, last_update=getdate(), last_user=@last_user WHERE batch_id=@batch_id", sqlConnection))
+                        using (System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand("UPDATE [pya_batch_import_customer] SET description=@description, last_update=getdate(), last_user=@last_user WHERE batch_id=@batch_id", sqlConnection))
                         {
-                            dlrpya_command.Parameters.Clear();
-                            dlrpya_command.Parameters.Add("@batch_id", SqlDbType.Int).Value = data.batch_id;
-                            dlrpya_command.Parameters.Add("@description", SqlDbType.VarChar).Value = data.description;
-                            dlrpya_command.Parameters.Add("@last_user", SqlDbType.Int).Value = data.last_user;
-                            dlrpya_command.ExecuteNonQuery();
+                            sqlCommand.Parameters.Clear();
+                            sqlCommand.Parameters.Add("@batch_id", SqlDbType.Int).Value = data.batch_id;
+                            sqlCommand.Parameters.Add("@description", SqlDbType.VarChar).Value = data.description;
+                            sqlCommand.Parameters.Add("@last_user", SqlDbType.Int).Value = data.last_user;
+                            sqlCommand.ExecuteNonQuery();
                         }
                     }
                 }
@@ -334,19 +334,19 @@ namespace SELMELIN.Data
                 using (SqlConnection sqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["MSSQLServices_SRV_BI"].ToString()))
                 {
                     sqlConnection.Open();
-                    using (System.Data.SqlClient.SqlCommand dlrpya_command = new System.Data.SqlClient.SqlCommand("INSERT INTO [pya_batch_import_customer] (batch_id,description,customer_id,create_date,last_update,create_user,last_user,company_id) " +
+                    using (System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand("INSERT INTO [pya_batch_import_customer] (batch_id,description,customer_id,create_date,last_update,create_user,last_user,company_id) " +
                         " VALUES (@batch_id,@description,@customer_id,getdate(),getdate(),@create_user,@last_user,@company_id)", sqlConnection))
                     {
                         foreach (PYABatchImportCustomer data in importCustomer)
                         {
-                            dlrpya_command.Parameters.Clear();
-                            dlrpya_command.Parameters.Add("@batch_id", SqlDbType.Int).Value = data.batch_id;
-                            dlrpya_command.Parameters.Add("@customer_id", SqlDbType.VarChar).Value = data.customer_id;
-                            dlrpya_command.Parameters.Add("@description", SqlDbType.VarChar).Value = pyaBatchImport.description;
-                            dlrpya_command.Parameters.Add("@create_user", SqlDbType.Int).Value = data.create_user;
-                            dlrpya_command.Parameters.Add("@last_user", SqlDbType.Int).Value = data.last_user;
-                            dlrpya_command.Parameters.Add("@company_id", SqlDbType.Int).Value = data.company_id;
-                            dlrpya_command.ExecuteNonQuery();
+                            sqlCommand.Parameters.Clear();
+                            sqlCommand.Parameters.Add("@batch_id", SqlDbType.Int).Value = data.batch_id;
+                            sqlCommand.Parameters.Add("@customer_id", SqlDbType.VarChar).Value = data.customer_id;
+                            sqlCommand.Parameters.Add("@description", SqlDbType.VarChar).Value = pyaBatchImport.description;
+                            sqlCommand.Parameters.Add("@create_user", SqlDbType.Int).Value = data.create_user;
+                            sqlCommand.Parameters.Add("@last_user", SqlDbType.Int).Value = data.last_user;
+                            sqlCommand.Parameters.Add("@company_id", SqlDbType.Int).Value = data.company_id;
+                            sqlCommand.ExecuteNonQuery();
                         }
                     }
                 }
@@ -399,12 +399,12 @@ namespace SELMELIN.Data
                 using (SqlConnection sqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["MSSQLServices_SRV_BI"].ToString()))
                 {
                     sqlConnection.Open();
-                    using (System.Data.SqlClient.SqlCommand dlrpya_command = new System.Data.SqlClient.SqlCommand(query, sqlConnection))
+                    using (System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand(query, sqlConnection))
                     {
-                        dlrpya_command.CommandTimeout = 0;
-                        dlrpya_command.CommandType = CommandType.Text;
-                        dlrpya_command.Parameters.Add("@batch_id_value", SqlDbType.VarChar).Value = batch_id.ToString();
-                        dlrpya_command.ExecuteScalar();
+                        sqlCommand.CommandTimeout = 0;
+                        sqlCommand.CommandType = CommandType.Text;
+                        sqlCommand.Parameters.Add("@batch_id_value", SqlDbType.VarChar).Value = batch_id.ToString();
+                        sqlCommand.ExecuteScalar();
                     }
                     sqlConnection.Close();
                 }
@@ -430,12 +430,12 @@ namespace SELMELIN.Data
                 using (SqlConnection sqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["MSSQLServices_SRV_BI"].ToString()))
                 {
                     sqlConnection.Open();
-                    using (System.Data.SqlClient.SqlCommand dlrpya_command = new System.Data.SqlClient.SqlCommand("SELECT BATCH_ID, SCORE_ID, SCORE_RUN_DATE, CUSTOMER_CODE, HEADER_SCORE_VALUE, SCORE_BASE_VALUE, DESCRIPTION, SCORE_FINDING, SCORE_VALUE FROM [Customer_Scoring_CustomList].[dbo].[PYA_Batch_Results] WHERE BATCH_ID = @batch_id;", sqlConnection))
+                    using (System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand("SELECT BATCH_ID, SCORE_ID, SCORE_RUN_DATE, CUSTOMER_CODE, HEADER_SCORE_VALUE, SCORE_BASE_VALUE, DESCRIPTION, SCORE_FINDING, SCORE_VALUE FROM [Customer_Scoring_CustomList].[dbo].[PYA_Batch_Results] WHERE BATCH_ID = @batch_id;", sqlConnection))
                     {
-                        dlrpya_command.CommandTimeout = 0;
-                        dlrpya_command.CommandType = CommandType.Text;
-                        dlrpya_command.Parameters.Add("@batch_id", SqlDbType.Int).Value = batchID;
-                        using (SqlDataReader sqlDataReader = dlrpya_command.ExecuteReader())
+                        sqlCommand.CommandTimeout = 0;
+                        sqlCommand.CommandType = CommandType.Text;
+                        sqlCommand.Parameters.Add("@batch_id", SqlDbType.Int).Value = batchID;
+                        using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
                         {
                             while (sqlDataReader.Read())
                             {

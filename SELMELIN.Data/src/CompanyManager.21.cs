@@ -33,14 +33,14 @@ namespace SELMELIN.Data
                     // turns into a false return.
                     int role_id = int.Parse(company_role);
 
-                    using (SQLExecute cq = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                    using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         // The existence check and the write run as separate statements, so two
                         // concurrent calls for the same person and company can both see no row and
                         // both insert.
                         string qrStoreUserCheck = String.Format(@"SELECT EXISTS (SELECT true FROM person_company_role WHERE person_id = {0} AND company_id = {1});", person_id, company_id);
 
-                        bool storeUserExists = cq.Query<bool>(qrStoreUserCheck).FirstOrDefault();
+                        bool storeUserExists = sqlExecute.Query<bool>(qrStoreUserCheck).FirstOrDefault();
 
                         if (storeUserExists)
                         {
@@ -48,7 +48,7 @@ namespace SELMELIN.Data
                             // and also resets create_date and create_time to now.
                             string qrUpdateStoreUser = String.Format(@"UPDATE person_company_role SET role_id={0}, create_date=now(), create_time=now(), last_user={1}, last_update=now(), last_time=now() where person_id={2} and company_id={3};", role_id, person_id, person_id, company_id);
 
-                            cq.NonQuery(qrUpdateStoreUser);
+                            sqlExecute.NonQuery(qrUpdateStoreUser);
                         }
                         else
                         {
@@ -56,17 +56,17 @@ namespace SELMELIN.Data
                             // current_user.
                             string qrInserUpdate = String.Format(@"INSERT INTO person_company_role (person_id, company_id, role_id, create_user, create_date, create_time, last_user, last_update, last_time) VALUES({0}, {1}, {2}, {0}, now(), now(), {3}, now(), now());", person_id, company_id, role_id, current_user);
 
-                            cq.NonQuery(qrInserUpdate);
+                            sqlExecute.NonQuery(qrInserUpdate);
                         }
                     }
                 }
                 else
                 {
-                    using (SQLExecute cq = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                    using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         // When null clears the role, no row is inserted if none exists; the update
                         // simply affects zero rows.
-                        cq.NonQuery("Update person_company_role set role_id=0, create_date=now(), create_time=now(), last_user=" + current_user + ", last_update=now(), last_time=now() where person_id=" + person_id + " and company_id="+ company_id + ";");
+                        sqlExecute.NonQuery("Update person_company_role set role_id=0, create_date=now(), create_time=now(), last_user=" + current_user + ", last_update=now(), last_time=now() where person_id=" + person_id + " and company_id="+ company_id + ";");
                     }
                 }
                 // Also reached when the clear affects no rows, so true does not prove a row
@@ -89,11 +89,11 @@ namespace SELMELIN.Data
         {
             try
             {
-                using (SQLExecute cq = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // FirstOrDefault takes the first match if more than one role carries the
                     // default flag.
-                    return cq.Query<int>(@"SELECT role_id FROM company_role WHERE company_id = " + company_id + " AND is_default_member_role = true").FirstOrDefault();
+                    return sqlExecute.Query<int>(@"SELECT role_id FROM company_role WHERE company_id = " + company_id + " AND is_default_member_role = true").FirstOrDefault();
                 }
             }
             catch (Exception e)
@@ -112,11 +112,11 @@ namespace SELMELIN.Data
         {
             try
             {
-                using (SQLExecute cq = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // user_ids is compared as a quoted string literal, so the database compares it
                     // against the column as text.
-                    return cq.Query<int>(@"SELECT pharmacist_id FROM mobile_app_POI WHERE is_deleted = false and user_ids = '" + user_ids + "'").FirstOrDefault();
+                    return sqlExecute.Query<int>(@"SELECT pharmacist_id FROM mobile_app_POI WHERE is_deleted = false and user_ids = '" + user_ids + "'").FirstOrDefault();
                 }
             }
             catch (Exception e)
@@ -137,11 +137,11 @@ namespace SELMELIN.Data
             {
                 if(person_id>0)
                 {
-                    using (SQLExecute cq = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                    using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                     {
                         string qrInserUpdate = String.Format(@"INSERT INTO person_company_role (person_id, company_id, role_id, create_user, create_date, create_time, last_user, last_update, last_time) VALUES({0}, {1}, {2}, {0}, now(), now(), {3}, now(), now());", person_id, company_id, role_id, person_id);
 
-                        cq.NonQuery(qrInserUpdate);
+                        sqlExecute.NonQuery(qrInserUpdate);
                     }
                 }
                 return true;

@@ -356,15 +356,15 @@ namespace SELMELIN.Data
                 // and a sign.
                 string statement = String.Format(@"select role_id as id, description from company_role where company_id = {0} ", companyID);
 
-                List<Generic_ListItemCustom> sloaList = null;
+                List<Generic_ListItemCustom> roles = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sloaList = db.Query<Generic_ListItemCustom>(statement);
+                    roles = db.Query<Generic_ListItemCustom>(statement);
                 }
 
                 // If Query throws, the catch returns null; callers must treat null as failure and
                 // an empty list as "no rows".
-                foreach(var l in sloaList)
+                foreach(var l in roles)
                 {
                     SELMELIN.POCOs.Generic_DropdownList g = new SELMELIN.POCOs.Generic_DropdownList();
                     g.text = l.description;
@@ -389,13 +389,13 @@ namespace SELMELIN.Data
                 List<SELMELIN.POCOs.Generic_DropdownList> theList = new List<SELMELIN.POCOs.Generic_DropdownList>();
                 string statement = String.Format(@"select store_group_id as id, description from company_store_group where company_id = {0} ", companyID);
 
-                List<Generic_ListItemCustom> sloaList = null;
+                List<Generic_ListItemCustom> storeGroups = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sloaList = db.Query<Generic_ListItemCustom>(statement);
+                    storeGroups = db.Query<Generic_ListItemCustom>(statement);
                 }
 
-                foreach (var l in sloaList)
+                foreach (var l in storeGroups)
                 {
                     SELMELIN.POCOs.Generic_DropdownList g = new SELMELIN.POCOs.Generic_DropdownList();
                     g.text = l.description;
@@ -420,13 +420,13 @@ namespace SELMELIN.Data
                 List<SELMELIN.POCOs.Generic_DropdownList> theList = new List<SELMELIN.POCOs.Generic_DropdownList>();
                 string statement = String.Format(@"select store_id as id, description from company_stores where company_id = {0} ", companyID);
 
-                List<Generic_ListItemCustom> sloaList = null;
+                List<Generic_ListItemCustom> stores = null;
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sloaList = db.Query<Generic_ListItemCustom>(statement);
+                    stores = db.Query<Generic_ListItemCustom>(statement);
                 }
 
-                foreach (var l in sloaList)
+                foreach (var l in stores)
                 {
                     SELMELIN.POCOs.Generic_DropdownList g = new SELMELIN.POCOs.Generic_DropdownList();
                     g.text = l.description;
