@@ -41,12 +41,12 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>()
                 };
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     // The paging settings above are passed through GetExtender with the PostgreSQL
                     // dialect, so this select uses the same paging helper as the other list
                     // screens.
-                    foreach (CompanyDepartments l in eccdm.Select<CompanyDepartments>(paginghelper.GetExtender<CompanyDepartments>(Binarytree.Data.Enums.dbType.PostGreSQL)))
+                    foreach (CompanyDepartments l in sqlExecute.Select<CompanyDepartments>(paginghelper.GetExtender<CompanyDepartments>(Binarytree.Data.Enums.dbType.PostGreSQL)))
                     {
                         Generic_ListItem item = new Generic_ListItem();
                         item.id = l.id;
@@ -91,9 +91,9 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode>()
                 };
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    foreach (POCOs.SysPoiMark l in eccdm.Select<POCOs.SysPoiMark>(paginghelper.GetExtender<POCOs.SysPoiMark>(Binarytree.Data.Enums.dbType.PostGreSQL)))
+                    foreach (POCOs.SysPoiMark l in sqlExecute.Select<POCOs.SysPoiMark>(paginghelper.GetExtender<POCOs.SysPoiMark>(Binarytree.Data.Enums.dbType.PostGreSQL)))
                     {
                         Generic_ListItem item = new Generic_ListItem();
                         item.id = l.id;
@@ -131,7 +131,7 @@ namespace SELMELIN.Data
             {
                 List<Generic_DropdownList> result = new List<Generic_DropdownList>();
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     Generic_DropdownList item = new Generic_DropdownList();
                     item.text = CampaignStatus.Draft.ToString();
@@ -177,11 +177,11 @@ namespace SELMELIN.Data
                 string sqlcommand = string.Format("select * from person p join company_people cp " +
                                                     "on cp.person_id=p.person_id where company_id = {0} ", Company_ID);
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     // Because of the join, a person linked to the company more than once gets one
                     // entry per link.
-                    foreach (Person l in eccdm.Query<Person>(sqlcommand))
+                    foreach (Person l in sqlExecute.Query<Person>(sqlcommand))
                     {
                         Generic_DropdownList item = new Generic_DropdownList();
                         item.text = l.first_name + " " + l.last_name;
@@ -217,10 +217,10 @@ namespace SELMELIN.Data
                 // gives "4,9,12". An empty list gives "in ()", the select throws, and the catch
                 // returns null.
                 string list = string.Join(",", lPeople.Select(n => n.ToString()).ToArray());
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
 
-                    foreach (Person l in eccdm.Select<Person>(new QueryExtender() { Where = " person_id in (" + list + ") " }))
+                    foreach (Person l in sqlExecute.Select<Person>(new QueryExtender() { Where = " person_id in (" + list + ") " }))
                     {
                         Generic_DropdownList item = new Generic_DropdownList();
                         // The label puts the employee code first, for example "E12 Ana Silva"; a
@@ -257,9 +257,9 @@ namespace SELMELIN.Data
                 // query maps straight onto them.
                 query = $@"select store_id as value, (store_code || ' - ' || description ) as text from company_stores where company_id = {CurrentProfile.LoginUser.company} and active=true order by store_code;";
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    result = eccdm.Query<Generic_DropdownList>(query);
+                    result = sqlExecute.Query<Generic_DropdownList>(query);
                     return result.ToList();
                 }
 
@@ -288,9 +288,9 @@ namespace SELMELIN.Data
                 // and then converted.
                 query = $@"select store_code as value, (store_code || ' - ' || description ) as text from company_stores inner join company_store_oper_hours on company_stores.store_code = company_store_oper_hours.store where company_stores.company_id = {CurrentProfile.LoginUser.company} and active=true  order by store_code;";
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    dtemp = eccdm.Query<Generic_DropdownListString>(query);
+                    dtemp = sqlExecute.Query<Generic_DropdownListString>(query);
 
                 }
 
@@ -358,9 +358,9 @@ namespace SELMELIN.Data
                                             WHERE
 	                                            emt.store_id = { StoreID} AND emt.company_id = { CompanyID} AND emt.role_id IN ({list_of_role_ids}) AND emt.person_id != { PersonID};";
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    query_result = eccdm.Query<Generic_GroupedDropdownList>(query);
+                    query_result = sqlExecute.Query<Generic_GroupedDropdownList>(query);
                 }
 
                 GenericOptgroupOption return_result = new GenericOptgroupOption() {
@@ -425,9 +425,9 @@ namespace SELMELIN.Data
                                             WHERE
 	                                            emt.store_id in (select store_id from company_store_users where user_id = { PersonID}) AND emt.company_id = { CompanyID} AND emt.role_id IN ({list_of_role_ids}) AND emt.person_id != { PersonID};";
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    query_result = eccdm.Query<Generic_GroupedDropdownList>(query);
+                    query_result = sqlExecute.Query<Generic_GroupedDropdownList>(query);
                 }
 
                 GenericOptgroupOption return_result = new GenericOptgroupOption()
@@ -497,9 +497,9 @@ namespace SELMELIN.Data
                                             WHERE
 	                                            company_store_users.store_id = { StoreID} AND company_store_users.company_id = { CompanyID} AND company_role.role_id IN ({list_of_role_ids}) AND company_store_users.user_id != { PersonID};";
 
-                using (var eccdm = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                using (var sqlExecute = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    query_result = eccdm.Query<Generic_GroupedDropdownList>(query);
+                    query_result = sqlExecute.Query<Generic_GroupedDropdownList>(query);
                 }
 
                 GenericOptgroupOption return_result = new GenericOptgroupOption()

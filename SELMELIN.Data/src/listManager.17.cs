@@ -15,7 +15,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                using (SQLExecute scripto = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     string safeLanguage = (language ?? string.Empty).Replace("'", "''");
 
@@ -25,7 +25,7 @@ namespace SELMELIN.Data
                                                    inner join sys_questionnaire_rendering_type_translation as translation_eng
                                                    on type.type_id = translation_eng.type_id and translation_eng.language = 'en'", safeLanguage);
 
-                    var res = scripto.Query<dynamic>(query).OrderByDescending(x => x.order).Select(o => new Generic_ListItem
+                    var res = sqlExecute.Query<dynamic>(query).OrderByDescending(x => x.order).Select(o => new Generic_ListItem
                     {
                         id = o.type_id,
                         code = o.render_code,

@@ -140,7 +140,7 @@ namespace SELMELIN.Data
             // int; the quoted ORDER BY and LIMIT strings are passed as text arguments to
             // company_users, so their inner quoting must stay intact.
             string sqlUsers = String.Format("select person_id as value, name||' '||surname as text from company_users({0},' ORDER BY name, surname ',' LIMIT ALL OFFSET 0','EN')", company_ID);
-            IEnumerable<Generic_DropdownList> ilekusers = db.Database.SqlQuery<Generic_DropdownList>(sqlUsers);
+            IEnumerable<Generic_DropdownList> users = db.Database.SqlQuery<Generic_DropdownList>(sqlUsers);
 
             string sqlRoles = "select role_id as value, description as text from company_role order by description";
             var roles = db.Database.SqlQuery<Generic_DropdownList>(sqlRoles);
@@ -148,16 +148,16 @@ namespace SELMELIN.Data
             // Concat runs the user query then the role query and appends rows in that order, so
             // users come first, sorted by name and surname, followed by roles sorted by
             // description; nothing removes a user whose value equals a role id.
-            ilekusers = ilekusers.Concat(roles);
+            users = users.Concat(roles);
 
-            return ilekusers.ToList<Generic_DropdownList>();
+            return users.ToList<Generic_DropdownList>();
         }
         public List<Generic_ListItem> CompanyUsers(int company_ID)
         {
             // The custom_int_id column is always 0 and code is cast to character varying so the
             // columns line up with the Generic_ListItem properties that SqlQuery maps by name.
             string sqlUsers = String.Format("select person_id as id, name||' '||surname as description, 'user'::character varying as code, 'u_'||person_id as customid, 0 as custom_int_id from company_users({0},' ORDER BY name, surname ',' LIMIT ALL OFFSET 0','EN')", company_ID);
-            IEnumerable<Generic_ListItem> ilekusers = db.Database.SqlQuery<Generic_ListItem>(sqlUsers);
+            IEnumerable<Generic_ListItem> users = db.Database.SqlQuery<Generic_ListItem>(sqlUsers);
 
             // Unlike the user query, roles here are not filtered by company, so every role row is
             // returned regardless of company_ID; the r_ and u_ customid prefixes keep user and
@@ -165,33 +165,33 @@ namespace SELMELIN.Data
             string sqlRoles = "select role_id as id, description as description, 'role' as code, 'r_'||role_id as customid, 0 as custom_int_id from company_role order by description";
             var roles = db.Database.SqlQuery<Generic_ListItem>(sqlRoles);
 
-            ilekusers = ilekusers.Concat(roles);
+            users = users.Concat(roles);
 
-            return ilekusers.ToList<Generic_ListItem>();
+            return users.ToList<Generic_ListItem>();
         }
         public List<Generic_DropdownList> CompanyUsersDropdown(int company_ID)
         {
             string sqlUsers = String.Format("select *,company_id company from search_company_users({0},' ORDER BY name, surname ',' LIMIT ALL OFFSET 0','EN')", company_ID);
-            var ilekusers = db.Database.SqlQuery<CompanyUser>(sqlUsers).Select(u => new Generic_DropdownList()
+            var users = db.Database.SqlQuery<CompanyUser>(sqlUsers).Select(u => new Generic_DropdownList()
             {
                 value = u.person_id,
                 text = u.name + " " +u.surname
             });
-            return ilekusers.ToList<Generic_DropdownList>();
+            return users.ToList<Generic_DropdownList>();
         }
         public List<Generic_ListItem> CompanyRoles(int company_ID)
         {
             // company_ID is an int, so concatenating it into the SQL text cannot add extra SQL;
             // the rows are mapped to role list items with code "role".
             string sqlUsers = "select * from company_role where company_id=" + company_ID + " order by description";
-            var ilekusers = db.Database.SqlQuery<company_role>(sqlUsers).Select(u => new Generic_ListItem()
+            var users = db.Database.SqlQuery<company_role>(sqlUsers).Select(u => new Generic_ListItem()
             {
                 id = u.role_id,
                 description = u.description,
                 code = "role",
                 customid = "r_" + u.role_id
             });
-            return ilekusers.ToList<Generic_ListItem>();
+            return users.ToList<Generic_ListItem>();
         }
         public List<Generic_ListItem> CompanyStoresOnly(int company_ID)
         {

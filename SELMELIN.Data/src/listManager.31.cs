@@ -441,9 +441,9 @@ namespace SELMELIN.Data
             {
                 var sReturn = new List<Generic_DropdownList>();
                 string query = string.Format(@"SELECT id as value, description as text FROM mag_article_category WHERE is_deleted=false AND company_id = {0};", company_id);
-                using (SQLExecute por = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sReturn = por.Query<Generic_DropdownList>(query);
+                    sReturn = sqlExecute.Query<Generic_DropdownList>(query);
                 }
                 return sReturn;
 
@@ -571,9 +571,9 @@ namespace SELMELIN.Data
             {
                 var sReturn = new List<Generic_DropdownList>();
                 string query = string.Format(@"SELECT id as value, description as text FROM mag_tag WHERE is_deleted=false AND company_id = {0};", companyID);
-                using (SQLExecute por = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sReturn = por.Query<Generic_DropdownList>(query);
+                    sReturn = sqlExecute.Query<Generic_DropdownList>(query);
                 }
                 return sReturn;
 
@@ -591,9 +591,9 @@ namespace SELMELIN.Data
             {
                 var sReturn = new List<Generic_DropdownList>();
                 string query = string.Format(@"SELECT id as value, title as text FROM mag_article WHERE is_deleted=false AND company_id = {0};", companyID);
-                using (SQLExecute por = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sReturn = por.Query<Generic_DropdownList>(query);
+                    sReturn = sqlExecute.Query<Generic_DropdownList>(query);
                 }
                 return sReturn;
 
@@ -611,9 +611,9 @@ namespace SELMELIN.Data
             {
                 var sReturn = new List<Generic_DropdownList>();
                 string query = string.Format(@"SELECT id as value, title as text FROM mag_article WHERE is_deleted=false AND status={1} AND company_id = {0};", companyID, (int)ArticleStatus.BeingReviewed);
-                using (SQLExecute por = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sReturn = por.Query<Generic_DropdownList>(query);
+                    sReturn = sqlExecute.Query<Generic_DropdownList>(query);
                 }
                 return sReturn;
 

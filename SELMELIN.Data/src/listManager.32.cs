@@ -47,11 +47,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.MagSearchEntityType[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagSearchEntityType)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.MagSearchEntityType[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagSearchEntityType)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -81,11 +81,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.MagMyProductMemberSegmentStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagMyProductMemberSegmentStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.MagMyProductMemberSegmentStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagMyProductMemberSegmentStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -108,11 +108,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.MagMyProductMemberSegmentUserStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagMyProductMemberSegmentUserStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.MagMyProductMemberSegmentUserStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagMyProductMemberSegmentUserStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -215,11 +215,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.MagMemberGroupStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagMemberGroupStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.MagMemberGroupStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagMemberGroupStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -280,11 +280,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.MagNotificationBatchStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagNotificationBatchStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.MagNotificationBatchStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagNotificationBatchStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -307,11 +307,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.MagNotificationBatchTargetAudience[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagNotificationBatchTargetAudience)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.MagNotificationBatchTargetAudience[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagNotificationBatchTargetAudience)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -354,11 +354,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.EventCategoryStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.EventCategoryStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.EventCategoryStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.EventCategoryStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -383,11 +383,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.EventStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.EventStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.EventStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.EventStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -524,11 +524,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.MagEventUserType[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagEventUserType)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.MagEventUserType[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.MagEventUserType)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -552,11 +552,11 @@ namespace SELMELIN.Data
             try
             {
                 List<Generic_DropdownList> list = new List<Generic_DropdownList>();
-                foreach (var suit in (SELMELIN.POCOs.Enums.ProductCategoryStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.ProductCategoryStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.ProductCategoryStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.ProductCategoryStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
@@ -636,11 +636,11 @@ namespace SELMELIN.Data
                 // The array type in the cast and the enum passed to GetValues must stay in step,
                 // because the cast works on the array that GetValues returns. Each item's value is
                 // then the enum's integer and its text comes from GetEnumDescription.
-                foreach (var suit in (SELMELIN.POCOs.Enums.ProductStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.ProductStatus)))
+                foreach (var enumValue in (SELMELIN.POCOs.Enums.ProductStatus[])Enum.GetValues(typeof(SELMELIN.POCOs.Enums.ProductStatus)))
                 {
                     Generic_DropdownList ritem = new Generic_DropdownList();
-                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(suit);
-                    ritem.value = (int)suit;
+                    ritem.text = SELMELIN.POCOs.Enums.GetEnumDescription(enumValue);
+                    ritem.value = (int)enumValue;
                     list.Add(ritem);
                 }
 
