@@ -44,7 +44,7 @@ namespace SELMELIN.Data
 
 
 
-                var cab = new List<CompanyBusinessType>();
+                var businessTypes = new List<CompanyBusinessType>();
                 // Enumerating runs the query; each item's translations come from the GroupJoin, so
                 // no further query runs per type.
                 foreach (var businesstype in categories)
@@ -87,9 +87,9 @@ namespace SELMELIN.Data
                         options.active = false;
                     }
 
-                    cab.Add(options);
+                    businessTypes.Add(options);
                 }
-                return cab;
+                return businessTypes;
 
 
 
