@@ -17,7 +17,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                using (SQLExecute ST = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     string sqlst = String.Format (@"select folder.folder_id, folder.folder_code, folder.description, translation_lang.folder_name, translation_eng.folder_name as folder_name_eng, folder.""order""" +
                                                    @"from sys_campaign_folder as folder
@@ -26,7 +26,7 @@ namespace SELMELIN.Data
                                                    inner join sys_campaign_folder_translation as translation_eng
                                                    on folder.folder_id = translation_eng.folder_id and translation_eng.language = 'en'", language == null ? null : language.Replace("'", "''"));
 
-                    return ST.Query<dynamic>(sqlst).OrderBy(x => x.order).Select(o => new SELMELIN.POCOs.Generic_ListItem
+                    return sqlExecute.Query<dynamic>(sqlst).OrderBy(x => x.order).Select(o => new SELMELIN.POCOs.Generic_ListItem
                     {
                         id = o.folder_id,
                         code = o.folder_code,

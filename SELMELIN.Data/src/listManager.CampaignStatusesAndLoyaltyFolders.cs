@@ -56,11 +56,11 @@ namespace SELMELIN.Data
                 string sql = string.Format(@"select category_id as value, code as text from company_product_category where company_id = {0}", companyID);
                 List<Generic_DropdownList> output = new List<Generic_DropdownList>();
 
-                using (SQLExecute pool = new SQLExecute(GetConnectionInfo()))
+                using (SQLExecute sqlExecute = new SQLExecute(GetConnectionInfo()))
                 {
                     // Column aliases value and text decide which Generic_DropdownList members
                     // Dapper fills, so renaming them breaks the mapping.
-                    output = pool.Query<Generic_DropdownList>(sql);
+                    output = sqlExecute.Query<Generic_DropdownList>(sql);
                 }
 
                 return output;

@@ -26,7 +26,7 @@ namespace SELMELIN.Data
             {
                 // This empty list is replaced by the query result, so an empty list here never
                 // reaches the caller unless the query itself returns one.
-                var el = new List<Generic_DropdownList>();
+                var categories = new List<Generic_DropdownList>();
                 // The columns are aliased to "value" and "text" so that Query can map each row
                 // onto the matching Generic_DropdownList properties. Rows flagged is_deleted are
                 // excluded, and only categories of the given company are returned.
@@ -35,9 +35,9 @@ namespace SELMELIN.Data
                 // also when it throws.
                 using (var cmd = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    el = cmd.Query<Generic_DropdownList>(strSQL);
+                    categories = cmd.Query<Generic_DropdownList>(strSQL);
                 }
-                return el;
+                return categories;
             }
             catch (Exception ex)
             {

@@ -212,8 +212,8 @@ namespace SELMELIN.Data
                 {
                     // The second argument false is passed unchanged from the other store read in
                     // this class.
-                    List<CompanyStore> pagedTareas = se.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRE), false);
-                    foreach(var s in pagedTareas)
+                    List<CompanyStore> pagedStores = se.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRE), false);
+                    foreach(var s in pagedStores)
                     {
                         var store = new Generic_ListItem();
                         store.id = s.store_id;
@@ -250,10 +250,10 @@ namespace SELMELIN.Data
                 List<CompanyStoreGroup> pagedGroup = null;
                 using (var se = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    List<CompanyStore> pagedTareas = se.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRE), false);
+                    List<CompanyStore> pagedStores = se.Select<CompanyStore>(pe.GetExtender<CompanyStore>(dbType.POSTGRE), false);
                     // The group select uses the same company_id filter and paging settings.
                     pagedGroup = se.Select<CompanyStoreGroup>(pe.GetExtender<CompanyStoreGroup>(dbType.POSTGRE), false);
-                    foreach (var s in pagedTareas)
+                    foreach (var s in pagedStores)
                     {
                         var store = new Generic_ListItem();
                         store.id = s.store_id;
