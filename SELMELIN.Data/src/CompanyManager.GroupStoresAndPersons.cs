@@ -644,8 +644,8 @@ namespace SELMELIN.Data
                                 AND company_role_module_permissions.permission_value_pcode = {2}
                                 AND company_store_users.store_id = {3};",
                                                     company_id,
-                                                    5000,
-                                                    2000,
+                                                    (int)ModulePermission.SelmelinBusiness_MyTasks,
+                                                    (int)PermissionType.Enabled,
                                                     store_id);
 
                 using (SQLExecute sql = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))

@@ -137,7 +137,7 @@ namespace SELMELIN.Data
                 {
                     var query = @"select company_role_module_permissions.role_id from company_role_module_permissions where pcode = {0} AND company_role_module_permissions.permission_value_pcode = {1} AND company_role_module_permissions.company_id = {2};";
 
-                    var cmd = string.Format(query, 9020, 2000, companyID);
+                    var cmd = string.Format(query, (int)ModulePermission.SelmelinStore_MyTasks_ManageTeamTasks, (int)PermissionType.Enabled, companyID);
                     return db.Query<int>(cmd).ToList();
 
                 }
@@ -168,7 +168,7 @@ namespace SELMELIN.Data
                                 AND company_role_module_permissions.permission_value_pcode = {2}
                                 AND company_store_users.store_id = {3};";
 
-                var qry = string.Format(forStoreManagers, company_id, 600, 2000, store_id);
+                var qry = string.Format(forStoreManagers, company_id, (int)ModulePermission.SelmelinBusiness_Administer, (int)PermissionType.Enabled, store_id);
 
                 var adminUqery = @"SELECT
 	                                company_store_users.user_id
@@ -193,7 +193,7 @@ namespace SELMELIN.Data
                                 [ADMIN_USER_IDS];";
 
 
-                var adminQry = string.Format(adminUqery, company_id, 9020, 9030, 2000, store_id);
+                var adminQry = string.Format(adminUqery, company_id, (int)ModulePermission.SelmelinStore_MyTasks_ManageTeamTasks, (int)ModulePermission.SelmelinStore_ManageAreaTasks, (int)PermissionType.Enabled, store_id);
 
                 using (var db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {

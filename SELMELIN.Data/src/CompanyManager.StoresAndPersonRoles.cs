@@ -385,7 +385,7 @@ namespace SELMELIN.Data
                                          OR (company_role_module_permissions.pcode = {4}  AND company_role_module_permissions.permission_value_pcode >= {2})
                                     )
                                 AND company_store_users.store_id IN ({3})
-                                AND pp.active = TRUE;", companyID, 600, 2000, String.Join(",", stores), 9030);
+                                AND pp.active = TRUE;", companyID, (int)ModulePermission.SelmelinBusiness_Administer, (int)PermissionType.Enabled, String.Join(",", stores), (int)ModulePermission.SelmelinStore_ManageAreaTasks);
 
 
                 // Store managers are users whose role has pcode 9020 at exactly 2000.
@@ -404,7 +404,7 @@ namespace SELMELIN.Data
                                 AND company_role_module_permissions.permission_value_pcode = {2}
                                 AND company_store_users.store_id IN ({3})
                                 AND pp.active = TRUE
-                                [ADMIN_USER_IDS];", companyID, 9020, 2000, String.Join(",", stores));
+                                [ADMIN_USER_IDS];", companyID, (int)ModulePermission.SelmelinStore_MyTasks_ManageTeamTasks, (int)PermissionType.Enabled, String.Join(",", stores));
 
 
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
@@ -461,7 +461,7 @@ namespace SELMELIN.Data
                                 AND company_role_module_permissions.pcode = {1}
                                 AND company_role_module_permissions.permission_value_pcode = {2}
                                 AND company_store_users.store_id IN ({3})
-                                AND pp.active = TRUE;", companyID, 600, 2000, String.Join(",", stores));
+                                AND pp.active = TRUE;", companyID, (int)ModulePermission.SelmelinBusiness_Administer, (int)PermissionType.Enabled, String.Join(",", stores));
 
 
                 // Area managers are users whose role has pcode 9030 at 2000 or above. The
@@ -480,7 +480,7 @@ namespace SELMELIN.Data
                                 AND company_role_module_permissions.permission_value_pcode >= {2}
                                 AND company_store_users.store_id IN ({3})
                                 AND pp.active = TRUE
-                                [ADMIN_USER_IDS];", companyID, 9030, 2000, String.Join(",", stores));
+                                [ADMIN_USER_IDS];", companyID, (int)ModulePermission.SelmelinStore_ManageAreaTasks, (int)PermissionType.Enabled, String.Join(",", stores));
 
 
                 using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
