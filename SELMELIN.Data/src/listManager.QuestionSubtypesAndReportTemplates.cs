@@ -125,7 +125,7 @@ namespace SELMELIN.Data {
                                                		rmp.pcode = {0}
                                                AND r.active = TRUE
                                                AND rmp.permission_value_pcode < {1}
-                                               AND r.company_id = {2};", 200, 2000, companyID); 
+                                               AND r.company_id = {2};", (int)ModulePermission.SelmelinStore_Questionnaires, (int)PermissionType.Enabled, companyID); 
 
                 using (SQLExecute dbExecute = new SQLExecute(ConnectionHelpers.GetConnectionInfo())) {
                     return dbExecute.Query<Generic_ListItem>(query);

@@ -136,7 +136,7 @@ namespace SELMELIN.Data
                                              	                      FROM company_role_module_permissions
                                                                       WHERE pcode={2} AND permission_value_pcode>{3}
                                                                      );
-                                            ",StoreID, CompanyID, 9030, 2000);
+                                            ",StoreID, CompanyID, (int)ModulePermission.SelmelinStore_ManageAreaTasks, (int)PermissionType.Enabled);
 
                 using (SQLExecute eSQL = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {

@@ -73,8 +73,8 @@ namespace SELMELIN.Data
                                 AND company_role_module_permissions.pcode = {1}
                                 AND company_role_module_permissions.permission_value_pcode = {2};",
                         company_id,
-                        9010,
-                        2000);
+                        (int)ModulePermission.SelmelinStore_MyTasks_PersonalTasks,
+                        (int)PermissionType.Enabled);
 
 			        returnlst = dba.Query<Generic_DropdownList>(sql_search).ToList();
 		        }
