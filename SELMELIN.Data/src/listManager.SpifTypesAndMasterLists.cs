@@ -409,13 +409,13 @@ namespace SELMELIN.Data
                 // left empty on purpose and description is the only label.
                 var boards = new List<SELMELIN.POCOs.Generic_ListItem>()
                 {
-                    new SELMELIN.POCOs.Generic_ListItem{id=10,description="DRAFT",code=""},
-                    new SELMELIN.POCOs.Generic_ListItem{id=35,description="ASSIGNED",code=""},
-                    new SELMELIN.POCOs.Generic_ListItem{id=40,description="IN PROGRESS",code=""},
-                    new SELMELIN.POCOs.Generic_ListItem{id=50,description="CANCELLED",code=""},
-                    new SELMELIN.POCOs.Generic_ListItem{id=55,description="NOT DOABLE",code=""},
-                    new SELMELIN.POCOs.Generic_ListItem{id=60,description="PENDING REVIEW",code=""},
-                    new SELMELIN.POCOs.Generic_ListItem{id=70,description="RESOLVED",code=""}
+                    new SELMELIN.POCOs.Generic_ListItem{id=(int)SELMELIN.POCOs.Enums.TaskStatus.Draft,description="DRAFT",code=""},
+                    new SELMELIN.POCOs.Generic_ListItem{id=(int)SELMELIN.POCOs.Enums.TaskStatus.Assigned,description="ASSIGNED",code=""},
+                    new SELMELIN.POCOs.Generic_ListItem{id=(int)SELMELIN.POCOs.Enums.TaskStatus.InProgress,description="IN PROGRESS",code=""},
+                    new SELMELIN.POCOs.Generic_ListItem{id=(int)SELMELIN.POCOs.Enums.TaskStatus.Cancelled,description="CANCELLED",code=""},
+                    new SELMELIN.POCOs.Generic_ListItem{id=(int)SELMELIN.POCOs.Enums.TaskStatus.NotDoable,description="NOT DOABLE",code=""},
+                    new SELMELIN.POCOs.Generic_ListItem{id=(int)SELMELIN.POCOs.Enums.TaskStatus.PendingReview,description="PENDING REVIEW",code=""},
+                    new SELMELIN.POCOs.Generic_ListItem{id=(int)SELMELIN.POCOs.Enums.TaskStatus.Resolved,description="RESOLVED",code=""}
                 };
 
                 // A new list is built on every call, so a caller that changes the result does not
