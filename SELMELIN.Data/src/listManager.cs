@@ -9,7 +9,7 @@ namespace SELMELIN.Data
     public partial class listManager
     {
         /// <summary>
-        /// The context is supplied by the caller and used only by ExpenseFolders; this class does
+        /// The context is supplied by the caller and used by the lists read through it; this class does
         /// not dispose it.
         /// </summary>
         ApplicationDbContext db { get; set; }
