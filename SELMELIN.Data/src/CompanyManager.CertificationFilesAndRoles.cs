@@ -356,15 +356,15 @@ namespace SELMELIN.Data
                 // and a sign.
                 string statement = String.Format(@"select role_id as id, description from company_role where company_id = {0} ", companyID);
 
-                List<Generic_ListItemCustom> sloaList = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                List<Generic_ListItemCustom> roles = null;
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sloaList = db.Query<Generic_ListItemCustom>(statement);
+                    roles = db.Query<Generic_ListItemCustom>(statement);
                 }
 
                 // If Query throws, the catch returns null; callers must treat null as failure and
                 // an empty list as "no rows".
-                foreach(var l in sloaList)
+                foreach(var l in roles)
                 {
                     SELMELIN.POCOs.Generic_DropdownList g = new SELMELIN.POCOs.Generic_DropdownList();
                     g.text = l.description;
@@ -389,13 +389,13 @@ namespace SELMELIN.Data
                 List<SELMELIN.POCOs.Generic_DropdownList> theList = new List<SELMELIN.POCOs.Generic_DropdownList>();
                 string statement = String.Format(@"select store_group_id as id, description from company_store_group where company_id = {0} ", companyID);
 
-                List<Generic_ListItemCustom> sloaList = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                List<Generic_ListItemCustom> storeGroups = null;
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sloaList = db.Query<Generic_ListItemCustom>(statement);
+                    storeGroups = db.Query<Generic_ListItemCustom>(statement);
                 }
 
-                foreach (var l in sloaList)
+                foreach (var l in storeGroups)
                 {
                     SELMELIN.POCOs.Generic_DropdownList g = new SELMELIN.POCOs.Generic_DropdownList();
                     g.text = l.description;
@@ -420,13 +420,13 @@ namespace SELMELIN.Data
                 List<SELMELIN.POCOs.Generic_DropdownList> theList = new List<SELMELIN.POCOs.Generic_DropdownList>();
                 string statement = String.Format(@"select store_id as id, description from company_stores where company_id = {0} ", companyID);
 
-                List<Generic_ListItemCustom> sloaList = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                List<Generic_ListItemCustom> stores = null;
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sloaList = db.Query<Generic_ListItemCustom>(statement);
+                    stores = db.Query<Generic_ListItemCustom>(statement);
                 }
 
-                foreach (var l in sloaList)
+                foreach (var l in stores)
                 {
                     SELMELIN.POCOs.Generic_DropdownList g = new SELMELIN.POCOs.Generic_DropdownList();
                     g.text = l.description;
@@ -483,7 +483,7 @@ namespace SELMELIN.Data
                 };
                 List<SELMELIN.POCOs.Company.CompanyRole> theList = new List<SELMELIN.POCOs.Company.CompanyRole>();
                 List<SELMELIN.POCOs.Company.CompanyRoleRelatedRole> relatedRoles = null;
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // The paging extender sets pageSize 10 and pageIndex 0; whether the generated
                     // select applies that limit depends on GetExtender. Rows are sorted by power
@@ -516,7 +516,7 @@ namespace SELMELIN.Data
             try
             {
                 List<SELMELIN.POCOs.Company.CompanyRole> theList = new List<SELMELIN.POCOs.Company.CompanyRole>();
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // Joins on related_role_code, so the result is the roles whose code is listed
                     // as related to any of the given role ids. Duplicates are possible when
@@ -593,7 +593,7 @@ namespace SELMELIN.Data
                     quickFilter = new List<FilterNode> { }
                 };
 
-                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo() as IConnectionInfo))
+                using (SQLExecute db = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
                     // Sorted by power descending, then code ascending; the dropdown text is still
                     // the description.
