@@ -476,7 +476,7 @@ namespace SELMELIN.Data
                                                 (newOfferItem.offer_id != newOfferMain.offer_id) |
                                                 (newOfferItem.expire_date != temp_expireDate))
                                             {
-                                                insertOfferUpdateActionToHistory(newOfferItem, (int)loginUser.person_id, (int)(eActionType.Updated));
+                                                insertOfferUpdateActionToHistory(newOfferItem, loginUser.person_id, (int)(eActionType.Updated));
                                             }
                                         }
 
@@ -512,7 +512,7 @@ namespace SELMELIN.Data
                                 // submission.
                                 if (offerStatus == (int)eOfferStatus.Submitted) // submitted offer. is removing it so track it as DELETED
                                 {
-                                    insertOfferUpdateActionToHistory(newOfferItem, (int)loginUser.person_id, (int)(eActionType.Deleted));
+                                    insertOfferUpdateActionToHistory(newOfferItem, loginUser.person_id, (int)(eActionType.Deleted));
                                 }
                                 db.quote_offer_item.Remove(newOfferItem);
                             }
@@ -560,7 +560,7 @@ namespace SELMELIN.Data
                     tmpOfferItemAdded.offer_item_id = itemsMain[i].offer_item_id;
                     tmpOfferItemAdded.quote_item_id = itemsMain[i].request_item_id;
                     tmpOfferItemAdded.isInTopRanking = offerItemIsInTopOffers(itemsMain[i].offer_id,
-                            (int)itemsMain[i].request_item_id,
+                            itemsMain[i].request_item_id,
                             (int)OfferInTopRankingArea.MyRunningRequests);
 
                     retOfferItem.Add(tmpOfferItemAdded);
@@ -602,7 +602,7 @@ namespace SELMELIN.Data
                         #region ON QUOTE OFFER
                         // The request's notification settings row must exist, or this line throws
                         // after the offer is already saved.
-                        if ((int)qRequestNotifSettings.onoffer == 1)
+                        if (qRequestNotifSettings.onoffer == 1)
                         {
                             int tmpoffid = Int32.Parse(retOfferMain.offer_id);
                             int quotid = (from o in db.quote_offer
@@ -640,7 +640,7 @@ namespace SELMELIN.Data
                     {
                         #region ON QUOTE OFFER CHANGE
                         // The change notice is gated by onchangeoffer, separately from onoffer.
-                        if ((int)qRequestNotifSettings.onchangeoffer == 1)
+                        if (qRequestNotifSettings.onchangeoffer == 1)
                         {
                             int tmpoffid = Int32.Parse(retOfferMain.offer_id);
                             int quotid = (from o in db.quote_offer

@@ -145,7 +145,7 @@ namespace SELMELIN.Data {
 				var att = new quote_request_attachment();
 				att.active = true;
 				att.quote_id = quoteID;
-				att.company_id = (int)loginUser.company;
+				att.company_id = loginUser.company;
 				att.file_id = upFile.file_id;
 				att.create_user = loginUser.username;
 				att.last_user = loginUser.username;
@@ -171,7 +171,7 @@ namespace SELMELIN.Data {
 				var att = db.quote_request_attachment.Where(cca => cca.company_id == loginUser.company && cca.quote_id == quoteID && cca.urlcode == urlcode).FirstOrDefault();
 				att.active = true;
 				att.quote_id = quoteID;
-				att.company_id = (int)loginUser.company;
+				att.company_id = loginUser.company;
 				att.file_id = upFile.file_id;
 				att.last_user = loginUser.username;
 				att.filename = upFile.filename;
