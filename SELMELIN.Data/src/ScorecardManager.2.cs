@@ -848,9 +848,7 @@ namespace SELMELIN.Data
                         obj.create_date = DateTime.Now;
                         obj.create_user = personID;
                     }
-                    // The cast throws if UpSert returns another type. That exception is caught and
-                    // the method returns null.
-                    return (ScoreScoreCardRolePeriod)e.UpSert<ScoreScoreCardRolePeriod>(obj);
+                    return e.UpSert<ScoreScoreCardRolePeriod>(obj);
                 }
             }
             catch (Exception ex)

@@ -460,7 +460,7 @@ namespace SELMELIN.Data
                 }
                 else
                 {
-                    return new ScorecardExcelImportResult() { batch_guid = batchGuid, updated_rows = 0, response = "Fail", message = (string)returnIDsTemp.ToString() };
+                    return new ScorecardExcelImportResult() { batch_guid = batchGuid, updated_rows = 0, response = "Fail", message = returnIDsTemp.ToString() };
                 }
 
 

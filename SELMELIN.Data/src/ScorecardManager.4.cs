@@ -309,7 +309,7 @@ namespace SELMELIN.Data
                 // returned.
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportValuesPerson>)execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
                 }
 
                 return x;
@@ -374,7 +374,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportValuesPerson>)execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
                 }
 
                 return x;
@@ -434,7 +434,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportTargetsPerson>)execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
                 }
 
                 return x;
@@ -497,7 +497,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportTargetsPerson>)execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
                 }
 
                 return x;
@@ -555,7 +555,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportValuesStore>)execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
                 }
 
                 return x;
@@ -617,7 +617,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportValuesStore>)execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
                 }
 
                 return x;
@@ -675,7 +675,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportTargetsStore>)execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
                 }
 
                 return x;
@@ -736,7 +736,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportTargetsStore>)execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
                 }
 
                 return x;
@@ -798,7 +798,7 @@ namespace SELMELIN.Data
                 // step can pick out this batch.
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = (List<ScorecardExcelImportValuesGroup>)execute.UpSert<ScorecardExcelImportValuesGroup>(SIV_Collection, null);
+                    x = execute.UpSert<ScorecardExcelImportValuesGroup>(SIV_Collection, null);
                 }
 
                 return x;

@@ -42,7 +42,7 @@ namespace SELMELIN.Data
 
                 // The divisor is at least 8, so small categories still step in even fractions and
                 // the lightening per slice stays at or below 1/8 of the base colour.
-                decimal colorInterval = 1.00m / (decimal)Math.Max(scoresSection.Count(), 8);
+                decimal colorInterval = 1.00m / Math.Max(scoresSection.Count(), 8);
 
                 string hexColor = scRsp.sc_categories.Where(c => c.category_id == scat.category_id).FirstOrDefault().colour;
 
@@ -72,9 +72,9 @@ namespace SELMELIN.Data
                     // category, capped at 255. For example, with 4 scores the interval is 1/8 =
                     // 0.125, so the third score (counter 2) on a red of 0x40 (64) gets 64 + 64 × 2
                     // × 0.125 = 80, which is 0x50.
-                    hexRed = (int)Math.Round(Math.Min((decimal)hexRed + ((decimal)hexRed * colorCounter * colorInterval), 255), 0);
-                    hexGreen = (int)Math.Round(Math.Min((decimal)hexGreen + ((decimal)hexGreen * colorCounter * colorInterval), 255), 0);
-                    hexBlue = (int)Math.Round(Math.Min((decimal)hexBlue + ((decimal)hexBlue * colorCounter * colorInterval), 255), 0);
+                    hexRed = (int)Math.Round(Math.Min(hexRed + ((decimal)hexRed * colorCounter * colorInterval), 255), 0);
+                    hexGreen = (int)Math.Round(Math.Min(hexGreen + ((decimal)hexGreen * colorCounter * colorInterval), 255), 0);
+                    hexBlue = (int)Math.Round(Math.Min(hexBlue + ((decimal)hexBlue * colorCounter * colorInterval), 255), 0);
 
                     string newColor = "";
 
