@@ -408,7 +408,7 @@ namespace SELMELIN.Data
                                         AND s.spif_id = {0}", spifID, companyID);
                 using (var exec = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    return exec.Query<SELMELIN.POCOs.Generic_ListItem>(query).FirstOrDefault() as POCOs.Generic_ListItem;
+                    return exec.Query<SELMELIN.POCOs.Generic_ListItem>(query).FirstOrDefault();
                 }
             }
             catch (Exception ex)

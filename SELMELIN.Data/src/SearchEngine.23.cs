@@ -47,7 +47,7 @@ namespace SELMELIN.Data
                         key = f.key,
                         mark = f.mark,
                         value = f.value
-                    } as Binarytree.Data.Extenders.FilterNode).ToList(),
+                    }).ToList(),
                     sort = sorting,
                     quickFilter = new List<Binarytree.Data.Extenders.FilterNode>(),
                 };
@@ -95,7 +95,7 @@ namespace SELMELIN.Data
                         key = f.key,
                         mark = f.mark,
                         value = f.value
-                    } as Binarytree.Data.Extenders.FilterNode).ToList(),
+                    }).ToList(),
                     sort = sorting,
                     quickFilter = new List<Binarytree.Data.Extenders.FilterNode>(),
                 };
@@ -140,7 +140,7 @@ namespace SELMELIN.Data
                         key = f.key,
                         mark = f.mark,
                         value = f.value
-                    } as Binarytree.Data.Extenders.FilterNode).ToList(),
+                    }).ToList(),
                     sort = sorting,
                     quickFilter = new List<Binarytree.Data.Extenders.FilterNode>(),
                 };
@@ -186,7 +186,7 @@ namespace SELMELIN.Data
                         key = f.key,
                         mark = f.mark,
                         value = f.value
-                    } as Binarytree.Data.Extenders.FilterNode).ToList(),
+                    }).ToList(),
                     sort = sorting,
                     quickFilter = new List<Binarytree.Data.Extenders.FilterNode>(),
                 };
@@ -399,7 +399,7 @@ namespace SELMELIN.Data
                         key = f.key,
                         mark = f.mark,
                         value = f.value
-                    } as Binarytree.Data.Extenders.FilterNode).ToList(),
+                    }).ToList(),
                     sort = sorting,
                     quickFilter = new List<Binarytree.Data.Extenders.FilterNode>(),
                 };
@@ -441,7 +441,7 @@ namespace SELMELIN.Data
                         key = f.key,
                         mark = f.mark,
                         value = f.value
-                    } as Binarytree.Data.Extenders.FilterNode).ToList(),
+                    }).ToList(),
                     sort = sorting,
                     quickFilter = new List<Binarytree.Data.Extenders.FilterNode>(),
                 };
@@ -485,7 +485,7 @@ namespace SELMELIN.Data
                         key = f.key,
                         mark = f.mark,
                         value = f.value
-                    } as Binarytree.Data.Extenders.FilterNode).ToList(),
+                    }).ToList(),
                     sort = sorting,
                     quickFilter = new List<Binarytree.Data.Extenders.FilterNode>(),
                 };

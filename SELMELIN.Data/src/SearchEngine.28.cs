@@ -68,7 +68,7 @@ namespace SELMELIN.Data
                         case "member":
                             // The value is converted before the mark is checked, so a non-numeric
                             // value throws even when the mark is not "equals".
-                            var personID_ = (int)Convert.ToInt32(fn.value);
+                            var personID_ = Convert.ToInt32(fn.value);
                             if (fn.mark == "equals")
                                 filter += " and mgm.person_id = " + personID_ + " ";
                             break;

@@ -79,7 +79,7 @@ namespace SELMELIN.Data
 
                 return new
                 {
-                    TotalPages = (int)(intTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
+                    TotalPages = (intTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
                     TotalRows = intTotalCount,
                     List = lstData
                 };
@@ -235,7 +235,7 @@ namespace SELMELIN.Data
 
                 return new
                 {
-                    TotalPages = (int)(intTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
+                    TotalPages = (intTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
                     TotalRows = intTotalCount,
                     List = lstData
                 };
@@ -283,7 +283,7 @@ namespace SELMELIN.Data
 
                 return new
                 {
-                    TotalPages = (int)(intTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
+                    TotalPages = (intTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
                     TotalRows = intTotalCount,
                     List = lstData
                 };

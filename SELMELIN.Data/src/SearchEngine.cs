@@ -200,31 +200,31 @@ namespace SELMELIN.Data
                                 if (CurField.FieldType.Name == "Int32")
                                 {
                                     CustWhere += filter.key + " = @" + values.Count + " ";
-                                    values.Add(int.TryParse(filter.value, out intValue) ? (object)intValue : filter.value);
+                                    values.Add(int.TryParse(filter.value, out intValue) ? intValue : filter.value);
                                 }
                                 break;
                             case "equal/greater":
                                 if (CurField.FieldType.Name == "DateTime")
                                 {
                                     CustWhere += filter.key + " >= @" + values.Count;
-                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? (object)dateValue : filter.value);
+                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? dateValue : filter.value);
                                 }
                                 if (CurField.FieldType.Name == "Int32")
                                 {
                                     CustWhere += filter.key + " >= @" + values.Count + " ";
-                                    values.Add(int.TryParse(filter.value, out intValue) ? (object)intValue : filter.value);
+                                    values.Add(int.TryParse(filter.value, out intValue) ? intValue : filter.value);
                                 }
                                 break;
                             case "equal/smaller":
                                 if (CurField.FieldType.Name == "DateTime")
                                 {
                                     CustWhere += filter.key + " <= @" + values.Count;
-                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? (object)dateValue : filter.value);
+                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? dateValue : filter.value);
                                 }
                                 if (CurField.FieldType.Name == "Int32")
                                 {
                                     CustWhere += filter.key + " <= @" + values.Count + " ";
-                                    values.Add(int.TryParse(filter.value, out intValue) ? (object)intValue : filter.value);
+                                    values.Add(int.TryParse(filter.value, out intValue) ? intValue : filter.value);
                                 }
                                 break;
                             default:
