@@ -155,25 +155,25 @@ namespace SELMELIN.Data
 
                 // The joins drop offers whose company or person row is missing, so such an offer
                 // shows as not submitted.
-                var xxx = (from q in db.quote_offer
+                var existingOffer = (from q in db.quote_offer
                            join cmp in db.company on q.company_id equals cmp.company_id
                            join prs in db.person on q.person_id equals prs.person_id
                            where q.company_id == companyid && q.quote_id == quoteid
                            select q).FirstOrDefault();
 
                 QuoteOffer quoteOffer = new QuoteOffer();
-                if (xxx != null)
+                if (existingOffer != null)
                 {
-                    quoteOffer.comments = xxx.comments;
-                    quoteOffer.deliverycost = languagefunctions.renderDecimal(xxx.deliverycost, decimalSeparator);
-                    quoteOffer.Deliverydate = languagefunctions.formatDate(xxx.deliverydate, srvDateFormat);
-                    quoteOffer.expiredate = languagefunctions.formatDate(xxx.expire_date, srvDateFormat);
-                    quoteOffer.status = xxx.status;
-                    quoteOffer.offer_id = xxx.offer_id.ToString();
-                    quoteOffer.company_id = xxx.company_id.ToString();
+                    quoteOffer.comments = existingOffer.comments;
+                    quoteOffer.deliverycost = languagefunctions.renderDecimal(existingOffer.deliverycost, decimalSeparator);
+                    quoteOffer.Deliverydate = languagefunctions.formatDate(existingOffer.deliverydate, srvDateFormat);
+                    quoteOffer.expiredate = languagefunctions.formatDate(existingOffer.expire_date, srvDateFormat);
+                    quoteOffer.status = existingOffer.status;
+                    quoteOffer.offer_id = existingOffer.offer_id.ToString();
+                    quoteOffer.company_id = existingOffer.company_id.ToString();
                     // Ranking is checked only for an existing offer. A blank offer always reports
                     // 0.
-                    quoteOffer.isInTopRanking = offerIsInTopOffers(xxx.offer_id, (int)OfferInTopRankingArea.MyRunningRequests);
+                    quoteOffer.isInTopRanking = offerIsInTopOffers(existingOffer.offer_id, (int)OfferInTopRankingArea.MyRunningRequests);
                 }
                 else
                 {

@@ -275,8 +275,7 @@ namespace SELMELIN.Data {
 		}
 
 		public quote_request_file getRequestFile(int file_id, string urlcode) {
-			var dbQuery = db.quote_request_file.Where(f => f.file_id == file_id && f.urlcode == urlcode).FirstOrDefault();
-			return dbQuery;
+			return db.quote_request_file.Where(f => f.file_id == file_id && f.urlcode == urlcode).FirstOrDefault();
 		}
 
 		private string GenerateUrlFriendlyGuid() {

@@ -183,7 +183,7 @@ namespace SELMELIN.Data
                 // Existing items are removed by the database function before the list is
                 // re-inserted. Saving is therefore a full replacement, and an empty list leaves
                 // the request with no items.
-                var t0 = db.Database.ExecuteSqlCommand(" SELECT delete_requestitem({0}); ", Quote_id);
+                db.Database.ExecuteSqlCommand(" SELECT delete_requestitem({0}); ", Quote_id);
 
 
                 foreach (QuoteRequestItem o in QuoteRequestItems)
@@ -415,9 +415,7 @@ namespace SELMELIN.Data
                     return -1;
                 }
 
-                var results = setRequestStatus(RequestID, 1, 1, LoginUser);
-
-                return results;
+                return setRequestStatus(RequestID, 1, 1, LoginUser);
             }
             catch (Exception ex)
             {
