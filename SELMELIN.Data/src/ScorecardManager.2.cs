@@ -274,11 +274,11 @@ namespace SELMELIN.Data
                             // throws on anything left over after "r_" is removed, such as a space
                             // after a comma, and the whole call then falls into the catch.
                             string[] roles = card.target.Split(',');
-                            foreach (string roll in roles)
+                            foreach (string role in roles)
                             {
-                                if (roll.Contains("r_"))
+                                if (role.Contains("r_"))
                                 {
-                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                    int r_id = int.Parse(role.Replace("r_", ""));
                                     // This is one lookup per role token per card, so the number of
                                     // queries grows with the number of cards times the number of
                                     // roles.
@@ -304,11 +304,11 @@ namespace SELMELIN.Data
                             if (!string.IsNullOrEmpty(card.target))
                             {
                                 string[] roles = card.target.Split(',');
-                                foreach (string roll in roles)
+                                foreach (string role in roles)
                                 {
-                                    if (roll.Contains("r_"))
+                                    if (role.Contains("r_"))
                                     {
-                                        int r_id = int.Parse(roll.Replace("r_", ""));
+                                        int r_id = int.Parse(role.Replace("r_", ""));
                                         List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                         if (people_IDs.Contains(person_id))
                                         {
@@ -346,11 +346,11 @@ namespace SELMELIN.Data
                                         if (!string.IsNullOrEmpty(card.target))
                                         {
                                             string[] roles = card.target.Split(',');
-                                            foreach (string roll in roles)
+                                            foreach (string role in roles)
                                             {
-                                                if (roll.Contains("r_"))
+                                                if (role.Contains("r_"))
                                                 {
-                                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                                    int r_id = int.Parse(role.Replace("r_", ""));
                                                     List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                                     if (people_IDs.Contains(person_id))
                                                     {
@@ -380,11 +380,11 @@ namespace SELMELIN.Data
                                         if (!string.IsNullOrEmpty(card.target))
                                         {
                                             string[] roles = card.target.Split(',');
-                                            foreach (string roll in roles)
+                                            foreach (string role in roles)
                                             {
-                                                if (roll.Contains("r_"))
+                                                if (role.Contains("r_"))
                                                 {
-                                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                                    int r_id = int.Parse(role.Replace("r_", ""));
                                                     List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                                     if (people_IDs.Contains(person_id))
                                                     {
@@ -413,11 +413,11 @@ namespace SELMELIN.Data
                             if (!string.IsNullOrEmpty(card.target))
                             {
                                 string[] roles = card.target.Split(',');
-                                foreach (string roll in roles)
+                                foreach (string role in roles)
                                 {
-                                    if (roll.Contains("r_"))
+                                    if (role.Contains("r_"))
                                     {
-                                        int r_id = int.Parse(roll.Replace("r_", ""));
+                                        int r_id = int.Parse(role.Replace("r_", ""));
                                         List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                         if (people_IDs.Contains(person_id))
                                         {
@@ -446,11 +446,11 @@ namespace SELMELIN.Data
                                         if (!string.IsNullOrEmpty(card.target))
                                         {
                                             string[] roles = card.target.Split(',');
-                                            foreach (string roll in roles)
+                                            foreach (string role in roles)
                                             {
-                                                if (roll.Contains("r_"))
+                                                if (role.Contains("r_"))
                                                 {
-                                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                                    int r_id = int.Parse(role.Replace("r_", ""));
                                                     List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                                     if (people_IDs.Contains(person_id))
                                                     {
@@ -566,11 +566,11 @@ namespace SELMELIN.Data
                     else
                     {
                         string[] roles = card.target.Split(',');
-                        foreach (string roll in roles)
+                        foreach (string role in roles)
                         {
-                            if (roll.Contains("r_"))
+                            if (role.Contains("r_"))
                             {
-                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                int r_id = int.Parse(role.Replace("r_", ""));
                                 // Role membership is checked within the given store only. A person
                                 // who holds the role at another store does not match.
                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id,r_id);
@@ -590,11 +590,11 @@ namespace SELMELIN.Data
                         if (!string.IsNullOrEmpty(card.target))
                         {
                             string[] roles = card.target.Split(',');
-                            foreach (string roll in roles)
+                            foreach (string role in roles)
                             {
-                                if (roll.Contains("r_"))
+                                if (role.Contains("r_"))
                                 {
-                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                    int r_id = int.Parse(role.Replace("r_", ""));
                                     List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                     if (people_IDs.Contains(person_id))
                                     {
@@ -626,11 +626,11 @@ namespace SELMELIN.Data
                                     if (!string.IsNullOrEmpty(card.target))
                                     {
                                         string[] roles = card.target.Split(',');
-                                        foreach (string roll in roles)
+                                        foreach (string role in roles)
                                         {
-                                            if (roll.Contains("r_"))
+                                            if (role.Contains("r_"))
                                             {
-                                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                                int r_id = int.Parse(role.Replace("r_", ""));
                                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                                 if (people_IDs.Contains(person_id))
                                                 {
@@ -656,11 +656,11 @@ namespace SELMELIN.Data
                                     if (!string.IsNullOrEmpty(card.target))
                                     {
                                         string[] roles = card.target.Split(',');
-                                        foreach (string roll in roles)
+                                        foreach (string role in roles)
                                         {
-                                            if (roll.Contains("r_"))
+                                            if (role.Contains("r_"))
                                             {
-                                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                                int r_id = int.Parse(role.Replace("r_", ""));
                                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                                 if (people_IDs.Contains(person_id))
                                                 {
@@ -687,11 +687,11 @@ namespace SELMELIN.Data
                         if (!string.IsNullOrEmpty(card.target))
                         {
                             string[] roles = card.target.Split(',');
-                            foreach (string roll in roles)
+                            foreach (string role in roles)
                             {
-                                if (roll.Contains("r_"))
+                                if (role.Contains("r_"))
                                 {
-                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                    int r_id = int.Parse(role.Replace("r_", ""));
                                     List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id,r_id);
                                     if (people_IDs.Contains(person_id))
                                     {
@@ -720,11 +720,11 @@ namespace SELMELIN.Data
                                     if (!string.IsNullOrEmpty(card.target))
                                     {
                                         string[] roles = card.target.Split(',');
-                                        foreach (string roll in roles)
+                                        foreach (string role in roles)
                                         {
-                                            if (roll.Contains("r_"))
+                                            if (role.Contains("r_"))
                                             {
-                                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                                int r_id = int.Parse(role.Replace("r_", ""));
                                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                                 if (people_IDs.Contains(person_id))
                                                 {
@@ -759,12 +759,12 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute e = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    dynamic xx = null;
+                    dynamic saved = null;
                     // UpSert is given the person and company so it can record who made the change.
                     // A result that is not a ScorecardKPICategoryMessage is treated as a failure
                     // and gives null.
-                    xx = SelmelinBaseEntity.UpSert<ScorecardKPICategoryMessage>(e, person_id, company_id, message, null);
-                    ScorecardKPICategoryMessage result = xx as ScorecardKPICategoryMessage;
+                    saved = SelmelinBaseEntity.UpSert<ScorecardKPICategoryMessage>(e, person_id, company_id, message, null);
+                    ScorecardKPICategoryMessage result = saved as ScorecardKPICategoryMessage;
                     if (result == null)
                         return null;
                     // The generated id is copied back onto the caller's object, so after an insert

@@ -93,8 +93,7 @@ namespace SELMELIN.Data
                 {
                     op = execute.Select<Scorecard>(paging.GetExtender<Scorecard>(dbType.POSTGRES), single: false);
                 }
-                Scorecard list = ((List<Scorecard>)op).FirstOrDefault();
-                return list;
+                return ((List<Scorecard>)op).FirstOrDefault();
             }
             catch (Exception ex)
             {
