@@ -220,8 +220,7 @@ namespace SELMELIN.Data
                 }
 
                 // Returns Search's result unchanged, unlike the item groups, which remap rows.
-                dynamic Data = Search(Paging, rroles, "code");
-                return Data;
+                return Search(Paging, rroles, "code");
 
             }
             catch (Exception ex)
@@ -266,8 +265,7 @@ namespace SELMELIN.Data
                     }
 
                 }
-                dynamic Data = Search(Paging, ccats, "code");
-                return Data;
+                return Search(Paging, ccats, "code");
 
             }
             catch (Exception ex)

@@ -293,21 +293,21 @@ namespace SELMELIN.Data
         {
             try
             {
-                var LoginUser123 = CurrentProfile.LoginUser;
+                var loginUser = CurrentProfile.LoginUser;
                 string filter_findfirstword = string.Empty;
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_SPIFModule, PermissionType.Enabled, LoginUser123.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_SPIFModule, PermissionType.Enabled, loginUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 2 ";
                 }
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Targets, PermissionType.Enabled, LoginUser123.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Targets, PermissionType.Enabled, loginUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 4 ";
                 }
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Questionnaires, PermissionType.Enabled, LoginUser123.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Questionnaires, PermissionType.Enabled, loginUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 1 ";
                 }
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Scorecards, PermissionType.Enabled, LoginUser123.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Scorecards, PermissionType.Enabled, loginUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 3 ";
                 }
@@ -353,7 +353,7 @@ namespace SELMELIN.Data
                     pageExt.filter.Clear();
                     string qry = "";
                     string filter_find = "";
-                    bool flow = false;
+                    bool savedItems = false;
                     if (Paging.filter.Any(x => x.key == "type"))
                     {
                         FilterNode findfirst = Paging.filter.Where(x => x.key == "type").FirstOrDefault();
@@ -363,17 +363,17 @@ namespace SELMELIN.Data
                         }
                         if (findfirst.value == "2")
                         {
-                            flow = true;
+                            savedItems = true;
                         }
                         if (findfirst.value == "3")
                         {
                             filter_find += " and analytics_user_pinned.is_favourite='t'";
-                            flow = true;
+                            savedItems = true;
                         }
                         if (findfirst.value == "4")
                         {
                             filter_find += " and analytics_user_pinned.is_pinned='t'";
-                            flow = true;
+                            savedItems = true;
                         }
                     }
 
@@ -401,7 +401,7 @@ namespace SELMELIN.Data
                         && Paging.sortField.All(ch => char.IsLetterOrDigit(ch) || ch == '_' || ch == '.');
                     string sortDirection = string.Equals(Paging.sortOrder, "desc", StringComparison.OrdinalIgnoreCase) ? "DESC" : "ASC";
 
-                    if (flow)
+                    if (savedItems)
                     {
                         string orderby = " order by saved_id";
                         if (validSortField)

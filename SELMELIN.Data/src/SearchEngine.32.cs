@@ -50,7 +50,6 @@ namespace SELMELIN.Data
                 Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
                 Paging.filter.Add(new FilterNode("false", "is_deleted", "equals", ""));
 
-                //#450
                 foreach (FilterNode node in Paging.filter)
                 {
                     if (node.key.ToLower() == "event_date_from" && !string.IsNullOrWhiteSpace(node.value))

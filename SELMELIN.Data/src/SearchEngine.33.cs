@@ -163,8 +163,7 @@ namespace SELMELIN.Data
                     pageCount++;
                 }
 
-                var result = new { pageCount = pageCount, count = totalItems, Records = dataModel };
-                return result;
+                return new { pageCount = pageCount, count = totalItems, Records = dataModel };
 
             }
             catch (Exception ex)
@@ -212,8 +211,7 @@ namespace SELMELIN.Data
                     pageCount++;
                 }
 
-                var result = new { pageCount = pageCount, count = totalItems, Records = dataModel };
-                return result;
+                return new { pageCount = pageCount, count = totalItems, Records = dataModel };
 
             }
             catch (Exception ex)

@@ -71,14 +71,14 @@ namespace SELMELIN.Data
                     // database default (ascending).
                     order = " ORDER BY " + sortField + " " + (sortOrder == "desc" ? "desc" : sortOrder == "asc" ? "asc" : "");
                 }
-                var fet = "";
+                var sqlPage = "";
                 // companyID is an Int32, so its text is only digits. It completes the "company_id
                 // = " clause the query text ends with.
-                fet = fet + companyID.ToString();
-                fet = fet + fltr + order;
+                sqlPage = sqlPage + companyID.ToString();
+                sqlPage = sqlPage + fltr + order;
                 // pageIndex is 1-based. With pageSize 10 and pageIndex 3 this gives LIMIT 10
                 // OFFSET 20.
-                fet = fet + " LIMIT " + Convert.ToInt32(Paging.pageSize)
+                sqlPage = sqlPage + " LIMIT " + Convert.ToInt32(Paging.pageSize)
                     + " OFFSET " + (Convert.ToInt32(Paging.pageSize) * ((Convert.ToInt32(Paging.pageIndex) - 1)));
 
                 // The count query takes the company and deletion conditions and the same filters,
@@ -86,7 +86,7 @@ namespace SELMELIN.Data
                 String sqlCount = "";
                 sqlCount = sqlCount + companyID.ToString() + fltr;
                 // SearchEngine Advance Data get
-                List<HomePage> advanceFilterData = this.db.Database.SqlQuery<HomePage>("select * from mobile_app_home_page_view where is_deleted = false and company_id = " + fet, parameters.ToArray()).ToList();
+                List<HomePage> advanceFilterData = this.db.Database.SqlQuery<HomePage>("select * from mobile_app_home_page_view where is_deleted = false and company_id = " + sqlPage, parameters.ToArray()).ToList();
 
                 //Count Get
                 Int32 rowCount = this.db.Database.SqlQuery<Int32>("select count(*) from mobile_app_home_page_view where is_deleted = false and company_id = " + sqlCount, parameters.Select(p => (object)((NpgsqlParameter)p).Clone()).ToArray()).ToList()[0];

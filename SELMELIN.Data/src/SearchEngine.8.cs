@@ -175,13 +175,13 @@ namespace SELMELIN.Data
 
 				List<int> temp3 = db.Database.SqlQuery<int>("select count(*) from running_requests(" + strV0 + ")").ToList();
 				int tempCount = temp3[0];
-				int qq1 = 0;
+				int remainder = 0;
 				// The page count is rounded up. For example, 45 rows with pageSize 20 give 2
 				// remainder 5, which makes 3 pages. A pageSize of 0 throws here and the method
 				// returns null.
-				int qq2 = tempCount / Convert.ToInt32(Paging.pageSize);
-				int qq3 = Math.DivRem(tempCount, Convert.ToInt32(Paging.pageSize), out qq1);
-				if (qq1 > 0) { qq2 += 1; }
+				int pageCount = tempCount / Convert.ToInt32(Paging.pageSize);
+				int quotient = Math.DivRem(tempCount, Convert.ToInt32(Paging.pageSize), out remainder);
+				if (remainder > 0) { pageCount += 1; }
 
 				List<SearchRequest> objSelectedCompanies = new List<SearchRequest>();
 
@@ -258,7 +258,7 @@ namespace SELMELIN.Data
 				}
 				// pages, totalRecords and content are the shape the caller reads. Any exception
 				// instead logs the message and returns null.
-				return new { pages = qq2, totalRecords = tempCount, content = objSelectedCompanies };
+				return new { pages = pageCount, totalRecords = tempCount, content = objSelectedCompanies };
 			}
 			catch (Exception x)
 			{

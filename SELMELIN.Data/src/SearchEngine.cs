@@ -144,20 +144,20 @@ namespace SELMELIN.Data
         }
 
         //adds where clause to linq queries where each clause is a filter
-        private string WhereBuilder(List<FilterNode> SourceString, FieldInfo[] fields)
+        private string WhereBuilder(List<FilterNode> filters, FieldInfo[] fields)
         {
-            return WhereBuilder(SourceString, fields, new List<object>());
+            return WhereBuilder(filters, fields, new List<object>());
         }
 
         //adds where clause to linq queries where each clause is a filter; filter values are collected as query parameters
-        private string WhereBuilder(List<FilterNode> SourceString, FieldInfo[] fields, List<object> values)
+        private string WhereBuilder(List<FilterNode> filters, FieldInfo[] fields, List<object> values)
         {
             try
             {
                 int intValue;
                 DateTime dateValue;
                 string CustWhere = "";
-                foreach (FilterNode filter in SourceString)
+                foreach (FilterNode filter in filters)
                 {
                     FieldInfo CurField = fields.Where(x => x.Name == "<" + filter.key + ">k__BackingField").FirstOrDefault();
                     if (CurField != null)
