@@ -260,7 +260,7 @@ namespace SELMELIN.Data
                 foreach(Scorecard card in scorecards)
                 {
                     //start
-                    if (card.target_type == 1)
+                    if (card.target_type == (int)ScorecardType.Person)
                     {
                         // For target_type 1 an empty or whitespace role list means the card
                         // applies to everyone in the company.
@@ -292,7 +292,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    else if(card.target_type == 2)
+                    else if(card.target_type == (int)ScorecardType.Store)
                     {
                         // For target_type 2 with no stores given, role matching decides. With no
                         // roles as well, the card applies to everyone.
@@ -404,7 +404,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    else if(card.target_type == 3)
+                    else if(card.target_type == (int)ScorecardType.Group)
                     {
                         // target_type 3 reads only "g_" tokens from target_stores. "s_" tokens are
                         // ignored for this type.
@@ -557,7 +557,7 @@ namespace SELMELIN.Data
             foreach(Scorecard card in scorecards)
             {
                 //start
-                if (card.target_type == 1)
+                if (card.target_type == (int)ScorecardType.Person)
                 {
                     if (string.IsNullOrWhiteSpace(card.target))
                     {
@@ -583,7 +583,7 @@ namespace SELMELIN.Data
                         }
                     }
                 }
-                else if(card.target_type == 2)
+                else if(card.target_type == (int)ScorecardType.Store)
                 {
                     if (string.IsNullOrWhiteSpace(card.target_stores))
                     {
@@ -680,7 +680,7 @@ namespace SELMELIN.Data
                         }
                     }
                 }
-                else if(card.target_type == 3)
+                else if(card.target_type == (int)ScorecardType.Group)
                 {
                     if (string.IsNullOrWhiteSpace(card.target_stores))
                     {

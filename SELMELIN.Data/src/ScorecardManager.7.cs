@@ -403,7 +403,7 @@ namespace SELMELIN.Data
 
                 using (SQLExecute scoreExec = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    if (target_type == 1)
+                    if (target_type == (int)ScorecardType.Person)
                     {
                         List<ScorecardEditPerson> existingScore = scoreExec.Select<ScorecardEditPerson>(request.GetExtender<ScorecardEditPerson>(Binarytree.Data.Enums.dbType.postgres));
 
@@ -422,7 +422,7 @@ namespace SELMELIN.Data
 
                         scoreExec.Update<ScorecardEditPerson>(existingScore[0]);
                     }
-                    else if (target_type == 2)
+                    else if (target_type == (int)ScorecardType.Store)
                     {
                         List<ScorecardEditStore> existingScore = scoreExec.Select<ScorecardEditStore>(request.GetExtender<ScorecardEditStore>(Binarytree.Data.Enums.dbType.postgres));
 
@@ -435,7 +435,7 @@ namespace SELMELIN.Data
 
                         scoreExec.Update<ScorecardEditStore>(existingScore[0]);
                     }
-                    else if (target_type == 3)
+                    else if (target_type == (int)ScorecardType.Group)
                     {
                         List<ScorecardEditGroup> existingScore = scoreExec.Select<ScorecardEditGroup>(request.GetExtender<ScorecardEditGroup>(Binarytree.Data.Enums.dbType.postgres));
 
