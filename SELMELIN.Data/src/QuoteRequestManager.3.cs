@@ -218,7 +218,7 @@ namespace SELMELIN.Data
                     offerItems = db.quote_offer_item.Where(oi => oi.offer_id == offer.offer_id).ToList();
 
                 // Best prices come from submitted offers only (status above 1), as in the rankings.
-                List<int> submittedOfferIds = db.quote_offer.Where(o => o.quote_id == quoteid && o.status > 1).Select(o => o.offer_id).ToList();
+                List<int> submittedOfferIds = db.quote_offer.Where(o => o.quote_id == quoteid && o.status > (int)eOfferStatus.Saved).Select(o => o.offer_id).ToList();
                 List<quote_offer_item> submittedItems = db.quote_offer_item.Where(oi => submittedOfferIds.Contains(oi.offer_id)).ToList();
 
                 List<RunningRequestItem> runningRequestItems = new List<RunningRequestItem>();

@@ -112,7 +112,7 @@ namespace SELMELIN.Data
                 // result is 0 before any ranking is done.
                 var offerItem = (from oi in db.quote_offer_item
                                  join o in db.quote_offer on oi.offer_id equals o.offer_id
-                                 where oi.request_item_id == requestItemID && oi.offer_id == offerID && o.status > 1
+                                 where oi.request_item_id == requestItemID && oi.offer_id == offerID && o.status > (int)eOfferStatus.Saved
                                  select oi).FirstOrDefault();
 
                 if (offerItem == null)
@@ -123,7 +123,7 @@ namespace SELMELIN.Data
                 // either side of it.
                 var rankedItems = (from oi in db.quote_offer_item
                                    join o in db.quote_offer on oi.offer_id equals o.offer_id
-                                   where oi.request_item_id == requestItemID && o.status > 1
+                                   where oi.request_item_id == requestItemID && o.status > (int)eOfferStatus.Saved
                                    orderby oi.price ascending
                                    select oi).Take(rankThreshold); ;
 
@@ -157,12 +157,12 @@ namespace SELMELIN.Data
         {
             try
             {
-                var offer = db.quote_offer.Where(o => o.offer_id == offerID && o.status > 1).FirstOrDefault();
+                var offer = db.quote_offer.Where(o => o.offer_id == offerID && o.status > (int)eOfferStatus.Saved).FirstOrDefault();
 
                 if (offer == null)
                     return 0;
 
-                List<int> offerIds = db.quote_offer.Where(o => o.quote_id == offer.quote_id && o.status > 1).Select(o => o.offer_id).ToList();
+                List<int> offerIds = db.quote_offer.Where(o => o.quote_id == offer.quote_id && o.status > (int)eOfferStatus.Saved).Select(o => o.offer_id).ToList();
                 List<quote_offer_item> items = db.quote_offer_item.Where(oi => offerIds.Contains(oi.offer_id)).ToList();
 
                 var rankedOffers = offerIds.OrderBy(id => items.Where(oi => oi.offer_id == id).Sum(oi => oi.price * oi.qty)).Take(rankThreshold).ToList();

@@ -54,7 +54,7 @@ namespace SELMELIN.Data
 
                 notificationManager man = new notificationManager(db);
                 #region Notification for status change
-                if (offerItemTargetStatus == 3)
+                if (offerItemTargetStatus == (int)eOfferStatus.Accepted)
                 {
                     var recipients = from cp in db.company_people
                                      join p in db.person on cp.person_id equals p.person_id
@@ -74,7 +74,7 @@ namespace SELMELIN.Data
                 }
                 #endregion
                 #region Notification for status change
-                else if (offerItemTargetStatus == 4)
+                else if (offerItemTargetStatus == (int)eOfferStatus.Rejected)
                 {
                     var recipients = from cp in db.company_people
                                      join p in db.person on cp.person_id equals p.person_id
@@ -120,7 +120,7 @@ namespace SELMELIN.Data
 
                 notificationManager man = new notificationManager(db);
                 #region Notification for status change
-                if (offerItemTargetStatus == 3)
+                if (offerItemTargetStatus == (int)eOfferStatus.Accepted)
                 {
                     var recipients = from cp in db.company_people
                                      join p in db.person on cp.person_id equals p.person_id
@@ -140,7 +140,7 @@ namespace SELMELIN.Data
                 }
                 #endregion
                 #region Notification for status change
-                else if (offerItemTargetStatus == 4)
+                else if (offerItemTargetStatus == (int)eOfferStatus.Rejected)
                 {
                     var recipients = from cp in db.company_people
                                      join p in db.person on cp.person_id equals p.person_id
