@@ -24,10 +24,10 @@ namespace SELMELIN.Data
         public Object SearchCompanyTasks(PagingQuery Paging, int companyID)
         {
             String criteria = String.Empty;
-            Object r;
-            dynamic count = new System.Dynamic.ExpandoObject();
-            int totalPages;
-            int pageIndex = 0;
+            Object tasks;
+            dynamic filterParams = new System.Dynamic.ExpandoObject();
+            int totalRows;
+            int pageCount = 0;
 
             //These solve The projects nad the mine in progress for the status 40
             #region Custom Code that handles the request for the in progress status
@@ -69,27 +69,25 @@ namespace SELMELIN.Data
 
             if (Paging.filter.Count > 0)
             {
-                FiltersAndWhere(ref count, ref criteria, Paging);
-                r = _repo.GetData(count, criteria, pagingParams: _p);
-                totalPages = _repo.GetTotalCount(count, criteria, pagingParams: _p);
+                FiltersAndWhere(ref filterParams, ref criteria, Paging);
+                tasks = _repo.GetData(filterParams, criteria, pagingParams: _p);
+                totalRows = _repo.GetTotalCount(filterParams, criteria, pagingParams: _p);
             }
             else
             {
-                totalPages = _repo.GetTotalCount(pagingParams: _p); // Should return the count for all records
-                r = _repo.GetData(pagingParams: _p).ToList();
+                totalRows = _repo.GetTotalCount(pagingParams: _p); // Should return the count for all records
+                tasks = _repo.GetData(pagingParams: _p).ToList();
             }
 
-            pageIndex = (int)Math.Ceiling((double)totalPages / (Int32.Parse(Paging.pageSize) > 0 ? Int32.Parse(Paging.pageSize) : 1));
-            pageIndex = pageIndex > 0 ? pageIndex : 1;
+            pageCount = (int)Math.Ceiling((double)totalRows / (Int32.Parse(Paging.pageSize) > 0 ? Int32.Parse(Paging.pageSize) : 1));
+            pageCount = pageCount > 0 ? pageCount : 1;
 
-            var result = new
+            return new
             {
-                totalPages = pageIndex,
-                totalRows = totalPages,
-                taskList = r,
+                totalPages = pageCount,
+                totalRows = totalRows,
+                taskList = tasks,
             };
-
-            return result;
         }
         public List<Generic_ListItem> SearchCompanyStores(string param)
         {

@@ -385,17 +385,17 @@ namespace SELMELIN.Data
                     }
                 }
 
-                SearchInfo a = new SearchInfo();
-                a.search_term = search_term;
-                a.search_categories = search_categories;
-                a.search_date = DateTime.Now;
-                a.device_info = request_UserAgent;
-                a.ip = request_UserHostAddress;
-                a.person_id = person_id;
+                SearchInfo searchInfo = new SearchInfo();
+                searchInfo.search_term = search_term;
+                searchInfo.search_categories = search_categories;
+                searchInfo.search_date = DateTime.Now;
+                searchInfo.device_info = request_UserAgent;
+                searchInfo.ip = request_UserHostAddress;
+                searchInfo.person_id = person_id;
 
                 // Logged only after both queries succeed; a failed search reaches the catch and is
                 // not recorded.
-                LogSearch(a);
+                LogSearch(searchInfo);
 
                 return new { pages = pages, resultCount = resultCount, SearchResults = Results };
             }

@@ -158,14 +158,14 @@ namespace SELMELIN.Data
                     new NpgsqlParameter("limit_clause", limitClause)).ToList();
 
 
-                var i1 = db.Database.SqlQuery<int>("select count(*) from mag_search_product(@company_id, @where_clause, @limit_clause)",
+                var rowCount = db.Database.SqlQuery<int>("select count(*) from mag_search_product(@company_id, @where_clause, @limit_clause)",
                     new NpgsqlParameter("company_id", companyID),
                     new NpgsqlParameter("where_clause", whereClause),
                     new NpgsqlParameter("limit_clause", "")).ToList()[0];
 
                 int remainder = 0;
-                int totalPages = i1 / Convert.ToInt32(Paging.pageSize);
-                Math.DivRem(i1, Convert.ToInt32(Paging.pageSize), out remainder);
+                int totalPages = rowCount / Convert.ToInt32(Paging.pageSize);
+                Math.DivRem(rowCount, Convert.ToInt32(Paging.pageSize), out remainder);
                 if (remainder > 0)
                 {
                     totalPages += 1;
@@ -185,7 +185,7 @@ namespace SELMELIN.Data
                 return new
                 {
                     TotalPages = totalPages,
-                    TotalRows = i1,
+                    TotalRows = rowCount,
                     List = lstData
                 };
 

@@ -153,12 +153,12 @@ namespace SELMELIN.Data
                 List<int> totaldataModel = db.Database.SqlQuery<int>("SELECT count(*) from mywallet_reward_trans_detail_temp WHERE is_deleted = false and company_id = " + sql_total + " ").ToList();
 
                 int totalItems = totaldataModel[0];
-                int less = 0;
+                int remainder = 0;
                 int pageCount = totalItems / Convert.ToInt32(Paging.pageSize);
                 // This is ceiling division. For example, 45 items at 20 per page give 2 with
                 // remainder 5, so 3 pages.
-                Math.DivRem(totalItems, Convert.ToInt32(Paging.pageSize), out less);
-                if (less > 0)
+                Math.DivRem(totalItems, Convert.ToInt32(Paging.pageSize), out remainder);
+                if (remainder > 0)
                 {
                     pageCount++;
                 }
@@ -203,10 +203,10 @@ namespace SELMELIN.Data
                 List<int> totaldataModel = db.Database.SqlQuery<int>("SELECT count(*) from mywallet_reward_trans_detail_temp WHERE is_deleted = false and company_id = " + sql_total + " ").ToList();
 
                 int totalItems = totaldataModel[0];
-                int less = 0;
+                int remainder = 0;
                 int pageCount = totalItems / Convert.ToInt32(Paging.pageSize);
-                Math.DivRem(totalItems, Convert.ToInt32(Paging.pageSize), out less);
-                if (less > 0)
+                Math.DivRem(totalItems, Convert.ToInt32(Paging.pageSize), out remainder);
+                if (remainder > 0)
                 {
                     pageCount++;
                 }

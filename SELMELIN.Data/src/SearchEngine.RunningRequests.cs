@@ -171,10 +171,10 @@ namespace SELMELIN.Data
 				strV0 += ",'" + strOrder + "'";
 				strV0 += ",'" + language.ToUpper().Replace("'", "''") + "'";
 
-				List<RunningReqDbProcMapClass> tmp = db.Database.SqlQuery<RunningReqDbProcMapClass>("select * from running_requests(" + strV + ")").ToList();
+				List<RunningReqDbProcMapClass> requests = db.Database.SqlQuery<RunningReqDbProcMapClass>("select * from running_requests(" + strV + ")").ToList();
 
-				List<int> temp3 = db.Database.SqlQuery<int>("select count(*) from running_requests(" + strV0 + ")").ToList();
-				int tempCount = temp3[0];
+				List<int> counts = db.Database.SqlQuery<int>("select count(*) from running_requests(" + strV0 + ")").ToList();
+				int tempCount = counts[0];
 				int remainder = 0;
 				// The page count is rounded up. For example, 45 rows with pageSize 20 give 2
 				// remainder 5, which makes 3 pages. A pageSize of 0 throws here and the method
@@ -185,7 +185,7 @@ namespace SELMELIN.Data
 
 				List<SearchRequest> objSelectedCompanies = new List<SearchRequest>();
 
-				foreach (RunningReqDbProcMapClass item in tmp)
+				foreach (RunningReqDbProcMapClass item in requests)
 				{
 					SearchRequest OC = new SearchRequest();
 					OC.company_id = item.company_id.ToString();

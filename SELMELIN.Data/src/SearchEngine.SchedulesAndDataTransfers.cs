@@ -312,10 +312,10 @@ namespace SELMELIN.Data
             // stays in Paging.filter, but it is only read for its value here.
             string defaultCategory = "HOME";
             TargetsManager salesmanTargetsDM = new TargetsManager(db);
-            var t = Paging.filter.FirstOrDefault(s => s.key == "salesman_category");
-            if( t != null)
+            var categoryFilter = Paging.filter.FirstOrDefault(s => s.key == "salesman_category");
+            if( categoryFilter != null)
             {
-                defaultCategory = t.value;
+                defaultCategory = categoryFilter.value;
             }
 
             // The company and person come from CurrentProfile, not from loginUser. Only the store

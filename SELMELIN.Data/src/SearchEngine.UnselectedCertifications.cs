@@ -55,7 +55,7 @@ namespace SELMELIN.Data
                                });
 
 
-            var s = new List<company_custom_certification>();
+            var certifications = new List<company_custom_certification>();
             foreach (var ct in predefCerts)
             {
                 var cs = new company_custom_certification();
@@ -103,7 +103,7 @@ namespace SELMELIN.Data
                     cs.active = false;
                 }
 
-                s.Add(cs);
+                certifications.Add(cs);
             }
 
 
@@ -115,12 +115,12 @@ namespace SELMELIN.Data
                 switch (filter.key)
                 {
                     case "title":
-                        if (filter.mark == "equals") { s = s.Where(p => p.title.ToLower() == filter.value.ToLower()).ToList(); }
-                        if (filter.mark == "like") { s = s.Where(p => p.title.ToLower().Contains(filter.value.ToLower())).ToList(); }
+                        if (filter.mark == "equals") { certifications = certifications.Where(p => p.title.ToLower() == filter.value.ToLower()).ToList(); }
+                        if (filter.mark == "like") { certifications = certifications.Where(p => p.title.ToLower().Contains(filter.value.ToLower())).ToList(); }
                         break;
                     case "description":
-                        if (filter.mark == "equals") { s = s.Where(p => p.description.ToLower() == filter.value.ToLower()).ToList(); }
-                        if (filter.mark == "like") { s = s.Where(p => p.description.ToLower().Contains(filter.value.ToLower())).ToList(); }
+                        if (filter.mark == "equals") { certifications = certifications.Where(p => p.description.ToLower() == filter.value.ToLower()).ToList(); }
+                        if (filter.mark == "like") { certifications = certifications.Where(p => p.description.ToLower().Contains(filter.value.ToLower())).ToList(); }
                         break;
                 }
             }
@@ -129,10 +129,10 @@ namespace SELMELIN.Data
             int pagesCount = 0;
             int records = 0;
 
-            if (s != null)
+            if (certifications != null)
             {
                 int pagesize;
-                records = s.Count();
+                records = certifications.Count();
                 // Page count rounds up: 23 records at pageSize 10 gives 2 full pages plus a
                 // remainder of 3, so 3 pages. A pageSize of zero makes this division throw.
                 pagesCount = records / System.Convert.ToInt32(Paging.pageSize);
@@ -141,7 +141,7 @@ namespace SELMELIN.Data
 
                 // pageIndex is 1-based: page 1 skips 0 rows. With pageSize 10 and pageIndex 3,
                 // rows 20 to 29 are returned; an index past the last page yields an empty list.
-                certsPage = s.Skip(System.Convert.ToInt32(Paging.pageSize) * (System.Convert.ToInt32(Paging.pageIndex) - 1)).Take(System.Convert.ToInt32(Paging.pageSize)).ToList();
+                certsPage = certifications.Skip(System.Convert.ToInt32(Paging.pageSize) * (System.Convert.ToInt32(Paging.pageIndex) - 1)).Take(System.Convert.ToInt32(Paging.pageSize)).ToList();
             }
 
 

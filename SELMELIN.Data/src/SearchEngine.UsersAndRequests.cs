@@ -142,10 +142,10 @@ namespace SELMELIN.Data
                 int Count = db.Database.SqlQuery<int>("select count(*) from search_company_users(" + qryStr2 + ")").ToList()[0];
 
                 // Calculate PageCount
-                int discrete = 0;
+                int remainder = 0;
                 int pageCount = Count / Convert.ToInt32(Paging.pageSize);
-                Math.DivRem(Count, Convert.ToInt32(Paging.pageSize), out discrete);
-                if (discrete > 0)
+                Math.DivRem(Count, Convert.ToInt32(Paging.pageSize), out remainder);
+                if (remainder > 0)
                     pageCount++;
 
                 return new { pageCount = pageCount, count = Count, data = Items };
@@ -359,10 +359,10 @@ namespace SELMELIN.Data
                 int Count = db.Database.SqlQuery<int>("select count(*) from open_requests(" + qryStr2 + ")").ToList()[0];
 
                 // Calculate PageCount
-                int discrete = 0;
+                int remainder = 0;
                 int pageCount = Count / Convert.ToInt32(Paging.pageSize);
-                Math.DivRem(Count, Convert.ToInt32(Paging.pageSize), out discrete);
-                if (discrete > 0)
+                Math.DivRem(Count, Convert.ToInt32(Paging.pageSize), out remainder);
+                if (remainder > 0)
                     pageCount++;
 
                 // Get the result SET
