@@ -25,12 +25,12 @@ namespace SELMELIN.Data
         {
             try
             {
-                string ddd = "";
+                string cutoffDate = "";
                 // DateTime.Now is server local time, so the cutoff day follows the server's time
                 // zone.
                 var currentDate = DateTime.Now.Date;
                 var past = currentDate.AddDays(-2);
-                ddd = past.ToString("yyyy-MM-dd");
+                cutoffDate = past.ToString("yyyy-MM-dd");
                 PagingExtender ext = new PagingExtender()
                 {
                     pageIndex = 0,
@@ -43,7 +43,7 @@ namespace SELMELIN.Data
                         {
                             key = "create_date",
                             mark = "<=",
-                            value = ddd
+                            value = cutoffDate
                         }
                     },
                     sort = new List<SortNode>()

@@ -108,16 +108,16 @@ namespace SELMELIN.Data
             {
                 using (var execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    int tempMCID = obj.scorecard_id;
+                    int scorecardId = obj.scorecard_id;
                     execute.Delete<Scorecard>(obj);
                     // The header is deleted before its children, and the children are then looked
                     // up by the saved id.
-                    List<ScorecardKPI> kpisPatToDelete = GetScorecardKPIs(tempMCID);
+                    List<ScorecardKPI> kpisPatToDelete = GetScorecardKPIs(scorecardId);
                     foreach (ScorecardKPI item in kpisPatToDelete)
                     {
                         DeleteScorecardKPI(item);
                     }
-                    List<ScorecardKPICategory> catList = GetScorecardKPICategories(tempMCID, -1, "");
+                    List<ScorecardKPICategory> catList = GetScorecardKPICategories(scorecardId, -1, "");
                     foreach (var category in catList)
                     {
                         int category_id = category.category_id;
@@ -131,7 +131,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    List<ScorecardPeriod> getPeriods = GetScorecardPeriods(tempMCID);
+                    List<ScorecardPeriod> getPeriods = GetScorecardPeriods(scorecardId);
                     foreach (var period in getPeriods)
                     {
                         execute.Delete<ScorecardPeriod>(period);
