@@ -303,16 +303,16 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportValuesPerson> x = new List<ScorecardExcelImportValuesPerson>();
+                List<ScorecardExcelImportValuesPerson> saved = new List<ScorecardExcelImportValuesPerson>();
 
                 // All rows go in one UpSert call. The connection is disposed before the result is
                 // returned.
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -370,14 +370,14 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportValuesPerson> x = new List<ScorecardExcelImportValuesPerson>();
+                List<ScorecardExcelImportValuesPerson> saved = new List<ScorecardExcelImportValuesPerson>();
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportValuesPerson>(SIV_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -430,14 +430,14 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportTargetsPerson> x = new List<ScorecardExcelImportTargetsPerson>();
+                List<ScorecardExcelImportTargetsPerson> saved = new List<ScorecardExcelImportTargetsPerson>();
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -493,14 +493,14 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportTargetsPerson> x = new List<ScorecardExcelImportTargetsPerson>();
+                List<ScorecardExcelImportTargetsPerson> saved = new List<ScorecardExcelImportTargetsPerson>();
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportTargetsPerson>(SIT_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -551,14 +551,14 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportValuesStore> x = new List<ScorecardExcelImportValuesStore>();
+                List<ScorecardExcelImportValuesStore> saved = new List<ScorecardExcelImportValuesStore>();
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -613,14 +613,14 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportValuesStore> x = new List<ScorecardExcelImportValuesStore>();
+                List<ScorecardExcelImportValuesStore> saved = new List<ScorecardExcelImportValuesStore>();
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportValuesStore>(SIV_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -671,14 +671,14 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportTargetsStore> x = new List<ScorecardExcelImportTargetsStore>();
+                List<ScorecardExcelImportTargetsStore> saved = new List<ScorecardExcelImportTargetsStore>();
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -732,14 +732,14 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportTargetsStore> x = new List<ScorecardExcelImportTargetsStore>();
+                List<ScorecardExcelImportTargetsStore> saved = new List<ScorecardExcelImportTargetsStore>();
 
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportTargetsStore>(SIT_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
@@ -792,16 +792,16 @@ namespace SELMELIN.Data
                 }
                 ret = string.Empty;
 
-                List<ScorecardExcelImportValuesGroup> x = new List<ScorecardExcelImportValuesGroup>();
+                List<ScorecardExcelImportValuesGroup> saved = new List<ScorecardExcelImportValuesGroup>();
 
                 // All rows are upserted in one call under the same batch code, so a later import
                 // step can pick out this batch.
                 using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    x = execute.UpSert<ScorecardExcelImportValuesGroup>(SIV_Collection, null);
+                    saved = execute.UpSert<ScorecardExcelImportValuesGroup>(SIV_Collection, null);
                 }
 
-                return x;
+                return saved;
             }
             catch (Exception exception)
             {
