@@ -198,21 +198,21 @@ namespace SELMELIN.Data
                 fn.key = "company_id";
                 Paging.filter.Add(fn);
 
-                IQueryable<expense_roles> rroles = db.expense_roles;
+                IQueryable<expense_roles> roles = db.expense_roles;
 
                 if (searchterm != null && searchterm != "")
                 {
                     if (searchterm[0] == '*') // anywhere in phrase
                     {
                         searchterm = searchterm.Substring(1, searchterm.Length - 1);
-                        rroles = (from p in db.expense_roles where p.company_id == LoginUser.company 
+                        roles = (from p in db.expense_roles where p.company_id == LoginUser.company 
                         && (p.code.ToLower().Contains(searchterm.ToLower()) 
                         || p.description.ToLower().Contains(searchterm.ToLower())) select p);
 
                     }
                     else // only beginning of term
                     {
-                        rroles = (from p in db.expense_roles where p.company_id == LoginUser.company && (
+                        roles = (from p in db.expense_roles where p.company_id == LoginUser.company && (
                         p.code.ToLower().StartsWith(searchterm.ToLower()) 
                         || p.description.ToLower().StartsWith(searchterm.ToLower()))
                         select p);
@@ -220,7 +220,7 @@ namespace SELMELIN.Data
                 }
 
                 // Returns Search's result unchanged, unlike the item groups, which remap rows.
-                return Search(Paging, rroles, "code");
+                return Search(Paging, roles, "code");
 
             }
             catch (Exception ex)
@@ -244,13 +244,13 @@ namespace SELMELIN.Data
                 fn.key = "company_id";
                 Paging.filter.Add(fn);
 
-                IQueryable<expense_category> ccats = db.expense_category;
+                IQueryable<expense_category> categories = db.expense_category;
                 if (searchterm != null && searchterm != "")
                 {
                     if (searchterm[0] == '*') // anywhere in phrase
                     {
                         searchterm = searchterm.Substring(1, searchterm.Length - 1);
-                        ccats = (from p in db.expense_category where p.company_id == LoginUser.company && 
+                        categories = (from p in db.expense_category where p.company_id == LoginUser.company && 
                         (p.code.ToLower().Contains(searchterm.ToLower()) 
                         || p.description.ToLower().Contains(searchterm.ToLower())) 
                         select p);
@@ -258,14 +258,14 @@ namespace SELMELIN.Data
                     }
                     else // only beginning of term
                     {
-                        ccats = (from p in db.expense_category where p.company_id == LoginUser.company &&  
+                        categories = (from p in db.expense_category where p.company_id == LoginUser.company &&  
                         (p.code.ToLower().StartsWith(searchterm.ToLower()) 
                         || p.description.ToLower().StartsWith(searchterm.ToLower())) 
                         select p);
                     }
 
                 }
-                return Search(Paging, ccats, "code");
+                return Search(Paging, categories, "code");
 
             }
             catch (Exception ex)

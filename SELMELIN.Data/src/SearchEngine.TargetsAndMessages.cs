@@ -100,24 +100,24 @@ namespace SELMELIN.Data
             GKApprovalsView res = new GKApprovalsView();
             List<TaskActionTask> task_result = new List<TaskActionTask>();
             List <TaskActionSupportMaterial> taskActionSupport = new List<TaskActionSupportMaterial>();
-            int ctr1 = 0;
+            int taskIndex = 0;
             var q = string.Format(@"SELECT * from task_action_task WHERE task_action_id=" + task_action_id + " AND parent_task_id = 0 AND company_id = " + companyID + "");
-            var q1 = string.Format(@"SELECT * from task_action_support_material WHERE task_action_header_id=" + task_action_id + " AND company_id = " + companyID + "");
+            var supportMaterialQuery = string.Format(@"SELECT * from task_action_support_material WHERE task_action_header_id=" + task_action_id + " AND company_id = " + companyID + "");
        
             using (SQLExecute exe = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
             {
                 
                 task_result = exe.Query<TaskActionTask>(q);
-                foreach (TaskActionTask task1 in task_result)
+                foreach (TaskActionTask task in task_result)
                 {
-                    string q1_1 = string.Format(@"SELECT * from task_action_task WHERE task_action_id=" + task_action_id + " AND parent_task_id=" + task1.task_id + " AND company_id = " + companyID + "");
-                     task_result[ctr1].subtasks = exe.Query<TaskActionTask>(q1_1);
-                    taskActionSupport = exe.Query<TaskActionSupportMaterial>(q1);
-                    foreach (TaskActionTask subTask in task_result[ctr1].subtasks)
+                    string subtaskQuery = string.Format(@"SELECT * from task_action_task WHERE task_action_id=" + task_action_id + " AND parent_task_id=" + task.task_id + " AND company_id = " + companyID + "");
+                     task_result[taskIndex].subtasks = exe.Query<TaskActionTask>(subtaskQuery);
+                    taskActionSupport = exe.Query<TaskActionSupportMaterial>(supportMaterialQuery);
+                    foreach (TaskActionTask subTask in task_result[taskIndex].subtasks)
                     {
-                        subTask.priority = task1.priority;
+                        subTask.priority = task.priority;
                     }
-                    ctr1++;
+                    taskIndex++;
                 }
                  
             }
