@@ -211,7 +211,7 @@ namespace SELMELIN.Data
 
                 if (storeUsersList.Count > 0)
                 {
-                    totalRows = Convert.ToInt32(storeUsersList.Count);
+                    totalRows = storeUsersList.Count;
                 }
                 if (totalRows > 0)
                 {
