@@ -93,8 +93,7 @@ namespace SELMELIN.Data
                 {
                     op = execute.Select<Scorecard>(paging.GetExtender<Scorecard>(dbType.POSTGRES), single: false);
                 }
-                Scorecard list = ((List<Scorecard>)op).FirstOrDefault();
-                return list;
+                return ((List<Scorecard>)op).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -109,16 +108,16 @@ namespace SELMELIN.Data
             {
                 using (var execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    int tempMCID = obj.scorecard_id;
+                    int scorecardId = obj.scorecard_id;
                     execute.Delete<Scorecard>(obj);
                     // The header is deleted before its children, and the children are then looked
                     // up by the saved id.
-                    List<ScorecardKPI> kpisPatToDelete = GetScorecardKPIs(tempMCID);
+                    List<ScorecardKPI> kpisPatToDelete = GetScorecardKPIs(scorecardId);
                     foreach (ScorecardKPI item in kpisPatToDelete)
                     {
                         DeleteScorecardKPI(item);
                     }
-                    List<ScorecardKPICategory> catList = GetScorecardKPICategories(tempMCID, -1, "");
+                    List<ScorecardKPICategory> catList = GetScorecardKPICategories(scorecardId, -1, "");
                     foreach (var category in catList)
                     {
                         int category_id = category.category_id;
@@ -132,7 +131,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    List<ScorecardPeriod> getPeriods = GetScorecardPeriods(tempMCID);
+                    List<ScorecardPeriod> getPeriods = GetScorecardPeriods(scorecardId);
                     foreach (var period in getPeriods)
                     {
                         execute.Delete<ScorecardPeriod>(period);

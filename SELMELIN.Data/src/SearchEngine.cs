@@ -144,20 +144,20 @@ namespace SELMELIN.Data
         }
 
         //adds where clause to linq queries where each clause is a filter
-        private string WhereBuilder(List<FilterNode> SourceString, FieldInfo[] fields)
+        private string WhereBuilder(List<FilterNode> filters, FieldInfo[] fields)
         {
-            return WhereBuilder(SourceString, fields, new List<object>());
+            return WhereBuilder(filters, fields, new List<object>());
         }
 
         //adds where clause to linq queries where each clause is a filter; filter values are collected as query parameters
-        private string WhereBuilder(List<FilterNode> SourceString, FieldInfo[] fields, List<object> values)
+        private string WhereBuilder(List<FilterNode> filters, FieldInfo[] fields, List<object> values)
         {
             try
             {
                 int intValue;
                 DateTime dateValue;
                 string CustWhere = "";
-                foreach (FilterNode filter in SourceString)
+                foreach (FilterNode filter in filters)
                 {
                     FieldInfo CurField = fields.Where(x => x.Name == "<" + filter.key + ">k__BackingField").FirstOrDefault();
                     if (CurField != null)
@@ -200,31 +200,31 @@ namespace SELMELIN.Data
                                 if (CurField.FieldType.Name == "Int32")
                                 {
                                     CustWhere += filter.key + " = @" + values.Count + " ";
-                                    values.Add(int.TryParse(filter.value, out intValue) ? (object)intValue : filter.value);
+                                    values.Add(int.TryParse(filter.value, out intValue) ? intValue : filter.value);
                                 }
                                 break;
                             case "equal/greater":
                                 if (CurField.FieldType.Name == "DateTime")
                                 {
                                     CustWhere += filter.key + " >= @" + values.Count;
-                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? (object)dateValue : filter.value);
+                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? dateValue : filter.value);
                                 }
                                 if (CurField.FieldType.Name == "Int32")
                                 {
                                     CustWhere += filter.key + " >= @" + values.Count + " ";
-                                    values.Add(int.TryParse(filter.value, out intValue) ? (object)intValue : filter.value);
+                                    values.Add(int.TryParse(filter.value, out intValue) ? intValue : filter.value);
                                 }
                                 break;
                             case "equal/smaller":
                                 if (CurField.FieldType.Name == "DateTime")
                                 {
                                     CustWhere += filter.key + " <= @" + values.Count;
-                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? (object)dateValue : filter.value);
+                                    values.Add(DateTime.TryParse(filter.value, out dateValue) ? dateValue : filter.value);
                                 }
                                 if (CurField.FieldType.Name == "Int32")
                                 {
                                     CustWhere += filter.key + " <= @" + values.Count + " ";
-                                    values.Add(int.TryParse(filter.value, out intValue) ? (object)intValue : filter.value);
+                                    values.Add(int.TryParse(filter.value, out intValue) ? intValue : filter.value);
                                 }
                                 break;
                             default:

@@ -25,12 +25,12 @@ namespace SELMELIN.Data
         {
             try
             {
-                string ddd = "";
+                string cutoffDate = "";
                 // DateTime.Now is server local time, so the cutoff day follows the server's time
                 // zone.
                 var currentDate = DateTime.Now.Date;
                 var past = currentDate.AddDays(-2);
-                ddd = past.ToString("yyyy-MM-dd");
+                cutoffDate = past.ToString("yyyy-MM-dd");
                 PagingExtender ext = new PagingExtender()
                 {
                     pageIndex = 0,
@@ -43,7 +43,7 @@ namespace SELMELIN.Data
                         {
                             key = "create_date",
                             mark = "<=",
-                            value = ddd
+                            value = cutoffDate
                         }
                     },
                     sort = new List<SortNode>()
@@ -260,7 +260,7 @@ namespace SELMELIN.Data
                 foreach(Scorecard card in scorecards)
                 {
                     //start
-                    if (card.target_type == 1)
+                    if (card.target_type == (int)ScorecardType.Person)
                     {
                         // For target_type 1 an empty or whitespace role list means the card
                         // applies to everyone in the company.
@@ -274,11 +274,11 @@ namespace SELMELIN.Data
                             // throws on anything left over after "r_" is removed, such as a space
                             // after a comma, and the whole call then falls into the catch.
                             string[] roles = card.target.Split(',');
-                            foreach (string roll in roles)
+                            foreach (string role in roles)
                             {
-                                if (roll.Contains("r_"))
+                                if (role.Contains("r_"))
                                 {
-                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                    int r_id = int.Parse(role.Replace("r_", ""));
                                     // This is one lookup per role token per card, so the number of
                                     // queries grows with the number of cards times the number of
                                     // roles.
@@ -292,7 +292,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    else if(card.target_type == 2)
+                    else if(card.target_type == (int)ScorecardType.Store)
                     {
                         // For target_type 2 with no stores given, role matching decides. With no
                         // roles as well, the card applies to everyone.
@@ -304,11 +304,11 @@ namespace SELMELIN.Data
                             if (!string.IsNullOrEmpty(card.target))
                             {
                                 string[] roles = card.target.Split(',');
-                                foreach (string roll in roles)
+                                foreach (string role in roles)
                                 {
-                                    if (roll.Contains("r_"))
+                                    if (role.Contains("r_"))
                                     {
-                                        int r_id = int.Parse(roll.Replace("r_", ""));
+                                        int r_id = int.Parse(role.Replace("r_", ""));
                                         List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                         if (people_IDs.Contains(person_id))
                                         {
@@ -346,11 +346,11 @@ namespace SELMELIN.Data
                                         if (!string.IsNullOrEmpty(card.target))
                                         {
                                             string[] roles = card.target.Split(',');
-                                            foreach (string roll in roles)
+                                            foreach (string role in roles)
                                             {
-                                                if (roll.Contains("r_"))
+                                                if (role.Contains("r_"))
                                                 {
-                                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                                    int r_id = int.Parse(role.Replace("r_", ""));
                                                     List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                                     if (people_IDs.Contains(person_id))
                                                     {
@@ -380,11 +380,11 @@ namespace SELMELIN.Data
                                         if (!string.IsNullOrEmpty(card.target))
                                         {
                                             string[] roles = card.target.Split(',');
-                                            foreach (string roll in roles)
+                                            foreach (string role in roles)
                                             {
-                                                if (roll.Contains("r_"))
+                                                if (role.Contains("r_"))
                                                 {
-                                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                                    int r_id = int.Parse(role.Replace("r_", ""));
                                                     List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                                     if (people_IDs.Contains(person_id))
                                                     {
@@ -404,7 +404,7 @@ namespace SELMELIN.Data
                             }
                         }
                     }
-                    else if(card.target_type == 3)
+                    else if(card.target_type == (int)ScorecardType.Group)
                     {
                         // target_type 3 reads only "g_" tokens from target_stores. "s_" tokens are
                         // ignored for this type.
@@ -413,11 +413,11 @@ namespace SELMELIN.Data
                             if (!string.IsNullOrEmpty(card.target))
                             {
                                 string[] roles = card.target.Split(',');
-                                foreach (string roll in roles)
+                                foreach (string role in roles)
                                 {
-                                    if (roll.Contains("r_"))
+                                    if (role.Contains("r_"))
                                     {
-                                        int r_id = int.Parse(roll.Replace("r_", ""));
+                                        int r_id = int.Parse(role.Replace("r_", ""));
                                         List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                         if (people_IDs.Contains(person_id))
                                         {
@@ -446,11 +446,11 @@ namespace SELMELIN.Data
                                         if (!string.IsNullOrEmpty(card.target))
                                         {
                                             string[] roles = card.target.Split(',');
-                                            foreach (string roll in roles)
+                                            foreach (string role in roles)
                                             {
-                                                if (roll.Contains("r_"))
+                                                if (role.Contains("r_"))
                                                 {
-                                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                                    int r_id = int.Parse(role.Replace("r_", ""));
                                                     List<int> people_IDs = cMana.GetPersonsByRole(company_id, r_id);
                                                     if (people_IDs.Contains(person_id))
                                                     {
@@ -557,7 +557,7 @@ namespace SELMELIN.Data
             foreach(Scorecard card in scorecards)
             {
                 //start
-                if (card.target_type == 1)
+                if (card.target_type == (int)ScorecardType.Person)
                 {
                     if (string.IsNullOrWhiteSpace(card.target))
                     {
@@ -566,11 +566,11 @@ namespace SELMELIN.Data
                     else
                     {
                         string[] roles = card.target.Split(',');
-                        foreach (string roll in roles)
+                        foreach (string role in roles)
                         {
-                            if (roll.Contains("r_"))
+                            if (role.Contains("r_"))
                             {
-                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                int r_id = int.Parse(role.Replace("r_", ""));
                                 // Role membership is checked within the given store only. A person
                                 // who holds the role at another store does not match.
                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id,r_id);
@@ -583,18 +583,18 @@ namespace SELMELIN.Data
                         }
                     }
                 }
-                else if(card.target_type == 2)
+                else if(card.target_type == (int)ScorecardType.Store)
                 {
                     if (string.IsNullOrWhiteSpace(card.target_stores))
                     {
                         if (!string.IsNullOrEmpty(card.target))
                         {
                             string[] roles = card.target.Split(',');
-                            foreach (string roll in roles)
+                            foreach (string role in roles)
                             {
-                                if (roll.Contains("r_"))
+                                if (role.Contains("r_"))
                                 {
-                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                    int r_id = int.Parse(role.Replace("r_", ""));
                                     List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                     if (people_IDs.Contains(person_id))
                                     {
@@ -626,11 +626,11 @@ namespace SELMELIN.Data
                                     if (!string.IsNullOrEmpty(card.target))
                                     {
                                         string[] roles = card.target.Split(',');
-                                        foreach (string roll in roles)
+                                        foreach (string role in roles)
                                         {
-                                            if (roll.Contains("r_"))
+                                            if (role.Contains("r_"))
                                             {
-                                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                                int r_id = int.Parse(role.Replace("r_", ""));
                                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                                 if (people_IDs.Contains(person_id))
                                                 {
@@ -656,11 +656,11 @@ namespace SELMELIN.Data
                                     if (!string.IsNullOrEmpty(card.target))
                                     {
                                         string[] roles = card.target.Split(',');
-                                        foreach (string roll in roles)
+                                        foreach (string role in roles)
                                         {
-                                            if (roll.Contains("r_"))
+                                            if (role.Contains("r_"))
                                             {
-                                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                                int r_id = int.Parse(role.Replace("r_", ""));
                                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                                 if (people_IDs.Contains(person_id))
                                                 {
@@ -680,18 +680,18 @@ namespace SELMELIN.Data
                         }
                     }
                 }
-                else if(card.target_type == 3)
+                else if(card.target_type == (int)ScorecardType.Group)
                 {
                     if (string.IsNullOrWhiteSpace(card.target_stores))
                     {
                         if (!string.IsNullOrEmpty(card.target))
                         {
                             string[] roles = card.target.Split(',');
-                            foreach (string roll in roles)
+                            foreach (string role in roles)
                             {
-                                if (roll.Contains("r_"))
+                                if (role.Contains("r_"))
                                 {
-                                    int r_id = int.Parse(roll.Replace("r_", ""));
+                                    int r_id = int.Parse(role.Replace("r_", ""));
                                     List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id,r_id);
                                     if (people_IDs.Contains(person_id))
                                     {
@@ -720,11 +720,11 @@ namespace SELMELIN.Data
                                     if (!string.IsNullOrEmpty(card.target))
                                     {
                                         string[] roles = card.target.Split(',');
-                                        foreach (string roll in roles)
+                                        foreach (string role in roles)
                                         {
-                                            if (roll.Contains("r_"))
+                                            if (role.Contains("r_"))
                                             {
-                                                int r_id = int.Parse(roll.Replace("r_", ""));
+                                                int r_id = int.Parse(role.Replace("r_", ""));
                                                 List<int> people_IDs = cMana.GetPersonsByRoleInStore(company_id, store_id, r_id);
                                                 if (people_IDs.Contains(person_id))
                                                 {
@@ -759,12 +759,12 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute e = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    dynamic xx = null;
+                    dynamic saved = null;
                     // UpSert is given the person and company so it can record who made the change.
                     // A result that is not a ScorecardKPICategoryMessage is treated as a failure
                     // and gives null.
-                    xx = SelmelinBaseEntity.UpSert<ScorecardKPICategoryMessage>(e, person_id, company_id, message, null);
-                    ScorecardKPICategoryMessage result = xx as ScorecardKPICategoryMessage;
+                    saved = SelmelinBaseEntity.UpSert<ScorecardKPICategoryMessage>(e, person_id, company_id, message, null);
+                    ScorecardKPICategoryMessage result = saved as ScorecardKPICategoryMessage;
                     if (result == null)
                         return null;
                     // The generated id is copied back onto the caller's object, so after an insert
@@ -848,9 +848,7 @@ namespace SELMELIN.Data
                         obj.create_date = DateTime.Now;
                         obj.create_user = personID;
                     }
-                    // The cast throws if UpSert returns another type. That exception is caught and
-                    // the method returns null.
-                    return (ScoreScoreCardRolePeriod)e.UpSert<ScoreScoreCardRolePeriod>(obj);
+                    return e.UpSert<ScoreScoreCardRolePeriod>(obj);
                 }
             }
             catch (Exception ex)

@@ -155,25 +155,25 @@ namespace SELMELIN.Data
 
                 // The joins drop offers whose company or person row is missing, so such an offer
                 // shows as not submitted.
-                var xxx = (from q in db.quote_offer
+                var existingOffer = (from q in db.quote_offer
                            join cmp in db.company on q.company_id equals cmp.company_id
                            join prs in db.person on q.person_id equals prs.person_id
                            where q.company_id == companyid && q.quote_id == quoteid
                            select q).FirstOrDefault();
 
                 QuoteOffer quoteOffer = new QuoteOffer();
-                if (xxx != null)
+                if (existingOffer != null)
                 {
-                    quoteOffer.comments = xxx.comments;
-                    quoteOffer.deliverycost = languagefunctions.renderDecimal(xxx.deliverycost, decimalSeparator);
-                    quoteOffer.Deliverydate = languagefunctions.formatDate(xxx.deliverydate, srvDateFormat);
-                    quoteOffer.expiredate = languagefunctions.formatDate(xxx.expire_date, srvDateFormat);
-                    quoteOffer.status = xxx.status;
-                    quoteOffer.offer_id = xxx.offer_id.ToString();
-                    quoteOffer.company_id = xxx.company_id.ToString();
+                    quoteOffer.comments = existingOffer.comments;
+                    quoteOffer.deliverycost = languagefunctions.renderDecimal(existingOffer.deliverycost, decimalSeparator);
+                    quoteOffer.Deliverydate = languagefunctions.formatDate(existingOffer.deliverydate, srvDateFormat);
+                    quoteOffer.expiredate = languagefunctions.formatDate(existingOffer.expire_date, srvDateFormat);
+                    quoteOffer.status = existingOffer.status;
+                    quoteOffer.offer_id = existingOffer.offer_id.ToString();
+                    quoteOffer.company_id = existingOffer.company_id.ToString();
                     // Ranking is checked only for an existing offer. A blank offer always reports
                     // 0.
-                    quoteOffer.isInTopRanking = offerIsInTopOffers(xxx.offer_id, (int)OfferInTopRankingArea.MyRunningRequests);
+                    quoteOffer.isInTopRanking = offerIsInTopOffers(existingOffer.offer_id, (int)OfferInTopRankingArea.MyRunningRequests);
                 }
                 else
                 {
@@ -218,7 +218,7 @@ namespace SELMELIN.Data
                     offerItems = db.quote_offer_item.Where(oi => oi.offer_id == offer.offer_id).ToList();
 
                 // Best prices come from submitted offers only (status above 1), as in the rankings.
-                List<int> submittedOfferIds = db.quote_offer.Where(o => o.quote_id == quoteid && o.status > 1).Select(o => o.offer_id).ToList();
+                List<int> submittedOfferIds = db.quote_offer.Where(o => o.quote_id == quoteid && o.status > (int)eOfferStatus.Saved).Select(o => o.offer_id).ToList();
                 List<quote_offer_item> submittedItems = db.quote_offer_item.Where(oi => submittedOfferIds.Contains(oi.offer_id)).ToList();
 
                 List<RunningRequestItem> runningRequestItems = new List<RunningRequestItem>();
@@ -476,7 +476,7 @@ namespace SELMELIN.Data
                                                 (newOfferItem.offer_id != newOfferMain.offer_id) |
                                                 (newOfferItem.expire_date != temp_expireDate))
                                             {
-                                                insertOfferUpdateActionToHistory(newOfferItem, (int)loginUser.person_id, (int)(eActionType.Updated));
+                                                insertOfferUpdateActionToHistory(newOfferItem, loginUser.person_id, (int)(eActionType.Updated));
                                             }
                                         }
 
@@ -512,7 +512,7 @@ namespace SELMELIN.Data
                                 // submission.
                                 if (offerStatus == (int)eOfferStatus.Submitted) // submitted offer. is removing it so track it as DELETED
                                 {
-                                    insertOfferUpdateActionToHistory(newOfferItem, (int)loginUser.person_id, (int)(eActionType.Deleted));
+                                    insertOfferUpdateActionToHistory(newOfferItem, loginUser.person_id, (int)(eActionType.Deleted));
                                 }
                                 db.quote_offer_item.Remove(newOfferItem);
                             }
@@ -560,7 +560,7 @@ namespace SELMELIN.Data
                     tmpOfferItemAdded.offer_item_id = itemsMain[i].offer_item_id;
                     tmpOfferItemAdded.quote_item_id = itemsMain[i].request_item_id;
                     tmpOfferItemAdded.isInTopRanking = offerItemIsInTopOffers(itemsMain[i].offer_id,
-                            (int)itemsMain[i].request_item_id,
+                            itemsMain[i].request_item_id,
                             (int)OfferInTopRankingArea.MyRunningRequests);
 
                     retOfferItem.Add(tmpOfferItemAdded);
@@ -602,7 +602,7 @@ namespace SELMELIN.Data
                         #region ON QUOTE OFFER
                         // The request's notification settings row must exist, or this line throws
                         // after the offer is already saved.
-                        if ((int)qRequestNotifSettings.onoffer == 1)
+                        if (qRequestNotifSettings.onoffer == 1)
                         {
                             int tmpoffid = Int32.Parse(retOfferMain.offer_id);
                             int quotid = (from o in db.quote_offer
@@ -640,7 +640,7 @@ namespace SELMELIN.Data
                     {
                         #region ON QUOTE OFFER CHANGE
                         // The change notice is gated by onchangeoffer, separately from onoffer.
-                        if ((int)qRequestNotifSettings.onchangeoffer == 1)
+                        if (qRequestNotifSettings.onchangeoffer == 1)
                         {
                             int tmpoffid = Int32.Parse(retOfferMain.offer_id);
                             int quotid = (from o in db.quote_offer

@@ -198,21 +198,21 @@ namespace SELMELIN.Data
                 fn.key = "company_id";
                 Paging.filter.Add(fn);
 
-                IQueryable<expense_roles> rroles = db.expense_roles;
+                IQueryable<expense_roles> roles = db.expense_roles;
 
                 if (searchterm != null && searchterm != "")
                 {
                     if (searchterm[0] == '*') // anywhere in phrase
                     {
                         searchterm = searchterm.Substring(1, searchterm.Length - 1);
-                        rroles = (from p in db.expense_roles where p.company_id == LoginUser.company 
+                        roles = (from p in db.expense_roles where p.company_id == LoginUser.company 
                         && (p.code.ToLower().Contains(searchterm.ToLower()) 
                         || p.description.ToLower().Contains(searchterm.ToLower())) select p);
 
                     }
                     else // only beginning of term
                     {
-                        rroles = (from p in db.expense_roles where p.company_id == LoginUser.company && (
+                        roles = (from p in db.expense_roles where p.company_id == LoginUser.company && (
                         p.code.ToLower().StartsWith(searchterm.ToLower()) 
                         || p.description.ToLower().StartsWith(searchterm.ToLower()))
                         select p);
@@ -220,8 +220,7 @@ namespace SELMELIN.Data
                 }
 
                 // Returns Search's result unchanged, unlike the item groups, which remap rows.
-                dynamic Data = Search(Paging, rroles, "code");
-                return Data;
+                return Search(Paging, roles, "code");
 
             }
             catch (Exception ex)
@@ -245,13 +244,13 @@ namespace SELMELIN.Data
                 fn.key = "company_id";
                 Paging.filter.Add(fn);
 
-                IQueryable<expense_category> ccats = db.expense_category;
+                IQueryable<expense_category> categories = db.expense_category;
                 if (searchterm != null && searchterm != "")
                 {
                     if (searchterm[0] == '*') // anywhere in phrase
                     {
                         searchterm = searchterm.Substring(1, searchterm.Length - 1);
-                        ccats = (from p in db.expense_category where p.company_id == LoginUser.company && 
+                        categories = (from p in db.expense_category where p.company_id == LoginUser.company && 
                         (p.code.ToLower().Contains(searchterm.ToLower()) 
                         || p.description.ToLower().Contains(searchterm.ToLower())) 
                         select p);
@@ -259,15 +258,14 @@ namespace SELMELIN.Data
                     }
                     else // only beginning of term
                     {
-                        ccats = (from p in db.expense_category where p.company_id == LoginUser.company &&  
+                        categories = (from p in db.expense_category where p.company_id == LoginUser.company &&  
                         (p.code.ToLower().StartsWith(searchterm.ToLower()) 
                         || p.description.ToLower().StartsWith(searchterm.ToLower())) 
                         select p);
                     }
 
                 }
-                dynamic Data = Search(Paging, ccats, "code");
-                return Data;
+                return Search(Paging, categories, "code");
 
             }
             catch (Exception ex)
@@ -387,17 +385,17 @@ namespace SELMELIN.Data
                     }
                 }
 
-                SearchInfo a = new SearchInfo();
-                a.search_term = search_term;
-                a.search_categories = search_categories;
-                a.search_date = DateTime.Now;
-                a.device_info = request_UserAgent;
-                a.ip = request_UserHostAddress;
-                a.person_id = person_id;
+                SearchInfo searchInfo = new SearchInfo();
+                searchInfo.search_term = search_term;
+                searchInfo.search_categories = search_categories;
+                searchInfo.search_date = DateTime.Now;
+                searchInfo.device_info = request_UserAgent;
+                searchInfo.ip = request_UserHostAddress;
+                searchInfo.person_id = person_id;
 
                 // Logged only after both queries succeed; a failed search reaches the catch and is
                 // not recorded.
-                LogSearch(a);
+                LogSearch(searchInfo);
 
                 return new { pages = pages, resultCount = resultCount, SearchResults = Results };
             }
