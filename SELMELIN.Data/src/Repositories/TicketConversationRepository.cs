@@ -128,7 +128,7 @@ namespace SELMELIN.Data.Repositories
                 return "/Images/empty_avatar_icon.jpg";
             }
 
-            return "data:image/png;base64," + Convert.ToBase64String((byte[])imageBytes);
+            return "data:image/png;base64," + Convert.ToBase64String(imageBytes);
         }
 
 

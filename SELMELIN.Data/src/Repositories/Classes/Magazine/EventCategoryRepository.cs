@@ -612,7 +612,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
         public void Update_Scheduled_Category_Status(EventCategory item, int status)
         {
-            item.status = (int)status;
+            item.status = status;
             this.Update(item);
         }
     }

@@ -598,7 +598,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                     // The points for one line are the price-list reward_value times the quantity.
                     // For example, 5 * 3 = 15. Items with no active price list for today add
                     // nothing.
-                    TotalRewardPoint = TotalRewardPoint + ((decimal)(rewarddetail.reward_value * data.quantity));
+                    TotalRewardPoint = TotalRewardPoint + (rewarddetail.reward_value * data.quantity);
                 }
 
 
@@ -629,7 +629,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                 {
                     // The summed reward_value is read as a string and parsed as an Int32 before it
                     // becomes a decimal. No header, or no sum, leaves 0.
-                    TotalRewardPoint = (decimal)Convert.ToInt32
+                    TotalRewardPoint = Convert.ToInt32
                         (
                         totalrewardvalue);
                 }

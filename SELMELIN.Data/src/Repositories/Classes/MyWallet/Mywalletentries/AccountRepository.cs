@@ -84,7 +84,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 data.is_deleted = false;
 
                 var insertData = new MyWallateAccount(data);
-                returnData = (MyWallateAccount)Insert(insertData);
+                returnData = Insert(insertData);
             }
             else
             {
@@ -92,7 +92,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 data.last_user = personID;
 
                 var updateData = new MyWallateAccount(data);
-                returnData = (MyWallateAccount)Update(updateData);
+                returnData = Update(updateData);
             }
             var updatedData = new MyWallateAccount_Detail(returnData);
             return updatedData;

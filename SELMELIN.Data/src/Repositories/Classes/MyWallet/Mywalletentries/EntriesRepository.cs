@@ -91,7 +91,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 data.is_deleted = false;
 
                 var insertData = new Entries(data);
-                returnData = (Entries)Insert(insertData);
+                returnData = Insert(insertData);
             }
             else
             {
@@ -99,7 +99,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 data.last_user = personID;
 
                 var updateData = new Entries(data);
-                returnData = (Entries)Update(updateData);
+                returnData = Update(updateData);
             }
             var updatedData = new Entries_Detail(returnData);
             return updatedData;

@@ -91,7 +91,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                 data.is_deleted = false;
 
                 var insertData = new RewardTransactionDetail_Temp(data);
-                returnData = (RewardTransactionDetail_Temp)Insert(insertData);
+                returnData = Insert(insertData);
             }
             else
             {
@@ -99,7 +99,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                 data.last_user = personID;
 
                 var updateData = new RewardTransactionDetail_Temp(data);
-                returnData = (RewardTransactionDetail_Temp)Update(updateData);
+                returnData = Update(updateData);
             }
             var updatedData = new RewardTransactionDetail_TempDetail(returnData);
             return updatedData;
