@@ -112,11 +112,11 @@ namespace SELMELIN.Data.Services.CAT
             }
             else
             {
-                totalrecords = assignEntitiesRepo.GetTotalCount((string)null, pagingParams);
-                result = assignEntitiesRepo.GetData((string)null, pagingParams).ToList();
+                totalrecords = assignEntitiesRepo.GetTotalCount(null, pagingParams);
+                result = assignEntitiesRepo.GetData(null, pagingParams).ToList();
             }
 
-            int totalpages = (int)(totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
+            int totalpages = (totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
 
             return new { TotalPages = totalpages, TotalRecords = totalrecords, Records = result };
         }

@@ -127,11 +127,11 @@ namespace SELMELIN.Data.Services.CAT
             }
             else
             {
-                totalrecords = catGroupRepo.GetTotalCount((string)null, pagingParams);
-                result = catGroupRepo.GetData((string)null, pagingParams).ToList();
+                totalrecords = catGroupRepo.GetTotalCount(null, pagingParams);
+                result = catGroupRepo.GetData(null, pagingParams).ToList();
             }
 
-            int totalpages = (int)(totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
+            int totalpages = (totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
 
             return new { TotalPages = totalpages, TotalRecords = totalrecords, Records = result };
         }

@@ -115,14 +115,14 @@ namespace SELMELIN.Data.Services.CAT
                 currentCondition.current_level = nextAction.cat_setting_level_id;
                 // The reference maximum overrides the question's own total_point when
                 // is_reference_max_points is set.
-                currentCondition.current_answer_points = catSettingDetails.is_reference_max_points ? (decimal)catSettingDetails.reference_max_points : nextAction.total_point;
-                currentCondition.current_answer_score = (catSettingDetails.is_reference_max_points ? (decimal)catSettingDetails.reference_max_points : nextAction.total_point) * nextAction.weight;
+                currentCondition.current_answer_points = catSettingDetails.is_reference_max_points ? catSettingDetails.reference_max_points : nextAction.total_point;
+                currentCondition.current_answer_score = (catSettingDetails.is_reference_max_points ? catSettingDetails.reference_max_points : nextAction.total_point) * nextAction.weight;
                 currentCondition.number_of_correct_answers += 1;
                 currentCondition.number_of_questions_answered += 1;
                 currentCondition.is_entire_library = levelDetail.is_entire_library;
                 currentCondition.cat_question_add_library_id = nextAction.cat_question_add_library_id;
                 //ADD HIGHEST POSSIBLE SCORE ON THE MY ABILITY SCENARIO
-                maxscore = maxscore + ((catSettingDetails.is_reference_max_points ? (decimal)catSettingDetails.reference_max_points : nextAction.total_point) * nextAction.weight);
+                maxscore = maxscore + ((catSettingDetails.is_reference_max_points ? catSettingDetails.reference_max_points : nextAction.total_point) * nextAction.weight);
                 //NEXT ITEMS PART
                 for (int i = 1; i < maxquestions; i++)
                 {
@@ -133,7 +133,7 @@ namespace SELMELIN.Data.Services.CAT
                     }
                     questions.Add(nextAction);
                     currentCondition.current_level = nextAction.cat_setting_level_id;
-                    currentCondition.current_answer_points = catSettingDetails.is_reference_max_points ? (decimal)catSettingDetails.reference_max_points : nextAction.total_point;
+                    currentCondition.current_answer_points = catSettingDetails.is_reference_max_points ? catSettingDetails.reference_max_points : nextAction.total_point;
                     currentCondition.current_answer_score = currentCondition.current_answer_points * nextAction.weight;
                     currentCondition.number_of_correct_answers += 1;
                     currentCondition.number_of_questions_answered += 1;

@@ -70,7 +70,7 @@ namespace SELMELIN.Data.Services.CAT
                 // Single quotes are doubled so a title containing an apostrophe stays inside the
                 // string literal of the raw where clause; a null title matches only an empty
                 // title.
-                return catResultSlabRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", (PagingParams<string>)null).ToList();
+                return catResultSlabRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {

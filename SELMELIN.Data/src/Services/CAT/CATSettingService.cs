@@ -137,7 +137,7 @@ namespace SELMELIN.Data.Services.CAT
             {
                 // Single quotes are doubled so the title stays inside its SQL string literal; a
                 // null title is searched as an empty one.
-                return catSettingRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and Is_Deleted = false ", (PagingParams<string>)null).ToList();
+                return catSettingRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and Is_Deleted = false ", null).ToList();
 
             }
             catch (Exception ex)
