@@ -75,7 +75,7 @@ namespace SELMELIN.Data.Services.MyWallet
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", (PagingParams<string>)null).ToList();
+                return rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -126,8 +126,8 @@ namespace SELMELIN.Data.Services.MyWallet
             }
             else
             {
-                count = this.rewardtypeRepo.GetTotalCount((string)null, pagingParams);
-                data = this.rewardtypeRepo.GetData((string)null, pagingParams).ToList();
+                count = this.rewardtypeRepo.GetTotalCount(null, pagingParams);
+                data = this.rewardtypeRepo.GetData(null, pagingParams).ToList();
 
             }
             return new

@@ -148,7 +148,7 @@ namespace SELMELIN.Data.Services.MyWallet
             else
             {
                 recordCount = eventtriggerRepo.GetTotalCount((string)null, pagingParams);
-                responseData = ((IEnumerable<EventTriggers>)eventtriggerRepo.GetData((string)null, pagingParams)).ToList();
+                responseData = eventtriggerRepo.GetData((string)null, pagingParams).ToList();
             }
 
             // Page count is the ceiling of recordCount / pageSize. For example, 45 records at page

@@ -81,7 +81,7 @@ namespace SELMELIN.Data.Services.MyWallet
             try
             {
 
-                return this.rewardtypeRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", (PagingParams<string>)null).ToList();
+                return this.rewardtypeRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList();
 
             }
             catch (System.Exception e)

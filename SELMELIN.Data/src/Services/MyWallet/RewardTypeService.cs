@@ -222,9 +222,9 @@ namespace SELMELIN.Data.Services.MyWallet
                     MemoryStream ms = new MemoryStream();
                     // This copies the whole byte array and rewinds to 0 so the consumer reads from
                     // the start. A null file_data throws and the method returns null.
-                    ms.Write((byte[])(data.file_data), 0, data.file_data.Length);
+                    ms.Write(data.file_data, 0, data.file_data.Length);
                     ms.Position = 0;
-                    return (Stream)ms;
+                    return ms;
                 }
                 else
                 {
@@ -430,11 +430,11 @@ namespace SELMELIN.Data.Services.MyWallet
                         int poiId = marketplaceOrderRepo.GetDefaultPOIId(personID);
 
                         rewardDetail.rule_id = 0;
-                        rewardDetail.reward_type_id = (int)data.Reward_type_id;
+                        rewardDetail.reward_type_id = data.Reward_type_id;
                         // The detail keeps the decimal value, but the balance below casts to int.
                         // For example, a share reward of 2.5 is recorded as 2.5 in the detail and
                         // adds 2 to the balance.
-                        rewardDetail.reward_value = (decimal)data.reward_for_shearing;
+                        rewardDetail.reward_value = data.reward_for_shearing;
                         rewardDetail.transaction_status_id = Convert.ToInt16(POCOs.Enums.TransactionStatus.Completed);
                         rewardDetail.approval_status_id = Convert.ToInt32(POCOs.Enums.ApprovalStatus.Approved);
                         rewardDetail.module_transaction_id = Convert.ToInt32(POCOs.Enums.TransactionTypeModules.MagazineModule);
@@ -468,9 +468,9 @@ namespace SELMELIN.Data.Services.MyWallet
                         // reward_type_id are read from it.
                         walbalance.year = 1;
                         walbalance.month = 2;
-                        walbalance.balance_value = (int)data.reward_for_shearing;
-                        walbalance.reward_type_id = (int)data.Reward_type_id;
-                        walbalance.gained_value = (int)data.reward_for_shearing;
+                        walbalance.balance_value = data.reward_for_shearing;
+                        walbalance.reward_type_id = data.Reward_type_id;
+                        walbalance.gained_value = data.reward_for_shearing;
 
 
                         // 2. insert/update transaction detail
@@ -479,7 +479,7 @@ namespace SELMELIN.Data.Services.MyWallet
                         // needs transDetail.id. Its result is ignored and the method returns true
                         // once the call completes. Earlier inserts are not undone if this step
                         // throws.
-                        var result = rewardTransactionDetailRepo.UpdateBalance(transDetail.id, walbalance.balance_value, personID, (int)walbalance.reward_type_id, rewardDetail.transaction_status_id, rewardDetail.approval_status_id,rewardDetail.mywallet_reward_trans_header_id, 0, companyID, personID, poiId);
+                        var result = rewardTransactionDetailRepo.UpdateBalance(transDetail.id, walbalance.balance_value, personID, walbalance.reward_type_id, rewardDetail.transaction_status_id, rewardDetail.approval_status_id,rewardDetail.mywallet_reward_trans_header_id, 0, companyID, personID, poiId);
                         return true;
                     }
                     else

@@ -113,11 +113,11 @@ namespace SELMELIN.Data.Services.MyWallet
                 CATFilterAndWhere.FiltersAndWhere(ref dy, ref whereString, Paging);
 
                 data = smartcontrolruleconditionsRepo.GetData(dy, whereString, pagingParams: pagingParams);
-                total = ((SmartControlRuleConditionsRepository)smartcontrolruleconditionsRepo).GetTotalCount(dy, whereString, pagingParams: pagingParams);
+                total = smartcontrolruleconditionsRepo.GetTotalCount(dy, whereString, pagingParams: pagingParams);
             }
             else
             {
-                total = ((SmartControlRuleConditionsRepository)smartcontrolruleconditionsRepo).GetTotalCount(null, pagingParams);
+                total = smartcontrolruleconditionsRepo.GetTotalCount(null, pagingParams);
                 data = smartcontrolruleconditionsRepo.GetData(null, pagingParams).ToList();
             }
 

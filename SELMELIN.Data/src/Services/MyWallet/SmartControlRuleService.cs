@@ -147,11 +147,11 @@ namespace SELMELIN.Data.Services.MyWallet
                 CATFilterAndWhere.FiltersAndWhere(ref dy, ref whereString, Paging);
 
                 data = smartcontrolruleRepo.GetData(dy, whereString, pagingParams: pagingParams);
-                total = ((SmartControlRuleRepository)smartcontrolruleRepo).GetTotalCount(dy, whereString, pagingParams: pagingParams);
+                total = smartcontrolruleRepo.GetTotalCount(dy, whereString, pagingParams: pagingParams);
             }
             else
             {
-                total = ((SmartControlRuleRepository)smartcontrolruleRepo).GetTotalCount(null, pagingParams);
+                total = smartcontrolruleRepo.GetTotalCount(null, pagingParams);
                 data = smartcontrolruleRepo.GetData(null, pagingParams).ToList();
             }
 

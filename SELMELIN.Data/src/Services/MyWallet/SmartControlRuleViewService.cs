@@ -93,7 +93,7 @@ namespace SELMELIN.Data.Services.MyWallet
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                List<SmartControlerule> deductionType = rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", (BTInfra.Data.PagingParams<string>)null).ToList();
+                List<SmartControlerule> deductionType = rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
                 return deductionType;
             }
             catch (Exception ex)
@@ -149,8 +149,8 @@ namespace SELMELIN.Data.Services.MyWallet
             }
             else
             {                
-                TotalCount = rewardtypeRepo.GetTotalCount((string)null, pagingParams);
-                Resultdata = rewardtypeRepo.GetData((string)null, pagingParams).ToList();
+                TotalCount = rewardtypeRepo.GetTotalCount(null, pagingParams);
+                Resultdata = rewardtypeRepo.GetData(null, pagingParams).ToList();
             }
             int Count = (TotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
             return new { noofpages = Count, totalcount = TotalCount, data = Resultdata };            

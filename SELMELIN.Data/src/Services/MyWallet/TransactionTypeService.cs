@@ -99,8 +99,8 @@ namespace SELMELIN.Data.Services.MyWallet
             }
             else
             {
-                TotalCount = transactionTypeRepo.GetTotalCount((string)null, pagingParams);
-                Resultdata = transactionTypeRepo.GetData((string)null, pagingParams).ToList();
+                TotalCount = transactionTypeRepo.GetTotalCount(null, pagingParams);
+                Resultdata = transactionTypeRepo.GetData(null, pagingParams).ToList();
             }
             int Count = (TotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
             return new { noofpages = Count, totalcount = TotalCount, data = Resultdata };

@@ -158,7 +158,7 @@ namespace SELMELIN.Data.Services.MyWallet
                         detail.rule_id = 0;
                         detail.reward_type_id = balanceDetail.reward_type_id;
                         // Reward is the per-item balance value times quantity, e.g. 5 × 3 = 15.
-                        detail.reward_value = (decimal)(balanceDetail.balance_value * item.quantity);
+                        detail.reward_value = balanceDetail.balance_value * item.quantity;
                         detail.transaction_status_id = Convert.ToInt16(TransactionStatus.Completed);
                         detail.approval_status_id = Convert.ToInt32(ApprovalStatus.Approved);
                         detail.module_transaction_id = Convert.ToInt32(TransactionTypeModules.MarketPlaceItem);

@@ -164,7 +164,7 @@ namespace SELMELIN.Data.Services.MyWallet.PriceList
             // rows gives 0 pages. A page size of "0" throws here, after the queries have already
             // run.
             int pageCount = (totalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
-            return new { PageCount = pageCount, TotalCount = totalCount, Results = (object)Results };
+            return new { PageCount = pageCount, TotalCount = totalCount, Results = Results };
 
 
         }

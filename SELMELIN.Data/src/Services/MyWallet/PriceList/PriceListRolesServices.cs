@@ -139,7 +139,7 @@ namespace SELMELIN.Data.Services.MyWallet.PriceList
             // Ceiling division, e.g. 41 rows at 10 per page gives 5 pages; a page size of 0 throws
             // after both queries.
             int pageCount = (totalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
-            return new { PageCount = pageCount, TotalCount = totalCount, Results = (object)Results };
+            return new { PageCount = pageCount, TotalCount = totalCount, Results = Results };
         }
 
 

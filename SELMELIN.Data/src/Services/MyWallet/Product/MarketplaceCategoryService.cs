@@ -89,7 +89,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             if (Paging.filter.Count > 0)
             {
                 FiltersAndWhere(ref obj, ref filter, Paging);
-                data = marketplaceCategoryRepo.GetData(obj, filter, pagingParams: pagingParams) as dynamic;
+                data = marketplaceCategoryRepo.GetData(obj, filter, pagingParams: pagingParams);
                 totalitems = marketplaceCategoryRepo.GetTotalCount(obj, filter, pagingParams: pagingParams);
             }
             else

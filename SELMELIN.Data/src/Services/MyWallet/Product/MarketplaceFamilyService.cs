@@ -91,7 +91,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             if (Paging.filter.Count > 0)
             {
                 FiltersAndWhere(ref obj, ref filter, Paging);
-                data = marketplaceFamilyRepo.GetData(obj, filter, pagingParams: pagingParams) as dynamic;
+                data = marketplaceFamilyRepo.GetData(obj, filter, pagingParams: pagingParams);
                 totalitems = marketplaceFamilyRepo.GetTotalCount(obj, filter, pagingParams: pagingParams);
             }
             else

@@ -91,7 +91,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             if (Paging.filter.Count > 0)
             {
                 FiltersAndWhere(ref obj, ref filter, Paging);
-                data = marketplaceGroupRepo.GetData(obj, filter, pagingParams: pagingParams) as dynamic;
+                data = marketplaceGroupRepo.GetData(obj, filter, pagingParams: pagingParams);
                 totalitems = marketplaceGroupRepo.GetTotalCount(obj, filter, pagingParams: pagingParams);
             }
             else
