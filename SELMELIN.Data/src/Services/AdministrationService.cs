@@ -669,7 +669,7 @@ namespace SELMELIN.Data.Services
             else
             {
                 totalCount = userStoresRepo.GetTotalCount(null, pagingParams);
-                filters = userStoresRepo.GetData(null, pagingParams).ToList() as dynamic;
+                filters = userStoresRepo.GetData(null, pagingParams).ToList();
             }
             return new
             {

@@ -248,7 +248,7 @@ namespace SELMELIN.Data.Services
 
             if (totalCount > 0)
             {
-                pageCount = (int)totalCount / pageSize;
+                pageCount = totalCount / pageSize;
                 int reminder = 0;
                 Math.DivRem(totalCount, pageSize, out reminder);
                 if (reminder > 0)

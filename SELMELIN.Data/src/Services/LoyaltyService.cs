@@ -195,7 +195,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)userAccRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = userAccRepo.GetTotalCount(null, pagingParams);
                 rsltData = userAccRepo.GetData(null, pagingParams);
             }
 
@@ -283,7 +283,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)historyRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = historyRepo.GetTotalCount(null, pagingParams);
                 rsltData= historyRepo.GetData(null, pagingParams);
             }
 
@@ -329,7 +329,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)rewardItemsViewRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = rewardItemsViewRepo.GetTotalCount(null, pagingParams);
                 rsltData = rewardItemsViewRepo.GetData(null, pagingParams);
             }
 
@@ -373,7 +373,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)transactionRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = transactionRepo.GetTotalCount(null, pagingParams);
                 rsltData = transactionRepo.GetData(null, pagingParams);
             }
 
@@ -453,7 +453,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)rewardRequestsViewRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = rewardRequestsViewRepo.GetTotalCount(null, pagingParams);
                 rsltData = rewardRequestsViewRepo.GetData(null, pagingParams);
             }
 
@@ -575,7 +575,7 @@ namespace SELMELIN.Data.Services
                 int totalRecCount;
                 // The record count becomes the page size so that the whole set comes back as one
                 // page.
-                totalRecCount = (int)userAccRepo.GetTotalCount(null, null);
+                totalRecCount = userAccRepo.GetTotalCount(null, null);
 
                 /// Get total result
                 var pagingParams = new PagingParams<string>
@@ -671,7 +671,7 @@ namespace SELMELIN.Data.Services
                 }
                 else
                 {
-                    totalRecCount = (int)historyRepo.GetTotalCount(null, null);
+                    totalRecCount = historyRepo.GetTotalCount(null, null);
                 }
 
                 /// Get total result
@@ -723,7 +723,7 @@ namespace SELMELIN.Data.Services
                 int totalRecCount;
                 // The total row count is used as the page size so the whole catalogue is exported
                 // in one page.
-                totalRecCount = (int)rewardItemsViewRepo.GetTotalCount(null, null);
+                totalRecCount = rewardItemsViewRepo.GetTotalCount(null, null);
 
                 /// Get total result
                 var pagingParams = new PagingParams<string>

@@ -469,7 +469,7 @@ namespace SELMELIN.Data.Services
                         for_every_amount = spifDTO.for_every_amount,
                         last_update = DateTime.Now,
                         last_user = personID,
-                        reward_amount = (decimal)spifDTO.reward_amount,
+                        reward_amount = spifDTO.reward_amount,
                         reward_system_id = spifDTO.reward_system_id,
                         spif_id = spifDTO.spif_id,
                         reward_type_comment = spifDTO.reward_type_comment,

@@ -166,7 +166,7 @@ namespace SELMELIN.Data.Services.Magazine
                 }
 
                 // The filter string is built from the two ints.
-                var existingParamRolesVisibility = ProductCustomFieldRoleVisibleRepo.GetData("id=" + id + " and company_id=" + companyID, (PagingParams<string>)null).ToList();
+                var existingParamRolesVisibility = ProductCustomFieldRoleVisibleRepo.GetData("id=" + id + " and company_id=" + companyID, null).ToList();
                 foreach (var x in existingParamRolesVisibility)
                 {
                     // Stored roles missing from the request are deleted. Matched roles are removed

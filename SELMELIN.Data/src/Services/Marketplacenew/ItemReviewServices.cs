@@ -118,7 +118,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
             {
                 // Soft-deleted rows are excluded. No paging is applied, so every matching review
                 // is loaded.
-                return itemreviewRepo.GetData(new { code = code }, "code = @code and is_deleted = false ", pagingParams: (BTInfra.Data.PagingParams<string>)null).ToList();
+                return itemreviewRepo.GetData(new { code = code }, "code = @code and is_deleted = false ", pagingParams: null).ToList();
             }
             catch (Exception ex)
             {
@@ -277,7 +277,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 // Reward type 15 is also passed to UpdateBalance, so both places must change
                 // together.
                 rewardTransactionData.reward_type_id = 15;
-                rewardTransactionData.reward_value = (decimal)marketplaceItemData.comment_reward_point;
+                rewardTransactionData.reward_value = marketplaceItemData.comment_reward_point;
                 rewardTransactionData.transaction_status_id = Convert.ToInt16(POCOs.Enums.TransactionStatus.completed);
                 rewardTransactionData.approval_status_id = Convert.ToInt32(POCOs.Enums.ApprovalStatus.Approved);
                 rewardTransactionData.module_transaction_id = Convert.ToInt32(POCOs.Enums.TransactionTypeModules.Reward);
@@ -289,7 +289,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
 
                 var walletBalanceDetailData = walletBalanceRepo.UpsertWalletBalanceRewardDetailByApi(rewardTransactionData, personID, companyID);
                 // updates the running balance
-                rewardTransactionDetailRepo.UpdateBalance(walletBalanceDetailData.id, (decimal)marketplaceItemData.comment_reward_point, personID, rewardTransactionData.reward_type_id, rewardTransactionData.transaction_status_id, rewardTransactionData.approval_status_id, rewardTransactionData.mywallet_reward_trans_header_id, 2, companyID, personID, rewardTransactionData.poi_id);
+                rewardTransactionDetailRepo.UpdateBalance(walletBalanceDetailData.id, marketplaceItemData.comment_reward_point, personID, rewardTransactionData.reward_type_id, rewardTransactionData.transaction_status_id, rewardTransactionData.approval_status_id, rewardTransactionData.mywallet_reward_trans_header_id, 2, companyID, personID, rewardTransactionData.poi_id);
 
                 // The review is saved only after the reward and balance steps succeed. Its result
                 // is what the caller receives.

@@ -98,7 +98,7 @@ namespace SELMELIN.Data.Services.MyTaskList
             {
                 var safeTitle = (title ?? string.Empty).Replace("'", "''");
                 var safeDescription = (description ?? string.Empty).Replace("'", "''");
-                return companytaskRepo.GetData("title = '" + safeTitle + "' and description = '" + safeDescription + "' and Is_Deleted = false ", (BTInfra.Data.PagingParams<string>)null).ToList();
+                return companytaskRepo.GetData("title = '" + safeTitle + "' and description = '" + safeDescription + "' and Is_Deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -131,8 +131,8 @@ namespace SELMELIN.Data.Services.MyTaskList
             }
             else
             {
-                totalRecords = companytaskRepo.GetTotalCount((string)null, pagingQuery);
-                data = companytaskRepo.GetData((string)null, pagingQuery).ToList();
+                totalRecords = companytaskRepo.GetTotalCount(null, pagingQuery);
+                data = companytaskRepo.GetData(null, pagingQuery).ToList();
             }
             return new
             {

@@ -85,8 +85,8 @@ namespace SELMELIN.Data.Services.MyTaskList
             }
             else
             {
-                totalRecords = LogingLogRepo.GetTotalCount((string)null, pagingQuery);
-                data = LogingLogRepo.GetData((string)null, pagingQuery).ToList();
+                totalRecords = LogingLogRepo.GetTotalCount(null, pagingQuery);
+                data = LogingLogRepo.GetData(null, pagingQuery).ToList();
             }
             return new
             {
