@@ -72,10 +72,7 @@ namespace SELMELIN.Data.Repositories
             {
                 var query = $"SELECT * FROM scn_kpi_scale_item WHERE company_id = {company_id} AND kpi_id = {kpi_id} AND is_deleted = false";
 
-                var kpi_scale_item_list = QueryContext(query).ToList();
-
-
-                return kpi_scale_item_list;
+                return QueryContext(query).ToList();
             }
             catch (Exception ex)
             {

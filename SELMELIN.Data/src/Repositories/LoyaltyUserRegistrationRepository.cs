@@ -63,8 +63,7 @@ namespace SELMELIN.Data.Repositories
             var query = $@"SELECT count(*)
 							FROM aspnet_users
 							WHERE lower(username) LIKE '%{defaultUserName.ToLower().Replace("'", "''")}%';";
-            var result= QueryContext<int>(query).FirstOrDefault();
-            return result;
+            return QueryContext<int>(query).FirstOrDefault();
         }
 
         public List<LoyaltyPersonRegistration> GetPendingRegistrationRecords(int limit=0)

@@ -68,9 +68,7 @@ namespace SELMELIN.Data.Repositories
             {
                 var query = $"SELECT * FROM scn_scorecard_data_ranking WHERE company_id = {company_id} AND scorecard_id = {scorecard_id} AND is_deleted = false ";
 
-                var scorecard_data_list = QueryContext(query).ToList();
-
-                return scorecard_data_list;
+                return QueryContext(query).ToList();
             }
             catch (Exception ex)
             {

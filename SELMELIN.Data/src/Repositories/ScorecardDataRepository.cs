@@ -72,9 +72,7 @@ namespace SELMELIN.Data.Repositories
             {
                 var query = $"SELECT * FROM scn_scorecard_data WHERE company_id = {company_id} AND scorecard_id = {scorecard_id} AND period_id = {period_id} AND is_deleted = false ";
 
-                var scorecard_data_list = QueryContext(query).ToList();
-
-                return scorecard_data_list;
+                return QueryContext(query).ToList();
             }
             catch (Exception ex)
             {

@@ -201,8 +201,7 @@ namespace SELMELIN.Data.Repositories
         {
             try { 
                 string query = string.Format(@"SELECT * FROM scn_scorecard WHERE company_id = {0} AND id = {1} AND is_deleted = false ", company_id, scorecard_id);
-                ScorecardManagement scorecard = QueryContext<ScorecardManagement>(query).FirstOrDefault();
-                return scorecard;
+                return QueryContext<ScorecardManagement>(query).FirstOrDefault();
             } catch (Exception ex) {
                 ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Repository:ScorecardManagementRepository:GetScorecardById", "CompanyID: " + company_id + " |Scorecard ID: " + scorecard_id);
                 return null;

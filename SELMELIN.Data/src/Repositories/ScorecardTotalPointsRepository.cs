@@ -70,10 +70,7 @@ namespace SELMELIN.Data.Repositories
             {
                 var query = $"SELECT * FROM scn_scorecard_total_points WHERE company_id = {company_id} AND scorecard_id = {scorecard_id} AND is_deleted = false ";
 
-                var scorecardDatas = QueryContext(query).ToList();
-
-
-                return scorecardDatas;
+                return QueryContext(query).ToList();
             }
             catch (Exception ex)
             {

@@ -644,8 +644,7 @@ namespace SELMELIN.Data.Repositories
             {whereForCommentsAndNotDoable.Replace("where", "and")}
 			ORDER BY comment_id ASC;";
 
-            var TaskNotDoableList = QueryContext<FPActionDetailsObject>(sql).ToList();
-            return TaskNotDoableList;
+            return QueryContext<FPActionDetailsObject>(sql).ToList();
         }
 
         public List<FPActionDetailsObject> TaskActionDetailsRepositoryNotDoableTasksLazy(int requestingPerson, int task_action_id, int storeID = 0, int offset = 0, int limit = 10, bool IsFront = false)
@@ -765,8 +764,7 @@ namespace SELMELIN.Data.Repositories
         private string GetTimeDelay(DateTime due_date)
         {
             var delay = DateTime.UtcNow - due_date;
-            var result = $"{delay.Days}d {delay.Hours}h {delay.Minutes}m";
-            return result;
+            return $"{delay.Days}d {delay.Hours}h {delay.Minutes}m";
         }
 
         public List<FPActionDetailsStoreCompletion> GetFPActionDetailsStoresCompletion(int taskActionID, List<int> storeIDs)

@@ -97,8 +97,7 @@ namespace SELMELIN.Data.Repositories
 											FROM task_action_support_material_view
 											WHERE is_deleted=false AND task_action_header_id={0};", taskActionID);
 
-            IEnumerable<TaskActionSupportMaterialView> lst = QueryContext<TaskActionSupportMaterialView>(strSQL);
-            return lst;
+            return QueryContext<TaskActionSupportMaterialView>(strSQL);
         }
 
     }

@@ -77,8 +77,7 @@ namespace SELMELIN.Data.Repositories.Classes
 						                    VALUES ({0}, {1}, '', now(), {2}, now(), {2},{3},{4}) RETURNING record_id ;",
                                        previus_assignee,current_assignee,person_id,ticketID,companyID);
 
-                var k = QueryContext<int>(sql).FirstOrDefault();
-            return k;
+            return QueryContext<int>(sql).FirstOrDefault();
         }
 
         private string AssigneeThumbnailURL(byte[] imageBytes)

@@ -190,9 +190,7 @@ namespace SELMELIN.Data.Repositories.SPIFNew
                 // insertSpifTargets revive it instead of adding a duplicate.
                 var sql = string.Format(@"SELECT * FROM spf_spif_targets WHERE company_id = {0} AND spf_spif_header_id = {1} AND entity_id = {2} AND entity_type = '{3}' ", company_id, spif_id, entity_id, safeEntityType);
 
-                var data = base.QueryContext<SPIFTarget>(sql).FirstOrDefault();
-
-                return data;
+                return base.QueryContext<SPIFTarget>(sql).FirstOrDefault();
 
             }
             catch (Exception ex)

@@ -446,8 +446,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                                               select 'r_' || role_id {1}, 'r : '|| description as {2} from company_role where company_id = {0}
                                                 UNION
                                                     SELECT  't_' || tag_id AS {1} , 't : ' || description AS {2} FROM company_tag WHERE company_id = {0} ",company_id, Functions.GetDoubleQuoteString("value"), Functions.GetDoubleQuoteString("text"));
-            var Data = QueryContext<Generic_DropdownListString>(sqlQuery).ToList();
-            return Data;
+            return QueryContext<Generic_DropdownListString>(sqlQuery).ToList();
         }
     }
 }

@@ -231,8 +231,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                                            JOIN company_store_area csa ON csas.store_area_id = csa.store_area_id
                                            WHERE cat_answer_details_view.cat_setting_id ={0}", queid);
 
-            var data = QueryContext<GetCATAnswers_ReportEE>(sql).ToList();
-            return data;
+            return QueryContext<GetCATAnswers_ReportEE>(sql).ToList();
         }
 
         public List<CATAnswers> GetAnswer_Report(int queid, int catanswerid)

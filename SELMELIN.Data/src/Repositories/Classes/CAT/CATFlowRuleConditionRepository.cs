@@ -122,10 +122,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
 
             // The result is built from the returned row, so it reflects what the database stored
             // rather than the input.
-            var detailActionQueue = new CATFlowRuleConditionDetail(actionqueue);
-
-
-            return detailActionQueue;
+            return new CATFlowRuleConditionDetail(actionqueue);
         }
 
         /// <summary>

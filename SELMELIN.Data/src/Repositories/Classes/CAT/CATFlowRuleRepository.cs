@@ -286,8 +286,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             // Lists active and inactive rules that are not deleted; the sort column and direction
             // pass through the Safe* filters before being placed into the SQL.
             sSQL = sSQL = string.Format("SELECT * FROM cat_flow_rule WHERE is_deleted = false AND cat_setting_id = {0} ORDER BY {1} {2};", cat_setting_id, SafeSortColumn(sortBy), SafeSortOrder(order));
-            var catflowrules = QueryContext<CATFlowRuleDetail>(sSQL).ToList();
-            return catflowrules;
+            return QueryContext<CATFlowRuleDetail>(sSQL).ToList();
         }
 
         /// <summary>
@@ -334,8 +333,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string sSQL;
 
             sSQL = sSQL = string.Format(@"SELECT id, title, description, active, action, level FROM cat_rule where is_deleted = false and active = true AND company_id = {0};", company_id);
-            var catflowrules = QueryContext<CATFlowRuleDetail>(sSQL).ToList();
-            return catflowrules;
+            return QueryContext<CATFlowRuleDetail>(sSQL).ToList();
         }
 
         public List<CATFlowRuleDetail> GetCATCopyRulesByIds(string ids, int company_id)
@@ -343,8 +341,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string sSQL;
 
             sSQL = sSQL = string.Format(@"SELECT id, title, description, active, action, level FROM cat_rule where is_deleted = false and active = true AND company_id={0} AND id IN ({1});", company_id, SafeIdList(ids));
-            var catflowrules = QueryContext<CATFlowRuleDetail>(sSQL).ToList();
-            return catflowrules;
+            return QueryContext<CATFlowRuleDetail>(sSQL).ToList();
         }
 
         /// <summary>
@@ -354,8 +351,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         {
             string sSQL;
             sSQL = sSQL = string.Format("SELECT * FROM cat_flow_rule WHERE is_deleted = false AND cat_setting_id = {0} AND active = true ORDER BY {1} {2};", cat_setting_id, SafeSortColumn(sortBy), SafeSortOrder(order));
-            var catflowrules = QueryContext<CATFlowRuleDetail>(sSQL).ToList();
-            return catflowrules;
+            return QueryContext<CATFlowRuleDetail>(sSQL).ToList();
         }
     }
 }

@@ -362,53 +362,42 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 }
             }
 
-            List<CATQuestionLibraryVisibleTo> AssignList = new List<CATQuestionLibraryVisibleTo>();
-            return AssignList;
+            return new List<CATQuestionLibraryVisibleTo>();
         }
 
         public List<CATQuestionGroup_ADetail> CAT_Question_Group_A(string title)
         {
             List<CATQuestionGroup_ADetail> GetList = new List<CATQuestionGroup_ADetail>();
             string MasterSQL = string.Format(@"select * from cat_question_group_a where title = '{0}' and is_deleted = false;", EscapeSqlLiteral(title));
-            var final_master = this.QueryContext<CATQuestionGroup_ADetail>(MasterSQL).ToList();
-
-            return final_master;
+            return this.QueryContext<CATQuestionGroup_ADetail>(MasterSQL).ToList();
         }
 
         public List<CATQuestionGroup_BDetail> CAT_Question_Group_B(string title)
         {
             List<CATQuestionGroup_BDetail> GetList = new List<CATQuestionGroup_BDetail>();
             string MasterSQL = string.Format(@"select * from cat_question_group_b where title = '{0}' and is_deleted = false;", EscapeSqlLiteral(title));
-            var final_master = this.QueryContext<CATQuestionGroup_BDetail>(MasterSQL).ToList();
-
-            return final_master;
+            return this.QueryContext<CATQuestionGroup_BDetail>(MasterSQL).ToList();
         }
 
         public List<CATQuestionGroup_CDetail> CAT_Question_Group_C(string title)
         {
             List<CATQuestionGroup_CDetail> GetList = new List<CATQuestionGroup_CDetail>();
             string MasterSQL = string.Format(@"select * from cat_question_group_c where title = '{0}' and is_deleted = false;", EscapeSqlLiteral(title));
-            var final_master = this.QueryContext<CATQuestionGroup_CDetail>(MasterSQL).ToList();
-
-            return final_master;
+            return this.QueryContext<CATQuestionGroup_CDetail>(MasterSQL).ToList();
         }
 
         public List<DifficultyLevelDetail> Difficulty_Level(string title)
         {
             List<DifficultyLevelDetail> GetList = new List<DifficultyLevelDetail>();
             string MasterSQL = string.Format(@"select * from cat_difficulty_level where title = '{0}' and is_deleted = false;", EscapeSqlLiteral(title));
-            var final_master = this.QueryContext<DifficultyLevelDetail>(MasterSQL).ToList();
-
-            return final_master;
+            return this.QueryContext<DifficultyLevelDetail>(MasterSQL).ToList();
         }
 
         public List<QuestionLibrary> QuestionLibrary(string title)
         {
             List<QuestionLibrary> GetList = new List<QuestionLibrary>();
             string MasterSQL = string.Format(@"select * from cat_question_library where title = '{0}' and is_deleted = false and is_active_record = true;", EscapeSqlLiteral(title));
-            var final_master = this.QueryContext<QuestionLibrary>(MasterSQL).ToList();
-
-            return final_master;
+            return this.QueryContext<QuestionLibrary>(MasterSQL).ToList();
         }
 
         public List<Generic_DropdownList> GetTasklistLibrary(int company_id)

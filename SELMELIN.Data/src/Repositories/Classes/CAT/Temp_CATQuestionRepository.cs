@@ -365,9 +365,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                 }
             }
 
-            List<Temp_CATQuestionLibraryVisibleTo> listVisibleTo = new List<Temp_CATQuestionLibraryVisibleTo>();
-
-            return listVisibleTo;
+            return new List<Temp_CATQuestionLibraryVisibleTo>();
         }
 
         public List<CATQuestionGroup_ADetail> CAT_Question_Group_A(string title)

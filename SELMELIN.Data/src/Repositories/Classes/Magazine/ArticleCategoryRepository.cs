@@ -468,9 +468,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 		{
 			var sql = $@"SELECT * FROM sys_mag_widget_setting WHERE id = {id} ;";
 
-			var genericResult = QueryContext<WidgetSettingDetail>(sql).SingleOrDefault();
-
-			return genericResult;
+			return QueryContext<WidgetSettingDetail>(sql).SingleOrDefault();
 		}
 
 
@@ -478,9 +476,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 		{
 			var sql = $@"select * from sys_mag_widget_setting where id = (select widget_id from mag_article_category where id = {id});";
 
-			var genericResult = QueryContext<WidgetSettingDetail>(sql).SingleOrDefault();
-
-			return genericResult;
+			return QueryContext<WidgetSettingDetail>(sql).SingleOrDefault();
 		}
 
 		/// <summary>
@@ -521,9 +517,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 		{
 			string sql = $@"select parent_id ,description from mag_article_category where id = {category_id};";
 
-			var genericResult = QueryContext<ArticleCategoryDetail>(sql).FirstOrDefault();
-
-			return genericResult;
+			return QueryContext<ArticleCategoryDetail>(sql).FirstOrDefault();
 
 		}
 

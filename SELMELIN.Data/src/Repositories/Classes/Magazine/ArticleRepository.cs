@@ -191,9 +191,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         public ArticleDetail GetTempArticleDetail(int person_id, int companyID)
         {
             string query = $"SELECT ma.*,mac.description as category_description,r.title as reward_title FROM mag_article ma INNER JOIN mag_article_category mac ON ma.category_id = mac.id Left JOIN mywallet_reward_type_header r ON ma.Reward_type_id = r.id\r\n WHERE ma.create_user = {person_id} AND ma.company_id = {companyID} and ma.status = 0;";
-            var result = QueryContext<ArticleDetail>(query).FirstOrDefault();
-
-            return result;
+            return QueryContext<ArticleDetail>(query).FirstOrDefault();
         }
 
         public int DeleteArticle(int artId)

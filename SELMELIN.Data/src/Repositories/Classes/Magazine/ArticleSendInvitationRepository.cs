@@ -167,8 +167,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         {
             string sql = string.Empty;
             sql = "SELECT * FROM mag_article_send_invitation WHERE person_id = " + person_id + " AND status = 0";
-                                          var obj = QueryContext<ArticleSendInvitationDetail>(sql).FirstOrDefault();
-                                       return obj;
+                                       return QueryContext<ArticleSendInvitationDetail>(sql).FirstOrDefault();
         }
         /// <summary>
         /// Marks all of the person's invitations in the company as settled, whatever their current

@@ -237,9 +237,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                                                                    DateTime.UtcNow.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                                                                    DateTime.UtcNow.ToString("HH:mm", CultureInfo.InvariantCulture));
 
-            List<NotificationBatchDetail> notificationBatchList = QueryContext<NotificationBatchDetail>(sql).ToList();
-
-            return notificationBatchList;
+            return QueryContext<NotificationBatchDetail>(sql).ToList();
         }
 
         public string GetTimezoneCode(int timezone_id)

@@ -182,8 +182,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             string sql;
             // The value passed as product_id is matched against the order id.
             sql = string.Format(@"SELECT * FROM market_place_order_view WHERE id = {0} AND company_id = {1};", product_id, companyID);
-            MarketplaceOrder_Detail marketplaceOrderDetail = this.QueryContext<MarketplaceOrder_Detail>(sql).FirstOrDefault();            
-            return marketplaceOrderDetail;
+            return this.QueryContext<MarketplaceOrder_Detail>(sql).FirstOrDefault();
         }
 
         public object GetAllItem(PagingQuery Paging, int item_id, int companyID)

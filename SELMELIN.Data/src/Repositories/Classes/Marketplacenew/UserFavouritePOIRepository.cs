@@ -120,8 +120,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                                             ON MAP.id = UFP.poi_id
                                             WHERE UFP.person_id = {0} AND UFP.company_id = {1} AND UFP.is_deleted = false AND MAP.is_deleted = false
                                             ORDER BY UFP.order_no;", personID, companyID);
-            var data = base.QueryContext<FavouritePharmacyVM>(sqlStrings).ToList();
-            return data;
+            return base.QueryContext<FavouritePharmacyVM>(sqlStrings).ToList();
         }
     }
 }

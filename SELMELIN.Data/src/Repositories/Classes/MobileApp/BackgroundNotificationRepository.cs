@@ -122,9 +122,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
         public BackgroundNotificationDetail GetBackgroundNotificationDetail(int backgroundNotification_id, int companyID)
         {
             string Query = string.Format("SELECT * FROM mobileapp_background_notification WHERE id = {0} AND company_id = {1};", backgroundNotification_id, companyID);
-            var resultSet = QueryContext<BackgroundNotificationDetail>(Query).FirstOrDefault();
-
-            return resultSet;
+            return QueryContext<BackgroundNotificationDetail>(Query).FirstOrDefault();
         }
 
         /// <summary>

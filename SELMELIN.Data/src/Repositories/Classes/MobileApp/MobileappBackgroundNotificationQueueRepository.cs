@@ -111,9 +111,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
         public MobileappBackgroundNotificationQueueDetail GetBackgroundNotificationDetail(int backgroundNotification_id, int companyID)
         {
             string Query = string.Format("SELECT * FROM mobileapp_background_notification_queue WHERE id = {0} AND company_id = {1};", backgroundNotification_id, companyID);
-            var resultSet = QueryContext<MobileappBackgroundNotificationQueueDetail>(Query).FirstOrDefault();
-
-            return resultSet;
+            return QueryContext<MobileappBackgroundNotificationQueueDetail>(Query).FirstOrDefault();
         }
 
         /// <summary>

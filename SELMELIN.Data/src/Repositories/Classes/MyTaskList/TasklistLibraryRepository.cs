@@ -205,8 +205,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
         public TasklistLibraryDetail GetTasklistLibrarydetils(int company, int id)
         {
             string sql = $@"SELECT * FROM tasklist_library_view WHERE company_id = {company} and id= {id} and is_deleted = false ;";
-            var result = QueryContext<TasklistLibraryDetail>(sql).FirstOrDefault<TasklistLibraryDetail>();
-            return result;
+            return QueryContext<TasklistLibraryDetail>(sql).FirstOrDefault<TasklistLibraryDetail>();
 
 
         }

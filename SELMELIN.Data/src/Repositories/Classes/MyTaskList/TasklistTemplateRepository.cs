@@ -228,9 +228,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
         public TaskTemplateDetail GetTaskTemplatedetils(int company, int id)
         {
             var Query = string.Format("SELECT * FROM task_template WHERE company_id = {0} and id= {1} and is_deleted = false ;", company,id);
-            var output = QueryContext<TaskTemplateDetail>(Query).FirstOrDefault();
-
-            return output;
+            return QueryContext<TaskTemplateDetail>(Query).FirstOrDefault();
         }
 
         /// <summary>

@@ -218,8 +218,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             // event_date is formatted in the database, for example "Monday, Mar 04, 2024 at 03:30
             // PM". It is formatted from the stored UTC value with no zone conversion.
             var query = $"SELECT me.*, me.place AS event_location, TRIM(to_char(date_time, 'Day')) || to_char(date_time, ', Mon DD, YYYY at HH12:MI AM') AS event_date,mec.description as event_category_description FROM mag_event me INNER JOIN mag_event_category mec ON me.event_category_id = mec.id WHERE me.id = {event_id} AND me.company_id = {companyID};";
-            var data = QueryContext<MagEventDetail>(query).FirstOrDefault();
-            return data;
+            return QueryContext<MagEventDetail>(query).FirstOrDefault();
         }
 
         public int DeleteMagEvent(int eventId)
@@ -284,9 +283,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
 
             var query = $"SELECT * FROM mag_event WHERE {filterText};";
 
-            var data = QueryContext<MagEventDetail>(query).ToList();
-
-            return data;
+            return QueryContext<MagEventDetail>(query).ToList();
         }
 
         public MagEventDetail GetTempEventDetail(int PersonID, int companyID)
@@ -375,9 +372,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
                         $"LEFT OUTER JOIN mag_event_participant mep " +
                         $"ON mep.mag_event_id = me.id AND mep.person_id = {person_id} " +
                         $"WHERE me.id = {event_id} AND me.company_id = {companyID};";
-            var data = QueryContext<MagEventDetail>(query).FirstOrDefault();
-
-            return data;
+            return QueryContext<MagEventDetail>(query).FirstOrDefault();
         }
 
         public List<MagEventDTO> GetEventsByCategory(int company_id, int category_id, int person_id)

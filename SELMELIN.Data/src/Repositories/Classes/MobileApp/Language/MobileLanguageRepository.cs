@@ -76,9 +76,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.Language
         public List<MobileLanguageDetail> GetMobileLanguages()
         {
             string sql = string.Format("SELECT * FROM sys_mobile_language;");
-            var data = QueryContext<MobileLanguageDetail>(sql).ToList();
-
-            return data;
+            return QueryContext<MobileLanguageDetail>(sql).ToList();
         }
 
         /// <summary>
@@ -89,9 +87,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.Language
         public MobileLanguageDetail GetMobileLanguage(int language_id)
         {
             string sql = string.Format("SELECT * FROM sys_mobile_language WHERE language_id = {0};", language_id);
-            var data = QueryContext<MobileLanguageDetail>(sql).FirstOrDefault();
-
-            return data;
+            return QueryContext<MobileLanguageDetail>(sql).FirstOrDefault();
         }
 
 
@@ -143,8 +139,7 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp.Language
                 sql = string.Format(@"{0} WHERE malkv.create_date > '{1}' OR malkv.last_update > '{1}' OR maplst.create_date > '{1}' OR maplst.last_update > '{1}';", sql, sync_date);
             }
 
-            var data = QueryContext<MobleLanaguageTranslationKeyValueDetailDTO>(sql).ToList();
-            return data;
+            return QueryContext<MobleLanaguageTranslationKeyValueDetailDTO>(sql).ToList();
         }
 
 

@@ -94,8 +94,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 var updateData = new MyWallateAccount(data);
                 returnData = Update(updateData);
             }
-            var updatedData = new MyWallateAccount_Detail(returnData);
-            return updatedData;
+            return new MyWallateAccount_Detail(returnData);
         }
 
         public int DeleteTarget(int id)
@@ -134,9 +133,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
 
             var queryResult = this.QueryContext<MyWallateAccount_Detail>(SQLstr);
 
-            var res = queryResult.ToList();
-
-            return res;
+            return queryResult.ToList();
         }
 
         /// <summary>

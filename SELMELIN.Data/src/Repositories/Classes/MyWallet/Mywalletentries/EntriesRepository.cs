@@ -101,8 +101,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 var updateData = new Entries(data);
                 returnData = Update(updateData);
             }
-            var updatedData = new Entries_Detail(returnData);
-            return updatedData;
+            return new Entries_Detail(returnData);
         }
 
         public int DeleteEntries(int id)

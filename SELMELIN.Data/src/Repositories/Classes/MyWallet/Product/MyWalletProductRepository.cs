@@ -513,15 +513,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
         public List<MyWalletProduct> Get_Product_To_Publish()
         {
             string sqlStr = String.Format(@"SELECT * FROM mywallet_product WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()", 10);
-            var dt = base.QueryContext<MyWalletProduct>(sqlStr).ToList();
-            return dt;
+            return base.QueryContext<MyWalletProduct>(sqlStr).ToList();
         }
 
         public List<MyWalletProduct> Get_Product_To_Archive()
         {
             string sqlStr = String.Format(@"SELECT * FROM mywallet_product WHERE is_auto_archive = true AND auto_archive_date <= now()");
-            var dt = base.QueryContext<MyWalletProduct>(sqlStr).ToList();
-            return dt;
+            return base.QueryContext<MyWalletProduct>(sqlStr).ToList();
         }
 
         public void Update_Scheduled_Product_Status(MyWalletProduct item, int status)

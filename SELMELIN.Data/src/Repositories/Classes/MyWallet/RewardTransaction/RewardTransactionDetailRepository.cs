@@ -760,8 +760,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
         public List<RewardTransactionDetail> GetTempTransactionDetails() {
             // Reads every undeleted row of the temp table, with no company filter.
             string strSql = string.Format("select * from mywallet_reward_trans_detail_temp where is_deleted = false;");
-            var list = QueryContext<RewardTransactionDetail>(strSql).ToList();
-            return list;
+            return QueryContext<RewardTransactionDetail>(strSql).ToList();
         }
 
 

@@ -101,8 +101,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                 var updateData = new RewardTransactionDetail_Temp(data);
                 returnData = Update(updateData);
             }
-            var updatedData = new RewardTransactionDetail_TempDetail(returnData);
-            return updatedData;
+            return new RewardTransactionDetail_TempDetail(returnData);
         }
 
         public int DeleteRewardTransactionDetail_TempByID(int id)

@@ -460,9 +460,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
             // A status with no matching enum member comes out as its number in text, for example
             // "99".
             var eStatus = (ProductCategoryStatus)status;
-            string label = eStatus.ToString();
-
-            return label;
+            return eStatus.ToString();
         }
 
         public List<MyWalletProductCategory> GetMarketplaceProductCategory(int CompanyID)
