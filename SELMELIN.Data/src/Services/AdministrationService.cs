@@ -505,8 +505,7 @@ namespace SELMELIN.Data.Services
             try
             {
                 selectedReminder.setAuditFields(LoginUser.company, LoginUser.person_id);
-                CompanyReminder updatedReminder = ReminderRepo.UpdateReminder(selectedReminder);
-                return updatedReminder;
+                return ReminderRepo.UpdateReminder(selectedReminder);
             }
             catch (System.Exception err)
             {

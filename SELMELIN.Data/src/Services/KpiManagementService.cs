@@ -146,9 +146,7 @@ namespace SELMELIN.Data.Services
         {
             try
             {
-                var list = kpiManagementRepo.GetAllForImport(company_id);
-
-                return list;
+                return kpiManagementRepo.GetAllForImport(company_id);
             }
             catch (Exception e)
             {
@@ -185,9 +183,7 @@ namespace SELMELIN.Data.Services
         {
             try
             {
-                var list = kpiManagementRepo.GetKpisByScorecardId(company_id, scorecard_id);
-
-                return list;
+                return kpiManagementRepo.GetKpisByScorecardId(company_id, scorecard_id);
             }
             catch (Exception e)
             {
@@ -200,9 +196,7 @@ namespace SELMELIN.Data.Services
         {
             try
             {
-                var list = kpiManagementRepo.GetKpisByScorecardIdSearch(company_id, scorecard_id, param);
-
-                return list;
+                return kpiManagementRepo.GetKpisByScorecardIdSearch(company_id, scorecard_id, param);
             }
             catch (Exception e)
             {
@@ -215,9 +209,7 @@ namespace SELMELIN.Data.Services
         {
             try
             {
-                var list = kpiManagementRepo.GetAllKpiByCategory(company_id, category_id);
-
-                return list;
+                return kpiManagementRepo.GetAllKpiByCategory(company_id, category_id);
             }
             catch (Exception e)
             {

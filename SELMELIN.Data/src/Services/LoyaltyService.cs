@@ -98,8 +98,7 @@ namespace SELMELIN.Data.Services
         /// <param name="loyaltyID">Loyalty Unique Id</param>
         public int GetPersonIDByLoyaltyID(string loyaltyID, int companyID)
         {
-            int rsltPersonID = userAccRepo.GetPersonIDByLoyaltyID(loyaltyID, companyID);
-            return rsltPersonID;
+            return userAccRepo.GetPersonIDByLoyaltyID(loyaltyID, companyID);
         }
 
         /// <summary>
@@ -108,8 +107,7 @@ namespace SELMELIN.Data.Services
         /// <param name="personID">Internal Person Id</param>
         public string GetLoyaltyIDByPersonID(int personID, int companyID)
         {
-            string rsltLoyaltyID = userAccRepo.GetLoyaltyIDByPersonID(personID, companyID);
-            return rsltLoyaltyID;
+            return userAccRepo.GetLoyaltyIDByPersonID(personID, companyID);
         }
 
         /// <summary>
@@ -481,8 +479,7 @@ namespace SELMELIN.Data.Services
         /// <param name="documentID"></param>
         public byte[] GetPendingDocumentImage(int documentID, int companyID)
         {
-            byte[] rsltData = documentRepo.GetPendingDocumentImage(documentID, companyID);
-            return rsltData;
+            return documentRepo.GetPendingDocumentImage(documentID, companyID);
 
         }
 

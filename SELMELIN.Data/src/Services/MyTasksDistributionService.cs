@@ -57,8 +57,7 @@ namespace SELMELIN.Data.Services
 
             // Each dictionary entry becomes one result. The person set is copied into a list, so
             // its order follows the HashSet and is not defined.
-            var targetResults = targetCalculator.Select(r => new MyTasksDistributionResult(r.Key.Item1, r.Value.ToList(), (POCOs.Enums.TaskAssignmentType)r.Key.Item2)).ToList();
-            return targetResults;
+            return targetCalculator.Select(r => new MyTasksDistributionResult(r.Key.Item1, r.Value.ToList(), (POCOs.Enums.TaskAssignmentType)r.Key.Item2)).ToList();
         }
 
         /// <summary>

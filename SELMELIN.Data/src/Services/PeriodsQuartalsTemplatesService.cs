@@ -40,8 +40,7 @@ namespace SELMELIN.Data.Services
         {
             try
             {
-                PeriodsQuartalsTemplates data = periodsQuartalsTemplatesRepo.GetPeriodQuartalTemplate(company_id, period_template_id, false);                                
-                return data;
+                return periodsQuartalsTemplatesRepo.GetPeriodQuartalTemplate(company_id, period_template_id, false);
             }
             catch (Exception ex)
             {

@@ -77,8 +77,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         {
             try
             {
-                var result = appconfigRepo.UpsertAppConfigurationSettings(data, personID, companyID);
-                return result;
+                return appconfigRepo.UpsertAppConfigurationSettings(data, personID, companyID);
            
             }
             catch (Exception ex)
@@ -97,8 +96,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         {
             try
             {
-                var result = appconfigRepo.DeleteappConfigurationSettings(id);
-                return result;
+                return appconfigRepo.DeleteappConfigurationSettings(id);
             }
             catch (Exception ex)
             {
@@ -188,8 +186,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         {
             try
             {
-                var result = appconfigRepo.UpdateappConfiguration(id);
-                return result;
+                return appconfigRepo.UpdateappConfiguration(id);
             }
             catch (Exception ex)
             {
@@ -205,8 +202,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         {
             try
             {
-                var result = appconfigRepo.GetDefaultConfiguration(company_id);
-                return result;
+                return appconfigRepo.GetDefaultConfiguration(company_id);
             }
             catch (Exception ex)
             {

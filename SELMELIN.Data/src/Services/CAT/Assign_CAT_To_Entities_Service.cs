@@ -59,8 +59,7 @@ namespace SELMELIN.Data.Services.CAT
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                List<POCOs.CAT.Assign_CAT_To_Entities> data = assignEntitiesRepo.GetData("assignment_title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
-                return data;
+                return assignEntitiesRepo.GetData("assignment_title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {

@@ -74,8 +74,7 @@ namespace SELMELIN.Data.Services.CAT
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                List<POCOs.CAT.CATGroup_B> data = catGroupRepo.GetData("title = '" + safeTitle + "' and is_deleted = false", null).ToList();
-                return data;
+                return catGroupRepo.GetData("title = '" + safeTitle + "' and is_deleted = false", null).ToList();
             }
             catch (Exception ex)
             {
@@ -88,8 +87,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                List<Generic_DropdownList> CATGroupList = catGroupRepo.GetCATGroupList(company_id);
-                return CATGroupList;
+                return catGroupRepo.GetCATGroupList(company_id);
             }
             catch (Exception ex)
             {

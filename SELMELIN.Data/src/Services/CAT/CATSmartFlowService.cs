@@ -519,8 +519,7 @@ namespace SELMELIN.Data.Services.CAT
         /// </summary>
         private CATQuestionDto Pick_a_RANDOM_Question_from_all_Level(int cat_setting_id, int cat_answer_id)
         {
-            var catQuestion = catLevelQuestionRepo.Pick_a_RANDOM_Question_from_all_Level(cat_setting_id, cat_answer_id);
-            return catQuestion;
+            return catLevelQuestionRepo.Pick_a_RANDOM_Question_from_all_Level(cat_setting_id, cat_answer_id);
         }
 
         private CATQuestionDto Pick_FIRST_Question_based_on_Question_Ordering_Level_Question(int cat_setting_level_id, bool is_entire_library, int library_id)

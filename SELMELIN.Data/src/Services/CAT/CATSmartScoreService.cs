@@ -47,8 +47,7 @@ namespace SELMELIN.Data.Services.CAT
         /// </summary>
         public decimal CalcuateQuestionScore(int cat_setting_id)
         {
-            decimal score = 0;
-            return score;
+            return 0;
         }
         /// <summary>
         /// Returns 0 when the answer, its setting or a known scoring method is missing. flag and

@@ -93,8 +93,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                int result =libraryGroupARepo.DeleteLibraryGroup(libraryGroupId);
-                return result;
+                return libraryGroupARepo.DeleteLibraryGroup(libraryGroupId);
             }
             catch (Exception ex)
             {
@@ -109,8 +108,7 @@ namespace SELMELIN.Data.Services.CAT
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                List<SELMELIN.POCOs.CAT.LibraryGroup_A> libraryTypeList = libraryGroupARepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
-                return libraryTypeList;
+                return libraryGroupARepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -132,8 +130,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                List<SELMELIN.POCOs.Generic_DropdownList> dropdown = libraryGroupARepo.GetLibraryGroupList(company_id);
-                return dropdown;
+                return libraryGroupARepo.GetLibraryGroupList(company_id);
             }
             catch (Exception ex)
             {
@@ -147,8 +144,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                List<SELMELIN.POCOs.Generic_DropdownList> dropdown = libraryGroupARepo.GetLibraryTasklistGroupList(company_id);
-                return dropdown;
+                return libraryGroupARepo.GetLibraryTasklistGroupList(company_id);
             }
             catch (Exception ex)
             {

@@ -112,8 +112,7 @@ namespace SELMELIN.Data.Services.CAT
                     Results = questionGroupBRepo.GetData(null, pagingParams).ToList();
                 }
 
-            k<int, int, dynamic> kResults = new k<int, int, dynamic>((ResultsCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize), ResultsCount, Results);
-            return kResults;
+            return new k<int, int, dynamic>((ResultsCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize), ResultsCount, Results);
         }
 
     }

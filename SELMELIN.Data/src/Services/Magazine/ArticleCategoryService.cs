@@ -232,8 +232,7 @@ namespace SELMELIN.Data.Services.Magazine
                     // With no attachment, a placeholder file from the application folder is
                     // opened. The caller must dispose the returned stream. A missing file ends up
                     // in the catch and returns null.
-                    FileStream stream = new FileStream(AppDomain.CurrentDomain.BaseDirectory.ToString() + "/Images/content/empty_avatar.jpg", FileMode.Open, FileAccess.Read);
-                    return stream;
+                    return new FileStream(AppDomain.CurrentDomain.BaseDirectory.ToString() + "/Images/content/empty_avatar.jpg", FileMode.Open, FileAccess.Read);
                 }
             }
             catch (Exception ex)

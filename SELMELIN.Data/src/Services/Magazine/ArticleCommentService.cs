@@ -112,8 +112,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var newAttachment = articleCommentAttachmentRepo.Insert(attachment);
-                return newAttachment;
+                return articleCommentAttachmentRepo.Insert(attachment);
             }
             catch (Exception ex)
             {

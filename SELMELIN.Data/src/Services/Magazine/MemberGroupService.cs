@@ -60,8 +60,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = memberGroupRepo.UpsertMemberGroup(data, personID, companyID);
-                return retObj;
+                return memberGroupRepo.UpsertMemberGroup(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -77,8 +76,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = memberGroupRepo.DeleteMemberGroup(memberId);
-                return retObj;
+                return memberGroupRepo.DeleteMemberGroup(memberId);
             }
             catch (Exception ex)
             {
@@ -95,8 +93,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var memberGroupList = memberGroupRepo.GetMemberGroupList(company_id);
-                return memberGroupList;
+                return memberGroupRepo.GetMemberGroupList(company_id);
             }
             catch (Exception ex)
             {

@@ -56,8 +56,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = myProductCustomFieldSettingRepo.GetMyProductCustomFieldSettings(companyID);
-                return retObj;
+                return myProductCustomFieldSettingRepo.GetMyProductCustomFieldSettings(companyID);
             }
             catch (Exception ex)
             {
@@ -138,8 +137,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = myProductCustomFieldSettingRepo.UpsertMyProductCustomFieldSetting(data, personID, companyID);
-                return retObj;
+                return myProductCustomFieldSettingRepo.UpsertMyProductCustomFieldSetting(data, personID, companyID);
             }
             catch (Exception ex)
             {

@@ -67,8 +67,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = myProductMemberSegmentCustomAttributeRepo.UpsertMyProductMemberSegmentCustomAttribute(data,memberSegmentId, personID, companyID);
-                return retObj;
+                return myProductMemberSegmentCustomAttributeRepo.UpsertMyProductMemberSegmentCustomAttribute(data,memberSegmentId, personID, companyID);
             }
             catch (Exception ex)
             {

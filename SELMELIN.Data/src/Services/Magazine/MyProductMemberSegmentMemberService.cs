@@ -70,8 +70,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = myProductMemberSegmentMemberRepo.UpsertMemberSegmentMember(data, personID, companyID);
-                return retObj;
+                return myProductMemberSegmentMemberRepo.UpsertMemberSegmentMember(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -84,8 +83,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var memberList = myProductMemberSegmentMemberRepo.GetMemberListByMemberSegmentId(memberSegmentId, companyID);
-                return memberList;
+                return myProductMemberSegmentMemberRepo.GetMemberListByMemberSegmentId(memberSegmentId, companyID);
             }
             catch (Exception ex)
             {
@@ -101,8 +99,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var totalMembers = myProductMemberSegmentMemberRepo.GetTotalMembers(memberSegmentId, companyID);
-                return totalMembers;
+                return myProductMemberSegmentMemberRepo.GetTotalMembers(memberSegmentId, companyID);
             }
             catch (Exception ex)
             {
@@ -118,8 +115,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var memberSegment = myProductMemberSegmentMemberRepo.GetMemberSegmentByMemberId(person_id, company_id);
-                return memberSegment;
+                return myProductMemberSegmentMemberRepo.GetMemberSegmentByMemberId(person_id, company_id);
             }
             catch (Exception ex)
             {

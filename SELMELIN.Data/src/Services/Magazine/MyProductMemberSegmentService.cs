@@ -112,8 +112,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = myProductMemberSegmentRepo.DeleteMemberSegment(segmentId);
-                return retObj;
+                return myProductMemberSegmentRepo.DeleteMemberSegment(segmentId);
             }
             catch (Exception ex)
             {
@@ -139,8 +138,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var memberSegmentList = myProductMemberSegmentRepo.GetMemberSegmentList(company_id);
-                return memberSegmentList;
+                return myProductMemberSegmentRepo.GetMemberSegmentList(company_id);
             }
             catch (Exception ex)
             {

@@ -161,8 +161,7 @@ namespace SELMELIN.Data.Services.Magazine
                 }
 
                 // Returns the state re-read after all changes, not the submitted list.
-                var insertedItems = searchCategorySearchKeywordRepo.GetExistingSearchKeywordTexts(companyID, searchCategoryID);
-                return insertedItems;
+                return searchCategorySearchKeywordRepo.GetExistingSearchKeywordTexts(companyID, searchCategoryID);
 
             }
             catch (Exception ex)

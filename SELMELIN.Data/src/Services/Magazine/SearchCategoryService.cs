@@ -140,8 +140,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var result = searchCategoryAttachmentRepo.Insert(attachment);
-                return result;
+                return searchCategoryAttachmentRepo.Insert(attachment);
             }
             catch (Exception ex)
             {

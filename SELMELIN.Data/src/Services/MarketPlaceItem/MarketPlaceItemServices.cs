@@ -557,8 +557,7 @@ namespace SELMELIN.Data.Services.MarketPlaceItem
         {
             try
             {
-                var image_path = itemRepo.GetItemImages(product_id, company_id, (int)SELMELIN.POCOs.Enums.ItemImageType.MobileList);
-                return image_path;
+                return itemRepo.GetItemImages(product_id, company_id, (int)SELMELIN.POCOs.Enums.ItemImageType.MobileList);
             }
             catch (Exception ex)
             {

@@ -93,8 +93,7 @@ namespace SELMELIN.Data.Services.MyWallet
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                List<SmartControlerule> deductionType = rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
-                return deductionType;
+                return rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {

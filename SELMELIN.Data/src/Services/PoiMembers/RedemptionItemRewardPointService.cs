@@ -108,8 +108,7 @@ namespace SELMELIN.Data.Services.PoiMembers
         {
             try
             {
-                List<SELMELIN.Data.Repositories.Classes.PoiMember.RedemptionItemRewardPointDetail> data = redemptiondetailRepo.GetAll(cat_setting_id, sortby, order);
-                return data;
+                return redemptiondetailRepo.GetAll(cat_setting_id, sortby, order);
             }
             catch (Exception ex)
             {

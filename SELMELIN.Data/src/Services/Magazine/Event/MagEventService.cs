@@ -124,8 +124,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                SELMELIN.POCOs.Magazine.Events.MagEventDetail returnData = magEventRepository.UpsertEvent(data, personID, companyID, loginInfo);
-                return returnData;
+                return magEventRepository.UpsertEvent(data, personID, companyID, loginInfo);
             }
             catch (Exception ex)
             {
@@ -138,8 +137,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                int rowDelete = magEventRepository.DeleteMagEvent(eventId);
-                return rowDelete;
+                return magEventRepository.DeleteMagEvent(eventId);
             }
             catch (Exception ex)
             {

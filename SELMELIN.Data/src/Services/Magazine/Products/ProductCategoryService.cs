@@ -175,8 +175,7 @@ namespace SELMELIN.Data.Services.Magazine.Products
         {
             try
             {
-                var categoryAttachment = productCategoryAttachmentRepo.GetData("is_deleted = false and id=" + id + " and company_id=" + companyID, null).FirstOrDefault();
-                return categoryAttachment;
+                return productCategoryAttachmentRepo.GetData("is_deleted = false and id=" + id + " and company_id=" + companyID, null).FirstOrDefault();
             }
             catch (Exception exc)
             {
@@ -187,8 +186,7 @@ namespace SELMELIN.Data.Services.Magazine.Products
 
         public ProductCategoryAttachment GetProductCategoryAttachmentByProductCategoryID(int product_category_id, int companyID)
         {
-            var categoryAttachment = productCategoryAttachmentRepo.GetData("is_deleted = false and product_category_id=" + product_category_id + " and company_id=" + companyID, null).FirstOrDefault();
-            return categoryAttachment;
+            return productCategoryAttachmentRepo.GetData("is_deleted = false and product_category_id=" + product_category_id + " and company_id=" + companyID, null).FirstOrDefault();
         }
 
         /// <summary>

@@ -54,9 +54,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
             {
             try
                 {
-                var Points = GiftsRepo.UpsertGifts(data, personID, companyID);
-
-                return Points;
+                return GiftsRepo.UpsertGifts(data, personID, companyID);
                 }
             catch (Exception ex)
                 {
@@ -69,9 +67,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
             {
             try
                 {
-                int count = GiftsRepo.DeleteGifts(id);
-
-                return count;
+                return GiftsRepo.DeleteGifts(id);
                 }
             catch (Exception ex)
                 {
@@ -93,9 +89,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
                 // Title match is scoped only by name and is_deleted, not by company, so gifts with
                 // the same name in any company are returned.
                 IEnumerable<Gifts> rows = GiftsRepo.GetData(titleParam, "name = @title and is_deleted = false ", pagingParams: (PagingParams<string>)null);
-                List<Gifts> assesorUserDto = rows.ToList();
-
-                return assesorUserDto;
+                return rows.ToList();
                 }
             catch (Exception ex)
                 {
@@ -222,8 +216,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
                 // Ids of zero or below return null without a database call.
                 if (id > 0)
                     {
-                    var Points = GiftsRepo.Getgiftsdata(id, companyID);
-                    return Points;
+                    return GiftsRepo.Getgiftsdata(id, companyID);
 
                     }
                 else
@@ -286,8 +279,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
             try
                 {
 
-                var ga = this.GiftsAttachRepo.Insert(attachment);
-                return ga;
+                return this.GiftsAttachRepo.Insert(attachment);
                 }
             catch (Exception ex)
                 {

@@ -46,8 +46,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             try
             {
-                MarketPlaceCategoryDetail result = marketplaceCategoryRepo.UpsertMarketplaceCategory(data, personID, companyID);
-                return result;
+                return marketplaceCategoryRepo.UpsertMarketplaceCategory(data, personID, companyID);
             }
             catch (Exception ex)
             {

@@ -48,8 +48,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             try
             {
-                MarketPlaceFamilyDetail result = marketplaceFamilyRepo.UpsertMarketplaceFamily(data, personID, companyID);
-                return result;
+                return marketplaceFamilyRepo.UpsertMarketplaceFamily(data, personID, companyID);
             }
             catch (Exception ex)
             {

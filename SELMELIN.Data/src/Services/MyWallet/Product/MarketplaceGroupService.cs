@@ -48,8 +48,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             try
             {
-                MarketPlaceGroupDetail result = marketplaceGroupRepo.UpsertMarketplaceGroup(data, personID, companyID);
-                return result;
+                return marketplaceGroupRepo.UpsertMarketplaceGroup(data, personID, companyID);
             }
             catch (Exception ex)
             {

@@ -196,8 +196,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
              {
                  // Soft-deleted attachments and attachments of other companies are treated as
                  // missing.
-                 var query = productCategoryAttachmentRepo.GetData("is_deleted = false and id=" + id + " and company_id=" + companyID).FirstOrDefault();
-                 return query;
+                 return productCategoryAttachmentRepo.GetData("is_deleted = false and id=" + id + " and company_id=" + companyID).FirstOrDefault();
              }
              catch (Exception ex)
              {
@@ -255,8 +254,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                  {
                      // Builds a data URI that always claims PNG whatever the stored format; null
                      // file_data and no attachment both give an empty string.
-                     string trans = query.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(query.file_data) : "";
-                     return trans;
+                     return query.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(query.file_data) : "";
                  }
                  else
                  {

@@ -181,9 +181,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
 
             var TotalPage = (TotalCount + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
 
-            var result = new { TotalPage, TotalCount, data = records };
-
-            return result;
+            return new { TotalPage, TotalCount, data = records };
         }
 
 

@@ -56,20 +56,17 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
 
         public List<Generic_DropdownList> GetProductCategoriesBreadcrumb(int companyID, int excludeProductCategoryId)
         {
-            List<Generic_DropdownList> retVal = productCategoryRepo.GetProductCategoriesBreadcrumb(companyID, excludeProductCategoryId);
-            return retVal;
+            return productCategoryRepo.GetProductCategoriesBreadcrumb(companyID, excludeProductCategoryId);
         }
 
         public List<Generic_DropdownList> GetProductCategoriesLastChild(int companyID)
         {
-            List<Generic_DropdownList> retVal = productCategoryRepo.GetProductCategoriesLastChild(companyID);
-            return retVal;
+            return productCategoryRepo.GetProductCategoriesLastChild(companyID);
         }
 
         public MyWalletProductCategoryTree GetProductCategoryTree(int companyID, int depth = 0)
         {
-            MyWalletProductCategoryTree retVal = productCategoryRepo.GetProductCategoryTree(companyID, depth);
-            return retVal;
+            return productCategoryRepo.GetProductCategoryTree(companyID, depth);
         }
 
         /// <summary>
@@ -295,8 +292,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             try
             {
-                var retVal = productCategoryRepo.UpdateCategoryOrder(categoryOrder);
-                return retVal;
+                return productCategoryRepo.UpdateCategoryOrder(categoryOrder);
             }
             catch (Exception ex)
             {
@@ -346,8 +342,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             try
             {
-                List<MyWalletProductCategory> retVal = productCategoryRepo.GetMarketplaceProductCategory(CompanyID);
-                return retVal;
+                return productCategoryRepo.GetMarketplaceProductCategory(CompanyID);
             }
             catch (Exception e)
             {

@@ -53,8 +53,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             try
             {
-                var Categories = ProductCustomFieldSettingRepo.GetMyProductCustomFieldSettings(companyID);
-                return Categories;
+                return ProductCustomFieldSettingRepo.GetMyProductCustomFieldSettings(companyID);
             }
             catch (Exception e)
             {
