@@ -191,7 +191,7 @@ namespace SELMELIN.Data.Repositories
             {
                 taskAction = Find(template.ActionID);
                 taskAction.task_action_id = template.CurrentActionID;
-                taskAction.status = 10;
+                taskAction.status = (int)TaskActionStatus.Draft;
                 taskAction.Tasks = new List<TaskActionTask>();
                 taskAction.Targets = new List<TaskActionTarget>();
                 taskAction.SelectedTreeNodes = new List<TaskActionSelectedTargetNode>();
@@ -208,7 +208,7 @@ namespace SELMELIN.Data.Repositories
                 taskAction.task_action_id = template.CurrentActionID;
                 taskAction.title = string.Format("New Template of {0} - {1}", taskActionTemp.task_action_id.ToString("D8"), taskActionTemp.title);
                 taskAction.description = string.Empty;
-                taskAction.status = 10;
+                taskAction.status = (int)TaskActionStatus.Draft;
                 taskAction.Tasks = new List<TaskActionTask>();
                 taskAction.Targets = new List<TaskActionTarget>();
                 taskAction.SelectedTreeNodes = new List<TaskActionSelectedTargetNode>();

@@ -3096,14 +3096,14 @@ namespace SELMELIN.Data.Services
             {
                 Task task = taskRepo.Find(task_id);
 
-                if (task.assignment_type == 10)
+                if (task.assignment_type == (int)TaskAssignmentType.Direct)
                 {
                     // FirstOrDefault gives null when there is no assignee row, and reading
                     // person_id then throws, so the result is false.
                     return taskRepo.assignees.GetData(string.Format("task_id = {0} AND company_id = {1}", task_id, company_id)).FirstOrDefault().person_id == person_id;
                 }
 
-                if (task.assignment_type == 20)
+                if (task.assignment_type == (int)TaskAssignmentType.DropBox)
                 {
                     if (task.dropbox_taken)
                     {
@@ -3168,7 +3168,7 @@ namespace SELMELIN.Data.Services
                     return false;
                 }
 
-                if (task.assignment_type == 10)
+                if (task.assignment_type == (int)TaskAssignmentType.Direct)
                 {
                     TaskAssignee assignee = taskAssigneeRepo.GetData(string.Format("task_id = {0} AND company_id = {1}", task_id, company_id)).FirstOrDefault();
 
@@ -3181,7 +3181,7 @@ namespace SELMELIN.Data.Services
                     return IsManager;
                 }
 
-                if (task.assignment_type == 20)
+                if (task.assignment_type == (int)TaskAssignmentType.DropBox)
                 {
                     List<TaskEligibleAssignee> eligibleAssignees = taskRepo.elassigneed.GetData(string.Format("task_id = {0} AND company_id = {1}", task_id, company_id)).ToList();
 
@@ -3315,7 +3315,7 @@ namespace SELMELIN.Data.Services
             var ParentTaskActionHeaderId = (ParentTask != null) ? ParentTask.task_action_header_id : 0;
 
             Task newTaskFrontEnd = null;
-            if (newTask.assignment_type == 10)
+            if (newTask.assignment_type == (int)TaskAssignmentType.Direct)
             {
                 if (newTask.assigned_to_me)
                 {
@@ -3380,7 +3380,7 @@ namespace SELMELIN.Data.Services
                     newTasks.Add(newTaskFrontEnd);
                 }
             }
-            else if (newTask.assignment_type == 20)
+            else if (newTask.assignment_type == (int)TaskAssignmentType.DropBox)
             {
                 if (newTask.assigned_to_me)
                 {
@@ -3460,13 +3460,13 @@ namespace SELMELIN.Data.Services
 
                 // Grouping happens only for type-10 batches of two or more tasks. A single task
                 // keeps base template id 0.
-                if (!baseTaskDefined && (newTasks.Count > 1) && newTask.assignment_type == 10)
+                if (!baseTaskDefined && (newTasks.Count > 1) && newTask.assignment_type == (int)TaskAssignmentType.Direct)
                 {
                     baseTaskTemplateId = selectedTask.task_id;
                     baseTaskDefined = true;
                 }
 
-                if (selectedTask.assignment_type == 10)
+                if (selectedTask.assignment_type == (int)TaskAssignmentType.Direct)
                 {
                     foreach (var assignee in selectedTask.Assignees)
                     {
@@ -3478,7 +3478,7 @@ namespace SELMELIN.Data.Services
                         }
                     }
                 }
-                else if (selectedTask.assignment_type == 20)
+                else if (selectedTask.assignment_type == (int)TaskAssignmentType.DropBox)
                 {
                     foreach (var assignee in selectedTask.ElligibleAssignees)
                     {
