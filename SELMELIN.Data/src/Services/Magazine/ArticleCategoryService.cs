@@ -425,7 +425,7 @@ namespace SELMELIN.Data.Services.Magazine
                 List<ArticleCategory> Scheduled_Article_Category_To_Publish = articleCategoryRepo.Get_Article_Categories_To_Publish();
                 if (Scheduled_Article_Category_To_Publish != null && Scheduled_Article_Category_To_Publish.Count() > 0)
                 {
-                    int published_status_ID = 20;
+                    int published_status_ID = (int)Enums.ArticleCategoryStatus.Published;
                     foreach (ArticleCategory article_category in Scheduled_Article_Category_To_Publish)
                     {
                         try
@@ -453,7 +453,7 @@ namespace SELMELIN.Data.Services.Magazine
                 List<ArticleCategory> Scheduled_Article_Category_To_Archive = articleCategoryRepo.Get_Article_Categories_To_Archive();
                 if (Scheduled_Article_Category_To_Archive != null && Scheduled_Article_Category_To_Archive.Count() > 0)
                 {
-                    int archived_status_ID = 30;
+                    int archived_status_ID = (int)Enums.ArticleCategoryStatus.Archived;
                     foreach (ArticleCategory article_category in Scheduled_Article_Category_To_Archive)
                     {
                         try

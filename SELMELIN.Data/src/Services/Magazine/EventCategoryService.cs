@@ -292,7 +292,7 @@ namespace SELMELIN.Data.Services.Magazine
                 var categories = eventCategoryRepo.Get_Event_Categories_To_Publish();
                 if(categories!=null && categories.Count() > 0)
                 {
-                    var status = 20;
+                    var status = (int)Enums.EventCategoryStatus.Published;
                     foreach (var category in categories)
                     {
                         try
@@ -323,7 +323,7 @@ namespace SELMELIN.Data.Services.Magazine
                 var categories = eventCategoryRepo.Get_Event_Categories_To_Archive();
                 if (categories != null && categories.Count() > 0)
                 {
-                    var status = 30;
+                    var status = (int)Enums.EventCategoryStatus.Archived;
                     foreach (var category in categories)
                     {
                         try

@@ -71,7 +71,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 string responseMessage = "Your participation is confirmed.";
 
                 // Confirmed
-                if (model.status != 10)
+                if (model.status != (int)POCOS.Enums.MagEventParticipantStatus.YES)
                 {
                     responseMessage = "Your interest have been recorded.";
                 }
@@ -83,19 +83,19 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 if (eventModel != null)
                 {
                     // Validate registrations
-                    if (model.status == 10)
+                    if (model.status == (int)POCOS.Enums.MagEventParticipantStatus.YES)
                     {
                         // The count covers every confirmed row for the event except this
                         // member's own, so a member already confirmed who confirms again keeps
                         // their place.
-                        var totalRegistration = magEventParticipantRepo.GetTotalCount(new { person_id = personID }, "mag_event_id = " + model.event_id + " AND status = " + 10 + " AND person_id <> @person_id");
+                        var totalRegistration = magEventParticipantRepo.GetTotalCount(new { person_id = personID }, "mag_event_id = " + model.event_id + " AND status = " + (int)POCOS.Enums.MagEventParticipantStatus.YES + " AND person_id <> @person_id");
                         // Capacity is checked only when the request is a confirmation (status 10),
                         // and counts only existing confirmations. With max_registrations 50 and 50
                         // confirmed rows, the 51st request is stored as status 40 with the fully
                         // subscribed message instead of being rejected.
                         if (totalRegistration >= eventModel.max_registrations)
                         {
-                            model.status = 40;
+                            model.status = (int)POCOS.Enums.MagEventParticipantStatus.INTERESTED;
                             responseMessage = "Thank you for your interest. Event is fully subscribed.";
                         }
                     }

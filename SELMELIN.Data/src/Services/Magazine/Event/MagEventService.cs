@@ -537,7 +537,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
                 if (EventDetails != null && EventDetails.Count() > 0)
                 {
-                    int status = 20;
+                    int status = (int)Enums.EventStatus.Published;
                     foreach (var eventDetail in EventDetails)
                     {
                         try
@@ -566,7 +566,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
                 if (EventDetails != null && EventDetails.Count() > 0)
                 {
-                    int status = 30;
+                    int status = (int)Enums.EventStatus.Archive;
                     foreach (var eventDetail in EventDetails)
                     {
                         try
