@@ -138,16 +138,16 @@ namespace SELMELIN.Data.Repositories
         {
             try {
                 string queryNew = "";
-                if (status == 1 || status == 2) {
+                if (status == (int)ScorecardStatus.Pending || status == (int)ScorecardStatus.Published) {
                     string having_text = "HAVING MIN(pi.date_from) <= NOW()";
-                    if (status == 1) {
+                    if (status == (int)ScorecardStatus.Pending) {
                         having_text = "HAVING MIN(pi.date_from) > NOW()";
                         whereFilter = whereFilter.Replace(" and status = " + 1 + "", " and status = " + 2 + "");
                     }
                     queryNew = string.Format(@"SELECT COUNT(s.id) OVER() AS RowsCount, s.* FROM scn_scorecard s INNER JOIN scn_scorecard_periods_quartals pq ON pq.scorecard_id = s.id AND pq.company_id = s.company_id AND pq.is_deleted = false INNER JOIN scn_scorecard_period_item pi ON pi.scorecard_id = s.id AND pi.periods_quartals_id = pq.id AND pi.company_id = s.company_id AND pi.is_deleted = false WHERE s.company_id = {0} AND s.is_deleted = false {3} GROUP BY s.id, s.* {4} ORDER BY s.title ASC, s.id ASC LIMIT {1} OFFSET {2}", company_id, pageSize, offsetRecord, whereFilter, having_text);
-                } else if (status == 0) {
+                } else if (status == (int)ScorecardStatus.Draft) {
                     queryNew = string.Format(@"SELECT COUNT(id) OVER() AS ""RowsCount"", * FROM scn_scorecard WHERE company_id = {0} AND is_deleted = false {3} AND is_stage is null ORDER BY title ASC, id ASC LIMIT {1} OFFSET {2}", company_id, pageSize, offsetRecord, whereFilter);
-                } else if (status == 100) {
+                } else if (status == (int)ScorecardStatus.Staging) {
                     whereFilter = whereFilter.Replace("status = 100", "status = 0");
                     queryNew = string.Format(@"SELECT COUNT(id) OVER() AS ""RowsCount"", * FROM scn_scorecard WHERE company_id = {0} AND is_deleted = false {3}  AND is_stage = TRUE ORDER BY title ASC, id ASC LIMIT {1} OFFSET {2}", company_id, pageSize, offsetRecord, whereFilter);
                 } else {

@@ -324,7 +324,7 @@ namespace SELMELIN.Data.Services
 
             if (!String.IsNullOrWhiteSpace(title))
             {
-                if (status == 1 || status == 2)
+                if (status == (int)Enums.ScorecardStatus.Pending || status == (int)Enums.ScorecardStatus.Published)
                 {
                     filter += String.Format(" and lower(" + tbl + "s.title) like lower('%{0}%') ", title.Replace("'", "''"));
                 }
