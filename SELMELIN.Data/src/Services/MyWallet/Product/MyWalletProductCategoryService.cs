@@ -385,7 +385,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                  List<SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory> product_categories = productCategoryRepo.Get_Product_Categories_To_Publish();
                  if (product_categories != null && product_categories.Count() > 0)
                  {
-                     int new_product_category_status_id = 20; // hardcoded as 'Published' is 20 production (refer to Sc.Control Status and Workflow.xlsx)
+                     int new_product_category_status_id = (int)Enums.ProductCategoryStatus.Published; // 'Published' is 20 in production (refer to Sc.Control Status and Workflow.xlsx)
                      foreach (SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory product_category in product_categories)
                      {
                          try
@@ -416,7 +416,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                  List<SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory> product_categories = productCategoryRepo.Get_Product_Categories_To_Archive();
                  if (product_categories != null && product_categories.Count() > 0)
                  {
-                     int new_product_category_status_id = 30; // hardcoded as 'Archived' is 30 production (refer to Sc.Control Status and Workflow.xlsx)
+                     int new_product_category_status_id = (int)Enums.ProductCategoryStatus.Archived; // 'Archived' is 30 in production (refer to Sc.Control Status and Workflow.xlsx)
                      foreach (SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory product_category in product_categories)
                      {
                          try

@@ -377,7 +377,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
                 List<MyWalletProductCategory> ProdCategory = productCategoryRepo.Get_Product_Categories_To_Publish();
                 if (ProdCategory != null && ProdCategory.Count() > 0)
                 {
-                    int status = 20; //[20 - Published] 
+                    int status = (int)Enums.ProductCategoryStatus.Published; //[20 - Published] 
                     foreach (MyWalletProductCategory category in ProdCategory)
                     {
                         try
@@ -408,7 +408,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
                 List<MyWalletProductCategory> ProdCategory = productCategoryRepo.Get_Product_Categories_To_Archive();
                 if (ProdCategory != null && ProdCategory.Count() > 0)
                 {
-                    int status = 30; //[30 - Archived] 
+                    int status = (int)Enums.ProductCategoryStatus.Archived; //[30 - Archived] 
                     foreach (MyWalletProductCategory category in ProdCategory)
                     {
                         try
