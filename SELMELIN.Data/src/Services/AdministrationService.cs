@@ -646,9 +646,9 @@ namespace SELMELIN.Data.Services
         {
             SearchEngine searchEngine = new SearchEngine(db);
             string filtertext = string.Empty;
-            dynamic filters;
+            dynamic userStores;
             int totalCount;
-            dynamic result = new ExpandoObject();
+            dynamic filterParams = new ExpandoObject();
             Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
             Paging.filter.Add(new FilterNode(Paging.filter.FirstOrDefault(x => x.key == "user_id").value, "user_id", "equals", ""));
             var pagingParams = new PagingParams<string>
@@ -661,20 +661,20 @@ namespace SELMELIN.Data.Services
 
             if (Paging.filter.Count > 0)
             {
-                searchEngine.FiltersAndWhere(ref result, ref filtertext, Paging);
-                filters = userStoresRepo.GetData(result, filtertext, pagingParams: pagingParams);
-                totalCount = userStoresRepo.GetTotalCount(result, filtertext, pagingParams: pagingParams);
+                searchEngine.FiltersAndWhere(ref filterParams, ref filtertext, Paging);
+                userStores = userStoresRepo.GetData(filterParams, filtertext, pagingParams: pagingParams);
+                totalCount = userStoresRepo.GetTotalCount(filterParams, filtertext, pagingParams: pagingParams);
             }
             else
             {
                 totalCount = userStoresRepo.GetTotalCount(null, pagingParams);
-                filters = userStoresRepo.GetData(null, pagingParams).ToList();
+                userStores = userStoresRepo.GetData(null, pagingParams).ToList();
             }
             return new
             {
                 totalPages = (totalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
                 totalRecords = totalCount,
-                data = filters
+                data = userStores
             };
         }
 

@@ -83,7 +83,7 @@ namespace SELMELIN.Data.Services.CAT
             string whereCondition= string.Empty;
             dynamic data;
             int countData;
-            dynamic response = new ExpandoObject();
+            dynamic filterParams = new ExpandoObject();
             // The company and not-deleted filters are always appended, so the filtered branch
             // below is the one that runs and results never cross companies.
             Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
@@ -97,9 +97,9 @@ namespace SELMELIN.Data.Services.CAT
             };
             if (Paging.filter.Count > 0)
             {
-                CATFilterAndWhere.FiltersAndWhere(ref response, ref whereCondition, Paging);
-                data = catResultSlabRepo.GetData(response, whereCondition, pagingParams: pagingParams);
-                countData = catResultSlabRepo.GetTotalCount(response, whereCondition, pagingParams: pagingParams);
+                CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref whereCondition, Paging);
+                data = catResultSlabRepo.GetData(filterParams, whereCondition, pagingParams: pagingParams);
+                countData = catResultSlabRepo.GetTotalCount(filterParams, whereCondition, pagingParams: pagingParams);
             }
             else
             {

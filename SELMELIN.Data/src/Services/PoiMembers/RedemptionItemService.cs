@@ -107,7 +107,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             var where = string.Empty;
             dynamic 
                 QSearchList = 0;
-            dynamic ExpandoO_jo_O = new ExpandoObject();
+            dynamic filterParams = new ExpandoObject();
             int totalRecords = 0;
 
             // The company and not-deleted filters are appended to the caller's own PagingQuery, so
@@ -131,9 +131,9 @@ namespace SELMELIN.Data.Services.PoiMembers
 
             if (Paging.filter.Count > 0)
             {
-                CATFilterAndWhere.FiltersAndWhere(ref ExpandoO_jo_O, ref where, Paging);
-                QSearchList = itemRepo.GetData(ExpandoO_jo_O, where, pagingParams: paging);
-                totalRecords = itemRepo.GetTotalCount(ExpandoO_jo_O, where, pagingParams: paging);
+                CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref where, Paging);
+                QSearchList = itemRepo.GetData(filterParams, where, pagingParams: paging);
+                totalRecords = itemRepo.GetTotalCount(filterParams, where, pagingParams: paging);
             }
             else
             {

@@ -113,7 +113,7 @@ namespace SELMELIN.Data.Services.PoiMembers
         {
             dynamic QSearchList;
             var where = string.Empty;
-            dynamic ExpandoO_jo_O = new ExpandoObject();
+            dynamic filterParams = new ExpandoObject();
             // These filters are added to the caller's PagingQuery, so repeated calls with the same
             // object keep adding copies. Because they are always present, the filter count is
             // never zero and the else branch is not reached.
@@ -129,9 +129,9 @@ namespace SELMELIN.Data.Services.PoiMembers
             int totalRecords;
             if (Paging.filter.Count > 0)
             {
-                CATFilterAndWhere.FiltersAndWhere(ref ExpandoO_jo_O, ref where, Paging);
-                QSearchList = questionLibraryRepo.GetData(ExpandoO_jo_O, where, pagingParams: paging);
-                totalRecords = questionLibraryRepo.GetTotalCount(ExpandoO_jo_O, where, pagingParams: paging);
+                CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref where, Paging);
+                QSearchList = questionLibraryRepo.GetData(filterParams, where, pagingParams: paging);
+                totalRecords = questionLibraryRepo.GetTotalCount(filterParams, where, pagingParams: paging);
             }
             else
             {

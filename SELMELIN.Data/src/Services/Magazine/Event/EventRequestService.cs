@@ -251,7 +251,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             string filter = string.Empty;
             dynamic filteredData = null;
-            dynamic where = new ExpandoObject();
+            dynamic filterParams = new ExpandoObject();
             int total = 0;
            
             //we only want to see records that match company
@@ -286,9 +286,9 @@ namespace SELMELIN.Data.Services.Magazine.Event
             // branch below is therefore never taken from this method.
             if (Paging.filter.Count > 0)
             {
-                CATFilterAndWhere.FiltersAndWhere(ref where, ref filter, Paging);
-                filteredData = rewardtypeRepo.GetData(where, filter, pagingParams: pagingParams);
-                total = rewardtypeRepo.GetTotalCount(where, filter, pagingParams: pagingParams);
+                CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref filter, Paging);
+                filteredData = rewardtypeRepo.GetData(filterParams, filter, pagingParams: pagingParams);
+                total = rewardtypeRepo.GetTotalCount(filterParams, filter, pagingParams: pagingParams);
             }
             else
             {
@@ -329,7 +329,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             string filter = string.Empty;
             dynamic filteredData = null;
-            dynamic where = new ExpandoObject();
+            dynamic filterParams = new ExpandoObject();
             int total = 0;
 
             // Only the company is enforced here, with no status, creator or deleted filter, so
@@ -346,9 +346,9 @@ namespace SELMELIN.Data.Services.Magazine.Event
             // Always true after the company filter above, as in SearchRewardTypeGroup.
             if (Paging.filter.Count > 0)
             {
-                CATFilterAndWhere.FiltersAndWhere(ref where, ref filter, Paging);
-                filteredData = rewardtypeRepo.GetData(where, filter, pagingParams: pagingParams);
-                total = rewardtypeRepo.GetTotalCount(where, filter, pagingParams: pagingParams);
+                CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref filter, Paging);
+                filteredData = rewardtypeRepo.GetData(filterParams, filter, pagingParams: pagingParams);
+                total = rewardtypeRepo.GetTotalCount(filterParams, filter, pagingParams: pagingParams);
             }
             else
             {
