@@ -206,8 +206,8 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
                 // removes the joined key words left behind. For example,
                 // {"title":"Hi","body":"Yo"} becomes titleHibodyYo and then HiYo, although a title
                 // containing the word "titlebody" would lose it too.
-                string xyz = System.Text.RegularExpressions.Regex.Replace(notificationDetails.message, "[^A-Za-z0-9/\\s/g]", "").Replace("titlebody", "");
-                notificationDetails.message = xyz.Replace("soundbingbongaiff", "");
+                string strippedMessage = System.Text.RegularExpressions.Regex.Replace(notificationDetails.message, "[^A-Za-z0-9/\\s/g]", "").Replace("titlebody", "");
+                notificationDetails.message = strippedMessage.Replace("soundbingbongaiff", "");
                 notificationDetails.relative_time = (new SELMELIN.POCOs.Helpers.RelativeTimeGenerator()).GetRelativeTime(System.Convert.ToDateTime(notificationDetails.create_date));
                 notificationDetails.code = "PushQueue";
             }

@@ -222,12 +222,12 @@ namespace SELMELIN.Data.Services.MyWallet.Product
 
                  if (query != null)
                  {
-                     System.IO.MemoryStream kk = new System.IO.MemoryStream();
+                     System.IO.MemoryStream imageStream = new System.IO.MemoryStream();
                      // A null file_data throws here and the method returns null after logging.
-                     kk.Write(query.file_data, 0, query.file_data.Length);
+                     imageStream.Write(query.file_data, 0, query.file_data.Length);
                      // Rewound to 0 so readers start at the beginning of the image bytes.
-                     kk.Position = 0;
-                     return kk;
+                     imageStream.Position = 0;
+                     return imageStream;
                  }
                  else
                  {
