@@ -21,13 +21,13 @@ namespace SELMELIN.Data.Services.CAT
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
 
-        private LibraryGroup_B_Repository libraryGroupARepo { get; set; }
+        private LibraryGroup_B_Repository libraryGroupBRepo { get; set; }
 
         public LibraryGroup_B_Service(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            libraryGroupARepo = new LibraryGroup_B_Repository(dbconnstr, dbprovider, "id");
+            libraryGroupBRepo = new LibraryGroup_B_Repository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -35,18 +35,18 @@ namespace SELMELIN.Data.Services.CAT
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            libraryGroupARepo = new LibraryGroup_B_Repository(dbconnstr, dbprovider, "id");
+            libraryGroupBRepo = new LibraryGroup_B_Repository(dbconnstr, dbprovider, "id");
         }
         public LibraryGroup_B_Service(LibraryGroup_B_Repository libraryGroupARepo)
         {
-            this.libraryGroupARepo = libraryGroupARepo;
+            this.libraryGroupBRepo = libraryGroupARepo;
         }
 
         public CATLibraryGroup_BDetail UpsertLibraryGroup(CATLibraryGroup_BDetail data, int personID, int companyID)
         {
             try
             {
-                return libraryGroupARepo.UpsertLibraryGroup(data, personID, companyID);
+                return libraryGroupBRepo.UpsertLibraryGroup(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -58,7 +58,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.DeleteLibraryGroup(libraryGroupId);
+                return libraryGroupBRepo.DeleteLibraryGroup(libraryGroupId);
             }
             catch (Exception ex)
             {
@@ -70,7 +70,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList();
+                return libraryGroupBRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.GetLibraryGroupList(company_id);
+                return libraryGroupBRepo.GetLibraryGroupList(company_id);
             }
             catch (Exception ex)
             {
@@ -94,7 +94,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.GetTasklistLibraryGroupList(company_id);
+                return libraryGroupBRepo.GetTasklistLibraryGroupList(company_id);
             }
             catch (Exception ex)
             {
@@ -114,13 +114,13 @@ namespace SELMELIN.Data.Services.CAT
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref whereParams, ref Filters, Paging);
-                Results = libraryGroupARepo.GetData(whereParams, Filters, pagingParams: pagingParams);
-                ResultsCount = libraryGroupARepo.GetTotalCount(whereParams, Filters, pagingParams: pagingParams);
+                Results = libraryGroupBRepo.GetData(whereParams, Filters, pagingParams: pagingParams);
+                ResultsCount = libraryGroupBRepo.GetTotalCount(whereParams, Filters, pagingParams: pagingParams);
             }
             else
             {
-                ResultsCount = libraryGroupARepo.GetTotalCount(null, pagingParams);
-                Results = libraryGroupARepo.GetData(null, pagingParams).ToList();
+                ResultsCount = libraryGroupBRepo.GetTotalCount(null, pagingParams);
+                Results = libraryGroupBRepo.GetData(null, pagingParams).ToList();
             }
             return new k<int, int, dynamic>((ResultsCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize), ResultsCount, Results);
         }

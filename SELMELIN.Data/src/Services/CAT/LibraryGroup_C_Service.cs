@@ -20,7 +20,7 @@ namespace SELMELIN.Data.Services.CAT
 
         private NotificationService notificationsSrv { get; set; }
         
-        private SELMELIN.Data.Repositories.Classes.CAT.LibraryGroup_C_Repository libraryGroupARepo { get; set; }
+        private SELMELIN.Data.Repositories.Classes.CAT.LibraryGroup_C_Repository libraryGroupCRepo { get; set; }
 
         /// <summary>
         /// Constructor. This constructor takes 4 parameters to initialize the dbconnstr,dbprovider,dbconnStringFiles , dbProviderFiles
@@ -37,7 +37,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            libraryGroupARepo = new SELMELIN.Data.Repositories.Classes.CAT.LibraryGroup_C_Repository(dbconnstr, dbprovider, "id");
+            libraryGroupCRepo = new SELMELIN.Data.Repositories.Classes.CAT.LibraryGroup_C_Repository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -45,16 +45,16 @@ namespace SELMELIN.Data.Services.CAT
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            libraryGroupARepo = new SELMELIN.Data.Repositories.Classes.CAT.LibraryGroup_C_Repository(dbconnstr, dbprovider, "id");
+            libraryGroupCRepo = new SELMELIN.Data.Repositories.Classes.CAT.LibraryGroup_C_Repository(dbconnstr, dbprovider, "id");
         }
 
         /// <summary>
-        /// Constructor. This constructor takes the library group repository as parameter to initialize the libraryGroupARepo
+        /// Constructor. This constructor takes the library group repository as parameter to initialize the libraryGroupCRepo
         /// </summary>
         /// <param name="libraryGroupARepo"></param>
         public LibraryGroup_C_Service(SELMELIN.Data.Repositories.Classes.CAT.LibraryGroup_C_Repository libraryGroupARepo)
         {
-            this.libraryGroupARepo = libraryGroupARepo;
+            this.libraryGroupCRepo = libraryGroupARepo;
         }
 
         #region Public Methods
@@ -71,7 +71,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.UpsertLibraryGroup(data,personID,companyID);
+                return libraryGroupCRepo.UpsertLibraryGroup(data,personID,companyID);
             }
             catch (Exception ex)
             {
@@ -93,7 +93,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.DeleteLibraryGroup(libraryGroupId);
+                return libraryGroupCRepo.DeleteLibraryGroup(libraryGroupId);
             }
             catch (Exception ex)
             {
@@ -108,7 +108,7 @@ namespace SELMELIN.Data.Services.CAT
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return libraryGroupARepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
+                return libraryGroupCRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -130,7 +130,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.GetLibraryGroupList(company_id);
+                return libraryGroupCRepo.GetLibraryGroupList(company_id);
             }
             catch (Exception ex)
             {
@@ -152,7 +152,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                return libraryGroupARepo.GetTasklistLibraryGroupList(company_id);
+                return libraryGroupCRepo.GetTasklistLibraryGroupList(company_id);
             }
             catch (Exception ex)
             {
@@ -189,15 +189,15 @@ namespace SELMELIN.Data.Services.CAT
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterAndArgs, ref filterWhereClause, Paging);
 
-                dataResult = libraryGroupARepo.GetData(filterAndArgs, filterWhereClause, pagingParams: pagingData);
-                dynamic TotalResults = libraryGroupARepo.GetTotalCount(filterAndArgs, filterWhereClause, pagingParams: pagingData);
+                dataResult = libraryGroupCRepo.GetData(filterAndArgs, filterWhereClause, pagingParams: pagingData);
+                dynamic TotalResults = libraryGroupCRepo.GetTotalCount(filterAndArgs, filterWhereClause, pagingParams: pagingData);
                 totalRecords = (int)TotalResults;
             }
             else
             {
                 //Filterless where
-                totalRecords = libraryGroupARepo.GetTotalCount(null, pagingParams: pagingData);
-                dataResult = libraryGroupARepo.GetData(null, pagingParams: pagingData).ToList();
+                totalRecords = libraryGroupCRepo.GetTotalCount(null, pagingParams: pagingData);
+                dataResult = libraryGroupCRepo.GetData(null, pagingParams: pagingData).ToList();
             }
 
 
