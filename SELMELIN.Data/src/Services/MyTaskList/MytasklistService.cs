@@ -18,32 +18,32 @@ namespace SELMELIN.Data.Services.MyTaskList
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private TasklistLibraryRepository questionLibraryRepo { get; set; }
+        private TasklistLibraryRepository tasklistLibraryRepo { get; set; }
 
         public MytasklistService(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            questionLibraryRepo = new TasklistLibraryRepository(dbconnstr, dbprovider, "id");
+            tasklistLibraryRepo = new TasklistLibraryRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public MytasklistService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            questionLibraryRepo = new TasklistLibraryRepository(dbconnstr, dbprovider, "id");
+            tasklistLibraryRepo = new TasklistLibraryRepository(dbconnstr, dbprovider, "id");
         }
 
         public MytasklistService(TasklistLibraryRepository questionLibraryRepo)
         {
-            this.questionLibraryRepo = questionLibraryRepo;
+            this.tasklistLibraryRepo = questionLibraryRepo;
         }
        
         public TasklistLibraryDetail UpsertquestionLibrary(TasklistLibraryDetail data, int personID, int companyID)
         {
             try
             {
-                return questionLibraryRepo.UpsertquestionLibrary(data, personID, companyID);
+                return tasklistLibraryRepo.UpsertquestionLibrary(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -56,7 +56,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.DeletequestionLibrary(Id);
+                return tasklistLibraryRepo.DeletequestionLibrary(Id);
             }
             catch (Exception ex)
             {
@@ -69,7 +69,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetquestionLibraryList(company_id, type);
+                return tasklistLibraryRepo.GetquestionLibraryList(company_id, type);
             }
             catch (Exception ex)
             {
@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetDifficultyLevelList(company_id);
+                return tasklistLibraryRepo.GetDifficultyLevelList(company_id);
             }
             catch (Exception ex)
             {
@@ -94,7 +94,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and Is_Deleted = false ").ToList();
+                return tasklistLibraryRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and Is_Deleted = false ").ToList();
             }
             catch (Exception ex)
             {
@@ -106,7 +106,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.Get_Code().ToList();
+                return tasklistLibraryRepo.Get_Code().ToList();
             }
             catch (Exception ex)
             {
@@ -118,7 +118,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.Question_Get_Code().ToList();
+                return tasklistLibraryRepo.Question_Get_Code().ToList();
             }
             catch (Exception ex)
             {
@@ -131,7 +131,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.UpdateCodeGenerationSetting_SeqNo(Id);
+                return tasklistLibraryRepo.UpdateCodeGenerationSetting_SeqNo(Id);
             }
             catch (Exception ex)
             {
@@ -161,14 +161,14 @@ namespace SELMELIN.Data.Services.MyTaskList
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref columnForSearch, ref whereVal, Paging);
-                result = questionLibraryRepo.GetData(columnForSearch, whereVal, pagingParams: pagingParams);
-                totalCount = questionLibraryRepo.GetTotalCount(columnForSearch, whereVal, pagingParams: pagingParams);
+                result = tasklistLibraryRepo.GetData(columnForSearch, whereVal, pagingParams: pagingParams);
+                totalCount = tasklistLibraryRepo.GetTotalCount(columnForSearch, whereVal, pagingParams: pagingParams);
 
             }
             else
             {
-                totalCount = questionLibraryRepo.GetTotalCount(null, pagingParams);
-                result = questionLibraryRepo.GetData(null, pagingParams).ToList();
+                totalCount = tasklistLibraryRepo.GetTotalCount(null, pagingParams);
+                result = tasklistLibraryRepo.GetData(null, pagingParams).ToList();
             }
 
             var pagecount = (totalCount + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
@@ -179,7 +179,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetTasklistLibrary(Id);
+                return tasklistLibraryRepo.GetTasklistLibrary(Id);
             }
             catch (Exception ex)
             {
@@ -191,7 +191,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetTasklistLibrarydetils(Id,lib_id);
+                return tasklistLibraryRepo.GetTasklistLibrarydetils(Id,lib_id);
             }
             catch (Exception ex)
             {

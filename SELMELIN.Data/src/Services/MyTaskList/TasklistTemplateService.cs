@@ -18,32 +18,32 @@ namespace SELMELIN.Data.Services.MyTaskList
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private TasklistTemplateRepository questionLibraryRepo { get; set; }
+        private TasklistTemplateRepository tasklistTemplateRepo { get; set; }
 
         public TasklistTemplateService(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            questionLibraryRepo = new TasklistTemplateRepository(dbconnstr, dbprovider, "id");
+            tasklistTemplateRepo = new TasklistTemplateRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public TasklistTemplateService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            questionLibraryRepo = new TasklistTemplateRepository(dbconnstr, dbprovider, "id");
+            tasklistTemplateRepo = new TasklistTemplateRepository(dbconnstr, dbprovider, "id");
         }
 
         public TasklistTemplateService(TasklistTemplateRepository questionLibraryRepo)
         {
-            this.questionLibraryRepo = questionLibraryRepo;
+            this.tasklistTemplateRepo = questionLibraryRepo;
         }
        
         public TaskTemplateDetail Upserttemplate(TaskTemplateDetail data, int personID, int companyID)
         {
             try
             {
-                return questionLibraryRepo.Upserttemplate(data, personID, companyID);
+                return tasklistTemplateRepo.Upserttemplate(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -56,7 +56,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.Deletetemplate(Id);
+                return tasklistTemplateRepo.Deletetemplate(Id);
             }
             catch (Exception ex)
             {
@@ -69,7 +69,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetquestionLibraryList(company_id, type);
+                return tasklistTemplateRepo.GetquestionLibraryList(company_id, type);
             }
             catch (Exception ex)
             {
@@ -82,7 +82,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetDifficultyLevelList(company_id);
+                return tasklistTemplateRepo.GetDifficultyLevelList(company_id);
             }
             catch (Exception ex)
             {
@@ -94,7 +94,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "'  and Is_Deleted = false ").ToList();
+                return tasklistTemplateRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "'  and Is_Deleted = false ").ToList();
             }
             catch (Exception ex)
             {
@@ -125,14 +125,14 @@ namespace SELMELIN.Data.Services.MyTaskList
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref columnForSearch, ref whereVal, Paging);
-                result = questionLibraryRepo.GetData(columnForSearch, whereVal, pagingParams: pagingParams);
-                totalCount = questionLibraryRepo.GetTotalCount(columnForSearch, whereVal, pagingParams: pagingParams);
+                result = tasklistTemplateRepo.GetData(columnForSearch, whereVal, pagingParams: pagingParams);
+                totalCount = tasklistTemplateRepo.GetTotalCount(columnForSearch, whereVal, pagingParams: pagingParams);
 
             }
             else
             {
-                totalCount = questionLibraryRepo.GetTotalCount(null, pagingParams);
-                result =  questionLibraryRepo.GetData(null, pagingParams).ToList();
+                totalCount = tasklistTemplateRepo.GetTotalCount(null, pagingParams);
+                result =  tasklistTemplateRepo.GetData(null, pagingParams).ToList();
             }
 
             var pagecount = (totalCount + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
@@ -148,7 +148,7 @@ namespace SELMELIN.Data.Services.MyTaskList
 
                 if(temp_id > 0)
                 {
-                    return questionLibraryRepo.GetTaskTemplatedetils(companyID , temp_id);
+                    return tasklistTemplateRepo.GetTaskTemplatedetils(companyID , temp_id);
                 }
                 return data;                
             }
@@ -167,8 +167,8 @@ namespace SELMELIN.Data.Services.MyTaskList
 
                 if (temp_id > 0)
                 {
-                    data = questionLibraryRepo.GetTaskTemplatedetils(companyID, temp_id);
-                    data.LibraryVisibleToUser = questionLibraryRepo.GetExistingVisibleTo(companyID, temp_id);
+                    data = tasklistTemplateRepo.GetTaskTemplatedetils(companyID, temp_id);
+                    data.LibraryVisibleToUser = tasklistTemplateRepo.GetExistingVisibleTo(companyID, temp_id);
                 }
                 return data;
             }
@@ -184,13 +184,13 @@ namespace SELMELIN.Data.Services.MyTaskList
             string whereVal = null;
             try
             {
-                var Lib = questionLibraryRepo.GetExistingVisibleToApi(Id, Lib_id);
+                var Lib = tasklistTemplateRepo.GetExistingVisibleToApi(Id, Lib_id);
                 if(Lib.Count > 0)
                 {
                     var userIds = Lib.Select(x => x.task_template_id).ToList();
                     whereVal = string.Join(",", userIds.ToArray());
                 }              
-                return questionLibraryRepo.GetTaskTemplate(Id , whereVal);
+                return tasklistTemplateRepo.GetTaskTemplate(Id , whereVal);
             }
             catch (Exception ex)
             {
@@ -202,7 +202,7 @@ namespace SELMELIN.Data.Services.MyTaskList
         {
             try
             {
-                return questionLibraryRepo.GetTaskTemplatedetils(Comp_Id,task_id);
+                return tasklistTemplateRepo.GetTaskTemplatedetils(Comp_Id,task_id);
             }
             catch (Exception ex)
             {

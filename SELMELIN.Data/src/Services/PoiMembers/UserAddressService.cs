@@ -21,20 +21,20 @@ namespace SELMELIN.Data.Services.PoiMembers
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
 
-        private UserAddressrepository questionLibraryRepo { get; set; }
+        private UserAddressrepository userAddressRepo { get; set; }
 
         public UserAddressService(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            questionLibraryRepo = new UserAddressrepository(dbconnstr, dbprovider, "id");
+            userAddressRepo = new UserAddressrepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public UserAddressService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            questionLibraryRepo = new UserAddressrepository(dbconnstr, dbprovider, "id");
+            userAddressRepo = new UserAddressrepository(dbconnstr, dbprovider, "id");
         }
         /// <summary>
         /// This constructor sets only the repository; the connection settings and notification
@@ -42,7 +42,7 @@ namespace SELMELIN.Data.Services.PoiMembers
         /// </summary>
         public UserAddressService(UserAddressrepository questionLibraryRepo)
         {
-            this.questionLibraryRepo = questionLibraryRepo;
+            this.userAddressRepo = questionLibraryRepo;
         }
 
         #region Public-Method
@@ -59,7 +59,7 @@ namespace SELMELIN.Data.Services.PoiMembers
         {
             try
             {
-                return questionLibraryRepo.UpsertAddress(data, personID, companyID);
+                return userAddressRepo.UpsertAddress(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -73,7 +73,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             {
                 // False means the delete either failed inside the repository or threw, since both
                 // give the same result.
-                return questionLibraryRepo.DeleteAddress(Id);
+                return userAddressRepo.DeleteAddress(Id);
             }
             catch (Exception ex)
             {
@@ -85,7 +85,7 @@ namespace SELMELIN.Data.Services.PoiMembers
         {
             try
             {
-                return questionLibraryRepo.UpdateAddress(data);
+                return userAddressRepo.UpdateAddress(data);
             }
             catch (Exception ex)
             {
@@ -100,7 +100,7 @@ namespace SELMELIN.Data.Services.PoiMembers
                 // Single quotes in title are doubled so the value stays inside the SQL string
                 // literal, and a null title is matched as an empty string. The description
                 // argument is not used, and only non-deleted rows are matched.
-                return questionLibraryRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "'  and Is_Deleted = false ").ToList();
+                return userAddressRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "'  and Is_Deleted = false ").ToList();
 
             }
             catch (Exception ex)
@@ -130,13 +130,13 @@ namespace SELMELIN.Data.Services.PoiMembers
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref where, Paging);
-                QSearchList = questionLibraryRepo.GetData(filterParams, where, pagingParams: paging);
-                totalRecords = questionLibraryRepo.GetTotalCount(filterParams, where, pagingParams: paging);
+                QSearchList = userAddressRepo.GetData(filterParams, where, pagingParams: paging);
+                totalRecords = userAddressRepo.GetTotalCount(filterParams, where, pagingParams: paging);
             }
             else
             {
-                totalRecords = questionLibraryRepo.GetTotalCount(null, paging);
-                QSearchList = questionLibraryRepo.GetData(null, paging).ToList();
+                totalRecords = userAddressRepo.GetTotalCount(null, paging);
+                QSearchList = userAddressRepo.GetData(null, paging).ToList();
             }
             // TotalPages is a ceiling division: 45 records at page size 20 gives (45 + 19) / 20 =
             // 3. A page size of zero or a non-numeric paging value throws out of this method,
@@ -154,7 +154,7 @@ namespace SELMELIN.Data.Services.PoiMembers
                 // companyID, temp_id order.
                 if (temp_id > 0)
                 {
-                    return questionLibraryRepo.GetUserAddressdetils(companyID, temp_id);
+                    return userAddressRepo.GetUserAddressdetils(companyID, temp_id);
                 }
                 return templatelistdata;
             }
@@ -174,7 +174,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             List<Useraddress_Detail> Data = new List<Useraddress_Detail>();
             try
             {
-                return questionLibraryRepo.GetTaskTemplate(ComapnyId, id);
+                return userAddressRepo.GetTaskTemplate(ComapnyId, id);
             }
             catch (Exception ex)
             {
@@ -189,7 +189,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             {
                 // Company id comes first and the address id second, the same order as in
                 // GetTasklisttemplatedata.
-                return questionLibraryRepo.GetUserAddressdetils(Comp_Id, task_id);
+                return userAddressRepo.GetUserAddressdetils(Comp_Id, task_id);
             }
             catch (Exception ex)
             {
@@ -203,7 +203,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             {
                 // Which address becomes the default for Person_id is decided inside the
                 // repository; any exception is logged and reported as false.
-                return questionLibraryRepo.SetdefaultAddress(Id, Person_id);
+                return userAddressRepo.SetdefaultAddress(Id, Person_id);
             }
             catch (Exception ex)
             {
