@@ -25,31 +25,31 @@ namespace SELMELIN.Data.Services.MyWallet
 
         private NotificationService notificationsSrv { get; set; }
 
-        private EnteriesTargetRepository rewardtypeRepo { get; set; }
+        private EnteriesTargetRepository entriesTargetRepo { get; set; }
         public EntriesTargetService(string dbConnString, string DbProvider
                                   , string dbConnStringFiles, string dbProviderFiles)
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = DbProvider;
-            this.rewardtypeRepo = new EnteriesTargetRepository(this.dbconnstr, this.dbprovider, "id");
+            this.entriesTargetRepo = new EnteriesTargetRepository(this.dbconnstr, this.dbprovider, "id");
             this.notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public EntriesTargetService(string dbConnString, string dbProvider)
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
-            this.rewardtypeRepo = new EnteriesTargetRepository(this.dbconnstr, this.dbprovider, "id");
+            this.entriesTargetRepo = new EnteriesTargetRepository(this.dbconnstr, this.dbprovider, "id");
         }
         public EntriesTargetService(EnteriesTargetRepository questionGroupRepo)
         {
-            this.rewardtypeRepo = questionGroupRepo;
+            this.entriesTargetRepo = questionGroupRepo;
         }
 
         public EnteriesTarget_Detail UpsertEnteriesTarget(EnteriesTarget_Detail data, int personID, int companyID)
         {
             try
             {
-                return this.rewardtypeRepo.UpsertTarget(data, personID, companyID);
+                return this.entriesTargetRepo.UpsertTarget(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -61,7 +61,7 @@ namespace SELMELIN.Data.Services.MyWallet
         {
             try
             {
-                return this.rewardtypeRepo.DeleteTarget(id);
+                return this.entriesTargetRepo.DeleteTarget(id);
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace SELMELIN.Data.Services.MyWallet
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
+                return entriesTargetRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -89,7 +89,7 @@ namespace SELMELIN.Data.Services.MyWallet
         {
             try
             {
-                return this.rewardtypeRepo.GetTargetList(company_id);
+                return this.entriesTargetRepo.GetTargetList(company_id);
             }
             catch (Exception ex)
             {
@@ -121,13 +121,13 @@ namespace SELMELIN.Data.Services.MyWallet
             {
                 CATFilterAndWhere.FiltersAndWhere(ref expand, ref filterAndWhere, Paging);
 
-                data = this.rewardtypeRepo.GetData(expand, filterAndWhere, pagingParams: pagingParams);
-                count = this.rewardtypeRepo.GetTotalCount(expand, filterAndWhere, pagingParams: pagingParams);
+                data = this.entriesTargetRepo.GetData(expand, filterAndWhere, pagingParams: pagingParams);
+                count = this.entriesTargetRepo.GetTotalCount(expand, filterAndWhere, pagingParams: pagingParams);
             }
             else
             {
-                count = this.rewardtypeRepo.GetTotalCount(null, pagingParams);
-                data = this.rewardtypeRepo.GetData(null, pagingParams).ToList();
+                count = this.entriesTargetRepo.GetTotalCount(null, pagingParams);
+                data = this.entriesTargetRepo.GetData(null, pagingParams).ToList();
 
             }
             return new

@@ -18,13 +18,13 @@ namespace SELMELIN.Data.Services.MyWallet
 
         private NotificationService notificationsSrv { get; set; }
 
-        private SmartControlruleViewRepository rewardtypeRepo { get; set; }
+        private SmartControlruleViewRepository smartControlRuleViewRepo { get; set; }
 
         public SmartControlRuleViewService(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            rewardtypeRepo = new SmartControlruleViewRepository(dbconnstr, dbprovider, "id");
+            smartControlRuleViewRepo = new SmartControlruleViewRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -32,19 +32,19 @@ namespace SELMELIN.Data.Services.MyWallet
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            rewardtypeRepo = new SmartControlruleViewRepository(dbconnstr, dbprovider, "id");
+            smartControlRuleViewRepo = new SmartControlruleViewRepository(dbconnstr, dbprovider, "id");
         }
 
         public SmartControlRuleViewService(Repositories.Classes.MyWallet.SmartControlruleViewRepository questionGroupRepo)
         {
-            rewardtypeRepo = questionGroupRepo;
+            smartControlRuleViewRepo = questionGroupRepo;
         }
 
         public SmartControleruleDetail UpsertRewardType(SmartControleruleDetail data, int personID, int companyID)
         {
             try
             {
-                return rewardtypeRepo.UpsertRewardType(data, personID, companyID);
+                return smartControlRuleViewRepo.UpsertRewardType(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -56,7 +56,7 @@ namespace SELMELIN.Data.Services.MyWallet
         {
             try
             {
-                return rewardtypeRepo.DeleteRewardType(id);
+                return smartControlRuleViewRepo.DeleteRewardType(id);
             }
             catch (Exception ex)
             {
@@ -68,7 +68,7 @@ namespace SELMELIN.Data.Services.MyWallet
         {
             try
             {
-                return rewardtypeRepo.UpsertBuklAction(id, status);
+                return smartControlRuleViewRepo.UpsertBuklAction(id, status);
             }
             catch (Exception ex)
             {
@@ -80,7 +80,7 @@ namespace SELMELIN.Data.Services.MyWallet
         {
             try
             {
-                return rewardtypeRepo.UpsertBuklActionDate(id,date,action_id);
+                return smartControlRuleViewRepo.UpsertBuklActionDate(id,date,action_id);
             }
             catch (Exception ex)
             {
@@ -93,7 +93,7 @@ namespace SELMELIN.Data.Services.MyWallet
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
+                return smartControlRuleViewRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -143,13 +143,13 @@ namespace SELMELIN.Data.Services.MyWallet
             if (Paging.filter.Count > 0)
             {
                 Services.CAT.CATFilterAndWhere.FiltersAndWhere(ref Filterdata, ref filterStr, Paging);
-                Resultdata = rewardtypeRepo.GetData(Filterdata, filterStr, pagingParams: pagingParams);                
-                TotalCount = rewardtypeRepo.GetTotalCount(Filterdata, filterStr, pagingParams: pagingParams);
+                Resultdata = smartControlRuleViewRepo.GetData(Filterdata, filterStr, pagingParams: pagingParams);                
+                TotalCount = smartControlRuleViewRepo.GetTotalCount(Filterdata, filterStr, pagingParams: pagingParams);
             }
             else
             {                
-                TotalCount = rewardtypeRepo.GetTotalCount(null, pagingParams);
-                Resultdata = rewardtypeRepo.GetData(null, pagingParams).ToList();
+                TotalCount = smartControlRuleViewRepo.GetTotalCount(null, pagingParams);
+                Resultdata = smartControlRuleViewRepo.GetData(null, pagingParams).ToList();
             }
             int Count = (TotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize);
             return new { noofpages = Count, totalcount = TotalCount, data = Resultdata };            

@@ -33,7 +33,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             /// <summary>
             /// Event request repository
             /// </summary>
-            private EventRequestRepository rewardtypeRepo { get; set; }
+            private EventRequestRepository eventRequestRepo { get; set; }
 
         #endregion
 
@@ -50,7 +50,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
             // "id" is passed to the repository together with the connection string and provider.
-            rewardtypeRepo = new SELMELIN.Data.Repositories.Classes.Magazine.Event.EventRequestRepository(dbconnstr, dbprovider, "id");
+            eventRequestRepo = new SELMELIN.Data.Repositories.Classes.Magazine.Event.EventRequestRepository(dbconnstr, dbprovider, "id");
             // Only this constructor creates the notification service, from a separate connection
             // string and provider. In the other constructors notificationsSrv stays null.
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
@@ -65,7 +65,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            rewardtypeRepo = new SELMELIN.Data.Repositories.Classes.Magazine.Event.EventRequestRepository(dbconnstr, dbprovider, "id");
+            eventRequestRepo = new SELMELIN.Data.Repositories.Classes.Magazine.Event.EventRequestRepository(dbconnstr, dbprovider, "id");
         }
 
 
@@ -77,21 +77,21 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             // Connection string and provider stay null here, so only members that go through the
             // injected repository work.
-            rewardtypeRepo = questionGroupRepo;
+            eventRequestRepo = questionGroupRepo;
         }
 
 
 
         public void UpdateEventReq(int id, int event_id)
         {
-            rewardtypeRepo.UpdateEventReq(id, event_id);
+            eventRequestRepo.UpdateEventReq(id, event_id);
         }
 
 
 
         public void UpdateEventReqstatus(int id)
         {
-            rewardtypeRepo.UpdateEventReqstatus(id);
+            eventRequestRepo.UpdateEventReqstatus(id);
         }
 
         #endregion
@@ -109,7 +109,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                return rewardtypeRepo.UpsertEventRequest(data, personID, companyID, loginInfo);
+                return eventRequestRepo.UpsertEventRequest(data, personID, companyID, loginInfo);
             }
             catch (Exception ex)
             {
@@ -130,7 +130,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                return rewardtypeRepo.DeleteEventRequest(id);
+                return eventRequestRepo.DeleteEventRequest(id);
             }
             catch (Exception ex)
             {
@@ -147,7 +147,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                return rewardtypeRepo.ApproveRequest(id);
+                return eventRequestRepo.ApproveRequest(id);
             }
             catch (Exception ex)
             {
@@ -162,7 +162,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                return rewardtypeRepo.RejectRequest(id);
+                return eventRequestRepo.RejectRequest(id);
             }
             catch (Exception ex)
             {
@@ -177,7 +177,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                return rewardtypeRepo.GetEventDetails(id);
+                return eventRequestRepo.GetEventDetails(id);
             }
             catch (Exception ex)
             {
@@ -193,7 +193,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             try
             {
                 //Pass filters to make sure only the matching records that are not deleted are returned
-                return rewardtypeRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList();
+                return eventRequestRepo.GetData("title = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -214,7 +214,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                return rewardtypeRepo.GetEventRequestList(company_id);
+                return eventRequestRepo.GetEventRequestList(company_id);
             }
             catch (Exception ex)
             {
@@ -229,7 +229,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                return rewardtypeRepo.GetEventRequestList_ByID(company_id);
+                return eventRequestRepo.GetEventRequestList_ByID(company_id);
             }
             catch (Exception ex)
             {
@@ -287,14 +287,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref filter, Paging);
-                filteredData = rewardtypeRepo.GetData(filterParams, filter, pagingParams: pagingParams);
-                total = rewardtypeRepo.GetTotalCount(filterParams, filter, pagingParams: pagingParams);
+                filteredData = eventRequestRepo.GetData(filterParams, filter, pagingParams: pagingParams);
+                total = eventRequestRepo.GetTotalCount(filterParams, filter, pagingParams: pagingParams);
             }
             else
             {
                 //Return all results. Include all search criteria for scope of records.
-                total = rewardtypeRepo.GetTotalCount(null, pagingParams);
-                filteredData = rewardtypeRepo.GetData(null, pagingParams).ToList();
+                total = eventRequestRepo.GetTotalCount(null, pagingParams);
+                filteredData = eventRequestRepo.GetData(null, pagingParams).ToList();
             }
 
             if (filteredData != null)
@@ -347,14 +347,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref filter, Paging);
-                filteredData = rewardtypeRepo.GetData(filterParams, filter, pagingParams: pagingParams);
-                total = rewardtypeRepo.GetTotalCount(filterParams, filter, pagingParams: pagingParams);
+                filteredData = eventRequestRepo.GetData(filterParams, filter, pagingParams: pagingParams);
+                total = eventRequestRepo.GetTotalCount(filterParams, filter, pagingParams: pagingParams);
             }
             else
             {
                 //Return all results. Include all search criteria for scope of records.
-                total = rewardtypeRepo.GetTotalCount(null, pagingParams);
-                filteredData = rewardtypeRepo.GetData(null, pagingParams).ToList();
+                total = eventRequestRepo.GetTotalCount(null, pagingParams);
+                filteredData = eventRequestRepo.GetData(null, pagingParams).ToList();
             }
 
             if(filteredData != null)

@@ -40,7 +40,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         /// <summary>
         /// repository.
         /// </summary>
-        private InvitationViewRepository rewardtypeRepo { get; set; }
+        private InvitationViewRepository invitationViewRepo { get; set; }
 
         #endregion [services]
 
@@ -59,7 +59,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             this.dbprovider = DbProvider;
             // The "id" passed here is handed to the repository alongside the connection settings;
             // the other constructors pass the same value.
-            this.rewardtypeRepo = new InvitationViewRepository(dbconnstr, dbprovider, "id");
+            this.invitationViewRepo = new InvitationViewRepository(dbconnstr, dbprovider, "id");
             this.notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -68,7 +68,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
 
-            this.rewardtypeRepo = new InvitationViewRepository(dbconnstr, dbprovider, "id");
+            this.invitationViewRepo = new InvitationViewRepository(dbconnstr, dbprovider, "id");
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         /// </summary>
         public SendInvitationViewService(InvitationViewRepository questionGroupRepo)
         {
-            this.rewardtypeRepo = questionGroupRepo;
+            this.invitationViewRepo = questionGroupRepo;
         }
 
         #endregion [constructor]
@@ -116,14 +116,14 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
             {
                 CATFilterAndWhere.FiltersAndWhere(ref dynamicObject3, ref filter, Paging);
-                searchResult = rewardtypeRepo.GetData(dynamicObject3, filter, pagingParams: filterForResultsCount);
-                totalCount = (rewardtypeRepo.GetTotalCount(dynamicObject3, filter, pagingParams: filterForResultsCount));
+                searchResult = invitationViewRepo.GetData(dynamicObject3, filter, pagingParams: filterForResultsCount);
+                totalCount = (invitationViewRepo.GetTotalCount(dynamicObject3, filter, pagingParams: filterForResultsCount));
             }
             else
             {
-                totalCount = rewardtypeRepo.GetTotalCount(null, filterForResultsCount);
+                totalCount = invitationViewRepo.GetTotalCount(null, filterForResultsCount);
 
-                searchResult = rewardtypeRepo.GetData(null, filterForResultsCount).ToList();
+                searchResult = invitationViewRepo.GetData(null, filterForResultsCount).ToList();
             }
             // The page count is rounded up. For example, 45 rows with a page size of 20 gives (45
             // + 19) / 20 = 3 pages. A page size of zero throws a divide-by-zero error.

@@ -17,13 +17,13 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         private String dbconnstr { get; set; }
         private String dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private AccountRepository rewardtypeRepo { get; set; }
+        private AccountRepository accountRepo { get; set; }
 
         public AccountService(String dbConnString, String DbProvider, String dbConnStringFiles, String dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            rewardtypeRepo = new AccountRepository(dbconnstr, dbprovider, "id");
+            accountRepo = new AccountRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -31,7 +31,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            rewardtypeRepo = new AccountRepository(dbconnstr, dbprovider, "id");
+            accountRepo = new AccountRepository(dbconnstr, dbprovider, "id");
         }
         /// <summary>
         /// This constructor sets no connection strings and no notification service; those members
@@ -39,14 +39,14 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         /// </summary>
         public AccountService(AccountRepository questionGroupRepo)
         {
-            rewardtypeRepo = questionGroupRepo;
+            accountRepo = questionGroupRepo;
         }
 
         public MyWallateAccount_Detail UpsertEnteriesTarget(MyWallateAccount_Detail data, int personID, int companyID)
         {
             try
             {
-                return rewardtypeRepo.UpsertTarget(data, personID, companyID);
+                return accountRepo.UpsertTarget(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -61,7 +61,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
             List<MyWallateAccount_Detail> list = new List<MyWallateAccount_Detail>();
             try
             {
-                return rewardtypeRepo.GetAccountList(id, rewardtype);
+                return accountRepo.GetAccountList(id, rewardtype);
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
             try
             {
-                return rewardtypeRepo.DeleteTarget(id);
+                return accountRepo.DeleteTarget(id);
             }
             catch (Exception ex)
             {
@@ -94,7 +94,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
                 // literal. A null title becomes an empty string, so the search looks for an empty
                 // title.
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
+                return accountRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -127,13 +127,13 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref whereClauses, Paging);
-                resultlist = rewardtypeRepo.GetData(filterParams, whereClauses, pagingParams: pagingParams);
-                CountRows = rewardtypeRepo.GetTotalCount(filterParams, whereClauses, pagingParams: pagingParams);
+                resultlist = accountRepo.GetData(filterParams, whereClauses, pagingParams: pagingParams);
+                CountRows = accountRepo.GetTotalCount(filterParams, whereClauses, pagingParams: pagingParams);
             }
             else
             {
-                CountRows = rewardtypeRepo.GetTotalCount(null, pagingParams);
-                resultlist = rewardtypeRepo.GetData(null, pagingParams).ToList();
+                CountRows = accountRepo.GetTotalCount(null, pagingParams);
+                resultlist = accountRepo.GetData(null, pagingParams).ToList();
             }
             // Ceiling division: 21 rows at page size 10 gives (21 + 9) / 10 = 3 pages. A page size
             // of zero throws DivideByZeroException, and a non-numeric size throws FormatException
@@ -144,7 +144,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
             // No try/catch here, unlike the other methods, so repository exceptions reach the
             // caller.
-            return rewardtypeRepo.GetMyAccountDetails(companyID, status);
+            return accountRepo.GetMyAccountDetails(companyID, status);
         }
 
         private static string OrderColumn(string sortField)

@@ -18,13 +18,13 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         private String dbconnstr { get; set; }
         private String dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private EntriesRepository rewardtypeRepo { get; set; }
+        private EntriesRepository entriesRepo { get; set; }
 
         public EnteriesService(String dbConnString, String DbProvider, String dbConnStringFiles, String dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            rewardtypeRepo = new EntriesRepository(dbconnstr, dbprovider, "id");
+            entriesRepo = new EntriesRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -32,7 +32,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            rewardtypeRepo = new EntriesRepository(dbconnstr, dbprovider, "id");
+            entriesRepo = new EntriesRepository(dbconnstr, dbprovider, "id");
         }
         /// <summary>
         /// Only the repository is set here; the connection strings and notification service stay
@@ -40,14 +40,14 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         /// </summary>
         public EnteriesService(EntriesRepository questionGroupRepo)
         {
-            rewardtypeRepo = questionGroupRepo;
+            entriesRepo = questionGroupRepo;
         }
 
         public Entries_Detail UpsertEnteries(Entries_Detail data, int personID, int companyID)
         {
             try
             {
-                return rewardtypeRepo.UpsertEntries(data, personID, companyID);
+                return entriesRepo.UpsertEntries(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -61,7 +61,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
             try
             {
-                return rewardtypeRepo.DeleteEntries(id);
+                return entriesRepo.DeleteEntries(id);
             }
             catch (Exception ex)
             {
@@ -80,7 +80,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
                 // Doubling single quotes keeps the title inside its quoted SQL literal. A null
                 // title is searched as an empty string.
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return rewardtypeRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
+                return entriesRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -113,13 +113,13 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterParams, ref whereClauses, Paging);
-                resultlist = rewardtypeRepo.GetData(filterParams, whereClauses, pagingParams: pagingParams);
-                CountRows = rewardtypeRepo.GetTotalCount(filterParams, whereClauses, pagingParams: pagingParams);
+                resultlist = entriesRepo.GetData(filterParams, whereClauses, pagingParams: pagingParams);
+                CountRows = entriesRepo.GetTotalCount(filterParams, whereClauses, pagingParams: pagingParams);
             }
             else
             {
-                CountRows = rewardtypeRepo.GetTotalCount(null, pagingParams);
-                resultlist = rewardtypeRepo.GetData(null, pagingParams).ToList();
+                CountRows = entriesRepo.GetTotalCount(null, pagingParams);
+                resultlist = entriesRepo.GetData(null, pagingParams).ToList();
             }
             // Ceiling division: 21 rows at page size 10 gives (21 + 9) / 10 = 3 pages. A page size
             // of zero throws DivideByZeroException.
@@ -134,10 +134,10 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
                 // An id of zero or less returns null without touching the repository.
                 if (id > 0)
                 {
-                    Rule = rewardtypeRepo.GetEntries(id, companyID);
+                    Rule = entriesRepo.GetEntries(id, companyID);
                     // Targets are loaded separately after the entry. If GetEntries returns null,
                     // setting target throws, the catch logs the error, and null is returned.
-                    Rule.target =  rewardtypeRepo.GetTargets(id, companyID);
+                    Rule.target =  entriesRepo.GetTargets(id, companyID);
                     return Rule;
                 }
                 else
@@ -155,7 +155,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
             try
             {
-                return rewardtypeRepo.GetRewardTypeList(company_id);
+                return entriesRepo.GetRewardTypeList(company_id);
             }
             catch (Exception ex)
             {
@@ -168,7 +168,7 @@ namespace SELMELIN.Data.Services.MyWallet.MyWalletEnteries
         {
             try
             {
-                return rewardtypeRepo.GetRewardTypeGroupList(company_id);
+                return entriesRepo.GetRewardTypeGroupList(company_id);
             }
             catch (Exception ex)
             {
