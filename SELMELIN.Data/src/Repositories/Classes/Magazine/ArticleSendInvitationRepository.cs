@@ -15,12 +15,12 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
     /// </summary>
     public class ArticleSendInvitationRepository : DapperRepository<ArticleSendInvitation>
     {
-        private ArticleRepository sendinvitationRepo { get; set; }
+        private ArticleRepository articleRepo { get; set; }
         /// <summary>
         /// Only this constructor creates the ArticleRepository; with the context constructor
-        /// sendinvitationRepo stays null.
+        /// articleRepo stays null.
         /// </summary>
-        public ArticleSendInvitationRepository(string connstr, string providerName, string keyColumn) : base(connstr, providerName, keyColumn) { sendinvitationRepo = new ArticleRepository(connstr, providerName, "id");
+        public ArticleSendInvitationRepository(string connstr, string providerName, string keyColumn) : base(connstr, providerName, keyColumn) { articleRepo = new ArticleRepository(connstr, providerName, "id");
         }
         public ArticleSendInvitationRepository(DapperContext ctx, string keyColumn) : base(ctx, keyColumn) { }
         public override string selectSql

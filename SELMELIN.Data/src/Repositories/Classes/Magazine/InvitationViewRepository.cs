@@ -7,11 +7,11 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 {
     public class InvitationViewRepository : DapperRepository<ArticleSendInvitation>
     {
-        ArticleRepository sendinvitationRepo { get; set; }
+        ArticleRepository articleRepo { get; set; }
 
         public InvitationViewRepository(string connstr, string providerName, string keyColumn) : base(connstr, providerName, keyColumn)
         {
-            sendinvitationRepo = new ArticleRepository(connstr, providerName, "id");
+            articleRepo = new ArticleRepository(connstr, providerName, "id");
         }
         public InvitationViewRepository(DapperContext ctx, string keyColumn) : base(ctx, keyColumn)
         {
