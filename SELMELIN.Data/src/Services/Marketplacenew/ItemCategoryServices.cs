@@ -28,14 +28,14 @@ namespace SELMELIN.Data.Services.Marketplacenew
         /// Notifications Service instance.
         /// </summary>
         private NotificationService notificationsSrv { get; set; }
-        private ItemCategoryRepository productCategoryRepo { get; set; }
+        private ItemCategoryRepository itemCategoryRepo { get; set; }
         private CategoryAttachmentRepository productCategoryAttachmentRepo { get; set; }
 
         public ItemCategoryServices(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            productCategoryRepo = new SELMELIN.Data.Repositories.Classes.Marketplacenew.ItemCategoryRepository(dbconnstr, dbprovider, "id");
+            itemCategoryRepo = new SELMELIN.Data.Repositories.Classes.Marketplacenew.ItemCategoryRepository(dbconnstr, dbprovider, "id");
             productCategoryAttachmentRepo = new CategoryAttachmentRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
@@ -45,7 +45,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            productCategoryRepo = new ItemCategoryRepository(dbconnstr, dbprovider, "id");
+            itemCategoryRepo = new ItemCategoryRepository(dbconnstr, dbprovider, "id");
             productCategoryAttachmentRepo = new CategoryAttachmentRepository(dbconnstr, dbprovider, "id");
         }
 
@@ -54,29 +54,29 @@ namespace SELMELIN.Data.Services.Marketplacenew
         /// </summary>
         public ItemCategoryServices(ItemCategoryRepository productCategoryRepo, CategoryAttachmentRepository productCategoryAttachmentRepo)
         {
-            this.productCategoryRepo = productCategoryRepo;
+            this.itemCategoryRepo = productCategoryRepo;
             this.productCategoryAttachmentRepo = productCategoryAttachmentRepo;
         }
 
         public List<Generic_DropdownList> GetitemCategoriesBreadcrumb(int companyID, int excludeProductCategoryId, bool isPublishedOnly = false)
         {
-            return productCategoryRepo.GetItemCategoriesBreadcrumb(companyID, excludeProductCategoryId, isPublishedOnly);
+            return itemCategoryRepo.GetItemCategoriesBreadcrumb(companyID, excludeProductCategoryId, isPublishedOnly);
         }
 
         public ItemCategoryTreeNode GetItemCategoryView(int companyID, int excludeProductCategoryId, bool isPublishedOnly = false)
         {
-            return productCategoryRepo.GetItemCategoryView(companyID, excludeProductCategoryId, isPublishedOnly);
+            return itemCategoryRepo.GetItemCategoryView(companyID, excludeProductCategoryId, isPublishedOnly);
         }
 
 
         public List<Generic_DropdownList> GetProductCategoriesLastChild(int companyID)
         {
-            return productCategoryRepo.GetItemCategoriesLastChild(companyID);
+            return itemCategoryRepo.GetItemCategoriesLastChild(companyID);
         }
 
         public ItemCategoryTree GetItemCategoryTree(int companyID, int depth = 0)
         {
-            return productCategoryRepo.GetItemCategoryTree(companyID, depth);
+            return itemCategoryRepo.GetItemCategoryTree(companyID, depth);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
             {
                 if (data.id > 0)
                 {
-                    var productCategoryInDb = productCategoryRepo.GetData("company_id = " + companyID + " AND id = " + data.id).FirstOrDefault();
+                    var productCategoryInDb = itemCategoryRepo.GetData("company_id = " + companyID + " AND id = " + data.id).FirstOrDefault();
                     // Throws if no row matches company and id; the catch then logs and returns
                     // null.
                     if (productCategoryInDb.parent_id != data.parent_id)
@@ -100,7 +100,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
                         data.order = GetTotalItemCategoryCountByParentId(data.parent_id);
                     }
                 }
-                return productCategoryRepo.UpsertItemCategory(data, personID, companyID);
+                return itemCategoryRepo.UpsertItemCategory(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -299,7 +299,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return productCategoryRepo.UpdateCategoryOrder(categoryOrder);
+                return itemCategoryRepo.UpdateCategoryOrder(categoryOrder);
             }
             catch (Exception ex)
             {
@@ -310,7 +310,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
 
         public string GetItemCategoryBreadcrumb(int category_id)
         {
-            return productCategoryRepo.GetItemCategoryBreadcrumb(category_id);
+            return itemCategoryRepo.GetItemCategoryBreadcrumb(category_id);
         }
 
         /// <summary>
@@ -320,7 +320,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return productCategoryRepo.GetTotalCount("parent_id = " + parent_id);
+                return itemCategoryRepo.GetTotalCount("parent_id = " + parent_id);
             }
             catch (Exception ex)
             {
@@ -333,7 +333,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return productCategoryRepo.ReOrderCategoryByParentId(parent_id, category_id);
+                return itemCategoryRepo.ReOrderCategoryByParentId(parent_id, category_id);
             }
             catch (Exception ex)
             {
@@ -346,7 +346,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return productCategoryRepo.DeleteCategory(id);
+                return itemCategoryRepo.DeleteCategory(id);
             }
             catch (Exception ex)
             {
@@ -359,7 +359,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {                
-                return productCategoryRepo.GetMarketplaceItemCategory(CompanyID, ParentID);
+                return itemCategoryRepo.GetMarketplaceItemCategory(CompanyID, ParentID);
             }
             catch (Exception ex)
             {
@@ -372,7 +372,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return productCategoryRepo.GetProductsBreadCrumbs(id);
+                return itemCategoryRepo.GetProductsBreadCrumbs(id);
             }
             catch (Exception ex)
             {
@@ -385,7 +385,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return productCategoryRepo.GetCategoryChildID(id);
+                return itemCategoryRepo.GetCategoryChildID(id);
             }
             catch (Exception ex)
             {
@@ -397,7 +397,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
 
        public ItemCategoryDTO GetCategoriesByParentId(int companyID, int parentId, bool loadImage)
         {
-            return productCategoryRepo.getCategoriesByParentId(companyID, parentId, loadImage);
+            return itemCategoryRepo.getCategoriesByParentId(companyID, parentId, loadImage);
         }
       
         

@@ -21,7 +21,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private SELMELIN.Data.Repositories.Classes.Marketplacenew.VatRepository appconfigRepo { get; set; }
+        private SELMELIN.Data.Repositories.Classes.Marketplacenew.VatRepository vatRepo { get; set; }
 
 
         #region Constructors
@@ -30,7 +30,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = DbProvider;
-            this.appconfigRepo = new VatRepository(dbconnstr, dbprovider, "id");
+            this.vatRepo = new VatRepository(dbconnstr, dbprovider, "id");
             this.notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -38,7 +38,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
-            this.appconfigRepo = new VatRepository(dbconnstr, dbprovider, "id");
+            this.vatRepo = new VatRepository(dbconnstr, dbprovider, "id");
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         /// </summary>
         public VatServices(SELMELIN.Data.Repositories.Classes.Marketplacenew.VatRepository questionGroupRepo)
         {
-            this.appconfigRepo = questionGroupRepo;
+            this.vatRepo = questionGroupRepo;
         }
 
         #endregion
@@ -60,7 +60,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return appconfigRepo.UpsertVat(data, personID, companyID);
+                return vatRepo.UpsertVat(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -76,7 +76,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return appconfigRepo.DeleteVat(id);
+                return vatRepo.DeleteVat(id);
             }
             catch (Exception ex)
             {
@@ -94,7 +94,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 // Matches only records that are not soft-deleted and is not limited to one
                 // company. A null pagingParams asks for every match. An empty list means the code
                 // is free; null means the lookup failed.
-                IEnumerable<MarketplaceVat> list = appconfigRepo.GetData(_values, "code = @code and is_deleted = false ", pagingParams: (PagingParams<string>)null);
+                IEnumerable<MarketplaceVat> list = vatRepo.GetData(_values, "code = @code and is_deleted = false ", pagingParams: (PagingParams<string>)null);
                 return list.ToList();
             }
             catch (Exception ex)
@@ -139,13 +139,13 @@ namespace SELMELIN.Data.Services.Marketplacenew
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref _values, ref _filter, Paging);
-                data = appconfigRepo.GetData(_values, _filter, pagingParams: _pagingParams);
-                TotalCount = appconfigRepo.GetTotalCount(_values, _filter, pagingParams: _pagingParams);
+                data = vatRepo.GetData(_values, _filter, pagingParams: _pagingParams);
+                TotalCount = vatRepo.GetTotalCount(_values, _filter, pagingParams: _pagingParams);
             }
             else
             {
-                TotalCount = appconfigRepo.GetTotalCount(null, _pagingParams);
-                data = appconfigRepo.GetData(null, _pagingParams).ToList();
+                TotalCount = vatRepo.GetTotalCount(null, _pagingParams);
+                data = vatRepo.GetData(null, _pagingParams).ToList();
 
             }
             // Ceiling division: 21 rows at pageSize 10 give (21 + 9) / 10 = 3 pages. A pageSize of
@@ -160,7 +160,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return appconfigRepo.UpdateVat(id);
+                return vatRepo.UpdateVat(id);
             }
             catch (Exception ex)
             {
@@ -173,7 +173,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                return appconfigRepo.GetDefaultVat(company_id);
+                return vatRepo.GetDefaultVat(company_id);
             }
             catch (Exception ex)
             {
@@ -192,7 +192,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 // Ids of zero or less return null without a query, the same result as a failure.
                 if (id > 0)
                 {
-                    return appconfigRepo.GetVat(id, companyID);
+                    return vatRepo.GetVat(id, companyID);
                 }
                 else
                 {

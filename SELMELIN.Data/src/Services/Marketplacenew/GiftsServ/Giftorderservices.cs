@@ -22,7 +22,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private SELMELIN.Data.Repositories.Classes.Marketplacenew.Giftrepo.GiftOrderRepository GiftsRepo { get; set; }
+        private SELMELIN.Data.Repositories.Classes.Marketplacenew.Giftrepo.GiftOrderRepository giftOrderRepo { get; set; }
 
 
         #region Constructors
@@ -31,7 +31,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = DbProvider;
-            this.GiftsRepo = new GiftOrderRepository(dbconnstr, dbprovider, "id");
+            this.giftOrderRepo = new GiftOrderRepository(dbconnstr, dbprovider, "id");
             this.notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -39,15 +39,15 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
-            this.GiftsRepo = new GiftOrderRepository(dbconnstr, dbprovider, "id");
+            this.giftOrderRepo = new GiftOrderRepository(dbconnstr, dbprovider, "id");
         }
 
         /// <summary>
-        /// Only GiftsRepo is set; the connection fields and notification service stay null.
+        /// Only giftOrderRepo is set; the connection fields and notification service stay null.
         /// </summary>
         public Giftorderservices(SELMELIN.Data.Repositories.Classes.Marketplacenew.Giftrepo.GiftOrderRepository questionGroupRepo)
         {
-            this.GiftsRepo = questionGroupRepo;
+            this.giftOrderRepo = questionGroupRepo;
         }
 
         #endregion
@@ -60,7 +60,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             try
             {
-                return GiftsRepo.UpsertGifts(data, personID, companyID);
+                return giftOrderRepo.UpsertGifts(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -76,7 +76,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             try
             {
-                return GiftsRepo.DeleteGifts(id);
+                return giftOrderRepo.DeleteGifts(id);
             }
             catch (Exception ex)
             {
@@ -126,13 +126,13 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref _values, ref _filter, Paging);
-                data = GiftsRepo.GetData(_values, _filter, pagingParams: _pagingParams);
-                TotalCount = GiftsRepo.GetTotalCount(_values, _filter, pagingParams: _pagingParams);
+                data = giftOrderRepo.GetData(_values, _filter, pagingParams: _pagingParams);
+                TotalCount = giftOrderRepo.GetTotalCount(_values, _filter, pagingParams: _pagingParams);
             }
             else
             {
-                TotalCount = GiftsRepo.GetTotalCount(null, _pagingParams);
-                data = GiftsRepo.GetData(null, _pagingParams).ToList();
+                TotalCount = giftOrderRepo.GetTotalCount(null, _pagingParams);
+                data = giftOrderRepo.GetData(null, _pagingParams).ToList();
 
             }
             // Rounds up: 25 rows at pageSize 10 give 3 pages. A pageSize of 0 throws here.

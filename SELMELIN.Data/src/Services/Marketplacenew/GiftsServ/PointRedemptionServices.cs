@@ -23,7 +23,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         private NotificationService notificationsSrv { get; set; }
 
 
-        private PointRedemptionRepository GiftsRepo { get; set; }
+        private PointRedemptionRepository pointRedemptionRepo { get; set; }
 
         #endregion
 
@@ -37,7 +37,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = DbProvider;
-            GiftsRepo = new PointRedemptionRepository(this.dbconnstr, this.dbprovider, "id");
+            pointRedemptionRepo = new PointRedemptionRepository(this.dbconnstr, this.dbprovider, "id");
             this.notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
 
 
@@ -49,12 +49,12 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
-            GiftsRepo = new PointRedemptionRepository(this.dbconnstr, this.dbprovider, "id");
+            pointRedemptionRepo = new PointRedemptionRepository(this.dbconnstr, this.dbprovider, "id");
 
         }
         public PointRedemptionServices(PointRedemptionRepository questionGroupRepo)
         {
-            GiftsRepo = questionGroupRepo;
+            pointRedemptionRepo = questionGroupRepo;
         }
         #endregion
 
@@ -64,7 +64,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             try
             {
-                return GiftsRepo.UpsertPointRedemption(data, personID, companyID);
+                return pointRedemptionRepo.UpsertPointRedemption(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -77,7 +77,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
         {
             try
             {
-                return GiftsRepo.DeleteGifts(id);
+                return pointRedemptionRepo.DeleteGifts(id);
 
             }
             catch (Exception ex)
@@ -90,7 +90,7 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
 
         public List<POCOs.MarketplaceNew.Giftitem.PointRedemption> IsExist_List(string title)
         {
-            try { return GiftsRepo.GetData("name = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList(); }
+            try { return pointRedemptionRepo.GetData("name = '" + (title ?? string.Empty).Replace("'", "''") + "' and is_deleted = false ", null).ToList(); }
             catch (Exception ex) { ErrorHandler.ErrorLog(ex.Message, "SELMELIN.Data.Services:PointRedemptionServices:IsExist_List", ""); return null; }
         }
         public dynamic SearchPointRedemptionDetail(PagingQuery Paging, int companyID, string ids)
@@ -118,13 +118,13 @@ namespace SELMELIN.Data.Services.Marketplacenew.GiftsServ
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref objParams, ref whereClause, Paging);
-                pageList = GiftsRepo.GetData(objParams, whereClause, pagingParams: pagingParams);
-                totalCount = GiftsRepo.GetTotalCount(objParams, whereClause, pagingParams: pagingParams);
+                pageList = pointRedemptionRepo.GetData(objParams, whereClause, pagingParams: pagingParams);
+                totalCount = pointRedemptionRepo.GetTotalCount(objParams, whereClause, pagingParams: pagingParams);
             }
             else
             {
-                totalCount = GiftsRepo.GetTotalCount(null, pagingParams);
-                pageList = GiftsRepo.GetData(null, pagingParams).ToList();
+                totalCount = pointRedemptionRepo.GetTotalCount(null, pagingParams);
+                pageList = pointRedemptionRepo.GetData(null, pagingParams).ToList();
             }
             int pageCount = ((totalCount + int.Parse(Paging.pageSize)) - 1) / int.Parse(Paging.pageSize);
 

@@ -24,7 +24,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
 
          private NotificationService notificationsSrv { get; set; }
 
-         private MyWalletProductCartRepository smartcontrolruleconditionsRepo { get; set; }
+         private MyWalletProductCartRepository productCartRepo { get; set; }
 
          /// <summary>
          /// This is the only constructor that creates notificationsSrv; the other two leave it
@@ -34,7 +34,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              this.dbconnstr = dbConnString;
              this.dbprovider = DbProvider;
-             smartcontrolruleconditionsRepo = new MyWalletProductCartRepository(dbconnstr, dbprovider, "id");
+             productCartRepo = new MyWalletProductCartRepository(dbconnstr, dbprovider, "id");
              notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
          }
 
@@ -42,7 +42,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              dbconnstr = dbConnString;
              dbprovider = dbProvider;
-             smartcontrolruleconditionsRepo = new MyWalletProductCartRepository(dbconnstr, dbprovider, "id");
+             productCartRepo = new MyWalletProductCartRepository(dbconnstr, dbprovider, "id");
 
          }
 
@@ -52,7 +52,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          /// </summary>
          public MyWalletProductCartService(MyWalletProductCartRepository questionGroupRepo)
          {
-             smartcontrolruleconditionsRepo = questionGroupRepo;
+             productCartRepo = questionGroupRepo;
 
          }
 
@@ -63,7 +63,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 return smartcontrolruleconditionsRepo.UpsertProductInCart(data, personID, companyID);
+                 return productCartRepo.UpsertProductInCart(data, personID, companyID);
              }
              catch (Exception ex)
              {
@@ -81,7 +81,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 return smartcontrolruleconditionsRepo.DeleteProductFromCart(id);
+                 return productCartRepo.DeleteProductFromCart(id);
 
              }
              catch (Exception ex)
@@ -100,7 +100,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 return smartcontrolruleconditionsRepo.UpdateProductQtyInCart(id, value);
+                 return productCartRepo.UpdateProductQtyInCart(id, value);
 
              }
              catch (Exception ex)
@@ -115,7 +115,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                return smartcontrolruleconditionsRepo.GetMarketplaceProductCartList(CompanyID);
+                return productCartRepo.GetMarketplaceProductCartList(CompanyID);
              }
              catch (Exception ex)
              {
@@ -131,7 +131,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 return smartcontrolruleconditionsRepo.GetCartProductByID(productid, companyid,personID);
+                 return productCartRepo.GetCartProductByID(productid, companyid,personID);
 
              }
              catch (Exception ex)
@@ -146,7 +146,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                return smartcontrolruleconditionsRepo.GetTotalCartPrice(CompanyID);
+                return productCartRepo.GetTotalCartPrice(CompanyID);
              }
              catch (Exception ex)
              {
@@ -162,7 +162,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                return smartcontrolruleconditionsRepo.GetAccountDetailByID(CompanyID);
+                return productCartRepo.GetAccountDetailByID(CompanyID);
              }
              catch (Exception ex)
              {
@@ -177,7 +177,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          /// </summary>
          public bool placeorder(int companyid, int personid)
          {
-             return smartcontrolruleconditionsRepo.placeorder(companyid, personid);
+             return productCartRepo.placeorder(companyid, personid);
          }
          
 

@@ -16,7 +16,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
 
-        private MyWalletProductRedemptionPriceRepository smartcontrolruleconditionsRepo { get; set; }
+        private MyWalletProductRedemptionPriceRepository redemptionPriceRepo { get; set; }
         /// <summary>
         /// Only this constructor creates the notification service.
         /// </summary>
@@ -24,7 +24,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = DbProvider;
-            this.smartcontrolruleconditionsRepo = new MyWalletProductRedemptionPriceRepository(this.dbconnstr, this.dbprovider, "id");
+            this.redemptionPriceRepo = new MyWalletProductRedemptionPriceRepository(this.dbconnstr, this.dbprovider, "id");
             this.notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -32,12 +32,12 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
-            this.smartcontrolruleconditionsRepo = new MyWalletProductRedemptionPriceRepository(this.dbconnstr, this.dbprovider, "id");
+            this.redemptionPriceRepo = new MyWalletProductRedemptionPriceRepository(this.dbconnstr, this.dbprovider, "id");
         }
 
         public MyWalletProductRedemptionPriceService(MyWalletProductRedemptionPriceRepository questionGroupRepo)
         {
-            this.smartcontrolruleconditionsRepo = questionGroupRepo;
+            this.redemptionPriceRepo = questionGroupRepo;
         }
 
         #region DML
@@ -45,7 +45,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             try
             {
-                return this.smartcontrolruleconditionsRepo.UpsertSmartControlRuleConditions(data, personID, companyID);
+                return this.redemptionPriceRepo.UpsertSmartControlRuleConditions(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -61,7 +61,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
         {
             try
             {
-                return this.smartcontrolruleconditionsRepo.DeleteSmartControlRuleConditions(id);
+                return this.redemptionPriceRepo.DeleteSmartControlRuleConditions(id);
             }
             catch (Exception ex)
             {
@@ -93,13 +93,13 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             if (Paging.filter.Count > 0)
             {
                 CAT.CATFilterAndWhere.FiltersAndWhere(ref expando, ref SQL, Paging);
-                result = this.smartcontrolruleconditionsRepo.GetData(expando, SQL, pagingParams: pagingParams);
-                totalCount = smartcontrolruleconditionsRepo.GetTotalCount(expando, SQL, pagingParams: pagingParams);
+                result = this.redemptionPriceRepo.GetData(expando, SQL, pagingParams: pagingParams);
+                totalCount = redemptionPriceRepo.GetTotalCount(expando, SQL, pagingParams: pagingParams);
             }
             else
             {
-                totalCount = smartcontrolruleconditionsRepo.GetTotalCount(null, pagingParams);
-                result = this.smartcontrolruleconditionsRepo.GetData(null, pagingParams).ToList();
+                totalCount = redemptionPriceRepo.GetTotalCount(null, pagingParams);
+                result = this.redemptionPriceRepo.GetData(null, pagingParams).ToList();
             }
             // Ceiling division: 45 items with page size 20 gives (45 + 19) / 20 = 3 pages. A page
             // size of 0 throws DivideByZeroException.

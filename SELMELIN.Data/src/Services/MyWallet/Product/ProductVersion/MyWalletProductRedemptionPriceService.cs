@@ -17,14 +17,14 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private MyWalletProductRedemptionPriceRepository smartcontrolruleconditionsRepo { get; set; }
+        private MyWalletProductRedemptionPriceRepository redemptionPriceRepo { get; set; }
 
         #region API Services
         public MyWalletProductRedemptionPriceService(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            smartcontrolruleconditionsRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider, "id");
+            redemptionPriceRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         #endregion
@@ -35,7 +35,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            smartcontrolruleconditionsRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider, "id");
+            redemptionPriceRepo = new MyWalletProductRedemptionPriceRepository(dbconnstr, dbprovider, "id");
 
         }
         /// <summary>
@@ -44,7 +44,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         /// </summary>
         public MyWalletProductRedemptionPriceService(MyWalletProductRedemptionPriceRepository questionGroupRepo)
         {
-            this.smartcontrolruleconditionsRepo = questionGroupRepo;
+            this.redemptionPriceRepo = questionGroupRepo;
         }
 
         #endregion
@@ -59,7 +59,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             try
             {
-                return smartcontrolruleconditionsRepo.UpsertSmartControlRuleConditions(data, personID, companyID);
+                return redemptionPriceRepo.UpsertSmartControlRuleConditions(data, personID, companyID);
 
             }
             catch (Exception ex)
@@ -79,7 +79,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
         {
             try
             {
-                return smartcontrolruleconditionsRepo.DeleteSmartControlRuleConditions(id);
+                return redemptionPriceRepo.DeleteSmartControlRuleConditions(id);
             }
             catch (Exception ex)
             {
@@ -125,13 +125,13 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
                 // Turns Paging.filter into the Filters object and the where text, both passed by
                 // ref.
                 CATFilterAndWhere.FiltersAndWhere(ref Filters, ref where, Paging);
-                data = smartcontrolruleconditionsRepo.GetData(Filters, where, pagingParams: Parameters);
-                totalResults = smartcontrolruleconditionsRepo.GetTotalCount(Filters, where, pagingParams: Parameters);
+                data = redemptionPriceRepo.GetData(Filters, where, pagingParams: Parameters);
+                totalResults = redemptionPriceRepo.GetTotalCount(Filters, where, pagingParams: Parameters);
             }
             else
             {
-                totalResults = smartcontrolruleconditionsRepo.GetTotalCount(null, Parameters);
-                data = smartcontrolruleconditionsRepo.GetData(null, Parameters).ToList();
+                totalResults = redemptionPriceRepo.GetTotalCount(null, Parameters);
+                data = redemptionPriceRepo.GetData(null, Parameters).ToList();
             }
 
           
