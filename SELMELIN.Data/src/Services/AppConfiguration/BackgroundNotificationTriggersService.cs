@@ -18,7 +18,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private BackgroundNotificationTriggersRepository eventtriggerRepo { get; set; }
+        private BackgroundNotificationTriggersRepository backgroundNotificationTriggersRepo { get; set; }
 
         private IsoDateTimeConverter DateOnlyConvert = new IsoDateTimeConverter { DateTimeFormat = "d/M/yyyy" };
 
@@ -29,18 +29,18 @@ namespace SELMELIN.Data.Services.AppConfiguration
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            eventtriggerRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
+            backgroundNotificationTriggersRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public BackgroundNotificationTriggersService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            eventtriggerRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
+            backgroundNotificationTriggersRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
         }
         public BackgroundNotificationTriggersService(BackgroundNotificationTriggersRepository questionGroupRepo)
         {
-            eventtriggerRepo = questionGroupRepo;
+            backgroundNotificationTriggersRepo = questionGroupRepo;
         }
         public ManageBackgroundNotificationTriggersDetail UpsertEventTriggers(dynamic request, int personID, int companyID)
         {
@@ -53,7 +53,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
                     for (int i = 0; i < request.Count; i++)
                     {
                         ManageBackgroundNotificationTriggersDetail detail = Newtonsoft.Json.JsonConvert.DeserializeObject<ManageBackgroundNotificationTriggersDetail>(request[i].ToString(), DateOnlyConvert);
-                        result = eventtriggerRepo.UpsertEventTriggers(detail, personID, companyID);
+                        result = backgroundNotificationTriggersRepo.UpsertEventTriggers(detail, personID, companyID);
                     }
                 }
                 return result;
@@ -83,13 +83,13 @@ namespace SELMELIN.Data.Services.AppConfiguration
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterCondition, ref queryCondition, Paging);
 
-                getController = eventtriggerRepo.GetData(filterCondition, queryCondition, pagingParams: param);
-                getTotalCount = eventtriggerRepo.GetTotalCount(filterCondition, queryCondition, pagingParams: param);
+                getController = backgroundNotificationTriggersRepo.GetData(filterCondition, queryCondition, pagingParams: param);
+                getTotalCount = backgroundNotificationTriggersRepo.GetTotalCount(filterCondition, queryCondition, pagingParams: param);
             }
             else
             {
-                getTotalCount = eventtriggerRepo.GetTotalCount((string)null, param);
-                getController = eventtriggerRepo.GetData((string)null, param).ToList();
+                getTotalCount = backgroundNotificationTriggersRepo.GetTotalCount((string)null, param);
+                getController = backgroundNotificationTriggersRepo.GetData((string)null, param).ToList();
             }
             return new
             {
@@ -102,7 +102,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         {
             try
             {
-                return eventtriggerRepo.GetTriggerNotificationList(company_id);
+                return backgroundNotificationTriggersRepo.GetTriggerNotificationList(company_id);
             }
             catch (Exception ex)
             {

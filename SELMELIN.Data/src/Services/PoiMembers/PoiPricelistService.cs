@@ -20,14 +20,14 @@ namespace SELMELIN.Data.Services.PoiMembers
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private SELMELIN.Data.Repositories.Classes.PoiMember.PoiPricelistRepository PricelistdetailRepo { get; set; }
+        private SELMELIN.Data.Repositories.Classes.PoiMember.PoiPricelistRepository poiPricelistRepo { get; set; }
         private string filepath = HttpContext.Current.Request.MapPath("/Files/PricelistDetailserror/ImportDetailErrorList_" + DateTime.Now.Day + DateTime.Now.Month + DateTime.Now.Year + "_" + DateTime.Now.TimeOfDay.Hours + DateTime.Now.TimeOfDay.Minutes + DateTime.Now.TimeOfDay.Seconds + ".txt");
         private const string Directory = @"C:\AppLogs";
         public PoiPricelistService(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            PricelistdetailRepo = new SELMELIN.Data.Repositories.Classes.PoiMember.PoiPricelistRepository(dbconnstr, dbprovider, "id");
+            poiPricelistRepo = new SELMELIN.Data.Repositories.Classes.PoiMember.PoiPricelistRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -35,19 +35,19 @@ namespace SELMELIN.Data.Services.PoiMembers
         {
             this.dbconnstr = dbConnString;
             this.dbprovider = dbProvider;
-            this.PricelistdetailRepo = new SELMELIN.Data.Repositories.Classes.PoiMember.PoiPricelistRepository(dbconnstr, dbprovider, "id");
+            this.poiPricelistRepo = new SELMELIN.Data.Repositories.Classes.PoiMember.PoiPricelistRepository(dbconnstr, dbprovider, "id");
         }
 
         public PoiPricelistService(SELMELIN.Data.Repositories.Classes.PoiMember.PoiPricelistRepository questionGroupRepo)
         {
-            this.PricelistdetailRepo = questionGroupRepo;
+            this.poiPricelistRepo = questionGroupRepo;
         }
 
         public POCOs.PoiMember.PoiPricelist_Detail UpsertPoiPriceListDetails(POCOs.PoiMember.PoiPricelist_Detail data, int personID, int companyID)
         {
             try
             {
-                return PricelistdetailRepo.UpsertpoipricelistDetail(data, personID, companyID);
+                return poiPricelistRepo.UpsertpoipricelistDetail(data, personID, companyID);
 
             }
             catch (Exception ex)
@@ -61,7 +61,7 @@ namespace SELMELIN.Data.Services.PoiMembers
         {
             try
             {
-                return PricelistdetailRepo.DeletePoiPriceList(id);
+                return poiPricelistRepo.DeletePoiPriceList(id);
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                return PricelistdetailRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
+                return poiPricelistRepo.GetData("title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
 
             }
             catch (Exception ex)
@@ -104,13 +104,13 @@ namespace SELMELIN.Data.Services.PoiMembers
             if (Paging.filter.Count > 0)
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filter, ref Query, Paging);
-                data = PricelistdetailRepo.GetData(filter, Query, pagingParams: pagingParams);
-                TotalCount = PricelistdetailRepo.GetTotalCount(filter, Query, pagingParams: pagingParams);
+                data = poiPricelistRepo.GetData(filter, Query, pagingParams: pagingParams);
+                TotalCount = poiPricelistRepo.GetTotalCount(filter, Query, pagingParams: pagingParams);
             }
             else
             {
-                TotalCount = PricelistdetailRepo.GetTotalCount(null, pagingParams);
-                data = PricelistdetailRepo.GetData(null, pagingParams).ToList();
+                TotalCount = poiPricelistRepo.GetTotalCount(null, pagingParams);
+                data = poiPricelistRepo.GetData(null, pagingParams).ToList();
             }
 
             var results = new

@@ -12,14 +12,14 @@ namespace SELMELIN.Data.Services.Magazine.ReadArticle
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private ArticleReadRepository appconfigRepo { get; set; }
+        private ArticleReadRepository articleReadRepo { get; set; }
 
 
         public ReadArticleServices(string dbConnString, string DbProvider, string dbConnStringFiles, string dbProviderFiles)
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            appconfigRepo = new ArticleReadRepository(dbconnstr, dbprovider, "id");
+            articleReadRepo = new ArticleReadRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
 
@@ -28,13 +28,13 @@ namespace SELMELIN.Data.Services.Magazine.ReadArticle
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            appconfigRepo = new ArticleReadRepository(dbconnstr, dbprovider, "id");
+            articleReadRepo = new ArticleReadRepository(dbconnstr, dbprovider, "id");
         }
 
         //constructor
         public ReadArticleServices(ArticleReadRepository questionGroupRepo)
         {
-            appconfigRepo = questionGroupRepo;
+            articleReadRepo = questionGroupRepo;
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace SELMELIN.Data.Services.Magazine.ReadArticle
                 insertarticlecomment.create_date = DateTime.Now;
                 insertarticlecomment.create_user = personID;
                 insertarticlecomment.create_date = DateTime.Now;
-                insertarticlecomment = appconfigRepo.UpsertArticleRead(insertarticlecomment, personID, companyID);
+                insertarticlecomment = articleReadRepo.UpsertArticleRead(insertarticlecomment, personID, companyID);
                 // Only the new or existing row id is copied back; the rest of the incoming object
                 // is returned as passed in.
                 artCmt.id = insertarticlecomment.id;
@@ -76,7 +76,7 @@ namespace SELMELIN.Data.Services.Magazine.ReadArticle
         /// </summary>
         public int Readcount(int id)
         {
-            return appconfigRepo.GetTotalRead(id);
+            return articleReadRepo.GetTotalRead(id);
         }
     }
 }
