@@ -145,9 +145,9 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                  // The company_id check keeps one company from deleting another company's pending
                  // attachment; SingleOrDefault throws if more than one row matches, which is then
                  // logged as false.
-                 MyWalletProductCategoryAttachment query = productCategoryAttachmentRepo.GetData(String.Format("id = {0} AND company_id = {1}", id, companyID)).SingleOrDefault();
+                 MyWalletProductCategoryAttachment attachment = productCategoryAttachmentRepo.GetData(String.Format("id = {0} AND company_id = {1}", id, companyID)).SingleOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
                      productCategoryAttachmentRepo.deleteProductCategoryAttachments(id.ToString());
                      return true;
@@ -168,14 +168,14 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = GetProductCategoryAttachmentByID(id, companyID);
+                 var attachment = GetProductCategoryAttachmentByID(id, companyID);
 
-                 if (query != null)
+                 if (attachment != null)
                  {
                      // last_user is set before Delete so the delete is recorded against the acting
                      // person.
-                     query.last_user = personID;
-                     productCategoryAttachmentRepo.Delete(query);
+                     attachment.last_user = personID;
+                     productCategoryAttachmentRepo.Delete(attachment);
                      return true;
                  }
                  else
@@ -218,13 +218,13 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
+                 var attachment = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
                      System.IO.MemoryStream imageStream = new System.IO.MemoryStream();
                      // A null file_data throws here and the method returns null after logging.
-                     imageStream.Write(query.file_data, 0, query.file_data.Length);
+                     imageStream.Write(attachment.file_data, 0, attachment.file_data.Length);
                      // Rewound to 0 so readers start at the beginning of the image bytes.
                      imageStream.Position = 0;
                      return imageStream;
@@ -248,13 +248,13 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
+                 var attachment = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
                      // Builds a data URI that always claims PNG whatever the stored format; null
                      // file_data and no attachment both give an empty string.
-                     return query.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(query.file_data) : "";
+                     return attachment.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(attachment.file_data) : "";
                  }
                  else
                  {
@@ -276,12 +276,12 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("id=" + attachmentId).FirstOrDefault();
+                 var attachment = productCategoryAttachmentRepo.GetData("id=" + attachmentId).FirstOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
-                     query.product_category_id = productCategoryId;
-                     productCategoryAttachmentRepo.Update(query);
+                     attachment.product_category_id = productCategoryId;
+                     productCategoryAttachmentRepo.Update(attachment);
                      return true;
                  }
                  else
