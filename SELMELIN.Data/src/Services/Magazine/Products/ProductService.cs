@@ -130,8 +130,8 @@ namespace SELMELIN.Data.Services.Magazine.Products
 
                     if (product.rendering_layout_template_id > 0)
                     {
-                        POCOs.Enums.MagRenderingLayoutTemplate status = (POCOs.Enums.MagRenderingLayoutTemplate)product.rendering_layout_template_id;
-                        product.rendering_layout_template_name = POCOs.Enums.GetEnumDescription(status);
+                        POCOs.Enums.MagRenderingLayoutTemplate renderingTemplate = (POCOs.Enums.MagRenderingLayoutTemplate)product.rendering_layout_template_id;
+                        product.rendering_layout_template_name = POCOs.Enums.GetEnumDescription(renderingTemplate);
                     }
                 }
                 product.ProductParameterSettings = GetActiveTicketParamSettings(CurrentProfile.LoginUser.person_id, companyID, productID == 0);
@@ -393,8 +393,8 @@ namespace SELMELIN.Data.Services.Magazine.Products
                     }
                     if (product.rendering_layout_template_id > 0)
                     {
-                        POCOs.Enums.MagRenderingLayoutTemplate status = (POCOs.Enums.MagRenderingLayoutTemplate)product.rendering_layout_template_id;
-                        product.rendering_layout_template_name = POCOs.Enums.GetEnumDescription(status);
+                        POCOs.Enums.MagRenderingLayoutTemplate renderingTemplate = (POCOs.Enums.MagRenderingLayoutTemplate)product.rendering_layout_template_id;
+                        product.rendering_layout_template_name = POCOs.Enums.GetEnumDescription(renderingTemplate);
                     }
                 }
                 return product;

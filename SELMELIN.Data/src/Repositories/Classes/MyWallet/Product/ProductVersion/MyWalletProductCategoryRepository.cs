@@ -579,8 +579,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
             {
                 // Same cast as GetStatusLabel. An undefined id gives its digits as text. A value
                 // of 0 gives an empty code instead.
-                MagRenderingLayoutTemplate status = (MagRenderingLayoutTemplate)rendering_layout_id;
-                code = status.ToString();
+                MagRenderingLayoutTemplate renderingTemplate = (MagRenderingLayoutTemplate)rendering_layout_id;
+                code = renderingTemplate.ToString();
             }
 
             return code;
