@@ -205,7 +205,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                MarketplaceOrderDetail_Detail rateData = new MarketplaceOrderDetail_Detail();
+                MarketplaceOrderDetail_Detail orderLine = new MarketplaceOrderDetail_Detail();
                 itemDetailDTO itemdata = new itemDetailDTO();
                 //get current order
                 MarketplaceOrder_Detail marketplaceOrder = marketplaceOrderDetailRepo.GetMarketplaceOrderDetail(itemData.id, companyID);
@@ -214,7 +214,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 //get item details
                 itemdata = marketplaceItemRepo.GetItemDetail(itemData.item_id, companyID
                  );
-                rateData = new MarketplaceOrderDetail_Detail();
+                orderLine = new MarketplaceOrderDetail_Detail();
                 if (itemdata != null)
                 {
                     if (itemData.isNew)
@@ -223,9 +223,9 @@ namespace SELMELIN.Data.Services.Marketplacenew
                         marketplaceOrder.final_price += itemdata.store_price_value * itemData.quantity;
                         marketplaceOrder.subtotal = marketplaceOrder.final_price;
 
-                        rateData.item_id = itemData.item_id;
-                        rateData.quantity = itemData.quantity;
-                        rateData.unit_price = itemdata.store_price_value;
+                        orderLine.item_id = itemData.item_id;
+                        orderLine.quantity = itemData.quantity;
+                        orderLine.unit_price = itemdata.store_price_value;
 
                         // update inerface
                         itemData.final_price = marketplaceOrder.final_price;
@@ -235,31 +235,31 @@ namespace SELMELIN.Data.Services.Marketplacenew
                         //duplicate item update quantity & price
                         foreach (var item in orderdetail)
                         {
-                            rateData.id = item.id;
-                            rateData.quantity = rateData.quantity + item.quantity;
+                            orderLine.id = item.id;
+                            orderLine.quantity = orderLine.quantity + item.quantity;
                         }
-                        rateData.market_place_order_id = marketplaceOrder.id;
+                        orderLine.market_place_order_id = marketplaceOrder.id;
 
                         //duplicate ot new item to order detail
                     }
                     else
                     {
-                        rateData.item_id = itemData.item_id;
-                        rateData.market_place_order_id = marketplaceOrder.id;
-                        rateData.quantity = itemData.quantity;
-                        rateData.unit_price = itemdata.store_price_value;
+                        orderLine.item_id = itemData.item_id;
+                        orderLine.market_place_order_id = marketplaceOrder.id;
+                        orderLine.quantity = itemData.quantity;
+                        orderLine.unit_price = itemdata.store_price_value;
 
                         //duplicate ot new item to order detail
                         foreach (var item in orderdetail)
                         {
-                            rateData.id = item.id;
+                            orderLine.id = item.id;
                         }
                         itemData.final_price = marketplaceOrder.final_price;
                         itemData.subtotal = marketplaceOrder.subtotal;
-                        marketplaceOrderDetailRepo.UpsertMarketplaceOrderDetailApi(rateData, personID, companyID);
+                        marketplaceOrderDetailRepo.UpsertMarketplaceOrderDetailApi(orderLine, personID, companyID);
                     }
                 }
-                var orderdata = marketplaceOrderDetailRepo.UpsertMarketplaceOrderDetailApi(rateData, personID, companyID);
+                var orderdata = marketplaceOrderDetailRepo.UpsertMarketplaceOrderDetailApi(orderLine, personID, companyID);
                 //get duplicate & new order item
                 var orderItemdetail = marketplaceOrderDetailRepo.GetOrderItemDetailByOrderId(orderdata.market_place_order_id, companyID)
                 .ToList();
@@ -270,7 +270,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 {
                     marketplaceOrder.final_price += item.unit_price * item.quantity;
                     marketplaceOrder.subtotal = marketplaceOrder.final_price;
-                    rateData.quantity = itemData.quantity;
+                    orderLine.quantity = itemData.quantity;
 
                 }
                 itemData.final_price = marketplaceOrder.final_price;
@@ -349,7 +349,7 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                MarketplaceOrder_Detail rateData = new MarketplaceOrder_Detail();
+                MarketplaceOrder_Detail newOrder = new MarketplaceOrder_Detail();
                 MarketplaceOrderDetail_Detail rateDetailData = new MarketplaceOrderDetail_Detail();
                 List<MarketplaceOrderDetail_Detail> rateDetailDatalist = new List<MarketplaceOrderDetail_Detail>();
                 itemDetailDTO itemdata = new itemDetailDTO();
@@ -379,33 +379,33 @@ namespace SELMELIN.Data.Services.Marketplacenew
                     return 0;
                 }
                 //Upsert Marketplace order
-                rateData.order_code = order_code;
-                rateData.subtotal = total_price;
-                rateData.discount_price = 0;
-                rateData.sales_tax = 0;
-                rateData.final_price = (total_price + orderDetail.shipping_price);
-                rateData.shipping_price = orderDetail.shipping_price;
-                rateData.promo_code = "";
-                rateData.poi_id = POIid;
-                rateData.redeem_reward_id = 0;
-                rateData.redeem_reward_point = 0;
-                rateData.person_id = personID;
-                rateData.company_id = companyID;
-                rateData.order_status = Convert.ToInt16(Enums.OrderStatus.Pending);
-                rateData.order_delivery_date = DateTime.Now;
-                rateData.deliver_option_id = orderDetail.deliver_option_id;
-                rateData.billing_address = orderDetail.billing_address;
-                rateData.deliver_address = orderDetail.deliver_address;
-                rateData.order_queue = Convert.ToString(POIid);
-                rateData.create_date = DateTime.Now;
-                rateData.create_user = personID;
-                rateData.last_user = personID;
-                rateData.last_update = DateTime.Now;
+                newOrder.order_code = order_code;
+                newOrder.subtotal = total_price;
+                newOrder.discount_price = 0;
+                newOrder.sales_tax = 0;
+                newOrder.final_price = (total_price + orderDetail.shipping_price);
+                newOrder.shipping_price = orderDetail.shipping_price;
+                newOrder.promo_code = "";
+                newOrder.poi_id = POIid;
+                newOrder.redeem_reward_id = 0;
+                newOrder.redeem_reward_point = 0;
+                newOrder.person_id = personID;
+                newOrder.company_id = companyID;
+                newOrder.order_status = Convert.ToInt16(Enums.OrderStatus.Pending);
+                newOrder.order_delivery_date = DateTime.Now;
+                newOrder.deliver_option_id = orderDetail.deliver_option_id;
+                newOrder.billing_address = orderDetail.billing_address;
+                newOrder.deliver_address = orderDetail.deliver_address;
+                newOrder.order_queue = Convert.ToString(POIid);
+                newOrder.create_date = DateTime.Now;
+                newOrder.create_user = personID;
+                newOrder.last_user = personID;
+                newOrder.last_update = DateTime.Now;
                 // blank insert for barcode image
-                rateData.barcode_content = "";
-                rateData.barcode_image = null;
+                newOrder.barcode_content = "";
+                newOrder.barcode_image = null;
 
-                MarketplaceOrder_Detail marketplaceOrder = marketplaceOrderRepo.UpsertMarketplaceOrderByApi(rateData, personID, companyID); //Return order id
+                MarketplaceOrder_Detail marketplaceOrder = marketplaceOrderRepo.UpsertMarketplaceOrderByApi(newOrder, personID, companyID); //Return order id
 
                 int orderid = marketplaceOrder.id;
 

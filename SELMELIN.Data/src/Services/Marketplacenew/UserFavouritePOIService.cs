@@ -58,20 +58,20 @@ namespace SELMELIN.Data.Services.Marketplacenew
         {
             try
             {
-                UserFavouritePOIDetail rateData = new UserFavouritePOIDetail();
+                UserFavouritePOIDetail favouritePoi = new UserFavouritePOIDetail();
                 foreach (var item1 in userData)
                 {
                     if (item1.id != 0)
                     {
                         var data = userFavPOIRepo.GetData("is_deleted = false AND person_id = " + personID + " AND poi_id = " + item1.id, null).FirstOrDefault();
-                        rateData = new UserFavouritePOIDetail();
+                        favouritePoi = new UserFavouritePOIDetail();
                         if (data == null)
                         {
                             if (item1.is_deleted != true)
                             {
-                                rateData.poi_id = item1.id;
-                                rateData.order_no = item1.order_no;
-                                rateData.person_id = personID;
+                                favouritePoi.poi_id = item1.id;
+                                favouritePoi.order_no = item1.order_no;
+                                favouritePoi.person_id = personID;
                             }
                             else
                             {
@@ -80,16 +80,16 @@ namespace SELMELIN.Data.Services.Marketplacenew
                         }
                         else
                         {
-                            rateData.id = data.id;
-                            rateData.poi_id = item1.id;
-                            rateData.order_no = item1.order_no;
-                            rateData.person_id = personID;
-                            rateData.is_deleted = item1.is_deleted;
+                            favouritePoi.id = data.id;
+                            favouritePoi.poi_id = item1.id;
+                            favouritePoi.order_no = item1.order_no;
+                            favouritePoi.person_id = personID;
+                            favouritePoi.is_deleted = item1.is_deleted;
                         }
-                        userFavPOIRepo.UpsertUserFavouritePOI(rateData, personID, companyID);
+                        userFavPOIRepo.UpsertUserFavouritePOI(favouritePoi, personID, companyID);
                     }
                 }
-                return rateData;
+                return favouritePoi;
             }
             catch (Exception ex)
             {
