@@ -259,8 +259,8 @@ namespace SELMELIN.Data.Repositories
             {
                 taskAction.SupportMaterial = new List<TaskActionSupportMaterialView>();
                 TaskActionSupportMaterial temp = new TaskActionSupportMaterial();
-                List<TaskActionSupportMaterial> encodedString = taskActionSupportMaterialRepo.GetData(string.Format("task_action_header_id = {0}", template.ActionID)).ToList();
-                foreach (TaskActionSupportMaterial material in encodedString)
+                List<TaskActionSupportMaterial> supportMaterials = taskActionSupportMaterialRepo.GetData(string.Format("task_action_header_id = {0}", template.ActionID)).ToList();
+                foreach (TaskActionSupportMaterial material in supportMaterials)
                 {
                     material.task_action_header_id = taskAction.task_action_id;
                     material.record_id = 0;

@@ -170,7 +170,7 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
         {
             try
             {
-                RedemptionItemDetail departmentList = new RedemptionItemDetail();
+                RedemptionItemDetail redemptionItem = new RedemptionItemDetail();
                 // An id of 0 or below skips the query and returns an empty detail object, not
                 // null.
                 if (id > 0)
@@ -178,9 +178,9 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
                     // This lookup filters on companyID but not on is_deleted, so a row marked as
                     // deleted is still returned.
                     string queryString = @"SELECT c.* FROM redemption_item_master c WHERE id = " + id + " AND company_id = " + companyID + "";
-                    departmentList = QueryContext<RedemptionItemDetail>(queryString).FirstOrDefault();
+                    redemptionItem = QueryContext<RedemptionItemDetail>(queryString).FirstOrDefault();
                 }
-                return departmentList;
+                return redemptionItem;
             }
 
             catch (Exception ex)

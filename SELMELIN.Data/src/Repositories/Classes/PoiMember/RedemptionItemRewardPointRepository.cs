@@ -148,15 +148,15 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
         {
             try
             {
-                List<RedemptionItemRewardPointDetail> departmentList = new List<RedemptionItemRewardPointDetail>();
+                List<RedemptionItemRewardPointDetail> rewardPoints = new List<RedemptionItemRewardPointDetail>();
                 if (id > 0)
                 {
                     // The marketplace join here matches on c.id and nothing from it is selected.
                     // Unlike GetAll, this query also returns the create columns.
                     string queryString = @"SELECT c.redemption_item_master_id,c.create_date,c.create_user,c.last_update,c.last_user,c.company_id,c.is_deleted,reward_type_id, c.reward_value,mrth.title,c.id FROM redemption_item_reward_point c LEFT JOIN mywallet_reward_type_header mrth ON mrth.id = c.reward_type_id LEFT JOIN marketplace_item_master marketplace_item ON marketplace_item.id = c.id  WHERE c.is_deleted = false and redemption_item_master_id = " + id + "";
-                    departmentList = QueryContext<RedemptionItemRewardPointDetail>(queryString).ToList();
+                    rewardPoints = QueryContext<RedemptionItemRewardPointDetail>(queryString).ToList();
                 }
-                return departmentList;
+                return rewardPoints;
             }
 
             catch (Exception ex)
@@ -202,13 +202,13 @@ namespace SELMELIN.Data.Repositories.Classes.PoiMember
         {
             try
             {
-                List<RedemptionItemRewardPointDetail> departmentList = new List<RedemptionItemRewardPointDetail>();
+                List<RedemptionItemRewardPointDetail> rewardPoints = new List<RedemptionItemRewardPointDetail>();
                 if (rewardType_Id > 0)
                 {
                     string queryString = @"SELECT c.* FROM redemption_item_reward_point c WHERE c.is_deleted = false and reward_type_id = " + rewardType_Id + " and redemption_item_master_id = " +redemptionItemId + "";
-                    departmentList = QueryContext<RedemptionItemRewardPointDetail>(queryString).ToList();
+                    rewardPoints = QueryContext<RedemptionItemRewardPointDetail>(queryString).ToList();
                 }
-                return departmentList;
+                return rewardPoints;
             }
 
             catch (Exception ex)
