@@ -202,29 +202,29 @@ namespace SELMELIN.Data.Repositories.Classes.MobileApp
         public List<MobileAppPOIDetail> GetAllPOIListBylatandlagWithoutLogin(int companyID,string longitude,string latitude)
         {
             string sql = string.Format(@"SELECT * from mobile_app_POI WHERE is_deleted = false and company_id = {0} ;", companyID);
-            List<MobileAppPOIDetail> _global = QueryContext<MobileAppPOIDetail>(sql).ToList();
-            List<MobileAppPOIDetail> _global2 = new List<MobileAppPOIDetail>();
+            List<MobileAppPOIDetail> _allPOIs = QueryContext<MobileAppPOIDetail>(sql).ToList();
+            List<MobileAppPOIDetail> _locatedPOIs = new List<MobileAppPOIDetail>();
             List<MobileAppPOIDetail> _result = new List<MobileAppPOIDetail>();
             if (longitude != null && latitude != "")
             {
                 double Latitude = Convert.ToDouble(latitude);
                 double Longitude = Convert.ToDouble(longitude);
                 double _distancePOI = 0;
-                for (int i = 0; i < _global.Count(); i++)
+                for (int i = 0; i < _allPOIs.Count(); i++)
                 {
-                    if ( _global[i].longitude != "" && _global[i].latitude != "")
+                    if ( _allPOIs[i].longitude != "" && _allPOIs[i].latitude != "")
                     {
-                        double dLat = deg2rad(Convert.ToDouble(_global[i].latitude) - Convert.ToDouble(Latitude));
-                        double dLon = deg2rad(Convert.ToDouble(_global[i].longitude) - Convert.ToDouble(Longitude));
-                        var halfChord = (Math.Sin(dLat / 2) * Math.Sin(dLat / 2)) + (Math.Cos(deg2rad(Latitude)) * Math.Cos(deg2rad(Convert.ToDouble(_global[i].latitude))) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2));
+                        double dLat = deg2rad(Convert.ToDouble(_allPOIs[i].latitude) - Convert.ToDouble(Latitude));
+                        double dLon = deg2rad(Convert.ToDouble(_allPOIs[i].longitude) - Convert.ToDouble(Longitude));
+                        var halfChord = (Math.Sin(dLat / 2) * Math.Sin(dLat / 2)) + (Math.Cos(deg2rad(Latitude)) * Math.Cos(deg2rad(Convert.ToDouble(_allPOIs[i].latitude))) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2));
 
                         double angle = 2 * Convert.ToDouble(Math.Atan2(Math.Sqrt(halfChord), Math.Sqrt(1 - halfChord)));
                         _distancePOI = 6371 * angle;
-                        _global[i].distance = Convert.ToInt32(_distancePOI);
+                        _allPOIs[i].distance = Convert.ToInt32(_distancePOI);
 
-                        _global2.Add(_global[i]);
+                        _locatedPOIs.Add(_allPOIs[i]);
                     }
-                    _result = _global2.OrderBy(p => p.distance).Take(20).ToList();
+                    _result = _locatedPOIs.OrderBy(p => p.distance).Take(20).ToList();
                 }
             }
 
