@@ -128,15 +128,13 @@ namespace SELMELIN.Data.Repositories
 
         public List<ScorecardRewards> GetdatabyRuleID(int id)
         {
-            List<ScorecardRewards>  result = new List<ScorecardRewards>();
             // kpi_value is the rule id when the rule has a live condition on parameter 2, 4 or 5,
             // and null when it has none.
             string sql = string.Format(@"select comment as rule_comment, smart_control_rule_id as kpi_value from mywallet_smart_control_rule 
                                            left outer join (select distinct smart_control_rule_id from mywallet_smart_control_rule_conditions 
                                            where parameter_id in(2,4,5) and is_deleted = false) as KPI_value 
                                            on KPI_value.smart_control_rule_id = mywallet_smart_control_rule.id where id = {0};",id);
-            result= this.QueryContext<ScorecardRewards>(sql).ToList();
-            return result;
+            return this.QueryContext<ScorecardRewards>(sql).ToList();
 
         }
 

@@ -231,13 +231,9 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
         /// </summary>
         public CATSetting Get_Reference_Code()
         {
-            CATSetting lstData = new CATSetting();
-
             string query = string.Format(@"SELECT cat_prefix as cat_code_prefix,(cat_last_seq_no + 1) as cat_last_seq_no FROM cat_code_generation_setting WHERE cat_manual_input = false;");
 
-            lstData = QueryContext<CATSetting>(query).FirstOrDefault();
-
-            return lstData;
+            return QueryContext<CATSetting>(query).FirstOrDefault();
         }
 
         /// <summary>

@@ -148,11 +148,9 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         public List<MemberCustomFieldDetail> GetMemberCustomFieldList(int companyId, int memberId)
         {
             try {
-                List<MemberCustomFieldDetail> obj = new List<MemberCustomFieldDetail>();
                 string sql = string.Format("SELECT * FROM mag_member_custom_field WHERE company_id = {0} AND is_deleted = false AND person_id = {1};",
                     companyId, memberId);
-                obj = this.QueryContext<MemberCustomFieldDetail>(sql).ToList();
-                return obj;
+                return this.QueryContext<MemberCustomFieldDetail>(sql).ToList();
             }
             catch (Exception e)
             {

@@ -128,22 +128,16 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
         public List<MemberGroupMemberDropdownSelected> getMagazineMemberGroupMemberByUserID(int company_id, int person_id)
         {
-            List<MemberGroupMemberDropdownSelected> obj = new List<MemberGroupMemberDropdownSelected>();
-
             string selectSQL = string.Format(@"SELECT mg.id AS value, mg.title as text FROM mag_member_group_member mgm INNER JOIN mag_member_group mg ON mgm.member_group_id = mg.id WHERE mgm.company_id = {0} AND mgm.person_id = {1};",
                    company_id, person_id);
-             obj = this.QueryContext<MemberGroupMemberDropdownSelected>(selectSQL).ToList();
-            return obj;
+            return this.QueryContext<MemberGroupMemberDropdownSelected>(selectSQL).ToList();
         }
 
         public List<MemberGroupMemberDetail> getMagazineMemberGroupMemberListByUserID(int company_id, int person_id)
         {
-            List<MemberGroupMemberDetail> obj = new List<MemberGroupMemberDetail>();
-
             string selectSQL = string.Format(@"SELECT * FROM mag_member_group_member WHERE company_id = {0} AND person_id = {1};",
                    company_id, person_id);
-            obj = this.QueryContext<MemberGroupMemberDetail>(selectSQL).ToList();
-            return obj;
+            return this.QueryContext<MemberGroupMemberDetail>(selectSQL).ToList();
         }
     }
 }

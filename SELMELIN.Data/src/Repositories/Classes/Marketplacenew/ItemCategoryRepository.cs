@@ -550,12 +550,9 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
         /// </summary>
         public ItemCategory GetProductsBreadCrumbs(int id)
         {
-            var result = new ItemCategory();
             string sql = string.Format(@"select parent_id as id ,description from marketplace_category where id = {0};", id);
 
-            result = QueryContext<ItemCategory>(sql).FirstOrDefault();
-
-            return result;
+            return QueryContext<ItemCategory>(sql).FirstOrDefault();
         }
 
         public ItemCategory GetCategoryChildID(int id)

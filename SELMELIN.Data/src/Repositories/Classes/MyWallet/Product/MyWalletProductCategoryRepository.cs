@@ -668,13 +668,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
         /// </summary>
         public List<MyWalletProductCategory> Get_Product_Categories_To_Publish()
         {
-            var result = new List<MyWalletProductCategory>();
-
             string query = string.Format(@"SELECT * FROM mywallet_product_category WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()" , 10);
 
-            result = QueryContext<MyWalletProductCategory>(query).ToList();
-
-            return result;
+            return QueryContext<MyWalletProductCategory>(query).ToList();
         }
 
         /// <summary>
@@ -683,13 +679,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
         /// </summary>
         public List<MyWalletProductCategory> Get_Product_Categories_To_Archive()
         {
-            var result = new List<MyWalletProductCategory>();
-
             string query = string.Format(@"SELECT * FROM mywallet_product_category WHERE is_auto_archive = true AND auto_archive_date <= now()");
 
-            result = QueryContext<MyWalletProductCategory>(query).ToList();
-
-            return result;
+            return QueryContext<MyWalletProductCategory>(query).ToList();
         }
 
         /// <summary>

@@ -63,7 +63,6 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
 		{
 			var sqlFilters = "id=" + id + " and company_id=" + companyID + "";
 			List<MyWalletProductCustomFieldRoleVisible> roles = GetData(sqlFilters, null).ToList();
-			List<int> roleIDs = new List<int>();
 
 			var rolesCount = roleRepo.GetTotalCount("company_id=" + companyID, null);
 
@@ -71,9 +70,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
 				return new List<int>() { -1 };
 
 
-			roleIDs = roles.Select(x => x.role_id).ToList();
-
-			return roleIDs;
+			return roles.Select(x => x.role_id).ToList();
 		}
 
 

@@ -140,17 +140,12 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Redemption
         }
         public List<RedemptionDetail_Detail> GetAll( int cat_setting_id, string sortby, string order)
         {
-            var result = new List<RedemptionDetail_Detail>();
-           
                 var query = "SELECT c.redemption_header_id,c.comment,c.create_date,"
                      + "c.create_user,c.last_update,c.last_user,c.company_id,"
                      + "c.is_deleted,c.item_id,c.date_from,c.date_to,c.reward_type_id,c.reward_value_required,"
                      + "c.is_active,mrth.title,c.id , marketplace_item.title AS itemname";
                 query += " FROM mywallet_redemption_detail c LEFT JOIN mywallet_reward_type_header mrth ON mrth.id = c.reward_type_id LEFT JOIN marketplace_item_master marketplace_item ON marketplace_item.id = c.item_id WHERE  c.is_deleted = false and redemption_header_id = " +cat_setting_id ;
-                result = QueryContext<RedemptionDetail_Detail>(query).ToList();
-            
-          
-            return result;
+            return QueryContext<RedemptionDetail_Detail>(query).ToList();
         }
 
     }
