@@ -44,8 +44,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                data = assignEntitiesRepo.UpsertEntities(data, personID, companyID);
-                return data;
+                return assignEntitiesRepo.UpsertEntities(data, personID, companyID);
             }
             catch (Exception ex)
             {

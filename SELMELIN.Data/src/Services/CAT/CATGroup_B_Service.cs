@@ -46,8 +46,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                data = catGroupRepo.UpsertquestionGroup(data, personID, companyID);
-                return data;
+                return catGroupRepo.UpsertquestionGroup(data, personID, companyID);
             }
             catch (Exception ex)
             {

@@ -152,9 +152,7 @@ namespace SELMELIN.Data.Services.Magazine
         /// </summary>
         public List<MyProductMemberSegmentMemberDetail> GenerateMemberSegmentListByMemberId(int memberId, int personID, int companyID)
         {
-            List<MyProductMemberSegmentMemberDetail> retObj = new List<MyProductMemberSegmentMemberDetail>();
-            retObj = myProductMemberSegmentRepo.GenerateMemberSegmentListByMemberId(memberId, personID, companyID);
-            return retObj;
+            return myProductMemberSegmentRepo.GenerateMemberSegmentListByMemberId(memberId, personID, companyID);
         }
 
         public List<MyProductMemberSegmentMemberDetail> GetMemberList_ByMemberSegmentId(int segmentID, int companyID)

@@ -81,9 +81,7 @@ namespace SELMELIN.Data.Services.Magazine
 
             try
             {
-                var data = new List<POCOs.Generic_DropdownList>();
-                data = widgetSettingRepo.GetWidgetSettingList(page_code,company_id);
-                return data;
+                return widgetSettingRepo.GetWidgetSettingList(page_code,company_id);
             }
             catch (Exception exc)
             {

@@ -111,10 +111,7 @@ namespace SELMELIN.Data.Services.MobileApp {
         {
             try
             {
-                BackgroundNotificationDetail report = new BackgroundNotificationDetail();
-
-                report = backgroundNotificationRepo.UpsertBackgroundNotification(data, personID, companyID, loginInfo);
-                return report;
+                return backgroundNotificationRepo.UpsertBackgroundNotification(data, personID, companyID, loginInfo);
             }
             catch (Exception ex)
             {

@@ -57,9 +57,7 @@ namespace SELMELIN.Data.Services.MobileApp {
         {
             try
             {
-                MobileAppPOIAdminDetail report = new MobileAppPOIAdminDetail();
-                report = mobileAppPOIAdminRepo.UpsertMobileAppPOIAdmin(data,personID,companyID);
-                return report;
+                return mobileAppPOIAdminRepo.UpsertMobileAppPOIAdmin(data,personID,companyID);
             }
             catch (Exception ex)
             {

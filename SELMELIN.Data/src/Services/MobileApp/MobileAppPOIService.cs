@@ -57,12 +57,9 @@ namespace SELMELIN.Data.Services.MobileApp
         /// <returns>MobileAppPOIDetail</returns>
         public MobileAppPOIDetail UpsertMobileAppPOI(MobileAppPOIDetail data, int personID, int companyID, string user_ids)
         {
-            MobileAppPOIDetail getReturnObj = new MobileAppPOIDetail();
-
             try
             {
-                getReturnObj = mobileAppPOIRepo.UpsertMobileAppPOI(data, personID, companyID, user_ids);
-                return getReturnObj;
+                return mobileAppPOIRepo.UpsertMobileAppPOI(data, personID, companyID, user_ids);
             }
             catch (Exception ex)
             {
@@ -79,11 +76,9 @@ namespace SELMELIN.Data.Services.MobileApp
         /// <returns>int</returns>       
         public int DeleteMobileAppPOI(int id)
         {
-            int getID = 0;
             try
             {
-                getID = mobileAppPOIRepo.DeleteMobileAppPOI(id);
-                return getID;
+                return mobileAppPOIRepo.DeleteMobileAppPOI(id);
             }
             catch (Exception ex)
             {
@@ -152,11 +147,9 @@ namespace SELMELIN.Data.Services.MobileApp
 
         public List<Generic_DropdownListString> Get_Users_List(int company_id)
         {
-            List<Generic_DropdownListString> getReturnObj = new List<Generic_DropdownListString>();
             try
             {
-                getReturnObj = mobileAppPOIRepo.Get_Users_List(company_id);
-                return getReturnObj;
+                return mobileAppPOIRepo.Get_Users_List(company_id);
             }
             catch (Exception ex)
             {
@@ -167,11 +160,9 @@ namespace SELMELIN.Data.Services.MobileApp
 
         public List<Generic_DropdownListString> Get_Role_List(int company_id)
         {
-            List<Generic_DropdownListString> getReturnObj = new List<Generic_DropdownListString>();
             try
             {
-                getReturnObj = mobileAppPOIRepo.Get_Role_List(company_id);
-                return getReturnObj;
+                return mobileAppPOIRepo.Get_Role_List(company_id);
             }
             catch (Exception ex)
             {
@@ -182,11 +173,9 @@ namespace SELMELIN.Data.Services.MobileApp
 
         public List<Generic_DropdownListString> Get_Pharmacist_List(int company_id)
         {
-            List<Generic_DropdownListString> getReturnObj = new List<Generic_DropdownListString>();
             try
             {
-                getReturnObj = mobileAppPOIRepo.Get_Pharmacist_List(company_id);
-                return getReturnObj;
+                return mobileAppPOIRepo.Get_Pharmacist_List(company_id);
             }
             catch (Exception ex)
             {

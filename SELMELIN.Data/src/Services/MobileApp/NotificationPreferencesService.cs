@@ -95,10 +95,7 @@ namespace SELMELIN.Data.Services.MobileApp
             
             try
             {
-                var getReturnObj = new List<NotificationPreferencesDTO>();
-               
-                getReturnObj = notificationPrefRepo.GetNotificationReferences(personID, companyID);
-                return getReturnObj;
+                return notificationPrefRepo.GetNotificationReferences(personID, companyID);
             }
             catch (Exception ex)
             {

@@ -205,11 +205,9 @@ namespace SELMELIN.Data.Services.MyWallet.PriceList
         {
             try
             {
-                PriceListDetail_Detail data = new PriceListDetail_Detail();
                 if (id > 0)
                 {
-                    data = PricelistdetailRepo.GetEntries(id, companyID);
-                    return data;
+                    return PricelistdetailRepo.GetEntries(id, companyID);
                 }
                 return null;
             }
@@ -244,11 +242,9 @@ namespace SELMELIN.Data.Services.MyWallet.PriceList
         {
             try
             {
-                RewardTypeDetDetail data = new RewardTypeDetDetail();
                 if (id > 0)
                 {
-                    data = PricelistdetailRepo.GetrewardtypedetailsBytodatefromdate(id);
-                    return data;
+                    return PricelistdetailRepo.GetrewardtypedetailsBytodatefromdate(id);
                 }
                 return null;
             }
@@ -266,11 +262,9 @@ namespace SELMELIN.Data.Services.MyWallet.PriceList
         {
             try
             {
-                RewardTypeDetDetail data = new RewardTypeDetDetail();
                 if (id > 0)
                 {
-                    data = PricelistdetailRepo.GetrewardBytodatefromdate(id, todate, fromdate);
-                    return data;
+                    return PricelistdetailRepo.GetrewardBytodatefromdate(id, todate, fromdate);
                 }
                 return null;
             }
@@ -289,11 +283,9 @@ namespace SELMELIN.Data.Services.MyWallet.PriceList
         {
             try
             {
-                List<PriceListDetail_Detail> data = new List<PriceListDetail_Detail>();
                 if (itemid > 0)
                 {
-                    data = PricelistdetailRepo.GetpricelistBysamedata(itemid, fromdate, todate, headerid);
-                    return data;
+                    return PricelistdetailRepo.GetpricelistBysamedata(itemid, fromdate, todate, headerid);
                 }
                 return null;
             }

@@ -655,9 +655,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
         {
             try
             {
-                List<idDTO> data = new List<idDTO>();
-                data = rewardTransactionHeaderRepo.GetTransactionDetailsbyuseridandrewardid(id, rewardid);
-                return data;
+                return rewardTransactionHeaderRepo.GetTransactionDetailsbyuseridandrewardid(id, rewardid);
             }
             catch (Exception ex)
             {
