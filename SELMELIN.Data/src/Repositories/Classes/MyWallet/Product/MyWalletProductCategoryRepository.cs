@@ -634,7 +634,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
             var result = new List<MyWalletProductCategoryNodeDTO>();
 
             var query = string.Format(@"SELECT id, parent_id, description, ""order"", active, company_id, image, rendering_layout_template_id, widget_id
-                            FROM mywallet_product_category_view WHERE company_id={0} AND is_deleted=false AND LOWER(description) LIKE '%{1}%' AND status={2} ORDER BY ""order""", companyID, model.keyword.ToLower().Trim().Replace("'", "''"), 20);
+                            FROM mywallet_product_category_view WHERE company_id={0} AND is_deleted=false AND LOWER(description) LIKE '%{1}%' AND status={2} ORDER BY ""order""", companyID, model.keyword.ToLower().Trim().Replace("'", "''"), (int)ProductCategoryStatus.Published);
 
             var categories = QueryContext<MyWalletProductCategoryTreeView>(query).ToList();
 
@@ -668,7 +668,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
         /// </summary>
         public List<MyWalletProductCategory> Get_Product_Categories_To_Publish()
         {
-            string query = string.Format(@"SELECT * FROM mywallet_product_category WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()" , 10);
+            string query = string.Format(@"SELECT * FROM mywallet_product_category WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()" , (int)ProductCategoryStatus.Draft);
 
             return QueryContext<MyWalletProductCategory>(query).ToList();
         }

@@ -512,7 +512,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product
 
         public List<MyWalletProduct> Get_Product_To_Publish()
         {
-            string sqlStr = String.Format(@"SELECT * FROM mywallet_product WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()", 10);
+            string sqlStr = String.Format(@"SELECT * FROM mywallet_product WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()", (int)POCOs.Enums.ProductStatus.Draft);
             return base.QueryContext<MyWalletProduct>(sqlStr).ToList();
         }
 

@@ -668,7 +668,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
             // into the SQL text. The % and _ characters in it still act as LIKE wildcards. A null
             // keyword throws before the query runs.
             var sql = string.Format(@"SELECT id, parent_id, description, ""order"", active, company_id, image, rendering_layout_template_id, widget_id
-                            FROM mywallet_product_category_view WHERE company_id={0} AND is_deleted=false AND LOWER(description) LIKE '%{1}%' AND status={2} ORDER BY ""order""", companyID, model.keyword.ToLower().Trim().Replace("'", "''"), 20);
+                            FROM mywallet_product_category_view WHERE company_id={0} AND is_deleted=false AND LOWER(description) LIKE '%{1}%' AND status={2} ORDER BY ""order""", companyID, model.keyword.ToLower().Trim().Replace("'", "''"), (int)ProductCategoryStatus.Published);
 
             List<MyWalletProductCategoryTreeView> list = base.QueryContext<MyWalletProductCategoryTreeView>(sql).ToList();
 

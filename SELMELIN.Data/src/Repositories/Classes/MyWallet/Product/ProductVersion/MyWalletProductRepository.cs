@@ -383,7 +383,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
 
         public List<MyWalletProduct> Get_Product_To_Publish()
         {
-            string sqlstr = string.Format("SELECT * FROM mywallet_version_history_product WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()", 10);
+            string sqlstr = string.Format("SELECT * FROM mywallet_version_history_product WHERE status = {0} AND is_auto_publish = true AND auto_publish_date <= now()", (int)Enums.ProductStatus.Draft);
             return QueryContext<MyWalletProduct>(sqlstr).ToList();
         }
 
