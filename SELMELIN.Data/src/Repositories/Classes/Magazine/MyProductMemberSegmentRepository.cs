@@ -335,7 +335,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                 sql += " AND pms.company_id = " + companyID + " ";
                 // Only segments with status 20 are matched; Get_Member_Segment_To_Publish picks
                 // those with status 10.
-                sql += " AND pms.status = " + 20 + " ";
+                sql += " AND pms.status = " + (int)Enums.MagMyProductMemberSegmentStatus.Active + " ";
 
 
                 // With no view row, only the company and status filters apply, so every such
@@ -391,7 +391,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         public List<MyProductMemberSegment> Get_Member_Segment_To_Publish()
         {
             // auto_active_date is compared with the database now(), not the application clock.
-            var query = string.Format("SELECT * FROM mag_my_product_member_segment WHERE status = {0} AND is_auto_active = true AND auto_active_date <= now()", 10);
+            var query = string.Format("SELECT * FROM mag_my_product_member_segment WHERE status = {0} AND is_auto_active = true AND auto_active_date <= now()", (int)Enums.MagMyProductMemberSegmentStatus.Pending);
             return QueryContext<MyProductMemberSegment>(query).ToList();
         }
 
