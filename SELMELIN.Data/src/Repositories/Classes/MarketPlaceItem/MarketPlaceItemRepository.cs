@@ -371,7 +371,7 @@ namespace SELMELIN.Data.Repositories.Classes.MarketPlaceItem
             if (statusID != 0)
             {
                 strQuery = string.Format(@"SELECT id,parent_id,description,""order"",active,company_id,image
-							FROM marketplace_category WHERE company_id={0} AND is_deleted=false AND status = {1}", companyID, 20);
+							FROM marketplace_category WHERE company_id={0} AND is_deleted=false AND status = {1}", companyID, (int)MarketPlaceProductCategoryStatus.Published);
             }
             else
             {

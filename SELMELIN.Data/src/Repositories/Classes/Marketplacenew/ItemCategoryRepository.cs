@@ -86,7 +86,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             if (isPublishedOnly)
             {
                 strCategoryQuery = string.Format(@"SELECT id,parent_id,description,""order"",active,company_id,image
-							FROM mag_Item_category_view WHERE company_id={0} AND is_deleted=false AND status = {1}", companyID, 20);
+							FROM mag_Item_category_view WHERE company_id={0} AND is_deleted=false AND status = {1}", companyID, (int)MarketPlaceProductCategoryStatus.Published);
             }
             else
             {
