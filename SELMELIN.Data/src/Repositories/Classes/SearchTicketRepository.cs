@@ -205,14 +205,14 @@ namespace SELMELIN.Data.Repositories.Classes
 
 			foreach (var setting in activeCustomParamsSettings)
 			{
-				if (setting.param_type == 40)
+				if (setting.param_type == (int)Enums.TicketParamsType.MasterList)
 				{
 					sql_msi_alias = setting.param_name.Split(' ')[1];
 					sql_parametreColumns += @",msi" + sql_msi_alias + ".title || ' ' || msi" + sql_msi_alias + ".description as "+ setting.param_column;
 					sql_joins += " LEFT OUTER JOIN master_list_item msi" + sql_msi_alias + " ON msi" + sql_msi_alias + ".id = src." + setting.param_column;
 					sql_parametreGroupByColumns += @",msi" + sql_msi_alias + ".title,msi"+sql_msi_alias+ ".description";
 				}
-				else if(setting.param_type == 50)// Datetime
+				else if(setting.param_type == (int)Enums.TicketParamsType.Datetime)
 				{
 					sql_parametreColumns += @",to_char(" + setting.param_column + ", 'DD/MM/YYYY') as " + setting.param_column;
 					sql_parametreGroupByColumns += @"," + setting.param_column;
