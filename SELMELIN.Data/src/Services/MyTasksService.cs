@@ -2122,9 +2122,9 @@ namespace SELMELIN.Data.Services
 
                 // Status 35 in the list brings in 55 as well, so not-doable tasks appear together
                 // with not-assigned ones. This changes the caller's list.
-                if (statuses.Any(x => x == 35))
+                if (statuses.Any(x => x == (int)TaskStatus.Assigned))
                 {
-                    statuses.Add(55);
+                    statuses.Add((int)TaskStatus.NotDoable);
                 }
 
                 switch (grouped_target_type)
