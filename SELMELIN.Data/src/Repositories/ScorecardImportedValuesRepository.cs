@@ -166,7 +166,7 @@ namespace SELMELIN.Data.Repositories
                         // For data type 3, mapping_name is also part of the match, so one entity
                         // can hold several rows. For other types one row per entity, period and
                         // data type is matched.
-                        if (item.data_type_id == 3)
+                        if (item.data_type_id == (int)POCOs.Enums.ScorecardDataTypeForImport.TemplateRankings)
                         {
                             // Single quotes are doubled so the name stays inside the SQL literal.
                             // A null name is matched as an empty string, which is how it is stored

@@ -405,7 +405,7 @@ namespace SELMELIN.Data.Services
                 int rowsCount = currentSheet.Rows.Count;
                 int colsCount = currentSheet.Columns.Count;
                 ScorecardDTO scorecard = scorecardManagementRepo.GetScorecardById(scorecard_id, company_id);
-                if (data_type_id == 0 && ((currentSheet.GetCell(0, 1).Value).ToString() != "Value" || currentSheet.Columns.Count != 2))
+                if (data_type_id == (int)Enums.ScorecardDataTypeForImport.TemplateValue && ((currentSheet.GetCell(0, 1).Value).ToString() != "Value" || currentSheet.Columns.Count != 2))
                 {
                     return new ScorecardExcelImportResult()
                     {
@@ -416,7 +416,7 @@ namespace SELMELIN.Data.Services
                         message = "Wrong Template! Download Values template and try again!"
                     };
                 }
-                if (data_type_id == 1 && ((currentSheet.GetCell(0, 1).Value).ToString() != "Target" || currentSheet.Columns.Count != 2))
+                if (data_type_id == (int)Enums.ScorecardDataTypeForImport.TemplateTarget && ((currentSheet.GetCell(0, 1).Value).ToString() != "Target" || currentSheet.Columns.Count != 2))
                 {
                     return new ScorecardExcelImportResult()
                     {
@@ -427,7 +427,7 @@ namespace SELMELIN.Data.Services
                         message = "Wrong Template! Download Targets template and try again!"
                     };
                 }
-                if (data_type_id == 2 && ((currentSheet.GetCell(0, 1).Value).ToString() != "Value" || (currentSheet.GetCell(0, 2).Value).ToString() != "Target" || currentSheet.Columns.Count != 3))
+                if (data_type_id == (int)Enums.ScorecardDataTypeForImport.TemplateValueTarget && ((currentSheet.GetCell(0, 1).Value).ToString() != "Value" || (currentSheet.GetCell(0, 2).Value).ToString() != "Target" || currentSheet.Columns.Count != 3))
                 {
                     return new ScorecardExcelImportResult()
                     {
@@ -438,7 +438,7 @@ namespace SELMELIN.Data.Services
                         message = "Wrong Template! Download Values and Targets template and try again!"
                     };
                 }
-                if (data_type_id != 0 && data_type_id != 1 && data_type_id != 2)
+                if (data_type_id != (int)Enums.ScorecardDataTypeForImport.TemplateValue && data_type_id != (int)Enums.ScorecardDataTypeForImport.TemplateTarget && data_type_id != (int)Enums.ScorecardDataTypeForImport.TemplateValueTarget)
                 {
                     ScorecardNewManager manager = new ScorecardNewManager(this.db);
                     List<RankingParametersManagement> rankingParams = manager.GetAllRankingParametersByScorecardId(scorecard_id);
@@ -490,7 +490,7 @@ namespace SELMELIN.Data.Services
                         if (currentSheet[row, 0].Value == null)
                             throw new Exception();
                         
-                        if (data_type_id == 0 || data_type_id == 1)
+                        if (data_type_id == (int)Enums.ScorecardDataTypeForImport.TemplateValue || data_type_id == (int)Enums.ScorecardDataTypeForImport.TemplateTarget)
                         {
                             if (currentSheet[row, 1].Value == null)
                                 throw new Exception();
@@ -502,7 +502,7 @@ namespace SELMELIN.Data.Services
 
                             newScorecardValues.Add(newItem);
                         }
-                        else if (data_type_id == 2)
+                        else if (data_type_id == (int)Enums.ScorecardDataTypeForImport.TemplateValueTarget)
                         {
                             if (currentSheet[row, 1].Value == null || currentSheet[row, 2].Value == null)
                                 throw new Exception();
