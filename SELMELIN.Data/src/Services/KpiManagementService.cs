@@ -85,7 +85,7 @@ namespace SELMELIN.Data.Services
                 }
                 else
                 {
-                    if(data.calculation_type_id == 2)
+                    if(data.calculation_type_id == (int)SELMELIN.POCOs.Enums.CalculationType.Scale)
                     {
                         kpiManagementScaleItemRepository.DuplicateKpiScaleItem(old_id, data.id, company_id, person_id);
                     }
