@@ -93,11 +93,11 @@ namespace Selmelin.Data.Services
 
                 using (Binarytree.Data.SQLExecute cmd = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    if (aggregationLevel == 2)
+                    if (aggregationLevel == (int)AggregationLevel.Per_Hour)
                     {
                         filter = " and event_time >= '" + monthStart + "' and event_time <= '" + monthEnd + "' ";
                     }
-                    else if (aggregationLevel == 1)
+                    else if (aggregationLevel == (int)AggregationLevel.Per_Day)
                     {
                         filter = " and event_time >= '" + dayStart + "' and event_time <= '" + dayEnd + "' ";
                     }
@@ -128,11 +128,11 @@ namespace Selmelin.Data.Services
 
                 using (Binarytree.Data.SQLExecute cmd = new Binarytree.Data.SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    if (aggregationLevel == 2)
+                    if (aggregationLevel == (int)AggregationLevel.Per_Hour)
                     {
                         filter = " and event_time >= '" + monthStart + "' and event_time <= '" + monthEnd + "' ";
                     }
-                    else if (aggregationLevel == 1)
+                    else if (aggregationLevel == (int)AggregationLevel.Per_Day)
                     {
                         filter = " and event_time >= '" + dayStart + "' and event_time <= '" + dayEnd + "' ";
                     }
@@ -185,11 +185,11 @@ namespace Selmelin.Data.Services
                             }
 
                         }
-                        if (aggregationLevel == 2)
+                        if (aggregationLevel == (int)AggregationLevel.Per_Hour)
                         {
                             filter += " and event_time >= '" + monthStart + "' and event_time <= '" + monthEnd + "' ";
                         }
-                        else if (aggregationLevel == 1)
+                        else if (aggregationLevel == (int)AggregationLevel.Per_Day)
                         {
                             filter += " and event_time >= '" + dayStart + "' and event_time <= '" + dayEnd + "' ";
                         }
