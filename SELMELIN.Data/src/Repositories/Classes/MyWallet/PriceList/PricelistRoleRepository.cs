@@ -181,8 +181,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
                         {
                             // Turns the numeric type into the label shown in the list; any code
                             // other than 1 or 2 is shown as "Store".
-                            if (item.type == 1) { type = "User"; }
-                            else if (item.type == 2) { type = "Group"; }
+                            if (item.type == (int)Enums.MyWalletTargetType.User) { type = "User"; }
+                            else if (item.type == (int)Enums.MyWalletTargetType.Group) { type = "Group"; }
                             else { type = "Store"; }
                             query.Add(new PriceListRoles_Detail()
                             {
