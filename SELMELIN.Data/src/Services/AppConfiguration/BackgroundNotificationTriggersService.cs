@@ -67,7 +67,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         public dynamic SearcEventTriggers(PagingQuery Paging, int companyID)
         {
             string queryCondition = string.Empty;
-            dynamic getController = 0;
+            dynamic triggers = 0;
             dynamic filterCondition = new ExpandoObject();
             int getTotalCount = 0;
             Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
@@ -83,19 +83,19 @@ namespace SELMELIN.Data.Services.AppConfiguration
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterCondition, ref queryCondition, Paging);
 
-                getController = backgroundNotificationTriggersRepo.GetData(filterCondition, queryCondition, pagingParams: param);
+                triggers = backgroundNotificationTriggersRepo.GetData(filterCondition, queryCondition, pagingParams: param);
                 getTotalCount = backgroundNotificationTriggersRepo.GetTotalCount(filterCondition, queryCondition, pagingParams: param);
             }
             else
             {
                 getTotalCount = backgroundNotificationTriggersRepo.GetTotalCount((string)null, param);
-                getController = backgroundNotificationTriggersRepo.GetData((string)null, param).ToList();
+                triggers = backgroundNotificationTriggersRepo.GetData((string)null, param).ToList();
             }
             return new
             {
                 PageCount = (getTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
                 TotalCount = getTotalCount,
-                TableData = getController
+                TableData = triggers
             };
         }
         public List<Generic_DropdownList> GetTriggerEventList(int company_id)
