@@ -73,7 +73,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
         /// </summary>
         public PriceListHeader_Detail Upsertpricelistheader(PriceListHeader_Detail data, int personID, int companyID)
         {
-            PriceListHeader query = new PriceListHeader();
+            PriceListHeader result = new PriceListHeader();
             if (data.id == 0)
             {
                 data.company_id = companyID;
@@ -82,17 +82,17 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
                 data.is_deleted = false;
-                query = new PriceListHeader(data);
-                query = Insert(query);
+                result = new PriceListHeader(data);
+                result = Insert(result);
             }
             else
             {
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
-                query = new PriceListHeader(data);
-                query = Update(query);
+                result = new PriceListHeader(data);
+                result = Update(result);
             }
-            return new PriceListHeader_Detail(query);
+            return new PriceListHeader_Detail(result);
         }
         /// <summary>
         /// This is a soft delete of one header. Its entries and roles are not touched here, and an
@@ -128,13 +128,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
         {
             try
             {
-                var query = new PriceListHeader_Detail();
+                var result = new PriceListHeader_Detail();
                 if (id > 0)
                 {
                     var qry = "SELECT c.* FROM mywallet_pricelists_header c WHERE id = " + id;
-                    query = QueryContext<PriceListHeader_Detail>(qry).FirstOrDefault();
+                    result = QueryContext<PriceListHeader_Detail>(qry).FirstOrDefault();
                 }
-                return query;
+                return result;
             }
             catch (Exception ex)
             {
@@ -152,15 +152,15 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
         {
             try
             {
-                var query = new List<itemid>();
+                var result = new List<itemid>();
                 if (item != null)
                 {
                     // Single quotes are doubled so that the text can sit inside the SQL literal.
                     // The % and _ characters still act as LIKE wildcards.
                     var qry = string.Format("Select distinct r.pricelist_header_id as id from marketplace_item_master mim JOIN mywallet_pricelists_detail r ON mim.id = r.item_id where mim.company_id={1} and  r.company_id ={1} and (lower(mim.title)like lower('%{0}%') or lower(mim.item_full_title)like lower('%{0}%')) ;", item.Replace("'", "''"), companyID);
-                    query = QueryContext<itemid>(qry).ToList();
+                    result = QueryContext<itemid>(qry).ToList();
                 }
-                return query;
+                return result;
             }
             catch (Exception ex)
             {

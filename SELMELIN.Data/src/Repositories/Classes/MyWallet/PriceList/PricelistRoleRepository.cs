@@ -73,7 +73,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
         /// </summary>
         public PriceListRoles_Detail UpsertpricelistRole(PriceListRoles_Detail data, int personID, int companyID)
         {
-            PriceListRoles query = new PriceListRoles();
+            PriceListRoles result = new PriceListRoles();
             if (data.id == 0)
             {
                 data.company_id = companyID;
@@ -82,17 +82,17 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
                 data.is_deleted = false;
-                query = new PriceListRoles(data);
-                query = Insert(query);
+                result = new PriceListRoles(data);
+                result = Insert(result);
             }
             else
             {
                 data.last_update = DateTime.Now;
                 data.last_user = personID;
-                query = new PriceListRoles(data);
-                query = Update(query);
+                result = new PriceListRoles(data);
+                result = Update(result);
             }
-            return new PriceListRoles_Detail(query);
+            return new PriceListRoles_Detail(result);
         }
         /// <summary>
         /// The id is a header id, so this marks every role row of that price list as deleted, not a
@@ -127,13 +127,13 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
         {
             try
             {
-                var query = new PriceListRoles_Detail();
+                var result = new PriceListRoles_Detail();
                 if (id > 0)
                 {
                     var qry = "SELECT c.* FROM mywallet_pricelists_roles c WHERE id = " + id;
-                    query = QueryContext<PriceListRoles_Detail>(qry).FirstOrDefault();
+                    result = QueryContext<PriceListRoles_Detail>(qry).FirstOrDefault();
                 }
-                return query;
+                return result;
             }
             catch (Exception ex)
             {
@@ -152,7 +152,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
             try
             {
                 var type = "";
-                var query = new List<PriceListRoles_Detail>();
+                var result = new List<PriceListRoles_Detail>();
                 var query1 = new List<PriceListRoles_Detail>();
                 var query2 = new List<PriceListRoles_Detail>();
                 var query3 = new List<PriceListRoles_Detail>();
@@ -184,7 +184,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
                             if (item.type == (int)Enums.MyWalletTargetType.User) { type = "User"; }
                             else if (item.type == (int)Enums.MyWalletTargetType.Group) { type = "Group"; }
                             else { type = "Store"; }
-                            query.Add(new PriceListRoles_Detail()
+                            result.Add(new PriceListRoles_Detail()
                             {
                                 id = item.id,
                                 role_id = item.role_id,
@@ -197,7 +197,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
                         }
                     }
                 }
-                return query;
+                return result;
             }
             catch (Exception ex)
             {
