@@ -191,7 +191,7 @@ namespace SELMELIN.Data.Repositories
             {
                 taskAction = Find(template.ActionID);
                 taskAction.task_action_id = template.CurrentActionID;
-                taskAction.status = 10;
+                taskAction.status = (int)TaskActionStatus.Draft;
                 taskAction.Tasks = new List<TaskActionTask>();
                 taskAction.Targets = new List<TaskActionTarget>();
                 taskAction.SelectedTreeNodes = new List<TaskActionSelectedTargetNode>();
@@ -208,7 +208,7 @@ namespace SELMELIN.Data.Repositories
                 taskAction.task_action_id = template.CurrentActionID;
                 taskAction.title = string.Format("New Template of {0} - {1}", taskActionTemp.task_action_id.ToString("D8"), taskActionTemp.title);
                 taskAction.description = string.Empty;
-                taskAction.status = 10;
+                taskAction.status = (int)TaskActionStatus.Draft;
                 taskAction.Tasks = new List<TaskActionTask>();
                 taskAction.Targets = new List<TaskActionTarget>();
                 taskAction.SelectedTreeNodes = new List<TaskActionSelectedTargetNode>();
@@ -259,8 +259,8 @@ namespace SELMELIN.Data.Repositories
             {
                 taskAction.SupportMaterial = new List<TaskActionSupportMaterialView>();
                 TaskActionSupportMaterial temp = new TaskActionSupportMaterial();
-                List<TaskActionSupportMaterial> encodedString = taskActionSupportMaterialRepo.GetData(string.Format("task_action_header_id = {0}", template.ActionID)).ToList();
-                foreach (TaskActionSupportMaterial material in encodedString)
+                List<TaskActionSupportMaterial> supportMaterials = taskActionSupportMaterialRepo.GetData(string.Format("task_action_header_id = {0}", template.ActionID)).ToList();
+                foreach (TaskActionSupportMaterial material in supportMaterials)
                 {
                     material.task_action_header_id = taskAction.task_action_id;
                     material.record_id = 0;

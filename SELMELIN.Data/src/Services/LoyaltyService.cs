@@ -98,8 +98,7 @@ namespace SELMELIN.Data.Services
         /// <param name="loyaltyID">Loyalty Unique Id</param>
         public int GetPersonIDByLoyaltyID(string loyaltyID, int companyID)
         {
-            int rsltPersonID = userAccRepo.GetPersonIDByLoyaltyID(loyaltyID, companyID);
-            return rsltPersonID;
+            return userAccRepo.GetPersonIDByLoyaltyID(loyaltyID, companyID);
         }
 
         /// <summary>
@@ -108,8 +107,7 @@ namespace SELMELIN.Data.Services
         /// <param name="personID">Internal Person Id</param>
         public string GetLoyaltyIDByPersonID(int personID, int companyID)
         {
-            string rsltLoyaltyID = userAccRepo.GetLoyaltyIDByPersonID(personID, companyID);
-            return rsltLoyaltyID;
+            return userAccRepo.GetLoyaltyIDByPersonID(personID, companyID);
         }
 
         /// <summary>
@@ -195,7 +193,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)userAccRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = userAccRepo.GetTotalCount(null, pagingParams);
                 rsltData = userAccRepo.GetData(null, pagingParams);
             }
 
@@ -283,7 +281,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)historyRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = historyRepo.GetTotalCount(null, pagingParams);
                 rsltData= historyRepo.GetData(null, pagingParams);
             }
 
@@ -329,7 +327,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)rewardItemsViewRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = rewardItemsViewRepo.GetTotalCount(null, pagingParams);
                 rsltData = rewardItemsViewRepo.GetData(null, pagingParams);
             }
 
@@ -373,7 +371,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)transactionRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = transactionRepo.GetTotalCount(null, pagingParams);
                 rsltData = transactionRepo.GetData(null, pagingParams);
             }
 
@@ -453,7 +451,7 @@ namespace SELMELIN.Data.Services
             }
             else
             {
-                totalRecCount = (int)rewardRequestsViewRepo.GetTotalCount(null, pagingParams);
+                totalRecCount = rewardRequestsViewRepo.GetTotalCount(null, pagingParams);
                 rsltData = rewardRequestsViewRepo.GetData(null, pagingParams);
             }
 
@@ -481,8 +479,7 @@ namespace SELMELIN.Data.Services
         /// <param name="documentID"></param>
         public byte[] GetPendingDocumentImage(int documentID, int companyID)
         {
-            byte[] rsltData = documentRepo.GetPendingDocumentImage(documentID, companyID);
-            return rsltData;
+            return documentRepo.GetPendingDocumentImage(documentID, companyID);
 
         }
 
@@ -575,7 +572,7 @@ namespace SELMELIN.Data.Services
                 int totalRecCount;
                 // The record count becomes the page size so that the whole set comes back as one
                 // page.
-                totalRecCount = (int)userAccRepo.GetTotalCount(null, null);
+                totalRecCount = userAccRepo.GetTotalCount(null, null);
 
                 /// Get total result
                 var pagingParams = new PagingParams<string>
@@ -671,7 +668,7 @@ namespace SELMELIN.Data.Services
                 }
                 else
                 {
-                    totalRecCount = (int)historyRepo.GetTotalCount(null, null);
+                    totalRecCount = historyRepo.GetTotalCount(null, null);
                 }
 
                 /// Get total result
@@ -723,7 +720,7 @@ namespace SELMELIN.Data.Services
                 int totalRecCount;
                 // The total row count is used as the page size so the whole catalogue is exported
                 // in one page.
-                totalRecCount = (int)rewardItemsViewRepo.GetTotalCount(null, null);
+                totalRecCount = rewardItemsViewRepo.GetTotalCount(null, null);
 
                 /// Get total result
                 var pagingParams = new PagingParams<string>

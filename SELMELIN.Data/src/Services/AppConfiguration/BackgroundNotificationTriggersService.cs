@@ -18,7 +18,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         private string dbconnstr { get; set; }
         private string dbprovider { get; set; }
         private NotificationService notificationsSrv { get; set; }
-        private BackgroundNotificationTriggersRepository eventtriggerRepo { get; set; }
+        private BackgroundNotificationTriggersRepository backgroundNotificationTriggersRepo { get; set; }
 
         private IsoDateTimeConverter DateOnlyConvert = new IsoDateTimeConverter { DateTimeFormat = "d/M/yyyy" };
 
@@ -29,18 +29,18 @@ namespace SELMELIN.Data.Services.AppConfiguration
         {
             dbconnstr = dbConnString;
             dbprovider = DbProvider;
-            eventtriggerRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
+            backgroundNotificationTriggersRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
             notificationsSrv = new NotificationService(dbConnStringFiles, dbProviderFiles);
         }
         public BackgroundNotificationTriggersService(string dbConnString, string dbProvider)
         {
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
-            eventtriggerRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
+            backgroundNotificationTriggersRepo = new BackgroundNotificationTriggersRepository(dbconnstr, dbprovider, "id");
         }
         public BackgroundNotificationTriggersService(BackgroundNotificationTriggersRepository questionGroupRepo)
         {
-            eventtriggerRepo = questionGroupRepo;
+            backgroundNotificationTriggersRepo = questionGroupRepo;
         }
         public ManageBackgroundNotificationTriggersDetail UpsertEventTriggers(dynamic request, int personID, int companyID)
         {
@@ -53,7 +53,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
                     for (int i = 0; i < request.Count; i++)
                     {
                         ManageBackgroundNotificationTriggersDetail detail = Newtonsoft.Json.JsonConvert.DeserializeObject<ManageBackgroundNotificationTriggersDetail>(request[i].ToString(), DateOnlyConvert);
-                        result = eventtriggerRepo.UpsertEventTriggers(detail, personID, companyID);
+                        result = backgroundNotificationTriggersRepo.UpsertEventTriggers(detail, personID, companyID);
                     }
                 }
                 return result;
@@ -67,7 +67,7 @@ namespace SELMELIN.Data.Services.AppConfiguration
         public dynamic SearcEventTriggers(PagingQuery Paging, int companyID)
         {
             string queryCondition = string.Empty;
-            dynamic getController = 0;
+            dynamic triggers = 0;
             dynamic filterCondition = new ExpandoObject();
             int getTotalCount = 0;
             Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
@@ -83,26 +83,26 @@ namespace SELMELIN.Data.Services.AppConfiguration
             {
                 CATFilterAndWhere.FiltersAndWhere(ref filterCondition, ref queryCondition, Paging);
 
-                getController = eventtriggerRepo.GetData(filterCondition, queryCondition, pagingParams: param);
-                getTotalCount = eventtriggerRepo.GetTotalCount(filterCondition, queryCondition, pagingParams: param);
+                triggers = backgroundNotificationTriggersRepo.GetData(filterCondition, queryCondition, pagingParams: param);
+                getTotalCount = backgroundNotificationTriggersRepo.GetTotalCount(filterCondition, queryCondition, pagingParams: param);
             }
             else
             {
-                getTotalCount = eventtriggerRepo.GetTotalCount((string)null, param);
-                getController = eventtriggerRepo.GetData((string)null, param).ToList();
+                getTotalCount = backgroundNotificationTriggersRepo.GetTotalCount((string)null, param);
+                triggers = backgroundNotificationTriggersRepo.GetData((string)null, param).ToList();
             }
             return new
             {
                 PageCount = (getTotalCount + int.Parse(Paging.pageSize) - 1) / int.Parse(Paging.pageSize),
                 TotalCount = getTotalCount,
-                TableData = getController
+                TableData = triggers
             };
         }
         public List<Generic_DropdownList> GetTriggerEventList(int company_id)
         {
             try
             {
-                return eventtriggerRepo.GetTriggerNotificationList(company_id);
+                return backgroundNotificationTriggersRepo.GetTriggerNotificationList(company_id);
             }
             catch (Exception ex)
             {

@@ -44,8 +44,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                data = assignEntitiesRepo.UpsertEntities(data, personID, companyID);
-                return data;
+                return assignEntitiesRepo.UpsertEntities(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -59,8 +58,7 @@ namespace SELMELIN.Data.Services.CAT
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                List<POCOs.CAT.Assign_CAT_To_Entities> data = assignEntitiesRepo.GetData("assignment_title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
-                return data;
+                return assignEntitiesRepo.GetData("assignment_title = '" + safeTitle + "' and is_deleted = false ", null).ToList();
             }
             catch (Exception ex)
             {
@@ -112,11 +110,11 @@ namespace SELMELIN.Data.Services.CAT
             }
             else
             {
-                totalrecords = assignEntitiesRepo.GetTotalCount((string)null, pagingParams);
-                result = assignEntitiesRepo.GetData((string)null, pagingParams).ToList();
+                totalrecords = assignEntitiesRepo.GetTotalCount(null, pagingParams);
+                result = assignEntitiesRepo.GetData(null, pagingParams).ToList();
             }
 
-            int totalpages = (int)(totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
+            int totalpages = (totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
 
             return new { TotalPages = totalpages, TotalRecords = totalrecords, Records = result };
         }

@@ -46,8 +46,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                data = catGroupRepo.UpsertquestionGroup(data, personID, companyID);
-                return data;
+                return catGroupRepo.UpsertquestionGroup(data, personID, companyID);
             }
             catch (Exception ex)
             {
@@ -74,8 +73,7 @@ namespace SELMELIN.Data.Services.CAT
             try
             {
                 string safeTitle = (title ?? string.Empty).Replace("'", "''");
-                List<POCOs.CAT.CATGroup_B> data = catGroupRepo.GetData("title = '" + safeTitle + "' and is_deleted = false", null).ToList();
-                return data;
+                return catGroupRepo.GetData("title = '" + safeTitle + "' and is_deleted = false", null).ToList();
             }
             catch (Exception ex)
             {
@@ -88,8 +86,7 @@ namespace SELMELIN.Data.Services.CAT
         {
             try
             {
-                List<Generic_DropdownList> CATGroupList = catGroupRepo.GetCATGroupList(company_id);
-                return CATGroupList;
+                return catGroupRepo.GetCATGroupList(company_id);
             }
             catch (Exception ex)
             {
@@ -127,11 +124,11 @@ namespace SELMELIN.Data.Services.CAT
             }
             else
             {
-                totalrecords = catGroupRepo.GetTotalCount((string)null, pagingParams);
-                result = catGroupRepo.GetData((string)null, pagingParams).ToList();
+                totalrecords = catGroupRepo.GetTotalCount(null, pagingParams);
+                result = catGroupRepo.GetData(null, pagingParams).ToList();
             }
 
-            int totalpages = (int)(totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
+            int totalpages = (totalrecords + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
 
             return new { TotalPages = totalpages, TotalRecords = totalrecords, Records = result };
         }

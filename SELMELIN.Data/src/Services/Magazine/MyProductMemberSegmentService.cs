@@ -112,8 +112,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var retObj = myProductMemberSegmentRepo.DeleteMemberSegment(segmentId);
-                return retObj;
+                return myProductMemberSegmentRepo.DeleteMemberSegment(segmentId);
             }
             catch (Exception ex)
             {
@@ -139,8 +138,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var memberSegmentList = myProductMemberSegmentRepo.GetMemberSegmentList(company_id);
-                return memberSegmentList;
+                return myProductMemberSegmentRepo.GetMemberSegmentList(company_id);
             }
             catch (Exception ex)
             {
@@ -154,9 +152,7 @@ namespace SELMELIN.Data.Services.Magazine
         /// </summary>
         public List<MyProductMemberSegmentMemberDetail> GenerateMemberSegmentListByMemberId(int memberId, int personID, int companyID)
         {
-            List<MyProductMemberSegmentMemberDetail> retObj = new List<MyProductMemberSegmentMemberDetail>();
-            retObj = myProductMemberSegmentRepo.GenerateMemberSegmentListByMemberId(memberId, personID, companyID);
-            return retObj;
+            return myProductMemberSegmentRepo.GenerateMemberSegmentListByMemberId(memberId, personID, companyID);
         }
 
         public List<MyProductMemberSegmentMemberDetail> GetMemberList_ByMemberSegmentId(int segmentID, int companyID)

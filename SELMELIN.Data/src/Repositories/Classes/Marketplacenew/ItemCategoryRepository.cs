@@ -86,7 +86,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             if (isPublishedOnly)
             {
                 strCategoryQuery = string.Format(@"SELECT id,parent_id,description,""order"",active,company_id,image
-							FROM mag_Item_category_view WHERE company_id={0} AND is_deleted=false AND status = {1}", companyID, 20);
+							FROM mag_Item_category_view WHERE company_id={0} AND is_deleted=false AND status = {1}", companyID, (int)MarketPlaceProductCategoryStatus.Published);
             }
             else
             {
@@ -550,12 +550,9 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
         /// </summary>
         public ItemCategory GetProductsBreadCrumbs(int id)
         {
-            var result = new ItemCategory();
             string sql = string.Format(@"select parent_id as id ,description from marketplace_category where id = {0};", id);
 
-            result = QueryContext<ItemCategory>(sql).FirstOrDefault();
-
-            return result;
+            return QueryContext<ItemCategory>(sql).FirstOrDefault();
         }
 
         public ItemCategory GetCategoryChildID(int id)

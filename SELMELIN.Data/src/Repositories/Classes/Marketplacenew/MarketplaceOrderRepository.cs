@@ -182,8 +182,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             string sql;
             // The value passed as product_id is matched against the order id.
             sql = string.Format(@"SELECT * FROM market_place_order_view WHERE id = {0} AND company_id = {1};", product_id, companyID);
-            MarketplaceOrder_Detail marketplaceOrderDetail = this.QueryContext<MarketplaceOrder_Detail>(sql).FirstOrDefault();            
-            return marketplaceOrderDetail;
+            return this.QueryContext<MarketplaceOrder_Detail>(sql).FirstOrDefault();
         }
 
         public object GetAllItem(PagingQuery Paging, int item_id, int companyID)
@@ -591,14 +590,14 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                 // Only one price-list row is used per item: one whose date range covers today, is
                 // active and is not deleted, in company companyID.
                 sql = string.Format(@"select c.initial_price, c.price_list_value,c.reward_value,mrth.title from mywallet_pricelists_detail c INNER JOIN mywallet_reward_type_header mrth ON mrth.id = c.Reward_type_id where c.item_id = {0} and c.date_from <= '" + StringDate + "' and c.date_to >= '" + StringDate + "' and c.company_id = {1} and  c.is_deleted = false and c.isactive = true;", data.item_id, companyID);
-                SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem rewarddetail = this.QueryContext<SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem>(sql).FirstOrDefault();
+                SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem marketplaceItem = this.QueryContext<SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem>(sql).FirstOrDefault();
 
-                if (rewarddetail != null)
+                if (marketplaceItem != null)
                 {
                     // The points for one line are the price-list reward_value times the quantity.
                     // For example, 5 * 3 = 15. Items with no active price list for today add
                     // nothing.
-                    TotalRewardPoint = TotalRewardPoint + ((decimal)(rewarddetail.reward_value * data.quantity));
+                    TotalRewardPoint = TotalRewardPoint + (marketplaceItem.reward_value * data.quantity);
                 }
 
 
@@ -629,7 +628,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                 {
                     // The summed reward_value is read as a string and parsed as an Int32 before it
                     // becomes a decimal. No header, or no sum, leaves 0.
-                    TotalRewardPoint = (decimal)Convert.ToInt32
+                    TotalRewardPoint = Convert.ToInt32
                         (
                         totalrewardvalue);
                 }

@@ -124,8 +124,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                SELMELIN.POCOs.Magazine.Events.MagEventDetail returnData = magEventRepository.UpsertEvent(data, personID, companyID, loginInfo);
-                return returnData;
+                return magEventRepository.UpsertEvent(data, personID, companyID, loginInfo);
             }
             catch (Exception ex)
             {
@@ -138,8 +137,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
         {
             try
             {
-                int rowDelete = magEventRepository.DeleteMagEvent(eventId);
-                return rowDelete;
+                return magEventRepository.DeleteMagEvent(eventId);
             }
             catch (Exception ex)
             {
@@ -539,7 +537,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
                 if (EventDetails != null && EventDetails.Count() > 0)
                 {
-                    int status = 20;
+                    int status = (int)Enums.EventStatus.Published;
                     foreach (var eventDetail in EventDetails)
                     {
                         try
@@ -568,7 +566,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
 
                 if (EventDetails != null && EventDetails.Count() > 0)
                 {
-                    int status = 30;
+                    int status = (int)Enums.EventStatus.Archive;
                     foreach (var eventDetail in EventDetails)
                     {
                         try

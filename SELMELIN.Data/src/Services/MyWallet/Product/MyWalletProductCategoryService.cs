@@ -145,9 +145,9 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                  // The company_id check keeps one company from deleting another company's pending
                  // attachment; SingleOrDefault throws if more than one row matches, which is then
                  // logged as false.
-                 MyWalletProductCategoryAttachment query = productCategoryAttachmentRepo.GetData(String.Format("id = {0} AND company_id = {1}", id, companyID)).SingleOrDefault();
+                 MyWalletProductCategoryAttachment attachment = productCategoryAttachmentRepo.GetData(String.Format("id = {0} AND company_id = {1}", id, companyID)).SingleOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
                      productCategoryAttachmentRepo.deleteProductCategoryAttachments(id.ToString());
                      return true;
@@ -168,14 +168,14 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = GetProductCategoryAttachmentByID(id, companyID);
+                 var attachment = GetProductCategoryAttachmentByID(id, companyID);
 
-                 if (query != null)
+                 if (attachment != null)
                  {
                      // last_user is set before Delete so the delete is recorded against the acting
                      // person.
-                     query.last_user = personID;
-                     productCategoryAttachmentRepo.Delete(query);
+                     attachment.last_user = personID;
+                     productCategoryAttachmentRepo.Delete(attachment);
                      return true;
                  }
                  else
@@ -196,8 +196,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
              {
                  // Soft-deleted attachments and attachments of other companies are treated as
                  // missing.
-                 var query = productCategoryAttachmentRepo.GetData("is_deleted = false and id=" + id + " and company_id=" + companyID).FirstOrDefault();
-                 return query;
+                 return productCategoryAttachmentRepo.GetData("is_deleted = false and id=" + id + " and company_id=" + companyID).FirstOrDefault();
              }
              catch (Exception ex)
              {
@@ -219,16 +218,16 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
+                 var attachment = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
-                     System.IO.MemoryStream kk = new System.IO.MemoryStream();
+                     System.IO.MemoryStream imageStream = new System.IO.MemoryStream();
                      // A null file_data throws here and the method returns null after logging.
-                     kk.Write(query.file_data, 0, query.file_data.Length);
+                     imageStream.Write(attachment.file_data, 0, attachment.file_data.Length);
                      // Rewound to 0 so readers start at the beginning of the image bytes.
-                     kk.Position = 0;
-                     return kk;
+                     imageStream.Position = 0;
+                     return imageStream;
                  }
                  else
                  {
@@ -249,14 +248,13 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
+                 var attachment = productCategoryAttachmentRepo.GetData("id = (select max(id) from mywallet_product_category_attachment where is_deleted is not true and product_category_id=" + product_category_id + ")").FirstOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
                      // Builds a data URI that always claims PNG whatever the stored format; null
                      // file_data and no attachment both give an empty string.
-                     string trans = query.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(query.file_data) : "";
-                     return trans;
+                     return attachment.file_data != null ? "data:image/png;base64," + Convert.ToBase64String(attachment.file_data) : "";
                  }
                  else
                  {
@@ -278,12 +276,12 @@ namespace SELMELIN.Data.Services.MyWallet.Product
          {
              try
              {
-                 var query = productCategoryAttachmentRepo.GetData("id=" + attachmentId).FirstOrDefault();
+                 var attachment = productCategoryAttachmentRepo.GetData("id=" + attachmentId).FirstOrDefault();
 
-                 if (query != null)
+                 if (attachment != null)
                  {
-                     query.product_category_id = productCategoryId;
-                     productCategoryAttachmentRepo.Update(query);
+                     attachment.product_category_id = productCategoryId;
+                     productCategoryAttachmentRepo.Update(attachment);
                      return true;
                  }
                  else
@@ -387,7 +385,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                  List<SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory> product_categories = productCategoryRepo.Get_Product_Categories_To_Publish();
                  if (product_categories != null && product_categories.Count() > 0)
                  {
-                     int new_product_category_status_id = 20; // hardcoded as 'Published' is 20 production (refer to Sc.Control Status and Workflow.xlsx)
+                     int new_product_category_status_id = (int)Enums.ProductCategoryStatus.Published; // 'Published' is 20 in production (refer to Sc.Control Status and Workflow.xlsx)
                      foreach (SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory product_category in product_categories)
                      {
                          try
@@ -418,7 +416,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                  List<SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory> product_categories = productCategoryRepo.Get_Product_Categories_To_Archive();
                  if (product_categories != null && product_categories.Count() > 0)
                  {
-                     int new_product_category_status_id = 30; // hardcoded as 'Archived' is 30 production (refer to Sc.Control Status and Workflow.xlsx)
+                     int new_product_category_status_id = (int)Enums.ProductCategoryStatus.Archived; // 'Archived' is 30 in production (refer to Sc.Control Status and Workflow.xlsx)
                      foreach (SELMELIN.POCOs.MyWallet.Product.MyWalletProductCategory product_category in product_categories)
                      {
                          try

@@ -181,9 +181,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
 
             var TotalPage = (TotalCount + Int32.Parse(Paging.pageSize) - 1) / Int32.Parse(Paging.pageSize);
 
-            var result = new { TotalPage, TotalCount, data = records };
-
-            return result;
+            return new { TotalPage, TotalCount, data = records };
         }
 
 
@@ -657,9 +655,7 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
         {
             try
             {
-                List<idDTO> data = new List<idDTO>();
-                data = rewardTransactionHeaderRepo.GetTransactionDetailsbyuseridandrewardid(id, rewardid);
-                return data;
+                return rewardTransactionHeaderRepo.GetTransactionDetailsbyuseridandrewardid(id, rewardid);
             }
             catch (Exception ex)
             {

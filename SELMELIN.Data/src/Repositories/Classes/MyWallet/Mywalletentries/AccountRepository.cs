@@ -84,7 +84,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 data.is_deleted = false;
 
                 var insertData = new MyWallateAccount(data);
-                returnData = (MyWallateAccount)Insert(insertData);
+                returnData = Insert(insertData);
             }
             else
             {
@@ -92,10 +92,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
                 data.last_user = personID;
 
                 var updateData = new MyWallateAccount(data);
-                returnData = (MyWallateAccount)Update(updateData);
+                returnData = Update(updateData);
             }
-            var updatedData = new MyWallateAccount_Detail(returnData);
-            return updatedData;
+            return new MyWallateAccount_Detail(returnData);
         }
 
         public int DeleteTarget(int id)
@@ -134,9 +133,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Mywalletentries
 
             var queryResult = this.QueryContext<MyWallateAccount_Detail>(SQLstr);
 
-            var res = queryResult.ToList();
-
-            return res;
+            return queryResult.ToList();
         }
 
         /// <summary>

@@ -460,9 +460,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
             // A status with no matching enum member comes out as its number in text, for example
             // "99".
             var eStatus = (ProductCategoryStatus)status;
-            string label = eStatus.ToString();
-
-            return label;
+            return eStatus.ToString();
         }
 
         public List<MyWalletProductCategory> GetMarketplaceProductCategory(int CompanyID)
@@ -581,8 +579,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
             {
                 // Same cast as GetStatusLabel. An undefined id gives its digits as text. A value
                 // of 0 gives an empty code instead.
-                MagRenderingLayoutTemplate status = (MagRenderingLayoutTemplate)rendering_layout_id;
-                code = status.ToString();
+                MagRenderingLayoutTemplate renderingTemplate = (MagRenderingLayoutTemplate)rendering_layout_id;
+                code = renderingTemplate.ToString();
             }
 
             return code;
@@ -670,7 +668,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product.ProductVersion
             // into the SQL text. The % and _ characters in it still act as LIKE wildcards. A null
             // keyword throws before the query runs.
             var sql = string.Format(@"SELECT id, parent_id, description, ""order"", active, company_id, image, rendering_layout_template_id, widget_id
-                            FROM mywallet_product_category_view WHERE company_id={0} AND is_deleted=false AND LOWER(description) LIKE '%{1}%' AND status={2} ORDER BY ""order""", companyID, model.keyword.ToLower().Trim().Replace("'", "''"), 20);
+                            FROM mywallet_product_category_view WHERE company_id={0} AND is_deleted=false AND LOWER(description) LIKE '%{1}%' AND status={2} ORDER BY ""order""", companyID, model.keyword.ToLower().Trim().Replace("'", "''"), (int)ProductCategoryStatus.Published);
 
             List<MyWalletProductCategoryTreeView> list = base.QueryContext<MyWalletProductCategoryTreeView>(sql).ToList();
 
