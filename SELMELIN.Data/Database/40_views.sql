@@ -84,7 +84,7 @@ select b.id,
 from cat_assign_cat_to_entities b
 left join cat_setting c on c.id = b.cat_to_assign;
 
--- sql:SELMELIN.Data/src/PersonManager.9.cs
+-- sql:SELMELIN.Data/src/PersonManager.UserImports.cs
 create view bridge_exclusion_with_type as
 select b.employee_code,
        b.exclucion_type,
@@ -371,7 +371,7 @@ select b.id,
        b.choices_flag
 from cat_temp_question b;
 
--- map:SELMELIN.POCOs/src/Company/CompanyNoWorkDays.cs, sql:SELMELIN.Data/src/CompanyManager.9.cs
+-- map:SELMELIN.POCOs/src/Company/CompanyNoWorkDays.cs, sql:SELMELIN.Data/src/CompanyManager.OperatingHoursAndNoWorkDays.cs
 create view company_noworkdays_view as
 select b.date,
        to_char(b.date, 'DD/MM/YYYY') as date_string,
@@ -537,7 +537,7 @@ select b.table_id,
 from company_store_operating_hours b
 left join company_store_area_stores a on a.store_id = b.store_id;
 
--- map:SELMELIN.POCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:SELMELIN.Data/src/CompanyManager.9.cs
+-- map:SELMELIN.POCOs/src/CompanyStoreOperatingHoursToExcel.cs, sql:SELMELIN.Data/src/CompanyManager.OperatingHoursAndNoWorkDays.cs
 create view company_store_operating_hours_view as
 select (select s.store_code from company_stores s where s.store_id = b.store_id) as store_code,
        to_char(b.operating_date, 'DD/MM/YYYY') as operating_date_string,
@@ -641,7 +641,7 @@ join task_action_header h on h.task_action_id = t.task_action_header_id
 left join company_stores s on s.store_id = t.store_id
 left join company_department d on d.id = t.department;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskRepository.2.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.AssigneesAndSubtasks.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDetails.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDataAndSaving.cs
 create view company_task_assignee_full as
 select b.task_id,
        b.record_id,
@@ -671,7 +671,7 @@ left join lateral (select pi.image_thumbnail from person_image pi where pi.perso
 left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
                    where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDataAndSaving.cs
 create view company_task_back_full as
 select t.questionnaire_id,
        t.task_id,
@@ -728,7 +728,7 @@ left join task_action_header h on h.task_action_id = t.task_action_header_id
 left join company_cron_schedule cs on cs.schedule_id = h.recurrence_schedule
 left join questionnaire q on q.questionnaire_id = t.questionnaire_id;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDetails.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDataAndSaving.cs
 create view company_task_comment_full as
 select c.record_id,
        c.task_id,
@@ -749,7 +749,7 @@ from company_task_comment c
 left join person p on p.person_id = c.person_id
 left join lateral (select pi.image_thumbnail from person_image pi where pi.person_id = c.person_id order by pi.image_id desc limit 1) i on true;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDetails.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDataAndSaving.cs
 create view company_task_eligible_assignee_full as
 select b.record_id,
        b.task_id,
@@ -774,7 +774,7 @@ left join lateral (select pi.image_thumbnail from person_image pi where pi.perso
 left join lateral (select cr.role_id, cr.code, cr.description from company_store_users u join company_role cr on cr.role_id = u.role_id
                    where u.user_id = b.person_id and u.store_id = t.store_id order by u.role_id limit 1) r on true;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDetails.cs
 create view company_task_history_full as
 select h.record_id,
        h.task_id,
@@ -790,7 +790,7 @@ from company_task_history h
 left join person p on p.person_id = h.person_id
 left join sys_mytask_action_type t on t.action_id = h.action_type;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.8.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.cs, validate
+-- dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDetails.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.ApiAndAttachments.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.cs, validate
 create view company_task_view as
 select b.task_action_header_id,
        b.task_id,
@@ -842,7 +842,7 @@ select b.task_action_header_id,
        b.create_date
 from company_task b;
 
--- sql:SELMELIN.Data/src/CompanyManager.17.cs
+-- sql:SELMELIN.Data/src/CompanyManager.StoresAndPersonRoles.cs
 create view company_team_wall_profile_view as
 select b.store_code,
        b.description as store_description,
@@ -1024,7 +1024,7 @@ select d.table_id,
 from company_user_mobile_devices d
 left join person p on p.person_id = d.person_id;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskActionDetailsRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs, sql:SELMELIN.Data/src/PersonManager.2.cs, sql:SELMELIN.Data/src/listManager.12.cs, sql:SELMELIN.Data/src/listManager.13.cs
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionDetailsRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskActionRepository.cs, sql:SELMELIN.Data/src/PersonManager.PermissionsAndRoleUsers.cs, sql:SELMELIN.Data/src/listManager.AssigneesPersonsAndStores.cs, sql:SELMELIN.Data/src/listManager.StoreUsersPoisAndShifts.cs
 create view eligible_mytasks_targets as
 select r.description as role_description,
        su.role_id,
@@ -1611,7 +1611,7 @@ select b.id,
        b.item_id
 from market_place_order b;
 
--- dapper:SELMELIN.Data/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, sql:SELMELIN.Data/src/SearchEngine.34.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/Marketplacenew/Giftrepo/Giftsrepository.cs, sql:SELMELIN.Data/src/SearchEngine.HomePageAndGifts.cs
 create view marketplace_gift_view as
 select b.id,
        b.name,
@@ -1715,7 +1715,7 @@ from marketplace_item_master b
 left join lateral (select d.initial_price, d.reward_value, d.price_list_value from mywallet_pricelists_detail d where d.item_id = b.id and now() between d.date_from and d.date_to
                       and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) pl on true;
 
--- sql:SELMELIN.Data/src/SearchEngine.35.cs (the items grid filtered by category): an item once for each category
+-- sql:SELMELIN.Data/src/SearchEngine.MarketPlaceItems.cs (the items grid filtered by category): an item once for each category
 -- it is in (marketplace_item_multiple_category), under that category.
 create view marketplace_item_multiple_category_view as
 select v.id, v.title, v.barcode, v.item_full_title, v.description, v.item_group_id, v.item_family_id, v.item_subfamily_id,
@@ -1795,7 +1795,7 @@ select b.id,
           and d.company_id = b.company_id and d.is_deleted = false and d.isactive = true order by d.id desc limit 1) as price_list_value
 from marketplace_item_master b;
 
--- dapper:SELMELIN.Data/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs, sql:SELMELIN.Data/src/SearchEngine.34.cs
+-- dapper:SELMELIN.Data/src/Repositories/Classes/MobileApp/HomePage/HomePageRepository.cs, sql:SELMELIN.Data/src/SearchEngine.HomePageAndGifts.cs
 create view mobile_app_home_page_view as
 select b.id,
        b.title,
@@ -1818,7 +1818,7 @@ from mobile_app_home_page_master b
 left join lateral (select file_data from mobile_app_home_page_attachement
                    where mobile_app_home_page_master_id = b.id order by id desc limit 1) a on true;
 
--- sql:SELMELIN.Data/src/QuestionnaireManager.32.cs
+-- sql:SELMELIN.Data/src/QuestionnaireManager.MobileQuestionnaires.cs
 create view mobile_user_targeted_questionnaires as
 select distinct su.user_id as person_id,
        q.questionnaire_id
@@ -2076,7 +2076,7 @@ from person_bridge_exclusion b
 left join person p on b.exclucion_type = 1 and p.person_id = b.object_id
 left join company_role r on b.exclucion_type = 2 and r.role_id = b.object_id;
 
--- sql:SELMELIN.Data/src/CompanyManager.22.cs
+-- sql:SELMELIN.Data/src/CompanyManager.OtherVersion.cs
 create view person_company_attribute_records as
 select b.person_id,
        b.company_id,
@@ -2088,7 +2088,7 @@ select b.person_id,
        b.last_user
 from person_company_attribute b;
 
--- sql:SELMELIN.Data/src/CompanyManager.22.cs
+-- sql:SELMELIN.Data/src/CompanyManager.OtherVersion.cs
 create view person_company_store_attribute_records as
 select s.company_id,
        b.store_id,
@@ -2146,7 +2146,7 @@ select u.company_group_poi_user,
 from company_group_poi_user u
 join person b on b.person_id = u.user_id;
 
--- sql:SELMELIN.Data/src/QuestionnaireManager.31.cs
+-- sql:SELMELIN.Data/src/QuestionnaireManager.EvaluationReportsAndTeams.cs
 -- One row per evaluatee logged for an answer of a task, with the answer's dates and points.
 create view questionnaire_answer_team_pvr_evals as
 select l.task_id,
@@ -2227,7 +2227,7 @@ left join company_store_users su on su.store_id = qa.store_id and su.company_id 
 left join company_role r on r.role_id = su.role_id and r.company_id = qa.company_id
 left join company_poi poi on poi.id = qa.poi_id;
 
--- sql:SELMELIN.Data/src/QuestionnaireManager.17.cs
+-- sql:SELMELIN.Data/src/QuestionnaireManager.Pools.cs
 create view questionnaire_pool_view as
 select b.questionnaire_pool_id,
        b.title,
@@ -2717,7 +2717,7 @@ $$ select string_agg(t.description, E'\n') from company_task t where t.task_acti
 create function category(task_action_store_data_view) returns integer language sql stable as $$ select $1.category_action $$;
 create function department(task_action_store_data_view) returns integer language sql stable as $$ select $1.department_action $$;
 
--- dapper:SELMELIN.Data/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.2.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.5.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.6.cs, dapper:SELMELIN.Data/src/Repos
+-- dapper:SELMELIN.Data/src/Repositories/TaskActionSupportMaterialRepository.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.AssigneesAndSubtasks.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDetails.cs, dapper:SELMELIN.Data/src/Repositories/TaskRepository.TaskDataAndSaving.cs, dapper:SELMELIN.Data/src/Repos
 create view task_action_support_material_view as
 select b.record_id,
        b.file_name,

@@ -26,7 +26,7 @@ create table if not exists company_task_manager_assignee
     company_id integer
 );
 
--- The team task lists join a task's manager assignees under this name (dapper:SELMELIN.Data/src/Repositories/TaskRepository.3.cs, .4.cs, .5.cs).
+-- The team task lists join a task's manager assignees under this name (dapper:SELMELIN.Data/src/Repositories/TaskRepository.TeamTasks.cs, .GroupedTeamTasks.cs, .TaskDetails.cs).
 create view company_task_assigee_manager as
 select m.task_id,
        m.person_id
