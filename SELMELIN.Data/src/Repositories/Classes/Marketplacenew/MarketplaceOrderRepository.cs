@@ -590,14 +590,14 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
                 // Only one price-list row is used per item: one whose date range covers today, is
                 // active and is not deleted, in company companyID.
                 sql = string.Format(@"select c.initial_price, c.price_list_value,c.reward_value,mrth.title from mywallet_pricelists_detail c INNER JOIN mywallet_reward_type_header mrth ON mrth.id = c.Reward_type_id where c.item_id = {0} and c.date_from <= '" + StringDate + "' and c.date_to >= '" + StringDate + "' and c.company_id = {1} and  c.is_deleted = false and c.isactive = true;", data.item_id, companyID);
-                SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem marketplaceItem = this.QueryContext<SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem>(sql).FirstOrDefault();
+                SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem rewarddetail = this.QueryContext<SELMELIN.POCOs.MarketPlaceItem.MarketPlaceItem>(sql).FirstOrDefault();
 
-                if (marketplaceItem != null)
+                if (rewarddetail != null)
                 {
                     // The points for one line are the price-list reward_value times the quantity.
                     // For example, 5 * 3 = 15. Items with no active price list for today add
                     // nothing.
-                    TotalRewardPoint = TotalRewardPoint + (marketplaceItem.reward_value * data.quantity);
+                    TotalRewardPoint = TotalRewardPoint + (rewarddetail.reward_value * data.quantity);
                 }
 
 
