@@ -293,21 +293,21 @@ namespace SELMELIN.Data
         {
             try
             {
-                var loginUser = CurrentProfile.LoginUser;
+                var currentUser = CurrentProfile.LoginUser;
                 string filter_findfirstword = string.Empty;
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_SPIFModule, PermissionType.Enabled, loginUser.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_SPIFModule, PermissionType.Enabled, currentUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 2 ";
                 }
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Targets, PermissionType.Enabled, loginUser.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Targets, PermissionType.Enabled, currentUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 4 ";
                 }
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Questionnaires, PermissionType.Enabled, loginUser.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Questionnaires, PermissionType.Enabled, currentUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 1 ";
                 }
-                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Scorecards, PermissionType.Enabled, loginUser.PersonRolePermissions))
+                if (!authManager.UserHasPermission(ModulePermission.SelmelinBusiness_Scorecards, PermissionType.Enabled, currentUser.PersonRolePermissions))
                 {
                     filter_findfirstword = filter_findfirstword + " and analytics_activity_module.module_id != 3 ";
                 }
