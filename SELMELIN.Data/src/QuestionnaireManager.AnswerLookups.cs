@@ -60,8 +60,7 @@ namespace SELMELIN.Data
 
         /// <summary>
         /// Inserts or updates one category on behalf of the given person and company. The result of
-        /// the upsert is returned through a dynamic cast, so a result of another type fails at run
-        /// time and is logged here as null.
+        /// the upsert is returned as it is; an exception is logged here and gives null.
         /// </summary>
         public QuestionnaireCategory SaveQuestionnaireCategory(QuestionnaireCategory category, int person_id, int company_id)
         {
