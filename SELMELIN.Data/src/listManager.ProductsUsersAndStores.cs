@@ -184,14 +184,14 @@ namespace SELMELIN.Data
             // company_ID is an int, so concatenating it into the SQL text cannot add extra SQL;
             // the rows are mapped to role list items with code "role".
             string sqlUsers = "select * from company_role where company_id=" + company_ID + " order by description";
-            var users = db.Database.SqlQuery<company_role>(sqlUsers).Select(u => new Generic_ListItem()
+            var roles = db.Database.SqlQuery<company_role>(sqlUsers).Select(u => new Generic_ListItem()
             {
                 id = u.role_id,
                 description = u.description,
                 code = "role",
                 customid = "r_" + u.role_id
             });
-            return users.ToList<Generic_ListItem>();
+            return roles.ToList<Generic_ListItem>();
         }
         public List<Generic_ListItem> CompanyStoresOnly(int company_ID)
         {
