@@ -74,6 +74,14 @@ namespace SELMELIN.Data
             get { return _sortField; }
             set { _sortField = value; }
         }
+        /// <summary>
+        /// sortField when it is a bare column name (letters, digits and underscores only), so it
+        /// can go into ORDER BY as it is; fallback when it is empty or holds anything else.
+        /// </summary>
+        public string SortFieldOr(string fallback)
+        {
+            return string.IsNullOrEmpty(sortField) || !sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? fallback : sortField;
+        }
         public string sortOrder
         {
             get { return _sortOrder; }

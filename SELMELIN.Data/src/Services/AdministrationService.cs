@@ -655,7 +655,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string>() { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "store_description" : Paging.sortField },
+                orderByColumns = new List<string>() { Paging.SortFieldOr("store_description") },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false,
             };
 

@@ -177,7 +177,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "loyalty_id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("loyalty_id") },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -265,7 +265,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "attribution_id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("attribution_id") },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -311,7 +311,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "reward_item_id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("reward_item_id") },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -355,7 +355,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "transaction_id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("transaction_id") },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 
@@ -435,7 +435,7 @@ namespace SELMELIN.Data.Services
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "reward_request_id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("reward_request_id") },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 

@@ -198,7 +198,7 @@ namespace SELMELIN.Data.Services
                 {
                     pageIndex = Int32.Parse(request.pageIndex),
                     pageSize = Int32.Parse(request.pageSize),
-                    orderByColumns = new List<string> { (string.IsNullOrEmpty(request.sortField)) || !request.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "task_action_id" : request.sortField },
+                    orderByColumns = new List<string> { request.SortFieldOr("task_action_id") },
                     orderByDesc = (string.IsNullOrEmpty(request.sortOrder) ? 1 : (request.sortOrder == "DESC" ? 1 : 0)) == 1
                 };
 

@@ -190,7 +190,7 @@ namespace SELMELIN.Data.Services.CAT
             {
                 pageIndex = Int32.Parse(Paging.pageIndex),
                 pageSize = Int32.Parse(Paging.pageSize),
-                orderByColumns = new System.Collections.Generic.List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField }, //only column name allowed here, not tablename.columnname (avoid injection attack)
+                orderByColumns = new System.Collections.Generic.List<string> { Paging.SortFieldOr("id") }, //only column name allowed here, not tablename.columnname (avoid injection attack)
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
             };
 

@@ -170,7 +170,7 @@ namespace SELMELIN.Data.Services.CAT
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { (String.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_')) ? "id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("id") },
                 orderByDesc = (String.IsNullOrEmpty(Paging.sortOrder)) ? true : ((Paging.sortOrder == "DESC") ? true : false)
             };
 

@@ -99,7 +99,7 @@ namespace SELMELIN.Data.Services.CAT
             int ResultsCount = 0;
             Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
             Paging.filter.Add(new FilterNode("false", "is_deleted", "equals", ""));
-            PagingParams<string> pagingParams = new PagingParams<string> { pageIndex = int.Parse(Paging.pageIndex), pageSize = int.Parse(Paging.pageSize), orderByColumns = new List<string> { (string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField) }, orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder == "DESC" ? 1 : 0)) == 1 ? true : false };
+            PagingParams<string> pagingParams = new PagingParams<string> { pageIndex = int.Parse(Paging.pageIndex), pageSize = int.Parse(Paging.pageSize), orderByColumns = new List<string> { Paging.SortFieldOr("id") }, orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder == "DESC" ? 1 : 0)) == 1 ? true : false };
                 if (Paging.filter.Count > 0)
                 {
                     CATFilterAndWhere.FiltersAndWhere(ref whereParams, ref Filters, Paging);

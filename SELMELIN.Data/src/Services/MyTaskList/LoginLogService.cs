@@ -73,7 +73,7 @@ namespace SELMELIN.Data.Services.MyTaskList
                 pageSize = int.Parse(Paging.pageSize),
                 orderByColumns = new List<string>
                     {
-                        (string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ?  "id" : Paging.sortField)
+                        Paging.SortFieldOr("id")
                     },
                 orderByDesc = ((string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder == "DESC" ? 1 : 0)) == 0 ? false : true)
             };

@@ -322,7 +322,7 @@ namespace SELMELIN.Data.Services.MyWallet
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { (string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_')) ? "id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("id") },
                 orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder)) ? (Paging.sortOrder == "DESC") ? true : true : (Paging.sortOrder == "DESC") ? true : false
             };
 

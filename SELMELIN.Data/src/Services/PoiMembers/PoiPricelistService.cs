@@ -98,7 +98,7 @@ namespace SELMELIN.Data.Services.PoiMembers
             {
                 pageIndex = Int32.Parse(Paging.pageIndex),
                 pageSize = Int32.Parse(Paging.pageSize),
-                orderByColumns = new List<string>() { String.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField },
+                orderByColumns = new List<string>() { Paging.SortFieldOr("id") },
                 orderByDesc = (String.IsNullOrEmpty(Paging.sortOrder) ? 1 : Paging.sortOrder == "DESC" ? 1 : 0) == 0 ? false : true
             };
             if (Paging.filter.Count > 0)

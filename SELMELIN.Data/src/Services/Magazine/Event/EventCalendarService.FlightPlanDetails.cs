@@ -169,7 +169,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 {
                     pageIndex = int.Parse(request.pageIndex),
                     pageSize = int.Parse(request.pageSize),
-                    orderByColumns = new List<string>() { !String.IsNullOrEmpty(request.sortField) && request.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? request.sortField : "task_action_id" },
+                    orderByColumns = new List<string>() { request.SortFieldOr("task_action_id") },
                     orderByDesc = String.IsNullOrEmpty(request.sortOrder) || request.sortOrder == "DESC" ? true : false
                 };
 

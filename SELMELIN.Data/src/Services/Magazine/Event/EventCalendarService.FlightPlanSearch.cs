@@ -396,7 +396,7 @@ namespace SELMELIN.Data.Services.Magazine.Event
                 {
                     pageIndex = Int32.Parse(request.pageIndex),
                     pageSize = Int32.Parse(request.pageSize),
-                    orderByColumns = new List<string> { String.IsNullOrEmpty(request.sortField) || !request.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "task_action_id" : request.sortField },
+                    orderByColumns = new List<string> { request.SortFieldOr("task_action_id") },
                     orderByDesc = ((String.IsNullOrEmpty(request.sortOrder)) ? 1 : ((request.sortOrder == "DESC") ? 1 : 0)) != 0,
                 };
 

@@ -131,7 +131,7 @@ namespace SELMELIN.Data.Services.MobileApp.Language
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string>() { !string.IsNullOrEmpty(Paging.sortField) && Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? Paging.sortField : "id" },
+                orderByColumns = new List<string>() { Paging.SortFieldOr("id") },
                 orderByDesc = !string.IsNullOrEmpty(Paging.sortOrder) ? (Paging.sortOrder == "DESC" ? true : false) : true,
             };
 

@@ -140,7 +140,7 @@ namespace SELMELIN.Data.Services.MyWallet.PriceList
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string>() { (string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField) },
+                orderByColumns = new List<string>() { Paging.SortFieldOr("id") },
                 orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? (int)OrderDir.DESC : (Paging.sortOrder == "DESC" ? (int)OrderDir.DESC : (int)OrderDir.ASC)) == (int)OrderDir.DESC ? true : false
 
             };

@@ -84,7 +84,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string>() { (string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField) },
+                orderByColumns = new List<string>() { Paging.SortFieldOr("id") },
                 orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder == "DESC" ? 1 : 0)) == 1 ? true : false
             };
             if (Paging.filter.Count > 0)

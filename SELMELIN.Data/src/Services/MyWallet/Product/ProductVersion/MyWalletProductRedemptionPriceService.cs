@@ -116,7 +116,7 @@ namespace SELMELIN.Data.Services.MyWallet.Product.ProductVersion
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { !String.IsNullOrEmpty(Paging.sortField) && Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? Paging.sortField : "id" },
+                orderByColumns = new List<string> { Paging.SortFieldOr("id") },
                 orderByDesc = ((!String.IsNullOrEmpty(Paging.sortOrder) ? Paging.sortOrder == "DESC" ? true : false : true))
             };
 
