@@ -519,7 +519,7 @@ namespace SELMELIN.Data.Services.Magazine
             List<ArticleDTO> articleDetail = new List<ArticleDTO>();
             try
             {
-                articleDetail = articleRepo.GetArticles(company_id).Where(a => a.id == article_id).ToList();
+                articleDetail = articleRepo.GetArticles(company_id, article_id);
             }
             catch (Exception ex)
             {

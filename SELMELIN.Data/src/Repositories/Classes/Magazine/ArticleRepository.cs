@@ -298,11 +298,12 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             }
             return list;
         }
-        public List<ArticleDTO> GetArticles(int company_id)
+        public List<ArticleDTO> GetArticles(int company_id, int? article_id = null)
         {
             // This joins every attachment with no flag filter, so an article with several
-            // attachments appears once per attachment.
-            string query = $"SELECT ma.id,ma.title,ma.category_id,ma.published_date, ma.min_heart,ma.min_view,mac.file_data image,ma.total_favorites FROM mag_article ma LEFT OUTER JOIN mag_article_attachment mac ON ma.id = mac.article_id WHERE (ma.is_deleted IS NULL OR ma.is_deleted=false) AND ma.company_id = {company_id} AND ma.status={(int)Enums.ArticleStatus.Published};";
+            // attachments appears once per attachment. An article_id keeps only that article.
+            string articleFilter = article_id.HasValue ? " AND ma.id = " + article_id.Value : "";
+            string query = $"SELECT ma.id,ma.title,ma.category_id,ma.published_date, ma.min_heart,ma.min_view,mac.file_data image,ma.total_favorites FROM mag_article ma LEFT OUTER JOIN mag_article_attachment mac ON ma.id = mac.article_id WHERE (ma.is_deleted IS NULL OR ma.is_deleted=false) AND ma.company_id = {company_id} AND ma.status={(int)Enums.ArticleStatus.Published}{articleFilter};";
             var result = QueryContext<ArticleView>(query).ToList();
             var list = new List<ArticleDTO>();
             foreach (var item in result)
