@@ -305,13 +305,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                         // columns.
                         if (transaction_status_id == Convert.ToInt32(TransactionStatus.APPROVED) && approval_status_id == Convert.ToInt32(ApprovalStatus.APPROVED))
                         {
-                            strSql = string.Format("UPDATE mywallet_balance_current SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id);
-                            strSql2 = string.Format("UPDATE mywallet_balance SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7} and month = {8} and year = {9};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id, DateTime.Now.Month, DateTime.Now.Year);
-                            ExecuteQuery(strSql);
-                            // The first amount of a new month opens that month's row.
-                            if (ExecuteQuery(strSql2) == 0)
-                                ExecuteQuery(string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
-                                           "SELECT max(id),0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{5},{6},{7} FROM mywallet_balance_current WHERE wallet_id = {1} and reward_type_id = {2} and company_id = {4};", value, wallet_id, reward_type_id, personID, companyID, DateTime.Now.Month, DateTime.Now.Year, poi_id));
+                            AddApprovedAmount(value, localvalue, wallet_id, reward_type_id, companyID, poi_id, personID);
                         }
                         else
                         {
@@ -460,6 +454,19 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
             return mywallet_reward_trans_detail_id;
         }
 
+        /// <summary>
+        /// Adds an approved amount to the current row and to this month's row for the wallet,
+        /// reward type, company and poi, setting gained_value to localvalue. The first amount of
+        /// a new month opens that month's row.
+        /// </summary>
+        private void AddApprovedAmount(decimal value, decimal localvalue, int wallet_id, int reward_type_id, int companyID, int poi_id, int personID)
+        {
+            ExecuteQuery(string.Format("UPDATE mywallet_balance_current SET gained_value = {1}, balance_value = balance_value+({0}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {4} and poi_id = {5};", value, localvalue, wallet_id, reward_type_id, companyID, poi_id));
+            if (ExecuteQuery(string.Format("UPDATE mywallet_balance SET gained_value = {1}, balance_value = balance_value+({0}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {4} and poi_id = {5} and month = {6} and year = {7};", value, localvalue, wallet_id, reward_type_id, companyID, poi_id, DateTime.Now.Month, DateTime.Now.Year)) == 0)
+                ExecuteQuery(string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
+                           "SELECT max(id),0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{5},{6},{7} FROM mywallet_balance_current WHERE wallet_id = {1} and reward_type_id = {2} and company_id = {4};", value, wallet_id, reward_type_id, personID, companyID, DateTime.Now.Month, DateTime.Now.Year, poi_id));
+        }
+
         public int UpdateBalanceByAdmin(int mywallet_reward_trans_detail_id, decimal value, int wallet_id, int reward_type_id, int transaction_status_id,
                                 int approval_status_id, int mywallet_reward_trans_header_id, int poi_id , int insert_type, int companyID, int personID)
         {
@@ -507,13 +514,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction
                     {
                         if (transaction_status_id == Convert.ToInt32(TransactionStatus.APPROVED) && approval_status_id == Convert.ToInt32(ApprovalStatus.APPROVED))
                         {
-                            strSql = string.Format("UPDATE mywallet_balance_current SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id);
-                            strSql2 = string.Format("UPDATE mywallet_balance SET gained_value = {5}, balance_value = balance_value+({1}) WHERE wallet_id = {2} and reward_type_id = {3} and company_id = {6} and poi_id = {7} and month = {8} and year = {9};", mywallet_reward_trans_detail_id, value, wallet_id, reward_type_id, oldvalue.reward_value, localvalue, companyID, poi_id, DateTime.Now.Month, DateTime.Now.Year);
-                            ExecuteQuery(strSql);
-                            // The first amount of a new month opens that month's row.
-                            if (ExecuteQuery(strSql2) == 0)
-                                ExecuteQuery(string.Format("INSERT into mywallet_balance (mywallet_balance_current_id,entity_id,wallet_id,reward_type_id,balance_value,gained_value,redeemed_value,balance_pending_value,gained_pending_value,redeemed_peding_value,create_date,create_user,last_update,last_user,company_id,is_deleted, month, year,poi_id)" +
-                                           "SELECT max(id),0,{1},{2},{0},{0},0,0,0,0, now(),{3}, now(),{3},{4},false,{5},{6},{7} FROM mywallet_balance_current WHERE wallet_id = {1} and reward_type_id = {2} and company_id = {4};", value, wallet_id, reward_type_id, personID, companyID, DateTime.Now.Month, DateTime.Now.Year, poi_id));
+                            AddApprovedAmount(value, localvalue, wallet_id, reward_type_id, companyID, poi_id, personID);
                         }
                         else
                         {
