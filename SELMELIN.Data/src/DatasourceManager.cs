@@ -493,7 +493,7 @@ namespace SELMELIN.Data
                     field_type = string.Format("numeric({0})", max_length);
                     break;
                 case DatasourceFieldType.Varchar:
-                    if (string.IsNullOrEmpty(max_length) || max_length == "0")
+                    if (IsUnboundedLength(max_length))
                         field_type = string.Format("character varying", max_length);
                     else
                         field_type = string.Format("character varying({0})", max_length);
@@ -510,6 +510,12 @@ namespace SELMELIN.Data
             }
 
             return field_type;
+        }
+
+        // A varchar with no max length, or a max length of "0", is created unbounded.
+        private static bool IsUnboundedLength(string max_length)
+        {
+            return string.IsNullOrEmpty(max_length) || max_length == "0";
         }
 
         private string GetFieldNullType(bool nullable)
@@ -702,7 +708,7 @@ namespace SELMELIN.Data
                                     }
                                     else if (new_item.fieldtype_id == DatasourceFieldType.Varchar)
                                     {
-                                        if (!(string.IsNullOrEmpty(new_item.maxlength) || new_item.maxlength == "0") && (string.IsNullOrEmpty(prevItem.maxlength) || prevItem.maxlength == "0" || int.Parse(new_item.maxlength) < int.Parse(prevItem.maxlength)))
+                                        if (!IsUnboundedLength(new_item.maxlength) && (IsUnboundedLength(prevItem.maxlength) || int.Parse(new_item.maxlength) < int.Parse(prevItem.maxlength)))
                                         {
                                             show_confirm_message = true;
                                         }
