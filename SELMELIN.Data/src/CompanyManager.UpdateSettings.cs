@@ -302,52 +302,32 @@ namespace SELMELIN.Data
 
 
                 System.Drawing.Image fullImage = System.Drawing.Image.FromStream(instream);
-                decimal divider = 1;
-
-                int rowH = 0;
-                int rowW = 0;
-                int thumbH = 0;
-                int thumbW = 0;
+                decimal rowDivider;
+                decimal thumbDivider;
 
                 // Images taller than one third of their width are scaled by height, wider ones by
                 // width.
                 if ((fullImage.Height * 3) > fullImage.Width)
                 {//10 x 30
-
-                    // The factor is computed in decimal and applied to both sides, so the aspect
-                    // ratio is kept. Images smaller than the target are never enlarged because
-                    // the divider is at least 1.
-                    divider = fullImage.Height / 100m;
-
-                    if (divider < 1) { divider = 1; }
-
-                    rowH = Convert.ToInt32(fullImage.Height / divider);
-                    rowW = Convert.ToInt32(fullImage.Width / divider);
-
-                    divider = fullImage.Height / 30m;
-                    if (divider < 1) { divider = 1; }
-                    thumbH = Convert.ToInt32(fullImage.Height / divider);
-                    thumbW = Convert.ToInt32(fullImage.Width / divider);
-
-
+                    rowDivider = fullImage.Height / 100m;
+                    thumbDivider = fullImage.Height / 30m;
                 }
                 else
                 {//30 x 10
-
-                    divider = fullImage.Width / 300m;
-
-                    if (divider < 1) { divider = 1; }
-
-                    rowH = Convert.ToInt32(fullImage.Height / divider);
-                    rowW = Convert.ToInt32(fullImage.Width / divider);
-
-                    divider = fullImage.Width / 90m;
-                    if (divider < 1) { divider = 1; }
-
-                    thumbH = Convert.ToInt32(fullImage.Height / divider);
-                    thumbW = Convert.ToInt32(fullImage.Width / divider);
-
+                    rowDivider = fullImage.Width / 300m;
+                    thumbDivider = fullImage.Width / 90m;
                 }
+
+                // The factor is computed in decimal and applied to both sides, so the aspect
+                // ratio is kept. Images smaller than the target are never enlarged because
+                // the divider is at least 1.
+                if (rowDivider < 1) { rowDivider = 1; }
+                if (thumbDivider < 1) { thumbDivider = 1; }
+
+                int rowH = Convert.ToInt32(fullImage.Height / rowDivider);
+                int rowW = Convert.ToInt32(fullImage.Width / rowDivider);
+                int thumbH = Convert.ToInt32(fullImage.Height / thumbDivider);
+                int thumbW = Convert.ToInt32(fullImage.Width / thumbDivider);
 
                 // The larger size is stored as image_thumbnail and the smaller as image_icon; see
                 // lines 363-364.
