@@ -199,7 +199,7 @@ namespace SELMELIN.Data
                 }
                 var template = GetQuestionnaireQuestionTemplateByID(item.questionnaire_question_template_id, companyId);
                 if (item.is_choice_other == true || (template != null && template.other_choice_id == item.questionnaire_question_template_choice_id))
-                    UpdateQuestionnaireQuestionTemplateOtherChoice(item, item.questionnaire_question_template_id, companyId);
+                    UpdateQuestionnaireQuestionTemplateOtherChoice(item, template);
                 return item;
             }
             catch (Exception e)
@@ -229,9 +229,13 @@ namespace SELMELIN.Data
 
         public void UpdateQuestionnaireQuestionTemplateOtherChoice(QuestionnaireQuestionTemplateChoice data, int questionnaire_question_template_id, int companyId)
         {
+            UpdateQuestionnaireQuestionTemplateOtherChoice(data, GetQuestionnaireQuestionTemplateByID(questionnaire_question_template_id, companyId));
+        }
+
+        private void UpdateQuestionnaireQuestionTemplateOtherChoice(QuestionnaireQuestionTemplateChoice data, QuestionnaireQuestionTemplate questionnaire_question_template)
+        {
             try
             {
-                var questionnaire_question_template = GetQuestionnaireQuestionTemplateByID(questionnaire_question_template_id, companyId);
                 using (SQLExecute sql = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
                     if (questionnaire_question_template.question_type == (int)QuestionType.MultipleMany || questionnaire_question_template.question_type == (int)QuestionType.MultipleSingle)
