@@ -55,11 +55,12 @@ namespace SELMELIN.Data
                     if (targetPersonsWithGuid.Count > 0) targetPersonsWithGuid.Clear();
 
                     relativeApprovals.AddRange(GetSPIFPersonApprovalByNode(x.node_id, spif.spif_id, defaultChartID));
+                    List<SPIFPersonApproval> waitingApprovals = relativeApprovals.FindAll(a => a.status == (int)SPIFPersonApprovalStatus.WaitingForPhase);
 
                     // Only approvals with status 0 get a mail, and each person is paired with the
                     // guid of their own approval.
                     targetPersonsWithGuid.AddRange(
-                        relativeApprovals.FindAll(a => a.status == (int)SPIFPersonApprovalStatus.WaitingForPhase)    
+                        waitingApprovals
                         .Select(a =>
                         new Tuple<int, string>(a.person_id, a.approval_guid))
                         .ToList());
@@ -73,7 +74,7 @@ namespace SELMELIN.Data
                         {
                             // Each approval is saved separately, so a save that throws leaves the
                             // rest of this node and all later nodes unchanged.
-                            relativeApprovals.FindAll(a => a.status == (int)SPIFPersonApprovalStatus.WaitingForPhase).ForEach(a =>
+                            waitingApprovals.ForEach(a =>
                             {
                                 a.status = (int)SPIFPersonApprovalStatus.PendingAnswer;
                                 SaveSPIFPersonApproval(a, spif.company_id);
