@@ -357,23 +357,18 @@ namespace SELMELIN.Data
                     if (Paging.filter.Any(x => x.key == "type"))
                     {
                         FilterNode findfirst = Paging.filter.Where(x => x.key == "type").FirstOrDefault();
-                        if (lower_entity_type && (findfirst.value == "2" || findfirst.value == "3" || findfirst.value == "4"))
+                        savedItems = findfirst.value == "2" || findfirst.value == "3" || findfirst.value == "4";
+                        if (lower_entity_type && savedItems)
                         {
                             filter_find = " and LOWER(analytics_user_pinned.name) like '%" + type_findfirstword + "%'";
-                        }
-                        if (findfirst.value == "2")
-                        {
-                            savedItems = true;
                         }
                         if (findfirst.value == "3")
                         {
                             filter_find += " and analytics_user_pinned.is_favourite='t'";
-                            savedItems = true;
                         }
                         if (findfirst.value == "4")
                         {
                             filter_find += " and analytics_user_pinned.is_pinned='t'";
-                            savedItems = true;
                         }
                     }
 
