@@ -134,12 +134,8 @@ namespace SELMELIN.Data
                             {
                                 // An empty or null list, or one without this id, gives
                                 // "List not found".
-                                if (listsList != null && listsList.Count > 0)
-                                {
-                                    var masterList = listsList.FirstOrDefault(l => l.id == question.master_list_id);
-                                    question.master_list_description = masterList != null ? masterList.description : "List not found";
-                                }
-                                else question.master_list_description = "List not found";
+                                var masterList = listsList?.FirstOrDefault(l => l.id == question.master_list_id);
+                                question.master_list_description = masterList != null ? masterList.description : "List not found";
                             }
                         }
 
@@ -161,12 +157,8 @@ namespace SELMELIN.Data
             {
                 if (relation.master_list_id > 0)
                 {
-                    if (listsList != null && listsList.Count > 0)
-                    {
-                        var masterList = listsList.FirstOrDefault(l => l.id == relation.master_list_id);
-                        relation.master_list_description = masterList != null ? masterList.description : "List not found";
-                    }
-                    else relation.master_list_description = "List not found";
+                    var masterList = listsList?.FirstOrDefault(l => l.id == relation.master_list_id);
+                    relation.master_list_description = masterList != null ? masterList.description : "List not found";
                 }
             }
         }
