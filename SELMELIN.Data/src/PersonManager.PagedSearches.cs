@@ -82,41 +82,20 @@ namespace SELMELIN.Data
                         }
                     }
 
-					if(searchNameExists && searchUserNameExists && searchEmailExists)
-					{
-						itemsFiltered = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)) && x.username.Contains(searchUserName) && x.email.Contains(searchEmail))).ToList();
-						itemsPaged = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)) && x.username.Contains(searchUserName) && x.email.Contains(searchEmail))).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
-					}
-					else if(searchNameExists && searchUserNameExists && !searchEmailExists)
-					{
-						itemsFiltered = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)) && x.username.Contains(searchUserName))).ToList();
-						itemsPaged = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)) && x.username.Contains(searchUserName))).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
-					}
-					else if(searchNameExists && !searchUserNameExists && searchEmailExists)
-					{
-						itemsFiltered = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)) && x.email.Contains(searchEmail))).ToList();
-						itemsPaged = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)) && x.email.Contains(searchEmail))).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
-					}
-					else if (searchNameExists && !searchUserNameExists && !searchEmailExists)
+                    if (searchNameExists || searchUserNameExists || searchEmailExists)
                     {
-                        itemsFiltered = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)))).ToList();
-                        itemsPaged = items.Where(x => ((x.first_name.Contains(searchName) || x.last_name.Contains(searchName)))).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
+                        // Each given field narrows the list on its own, so any combination of
+                        // name, username and email is applied.
+                        IEnumerable<person> matches = items;
+                        if (searchNameExists)
+                            matches = matches.Where(x => x.first_name.Contains(searchName) || x.last_name.Contains(searchName));
+                        if (searchUserNameExists)
+                            matches = matches.Where(x => x.username.Contains(searchUserName));
+                        if (searchEmailExists)
+                            matches = matches.Where(x => x.email.Contains(searchEmail));
+                        itemsFiltered = matches.ToList();
+                        itemsPaged = itemsFiltered.Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
                     }
-                    else if(!searchNameExists && searchUserNameExists && !searchEmailExists)
-                    {
-                        itemsFiltered = items.Where(x => x.username.Contains(searchUserName)).ToList();
-                        itemsPaged = items.Where(x => x.username.Contains(searchUserName)).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
-                    }
-					else if (!searchNameExists && searchUserNameExists && searchEmailExists)
-					{
-						itemsFiltered = items.Where(x => (x.username.Contains(searchUserName) && x.email.Contains(searchEmail))).ToList();
-						itemsPaged = items.Where(x => (x.username.Contains(searchUserName) && x.email.Contains(searchEmail))).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
-					}
-					else if (!searchNameExists && !searchUserNameExists && searchEmailExists)
-					{
-						itemsFiltered = items.Where(x => x.email.Contains(searchEmail)).ToList();
-						itemsPaged = items.Where(x => x.email.Contains(searchEmail)).Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
-					}
 					else
                     {
                         itemsPaged = items.Skip(Convert.ToInt32(Paging.pageSize) * (Convert.ToInt32(Paging.pageIndex) - 1)).Take(Convert.ToInt32(Paging.pageSize)).ToList();
