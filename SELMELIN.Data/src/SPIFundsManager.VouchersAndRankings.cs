@@ -92,6 +92,7 @@ namespace SELMELIN.Data
                 {
                     #region CALCULATIONS
                     var rewardedDocNums = new List<string>();
+                    Func<SPIFVoucher, string> rewardKey = v => v.doc_num + "@" + v.item_code + "@" + v.line_number;
                     var luData = new Dictionary<string, RewardCalcHelper>();
                     // Creates one accumulator per distinct, non-blank employee code before any
                     // rows are scored.
@@ -122,21 +123,21 @@ namespace SELMELIN.Data
                                 if (row.net_sales >= vHelper.quantity_limit_from)
                                 {
                                     luData[row.employee_code].passedCount++;
-                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
+                                    rewardedDocNums.Add(rewardKey(row));
                                 }
                                 break;
                             case (int)POCOs.Spif.ConditionType.LessThanOrEqual:
                                 if (row.net_sales <= vHelper.quantity_limit_from)
                                 {
                                     luData[row.employee_code].passedCount++;
-                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
+                                    rewardedDocNums.Add(rewardKey(row));
                                 }
                                 break;
                             case (int)POCOs.Spif.ConditionType.GreaterThan:
                                 if (row.net_sales > vHelper.quantity_limit_from)
                                 {
                                     luData[row.employee_code].passedCount++;
-                                    rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
+                                    rewardedDocNums.Add(rewardKey(row));
                                 }
                                 break;
                             case (int)POCOs.Spif.ConditionType.GreaterThanAndLessThan:
@@ -146,7 +147,7 @@ namespace SELMELIN.Data
                                     if (row.net_sales >= vHelper.quantity_limit_from && row.net_sales <= vHelper.quantity_limit_to)
                                     {
                                         luData[row.employee_code].passedCount++;
-                                        rewardedDocNums.Add(row.doc_num + "@" + row.item_code + "@" + row.line_number);
+                                        rewardedDocNums.Add(rewardKey(row));
                                     }
                                 }
                                 break;
@@ -157,7 +158,7 @@ namespace SELMELIN.Data
                     {
                         // Rows are matched by document number, item code and line number, so only
                         // the lines that passed are rewarded. A List lookup makes this pass quadratic.
-                        if (rewardedDocNums.Contains(d.doc_num + "@" + d.item_code + "@" + d.line_number))
+                        if (rewardedDocNums.Contains(rewardKey(d)))
                         {
                             // Each passing row gets an equal share of the employee's total, not a
                             // share by quantity. Example: a reward of 100 with 3 passing rows
