@@ -168,7 +168,7 @@ namespace SELMELIN.Data
             {
                 // Get Store Users
                 int store_id = Convert.ToInt32(query);
-                var filterString = "WHERE ";                
+                var filterConditions = new List<string>();
                 var sqlPersons = $@"SELECT p.*,csu.role_id as role_id
                                                   FROM person p
                                                   INNER JOIN company_store_users csu ON p.person_id = csu.user_id AND store_id = {store_id} AND company_id = {LoginUser.company}
@@ -186,18 +186,18 @@ namespace SELMELIN.Data
                         var value = Paging.filter[i].value != null ? Paging.filter[i].value.Replace("'", "''") : null;
                         if (Paging.filter[i].key.Equals("name"))
                         {
-                            filterString += (filterString == "WHERE " ? "" : " AND ") + $"(p.first_name like '%{value}%' OR p.last_name like '%{value}%')";
+                            filterConditions.Add($"(p.first_name like '%{value}%' OR p.last_name like '%{value}%')");
                         }
                         if (Paging.filter[i].key.Equals("username"))
                         {
-                            filterString += (filterString == "WHERE " ? "" : " AND ") + $"p.username like '%{value}%'";
+                            filterConditions.Add($"p.username like '%{value}%'");
                         }
                         if (Paging.filter[i].key.Equals("role_id"))
                         {
-                            filterString += (filterString == "WHERE " ? "" : " AND ") + $"csu.role_id={int.Parse(Paging.filter[i].value)}";
+                            filterConditions.Add($"csu.role_id={int.Parse(Paging.filter[i].value)}");
                         }
                     }
-                    sqlPersons = sqlPersons.Replace("[FILTERS]", filterString);
+                    sqlPersons = sqlPersons.Replace("[FILTERS]", "WHERE " + string.Join(" AND ", filterConditions));
                 }
 
                 //Paging
