@@ -1119,8 +1119,7 @@ namespace SELMELIN.Data
                     {
 
                         //STEP 3: If not found: Try to load general rules
-                        List<TargetHintRule> _rules_general = this.GetTargetHintRules_General(employee_category, date)
-                                                                    .Where(r => String.IsNullOrWhiteSpace(r.groups) && String.IsNullOrWhiteSpace(r.stores)).ToList();
+                        List<TargetHintRule> _rules_general = this.GetTargetHintRules_General(employee_category, date);
                         if (_rules_general.Count() > 0)
                         {
                             rules = _rules_general;
@@ -1166,6 +1165,8 @@ namespace SELMELIN.Data
                         item.groups_list = item.groups.Split(',').ToList();
                         item.stores_list = item.stores.Split(',').ToList();
                     }
+                    // General rules are the ones tied to no group and no store.
+                    _tr = _tr.Where(r => String.IsNullOrWhiteSpace(r.groups) && String.IsNullOrWhiteSpace(r.stores)).ToList();
                 }
 
                 return _tr;
