@@ -93,7 +93,7 @@ namespace SELMELIN.Data
                     }
                 }
                 string orderBy = " ORDER BY id ";
-                if (!string.IsNullOrEmpty(Paging.sortField) && Paging.sortField.ToString().Trim().Length > 0 && IsSafeSortField(Paging.sortField.ToString().Trim()))
+                if (!string.IsNullOrWhiteSpace(Paging.sortField) && IsSafeSortField(Paging.sortField.ToString().Trim()))
                     orderBy = "ORDER BY " + Paging.sortField.ToString().Trim() + " " + SafeSortOrder(Paging.sortOrder) + ", id  ";
 
                 string sqlString = "";
@@ -231,7 +231,7 @@ namespace SELMELIN.Data
                     }
                 }
                 var orderBy = " ORDER BY id ";
-                if (!string.IsNullOrEmpty(Paging.sortField) && Paging.sortField.ToString().Trim().Length > 0 && IsSafeSortField(Paging.sortField.ToString().Trim()))
+                if (!string.IsNullOrWhiteSpace(Paging.sortField) && IsSafeSortField(Paging.sortField.ToString().Trim()))
                     orderBy = "ORDER BY " + Paging.sortField.ToString().Trim() + " " + SafeSortOrder(Paging.sortOrder) + ", person_id  ";
 
                 string sqlString = "";
