@@ -15,8 +15,6 @@ namespace SELMELIN.Data
 			try
 			{
 				string selectedChoices = string.Join<int>(",", data.selectedChoices);
-				if (string.IsNullOrEmpty(selectedChoices))
-					selectedChoices = "NULL";
 
 				string query_deselect_questions = string.Format(@"
 										UPDATE questionnaire_question_answer_value
@@ -60,7 +58,8 @@ namespace SELMELIN.Data
 				using (var execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
 				{
 					execute.NonQuery(query_deselect_questions);// Removing values from previous submit
-					execute.NonQuery(query_select_questions_value);
+					if (!string.IsNullOrEmpty(selectedChoices))
+						execute.NonQuery(query_select_questions_value);
 					execute.NonQuery(query_select_questions);
 					execute.NonQuery(query_update_header);
 
