@@ -368,11 +368,8 @@ namespace SELMELIN.Data
                             foreach (var q in rnd_questions)
                             {
                                 QuestionnairePoolQuestion qpq = pool_questions[q];
-                                if (existent_qs.Any(x => x.question_pool_questionnaire_question_id == qpq.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id))
-                                {
-                                    qq = existent_qs.Where(x => x.question_pool_questionnaire_question_id == qpq.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id).FirstOrDefault();
-                                }
-                                else
+                                qq = existent_qs.FirstOrDefault(x => x.question_pool_questionnaire_question_id == qpq.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id);
+                                if (qq == null)
                                 {
                                     // Choices are copied with zero ids so that saving the new
                                     // question creates fresh choice rows linked to it.

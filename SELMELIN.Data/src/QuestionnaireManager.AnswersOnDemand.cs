@@ -427,11 +427,8 @@ namespace SELMELIN.Data
 
                         // A copy already saved for this questionnaire is reused, so repeated
                         // responses do not save the same pool question again.
-                        if (questions.Any(x => x.question_pool_questionnaire_question_id == _QuestionnairePoolQuestion.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id))
-                        {
-                            question2 = questions.Where(x => x.question_pool_questionnaire_question_id == _QuestionnairePoolQuestion.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id).FirstOrDefault();
-                        }
-                        else
+                        question2 = questions.FirstOrDefault(x => x.question_pool_questionnaire_question_id == _QuestionnairePoolQuestion.questionnaire_pool_question_id && x.questionnaire_section_id == section.questionnaire_section_id);
+                        if (question2 == null)
                         {
                             // convert and fill choices to get method
                             choices = _QuestionnairePoolQuestion.Choices.Select(
