@@ -495,10 +495,9 @@ namespace SELMELIN.Data
                             }
                             else
                             {
+                                // Every target is kept when the scorecard names no stores and
+                                // no roles.
                                 raw_targets.Add(entry.Clone());
-                                // This moves on to the next target, so every target is kept when
-                                // the scorecard names no stores and no roles.
-                                continue;
                             }
                         }
                         else
@@ -593,7 +592,6 @@ namespace SELMELIN.Data
                             else
                             {
                                 raw_targets.Add(entry.Clone());
-                                continue;
                             }
                         }
                         else
