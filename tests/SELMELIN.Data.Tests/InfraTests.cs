@@ -36,7 +36,7 @@ namespace SELMELIN.Data.Tests
         private static int NewId() { lock (rnd) return rnd.Next(100000, int.MaxValue); }
         private static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 12); }
 
-        private static T Scalar<T>(string connection, string sql, params object[] values)
+        internal static T Scalar<T>(string connection, string sql, params object[] values)
         {
             using (var conn = new NpgsqlConnection(connection))
             using (var cmd = new NpgsqlCommand(sql, conn))

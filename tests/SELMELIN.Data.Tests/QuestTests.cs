@@ -14,18 +14,6 @@ namespace SELMELIN.Data.Tests
     {
         private static readonly string Db = ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString;
 
-        static T Scalar<T>(string sql, params object[] values)
-        {
-            using (var conn = new NpgsqlConnection(Db))
-            {
-                conn.Open();
-                var cmd = new NpgsqlCommand(sql, conn);
-                for (int i = 0; i < values.Length; i++)
-                    cmd.Parameters.AddWithValue("p" + i, values[i]);
-                return (T)Convert.ChangeType(cmd.ExecuteScalar(), typeof(T));
-            }
-        }
-
         static int NewCompanyID()
         {
             return 800000000 + new Random(Guid.NewGuid().GetHashCode()).Next(1, 99999999);
@@ -510,7 +498,7 @@ namespace SELMELIN.Data.Tests
 
             var added = new QuestionnaireManager(new ApplicationDbContext()).AddUpdateEvent(new SELMELIN.POCOs.PersonEvents.PersonEvents { title = "Visit", start = DateTime.Today, end = DateTime.Today.AddDays(2) }, user);
 
-            Assert.Equal(DateTime.Today.AddDays(2), Scalar<DateTime>("select end_date from company_store_events where event_id = @p0", added.event_id));
+            Assert.Equal(DateTime.Today.AddDays(2), InfraTests.Scalar<DateTime>(Db, "select end_date from company_store_events where event_id = @p0", added.event_id));
         }
 
         // Calendar: a changed event keeps its company and store, and deleting it with what the
@@ -525,10 +513,10 @@ namespace SELMELIN.Data.Tests
             added.description = "Stock count";
 
             var changed = manager.AddUpdateEvent(added, user);
-            Assert.Equal(companyID + "/" + companyID, Scalar<string>("select company_id || '/' || store_id from company_store_events where event_id = @p0", added.event_id));
+            Assert.Equal(companyID + "/" + companyID, InfraTests.Scalar<string>(Db, "select company_id || '/' || store_id from company_store_events where event_id = @p0", added.event_id));
             manager.DeleteCalendarEvent(changed, user);
 
-            Assert.Equal(0L, Scalar<long>("select count(*) from company_store_events where event_id = @p0", added.event_id));
+            Assert.Equal(0L, InfraTests.Scalar<long>(Db, "select count(*) from company_store_events where event_id = @p0", added.event_id));
         }
 
         // Searching a person's questionnaires by title finds them whatever the case of the
@@ -537,7 +525,7 @@ namespace SELMELIN.Data.Tests
         public void GetQuestionnaireByTitle_FindsTitleTypedWithCapitals()
         {
             int companyID = NewCompanyID();
-            int storeID = Scalar<int>("insert into company_stores (company_id, store_code, description) values (@p0, 'S1', 'Main') returning store_id", companyID);
+            int storeID = InfraTests.Scalar<int>(Db, "insert into company_stores (company_id, store_code, description) values (@p0, 'S1', 'Main') returning store_id", companyID);
             LinkStoreUser(companyID, storeID, companyID);
             var manager = new QuestionnaireManager(new ApplicationDbContext());
             Assert.NotNull(manager.PublishQuestionnaire(manager.SaveQuestionnaire(NewQuestionnaire("Shelf " + companyID, companyID, storeID), (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest").Header.questionnaire_id, "en", "quest"));
