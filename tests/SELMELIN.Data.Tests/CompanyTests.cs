@@ -21,6 +21,11 @@ namespace SELMELIN.Data.Tests
             return new LoginInfo { company = companyID, person_id = companyID % 100000 + 1, username = "partb" + companyID, language = "en" };
         }
 
+        static int NewStore(int companyID, string code)
+        {
+            return new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
+        }
+
         // A store area is added, renamed, and read back for its company.
         [Fact]
         public void CompanyManager_AddsUpdatesAndReadsStoreArea()
@@ -208,8 +213,7 @@ namespace SELMELIN.Data.Tests
             int companyID = NewCompanyID();
             var login = Login(companyID);
             var manager = new CompanyManager(new ApplicationDbContext());
-            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
-            int both = newStore("B" + companyID), one = newStore("O" + companyID);
+            int both = NewStore(companyID, "B" + companyID), one = NewStore(companyID, "O" + companyID);
             int[] groups = new[] { "G1", "G2" }.Select(g => manager.AddUpdateCompanyStoreGroup(new CompanyStoreGroup { group_code = g + companyID, description = g }, login).store_group_id).ToArray();
             manager.AddUpdateCompanyStoreGroupStore(groups[0], new CompanyStore { store_id = both }, login);
             manager.AddUpdateCompanyStoreGroupStore(groups[1], new CompanyStore { store_id = both }, login);
@@ -242,8 +246,7 @@ namespace SELMELIN.Data.Tests
             int companyID = NewCompanyID();
             var login = Login(companyID);
             var manager = new CompanyManager(new ApplicationDbContext());
-            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
-            int inGroup = newStore("G" + companyID), persons = newStore("P" + companyID);
+            int inGroup = NewStore(companyID, "G" + companyID), persons = NewStore(companyID, "P" + companyID);
             int group = manager.AddUpdateCompanyStoreGroup(new CompanyStoreGroup { group_code = "G" + companyID, description = "Coast" }, login).store_group_id;
             manager.AddUpdateCompanyStoreGroupStore(group, new CompanyStore { store_id = inGroup }, login);
             Assert.True(manager.AddUpdateCompanyStoreUser(persons, login.person_id, login));
@@ -276,8 +279,7 @@ namespace SELMELIN.Data.Tests
             int companyID = NewCompanyID();
             var login = Login(companyID);
             var manager = new CompanyManager(new ApplicationDbContext());
-            Func<string, int> newStore = code => new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, code).Single();
-            int has = newStore("H" + companyID), added = newStore("A" + companyID);
+            int has = NewStore(companyID, "H" + companyID), added = NewStore(companyID, "A" + companyID);
             Assert.Equal(has, manager.AddNewCompanyStoreUser(login.person_id, has, 7, companyID, login.username));
             WebRequest.SignIn(login.person_id, companyID);
 
@@ -308,7 +310,7 @@ namespace SELMELIN.Data.Tests
         public void TeamBackgroundSavedIsReadBackAndOnceDeletedTheCompanysTakesItsPlace()
         {
             int companyID = NewCompanyID();
-            int storeID = new ApplicationDbContext().Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, "S" + companyID).Single();
+            int storeID = NewStore(companyID, "S" + companyID);
             var companies = new CompanyManager(new ApplicationDbContext());
             Assert.Equal("added", companies.CompanyStoreProfileSearch(storeID.ToString()));
             Assert.NotNull(companies.GetGeneralSettings(companyID, Login(companyID)));
@@ -338,7 +340,7 @@ namespace SELMELIN.Data.Tests
         {
             int companyID = NewCompanyID();
             var db = new ApplicationDbContext();
-            int[] stores = new[] { "A", "B" }.Select(c => db.Database.SqlQuery<int>("insert into company_stores (company_id, store_code, active) values (@p0, @p1, true) returning store_id", companyID, c + companyID).Single()).ToArray();
+            int[] stores = new[] { "A", "B" }.Select(c => NewStore(companyID, c + companyID)).ToArray();
             byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
             var manager = new PersonManager(new ApplicationDbContext());
             foreach (int store in stores)
