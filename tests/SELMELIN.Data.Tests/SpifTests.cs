@@ -737,31 +737,10 @@ namespace SELMELIN.Data.Tests
                 cmd.Parameters.AddWithValue("p", employeeID);
                 cmd.ExecuteNonQuery();
             }
-            string files = ConfigurationManager.ConnectionStrings["FilesDb"].ConnectionString;
-            var scorecards = new SELMELIN.Data.Services.ScorecardManagementService(Db, "Npgsql", files, "Npgsql", new ApplicationDbContext());
-            var saved = scorecards.SaveScorecard(new ScorecardDTO
-            {
-                BasicInfo = new ScorecardManagement { code = "SC" + NewId(), title = "Sales", description = "", target_type_id = (int)Enums.ScorecardTargetType.Personal, comment = "", incremental_factor_tooltip = "", hyper_achievement_tooltip = "", rankingParamsList = new List<RankingParametersManagement>() },
-                Periods = new List<ScorecardPeriodsQuartals> { new ScorecardPeriodsQuartals { title = "Q1", code = "Q1", description = "", comment = "", PeriodItems = new List<ScorecardPeriodItem> { new ScorecardPeriodItem { code = "M1", title = "January", description = "", comment = "", date_from = new DateTime(2026, 1, 1), date_to = new DateTime(2026, 1, 31) } } } },
-                Kpis = new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed, ScaleItems = new List<ScorecardKpiScaleItem>() } },
-                HyperAchRules = new List<ScorecardRules>(),
-                IncrementalRules = new List<ScorecardRules>()
-            }, personID, companyID);
-            int scorecardID = saved.BasicInfo.id, kpiID = saved.Kpis[0].id, periodID = saved.Periods[0].PeriodItems[0].id;
-            var service = new SELMELIN.Data.Services.ScorecardDataImportService(Db, "Npgsql", files, "Npgsql");
-            var scenario = new ScorecardDataImportScenario
-            {
-                import_origin = Enums.ScorecardDataImportOrigin.SqlImport,
-                selected_scorecard_id = scorecardID,
-                selected_kpi_id = kpiID,
-                selected_period_id = periodID,
-                imported_data_type = Enums.ScorecardDataTypeForImport.TemplateValue,
-                sqlimport_databasetype = Enums.DatabaseTypeCode.PostgreSQL,
-                sqlimport_sqlconnectionstring = Db,
-                sqlimport_sql_expression = "select '" + employeeCode + "' as code, 42.5 as \"Value\" union all select 'nobody', 7 as \"Value\""
-            };
+            var saved = ScorecardForImport(companyID, personID, new List<ScorecardKpi> { new ScorecardKpi { code = "K1", title = "Turnover", description = "", symbol = "", color = "", target = 100, calculation_type_id = (int)Enums.CalculationType.Linear, incremental_type = (int)Enums.IncrementalType.Fixed, ScaleItems = new List<ScorecardKpiScaleItem>() } }, new List<RankingParametersManagement>());
+            int kpiID = saved.Kpis[0].id, periodID = saved.Periods[0].PeriodItems[0].id;
 
-            var result = service.ImportBatch(scenario, companyID, personID);
+            var result = SqlImport(saved, companyID, personID, kpiID, Enums.ScorecardDataTypeForImport.TemplateValue, "select '" + employeeCode + "' as code, 42.5 as \"Value\" union all select 'nobody', 7 as \"Value\"");
 
             Assert.NotNull(result);
             Assert.Equal(Enums.ScorecardBatchImportScenarioExecutionStatus.InvalidDataFoundError, result.status);
