@@ -87,7 +87,7 @@ namespace SELMELIN.Data
                 // The page size is set to the full row count, so a single page holds every record
                 // for the export.
                 param.pageSize = repo.GetTotalCount();
-                param.orderByColumns.Add(string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "record_id" : Paging.sortField);
+                param.orderByColumns.Add(Paging.SortFieldOr("record_id"));
                 // Any sortOrder other than "ASC", including null, sorts descending.
                 param.orderByDesc = Paging.sortOrder == "ASC" ? false : true;
                 if (Paging.filter.Count > 0)

@@ -40,7 +40,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "vessel" : Paging.sortField },
+                    orderByColumns = { Paging.SortFieldOr("vessel") },
                     orderByDesc = Paging.sortOrder == "ASC" ? false : true
                 };
                 if (Paging.filter.Count > 0)
@@ -86,7 +86,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "employee_code" : Paging.sortField },
+                    orderByColumns = { Paging.SortFieldOr("employee_code") },
                     orderByDesc = Paging.sortOrder == "ASC" ? false : true
                 };
                 if (Paging.filter.Count > 0)
@@ -139,7 +139,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "rival" : Paging.sortField },
+                    orderByColumns = { Paging.SortFieldOr("rival") },
                     orderByDesc = Paging.sortOrder == "ASC" ? false : true
                 };
                 Paging.filter.Add(new FilterNode { key = "company_id", mark = "equals", value = LoginUser.company.ToString() });

@@ -63,7 +63,7 @@ namespace SELMELIN.Data
             {
                 pageIndex = Int32.Parse(Paging.pageIndex),
                 pageSize = Int32.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "task_id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("task_id") },
                 orderByDesc = true,
             };
 

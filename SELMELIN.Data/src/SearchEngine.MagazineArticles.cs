@@ -33,7 +33,7 @@ namespace SELMELIN.Data
                 pageSize = int.Parse(Paging.pageSize),
                 orderByColumns = new List<String>()
                 {
-                    String.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField
+                    Paging.SortFieldOr("id")
                 },
                 orderByDesc = String.IsNullOrEmpty(Paging.sortOrder) ? true : (Paging.sortOrder == "DESC" ? true : false)
             };
@@ -133,7 +133,7 @@ namespace SELMELIN.Data
                 pageSize = int.Parse(Paging.pageSize),
                 orderByColumns = new List<String>()
                 {
-                    String.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField
+                    Paging.SortFieldOr("id")
                 },
                 orderByDesc = String.IsNullOrEmpty(Paging.sortOrder) ? true : (Paging.sortOrder == "DESC" ? true : false)
             };

@@ -286,7 +286,7 @@ namespace SELMELIN.Data
             {
                 pageIndex = int.Parse(Paging.pageIndex),
                 pageSize = int.Parse(Paging.pageSize),
-                orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "person_id" : Paging.sortField },
+                orderByColumns = new List<string> { Paging.SortFieldOr("person_id") },
                 orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false,
             };
 

@@ -30,7 +30,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string>(new[] { (string.IsNullOrEmpty(Paging.sortField)) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "id" : Paging.sortField }),
+                    orderByColumns = new List<string>(new[] { Paging.SortFieldOr("id") }),
                     orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder)) ? true : Paging.sortOrder == "DESC" ? true : false
                 };
 

@@ -57,7 +57,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? string.Empty : Paging.sortField },
+                    orderByColumns = new List<string> { Paging.SortFieldOr(string.Empty) },
                     orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
                 };
 
@@ -213,7 +213,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? string.Empty : Paging.sortField },
+                    orderByColumns = new List<string> { Paging.SortFieldOr(string.Empty) },
                     orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
                 };
 
@@ -261,7 +261,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? string.Empty : Paging.sortField },
+                    orderByColumns = new List<string> { Paging.SortFieldOr(string.Empty) },
                     orderByDesc = string.IsNullOrEmpty(Paging.sortOrder) ? true : Paging.sortOrder == "DESC" ? true : false
                 };
 

@@ -420,7 +420,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "questionnaire_answer_id" : Paging.sortField },
+                    orderByColumns = new List<string> { Paging.SortFieldOr("questionnaire_answer_id") },
                     orderByDesc = (string.IsNullOrEmpty(Paging.sortOrder) ? 1 : (Paging.sortOrder.ToUpper() == "DESC") ? 1 : 0) == 1
                 };
                 int totalRecords;

@@ -309,7 +309,7 @@ namespace SELMELIN.Data
 
                 pp.pageIndex = Int32.Parse(Paging.pageIndex);
                 pp.pageSize = Int32.Parse(Paging.pageSize);
-                pp.orderByColumns.Add(string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "PL_Group" : Paging.sortField);
+                pp.orderByColumns.Add(Paging.SortFieldOr("PL_Group"));
                 pp.orderByDesc = (Paging.sortOrder == "ASC" ? 0 : 1) > 0;
 
                 foreach (FilterNode f in Paging.filter)

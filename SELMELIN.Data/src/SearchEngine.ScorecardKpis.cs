@@ -115,7 +115,7 @@ namespace SELMELIN.Data
                 BTInfra.Data.PagingParams<string> pagingparams = new BTInfra.Data.PagingParams<string>();
                 pagingparams.pageIndex = int.Parse(Paging.pageIndex);
                 pagingparams.pageSize = int.Parse(Paging.pageSize);
-                pagingparams.orderByColumns.Add(string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "ScoreCard_ID" : Paging.sortField);
+                pagingparams.orderByColumns.Add(Paging.SortFieldOr("ScoreCard_ID"));
                 pagingparams.orderByDesc = Paging.sortOrder == "ASC" ? false : true;
 
                 if (Paging.filter.Count > 0)
@@ -156,7 +156,7 @@ namespace SELMELIN.Data
                 BTInfra.Data.PagingParams<string> pagingparams = new BTInfra.Data.PagingParams<string>();
                 pagingparams.pageIndex = int.Parse(Paging.pageIndex);
                 pagingparams.pageSize = int.Parse(Paging.pageSize);
-                pagingparams.orderByColumns.Add(string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "ScoreCard_ID" : Paging.sortField);
+                pagingparams.orderByColumns.Add(Paging.SortFieldOr("ScoreCard_ID"));
                 pagingparams.orderByDesc = Paging.sortOrder == "ASC" ? false : true;
 
                 if (Paging.filter.Count > 0)

@@ -548,7 +548,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string> { string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "reminder_id" : Paging.sortField },
+                    orderByColumns = new List<string> { Paging.SortFieldOr("reminder_id") },
                     orderByDesc = !string.Equals(Paging.sortOrder, "asc", StringComparison.OrdinalIgnoreCase)
                 };
 

@@ -35,7 +35,7 @@ namespace SELMELIN.Data
                 {
                     pageIndex = int.Parse(Paging.pageIndex),
                     pageSize = int.Parse(Paging.pageSize),
-                    orderByColumns = new List<string> { (string.IsNullOrEmpty(Paging.sortField) || !Paging.sortField.All(c => char.IsLetterOrDigit(c) || c == '_') ? "category_id" : Paging.sortField) },
+                    orderByColumns = new List<string> { Paging.SortFieldOr("category_id") },
                     orderByDesc = true
                 };
 
