@@ -142,7 +142,7 @@ namespace SELMELIN.Data
             string sqlUsers = String.Format("select person_id as value, name||' '||surname as text from company_users({0},' ORDER BY name, surname ',' LIMIT ALL OFFSET 0','EN')", company_ID);
             IEnumerable<Generic_DropdownList> users = db.Database.SqlQuery<Generic_DropdownList>(sqlUsers);
 
-            string sqlRoles = "select role_id as value, description as text from company_role order by description";
+            string sqlRoles = String.Format("select role_id as value, description as text from company_role where company_id = {0} order by description", company_ID);
             var roles = db.Database.SqlQuery<Generic_DropdownList>(sqlRoles);
 
             // Concat runs the user query then the role query and appends rows in that order, so
@@ -159,10 +159,9 @@ namespace SELMELIN.Data
             string sqlUsers = String.Format("select person_id as id, name||' '||surname as description, 'user'::character varying as code, 'u_'||person_id as customid, 0 as custom_int_id from company_users({0},' ORDER BY name, surname ',' LIMIT ALL OFFSET 0','EN')", company_ID);
             IEnumerable<Generic_ListItem> users = db.Database.SqlQuery<Generic_ListItem>(sqlUsers);
 
-            // Unlike the user query, roles here are not filtered by company, so every role row is
-            // returned regardless of company_ID; the r_ and u_ customid prefixes keep user and
-            // role entries distinguishable when their numeric ids collide.
-            string sqlRoles = "select role_id as id, description as description, 'role' as code, 'r_'||role_id as customid, 0 as custom_int_id from company_role order by description";
+            // Like the user query, roles are those of company_ID only; the r_ and u_ customid
+            // prefixes keep user and role entries distinguishable when their numeric ids collide.
+            string sqlRoles = String.Format("select role_id as id, description as description, 'role' as code, 'r_'||role_id as customid, 0 as custom_int_id from company_role where company_id = {0} order by description", company_ID);
             var roles = db.Database.SqlQuery<Generic_ListItem>(sqlRoles);
 
             users = users.Concat(roles);

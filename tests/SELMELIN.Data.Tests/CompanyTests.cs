@@ -152,6 +152,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Hygiene", "Stock" }, list.Select(c => c.description));
         }
 
+        // The users-and-roles pick-list and dropdown of a company offer the company's roles only.
+        [Fact]
+        public void CompanyUsersListAndDropdownOfferTheCompanysRolesOnly()
+        {
+            int companyID = NewCompanyID();
+            int role;
+            using (var db = new ApplicationDbContext())
+                role = db.Database.SqlQuery<int>("insert into company_role (company_id, description) values (@p0, 'Clerk'), (@p1, 'Other company') returning role_id", companyID, companyID + 1).First();
+            var lists = new listManager(new ApplicationDbContext());
+
+            Assert.Equal(new[] { "r_" + role + " Clerk" }, lists.CompanyUsers(companyID).Where(i => i.code == "role").Select(i => i.customid + " " + i.description));
+            Assert.Equal(new[] { role + " Clerk" }, lists.CompanyUsersDrop(companyID).Select(i => i.value + " " + i.text));
+        }
+
         // The question type, relation type and subtype lists name each entry in the caller's language, else in English.
         [Fact]
         public void QuestionTypesAndSubtypesNamedInTheCallersLanguage()
