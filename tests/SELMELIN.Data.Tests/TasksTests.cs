@@ -362,8 +362,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // A store manager takes a drop-box task as manager; the manager's list of team tasks
-        // assigned by them holds that task and not the task a planner assigned to a cashier, and
-        // the store's team calendar shows both.
+        // assigned by them holds that task and not the task a planner assigned to a cashier, also
+        // when the sort direction is text that is not a direction, and the store's team calendar shows both.
         [Fact]
         public void TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
         {
@@ -381,6 +381,8 @@ namespace SELMELIN.Data.Tests
             var listed = service.GetAllTeamTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc", new List<int> { store }, 0, where, 20, 0, false, true);
 
             Assert.Equal(new[] { tasks[0].task_id }, listed.Select(t => t.task_id).Distinct());
+            var oddDirection = service.GetAllTeamTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc limit 0 --", new List<int> { store }, 0, where, 20, 0, false, true);
+            Assert.Equal(new[] { tasks[0].task_id }, oddDirection.Select(t => t.task_id).Distinct());
             var calendar = service.GetCalendarEventsTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, "company_task.task_id", "asc", store, false, DateTime.Today.Day, DateTime.Today.Month, DateTime.Today.Year, (int)Enums.CalendarAgendaType.Month, 0);
             Assert.Equal(tasks.Select(t => t.task_id), calendar.Select(e => e.id).OrderBy(id => id));
         }

@@ -6,6 +6,7 @@ using SELMELIN.Data.Repositories.Interfaces;
 using SELMELIN.POCOs.Tasks;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace SELMELIN.Data.Repositories
 {
@@ -14,6 +15,9 @@ namespace SELMELIN.Data.Repositories
 
         public List<Task> GetAllTeamTasksByStatus(int person_id, int company_id, int status, int statusSecond, int currentFolder, string orderBy, string direction, List<int> storeIDs, int task_id, string personsWhereStatement = "", int statusThird = 0, string where = "", int limit = 0, int offset = 0, bool frontCreated = false, bool AssignedByMe = false)
         {
+            if (orderBy == null || !Regex.IsMatch(orderBy, @"^[A-Za-z_][A-Za-z0-9_]*(\.[A-Za-z_][A-Za-z0-9_]*)?$"))
+                throw new System.ArgumentException("Invalid sort column.", "orderBy");
+            direction = string.Equals((direction ?? string.Empty).Trim(), "DESC", System.StringComparison.OrdinalIgnoreCase) ? "DESC" : "ASC";
             string sqlstr = string.Empty;
             List<Task> tasks = new List<Task>();
             string storeIDsstr = string.Join(",", storeIDs);
