@@ -507,6 +507,9 @@ namespace SELMELIN.Data
 
                     string PropertyTempName = "";
                     var PropertyInfoType = Type.GetProperty(item.key.Trim());
+                    // A key that is no property is written into the SQL as a column name, so only a plain (table.)column name is taken
+                    if (PropertyInfoType == null && !item.key.Trim().All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.'))
+                        continue;
                     Column PropertySource = null;
                     if (PropertyInfoType != null)
                     {

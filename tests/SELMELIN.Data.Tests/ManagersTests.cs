@@ -537,6 +537,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(first.lasttime.ToString("HH:mm:ss"), stored.lasttime.ToString("HH:mm:ss"));
         }
 
+        // A paged search of the static data layer keeps to its filters when one filter's key is neither a
+        // property nor a column name: it finds one person's notification and not another person's.
+        [Fact]
+        public void DataManagerPagedSearchKeepsToItsFiltersWhenAKeyIsNoColumnName()
+        {
+            int person = NewId();
+            WebRequest.SignIn(person, NewId());
+            foreach (int owner in new[] { person, NewId() })
+                DataManager.InsertUpdate<Notification>(new Notification { person_id = owner, message = "m", subject = "s", source = "tests", lastdate = DateTime.Now, lasttime = DateTime.Now });
+
+            var found = DataManager.SearchPaged<Notification>(new PagingQuery { pageIndex = "1", pageSize = "10", sortField = "", filter = new List<Binarytree.Data.Extenders.FilterNode>
+            {
+                new Binarytree.Data.Extenders.FilterNode("0", "true or person_id", "equals"),
+                new Binarytree.Data.Extenders.FilterNode(person.ToString(), "person_id", "equals")
+            } });
+
+            Assert.Equal(1, (int)found.totalRecords);
+        }
+
         // An entity's times of day come back from its JSON: the converter's own, and a time string with ticks.
         [Fact]
         public void EntityTimesOfDayComeBackFromItsJson()
