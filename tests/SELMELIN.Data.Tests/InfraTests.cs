@@ -949,6 +949,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Logins", Assert.Single(saved).type_descr);
         }
 
+        // A person edits their own saved view; another person's edit with the same view's id leaves it as it was.
+        [Fact]
+        public void SavedViewIsEditedByItsOwnerOnly()
+        {
+            LoginInfo owner = NewUser(), other = NewUser();
+            var manager = new AnalyticsManager(new ApplicationDbContext());
+            using (new SignedIn(owner))
+                manager.PinToHomePage(owner.person_id, 1, name: "Logins", addAsPin: true);
+            int id = Scalar<int>(Db, "select id from analytics_user_pinned where person_id = @p0", owner.person_id);
+
+            using (new SignedIn(owner))
+                manager.PinToHomePage(owner.person_id, 1, start_time: "2026-03-10", end_time: "2026-03-11", name: "My logins", isUpdateStatement: true, id: id);
+            using (new SignedIn(other))
+                manager.PinToHomePage(other.person_id, 1, start_time: "2026-03-10", end_time: "2026-03-11", name: "Taken", isUpdateStatement: true, id: id);
+
+            Assert.Equal("My logins", Scalar<string>(Db, "select name from analytics_user_pinned where id = @p0", id));
+        }
+
         // The activity chart of one source counts that source's events only.
         [Fact]
         public void ActivityChartOfASourceCountsThatSourcesEvents()

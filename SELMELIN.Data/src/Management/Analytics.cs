@@ -417,10 +417,10 @@ namespace SELMELIN.Data.Management
                 }
                 else
                 {
-                    // The update matches on id alone, ignoring person_id, and always overwrites
-                    // both dates, even when they are empty.
+                    // The update changes the signed-in person's own saved view only, and always
+                    // overwrites both dates, even when they are empty.
                     ExecSQLManager.NonQuery("update analytics_user_pinned set name='" + SqlText(name) + "', json_data='" + SqlText(json) + "',entity_type='"
-                        + entity_type + "',reference_id='" + reference_id + "',start_date='" + SqlText(start_time) + "',end_date='" + SqlText(end_time) + "' where id = " + id);
+                        + entity_type + "',reference_id='" + reference_id + "',start_date='" + SqlText(start_time) + "',end_date='" + SqlText(end_time) + "' where person_id = " + CurrentProfile.LoginUser.person_id + " and id = " + id);
                 }
             }
         }
