@@ -949,7 +949,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Logins", Assert.Single(saved).type_descr);
         }
 
-        // A person edits their own saved view; another person's edit with the same view's id leaves it as it was.
+        // A person edits their own saved view, with or without dates; another person's edit with the same view's id leaves it as it was.
         [Fact]
         public void SavedViewIsEditedByItsOwnerOnly()
         {
@@ -965,6 +965,10 @@ namespace SELMELIN.Data.Tests
                 manager.PinToHomePage(other.person_id, 1, start_time: "2026-03-10", end_time: "2026-03-11", name: "Taken", isUpdateStatement: true, id: id);
 
             Assert.Equal("My logins", Scalar<string>(Db, "select name from analytics_user_pinned where id = @p0", id));
+
+            using (new SignedIn(owner))
+                manager.PinToHomePage(owner.person_id, 1, name: "All logins", isUpdateStatement: true, id: id);
+            Assert.Equal("All logins", Scalar<string>(Db, "select name from analytics_user_pinned where id = @p0 and start_date is null", id));
         }
 
         // The activity chart of one source counts that source's events only.

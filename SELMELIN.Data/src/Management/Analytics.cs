@@ -418,9 +418,9 @@ namespace SELMELIN.Data.Management
                 else
                 {
                     // The update changes the signed-in person's own saved view only, and always
-                    // overwrites both dates, even when they are empty.
+                    // overwrites both dates; an empty start_time clears them, as it leaves them out on insert.
                     ExecSQLManager.NonQuery("update analytics_user_pinned set name='" + SqlText(name) + "', json_data='" + SqlText(json) + "',entity_type='"
-                        + entity_type + "',reference_id='" + reference_id + "',start_date='" + SqlText(start_time) + "',end_date='" + SqlText(end_time) + "' where person_id = " + CurrentProfile.LoginUser.person_id + " and id = " + id);
+                        + entity_type + "',reference_id='" + reference_id + "'" + (start_time == "" ? ",start_date=null,end_date=null" : ",start_date='" + SqlText(start_time) + "',end_date='" + SqlText(end_time) + "'") + " where person_id = " + CurrentProfile.LoginUser.person_id + " and id = " + id);
                 }
             }
         }
