@@ -746,6 +746,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", upload(new byte[] { 1, 2, 3 }));
             Assert.Equal("data:image/png;base64,BAUG", upload(new byte[] { 4, 5, 6 }));
         }
+        // Another company's uploaded image is not linked to a category.
+        [Fact]
+        public void CategoryImageOfAnotherCompanyIsNotLinked()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new ProductCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            ProductCategoryDetail hair = categories.UpsertProductCategory(new ProductCategoryDetail { description = "Hair", active = true }, person, company);
+            int other = categories.InsertPendingProductCategoryAttachment(new ProductCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company + 1 }, person, company + 1).id;
+
+            Assert.Equal(false, categories.UpdateProductCategoryIdInProductCategoryAttachment(hair.id, other));
+            Assert.Equal("", categories.GetProductCategoryImageByProductCategoryId(hair.id));
+        }
         // Moving a top-level category under another renumbers only its own company's top level.
         [Fact]
         public void MovedCategoryLeavesOtherCompaniesOrderAlone()

@@ -1185,6 +1185,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(new SELMELIN.Data.Services.MyWallet.Product.ProductVersion.MyWalletProductCategoryService(Db, "Npgsql").GetProductCategoryTree(company).nodes).image);
         }
 
+        // Another company's uploaded image is not linked to an item or wallet product category.
+        [Fact]
+        public void CategoryImageOfAnotherCompanyIsNotLinked()
+        {
+            int company = NewCompany(), other = NewCompany();
+            var items = new ItemCategoryServices(Db, "Npgsql");
+            var soaps = items.UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company);
+            int itemImage = items.InsertPendingItemCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = other }, 5, other).id;
+            var products = new MyWalletProductCategoryService(Db, "Npgsql");
+            var category = products.UpsertProductCategory(new MyWalletProductCategoryDetail { description = "Soaps", active = true }, 5, company);
+            int productImage = products.InsertPendingProductCategoryAttachment(new MyWalletProductCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = other }, 5, other).id;
+
+            Assert.Equal(false, items.UpdateItemCategoryIdInProductCategoryAttachment(soaps.id, itemImage));
+            Assert.Equal(false, products.UpdateProductCategoryIdInProductCategoryAttachment(category.id, productImage));
+            Assert.Equal(0, Scalar<int>("select cat_id from marketplace_category_attachment where id = @p0", itemImage));
+            Assert.Equal(0, Scalar<int>("select product_category_id from mywallet_product_category_attachment where id = @p0", productImage));
+        }
+
         // The cart lists every item put in it, with or without an image, under the cart
         // line's id, and deleting that line leaves the other.
         [Fact]

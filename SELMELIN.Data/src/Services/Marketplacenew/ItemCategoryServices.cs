@@ -278,8 +278,8 @@ namespace SELMELIN.Data.Services.Marketplacenew
                 {
                     productCategoryAttachmentRepo.DeleteCategoryImageAttachment(productCategoryId);
                 }
-                // The attachment is looked up by id alone, with no company or is_deleted check.
-                var attachment = productCategoryAttachmentRepo.GetData("id=" + attachmentId).FirstOrDefault();
+                // Only an attachment of the category's own company is found; is_deleted is not checked.
+                var attachment = productCategoryAttachmentRepo.GetData("id=" + attachmentId + " AND company_id = (SELECT company_id FROM marketplace_category WHERE id = " + productCategoryId + ")").FirstOrDefault();
                 if (attachment != null)
                 {
                     attachment.cat_id = productCategoryId;

@@ -247,13 +247,14 @@ namespace SELMELIN.Data.Services.Magazine.Products
         }
 
         /// <summary>
-        /// Returns true or false, or null when an error was logged.
+        /// Links only an attachment of the category's own company. Returns true or false, or null
+        /// when an error was logged.
         /// </summary>
         public Object UpdateProductCategoryIdInProductCategoryAttachment(int productCategoryId, int attachmentId)
         {
             try
             {
-                var res = productCategoryAttachmentRepo.GetData("id=" + attachmentId, null).FirstOrDefault();
+                var res = productCategoryAttachmentRepo.GetData("id=" + attachmentId + " AND company_id = (SELECT company_id FROM mag_product_category WHERE id = " + productCategoryId + ")", null).FirstOrDefault();
 
                 if (res != null)
                 {

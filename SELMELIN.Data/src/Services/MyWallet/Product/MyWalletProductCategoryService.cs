@@ -270,13 +270,13 @@ namespace SELMELIN.Data.Services.MyWallet.Product
 
          /// <summary>
          /// Returns true or false for found or not found, and null when an exception is logged, so
-         /// callers must check all three.
+         /// callers must check all three. Only an attachment of the category's own company is found.
          /// </summary>
          public Object UpdateProductCategoryIdInProductCategoryAttachment(int productCategoryId, int attachmentId)
          {
              try
              {
-                 var attachment = productCategoryAttachmentRepo.GetData("id=" + attachmentId).FirstOrDefault();
+                 var attachment = productCategoryAttachmentRepo.GetData("id=" + attachmentId + " AND company_id = (SELECT company_id FROM mywallet_product_category WHERE id = " + productCategoryId + ")").FirstOrDefault();
 
                  if (attachment != null)
                  {
