@@ -229,6 +229,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, Scalar<int>("select count(*) from mywallet_reward_trans_header where company_id = @p0 and title like 'Store Purchase%'", company));
         }
 
+        // A transaction type is read back by its own company only.
+        [Fact]
+        public void TransactionTypeIsReadByItsOwnCompanyOnly()
+        {
+            int company = NewCompany();
+            int credit = Scalar<int>("insert into transaction_type(title, operator, is_active, company_id, is_deleted) values ('Credit', 1, true, @p0, false) returning id", company);
+            var service = new TransactionTypeService(Db, "Npgsql");
+
+            Assert.Equal("Credit", service.GetTransactionType(credit, company).title);
+            Assert.Null(service.GetTransactionType(credit, company + 1));
+        }
+
         // A store purchase with an item that earns no points saves a line only for the item
         // that does.
         [Fact]

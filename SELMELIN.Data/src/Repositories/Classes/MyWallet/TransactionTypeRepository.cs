@@ -128,8 +128,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet
                 TransactionTypeDetail result = new TransactionTypeDetail();
                 if (id > 0)
                 {
-                    // This lookup filters on id alone and does not use companyID or is_deleted.
-                    string sqlCommand = "SELECT c.* FROM transaction_type c WHERE id = " + id;
+                    // This lookup filters on id and companyID, not on is_deleted.
+                    string sqlCommand = "SELECT c.* FROM transaction_type c WHERE id = " + id + " AND company_id = " + companyID;
                     result = this.QueryContext<TransactionTypeDetail>(sqlCommand).FirstOrDefault();
                 }
                 return result;
