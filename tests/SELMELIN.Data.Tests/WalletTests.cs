@@ -229,6 +229,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1, Scalar<int>("select count(*) from mywallet_reward_trans_header where company_id = @p0 and title like 'Store Purchase%'", company));
         }
 
+        // A transaction type is read back by its own company only.
+        [Fact]
+        public void TransactionTypeIsReadByItsOwnCompanyOnly()
+        {
+            int company = NewCompany();
+            int credit = Scalar<int>("insert into transaction_type(title, operator, is_active, company_id, is_deleted) values ('Credit', 1, true, @p0, false) returning id", company);
+            var service = new TransactionTypeService(Db, "Npgsql");
+
+            Assert.Equal("Credit", service.GetTransactionType(credit, company).title);
+            Assert.Null(service.GetTransactionType(credit, company + 1));
+        }
+
         // A store purchase with an item that earns no points saves a line only for the item
         // that does.
         [Fact]
@@ -1183,6 +1195,24 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(service.GetProductCategoryTree(company).nodes).image);
             Assert.Equal("data:image/png;base64,AQID", Assert.Single(new SELMELIN.Data.Services.MyWallet.Product.ProductVersion.MyWalletProductCategoryService(Db, "Npgsql").GetProductCategoryTree(company).nodes).image);
+        }
+
+        // Another company's uploaded image is not linked to an item or wallet product category.
+        [Fact]
+        public void CategoryImageOfAnotherCompanyIsNotLinked()
+        {
+            int company = NewCompany(), other = NewCompany();
+            var items = new ItemCategoryServices(Db, "Npgsql");
+            var soaps = items.UpsertItemCategory(new ItemCategoryDetail { description = "Soaps", parent_id = 0, order = 0, active = true }, 5, company);
+            int itemImage = items.InsertPendingItemCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = other }, 5, other).id;
+            var products = new MyWalletProductCategoryService(Db, "Npgsql");
+            var category = products.UpsertProductCategory(new MyWalletProductCategoryDetail { description = "Soaps", active = true }, 5, company);
+            int productImage = products.InsertPendingProductCategoryAttachment(new MyWalletProductCategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = other }, 5, other).id;
+
+            Assert.Equal(false, items.UpdateItemCategoryIdInProductCategoryAttachment(soaps.id, itemImage));
+            Assert.Equal(false, products.UpdateProductCategoryIdInProductCategoryAttachment(category.id, productImage));
+            Assert.Equal(0, Scalar<int>("select cat_id from marketplace_category_attachment where id = @p0", itemImage));
+            Assert.Equal(0, Scalar<int>("select product_category_id from mywallet_product_category_attachment where id = @p0", productImage));
         }
 
         // The cart lists every item put in it, with or without an image, under the cart
