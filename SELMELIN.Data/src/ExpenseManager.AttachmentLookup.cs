@@ -7,8 +7,8 @@ namespace SELMELIN.Data
     public partial class ExpenseManager
     {
         /// <summary>
-        /// Unlike the list and delete methods, this lookup does not filter by the caller's company;
-        /// the item ID and urlcode alone select the attachment. Returns null when nothing matches
+        /// Like the list and delete methods, this lookup is limited to the caller's company; the
+        /// item ID and urlcode select the attachment within it. Returns null when nothing matches
         /// or on error.
         /// </summary>
         public expense_attachment getExpenseAttachment(int expenseItemID, string urlcode, LoginInfo loginUser)
@@ -16,7 +16,7 @@ namespace SELMELIN.Data
             try
             {
                 var result = (from x in db.expense_attachment
-                              where x.expense_item_id == expenseItemID & x.urlcode == urlcode & x.active == true
+                              where x.company_id == loginUser.company & x.expense_item_id == expenseItemID & x.urlcode == urlcode & x.active == true
                               select x).FirstOrDefault();
 
                 return result;

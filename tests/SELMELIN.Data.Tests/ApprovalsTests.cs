@@ -158,6 +158,22 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(new ExpenseManager(new ApplicationDbContext()).getExpenseItemTypes(companyID));
         }
 
+        // An expense attachment is found by its item and code only in the company that owns it.
+        [Fact]
+        public void ExpenseAttachmentFoundOnlyInItsOwnCompany()
+        {
+            int owner = NewCompanyID(), other = NewCompanyID(), itemID = NewCompanyID();
+            string code = Guid.NewGuid().ToString("N");
+            using (var db = new ApplicationDbContext())
+            {
+                db.expense_attachment.Add(new expense_attachment { company_id = owner, expense_item_id = itemID, urlcode = code, filename = "receipt", extension = "pdf", active = true, create_date = DateTime.Now, last_update = DateTime.Now });
+                db.SaveChanges();
+            }
+
+            Assert.Null(new ExpenseManager(new ApplicationDbContext()).getExpenseAttachment(itemID, code, Login(other, 7)));
+            Assert.Equal("receipt", new ExpenseManager(new ApplicationDbContext()).getExpenseAttachment(itemID, code, Login(owner, 7)).filename);
+        }
+
         // Rule: with a chart, a submitted expense waits on the requester's superior; the first
         // approval hands it on to the next role up, whose approval closes it as approved.
         [Fact]
