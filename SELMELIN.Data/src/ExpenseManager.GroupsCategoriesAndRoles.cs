@@ -510,7 +510,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_category expCategoryDB = db.expense_category.Where(o => o.category_id == expCategory.category_id).FirstOrDefault();
+                expense_category expCategoryDB = db.expense_category.Where(o => o.category_id == expCategory.category_id && o.company_id == expCategory.company_id).FirstOrDefault();
                 if (expCategoryDB == null) { return 0; }
 
                 if (!expCategoryDB.can_delete)
