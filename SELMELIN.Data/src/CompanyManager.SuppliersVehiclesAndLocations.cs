@@ -271,7 +271,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                return db.company_internal_supplier.Where(o => o.company_internal_supplier_id == internal_supplier_id).FirstOrDefault();
+                return db.company_internal_supplier.Where(o => o.company_internal_supplier_id == internal_supplier_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -384,7 +384,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                var catInfo = db.company_internal_supplier_category.Where(o => o.company_internal_supplier_category_id == Info.company_internal_supplier_category_id).FirstOrDefault();
+                var catInfo = db.company_internal_supplier_category.Where(o => o.company_internal_supplier_category_id == Info.company_internal_supplier_category_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                 if (catInfo != null)
                 {
                     db.company_internal_supplier_category.Remove(catInfo);
@@ -540,7 +540,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                return db.company_vehicle.Where(o => o.vehicle_id == vehicle_id).FirstOrDefault();
+                return db.company_vehicle.Where(o => o.vehicle_id == vehicle_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -680,7 +680,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                return db.company_location.Where(o => o.location_id == location_id).FirstOrDefault();
+                return db.company_location.Where(o => o.location_id == location_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
             }
             catch (Exception ex)
             {

@@ -355,6 +355,34 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { 0, png.Length }, stores.Select(s => db.Database.SqlQuery<int>("select length(image_background) from company_store_profile where store_id = @p0", s).Single()));
         }
 
+        // A signed-in user deletes the company's own internal supplier, supplier category, vehicle and location; another
+        // company's of each, sent by its id, stays.
+        [Fact]
+        public void DeletingAnotherCompanysSupplierCategoryVehicleOrLocationKeepsIt()
+        {
+            int[] companies = { NewCompanyID(), NewCompanyID() };
+            var manager = new CompanyManager(new ApplicationDbContext());
+            int[] suppliers = companies.Select(c => manager.AddUpdateInternalSupplier(new company_internal_supplier { code = "S" + c }, Login(c)).company_internal_supplier_id).ToArray();
+            int[] categories = companies.Select(c => manager.AddUpdateCompanyInternalSupplierCategory(new company_internal_supplier_category { code = "C" + c }, Login(c)).company_internal_supplier_category_id).ToArray();
+            int[] vehicles = companies.Select(c => manager.AddUpdateCompanyVehicle(new company_vehicle { code = "V" + c }, Login(c)).vehicle_id).ToArray();
+            int[] locations = companies.Select(c => manager.AddUpdateCompanyLocation(new company_location { code = "L" + c }, Login(c)).location_id).ToArray();
+
+            using (new InfraTests.SignedIn(Login(companies[0])))
+                foreach (int i in new[] { 1, 0 })
+                {
+                    manager.deleteCompanyInternalSupplier(new company_internal_supplier { company_internal_supplier_id = suppliers[i] });
+                    manager.deleteCompanyInternalSupplierCategory(new company_internal_supplier_category { company_internal_supplier_category_id = categories[i] });
+                    manager.deleteCompanyVehicle(new company_vehicle { vehicle_id = vehicles[i] });
+                    manager.deleteCompanyCompanyLocation(new company_location { location_id = locations[i] });
+                }
+
+            var db = new ApplicationDbContext();
+            Assert.Equal(new[] { suppliers[1] }, db.company_internal_supplier.Where(o => suppliers.Contains(o.company_internal_supplier_id)).Select(o => o.company_internal_supplier_id));
+            Assert.Equal(new[] { categories[1] }, db.company_internal_supplier_category.Where(o => categories.Contains(o.company_internal_supplier_category_id)).Select(o => o.company_internal_supplier_category_id));
+            Assert.Equal(new[] { vehicles[1] }, db.company_vehicle.Where(o => vehicles.Contains(o.vehicle_id)).Select(o => o.vehicle_id));
+            Assert.Equal(new[] { locations[1] }, db.company_location.Where(o => locations.Contains(o.location_id)).Select(o => o.location_id));
+        }
+
         // A PIN change with a wrong old PIN fails and keeps the PIN; with the right one it changes it.
         [Fact]
         public void PinChangeWithAWrongOldPinFails()
