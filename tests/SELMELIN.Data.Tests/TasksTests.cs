@@ -1137,10 +1137,39 @@ namespace SELMELIN.Data.Tests
             int department = repo.QueryContext<int>("insert into company_department (description) values ('Visual') returning id").Single();
             int watcher = repo.QueryContext<int>("insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', 'ann@example.com', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
             TaskAction action = repo.Insert(new TaskAction { title = "Window " + NewId(), status = (int)Enums.TaskActionStatus.Published, priority = 20, department = department, category = 1, company_id = NewId(), create_user = 3, last_user = 3, start_date = DateTime.Today, due_date = DateTime.Today.AddDays(3) });
+
+            string mail = ReceiveOneMail(() => new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SendTaskActionCreatedEmail(action, new List<int> { watcher }));
+
+            Assert.Contains(action.task_action_id.ToString("D8") + " - " + action.title, mail);
+        }
+
+        // The cannot-be-done mail shows the user's comment, title and store as text: their markup
+        // arrives encoded, not as HTML of the mail (quoted-printable line breaks joined).
+        [Fact]
+        public void CannotBeDoneMailShowsTheCommentsMarkupAsText()
+        {
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            int person = repo.QueryContext<int>("insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', 'ann@example.com', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
+            string templates = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmailTemplates");
+            System.IO.Directory.CreateDirectory(templates);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(templates, "NewTaskCannotBeDone.html"), "<p>[TASKTITLE] [STORE] [COMMENTS]</p>");
+
+            string mail = ReceiveOneMail(() => new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SendCannotBeDoneTaskEmail("<i>Shelf</i>", "<u>Main</u>", new List<int>(), person, "<b>Broken</b> stand")).Replace("=\n", "");
+
+            Assert.Contains("&lt;b&gt;Broken&lt;/b&gt; stand", mail);
+            Assert.Contains("&lt;i&gt;Shelf&lt;/i&gt; &lt;u&gt;Main&lt;/u&gt;", mail);
+            Assert.DoesNotContain("<b>Broken", mail);
+        }
+
+        // Sends one mail over SMTP to a listener on the MailPort setting and returns its DATA.
+        private static string ReceiveOneMail(Action send)
+        {
             // The logo the mail links in is the site's image, found in the imagePath folder.
             string images = ConfigurationManager.AppSettings["imagePath"];
             System.IO.Directory.CreateDirectory(images);
-            System.IO.File.WriteAllBytes(images + "selmelin.png", new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            // A mail sent before may still hold the file open, so it is written only once.
+            if (!System.IO.File.Exists(images + "selmelin.png"))
+                System.IO.File.WriteAllBytes(images + "selmelin.png", new byte[] { 0x89, 0x50, 0x4E, 0x47 });
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, int.Parse(ConfigurationManager.AppSettings["MailPort"]));
             listener.Start();
             var received = System.Threading.Tasks.Task.Run(() =>
@@ -1166,11 +1195,11 @@ namespace SELMELIN.Data.Tests
                 }
             });
 
-            new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SendTaskActionCreatedEmail(action, new List<int> { watcher });
+            send();
             listener.Stop();
 
             Assert.True(received.Wait(5000));
-            Assert.Contains(action.task_action_id.ToString("D8") + " - " + action.title, received.Result);
+            return received.Result;
         }
             // A person with no stored notification preferences is offered the defaults, all off;
         // a preference sent without id is stored, and sent again with its id it is switched off.

@@ -1385,8 +1385,8 @@ namespace SELMELIN.Data.Services
                 QuestionnaireManager qMan = new QuestionnaireManager(db);
                 Person assignee = pMan.GetPersonByID(assignee_id);
 
-                HTMLBody = HTMLBody.Replace("[TASKTITLE]", title);
-                HTMLBody = HTMLBody.Replace("[ASSIGNEE]", assignee.first_name + " " + assignee.last_name);
+                HTMLBody = HTMLBody.Replace("[TASKTITLE]", HttpUtility.HtmlEncode(title));
+                HTMLBody = HTMLBody.Replace("[ASSIGNEE]", HttpUtility.HtmlEncode(assignee.first_name + " " + assignee.last_name));
                 HTMLBody = HTMLBody.Replace("[CURRENT_YEAR]", DateTime.Now.Year.ToString());
 
                 AlternateView htmlview = AlternateView.CreateAlternateViewFromString(HTMLBody, null, "text/html");
@@ -1449,11 +1449,11 @@ namespace SELMELIN.Data.Services
                 QuestionnaireManager qMan = new QuestionnaireManager(db);
                 Person p = pMan.GetPersonByID(person_id);
 
-                HTMLBody = HTMLBody.Replace("[TASKTITLE]", title);
-                HTMLBody = HTMLBody.Replace("[ASSIGNEE]", p.first_name + " " + p.last_name);
-                HTMLBody = HTMLBody.Replace("[STORE]", store);
-                // The comment text goes into the HTML body as it is.
-                HTMLBody = HTMLBody.Replace("[COMMENTS]", comments);
+                HTMLBody = HTMLBody.Replace("[TASKTITLE]", HttpUtility.HtmlEncode(title));
+                HTMLBody = HTMLBody.Replace("[ASSIGNEE]", HttpUtility.HtmlEncode(p.first_name + " " + p.last_name));
+                HTMLBody = HTMLBody.Replace("[STORE]", HttpUtility.HtmlEncode(store));
+                // The comment text goes into the HTML body encoded, so its markup shows as text.
+                HTMLBody = HTMLBody.Replace("[COMMENTS]", HttpUtility.HtmlEncode(comments));
                 HTMLBody = HTMLBody.Replace("[CURRENT_YEAR]", DateTime.Now.Year.ToString());
 
                 AlternateView htmlview = AlternateView.CreateAlternateViewFromString(HTMLBody, null, "text/html");
