@@ -17,9 +17,8 @@ namespace SELMELIN.POCOs
             Map(f => f.name).Column("name");
             Map(f => f.lastname).Column("lastname");
             Map(f => f.username).Column("username");
-            // Both the plain and the encrypted password are mapped, so both columns are read and
-            // written.
-            Map(f => f.password).Column("password");
+            // The plain password is read but never written: only the encrypted one is stored.
+            Map(f => f.password).Column("password").ReadOnly();
             Map(f => f.password_encrypted).Column("password_encrypted");
             Map(f => f.store_id).Column("store_id");
             Map(f => f.store_code).Column("store_code");

@@ -101,6 +101,24 @@ namespace SELMELIN.Data.Tests
             Assert.False(PasswordHelpers.PasswordIsValid(null));
         }
 
+        // A normalized batch import row gets its username and a generated password, which is kept
+        // only encrypted (the plain column stays empty).
+        [Fact]
+        public void BatchUserNormalizedKeepsOnlyTheEncryptedPassword()
+        {
+            int company = NewId();
+            string code = NewName("e");
+            Scalar<int>("insert into company_role (company_id, code, active) values (@p0, 'clerk', true) returning role_id", company);
+            Scalar<int>("insert into company_stores (company_id, store_code) values (@p0, 's1') returning store_id", company);
+            int row = Scalar<int>("insert into batch_user_creation (name, lastname, employee_code, company_id, role_code, store_code, normalized) values ('Anna', 'Lee', @p1, @p0, 'Clerk', 'S1', false) returning batch_user_creation_id", company, code);
+
+            Assert.True(new BatchUserManager().NormalizeBatchUsers());
+
+            Assert.Equal("leea", Scalar<string>("select username from batch_user_creation where batch_user_creation_id = @p0", row));
+            Assert.Equal(DBNull.Value, Scalar<object>("select password from batch_user_creation where batch_user_creation_id = @p0", row));
+            Assert.NotNull(Scalar<string>("select password_encrypted from batch_user_creation where batch_user_creation_id = @p0", row));
+        }
+
         // An invitation is posted to the mail service's messages endpoint, to every recipient.
         [Fact]
         public void InvitationPostedToEveryRecipient()
