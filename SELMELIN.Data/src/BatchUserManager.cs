@@ -5,6 +5,7 @@ using SELMELIN.Data.Data_Helpers;
 using SELMELIN.POCOs;
 using SELMELIN.POCOs.Company;
 using SELMELIN.Utilities;
+using SELMELIN.Utilities.Generators;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +47,7 @@ namespace SELMELIN.Data
                         var name1st = batch_user.name.Count() > 0 ? TransformToLatin.getLatinWord(batch_user.name[0].ToString().ToLower()) : "";
                 
                         var username = lastname_no_accents + name1st;
-                        var password = first1st + name1st + batch_user.employee_code + "@@";
+                        var password = RandomPasswordGenerator.GenerateRandomPassword() + "@@";
 
                         int role_id = 0, store_id = 0;
 

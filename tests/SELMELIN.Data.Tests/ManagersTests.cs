@@ -102,9 +102,10 @@ namespace SELMELIN.Data.Tests
         }
 
         // A normalized batch import row gets its username and a generated password, which is kept
-        // only encrypted (the plain column stays empty).
+        // only encrypted (the plain column stays empty) and is not made of the user's initials and
+        // employee code.
         [Fact]
-        public void BatchUserNormalizedKeepsOnlyTheEncryptedPassword()
+        public void BatchUserNormalizedKeepsOnlyAnUnguessableEncryptedPassword()
         {
             int company = NewId();
             string code = NewName("e");
@@ -116,7 +117,9 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("leea", Scalar<string>("select username from batch_user_creation where batch_user_creation_id = @p0", row));
             Assert.Equal(DBNull.Value, Scalar<object>("select password from batch_user_creation where batch_user_creation_id = @p0", row));
-            Assert.NotNull(Scalar<string>("select password_encrypted from batch_user_creation where batch_user_creation_id = @p0", row));
+            string password = SELMELIN.Utilities.EncFunctions.decrypt(Scalar<string>("select password_encrypted from batch_user_creation where batch_user_creation_id = @p0", row), "leea");
+            Assert.NotEqual("la" + code + "@@", password);
+            Assert.True(PasswordHelpers.PasswordIsValid(password));
         }
 
         // An invitation is posted to the mail service's messages endpoint, to every recipient.
