@@ -153,6 +153,31 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("html=<b>welcome</b>", posted);
         }
 
+        // A user's password is posted to the mail service for that user's own address only.
+        [Fact]
+        public void PasswordMailPostedOnlyToTheUser()
+        {
+            string username = NewName("u"), email = username + "@example.com", posted = null;
+            Scalar<int>("insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', @p0, @p1) returning person_id", email, username);
+            using (var listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add(ConfigurationManager.AppSettings["Url"]);
+                listener.Start();
+                var served = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var ctx = listener.GetContext();
+                    posted = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
+                    ctx.Response.StatusCode = 200;
+                    ctx.Response.Close();
+                });
+
+                SELMELIN.Data.EmailServices.SendEmailService.SendSimpleMessage(username, 0, "", "Start#123");
+                served.Wait(5000);
+            }
+            Assert.Equal(new[] { "to=" + email }, posted.Split('&').Where(p => p.StartsWith("to=")).ToArray());
+            Assert.Contains("text=Start#123", posted);
+        }
+
         // Translations entered for a page come back for its code and language, whatever their case; an
         // inactive page gives none.
         [Fact]

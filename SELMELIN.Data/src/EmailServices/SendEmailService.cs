@@ -14,8 +14,8 @@ namespace SELMELIN.Data.EmailServices
     public class SendEmailService 
     {
         /// <summary>
-        /// uname, companyId and BaseURL are not read; only usrPass goes into the body, and the
-        /// recipients are fixed.
+        /// companyId and BaseURL are not read; only usrPass goes into the body, and the recipient
+        /// is the email of the person with the user name uname.
         /// </summary>
         public static IRestResponse SendSimpleMessage(string uname, int companyId,string BaseURL, string usrPass)
         {
@@ -32,9 +32,8 @@ namespace SELMELIN.Data.EmailServices
             // domain/messages.
             request.Resource = "{domain}/messages";
             request.AddParameter("from", "Excited User <sender@mail.example>");
-            // Repeating the to parameter sends the message to each address.
-            request.AddParameter("to", "recipient@mail.example");
-            request.AddParameter("to", "sender@mail.example");
+            // The password goes only to the user's own address; an unknown user leaves it empty.
+            request.AddParameter("to", new PersonManager(new SELMELIN.Data.Entity.ApplicationDbContext()).GetPersonByUsername(uname)?.email);
             request.AddParameter("subject", "Hello");
             request.AddParameter("text", usrPass);
             request.Method = Method.POST;
