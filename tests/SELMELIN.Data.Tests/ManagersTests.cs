@@ -101,6 +101,27 @@ namespace SELMELIN.Data.Tests
             Assert.False(PasswordHelpers.PasswordIsValid(null));
         }
 
+        // A normalized batch import row gets its username and a generated password, which is kept
+        // only encrypted (the plain column stays empty) and is not made of the user's initials and
+        // employee code.
+        [Fact]
+        public void BatchUserNormalizedKeepsOnlyAnUnguessableEncryptedPassword()
+        {
+            int company = NewId();
+            string code = NewName("e");
+            Scalar<int>("insert into company_role (company_id, code, active) values (@p0, 'clerk', true) returning role_id", company);
+            Scalar<int>("insert into company_stores (company_id, store_code) values (@p0, 's1') returning store_id", company);
+            int row = Scalar<int>("insert into batch_user_creation (name, lastname, employee_code, company_id, role_code, store_code, normalized) values ('Anna', 'Lee', @p1, @p0, 'Clerk', 'S1', false) returning batch_user_creation_id", company, code);
+
+            Assert.True(new BatchUserManager().NormalizeBatchUsers());
+
+            Assert.Equal("leea", Scalar<string>("select username from batch_user_creation where batch_user_creation_id = @p0", row));
+            Assert.Equal(DBNull.Value, Scalar<object>("select password from batch_user_creation where batch_user_creation_id = @p0", row));
+            string password = SELMELIN.Utilities.EncFunctions.decrypt(Scalar<string>("select password_encrypted from batch_user_creation where batch_user_creation_id = @p0", row), "leea");
+            Assert.NotEqual("la" + code + "@@", password);
+            Assert.True(PasswordHelpers.PasswordIsValid(password));
+        }
+
         // An invitation is posted to the mail service's messages endpoint, to every recipient.
         [Fact]
         public void InvitationPostedToEveryRecipient()
@@ -130,6 +151,31 @@ namespace SELMELIN.Data.Tests
             Assert.Contains("to=ann@example.com,bob@example.com", posted);
             Assert.Contains("subject=Join us", posted);
             Assert.Contains("html=<b>welcome</b>", posted);
+        }
+
+        // A user's password is posted to the mail service for that user's own address only.
+        [Fact]
+        public void PasswordMailPostedOnlyToTheUser()
+        {
+            string username = NewName("u"), email = username + "@example.com", posted = null;
+            Scalar<int>("insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', @p0, @p1) returning person_id", email, username);
+            using (var listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add(ConfigurationManager.AppSettings["Url"]);
+                listener.Start();
+                var served = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var ctx = listener.GetContext();
+                    posted = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
+                    ctx.Response.StatusCode = 200;
+                    ctx.Response.Close();
+                });
+
+                SELMELIN.Data.EmailServices.SendEmailService.SendSimpleMessage(username, 0, "", "Start#123");
+                served.Wait(5000);
+            }
+            Assert.Equal(new[] { "to=" + email }, posted.Split('&').Where(p => p.StartsWith("to=")).ToArray());
+            Assert.Contains("text=Start#123", posted);
         }
 
         // Translations entered for a page come back for its code and language, whatever their case; an
