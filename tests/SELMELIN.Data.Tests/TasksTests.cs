@@ -1152,14 +1152,12 @@ namespace SELMELIN.Data.Tests
         {
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
             int person = repo.QueryContext<int>("insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', 'ann@example.com', 'u" + Guid.NewGuid().ToString("N") + "') returning person_id").Single();
-            string templates = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmailTemplates");
-            System.IO.Directory.CreateDirectory(templates);
-            System.IO.File.WriteAllText(System.IO.Path.Combine(templates, "NewTaskCannotBeDone.html"), "<p>[TASKTITLE] [STORE] [COMMENTS]</p>");
 
             string mail = ReceiveOneMail(() => new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).SendCannotBeDoneTaskEmail("<i>Shelf</i>", "<u>Main</u>", new List<int>(), person, "<b>Broken</b> stand")).Replace("=\n", "");
 
             Assert.Contains("&lt;b&gt;Broken&lt;/b&gt; stand", mail);
-            Assert.Contains("&lt;i&gt;Shelf&lt;/i&gt; &lt;u&gt;Main&lt;/u&gt;", mail);
+            Assert.Contains("&lt;i&gt;Shelf&lt;/i&gt;", mail);
+            Assert.Contains("&lt;u&gt;Main&lt;/u&gt;", mail);
             Assert.DoesNotContain("<b>Broken", mail);
         }
 
