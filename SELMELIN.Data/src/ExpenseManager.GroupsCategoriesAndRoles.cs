@@ -173,7 +173,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_item_group_a expItemGroupDB = db.expense_item_group_a.Where(o => o.group_id == expItemGroup.group_id).FirstOrDefault();
+                expense_item_group_a expItemGroupDB = db.expense_item_group_a.Where(o => o.group_id == expItemGroup.group_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                 if (expItemGroupDB == null) { return 0; }
 
                 if (!expItemGroupDB.can_delete)
@@ -201,7 +201,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_item_group_b expItemGroupDB = db.expense_item_group_b.Where(o => o.group_id == expItemGroup.group_id).FirstOrDefault();
+                expense_item_group_b expItemGroupDB = db.expense_item_group_b.Where(o => o.group_id == expItemGroup.group_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                 if (expItemGroupDB == null) { return 0; }
 
                 if (!expItemGroupDB.can_delete)
@@ -229,7 +229,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_item_group_c expItemGroupDB = db.expense_item_group_c.Where(o => o.group_id == expItemGroup.group_id).FirstOrDefault();
+                expense_item_group_c expItemGroupDB = db.expense_item_group_c.Where(o => o.group_id == expItemGroup.group_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                 if (expItemGroupDB == null) { return 0; }
 
                 if (!expItemGroupDB.can_delete)
@@ -510,7 +510,7 @@ namespace SELMELIN.Data
             try
             {
 
-                expense_category expCategoryDB = db.expense_category.Where(o => o.category_id == expCategory.category_id && o.company_id == expCategory.company_id).FirstOrDefault();
+                expense_category expCategoryDB = db.expense_category.Where(o => o.category_id == expCategory.category_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                 if (expCategoryDB == null) { return 0; }
 
                 if (!expCategoryDB.can_delete)

@@ -138,7 +138,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                var DBItem = db.expense_item_type.Where(o => o.type_id == expItemType.type_id && o.company_id == expItemType.company_id).FirstOrDefault();
+                var DBItem = db.expense_item_type.Where(o => o.type_id == expItemType.type_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                 if (DBItem == null)
                 {
                     return 0;
@@ -389,7 +389,7 @@ namespace SELMELIN.Data
         {
             try
             {
-                var DBItem = db.expense_payment_type.Where(o => o.type_id == expPaymentType.type_id && o.company_id == expPaymentType.company_id).FirstOrDefault();
+                var DBItem = db.expense_payment_type.Where(o => o.type_id == expPaymentType.type_id && o.company_id == CurrentProfile.LoginUser.company).FirstOrDefault();
                 if (DBItem == null)
                 {
                     return 0;

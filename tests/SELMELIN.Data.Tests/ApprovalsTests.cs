@@ -154,33 +154,44 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseItemType(read, login));
             Assert.Equal("Taxi and bus", Assert.Single(new ExpenseManager(new ApplicationDbContext()).getExpenseItemTypes(companyID)).description);
 
-            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemType(read));
+            using (new InfraTests.SignedIn(login))
+                Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemType(read));
             Assert.Empty(new ExpenseManager(new ApplicationDbContext()).getExpenseItemTypes(companyID));
         }
 
-        // A second company deleting by another company's ids removes nothing; the owner still deletes its own.
+        // A user of a second company deleting by another company's ids removes nothing; the owner still deletes its own.
         [Fact]
-        public void ExpenseTypesAndCategoriesDeletedOnlyByTheirOwnCompany()
+        public void ExpenseTypesCategoriesAndGroupsDeletedOnlyByTheirOwnCompany()
         {
-            int owner = NewCompanyID(), other = NewCompanyID();
+            int owner = NewCompanyID();
             var login = Login(owner, 7);
             var item = new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseItemType(new expense_item_type { code = "TAX", description = "Taxi", active = true }, login);
             var payment = new ExpenseManager(new ApplicationDbContext()).AddUpdateExpensePaymentType(new expense_payment_type { code = "CSH", description = "Cash", active = true }, login);
             var category = new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseCategory(new expense_category { code = "TRV", description = "Travel", active = true }, login);
+            var group = new ExpenseManager(new ApplicationDbContext()).AddUpdateExpenseItemGroupA(new ExpenseItemGroup { code = "PRJ", description = "Project", active = true }, login);
 
-            Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemType(new expense_item_type { type_id = item.type_id, company_id = other }));
-            Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).deleteExpensePaymentType(new expense_payment_type { type_id = payment.type_id, company_id = other }));
-            Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).deleteExpenseCategory(new expense_category { category_id = category.category_id, company_id = other }));
+            using (new InfraTests.SignedIn(Login(NewCompanyID(), 8)))
+            {
+                Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemType(item));
+                Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).deleteExpensePaymentType(payment));
+                Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).deleteExpenseCategory(category));
+                Assert.Equal(0, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemGroupA(group));
+            }
             using (var db = new ApplicationDbContext())
             {
                 Assert.True(db.expense_item_type.Any(o => o.type_id == item.type_id));
                 Assert.True(db.expense_payment_type.Any(o => o.type_id == payment.type_id));
                 Assert.True(db.expense_category.Any(o => o.category_id == category.category_id));
+                Assert.True(db.expense_item_group_a.Any(o => o.group_id == group.group_id));
             }
 
-            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemType(item));
-            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpensePaymentType(payment));
-            Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseCategory(category));
+            using (new InfraTests.SignedIn(login))
+            {
+                Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemType(item));
+                Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpensePaymentType(payment));
+                Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseCategory(category));
+                Assert.Equal(1, new ExpenseManager(new ApplicationDbContext()).deleteExpenseItemGroupA(group));
+            }
         }
 
         // An expense attachment is found by its item and code only in the company that owns it.
