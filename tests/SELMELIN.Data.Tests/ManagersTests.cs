@@ -126,39 +126,35 @@ namespace SELMELIN.Data.Tests
         [Fact]
         public void InvitationPostedToEveryRecipient()
         {
-            string posted = null, path = null, auth = null;
-            using (var listener = new System.Net.HttpListener())
-            {
-                listener.Prefixes.Add(ConfigurationManager.AppSettings["Url"]);
-                listener.Start();
-                var served = System.Threading.Tasks.Task.Run(() =>
-                {
-                    var ctx = listener.GetContext();
-                    path = ctx.Request.Url.AbsolutePath;
-                    auth = ctx.Request.Headers["Authorization"];
-                    posted = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd().Replace('+', ' '));
-                    ctx.Response.StatusCode = 200;
-                    ctx.Response.Close();
-                });
+            RestSharp.IRestResponse response = null;
+            string[] request = ReceiveOnePost(() => response = SELMELIN.Data.EmailServices.SendEmailService.SendInvitationMessage("Join us", "<b>welcome</b>", new List<string> { "ann@example.com", "bob@example.com" }, new List<string>()));
 
-                var response = SELMELIN.Data.EmailServices.SendEmailService.SendInvitationMessage("Join us", "<b>welcome</b>", new List<string> { "ann@example.com", "bob@example.com" }, new List<string>());
-                served.Wait(5000);
-
-                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
-            }
-            Assert.Equal("/v3/mailer.example/messages", path);
-            Assert.StartsWith("Basic ", auth);
-            Assert.Contains("to=ann@example.com,bob@example.com", posted);
-            Assert.Contains("subject=Join us", posted);
-            Assert.Contains("html=<b>welcome</b>", posted);
+            Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("/v3/mailer.example/messages", request[0]);
+            Assert.StartsWith("Basic ", request[1]);
+            Assert.Contains("to=ann@example.com,bob@example.com", request[2]);
+            Assert.Contains("subject=Join us", request[2]);
+            Assert.Contains("html=<b>welcome</b>", request[2]);
         }
 
         // A user's password is posted to the mail service for that user's own address only.
         [Fact]
         public void PasswordMailPostedOnlyToTheUser()
         {
-            string username = NewName("u"), email = username + "@example.com", posted = null;
+            string username = NewName("u"), email = username + "@example.com";
             Scalar<int>("insert into person (first_name, last_name, email, username) values ('Ann', 'Lee', @p0, @p1) returning person_id", email, username);
+
+            string posted = ReceiveOnePost(() => SELMELIN.Data.EmailServices.SendEmailService.SendSimpleMessage(username, 0, "", "Start#123"))[2];
+
+            Assert.Equal(new[] { "to=" + email }, posted.Split('&').Where(p => p.StartsWith("to=")).ToArray());
+            Assert.Contains("text=Start#123", posted);
+        }
+
+        // Serves the one post that send makes to the mail service (the Url setting); returns its path,
+        // Authorization header and unescaped form body.
+        static string[] ReceiveOnePost(Action send)
+        {
+            string[] request = null;
             using (var listener = new System.Net.HttpListener())
             {
                 listener.Prefixes.Add(ConfigurationManager.AppSettings["Url"]);
@@ -166,16 +162,15 @@ namespace SELMELIN.Data.Tests
                 var served = System.Threading.Tasks.Task.Run(() =>
                 {
                     var ctx = listener.GetContext();
-                    posted = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
+                    request = new[] { ctx.Request.Url.AbsolutePath, ctx.Request.Headers["Authorization"], Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd().Replace('+', ' ')) };
                     ctx.Response.StatusCode = 200;
                     ctx.Response.Close();
                 });
 
-                SELMELIN.Data.EmailServices.SendEmailService.SendSimpleMessage(username, 0, "", "Start#123");
+                send();
                 served.Wait(5000);
             }
-            Assert.Equal(new[] { "to=" + email }, posted.Split('&').Where(p => p.StartsWith("to=")).ToArray());
-            Assert.Contains("text=Start#123", posted);
+            return request;
         }
 
         // Translations entered for a page come back for its code and language, whatever their case; an
