@@ -396,22 +396,21 @@ namespace SELMELIN.Data
         }
 
         /// <summary>
-        /// Soft delete: sets is_deleted instead of removing the row. The query is not limited by
-        /// company, and it returns true whenever no exception occurs, even if no row matched.
+        /// Soft delete: sets is_deleted instead of removing the row. Only a row of the signed-in
+        /// user's company is marked, and it returns true only when a row matched.
         /// </summary>
         public Boolean DeleteTaskActionCategory(TaskActionCategory cdep)
         {
             try
             {
-                // The id is an int formatted into the SQL text.
-                var delQuery = string.Format(@"UPDATE task_action_category
+                // The id and the signed-in user's company are passed as parameters.
+                var delQuery = @"UPDATE task_action_category
                                                     SET is_deleted = 'true'
-                                                    where id = {0}", cdep.id);
-                using (var dbx = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                                                    where id = @id and company_id = @company_id";
+                using (var conn = SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo().Connection)
                 {
-                    dbx.Query<TaskActionCategory>(delQuery);
+                    return conn.Execute(delQuery, new { cdep.id, company_id = CurrentProfile.LoginUser.company }) > 0;
                 }
-                return true;
             }
             catch (Exception ex)
             {

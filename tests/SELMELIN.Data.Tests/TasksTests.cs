@@ -498,6 +498,24 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).DeleteTaskAction(id, 3, company));
         }
+        // A user deleting another company's action category leaves it live; their own company's is deleted.
+        [Fact]
+        public void ActionCategoryIsDeletedOnlyInTheSignedInUsersCompany()
+        {
+            int company = NewId();
+            var manager = new MyTasksManager();
+            var other = manager.AddUpdateTaskActionCategory(3, company + 1, new SELMELIN.POCOs.Company.TaskActionCategory { code = "P", description = "Promotion", is_deleted = false });
+            var own = manager.AddUpdateTaskActionCategory(3, company, new SELMELIN.POCOs.Company.TaskActionCategory { code = "P", description = "Promotion", is_deleted = false });
+
+            using (new InfraTests.SignedIn(new LoginInfo { company = company, person_id = 3, username = "tasks" + company }))
+            {
+                Assert.False(manager.DeleteTaskActionCategory(other));
+                Assert.True(manager.DeleteTaskActionCategory(own));
+            }
+
+            var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
+            Assert.Equal(new[] { false, true }, repo.QueryContext<bool>("select is_deleted from task_action_category where id in (" + other.id + ", " + own.id + ") order by id"));
+        }
         // Asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
         [Fact]
