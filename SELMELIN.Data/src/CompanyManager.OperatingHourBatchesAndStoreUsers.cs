@@ -468,8 +468,9 @@ namespace SELMELIN.Data
         }
 
         /// <summary>
-        /// Writes every field from the input plus today's date in both audit dates. The category is
-        /// matched by person_category_id, and company_id is forced to the user's company.
+        /// Writes every field from the input plus today's date as last update, keeping the row's
+        /// creation date and user. The category is matched by person_category_id within the user's
+        /// company; one of another company is not found and null is returned.
         /// </summary>
         public CompanyEmployeeCategory updateCompanyEmployeeCategory(CompanyEmployeeCategory empl_cat, LoginInfo LoginUser)
         {
@@ -478,14 +479,16 @@ namespace SELMELIN.Data
                 CompanyEmployeeCategory tempCat = new CompanyEmployeeCategory();
                 using (SQLExecute db = new SQLExecute(Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
+                    CompanyEmployeeCategory oldCat = db.Select<CompanyEmployeeCategory>(new QueryExtender { Where = "person_category_id = @id AND company_id = @company", Parameters = { { "@id", empl_cat.person_category_id }, { "@company", LoginUser.company } } }, true);
+                    if (oldCat == null) { return null; }
                     tempCat.person_category_id = empl_cat.person_category_id;
                     tempCat.code = empl_cat.code;
                     tempCat.description = empl_cat.description;
                     tempCat.active = empl_cat.active;
                     tempCat.company_id = LoginUser.company;
                     tempCat.comments = empl_cat.comments;
-                    tempCat.create_date = DateTime.Now.Date;
-                    tempCat.create_user = LoginUser.person_id;
+                    tempCat.create_date = oldCat.create_date;
+                    tempCat.create_user = oldCat.create_user;
                     tempCat.last_update = DateTime.Now.Date;
                     tempCat.last_user = LoginUser.person_id;
                     db.Update(tempCat);

@@ -578,5 +578,25 @@ namespace SELMELIN.Data.Tests
             var statuses = new ApplicationDbContext().Database.SqlQuery<int>("select status from import_company_users where company_id = @p0 order by employee_code", companyID).ToList();
             Assert.Equal(new[] { 250, 250, 100 }, statuses);
         }
+
+        // An employee category edited by another user of the company keeps who created it and when; sent by a user
+        // of another company, it is not saved and stays as it was.
+        [Fact]
+        public void EmployeeCategoryEditKeepsItsCreationAndItsCompany()
+        {
+            int companyID = NewCompanyID();
+            var manager = new CompanyManager(new ApplicationDbContext());
+            var added = manager.AddUpdtCompEmployeeCategory(new SELMELIN.POCOs.CompanyEmployeeCategory { code = "E", description = "Staff", active = true }, Login(companyID));
+
+            added.description = "Senior staff";
+            Assert.NotNull(manager.AddUpdtCompEmployeeCategory(added, new LoginInfo { company = companyID, person_id = 7, username = "editor" + companyID }));
+            Assert.Null(manager.AddUpdtCompEmployeeCategory(new SELMELIN.POCOs.CompanyEmployeeCategory { person_category_id = added.person_category_id, company_id = 1, code = "X", description = "Taken" }, Login(NewCompanyID())));
+
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+            {
+                var row = exe.Query<SELMELIN.POCOs.CompanyEmployeeCategory>("select * from person_category where person_category_id = " + added.person_category_id).Single();
+                Assert.Equal(new object[] { "Senior staff", companyID, added.create_user, added.create_date, 7 }, new object[] { row.description, row.company_id, row.create_user, row.create_date, row.last_user });
+            }
+        }
     }
 }
