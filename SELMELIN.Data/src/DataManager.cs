@@ -102,9 +102,11 @@ namespace SELMELIN.Data
                     }
                 }
 
-                if (AutoSource != null)
+                // An auto value, when the rule gives one, takes the place of the property's own value.
+                string AutoText = AutoSource == null ? "" : AutoAssign(PropertyInfoType, (PropertyValue != null));
+                if (AutoText.Length > 0)
                 {
-                    return AutoAssign(PropertyInfoType, (PropertyValue == null));
+                    return AutoText;
                 }
                 else
                 {

@@ -578,6 +578,28 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(first.lasttime.ToString("HH:mm:ss"), stored.lasttime.ToString("HH:mm:ss"));
         }
 
+        [TableName("Notifications")]
+        public class SourcedNotification
+        {
+            [Column("notification_id", true, true, false, true)]
+            public int ID { get; set; }
+            public int person_id { get; set; }
+            [autoAssign(autoCondition.EmptyOrNull, autoTypes.GUID)]
+            public string source { get; set; }
+        }
+
+        // A value filled in automatically when empty or null fills a null source and keeps a given one.
+        [Fact]
+        public void DataManagerFillsAnEmptyOrNullValueAndKeepsAGivenOne()
+        {
+            int person = NewId();
+
+            DataManager.InsertUpdate<SourcedNotification>(new SourcedNotification { person_id = person });
+            DataManager.InsertUpdate<SourcedNotification>(new SourcedNotification { person_id = person, source = "tests" });
+
+            Assert.Equal("guid,tests", Scalar<string>("select string_agg(regexp_replace(source, '^[0-9a-f-]{36}$', 'guid'), ',' order by notification_id) from notifications where person_id = @p0", person));
+        }
+
         // A paged search of the static data layer keeps to its filters when one filter's key is neither a
         // property nor a column name: it finds one person's notification and not another person's.
         [Fact]
