@@ -678,6 +678,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Field Code cannot be the same in more than one Periods.", scorecard.ValidationResults.Single().ErrorMessage);
             Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));
             Assert.True(header.Validate("en", NewId(), ValidationType.Publish));
+            // A KPI without a constraint, and a scorecard without a header, are validated all the same.
+            scorecard.Details.Add(new ScorecardKPI { category_id = 1, title = "Sales" });
+            Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));
+            scorecard.Header = null;
+            Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));
         }
     }
 }

@@ -38,13 +38,17 @@ namespace SELMELIN.Data.Data_Helpers
                 //If the property is another type of object, call this Validate method recursively with the nested object
                 if (typeof(SelmelinBaseEntity).IsAssignableFrom(propInfo.PropertyType))
                 {
-                    // The nested record is validated first, so its IsValid is current when it is
-                    // read on the next line. Its own ValidationResults list is also rebuilt, ready
-                    // to be copied into this record further down.
-                    Validate(propInfo.GetValue(obj) as SelmelinBaseEntity, language, companyID, type);
-                    // A failing nested record makes this record invalid even when its messages are
-                    // not copied up by ValidationIncludeItemValidations.
-                    validProperty = (propInfo.GetValue(obj) as SelmelinBaseEntity).IsValid & validProperty;
+                    // A null nested record is skipped, as a null list is below.
+                    if (propInfo.GetValue(obj) != null)
+                    {
+                        // The nested record is validated first, so its IsValid is current when it is
+                        // read on the next line. Its own ValidationResults list is also rebuilt, ready
+                        // to be copied into this record further down.
+                        Validate(propInfo.GetValue(obj) as SelmelinBaseEntity, language, companyID, type);
+                        // A failing nested record makes this record invalid even when its messages are
+                        // not copied up by ValidationIncludeItemValidations.
+                        validProperty = (propInfo.GetValue(obj) as SelmelinBaseEntity).IsValid & validProperty;
+                    }
                 }
                 //If the property is a list of objects, loop through the objects and call this Validate method recursively
                 else if (typeof(IEnumerable<SelmelinBaseEntity>).IsAssignableFrom(propInfo.PropertyType))
@@ -584,14 +588,14 @@ namespace SELMELIN.Data.Data_Helpers
             {
                 // Results flow downward here: this object's messages are appended to the marked
                 // child's list. Messages already present on the child are kept.
-                if (propInfo.GetCustomAttribute<ValidationMainItemAttribute>() != null && typeof(SelmelinBaseEntity).IsAssignableFrom(propInfo.PropertyType))
+                if (propInfo.GetCustomAttribute<ValidationMainItemAttribute>() != null && typeof(SelmelinBaseEntity).IsAssignableFrom(propInfo.PropertyType) && propInfo.GetValue(obj) != null)
                 {
                     (propInfo.GetValue(obj) as SelmelinBaseEntity).ValidationResults.AddRange(obj.ValidationResults);
                 }
                 // Results flow upward here: the marked child's messages are added to this object
                 // so the caller sees them in one list.
                 ValidationIncludeItemValidationsAttribute incItemVal = propInfo.GetCustomAttribute<ValidationIncludeItemValidationsAttribute>();
-                if (incItemVal != null && typeof(SelmelinBaseEntity).IsAssignableFrom(propInfo.PropertyType))
+                if (incItemVal != null && typeof(SelmelinBaseEntity).IsAssignableFrom(propInfo.PropertyType) && propInfo.GetValue(obj) != null)
                 {
                     // The child's label comes from the property's TranslationKeyAttribute.
                     Helpers.TranslationKeyAttribute translationKey = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>();
