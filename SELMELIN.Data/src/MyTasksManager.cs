@@ -312,9 +312,9 @@ namespace SELMELIN.Data
 
 
         /// <summary>
-        /// Upserts a category only when the lookup by company and id finds no row, or finds exactly
-        /// that same id. A row with this id in another company is not found by the company filter,
-        /// so a new id passes. Returns null when the rule blocks the save or on error.
+        /// Inserts a new category (id below 1), or updates one only when the lookup by company and id
+        /// finds exactly that same id, so a row with this id in another company is not saved over.
+        /// Returns null when the rule blocks the save or on error.
         /// </summary>
         public TaskActionCategory AddUpdateTaskActionCategory(int currentUser, int companyID, TaskActionCategory cdep)
         {
@@ -356,7 +356,7 @@ namespace SELMELIN.Data
                     List<TaskActionCategory> TaskActionCategoryOld = dbx.Select<TaskActionCategory>(pagingExt.GetExtender<TaskActionCategory>(), false);
                     // For a new category (id 0) the lookup normally returns nothing, so the insert
                     // goes ahead.
-                    if (TaskActionCategoryOld.Count == 0 || (TaskActionCategoryOld.Count == 1 && cdep.id == TaskActionCategoryOld[0].id))
+                    if ((cdep.id < 1 && TaskActionCategoryOld.Count == 0) || (TaskActionCategoryOld.Count == 1 && cdep.id == TaskActionCategoryOld[0].id))
                     {
                         return dbx.UpSert(cdep);
                     }

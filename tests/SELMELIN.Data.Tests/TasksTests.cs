@@ -498,15 +498,17 @@ namespace SELMELIN.Data.Tests
 
             Assert.True(new MyTasksActionService(Db, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).DeleteTaskAction(id, 3, company));
         }
-        // A user deleting another company's action category leaves it live; their own company's is deleted.
+        // Another company's action category, sent by its id, is neither saved over nor deleted; the user's own
+        // company's is deleted.
         [Fact]
-        public void ActionCategoryIsDeletedOnlyInTheSignedInUsersCompany()
+        public void AnotherCompanysActionCategoryIsNeitherSavedOverNorDeleted()
         {
             int company = NewId();
             var manager = new MyTasksManager();
             var other = manager.AddUpdateTaskActionCategory(3, company + 1, new SELMELIN.POCOs.Company.TaskActionCategory { code = "P", description = "Promotion", is_deleted = false });
             var own = manager.AddUpdateTaskActionCategory(3, company, new SELMELIN.POCOs.Company.TaskActionCategory { code = "P", description = "Promotion", is_deleted = false });
 
+            Assert.Null(manager.AddUpdateTaskActionCategory(3, company, new SELMELIN.POCOs.Company.TaskActionCategory { id = other.id, code = "X", description = "Taken", is_deleted = false }));
             using (new InfraTests.SignedIn(new LoginInfo { company = company, person_id = 3, username = "tasks" + company }))
             {
                 Assert.False(manager.DeleteTaskActionCategory(other));
@@ -514,7 +516,7 @@ namespace SELMELIN.Data.Tests
             }
 
             var repo = new TaskActionRepository(Db, "Npgsql", "task_action_id");
-            Assert.Equal(new[] { false, true }, repo.QueryContext<bool>("select is_deleted from task_action_category where id in (" + other.id + ", " + own.id + ") order by id"));
+            Assert.Equal(new[] { "Promotion false", "Promotion true" }, repo.QueryContext<string>("select description || ' ' || is_deleted from task_action_category where id in (" + other.id + ", " + own.id + ") order by id"));
         }
         // Asking approval for one of a company's draft actions moves that action alone to pending
         // approval; asked under another company, the action is not found and stays a draft.
