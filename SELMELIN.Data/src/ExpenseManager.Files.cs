@@ -9,14 +9,18 @@ namespace SELMELIN.Data
     {
         /// <summary>
         /// Replaces the content of an existing file while keeping its file_id. The current row is
-        /// copied into history before being overwritten, and the version goes up by one. There is
-        /// no try/catch, so a missing file throws to the caller.
+        /// copied into history before being overwritten, and the version goes up by one. When no
+        /// file matches, nothing changes and null is returned, as getExpenseFile does.
         /// </summary>
         public expense_file updateExpenseFile(MemoryStream memstr, string filename, int prevfileID, string prevUrlCode, LoginInfo loginUser)
         {
             // Both ID and current urlcode must match; once a file is updated, its old urlcode no
             // longer finds it.
             expense_file o_expenseFile = db.expense_file.Where(f => f.file_id == prevfileID && f.urlcode == prevUrlCode).FirstOrDefault();
+            if (o_expenseFile == null)
+            {
+                return null;
+            }
 
             // The snapshot is taken before any field changes, so history keeps the previous
             // version's data and urlcode.

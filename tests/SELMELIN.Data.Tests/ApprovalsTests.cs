@@ -210,6 +210,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("receipt", new ExpenseManager(new ApplicationDbContext()).getExpenseAttachment(itemID, code, Login(owner, 7)).filename);
         }
 
+        // An expense file updated under its current code gets a new version and code; an update
+        // under the outdated code finds no file and changes nothing.
+        [Fact]
+        public void ExpenseFileUpdatedOnlyUnderItsCurrentCode()
+        {
+            var login = Login(NewCompanyID(), 7);
+            var added = new ExpenseManager(new ApplicationDbContext()).addExpenseFile(new System.IO.MemoryStream(new byte[] { 1 }), "receipt.pdf", login);
+            var updated = new ExpenseManager(new ApplicationDbContext()).updateExpenseFile(new System.IO.MemoryStream(new byte[] { 2 }), "receipt2.pdf", added.file_id, added.urlcode, login);
+
+            Assert.Equal(2, updated.version);
+            Assert.Null(new ExpenseManager(new ApplicationDbContext()).updateExpenseFile(new System.IO.MemoryStream(new byte[] { 3 }), "receipt3.pdf", added.file_id, added.urlcode, login));
+            Assert.Equal("receipt2.pdf", new ExpenseManager(new ApplicationDbContext()).getExpenseFile(added.file_id, updated.urlcode).filename);
+        }
+
         // Rule: with a chart, a submitted expense waits on the requester's superior; the first
         // approval hands it on to the next role up, whose approval closes it as approved.
         [Fact]
