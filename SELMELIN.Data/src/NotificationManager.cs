@@ -21,7 +21,10 @@ namespace SELMELIN.Data
                 {
                     Where = " and " + Where;
                 }
-                return SQLExecute.QuerySingle<int>(" select count(*) from notifications where read=0 and person_id=" + person_id + " " + Where + " ;");
+                using (var conn = Data_Helpers.ConnectionHelpers.GetConnectionInfo().Connection)
+                {
+                    return Dapper.SqlMapper.QueryFirstOrDefault<int>(conn, " select count(*) from notifications where read=0 and person_id=" + person_id + " and company_id=@company_id " + Where + " ;", new { company_id });
+                }
             }
             catch (Exception e)
             {

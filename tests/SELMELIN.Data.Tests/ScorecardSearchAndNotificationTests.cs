@@ -458,6 +458,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("1", Assert.Single(notifications.GetnotificationsByPerson(new LoginInfo { person_id = personID, company = companyID, username = "tests15" }, "1")).sticky);
         }
 
+        // A person's unread notifications are counted for the company asked for only.
+        [Fact]
+        public void UnreadNotificationsAreCountedPerCompany()
+        {
+            int personID = NewId(), companyID = NewId(), otherID = NewId();
+            var notifications = new notificationManager(new ApplicationDbContext());
+            Assert.True(notifications.CreateNewNotification(personID, "Request", "Approved", "Request #1", "Approval", 0, companyID));
+            Assert.True(notifications.CreateNewNotification(personID, "Request", "Approved", "Request #2", "Approval", 0, otherID));
+
+            Assert.Equal(1, notificationManager.Count<notifications>(personID, companyID));
+        }
+
         // A user's company settings start as the defaults, stored under the user's id, and an update changes
         // that user's settings alone.
         [Fact]
