@@ -180,7 +180,7 @@ namespace SELMELIN.Data
                         // Convert.ToInt32 turns a null string into 0.
                         balanceSum = query.Query<string>(strQuery).FirstOrDefault();
 
-                        string strQueryuser = @"Select sum(points)  as id from market_place_gift_order where create_user = " + person_id;
+                        string strQueryuser = @"Select sum(points)  as id from market_place_gift_order where is_deleted is not true and create_user = " + person_id;
                         giftPointsSum = query.Query<string>(strQueryuser).FirstOrDefault();
                     
                     }

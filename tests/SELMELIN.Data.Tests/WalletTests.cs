@@ -449,6 +449,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(person, new MarketplaceOrderService(Db, "Npgsql").GetGiftOrderDetail(redemption, company).person_id);
         }
 
+        // The points balance beside the gift list takes the person's gift orders off the wallet
+        // total, but not an order that was deleted.
+        [Fact]
+        public void GiftPointsBalanceLeavesOutDeletedGiftOrders()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            Scalar<int>("insert into mywallet_balance(wallet_id, company_id, balance_value, is_deleted) values (@p0, @p1, 500, false) returning wallet_id", person, company);
+            var orders = new Giftorderservices(Db, "Npgsql");
+            orders.UpsertGifts(new GiftordersDetail { points = 120, quantity = 1, isactive = true }, person, company);
+            orders.DeleteGifts(orders.UpsertGifts(new GiftordersDetail { points = 50, quantity = 1, isactive = true }, person, company).id);
+
+            Assert.Equal(380, new GiftsServices(Db, "Npgsql").GetIGiftListdata(company, person).loyalty_points);
+            Assert.Equal(380, new PersonManager(new ApplicationDbContext()).Gettotalrewardbyuser(person));
+        }
+
         // The marketplace items grid lists the company's items, one without a price, with
         // their price list values, and filtered by a category the items of that category, under its name.
         [Fact]
@@ -1235,6 +1251,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Soap", "Towel" }, lines.OrderBy(l => l.title).Select(l => l.title).ToArray());
             Assert.True(deleted);
             Assert.Equal("Towel", Assert.Single(service.GetItemCart(person, company)).title);
+        }
+
+        // A cart line saved again under its id takes the new quantity.
+        [Fact]
+        public void CartLineSavedAgainUnderItsIdTakesTheNewQuantity()
+        {
+            int company = NewCompany();
+            int person = NewPerson(company);
+            var service = new ItemCartServices(Db, "Npgsql");
+            var line = service.UpsertItemCart(new ItemCartDetail { item_id = NewCompany(), person_id = person, quantity = 1 }, person, company);
+            line.quantity = 3;
+
+            Assert.Equal(3, service.UpsertItemCart(line, person, company).quantity);
+            Assert.Equal(3, Scalar<int>("select quantity from marketplace_item_cart where id = @p0", line.id));
         }
     }
 }

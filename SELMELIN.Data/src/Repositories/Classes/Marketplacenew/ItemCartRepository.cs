@@ -49,7 +49,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             get
             {
                 return @"UPDATE marketplace_item_cart 
-                            SET code=:code,description=:description,vat=:vat,last_update=:last_update,last_user=:last_user,date_from=:date_from,date_to=:date_to,IsActive=:IsActive
+                            SET item_id=:item_id,person_id=:person_id,quantity=:quantity,rewardtype_id=:rewardtype_id,rewardtype_name=:rewardtype_name,last_update=:last_update,last_user=:last_user,total_quantity=:total_quantity
                          WHERE id=:id
                             RETURNING id,item_id,person_id,quantity,rewardtype_id,rewardtype_name,create_date,create_user,last_update,last_user,company_id,is_deleted,total_quantity;";
             }

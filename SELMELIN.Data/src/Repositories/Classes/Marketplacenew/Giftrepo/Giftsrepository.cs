@@ -161,8 +161,8 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew.Giftrepo
        }
 
         /// <summary>
-        /// The balance is total wallet credit minus the points spent on gift orders created by this
-        /// person. For example, 500 in the wallet and 120 spent on orders gives 380.
+        /// The balance is total wallet credit minus the points spent on this person's gift orders
+        /// that are not deleted. For example, 500 in the wallet and 120 spent on orders gives 380.
         /// </summary>
         public int Getrewardbyuser(int person_id)
         {
@@ -176,7 +176,7 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew.Giftrepo
                     string sqlString = @"Select sum(balance_value)  as id from mywallet_balance where  wallet_id = " + person_id;
 
                     string  currentbalance = QueryContext<string>(sqlString).FirstOrDefault();
-                    string sqlString1 = @"Select sum(points)  as id from market_place_gift_order where create_user = " + person_id;
+                    string sqlString1 = @"Select sum(points)  as id from market_place_gift_order where is_deleted is not true and create_user = " + person_id;
                     string order = QueryContext<string>(sqlString1).FirstOrDefault();
                     // sum() returns NULL when there are no rows. With no orders, the whole wallet
                     // total is the balance; with no wallet rows, Convert.ToInt32(null) gives 0.
