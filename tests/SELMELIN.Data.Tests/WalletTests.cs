@@ -1253,6 +1253,21 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Towel", Assert.Single(service.GetItemCart(person, company)).title);
         }
 
+        // An item put again in one shopper's cart changes that shopper's quantity, not another's.
+        [Fact]
+        public void CartQuantityChangesOnlyInTheShoppersOwnCart()
+        {
+            int company = NewCompany();
+            int ann = NewPerson(company), bob = NewPerson(company), soap = NewCompany();
+            var service = new ItemCartServices(Db, "Npgsql");
+            service.UpsertItemCartbyApi(new itemcartDTO { item_id = soap, quantity = 1 }, ann, company);
+            service.UpsertItemCartbyApi(new itemcartDTO { item_id = soap, quantity = 2 }, bob, company);
+            service.UpsertItemCartbyApi(new itemcartDTO { item_id = soap, quantity = 5 }, bob, company);
+
+            Assert.Equal(1, Scalar<int>("select quantity from marketplace_item_cart where person_id = @p0 and item_id = @p1", ann, soap));
+            Assert.Equal(5, Scalar<int>("select quantity from marketplace_item_cart where person_id = @p0 and item_id = @p1", bob, soap));
+        }
+
         // A cart line saved again under its id takes the new quantity.
         [Fact]
         public void CartLineSavedAgainUnderItsIdTakesTheNewQuantity()

@@ -163,8 +163,8 @@ namespace SELMELIN.Data.Repositories.Classes.Marketplacenew
             string sqlvariable = string.Empty;
             if (item_id != 0)
             {
-                sqlvariable = string.Format(@"UPDATE marketplace_item_cart SET quantity = "+quantity + ",last_user =" + personID + ",company_id =" + companyID + " WHERE item_id = {0};", item_id);
-                this.ExecuteQuery(sqlvariable);
+                sqlvariable = string.Format(@"UPDATE marketplace_item_cart SET quantity = "+quantity + ",last_user =" + personID + ",company_id =" + companyID + " WHERE item_id = {0} and person_id = :person_id;", item_id);
+                Dapper.SqlMapper.Execute(this.context.conn, sqlvariable, new { person_id = personID });
             }
             return item_id;
         }
