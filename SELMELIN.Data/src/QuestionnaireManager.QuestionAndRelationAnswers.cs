@@ -89,7 +89,7 @@ namespace SELMELIN.Data
                 {
                     objList = DataContext.Select<QuestionnaireQuestionAnswer>(extender.GetExtender<QuestionnaireQuestionAnswer>(), false);
 
-                    if (objList != null)
+                    if (objList != null && objList.Count > 0)
                     {
                         // The query returns one row per attachment, so an id can appear more than
                         // once in the result.

@@ -534,5 +534,18 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("Shelf " + companyID, Assert.Single(found).questionnaire_title);
         }
+
+        // An answer sheet that has no question answers yet reads back as an empty list.
+        [Fact]
+        public void GetQuestionnaireQuestionAnswerInfo_SheetWithoutQuestionAnswersGivesEmptyList()
+        {
+            int sheetID = NewCompanyID();
+            InfraTests.Scalar<object>(Db, "insert into questionnaire_answer (questionnaire_answer_id, company_id) values (@p0, @p0)", sheetID);
+
+            var answers = new QuestionnaireManager(new ApplicationDbContext()).GetQuestionnaireQuestionAnswerInfo(sheetID);
+
+            Assert.NotNull(answers);
+            Assert.Empty(answers);
+        }
     }
 }
