@@ -4,6 +4,7 @@ using System.Linq;
 using Binarytree.Data;
 using Binarytree.Data.Extenders;
 using Binarytree.Data.Configuration;
+using Dapper;
 using System.Data;
 using System.Web;
 using System.Web.Script.Serialization;
@@ -539,15 +540,14 @@ namespace SELMELIN.Data
 
             string sql = "";
             
-                // The category id is compared against total_Questions, not against a category
-                // column.
-                sql = string.Format(@"SELECT ma.questionnaire_id, ma.title  FROM questionnaire ma  WHERE ma.company_id = {0} AND ma.total_Questions = {1};",
-                                                                            company_id, category_id);
+                // categories holds the questionnaire's category ids, separated by commas.
+                sql = string.Format(@"SELECT ma.questionnaire_id, ma.title  FROM questionnaire ma  WHERE ma.company_id = {0} AND @category_id::text = any(string_to_array(replace(ma.categories, ' ', ''), ','));",
+                                                                            company_id);
             
 
-            using (SQLExecute execute = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
+            using (var conn = ConnectionHelpers.GetConnectionInfo().Connection)
             {
-                prodQts = execute.Query<AvailableQuestionnaireInfo>(sql).ToList<AvailableQuestionnaireInfo>();
+                prodQts = conn.Query<AvailableQuestionnaireInfo>(sql, new { category_id }).ToList<AvailableQuestionnaireInfo>();
             }
 
 

@@ -547,5 +547,24 @@ namespace SELMELIN.Data.Tests
             Assert.NotNull(answers);
             Assert.Empty(answers);
         }
+
+        // Questionnaires of a category: those whose categories list holds the category.
+        [Fact]
+        public void GetQuestionnaireByCategoryId_ListsTheQuestionnairesOfTheCategory()
+        {
+            int companyID = NewCompanyID();
+            int shelves = InfraTests.Scalar<int>(Db, "insert into questionnaire_category (company_id, description) values (@p0, 'Shelves') returning questionnaire_category_id", companyID);
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            foreach (var categories in new[] { (shelves + 1) + ", " + shelves, (shelves + 1).ToString() })
+            {
+                var info = NewQuestionnaire("Categories " + categories, companyID, companyID);
+                info.Header.categories = categories;
+                Assert.NotNull(manager.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest"));
+            }
+
+            var found = manager.GetQuestionnaireByCategoryId(companyID, shelves, false);
+
+            Assert.Equal("Categories " + (shelves + 1) + ", " + shelves, Assert.Single(found).text);
+        }
     }
 }
