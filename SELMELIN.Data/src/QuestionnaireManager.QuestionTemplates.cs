@@ -58,7 +58,7 @@ namespace SELMELIN.Data
                 int aID = int.Parse(Answer_ID);
                 using (SQLExecute sql = new SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
                 {
-                    sql.NonQuery("DELETE FROM questionnaire_question_answer_attachment WHERE questionnaire_question_answer_attachment_id = " + aID.ToString());
+                    sql.NonQuery("DELETE FROM questionnaire_question_answer_attachment WHERE questionnaire_question_answer_id = " + aID.ToString());
                     return Answer_ID;
                 }
             }

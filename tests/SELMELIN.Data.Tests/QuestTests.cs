@@ -566,5 +566,21 @@ namespace SELMELIN.Data.Tests
 
             Assert.Equal("Categories " + (shelves + 1) + ", " + shelves, Assert.Single(found).text);
         }
+
+        // Deleting the attachments of a question answer removes that answer's attachments and
+        // keeps another answer's.
+        [Fact]
+        public void DeleteQuestionnaireQuestionAnswerAttachmentByAnswerID_RemovesThatAnswersAttachments()
+        {
+            int answerID = NewCompanyID();
+            foreach (int id in new[] { answerID, answerID + 1 })
+                InfraTests.Scalar<object>(Db, "insert into questionnaire_question_answer_attachment (questionnaire_question_answer_id, file_type) values (@p0, 'jpg')", id);
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+
+            manager.DeleteQuestionnaireQuestionAnswerAttachmentByAnswerID(answerID.ToString());
+
+            Assert.Empty(manager.GetQuestionnaireQuestionAnswerAttachmentByAnswerID(answerID.ToString()));
+            Assert.Single(manager.GetQuestionnaireQuestionAnswerAttachmentByAnswerID((answerID + 1).ToString()));
+        }
     }
 }
