@@ -58,6 +58,10 @@ namespace SELMELIN.Data
                                 {
                                     item.questionnaire_section_id = (-1 * item.questionnaire_section_id);
                                 }
+                                if (item.question_group_ids != null)
+                                {
+                                    item.question_group_ids = item.question_group_ids.Select(gid => gid > 0 && questionnaireInfo.QuestionGroups.Any(g => g.question_group_id == gid) ? (-1 * gid) : gid).ToList();
+                                }
                             }
 
                             foreach (var item in questionnaireInfo.Sections)
@@ -66,6 +70,39 @@ namespace SELMELIN.Data
                                 {
                                     item.questionnaire_section_id = (-1 * item.questionnaire_section_id);
                                 }                                 
+                            }
+
+                            foreach (var rule in questionnaireInfo.PointSystemRules)
+                            {
+                                if (rule.rule_id > 0)
+                                {
+                                    rule.rule_id = (-1 * rule.rule_id);
+                                }
+                                foreach (var condition in rule.Conditions)
+                                {
+                                    condition.rule_condition_id = 0;
+                                    if (condition.rule_id > 0)
+                                    {
+                                        condition.rule_id = (-1 * condition.rule_id);
+                                    }
+                                    if (condition.question_group_id > 0 && questionnaireInfo.QuestionGroups.Any(g => g.question_group_id == condition.question_group_id))
+                                    {
+                                        condition.question_group_id = (-1 * condition.question_group_id);
+                                    }
+                                }
+                            }
+
+                            foreach (var item in questionnaireInfo.QuestionGroups)
+                            {
+                                if (item.question_group_id > 0)
+                                {
+                                    item.question_group_id = (-1 * item.question_group_id);
+                                }
+                            }
+
+                            foreach (var item in questionnaireInfo.Relations)
+                            {
+                                item.questionnaire_relationship_id = 0;
                             }
                         }
                         else
@@ -371,7 +408,7 @@ namespace SELMELIN.Data
 					if (questionnaireInfo.Header.target_mailsList != null)
 					{
 						DataContext.NonQuery(string.Format(@"DELETE FROM questionnaire_notifier 
-						WHERE questionnaire_id = {0} AND company_id = {1}", tmpQuestionnaireId, company_id));
+						WHERE questionnaire_id = {0} AND company_id = {1}", dbQuestionnaire.questionnaire_id, company_id));
 						var targetMailId = string.Empty;
 						QuestionnaireNotifyType targetType = 0;
 						foreach (var mail in questionnaireInfo.Header.target_mailsList)

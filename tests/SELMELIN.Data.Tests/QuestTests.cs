@@ -582,5 +582,41 @@ namespace SELMELIN.Data.Tests
             Assert.Empty(manager.GetQuestionnaireQuestionAnswerAttachmentByAnswerID(answerID.ToString()));
             Assert.Single(manager.GetQuestionnaireQuestionAnswerAttachmentByAnswerID((answerID + 1).ToString()));
         }
+
+        // Saving a published questionnaire as a template copies its question group, scoring rule
+        // with its condition, relation and notified user to the template, and the published one
+        // keeps its own.
+        [Fact]
+        public void SaveQuestionnaire_AsTemplateCopiesGroupsRulesRelationsAndKeepsTheOriginals()
+        {
+            int companyID = NewCompanyID();
+            var manager = new QuestionnaireManager(new ApplicationDbContext());
+            LinkStoreUser(companyID, companyID, companyID);
+            var info = NewQuestionnaire("Template " + companyID, companyID, companyID);
+            info.Header.target_mailsList = new List<string> { "u_" + companyID };
+            info.Header.relations_question_title = "Relations";
+            info.QuestionGroups.Add(new QuestionnaireQuestionGroup { question_group_id = -1, title = "Shelves" });
+            info.Details[0].question_group_ids = new List<int> { -1 };
+            info.PointSystemRules.Add(new PointSystemRule { rule_id = -1, type = (int)Enums.PointRuleType.CriticalQuestionPenalty, Conditions = new List<PointSystemRuleCondition> { new PointSystemRuleCondition { rule_id = -1, question_group_id = -1 } }, QuestionsZeroQuestionGroup = new List<int>() });
+            info.Relations.Add(new QuestionnaireRelation { description = "Store manager", question_type = (int)QuestionType.Text, order_no = 1 });
+            int publishedID = manager.SaveQuestionnaire(info, (int)Enums.QuestionnaireStatusDescr.Draft, companyID, companyID, "en", "quest").Header.questionnaire_id;
+            Assert.NotNull(manager.PublishQuestionnaire(publishedID, "en", "quest"));
+            var published = manager.GetQuestionnaireInfo(publishedID, "en");
+            published.Header.target_mailsList = new List<string> { "u_" + companyID };
+
+            int templateID = manager.SaveQuestionnaire(published, (int)Enums.QuestionnaireStatusDescr.Template, companyID, companyID, "en", "quest").Header.questionnaire_id;
+
+            Assert.NotEqual(publishedID, templateID);
+            foreach (int id in new[] { publishedID, templateID })
+            {
+                var read = manager.GetQuestionnaireInfo(id, "en");
+                int groupID = Assert.Single(read.QuestionGroups).question_group_id;
+                Assert.Equal(new[] { groupID }, Assert.Single(read.Details).question_group_ids);
+                var rule = Assert.Single(read.PointSystemRules);
+                Assert.Equal(rule.rule_id + "/" + groupID, Assert.Single(rule.Conditions).rule_id + "/" + rule.Conditions[0].question_group_id);
+                Assert.Equal("Store manager", Assert.Single(read.Relations).description);
+                Assert.Equal(1L, InfraTests.Scalar<long>(Db, "select count(*) from questionnaire_notifier where questionnaire_id = @p0", id));
+            }
+        }
     }
 }
