@@ -42,14 +42,13 @@ namespace SELMELIN.Data
 
                 using (SQLExecute sqlEx = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    // The lookup uses the company id passed in, but a missing row is created for
-                    // the logged-in user's company. Those match only when the caller passes the
-                    // current company.
+                    // The lookup uses the company id passed in, and a missing row is created for
+                    // that same company.
                     RalreTroSettings settings = sqlEx.Select<RalreTroSettings>(pagingExtender.GetExtender<RalreTroSettings>(Binarytree.Data.Enums.dbType.PostgreSQL), true);
                     if (settings == null)
                     {
                         RalreTroSettings newSettings = new RalreTroSettings();
-                        newSettings.company_id = CurrentProfile.LoginUser.company;
+                        newSettings.company_id = id;
                         // settings_id -1 marks a new row for the insert.
                         newSettings.settings_id = -1;
                         // Defaults for a company with no saved settings.

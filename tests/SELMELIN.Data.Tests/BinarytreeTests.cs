@@ -72,6 +72,12 @@ namespace SELMELIN.Data.Tests
             Assert.True(a.settings_id > 0 && b.settings_id > 0 && a.settings_id != b.settings_id);
             Assert.Equal(second, manager.GetRalreTroSettingsByCompanyID(second).company_id);
             Assert.Equal(b.settings_id, manager.GetRalreTroSettingsByCompanyID(second).settings_id);
+
+            // A company other than the signed-in user's gets its own default row, once.
+            int third = NewId();
+            RalreTroSettings c = manager.GetRalreTroSettingsByCompanyID(third);
+            Assert.Equal(third, c.company_id);
+            Assert.Equal(c.settings_id, manager.GetRalreTroSettingsByCompanyID(third).settings_id);
         }
 
         // The rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
