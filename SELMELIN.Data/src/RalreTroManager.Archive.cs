@@ -247,10 +247,8 @@ namespace SELMELIN.Data
                     }
                     else
                     {
-                        // When no period covers dateFrom, the lower bound becomes the highest id.
-                        // So only the last period can survive, and only if dateTo also falls in
-                        // it; otherwise the result is empty.
-                        relativePeriods.Add(allPeriods[allPeriods.Count - 1]);
+                        // When no period covers dateFrom, the lower bound becomes the lowest id.
+                        relativePeriods.Add(allPeriods[0]);
                     }
 
                     selectedRalreTroRulePeriod = allPeriods.FirstOrDefault(x => x.valid_from <= exportTo && x.valid_until >= exportTo);
@@ -261,10 +259,8 @@ namespace SELMELIN.Data
                     }
                     else
                     {
-                        // When no period covers dateTo, the upper bound becomes the lowest id. So
-                        // the result is empty unless dateFrom also fell back to, or lies in, that
-                        // same first period.
-                        relativePeriods.Add(allPeriods[0]);
+                        // When no period covers dateTo, the upper bound becomes the highest id.
+                        relativePeriods.Add(allPeriods[allPeriods.Count - 1]);
                     }
 
                     // Keeps periods whose id lies between the two picked periods. Example: ids 1

@@ -1045,6 +1045,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Now", Assert.Single(manager.GetPeriodsByCompanyId(companyID)).code);
         }
 
+        // The periods from a date before every period to a date in a middle period run from the
+        // first period to that middle one.
+        [Fact]
+        public void RelativePeriodsFromBeforeEveryPeriodRunToThePeriodOfTheEndDate()
+        {
+            int companyID = NewId();
+            DateTime from = new DateTime(9000, 1, 1).AddDays(NewId() % 300000);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            WebRequest.SignIn(NewId(), companyID);
+            var periods = Enumerable.Range(0, 3).Select(i => manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "P" + i, description = "", valid_from = from.AddDays(10 * i), valid_until = from.AddDays(10 * i + 9), company_id = companyID }).period_id).ToList();
+
+            var found = manager.GetRelativePeriods("0001-01-01", from.AddDays(15).ToString("yyyy-MM-dd")).Select(p => p.period_id).ToList();
+
+            Assert.Contains(periods[0], found);
+            Assert.Contains(periods[1], found);
+            Assert.DoesNotContain(periods[2], found);
+        }
+
         // The fuel price report lists the company's own rule prices per day, in dollars and
         // euros under its fuel and oiler, whatever another company archived for the same day.
         [Fact]
