@@ -136,7 +136,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // A question's choices are saved new (no choice id yet), edited and added, and the
-        // question lists them as saved.
+        // question lists them as saved; a deleted choice is no longer listed.
         [Fact]
         public void QuestionChoicesAreSavedEditedAndAdded()
         {
@@ -145,7 +145,7 @@ namespace SELMELIN.Data.Tests
             var service = new QuestionChoiceService(Db, "Npgsql");
 
             var yes = service.Upsertquestion(new CATQuestionChoiceDetail { description = "Yes", default_point = 3, correct_flag = true, question_id = question }, 5, company);
-            service.Upsertquestion(new CATQuestionChoiceDetail { description = "No", default_point = 0, question_id = question }, 5, company);
+            var no = service.Upsertquestion(new CATQuestionChoiceDetail { description = "No", default_point = 0, question_id = question }, 5, company);
             yes.description = "Yes, always";
             var edited = service.Upsertquestion(yes, 5, company);
             bool added = service.AddQuestionChoice(new CATQuestionChoice { description = "Sometimes", default_point = 1, question_id = question, company_id = company });
@@ -153,6 +153,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(yes.choice_id, edited.choice_id);
             Assert.True(added);
             Assert.Equal(new[] { "Yes, always", "No", "Sometimes" }, service.Get_CAT_QuestionChoice(question).OrderBy(c => c.choice_id).Select(c => c.description).ToArray());
+            service.Deletequestion(no.choice_id.Value);
+            Assert.Equal(new[] { "Yes, always", "Sometimes" }, service.Get_CAT_QuestionChoice(question).OrderBy(c => c.choice_id).Select(c => c.description).ToArray());
         }
 
         // The choice search lists the company's choices, marked as used once a level asks their question.

@@ -105,7 +105,7 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             string query = string.Empty;
             if (question_group_id != 0)
             {
-                query = string.Format("UPDATE cat_question SET is_deleted = true WHERE choice_id = {0} and is_deleted = false;", question_group_id);
+                query = string.Format("UPDATE cat_question_choice SET is_deleted = true WHERE choice_id = {0} and is_deleted = false;", question_group_id);
                 this.ExecuteQuery(query);
             }
 
