@@ -22,10 +22,11 @@ namespace SELMELIN.Data
                 RalreTroRulePeriod activePeriod;
                 using (SQLExecute helper = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    // When periods overlap, the first one returned by Select wins.
+                    // The platt's company's period covering its date. When periods overlap, the
+                    // first one returned by Select wins.
                     activePeriod =
                         (helper.Select<RalreTroRulePeriod>() as List<RalreTroRulePeriod>)
-                        .FirstOrDefault(f => f.valid_from <= currentPlatt.platt_date && f.valid_until >= currentPlatt.platt_date);
+                        .FirstOrDefault(f => f.company_id == currentPlatt.company_id && f.valid_from <= currentPlatt.platt_date && f.valid_until >= currentPlatt.platt_date);
                     if (activePeriod != null)
                     {
                         PagingExtender ruleExporter = new PagingExtender
@@ -73,8 +74,8 @@ namespace SELMELIN.Data
             {
                 using (SQLExecute helper = new SQLExecute(ConnectionHelpers.GetConnectionInfo()))
                 {
-                    // The period is looked up by id, not by date, so every price inside its
-                    // validity window is recalculated with this rule.
+                    // The period is looked up by id, not by date, so every price of the rule's
+                    // company inside its validity window is recalculated with this rule.
                     RalreTroRulePeriod activePeriod = 
                         (helper.Select<RalreTroRulePeriod>() as List<RalreTroRulePeriod>)
                         .FirstOrDefault(p => p.period_id == currentRule.rule_period_id);
@@ -87,7 +88,8 @@ namespace SELMELIN.Data
                             pageIndex = 0,
                             pageSize = 10,
                             filter = new List<FilterNode> { new FilterNode { key = "platt_date", mark = "GreaterOrEqual", value = activePeriod.valid_from.ToString("dd/MM/yyyy") },
-                                                            new FilterNode { key = "platt_date", mark = "SmallerOrEqual", value = activePeriod.valid_until.ToString("dd/MM/yyyy") }},
+                                                            new FilterNode { key = "platt_date", mark = "SmallerOrEqual", value = activePeriod.valid_until.ToString("dd/MM/yyyy") },
+                                                            new FilterNode { key = "company_id", mark = "equals", value = currentRule.company_id.ToString() }},
                             sort = new List<SortNode>(),
                             quickFilter = new List<FilterNode>()
                         };

@@ -81,7 +81,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // The rules write filter dates day first (dd/MM/yyyy), and they are read so whatever the culture:
-        // a changed rule prices the platts of its period, and not one after it.
+        // a changed rule prices the platts of its company in its period, and not one after it nor another company's.
         [Fact]
         public void RuleChangedReadsDayFirstFilterDatesInAnyCulture()
         {
@@ -94,9 +94,10 @@ namespace SELMELIN.Data.Tests
             using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
             {
                 cnn.Open();
-                var cmd = new Npgsql.NpgsqlCommand("insert into company_daily_platts(platt_date, gas_oil, fixing_price, company_id) values (@d, 648, 1.085, @c), (@d + 6, 700, 1.1, @c), (@d + 11, 800, 1, @c)", cnn);
+                var cmd = new Npgsql.NpgsqlCommand("insert into company_daily_platts(platt_date, gas_oil, fixing_price, company_id) values (@d, 648, 1.085, @c), (@d + 6, 700, 1.1, @c), (@d + 11, 800, 1, @c), (@d + 3, 900, 1, @o)", cnn);
                 cmd.Parameters.AddWithValue("d", NpgsqlTypes.NpgsqlDbType.Date, from);
                 cmd.Parameters.AddWithValue("c", companyID);
+                cmd.Parameters.AddWithValue("o", NewId());
                 cmd.ExecuteNonQuery();
             }
             var rule = new RalreTroParam { param_id = ruleID, param_code = "R" + ruleID, param_value = 12.5m, fuel_id = 5, port_id = 1, oiler_id = 2, rule_period_id = period.period_id, company_id = companyID };
@@ -123,6 +124,33 @@ namespace SELMELIN.Data.Tests
                         prices.Add(reader.GetDateTime(0).ToString("yyyy-MM-dd") + " " + reader.GetDecimal(1) + " " + reader.GetDecimal(2));
             }
             Assert.Equal(new[] { from.ToString("yyyy-MM-dd") + " 0.6605 0.60876", from.AddDays(6).ToString("yyyy-MM-dd") + " 0.7125 0.64773" }, prices);
+        }
+
+        // A changed platt is priced with the rules of its company's period, though another company's period
+        // covers the same day.
+        [Fact]
+        public void ChangedPlattIsPricedWithTheRulesOfItsCompanysPeriod()
+        {
+            int companyID = NewId(), otherID = NewId();
+            DateTime day = new DateTime(5000, 1, 1).AddDays(NewId() % 300000);
+            var manager = new RalreTroManager(new ApplicationDbContext());
+            WebRequest.SignIn(NewId(), otherID);
+            manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "O", description = "", valid_from = day, valid_until = day.AddDays(10), company_id = otherID });
+            WebRequest.SignIn(NewId(), companyID);
+            manager.AddUpdateRalreTroManagementSettings(new RalreTroSettings { company_id = companyID, results_decimal_precision = 5, bypass_restrictions = true });
+            var period = manager.AddUpdateRalreTroRulePeriod(new RalreTroRulePeriod { code = "P", description = "", valid_from = day, valid_until = day.AddDays(10), company_id = companyID });
+            var rule = manager.AddUpdateRalreTroParam(new RalreTroParam { param_code = "R" + NewId(), param_value = 12.5m, fuel_id = 5, port_id = 1, oiler_id = 2, rule_period_id = period.period_id, company_id = companyID, enabled = true });
+
+            Assert.True(manager.plattsChanged(new RalreTroDailyPlatts { platt_date = day, gas_oil = 648m, fixing_price = 1m, company_id = companyID },
+                new List<FuelType> { new FuelType { fuel_id = 5, fuel_code = "GO" } }, new List<Port> { new Port { port_id = 1, port_code = "PIR" } }, new List<Oiler> { new Oiler { oiler_id = 2, oiler_code = "OIL" } }));
+
+            using (var cnn = new Npgsql.NpgsqlConnection(ConfigurationManager.ConnectionStrings["PgSqlServices"].ConnectionString))
+            {
+                cnn.Open();
+                var cmd = new Npgsql.NpgsqlCommand("select rule_result_dollar from company_ralretro_archive where rule_id = @r", cnn);
+                cmd.Parameters.AddWithValue("r", rule.param_id);
+                Assert.Equal(0.6605m, cmd.ExecuteScalar());
+            }
         }
 
         // The SPIF grid of a folder lists the company's SPIF headers (saved by SaveSPIFHeader) of that folder's
