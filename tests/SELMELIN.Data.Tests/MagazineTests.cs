@@ -110,6 +110,22 @@ namespace SELMELIN.Data.Tests
             ArticleDetail read = articles.GetArticle(saved.id, company, Login(person, company));
             Assert.Equal("Skin care " + company, read.category_description);
         }
+        // A category repository built on a shared context loads the top-level categories with
+        // their articles and widget settings.
+        [Fact]
+        public void CategoryRepositoryOnASharedContextLoadsArticlesAndWidgets()
+        {
+            int company = NewId(), person = NewId();
+            int widget = Row("insert into sys_mag_widget_setting(title, company_id, is_deleted) values ('Banner', @p0, false) returning id", company);
+            ArticleCategoryDetail category = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql").UpsertCategory(new ArticleCategoryDetail { description = "Hair", status = (int)Enums.ArticleCategoryStatus.Published, active = true, widget_id = widget }, person, company, Login(person, company));
+            new ArticleService(Db, "Npgsql", FilesDb, "Npgsql").UpsertArticle(new ArticleDetail { title = "Curls", category_id = category.id, status = (int)Enums.ArticleStatus.Published, active = true }, person, company, Login(person, company));
+            var repo = new SELMELIN.Data.Repositories.Classes.Magazine.ArticleCategoryRepository(new SynoTo.Data.Dapper.DapperContext(Db, "Npgsql"), "id");
+
+            ArticleCategoryNodeDTO node = Assert.Single(repo.getTopLevelCategories(company, (int)Enums.ArticleCategoryStatus.Published, false, false).categories);
+
+            Assert.Equal("Curls", Assert.Single(node.articles).title);
+            Assert.Equal("Banner", node.widgetSetting.title);
+        }
         // An article's list image comes back as a data URI in its category's list and among the
         // member's favourite articles.
         [Fact]
@@ -302,6 +318,38 @@ namespace SELMELIN.Data.Tests
             MagEventDetail read = events.GetEventForChart(saved.id, company, athens);
 
             Assert.Equal(events.getFullDateFormat(new DateTime(2030, 5, 14, 18, 30, 0)), read.event_date);
+        }
+        // The top-level event categories loaded for a member in Athens show the events of a
+        // subcategory in Athens time, as those of the top level.
+        [Fact]
+        public void SubcategoryEventsShowTheirTimesInTheMembersTimeZone()
+        {
+            int company = NewId(), person = NewId();
+            var athens = new LoginInfo { person_id = person, company = company, timezonecode = "Europe/Athens" };
+            var categories = new EventCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            Func<int, int> category = parent => categories.UpsertEventCategory(new EventCategoryDetail { description = "Workshops", parent_id = parent, status = (int)Enums.EventCategoryStatus.Published, active = true }, person, company, athens).id;
+            int top = category(0), sub = category(top);
+            foreach (int c in new[] { top, sub })
+                new MagEventService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMagEvent(new MagEventDetail { title = "Make-up class", event_category_id = c, date_time = new DateTime(2030, 5, 14, 18, 30, 0), max_registrations = 20, status = (int)Enums.EventStatus.Published, active = true }, person, company, athens);
+
+            EventCategoryNodeDTO node = Assert.Single(categories.GetTopLevelCategories(company, (int)Enums.EventCategoryStatus.Published, person, "Europe/Athens").categories);
+
+            Assert.Equal(Assert.Single(node.events).event_date, Assert.Single(Assert.Single(node.subcategories).events).event_date);
+        }
+        // A suggestion removed from an event no longer gives its title among the event's suggestion titles.
+        [Fact]
+        public void RemovedEventSuggestionsTitleIsNotListed()
+        {
+            int company = NewId(), person = NewId();
+            Func<string, int> evt = title => Row("insert into mag_event(title, company_id) values (@p0, @p1) returning id", title, company);
+            int source = evt("Make-up class"), kept = evt("Nail art"), removed = evt("Perfume evening");
+            var suggestions = new SELMELIN.Data.Repositories.Classes.Magazine.Event.MagEventSuggestedRepository(Db, "Npgsql", "id");
+            suggestions.UpsertMagEventSuggested(new MagEventSuggested { mag_event_id = source, suggested_mag_event_id = kept }, person, company);
+            MagEventSuggested gone = suggestions.UpsertMagEventSuggested(new MagEventSuggested { mag_event_id = source, suggested_mag_event_id = removed }, person, company);
+            gone.is_deleted = true;
+            suggestions.UpsertMagEventSuggested(gone, person, company);
+
+            Assert.Equal(new[] { "Nail art" }, suggestions.GetExistingMagEventSuggestedTitle(company, source));
         }
 
         // A product saved with its custom field values reads back with the labels and values

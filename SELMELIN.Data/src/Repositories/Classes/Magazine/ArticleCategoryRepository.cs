@@ -29,7 +29,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
 		public ArticleCategoryRepository(DapperContext ctx, string keyColumn) : base(ctx, keyColumn)
 		{
-
+			articleRepo = new ArticleRepository(ctx, "id");
+			widgetSettingRepo = new WidgetSettingRepository(ctx, "id");
 		}
 
 		public override string selectSql => @"SELECT	id,parent_id,code,description,comment,""order"",active,create_date,create_user,last_update,last_user,company_id,is_deleted,category_color,title_alignment,no_columns,no_rows,image_height,image_width,render_inline,show_article_title_mobile,show_article_statistic,category_description,widget_id

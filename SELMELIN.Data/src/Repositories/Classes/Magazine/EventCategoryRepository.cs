@@ -511,7 +511,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                             event_date = a.event_date,
                             participation_status = a.participation_status
                         }).ToList(),
-                        subcategories = getSubCategory(data, cat.id, companyID, person_id),
+                        subcategories = getSubCategory(data, cat.id, companyID, person_id, timezone_code),
                         widgetSetting = getWidgetDetail(cat.widget_id, companyID)
                     });
                 }
@@ -520,7 +520,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             return result;
         }
 
-        private List<EventCategoryNodeDTO> getSubCategory(List<EventCategoryTreeView> allCategories, int parentId, int companyId, int person_id)
+        private List<EventCategoryNodeDTO> getSubCategory(List<EventCategoryTreeView> allCategories, int parentId, int companyId, int person_id, string timezone_code)
         {
             List<EventCategoryNodeDTO> subCategories = new List<EventCategoryNodeDTO>();
             List<EventCategoryTreeView> childrenEventCategories = allCategories.Where(x => x.parent_id == parentId).OrderBy(x => x.order).ToList();
@@ -537,7 +537,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                         parent_id = cat.parent_id,
                         rendering_layout_template_id = cat.rendering_layout_template_id,
                         rendering_layout_template_code = GetRenderingLayoutCode(cat.rendering_layout_template_id),
-                        events = magEventRepo.GetEventsByCategory(companyId, cat.id, person_id).Select(a => new MagEventDTO()
+                        events = magEventRepo.GetEventsByCategoryinConvertedTimeZone(companyId, cat.id, person_id, timezone_code).Select(a => new MagEventDTO()
                         {
                             id = a.id,
                             title = a.title,

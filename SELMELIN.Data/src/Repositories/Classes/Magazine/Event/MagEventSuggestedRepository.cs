@@ -96,8 +96,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             return returnResult;
         }
         /// <summary>
-        /// This query has no is_deleted filter, so titles of soft-deleted suggestions are included,
-        /// unlike GetExistingMagEventSuggested.
+        /// As in GetExistingMagEventSuggested, titles of soft-deleted suggestions are left out.
         /// </summary>
         public List<string> GetExistingMagEventSuggestedTitle(int company_id, int mag_event_id)
         {
@@ -106,7 +105,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
             if (company_id != 0 && mag_event_id != 0)
             {
 
-                sql = string.Format("SELECT title FROM mag_event WHERE id in (SELECT suggested_mag_event_id FROM mag_event_suggested WHERE company_id = {0} AND mag_event_id = {1})",
+                sql = string.Format("SELECT title FROM mag_event WHERE id in (SELECT suggested_mag_event_id FROM mag_event_suggested WHERE company_id = {0} AND mag_event_id = {1} AND is_deleted = false)",
                     company_id, mag_event_id);
                 returnResult = QueryContext<string>(sql).ToList();
             }
