@@ -638,6 +638,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(segmentIds[1], Assert.Single(segments.GenerateMemberSegmentListByMemberId(dark, admin, company)).member_segment_id);
             Assert.Equal(new[] { blonde, dark }.OrderBy(p => p), groups.GetMemberGroupListByGroupId(company, group).Select(m => m.person_id).OrderBy(p => p));
         }
+        // A member is not put in a segment whose attribute that the member's field holds was unselected.
+        [Fact]
+        public void MemberDoesNotJoinASegmentByAnUnselectedAttribute()
+        {
+            int company = NewId(), admin = NewId(), hairColour = NewId();
+            int blonde = RegisteredMember(company, DateTime.UtcNow);
+            var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
+            var attributes = new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql");
+            new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = blonde, custom_field_setting_id = hairColour, value = 1 }, admin, company);
+            MyProductMemberSegmentDetail segment = segments.UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Blondes", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
+            var selection = new List<MyProductMemberSegmentCustomAttributeVM> { new MyProductMemberSegmentCustomAttributeVM { param_id = hairColour, items = new List<MyProductMemberSegmentCustomAttributeListValue> { new MyProductMemberSegmentCustomAttributeListValue { attribute_id = 1 } } } };
+            attributes.UpsertMyProductMemberSegmentCustomAttribute(selection, segment.id, admin, company);
+            Assert.Single(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company));
+
+            selection[0].items[0].is_deleted = true;
+            attributes.UpsertMyProductMemberSegmentCustomAttribute(selection, segment.id, admin, company);
+
+            Assert.Empty(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company));
+        }
         // The members grid lists the company's members whose username matches, with their
         // registration date and comment count, and leaves out a member of another company.
         [Fact]

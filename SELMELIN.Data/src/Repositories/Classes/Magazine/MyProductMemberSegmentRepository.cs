@@ -366,11 +366,12 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
 
 
-                // The inner joins keep only segments with at least one custom attribute matching one of
-                // the member's own field values. A segment with no attribute rows never matches. DISTINCT
+                // The inner joins keep only segments with at least one selected (not deleted) custom
+                // attribute matching one of the member's own field values. A segment with no selected
+                // attribute never matches. DISTINCT
                 // removes duplicates when several attributes match.
                 string query = "SELECT DISTINCT pms.id FROM mag_my_product_member_segment pms " +
-                    "INNER JOIN mag_my_product_member_segment_custom_attribute msca ON msca.member_segment_id = pms.id " +
+                    "INNER JOIN mag_my_product_member_segment_custom_attribute msca ON msca.member_segment_id = pms.id AND msca.is_deleted = false " +
                     "INNER JOIN mag_member_custom_field mcf ON(msca.custom_field_setting_id = mcf.custom_field_setting_id AND mcf.value = msca.attribute_id AND mcf.person_id = @memberId) " +
                     "WHERE " + sql + " ORDER BY pms.id";
 
