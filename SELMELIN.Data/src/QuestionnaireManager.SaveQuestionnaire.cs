@@ -51,6 +51,8 @@ namespace SELMELIN.Data
                         {
                             questionnaireInfo.Header.status = target_status;
                             questionnaireInfo.Header.questionnaire_id = 0;
+                            // Links to a group still in the list follow its new id; a soft-deleted group gets none.
+                            List<int> groupIds = questionnaireInfo.QuestionGroups.Select(g => g.question_group_id).ToList();
                             foreach (var item in questionnaireInfo.Details)
                             {
                                 item.questionnaire_question_id = 0;
@@ -60,7 +62,7 @@ namespace SELMELIN.Data
                                 }
                                 if (item.question_group_ids != null)
                                 {
-                                    item.question_group_ids = item.question_group_ids.Select(gid => gid > 0 && questionnaireInfo.QuestionGroups.Any(g => g.question_group_id == gid) ? (-1 * gid) : gid).ToList();
+                                    item.question_group_ids = item.question_group_ids.Select(gid => gid > 0 && groupIds.Contains(gid) ? (-1 * gid) : gid).ToList();
                                 }
                             }
 
@@ -85,7 +87,7 @@ namespace SELMELIN.Data
                                     {
                                         condition.rule_id = (-1 * condition.rule_id);
                                     }
-                                    if (condition.question_group_id > 0 && questionnaireInfo.QuestionGroups.Any(g => g.question_group_id == condition.question_group_id))
+                                    if (condition.question_group_id > 0 && groupIds.Contains(condition.question_group_id))
                                     {
                                         condition.question_group_id = (-1 * condition.question_group_id);
                                     }
