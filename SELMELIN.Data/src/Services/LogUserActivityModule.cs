@@ -6,8 +6,8 @@ namespace Selmelin.Data.Services
     public class LogUserActivityModule
     {
         public int module_id { get; set; }
-        public int code { get; set; }
-        public int description { get; set; }
+        public string code { get; set; }
+        public string description { get; set; }
         public string comments { get; set; }
         public DateTime create_date { get; set; }
         public int create_user { get; set; }
