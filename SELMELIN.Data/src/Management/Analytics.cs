@@ -347,10 +347,12 @@ namespace SELMELIN.Data.Management
             }
             catch (Exception ex)
             {
+                ErrorHandler.ErrorLog(ex.Message, "Data:AnalyticsManager:CalculateChart", "");
+                return null;
             }
 
-            // Any failure is swallowed, and the model is returned with whatever buckets were
-            // filled before the error.
+            // A failure is logged and returns null above, so the model is returned only with
+            // every bucket filled.
             return model;
         }
 
