@@ -947,6 +947,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "10 Mar", "11 Mar" }, chart.labels);
             Assert.Equal(new[] { 2, 1 }, chart.event_counter);
             Assert.Equal("Logins", Assert.Single(saved).type_descr);
+            using (new SignedIn(user))
+                Assert.Null(manager.CalculateChart(new Analytics { type_id = type, aggreLevel = 2 }, "10/03/2026", "11/03/2026"));
         }
 
         // A person edits their own saved view, with or without dates; another person's edit with the same view's id leaves it as it was.
@@ -998,6 +1000,17 @@ namespace SELMELIN.Data.Tests
             var events = Selmelin.Data.Services.ActivityService.GetEventsActivity(new List<int> { type, type + 100000 }, day.Date, day.Date.AddDays(2), 2);
 
             Assert.Equal(day, Assert.Single(events).event_time);
+        }
+
+        // An application module is listed by its description and read with its text code.
+        [Fact]
+        public void ApplicationModuleIsReadWithItsTextCodeAndDescription()
+        {
+            int module = Scalar<int>(Db, "insert into analytics_activity_module(code, description, active) values ('wallet', 'Wallet', true) returning module_id");
+
+            Assert.Contains(new listManager(new ApplicationDbContext()).GetApplicationModules(), m => m.value == module && m.text == "Wallet");
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                Assert.Equal("wallet", exe.Select<Selmelin.Data.Services.LogUserActivityModule>(new Binarytree.Data.Extenders.QueryExtender { Where = "module_id = " + module }, true).code);
         }
         internal static byte[] Sheet(params string[][] rows)
         {
