@@ -31,10 +31,11 @@ namespace SELMELIN.Data
 
             //These solve The projects nad the mine in progress for the status 40
             #region Custom Code that handles the request for the in progress status
-            Paging.filter.Find(f => f.key == "folder").key = "status";
+            var folder = Paging.filter.Find(f => f.key == "folder");
+            if (folder != null) folder.key = "status";
 
             POCOs.Enums.TaskStatus status = POCOs.Enums.TaskStatus.InProgress;
-            Enum.TryParse<POCOs.Enums.TaskStatus>(Paging.filter.Find(f => f.key == "status").value, out status);
+            Enum.TryParse<POCOs.Enums.TaskStatus>(Paging.filter.Find(f => f.key == "status")?.value, out status);
 
             switch (status)
             {

@@ -165,7 +165,7 @@ namespace SELMELIN.Data
 
                     if (Paging.filter.Any(x => x.key == "IsNotHere" && x.value == "0"))
                     {
-                        filters = filters + " OR (" + filters + " AND IsNotHere IS NULL )";
+                        filters = System.Text.RegularExpressions.Regex.Replace(filters, @"""IsNotHere""\s*=\s*@IsNotHere0\b", "($0 OR IsNotHere IS NULL )");
                     }
 
                     results = repo.GetData(filterParams, filters, pagingParams: pagingparams);
@@ -193,7 +193,8 @@ namespace SELMELIN.Data
         {
             try
             {
-                Paging.filter.FirstOrDefault(f => f.key == "folder").key = "status";
+                var folder = Paging.filter.FirstOrDefault(f => f.key == "folder");
+                if (folder != null) folder.key = "status";
                 Paging.filter.Add(new FilterNode() { key = "company_id", mark = "equals", value = CurrentProfile.LoginUser.company.ToString() });
                 List<SortNode> oSorting = new List<SortNode>
                 {
@@ -236,7 +237,8 @@ namespace SELMELIN.Data
         {
             try
             {
-                Paging.filter.FirstOrDefault(f => f.key == "folder").key = "status";
+                var folder = Paging.filter.FirstOrDefault(f => f.key == "folder");
+                if (folder != null) folder.key = "status";
                 Paging.filter.Add(new FilterNode() { key = "company_id", mark = "equals", value = CurrentProfile.LoginUser.company.ToString() });
                 List<SortNode> oSorting = new List<SortNode>
                 {

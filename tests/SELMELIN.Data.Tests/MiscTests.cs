@@ -305,6 +305,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(3, (int)found.GetType().GetProperty("totalRows").GetValue(found));
             var tasks = (IEnumerable<SELMELIN.POCOs.Tasks.SearchCompanyTask>)found.GetType().GetProperty("taskList").GetValue(found);
             Assert.Equal(new[] { "InProgress", "MYINPROGRESS", "PROJECT" }, tasks.Select(t => t.title).OrderBy(t => t, StringComparer.Ordinal));
+            paging.filter.RemoveAt(0);
+            object all = new SearchEngine(new ApplicationDbContext()).SearchCompanyTasks(paging, companyID);
+            Assert.Equal(5, (int)all.GetType().GetProperty("totalRows").GetValue(all));
         }
 
         // The scheduler's report of a questionnaire recurrence job is booked once for recovery and attaches the

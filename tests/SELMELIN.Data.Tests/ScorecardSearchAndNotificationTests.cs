@@ -237,6 +237,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(read.Scales.OrderBy(x => x.scale_id).Select(x => x.scale_id + " " + x.description + " " + x.achievement_pct), lines.Select(l => l.line_id + " " + l.line_description + " " + l.achievement_pct));
         }
 
+        // The KPI scales grid, asked with no folder, lists the signed-in company's scale bands, the last in order first.
+        [Fact]
+        public void SearchEngine_ListsKpiScalesWithoutAFolder()
+        {
+            int companyID = NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into score_scorecard_kpi_scales (company_id, order_number, description, create_date, last_update) values (@c, 1, 'low', now(), now()), (@c, 2, 'high', now(), now())", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            WebRequest.SignIn(NewId(), companyID);
+
+            var scales = (List<ScorecardKPIScale>)new SearchEngine(new ApplicationDbContext()).SearchScorecardKPIScales(null, new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" });
+
+            Assert.Equal(new[] { "high", "low" }, scales.Select(s => s.description));
+        }
+
         // A scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
         [Fact]
         public void ScorecardWithTwoKpisOfOneCodeNotSaved()
