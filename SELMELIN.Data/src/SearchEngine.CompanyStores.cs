@@ -22,7 +22,7 @@ namespace SELMELIN.Data
                 List<SortNode> sort = new List<SortNode>() { new SortNode() { key = "start_date", order = dbSortDirection.DESCENDING } };
                 if (Paging.sortField.ToString().Trim().Length > 0)
                 {
-                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.DESCENDING : dbSortDirection.ASCENDING) } };
+                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.ASCENDING : dbSortDirection.DESCENDING) } };
                 }
 
                 PagingExtender Paging_extender = new PagingExtender()
@@ -59,7 +59,7 @@ namespace SELMELIN.Data
                 List<SortNode> sort = new List<SortNode>() { new SortNode() { key = "title", order = dbSortDirection.DESCENDING } };
                 if (Paging.sortField.ToString().Trim().Length > 0)
                 {
-                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.DESCENDING : dbSortDirection.ASCENDING) } };
+                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.ASCENDING : dbSortDirection.DESCENDING) } };
                 }
 
                 PagingExtender Paging_extender = new PagingExtender()
@@ -96,7 +96,7 @@ namespace SELMELIN.Data
                 List<SortNode> sort = new List<SortNode> { new SortNode() { key = "store_code", order = dbSortDirection.DESCENDING } };
                 if (Paging.sortField.ToString().Trim().Length > 0)
                 {
-                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.DESCENDING : dbSortDirection.ASCENDING) } };
+                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.ASCENDING : dbSortDirection.DESCENDING) } };
                 }
 
                 PagingExtender Paging_extender = new PagingExtender()
@@ -134,7 +134,7 @@ namespace SELMELIN.Data
                 List<SortNode> sort = new List<SortNode>();
                 if (Paging.sortField.ToString().Trim().Length > 0)
                 {
-                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.DESCENDING : dbSortDirection.ASCENDING) } };
+                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.ASCENDING : dbSortDirection.DESCENDING) } };
                 }
 
                 PagingExtender Paging_extender = new PagingExtender()
@@ -273,7 +273,7 @@ namespace SELMELIN.Data
                 List<SortNode> sort = new List<SortNode>();
                 if (Paging.sortField.ToString().Trim().Length > 0)
                 {
-                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.DESCENDING : dbSortDirection.ASCENDING) } };
+                    sort = new List<SortNode>() { new SortNode() { key = Paging.sortField, order = (Paging.sortOrder.ToUpper() == "ASC" ? dbSortDirection.ASCENDING : dbSortDirection.DESCENDING) } };
                 }
 
                 PagingExtender Paging_extender = new PagingExtender()

@@ -80,6 +80,21 @@ namespace SELMELIN.Data.Tests
             Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
         }
 
+        // The periods grid of a period template, sorted by code ascending, lists the periods in that order.
+        [Fact]
+        public void SearchEngine_SortsTemplatePeriodsAscending()
+        {
+            int templateID = NewId();
+            var user = new LoginInfo { person_id = NewId(), company = NewId(), username = "tests2" };
+            Func<string, SELMELIN.POCOs.Company.PeriodTemplatePeriods> period = code => new SELMELIN.POCOs.Company.PeriodTemplatePeriods { code = code, description = code, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(90) };
+            new CompanyManager(new ApplicationDbContext()).AddUpdatePeriodTemplatePeriods(new List<SELMELIN.POCOs.Company.PeriodTemplatePeriods> { period("Q1"), period("Q2") }, user, templateID);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "code", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            var periods = (List<SELMELIN.POCOs.Company.PeriodTemplatePeriods>)new SearchEngine(new ApplicationDbContext()).PeriodTemplatePeriods(user, paging, "", templateID);
+
+            Assert.Equal(new[] { "Q1", "Q2" }, periods.Select(p => p.code));
+        }
+
         // The site search finds public companies, their products and open requests by the term, of the categories
         // asked, a page at a time; the tasks grid, like the search, counts a part-filled last page as a page.
         [Fact]
