@@ -80,6 +80,21 @@ namespace SELMELIN.Data.Tests
             Assert.All(first.Concat(second), d => Assert.Equal(companyID, d.company_id));
         }
 
+        // The periods grid of a period template, sorted by code ascending, lists the periods in that order.
+        [Fact]
+        public void SearchEngine_SortsTemplatePeriodsAscending()
+        {
+            int templateID = NewId();
+            var user = new LoginInfo { person_id = NewId(), company = NewId(), username = "tests2" };
+            Func<string, SELMELIN.POCOs.Company.PeriodTemplatePeriods> period = code => new SELMELIN.POCOs.Company.PeriodTemplatePeriods { code = code, description = code, start_date = DateTime.Today, end_date = DateTime.Today.AddDays(90) };
+            new CompanyManager(new ApplicationDbContext()).AddUpdatePeriodTemplatePeriods(new List<SELMELIN.POCOs.Company.PeriodTemplatePeriods> { period("Q1"), period("Q2") }, user, templateID);
+            var paging = new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "code", sortOrder = "ASC", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" };
+
+            var periods = (List<SELMELIN.POCOs.Company.PeriodTemplatePeriods>)new SearchEngine(new ApplicationDbContext()).PeriodTemplatePeriods(user, paging, "", templateID);
+
+            Assert.Equal(new[] { "Q1", "Q2" }, periods.Select(p => p.code));
+        }
+
         // The site search finds public companies, their products and open requests by the term, of the categories
         // asked, a page at a time; the tasks grid, like the search, counts a part-filled last page as a page.
         [Fact]
@@ -235,6 +250,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(saved.kpi_id, Assert.Single(manager.GetScorecardKPIs(scorecardID)).kpi_id);
             var lines = manager.GetKPIConstraintsByScorecardID(scorecardID, companyID, "line_id");
             Assert.Equal(read.Scales.OrderBy(x => x.scale_id).Select(x => x.scale_id + " " + x.description + " " + x.achievement_pct), lines.Select(l => l.line_id + " " + l.line_description + " " + l.achievement_pct));
+        }
+
+        // The KPI scales grid, asked with no folder, lists the signed-in company's scale bands, the last in order first.
+        [Fact]
+        public void SearchEngine_ListsKpiScalesWithoutAFolder()
+        {
+            int companyID = NewId();
+            using (var conn = new NpgsqlConnection(Db))
+            using (var cmd = new NpgsqlCommand("insert into score_scorecard_kpi_scales (company_id, order_number, description, create_date, last_update) values (@c, 1, 'low', now(), now()), (@c, 2, 'high', now(), now())", conn))
+            {
+                cmd.Parameters.AddWithValue("c", companyID);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            WebRequest.SignIn(NewId(), companyID);
+
+            var scales = (List<ScorecardKPIScale>)new SearchEngine(new ApplicationDbContext()).SearchScorecardKPIScales(null, new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" });
+
+            Assert.Equal(new[] { "high", "low" }, scales.Select(s => s.description));
         }
 
         // A scorecard whose two KPIs share a code is refused on save with the uniqueness message and not stored.
