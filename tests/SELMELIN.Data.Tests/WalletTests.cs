@@ -324,6 +324,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
         }
 
+        // A product set to publish itself, saved and loaded by a member in Athens, shows its
+        // publish time in Athens time, as it was entered.
+        [Fact]
+        public void ProductLoadedShowsItsAutoPublishTimeInTheMembersTimeZone()
+        {
+            int company = NewCompany(), person = NewPerson(company);
+            var athens = new LoginInfo { person_id = person, company = company, username = "user" + person, timezonecode = "Europe/Athens" };
+            var service = new MyWalletProductService(Db, "Npgsql");
+            int mug = service.UpsertProduct(new MyWalletProductDetail { name = "Mug", code = "M" + company, is_auto_publish = true, auto_publish_date = new DateTime(2030, 5, 14, 18, 30, 0) }, person, company, athens).id;
+
+            using (new InfraTests.SignedIn(athens))
+                Assert.Equal(new DateTime(2030, 5, 14, 18, 30, 0), service.GetProduct(mug, company, athens).auto_publish_date);
+        }
+
         // A product the member no longer favours leaves their favourites and is not shown
         // as a favourite.
         [Fact]

@@ -106,7 +106,9 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                 if (productID > 0)
                 {
 
-
+                    // The stored product replaces the empty detail before its dates are moved
+                    // from UTC to the user's time zone.
+                    cntnt = productRepo.GetProductDetail(productID, companyID);
 
                     if (cntnt.is_auto_publish)
                     {
@@ -125,9 +127,6 @@ namespace SELMELIN.Data.Services.MyWallet.Product
                         }
                     }
 
-                    // This assignment replaces cntnt with the repository result. Any values set on
-                    // the earlier instance do not carry over.
-                    cntnt = productRepo.GetProductDetail(productID, companyID);
                     cntnt.related_products = productSuggestedRepo.GetExistingProductSuggested(companyID, productID);
                     cntnt.categories = productMultipleCategoryRepo.GetExistingProductCategory(companyID, productID);
                     // The parameter detail is read for CurrentProfile.LoginUser, not for
