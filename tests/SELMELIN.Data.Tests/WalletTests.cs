@@ -692,6 +692,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
+        // A line changed to 80 points with a comment the database refuses (it holds a NUL
+        // character) is not saved, and the balance keeps the line's 50 points.
+        [Fact]
+        public void LineChangeThatCannotBeSavedLeavesTheBalanceAsItWas()
+        {
+            int company = NewCompany(), person = NewPerson(company), stars = NewCompany();
+            int header = Scalar<int>("insert into mywallet_reward_trans_header(title, company_id, is_deleted) values ('In', @p0, false) returning id", company);
+            var service = new RewardTransactionDetaiService(Db, "Npgsql");
+            int approved = (int)POCOs.Enums.ApprovalStatus.Approved, completed = (int)POCOs.Enums.TransactionStatus.Completed;
+            var line = service.UpsertRewardTransactionDetail(new RewardTransactionDetailDetail { mywallet_reward_trans_header_id = header, reward_value = 50, wallet_id = person, reward_type_id = stars, transaction_status_id = completed, approval_status_id = approved }, 5, company);
+            service.UpdateBalance(line.id, 50, person, stars, completed, approved, header, 0, company, 5);
+
+            line.reward_value = 80;
+            line.comment = "Bonus\0";
+            Assert.Null(service.UpsertRewardTransactionDetail(line, 5, company));
+            Assert.Equal(50, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+        }
+
         // An approved credit goes to this month's balance row; a past month's row keeps its balance.
         [Fact]
         public void ApprovedCreditLeavesThePastMonthsBalanceAsItWas()

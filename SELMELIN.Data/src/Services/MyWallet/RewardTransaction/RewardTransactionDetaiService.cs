@@ -2,6 +2,7 @@ using SELMELIN.POCOs;
 using SELMELIN.POCOs.MyWallet;
 using System;
 using System.Collections.Generic;
+using System.Transactions;
 using SELMELIN.Data.Repositories.Classes.MyWallet.RewardTransaction;
 using SELMELIN.POCOs.MyWallet.RewardTransaction;
 
@@ -57,6 +58,10 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
         {
             try
             {
+                // The balance change and the saved line are kept together: when either fails,
+                // neither is stored.
+                using (var scope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }))
+                {
                 // Only an existing line (id above zero) adjusts the balance first, passing 1 as
                 // the mode flag; a new line goes straight to the upsert.
                 if (data.id > 0)
@@ -70,8 +75,11 @@ namespace SELMELIN.Data.Services.MyWallet.RewardTransaction
                 RewardTransactionDetailDetail retdata = new RewardTransactionDetailDetail();                          
                                  
                 // Null from this method means an exception was logged; the balance update above is
-                // not undone in that case.
-                return rewardTransactionDetailRepo.UpsertRewardTransactionDetail(data, personID, companyID);
+                // then undone with the rest of the transaction.
+                var result = rewardTransactionDetailRepo.UpsertRewardTransactionDetail(data, personID, companyID);
+                scope.Complete();
+                return result;
+                }
             }
             catch (Exception e)
             {
