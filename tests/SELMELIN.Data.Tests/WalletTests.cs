@@ -960,6 +960,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(5, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
             Assert.Equal(0, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
             Assert.Equal("Article Share - facebook - " + article, Scalar<string>("select title from mywallet_reward_trans_header where company_id = @p0", company));
+
+            // A service wired with its repositories credits a share as well.
+            var wired = new RewardTypeService(null, null, null, null, new Repositories.Classes.Magazine.ArticleRepository(Db, "Npgsql", "id"), new Repositories.Classes.MyWallet.TransactionTypeRepository(Db, "Npgsql", "id"), new Repositories.Classes.MyWallet.WalletBalanceRepository(Db, "Npgsql", "id"), new Repositories.Classes.MyWallet.RewardTransaction.RewardTransactionDetailRepository(Db, "Npgsql", "id"));
+            Assert.True(wired.UpdateRewardPoint(article, "twitter", company, person));
+            Assert.Equal(10, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
         // A static text translated by a company reaches the app in that language with the

@@ -86,10 +86,9 @@ namespace SELMELIN.Data.Services.MyWallet
             this.transactionTypeRepo = transctionTypeRepo;
             this.walletBalanceRepo = walletBalanceRepo;
             this.rewardTransactionDetailRepo = rewardTransdetails;
-            // marketplaceOrderRepo is not a parameter, so this assigns the property to itself and
-            // it stays null. UpdateRewardPoint calls GetDefaultPOIId on it, so a service built
-            // this way makes that method log the error and return false.
-            this.marketplaceOrderRepo = marketplaceOrderRepo;
+            // marketplaceOrderRepo is not a parameter; it reads the same database as the wallet
+            // balance repository, for UpdateRewardPoint's GetDefaultPOIId.
+            this.marketplaceOrderRepo = new MarketplaceOrderRepository(walletBalanceRepo.context, "id");
         }
 
         #endregion
