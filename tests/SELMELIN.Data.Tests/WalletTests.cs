@@ -324,6 +324,20 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(7, Scalar<int>("select int_parametre_2 from mywallet_product_params where product_id = @p0", saved.id));
         }
 
+        // A product set to publish itself, saved and loaded by a member in Athens, shows its
+        // publish time in Athens time, as it was entered.
+        [Fact]
+        public void ProductLoadedShowsItsAutoPublishTimeInTheMembersTimeZone()
+        {
+            int company = NewCompany(), person = NewPerson(company);
+            var athens = new LoginInfo { person_id = person, company = company, username = "user" + person, timezonecode = "Europe/Athens" };
+            var service = new MyWalletProductService(Db, "Npgsql");
+            int mug = service.UpsertProduct(new MyWalletProductDetail { name = "Mug", code = "M" + company, is_auto_publish = true, auto_publish_date = new DateTime(2030, 5, 14, 18, 30, 0) }, person, company, athens).id;
+
+            using (new InfraTests.SignedIn(athens))
+                Assert.Equal(new DateTime(2030, 5, 14, 18, 30, 0), service.GetProduct(mug, company, athens).auto_publish_date);
+        }
+
         // A product the member no longer favours leaves their favourites and is not shown
         // as a favourite.
         [Fact]
@@ -678,6 +692,24 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(0, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
+        // A line changed to 80 points with a comment the database refuses (it holds a NUL
+        // character) is not saved, and the balance keeps the line's 50 points.
+        [Fact]
+        public void LineChangeThatCannotBeSavedLeavesTheBalanceAsItWas()
+        {
+            int company = NewCompany(), person = NewPerson(company), stars = NewCompany();
+            int header = Scalar<int>("insert into mywallet_reward_trans_header(title, company_id, is_deleted) values ('In', @p0, false) returning id", company);
+            var service = new RewardTransactionDetaiService(Db, "Npgsql");
+            int approved = (int)POCOs.Enums.ApprovalStatus.Approved, completed = (int)POCOs.Enums.TransactionStatus.Completed;
+            var line = service.UpsertRewardTransactionDetail(new RewardTransactionDetailDetail { mywallet_reward_trans_header_id = header, reward_value = 50, wallet_id = person, reward_type_id = stars, transaction_status_id = completed, approval_status_id = approved }, 5, company);
+            service.UpdateBalance(line.id, 50, person, stars, completed, approved, header, 0, company, 5);
+
+            line.reward_value = 80;
+            line.comment = "Bonus\0";
+            Assert.Null(service.UpsertRewardTransactionDetail(line, 5, company));
+            Assert.Equal(50, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
+        }
+
         // An approved credit goes to this month's balance row; a past month's row keeps its balance.
         [Fact]
         public void ApprovedCreditLeavesThePastMonthsBalanceAsItWas()
@@ -928,6 +960,11 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(5, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
             Assert.Equal(0, Scalar<int>("select balance_pending_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
             Assert.Equal("Article Share - facebook - " + article, Scalar<string>("select title from mywallet_reward_trans_header where company_id = @p0", company));
+
+            // A service wired with its repositories credits a share as well.
+            var wired = new RewardTypeService(null, null, null, null, new Repositories.Classes.Magazine.ArticleRepository(Db, "Npgsql", "id"), new Repositories.Classes.MyWallet.TransactionTypeRepository(Db, "Npgsql", "id"), new Repositories.Classes.MyWallet.WalletBalanceRepository(Db, "Npgsql", "id"), new Repositories.Classes.MyWallet.RewardTransaction.RewardTransactionDetailRepository(Db, "Npgsql", "id"));
+            Assert.True(wired.UpdateRewardPoint(article, "twitter", company, person));
+            Assert.Equal(10, Scalar<int>("select balance_value from mywallet_balance_current where wallet_id = @p0 and reward_type_id = @p1", person, stars));
         }
 
         // A static text translated by a company reaches the app in that language with the
