@@ -560,6 +560,23 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { "Soaps:Soaps", "Towel:" }, tiles.Select(t => t.title + ":" + t.entity_category_name).ToArray());
         }
 
+        // The app settings service built on the settings repository alone saves an icon that is
+        // then served for its configuration, a bottom icon and an attachment.
+        [Fact]
+        public void AppIconSavedThroughTheSettingsRepositoryIsServed()
+        {
+            int company = NewCompany();
+            var service = new Services.AppConfiguration.AppConfigurationSettingsServices(new Repositories.Classes.AppConfiguration.AppConfigurationRepository(Db, "Npgsql", "id"));
+            int icon = service.InsertIcon(new SELMELIN.POCOs.AppConfiguration.AppConfigIcon { file_data = new byte[] { 1, 2, 3 }, company_id = company, flag = 1 }, 5, company).id;
+
+            Assert.Equal(true, service.UpdateIcon(company, icon));
+            var read = new System.IO.MemoryStream();
+            service.GetIconImage(company, 1).CopyTo(read);
+            Assert.Equal(new byte[] { 1, 2, 3 }, read.ToArray());
+            Assert.NotNull(service.InsertBottomIcon(new SELMELIN.POCOs.AppConfiguration.AppConfigBottomIcon { company_id = company }, 5, company));
+            Assert.NotNull(service.InsertPendingArticleCommentAttachment(new SELMELIN.POCOs.AppConfiguration.AppConfigAttachment { company_id = company }, 5, company));
+        }
+
         // The home page tiles grid lists the company's tiles but not a deleted one, and the
         // gifts grid lists its gifts with their reward type and image.
         [Fact]

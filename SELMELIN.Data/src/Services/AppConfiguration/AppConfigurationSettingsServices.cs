@@ -62,9 +62,9 @@ namespace SELMELIN.Data.Services.AppConfiguration
         public AppConfigurationSettingsServices(Repositories.Classes.AppConfiguration.AppConfigurationRepository questionGroupRepo)
         {
             this.appconfigRepo = questionGroupRepo;
-            this.appconfigAttachmentRepo = appconfigAttachmentRepo;
-            this.appconfigIconRepo = appconfigIconRepo;
-            this.appconfigBottomIconRepo = appconfigBottomIconRepo;
+            this.appconfigAttachmentRepo = new Repositories.Classes.AppConfiguration.AppConfigAttachmentRepository(questionGroupRepo.context, "id");
+            this.appconfigIconRepo = new Repositories.Classes.AppConfiguration.AppConfigIconRepository(questionGroupRepo.context, "id");
+            this.appconfigBottomIconRepo = new Repositories.Classes.AppConfiguration.AppConfigBottomIconRepository(questionGroupRepo.context, "id");
         }
 
         #endregion
