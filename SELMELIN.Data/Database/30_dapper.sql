@@ -1856,7 +1856,7 @@ create table mag_category_attachment
     last_update timestamp,
     last_user integer,
     company_id integer,
-    is_deleted boolean
+    is_deleted boolean default false
 );
 
 -- dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/ArticleCategoryRepository.cs, dapper:SELMELIN.Data/src/Repositories/Classes/Magazine/CategorySearchKeywordRepository.cs

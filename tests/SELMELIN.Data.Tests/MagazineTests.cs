@@ -126,6 +126,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Curls", Assert.Single(node.articles).title);
             Assert.Equal("Banner", node.widgetSetting.title);
         }
+        // An article category's image marked deleted, or deleted through the service, is no
+        // longer served for the category.
+        [Fact]
+        public void DeletedArticleCategoryImageIsNoLongerServed()
+        {
+            int company = NewId(), person = NewId();
+            var categories = new ArticleCategoryService(Db, "Npgsql", FilesDb, "Npgsql");
+            int category = categories.UpsertCategory(new ArticleCategoryDetail { description = "Hair", active = true }, person, company, Login(person, company)).id;
+            Func<int> upload = () => { int id = categories.InsertPendingCategoryAttachment(new CategoryAttachment { file_data = new byte[] { 1, 2, 3 }, company_id = company }, person, company).id; categories.UpdateCategoryIdInCategoryAttachment(category, id); return id; };
+
+            Row("update mag_category_attachment set is_deleted = true where id = @p0 returning id", upload());
+            Assert.Equal("", categories.GetCategoryImageByCategoryId(category));
+            Assert.False(categories.GetCategoryImage(category) is System.IO.MemoryStream);
+            Assert.True(categories.DeleteCategoryAttachment(upload(), person, company));
+            Assert.Equal("", categories.GetCategoryImageByCategoryId(category));
+        }
         // An article's list image comes back as a data URI in its category's list and among the
         // member's favourite articles.
         [Fact]

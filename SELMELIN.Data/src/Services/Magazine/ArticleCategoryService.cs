@@ -173,10 +173,10 @@ namespace SELMELIN.Data.Services.Magazine
                 CategoryAttachment attachment = GetCategoryAttachmentByID(id, companyID);
                 if (attachment != null)
                 {
-                    // last_user is set before Delete, so the repository can record who removed the
-                    // row.
+                    // last_user is set on the object only; the repository's single-row Delete is
+                    // not offered, so the row is removed by its id.
                     attachment.last_user = personID;
-                    categoryAttachmentRepo.Delete(attachment);
+                    categoryAttachmentRepo.deleteCategoryAttachments(id.ToString());
                     return true;
                 }
                 else
@@ -216,9 +216,9 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                // This lookup does not filter by is_deleted or company, unlike
-                // GetCategoryAttachmentByCategoryID. A deleted image can still be served.
-                var attachment = categoryAttachmentRepo.GetData("category_id=" + category_id).FirstOrDefault();
+                // Deleted images are skipped. This lookup does not filter by company, unlike
+                // GetCategoryAttachmentByCategoryID.
+                var attachment = categoryAttachmentRepo.GetData("is_deleted is not true and category_id=" + category_id).FirstOrDefault();
                 if (attachment != null)
                 {
                     // Position is reset to 0 after the write, so readers start at the first byte.
@@ -246,7 +246,7 @@ namespace SELMELIN.Data.Services.Magazine
         {
             try
             {
-                var attachment = categoryAttachmentRepo.GetData("category_id=" + category_id).FirstOrDefault();
+                var attachment = categoryAttachmentRepo.GetData("is_deleted is not true and category_id=" + category_id).FirstOrDefault();
                 if (attachment != null)
                 {
                     // The data-URI prefix is always png, whatever the stored format. Both a null
