@@ -109,6 +109,10 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("r : Cashier", user.label);
             Assert.Equal("30", Scalar<string>("select teams_target_type from cat_assign_entities_teams_target where assign_cat_to_entities_id = @p0", saved.id));
             Assert.Equal(20, Scalar<int>("select users_target_type from cat_assign_entities_users_target where assign_cat_to_entities_id = @p0", saved.id));
+            // Saved again as read, its validity window stays as given.
+            Assert.Equal(DateTime.Today, saved.valid_from);
+            Assert.Equal(DateTime.Today, service.UpsertEntities(read, 5, company).valid_from);
+            Assert.Equal(DateTime.Today.AddDays(30), service.GetDATA(saved.id, company).valid_to);
         }
 
         // A CAT assigned to a person of the company is in that person's list of tests.

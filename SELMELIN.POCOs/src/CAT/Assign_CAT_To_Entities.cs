@@ -82,10 +82,9 @@ namespace SELMELIN.POCOs.CAT
             this.notified_user = data.notified_user;
             this.users_target = data.users_target;
             this.cat_to_assign = data.cat_to_assign;
-            // Only this direction adds 8 hours to both validity dates. The reverse constructor
-            // copies them unchanged. For example, a detail valid_from of 2:00 becomes 10:00 here
-            // and stays 10:00 when converted back, so every round trip through this constructor
-            // adds another 8 hours.
+            // This direction adds 8 hours to both validity dates and the reverse constructor takes
+            // them off again. For example, a detail valid_from of 2:00 becomes 10:00 here and 2:00
+            // again when converted back.
             this.valid_from = data.valid_from.AddHours(8);
             this.valid_to = data.valid_to.AddHours(8);
             this.title = data.title;
@@ -154,7 +153,8 @@ namespace SELMELIN.POCOs.CAT
 
         }
         /// <summary>
-        /// Copies the dates unchanged and leaves the three target lists null. Callers must populate
+        /// Takes the 8 hours that the entity's validity dates carry off them, copies the other
+        /// dates unchanged and leaves the three target lists null. Callers must populate
         /// the lists after conversion if they are needed.
         /// </summary>
         public Assign_CAT_To_Entities_Detail(Assign_CAT_To_Entities data)
@@ -165,8 +165,8 @@ namespace SELMELIN.POCOs.CAT
             this.notified_user = data.notified_user;
             this.users_target = data.users_target;
             this.cat_to_assign = data.cat_to_assign;
-            this.valid_from = data.valid_from;
-            this.valid_to = data.valid_to;
+            this.valid_from = data.valid_from.AddHours(-8);
+            this.valid_to = data.valid_to.AddHours(-8);
             this.title = data.title;
             this.code = data.code;
             this.reference_code = data.reference_code;

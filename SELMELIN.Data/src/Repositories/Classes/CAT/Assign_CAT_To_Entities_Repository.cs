@@ -347,6 +347,8 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
                                             "FROM cat_assign_cat_to_entities c " +
                                            "WHERE id = " + id + " AND c.company_id = " + companyID;
                     question = QueryContext<Assign_CAT_To_Entities_Detail>(sqlQueryQuestion).FirstOrDefault();
+                    question.valid_from = question.valid_from.AddHours(-8);
+                    question.valid_to = question.valid_to.AddHours(-8);
 
 
                     var _result = new List<Assign_CAT_To_Entities_Notified_Users>();
