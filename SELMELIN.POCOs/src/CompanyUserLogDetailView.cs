@@ -15,11 +15,8 @@ namespace SELMELIN.POCOs
         /// </summary>
         [Key, ExcelReportColumn(columnName = "Batch Id", position = 0)]
         public Guid batch_id { get; set; }
-        /// <summary>
-        /// create_date is a TimeSpan, so it carries a time of day without a date.
-        /// </summary>
         [ExcelReportColumn(columnName = "Create Date", position = 1)]
-        public TimeSpan create_date { get; set; }
+        public DateTime create_date { get; set; }
         [ExcelReportColumn(columnName = "Score Card Code", position = 2)]
         public string scorecard_code { get; set; }
         [ExcelReportColumn(columnName = "Score Card Id", position = 3)]

@@ -843,6 +843,9 @@ namespace SELMELIN.Data.Tests
 
             CompanyUserLogView log = Assert.Single((IEnumerable<CompanyUserLogView>)grid);
             Assert.Equal(new[] { 3, 2, 1 }, new[] { log.total_records, log.succeeded_record, log.failed_record });
+            paging.filter[0].key = "batch_id";
+            dynamic detail = new SearchEngine(new ApplicationDbContext()).CompanyUserLogDetail(new LoginInfo { company = companyID, person_id = personID }, paging);
+            Assert.All((IEnumerable<CompanyUserLogDetailView>)detail, d => Assert.Equal(DateTime.Today, ((dynamic)d).create_date.Date));
         }
 
         // A values and targets sheet for two people, imported in the site's host (ImportScorecardValues), gives each
