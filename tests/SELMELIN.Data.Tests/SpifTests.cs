@@ -452,6 +452,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1000m, kpi.target);
             Assert.Equal(userID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Target).entity_id);
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                Assert.True(exe.Delete(read.BasicInfo));
         }
 
         // A scorecard's KPI saved with no incremental type is read back with it.

@@ -15,9 +15,9 @@ namespace SELMELIN.POCOs.ScorecardsNew
         public ScorecardManagementMap()
         {
             this.EntityName = "scn_scorecard";
-            // RowsCount is bound as a key column together with id, so the key here is composite.
-            // The RowsCount column has to exist in any source read through this map.
-            this.Map(f => f.RowsCount).Column("RowsCount").Key();
+            // RowsCount holds the paging count and is not part of the key, so lookups, updates and
+            // deletes by key need only id.
+            this.Map(f => f.RowsCount).Column("RowsCount");
             this.Map(f => f.id).Column("id").Key();
             this.Map(f => f.title).Column("title");
             this.Map(f => f.code).Column("code");
