@@ -121,11 +121,10 @@ namespace SELMELIN.POCOs
         [ExcelReportIgnore]
         public string store_descr { get; set; }
         /// <summary>
-        /// Not nullable, so an answer that is not yet finished cannot hold a missing date here,
-        /// unlike the nullable date_finished in the search row.
+        /// Null while the answer is not yet finished.
         /// </summary>
         [ExcelReportIgnore]
-        public DateTime date_finished { get; set; }
+        public DateTime? date_finished { get; set; }
     }
     #endregion
 

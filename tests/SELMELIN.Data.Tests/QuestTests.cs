@@ -251,6 +251,16 @@ namespace SELMELIN.Data.Tests
                 Assert.Equal(new[] { "multiplesingle No 0", "multiplesingle No 0", "multiplesingle Yes 1", "multiplesingle Yes 1" }, rows.Select(r => sheet.Cells[r, columns["Question Type"]].Text + " " + sheet.Cells[r, columns["Choice Description"]].Text + " " + sheet.Cells[r, columns["Was choice from Multiple Choice selected?"]].Text).OrderBy(n => n).ToArray());
                 Assert.All(rows, r => Assert.Equal("Is the shelf full?", sheet.Cells[r, columns["Question"]].Text));
             }
+            // The unanswered sheet's rows have no finish date.
+            var unfinished = new Binarytree.Data.Extenders.QueryExtender { Where = "questionnaire_id = @q and username = @u" };
+            unfinished.Parameters.Add("@q", questionnaireID);
+            unfinished.Parameters.Add("@u", "user" + persons[2]);
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+            {
+                var sheetRows = (IEnumerable<QuestionnaireAnswersToExcell>)exe.Select<QuestionnaireAnswersToExcell>(unfinished);
+                Assert.NotEmpty(sheetRows);
+                Assert.All(sheetRows, r => Assert.Null(r.date_finished));
+            }
         }
 
         // Schedule: publishing again a published questionnaire counts one more iteration and
