@@ -21,8 +21,9 @@ namespace SELMELIN.POCOs {
             // newly picked ids and marks dropped ids as deleted. Dropped rows with record_id 0
             // were never saved, so they are removed outright, while saved rows stay flagged for
             // deletion. For example, picking usages 3 and 5 over existing 5 and 7 adds a new row
-            // for 3 and flags 7. An empty or null selection flags every row. Note that
-            // file_extension must not be null, since toLowerCase is called on it.
+            // for 3 and flags 7. An empty or null selection flags every row. An image (jpeg, jpg,
+            // png) gets resource_type 1, any other file keeps 0. Note that file_extension must not
+            // be null, since toLowerCase is called on it.
             var script = @"
                         self.toggleExpand = function () {
 			                self.accordionNodeExpanded(false);
@@ -109,7 +110,7 @@ namespace SELMELIN.POCOs {
                                 break;
 
                             default:
-                                self.resource_type(1);
+                                self.resource_type(0);
                                 break;
                         }
 
