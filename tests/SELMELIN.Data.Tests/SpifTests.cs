@@ -452,6 +452,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1000m, kpi.target);
             Assert.Equal(userID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Target).entity_id);
             Assert.Equal(watcherID, Assert.Single(read.TargetList, t => t.target_watcher_type == (int)Enums.ScorecardTargetWatcher.Watcher).entity_id);
+            using (var exe = new Binarytree.Data.SQLExecute(SELMELIN.Data.Data_Helpers.ConnectionHelpers.GetConnectionInfo()))
+                Assert.True(exe.Delete(read.BasicInfo));
         }
 
         // A scorecard's KPI saved with no incremental type is read back with it.
@@ -843,6 +845,9 @@ namespace SELMELIN.Data.Tests
 
             CompanyUserLogView log = Assert.Single((IEnumerable<CompanyUserLogView>)grid);
             Assert.Equal(new[] { 3, 2, 1 }, new[] { log.total_records, log.succeeded_record, log.failed_record });
+            paging.filter[0].key = "batch_id";
+            dynamic detail = new SearchEngine(new ApplicationDbContext()).CompanyUserLogDetail(new LoginInfo { company = companyID, person_id = personID }, paging);
+            Assert.All((IEnumerable<CompanyUserLogDetailView>)detail, d => Assert.Equal(DateTime.Today, ((dynamic)d).create_date.Date));
         }
 
         // A values and targets sheet for two people, imported in the site's host (ImportScorecardValues), gives each
