@@ -430,6 +430,22 @@ namespace SELMELIN.Data.Tests
             Assert.Equal((int)Enums.TaskStatus.Resolved, resolved.status);
         }
 
+        // A finisher whose role id is only a part of the review role's id (1 against 12) is no
+        // reviewer, so the finished task waits for review.
+        [Fact]
+        public void FinishedTaskWaitsForReviewWhenAnotherRoleReviewsIt()
+        {
+            int company = NewId(), person = NewId(), action = NewId();
+            var repo = new TaskRepository(Db, "Npgsql", "task_id");
+            Task task = NewTask(repo, company, 0, (int)Enums.TaskStatus.InProgress, 50);
+            int role = repo.QueryContext<int>("insert into company_role (company_id, code, description, active) values (" + company + ", 'Cashier', 'Cashier', true) returning role_id").Single();
+            repo.ExecuteQuery("insert into person_company_role (person_id, role_id, company_id) values (" + person + ", " + role + ", " + company + "); insert into company_store_users (store_id, company_id, user_id, role_id) values (4, " + company + ", " + person + ", " + role + ");"
+                + " insert into task_action_reviewer (task_action_id, role_id, company_id) values (" + action + ", " + (role * 10 + 2) + ", " + company + "); update company_task set task_action_header_id = " + action + " where task_id = " + task.task_id);
+
+            Assert.True(new MyTasksService(Db, "Npgsql", FilesDb, "Npgsql", new SELMELIN.Data.Entity.ApplicationDbContext()).UpdateTaskCompletion(task.task_id, 100, company, person, true, true));
+            Assert.Equal((int)Enums.TaskStatus.PendingReview, repo.GetData("task_id = " + task.task_id).Single().status);
+        }
+
         // An action asked for approval waits for it, with the request logged; once approved
         // it is queued for publishing and the approval is recorded.
         [Fact]

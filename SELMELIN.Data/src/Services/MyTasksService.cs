@@ -759,8 +759,8 @@ namespace SELMELIN.Data.Services
                 // empty and isMyTask is false.
                 if (RequiresReview) { rolesID = taskRepo.GetTaskReviewRolesFromActionID(TaskAction.task_action_header_id); }
 
-                // A substring test on the role id list text.
-                var isMyTask = rolesID.Contains(role.ToString());
+                // The caller reviews when its role is one of the comma-separated review role ids.
+                var isMyTask = rolesID.Split(',').Contains(role.ToString());
                 taskRepo.UpdateTaskCompletion(task_id, completion_number, RequiresReview, person_id, company_id, isIncrease, IsManager, isMyTask);
 
                 // A subtask is read again after the update because its status may have changed to
