@@ -15,8 +15,8 @@ namespace SELMELIN.Data.Services
 {
     /// <summary>
     /// Two constructors fill different fields: the context one sets db and the search engine, the
-    /// connection-string one sets the Dapper repo, so each instance can only serve the methods its
-    /// constructor prepared.
+    /// connection-string one sets the Dapper repo and a search engine of its own, so only an
+    /// instance made from a connection string serves the search and the export.
     /// </summary>
     public class HSBudgetService
     {
@@ -39,6 +39,7 @@ namespace SELMELIN.Data.Services
             dbconnstr = dbConnString;
             dbprovider = dbProvider;
             _monthlyBudgetRepo = new HSMonthlyBudgetDapperRepo(dbconnstr, dbprovider, "record_id");
+            _searchEngine = new SearchEngine(new ApplicationDbContext());
         }
 
         #region Public Methods
