@@ -304,6 +304,10 @@ namespace SELMELIN.Data.Tests
             decimal max = new CATMaxScoreModule(Db, "Npgsql").CalculateMaxScore(new CATSettingDetail { id = setting.id, no_of_questions = 3, starting_level = level, starting_action = setting.starting_action });
 
             Assert.Equal(17, max);
+            // A flow rule that asks the level's next question stops the count when the level runs out.
+            int rule = new CATFlowRuleRepository(Db, "Npgsql", "id").Insert(new CATFlowRule { cat_setting_id = setting.id, title = "Next", active = true, action = (int)POCOs.Enums.CATRuleActions.Pick_NEXT_Question_based_on_Question_Ordering_Level_Question, level = level, company_id = company }).id;
+            new CATFlowRuleConditionRepository(Db, "Npgsql", "id").Insert(new CATFlowRuleCondition { cat_flow_rule_id = rule, parameter_id = (int)POCOs.Enums.CATRuleConditionParameter.CURRENT_ANSWER_STATUS, value = "CORRECT", company_id = company });
+            Assert.Equal(17, new CATMaxScoreModule(Db, "Npgsql").CalculateMaxScore(new CATSettingDetail { id = setting.id, no_of_questions = 5, starting_level = level, starting_action = setting.starting_action }));
         }
 
         // A simulation over a level that takes its entire library starts with the library's

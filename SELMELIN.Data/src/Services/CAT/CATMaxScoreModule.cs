@@ -548,8 +548,12 @@ namespace SELMELIN.Data.Services.CAT
                                     break;
                             }
                             // The DTO is stamped with the target level's pool kind, so a later
-                            // call's filtering on is_entire_library groups it correctly.
-                            nextAction.is_entire_library = levelDetail.is_entire_library;
+                            // call's filtering on is_entire_library groups it correctly. A level
+                            // with no question left gives null, which is returned as it is.
+                            if (nextAction != null)
+                            {
+                                nextAction.is_entire_library = levelDetail.is_entire_library;
+                            }
                             // Stops at the first fully matching rule. Later rules are not
                             // evaluated even if they would also match.
                             break; //break the loop here since condition was found
