@@ -257,13 +257,7 @@ namespace SELMELIN.Data.Tests
         public void SearchEngine_ListsKpiScalesWithoutAFolder()
         {
             int companyID = NewId();
-            using (var conn = new NpgsqlConnection(Db))
-            using (var cmd = new NpgsqlCommand("insert into score_scorecard_kpi_scales (company_id, order_number, description, create_date, last_update) values (@c, 1, 'low', now(), now()), (@c, 2, 'high', now(), now())", conn))
-            {
-                cmd.Parameters.AddWithValue("c", companyID);
-                conn.Open();
-                cmd.ExecuteNonQuery();
-            }
+            InfraTests.Scalar<object>(Db, "insert into score_scorecard_kpi_scales (company_id, order_number, description, create_date, last_update) values (@p0, 1, 'low', now(), now()), (@p0, 2, 'high', now(), now())", companyID);
             WebRequest.SignIn(NewId(), companyID);
 
             var scales = (List<ScorecardKPIScale>)new SearchEngine(new ApplicationDbContext()).SearchScorecardKPIScales(null, new PagingQuery { filter = new List<Binarytree.Data.Extenders.FilterNode>(), sortField = "", sortOrder = "", totalPages = "0", totalRows = "0", pageIndex = "1", pageSize = "10" });
