@@ -1217,6 +1217,11 @@ namespace SELMELIN.Data.Tests
             Assert.NotEqual(0, first.id);
             Assert.NotEqual(first.id, second.id);
             Assert.Equal(new[] { "Miles:12", "Stars:30" }, totals.Select(t => t.rewardtype_name + ":" + t.total_qty).ToArray());
+            // An order that one balance cannot pay takes nothing from the others and keeps the cart.
+            Scalar<int>("insert into mywallet_account(user_id, company_id, reward_type, total_reward_balance, is_deleted) values (@p0, @p1, @p2, 100, false), (@p0, @p1, @p3, 5, false) returning id", person, company, stars, miles);
+            Assert.False(cart.placeorder(company, person));
+            Assert.Equal(100, Scalar<int>("select total_reward_balance from mywallet_account where user_id = @p0 and reward_type = @p1", person, stars));
+            Assert.Equal(2, Scalar<int>("select count(*) from mywallet_product_cart where person_id = @p0", person));
         }
 
         // The category tree shows the item categories saved, each under its parent in

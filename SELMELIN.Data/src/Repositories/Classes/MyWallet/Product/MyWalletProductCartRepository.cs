@@ -246,14 +246,20 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product {
 
             if (Listcart.Count>0)
             {
-                for (int i=0;i<Listcart.Count;i++)
+                EnsureOpenConnection();
+                using (context.conn)
+                using (var transaction = context.conn.BeginTransaction())
                 {
-                    sql = string.Format(@"Update mywallet_account set total_reward_balance = (total_reward_balance-{1}) WHERE reward_type = {0} AND user_id = {2};", Listcart[i].rewardtype_id, Listcart[i].total_qty, personid);
-                    ExecuteQuery(sql);
+                    for (int i=0;i<Listcart.Count;i++)
+                    {
+                        sql = @"Update mywallet_account set total_reward_balance = (total_reward_balance-:total) WHERE reward_type = :rewardtype AND user_id = :person AND total_reward_balance >= :total;";
+                        if (context.conn.Execute(sql, new { total = Listcart[i].total_qty, rewardtype = Listcart[i].rewardtype_id, person = personid }) == 0) return false;
+                    }
+                    string sql2 = string.Format(@"Delete from mywallet_product_cart where person_id = {0} AND company_id = {1};", personid, companyid);
+                    if (ExecuteQuery(sql2) == 0) return false;
+                    transaction.Commit();
+                    return true;
                 }
-                string sql2 = string.Format(@"Delete from mywallet_product_cart where person_id = {0} AND company_id = {1};", personid, companyid);
-                ExecuteQuery(sql2);
-                return true;
             }
             else
             {
