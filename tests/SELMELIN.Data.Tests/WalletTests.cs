@@ -922,6 +922,18 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("4:2", Scalar<string>("select role_id || ':' || pricelist_detail_id from mywallet_pricelists_roles where id = @p0", target.id));
         }
 
+        // The price lists offered for a company's entries are its price lists, by description.
+        [Fact]
+        public void PriceListDropdownShowsTheCompanysPriceLists()
+        {
+            int company = NewCompany();
+            int summer = Scalar<int>("insert into mywallet_pricelists_header(pricelist_description, company_id, is_deleted) values ('Summer', @p0, false) returning id", company);
+
+            var list = new Repositories.Classes.MyWallet.PriceList.PriceListDetailsRepsitory(Db, "Npgsql", "id").GetPriceListDetailsList(company);
+
+            Assert.Equal(summer + ":Summer", string.Join(",", list.Select(i => i.value + ":" + i.text)));
+        }
+
         // A category moved under another parent goes last there, and the siblings it leaves
         // close the gap.
         [Fact]

@@ -124,8 +124,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
         public List<Generic_DropdownList> GetPriceListDetailsList(int company_id)
         {
             var itemlist = new List<Generic_DropdownList>();
-            var qry = string.Format("SELECT id,target_type FROM mywallet_pricelists_detail WHERE company_id = {0} and is_deleted = false;", company_id);
-            var pricelistList = QueryContext<PriceListHeader_Detail>(qry).ToList();
+            var qry = "SELECT id,target_type,pricelist_description FROM mywallet_pricelists_header WHERE company_id = :company_id and is_deleted = false;";
+            var pricelistList = Dapper.SqlMapper.Query<PriceListHeader_Detail>(context.conn, qry, new { company_id }).ToList();
             foreach (var item in pricelistList)
             {
                 itemlist.Add(new Generic_DropdownList() { value = item.id, text = item.pricelist_description });
