@@ -247,7 +247,6 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product {
             if (Listcart.Count>0)
             {
                 EnsureOpenConnection();
-                using (context.conn)
                 using (var transaction = context.conn.BeginTransaction())
                 {
                     for (int i=0;i<Listcart.Count;i++)
