@@ -616,7 +616,7 @@ namespace SELMELIN.Data.Tests
         }
 
         // A campaign is created with a task on a POI group; each POI of the group gets an equal share of the
-        // task's load, and the closed campaign is listed as closed.
+        // task's load, the task lists all its POIs, one of a deleted type too, and the closed campaign is listed as closed.
         [Fact]
         public void CampaignManager_CreatesCampaignWithTaskPoisAndClosesIt()
         {
@@ -624,9 +624,12 @@ namespace SELMELIN.Data.Tests
             var pois = new SELMELIN.Data.Poi.PoiService(Db, "Npgsql");
             PoiGroup group = pois.AddUpdatePoiGroup(new PoiGroup { company_id = user.company, code = NewName("pg"), title = "Route" }, user.company, user.person_id);
             var poiIDs = new List<int>();
+            PoiType gone;
+            using (new SignedIn(user))
+                gone = pois.AddUpdatePoiType(new PoiType { type_name = "Gone", type_code = "GO", company_id = user.company }, user.person_id, user.company);
             for (int i = 0; i < 3; i++)
             {
-                int id = pois.SavePoi(new SELMELIN.POCOs.Poi { name = "P" + i, latitude = 1, longitude = 1 }, user.person_id, user.company).id;
+                int id = pois.SavePoi(new SELMELIN.POCOs.Poi { name = "P" + i, type = i == 0 ? gone.id : 0, latitude = 1, longitude = 1 }, user.person_id, user.company).id;
                 poiIDs.Add(id);
                 pois.AddPoiInPoiGroup(new PoiGroupDetail { company_group_poi_id = group.company_group_poi_id, poi_id = id }, user.person_id, user.company);
             }
@@ -638,6 +641,10 @@ namespace SELMELIN.Data.Tests
             }
             int taskID = Scalar<int>(Db, "select task_id from campaign_task where campaign_id = @p0", campaign.campaign_id);
             List<SELMELIN.POCOs.Campaign.CampaignTaskPoi> taskPois = CampaignManager.GetTaskPoisByTaskId(taskID);
+            pois.DeletePoiType(gone);
+            List<Generic_ListItemCustom> listed;
+            using (new SignedIn(user))
+                listed = CampaignManager.GetPoisOfATaskWithLangLong(taskID);
             CampaignManager.CloseCampaign(campaign.campaign_id);
             SELMELIN.POCOs.Campaign.Campaign stored = CampaignManager.GetCampaignByCampaignId(campaign.campaign_id);
 
@@ -645,6 +652,7 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Summer", stored.title);
             Assert.Equal(poiIDs.OrderBy(i => i), taskPois.Select(p => p.poi_id).OrderBy(i => i));
             Assert.All(taskPois, p => Assert.Equal(3, p.load));
+            Assert.Equal(poiIDs, listed.Select(p => p.idPlus));
             Assert.Equal((int)Enums.CampaignStatus.Closed, stored.status);
             Assert.Contains(CampaignManager.GetCampaigns((int)Enums.CampaignStatus.Closed), c => c.campaign_id == campaign.campaign_id);
         }

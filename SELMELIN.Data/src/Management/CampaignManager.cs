@@ -103,10 +103,10 @@ namespace SELMELIN.Data.Management
                         data.description = item.longitude.ToString();
                         data.descriptionPlus = item.description;
 
-                        // A type of 0 or less means no type, so no image path is set.
+                        // A type of 0 or less, or one not among the company's types, sets no image path.
                         if (item.type > 0)
                         {
-                            data.imagepath = poi_types.Where(x => x.id == item.type).FirstOrDefault().image_path;
+                            data.imagepath = poi_types.Where(x => x.id == item.type).FirstOrDefault()?.image_path;
                         }
 
                         generic.Add(data);
