@@ -673,6 +673,31 @@ namespace SELMELIN.Data.Tests
 
             Assert.Empty(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company));
         }
+        // On the site's day-first dates, a member registered past the twelfth of a month keeps the segment its field puts it in.
+        [Fact]
+        public void MemberRegisteredPastTheTwelfthKeepsItsSegment()
+        {
+            int company = NewId(), admin = NewId(), hairColour = NewId();
+            int blonde = RegisteredMember(company, new DateTime(2020, 1, 13));
+            var segments = new MyProductMemberSegmentService(Db, "Npgsql", FilesDb, "Npgsql");
+            new MemberCustomFieldService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMemberCustomField(new MemberCustomFieldDetail { person_id = blonde, custom_field_setting_id = hairColour, value = 1 }, admin, company);
+            MyProductMemberSegmentDetail segment = segments.UpsertMyProductMemberSegment(new MyProductMemberSegmentDetail { name = "Blondes", status = (int)Enums.MagMyProductMemberSegmentStatus.Active }, admin, company);
+            new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegmentCustomAttribute(new List<MyProductMemberSegmentCustomAttributeVM> { new MyProductMemberSegmentCustomAttributeVM { param_id = hairColour, items = new List<MyProductMemberSegmentCustomAttributeListValue> { new MyProductMemberSegmentCustomAttributeListValue { attribute_id = 1 } } } }, segment.id, admin, company);
+            segments.GenerateMemberSegmentListByMemberId(blonde, admin, company);
+
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                segments.GenerateMemberSegmentListByMemberId(blonde, admin, company);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(1, Row("select count(*)::int from mag_my_product_member_segment_member where member_id = @p0 and member_segment_id = @p1", blonde, segment.id));
+        }
         // The members grid lists the company's members whose username matches, with their
         // registration date and comment count, and leaves out a member of another company.
         [Fact]

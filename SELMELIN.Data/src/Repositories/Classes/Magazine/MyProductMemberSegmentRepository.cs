@@ -296,10 +296,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             List<MyProductMemberSegmentMemberDetail> res = new List<MyProductMemberSegmentMemberDetail>();
             string sql = string.Empty;
 
-            // Existing memberships for this member are deleted before the lookup result is
-            // checked, so a failed or empty lookup leaves the member in no segment at all.
+            // Existing memberships for this member are deleted only when the lookup succeeded, so a
+            // failed lookup keeps them and an empty one leaves the member in no segment at all.
             sql = String.Format("DELETE FROM mag_my_product_member_segment_member WHERE company_id = {0} AND member_id = {1}", companyID, memberId);
-            ExecuteQuery(sql);
+            if (segment_id != null) { ExecuteQuery(sql); }
 
             if (segment_id != null)
             {
