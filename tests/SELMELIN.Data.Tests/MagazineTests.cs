@@ -673,7 +673,7 @@ namespace SELMELIN.Data.Tests
 
             Assert.Empty(segments.GenerateMemberSegmentListByMemberId(blonde, admin, company));
         }
-        // On the site's day-first dates, a member registered past the twelfth of a month keeps the segment its field puts it in.
+        // On the site's day-first dates, a member registered past the twelfth of a month is put in, and keeps, the segment its field puts it in.
         [Fact]
         public void MemberRegisteredPastTheTwelfthKeepsItsSegment()
         {
@@ -685,17 +685,19 @@ namespace SELMELIN.Data.Tests
             new MyProductMemberSegmentCustomAttributeService(Db, "Npgsql", FilesDb, "Npgsql").UpsertMyProductMemberSegmentCustomAttribute(new List<MyProductMemberSegmentCustomAttributeVM> { new MyProductMemberSegmentCustomAttributeVM { param_id = hairColour, items = new List<MyProductMemberSegmentCustomAttributeListValue> { new MyProductMemberSegmentCustomAttributeListValue { attribute_id = 1 } } } }, segment.id, admin, company);
             segments.GenerateMemberSegmentListByMemberId(blonde, admin, company);
 
+            List<MyProductMemberSegmentMemberDetail> generated;
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
             try
             {
-                segments.GenerateMemberSegmentListByMemberId(blonde, admin, company);
+                generated = segments.GenerateMemberSegmentListByMemberId(blonde, admin, company);
             }
             finally
             {
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
 
+            Assert.Equal(segment.id, Assert.Single(generated).member_segment_id);
             Assert.Equal(1, Row("select count(*)::int from mag_my_product_member_segment_member where member_id = @p0 and member_segment_id = @p1", blonde, segment.id));
         }
         // The members grid lists the company's members whose username matches, with their

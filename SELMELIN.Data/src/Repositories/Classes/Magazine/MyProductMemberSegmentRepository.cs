@@ -344,16 +344,15 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                 {
                     // comparing with field member with member detail
 
-                    sql += " AND (pms.user_registered_from IS NULL OR pms.user_registered_from <= '" + ((detail.registered_date.HasValue) ? detail.registered_date : DateTime.MinValue) + "')";
+                    sql += " AND (pms.user_registered_from IS NULL OR pms.user_registered_from <= @registered)";
                     // A missing date is replaced by DateTime.MinValue. It then fails any non-null
                     // "from" bound and passes only when the "to" bound is NULL or not later than
-                    // MinValue. The date is spliced as text in the current culture's default
-                    // DateTime format.
-                    sql += " AND (pms.user_registered_to IS NULL OR pms.user_registered_to >= '" + ((detail.registered_date.HasValue) ? detail.registered_date : DateTime.MinValue) + "')";
-                    sql += " AND (pms.user_last_comment_from IS NULL OR pms.user_last_comment_from <= '" + ((detail.last_comment.HasValue) ? detail.last_comment : DateTime.MinValue) + "')";
-                    sql += " AND (pms.user_last_comment_to IS NULL OR pms.user_last_comment_to >= '" + ((detail.last_comment.HasValue) ? detail.last_comment : DateTime.MinValue) + "')";
-                    sql += " AND (pms.user_last_login_from IS NULL OR pms.user_last_login_from <= '" + ((detail.last_login.HasValue) ? detail.last_login : DateTime.MinValue) + "')";
-                    sql += " AND (pms.user_last_login_to IS NULL OR pms.user_last_login_to >= '" + ((detail.last_login.HasValue) ? detail.last_login : DateTime.MinValue) + "')";
+                    // MinValue.
+                    sql += " AND (pms.user_registered_to IS NULL OR pms.user_registered_to >= @registered)";
+                    sql += " AND (pms.user_last_comment_from IS NULL OR pms.user_last_comment_from <= @lastComment)";
+                    sql += " AND (pms.user_last_comment_to IS NULL OR pms.user_last_comment_to >= @lastComment)";
+                    sql += " AND (pms.user_last_login_from IS NULL OR pms.user_last_login_from <= @lastLogin)";
+                    sql += " AND (pms.user_last_login_to IS NULL OR pms.user_last_login_to >= @lastLogin)";
                     // A NULL bound means no limit; min and max are inclusive. For example min 2,
                     // max 5 admits totals of 2 to 5.
                     sql += " AND (pms.user_article_total_comment_min IS NULL OR pms.user_article_total_comment_min <= " + detail.article_total_comment + ")";
@@ -375,7 +374,7 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
                     "INNER JOIN mag_member_custom_field mcf ON(msca.custom_field_setting_id = mcf.custom_field_setting_id AND mcf.value = msca.attribute_id AND mcf.person_id = @memberId) " +
                     "WHERE " + sql + " ORDER BY pms.id";
 
-                return context.conn.Query<int>(query, new { memberId }).ToList();
+                return context.conn.Query<int>(query, new { memberId, registered = detail?.registered_date ?? DateTime.MinValue, lastComment = detail?.last_comment ?? DateTime.MinValue, lastLogin = detail?.last_login ?? DateTime.MinValue }).ToList();
             }
             catch (Exception ex)
             {
