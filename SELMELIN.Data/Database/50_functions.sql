@@ -911,6 +911,17 @@ from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
 order by q.display_order nulls last, q.cat_question_id limit 1
 $$;
 
+create function cat_sim_get_first_question_next_of_level(p_is_entire_library boolean, p_level_id integer, p_library_id integer)
+returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
+              weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer)
+language sql stable as
+$$
+select q.cat_level_question_id, q.cat_question_id, q.cat_setting_level_id, q.total_point, q.weight, q.is_entire_library,
+       q.cat_question_add_library_id, q.library_id
+from cat_level_questions(p_is_entire_library, p_level_id, p_library_id) q
+order by q.display_order nulls last, q.cat_question_id offset 1 limit 1
+$$;
+
 create function cat_sim_get_random_question_from_a_level(p_is_entire_library boolean, p_level_id integer, p_library_id integer, p_answered text)
 returns table(cat_level_question_id integer, cat_question_id integer, cat_setting_level_id integer, total_point numeric,
               weight numeric, is_entire_library boolean, cat_question_add_library_id integer, library_id integer)

@@ -311,9 +311,9 @@ namespace SELMELIN.Data.Tests
         }
 
         // A simulation over a level that takes its entire library starts with the library's
-        // first question by display order each time and asks each of its questions once.
+        // next (second) question by display order each time and asks each of its questions once.
         [Fact]
-        public void LibraryLevelSimulationAsksEachQuestionOnceFromTheFirst()
+        public void LibraryLevelSimulationAsksEachQuestionOnceFromTheNext()
         {
             int company = NewCompany(), library = NewCompany();
             var questions = new CATQuestionRepository(Db, "Npgsql", "id");
@@ -331,7 +331,7 @@ namespace SELMELIN.Data.Tests
             var module = new CATMaxScoreModule(Db, "Npgsql");
             Func<int, decimal> max = count => module.CalculateMaxScore(new CATSettingDetail { id = setting.id, no_of_questions = count, starting_level = level, starting_action = setting.starting_action });
 
-            Assert.All(Enumerable.Range(0, 6).Select(i => max(1)), first => Assert.Equal(2, first));
+            Assert.All(Enumerable.Range(0, 6).Select(i => max(1)), first => Assert.Equal(5, first));
             Assert.Equal(7, max(3));
         }
     

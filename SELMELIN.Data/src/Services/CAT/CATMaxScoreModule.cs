@@ -612,8 +612,7 @@ namespace SELMELIN.Data.Services.CAT
             return catLevelQuestionRepo.select_first_question_of_a_level_for_simulation(is_entire_library, cat_setting_level_id, library_id);
         }
         public CATQuestionPointDTO select_first_question_next_of_level(int cat_setting_level_id, bool is_entire_library, int library_id) {
-            // No exclusion list is passed, so "next" has no earlier answers to step past on the
-            // first pick.
+            // The second question by the level's question order, for the simulation.
             return catLevelQuestionRepo.select_next_question_of_a_level_for_simulation(is_entire_library, cat_setting_level_id, library_id);
         }
         public CATQuestionPointDTO Pick_a_RANDOM_Question_from_a_level(int cat_setting_level_id, bool is_entire_library, int library_id, List<int> cat_answer_ids) {

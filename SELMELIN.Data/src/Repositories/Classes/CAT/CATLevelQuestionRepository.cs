@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BTInfra.Data.Dapper;
+using Dapper;
 using SELMELIN.POCOs.CAT;
 namespace SELMELIN.Data.Repositories.Classes.CAT
 {
@@ -453,8 +454,8 @@ namespace SELMELIN.Data.Repositories.Classes.CAT
             CATQuestionPointDTO returnvalue = new CATQuestionPointDTO();
             if (cat_setting_level_id > 0)
             {
-                string sql = String.Format(@"SELECT * FROM cat_sim_get_first_question_first_of_level({0}, {1}, {2});", is_entire_library, cat_setting_level_id, library_id);
-                returnvalue = QueryContext<CATQuestionPointDTO>(sql).FirstOrDefault();
+                string sql = @"SELECT * FROM cat_sim_get_first_question_next_of_level(@is_entire_library, @cat_setting_level_id, @library_id);";
+                returnvalue = context.conn.Query<CATQuestionPointDTO>(sql, new { is_entire_library, cat_setting_level_id, library_id }).FirstOrDefault();
             }
             return returnvalue;
         }
