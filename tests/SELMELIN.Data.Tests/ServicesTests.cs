@@ -304,6 +304,9 @@ namespace SELMELIN.Data.Tests
             decimal max = new CATMaxScoreModule(Db, "Npgsql").CalculateMaxScore(new CATSettingDetail { id = setting.id, no_of_questions = 3, starting_level = level, starting_action = setting.starting_action });
 
             Assert.Equal(17, max);
+            // A level with no question to start from scores 0.
+            int empty = new CATSettingLevelRepository(Db, "Npgsql", "id").Insert(new CATSettingLevel { cat_setting_id = setting.id, title = "Empty", weight = 1, active = true, company_id = company }).id;
+            Assert.Equal(0, new CATMaxScoreModule(Db, "Npgsql").CalculateMaxScore(new CATSettingDetail { id = setting.id, no_of_questions = 3, starting_level = empty, starting_action = setting.starting_action }));
             // A flow rule that asks the level's next question stops the count when the level runs out.
             int rule = new CATFlowRuleRepository(Db, "Npgsql", "id").Insert(new CATFlowRule { cat_setting_id = setting.id, title = "Next", active = true, action = (int)POCOs.Enums.CATRuleActions.Pick_NEXT_Question_based_on_Question_Ordering_Level_Question, level = level, company_id = company }).id;
             new CATFlowRuleConditionRepository(Db, "Npgsql", "id").Insert(new CATFlowRuleCondition { cat_flow_rule_id = rule, parameter_id = (int)POCOs.Enums.CATRuleConditionParameter.CURRENT_ANSWER_STATUS, value = "CORRECT", company_id = company });

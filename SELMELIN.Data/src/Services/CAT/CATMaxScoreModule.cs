@@ -73,7 +73,8 @@ namespace SELMELIN.Data.Services.CAT
         /// question, then each one GenerateNextAction picks after it. A question's points are
         /// reference_max_points when is_reference_max_points is set, otherwise the question's
         /// total_point, and they are multiplied by its weight. For example, 10 points at weight 1.5
-        /// gives 15. The method returns 0 when no_of_questions or starting_level is zero or negative.
+        /// gives 15. The method returns 0 when no_of_questions or starting_level is zero or negative,
+        /// or when the starting level has no question for the starting action.
         /// </summary>
         public decimal CalculateMaxScore(CATSettingDetail catSettingDetails) {
             decimal maxscore = 0;
@@ -108,6 +109,10 @@ namespace SELMELIN.Data.Services.CAT
                     case (int)POCOs.Enums.CAT_Setting_Starting_Action.NEXTQUESTION:
                         nextAction = select_first_question_next_of_level(startingLevel, levelDetail.is_entire_library, levelDetail.library_id);
                         break;
+                }
+                if (nextAction == null)
+                {
+                    return maxscore;
                 }
                 questions.Add(nextAction);
                 // The simulated state advances as if the first answer was correct. The points and
