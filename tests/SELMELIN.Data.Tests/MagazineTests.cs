@@ -267,6 +267,26 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("Article", listed.entity_type);
         }
 
+        // A company's search categories come in their saved order in the breadcrumb list, the
+        // top-level list (with a root's children as its subcategories) and a root's children.
+        [Fact]
+        public void SearchCategoriesComeInTheirSavedOrder()
+        {
+            int company = NewId(), person = NewId();
+            var searches = new SearchCategoryService(Db, "Npgsql");
+            Func<string, int, int, int> save = (name, order, parent) => searches.UpsertSearchCategory(new SearchCategoryDetail { description = name, order = order, parent_id = parent, active = true }, person, company).id;
+            save("Nails", 2, 0);
+            int hair = save("Hair", 1, 0);
+            save("Waves", 2, hair);
+            save("Curls", 1, hair);
+
+            Assert.Equal(new[] { "Hair", "Hair > Curls", "Hair > Waves", "Nails" }, searches.GetSearchCategoriesBreadcrumb(company, 0).Select(c => c.text));
+            var top = searches.GetTopLevelCategories(company).categories;
+            Assert.Equal(new[] { "Hair", "Nails" }, top.Select(c => c.description));
+            Assert.Equal(new[] { "Curls", "Waves" }, top[0].subcategories.Select(c => c.description));
+            Assert.Equal(new[] { "Curls", "Waves" }, searches.GetSubCategoryDetails(hair, company).Select(c => c.description));
+        }
+
         // A member confirms a published event; the event is listed in its category with the
         // member's participation status.
         [Fact]

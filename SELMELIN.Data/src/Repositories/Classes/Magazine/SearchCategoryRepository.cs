@@ -89,10 +89,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             List<Generic_DropdownList> _res = new List<Generic_DropdownList>();
             List<SearchCategoryTreeView> categories;
 
-            string sql = $@"SELECT id,parent_id,code,description,comment,'order',active,company_id,image
-							FROM mag_search_category_view WHERE company_id={companyID} AND is_deleted=false";
+            string sql = @"SELECT id,parent_id,code,description,comment,""order"",active,company_id,image
+							FROM mag_search_category_view WHERE company_id=:companyID AND is_deleted=false";
 
-            categories = QueryContext<SearchCategoryTreeView>(sql).ToList();
+            categories = context.conn.Query<SearchCategoryTreeView>(sql, new { companyID }).ToList();
 
             // Categories with parent_id 0 are the roots; categories whose parent is missing from
             // the result never appear.
@@ -472,10 +472,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
 
             List<SearchCategoryTreeView> categories;
 
-            string sql = $@"SELECT id,parent_id,code,description,comment,'order',active,company_id,image
-							FROM mag_search_category_view WHERE company_id={companyID} AND is_deleted = false AND active = true AND (parent_id = 0 OR parent_id IN(SELECT id FROM mag_article_category WHERE parent_id=0))";
+            string sql = @"SELECT id,parent_id,code,description,comment,""order"",active,company_id,image
+							FROM mag_search_category_view WHERE company_id=:companyID AND is_deleted = false AND active = true AND (parent_id = 0 OR parent_id IN(SELECT id FROM mag_search_category WHERE parent_id=0))";
 
-            categories = QueryContext<SearchCategoryTreeView>(sql).ToList();
+            categories = context.conn.Query<SearchCategoryTreeView>(sql, new { companyID }).ToList();
 
             // Only roots are turned into nodes; the second-level rows loaded by the same query
             // become their subcategories.
@@ -507,10 +507,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
         {
             List<SearchCategoryTreeView> categories;
 
-            string sql = $@"SELECT id,parent_id,code,description,comment,'order',active,company_id,image
-							FROM mag_search_category_view WHERE company_id={companyID} AND parent_id={categoryId} AND is_deleted=false";
+            string sql = @"SELECT id,parent_id,code,description,comment,""order"",active,company_id,image
+							FROM mag_search_category_view WHERE company_id=:companyID AND parent_id=:categoryId AND is_deleted=false";
 
-            categories = QueryContext<SearchCategoryTreeView>(sql).ToList();
+            categories = context.conn.Query<SearchCategoryTreeView>(sql, new { companyID, categoryId }).ToList();
 
             // Only direct children of categoryId are loaded, so getSubCategory finds them all as
             // one level.
