@@ -202,8 +202,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
         public List<Generic_DropdownList> GetEventRequestList_ByID(int id)
         {
             List<Generic_DropdownList> ActivityList = new List<Generic_DropdownList>();
-            string query = string.Format(@"SELECT id,title FROM mywallet_reward_type WHERE reward_type_group_id = {0} and is_deleted = false;", id);
-            List<EventRequest_Detail> Activities = this.QueryContext<EventRequest_Detail>(query).ToList();
+            string query = @"SELECT id,title FROM mag_event_request WHERE id = :id and is_deleted = false;";
+            List<EventRequest_Detail> Activities = Dapper.SqlMapper.Query<EventRequest_Detail>(this.context.conn, query, new { id }).ToList();
             foreach (var activity in Activities)
             {
                 ActivityList.Add(new Generic_DropdownList { value = activity.id, text = activity.title });
