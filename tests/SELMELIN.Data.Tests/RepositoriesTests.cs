@@ -282,8 +282,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // A task-list library saved with its own code keeps it, one saved with a generated code takes the
-        // task-list code setting's next code, comes back with it, and advances it; a deleted library leaves
-        // the company's list.
+        // task-list code setting's next code, comes back with it, and advances it, as the setting's own
+        // advance does; a deleted library leaves the company's list.
         [Fact]
         public void TasklistLibrariesSavedWithOwnOrGeneratedCodeAndDeletedFromTheList()
         {
@@ -302,6 +302,8 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(setting.question_library_code_prefix + setting.question_library_last_seq_no, service.TasklistLibraryDetails(company, generated.id).code);
             Assert.Equal(setting.question_library_code_prefix + setting.question_library_last_seq_no, generated.code);
             Assert.Equal((int.Parse(setting.question_library_last_seq_no) + 1).ToString(), after.question_library_last_seq_no);
+            service.UpdateCodeGenerationSetting_SeqNo("0");
+            Assert.Equal((int.Parse(setting.question_library_last_seq_no) + 2).ToString(), repo.QueryContext<TasklistLibrary>("select question_library_last_seq_no from tasklist_generation_setting").First().question_library_last_seq_no);
             Assert.Equal(new[] { generated.id }, service.TasklistLibrary(company).Select(l => l.id));
             Assert.Null(service.TasklistLibraryDetails(company, own.id));
         }

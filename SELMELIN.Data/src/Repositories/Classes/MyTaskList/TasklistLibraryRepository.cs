@@ -172,7 +172,7 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
         public string UpdateCodeGenerationSetting_SeqNo(string id)
         {
             
-            string sql_Get = $@"SELECT question_library_last_seq_no  FROM cat_code_generation_setting ;";
+            string sql_Get = $@"SELECT question_library_last_seq_no  FROM tasklist_generation_setting ;";
 
             // Get_Code[0] assumes the settings table has at least one row; an empty table throws
             // here.
@@ -182,8 +182,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyTaskList
             
             
             string updateSql = string.Empty;
-            updateSql = string.Format("UPDATE cat_code_generation_setting SET question_library_last_seq_no = '" + Get_Code[0].question_library_last_seq_no + "'+1 WHERE is_deleted = false;", id);
-            base.ExecuteQuery(updateSql);
+            updateSql = "UPDATE tasklist_generation_setting SET question_library_last_seq_no = CAST(:seq AS integer)+1 WHERE is_deleted = false;";
+            Dapper.SqlMapper.Execute(this.context.conn, updateSql, new { seq = Get_Code[0].question_library_last_seq_no });
 
             
             return id;
