@@ -566,7 +566,7 @@ namespace SELMELIN.Data.Tests
             var events = new MagEventService(Db, "Npgsql", FilesDb, "Npgsql");
             EventRequest_Detail request = requests.UpsertRewardTypeGroup(new EventRequest_Detail { title = "Perfume evening", place = "Downtown", duration = 2, event_date_time = new DateTime(2030, 9, 1), Hours = 19, Minute = 30 }, member, company, Login(member, company));
             Assert.Equal(request.id, requests.ApproveRequest(request.id));
-            Assert.Equal("Perfume evening", Assert.Single(requests.GetRewardTypeGroupList_ByID(request.id)).text);
+            Assert.Equal("Perfume evening", Assert.Single(requests.GetRewardTypeGroupList_ByID(company)).text);
 
             MagEventDetail prefilled = events.GetTempEvent(request.id, company);
 
