@@ -363,7 +363,8 @@ namespace SELMELIN.Data.Tests
 
         // A store manager takes a drop-box task as manager; the manager's list of team tasks
         // assigned by them holds that task and not the task a planner assigned to a cashier, also
-        // when the sort direction is text that is not a direction, and the store's team calendar shows both.
+        // when the sort direction is text that is not a direction, and the store's team calendar shows both;
+        // asked without a length, the manager's list, the team calendar and the cashier's own list hold the same.
         [Fact]
         public void TaskTakenByAManagerIsListedAmongTheTeamTasksAssignedByThatManager()
         {
@@ -385,10 +386,14 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(new[] { tasks[0].task_id }, oddDirection.Select(t => t.task_id).Distinct());
             var calendar = service.GetCalendarEventsTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, "company_task.task_id", "asc", store, false, DateTime.Today.Day, DateTime.Today.Month, DateTime.Today.Year, (int)Enums.CalendarAgendaType.Month, 0);
             Assert.Equal(tasks.Select(t => t.task_id), calendar.Select(e => e.id).OrderBy(id => id));
+            Assert.Equal(new[] { tasks[0].task_id }, service.GetAllTeamTasksByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc", new List<int> { store }, 0, where, AssignedByManager: true).Select(t => t.task_id).Distinct());
+            Assert.Equal(tasks.Select(t => t.task_id), repo.GetAllTeamTasksCalendarByStatus(people[0], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "company_task.task_id", "asc", new List<int> { store }).Select(t => t.task_id).Distinct().OrderBy(id => id));
+            var own = service.GetAllTasksByStatus(people[1], company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, "deadline", "asc", new List<int> { store }, "");
+            Assert.Equal(new[] { tasks[1].task_id }, own.Select(t => t.task_id));
         }
 
         // The store's team tasks grouped by role, filtered by an action category, list the tasks of the two
-        // actions of that category and not the task of an action of another category.
+        // actions of that category and not the task of an action of another category, also when asked without a length.
         [Fact]
         public void GroupedTeamTasksFilteredByTheirActionsCategory()
         {
@@ -410,6 +415,7 @@ namespace SELMELIN.Data.Tests
             var listed = service.GetAllGroupedByRoleTeamTasksByStatus(8, company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "task_id", "asc", new List<int> { store }, where, 20, 0);
 
             Assert.Equal(actions.Take(2), listed.Select(t => t.task_action_id).Distinct().OrderBy(a => a));
+            Assert.Equal(listed.Count, service.GetAllGroupedByRoleTeamTasksByStatus(8, company, (int)Enums.TaskStatus.Assigned, (int)Enums.TaskStatus.Assigned, 0, "task_id", "asc", new List<int> { store }, where).Count);
         }
 
         // A task finished by its assignee waits for review when review is required, while a

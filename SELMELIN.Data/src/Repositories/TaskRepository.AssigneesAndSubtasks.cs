@@ -447,7 +447,7 @@ namespace SELMELIN.Data.Repositories
                                                                     {where}";
             // SUBTASK END
 
-            string sql_to_send = string.Format(" SELECT * FROM ( {0} UNION {1} UNION {2} ) task_results ORDER BY sorting, {3} {4} LIMIT {5} OFFSET {6};", sql, sql_dropbox, sql_subtask, orderBy, direction, ((limit == -1) ? "ALL" : limit.ToString()), offset);
+            string sql_to_send = string.Format(" SELECT * FROM ( {0} UNION {1} UNION {2} ) task_results ORDER BY sorting, {3} {4} LIMIT {5} OFFSET {6};", sql, sql_dropbox, sql_subtask, orderBy, direction, ((limit <= 0) ? "ALL" : limit.ToString()), offset);
             var sqlans = context.conn.Query<Task>(sql_to_send).ToList();
             sqlans = personManager.GetTasksCreateUserFullNames(sqlans);
             return sqlans;

@@ -278,7 +278,7 @@ namespace SELMELIN.Data.Repositories
                                                          A.{6} {7}
 	                                                LIMIT {8} OFFSET {9}",
             orderBy, DateTime.Now.ToString("s"),
-            storeIDsConcatenated, company_id, statusesStr, where, orderBy, direction, limit, offset * 20);
+            storeIDsConcatenated, company_id, statusesStr, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset * 20);
             }
 
             else
@@ -313,7 +313,7 @@ namespace SELMELIN.Data.Repositories
                                                          A.{6} {7}
 	                                                LIMIT {8} OFFSET {9}",
             orderBy, DateTime.Now.ToString("s"),
-            storeIDsConcatenated, company_id, statusesStr, where, orderBy, direction, limit, offset * 20);
+            storeIDsConcatenated, company_id, statusesStr, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset * 20);
             }
 
             var newQuery = string.Format(@"WITH unique_task_ids AS ( {0} )

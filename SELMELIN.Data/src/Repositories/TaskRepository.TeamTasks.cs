@@ -47,7 +47,7 @@ namespace SELMELIN.Data.Repositories
                                              JOIN company_stores cs on cs.store_id = company_task.store_id 
                                              where (task_action_header.finalize_date >=  now() OR company_task.task_action_header_id = 0) and company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} 
                                                     and (company_task.status = {5} or company_task.status = {6} or company_task.status = {7} ) {8} 
-                                             order by sorting, {9} {10} limit {11} offset {12}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                             order by sorting, {9} {10} limit {11} offset {12}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                 }
                 else
                 {
@@ -69,7 +69,7 @@ namespace SELMELIN.Data.Repositories
                                                  LEFT JOIN task_action_header on task_action_header.task_action_id = company_task.task_action_header_id LEFT 
                                                  JOIN company_department on company_department.id = company_task.department 
                                                  LEFT JOIN task_action_category on task_action_category.id = task_action_header.category 
-                                                 JOIN company_stores cs on cs.store_id = company_task.store_id where company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} and (company_task.base_task_template_id = {5} OR company_task.task_id = {5}) and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                                 JOIN company_stores cs on cs.store_id = company_task.store_id where company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} and (company_task.base_task_template_id = {5} OR company_task.task_id = {5}) and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                     }
                     else
                     {
@@ -92,7 +92,7 @@ namespace SELMELIN.Data.Repositories
                                              JOIN company_stores cs on cs.store_id = company_task.store_id 
                                              where (task_action_header.finalize_date >=  now() OR company_task.task_action_header_id = 0) and company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) 
                                                     and company_task.company_id = {4} and company_task.task_template_id = {5} and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} 
-                                             order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                             order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                     }
                 }
             }
@@ -119,7 +119,7 @@ namespace SELMELIN.Data.Repositories
                                              JOIN company_stores cs on cs.store_id = company_task.store_id 
                                              where (task_action_header.finalize_date >=  now() OR company_task.task_action_header_id = 0) and company_task.parent_task_id = 0 and company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) 
                                                     and company_task.company_id = {4} and (company_task.status = {5} or company_task.status = {6} or company_task.status = {7} ) {8} 
-                                             order by sorting, {9} {10} limit {11} offset {12}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                             order by sorting, {9} {10} limit {11} offset {12}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                 }
                 else
                 {
@@ -145,7 +145,7 @@ namespace SELMELIN.Data.Repositories
                                                      LEFT JOIN task_action_header on task_action_header.task_action_id = company_task.task_action_header_id 
                                                      LEFT JOIN company_department on company_department.id = company_task.department 
                                                      LEFT JOIN task_action_category on task_action_category.id = task_action_header.category 
-                                                     JOIN company_stores cs on cs.store_id = company_task.store_id where company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} and (company_task.base_task_template_id = {5} OR company_task.task_id = {5}) and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                                     JOIN company_stores cs on cs.store_id = company_task.store_id where company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} and (company_task.base_task_template_id = {5} OR company_task.task_id = {5}) and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                         }
                         else
                         {
@@ -168,7 +168,7 @@ namespace SELMELIN.Data.Repositories
                                                  JOIN company_stores cs on cs.store_id = company_task.store_id 
                                                  where (task_action_header.finalize_date >=  now() OR company_task.task_action_header_id = 0) and company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} 
                                                         and company_task.task_template_id = {5} and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} 
-                                                 order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                                 order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                         }
                     }
                     else
@@ -190,7 +190,7 @@ namespace SELMELIN.Data.Repositories
                                                      LEFT JOIN task_action_header on task_action_header.task_action_id = company_task.task_action_header_id 
                                                      LEFT JOIN company_department on company_department.id = company_task.department 
                                                      LEFT JOIN task_action_category on task_action_category.id = task_action_header.category 
-                                                     JOIN company_stores cs on cs.store_id = company_task.store_id where company_task.parent_task_id = 0 and company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} and (company_task.base_task_template_id = {5} OR company_task.task_id = {5}) and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                                     JOIN company_stores cs on cs.store_id = company_task.store_id where company_task.parent_task_id = 0 and company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) and company_task.company_id = {4} and (company_task.base_task_template_id = {5} OR company_task.task_id = {5}) and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                         }
                         else
                         {
@@ -211,7 +211,7 @@ namespace SELMELIN.Data.Repositories
                                                  JOIN company_stores cs on cs.store_id = company_task.store_id 
                                                  where (task_action_header.finalize_date >=  now() OR company_task.task_action_header_id = 0) and company_task.parent_task_id = 0 and company_task.visible_from < '{1}' {2} and company_task.store_id IN ({3}) 
                                                         and company_task.company_id = {4} and company_task.task_template_id = {5} and (company_task.status = {6} or company_task.status = {7} or company_task.status = {8} ) {9} 
-                                                 order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit, offset);
+                                                 order by sorting, {10} {11} limit {12} offset {13}", orderBy, System.DateTime.Now.ToString("o"), personsWhereStatement, storeIDsstr, company_id, task_id, status, statusSecond, statusThird, where, orderBy, direction, limit <= 0 ? "ALL" : limit.ToString(), offset);
                         }
                     }
 
