@@ -214,6 +214,7 @@ namespace SELMELIN.Data
 
                         foreach(var kpi in scorecardInfo.Details) {
                             kpi.kpi_id = 0;
+                            kpi.Scales.ForEach(s => s.scale_id = 0);
                             // Saved category ids are made negative so the category loop treats
                             // them as new, and so KPIs and categories still match. For example, a
                             // KPI and its category that both have id 7 both become -7, and
@@ -226,7 +227,9 @@ namespace SELMELIN.Data
                             if(cat.category_id > 0) {
                                 cat.category_id = -1 * cat.category_id;
                             }
+                            cat.Messages?.ForEach(m => m.message_id = 0);
                         }
+                        scorecardInfo.Periods.ForEach(p => p.period_id = 0);
 
                     }
                     // The header's company comes from the logged-in profile, while the upserts

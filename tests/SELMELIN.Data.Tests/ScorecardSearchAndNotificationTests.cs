@@ -303,6 +303,27 @@ namespace SELMELIN.Data.Tests
             Assert.Equal("K1", Assert.Single(manager.GetScorecardKPIs(result.Header.scorecard_id)).code);
         }
 
+        // A scorecard saved as a copy gets its own period, scale and category message; the original keeps its own.
+        [Fact]
+        public void ScorecardCopyLeavesTheOriginalsPeriodScaleAndMessage()
+        {
+            int companyID = NewId(), personID = NewId();
+            WebRequest.SignIn(personID, companyID);
+            var kpi = new ScorecardKPI { code = "K1", title = "Sales", category_id = -1, Constraint = new ScorecardKPIConstraint(), Scales = new List<ScorecardKPIScale> { new ScorecardKPIScale { description = "low", limitto = 50 } } };
+            var category = new ScorecardKPICategory { category_id = -1, title = "Shop", Messages = new List<ScorecardKPICategoryMessage> { new ScorecardKPICategoryMessage { message = "Well done", limitto = 50 } } };
+            var scorecard = new ScorecardInfo { Header = new Scorecard { title = "Original" }, Details = new List<ScorecardKPI> { kpi }, Categories = new List<ScorecardKPICategory> { category }, Periods = new List<ScorecardPeriod> { new ScorecardPeriod { code = "Q1", date_from = DateTime.Today, date_to = DateTime.Today.AddDays(90) } } };
+            var manager = new ScorecardManager(new ApplicationDbContext());
+            int original = manager.SaveScorecard(scorecard, 0, companyID, personID, "en", "").Header.scorecard_id, originalKpi = kpi.kpi_id, originalCategory = category.category_id;
+
+            int copy = manager.SaveScorecard(scorecard, 1, companyID, personID, "en", "").Header.scorecard_id;
+
+            Assert.NotEqual(original, copy);
+            foreach (int id in new[] { original, copy })
+                Assert.Equal(1L, InfraTests.Scalar<long>(Db, "select count(*) from score_scorecard_period where scorecard_id = @p0", id));
+            Assert.Equal(1L, InfraTests.Scalar<long>(Db, "select count(*) from score_scorecard_kpi_scales where kpi_id = @p0", originalKpi));
+            Assert.Equal(1L, InfraTests.Scalar<long>(Db, "select count(*) from score_scorecard_kpi_categories_message where category_id = @p0", originalCategory));
+        }
+
         // A store scorecard that names no stores and no roles keeps every target it is given.
         [Fact]
         public void StoreScorecardWithNoStoresOrRolesKeepsEveryTarget()
