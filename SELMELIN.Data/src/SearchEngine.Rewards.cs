@@ -43,7 +43,7 @@ namespace SELMELIN.Data
             Paging.filter.Add(new FilterNode(companyID.ToString(), "company_id", "equals", ""));
             Paging.filter.Add(new FilterNode("false", "is_deleted", "equals", ""));
 
-            var repo = new InvitationViewRepository(ConfigurationManager.ConnectionStrings["PgSqlServices"].ToString(), "Npgsql", "category_id");
+            var repo = new SELMELIN.Data.Repositories.Classes.CAT.RewardTypeGroupRepository(ConfigurationManager.ConnectionStrings["PgSqlServices"].ToString(), "Npgsql", "category_id");
             var pagingParams = new PagingParams<string>()
             {
                 pageIndex = Int32.Parse(Paging.pageIndex),

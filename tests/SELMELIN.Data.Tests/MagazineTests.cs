@@ -602,11 +602,24 @@ namespace SELMELIN.Data.Tests
             new ArticleSendInvitationService(Db, "Npgsql").UpsertInvitation(new ArticleSendInvitationDetail { person_id = ann, description = "Write for us" }, admin, company);
             var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" };
 
-            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearchRewardTypeGroup(paging, company);
+            object grid = new SendInvitationViewService(Db, "Npgsql").SearcInvetationView(paging, company);
 
-            var listed = Assert.Single((System.Collections.Generic.IEnumerable<ArticleSendInvitation>)Field(grid, "Records"));
+            var listed = Assert.Single((System.Collections.Generic.IEnumerable<ArticleSendInvitation>)Field(grid, "searchresults"));
             Assert.NotNull(listed.uname);
             Assert.Equal(ann, Row("select person_id from person where username = @p0", listed.uname));
+        }
+
+        // The reward type groups grid lists the company's reward type group.
+        [Fact]
+        public void RewardTypeGroupsGridListsTheCompanysGroup()
+        {
+            int company = NewId();
+            int group = Row("insert into mywallet_reward_type_group (title, company_id, is_deleted) values ('Perks', @p0, false) returning id", company);
+            var paging = new PagingQuery { filter = new System.Collections.Generic.List<Binarytree.Data.Extenders.FilterNode>(), pageIndex = "1", pageSize = "10" };
+
+            object grid = new SearchEngine(new SELMELIN.Data.Entity.ApplicationDbContext()).SearchRewardTypeGroup(paging, company);
+
+            Assert.Equal(group, Assert.Single((System.Collections.Generic.IEnumerable<SELMELIN.POCOs.MyWallet.RewardType_Group>)Field(grid, "Records")).id);
         }
 
         // Generating a segment by registration date adds the company's members with its
