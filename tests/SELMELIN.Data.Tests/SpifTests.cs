@@ -1051,7 +1051,8 @@ namespace SELMELIN.Data.Tests
         }
 
         // The periods from a date before every period to a date in a middle period run from the
-        // first period to that middle one.
+        // first period to that middle one; from that middle date to a date after every period,
+        // from the middle one to the last.
         [Fact]
         public void RelativePeriodsFromBeforeEveryPeriodRunToThePeriodOfTheEndDate()
         {
@@ -1066,6 +1067,8 @@ namespace SELMELIN.Data.Tests
             Assert.Contains(periods[0], found);
             Assert.Contains(periods[1], found);
             Assert.DoesNotContain(periods[2], found);
+            var toTheEnd = manager.GetRelativePeriods(from.AddDays(15).ToString("yyyy-MM-dd"), "9999-12-31").Select(p => p.period_id);
+            Assert.Equal(periods.Skip(1), toTheEnd.Intersect(periods));
         }
 
         // The fuel price report lists the company's own rule prices per day, in dollars and
