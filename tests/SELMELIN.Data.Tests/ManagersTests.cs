@@ -683,6 +683,10 @@ namespace SELMELIN.Data.Tests
             Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));
             scorecard.Header = null;
             Assert.True(scorecard.Validate("en", NewId(), ValidationType.Always));
+            // A missing KPI list is required on publish, as an empty one is.
+            scorecard.Details = null;
+            Assert.False(scorecard.Validate("en", NewId(), ValidationType.Publish));
+            Assert.Contains("Field KPIs is required.", scorecard.ValidationResults.Select(r => r.ErrorMessage));
         }
     }
 }

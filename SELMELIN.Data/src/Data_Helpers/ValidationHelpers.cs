@@ -38,7 +38,7 @@ namespace SELMELIN.Data.Data_Helpers
                 //If the property is another type of object, call this Validate method recursively with the nested object
                 if (typeof(SelmelinBaseEntity).IsAssignableFrom(propInfo.PropertyType))
                 {
-                    // A null nested record is skipped, as a null list is below.
+                    // A null nested record is skipped.
                     if (propInfo.GetValue(obj) != null)
                     {
                         // The nested record is validated first, so its IsValid is current when it is
@@ -53,8 +53,8 @@ namespace SELMELIN.Data.Data_Helpers
                 //If the property is a list of objects, loop through the objects and call this Validate method recursively
                 else if (typeof(IEnumerable<SelmelinBaseEntity>).IsAssignableFrom(propInfo.PropertyType))
                 {
-                    // A null list is skipped completely: its items are not validated, and neither
-                    // are the list-level required and uniqueness rules declared on it.
+                    // A null list has no items to validate, but the list-level required and
+                    // uniqueness rules declared on it still run, so a missing required list fails.
                     if (propInfo.GetValue(obj) != null)
                     {
                         // Each item collects its own results and IsValid. One invalid item is
@@ -64,104 +64,104 @@ namespace SELMELIN.Data.Data_Helpers
                             Validate(item, language, companyID, type);
                             validProperty = item.IsValid & validProperty;
                         }
-                        //Validation that are list specific
-                        if (Attribute.IsDefined(propInfo, typeof(CustomListRequiredAttribute)))
+                    }
+                    //Validation that are list specific
+                    if (Attribute.IsDefined(propInfo, typeof(CustomListRequiredAttribute)))
+                    {
+                        // This attribute can be declared more than once on a property, so
+                        // every declaration is checked and each one can add its own message.
+                        foreach (CustomListRequiredAttribute rqColList in propInfo.GetCustomAttributes<CustomListRequiredAttribute>().ToList())
                         {
-                            // This attribute can be declared more than once on a property, so
-                            // every declaration is checked and each one can add its own message.
-                            foreach (CustomListRequiredAttribute rqColList in propInfo.GetCustomAttributes<CustomListRequiredAttribute>().ToList())
+                            // A rule declared with ValidationType.None or Always applies to
+                            // every validation run. Any other rule applies only when it matches
+                            // the type passed in.
+                            if (rqColList.ValidationType == ValidationType.None || rqColList.ValidationType == ValidationType.Always || rqColList.ValidationType == type)
                             {
-                                // A rule declared with ValidationType.None or Always applies to
-                                // every validation run. Any other rule applies only when it matches
-                                // the type passed in.
-                                if (rqColList.ValidationType == ValidationType.None || rqColList.ValidationType == ValidationType.Always || rqColList.ValidationType == type)
+                                List<ValidationResult> results = new List<ValidationResult>();
+                                // Set before validating, so the context and the stored Field
+                                // both carry this property's name.
+                                validationContext.MemberName = propInfo.Name;
+
+                                // Only this single attribute is evaluated, not every attribute
+                                // on the property. This keeps each message tied to the rule
+                                // that produced it.
+                                validProperty = Validator.TryValidateValue(propInfo.GetValue(obj, null), validationContext, results, new List<System.ComponentModel.DataAnnotations.ValidationAttribute> { rqColList }) & validProperty;
+
+                                string fieldTranslation = translator.Translate("Field", "Field");
+                                string isRequiredTranslation = translator.Translate("IsRequired", "is required");
+                                // When the property has no TranslationKeyAttribute, the
+                                // property name serves as both the translation key and the
+                                // fallback text.
+                                string descriptionTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : propInfo.Name;
+                                string fallbackTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : propInfo.Name;
+                                string secondTranslatedValue = string.Empty;
+
+                                if (rqColList.SecondRequiredFieldKey != null)
                                 {
-                                    List<ValidationResult> results = new List<ValidationResult>();
-                                    // Set before validating, so the context and the stored Field
-                                    // both carry this property's name.
-                                    validationContext.MemberName = propInfo.Name;
-
-                                    // Only this single attribute is evaluated, not every attribute
-                                    // on the property. This keeps each message tied to the rule
-                                    // that produced it.
-                                    validProperty = Validator.TryValidateValue(propInfo.GetValue(obj, null), validationContext, results, new List<System.ComponentModel.DataAnnotations.ValidationAttribute> { rqColList }) & validProperty;
-
-                                    string fieldTranslation = translator.Translate("Field", "Field");
-                                    string isRequiredTranslation = translator.Translate("IsRequired", "is required");
-                                    // When the property has no TranslationKeyAttribute, the
-                                    // property name serves as both the translation key and the
-                                    // fallback text.
-                                    string descriptionTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : propInfo.Name;
-                                    string fallbackTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : propInfo.Name;
-                                    string secondTranslatedValue = string.Empty;
-
-                                    if (rqColList.SecondRequiredFieldKey != null)
-                                    {
-                                        // SecondRequiredFieldKey names a property on this same
-                                        // object. That property supplies the alternative field
-                                        // shown in the message.
-                                        PropertyInfo secondPropInfo = obj.GetType().GetProperty(rqColList.SecondRequiredFieldKey);
-                                        string secondDescritionTranslaionValue = secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : secondPropInfo.Name;
-                                        string secondFallbackTranslaionValue = secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : secondPropInfo.Name;
-                                        secondTranslatedValue = translator.Translate(secondDescritionTranslaionValue, secondFallbackTranslaionValue);
-                                    }
-
-
-                                    string translatedValue = translator.Translate(descriptionTranslationValue, fallbackTranslationValue);
-                                    if (!string.IsNullOrEmpty(secondTranslatedValue))
-                                    {
-                                        // Example: with fields "Phone" and "Email", the message
-                                        // reads "Field Phone or Email is required."
-                                        translatedValue = string.Format("{0} {1} {2}", translatedValue, translator.Translate("or","or"), secondTranslatedValue);
-                                    }
-                                    string message = string.Format("{0} {1} {2}.", fieldTranslation, translatedValue, isRequiredTranslation);
-                                    // The attribute's own error text is replaced by the translated
-                                    // message. One entry is added per failure, so nothing is added
-                                    // when the check passed, even though the message was still
-                                    // built.
-                                    obj.ValidationResults.AddRange(results.Select(r => new CustomValidationResult { Field = validationContext.MemberName, ErrorMessage = message }).ToList());
+                                    // SecondRequiredFieldKey names a property on this same
+                                    // object. That property supplies the alternative field
+                                    // shown in the message.
+                                    PropertyInfo secondPropInfo = obj.GetType().GetProperty(rqColList.SecondRequiredFieldKey);
+                                    string secondDescritionTranslaionValue = secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : secondPropInfo.Name;
+                                    string secondFallbackTranslaionValue = secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? secondPropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : secondPropInfo.Name;
+                                    secondTranslatedValue = translator.Translate(secondDescritionTranslaionValue, secondFallbackTranslaionValue);
                                 }
+
+
+                                string translatedValue = translator.Translate(descriptionTranslationValue, fallbackTranslationValue);
+                                if (!string.IsNullOrEmpty(secondTranslatedValue))
+                                {
+                                    // Example: with fields "Phone" and "Email", the message
+                                    // reads "Field Phone or Email is required."
+                                    translatedValue = string.Format("{0} {1} {2}", translatedValue, translator.Translate("or","or"), secondTranslatedValue);
+                                }
+                                string message = string.Format("{0} {1} {2}.", fieldTranslation, translatedValue, isRequiredTranslation);
+                                // The attribute's own error text is replaced by the translated
+                                // message. One entry is added per failure, so nothing is added
+                                // when the check passed, even though the message was still
+                                // built.
+                                obj.ValidationResults.AddRange(results.Select(r => new CustomValidationResult { Field = validationContext.MemberName, ErrorMessage = message }).ToList());
                             }
                         }
-                        if (Attribute.IsDefined(propInfo, typeof(CustomListUniquePropertyAttribute)))
+                    }
+                    if (Attribute.IsDefined(propInfo, typeof(CustomListUniquePropertyAttribute)))
+                    {
+                        foreach (CustomListUniquePropertyAttribute uqList in propInfo.GetCustomAttributes<CustomListUniquePropertyAttribute>().ToList())
                         {
-                            foreach (CustomListUniquePropertyAttribute uqList in propInfo.GetCustomAttributes<CustomListUniquePropertyAttribute>().ToList())
+                            if (uqList.ValidationType == ValidationType.None || uqList.ValidationType == ValidationType.Always || uqList.ValidationType == type)
                             {
-                                if (uqList.ValidationType == ValidationType.None || uqList.ValidationType == ValidationType.Always || uqList.ValidationType == type)
+                                List<ValidationResult> results = new List<ValidationResult>();
+                                validationContext.MemberName = propInfo.Name;
+
+                                // Uniqueness is checked on the list as a whole, not on its
+                                // items.
+                                validProperty = Validator.TryValidateValue(propInfo.GetValue(obj, null), validationContext, results, new List<System.ComponentModel.DataAnnotations.ValidationAttribute> { uqList }) & validProperty;
+
+                                string mustBeUniqueIn = translator.Translate("MustBeUniqueIn", "cannot be the same in more than one");
+                                string fieldTranslation = translator.Translate("Field", "Field");
+                                string descriptionTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : propInfo.Name;
+                                string fallbackTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : propInfo.Name;
+                                string translatedValue = translator.Translate(descriptionTranslationValue, fallbackTranslationValue);
+
+                                string uniquePropTranslatedValue = string.Empty;
+
+                                // Without a UniqueProperty, the name slot in the message stays
+                                // empty, and the message shows two spaces in its place.
+                                if (uqList.UniqueProperty != null)
                                 {
-                                    List<ValidationResult> results = new List<ValidationResult>();
-                                    validationContext.MemberName = propInfo.Name;
-
-                                    // Uniqueness is checked on the list as a whole, not on its
-                                    // items.
-                                    validProperty = Validator.TryValidateValue(propInfo.GetValue(obj, null), validationContext, results, new List<System.ComponentModel.DataAnnotations.ValidationAttribute> { uqList }) & validProperty;
-
-                                    string mustBeUniqueIn = translator.Translate("MustBeUniqueIn", "cannot be the same in more than one");
-                                    string fieldTranslation = translator.Translate("Field", "Field");
-                                    string descriptionTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : propInfo.Name;
-                                    string fallbackTranslationValue = propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? propInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : propInfo.Name;
-                                    string translatedValue = translator.Translate(descriptionTranslationValue, fallbackTranslationValue);
-
-                                    string uniquePropTranslatedValue = string.Empty;
-
-                                    // Without a UniqueProperty, the name slot in the message stays
-                                    // empty, and the message shows two spaces in its place.
-                                    if (uqList.UniqueProperty != null)
-                                    {
-                                        // The unique property is looked up on the attribute's
-                                        // ListType, not on this object, because it belongs to the
-                                        // list items.
-                                        PropertyInfo uniquePropInfo = uqList.ListType.GetProperty(uqList.UniqueProperty);
-                                        string uniqueDescriptionTranslationValue = uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : uniquePropInfo.Name;
-                                        string uniqueFallbackTranslationValue = uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : uniquePropInfo.Name;
-                                        uniquePropTranslatedValue = translator.Translate(uniqueDescriptionTranslationValue, uniqueFallbackTranslationValue);
-                                    }
-
-                                    // Example: "Field Code cannot be the same in more than one
-                                    // Lines."
-                                    string message = string.Format("{0} {1} {2} {3}.", fieldTranslation, uniquePropTranslatedValue, mustBeUniqueIn, translatedValue);
-                                    obj.ValidationResults.AddRange(results.Select(r => new CustomValidationResult { Field = validationContext.MemberName, ErrorMessage = message }).ToList());
+                                    // The unique property is looked up on the attribute's
+                                    // ListType, not on this object, because it belongs to the
+                                    // list items.
+                                    PropertyInfo uniquePropInfo = uqList.ListType.GetProperty(uqList.UniqueProperty);
+                                    string uniqueDescriptionTranslationValue = uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Description : uniquePropInfo.Name;
+                                    string uniqueFallbackTranslationValue = uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>() != null ? uniquePropInfo.GetCustomAttribute<Helpers.TranslationKeyAttribute>().Fallback : uniquePropInfo.Name;
+                                    uniquePropTranslatedValue = translator.Translate(uniqueDescriptionTranslationValue, uniqueFallbackTranslationValue);
                                 }
+
+                                // Example: "Field Code cannot be the same in more than one
+                                // Lines."
+                                string message = string.Format("{0} {1} {2} {3}.", fieldTranslation, uniquePropTranslatedValue, mustBeUniqueIn, translatedValue);
+                                obj.ValidationResults.AddRange(results.Select(r => new CustomValidationResult { Field = validationContext.MemberName, ErrorMessage = message }).ToList());
                             }
                         }
                     }
