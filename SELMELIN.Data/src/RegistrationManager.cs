@@ -155,7 +155,7 @@ namespace SELMELIN.Data
             }
             catch (Exception ex)
             {
-
+                ErrorHandler.ErrorLog(ex.Message, "Data:RegistrationManager:CompleteCompanyRegistration", profile.email);
                 return false;
             }
 

@@ -90,6 +90,9 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1L, Count("select count(*) from company_store_users u join company_stores s on s.store_id = u.store_id where s.company_id = @p0 and u.user_id = @p1", companyID, personID));
             Assert.Equal(new[] { 12L, 12L }, new[] { 0, 1 }.Select(i => Count("select count(*) from questionnaire_question where questionnaire_id = (select questionnaire_id from questionnaire where company_id = @p0 order by questionnaire_id offset @p1 limit 1)", companyID, i)));
             Assert.Equal(0L, Count("select count(*) from log_error_bucket where id > @p0", lastError));
+            // Completing it again fails on the company made already: false, with the error logged.
+            Assert.False(new RegistrationManager(new ApplicationDbContext()).CompleteCompanyRegistration(pending));
+            Assert.Equal(1L, Count("select count(*) from log_error_bucket where id > @p0 and error_provider = 'Data:RegistrationManager:CompleteCompanyRegistration'", lastError));
         }
 
         // Paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
