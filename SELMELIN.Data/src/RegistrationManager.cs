@@ -150,6 +150,10 @@ namespace SELMELIN.Data
 
 
                     }
+                    else
+                    {
+                        return false;
+                    }
                 }
                 return true;
             }

@@ -95,6 +95,25 @@ namespace SELMELIN.Data.Tests
             Assert.Equal(1L, Count("select count(*) from log_error_bucket where id > @p0 and error_provider = 'Data:RegistrationManager:CompleteCompanyRegistration'", lastError));
         }
 
+        // A registration whose administrator cannot be made, as no sign-in account has its e-mail, is not reported completed.
+        [Fact]
+        public void RegistrationWithoutAccountIsNotCompleted()
+        {
+            string username = NewName("reg");
+            var company = new RegistrationCompany { uid = NewName("U"), comptitle = NewName("Company "), first_name = "Ann", last_name = "Admin" };
+            string token = new RegistrationManager(new ApplicationDbContext()).Registration(company, NewProfile(username, username + "@example.com"), "en");
+            registration_profiles pending = new ApplicationDbContext().registration_profiles.Single(p => p.activation_code == token);
+            ActivationRequest();
+            try
+            {
+                Assert.False(new RegistrationManager(new ApplicationDbContext()).CompleteCompanyRegistration(pending));
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
         // Paying a company's outstanding transaction fees pays each unpaid charge once: a second payment finds
         // none left, and a charge already paid or of another company is not paid; the outstanding balance sums the
         // unpaid charges before, and is zero after.
