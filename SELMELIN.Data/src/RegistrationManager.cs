@@ -150,12 +150,16 @@ namespace SELMELIN.Data
 
 
                     }
+                    else
+                    {
+                        return false;
+                    }
                 }
                 return true;
             }
             catch (Exception ex)
             {
-
+                ErrorHandler.ErrorLog(ex.Message, "Data:RegistrationManager:CompleteCompanyRegistration", profile.email);
                 return false;
             }
 
