@@ -123,14 +123,8 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.PriceList
 
         public List<Generic_DropdownList> GetPriceListDetailsList(int company_id)
         {
-            var itemlist = new List<Generic_DropdownList>();
-            var qry = "SELECT id,target_type,pricelist_description FROM mywallet_pricelists_header WHERE company_id = :company_id and is_deleted = false;";
-            var pricelistList = Dapper.SqlMapper.Query<PriceListHeader_Detail>(context.conn, qry, new { company_id }).ToList();
-            foreach (var item in pricelistList)
-            {
-                itemlist.Add(new Generic_DropdownList() { value = item.id, text = item.pricelist_description });
-            }
-            return itemlist;
+            // The company's price lists, as the header repository lists them.
+            return new PriceListHeaderRepository(context, "id").GetPriceListHeaderList(company_id);
         }
         /// <summary>
         /// A non-positive id returns an empty object, a missing row returns null, and a query error
