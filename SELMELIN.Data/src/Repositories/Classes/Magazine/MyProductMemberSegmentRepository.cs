@@ -299,10 +299,10 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine
             // Existing memberships for this member are deleted only when the lookup succeeded, so a
             // failed lookup keeps them and an empty one leaves the member in no segment at all.
             sql = String.Format("DELETE FROM mag_my_product_member_segment_member WHERE company_id = {0} AND member_id = {1}", companyID, memberId);
-            if (segment_id != null) { ExecuteQuery(sql); }
 
             if (segment_id != null)
             {
+                ExecuteQuery(sql);
                 foreach (var item in segment_id)
                 {
                     MyProductMemberSegmentMemberDetail obj = new MyProductMemberSegmentMemberDetail();
