@@ -249,9 +249,9 @@ namespace SELMELIN.Data.Repositories.Classes.MyWallet.Product {
                 EnsureOpenConnection();
                 using (var transaction = context.conn.BeginTransaction())
                 {
+                    sql = @"Update mywallet_account set total_reward_balance = (total_reward_balance-:total) WHERE reward_type = :rewardtype AND user_id = :person AND total_reward_balance >= :total;";
                     for (int i=0;i<Listcart.Count;i++)
                     {
-                        sql = @"Update mywallet_account set total_reward_balance = (total_reward_balance-:total) WHERE reward_type = :rewardtype AND user_id = :person AND total_reward_balance >= :total;";
                         if (context.conn.Execute(sql, new { total = Listcart[i].total_qty, rewardtype = Listcart[i].rewardtype_id, person = personid }) == 0) return false;
                     }
                     string sql2 = string.Format(@"Delete from mywallet_product_cart where person_id = {0} AND company_id = {1};", personid, companyid);
