@@ -201,14 +201,8 @@ namespace SELMELIN.Data.Repositories.Classes.Magazine.Event
 
         public List<Generic_DropdownList> GetEventRequestList_ByID(int id)
         {
-            List<Generic_DropdownList> ActivityList = new List<Generic_DropdownList>();
-            string query = @"SELECT id,title FROM mag_event_request WHERE company_id = :id and is_deleted = false;";
-            List<EventRequest_Detail> Activities = Dapper.SqlMapper.Query<EventRequest_Detail>(this.context.conn, query, new { id }).ToList();
-            foreach (var activity in Activities)
-            {
-                ActivityList.Add(new Generic_DropdownList { value = activity.id, text = activity.title });
-            }
-            return ActivityList;
+            // Its one caller passes a company id: the company's requests, as GetEventRequestList lists them.
+            return GetEventRequestList(id);
         }
 
         /// <summary>
